@@ -1,0 +1,202 @@
+using System.Collections.Generic;
+using Eto.Forms;
+using System;
+using System.Linq;
+using Eto.Drawing;
+using System.ComponentModel;
+using NorraLia.Extensions;
+using System.Threading.Tasks;
+using NorraLia.Components.ConsignorAccountPanelComponents;
+using NorraLia.Controls;
+using NorraLia.Domain;
+using System.Collections.ObjectModel;
+
+namespace NorraLia.Components
+{
+
+    /// <summary>
+    /// Checkbox grid of print items. Selection is the items' Check flags, not the grid's row
+    /// selection, which is why SelectedItems returns null.
+    /// </summary>
+    public class EditableInventoryPrintItemGrid : GridView
+    {
+        private Collection<InventoryPrintItem> FilteredCollection;
+
+        public event EventHandler SelectedItemsChanged;
+
+
+        public EditableInventoryPrintItemGrid()
+        {
+            Border = BorderType.None;
+            Columns.Add(new GridColumn
+            {
+                DataCell = new CheckBoxCell("Check"),
+                AutoSize = true,
+                Resizable = false,
+                Editable = false,
+                Width = 32,
+
+            });
+            // Set after construction so that only the checkbox column can be edited.
+            Columns[0].Editable = true;
+
+            ShowHeader = false;
+
+            Columns.Add(new GridColumn
+            {
+                HeaderText = "SKU",
+                DataCell = new PaddedTextCell("SKU"),
+                Sortable = false,
+                Resizable = false
+            });
+
+            Columns.Add(new GridColumn
+            {
+                HeaderText = "Quantity",
+                DataCell = new ItemQuantityCell("Quantity"),
+                Sortable = false,
+                Resizable = false,
+      
+            });
+
+            Columns.Add(new GridColumn
+            {
+                HeaderText = "Date",
+                DataCell = new PaddedTextCell("Date"),
+                Sortable = false,
+                Resizable = false,
+            
+
+            });
+
+            Columns.Add(new GridColumn
+            {
+                HeaderText = "Price",
+                DataCell = new PaddedTextCell("Price"),
+                Sortable = false,
+                Resizable = false,
+            
+
+            });
+
+            Columns.Add(new GridColumn
+            {
+                HeaderText = "Name",
+                DataCell = new PaddedTextCell("ItemName"),
+                Sortable = false,
+                AutoSize = true,
+                Resizable = false
+            });
+
+            AllowColumnReordering = false;
+            RowHeight = 28;
+
+
+
+            MouseWheel += EditableInventoryPrintItemGrid_MouseWheel;
+    }
+
+        /// <summary>
+        /// Scrolls the parent Scrollable by 25 pixels per wheel unit. This assumes the grid sits
+        /// directly in a Scrollable; any other parent gives a null reference.
+        /// </summary>
+        private void EditableInventoryPrintItemGrid_MouseWheel(object sender, MouseEventArgs e)
+        {
+            e.Handled = false;
+            var parent = Parent as Scrollable;
+            parent.ScrollPosition = new Point(parent.ScrollPosition.X, parent.ScrollPosition.Y - (int)e.Delta.Height * 25);
+        }
+
+        public void ShowInventory(List<InventoryPrintItem> PrintItems)
+        {
+            // Holds a copy of the list, so adding or removing items in the caller's list
+            // afterwards does not change the rows.
+            FilteredCollection = new ObservableCollection<InventoryPrintItem>(PrintItems);
+            DataStore = FilteredCollection;
+
+            // Handlers are added on every call and never removed, so an item passed in again
+            // raises SelectedItemsChanged once for each time it was shown.
+            foreach (InventoryPrintItem printItem in PrintItems)
+                printItem.PropertyChanged += PrintItem_PropertyChanged;
+
+
+            // The grid is sized to show all rows and leaves scrolling to the parent; it is at
+            // least 1 pixel tall when empty. Example: 10 rows × 28 = 280.
+            Height = Math.Max(1, RowHeight * PrintItems.Count);
+            SelectedItemsChanged?.Invoke(this, new EventArgs());
+            
+        }
+
+        private void PrintItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            SelectedItemsChanged?.Invoke(this, new EventArgs());
+        }
+
+        /// <summary>
+        /// A new list is built on each read; only rows whose Check is exactly true count, so null
+        /// counts as unchecked.
+        /// </summary>
+        public List<InventoryPrintItem> SelectedPrintItems
+        {
+            get
+            {
+                if (FilteredCollection == null) return new List<InventoryPrintItem>();
+                List<InventoryPrintItem> SelectedItems = new List<InventoryPrintItem>();
+                foreach (var row in FilteredCollection)
+                {
+                    if (row.Check == true)
+                    {
+                        SelectedItems.Add(row);
+                    }
+                }
+                return SelectedItems;
+            }
+        }
+
+
+        public override IEnumerable<object> SelectedItems => null;
+
+        /// <summary>
+        /// A click while a cell is being edited only ends the edit. Throws if no inventory has been
+        /// shown yet.
+        /// </summary>
+        internal void ToggleCheck()
+        {
+            if (IsEditing)
+            {
+                CancelEdit();
+                return;
+            }
+
+            int numChecked = 0;
+
+            foreach(InventoryPrintItem item in this.FilteredCollection)
+            {
+                var totalQuantityDisplayable = item.Check != null ? item.Check.Value : false;
+
+                numChecked += totalQuantityDisplayable ? 1 : 0;
+            }
+
+            // Checks all rows when half or fewer are checked, otherwise unchecks all. Integer
+            // division: with 5 rows, 2 checked gives 2 <= 2, so all are checked; 3 checked
+            // unchecks all.
+            bool check = numChecked <= FilteredCollection.Count / 2;
+
+            foreach (var item in this.FilteredCollection)
+            {
+                item.Check = (check);
+            }
+            // The reload is queued through a worker task, so it runs after this handler returns.
+            Task.Run(() =>
+            {
+
+                Application.Instance.Invoke(() =>
+                {
+                    ReloadData(0);
+                });
+            });
+
+        }
+
+    }
+}

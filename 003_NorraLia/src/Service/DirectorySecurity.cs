@@ -1,0 +1,9 @@
+namespace NorraLia.Service
+{
+	/// <summary>
+	/// Empty type with no members.
+	/// </summary>
+	class DirectorySecurity
+	{
+	}
+}

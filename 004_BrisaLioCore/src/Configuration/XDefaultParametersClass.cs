@@ -1,0 +1,7 @@
+namespace BrisaLio.Core.Configuration {
+    using System;
+
+    [Serializable]
+    public class XDefaultParametersClass : XConfigurationParameterSet {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using BrisaLio.Common;
+using BrisaLio.Core.Configuration;
+using BrisaLio.Core;
+
+namespace BrisaLio.TPS.Common.Configuration
+{
+	/// <summary>
+	/// Text receipt command that is reported as a whole line.
+	/// </summary>
+	[Serializable()] 
+	public class TextLineReceiptPrintCommandConfigurationItem : TextReceiptPrintCommandConfigurationItem
+	{
+		public override ReceiptPrintCommandType PrintCommandType
+		{
+			get { return ReceiptPrintCommandType.TextLine; }
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace BrisaLio.TPS.PrintServer
+{
+  using Cross;
+
+  /// <summary>
+  /// Only the type marks this request; there is no payload, so null is passed.
+  /// </summary>
+  internal class TagPrinterResetPrintJob : TagPrintJob
+  {
+    public TagPrinterResetPrintJob(string printerName)
+      : base(printerName, null)
+    {
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace QuataVik.Services.Abstractions;
+
+/// <summary>
+/// Attempts session initialization using the supplied context.
+/// </summary>
+internal interface ILegacySessionStartupOrchestrator
+{
+    Task TryInitializeAsync(LegacySessionStartupContext context);
+}

@@ -1,0 +1,10 @@
+namespace QuataVik.Services;
+
+/// <summary>
+/// Snapshot of one local folder: its state, file count and detail text.
+/// </summary>
+public sealed record LocalFolderStatus(
+	string Path,
+	LocalFolderState State,
+	int FileCount,
+	string Detail);

@@ -1,0 +1,11 @@
+namespace QuataVik.Services;
+
+/// <summary>
+/// Carries one device command request; IdDevice and SampleLimit may be null.
+/// </summary>
+internal sealed record PropojkaCommandRequestContext(
+	Guid RequestId,
+	string CompleteRequestEp,
+	string Path,
+	Guid? IdDevice,
+	int? SampleLimit);

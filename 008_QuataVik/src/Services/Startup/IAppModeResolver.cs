@@ -1,0 +1,9 @@
+namespace QuataVik.Services.Startup;
+
+/// <summary>
+/// Maps a startup request to the app mode the rest of startup runs in.
+/// </summary>
+public interface IAppModeResolver
+{
+    AppMode Resolve(StartupRequest request);
+}

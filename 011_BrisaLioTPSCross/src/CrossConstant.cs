@@ -1,0 +1,8 @@
+namespace BrisaLio.TPS.Cross {
+
+    /// <summary>
+    /// Empty holder class; it declares no constants or members.
+    /// </summary>
+    public class CrossConstant {
+    }
+}

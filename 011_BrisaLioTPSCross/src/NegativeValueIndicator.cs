@@ -1,0 +1,9 @@
+namespace BrisaLio.TPS.Cross {
+    /// <summary>
+    /// How negative amounts are shown on a receipt.
+    /// </summary>
+    public enum NegativeValueIndicator {
+        LeadingMinus,
+        Parentheses
+    }
+}

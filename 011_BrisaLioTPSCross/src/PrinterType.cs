@@ -1,0 +1,9 @@
+namespace BrisaLio.TPS.Cross {
+    /// <summary>
+    /// Kind of printer a job targets.
+    /// </summary>
+    public enum PrinterType {
+        Tag,
+        Receipt
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrisaLio.TPS.Cross {
+    /// <summary>
+    /// USB event that triggered a job; Unknown for plain jobs.
+    /// </summary>
+    public enum UsbDeviceConnectionEventType {
+        Unknown,
+        DeviceArrival,
+        DeviceRemovalComplete
+    }
+}

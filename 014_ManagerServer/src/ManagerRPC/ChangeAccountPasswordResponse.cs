@@ -1,0 +1,17 @@
+using ProtoBuf;
+
+namespace ManagerRPC
+{
+    /// <summary>
+    /// InvalidUsernameOrPassword marks a failed login.
+    /// </summary>
+    [ProtoContract]
+    public sealed class ChangeAccountPasswordResponse
+    {
+        [ProtoMember(1)]
+        public bool OK;
+
+        [ProtoMember(2)]
+        public bool InvalidUsernameOrPassword;
+    }
+}

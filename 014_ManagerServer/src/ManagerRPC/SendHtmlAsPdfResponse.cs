@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace ManagerRPC
+{
+    [ProtoContract]
+    public sealed class SendHtmlAsPdfResponse
+    {
+        [ProtoMember(1)]
+        public bool OK;
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using ProtoBuf;
+
+namespace ManagerRPC
+{
+    /// <summary>
+    /// Same card fields as the other payment messages, shifted by the leading Subdomain.
+    /// </summary>
+    [ProtoContract]
+    public sealed class SubscribeRequest
+    {
+        [ProtoMember(1)]
+        public string Subdomain;
+
+        [ProtoMember(2)]
+        public string Email;
+
+        [ProtoMember(3)]
+        public string CardNumber;
+
+        [ProtoMember(4)]
+        public string CardExpiryMonth;
+
+        [ProtoMember(5)]
+        public string CardExpiryYear;
+
+        [ProtoMember(6)]
+        public string CardCVC;
+
+        [ProtoMember(7)]
+        public string CardName;
+
+        [ProtoMember(8)]
+        public string CardAddressLine1;
+
+        [ProtoMember(9)]
+        public string CardAddressLine2;
+
+        [ProtoMember(10)]
+        public string CardAddressCity;
+
+        [ProtoMember(11)]
+        public string CardAddressState;
+
+        [ProtoMember(12)]
+        public string CardAddressPostcode;
+
+        [ProtoMember(13)]
+        public string CardAddressCountry;
+
+        /// <summary>
+        /// Nullable; with no value the message sets no trial end.
+        /// </summary>
+        [ProtoMember(14)]
+        public DateTime? TrialEnd;
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Linq;
+using Manager.Converters.UniversalJson;
+using Manager.Model;
+
+namespace ManagerServer.Extensions
+{
+    internal static class HttpHandlerExtensions
+    {
+        internal static bool IsAdministrator(this HttpHandler httpHandler)
+        {
+            var edition = ((HttpApplication)httpHandler.Application).Edition;
+
+            if (edition == Edition.Enterprise)
+            {
+                return true;
+            }
+
+            var currentUser = GetCurrentUser(httpHandler);
+            return (currentUser.Type == UserType.Administrator);
+        }
+
+        internal static UserPermissions GetCurrentUserPermissions(this HttpHandler httpHandler)
+        {
+            var application = ((HttpApplication)httpHandler.Application);
+            var edition = application.Edition;
+
+            if (edition == Edition.Enterprise)
+            {
+                return new UserPermissions { AccessType = AccessType.Write };
+            }
+
+            var currentUser = GetCurrentUser(httpHandler);
+
+            if (currentUser == null)
+            {
+                return new UserPermissions { AccessType = AccessType.None };
+            }
+
+            if (currentUser.Type == UserType.Administrator)
+            {
+                return new UserPermissions { AccessType = AccessType.Write };
+            }
+
+            if (currentUser.Businesses != null && currentUser.Businesses.Contains(httpHandler.FileID.Value))
+            {
+                var userPermissions = application.Objects.Get(Guid.Empty).OfType<UserPermissions>().SingleOrDefault(x => x.User == currentUser.Key && x.Business == httpHandler.FileID.Value);
+
+                if (userPermissions == null)
+                {
+                    // No admin has yet configured the default custom user permissions.
+                    // This should not be a possible situation, but in this event of a
+                    // programming error, default to Write permissions.
+                    return new UserPermissions { AccessType = AccessType.Write };
+                }
+
+                return userPermissions;
+            }
+
+            return new UserPermissions { AccessType = AccessType.None };
+        }
+
+        internal static BankAccount[] GetBankAccountsAfterUserPermissions(this HttpHandler httpHandler)
+        {
+            var bankAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<BankAccount>().ToArray();
+            var userPermissions = httpHandler.GetCurrentUserPermissions();
+
+            if (userPermissions.AccessType == AccessType.ReadWriteCustom)
+            {
+                if (!userPermissions.BankAccounts)
+                {
+                    return new BankAccount[0];
+                }
+
+                if (userPermissions.BankAccounts2 != null && userPermissions.BankAccounts2.Length > 0)
+                {
+                    return bankAccounts.Where(x => userPermissions.BankAccounts2.Contains(x.Key)).ToArray();
+                }
+            }
+
+            return bankAccounts;
+        }
+
+        internal static CashAccount[] GetCashAccountsAfterUserPermissions(this HttpHandler httpHandler)
+        {
+            var cashAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<CashAccount>().ToArray();
+            var userPermissions = httpHandler.GetCurrentUserPermissions();
+
+            if (userPermissions.AccessType == AccessType.ReadWriteCustom)
+            {
+                if (!userPermissions.CashAccounts)
+                {
+                    return new CashAccount[0];
+                }
+
+                if (userPermissions.CashAccounts2 != null && userPermissions.CashAccounts2.Length > 0)
+                {
+                    return cashAccounts.Where(x => userPermissions.CashAccounts2.Contains(x.Key)).ToArray();
+                }
+            }
+
+            return cashAccounts;
+        }
+
+        internal static User GetCurrentUser(this HttpHandler httpHandler)
+        {
+            var edition = ((HttpApplication)httpHandler.Application).Edition;
+
+            if (edition == Edition.Enterprise)
+            {
+                return null;
+            }
+
+            var cookie = httpHandler.Request.Cookies["session"];
+
+            if (cookie == null)
+            {
+                return null;
+            }
+
+            if (String.IsNullOrWhiteSpace(cookie.Value))
+            {
+                return null;
+            }
+
+            if (cookie.Value.Length != 44 && cookie.Value.Length != 88)
+            {
+                return null;
+            }
+
+            var userKey = GuidShortString.FromShortString(cookie.Value.Substring(0, 22));
+            var session = cookie.Value.Substring(22, 22);
+            var users = ((HttpApplication)httpHandler.Application).Objects.Get(Guid.Empty).OfType<User>().ToArray();
+            var user = users.SingleOrDefault(x => x.Key == userKey);
+
+            if (user == null)
+            {
+                return null;
+            }
+
+            if (user.Session != session)
+            {
+                return null;
+            }
+
+            return user;
+        }
+
+        internal static void EnsureCurrentUserNotRestricted(this HttpHandler httpHandler)
+        {
+            var currentUser = GetCurrentUser(httpHandler);
+
+            if (currentUser != null && currentUser.Type == UserType.Restricted)
+            {
+                throw new Exception("Restricted");
+            }
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using HttpFramework;
+using Manager;
+using SQLite;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+
+namespace ManagerServer.HttpHandlers.Attachments
+{
+	internal sealed class FixAttachments : HtmlResource
+	{
+		public FixAttachments()
+		{
+		}
+
+		public override void Get()
+		{
+			WebClient webClient = new WebClient();
+			Manager.Model.Attachment[] array = (
+				from x in Objects.Get(FileID.Value).OfType<Manager.Model.Attachment>()
+				where !x.IsLocal
+				select x).ToArray<Manager.Model.Attachment>();
+			for (int i = 0; i < array.Length; i++)
+			{
+				Manager.Model.Attachment attachment = array[i];
+				string tempFileName = Path.GetTempFileName();
+				Path.GetTempFileName();
+				object[] objArray = new object[] { "http://iii.s3-website-us-east-1.amazonaws.com/", attachment.Account, "/", attachment.File };
+				webClient.DownloadFile(string.Concat(objArray), tempFileName);
+				this.Write(attachment.Name);
+				this.Br();
+				using (FileStream fileStream = File.OpenRead(tempFileName))
+				{
+					using (AesManaged aesManaged = new AesManaged())
+					{
+						aesManaged.Key = attachment.AesKey;
+						aesManaged.IV = attachment.AesIV;
+						ICryptoTransform cryptoTransform = aesManaged.CreateDecryptor(aesManaged.Key, aesManaged.IV);
+						using (CryptoStream cryptoStream = new CryptoStream(fileStream, cryptoTransform, CryptoStreamMode.Read))
+						{
+							using (MemoryStream memoryStream = new MemoryStream())
+							{
+								cryptoStream.CopyTo(memoryStream);
+								byte[] array1 = memoryStream.ToArray();
+								try
+								{
+									using (SQLiteConnection sQLiteConnection = Objects.SQLiteConnection(FileID.Value))
+									{
+										ApplicationData.Blob blob = new ApplicationData.Blob();
+										blob.Key = attachment.Key;
+										blob.Content = array1;
+										sQLiteConnection.InsertOrReplace(blob);
+									}
+								}
+								catch
+								{
+									continue;
+								}
+								attachment.IsLocal = true;
+								Objects.Put(FileID.Value, attachment);
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Linq;
+using Manager;
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Billing
+{
+	internal sealed class ResetFreeTrial : HtmlResource
+	{
+		public override void Get ()
+		{
+			var license = Objects.Get(Guid.Empty).OfType<License>().Single(x =>
+				x.Key == Serialization.License);
+			if (license.IsTrial)
+				license.Timestamp = DateTime.UtcNow;
+			Objects.Put(Guid.Empty, license);
+			Write("OK");
+		}
+	}
+}

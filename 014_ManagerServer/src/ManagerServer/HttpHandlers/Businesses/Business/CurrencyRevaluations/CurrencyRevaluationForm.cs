@@ -1,0 +1,22 @@
+using Manager;
+using Manager.Globalization;
+using Manager.Model;
+using ProtoBuf;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.CurrencyRevaluations
+{
+    [ProtoContract]
+    sealed class CurrencyRevaluationForm : NakedVueForm<CurrencyRevaluation>
+    {
+
+        /// <summary>
+        /// Lets a revaluation entry carry an attached image.
+        /// </summary>
+        protected override bool CanHaveImage()
+        {
+            return true;
+        }
+
+    }
+
+}

@@ -1,0 +1,36 @@
+using HttpFramework;
+using Manager.Model;
+using Manager.Model.Enums;
+using ManagerServer.Globalization;
+using System;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
+{
+    /// <summary>
+    /// Update-only form that edits just the customer's starting balance as a single amount.
+    /// </summary>
+    internal sealed class CustomerAdvancePaymentOpeningBalanceForm : Form<Customer>
+    {
+        protected override string Text { get { return Strings.Customer; } }
+
+        
+        protected override bool IsUpdateOnly
+        {
+            get { return true; }
+        }
+
+        public Guid? Type;
+
+        protected override void InnerGet()
+        {
+        using (Div(null, "form-group"))
+            {
+                using (Label())
+                    Write(Strings.Opening_balance);
+
+                using (Div(null, "controls", "white-space: nowrap"))
+                    InputText(null, "form-control input-sm", null, "width: 100px; margin-bottom: 0px; text-align: right; display: inline", null, null, false, null, "value: StartingBalance");
+            }
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using HttpFramework;
+using Manager.Model;
+using ManagerServer.Extensions;
+using ManagerServer.Model;
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business
+{
+    /// <summary>
+    /// Shows a form where you can create or edit an object.
+    /// </summary>
+    abstract class Form<T>
+        : Form
+        where T : Manager.Model.Object, new()
+    {
+
+        /// <summary>
+        /// The text at the top of the form.
+        /// </summary>
+        protected abstract string Text
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Get whether this form is for updating only.
+        /// </summary>
+        protected virtual bool IsUpdateOnly
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Get the date of the transaction.
+        /// </summary>
+        /// <param name="o">The form object.</param>
+        /// <returns>The date, or null if there is no date to check.</returns>
+        protected virtual DateTime? GetTransactionDate(T o)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Overrideable method to modify the object as appropriate before it is displayed.
+        /// </summary>
+        protected virtual void PreGet(T o)
+        {
+
+        }
+
+        /// <summary>
+        /// Get the handler that imports data for this form, if there is one.
+        /// </summary>
+        /// <returns>The handler, or null if there is none.</returns>
+        protected virtual HttpFramework.HttpHandler Import()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Inner method to display the form fields.
+        /// </summary>
+        protected virtual void InnerGet()
+        {
+
+        }
+
+        /// <summary>
+        /// Overrideable method to modify the object as appropriate before it is posted to the server from the form.
+        /// </summary>
+        protected virtual void BeforeCreateOrUpdate(T o)
+        {
+
+        }
+
+        /// <summary>
+        /// Handles POST requests to the resource.
+        /// </summary>
+        public sealed override void Post()
+        {
+            var o = HttpFramework.Serialization.Parse<T>(Request.Form);
+
+            // Don't allow anything to be posted that changes a locked record.
+            // Only allow creation of new records on or after the lock date.
+            if (Key == null)
+            {
+                // Only the lock date entry with the well-known key counts; SingleOrDefault throws
+                // if two such entries exist, and the check is skipped when there is none.
+                var lockDate = Objects.Get(FileID.Value).OfType<LockDate>().SingleOrDefault(x => x.Key == Manager.Serialization.LockDate);
+                DateTime? transactionDate = GetTransactionDate(o);
+                // Any of the three being null lets the post through: no lock date, a lock date
+                // with no date, or a form whose type reports no transaction date.
+                if (lockDate != null && lockDate.Date != null && transactionDate != null)
+                {
+                    // The comparison is inclusive, so a transaction dated exactly on the lock date
+                    // is refused as well. Edits to existing records (Key set) are never checked
+                    // here.
+                    if (lockDate.Date.Value >= transactionDate.Value)
+                    {
+                        Response.StatusCode = (int)System.Net.HttpStatusCode.BadRequest;
+                        Response.Write("No transaction dated before lock date (" + lockDate.Date.Value.ToLocalShortDisplayString() + ") can be created.");
+                        return;
+                    }
+                }
+            }
+
+            // Ensure key is generated if this is a new object.
+            if (Key == null)
+            {
+                o.Key = Guid.NewGuid();
+            }
+            // A posted edit that arrives with an empty key would otherwise overwrite or create an
+            // object under the empty GUID.
+            if (o.Key == Guid.Empty)
+            {
+                throw new InvalidOperationException();
+            }
+
+            // Call the virtual method to allow modifications to the object immediately before these are saved.
+            BeforeCreateOrUpdate(o);
+
+            // Overwrite object on server.
+            Objects.Put(FileID.Value, o);
+
+            // Return the GUID for the object so the client can redirect itself if needed.
+            Write(o.Key.ToString());
+        }
+
+        /// <summary>
+        /// Displays the hidden fields recursively, such as the values within objects or arrays.
+        /// </summary>
+        /// <param name="t">The type to display.</param>
+        /// <param name="prefix">The property name's prefix.</param>
+        private void DisplayHiddenFields(Type t, string prefix)
+        {
+            // Field types not matched below are silently left out of the hidden fields.
+            foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public).ToArray())
+            {
+                if (field.FieldType == typeof(string))
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
+                }
+                else if (field.FieldType == typeof(Guid) || field.FieldType == typeof(Guid?))
+                {
+                    // Guid fields hold an observable whose value is an object with an id, so an
+                    // unset reference posts an empty string.
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: (" + field.Name + "() == null ? '' : " + field.Name + "().id)");
+                }
+                else if (field.FieldType == typeof(DateTime) || field.FieldType == typeof(DateTime?))
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: (" + field.Name + ".Year()+'-'+" + field.Name + ".Month()+'-'+" + field.Name + ".Day())");
+                }
+                else if (field.FieldType == typeof(int) || field.FieldType == typeof(int?))
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
+                }
+                else if (field.FieldType == typeof(long) || field.FieldType == typeof(long?))
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
+                }
+                else if (field.FieldType == typeof(decimal) || field.FieldType == typeof(decimal?))
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
+                }
+                else if (field.FieldType == typeof(bool) || field.FieldType == typeof(bool?))
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
+                }
+                else if (field.FieldType.IsEnum || field.FieldType.IsNullableEnum())
+                {
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
+                }
+                else if (field.FieldType.IsArray)
+                {
+                    // The array's length goes in its own hidden field under the bare field name,
+                    // so the parser can size the array before reading the indexed entries.
+                    InputHidden(null, prefix + field.Name, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name + "().length");
+
+                    var valueType = field.FieldType.GetElementType();
+
+                    using (Div(null, null, null, "foreach: " + field.Name))
+                    {
+                        // The prefix embeds '+$index()+' into the quoted name expression, so
+                        // nested fields render as e.g. Lines[0].Amount for the first element at
+                        // runtime.
+                        DisplayHiddenFields(valueType, prefix + field.Name + "['+$index()+'].");
+                    }
+                }
+            }
+        }
+
+        private void DisplayTempFieldIfApplicable()
+        {
+            // Add a random, hidden value so that the page's serialization is always different (preventing client-side caching).
+            var app = (HttpApplication)Application;
+            // Only the server edition under overload gets the padding; 10000 random bytes give
+            // about 13336 Base64 characters.
+            if (app.Edition == Edition.Server && app.Overload)
+            {
+                var random = new Random();
+                var data = new byte[10000]; // Ensure the page is large enough to be chunked.
+                random.NextBytes(data);
+                InputHidden(name: "temp", value: Convert.ToBase64String(data));
+            }
+        }
+    }
+}

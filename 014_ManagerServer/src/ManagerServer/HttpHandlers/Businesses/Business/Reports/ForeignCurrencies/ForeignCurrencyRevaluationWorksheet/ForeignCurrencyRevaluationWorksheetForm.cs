@@ -1,0 +1,16 @@
+using FastMember;
+using Manager;
+using Manager.Globalization;
+using Manager.Model;
+using Manager.Query.GeneralLedger;
+using ProtoBuf;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrencies.ForeignCurrencyRevaluationWorksheet;
+
+/// <summary>
+/// Edit form for a foreign currency revaluation worksheet's settings.
+/// </summary>
+[ProtoContract]
+internal sealed class ForeignCurrencyRevaluationWorksheetForm : NakedVueForm<Model.ForeignCurrencyRevaluationWorksheet>
+{
+}

@@ -1,0 +1,11 @@
+using Manager;
+using Manager.Globalization;
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.EmailTemplates {
+   /// <summary>
+   /// Edit form for the sales quote email template, with nothing added.
+   /// </summary>
+   internal sealed class EmailTemplateForSalesQuoteForm : NakedVueForm<EmailTemplateForSalesQuote> {
+   }
+}

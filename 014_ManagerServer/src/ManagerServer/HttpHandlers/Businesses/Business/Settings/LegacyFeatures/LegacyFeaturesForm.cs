@@ -1,0 +1,11 @@
+using Manager;
+using Manager.Globalization;
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.LegacyFeatures {
+   /// <summary>
+   /// Edit form for the legacy features settings object, with nothing added.
+   /// </summary>
+   internal sealed class LegacyFeaturesForm : NakedVueForm<Manager.Model.LegacyFeatures> {
+   }
+}

@@ -1,0 +1,11 @@
+using Manager;
+using Manager.Globalization;
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringJournalEntries {
+   /// <summary>
+   /// Edit form for one recurring journal entry; it adds no behaviour to the base form.
+   /// </summary>
+   internal sealed class RecurringJournalEntryForm : NakedVueForm<RecurringJournalEntry> {
+   }
+}

@@ -1,0 +1,8 @@
+using HttpFramework;
+
+namespace ManagerServer.HttpHandlers
+{
+    public sealed class Healthy : HttpHandler
+    {
+    }
+}

@@ -1,0 +1,183 @@
+using HttpFramework;
+using HttpFramework.Html;
+using Manager;
+using ManagerServer.Extensions;
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Web;
+
+namespace ManagerServer.HttpHandlers
+{
+    public abstract class HtmlResource : HttpHandler
+    {
+        readonly System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
+
+        public HtmlResource() {
+            stopwatch.Start();
+        }
+
+        internal long GetProcessingTimeinMs() {
+            stopwatch.Stop();
+            return stopwatch.ElapsedMilliseconds;
+        }
+
+        internal void WriteMark(string text, string term) {
+            if (string.IsNullOrWhiteSpace(term)) {
+                Write(text);
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(text)) {
+                Write(text);
+                return;
+            }
+            var match = Normalization.IndexOf2(text, term);
+            if (match == -1) {
+                Write(text);
+                return;
+            }
+            Write(text.Substring(0, match));
+            using (Span(style: "background-color: yellow; color: #000")) {
+                Write(text.Substring(match, term.Length));
+            }
+            Write(text.Substring(match + term.Length));
+        }
+
+        internal void YouAreNotAuthorized() {
+            using (Div(style: "padding: 50px; background-color: #fff; box-shadow: 0 1px 4px rgba(0, 0, 0, 0.067); border: 1px solid #ccc; text-align: center")) {
+                using (var div = Div()) {
+                    Img("resources/webalys/_64px/users-40.png", style: "opacity: 0.8");
+                }
+                using (var div = Div(style: "font-size: 24px; font-weight: bold; color: #333; padding-top: 20px")) {
+                    Write("You are not authorised");
+                }
+                using (var div = Div(style: "font-weight: bold; padding-top: 20px; line-height: 175%")) {
+                    Write($"You are not authorised to access this part of the system. Only administrators of <u>{Request.Url.Host}</u> are allowed.");
+                }
+            }
+        }
+
+        internal void InputDate(string dataBindValue = null, string placeholder = null) {
+            InputText(@class: "form-control input-sm", width: 100, style: "margin-bottom: 0px; text-align: center", autofocus: false, placeholder: placeholder, dataBind: $"datePicker: {dataBindValue}");
+        }
+
+        internal void Select2WithAutocomplete(string value = null, string filterBy = null, string style = null, string autocomplete = null, string placeholder = null) {
+            string dataBind = $"select2data: {value}";
+            if (!string.IsNullOrWhiteSpace(filterBy)) {
+                dataBind += $", attr: {{ 'data-autocomplete-filterby': {filterBy} }}";
+            }
+            using (Div()) {
+                InputHidden(style: style, dataBind: dataBind, attribs: new[] { Tuple.Create("autocomplete", autocomplete), Tuple.Create("placeholder", placeholder) });
+            }
+        }
+
+        internal Select2Component Select2(string value = null, string filterBy = null, string style = null, string autocomplete = null, string placeholder = null) {
+            return new Select2Component(Response, value, style, placeholder);
+        }
+
+        internal sealed class Select2Component : HtmlResource, IDisposable
+        {
+            public Select2Component(HttpResponse r = null, string value = null, string style = null, string placeholder = null) {
+                this.Response = r;
+                Write($"<select data-bind=\"select2data: {value}\" style=\"{style}\" data-placeholder=\"{placeholder}\">");
+                Option();
+            }
+
+            public void Dispose() {
+                Write("</select>");
+            }
+        }
+
+        internal void InputStringAutocomplete(string dataBindValue = null, string @class = null, string style = null, string placeholder = null, string autocomplete = null) {
+            InputText(@class: (@class + " form-control input-sm").Trim(), style: style, placeholder: placeholder, dataBind: $"value: {dataBindValue}, typeahead: '{autocomplete}'");
+        }
+
+        internal void HiddenRows(string term, int hidden, string undoUrl) {
+            if (string.IsNullOrWhiteSpace(term) || hidden <= 0) {
+                return;
+            }
+            using (Div(style: "background-color: #ffffee; padding: 5px 10px; font-size: 11px; border-bottom: 1px solid #ddd")) {
+                Write(string.Format(Manager.Globalization.Strings.HiddenRowsCount, $"<b>{hidden}</b>", $"<b>{term}</b>"));
+                Write(".&nbsp;");
+                using (var a = A(undoUrl, style: "font-weight: bold")) {
+                    Write(Manager.Globalization.Strings.Undo);
+                }
+            }
+        }
+
+        internal void Pagination(int skip, int take, int total, string url, bool footer) {
+            if (url.Contains("?")) {
+                url += "&";
+            } else {
+                url += "?";
+            }
+            if (total > take || skip > 0) {
+                int remainder;
+                var numberOfPages = Math.DivRem(total, take, out remainder);
+                if (remainder > 0) {
+                    numberOfPages++;
+                }
+                if (remainder == 0) {
+                    remainder = take;
+                }
+                var currentPage = 1;
+                if (skip > 0) {
+                    currentPage = (skip / take) + 1;
+                }
+                var classPanelSection = footer ? "panel-footer" : "panel-body";
+                var panelSectionStyle = footer ? "text-align: center" : "background-color: #f5f5f5; padding: 10px 15px; box-shadow: inset 0px 1px 0px #fff; text-align: center";
+                using (Div(@class: classPanelSection, style: panelSectionStyle)) {
+                    using (var div = Div(@class: "btn-group")) {
+                        using (var a = A(url + "Skip=0&Take=" + take.ToString(), @class: "btn btn-default btn-sm" + ((currentPage <= 1) ? " disabled" : ""), style: "font-weight: bold; min-width: 60px")) {
+                            Img(@"resources/webalys/_16px/multimedia-70.png", style: "margin-top: -2px");
+                        }
+                        using (var a = A(url + "Skip=" + ((currentPage - 2) * take).ToString() + "&Take=" + take.ToString(), @class: "btn btn-default btn-sm" + ((currentPage <= 1) ? " disabled" : ""), style: "font-weight: bold; min-width: 60px")) {
+                            Img(@"resources/webalys/_16px/multimedia-71.png", style: "margin-top: -2px");
+                        }
+                    }
+                    using (Span(style: "font-size: 12px; color: #ccc; font-weight: bold; text-shadow: 1px 1px 0 #FFFFFF; margin-left: 10px; margin-right: 10px")) {
+                        Write(string.Format(Manager.Globalization.Strings.Page_XXX_of_XXX, currentPage.ToString(), numberOfPages.ToString()));
+                    }
+                    using (var div = Div(@class: "btn-group")) {
+                        using (var a = A(url + "Skip=" + ((currentPage) * take).ToString() + "&Take=" + take.ToString(), @class: "btn btn-default btn-sm" + ((currentPage >= numberOfPages) ? " disabled" : ""), style: "font-weight: bold; min-width: 60px")) {
+                            Img(@"resources/webalys/_16px/multimedia-74.png", style: "margin-top: -2px");
+                        }
+                        using (var a = A(url + "Skip=" + (total - remainder).ToString() + "&Take=" + take.ToString(), @class: "btn btn-default btn-sm" + ((currentPage >= numberOfPages) ? " disabled" : ""), style: "font-weight: bold; min-width: 60px")) {
+                            Img(@"resources/webalys/_16px/multimedia-75.png", style: "margin-top: -2px");
+                        }
+                    }
+                }
+            }
+        }
+
+        internal void WriteJson(object o) {
+            Write(GetJson(o));
+        }
+
+        string GetJson(object o) {
+            if (o == null) {
+                return "null";
+            }
+            if (o is bool && (bool)o) {
+                return "true";
+            }
+            if (o is bool && !(bool)o) {
+                return "false";
+            }
+            if (o is string) {
+                return ((string)o).EncodeJsString();
+            }
+            if (o is Array) {
+                return "[ " + string.Join(", ", ((Array)o).OfType<object>().Select(x => GetJson(x)).ToArray()) + " ]";
+            }
+            return "{ " + string.Join(", ", o.GetType().GetProperties().Select(x =>
+                "\"" + x.Name + "\": " + GetJson(x.GetValue(o))
+            ).ToArray()) + " }";
+        }
+
+        public sealed override void Put() {
+        }
+        public sealed override void Delete() {
+        }
+    }
+}

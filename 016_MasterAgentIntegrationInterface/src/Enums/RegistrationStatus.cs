@@ -1,0 +1,13 @@
+namespace MasterAgentIntegration.Interface.Enums
+{
+    /// <summary>
+    /// The default value is HasNotMasterInAddress, because it is declared first.
+    /// </summary>
+    public enum RegistrationStatus
+    {
+        HasNotMasterInAddress,
+        Success,
+        NeedUpdate,
+        PortEnds
+    }
+}

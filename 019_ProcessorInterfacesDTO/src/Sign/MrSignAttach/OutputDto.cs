@@ -1,0 +1,7 @@
+using Processor.Interfaces.DTO.Sign.Common;
+
+namespace Processor.Interfaces.DTO.Sign.MrSignAttach;
+
+public class OutputDto : SignResultDto
+{
+}

@@ -1,0 +1,9 @@
+using System.Text.Json.Serialization;
+
+namespace Processor.Interfaces.DTO.Sign.MrSignByHash;
+
+public class OutputDto
+{
+    [JsonPropertyName("sign_content")]
+    public string SignContent { get; set; }
+}

@@ -1,0 +1,11 @@
+using Processor.Interfaces.DTO.Sign.Common;
+
+namespace Processor.Interfaces.DTO.Sign.SignXml;
+
+/// <summary>
+/// Returns the signature through the shared streamed result.
+/// </summary>
+public class OutputDto : SignResultDto
+{
+
+}

@@ -1,0 +1,7 @@
+using Processor.Interfaces.DTO.BaseInfo;
+
+namespace Processor.Interfaces.DTO.Support.CheckDoclinerService;
+
+public class InputDto : MinimalInputUniversalObjectDto
+{
+}

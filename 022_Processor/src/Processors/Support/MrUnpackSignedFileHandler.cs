@@ -1,0 +1,62 @@
+using System;
+using System.Threading.Tasks;
+using Helpers.StreamOperations;
+using Processor.Interfaces;
+using Processor.Interfaces.DTO.Const;
+using Processor.Interfaces.DTO.Support.MrUnpackSignedFile;
+using Telbenix.Optimization.Abstractions;
+using Telbenix.Optimization.Base64Converter.Abstractions;
+using IxdeTro.Interface.Base;
+
+namespace Processor.Processors.Support
+{
+    /// <summary>
+    /// Распаковка контента из SignData
+    /// </summary>
+    internal class MrUnpackSignedFileHandler : ProcessHandlerBase<InputDto, OutputDto>
+    {
+        #region _ctor
+
+        private readonly IIxdeTro _iIxdeTro;
+        private readonly IBase64Converter _base64Converter;
+        private readonly IStreamHandler _streamStreamHandler;
+
+        public override string[] Methods { get; } = { MethodNames.MrUnpackSignedFile };
+
+        public MrUnpackSignedFileHandler(IIxdeTro iIxdeTro, IBase64Converter base64Converter, IStreamHandler streamStreamHandler)
+        {
+            _iIxdeTro = iIxdeTro;
+            _base64Converter = base64Converter;
+            _streamStreamHandler = streamStreamHandler;
+        }
+
+        #endregion
+
+        public override async Task<OutputDto> Handler(InputDto input, AdditionalRequestParams additionalParams)
+        {
+            if (StreamHelper.IsBadInputStream(input.SignData)) throw new ArgumentException("Передан пустой контент для распаковки подписанного контента!");
+            var inputDat = await _base64Converter.Decode(input.SignData);
+            try
+            {
+                inputDat.Position = 0;
+                var exportedData = _streamStreamHandler.CreateStream(inputDat.Length);
+                try
+                {
+                    // ReSharper disable once MethodSupportsCancellation
+                    additionalParams.CancellationToken.ThrowIfCancellationRequested();
+                    _iIxdeTro.VerifySign.Pkcs7.UnpackSignedFile(inputDat, exportedData, additionalParams.CancellationToken);
+                    exportedData.Position = 0;
+                    return new OutputDto { UnpackData = await _base64Converter.Encode(exportedData) };
+                }
+                finally
+                {
+                    await exportedData.DisposeAsync();
+                }
+            }
+            finally
+            {
+                await inputDat.DisposeAsync();
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using System;
+using System.Globalization;
+
+namespace ZenbeTra.Converters
+{
+    /// <summary>
+    /// Compares an int value with the integer text of the parameter, wrapped in a binding
+    /// notification.
+    /// </summary>
+    public class EqualityComparisonConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is int intValue)
+            {
+                // A null parameter becomes an empty string, which fails to parse and gives false.
+                var intProp = parameter == null ? "" : parameter.ToString();
+                if (intProp == null) intProp = "";
+                if (int.TryParse(intProp, out int bindingPropValue))
+                {
+                    return new BindingNotification(intValue == bindingPropValue);
+                }
+            }
+            return new BindingNotification(false);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return new BindingNotification(value);
+        }
+    }
+}

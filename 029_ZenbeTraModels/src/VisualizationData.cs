@@ -1,0 +1,12 @@
+namespace ZenbeTra.Models;
+
+/// <summary>
+/// Render statistics for one tile: frame size, bitrate and whether frames are being drawn.
+/// </summary>
+public class VisualizationData
+{
+    public int Width { get; set; }
+    public int Height { get; set; }
+    public long BaudRate { get; set; }
+    public bool Rendering { get; set; }
+}

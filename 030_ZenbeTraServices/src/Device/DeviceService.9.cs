@@ -1,0 +1,274 @@
+using Avalonia.Threading;
+using Dahua.NetSDK;
+using Dahua.PlaySDK;
+using JetBrains.Annotations;
+using ZenbeTra.Core.Parallel;
+using ZenbeTra.Logging;
+using ZenbeTra.Models;
+using ZenbeTra.Models.Enums;
+using ZenbeTra.Models.Results;
+using ZenbeTra.Services.Analytics.Enum;
+using ZenbeTra.Services.Device.Exceptions;
+using ZenbeTra.Services.Tunneling.Exceptions;
+
+namespace ZenbeTra.Services.Device;
+
+public partial class DeviceService : IDeviceService
+{
+    [UsedImplicitly]
+    public async Task<DeviceInfoResult> GetInfo(Models.Device device, bool keepOnline)
+    {
+        Log.Info(
+            "Obtaining info for {0}",
+            (object)device.Address ?? device.Serial
+        );
+
+        nint loginId = nint.Zero;
+        try
+        {
+            DeviceResult device2 = await LoginDevice(device, false);
+            loginId = device2 != null ? device2.LoginId : IntPtr.Zero;
+            // A null login result also reaches this branch, and the Log.Error call below then
+            // dereferences it.
+            if (loginId == IntPtr.Zero)
+            {
+                Log.Error(
+                    device2.Message,
+                    "Error obtaining device info: {0}",
+                    (object)device2.Erro
+                );
+
+                return new DeviceInfoResult
+                {
+                    Device = null,
+                    Erro = device2.Erro,
+                    Message = device2.Message,
+                    IsSuccess = device2.IsSuccess,
+                    LoginId = IntPtr.Zero
+                };
+            }
+        }
+        catch (CouldNotConnectToDeviceException ex)
+        {
+            Log.Error(
+                ex,
+                "Error obtaining device info: {0}",
+                (object)ex.Message
+            );
+
+            loginId = nint.Zero;
+
+            throw;
+        }
+        catch (FailedTunnelException ex2)
+        {
+            Log.Error(
+                ex2,
+                "Error obtaining device info: {0}",
+                (object)ex2.Message
+            );
+
+            loginId = nint.Zero;
+        }
+
+        // A FailedTunnelException is swallowed, so UpdateDevice still runs with a zero login
+        // handle; CouldNotConnectToDeviceException is rethrown instead.
+        try
+        {
+            device = UpdateDevice(device, loginId).Item2;
+        }
+        catch (InvalidDeviceException ex3)
+        {
+            Log.Error(
+                    ex3,
+                    "GetInfo",
+                    (object)ex3.Message
+                );
+
+            return new DeviceInfoResult
+            {
+                Device = device,
+                LoginId = device.LoginId,
+                Erro = ex3.ErrorCode,
+                IsSuccess = false,
+                Message = ex3.UserFriendlyMessage
+            };
+        }
+        catch (CouldNotConnectToDeviceException ex4)
+        {
+            return new DeviceInfoResult
+            {
+                Device = device,
+                LoginId = device.LoginId,
+                Erro = ex4.ErrorCode,
+                IsSuccess = false,
+                Message = ex4.UserFriendlyMessage
+            };
+        }
+
+        // The session opened for this query is closed unless the caller wants the device kept
+        // signed in.
+        if (!keepOnline)
+            LogoutDevice(device);
+
+        // Erro is -1 on success; the failure paths carry the exception's error code.
+        return new DeviceInfoResult
+        {
+            Device = device,
+            LoginId = device.LoginId,
+            Erro = -1,
+            IsSuccess = true,
+            Message = "Success"
+        };
+    }
+
+    [UsedImplicitly]
+    public async void LogoutDevice(Models.Device device)
+    {
+        if (device.LoginId != IntPtr.Zero)
+        {
+            Log.Info(
+                "Device Logout - Serial Number {0}",
+                (object)device.Serial
+            );
+
+            _analyticsService.AddDisconnection(
+                device.ConnectionType, 
+                DisconnectionType.User
+            );
+
+            _deviceInfo.TryRemove(device.LoginId, out _);
+
+            _connectedDevices.Remove(device);
+
+            // The matching channels are copied to an array first so sessions end and ports are
+            // released for the same fixed set.
+            Channel[] array = _connectedChannels
+                .Where(c => c.Device.LoginId.Equals(device.LoginId))
+                .ToArray();
+            for (int i = 0; i < array.Length; i++)
+            {
+                _videoSessionTracker.EndSession(
+                    array[i].Id.ToString()
+                );
+            }
+
+            device.RecordingSelected = false;
+
+            foreach (var channel in array)
+            {
+                channel.RecordingSelected = false;
+                int[] array2 = channel.ConnectedPorts.ToArray();
+
+                for (int j = 0; j < array2.Length; j++)
+                {
+                    var port = array2[j];
+                    var component = _componentService.GetComponentForPort(port);
+
+                    // Each port's stream is released on a posted work item, so the method moves on
+                    // to logout without waiting for it.
+                    ParallelHelper.Post(() => ProcessStreamInComponent(device, component, port));
+                }
+            }
+
+            // Audio and streams are stopped before CLIENT_Logout, while the login handle is still
+            // valid.
+            StopAudioBidirectional(device, true);
+
+            NetSDKNative.CLIENT_Logout(device.LoginId);
+
+            // A direct P2P connection also owns a local tunnel port, which is closed only after
+            // the SDK logout.
+            if (device.ConnectionType == Connection.DirectP2P)
+            {
+                await CloseTunnelPortP2P(device);
+            }
+
+            // Zeroing the handle last means a second call skips the whole block, and teardown
+            // above still sees the old handle.
+            device.LoginId = nint.Zero;
+            device.ConnectionType = Connection.NULL;
+        }
+    }
+
+    [UsedImplicitly]
+    public async Task SetFishEyeParameters(
+        int sdkPort,
+        FisheyeVisualization visualization,
+        FisheyePosition position = FisheyePosition.FisheyeCeiling
+    )
+    {
+        // Port 0 is treated as no open play port, so nothing is set.
+        if (sdkPort == 0)
+            return;
+
+        // A wall mount keeps only wall views; any other view falls back to FisheyeWall1O.
+        if (position == FisheyePosition.FisheyeWall && !visualization.ToString().ToLower().Contains("wall"))
+            visualization = FisheyeVisualization.FisheyeWall1O;
+
+        // Ceiling and ground mounts reject wall views and set FisheyeWall1O instead.
+        if ((position == FisheyePosition.FisheyeCeiling || position == FisheyePosition.FisheyeGround) &&
+            visualization.ToString().ToLower().Contains("wall"))
+            visualization = FisheyeVisualization.FisheyeWall1O;
+
+        DispatcherPriority DispatcherPriority = DispatcherPriority.Render;
+
+        var component = _componentService.GetComponentForPort(sdkPort);
+        if (component == null)
+        {
+            Log.Error("Could not find component for SDK port.");
+            return;
+        }
+
+        CreateSetFishEyeInfoCallBack(sdkPort);
+
+        FISHEYE_OPTPARAM fisheyeParam = default;
+        fisheyeParam.mainMountMode = position;
+        fisheyeParam.mainCalibrateMode = visualization;
+
+        // The distortion window is set up only the first time a port is seen; later calls start
+        // from the stored parameters.
+        if (!_connectedFisheye.ContainsKey(sdkPort))
+        {
+            await Dispatcher.UIThread.InvokeAsync(() => _imageProcessingService.SetDistortionWindowAsync(position),
+                DispatcherPriority);
+        }
+        else
+        {
+            // The stored struct replaces the one just built, so the position and view assigned
+            // above are not applied on this path.
+            _connectedFisheye.TryGetValue(sdkPort, out fisheyeParam);
+        }
+
+        // Both tune calls run on the UI thread at Render priority and are awaited in order.
+        await Dispatcher.UIThread.InvokeAsync(() => _imageProcessingService.SetPreciseFisheyeTunePosition(
+            position,
+            visualization),
+        DispatcherPriority);
+        await Dispatcher.UIThread.InvokeAsync(() => _imageProcessingService.SetWallCalibrateMode(
+            position,
+            visualization),
+        DispatcherPriority);
+
+        CreateDrawCallback(sdkPort, visualization);
+
+        // The port is recorded only after the callbacks and UI setup, so a failure before this
+        // point leaves it unregistered.
+        if (!_connectedFisheye.ContainsKey(sdkPort))
+            _connectedFisheye.TryAdd(sdkPort, fisheyeParam);
+
+        // The digital zoom is reset before the new dewarp mode is applied.
+        ResetDigitalZoom(sdkPort);
+
+        var isSuccessful = PlaySDKNative.PLAY_OptFisheyeParams(sdkPort, FISHEYE_OPERATETYPE.FISHEYE_SET, ref fisheyeParam);
+        // On failure the PlaySDK error code is logged and raised as a FisheyeException.
+        if (!isSuccessful)
+        {
+            var error = PlaySDKNative.LastErrorCode;
+            var fisheyeException = new FisheyeException(error, null);
+
+            Log.Error("Error while Setting Fisheye Parameters: {0}", error);
+            throw fisheyeException;
+        }
+    }
+}

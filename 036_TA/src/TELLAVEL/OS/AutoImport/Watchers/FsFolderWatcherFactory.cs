@@ -1,0 +1,102 @@
+using Microsoft.Extensions.Logging;
+using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
+using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Configs;
+using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Sync;
+using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Watcher;
+
+namespace TELLAVEL.OS.AutoImport.Watchers;
+
+/// <inheritdoc cref="IFolderWatcherFactory"/>
+public class FsFolderWatcherFactory(
+    ILogger<FsFolderWatcherFactory> logger,
+    IOSAutoImportConfig autoImportConfig,
+    IOSImportParamsAdapter importParamsAdapter, 
+    IAutoImportQueueAdapter fileImportHandler,
+    IImportFilesManager importFilesManager) 
+    : FolderWatcherFactory(
+        logger,
+        autoImportConfig,
+        importParamsAdapter, 
+        fileImportHandler,
+        importFilesManager)
+{
+    private readonly ILogger<FsFolderWatcherFactory> _logger = logger;
+    private readonly IOSAutoImportConfig _autoImportConfig = autoImportConfig;
+
+    /// <inheritdoc />
+    public override async Task CreateWatcher(string dirPath, CancellationToken cancellationToken)
+    {
+        try
+        {
+            using var fsWatcher = new FileSystemWatcher(dirPath)
+            {
+                Filter = "*.*",
+                EnableRaisingEvents = true,
+                IncludeSubdirectories = false
+            };
+
+            fsWatcher.Created += (_, ev) =>
+            {
+                // The event can arrive after the file was already moved or deleted; such files are
+                // ignored.
+                if (!File.Exists(ev.FullPath))
+                    return;
+
+                var waitCount = 0;
+                var isCanImport = true;
+
+                // Polls until the file opens; the check runs from 0 up to MaxCountOfCheck
+                // inclusive, so with MaxCountOfCheck 3 a locked file gets five open attempts and
+                // four waits before being skipped.
+                while (IsFileLocked(ev.FullPath))
+                {
+                    if (waitCount > _autoImportConfig.LockFileCheck.MaxCountOfCheck)
+                    {
+                        _logger.LogInformation($"Файл [{ev.FullPath}] будет пропущен ибо залочен!");
+
+                        isCanImport = false;
+                        break;
+                    }
+
+                    // Blocks the event thread; cancellation here throws inside the handler, not in
+                    // CreateWatcher, so its catch below does not see it.
+                    Task.Delay(_autoImportConfig.LockFileCheck.TimeBetweenCheck, cancellationToken).Wait(cancellationToken);
+                    waitCount++;
+                }
+
+                if (isCanImport)
+                {
+                    HandleFile(ev.FullPath, cancellationToken);
+                }
+            };
+
+            while (!cancellationToken.IsCancellationRequested)
+            {
+                // Keeps the watcher and its handler alive until the token is cancelled; the using
+                // then disposes the watcher on the way out.
+                await Task.Delay(Timeout.Infinite, cancellationToken);
+            }
+        }
+        catch (OperationCanceledException ex)
+        {
+            _logger.LogTrace(ex, "Отмена выполнения метода в связи с CancellationToken'ом!");
+        }
+    }
+
+    private static bool IsFileLocked(string path)
+    {
+        try
+        {
+            // FileMode.Open with default access and no sharing requested, so any other open handle
+            // counts as a lock; a missing file throws a non-IO exception that is not caught here.
+            using var _ = File.Open(path, FileMode.Open);
+        }
+        catch (IOException)
+        {
+            return true;
+        }
+
+        return false;
+    }
+}

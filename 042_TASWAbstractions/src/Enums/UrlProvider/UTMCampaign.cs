@@ -1,0 +1,12 @@
+namespace TA.SW.Abstractions.Enums.UrlProvider
+{
+    /// <summary>
+    /// Passed with UtmMedium to GetUrl; UserRequest is the zero default.
+    /// </summary>
+    public enum UtmCampaign
+    {
+        UserRequest,
+        NetworkUpdateError,
+        Other
+    }
+}
