@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Avalonia;
 using Avalonia.Data.Converters;
-using ZenbeTra.Core.Constants;
+using static ZenbeTra.Core.Constants;
 using ZenbeTra.Localization;
 using ZenbeTra.Models.Enums;
 

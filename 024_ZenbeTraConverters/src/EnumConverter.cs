@@ -1,5 +1,5 @@
 using Avalonia.Data.Converters;
-using ZenbeTra.Core.Cryptography;
+using ZenbeTra.Cryptography;
 using System;
 using System.Globalization;
 

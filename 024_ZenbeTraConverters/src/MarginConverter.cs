@@ -13,6 +13,21 @@ namespace ZenbeTra.Converters
         private readonly Thickness minMargin = new Thickness(2, 2, 0, 0);
         private readonly Thickness maxMargin = new Thickness(8, 8, 0, 0);
 
+        /// <summary>
+        /// Maps a grid cell count to a margin between maxMargin (one cell) and minMargin (64 cells).
+        /// </summary>
+        public object Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
+        {
+            if (value is not int count || count < 1)
+                return maxMargin;
+
+            double factor = GetFactor(Math.Min(count, 64));
+            return new Thickness(
+                minMargin.Left + (maxMargin.Left - minMargin.Left) * factor,
+                minMargin.Top + (maxMargin.Top - minMargin.Top) * factor,
+                0, 0);
+        }
+
         public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
             throw new NotImplementedException();
 

@@ -29,9 +29,10 @@ namespace ZenbeTra.Data
 
             ChangeTracker.LazyLoadingEnabled = false;
 
-            // The SQLCipher provider must be registered before any connection opens, or the
-            // Password in the connection string cannot be applied as the encryption key.
-            raw.SetProvider(new SQLite3Provider_e_sqlcipher());
+            // The encrypting provider (SQLite3 Multiple Ciphers; SQLCipher is not served) must be
+            // registered before any connection opens, or the Password in the connection string
+            // cannot be applied as the encryption key.
+            raw.SetProvider(new SQLite3Provider_sqlite3mc());
         }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)

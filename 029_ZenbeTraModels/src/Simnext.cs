@@ -88,3 +88,16 @@ namespace ZenbeTra.Models
         public string GroupName { get; set; }
     }
 }
+namespace ZenbeTra.Models
+{
+    /// <summary>
+    /// One channel of a SimNext device record.
+    /// </summary>
+    public class SimNextChannel
+    {
+        [System.Text.Json.Serialization.JsonPropertyName("channel_id")]
+        public long ChannelId { get; set; }
+        [System.Text.Json.Serialization.JsonPropertyName("channel_name")]
+        public string ChannelName { get; set; }
+    }
+}

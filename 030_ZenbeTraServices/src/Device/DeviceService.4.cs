@@ -4,7 +4,7 @@ using Dahua.PlaySDK;
 using DynamicData.Kernel;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Graphics.Platform;
-using ZenbeTra.Core.Constants;
+using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Extension;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Dialogs;

@@ -1,5 +1,5 @@
 using Dahua.NetSDK;
-using ZenbeTra.Core.Constants;
+using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Extension;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Core.Utils;

@@ -4,7 +4,7 @@ using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using ICSharpCode.SharpZipLib.Zip;
 using ZenbeTra.Core;
-using ZenbeTra.Core.Constants;
+using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Data.Extensions;
 using ZenbeTra.Logging;

@@ -9,7 +9,7 @@ using Avalonia.Input;
 
 using ZenbeTra.Controls.MenuItems;
 using ZenbeTra.Converters;
-using ZenbeTra.Core.Constants;
+using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Input;
 using ZenbeTra.Localization;
 using ZenbeTra.Models.Enums;
