@@ -260,3 +260,33 @@ public class NavigationViewStackTests
         }
     }
 }
+
+public class ModelAndCoreTests
+{
+    [Fact]
+    public void NextTimeClosestToStaysInAPartOrJumpsToTheNextOfThatStream()
+    {
+        var day = new DateTime(2024, 5, 1);
+        var record = new VideoRecord
+        {
+            Parts = new[]
+            {
+                new RecordPart { StartTime = day.AddHours(1), EndTime = day.AddHours(2), StreamType = (int)StreamType.Main },
+                new RecordPart { StartTime = day.AddHours(3), EndTime = day.AddHours(4), StreamType = (int)StreamType.Extra },
+                new RecordPart { StartTime = day.AddHours(5), EndTime = day.AddHours(6), StreamType = (int)StreamType.Main }
+            }
+        };
+
+        Assert.Equal(day.AddHours(1.5), record.GetNextTimeClosestTo(day.AddHours(1.5), StreamType.Main));
+        Assert.Equal(day.AddHours(5), record.GetNextTimeClosestTo(day.AddHours(2.5), StreamType.Main));
+        Assert.Equal(day.AddHours(3), record.GetNextTimeClosestTo(day.AddHours(2.5), StreamType.Extra));
+        Assert.Equal(day.AddHours(7), record.GetNextTimeClosestTo(day.AddHours(7), StreamType.Main));
+    }
+
+    [Fact]
+    public void LocalizerGivesTheEnglishTextOrTheKey()
+    {
+        Assert.Equal("Save", ZenbeTra.Localization.Localizer.Instance[ZenbeTra.Core.Constants.Localization.CommonSave]);
+        Assert.Equal("No.Such.Key", ZenbeTra.Localization.Localizer.Instance["No.Such.Key"]);
+    }
+}

@@ -53,6 +53,17 @@ namespace ZenbeTra.Core
         }
 
         /// <summary>
+        /// Flags passed when the play SDK opens a stream to record it (StartRecord): record it,
+        /// and no log file of its own.
+        /// </summary>
+        public static class PlaySDK
+        {
+            public const bool record = true;
+
+            public const bool LogFile = false;
+        }
+
+        /// <summary>
         /// These switches are plain static fields, not const, so they can be changed at run time.
         /// </summary>
         public static class Logs
