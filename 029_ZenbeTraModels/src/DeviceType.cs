@@ -1,6 +1,6 @@
 namespace ZenbeTra.Models
 {
-    // DeviceType and AccessType stand in ZenbeTra.Models, where their users look for them (for
+    // DeviceType, AccessType and UserType stand in ZenbeTra.Models, where their users look for them (for
     // example Models.DeviceType in ColorConvert); the other enums are in ZenbeTra.Models.Enums.
 
     public enum DeviceType
@@ -38,5 +38,13 @@ namespace ZenbeTra.Models
         Limited,
         Offline,
         Expired
+    }
+
+    public enum UserType
+    {
+        Null,
+        Local,
+        Visitor,
+        CallazoAccount
     }
 }

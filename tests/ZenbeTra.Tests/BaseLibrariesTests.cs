@@ -169,6 +169,7 @@ public class ConverterTests
     }
 }
 
+[Collection("LocalApplicationData")]
 public class DbContextTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("zenbetra-db").FullName;

@@ -278,14 +278,6 @@ namespace ZenbeTra.Models.Enums
         Error
     }
 
-    public enum UserType
-    {
-        Null,
-        Local,
-        Visitor,
-        CallazoAccount
-    }
-
     public enum GlobalSettingsEnum
     {
         LoggedUser,

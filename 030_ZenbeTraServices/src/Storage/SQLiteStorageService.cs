@@ -13,6 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 namespace ZenbeTra.Services.Storage;
+using User = ZenbeTra.Models.User;
 /// <summary>
 /// Stores users, their devices with channels, and favourite views through one shared context; the
 /// load methods return cameras ordered by channel index.

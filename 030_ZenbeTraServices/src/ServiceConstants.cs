@@ -1,0 +1,22 @@
+using ZenbeTra.Core;
+
+namespace ZenbeTra.Services;
+
+/// <summary>
+/// Which channel of the update and survey server ("Cronos") the services ask: beta when the app's
+/// IsBetaCronos feature is on, else production.
+/// </summary>
+public static class ServiceConstants
+{
+    public static class SoftwareUpdate
+    {
+        public static bool IsBeta = Constants.Features.IsBetaCronos;
+    }
+
+    public static class SoftwareSurvey
+    {
+        public static bool IsBeta = Constants.Features.IsBetaCronos;
+
+        public static bool IsProd = true;
+    }
+}
