@@ -22,6 +22,15 @@ namespace ZenbeTra.Tests;
 
 public class TestApp : Application
 {
+    public override void Initialize()
+    {
+        Styles.Add(new Avalonia.Themes.Fluent.FluentTheme());
+        Resources.MergedDictionaries.Add(new Avalonia.Markup.Xaml.Styling.ResourceInclude(new Uri("avares://ZenbeTra.Tests"))
+        {
+            Source = new Uri("avares://ZenbeTra.Dialogs/src/Themes/Dialogs.axaml")
+        });
+    }
+
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<TestApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 }

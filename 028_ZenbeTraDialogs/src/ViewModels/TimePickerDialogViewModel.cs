@@ -7,6 +7,7 @@ using ReactiveUI.Fody.Helpers;
 using ReactiveUI.Validation.Extensions;
 using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;
+using ZenbeTra.CustomWindow;
 using ZenbeTra.Dialogs.Prompt;
 
 namespace ZenbeTra.Dialogs.ViewModels;
