@@ -23,6 +23,7 @@ public partial class MountsConfiguration : ObservableValidator, IVersionedConfig
     /// </summary>
     public const int LATEST_CONFIG_VERSION = 9;
     public static int GetVersion() => LATEST_CONFIG_VERSION;
+    public static int LatestVersion => LATEST_CONFIG_VERSION;
     [JsonPropertyName("quaronex_loglevel")]
     public string LogLevelString { get; set; } = nameof(QuaronexBackendLogLevel.Error).ToLowerInvariant();
 

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Runtime.ExceptionServices;
 using CommunityToolkit.Mvvm.ComponentModel;
 using System.Text.Json.Serialization;
-using obveLin.Commands;
 using obveLin.Converters;
 using DynamicData;
 
@@ -100,7 +99,7 @@ public partial class MountsConfigurationV2 : ObservableValidator, IVersionedConf
     public ObservableCollection<ExceptionDispatchInfo> DataErrors
     {
         get => _dataErrors;
-        set => SetProperty(ref _dataErrors, value, broadcast: true);
+        set => SetProperty(ref _dataErrors, value, validate: true);
     }
 
     /// <summary>

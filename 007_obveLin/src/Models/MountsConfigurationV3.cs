@@ -87,7 +87,7 @@ public partial class MountsConfigurationV3 : ObservableValidator, IVersionedConf
     public ObservableCollection<ExceptionDispatchInfo> DataErrors
     {
         get => _dataErrors;
-        set => SetProperty(ref _dataErrors, value, broadcast: true);
+        set => SetProperty(ref _dataErrors, value, validate: true);
     }
 
     /// <summary>

@@ -8,6 +8,8 @@ using InvocationParameter = string;
 
 public interface IExecutableInvokable
 {
+    string ExecutableFilePath { get; }
+
     public Process Invoke(
         IEnumerable<InvocationParameter> parameters,
         out string processStdout,

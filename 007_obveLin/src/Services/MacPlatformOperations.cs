@@ -498,7 +498,7 @@ public class MacPlatformOperations : IPlatformOperations
         CheckCloudPath(cloudRoot, cloudRootProtocolStyle, GetExecutableName(mountsConfig), mountsConfig);
     }
 
-    private static void CheckCloudPath(string cloudRoot, string cloudRootProtocolStyle, string exeName, MountsConfiguration mountsConfig)
+    internal static void CheckCloudPath(string cloudRoot, string cloudRootProtocolStyle, string exeName, MountsConfiguration mountsConfig)
     {
         var executableInvokable = new AppBundleBundledExecutableInvokable(exeName, "bin");
         
@@ -509,7 +509,7 @@ public class MacPlatformOperations : IPlatformOperations
 
         var envVars = MountExe.GenerateCacheLocationEnvVars(mountsConfig);
 
-        bool invoked = executableInvokable.TryInvoke(args, out var miravioStdout, out var miravioStderr, out var miravioExitCode, envVars: envVars);
+        bool invoked = executableInvokable.TryInvoke(args, out var miravioStdout, out var miravioStderr, out var miravioExitCode, environmentVariables: envVars);
 
         // Any non-zero exit is logged first, even when it is handled below as a known error.
         if (miravioExitCode != 0)

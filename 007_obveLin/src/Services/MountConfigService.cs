@@ -72,6 +72,59 @@ public partial class MountConfigService : CommunityToolkit.Mvvm.ComponentModel.O
         return BackwardsCompatLoadMountConfigFile<MountsConfiguration>(filePath, ref configUpgraded);
     }
     
+    /// <summary>
+    /// Reads the file as the config type of its "version" (the latest when it has none) and
+    /// upgrades it one version at a time up to T.
+    /// </summary>
+    public static T BackwardsCompatLoadMountConfigFile<T>(string filePath, ref bool configUpgraded) where T : IVersionedConfig
+    {
+        string json = File.ReadAllText(filePath);
+        int version;
+        try
+        {
+            using var document = System.Text.Json.JsonDocument.Parse(json);
+            version = document.RootElement.TryGetProperty("version", out var versionElement) ? versionElement.GetInt32() : T.GetVersion();
+        }
+        catch (Exception e) when (e is System.Text.Json.JsonException or InvalidOperationException or FormatException)
+        {
+            throw new InvalidDataException(e.Message, e);
+        }
+        return (T)LoadConfigVersion(typeof(T), json, version, ref configUpgraded);
+    }
+
+    private static object LoadConfigVersion(Type configType, string json, int version, ref bool configUpgraded)
+    {
+        int typeVersion = (int)configType.GetMethod(nameof(IVersionedConfig.GetVersion))!.Invoke(null, null)!;
+        if (version == typeVersion)
+        {
+            try
+            {
+                return System.Text.Json.JsonSerializer.Deserialize(json, configType) ?? throw new InvalidDataException("Configuration file is empty.");
+            }
+            catch (System.Text.Json.JsonException e)
+            {
+                throw new InvalidDataException(e.Message, e);
+            }
+        }
+        if (version < 1 || version > typeVersion)
+        {
+            throw new InvalidVersionException(version);
+        }
+        Type upgradable = configType.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IUpgradableConfig<>))
+            ?? throw new InvalidUpgradePathException(version);
+        Type previousType = upgradable.GetGenericArguments()[0];
+        int previousVersion = (int)previousType.GetMethod(nameof(IVersionedConfig.GetVersion))!.Invoke(null, null)!;
+        if (previousVersion != typeVersion - 1)
+        {
+            throw new ConfigUpgradeNotSequentialException(previousVersion, typeVersion);
+        }
+        object previousConfig = LoadConfigVersion(previousType, json, version, ref configUpgraded);
+        object config = Activator.CreateInstance(configType)!;
+        upgradable.GetMethod("UpgradeFromPreviousVersion")!.Invoke(config, [previousConfig]);
+        configUpgraded = true;
+        return config;
+    }
+
     private void handleBackupAndError(ref MountsConfiguration config, Exception e, string message, out string? backupFile)
     {
         backupFile = null;

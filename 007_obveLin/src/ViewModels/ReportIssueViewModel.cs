@@ -6,7 +6,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using Avalonia.Platform.Storage;
-using miraVio.Util;
 using obveLin.Navigation;
 using obveLin.Services;
 using obveLin.Util;

@@ -73,7 +73,7 @@ public partial class KeyValueOption : ObservableValidator
         return po.CustomValidatorFunc.Invoke(value, context);
     }
 
-    public KeyValueOption(bool keyIsReadOnly, bool valueIsReadOnly, bool valueRequired, bool isRemoveable, Func<string, ValidationContext, ValidationResult>? customValidatorFunc)
+    public KeyValueOption(bool keyIsReadOnly, bool valueIsReadOnly, bool valueRequired, bool isRemoveable, Func<string, ValidationContext, ValidationResult>? customValidatorFunc = null)
     {
         // The context wraps this instance, which IsValueValid needs in order to reach
         // ValueRequired and CustomValidatorFunc.
@@ -93,7 +93,7 @@ public partial class KeyValueOption : ObservableValidator
         _description = String.Empty;
     }
     
-    public KeyValueOption(bool keyIsReadOnly, bool valueIsReadOnly, bool valueRequired, bool isRemoveable, string name, string key, string value, string description, Func<string, ValidationContext, ValidationResult>? customValidatorFunc)
+    public KeyValueOption(bool keyIsReadOnly, bool valueIsReadOnly, bool valueRequired, bool isRemoveable, string name, string key, string value, string description, Func<string, ValidationContext, ValidationResult>? customValidatorFunc = null)
     {
         ValidationContext = new ValidationContext(this);
         KeyIsReadOnly = keyIsReadOnly;

@@ -2,7 +2,6 @@ using System.Text.Json.Serialization;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using obveLin.Converters;
-using obveLin.Debug;
 using obveLin.Models;
 using obveLin.ViewModels.Data;
 
