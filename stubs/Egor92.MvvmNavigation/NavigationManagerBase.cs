@@ -81,9 +81,10 @@ namespace Egor92.MvvmNavigation
         }
 
         /// <summary>
-        /// Empties the frame. ViewCleared is raised while Current still names the cleared view.
+        /// Empties the frame. ViewCleared is raised while Current still names the cleared view; arg
+        /// (a NavArg or the dialog's own result) tells why.
         /// </summary>
-        public void ClearView(NavArg arg = NavArg.Empty)
+        public void ClearView(object? arg = null)
         {
             var cleared = Current;
             FrameControl.Content = null;

@@ -17,3 +17,21 @@ public class Icon : TextBlock
 
     protected override Size MeasureOverride(Size availableSize) => new(FontSize, FontSize);
 }
+
+/// <summary>
+/// i:Attached.Icon: gives a content control (a button) an Icon as its content.
+/// </summary>
+public class Attached : AvaloniaObject
+{
+    public static readonly AttachedProperty<string> IconProperty =
+        AvaloniaProperty.RegisterAttached<Attached, ContentControl, string>("Icon", "");
+
+    static Attached()
+    {
+        IconProperty.Changed.AddClassHandler<ContentControl>((control, e) =>
+            control.Content = new Icon { Value = e.NewValue as string ?? "", FontSize = control.FontSize });
+    }
+
+    public static string GetIcon(ContentControl control) => control.GetValue(IconProperty);
+    public static void SetIcon(ContentControl control, string value) => control.SetValue(IconProperty, value);
+}

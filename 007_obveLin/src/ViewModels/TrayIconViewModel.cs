@@ -80,6 +80,7 @@ public partial class TrayIconViewModel : ViewModelBase
         }
 
         icon.Menu = nativeMenu;
+        TrayIcon.SetIcons(Application.Current!, [icon]);
         if (WindowsHelper.IsOSWindows)
         {
             quaronexMountService.AddMountsCollectionChangedHandler(RemakeMenuItems);

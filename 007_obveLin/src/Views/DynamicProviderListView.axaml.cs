@@ -5,7 +5,7 @@ using Avalonia.Markup.Xaml;
 
 namespace obveLin.Views;
 
-public class DynamicProviderListView : UserControl
+public partial class DynamicProviderListView : UserControl
 {
     [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.4.0")]
     internal UserControl DynamicProviderListControl;

@@ -5,7 +5,6 @@ using obveLin.Services;
 using obveLin.Models;
 using Avalonia.Threading;
 using Avalonia.Styling;
-using Markdown.Avalonia;
 
 namespace obveLin.Views;
 

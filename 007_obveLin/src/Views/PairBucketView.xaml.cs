@@ -3,7 +3,6 @@ using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
-using obveLin.Model;
 using obveLin.ViewModels;
 
 namespace obveLin.Views;

@@ -1,0 +1,126 @@
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Egor92.MvvmNavigation.Abstractions;
+using obveLin.Models;
+using obveLin.Navigation;
+using obveLin.Services;
+
+namespace obveLin.ViewModels;
+
+/// <summary>
+/// The mounts table: rows to tick, mount and unmount, and the start of the new-mount wizard.
+/// </summary>
+public partial class MountsViewModel : ViewModelBase
+{
+    public const string NewMountNavKey = "NewMountSelectBuckets";
+
+    private readonly IQuaronexMountService _mountService;
+    private readonly IQuaronexManagerInterop _interop;
+    private NewMountPayLoad? _newMount;
+
+    public MountsViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, IQuaronexManagerInterop interop)
+        : base("MountsView", navigationManagerContainer)
+    {
+        _mountService = mountService;
+        _interop = interop;
+        Mounts.CollectionChanged += OnMountsChanged;
+        foreach (var mount in Mounts) mount.PropertyChanged += OnMountChanged;
+        navigationManagerContainer.DialogNavigationManager.ViewCleared += OnDialogCleared;
+    }
+
+    public ObservableCollection<QuaronexMount> Mounts => _mountService.MountsConfig.Mounts;
+
+    public bool HasSelectedMounts => Mounts.Any(m => m.IsSelected);
+    public bool CanUnmountSelected => Mounts.Any(m => m.IsSelected && m.Enabled && !m.InProgress);
+
+    /// <summary>True when every row is ticked, false when none is, null in between.</summary>
+    public bool? IsSelectAllStateChecked
+    {
+        get => Mounts.Count > 0 && Mounts.All(m => m.IsSelected) ? true : Mounts.Any(m => m.IsSelected) ? null : false;
+        set
+        {
+            bool select = value ?? false;
+            foreach (var mount in Mounts) mount.IsSelected = select;
+        }
+    }
+
+    private void OnMountsChanged(object? sender, NotifyCollectionChangedEventArgs e)
+    {
+        foreach (QuaronexMount mount in e.NewItems ?? Array.Empty<QuaronexMount>()) mount.PropertyChanged += OnMountChanged;
+        foreach (QuaronexMount mount in e.OldItems ?? Array.Empty<QuaronexMount>()) mount.PropertyChanged -= OnMountChanged;
+        RaiseSelectionChanged();
+    }
+
+    private void OnMountChanged(object? sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName is nameof(QuaronexMount.IsSelected) or nameof(QuaronexMount.Enabled) or nameof(QuaronexMount.InProgress))
+            RaiseSelectionChanged();
+    }
+
+    private void RaiseSelectionChanged()
+    {
+        OnPropertyChanged(nameof(HasSelectedMounts));
+        OnPropertyChanged(nameof(CanUnmountSelected));
+        OnPropertyChanged(nameof(IsSelectAllStateChecked));
+        MountSelectedCommand.NotifyCanExecuteChanged();
+        UnmountSelectedCommand.NotifyCanExecuteChanged();
+    }
+
+    private bool CanMountSelected() => Mounts.Any(m => m.IsSelected && !m.Enabled && !m.InProgress);
+
+    /// <summary>Enabling a mount starts it through the mount service.</summary>
+    [RelayCommand(CanExecute = nameof(CanMountSelected))]
+    private void MountSelected()
+    {
+        foreach (var mount in Mounts.Where(m => m.IsSelected && !m.Enabled && !m.InProgress).ToList()) mount.Enabled = true;
+    }
+
+    [RelayCommand(CanExecute = nameof(CanUnmountSelected))]
+    private async Task UnmountSelected()
+    {
+        foreach (var mount in Mounts.Where(m => m.IsSelected && m.Enabled && !m.InProgress).ToList())
+        {
+            try
+            {
+                await _mountService.Unmount(mount);
+            }
+            catch (Exception e)
+            {
+                DisplayErrorIfFail(e, $"Unmounting \"{mount.MountName}\"");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Opens the wizard on the paired buckets; when it goes forward, the mount it describes is added
+    /// (disabled) under the user's home folder.
+    /// </summary>
+    [RelayCommand]
+    private void CreateNewMount()
+    {
+        _interop.ReReadInstalledLicense();
+        _newMount = new NewMountPayLoad
+        {
+            SelectedProviderPairs = QuaronexManagerInterop.GenerateBucketsFilterForCloudRoot(_interop, ""),
+        };
+        NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
+            new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+    }
+
+    private void OnDialogCleared(object? sender, NavigationEventArgs e)
+    {
+        if ((string)e.NavigationKey != NewMountNavKey || _newMount == null) return;
+        var payload = _newMount;
+        _newMount = null;
+        if (e.NavigationArg is not NavArg.Forward) return;
+        var mount = payload.Mount;
+        var name = mount.CloudRootProtocolStyle.Length == 0 ? "cloud" : CloudPathUtil.BucketNameFromUri(mount.CloudRootProtocolStyle).Replace('/', '_');
+        for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '-')}-{i}";
+        mount.MountName = name;
+        mount.MountPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "miraVio", name);
+        Mounts.Add(mount);
+        _mountService.SaveConfiguration();
+    }
+}

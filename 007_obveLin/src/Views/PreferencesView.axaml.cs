@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace obveLin.Views;
+
+public partial class PreferencesView : UserControl
+{
+    public PreferencesView()
+    {
+        InitializeComponent();
+    }
+}
