@@ -12,6 +12,7 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// A narrow font is used.
         /// </summary>
-        Narrow
+        Narrow,
+        FontB2 = Narrow
     }
 }

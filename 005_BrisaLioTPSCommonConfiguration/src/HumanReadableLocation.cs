@@ -16,6 +16,7 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// Human readable form of the barcode is printed below the barcode.
         /// </summary>
-        Below
+        Below,
+        None = NoPrint
     }
 }

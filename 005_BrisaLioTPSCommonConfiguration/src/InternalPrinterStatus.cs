@@ -36,7 +36,40 @@ namespace BrisaLio.TPS.Common.Configuration
       DuplicateName,
       NameNotFound,
       AutoSenseFailure,
-      ExcessiveMediaFeeding
+      ExcessiveMediaFeeding,
+      // States the printer languages report beyond the ones above.
+      PauseError,
+      PowerUp,
+      InsertLabel,
+      LowBattery,
+      WaitingToCut,
+      WaitingToPeel,
+      SlowPrinting,
+      NeedToCalibratePrinter,
+      CarriageError,
+      JobSuspended,
+      Label,
+      WaitingToRemoveLabel,
+      PartialPrintDone,
+      USBFull,
+      Suspended,
+      BufferFull,
+      Ribbon,
+      RSRDataExist,
+      Reset,
+      Zebra_FontsCannotBeRotatedFromDRAM,
+      // The same states under the names the printer languages use.
+      OK = Ready,
+      Busy = PrintingBatch,
+      Printing = PrintingBatch,
+      PaperJammedOrSensor = PaperJam,
+      PaperOut = OutOfPaper,
+      LabelEmpty = OutOfPaper,
+      Pause = Paused,
+      CoverOpen = PrintHeadOpen,
+      HeadUp = PrintHeadOpen,
+      CutterError = CutterJam,
+      PrinterOverHeat = PrintHeadOverheat
     }
 
     public enum StatusLevel
@@ -44,7 +77,9 @@ namespace BrisaLio.TPS.Common.Configuration
       Unknown,
       Normal,
       Waiting,
-      Error
+      Error,
+      OK = Normal,
+      Ready = Normal
     }
 
     // The HashSet of status types.

@@ -16,6 +16,8 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// The printer advances to the next label based on the detection of the white line printed below the printed label itself.
         /// </summary>
-        WhiteLine
+        WhiteLine,
+        BlackMark = BlackLine,
+        Blackmark = BlackLine
     }
 }

@@ -16,6 +16,12 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// The printer is not connected. Tags cannot be printed.
         /// </summary>
-        NotConnected
+        NotConnected,
+        Unknown,
+        // The same states under the names their callers use.
+        Connected = Ready,
+        Disconnected = NotConnected,
+        Offline = NotConnected,
+        Bussy = Busy
     }
 }

@@ -16,6 +16,10 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// The printing of the label content is aligned to the right of the printable label area.
         /// </summary>
-        Right
+        Right,
+        // The same alignments under the names their callers use.
+        LeftAligned = Left,
+        Centered = Center,
+        RightAligned = Right
     }
 }

@@ -38,6 +38,30 @@ namespace BrisaLio.TPS.Common.Configuration
         /// </summary>
         CashDrawer = 0x00000800,
         Signature = 0x40004000,
-        Logo = 0x40008000
+        Logo = 0x40008000,
+        // The receipt printers' names for the same commands. Within one printer's switch every
+        // name stands for a different command; the two names below match no configured command.
+        Checker = 0x00100000,
+        Code39BarCode = 0x00200000,
+        BlankLines = LineFeed,
+        StaticText = FormattedTextFieldLine,
+        StaticField = Text,
+        LiteralText = Text,
+        OptionalBlock = TextLine,
+        TextFieldOptional = TextFieldLine,
+        Signature2 = TextFieldLine,
+        Currency_NS = Currency,
+        CurrencySum_NS = CurrencySum,
+        RepeaterCurrencySum = CurrencyRepeaterSum,
+        Code39BarCodeField = Code39Field,
+        BarcodeField_Code39 = Code39Field,
+        Code128BarCodeField = Code128Field,
+        BarcodeField_Code128 = Code128Field,
+        DateTime = DateTimeField,
+        DateField = DateTimeFieldLine,
+        DateTimeFieldOptional = DateTimeFieldLine,
+        Block = ReceiptBlock,
+        ReceiptRepeater = ReceiptRepeaterBlock,
+        RepeaterBlock = ReceiptRepeaterBlock
     }
 }

@@ -28,6 +28,17 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// Down and TopDown both have the value 270.
         /// </summary>
-        Down = 270
+        Down = 270,
+        // The same angles under the names their callers use.
+        Rotation0 = 0,
+        Rotation000 = 0,
+        Rotate0Degrees = 0,
+        Rotation90 = 90,
+        Rotation090 = 90,
+        Rotate90Degrees = 90,
+        Rotation180 = 180,
+        Rotate180Degrees = 180,
+        Rotation270 = 270,
+        Rotate270Degress = 270
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using BrisaLio.Common;
 using BrisaLio.Core;
 using BrisaLio.Core.Configuration;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using BrisaLio.Common;
 using BrisaLio.Core;
 using BrisaLio.Core.Configuration;
 using BrisaLio.TPS.Cross;

@@ -12,6 +12,8 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// Uses thermal transfer requiring a ribbon.
         /// </summary>
-        Transfer
+        Transfer,
+        DirectThermal = Direct,
+        ThermalTransfer = Transfer
     }
 }

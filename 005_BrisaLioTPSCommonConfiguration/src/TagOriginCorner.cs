@@ -24,6 +24,16 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// The origin corner as it enters the printer print head is the the default of the printer.
         /// </summary>
-        Default = LeadingLeft
+        Default = LeadingLeft,
+        // The same corners under the names their callers use: the leading edge is the top (low Y),
+        // left is low X.
+        TopLeft = LeadingLeft,
+        TopRight = LeadingRight,
+        BottomLeft = TrailingLeft,
+        BottomRight = TrailingRight,
+        XLowYLow = LeadingLeft,
+        XHighYLow = LeadingRight,
+        XLowYHigh = TrailingLeft,
+        XHighYHigh = TrailingRight
     }
 }

@@ -56,6 +56,10 @@ namespace BrisaLio.TPS.Common.Configuration
         /// <summary>
         /// Prints an ellipse defined by a center point, an x-axis radius and a y-axis radius.
         /// </summary>
-        Ellipse
+        Ellipse,
+        // The text-based commands under the names the font repository uses.
+        TextBox1 = TextBlock,
+        TextBox2 = TextField,
+        TextBox3 = TextBlockField
     }
 }

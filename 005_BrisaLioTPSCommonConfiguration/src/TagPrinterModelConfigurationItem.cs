@@ -1,6 +1,4 @@
 using System;
-using BrisaLio.Common;
-using BrisaLio.Common.Extensions;
 using BrisaLio.Core;
 using BrisaLio.Core.Configuration;
 using BrisaLio.TPS.Common.Interfaces;

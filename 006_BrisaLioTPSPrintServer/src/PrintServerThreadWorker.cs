@@ -1240,7 +1240,7 @@ namespace BrisaLio.TPS.PrintServer
             // models. The result is null when no model carries the name.
             return
                ((pci is ReceiptPrinterConfigurationItem ) ?
-                Config.ReceiptPrinterModels : Config.TagPrinterModels)
+                (IEnumerable<PrinterModelConfigurationItem>)Config.ReceiptPrinterModels : Config.TagPrinterModels)
                 .Where(m => m.Name == pci.ModelName)
                 .FirstOrDefault();
         }

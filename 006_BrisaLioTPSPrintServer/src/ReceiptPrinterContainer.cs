@@ -5,7 +5,6 @@ namespace BrisaLio.TPS.PrintServer
   using Common.Configuration;
   using Cross;
   using BrisaLio.TPS.PrintServer.ReceiptPrinters;
-  using BrisaLio.TPS.PrintServer.ReceiptPrinters.Providers;
 
   /// <summary>
   /// Hosts one receipt printer built from its configuration and turns each job's printer result
@@ -153,7 +152,7 @@ namespace BrisaLio.TPS.PrintServer
       ReceiptPrinter receiptPrinter = (ReceiptPrinter)System.Activator.CreateInstance(_printerModelConfigurationItem.PrinterClassType);
       // The configuration is handed over before the printer is returned, so InitializePrinter sees
       // a prepared printer.
-      receiptPrinter.Prepare(_printerConfigurationItem, _printerModelConfigurationItem);
+      receiptPrinter.Prepare((ReceiptPrinterConfigurationItem)_printerConfigurationItem, (ReceiptPrinterModelConfigurationItem)_printerModelConfigurationItem);
 
       return receiptPrinter;
     }

@@ -25,7 +25,7 @@ namespace BrisaLio.TPS.PrintServer
   {
     public bool NeedsInitialization { get; private set; }
 
-    internal PrintServerRequestTypeAttribute(bool NeedsInitialization)
+    internal PrintServerRequestTypeAttribute(bool NeedsInitialization = false)
     {
       this.NeedsInitialization = NeedsInitialization;
     }

@@ -4,6 +4,9 @@ namespace BrisaLio.TPS.Cross {
     /// </summary>
     public enum NegativeValueIndicator {
         LeadingMinus,
-        Parentheses
+        Parentheses,
+        MinusSign = LeadingMinus,
+        NegativeSign = LeadingMinus,
+        Brackets = Parentheses
     }
 }

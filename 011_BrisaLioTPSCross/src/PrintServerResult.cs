@@ -6,6 +6,15 @@ namespace BrisaLio.TPS.Cross {
         Success,
         Failure,
         SuccessWithErrors,
-        TimeOut
+        TimeOut,
+        // The same results under the names their callers use.
+        Fail = Failure,
+        OK = Success,
+        SUCCESS = Success,
+        Ok = Success,
+        Timeout = TimeOut,
+        FailureTimeout = TimeOut,
+        PartialFailure = SuccessWithErrors,
+        SystemFailure
     }
 }

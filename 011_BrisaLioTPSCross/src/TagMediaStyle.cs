@@ -9,5 +9,10 @@ namespace BrisaLio.TPS.Cross {
         Double,
         Triple,
         Quad,
+        // The same styles under the names their callers use (tags per body: 1 to 4).
+        PeelAndStickIndividual = Single,
+        PeelAndStickPair = Double,
+        PeelAndStickWithIndividual = Triple,
+        PeelAndStickWithDoubleIndividual = Quad,
     }
 }

@@ -5,6 +5,9 @@ namespace BrisaLio.TPS.Cross {
     public enum UsbDeviceConnectionEventType {
         Unknown,
         DeviceArrival,
-        DeviceRemovalComplete
+        DeviceRemovalComplete,
+        None = Unknown,
+        Connected = DeviceArrival,
+        Disconnected = DeviceRemovalComplete
     }
 }

@@ -18,6 +18,6 @@ namespace BrisaLio.Core.ByteBuffers
         public XByteBuffer(byte[] sourceArray, int sourceIndex, int count, string bufferName) : base(sourceArray, sourceIndex, count, bufferName){}
         public XByteBuffer(int length, string bufferName):base(length,bufferName){} 
 
-        public XByteBuffer(XByteBuffer byteBuffer) : this(byteBuffer.ToByteArray(), byteBuffer.Capacity){}
+        public XByteBuffer(XByteBuffer byteBuffer) : this(byteBuffer.ToByteArray()){}
     }
 }

@@ -71,6 +71,10 @@ namespace BrisaLio.Core.ByteBuffers
         {
         }
 
+        public XByteStoreBuffer(int length) : this(length, string.Empty) { }
+
+        public XByteStoreBuffer(byte[] byteArray) : this(byteArray, string.Empty) { }
+
         public void InitializeByteStoreBuffer(int length, string bufferName)
         {
             if (_byteStore != null)
@@ -353,6 +357,11 @@ namespace BrisaLio.Core.ByteBuffers
         {
             _ThrowIfOffsetOutOfRange(offset);
             return _byteStore.PeekByte(offset);
+        }
+
+        public byte[] ToByteArray()
+        {
+            return PeekRawBytes();
         }
 
         public byte[] PeekRawBytes()

@@ -49,6 +49,8 @@ namespace BrisaLio.Core.Configuration
         /// Equals 0x3. A value with exactly the Alias and Encrypt bits set prints as
         /// AliasAndEncrypt from ToString.
         /// </summary>
-        AliasAndEncrypt = Alias | Encrypt
+        AliasAndEncrypt = Alias | Encrypt,
+        PassToAllChildren = 0x10,
+        IsParentRead = 0x20
     }
 }

@@ -8,6 +8,15 @@ namespace BrisaLio.TPS.Common
         NotConnected,
         Success,
         Failure,
-        TimeOut
+        TimeOut,
+        Exception,
+        Bussy,
+        // The same results under the names their callers use.
+        Timeout = TimeOut,
+        TimedOut = TimeOut,
+        Offline = NotConnected,
+        Ok = Success,
+        Error = Failure,
+        Unknown
     }
 }
