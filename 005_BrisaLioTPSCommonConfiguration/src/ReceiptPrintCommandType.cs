@@ -45,7 +45,7 @@ namespace BrisaLio.TPS.Common.Configuration
         Code39BarCode = 0x00200000,
         BlankLines = LineFeed,
         StaticText = FormattedTextFieldLine,
-        StaticField = Text,
+        StaticField = TextLine,
         LiteralText = Text,
         OptionalBlock = TextLine,
         TextFieldOptional = TextFieldLine,

@@ -57,8 +57,8 @@ namespace BrisaLio.TPS.PrintServer
         #region constructor
 
         /// <summary>
-        /// Worker events are hooked here once. Receipt results go to the same handler as tag
-        /// results, so both arrive at PrintServer.OnPrintTag.
+        /// Worker events are hooked here once. Receipt results arrive at PrintServer.OnPrintReceipt,
+        /// tag results at PrintServer.OnPrintTag.
         /// </summary>
         public PrintServerThread(PrintServer printServer)
         {
@@ -67,8 +67,7 @@ namespace BrisaLio.TPS.PrintServer
             printServerThreadWorker = new PrintServerThreadWorker();
             printServerThreadWorker.InitializeResult += PrintServerThreadWorker_InitializeResult;
             printServerThreadWorker.PrintTagResult += PrintServerThreadWorker_PrintTagResult;
-            // Receipt results share the tag handler and are reported through OnPrintTag.
-            printServerThreadWorker.PrintReceiptResult += PrintServerThreadWorker_PrintTagResult;
+            printServerThreadWorker.PrintReceiptResult += (sender, e) => _printServer.OnPrintReceipt(e);
             printServerThreadWorker.PrintUnhandledException += PrintServerThreadWorker_PrintUnhandledException;
             printServerThreadWorker.InternalPrinterStatusChangedEvent += PrintServerThreadWorker_InternalPrinterStatusChangedEvent;
             printServerThreadWorker.UsbDeviceConnectionEvent += PrintServerThreadWorker_UsbDeviceConnectionEvent;
@@ -534,7 +533,7 @@ namespace BrisaLio.TPS.PrintServer
                 return; // already hooked
             }
 
-            if (Environment.UserInteractive == true)
+            if (Environment.UserInteractive == true && OperatingSystem.IsWindows()) // SystemEvents exists only on Windows
             {
                 SystemEvents.InvokeOnEventsThread(new DelegateInvoker(_OpenUsbDeviceNotifier));
             }
@@ -556,7 +555,7 @@ namespace BrisaLio.TPS.PrintServer
                 return; // not hooked
             }
 
-            if (Environment.UserInteractive == true)
+            if (Environment.UserInteractive == true && OperatingSystem.IsWindows()) // SystemEvents exists only on Windows
             {
                 SystemEvents.InvokeOnEventsThread(new DelegateInvoker(_CloseUsbDeviceNotifier));
             }

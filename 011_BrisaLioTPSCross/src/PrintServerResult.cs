@@ -7,6 +7,7 @@ namespace BrisaLio.TPS.Cross {
         Failure,
         SuccessWithErrors,
         TimeOut,
+        SystemFailure,
         // The same results under the names their callers use.
         Fail = Failure,
         OK = Success,
@@ -14,7 +15,6 @@ namespace BrisaLio.TPS.Cross {
         Ok = Success,
         Timeout = TimeOut,
         FailureTimeout = TimeOut,
-        PartialFailure = SuccessWithErrors,
-        SystemFailure
+        PartialFailure = SuccessWithErrors
     }
 }

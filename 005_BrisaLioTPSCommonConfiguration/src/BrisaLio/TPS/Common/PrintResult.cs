@@ -11,12 +11,12 @@ namespace BrisaLio.TPS.Common
         TimeOut,
         Exception,
         Bussy,
+        Unknown,
         // The same results under the names their callers use.
         Timeout = TimeOut,
         TimedOut = TimeOut,
         Offline = NotConnected,
         Ok = Success,
-        Error = Failure,
-        Unknown
+        Error = Failure
     }
 }

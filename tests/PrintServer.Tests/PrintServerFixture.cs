@@ -1,0 +1,50 @@
+using System.Text.RegularExpressions;
+using BrisaLio.TPS.Cross;
+using Stubs.TcpPrinter;
+using Server = BrisaLio.TPS.PrintServer.PrintServer;
+
+namespace PrintServer.Tests;
+
+/// <summary>
+/// A copy of the shipped Configuration folder whose printers point at a printer stand-in on a free
+/// loopback port, and a print server initialized and started on it.
+/// </summary>
+public sealed class PrintServerFixture : IDisposable
+{
+    public PrintServerFixture()
+    {
+        Printer = new TcpPrinter();
+        Folder = Directory.CreateTempSubdirectory("tps").FullName;
+        CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Configuration"), Path.Combine(Folder, "Configuration"));
+        string config = Path.Combine(Folder, "Configuration", "TPS.config");
+        File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"Port:=\d+", "Port:=" + Printer.Port));
+        Server = new Server();
+        var initialized = new ManualResetEventSlim();
+        Server.InitializeResult += (s, e) => { InitializeResult = e.Result; InitializeErrors = e.PrintServerErrors; initialized.Set(); };
+        PrintServerErrors errors = null;
+        Server.Initialize(Folder, ref errors);
+        initialized.Wait(TimeSpan.FromSeconds(30));
+    }
+
+    public TcpPrinter Printer { get; }
+    public string Folder { get; }
+    public Server Server { get; }
+    public PrintServerResult? InitializeResult { get; private set; }
+    public PrintServerErrors InitializeErrors { get; private set; }
+
+    private static void CopyDirectory(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from))
+            File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+        foreach (string dir in Directory.GetDirectories(from))
+            CopyDirectory(dir, Path.Combine(to, Path.GetFileName(dir)));
+    }
+
+    public void Dispose()
+    {
+        Server.Dispose();
+        Printer.Dispose();
+        Directory.Delete(Folder, true);
+    }
+}

@@ -1,0 +1,84 @@
+using System.Text;
+using BrisaLio.TPS.Common;
+using BrisaLio.TPS.Cross;
+
+namespace PrintServer.Tests;
+
+public class PrintServerTests : IClassFixture<PrintServerFixture>
+{
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+    private readonly PrintServerFixture _fixture;
+
+    public PrintServerTests(PrintServerFixture fixture) => _fixture = fixture;
+
+    private static bool Contains(byte[] data, params byte[] pattern) =>
+        Enumerable.Range(0, Math.Max(0, data.Length - pattern.Length + 1)).Any(i => data.AsSpan(i, pattern.Length).SequenceEqual(pattern));
+
+    private PrintServerResultEventArgs WaitForResult(Action<EventHandler<PrintServerResultEventArgs>> subscribe,
+        Action<EventHandler<PrintServerResultEventArgs>> unsubscribe, Func<int> start)
+    {
+        var results = new System.Collections.Concurrent.ConcurrentDictionary<int, PrintServerResultEventArgs>();
+        EventHandler<PrintServerResultEventArgs> handler = (s, e) => results[e.PrintJobID] = e;
+        subscribe(handler);
+        try
+        {
+            int jobId = start();
+            var until = DateTime.UtcNow + Timeout;
+            PrintServerResultEventArgs result;
+            while (!results.TryGetValue(jobId, out result) && DateTime.UtcNow < until)
+                Thread.Sleep(50);
+            return result;
+        }
+        finally { unsubscribe(handler); }
+    }
+
+    [Fact]
+    public void Initialize_loads_the_configuration_and_starts_its_printers()
+    {
+        Assert.True(PrintServerResult.Success == _fixture.InitializeResult, string.Join("\n", _fixture.InitializeErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        Assert.Contains("Tag Printer", _fixture.Server.TagPrinterNames);
+        Assert.Contains("Price Tag", _fixture.Server.TagNames);
+        Assert.Contains("Sale", _fixture.Server.ReceiptNames);
+    }
+
+    [Fact]
+    public void PrintTag_sends_the_tag_in_EPL_to_the_printer()
+    {
+        var job = new TagPrintJob("Tag Printer", "Price Tag");
+        var data = new TagData(1);
+        data.AddFieldValue("Price", "$12.50");
+        data.AddFieldValue("SKU", "10042");
+        job.AddTagData(data);
+        var result = WaitForResult(h => _fixture.Server.PrintTagResult += h, h => _fixture.Server.PrintTagResult -= h, () =>
+        {
+            Assert.True(_fixture.Server.PrintTag(job, out int id, out string error), error);
+            return id;
+        });
+        Assert.NotNull(result);
+        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        string text = _fixture.Printer.ReceivedText;
+        Assert.Contains("\"$12.50\"", text);
+        Assert.Contains("\"10042\"", text);
+        Assert.Contains("\r\nP1", text);
+    }
+
+    [Fact]
+    public void PrintReceipt_sends_the_receipt_in_ESC_POS_to_the_printer()
+    {
+        var job = new ReceiptPrintJob("Receipt Printer", "Sale", 1);
+        job.AddFieldValue("ItemName", "Blue scarf");
+        job.AddFieldValue("Price", 12.5m);
+        var result = WaitForResult(h => _fixture.Server.PrintReceiptResult += h, h => _fixture.Server.PrintReceiptResult -= h, () =>
+        {
+            Assert.True(_fixture.Server.PrintReceipt(job, out int id, out string error), error);
+            return id;
+        });
+        Assert.NotNull(result);
+        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        byte[] bytes = _fixture.Printer.ReceivedBytes;
+        string text = Encoding.ASCII.GetString(bytes);
+        Assert.Contains("SALE", text);
+        Assert.Contains("Blue scarf", text);
+        Assert.Contains("12.50", text);
+    }
+}
