@@ -1,5 +1,7 @@
 using System.Text;
+using System.Net;
 using BrisaLio.TPS.Common;
+using BrisaLio.TPS.Common.Configuration;
 using BrisaLio.TPS.Cross;
 
 namespace PrintServer.Tests;
@@ -80,5 +82,53 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         Assert.Contains("SALE", text);
         Assert.Contains("Blue scarf", text);
         Assert.Contains("12.50", text);
+    }
+
+    [Fact]
+    public void PingTagPrinter_reaches_the_printer()
+    {
+        int before = _fixture.Printer.ReceivedBytes.Length;
+        var result = WaitForResult(h => _fixture.Server.PrintTagResult += h, h => _fixture.Server.PrintTagResult -= h, () =>
+        {
+            Assert.True(_fixture.Server.PingTagPrinter("Tag Printer", out int id, out string error), error);
+            return id;
+        });
+        Assert.NotNull(result);
+        Assert.True(result.Ping);
+        Assert.Equal(PrintServerResult.Success, result.Result);
+        Assert.True(_fixture.Printer.ReceivedBytes.Length > before);
+    }
+
+    [Fact]
+    public void GetConfiguredPrinters_reads_the_status_of_the_connected_printers()
+    {
+        PrintServerErrors errors = null;
+        Assert.True(_fixture.Server.GetConfiguredPrinters(PrinterType.Receipt, ref errors, out var printers));
+        var printer = Assert.Single(printers.ToList());
+        Assert.Equal("Receipt Printer", printer.Name);
+        Assert.Equal("Epson ESC/POS", printer.ModelName);
+        Assert.Equal(PrinterStatus.Ready, printer.Status);
+        Assert.True(printer.Connected);
+    }
+
+    [Fact]
+    public void ConfigurePrinter_writes_the_printer_to_the_user_folder_and_UnconfigurePrinter_removes_it()
+    {
+        var descriptor = new TagPrinterDescriptor(PrinterStatus.NotConnected, new InternalPrinterStatus())
+        {
+            Name = "Back Room",
+            Description = "Back room tag printer",
+            Model = _fixture.Server.TagPrinterModels.Single(m => m.Name == "Zebra EPL2 203"),
+            Connection = new TcpConnectionDescriptor { IPAddress = IPAddress.Loopback, Port = (ushort)_fixture.Printer.Port }
+        };
+        string file = Path.Combine(_fixture.Folder, "Configuration", "User", "TagPrinters", "Back Room.config");
+
+        Assert.True(_fixture.Server.ConfigurePrinter(PrinterType.Tag, descriptor, out var errors), errors?.ToString());
+        Assert.Contains("ClassName:=TcpConnection", File.ReadAllText(file));
+        Assert.Contains("Back Room", _fixture.Server.TagPrinterNames);
+
+        Assert.True(_fixture.Server.UnconfigurePrinter(PrinterType.Tag, descriptor, out errors), errors?.ToString());
+        Assert.False(File.Exists(file));
+        Assert.DoesNotContain("Back Room", _fixture.Server.TagPrinterNames);
     }
 }
