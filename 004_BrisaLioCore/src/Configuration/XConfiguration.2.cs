@@ -401,7 +401,7 @@ namespace BrisaLio.Core.Configuration
                   configurationPropertyDescriptor.ConfigurationPropertyAttribute.ValidDirectives, configurationDirectiveTokens,
                   specialSections, encryptionProvider, configurationPropertyDescriptor.ConfigurationPropertyAttribute.ListDelimiter,
                   out var errorMessage)) {
-                    exception.AppendError(errorMessage);
+                    XConfiguration.AppendConfigurationError(ref exception, errorMessage);
                 }
 
                 // Parse value as a Type name

@@ -20,7 +20,7 @@ namespace BrisaLio.Core.Configuration
     {
         private Type _classType;
 
-        [XConfigurationProperty("", true, ValidDirectives = XConfigurationDirectives.Alias, IsKindOfType = typeof(XConfigurationItem),
+        [XConfigurationProperty("", true, IsKindOfType = typeof(XConfigurationItem),
             PropertyParserType = typeof(XTypeValueParser))]
         public Type ClassType { get { return _classType; } }
     }
