@@ -364,7 +364,7 @@ namespace BrisaLio.TPS.PrintServer
 
       PrinterStatus = PrinterStatus.Bussy;
 
-      PrintServerResultEventArgs r = printJob.Ping ? _HandlePrintJobPing(printJob) : _HandlePrintJob(printJob);
+      PrintServerResultEventArgs r = _HandlePrintJob(printJob);
       _HandlePrinterContainerStatusFromResult(r.Result);
 
       XEvents.Raise(OnPrintResult, this, r);

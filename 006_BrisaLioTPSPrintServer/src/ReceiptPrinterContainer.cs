@@ -142,7 +142,7 @@ namespace BrisaLio.TPS.PrintServer
 
     protected override PrintServerResultEventArgs _HandlePrintJob(ReceiptPrintJob job)
     {
-      return _HandleReceiptPrintJob(job);
+      return (job is ReceiptPrinterPingPrintJob) ? _HandlePrintJobPing(job) : _HandleReceiptPrintJob(job);
     }
 
     protected override ReceiptPrinter CreatePrinter(ref PrintServerErrors errors)

@@ -177,6 +177,10 @@ namespace BrisaLio.TPS.PrintServer
         /// </summary>
         protected override PrintServerResultEventArgs _HandlePrintJob(TagPrintJob job)
         {
+            if (job is TagPrinterPingPrintJob)
+            {
+                return _HandlePrintJobPing(job);
+            }
             if (job is TagPrinterAutoSensePrintJob)
             {
                 return _HandleAutoSense(job);

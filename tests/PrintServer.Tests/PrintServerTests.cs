@@ -13,9 +13,6 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
 
     public PrintServerTests(PrintServerFixture fixture) => _fixture = fixture;
 
-    private static bool Contains(byte[] data, params byte[] pattern) =>
-        Enumerable.Range(0, Math.Max(0, data.Length - pattern.Length + 1)).Any(i => data.AsSpan(i, pattern.Length).SequenceEqual(pattern));
-
     private PrintServerResultEventArgs WaitForResult(Action<EventHandler<PrintServerResultEventArgs>> subscribe,
         Action<EventHandler<PrintServerResultEventArgs>> unsubscribe, Func<int> start)
     {
@@ -32,6 +29,12 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
             return result;
         }
         finally { unsubscribe(handler); }
+    }
+
+    private void AssertReceived(string expected)
+    {
+        _fixture.Printer.WaitFor(bytes => Encoding.ASCII.GetString(bytes).Contains(expected), Timeout);
+        Assert.Contains(expected, _fixture.Printer.ReceivedText);
     }
 
     [Fact]
@@ -58,10 +61,9 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         });
         Assert.NotNull(result);
         Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
-        string text = _fixture.Printer.ReceivedText;
-        Assert.Contains("\"$12.50\"", text);
-        Assert.Contains("\"10042\"", text);
-        Assert.Contains("\r\nP1", text);
+        AssertReceived("\"$12.50\"");
+        AssertReceived("\"10042\"");
+        AssertReceived("\r\nP1");
     }
 
     [Fact]
@@ -77,11 +79,9 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         });
         Assert.NotNull(result);
         Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
-        byte[] bytes = _fixture.Printer.ReceivedBytes;
-        string text = Encoding.ASCII.GetString(bytes);
-        Assert.Contains("SALE", text);
-        Assert.Contains("Blue scarf", text);
-        Assert.Contains("12.50", text);
+        AssertReceived("SALE");
+        AssertReceived("Blue scarf");
+        AssertReceived("12.50");
     }
 
     [Fact]
@@ -96,7 +96,7 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         Assert.NotNull(result);
         Assert.True(result.Ping);
         Assert.Equal(PrintServerResult.Success, result.Result);
-        Assert.True(_fixture.Printer.ReceivedBytes.Length > before);
+        Assert.True(_fixture.Printer.WaitFor(bytes => bytes.Length > before, Timeout));
     }
 
     [Fact]
@@ -130,5 +130,42 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         Assert.True(_fixture.Server.UnconfigurePrinter(PrinterType.Tag, descriptor, out errors), errors?.ToString());
         Assert.False(File.Exists(file));
         Assert.DoesNotContain("Back Room", _fixture.Server.TagPrinterNames);
+    }
+
+    [Theory]
+    [InlineData("reset", "^@\r\n")]
+    [InlineData("factory reset", "^default\r\n")]
+    [InlineData("auto-sense", "xa\r\n")]
+    [InlineData("speed 9", "\r\nS5\r\n")]
+    [InlineData("density 25", "\r\nD15\r\n")]
+    public void Tag_printer_maintenance_jobs_send_their_EPL_commands(string action, string expected)
+    {
+        var server = _fixture.Server;
+        var result = WaitForResult(h => server.PrintTagResult += h, h => server.PrintTagResult -= h, () =>
+        {
+            int id;
+            string error;
+            bool queued = action switch
+            {
+                "reset" => server.ResetTagPrinter("Tag Printer", out id, out error),
+                "factory reset" => server.FactoryResetTagPrinter("Tag Printer", out id, out error),
+                "auto-sense" => server.AutoSenseTagPrinter("Tag Printer", out id, out error),
+                "speed 9" => server.SetSpeedTagPrinter("Tag Printer", 9, out id, out error),
+                _ => server.SetDensityTagPrinter("Tag Printer", 25, out id, out error),
+            };
+            Assert.True(queued, error);
+            return id;
+        });
+        Assert.NotNull(result);
+        Assert.Equal(PrintServerResult.Success, result.Result);
+        AssertReceived(expected);
+    }
+
+    [Fact]
+    public void GetUnconfiguredUsbPrinters_lists_no_printer_on_a_machine_without_one()
+    {
+        PrintServerErrors errors = null;
+        Assert.True(_fixture.Server.GetUnconfiguredUsbPrinters(PrinterType.Tag, ref errors, out var printers));
+        Assert.Empty(printers);
     }
 }
