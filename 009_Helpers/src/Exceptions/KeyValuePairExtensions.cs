@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Helpers
+namespace Helpers.Exceptions
 {
     public static class KeyValuePairExtensions
     {
