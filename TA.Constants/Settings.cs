@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Helpers.SystemInfo;
 
 namespace TA.Constants
@@ -8,6 +9,8 @@ namespace TA.Constants
     /// </summary>
     internal static class Settings
     {
+        private static readonly HashSet<int> GivenPorts = new HashSet<int>();
+
         internal static string Text(string name, string defaultValue)
         {
             string value = Environment.GetEnvironmentVariable(name);
@@ -15,11 +18,23 @@ namespace TA.Constants
         }
 
         /// <summary>
-        /// The port set in the variable, else a port free on loopback when first asked.
+        /// The port set in the variable, else a port free on loopback when first asked and not
+        /// handed out here before, so that two unset ports never meet.
         /// </summary>
         internal static int Port(string name)
         {
-            return int.TryParse(Environment.GetEnvironmentVariable(name), out int port) ? port : TcpPortHelper.GetRandomPortNumber();
+            if (int.TryParse(Environment.GetEnvironmentVariable(name), out int port))
+            {
+                return port;
+            }
+            lock (GivenPorts)
+            {
+                do
+                {
+                    port = TcpPortHelper.GetRandomPortNumber();
+                } while (!GivenPorts.Add(port));
+                return port;
+            }
         }
     }
 }

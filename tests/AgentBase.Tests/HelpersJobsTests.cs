@@ -2,7 +2,6 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using BelsaNia.Interfaces.SystemInfo;
-using Helpers;
 using Helpers.Business;
 using Helpers.Encryption;
 using Helpers.Exceptions;
@@ -15,6 +14,7 @@ using Helpers.Strings;
 using Helpers.SystemInfo;
 using Helpers.UnixTerminal;
 using Microsoft.Extensions.Logging.Abstractions;
+using TA.Constants.Ports;
 
 namespace AgentBase.Tests;
 
@@ -115,6 +115,13 @@ public class HelpersJobsTests
         {
             listener.Stop();
         }
+    }
+
+    [Fact]
+    public void UnsetTerminalPortsAreFreeSoNoMasterAgentIsSeen()
+    {
+        Assert.NotEqual(TerminalDefaultPorts.DefaultHttpPort, TerminalDefaultPorts.DefaultHttpsPort);
+        Assert.True(TcpPortHelper.CheckPortIsAvailable(TerminalDefaultPorts.DefaultHttpPort, TerminalDefaultPorts.DefaultHttpsPort));
     }
 
     [Theory]
