@@ -100,6 +100,20 @@ public class HelpersJobsTests
     }
 
     [Fact]
+    public void OnlyOneApplicationHoldsTheLock()
+    {
+        string lockPath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "agent.lock");
+        using var first = new ApplicationLocker(lockPath);
+        using var second = new ApplicationLocker(lockPath);
+
+        Assert.True(first.Lock());
+        Assert.False(second.Lock());
+        first.UnLock();
+        Assert.True(second.Lock());
+        Assert.False(first.Lock());
+    }
+
+    [Fact]
     public void PortIsReportedTakenWhileSomethingListens()
     {
         int port = TcpPortHelper.GetRandomPortNumber();
