@@ -6,7 +6,7 @@ using System.Numerics;
 using System.Text;
 using LandeRix.HelperClasses;
 using LandeRix.Models;
-using static Api.Shared.Enums;
+using static LandeRix.Enums;
 
 namespace LandeRix.Controllers;
 
@@ -913,6 +913,8 @@ public class ModelExportController : Controller
                 // Every Z matches when TreatAsSingleLayer is set. Otherwise the z==MaxZ..MinZ loop
                 // would repeat the single layer's rows.
                 bool skipThisRow = !bulbsToWrite.Any(b => b.Y == y && (b.Z == z || ctx.TreatAsSingleLayer));
+                // WLED map rows are JSON array items, so every row but the last ends with a comma.
+                string wledRowEnd = z == ctx.MinZ && y == ctx.MinY + ctx.YHeight - 1 ? "" : ",";
                 
                 // Placeholder format for empty rows differs by device:
                 // - MagicQ: '0'
@@ -922,7 +924,7 @@ public class ModelExportController : Controller
                 if (skipThisRow)
                 {
                     if (ctx.IsMagicQ) await writer.WriteLineAsync(string.Join(",", Enumerable.Repeat("0", ctx.XWidth)));
-                    else if (ctx.IsWLED) await writer.WriteLineAsync(string.Join(",", Enumerable.Repeat("-1", ctx.XWidth)));
+                    else if (ctx.IsWLED) await writer.WriteLineAsync(string.Join(",", Enumerable.Repeat("-1", ctx.XWidth)) + wledRowEnd);
                     else if (ctx.IsLightorama) await writer.WriteLineAsync(string.Join(",", Enumerable.Repeat("0", ctx.XWidth)) + ";");
                     continue;
                 }
@@ -968,7 +970,8 @@ public class ModelExportController : Controller
                     await writer.WriteAsync("," + string.Join(",", Enumerable.Repeat(ctx.IsMagicQ || ctx.IsLightorama ? "0" : "-1", ctx.XWidth - currentXIndex - 1)));
 
                 if (ctx.IsLightorama) await writer.WriteLineAsync(";");
-                else if (ctx.IsMagicQ || ctx.IsWLED) await writer.WriteLineAsync();
+                else if (ctx.IsMagicQ) await writer.WriteLineAsync();
+                else if (ctx.IsWLED) await writer.WriteLineAsync(wledRowEnd);
             }
         }
 
