@@ -1,0 +1,503 @@
+using System;
+using System.Runtime.InteropServices;
+using IxdeTro.Interface.Data.InternalAbstract;
+
+// CryptoAPI structures in their native layout (wincrypt.h), plus the native library's token
+// structures.
+namespace NativeLibs.Interfaces.CommonObject.CommonStructure
+{
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPTOAPI_BLOB
+    {
+        public int cbData;
+        public IntPtr pbData;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_INTEGER_BLOB
+    {
+        public int cbData;
+        public IntPtr pbData;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct FILETIME
+    {
+        public int dwLowDateTime;
+        public int dwHighDateTime;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_ALGORITHM_IDENTIFIER
+    {
+        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
+        public CRYPTOAPI_BLOB Parameters;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_BIT_BLOB
+    {
+        public int cbData;
+        public IntPtr pbData;
+        public int cUnusedBits;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_PUBLIC_KEY_INFO
+    {
+        public CRYPT_ALGORITHM_IDENTIFIER Algorithm;
+        public CRYPT_BIT_BLOB PublicKey;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_EXTENSION
+    {
+        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
+        public bool fCritical;
+        public CRYPTOAPI_BLOB Value;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_EXTENSIONS
+    {
+        public int cExtension;
+        public IntPtr rgExtension;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_CONTEXT
+    {
+        public int dwCertEncodingType;
+        public IntPtr pbCertEncoded;
+        public int cbCertEncoded;
+        public IntPtr pCertInfo;
+        public IntPtr hCertStore;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_INFO
+    {
+        public int dwVersion;
+        public CRYPTOAPI_BLOB SerialNumber;
+        public CRYPT_ALGORITHM_IDENTIFIER SignatureAlgorithm;
+        public CRYPTOAPI_BLOB Issuer;
+        public System.Runtime.InteropServices.ComTypes.FILETIME NotBefore;
+        public System.Runtime.InteropServices.ComTypes.FILETIME NotAfter;
+        public CRYPTOAPI_BLOB Subject;
+        public CERT_PUBLIC_KEY_INFO SubjectPublicKeyInfo;
+        public CRYPT_BIT_BLOB IssuerUniqueId;
+        public CRYPT_BIT_BLOB SubjectUniqueId;
+        public int cExtension;
+        public IntPtr rgExtension;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_ID
+    {
+        public int dwIdChoice;
+        public CRYPTOAPI_BLOB Issuer;
+        public CRYPTOAPI_BLOB SerialNumber;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRL_CONTEXT
+    {
+        public int dwCertEncodingType;
+        public IntPtr pbCrlEncoded;
+        public int cbCrlEncoded;
+        public IntPtr pCrlInfo;
+        public IntPtr hCertStore;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRL_INFO
+    {
+        public int dwVersion;
+        public CRYPT_ALGORITHM_IDENTIFIER SignatureAlgorithm;
+        public CRYPTOAPI_BLOB Issuer;
+        public System.Runtime.InteropServices.ComTypes.FILETIME ThisUpdate;
+        public System.Runtime.InteropServices.ComTypes.FILETIME NextUpdate;
+        public int cCRLEntry;
+        public IntPtr rgCRLEntry;
+        public int cExtension;
+        public IntPtr rgExtension;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRL_ENTRY
+    {
+        public CRYPTOAPI_BLOB SerialNumber;
+        public System.Runtime.InteropServices.ComTypes.FILETIME RevocationDate;
+        public int cExtension;
+        public IntPtr rgExtension;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_ATTRIBUTE
+    {
+        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
+        public int cValue;
+        public IntPtr rgValue;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_ATTRIBUTES
+    {
+        public int cAttr;
+        public IntPtr rgAttr;
+    }
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate bool StreamOutputCallback(IntPtr pvArg, IntPtr pbData, int cbData, bool fFinal);
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMSG_STREAM_INFO
+    {
+        public int cbContent;
+        public StreamOutputCallback pfnStreamOutput;
+        public IntPtr pvArg;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMSG_SIGNER_ENCODE_INFO
+    {
+        public int cbSize;
+        public IntPtr pCertInfo;
+        public IntPtr hCryptProvOrhNCryptKey;
+        public int dwKeySpec;
+        public CRYPT_ALGORITHM_IDENTIFIER HashAlgorithm;
+        public IntPtr pvHashAuxInfo;
+        public int cAuthAttr;
+        public IntPtr rgAuthAttr;
+        public int cUnauthAttr;
+        public IntPtr rgUnauthAttr;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMSG_SIGNED_ENCODE_INFO
+    {
+        public int cbSize;
+        public int cSigners;
+        public IntPtr rgSigners;
+        public int cCertEncoded;
+        public IntPtr rgCertEncoded;
+        public int cCrlEncoded;
+        public IntPtr rgCrlEncoded;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMSG_ENVELOPED_ENCODE_INFO
+    {
+        public int cbSize;
+        public IntPtr hCryptProv;
+        public CRYPT_ALGORITHM_IDENTIFIER ContentEncryptionAlgorithm;
+        public IntPtr pvEncryptionAuxInfo;
+        public int cRecipients;
+        public IntPtr rgpRecipients;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMSG_CTRL_DECRYPT_PARA
+    {
+        public int cbSize;
+        public IntPtr hCryptProv;
+        public int dwKeySpec;
+        public int dwRecipientIndex;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA
+    {
+        public int cbSize;
+        public int dwSignerIndex;
+        public CRYPTOAPI_BLOB blob;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_ENCRYPT_MESSAGE_PARA
+    {
+        public int cbSize;
+        public int dwMsgEncodingType;
+        public IntPtr hCryptProv;
+        public CRYPT_ALGORITHM_IDENTIFIER ContentEncryptionAlgorithm;
+        public IntPtr pvEncryptionAuxInfo;
+        public int dwFlags;
+        public int dwInnerContentType;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_DECRYPT_MESSAGE_PARA
+    {
+        public int cbSize;
+        public int dwMsgAndCertEncodingType;
+        public int cCertStore;
+        public IntPtr rghCertStore;
+        public int dwFlags;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CRYPT_KEY_PROV_INFO
+    {
+        public string pwszContainerName;
+        public string pwszProvName;
+        public int dwProvType;
+        public int dwFlags;
+        public int cProvParam;
+        public IntPtr rgProvParam;
+        public int dwKeySpec;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_ENHKEY_USAGE
+    {
+        public int cUsageIdentifier;
+        public IntPtr rgpszUsageIdentifier;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_USAGE_MATCH
+    {
+        public int dwType;
+        public CERT_ENHKEY_USAGE Usage;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_CHAIN_PARA
+    {
+        public int cbSize;
+        public CERT_USAGE_MATCH RequestedUsage;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_CHAIN_ENGINE_CONFIG
+    {
+        public int cbSize;
+        public IntPtr hRestrictedRoot;
+        public IntPtr hRestrictedTrust;
+        public IntPtr hRestrictedOther;
+        public int cAdditionalStore;
+        public IntPtr rghAdditionalStore;
+        public int dwFlags;
+        public int dwUrlRetrievalTimeout;
+        public int MaximumCachedCertificates;
+        public int CycleDetectionModulus;
+        public IntPtr hExclusiveRoot;
+        public IntPtr hExclusiveTrustedPeople;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_TRUST_STATUS
+    {
+        public int dwErrorStatus;
+        public int dwInfoStatus;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_CHAIN_CONTEXT
+    {
+        public int cbSize;
+        public CERT_TRUST_STATUS TrustStatus;
+        public int cChain;
+        public IntPtr rgpChain;
+        public int cLowerQualityChainContext;
+        public IntPtr rgpLowerQualityChainContext;
+        public bool fHasRevocationFreshnessTime;
+        public int dwRevocationFreshnessTime;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_SIMPLE_CHAIN
+    {
+        public int cbSize;
+        public CERT_TRUST_STATUS TrustStatus;
+        public int cElement;
+        public IntPtr rgpElement;
+        public IntPtr pTrustListInfo;
+        public bool fHasRevocationFreshnessTime;
+        public int dwRevocationFreshnessTime;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_CHAIN_ELEMENT
+    {
+        public int cbSize;
+        public IntPtr pCertContext;
+        public CERT_TRUST_STATUS TrustStatus;
+        public IntPtr pRevocationInfo;
+        public IntPtr pIssuanceUsage;
+        public IntPtr pApplicationUsage;
+        public IntPtr pwszExtendedErrorInfo;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CRYPT_OID_INFO
+    {
+        public int cbSize;
+        [MarshalAs(UnmanagedType.LPStr)] public string pszOID;
+        public string pwszName;
+        public int dwGroupId;
+        public int Algid;
+        public CRYPTOAPI_BLOB ExtraInfo;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPTUI_WIZ_IMPORT_SRC_INFO
+    {
+        public int dwSize;
+        public int dwSubjectChoice;
+        public IntPtr pCertContext;
+        public int dwFlags;
+        public IntPtr pwszPassword;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_RDN_ATTR
+    {
+        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
+        public int dwValueType;
+        public CRYPTOAPI_BLOB Value;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_RDN
+    {
+        public int cRDNAttr;
+        public IntPtr rgRDNAttr;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_NAME_INFO
+    {
+        public int cRDN;
+        public IntPtr rgRDN;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_NAME_VALUE
+    {
+        public int dwValueType;
+        public CRYPTOAPI_BLOB Value;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_ALT_NAME_ENTRY
+    {
+        public int dwAltNameChoice;
+        public IntPtr pwszValue;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_ALT_NAME_INFO
+    {
+        public int cAltEntry;
+        public IntPtr rgAltEntry;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_TEMPLATE_EXT
+    {
+        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
+        public int dwMajorVersion;
+        public bool fMinorVersion;
+        public int dwMinorVersion;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_REQUEST_INFO
+    {
+        public int dwVersion;
+        public CRYPTOAPI_BLOB Subject;
+        public CERT_PUBLIC_KEY_INFO SubjectPublicKeyInfo;
+        public int cAttribute;
+        public IntPtr rgAttribute;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct CRYPT_ENROLLMENT_NAME_VALUE_PAIR
+    {
+        public string pwszName;
+        public string pwszValue;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_CSP_PROVIDER
+    {
+        public int dwKeySpec;
+        public IntPtr pwszProviderName;
+        public CRYPT_BIT_BLOB Signature;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_SMIME_CAPABILITY
+    {
+        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
+        public CRYPTOAPI_BLOB Parameters;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CRYPT_SMIME_CAPABILITIES
+    {
+        public int cCapability;
+        public IntPtr rgCapability;
+    }
+
+    /// <summary>SIMPLEBLOB header with the GOST 28147-89 wrapped session key.</summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct CRYPT_SIMPLEBLOB
+    {
+        public byte bType;
+        public byte bVersion;
+        public short reserved;
+        public int aiKeyAlg;
+        public int Magic;
+        public int EncryptKeyAlgId;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)] public byte[] bSV;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)] public byte[] bEncryptedKey;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)] public byte[] bMacKey;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)] public byte[] bEncryptionParamSet;
+    }
+
+    /// <summary>Slot and kind of a token, as the native library reports them.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct TokenInfo
+    {
+        public ulong SlotId;
+        public uint TokenType;
+    }
+
+    /// <summary>One token storage; the strings are UTF-8 pointers owned by the native library.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct StorageInfo
+    {
+        public TokenInfo TokenInfo;
+        public TokenFormatType FormatType;
+        public IntPtr TokenName;
+        public IntPtr TokenLabel;
+        public IntPtr SerialNumber;
+        public IntPtr TokenVersion;
+    }
+
+    /// <summary>Header of the token storage list: Count entries at StorageInfo.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct Storages
+    {
+        public int Count;
+        public IntPtr StorageInfo;
+    }
+}
+
+namespace NativeLibs.Interfaces.CommonObject.UnsafeStructVersion
+{
+    [StructLayout(LayoutKind.Sequential)]
+    public struct DATA_BLOB_unsafe
+    {
+        public uint cbData;
+        public IntPtr pbData;
+
+        public DATA_BLOB_unsafe(IntPtr pbData, uint cbData)
+        {
+            this.pbData = pbData;
+            this.cbData = cbData;
+        }
+    }
+}
