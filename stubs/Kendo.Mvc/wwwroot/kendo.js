@@ -31,6 +31,7 @@
             items = (list || []).slice();
             changed(false);
         };
+        this.total = function () { return items.length; };
         this.add = function (item) { items.push(item); changed(false); return item; };
         this.get = function (id) { return items.filter(function (it) { return it.id == id; })[0]; };
         this.read = function () {
@@ -52,6 +53,9 @@
             self.dataSource.data().forEach(function (it) {
                 $("<option>").val(it[vf] == null ? "" : it[vf]).text(it[tf]).appendTo($el);
             });
+            // Without an option label the first item is chosen, as a select shows it.
+            var items = self.dataSource.data();
+            if (!o.optionLabel && items.length && $el.val() == null) current = String(items[0][vf]);
             $el.val(current);
         }
         this.dataSource = new DataSource(o.dataSource || {}, function (bound) {
