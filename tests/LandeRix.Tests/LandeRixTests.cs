@@ -129,4 +129,20 @@ public class LandeRixTests
         Assert.Equal(60, _app.Cone.Layout["coordinates"].AsArray().Count);
         Assert.True((bool)_app.Cone.Layout["synthesized"]);
     }
+
+    [Fact]
+    public async Task Live_output_lights_the_target_and_the_selection_on_the_devices()
+    {
+        async Task<JsonNode> Post(string route, params (string, string)[] form) => JsonNode.Parse(await (await _app.Client.PostAsync(route,
+            new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2))))).Content.ReadAsStringAsync());
+
+        Assert.True((bool)(await Post("/API/StartLiveOutput", ("rootId", AppFixture.GroupId)))["success"]);
+        Assert.Equal("rt", _app.Cone.Mode);
+        var sent = await Post("/API/SendLiveFrame", ("rootId", AppFixture.GroupId), ("targetIndex", "151"), ("selectedIndices[]", "0"), ("selectedIndices[]", "152"));
+        Assert.True((bool)sent["success"]);
+        Assert.Equal(new byte[] { 255, 0, 0, 8, 8, 8 }, _app.Grid.LastFrame[..6]);
+        Assert.Equal(new byte[] { 8, 8, 8, 255, 255, 255, 255, 0, 0 }, _app.Cone.LastFrame[..9]);
+        Assert.True((bool)(await Post("/API/StopLiveOutput", ("rootId", AppFixture.GroupId)))["success"]);
+        Assert.Equal("movie", _app.Cone.Mode);
+    }
 }
