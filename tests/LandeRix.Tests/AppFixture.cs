@@ -15,6 +15,7 @@ public sealed class AppFixture
     public readonly DeviceState Grid = new() { Name = "Grid", Mac = "02:00:00:00:00:01", GroupUid = GroupId, GroupOffset = 0 };
     public readonly DeviceState Cone = new() { Name = "Cone", Mac = "02:00:00:00:00:02", GroupUid = GroupId, GroupOffset = 150 };
     public readonly HttpClient Client;
+    public readonly string GridUrl;
 
     public AppFixture()
     {
@@ -31,7 +32,8 @@ public sealed class AppFixture
         Cone.Layout = new JsonObject { ["source"] = "3d", ["coordinates"] = cone };
 
         int gridPort = FreePort(), conePort = FreePort(), appPort = FreePort();
-        DeviceStandIn.Build(Grid, $"http://127.0.0.1:{gridPort}").StartAsync().Wait();
+        GridUrl = $"http://127.0.0.1:{gridPort}";
+        DeviceStandIn.Build(Grid, GridUrl).StartAsync().Wait();
         DeviceStandIn.Build(Cone, $"http://127.0.0.1:{conePort}").StartAsync().Wait();
 
         string data = Directory.CreateTempSubdirectory("landerix").FullName;

@@ -145,4 +145,16 @@ public class LandeRixTests
         Assert.True((bool)(await Post("/API/StopLiveOutput", ("rootId", AppFixture.GroupId)))["success"]);
         Assert.Equal("movie", _app.Cone.Mode);
     }
+
+    [Fact]
+    public async Task Device_token_taken_by_another_login_is_renewed_on_the_next_object_list()
+    {
+        async Task<bool> Upload() => (bool)JsonNode.Parse(await (await _app.Client.PostAsync("/API/UploadLayout?uuid=" + AppFixture.GroupId, null)).Content.ReadAsStringAsync())["success"];
+
+        using var other = new HttpClient();
+        await other.PostAsJsonAsync(_app.GridUrl + "/v1/login", new { challenge = "AAAAAA==" });
+        Assert.False(await Upload());
+        await _app.Client.GetStringAsync("/API/GetRootObjects");
+        Assert.True(await Upload());
+    }
 }

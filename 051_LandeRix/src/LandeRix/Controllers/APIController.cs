@@ -29,12 +29,10 @@ public class APIController : Controller
 
     public async Task<IActionResult> GetRootObjects()
     {
+        // Renews the logins whose token expired or was refused; the objects are read once.
+        await FenlanorDevice.LoginFoundSavedDevices();
         var main = FenlanorObject.GetMainObject();
-        if (main?.objects == null || main.objects.Length == 0)
-        {
-            await FenlanorDevice.LoginFoundSavedDevices();
-            main = await FenlanorObject.LoadFromDevices();
-        }
+        if (main?.objects == null || main.objects.Length == 0) main = await FenlanorObject.LoadFromDevices();
         return Json(main.objects.Select(o => new { id = o.uuid, o.name }));
     }
 
