@@ -21,7 +21,7 @@ using IxdeTro.Interface.ReenroleManager;
 using IxdeTro.Interface.Support;
 using IxdeTro.Interface.Support.CertInfo;
 
-namespace IxdeTro.Interface.Models.Validators
+namespace IxdeTro.Interface
 {
     public interface IX509CertificateTx2Validator
     {
@@ -126,16 +126,10 @@ namespace IxdeTro.Interface.Data.ReenroleManager
     {
         byte[] BdRequest { get; }
         string ContainerName { get; }
-        int StorageType { get; }
-        string StorageName { get; }
-        string VolumeLabel { get; }
-        string TokenAppType { get; }
     }
 
-    public interface ICertRequestResult
+    public interface ICertRequestResult : IShortCertRequestResult
     {
-        byte[] BdRequest { get; }
-        string ContainerName { get; }
         int StorageType { get; }
         string StorageName { get; }
         string VolumeLabel { get; }
@@ -193,13 +187,13 @@ namespace IxdeTro.Interface.Support.CertInfo
         string? PublicKeyOid { get; }
         string? Email { get; }
         string? CnReal { get; }
-        string? ProviderName { get; }
+        string? ProviderName { get; set; }
         string? StoreName { get; }
         string? Ogrnip { get; }
-        DateTime? NotAfterPrivateKey { get; }
-        DateTime? NotBeforePrivateKey { get; }
-        bool HasCryptoProLicence { get; }
-        bool ExtendedKeyUsage { get; }
+        DateTime? NotAfterPrivateKey { get; set; }
+        DateTime? NotBeforePrivateKey { get; set; }
+        bool HasCryptoProLicence { get; set; }
+        bool ExtendedKeyUsage { get; set; }
     }
 
     public interface IStoredCertificates

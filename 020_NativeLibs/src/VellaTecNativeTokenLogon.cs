@@ -67,7 +67,7 @@ namespace NativeLibs
             });
         }
 
-        private static TokenType CastTokenType(CryptoNativeDelegate.TokenType tokenType)
-            => (TokenType)tokenType;
+        private static IxdeTro.Interface.Base.TokenType CastTokenType(CryptoNativeDelegate.TokenType tokenType)
+            => (IxdeTro.Interface.Base.TokenType)tokenType;
     }
 }

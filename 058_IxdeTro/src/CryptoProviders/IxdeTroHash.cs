@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using Microsoft.Extensions.Caching.Memory;
 using NativeLibs.Interfaces;
-using IxdeTro.Delegates;
 using IxdeTro.Extensions;
 using IxdeTro.Helper;
 using IxdeTro.Helper.Static;

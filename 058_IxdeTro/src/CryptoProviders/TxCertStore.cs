@@ -24,8 +24,8 @@ using IxdeTro.Interface.Data.ReenroleManager;
 using IxdeTro.Interface.Exceptions;
 using IxdeTro.InternalInterfaces;
 using IxdeTro.Model;
-using IxdeTro.Model.Internal.EncryptSoapElements;
-using static NativeLibs.Interfaces.CommonObject.CommonStructure;
+using static IxdeTro.Model.Internal.EncryptSoapElements;
+using NativeLibs.Interfaces.CommonObject.CommonStructure;
 using CspType = IxdeTro.Interface.Enums.CspType;
 
 

@@ -24,7 +24,7 @@ using IxdeTro.Interface.Exceptions;
 using IxdeTro.InternalInterfaces;
 using IxdeTro.InternalInterfaces.Enums;
 using IxdeTro.Model.Internal;
-using IxdeTro.Model.Internal.EncryptXmlElements;
+using static IxdeTro.Model.Internal.EncryptXmlElements;
 using EncryptedData = IxdeTro.Model.Internal.EncryptXmlElements.EncryptedData;
 using KeyInfo = IxdeTro.Model.Internal.EncryptXmlElements.KeyInfo;
 using X509Data = IxdeTro.Model.Internal.EncryptXmlElements.X509Data;

@@ -19,7 +19,6 @@ using IxdeTro.InternalInterfaces.Enums;
 using IxdeTro.Model;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
-using NativeLibs.Interfaces.CommonObject.CommonModel.Helpers;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
 using NativeLibs.Interfaces.Handles;
 

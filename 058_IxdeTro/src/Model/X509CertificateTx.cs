@@ -10,20 +10,16 @@ using IxdeTro.Interface;
 using IxdeTro.Interface.Data.InternalAbstract;
 using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.Exceptions;
-using IxdeTro.Interface.Helper;
 using IxdeTro.Interface.Support.CertInfo;
-using IxdeTro.Object;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
-using NativeLibs.Interfaces.CommonObject.Consts;
 using NativeLibs.Interfaces.CommonObject.Enums;
 using NativeLibs.Interfaces.Handles;
 using NativeLibs.Interfaces.Init;
 
 using X509Certificate2Tx = IxdeTro.Interface.Data.InternalAbstract.X509Certificate2Tx;
 using HashAlgorithm = IxdeTro.Interface.Enums.HashAlgorithm;
-using AlgorithmIdentifier = IxdeTro.Object.AlgorithmIdentifier;
 
 namespace IxdeTro.Model;
 

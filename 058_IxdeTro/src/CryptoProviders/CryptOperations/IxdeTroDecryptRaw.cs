@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 using IxdeTro.Helper;
 using IxdeTro.Helper.Static;
 using IxdeTro.Interface.Base;
-using IxdeTro.Interface.CommonObject.AttachedHelpers;
 using IxdeTro.Interface.Crypt.DecryptOperations;
 using IxdeTro.Interface.Data;
 using IxdeTro.Interface.Data.InternalAbstract;
@@ -14,13 +13,10 @@ using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
 using NativeLibs.Interfaces.CommonObject.Enums;
-using NativeLibs.Interfaces.CommonObject.InLibraryStructure;
 using NativeLibs.Interfaces.Enums;
 using NativeLibs.Interfaces.Handles;
 using IxdeTro.Extensions;
 using IxdeTro.Helper.StreamHelper;
-using IxdeTro.Interface.Behaviors.AfterOperation;
-using IxdeTro.Interface.Behaviors.BeforeOperation;
 using IxdeTro.InternalInterfaces;
 
 namespace IxdeTro.CryptoProviders.CryptOperations

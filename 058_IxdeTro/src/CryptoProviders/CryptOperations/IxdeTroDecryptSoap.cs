@@ -10,7 +10,7 @@ using IxdeTro.Interface.Crypt.DecryptOperations;
 using IxdeTro.Interface.Data.InternalAbstract;
 using IxdeTro.Interface.Exceptions;
 using IxdeTro.Model;
-using IxdeTro.Model.Internal.EncryptSoapElements;
+using static IxdeTro.Model.Internal.EncryptSoapElements;
 using IxdeTro.Model.Internal.SignSoapElements;
 using IxdeTro.Extensions;
 using IxdeTro.Helper.StreamHelper;

@@ -9,7 +9,7 @@ using IxdeTro.Interface.Crypt.DecryptOperations;
 using IxdeTro.Interface.Data.InternalAbstract;
 using IxdeTro.Interface.Exceptions;
 using IxdeTro.Model;
-using IxdeTro.Model.Internal.EncryptXmlElements;
+using static IxdeTro.Model.Internal.EncryptXmlElements;
 using IxdeTro.Extensions;
 using IxdeTro.Helper.StreamHelper;
 using IxdeTro.Interface.Data;

@@ -1,8 +1,8 @@
 using System.Xml;
 using System.Xml.Serialization;
 using IxdeTro.Interface.Crypt.EncryptOperations;
-using IxdeTro.Model.Internal.EncryptSoapElements;
-using IxdeTro.Model.Internal.EncryptXmlElements;
+using static IxdeTro.Model.Internal.EncryptSoapElements;
+using static IxdeTro.Model.Internal.EncryptXmlElements;
 using IxdeTro.Helper.StreamHelper;
 
 namespace IxdeTro.CryptoProviders.CryptOperations

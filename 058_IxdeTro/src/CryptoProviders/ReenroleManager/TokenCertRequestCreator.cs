@@ -15,7 +15,7 @@ using IxdeTro.Interface.Data.ReenroleManager;
 using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.Exceptions;
 using IxdeTro.Model.ReenroleManager;
-using static IxdeTro.SignHashHelper;
+using IxdeTro.SignHashHelper;
 
 namespace IxdeTro.CryptoProviders.ReenroleManager;
 

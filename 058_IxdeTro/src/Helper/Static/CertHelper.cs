@@ -12,7 +12,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using IxdeTro.Extensions;
-using IxdeTro.Helper.Cached;
 using IxdeTro.Interface.Base;
 using IxdeTro.Interface.Data.InternalAbstract;
 using IxdeTro.Interface.Enums;

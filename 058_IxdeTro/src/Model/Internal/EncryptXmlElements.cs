@@ -1,4 +1,3 @@
-using IxdeTro.Interface.Data.ProcessFile;
 
 namespace IxdeTro.Model.Internal;
 
