@@ -4,6 +4,7 @@ using NorraLia.Service;
 using System.Collections.Generic;
 using BrisaLio.TPS.Common;
 using BrisaLio.TPS.PrintServer;
+using Eto;
 using Eto.Drawing;
 using Eto.Forms;
 using Eto.Serialization.Xaml;

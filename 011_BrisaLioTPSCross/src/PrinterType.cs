@@ -4,6 +4,7 @@ namespace BrisaLio.TPS.Cross {
     /// </summary>
     public enum PrinterType {
         Tag,
-        Receipt
+        Receipt,
+        RegularPrinter = Tag
     }
 }

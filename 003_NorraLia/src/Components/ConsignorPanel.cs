@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Eto.Forms;
 using Eto.Drawing;
-using NorraLia.Controls;
 using BrisaLio.TPS.Common;
 using NorraLia.Service;
 using NorraLia.Domain;

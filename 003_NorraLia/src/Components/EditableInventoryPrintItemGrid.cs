@@ -4,10 +4,8 @@ using System;
 using System.Linq;
 using Eto.Drawing;
 using System.ComponentModel;
-using NorraLia.Extensions;
 using System.Threading.Tasks;
 using NorraLia.Components.ConsignorAccountPanelComponents;
-using NorraLia.Controls;
 using NorraLia.Domain;
 using System.Collections.ObjectModel;
 

@@ -6,7 +6,6 @@ using Eto.Drawing;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using NorraLia.Components.ConsignorAccountPanelComponents;
-using NorraLia.Controls;
 using NorraLia.Domain;
 using System.Collections.ObjectModel;
 

@@ -7,14 +7,12 @@ using Eto.Drawing;
 using Eto.Forms;
 using Eto.Serialization.Xaml;
 using BrisaLio.TPS.Common;
+using BrisaLio.TPS.Cross;
 using BrisaLio.TPS.PrintServer;
-using BrisaLio.Core.Threading;
-using BrisaLio.TPS.Cross.Communication;
 
 using NorraLia.Components.ConsignorAccountPanelComponents;
 using NorraLia.Domain;
 using NorraLia.Service;
-using BrisaLio.TPS.Common.Communication;
 
 namespace NorraLia.Components {
   

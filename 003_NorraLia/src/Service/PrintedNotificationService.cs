@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BrisaLio.TPS.Common;
+using BrisaLio.TPS.Cross;
 using NorraLia.Domain;
 using System.Threading.Tasks;
 using System.Net.Http;

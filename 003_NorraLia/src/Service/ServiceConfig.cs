@@ -11,7 +11,8 @@ namespace NorraLia.Service
 		{
 			get
 			{
-				return "https://ca-print-app.example";
+				// NORRALIA_SERVICE_URL points the program at another server (a stand-in on this machine).
+				return Environment.GetEnvironmentVariable("NORRALIA_SERVICE_URL") ?? "https://ca-print-app.example";
 			}
 		}
 

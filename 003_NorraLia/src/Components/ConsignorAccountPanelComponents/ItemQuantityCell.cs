@@ -11,7 +11,7 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
     private string QuantityProperty;
 
     // Handler interface to define platform implementation.
-    public new interface IHandler : Widget.IHandler {
+    public new interface IHandler : Eto.Widget.IHandler {
       TextAlignment TextAlignment { get; set; }
       VerticalAlignment VerticalAlignment { get; set; }
       AutoSelectMode AutoSelectMode { get; set; }

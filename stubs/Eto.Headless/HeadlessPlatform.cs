@@ -1,0 +1,135 @@
+// Stands in for an Eto.Forms platform (Gtk/Wpf/Mac are not served here): a headless platform. One
+// generic proxy serves every handler interface: it keeps the values set on it and gives them back,
+// draws nothing, and raises the events a real window raises (load, shown, closing, closed) when a
+// window is shown or closed. Application.Run processes invoked actions until Quit.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Eto.Forms;
+
+namespace Eto.Headless
+{
+    public class HeadlessPlatform : Eto.Platform
+    {
+        public HeadlessPlatform()
+        {
+            foreach (Type handlerType in typeof(Widget).Assembly.GetTypes().Where(t => t.IsInterface && t.IsNested && t.Name == "IHandler"))
+                Add(handlerType, () => HandlerProxy.Create(handlerType));
+        }
+
+        public override string ID => "headless";
+        public override bool IsDesktop => true;
+    }
+
+    public class HandlerProxy : DispatchProxy
+    {
+        private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        private readonly ConcurrentDictionary<string, object> _values = new ConcurrentDictionary<string, object>();
+        private static readonly BlockingCollection<Action> UiQueue = new BlockingCollection<Action>();
+        private static volatile bool _quit;
+
+        public static object Create(Type handlerType) => DispatchProxy.Create(handlerType, typeof(HandlerProxy));
+
+        private Widget Widget => _values.TryGetValue("Widget", out object widget) ? (Widget)widget : null;
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            string name = method.Name;
+            if (name.StartsWith("set_", StringComparison.Ordinal) && args.Length == 1)
+            {
+                _values[name.Substring(4)] = args[0];
+                return null;
+            }
+            if (name.StartsWith("get_", StringComparison.Ordinal) && args.Length == 0)
+                return _values.TryGetValue(name.Substring(4), out object value) ? value : Default(method.ReturnType);
+
+            switch (name)
+            {
+                case "Show":
+                case "ShowModal":
+                case "ShowModalAsync":
+                    Shown();
+                    break;
+                case "Close":
+                    Closed();
+                    break;
+                case "Run":
+                    if (Widget is Application application)
+                        RunApplication(application);
+                    break;
+                case "Quit":
+                    _quit = true;
+                    UiQueue.Add(() => { });
+                    break;
+                case "Invoke":
+                case "AsyncInvoke":
+                    if (args.Length == 1 && args[0] is Action action)
+                        action();
+                    break;
+            }
+            return Default(method.ReturnType);
+        }
+
+        private static object Default(Type type)
+        {
+            if (type == typeof(void))
+                return null;
+            if (type.IsValueType)
+                return Activator.CreateInstance(type);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+                return Array.CreateInstance(type.GetGenericArguments()[0], 0);
+            if (type == typeof(System.Threading.Tasks.Task))
+                return System.Threading.Tasks.Task.CompletedTask;
+            return null;
+        }
+
+        private static void Raise(object target, string method, EventArgs e)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                MethodInfo on = type.GetMethod(method, Members, null, new[] { e.GetType() }, null)
+                    ?? type.GetMethod(method, Members, null, new[] { typeof(EventArgs) }, null);
+                if (on != null)
+                {
+                    on.Invoke(target, new object[] { e });
+                    return;
+                }
+            }
+        }
+
+        /// <summary>A window shown: its controls load (pre-load, load, load complete) and are shown.</summary>
+        private void Shown()
+        {
+            if (!(Widget is Window window))
+                return;
+            var controls = new List<Control> { window };
+            controls.AddRange(window.Children);
+            foreach (string step in new[] { "OnPreLoad", "OnLoad", "OnLoadComplete", "OnShown" })
+                foreach (Control control in controls.Where(c => step != "OnPreLoad" || !c.Loaded))
+                    Raise(control, step, EventArgs.Empty);
+        }
+
+        private void Closed()
+        {
+            if (!(Widget is Window window))
+                return;
+            var closing = new CancelEventArgs();
+            Raise(window, "OnClosing", closing);
+            if (!closing.Cancel)
+                Raise(window, "OnClosed", EventArgs.Empty);
+        }
+
+        /// <summary>Initializes the application (which shows its main form) and runs queued actions until Quit.</summary>
+        private static void RunApplication(Application application)
+        {
+            Raise(application, "OnInitialized", EventArgs.Empty);
+            application.MainForm?.Show();
+            while (!_quit)
+                UiQueue.Take()();
+        }
+    }
+}
