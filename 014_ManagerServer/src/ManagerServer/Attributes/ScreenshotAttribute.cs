@@ -1,6 +1,6 @@
 using Manager;
 using Manager.Attributes;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using System.Security.Cryptography;
 using AngleSharp.Html;
 using System.Text;

@@ -2,7 +2,7 @@ namespace ManagerServer.Extensions
 {
 	using System;
 	using System.Linq;
-	using Manager.Globalization;
+	using ManagerServer.Globalization;
 	using Manager.Model;
 	using Manager.Model.Master;
 
@@ -70,7 +70,7 @@ namespace ManagerServer.Extensions
 
 namespace ManagerServer.Extensions
 {
-	using Manager.Globalization;
+	using ManagerServer.Globalization;
 	using Manager.Model;
 
 	public static class BillableEntryExtensions

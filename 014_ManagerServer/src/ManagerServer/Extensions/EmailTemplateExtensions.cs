@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Model = Manager.Model;
-using Globalization = Manager.Globalization;
+using Globalization = ManagerServer.Globalization;
 using Manager;
 
 namespace ManagerServer.Extensions

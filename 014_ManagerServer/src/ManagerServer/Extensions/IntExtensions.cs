@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 
 namespace ManagerServer.Extensions
 {

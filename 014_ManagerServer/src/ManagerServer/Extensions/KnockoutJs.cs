@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Manager.Query;
 using Manager.Model;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model.Master;
 using ManagerServer.Data;
 

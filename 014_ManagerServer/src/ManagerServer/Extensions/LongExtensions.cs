@@ -2,7 +2,7 @@ using Manager;
 using Manager.Model;
 using Model = Manager.Model;
 using Query = Manager.Query;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using System.Threading;
 
 namespace ManagerServer.Extensions

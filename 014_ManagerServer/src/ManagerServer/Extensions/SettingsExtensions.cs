@@ -2,7 +2,7 @@ using ManagerServer.HttpHandlers;
 using ManagerServer.HttpHandlers.Businesses.Business;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.ExpenseClaimPayers;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using System;
 using System.Linq;

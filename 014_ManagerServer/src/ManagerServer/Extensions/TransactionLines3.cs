@@ -231,7 +231,7 @@ namespace ManagerServer.Extensions {
                         }
                     } else {
                         if (x.Account == Manager.Model.ChartOfAccounts.BillableTimeInvoiced) {
-                            if (!uniformUnit.ContainsKey(x.Account.Value)) uniformUnit.Add(x.Account.Value, Manager.Globalization.Strings.Hours.ToLower());
+                            if (!uniformUnit.ContainsKey(x.Account.Value)) uniformUnit.Add(x.Account.Value, ManagerServer.Globalization.Strings.Hours.ToLower());
                         } else {
                             if (x.Account.HasValue && !uniformUnit.ContainsKey(x.Account.Value)) {
                                 // Accounts other than billable time carry a null unit. Mixing them
@@ -254,9 +254,9 @@ namespace ManagerServer.Extensions {
                 }
             }
             if (hasCode) {
-                table.columns.Add(new Column { label = Manager.Globalization.Strings.Code, nowrap = true });
+                table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Code, nowrap = true });
             }
-            table.columns.Add(new Column { label = Manager.Globalization.Strings.Description });
+            table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Description });
             foreach (var x in customFields) {
                 table.columns.Add(new Column { label = x });
             }
@@ -271,25 +271,25 @@ namespace ManagerServer.Extensions {
                     }
                     table.columns.Add(new Column { label = text, align = "center", nowrap = true });
                 } else {
-                    table.columns.Add(new Column { label = Manager.Globalization.Strings.Qty, align = "center", nowrap = true });
+                    table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Qty, align = "center", nowrap = true });
                 }
             }
             // Delivery notes and goods receipts show no price, discount, tax or amount columns,
             // and no totals.
             if (!DeliveryNoteOrGoodsReceipt) {
                 if (hasQty) {
-                    table.columns.Add(new Column { label = Manager.Globalization.Strings.Unit_price, align = "right", nowrap = true });
+                    table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Unit_price, align = "right", nowrap = true });
                 }
                 if (displayDiscountPercentage) {
-                    table.columns.Add(new Column { label = Manager.Globalization.Strings.Discount, align = "center", nowrap = true });
+                    table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Discount, align = "center", nowrap = true });
                 }
                 if (displayDiscountAmount) {
-                    table.columns.Add(new Column { label = Manager.Globalization.Strings.Discount, align = "right", nowrap = true });
+                    table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Discount, align = "right", nowrap = true });
                 }
                 if (hasMultipleDifferentTaxCodes) {
-                    table.columns.Add(new Column { label = Manager.Globalization.Strings.Tax, align = "center", nowrap = true });
+                    table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Tax, align = "center", nowrap = true });
                 }
-                table.columns.Add(new Column { label = Manager.Globalization.Strings.Amount, align = "right", nowrap = true });
+                table.columns.Add(new Column { label = ManagerServer.Globalization.Strings.Amount, align = "right", nowrap = true });
             }
             decimal amountExclusiveOfTax = 0;
             foreach (var line in Lines) {
@@ -350,13 +350,13 @@ namespace ManagerServer.Extensions {
                         var customer = customers[line.Account.Value];
                         description = customer.Name;
                         if (line.Invoice != null && salesInvoices.ContainsKey(line.Invoice.Value)) {
-                            description += " — " + Manager.Globalization.Strings.Invoice + " #" + salesInvoices[line.Invoice.Value].Reference;
+                            description += " — " + ManagerServer.Globalization.Strings.Invoice + " #" + salesInvoices[line.Invoice.Value].Reference;
                         }
                     } else if (suppliers.ContainsKey(line.Account.Value)) {
                         var supplier = suppliers[line.Account.Value];
                         description = supplier.Name;
                         if (line.Invoice != null && purchaseInvoices.ContainsKey(line.Invoice.Value)) {
-                            description += " — " + Manager.Globalization.Strings.Invoice + " #" + purchaseInvoices[line.Invoice.Value].Reference;
+                            description += " — " + ManagerServer.Globalization.Strings.Invoice + " #" + purchaseInvoices[line.Invoice.Value].Reference;
                         }
                     } else if (accounts.ContainsKey(line.Account.Value)) {
                         description = accounts[line.Account.Value];
@@ -415,7 +415,7 @@ namespace ManagerServer.Extensions {
                                 }
                             } else {
                                 if (line.Account == Manager.Model.ChartOfAccounts.BillableTimeInvoiced) {
-                                    text += " " + Manager.Globalization.Strings.Hours.ToLower();
+                                    text += " " + ManagerServer.Globalization.Strings.Hours.ToLower();
                                 }
                             }
                         }
@@ -470,11 +470,11 @@ namespace ManagerServer.Extensions {
                 }
             }
             if (!DeliveryNoteOrGoodsReceipt) {
-                var totalLabel = Manager.Globalization.Strings.Balance_due;
+                var totalLabel = ManagerServer.Globalization.Strings.Balance_due;
                 // The due-date wording is used only when a positive amount is still outstanding. A
                 // nullable comparison with a null AmountDue yields false.
                 if (DueDate.HasValue && AmountDue > 0) {
-                    totalLabel = string.Format(Manager.Globalization.Strings.Balance_due_on_XXX, DueDate.Value.ToLocalShortDisplayString());
+                    totalLabel = string.Format(ManagerServer.Globalization.Strings.Balance_due_on_XXX, DueDate.Value.ToLocalShortDisplayString());
                 }
                 var amountDue = amountExclusiveOfTax;
                 // With tax-inclusive amounts the line sums already contain the tax, so adding it
@@ -503,11 +503,11 @@ namespace ManagerServer.Extensions {
                     // amountExclusiveOfTax check then adds nothing, so Total never appears twice.
                     if (amountDue == amountExclusiveOfTax) {
                         total.emphasis = true;
-                        total.label = Manager.Globalization.Strings.Total;
+                        total.label = ManagerServer.Globalization.Strings.Total;
                         total.text = amountDue.ToCurrencyString(Currency, CurrencySymbol.Short);
                         total.number = amountDue;
                     } else {
-                        total.label = Manager.Globalization.Strings.Subtotal;
+                        total.label = ManagerServer.Globalization.Strings.Subtotal;
                         total.text = amountExclusiveOfTax.ToCurrencyString(Currency, CurrencySymbol.Short).Trim();
                         total.number = amountExclusiveOfTax;
                     }
@@ -523,7 +523,7 @@ namespace ManagerServer.Extensions {
                     if (x.Value.TaxAmount == 0) continue;
                     var total = new Total();
                     if (AmountsIncludeTax) {
-                        total.label = string.Format(Manager.Globalization.Strings.Includes_XXX, x.Key);
+                        total.label = string.Format(ManagerServer.Globalization.Strings.Includes_XXX, x.Key);
                         if (displayBreakdown) {
                             total.label += " over ";
                             total.label += x.Value.TaxExclusiveAmount.ToCurrencyString(Currency, CurrencySymbol.Short);
@@ -540,7 +540,7 @@ namespace ManagerServer.Extensions {
                 if (amountDue != amountExclusiveOfTax) {
                     if (roundingAdjustment != 0) {
                         var total = new Total();
-                        total.label = Manager.Globalization.Strings.Rounding;
+                        total.label = ManagerServer.Globalization.Strings.Rounding;
                         total.text = roundingAdjustment.ToCurrencyString(Currency, CurrencySymbol.Short);
                         total.number = roundingAdjustment;
                         table.totals.Add(total);
@@ -548,7 +548,7 @@ namespace ManagerServer.Extensions {
                     {
                         var total = new Total();
                         total.emphasis = true;
-                        total.label = Manager.Globalization.Strings.Total;
+                        total.label = ManagerServer.Globalization.Strings.Total;
                         total.text = amountDue.ToCurrencyString(Currency, CurrencySymbol.Short);
                         total.number = amountDue;
                         table.totals.Add(total);
@@ -565,7 +565,7 @@ namespace ManagerServer.Extensions {
                     taxAmountDeducted = Math.Round(taxAmountDeducted, decimalDigits, MidpointRounding.AwayFromZero);
                     if (taxAmountDeducted != 0) {
                         var total = new Total();
-                        total.label = Manager.Globalization.Strings.WithholdingTax + " " + TaxDeductionAtSource.Value.ToNumberString() + "%";
+                        total.label = ManagerServer.Globalization.Strings.WithholdingTax + " " + TaxDeductionAtSource.Value.ToNumberString() + "%";
                         total.text = taxAmountDeducted.ToCurrencyString(Currency, CurrencySymbol.Short);
                         total.number = taxAmountDeducted;
                         table.totals.Add(total);
@@ -575,7 +575,7 @@ namespace ManagerServer.Extensions {
                 // the percentage deduction which is hidden when it rounds to zero.
                 if (WithholdingTaxAmount.HasValue) {
                     var total = new Total();
-                    total.label = Manager.Globalization.Strings.WithholdingTax;
+                    total.label = ManagerServer.Globalization.Strings.WithholdingTax;
                     total.text = WithholdingTaxAmount.Value.ToCurrencyString(Currency, CurrencySymbol.Short);
                     total.number = WithholdingTaxAmount.Value;
                     table.totals.Add(total);
@@ -584,7 +584,7 @@ namespace ManagerServer.Extensions {
                 // They only enter the amount paid calculation.
                 if (LateFeeCharges != 0) {
                     var total = new Total();
-                    total.label = Manager.Globalization.Strings.LatePaymentFees;
+                    total.label = ManagerServer.Globalization.Strings.LatePaymentFees;
                     total.text = LateFeeCharges.ToCurrencyString(Currency, CurrencySymbol.Short);
                     total.number = LateFeeCharges;
                     table.totals.Add(total);
@@ -602,9 +602,9 @@ namespace ManagerServer.Extensions {
                     if (amountPaid != 0) {
                         var total = new Total();
                         if (PurchaseInvoice) {
-                            total.label = Manager.Globalization.Strings.Amount_paid;
+                            total.label = ManagerServer.Globalization.Strings.Amount_paid;
                         } else {
-                            total.label = Manager.Globalization.Strings.Amount_credited;
+                            total.label = ManagerServer.Globalization.Strings.Amount_credited;
                         }
                         total.text = amountPaid.ToCurrencyString(Currency, CurrencySymbol.Short);
                         total.number = amountPaid;

@@ -1,6 +1,6 @@
 using System;
 using Manager.Generate;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ManagerServer.Extensions;
 using Model = Manager.Model;
 

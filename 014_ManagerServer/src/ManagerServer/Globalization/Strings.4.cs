@@ -16,7 +16,7 @@ namespace ManagerServer.Globalization {
                 // an exact, case-sensitive comparison on the whole name. A name missing from this
                 // list, including a region-qualified form of a listed language, gets the English
                 // default.
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "إذا لم تتوفر الخدمات الإلكترونية لهذا الحساب البنكي، فهذا يعني يمكنك تسوية هذا الحساب عند استلام القوائم المالية من البنك فقط. قم بإدخال تاريخ إصدار قائمة البنك المالية لهذا الحساب البنكي أعلاه لغرض التسوية.";
 					case "da":
@@ -79,7 +79,7 @@ namespace ManagerServer.Globalization {
                 // This property covers a different set of languages than the previous one; for
                 // example, "hu", "pl" and "sr" are not listed. Each property keeps its own list,
                 // and adding a case to one does not affect another.
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "إذا كانت الحركات أعلاه المسجلة في برنامج Manager صحيحة، ومطابقة لقوائم البنك المالية تماماً، فهذا يعني أن الأرصدة الختامية التي قمت بإدخالها سابقاً خاطئة. قم بتصحيحها.";
 					case "da":
@@ -125,7 +125,7 @@ namespace ManagerServer.Globalization {
             get {
                 // No "ar" case exists for this label, so Arabic users see the English default even
                 // though the neighbouring bank reconciliation texts are translated for them.
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "Basisvaluta";
 					case "de":
@@ -177,7 +177,7 @@ namespace ManagerServer.Globalization {
             get {
                 // Each language needs its own case. A language translated under a different label
                 // is not inherited here and falls back to English.
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "Fakturabeløb";
 					case "de":
@@ -223,7 +223,7 @@ namespace ManagerServer.Globalization {
         internal static string BillableTime {
             // Same lookup pattern as the other properties: an exact name match, or English.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "Fakturerbar tid";
 					case "de":
@@ -272,7 +272,7 @@ namespace ManagerServer.Globalization {
             // Unlike the neighbouring time labels, there is no "fr" case here. French users get
             // the English text for this one label.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "Ændring af fakturerbar tid";
 					case "de":
@@ -319,7 +319,7 @@ namespace ManagerServer.Globalization {
         internal static string BillableTimeEntry {
             // The exact-match lookup applies here, with English returned for any name not listed.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "Indtastning af fakturerbar tid";
 					case "de":
@@ -367,7 +367,7 @@ namespace ManagerServer.Globalization {
                 // This label has the widest language list in the class. A language present here is
                 // not necessarily present in the others, so a page can mix translated and English
                 // text.
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "af":
 						return "Faktuur adres";
 					case "ar":
@@ -510,7 +510,7 @@ namespace ManagerServer.Globalization {
         internal static string BookValue {
             // An exact-match lookup with English fallback, as in the other properties.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "Indre værdi";
 					case "de":
@@ -558,7 +558,7 @@ namespace ManagerServer.Globalization {
         internal static string BulkUpdate {
             // A name matching none of the cases below receives the English "Bulk Update".
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "تحديث جماعي";
 					case "da":
@@ -613,7 +613,7 @@ namespace ManagerServer.Globalization {
             // The language list here is broad but differs from Billing_address: for example, there
             // is no "af" or "ja". Such users see this label in English.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "إسم النشاط";
 					case "az":
@@ -716,7 +716,7 @@ namespace ManagerServer.Globalization {
         internal static string BusinessDetails {
             // An exact name match is used, and English is the fallback.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "بيانات النشاط";
 					case "bg":
@@ -781,7 +781,7 @@ namespace ManagerServer.Globalization {
             // The lookup follows the same pattern; any name without a case returns the English
             // plural.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "نشاط العمل";
 					case "az":
@@ -877,7 +877,7 @@ namespace ManagerServer.Globalization {
         internal static string BusinessIdentifier {
             // An exact name match is used, with English as the fallback for unlisted names.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "ar":
 						return "معرّف النشاط";
 					case "bg":
@@ -938,7 +938,7 @@ namespace ManagerServer.Globalization {
             // These are sample formats shown as placeholder text. The X runs and example digits
             // are literal characters, not patterns that any validation uses.
             get {
-                switch (global::Globalization.LanguageInfo.Current.Name) {
+                switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
 					case "da":
 						return "CVR nummer";
 					case "de":

@@ -1,5 +1,4 @@
 using ManagerServer;
-using HttpMvc;
 
 namespace ManagerServer.Globalization
 {

@@ -5,7 +5,7 @@ namespace ManagerServer.Globalization {
 	/// Per-language counts, one entry for each language code. The order of entries is alphabetical
 	/// by code.
 	/// </summary>
-	static class Translations {
+	static class TranslationProgress {
 		/// <summary>
 		/// Every row holds five numbers. The first is 542 in every row and the second is 0. The
 		/// last three always add up to the first: for "ar", 434 + 107 + 1 = 542, and for "de", 542

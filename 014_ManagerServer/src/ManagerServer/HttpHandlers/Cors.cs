@@ -7,7 +7,7 @@ namespace ManagerServer.HttpHandlers
 {
     class Cors : HttpHandler
     {
-        public async override Task Get()
+        public async override Task GetAsync()
         {
             if (Request.Path.ToString().Length < 6)
                 return;
@@ -28,7 +28,7 @@ namespace ManagerServer.HttpHandlers
                 }
             }
         }
-        public async override Task Post()
+        public async override Task PostAsync()
         {
             if (Request.Path.ToString().Length < 6)
                 return;

@@ -9,7 +9,7 @@ using HttpFramework;
 using HttpFramework.Html;
 using ManagerServer.Extensions;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -114,7 +114,7 @@ namespace ManagerServer.HttpHandlers
 					Write("$.fn.datepicker.dates['en'].daysMin = [" + string.Join (",", ci.DateTimeFormat.ShortestDayNames.Take(7).Select (x => StringExtensions.EncodeJsString(x)).ToArray()) + "];");
 					Write("$.fn.datepicker.dates['en'].months = [" + string.Join (",", ci.DateTimeFormat.MonthNames.Take(12).Select (x => StringExtensions.EncodeJsString(x)).ToArray()) + "];");
 					Write("$.fn.datepicker.dates['en'].monthsShort = [" + string.Join (",", ci.DateTimeFormat.AbbreviatedMonthNames.Take(12).Select (x => StringExtensions.EncodeJsString(x)).ToArray()) + "];");
-					Write("$.fn.datepicker.dates['en'].today = " + Manager.Globalization.Strings.Today.EncodeJsString() + ";");
+					Write("$.fn.datepicker.dates['en'].today = " + ManagerServer.Globalization.Strings.Today.EncodeJsString() + ";");
 				}
 				
 				using (var TAG1 = this.Script())
@@ -175,7 +175,7 @@ namespace ManagerServer.HttpHandlers
 											using (this.Label ()) {
 												Write (customField.Name);
 												using (this.Span (style: "color: #999; font-weight: normal")) {
-													Write (" ("+Manager.Globalization.Strings.CustomField+")");
+													Write (" ("+ManagerServer.Globalization.Strings.CustomField+")");
 												}
 											}
 											var dataBind = "CustomFields.get('" + (customField.Key.ToString ("N")) + "')";
@@ -203,7 +203,7 @@ namespace ManagerServer.HttpHandlers
 												using (this.Div ()) {
 													var values = (customField.DropdownValues ?? string.Empty).Split (new [] { '\n' }).Where (x => !string.IsNullOrWhiteSpace (x)).ToArray ();
 													using (this.Select (style: "min-width: 150px", databind: "select2, value: " + dataBind, attributes:
-                                                        new Tuple<string, string>("placeholder", Manager.Globalization.Strings.Empty))) {
+                                                        new Tuple<string, string>("placeholder", ManagerServer.Globalization.Strings.Empty))) {
 														this.Option();
 														var selected = false;
 														foreach (var item in values) {
@@ -264,7 +264,7 @@ namespace ManagerServer.HttpHandlers
 								if (this.Key == null) {
 									if (displayCreateButton) {
 										using (this.Div (cssClass: "btn-group")) {
-											this.InputButton ("btnCreate", displayValue: Manager.Globalization.Strings.Create, cssClass: "btn btn-primary", style: "font-weight: bold");
+											this.InputButton ("btnCreate", displayValue: ManagerServer.Globalization.Strings.Create, cssClass: "btn btn-primary", style: "font-weight: bold");
 											using (var div = this.Button (cssClass: "btn btn-primary dropdown-toggle", toggle: "dropdown")) {
 												using (this.Span (cssClass: "caret")) {
 													// Empty
@@ -272,19 +272,19 @@ namespace ManagerServer.HttpHandlers
 											}
 											using (this.Ul (cssClass: "dropdown-menu")) {
 												using (this.Li ()) {
-													this.InputButton ("btnCreateAndAddAnother", displayValue: Manager.Globalization.Strings.CreateAndAddAnother, cssClass: "btn btn-link");
+													this.InputButton ("btnCreateAndAddAnother", displayValue: ManagerServer.Globalization.Strings.CreateAndAddAnother, cssClass: "btn btn-link");
 												}
 											}
 										}
 									} else {
-										this.InputButton (displayValue: Manager.Globalization.Strings.Create, cssClass: "btn btn-primary disabled", style: "font-weight: bold");
+										this.InputButton (displayValue: ManagerServer.Globalization.Strings.Create, cssClass: "btn btn-primary disabled", style: "font-weight: bold");
 										using (this.Span (style: "margin-left: 20px; font-weight: bold; text-shadow: 1px 1px 0px #fff; color: #999; font-size: 12px")) {
 											Write ("Administrator has disabled \"Create\" button");
 										}
 									}
 								} else {
 									var childObjects = this.Objects.Get(this.FileID ?? Guid.Empty).Any(x => x.Contains(this.Key.Value));
-									this.InputButton (id: "btnUpdate", displayValue: Manager.Globalization.Strings.Update, cssClass: "btn btn-success" + (displayUpdateButton ? string.Empty : " disabled"), style: "font-weight: bold");
+									this.InputButton (id: "btnUpdate", displayValue: ManagerServer.Globalization.Strings.Update, cssClass: "btn btn-success" + (displayUpdateButton ? string.Empty : " disabled"), style: "font-weight: bold");
 									this.Write("&nbsp;&nbsp;");
 									if (displayDeleteButton && childObjects) {
 										var cancelDelete2 = new ManagerServer.HttpHandlers.Businesses.Business.LinkedObjects
@@ -293,10 +293,10 @@ namespace ManagerServer.HttpHandlers
 											Key = this.Key.Value
 										}.ToUrl();
 										using (this.A (cancelDelete2, cssClass: "btn btn-danger", style: "font-weight: bold")) {
-											this.Write (Manager.Globalization.Strings.Delete);
+											this.Write (ManagerServer.Globalization.Strings.Delete);
 										}
 									} else {
-										this.InputButton (id: "btnDelete", displayValue: Manager.Globalization.Strings.Delete, cssClass: "btn btn-danger" + (displayDeleteButton ? string.Empty : " disabled"), style: "font-weight: bold");
+										this.InputButton (id: "btnDelete", displayValue: ManagerServer.Globalization.Strings.Delete, cssClass: "btn btn-danger" + (displayDeleteButton ? string.Empty : " disabled"), style: "font-weight: bold");
 									}
 									if (! displayUpdateButton && ! displayDeleteButton) {
 										using (this.Span (style: "margin-left: 20px; font-weight: bold; text-shadow: 1px 1px 0px #fff; color: #999; font-size: 12px")) {
@@ -310,7 +310,7 @@ namespace ManagerServer.HttpHandlers
 
 								}
 							} else {
-								this.InputButton (id: "btnUpdate", displayValue: Manager.Globalization.Strings.Update, cssClass: "btn btn-primary" + (displayUpdateButton ? string.Empty : " disabled"), style: "font-weight: bold");
+								this.InputButton (id: "btnUpdate", displayValue: ManagerServer.Globalization.Strings.Update, cssClass: "btn btn-primary" + (displayUpdateButton ? string.Empty : " disabled"), style: "font-weight: bold");
 								if (!displayUpdateButton) {
 									using (this.Span (style: "margin-left: 20px; font-weight: bold; text-shadow: 1px 1px 0px #fff; color: #999; font-size: 12px")) {
 										Write ("Administrator has disabled \"Update\" button");
@@ -337,7 +337,7 @@ ko.bindingHandlers.select2data = {
         {
             select2options.width = $(element).attr('data-width');
             select2options.allowClear = ($(element).attr('data-placeholder'));
-            select2options.formatNoMatches = function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.NoMatchesFound) + @"; };
+            select2options.formatNoMatches = function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.NoMatchesFound) + @"; };
             if (select2options.allowClear) select2options.placeholder = $(element).attr('data-placeholder');
         }
 
@@ -346,8 +346,8 @@ ko.bindingHandlers.select2data = {
             var select2options = {
                 allowClear: true,
                 placeholder: ' ',
-                formatNoMatches: function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.NoMatchesFound) + @"; },
-                formatSearching: function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.Searching) + @"; },
+                formatNoMatches: function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.NoMatchesFound) + @"; },
+                formatSearching: function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.Searching) + @"; },
                 ajax:
                 {
                     url: $(element).attr('data-autocomplete'),
@@ -412,7 +412,7 @@ ko.bindingHandlers.select2text = {
         var select2options = {};
         select2options.width = $(element).attr('data-width');
         select2options.allowClear = ($(element).attr('data-placeholder'));
-        select2options.formatNoMatches = function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.NoMatchesFound) + @"; };
+        select2options.formatNoMatches = function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.NoMatchesFound) + @"; };
         if (select2options.allowClear) select2options.placeholder = $(element).attr('data-placeholder');
 
         if ($(element).attr('data-autocomplete'))
@@ -420,8 +420,8 @@ ko.bindingHandlers.select2text = {
             var select2options = {
                 allowClear: true,
                 placeholder: ' ',
-                formatNoMatches: function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.NoMatchesFound) + @"; },
-                formatSearching: function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.Searching) + @"; },
+                formatNoMatches: function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.NoMatchesFound) + @"; },
+                formatSearching: function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.Searching) + @"; },
                 ajax:
                 {
                     url: $(element).attr('data-autocomplete'),
@@ -474,7 +474,7 @@ ko.bindingHandlers.select2 = {
         {
             select2options.width = $(element).attr('data-width');
             select2options.allowClear = ($(element).attr('data-placeholder'));
-            select2options.formatNoMatches = function() { return " + StringExtensions.EncodeJsString(Manager.Globalization.Strings.NoMatchesFound) + @"; };
+            select2options.formatNoMatches = function() { return " + StringExtensions.EncodeJsString(ManagerServer.Globalization.Strings.NoMatchesFound) + @"; };
             if (select2options.allowClear) select2options.placeholder = $(element).attr('data-placeholder');
         }
 
@@ -688,7 +688,7 @@ ko.bindingHandlers.datePicker = {
 					if (this.Key != null) {
 						Write ("\n" +
 							"$('#btnDelete').click(function() {\n" +
-							"    if (!confirm(" + Manager.Globalization.Strings.Are_you_sure.EncodeJsString () + ")) return;\n" +
+							"    if (!confirm(" + ManagerServer.Globalization.Strings.Are_you_sure.EncodeJsString () + ")) return;\n" +
 							"\n" +
 							"    $('#ajaxIndicator').show();\n" +
 							"\t$('#btnDelete').attr('disabled', 'disabled');\n" +

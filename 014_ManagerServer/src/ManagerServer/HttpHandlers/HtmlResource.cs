@@ -97,10 +97,10 @@ namespace ManagerServer.HttpHandlers
                 return;
             }
             using (Div(style: "background-color: #ffffee; padding: 5px 10px; font-size: 11px; border-bottom: 1px solid #ddd")) {
-                Write(string.Format(Manager.Globalization.Strings.HiddenRowsCount, $"<b>{hidden}</b>", $"<b>{term}</b>"));
+                Write(string.Format(ManagerServer.Globalization.Strings.HiddenRowsCount, $"<b>{hidden}</b>", $"<b>{term}</b>"));
                 Write(".&nbsp;");
                 using (var a = A(undoUrl, style: "font-weight: bold")) {
-                    Write(Manager.Globalization.Strings.Undo);
+                    Write(ManagerServer.Globalization.Strings.Undo);
                 }
             }
         }
@@ -136,7 +136,7 @@ namespace ManagerServer.HttpHandlers
                         }
                     }
                     using (Span(style: "font-size: 12px; color: #ccc; font-weight: bold; text-shadow: 1px 1px 0 #FFFFFF; margin-left: 10px; margin-right: 10px")) {
-                        Write(string.Format(Manager.Globalization.Strings.Page_XXX_of_XXX, currentPage.ToString(), numberOfPages.ToString()));
+                        Write(string.Format(ManagerServer.Globalization.Strings.Page_XXX_of_XXX, currentPage.ToString(), numberOfPages.ToString()));
                     }
                     using (var div = Div(@class: "btn-group")) {
                         using (var a = A(url + "Skip=" + ((currentPage) * take).ToString() + "&Take=" + take.ToString(), @class: "btn btn-default btn-sm" + ((currentPage >= numberOfPages) ? " disabled" : ""), style: "font-weight: bold; min-width: 60px")) {

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using HttpFramework;
 
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 using ManagerServer.HttpHandlers.Businesses.Business;
@@ -16,7 +16,7 @@ namespace ManagerServer.HttpHandlers
 {
     sealed class Meta : HttpHandler
     {
-        public override Task Get()
+        public override Task GetAsync()
         {
             using (Html())
             {
@@ -36,7 +36,7 @@ namespace ManagerServer.HttpHandlers
                     {
                         foreach (var x in typeof(Meta).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(HttpHandler))).GroupBy(x => x.Namespace).OrderBy(x => x.Key))
                         {
-                            var hasStrings = typeof(Manager.Globalization.Strings).GetProperty(x.Key.Split('.').Last()) != null;
+                            var hasStrings = typeof(ManagerServer.Globalization.Strings).GetProperty(x.Key.Split('.').Last()) != null;
 
                             using (Li())
                             {

@@ -8,7 +8,7 @@ namespace ManagerServer.HttpHandlers
 {
     sealed class Reset : HttpHandler
     {
-        public override Task Get()
+        public override Task GetAsync()
         { 
             ApplicationData.Reset();
 

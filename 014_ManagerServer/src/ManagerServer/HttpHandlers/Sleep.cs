@@ -6,7 +6,7 @@ namespace ManagerServer.HttpHandlers
 {
     sealed class Sleep : HttpHandler
     {
-        public override Task Get()
+        public override Task GetAsync()
         {
             using (Form())
             {
@@ -18,7 +18,7 @@ namespace ManagerServer.HttpHandlers
             return Task.CompletedTask;
         }
 
-        public async override Task Post()
+        public async override Task PostAsync()
         {
             var form = await Request.ReadFormAsync();
 

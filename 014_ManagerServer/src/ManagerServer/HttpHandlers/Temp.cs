@@ -9,7 +9,7 @@ namespace ManagerServer.HttpHandlers
 {
     sealed class Temp : HttpHandler
     {
-        public override Task Get()
+        public override Task GetAsync()
         {
             Response.ContentType = "text/plain";
 

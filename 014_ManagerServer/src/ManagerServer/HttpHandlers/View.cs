@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ProtoBuf;
 
 namespace ManagerServer.HttpHandlers;
@@ -24,7 +24,7 @@ internal sealed class View : HttpHandler
 	[ProtoMember(3)]
 	public String Language;
 
-	public override Task Get()
+	public override Task GetAsync()
 	{
 		var query = this.Request.QueryString.ToString();
 		if (string.IsNullOrWhiteSpace(query))

@@ -1,4 +1,4 @@
-using Manager.Globalization;
+using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses;
 

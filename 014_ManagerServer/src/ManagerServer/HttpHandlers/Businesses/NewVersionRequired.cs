@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using HttpFramework;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ProtoBuf;
 
 namespace ManagerServer.HttpHandlers.Businesses
@@ -15,7 +15,7 @@ namespace ManagerServer.HttpHandlers.Businesses
 		[ProtoMember(1)]
 		public string FileID;
 		
-		protected override Task InnerGet()
+		protected override void InnerGet()
 		{
 			using (Div(null, null, null, null, null, null, "bg-white border border-neutral-300 shadow p-16 mx-auto max-w-prose"))
 			using (Div(null, null, null, null, null, null, "flex flex-col space-y-8"))
@@ -27,8 +27,6 @@ namespace ManagerServer.HttpHandlers.Businesses
 				using (Div())
 				using (DefaultLink(new Businesses().ToUrl())) Write(Strings.Back);
 			}
-
-			return Task.CompletedTask;
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Linq;
 using HttpFramework;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ManagerServer.Extensions;
 using Query = Manager.Query;
 

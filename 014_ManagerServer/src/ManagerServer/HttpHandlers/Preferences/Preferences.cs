@@ -2,7 +2,7 @@ using System;
 using HttpFramework;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.Extensions;
 using Query = Manager.Query;

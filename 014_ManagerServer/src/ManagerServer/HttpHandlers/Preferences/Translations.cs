@@ -3,7 +3,7 @@ using System.Linq;
 using HttpFramework;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Query = Manager.Query;
 
 namespace ManagerServer.HttpHandlers.Preferences {

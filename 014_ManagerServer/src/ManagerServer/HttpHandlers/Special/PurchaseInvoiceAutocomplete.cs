@@ -31,7 +31,7 @@ namespace ManagerServer.HttpHandlers.Special
             {
                 key = x.Key,
                 customer = x.From.Value,
-                text = Manager.Globalization.Strings.Invoice + " #" + x.Reference
+                text = ManagerServer.Globalization.Strings.Invoice + " #" + x.Reference
 
             }).OrderBy(x => x.text).ToArray();
 

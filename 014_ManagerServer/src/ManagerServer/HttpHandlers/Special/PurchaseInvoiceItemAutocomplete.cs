@@ -35,7 +35,7 @@ namespace ManagerServer.HttpHandlers.Special
                 // The inventory freight-in entry is added only when at least one active inventory
                 // item exists; purchases can still use a non-inventory freight-in item.
                 if (items.Any(x => x is InventoryItem))
-                    items.Add(new InventoryItem() { Key = InBuiltInventoryItems.FreightIn, Name = Manager.Globalization.Strings.FreightIn }); // We can still have a freight in even if have no inv items, since can use non inv freight in items
+                    items.Add(new InventoryItem() { Key = InBuiltInventoryItems.FreightIn, Name = ManagerServer.Globalization.Strings.FreightIn }); // We can still have a freight in even if have no inv items, since can use non inv freight in items
             }
 
             // Searching runs on ToString, the same text sent to the client, so what the user sees
@@ -104,7 +104,7 @@ namespace ManagerServer.HttpHandlers.Special
                 if (accounts.ContainsKey(account))
                     return accounts[account];
                 else
-                    return Manager.Globalization.Strings.Suspense;
+                    return ManagerServer.Globalization.Strings.Suspense;
             }
             if (o is NonInventoryItem)
             {
@@ -114,7 +114,7 @@ namespace ManagerServer.HttpHandlers.Special
                 if (accounts.ContainsKey(account))
                     return accounts[account];
                 else
-                    return Manager.Globalization.Strings.Suspense;
+                    return ManagerServer.Globalization.Strings.Suspense;
             }
             throw new Exception();
         }

@@ -3,7 +3,7 @@ namespace ManagerServer.HttpHandlers.Special
 	using System;
 	using System.Linq;
 	using Manager;
-	using Manager.Globalization;
+	using ManagerServer.Globalization;
 	using Manager.Model;
 
 	/// <summary>

@@ -26,7 +26,7 @@ namespace ManagerServer.HttpHandlers.Special
             {
                 key = x.Key,
                 customer = x.To.Value,
-                text = Manager.Globalization.Strings.Invoice + " #" + x.Reference
+                text = ManagerServer.Globalization.Strings.Invoice + " #" + x.Reference
                 
             }).OrderBy(x => x.text).AsEnumerable();
 

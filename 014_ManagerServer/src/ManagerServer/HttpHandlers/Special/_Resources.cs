@@ -5,7 +5,7 @@ namespace ManagerServer.HttpHandlers.Special
 	using System.Linq;
 
 	using Manager;
-	using Manager.Globalization;
+	using ManagerServer.Globalization;
 	using Manager.Model;
 	using Manager.Model.Master;
 	using ManagerServer.Extensions;
@@ -188,7 +188,7 @@ namespace ManagerServer.HttpHandlers.Special
 	using System.Linq;
 
 	using Manager;
-	using Manager.Globalization;
+	using ManagerServer.Globalization;
 	using Manager.Model;
 	using Manager.Model.Master;
 

@@ -1,7 +1,7 @@
 using HttpFramework;
 using HttpFramework.Extensions;
 using HttpFramework.Html;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.Extensions;
 using System;

@@ -1,4 +1,4 @@
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ManagerServer;
 using System;
 using Manager.Model;

@@ -5,9 +5,9 @@ using Manager.Model;
 using ManagerServer.Extensions;
 using System;
 using System.Linq;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Query;
-using _ = Manager.Globalization.Strings;
+using _ = ManagerServer.Globalization.Strings;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {

@@ -2,7 +2,7 @@ using HttpFramework;
 using HttpFramework.Html;
 using ManagerServer.Extensions;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using System.Linq;
 using HttpFramework.Html;
 using Manager.Model;
 using HttpFramework;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager;
 using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules;

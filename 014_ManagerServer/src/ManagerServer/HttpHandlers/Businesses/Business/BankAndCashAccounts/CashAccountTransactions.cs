@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.HttpHandlers.Businesses.Business.Payments;
 using ManagerServer.HttpHandlers.Businesses.Business.Receipts;

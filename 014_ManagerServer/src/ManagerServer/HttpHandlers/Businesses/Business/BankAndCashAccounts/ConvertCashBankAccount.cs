@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using HttpFramework;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query;
 

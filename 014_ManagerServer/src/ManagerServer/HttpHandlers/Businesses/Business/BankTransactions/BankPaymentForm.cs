@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using HttpFramework;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Menus;
 using Manager.Model;
 using Manager.Model.Enums;

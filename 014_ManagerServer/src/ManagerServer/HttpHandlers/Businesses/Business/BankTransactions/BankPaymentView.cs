@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Manager;
 using Manager.Enumerations;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Menus;
 using Manager.Model;
 using Manager.Model.Enums;

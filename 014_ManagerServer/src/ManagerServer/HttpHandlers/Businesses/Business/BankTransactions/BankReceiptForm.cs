@@ -22,7 +22,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                 public Guid? Source;
                 protected override string Text
                 {
-                        get { return Manager.Globalization.Strings.Receipt; }
+                        get { return ManagerServer.Globalization.Strings.Receipt; }
                 }
                 protected override DateTime? GetTransactionDate(Manager.Model.BankReceipt o) => o.Date;
                 /// <summary>
@@ -133,7 +133,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                                 using (Div(classes: "form-group"))
                                                 {
                                                         using (Label())
-                                                                Write(Manager.Globalization.Strings.Date);
+                                                                Write(ManagerServer.Globalization.Strings.Date);
                                                         using (Div(classes: "controls"))
                                                         {
                                                                 InputDate("Date");
@@ -146,7 +146,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                                 using (Div(classes: "form-group"))
                                                 {
                                                         using (Label())
-                                                                Write(Manager.Globalization.Strings.Reference);
+                                                                Write(ManagerServer.Globalization.Strings.Reference);
                                                         using (Div(classes: "input-group"))
                                                         {
                                                                 using (Span(classes: "input-group-addon"))
@@ -167,12 +167,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                                 using (Div(classes: "form-group"))
                                                 {
                                                         using (Label())
-                                                                Write(Manager.Globalization.Strings.BankAccount);
+                                                                Write(ManagerServer.Globalization.Strings.BankAccount);
                                                         using (Div(classes: "controls"))
                                                                 Select2WithAutocomplete("BankAccount",
                                                                         styles: "width: 300px",
                                                                         url: new BankAccountAutocomplete() { FileID = FileID }.ToUrl(),
-                                                                        placeholder: Manager.Globalization.Strings.Suspense);
+                                                                        placeholder: ManagerServer.Globalization.Strings.Suspense);
                                                 }
                                         }
 
@@ -181,7 +181,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                                 using (Div(classes: "form-group"))
                                                 {
                                                         using (Label())
-                                                                Write(Manager.Globalization.Strings.Status);
+                                                                Write(ManagerServer.Globalization.Strings.Status);
                                                         using (Div(classes: "controls"))
                                                         {
                                                                 // Option values are the enum names, so they must
@@ -190,8 +190,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                                                 // same name.
                                                                 using (Select(data_bind: "value: BankClearStatus, select2"))
                                                                 {
-                                                                        Option(value: Manager.Model.Enums.BankClearStatus.Cleared.ToString(), text: Manager.Globalization.Strings.Cleared);
-                                                                        Option(value: Manager.Model.Enums.BankClearStatus.Pending.ToString(), text: Manager.Globalization.Strings.Pending);
+                                                                        Option(value: Manager.Model.Enums.BankClearStatus.Cleared.ToString(), text: ManagerServer.Globalization.Strings.Cleared);
+                                                                        Option(value: Manager.Model.Enums.BankClearStatus.Pending.ToString(), text: ManagerServer.Globalization.Strings.Pending);
                                                                 }
                                                         }
                                                 }
@@ -207,7 +207,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                                         using (Label())
                                                                 Write("&nbsp;");
                                                         using (Div(classes: "controls"))
-                                                                InputDate("BankClearDate", Manager.Globalization.Strings.Date);
+                                                                InputDate("BankClearDate", ManagerServer.Globalization.Strings.Date);
                                                 }
                                         }
                                 }
@@ -216,7 +216,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                         using (Div(classes: "form-group"))
                         {
                                 using (Label())
-                                        Write(Manager.Globalization.Strings.Payer);
+                                        Write(ManagerServer.Globalization.Strings.Payer);
                                 using (Div(classes: "controls"))
                                 {
                                         InputStringAutocomplete("Payer", styles: "width: 300px",
@@ -227,7 +227,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                         using (Div(classes: "form-group"))
                         {
                                 using (Label())
-                                        Write(Manager.Globalization.Strings.Description);
+                                        Write(ManagerServer.Globalization.Strings.Description);
                                 InputText(classes: "form-control input-sm", styles: "width: 500px", data_bind: "textInput: Description");
                         }
 
@@ -243,13 +243,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                 using (Div(classes: "form-group"))
                                 {
                                         using (Label())
-                                                Write(Manager.Globalization.Strings.Location);
+                                                Write(ManagerServer.Globalization.Strings.Location);
                                         using (Div(classes: "controls"))
                                         {
                                                 Select2WithAutocomplete("InventoryLocation",
                                                         styles: "width: 300px",
                                                         url: new Settings.InventoryLocations.InventoryLocationAutocomplete() { FileID = FileID }.ToUrl(),
-                                                        placeholder: Manager.Globalization.Strings.UnspecifiedLocation);
+                                                        placeholder: ManagerServer.Globalization.Strings.UnspecifiedLocation);
                                         }
                                 }
                         }
@@ -258,7 +258,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                         using (Div(classes: "form-group"))
                         {
                                 using (Label())
-                                        Write(Manager.Globalization.Strings.Notes);
+                                        Write(ManagerServer.Globalization.Strings.Notes);
                                 Textarea(classes: "form-control input-sm", styles: "width: 400px; height: 100px", data_bind: "value: Notes");
                         }
                 }

@@ -16,7 +16,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
         {
                 protected override string Header
                 {
-                        get { return Manager.Globalization.Strings.Receipt; }
+                        get { return ManagerServer.Globalization.Strings.Receipt; }
                 }
 
                 protected override Form GetEditHandler()
@@ -55,18 +55,18 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                                         currency = bankAccount.Currency ?? currency;
                         }
 
-                        o.title = Manager.Globalization.Strings.Receipt;
+                        o.title = ManagerServer.Globalization.Strings.Receipt;
                         o.reference = receipt.Reference;
                         o.description = receipt.Description;
                         o.recipient.name = receipt.Payer;
-                        o.fields.Add(new ViewData.Field() { label = Manager.Globalization.Strings.Date, text = receipt.Date.ToLocalShortDisplayString() });
+                        o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.Date, text = receipt.Date.ToLocalShortDisplayString() });
                         // The reference is already set on the view data, so it is added as a field
                         // only when it has visible text.
                         if (!String.IsNullOrWhiteSpace(receipt.Reference))
                         {
                                 o.fields.Add(new ViewData.Field()
                                 {
-                                        label = Manager.Globalization.Strings.Reference,
+                                        label = ManagerServer.Globalization.Strings.Reference,
                                         text = receipt.Reference
                                 });
                         }
@@ -92,7 +92,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                         if (!String.IsNullOrWhiteSpace(receipt.Notes))
                                 o.custom_fields.Add(new ViewData.CustomField()
                                 {
-                                        label = Manager.Globalization.Strings.Notes,
+                                        label = ManagerServer.Globalization.Strings.Notes,
                                         text = receipt.Notes
                                 });
 

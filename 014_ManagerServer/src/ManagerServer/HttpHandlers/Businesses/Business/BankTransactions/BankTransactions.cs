@@ -10,19 +10,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
     /// </summary>
     internal sealed class BankTransactions : Table
     {
-        protected override string GetTitle() => Manager.Globalization.Strings.BankTransactions;
+        protected override string GetTitle() => ManagerServer.Globalization.Strings.BankTransactions;
 
         protected override TitleButton[] GetPrimaryButtons() => new[]
         {
             new TitleButton
             {
-                Name = Manager.Globalization.Strings.ImportBankStatement,
+                Name = ManagerServer.Globalization.Strings.ImportBankStatement,
                 HttpHandler = new ImportBankStatementForm { FileID = FileID },
             },
             new TitleButton(),
             new TitleButton
             {
-                Name = Manager.Globalization.Strings.ReceiveMoney,
+                Name = ManagerServer.Globalization.Strings.ReceiveMoney,
                 HttpHandler = new BankReceiptForm
                 {
                     FileID = FileID,
@@ -32,7 +32,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             },
             new TitleButton
             {
-                Name = Manager.Globalization.Strings.SpendMoney,
+                Name = ManagerServer.Globalization.Strings.SpendMoney,
                 HttpHandler = new BankPaymentForm
                 {
                     FileID = FileID,
@@ -42,15 +42,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             },
         };
 
-        protected override string GetGroupButtonText() => Manager.Globalization.Strings.NewBankTransaction;
+        protected override string GetGroupButtonText() => ManagerServer.Globalization.Strings.NewBankTransaction;
 
         protected override Column[] GetColumns()
         {
             var columns = new List<Column>();
-            columns.Add(new Column { Name = Manager.Globalization.Strings.Date, Type = typeof(DateTime) });
+            columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Date, Type = typeof(DateTime) });
             columns.Add(new Column { Name = "#", Type = typeof(int), IsOptional = true });
-            columns.Add(new Column { Name = Manager.Globalization.Strings.Description, IsOptional = true });
-            columns.Add(new Column { Name = Manager.Globalization.Strings.Contact, IsOptional = true });
+            columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Description, IsOptional = true });
+            columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Contact, IsOptional = true });
 
             // Custom field columns sit between Contact and Bank Account, ordered by position and
             // then name, and GetRows builds its cells in the same order.
@@ -63,9 +63,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                 columns.Add(new Column { Name = customField.Name });
             }
 
-            columns.Add(new Column { Name = Manager.Globalization.Strings.BankAccount });
-            columns.Add(new Column { Name = Manager.Globalization.Strings.Amount, Type = typeof(decimal), IsBold = true });
-            columns.Add(new Column { Name = Manager.Globalization.Strings.Status, Type = typeof(bool) });
+            columns.Add(new Column { Name = ManagerServer.Globalization.Strings.BankAccount });
+            columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Amount, Type = typeof(decimal), IsBold = true });
+            columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Status, Type = typeof(bool) });
             return columns.ToArray();
         }
 
@@ -73,7 +73,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
         {
             new TitleButton
             {
-                Name = Manager.Globalization.Strings.FindAndRecode,
+                Name = ManagerServer.Globalization.Strings.FindAndRecode,
                 HttpHandler = new FindAndRecodeBankTransactions { FileID = FileID },
             },
         }.ToArray();
@@ -184,7 +184,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                 cells.Add(new Cell
                 {
                     Value = transaction.Account.HasValue ?
-                    transaction.AccountName : Manager.Globalization.Strings.Suspense,
+                    transaction.AccountName : ManagerServer.Globalization.Strings.Suspense,
                     IsFlagged = !transaction.Account.HasValue,
                 });
 
@@ -197,11 +197,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                 {
                     Value = transaction.Status != Manager.Model.Enums.BankClearStatus.Cleared ? new SpanLabel
                     {
-                        Text = Manager.Globalization.Strings.Pending,
+                        Text = ManagerServer.Globalization.Strings.Pending,
                         Style = SpanLabelStyle.Warning,
                     } : new SpanLabel
                     {
-                        Text = Manager.Globalization.Strings.Cleared,
+                        Text = ManagerServer.Globalization.Strings.Cleared,
                         Style = SpanLabelStyle.Success,
                     },
                 });

@@ -16,7 +16,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BillableExpenses
             Response.ContentType = "text/json";
             var results = new List<Tuple<Guid, string>>();
             results.AddRange(Objects.Get(FileID.Value).OfType<SalesInvoice>().Select(x => new Tuple<Guid, string>(
-                x.Key, Manager.Globalization.Strings.Invoice + " #" + x.Reference)));
+                x.Key, ManagerServer.Globalization.Strings.Invoice + " #" + x.Reference)));
             if (!string.IsNullOrWhiteSpace(Term))
             {
                 results = results.Where(x => x.Item2.Search(Term)).ToList();

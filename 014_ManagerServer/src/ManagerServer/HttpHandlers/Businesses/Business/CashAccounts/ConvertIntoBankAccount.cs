@@ -9,7 +9,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
     using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts;
     using ManagerServer.HttpHandlers.Businesses.Business.CashTransactions;
     using Manager;
-    using Manager.Globalization;
+    using ManagerServer.Globalization;
     using Manager.Model;
     using Manager.Model.Enums;
 

@@ -26,7 +26,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 		public decimal Amount;
 		public string Payee;
 
-		protected override string Text { get { return Manager.Globalization.Strings.Payment; } }
+		protected override string Text { get { return ManagerServer.Globalization.Strings.Payment; } }
 
 		protected override DateTime? GetTransactionDate(CashPayment o)
 		{
@@ -92,7 +92,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 					using (Div(class_: "form-group"))
 					{
 						using (Label())
-							Write(Manager.Globalization.Strings.Date);
+							Write(ManagerServer.Globalization.Strings.Date);
 						using (Div(class_: "controls"))
 							InputDate("Date");
 					}
@@ -100,12 +100,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 					using (Div(class_: "form-group"))
 					{
 						using (Label())
-							Write(Manager.Globalization.Strings.Reference);
+							Write(ManagerServer.Globalization.Strings.Reference);
 						using (Div(class_: "input-group"))
 						{
 							using (Span(class_: "input-group-addon"))
 								Write("#");
-							InputText(class_: "form-control input-sm", style: "width: 80px; text-align: center", placeholder: Manager.Globalization.Strings.Automatic, bindTo: "value: Reference");
+							InputText(class_: "form-control input-sm", style: "width: 80px; text-align: center", placeholder: ManagerServer.Globalization.Strings.Automatic, bindTo: "value: Reference");
 						}
 					}
 				}
@@ -113,21 +113,21 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 			using (Div(class_: "form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.CashAccount);
+					Write(ManagerServer.Globalization.Strings.CashAccount);
 				using (Div(class_: "controls"))
-					Select2WithAutocomplete("CashAccount", null, "width: 300px", new CashAccountAutocomplete { FileID = FileID }.ToUrl(), Manager.Globalization.Strings.Suspense);
+					Select2WithAutocomplete("CashAccount", null, "width: 300px", new CashAccountAutocomplete { FileID = FileID }.ToUrl(), ManagerServer.Globalization.Strings.Suspense);
 			}
 			using (Div(class_: "form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.Payee);
+					Write(ManagerServer.Globalization.Strings.Payee);
 				using (Div(class_: "controls"))
 					InputStringAutocomplete("Payee", null, "width: 300px", null, new ContactAutocomplete { FileID = FileID }.ToUrl());
 			}
 			using (Div(class_: "form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.Description);
+					Write(ManagerServer.Globalization.Strings.Description);
 				InputText(class_: "form-control input-sm", style: "width: 500px", bindTo: "textInput: Description");
 			}
 			// The lines editor takes its currency from the selected cash account.
@@ -139,15 +139,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 				using (Div(class_: "form-group"))
 				{
 					using (Label())
-						Write(Manager.Globalization.Strings.Location);
+						Write(ManagerServer.Globalization.Strings.Location);
 					using (Div(class_: "controls"))
-						Select2WithAutocomplete("InventoryLocation", null, "width: 300px", new InventoryLocationAutocomplete { FileID = FileID }.ToUrl(), Manager.Globalization.Strings.UnspecifiedLocation);
+						Select2WithAutocomplete("InventoryLocation", null, "width: 300px", new InventoryLocationAutocomplete { FileID = FileID }.ToUrl(), ManagerServer.Globalization.Strings.UnspecifiedLocation);
 				}
 			}
 			using (Div(class_: "form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.Notes);
+					Write(ManagerServer.Globalization.Strings.Notes);
 				Textarea(class_: "form-control input-sm", style: "width: 400px; height: 100px", resizable: true, bindTo: "value: Notes");
 			}
 		}

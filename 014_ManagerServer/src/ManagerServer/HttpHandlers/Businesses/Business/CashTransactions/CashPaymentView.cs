@@ -14,7 +14,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 	/// </summary>
 	internal class CashPaymentView : View
 	{
-		protected override string Header { get { return Manager.Globalization.Strings.Payment; } }
+		protected override string Header { get { return ManagerServer.Globalization.Strings.Payment; } }
 
 		protected override Form GetEditHandler()
 		{
@@ -46,18 +46,18 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 					baseCurrencyGuid = cashAccount.Currency != null ? cashAccount.Currency.Value : baseCurrencyGuid.Value;
 			}
 
-			o.title = Manager.Globalization.Strings.Payment;
+			o.title = ManagerServer.Globalization.Strings.Payment;
 			o.reference = cashPayment.Reference;
 			o.description = cashPayment.Description;
 			o.recipient.name = cashPayment.Payee;
-			o.fields.Add(new ViewData.Field { label = Manager.Globalization.Strings.Date, text = cashPayment.Date.ToLocalShortDisplayString() });
+			o.fields.Add(new ViewData.Field { label = ManagerServer.Globalization.Strings.Date, text = cashPayment.Date.ToLocalShortDisplayString() });
 			// The reference field is left out when empty, which happens only for payments saved
 			// without an automatic number.
 			if (!String.IsNullOrWhiteSpace(cashPayment.Reference))
-				o.fields.Add(new ViewData.Field { label = Manager.Globalization.Strings.Reference, text = cashPayment.Reference });
+				o.fields.Add(new ViewData.Field { label = ManagerServer.Globalization.Strings.Reference, text = cashPayment.Reference });
 			o.table = new TransactionLines3(Objects, FileID.Value, cashPayment.Lines, null, null, true, false, null, baseCurrencyGuid, false, default(RoundingMethod), 0m, null, null, false, null).GetTable();
 			if (!String.IsNullOrWhiteSpace(cashPayment.Notes))
-				o.custom_fields.Add(new ViewData.CustomField { label = Manager.Globalization.Strings.Notes, text = cashPayment.Notes });
+				o.custom_fields.Add(new ViewData.CustomField { label = ManagerServer.Globalization.Strings.Notes, text = cashPayment.Notes });
 			// Notes, when present, are listed before the payment's custom fields.
 			o.custom_fields.AddRange(GetCustomFields(Serialization.CashTransaction, cashPayment.CustomFields));
 		}

@@ -4,7 +4,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
     using System.Web;
     using ManagerServer.Extensions;
     using Manager;
-    using Manager.Globalization;
+    using ManagerServer.Globalization;
     using Manager.Model;
     using Manager.Model.Enums;
     using Manager.Query;

@@ -16,39 +16,39 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 	{
 		protected override string GetTitle()
 		{
-			return Manager.Globalization.Strings.CashTransactions;
+			return ManagerServer.Globalization.Strings.CashTransactions;
 		}
 
 		protected override TitleButton[] GetPrimaryButtons()
 		{
 			return new[]
 			{
-				new TitleButton { Name = Manager.Globalization.Strings.ReceiveMoney, HttpHandler = new CashReceiptForm { FileID = FileID, Referrer = new CashReceiptView { FileID = FileID }.ToReferrer(), AppendKeyToReferrer = true } },
-				new TitleButton { Name = Manager.Globalization.Strings.SpendMoney, HttpHandler = new CashPaymentForm { FileID = FileID, Referrer = new CashPaymentView { FileID = FileID }.ToReferrer(), AppendKeyToReferrer = true } },
+				new TitleButton { Name = ManagerServer.Globalization.Strings.ReceiveMoney, HttpHandler = new CashReceiptForm { FileID = FileID, Referrer = new CashReceiptView { FileID = FileID }.ToReferrer(), AppendKeyToReferrer = true } },
+				new TitleButton { Name = ManagerServer.Globalization.Strings.SpendMoney, HttpHandler = new CashPaymentForm { FileID = FileID, Referrer = new CashPaymentView { FileID = FileID }.ToReferrer(), AppendKeyToReferrer = true } },
 			};
 		}
 
 		protected override string GetGroupButtonText()
 		{
-			return Manager.Globalization.Strings.NewCashTransaction;
+			return ManagerServer.Globalization.Strings.NewCashTransaction;
 		}
 
 		protected override Column[] GetColumns()
 		{
 			var columns = new List<Column>();
 
-			columns.Add(new Column { Name = Manager.Globalization.Strings.Date, Type = typeof(DateTime) });
+			columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Date, Type = typeof(DateTime) });
 			columns.Add(new Column { Name = "#", Type = typeof(int) });
-			columns.Add(new Column { Name = Manager.Globalization.Strings.Description });
-			columns.Add(new Column { Name = Manager.Globalization.Strings.Contact, IsOptional = true });
+			columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Description });
+			columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Contact, IsOptional = true });
 
 			// Custom field columns must come out in the same order as the cells built in GetRows,
 			// so both use the same filter and Position-then-Name ordering.
 			foreach (var customField in Objects.Get(FileID.Value).OfType<Manager.Model.CustomField>().Where(x => x.Type == Manager.Serialization.CashTransaction && x.DisplayOnList).OrderBy(x => x.Position).ThenBy(x => x.Name))
 				columns.Add(new Column { Name = customField.Name });
 
-			columns.Add(new Column { Name = Manager.Globalization.Strings.CashAccount });
-			columns.Add(new Column { Name = Manager.Globalization.Strings.Amount, Type = typeof(decimal), IsBold = true });
+			columns.Add(new Column { Name = ManagerServer.Globalization.Strings.CashAccount });
+			columns.Add(new Column { Name = ManagerServer.Globalization.Strings.Amount, Type = typeof(decimal), IsBold = true });
 
 			return columns.ToArray();
 		}
@@ -123,7 +123,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 				}
 
 				// A transaction without a cash account is shown as Suspense and flagged.
-				cells.Add(new Cell { Value = transaction.Account.HasValue ? transaction.AccountName : Manager.Globalization.Strings.Suspense, IsFlagged = !transaction.Account.HasValue });
+				cells.Add(new Cell { Value = transaction.Account.HasValue ? transaction.AccountName : ManagerServer.Globalization.Strings.Suspense, IsFlagged = !transaction.Account.HasValue });
 				// Negative amounts are flagged, e.g. -50 shows highlighted.
 				cells.Add(new Cell { Value = new CurrencyAmount(transaction.Amount, transaction.Currency), IsFlagged = transaction.Amount < 0 });
 

@@ -8,7 +8,7 @@ using ManagerServer.Extensions;
 using DotLiquid;
 using Manager.Query;
 using Manager.Localization;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Information;
 using Manager.Reports.Custom.Spreadsheets;
 using ManagerServer.HttpHandlers.Businesses.Business.IntangibleAssets.IntangibleAssets;

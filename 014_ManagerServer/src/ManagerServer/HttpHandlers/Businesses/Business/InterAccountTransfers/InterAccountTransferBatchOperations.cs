@@ -7,7 +7,7 @@ using ManagerServer.Extensions;
 using DotLiquid;
 using ManagerServer.HttpHandlers.Businesses.Business.DepositAccounts.DepositAccounts;
 using Manager.Reports.Ledgers;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ProtoBuf;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.InterAccountTransfers

@@ -9,7 +9,7 @@ using ManagerServer.HttpHandlers.Businesses.Business.Payables.Suppliers;
 using Manager.Reports.Spreadsheets;
 using Manager.Reports.Custom.SourceDocuments.Components.Cells;
 using Manager.Localization;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Query;
 using Manager.System;
 using Manager.Information;

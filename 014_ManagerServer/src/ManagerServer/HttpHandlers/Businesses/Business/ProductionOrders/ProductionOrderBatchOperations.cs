@@ -10,7 +10,7 @@ using Manager.Reports.Spreadsheets;
 using Manager.Query;
 using Manager.Localization;
 using ManagerServer.HttpHandlers.Businesses.Business.Purchases.PurchaseOrders;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Models;
 using Manager.Reports.Manufacturing;
 using Manager.Reports.Payables;

@@ -1,5 +1,5 @@
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
 using ManagerServer.HttpHandlers.Businesses.Business.GoodsReceipts;

@@ -359,7 +359,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
             if (EditHandler != null)
             {
               using (this.A(this.EditHandler.ToUrl(), null, "btn btn-sm btn-default", "font-weight: bold"))
-                Write(Manager.Globalization.Strings.Edit);
+                Write(ManagerServer.Globalization.Strings.Edit);
 
               Write("&nbsp;");
             }
@@ -596,7 +596,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
                           using (Td(null, null, "font-weight: bold; padding: 3px"))
                           {
                             if (string.IsNullOrWhiteSpace(group.TotalLabel))
-                              Write(string.Format(Manager.Globalization.Strings.Total_XXX, group.Name));
+                              Write(string.Format(ManagerServer.Globalization.Strings.Total_XXX, group.Name));
                             else
                               Write(group.TotalLabel);
                           }
@@ -703,7 +703,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 
         using (this.Div(null, null, "text-align: right; margin-top: -15px"))
         using (this.A(this.ToUrl(), null, "btn btn-default btn-xs", "color: #999; text-shadow: 1px 1px 0px #fff"))
-          Write(Manager.Globalization.Strings.Export);
+          Write(ManagerServer.Globalization.Strings.Export);
 
         Export = null;
       }

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using AngleSharp.Dom;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

@@ -1,6 +1,6 @@
 using HttpFramework;
 using Manager.Model;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.SalesQuotes
 {

@@ -1,7 +1,7 @@
 using HttpFramework;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.Extensions;
 using System;

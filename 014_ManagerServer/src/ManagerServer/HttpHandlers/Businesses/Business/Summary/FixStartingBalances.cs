@@ -1,6 +1,6 @@
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Obsolete.Obsolete72;
 using Manager.Query.GeneralLedger;

@@ -35,7 +35,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
             }
         }
 
-        protected override string Text => Manager.Globalization.Strings.Customize;
+        protected override string Text => ManagerServer.Globalization.Strings.Customize;
 
         protected override void InnerGet()
         {
@@ -43,16 +43,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
             {
                 using (this.Label())
                 {
-                    Write(Manager.Globalization.Strings.Accounting_Method);
+                    Write(ManagerServer.Globalization.Strings.Accounting_Method);
                 }
                 using (this.Div(cssClass: "controls"))
                 {
                     using (this.Select(id: null, name: null, cssClass: null, data_bind: "value: AccountingBasis, select2", data_disabled: null, style: null))
                     {
                         Option(null, null, null, value: Manager.Model.Enums.AccountingBasis.Accrual.ToString()
-                            , data_selected: null, text: Manager.Globalization.Strings.Accrual_basis, data_hasqtip: null, data_qtip: null);
+                            , data_selected: null, text: ManagerServer.Globalization.Strings.Accrual_basis, data_hasqtip: null, data_qtip: null);
                         Option(null, null, null, value: Manager.Model.Enums.AccountingBasis.Cash.ToString()
-                            , data_selected: null, text: Manager.Globalization.Strings.Cash_basis, data_hasqtip: null, data_qtip: null);
+                            , data_selected: null, text: ManagerServer.Globalization.Strings.Cash_basis, data_hasqtip: null, data_qtip: null);
                     }
                 }
             }
@@ -65,7 +65,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                     using (this.Label())
                     {
                         InputCheckbox(checked_: "AccountCodes");
-                        Write(Manager.Globalization.Strings.ShowAccountCodes);
+                        Write(ManagerServer.Globalization.Strings.ShowAccountCodes);
                     }
                 }
             }
@@ -74,7 +74,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                 using (this.Label())
                 {
                     InputCheckbox(checked_: "Enabled");
-                    Write(Manager.Globalization.Strings.ShowBalancesForSpecifiedPeriod);
+                    Write(ManagerServer.Globalization.Strings.ShowBalancesForSpecifiedPeriod);
                 }
             }
             // The whole period table is hidden unless Enabled is ticked, but StartDate and EndDate
@@ -89,7 +89,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                         {
                             using (this.Label())
                             {
-                                Write(Manager.Globalization.Strings.FromDate);
+                                Write(ManagerServer.Globalization.Strings.FromDate);
                             }
                             using (this.Div(cssClass: "controls"))
                             {
@@ -103,7 +103,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                         {
                             using (this.Label())
                             {
-                                Write(Manager.Globalization.Strings.Until);
+                                Write(ManagerServer.Globalization.Strings.Until);
                             }
                             using (this.Div(cssClass: "controls"))
                             {
@@ -114,8 +114,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                                     // Custom.
                                     using (this.Select(data_bind: "value: EndDateType, select2"))
                                     {
-                                        Option(value: Manager.Model.Enums.DateType.Today.ToString(), text: Manager.Globalization.Strings.Today);
-                                        Option(value: Manager.Model.Enums.DateType.Custom.ToString(), text: Manager.Globalization.Strings.Custom);
+                                        Option(value: Manager.Model.Enums.DateType.Today.ToString(), text: ManagerServer.Globalization.Strings.Today);
+                                        Option(value: Manager.Model.Enums.DateType.Custom.ToString(), text: ManagerServer.Globalization.Strings.Custom);
                                     }
                                 }
                                 using (this.Div(style: "float: left; margin-left: 5px", data_bind: "visible: EndDateType() == 'Custom'"))

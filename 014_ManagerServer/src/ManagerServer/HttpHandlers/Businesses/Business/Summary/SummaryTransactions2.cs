@@ -1,7 +1,7 @@
 using HttpFramework.Html;
 using HttpFramework.Http;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

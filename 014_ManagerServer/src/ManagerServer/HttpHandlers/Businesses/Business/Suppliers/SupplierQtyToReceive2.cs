@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.HttpHandlers.Businesses.Business.PurchaseOrders;
 using ProtoBuf;

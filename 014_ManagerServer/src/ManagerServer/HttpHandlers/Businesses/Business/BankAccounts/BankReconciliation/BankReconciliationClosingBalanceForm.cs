@@ -22,7 +22,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
         public Guid BankAccount;
         public DateTime Date;
         protected override bool IsUpdateOnly => !this.Key.HasValue;
-        protected override string Text => Manager.Globalization.Strings.BankReconciliation;
+        protected override string Text => ManagerServer.Globalization.Strings.BankReconciliation;
 
         /// <summary>
         /// A new record takes its account and date from the handler's fields; an existing record
@@ -56,7 +56,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
             {
 
                 using (this.Label(null, null, "width: 400px; line-height: 200%"))
-                    Write(string.Format(Manager.Globalization.Strings.ClosingBalanceAsPerBankStatement, "<span style=\"background-color: yellow; padding: 3px; font-weight: bold\">" + HttpUtility.HtmlEncode(account.Name ?? string.Empty).Replace(" ", "&nbsp;") + "</span>", "<span style=\"background-color: yellow; padding: 3px; font-weight: bold\">" + Date.ToString("dd MMMM yyyy").Replace(" ", "&nbsp;") + "</span>"));
+                    Write(string.Format(ManagerServer.Globalization.Strings.ClosingBalanceAsPerBankStatement, "<span style=\"background-color: yellow; padding: 3px; font-weight: bold\">" + HttpUtility.HtmlEncode(account.Name ?? string.Empty).Replace(" ", "&nbsp;") + "</span>", "<span style=\"background-color: yellow; padding: 3px; font-weight: bold\">" + Date.ToString("dd MMMM yyyy").Replace(" ", "&nbsp;") + "</span>"));
                 using (this.Table())
                 {
                     using (this.Tr())

@@ -25,7 +25,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
     {
         public override HttpHandler EditHandler => new BankReconciliationStatementForm() { FileID = this.FileID, Key = this.Key, Referrer = this.ToReferrer() };
         public override HttpHandler ParentHandler => new BankReconciliationStatementList() { FileID = this.FileID };
-        public override string Name => Manager.Globalization.Strings.BankReconciliationStatement;
+        public override string Name => ManagerServer.Globalization.Strings.BankReconciliationStatement;
 
         public override void GetInner(Manager.Model.BankReconciliationStatement report)
         {
@@ -78,7 +78,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                     using (Tr(null, null, null, null))
                     {
                         using (Th(null, null, "font-weight: bold; font-size: 16px; text-align: center; padding-bottom: 10px", null, 4))
-                            Write(string.Format(Manager.Globalization.Strings.As_at_XXX, report.Date.ToLocalShortDisplayString()));
+                            Write(string.Format(ManagerServer.Globalization.Strings.As_at_XXX, report.Date.ToLocalShortDisplayString()));
                     }
 
                     using (Tr(null, null, null, null))
@@ -112,7 +112,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                     using (Tr(null, null, null, null))
                     {
                         using (Td(null, null, "border-top: 1px solid #000; border-bottom: 1px solid #000; font-weight: bold; padding: 3px", null, 3))
-                            this.Write(Manager.Globalization.Strings.ClosingBalanceAsPerBank);
+                            this.Write(ManagerServer.Globalization.Strings.ClosingBalanceAsPerBank);
 
                         using (Td(null, null, "text-align: right; border-top: 1px solid #000; border-bottom: 1px solid #000; font-weight: bold; padding: 3px"))
                             using (A(new BankReconciliationClosingBalanceForm() { FileID = this.FileID, Key = (reconciliationBalance == null) ? null : (Guid?)reconciliationBalance.Key, BankAccount = report.BankAccount.Value, Date = report.Date, Referrer = this.ToReferrer() }.ToUrl()))
@@ -147,7 +147,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                     using (Tr(null, null, null, null))
                     {
                         using (this.Td(null, null, "font-weight: bold; padding: 3px", null, 4))
-                            Write(Manager.Globalization.Strings.Add + ": " + Manager.Globalization.Strings.PendingDeposits);
+                            Write(ManagerServer.Globalization.Strings.Add + ": " + ManagerServer.Globalization.Strings.PendingDeposits);
                     }
 
                     var any = false;
@@ -197,7 +197,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                         using (Tr(null, null, null, null))
                         {
                             using (this.Td(null, null, "padding: 3px; padding-left: 20px; font-style: italic", null, 4))
-                                Write(string.Format(Manager.Globalization.Strings.NoPendingDepositsAsAt, report.Date.ToLocalShortDisplayString()));
+                                Write(string.Format(ManagerServer.Globalization.Strings.NoPendingDepositsAsAt, report.Date.ToLocalShortDisplayString()));
                         }
                         using (Tr(null, null, null, null))
                         {
@@ -209,7 +209,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                     using (Tr(null, null, null, null))
                     {
                         using (this.Td(null, null, "font-weight: bold; padding: 3px", null, 4))
-                            Write(Manager.Globalization.Strings.Less + ": " + Manager.Globalization.Strings.PendingWithdrawals);
+                            Write(ManagerServer.Globalization.Strings.Less + ": " + ManagerServer.Globalization.Strings.PendingWithdrawals);
                     }
 
                     any = false;
@@ -257,7 +257,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                         using (Tr(null, null, null, null))
                         {
                             using (this.Td(null, null, "padding: 3px; padding-left: 20px;  font-style: italic", null, 4))
-                                Write(string.Format(Manager.Globalization.Strings.NoPendingWithdrawalsAsAt, report.Date.ToLocalShortDisplayString()));
+                                Write(string.Format(ManagerServer.Globalization.Strings.NoPendingWithdrawalsAsAt, report.Date.ToLocalShortDisplayString()));
                         }
                     }
                     using (Tr(null, null, null, null))
@@ -288,7 +288,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                     using (Tr(null, null, null, null))
                     {
                         using (this.Td(null, null, "border-top: 1px solid #000; border-bottom: 1px solid #000; font-weight: bold; padding: 3px", null, 3))
-                            this.Write(Manager.Globalization.Strings.ClosingBalanceAsPerBalanceSheet);
+                            this.Write(ManagerServer.Globalization.Strings.ClosingBalanceAsPerBalanceSheet);
 
                         using (this.Td(null, null, "text-align: right; border-top: 1px solid #000; border-bottom: 1px solid #000; font-weight: bold; padding: 3px"))
                             this.Write(balance.ToCurrencyString(currency));

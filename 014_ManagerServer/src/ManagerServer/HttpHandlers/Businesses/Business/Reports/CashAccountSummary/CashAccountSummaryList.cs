@@ -1,6 +1,6 @@
 using Manager;
 using Manager.Enums;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Obsolete;
 using Manager.OnlineFormsEFiling;

@@ -16,7 +16,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
         {
             get
             {
-                return Manager.Globalization.Strings.CashSummary;
+                return ManagerServer.Globalization.Strings.CashSummary;
             }
         }
 
@@ -42,17 +42,17 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
             using (Div(@class: "form-group"))
             {
                 using (Label())
-                    Write(Manager.Globalization.Strings.Title);
+                    Write(ManagerServer.Globalization.Strings.Title);
 
-                InputText(@class: "form-control input-sm", style: "width: 300px", placeholder: Manager.Globalization.Strings.CashSummary, data_bind: "value: Title");
+                InputText(@class: "form-control input-sm", style: "width: 300px", placeholder: ManagerServer.Globalization.Strings.CashSummary, data_bind: "value: Title");
             }
 
             using (Div(@class: "form-group"))
             {
                 using (Label())
-                    Write(Manager.Globalization.Strings.Description);
+                    Write(ManagerServer.Globalization.Strings.Description);
 
-                InputText(@class: "form-control input-sm", style: "width: 300px", placeholder: Manager.Globalization.Strings.Optional, data_bind: "value: Description");
+                InputText(@class: "form-control input-sm", style: "width: 300px", placeholder: ManagerServer.Globalization.Strings.Optional, data_bind: "value: Description");
             }
 
             using (Div(@class: "form-group"))
@@ -69,11 +69,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
 
                             using (Th())
                                 using (Label())
-                                    Write(Manager.Globalization.Strings.FromDate);
+                                    Write(ManagerServer.Globalization.Strings.FromDate);
 
                             using (Th())
                                 using (Label())
-                                    Write(Manager.Globalization.Strings.ToDate);
+                                    Write(ManagerServer.Globalization.Strings.ToDate);
 
                             using (Th())
                             {
@@ -118,13 +118,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
                 }
 
                 using (Button(@class: "btn btn-default btn-sm", style: "margin-top: 10px", data_bind: "click: AddPeriods"))
-                    Write(Manager.Globalization.Strings.AddComparativeColumn);
+                    Write(ManagerServer.Globalization.Strings.AddComparativeColumn);
             }
 
             using (Div(@class: "form-group"))
             {
                 using (Label())
-                    Write(Manager.Globalization.Strings.Footer);
+                    Write(ManagerServer.Globalization.Strings.Footer);
 
                 // The footer is shown read-only, so it cannot be edited from this form.
                 Textarea(@class: "form-control input-sm", style: "width: 500px; height: 100px", data_bind: "value: Footer", @readonly: true);
@@ -140,7 +140,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
                     {
                         InputCheckbox(data_bind: "checked: AccountCodes");
 
-                        Write(Manager.Globalization.Strings.ShowAccountCodes);
+                        Write(ManagerServer.Globalization.Strings.ShowAccountCodes);
                     }
                 }
             }

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.Extensions;
 

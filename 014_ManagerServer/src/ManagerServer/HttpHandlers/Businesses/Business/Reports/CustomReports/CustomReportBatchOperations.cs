@@ -11,7 +11,7 @@ using ManagerServer.Extensions;
 using Manager.Reports.Analysis;
 using Manager.Query.GeneralLedger;
 using Manager.Reports.GeneralLedger;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model.Payslip;
 using ProtoBuf;
 

@@ -1,5 +1,5 @@
 using HttpFramework.Html;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ManagerServer.Extensions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReports

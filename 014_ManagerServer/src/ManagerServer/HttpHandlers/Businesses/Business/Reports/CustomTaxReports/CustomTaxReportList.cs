@@ -15,7 +15,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 
 		public override void Get()
 		{
-			using (new Template(this, Manager.Globalization.Strings.TaxReports))
+			using (new Template(this, ManagerServer.Globalization.Strings.TaxReports))
 			{
 				var items =
 					Objects
@@ -30,7 +30,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 					using (Div("panel-heading"))
 					{
 						using (Span("header"))
-							Write(Manager.Globalization.Strings.TaxReport);
+							Write(ManagerServer.Globalization.Strings.TaxReport);
 
 						// Type is passed on so a report created from here belongs to the same kind
 						// as this list.
@@ -42,7 +42,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 						};
 
 						using (A(form.ToUrl(), "btn btn-default btn-sm", style: "font-weight: bold; margin-left: 10px"))
-							Write(Manager.Globalization.Strings.NewReport);
+							Write(ManagerServer.Globalization.Strings.NewReport);
 					}
 
 					// With no reports of this kind, only a large "new report" button is shown and
@@ -59,7 +59,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 							};
 
 							using (A(form.ToUrl(), "btn btn-primary btn-lg", style: "font-weight: bold"))
-								Write(Manager.Globalization.Strings.NewReport);
+								Write(ManagerServer.Globalization.Strings.NewReport);
 						}
 
 						return;
@@ -77,17 +77,17 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 								Img("resources/webalys/_16px/edition-29.png", style: "opacity: 0.1");
 
 							using (Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-								Write(Manager.Globalization.Strings.FromDate);
+								Write(ManagerServer.Globalization.Strings.FromDate);
 
 							using (Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-								Write(Manager.Globalization.Strings.ToDate);
+								Write(ManagerServer.Globalization.Strings.ToDate);
 
 							using (Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-								Write(Manager.Globalization.Strings.Accounting_Method);
+								Write(ManagerServer.Globalization.Strings.Accounting_Method);
 
 							using (Th())
 							{
-								Write(Manager.Globalization.Strings.Description);
+								Write(ManagerServer.Globalization.Strings.Description);
 							}
 						}
 
@@ -107,7 +107,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 									};
 
 									using (A(link.ToUrl(), "btn-xs btn-default btn"))
-										Write(Manager.Globalization.Strings.Edit);
+										Write(ManagerServer.Globalization.Strings.Edit);
 								}
 
 								using (Td(style: "width: 1px"))
@@ -120,7 +120,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 									};
 
 									using (A(link.ToUrl(), "btn-xs btn-default btn"))
-										Write(Manager.Globalization.Strings.View);
+										Write(ManagerServer.Globalization.Strings.View);
 								}
 
 								using (Td(style: "text-align: center; white-space: nowrap; width: 100px"))
@@ -136,10 +136,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 									// Only the two known bases get a label; any other value leaves
 									// the cell blank.
 									if (item.AccountingBasis == Manager.Model.Enums.AccountingBasis.Accrual)
-										Write(Manager.Globalization.Strings.Accrual_basis);
+										Write(ManagerServer.Globalization.Strings.Accrual_basis);
 
 									if (item.AccountingBasis == Manager.Model.Enums.AccountingBasis.Cash)
-										Write(Manager.Globalization.Strings.Cash_basis);
+										Write(ManagerServer.Globalization.Strings.Cash_basis);
 								}
 
 								using (Td())

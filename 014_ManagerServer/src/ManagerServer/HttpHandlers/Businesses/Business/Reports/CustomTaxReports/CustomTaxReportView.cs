@@ -6,7 +6,7 @@ using System.Linq;
 using HttpFramework;
 using Manager;
 using Manager.Bootstrap;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

@@ -24,7 +24,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 		{
 			get
 			{
-				return Manager.Globalization.Strings.CustomerStatement;
+				return ManagerServer.Globalization.Strings.CustomerStatement;
 			}
 		}
 
@@ -54,7 +54,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 
 		protected override void UpdateViewData(View.ViewData o)
 		{
-			o.title = Manager.Globalization.Strings.Statement;
+			o.title = ManagerServer.Globalization.Strings.Statement;
 			// SingleOrDefault throws if two customers share this Key; no match leaves the view
 			// with only its title.
 			Manager.Model.Customer customer = this.Objects.Get(this.FileID.Value)
@@ -66,12 +66,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 			}
 			if (this.From.HasValue)
 			{
-				o.fields.Add(new View.ViewData.Field() { label = Manager.Globalization.Strings.FromDate, text = this.From.Value.ToLocalShortDisplayString() });
-				o.fields.Add(new View.ViewData.Field() { label = Manager.Globalization.Strings.ToDate, text = this.To.ToLocalShortDisplayString() });
+				o.fields.Add(new View.ViewData.Field() { label = ManagerServer.Globalization.Strings.FromDate, text = this.From.Value.ToLocalShortDisplayString() });
+				o.fields.Add(new View.ViewData.Field() { label = ManagerServer.Globalization.Strings.ToDate, text = this.To.ToLocalShortDisplayString() });
 			}
 			else
 			{
-				o.fields.Add(new View.ViewData.Field() { label = Manager.Globalization.Strings.Date, text = this.To.ToLocalShortDisplayString() });
+				o.fields.Add(new View.ViewData.Field() { label = ManagerServer.Globalization.Strings.Date, text = this.To.ToLocalShortDisplayString() });
 			}
 			o.recipient.code = customer.Code;
 			o.recipient.name = customer.Name;
@@ -140,16 +140,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				// The PO column is shown only if at least one remaining invoice has a number, so
 				// that every row has the same number of cells as the header.
 				bool hasPurchaseOrderNumbers = salesInvoices.Values.Any((Manager.Model.SalesInvoice x) => !string.IsNullOrWhiteSpace(x.PurchaseOrderNumber));
-				o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Date, align = "center", nowrap = true });
+				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
 				if (hasPurchaseOrderNumbers)
 				{
-					o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.AbbreviatedPurchaseOrderNumber, align = "center" });
+					o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.AbbreviatedPurchaseOrderNumber, align = "center" });
 				}
-				o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Invoice, align = "center", nowrap = true });
-				o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Description });
-				o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.InvoiceTotal, align = "right", nowrap = true });
-				o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Overdue, align = "center", nowrap = true });
-				o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Balance_due, align = "right", nowrap = true });
+				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Invoice, align = "center", nowrap = true });
+				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
+				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.InvoiceTotal, align = "right", nowrap = true });
+				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Overdue, align = "center", nowrap = true });
+				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance_due, align = "right", nowrap = true });
 				decimal total = decimal.Zero;
 				foreach (Manager.Model.SalesInvoice invoice in salesInvoices.Values.OrderBy((Manager.Model.SalesInvoice x) => x.IssueDate))
 				{
@@ -160,7 +160,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 						row.cells.Add(new View.ViewData.Cell() { text = invoice.PurchaseOrderNumber });
 					}
 					row.cells.Add(new View.ViewData.Cell() { text = invoice.Reference });
-					row.cells.Add(new View.ViewData.Cell() { text = invoice.InvoiceSummary.IfEmptyReplaceWith(Manager.Globalization.Strings.Invoice + " " + invoice.Reference) });
+					row.cells.Add(new View.ViewData.Cell() { text = invoice.InvoiceSummary.IfEmptyReplaceWith(ManagerServer.Globalization.Strings.Invoice + " " + invoice.Reference) });
 					// Shows the invoice total with no currency symbol; the balance-due cell uses
 					// the short symbol.
 					row.cells.Add(new View.ViewData.Cell() { text = invoiceTotals[new Guid?(invoice.Key)].ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) });
@@ -177,11 +177,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 							// the formatted plural string.
 							if (days == 1)
 							{
-								overdue = Manager.Globalization.Strings._1_day;
+								overdue = ManagerServer.Globalization.Strings._1_day;
 							}
 							else
 							{
-								overdue = string.Format(Manager.Globalization.Strings.XXX_days, days.ToString());
+								overdue = string.Format(ManagerServer.Globalization.Strings.XXX_days, days.ToString());
 							}
 						}
 						else
@@ -225,12 +225,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 					.Where((Manager.Model.SalesInvoice y) => (y.GetDueDate() ?? date) < days90)
 					.Where((Manager.Model.SalesInvoice x) => salesInvoiceBalances.ContainsKey(x.Key))
 					.Sum((Manager.Model.SalesInvoice y) => salesInvoiceBalances[y.Key]);
-				o.table.totals.Add(new View.ViewData.Total() { label = Manager.Globalization.Strings.Current, number = current, text = current.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = Manager.Globalization.Strings._1_30_days_overdue, number = overdue1To30, text = overdue1To30.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = Manager.Globalization.Strings._31_60_days_overdue, number = overdue31To60, text = overdue31To60.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = Manager.Globalization.Strings._61_90_days_overdue, number = overdue61To90, text = overdue61To90.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = Manager.Globalization.Strings._90plus_days_overdue, number = overdue90Plus, text = overdue90Plus.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = Manager.Globalization.Strings.Total, emphasis = true, number = total, text = total.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings.Current, number = current, text = current.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._1_30_days_overdue, number = overdue1To30, text = overdue1To30.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._31_60_days_overdue, number = overdue31To60, text = overdue31To60.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._61_90_days_overdue, number = overdue61To90, text = overdue61To90.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._90plus_days_overdue, number = overdue90Plus, text = overdue90Plus.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings.Total, emphasis = true, number = total, text = total.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
 				return;
 			}
 			// Ledger layout: all of the customer's postings up to To, excluding intra-account
@@ -241,11 +241,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				.OrderBy((Manager.Query.Transaction x) => x.Date)
 				.ThenByDescending((Manager.Query.Transaction x) => x.AccountAmount > decimal.Zero)
 				.ToArray();
-			o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Date, align = "center", nowrap = true });
-			o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Description });
-			o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Debit, align = "right", nowrap = true });
-			o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Credit, align = "right", nowrap = true });
-			o.table.columns.Add(new View.ViewData.Column() { label = Manager.Globalization.Strings.Balance, align = "right", nowrap = true });
+			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
+			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
+			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Debit, align = "right", nowrap = true });
+			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Credit, align = "right", nowrap = true });
+			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance, align = "right", nowrap = true });
 			// Everything before From becomes the opening balance. A zero opening balance gets no
 			// row.
 			decimal balance = accountTransactions
@@ -255,7 +255,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 			{
 				View.ViewData.Row openingRow = new View.ViewData.Row();
 				openingRow.cells.Add(new View.ViewData.Cell() { text = this.From.Value.ToLocalShortDisplayString() });
-				openingRow.cells.Add(new View.ViewData.Cell() { text = Manager.Globalization.Strings.Opening_balance });
+				openingRow.cells.Add(new View.ViewData.Cell() { text = ManagerServer.Globalization.Strings.Opening_balance });
 				openingRow.cells.Add(new View.ViewData.Cell() { text = balance > decimal.Zero ? balance.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
 				// Negative amounts go in the Credit column, shown as positive numbers.
 				openingRow.cells.Add(new View.ViewData.Cell() { text = balance < decimal.Zero ? (balance * decimal.MinusOne).ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
@@ -274,7 +274,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				// labelled as refunds, and late fees are labelled as invoices.
 				if (type == Manager.Query.TransactionType.CreditNote)
 				{
-					description = Manager.Globalization.Strings.CreditNote;
+					description = ManagerServer.Globalization.Strings.CreditNote;
 					if (!string.IsNullOrWhiteSpace(transaction.Reference))
 					{
 						description = description + " " + transaction.Reference;
@@ -288,7 +288,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 					}
 					else
 					{
-						description = Manager.Globalization.Strings.Journal_entry;
+						description = ManagerServer.Globalization.Strings.Journal_entry;
 						if (!string.IsNullOrWhiteSpace(transaction.Reference))
 						{
 							description = description + " " + transaction.Reference;
@@ -297,7 +297,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				}
 				else if (type == Manager.Query.TransactionType.CashPayment || type == Manager.Query.TransactionType.BankPayment)
 				{
-					description = Manager.Globalization.Strings.Refund;
+					description = ManagerServer.Globalization.Strings.Refund;
 					if (!string.IsNullOrWhiteSpace(transaction.Reference))
 					{
 						description = description + " " + transaction.Reference;
@@ -309,7 +309,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				}
 				else if (type == Manager.Query.TransactionType.CashReceipt || type == Manager.Query.TransactionType.BankReceipt)
 				{
-					description = Manager.Globalization.Strings.Receipt;
+					description = ManagerServer.Globalization.Strings.Receipt;
 					if (!string.IsNullOrWhiteSpace(transaction.Reference))
 					{
 						description = description + " " + transaction.Reference;
@@ -321,7 +321,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				}
 				else if (type == Manager.Query.TransactionType.SalesInvoice)
 				{
-					description = Manager.Globalization.Strings.Invoice;
+					description = ManagerServer.Globalization.Strings.Invoice;
 					if (!string.IsNullOrWhiteSpace(transaction.Reference))
 					{
 						description = description + " " + transaction.Reference;
@@ -333,11 +333,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				}
 				else if (type == Manager.Query.TransactionType.CustomerStartingBalance || type == Manager.Query.TransactionType.StartingBalance)
 				{
-					description = Manager.Globalization.Strings.Opening_balance;
+					description = ManagerServer.Globalization.Strings.Opening_balance;
 				}
 				else if (type == Manager.Query.TransactionType.LateFee)
 				{
-					description = Manager.Globalization.Strings.Invoice;
+					description = ManagerServer.Globalization.Strings.Invoice;
 					if (!string.IsNullOrWhiteSpace(transaction.Reference))
 					{
 						description = description + " " + transaction.Reference;

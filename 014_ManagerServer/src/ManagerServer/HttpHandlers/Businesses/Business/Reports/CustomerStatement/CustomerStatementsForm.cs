@@ -1,5 +1,5 @@
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ManagerServer.Extensions;
 using System;
 

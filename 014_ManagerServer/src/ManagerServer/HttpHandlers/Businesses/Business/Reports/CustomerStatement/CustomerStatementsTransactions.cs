@@ -1,5 +1,5 @@
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

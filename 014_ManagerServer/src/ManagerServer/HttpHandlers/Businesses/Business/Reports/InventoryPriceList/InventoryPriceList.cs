@@ -1,6 +1,6 @@
 using System.Linq;
 using HttpFramework;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.HttpHandlers.Business.InventoryPriceList;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryPriceList

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Manager;
 using Manager.Extensions;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

@@ -1,4 +1,4 @@
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryQuantityMovement

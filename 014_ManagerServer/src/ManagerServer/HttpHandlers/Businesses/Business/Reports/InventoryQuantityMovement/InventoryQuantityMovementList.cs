@@ -3,7 +3,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryQuanti
     using HttpFramework;
     using HttpFramework.Html;
     using Manager;
-    using Manager.Globalization;
+    using ManagerServer.Globalization;
     using Manager.Model;
     using ManagerServer.HttpHandlers.Businesses.Business.Objects;
     using ManagerServer.Extensions;

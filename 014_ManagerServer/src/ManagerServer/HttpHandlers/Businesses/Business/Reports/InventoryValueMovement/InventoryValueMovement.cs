@@ -5,7 +5,7 @@ using Manager.Model;
 
 using ManagerServer.Extensions;
 
-using Strings = Manager.Globalization.Strings;
+using Strings = ManagerServer.Globalization.Strings;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryValueMovement
 {
     sealed class InventoryValueMovementForm : Form<Manager.Model.InventoryValueMovement>

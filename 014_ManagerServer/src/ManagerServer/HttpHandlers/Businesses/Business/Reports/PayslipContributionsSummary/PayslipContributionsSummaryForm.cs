@@ -1,7 +1,7 @@
 using ManagerServer.Extensions;
 using System;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipContributionsSummary

@@ -9,7 +9,7 @@ using HttpFramework.Html;
 using Apitron.PDF.Kit.FixedLayout.Resources;
 
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.DigitalEnvelope;
 using Manager.Model.Enums;

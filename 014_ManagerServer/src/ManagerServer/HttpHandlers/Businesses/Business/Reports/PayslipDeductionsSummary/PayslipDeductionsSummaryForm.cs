@@ -11,7 +11,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
 		{
 			get
 			{
-				return Manager.Globalization.Strings.PayslipDeductionsSummary;
+				return ManagerServer.Globalization.Strings.PayslipDeductionsSummary;
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
 			using (Div("form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.FromDate);
+					Write(ManagerServer.Globalization.Strings.FromDate);
 
 				using (Div("controls"))
 					InputDate("From");
@@ -43,7 +43,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
 			using (Div("form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.Until);
+					Write(ManagerServer.Globalization.Strings.Until);
 
 				using (Div("controls"))
 					InputDate("To");
@@ -52,9 +52,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
 			using (Div("form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.Description);
+					Write(ManagerServer.Globalization.Strings.Description);
 
-				InputText(css: "form-control input-sm", style: "width: 300px", placeHolder: Manager.Globalization.Strings.Optional, data: "value: Description");
+				InputText(css: "form-control input-sm", style: "width: 300px", placeHolder: ManagerServer.Globalization.Strings.Optional, data: "value: Description");
 			}
 		}
 	}

@@ -1,7 +1,7 @@
 using System.Linq;
 using ManagerServer.Extensions;
 
-using Strings = Manager.Globalization.Strings;
+using Strings = ManagerServer.Globalization.Strings;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StartingBalances
 {

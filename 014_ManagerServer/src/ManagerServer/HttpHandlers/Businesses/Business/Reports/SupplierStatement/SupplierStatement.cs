@@ -12,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 		public DateTime? From;
 		public DateTime To;
 
-		protected override string Header { get { return Manager.Globalization.Strings.SupplierStatement; } }
+		protected override string Header { get { return ManagerServer.Globalization.Strings.SupplierStatement; } }
 
 		protected override bool CanHaveAttachments()
 		{
@@ -21,7 +21,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 
 		protected override void UpdateViewData(ViewData o)
 		{
-			o.title = Manager.Globalization.Strings.Statement;
+			o.title = ManagerServer.Globalization.Strings.Statement;
 
 			// An unknown supplier key leaves the view with only its title, and no fields,
 			// recipient or table.
@@ -32,12 +32,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 
 			if (From.HasValue)
 			{
-				o.fields.Add(new ViewData.Field() { label = Manager.Globalization.Strings.FromDate, text = From.Value.ToLocalShortDisplayString() });
-				o.fields.Add(new ViewData.Field() { label = Manager.Globalization.Strings.ToDate, text = To.ToLocalShortDisplayString() });
+				o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.FromDate, text = From.Value.ToLocalShortDisplayString() });
+				o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.ToDate, text = To.ToLocalShortDisplayString() });
 			}
 			else
 			{
-				o.fields.Add(new ViewData.Field() { label = Manager.Globalization.Strings.Date, text = To.ToLocalShortDisplayString() });
+				o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.Date, text = To.ToLocalShortDisplayString() });
 			}
 
 			// Recipient details
@@ -99,12 +99,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 						invoices.Remove(id);
 				}
 
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Date, align = "center", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Invoice, align = "center", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Description });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.InvoiceTotal, align = "right", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Overdue, align = "center", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Balance_due, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Invoice, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.InvoiceTotal, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Overdue, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance_due, align = "right", nowrap = true });
 
 				Decimal total = 0M;
 
@@ -114,7 +114,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 
 					r.cells.Add(new ViewData.Cell() { text = invoice.IssueDate.ToLocalShortDisplayString() }); // Date
 					r.cells.Add(new ViewData.Cell() { text = invoice.Reference }); // Invoice number
-					r.cells.Add(new ViewData.Cell() { text = invoice.Description.IfEmptyReplaceWith(Manager.Globalization.Strings.Invoice + " " + invoice.Reference) }); // Description
+					r.cells.Add(new ViewData.Cell() { text = invoice.Description.IfEmptyReplaceWith(ManagerServer.Globalization.Strings.Invoice + " " + invoice.Reference) }); // Description
 					// This lookup throws if the invoice has no PurchaseInvoicePayment transaction
 					// whose Key equals its Invoice, since paid holds only those.
 					r.cells.Add(new ViewData.Cell() { text = paid[invoice.Key].ToCurrencyString(currency) }); // Invoice total
@@ -127,8 +127,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 						if (days > 0)
 						{
 							if (days == 1)
-								overdue = Manager.Globalization.Strings._1_day;
-							else overdue = String.Format(Manager.Globalization.Strings.XXX_days, days.ToString());
+								overdue = ManagerServer.Globalization.Strings._1_day;
+							else overdue = String.Format(ManagerServer.Globalization.Strings.XXX_days, days.ToString());
 						}
 						else overdue = "-";
 					}
@@ -151,12 +151,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 				var outstanding61_90days = invoices.Values.Where(y => (y.GetDueDate() ?? today) < days60 && (y.GetDueDate() ?? today) >= days90).Where(x => balances.ContainsKey(x.Key)).Sum(y => balances[y.Key]);
 				var outstanding90plusdays = invoices.Values.Where(y => (y.GetDueDate() ?? today) < days90).Where(x => balances.ContainsKey(x.Key)).Sum(y => balances[y.Key]);
 
-				o.table.totals.Add(new ViewData.Total() { label = Manager.Globalization.Strings.Current, number = current, text = current.ToCurrencyString(currency, CurrencySymbol.Short) });
-				o.table.totals.Add(new ViewData.Total() { label = Manager.Globalization.Strings._1_30_days_overdue, number = outstanding1_30days, text = outstanding1_30days.ToCurrencyString(currency, CurrencySymbol.Short) });
-				o.table.totals.Add(new ViewData.Total() { label = Manager.Globalization.Strings._31_60_days_overdue, number = outstanding31_60days, text = outstanding31_60days.ToCurrencyString(currency, CurrencySymbol.Short) });
-				o.table.totals.Add(new ViewData.Total() { label = Manager.Globalization.Strings._61_90_days_overdue, number = outstanding61_90days, text = outstanding61_90days.ToCurrencyString(currency, CurrencySymbol.Short) });
-				o.table.totals.Add(new ViewData.Total() { label = Manager.Globalization.Strings._90plus_days_overdue, number = outstanding90plusdays, text = outstanding90plusdays.ToCurrencyString(currency, CurrencySymbol.Short) });
-				o.table.totals.Add(new ViewData.Total() { label = Manager.Globalization.Strings.Total, emphasis = true, number = total, text = total.ToCurrencyString(currency, CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings.Current, number = current, text = current.ToCurrencyString(currency, CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._1_30_days_overdue, number = outstanding1_30days, text = outstanding1_30days.ToCurrencyString(currency, CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._31_60_days_overdue, number = outstanding31_60days, text = outstanding31_60days.ToCurrencyString(currency, CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._61_90_days_overdue, number = outstanding61_90days, text = outstanding61_90days.ToCurrencyString(currency, CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._90plus_days_overdue, number = outstanding90plusdays, text = outstanding90plusdays.ToCurrencyString(currency, CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings.Total, emphasis = true, number = total, text = total.ToCurrencyString(currency, CurrencySymbol.Short) });
 			}
 			else
 			{
@@ -165,11 +165,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 				var transactions = Manager.Query.GeneralLedgerTransactions.GetAllGeneralLedgerTransactions(Objects, FileID.Value)
 										.Where(x => x.Date <= To && !x.IntraAccountTransaction && x.Account == Supplier).OrderBy(x => x.Date).ThenByDescending(x => x.AccountAmount < 0).ToArray();
 
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Date, align = "center", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Description });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Debit, align = "right", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Credit, align = "right", nowrap = true });
-				o.table.columns.Add(new ViewData.Column() { label = Manager.Globalization.Strings.Balance, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Debit, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Credit, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance, align = "right", nowrap = true });
 
 				// Opening balance..
 
@@ -179,7 +179,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 					var r = new ViewData.Row();
 
 					r.cells.Add(new ViewData.Cell() { text = From.Value.ToLocalShortDisplayString() }); // Date
-					r.cells.Add(new ViewData.Cell() { text = Manager.Globalization.Strings.Opening_balance }); // Description
+					r.cells.Add(new ViewData.Cell() { text = ManagerServer.Globalization.Strings.Opening_balance }); // Description
 					r.cells.Add(new ViewData.Cell() { text = opening > 0 ? opening.ToCurrencyString(currency) : null }); // Debit
 					r.cells.Add(new ViewData.Cell() { text = opening < 0 ? (opening * -1).ToCurrencyString(currency) : null }); // Credit
 
@@ -206,7 +206,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 					// A purchase credit note is shown as a debit note on the supplier's statement.
 					if (x.Type == Manager.Query.TransactionType.PurchaseCreditNote)
 					{
-						description = Manager.Globalization.Strings.DebitNote;
+						description = ManagerServer.Globalization.Strings.DebitNote;
 						if (!String.IsNullOrWhiteSpace(x.Reference)) description += " " + x.Reference;
 					}
 					else if (x.Type == Manager.Query.TransactionType.ManualJournal)
@@ -216,31 +216,31 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 						if (!String.IsNullOrWhiteSpace(x.Description)) description = x.Description;
 						else
 						{
-							description = Manager.Globalization.Strings.Journal_entry;
+							description = ManagerServer.Globalization.Strings.Journal_entry;
 							if (!String.IsNullOrWhiteSpace(x.Reference)) description += " " + x.Reference;
 						}
 					}
 					else if (x.Type == Manager.Query.TransactionType.CashPurchaseRefund || x.Type == Manager.Query.TransactionType.CashPurchaseRefund2)
 					{
-						description = Manager.Globalization.Strings.Refund;
+						description = ManagerServer.Globalization.Strings.Refund;
 						if (!String.IsNullOrWhiteSpace(x.Reference)) description += " " + x.Reference;
 						if (!String.IsNullOrWhiteSpace(x.Description)) description += " — " + x.Description;
 					}
 					else if (x.Type == Manager.Query.TransactionType.CashPurchasePayment || x.Type == Manager.Query.TransactionType.ChequePurchasePayment)
 					{
-						description = Manager.Globalization.Strings.Payment;
+						description = ManagerServer.Globalization.Strings.Payment;
 						if (!String.IsNullOrWhiteSpace(x.Reference)) description += " " + x.Reference;
 						if (!String.IsNullOrWhiteSpace(x.Description)) description += " — " + x.Description;
 					}
 					else if (x.Type == Manager.Query.TransactionType.PurchaseInvoicePayment)
 					{
-						description = Manager.Globalization.Strings.Invoice;
+						description = ManagerServer.Globalization.Strings.Invoice;
 						if (!String.IsNullOrWhiteSpace(x.Reference)) description += " " + x.Reference;
 						if (!String.IsNullOrWhiteSpace(x.Description)) description += " — " + x.Description;
 					}
 					else if (x.Type == Manager.Query.TransactionType.PurchaseOpeningBalance || x.Type == Manager.Query.TransactionType.AccountsPayableOpeningBalance)
 					{
-						description = Manager.Globalization.Strings.Opening_balance;
+						description = ManagerServer.Globalization.Strings.Opening_balance;
 					}
 					else description = x.Description;
 

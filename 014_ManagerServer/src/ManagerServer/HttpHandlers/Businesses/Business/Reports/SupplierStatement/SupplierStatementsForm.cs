@@ -1,6 +1,6 @@
 using HttpFramework;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

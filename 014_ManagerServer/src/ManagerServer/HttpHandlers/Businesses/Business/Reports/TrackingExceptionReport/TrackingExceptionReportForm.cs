@@ -12,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 		{
 			get
 			{
-				return Manager.Globalization.Strings.TrackingExceptionReport;
+				return ManagerServer.Globalization.Strings.TrackingExceptionReport;
 			}
 		}
 
@@ -26,7 +26,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 			{
 				using (base.Label(null, null, null, null, null, null))
 				{
-					base.Write(Manager.Globalization.Strings.FromDate);
+					base.Write(ManagerServer.Globalization.Strings.FromDate);
 				}
 				using (base.Div(null, "controls", null, null, null))
 				{
@@ -38,7 +38,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 			{
 				using (base.Label(null, null, null, null, null, null))
 				{
-					base.Write(Manager.Globalization.Strings.Until);
+					base.Write(ManagerServer.Globalization.Strings.Until);
 				}
 				using (base.Div(null, "controls", null, null, null))
 				{
@@ -49,11 +49,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 			{
 				using (base.Label(null, null, null, null, null, null))
 				{
-					base.Write(Manager.Globalization.Strings.Description);
+					base.Write(ManagerServer.Globalization.Strings.Description);
 				}
 				// Binds to Description through the value binding. The placeholder marks the field
 				// as optional.
-				base.InputText(null, "form-control input-sm", null, "width: 300px", null, null, false, Manager.Globalization.Strings.Optional, "value: Description", null, false, null, null, null, null, null);
+				base.InputText(null, "form-control input-sm", null, "width: 300px", null, null, false, ManagerServer.Globalization.Strings.Optional, "value: Description", null, false, null, null, null, null, null);
 			}
 		}
 

@@ -14,7 +14,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 	{
 		public override void Get()
 		{
-			using (new Template(this, Manager.Globalization.Strings.TrackingExceptionReport))
+			using (new Template(this, ManagerServer.Globalization.Strings.TrackingExceptionReport))
 			{
 				var items = Objects
 					.Get(FileID.Value)
@@ -27,7 +27,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 					using (Div("panel-heading"))
 					{
 						using (Span("header"))
-							Write(Manager.Globalization.Strings.TrackingExceptionReport);
+							Write(ManagerServer.Globalization.Strings.TrackingExceptionReport);
 
 						var form = new TrackingExceptionReportForm
 						{
@@ -36,7 +36,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 						};
 
 						using (A(form.ToUrl(), "btn btn-default btn-sm", style: "font-weight: bold; margin-left: 10px"))
-							Write(Manager.Globalization.Strings.NewReport);
+							Write(ManagerServer.Globalization.Strings.NewReport);
 					}
 
 					// With no reports, only a large "new report" button is shown and the method
@@ -52,7 +52,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 							};
 
 							using (A(form.ToUrl(), "btn btn-primary btn-lg", style: "font-weight: bold"))
-								Write(Manager.Globalization.Strings.NewReport);
+								Write(ManagerServer.Globalization.Strings.NewReport);
 						}
 
 						return;
@@ -70,14 +70,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 								Img("resources/webalys/_16px/edition-29.png", style: "opacity: 0.1");
 
 							using (Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-								Write(Manager.Globalization.Strings.FromDate);
+								Write(ManagerServer.Globalization.Strings.FromDate);
 
 							using (Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-								Write(Manager.Globalization.Strings.ToDate);
+								Write(ManagerServer.Globalization.Strings.ToDate);
 
 							using (Th())
 							{
-								Write(Manager.Globalization.Strings.Description);
+								Write(ManagerServer.Globalization.Strings.Description);
 							}
 						}
 
@@ -95,7 +95,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 									};
 
 									using (A(link.ToUrl(), "btn-xs btn-default btn"))
-										Write(Manager.Globalization.Strings.Edit);
+										Write(ManagerServer.Globalization.Strings.Edit);
 								}
 
 								using (Td(style: "width: 1px"))
@@ -107,7 +107,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 									};
 
 									using (A(link.ToUrl(), "btn-xs btn-default btn"))
-										Write(Manager.Globalization.Strings.View);
+										Write(ManagerServer.Globalization.Strings.View);
 								}
 
 								using (Td(style: "text-align: center; white-space: nowrap; width: 100px"))

@@ -10,7 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 		{
 			get
 			{
-				return Manager.Globalization.Strings.Billable_time;
+				return ManagerServer.Globalization.Strings.Billable_time;
 			}
 		}
 
@@ -32,7 +32,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 			using (Div("form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.FromDate);
+					Write(ManagerServer.Globalization.Strings.FromDate);
 
 				using (Div("controls"))
 					InputDate("From");
@@ -41,7 +41,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 			using (Div("form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.ToDate);
+					Write(ManagerServer.Globalization.Strings.ToDate);
 
 				using (Div("controls"))
 					InputDate("To");
@@ -50,11 +50,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 			using (Div("form-group"))
 			{
 				using (Label())
-					Write(Manager.Globalization.Strings.Description);
+					Write(ManagerServer.Globalization.Strings.Description);
 
 				// Description is bound through the data attribute rather than a named input, and
 				// may be left empty.
-				InputText(css: "form-control input-sm", style: "width: 300px", placeHolder: Manager.Globalization.Strings.Optional, data: "value: Description");
+				InputText(css: "form-control input-sm", style: "width: 300px", placeHolder: ManagerServer.Globalization.Strings.Optional, data: "value: Description");
 			}
 		}
 	}

@@ -13,7 +13,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 	{
 		public override void Get()
 		{
-			using (new Template(this, Manager.Globalization.Strings.Billable_time))
+			using (new Template(this, ManagerServer.Globalization.Strings.Billable_time))
 			{
 				// Ordering by From keeps the list chronological regardless of creation order.
 				var reports = Objects.Get(FileID.Value).OfType<Manager.Model.WorkInProgressReport>().OrderBy(x => x.From).ToArray();
@@ -22,14 +22,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 					using (var header = Div("panel-heading"))
 					{
 						using (Span("header"))
-							Write(Manager.Globalization.Strings.Billable_time);
+							Write(ManagerServer.Globalization.Strings.Billable_time);
 
 						// The new-report form returns to the view page with the new key appended,
 						// so saving lands on the report just created rather than back on this
 						// list.
 						var newUrl = new WorkInProgressReportForm { FileID = FileID, Referrer = new WorkInProgressReportView() { FileID = FileID }.ToReferrer(), AppendKeyToReferrer = true }.ToUrl();
 						using (var a = A(newUrl, css: "btn btn-default btn-sm", style: "font-weight: bold; margin-left: 10px"))
-							Write(Manager.Globalization.Strings.NewReport);
+							Write(ManagerServer.Globalization.Strings.NewReport);
 					}
 
 					// With no reports, a large centred button replaces the empty table as the only
@@ -40,7 +40,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 						{
 							var newUrl = new WorkInProgressReportForm { FileID = FileID, Referrer = new WorkInProgressReportView() { FileID = FileID }.ToReferrer(), AppendKeyToReferrer = true }.ToUrl();
 							using (var a = A(newUrl, css: "btn btn-primary btn-lg", style: "font-weight: bold"))
-								Write(Manager.Globalization.Strings.NewReport);
+								Write(ManagerServer.Globalization.Strings.NewReport);
 						}
 					}
 					else
@@ -57,13 +57,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 									Img("resources/webalys/_16px/edition-29.png", "opacity: 0.1");
 
 								using (var th = Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-									Write(Manager.Globalization.Strings.FromDate);
+									Write(ManagerServer.Globalization.Strings.FromDate);
 
 								using (var th = Th(style: "width: 1px; text-align: center; white-space: nowrap"))
-									Write(Manager.Globalization.Strings.ToDate);
+									Write(ManagerServer.Globalization.Strings.ToDate);
 
 								using (var th = Th())
-									Write(Manager.Globalization.Strings.Description);
+									Write(ManagerServer.Globalization.Strings.Description);
 							}
 
 							foreach (var report in reports)
@@ -76,14 +76,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 										// creating, which goes to the view.
 										var editUrl = new WorkInProgressReportForm() { FileID = FileID, Key = report.Key, Referrer = ToReferrer() }.ToUrl();
 										using (var a = A(editUrl, css: "btn-xs btn-default btn"))
-											Write(Manager.Globalization.Strings.Edit);
+											Write(ManagerServer.Globalization.Strings.Edit);
 
 									}
 									using (var td = Td(style: "width: 1px"))
 									{
 										var editUrl = new WorkInProgressReportView() { FileID = FileID, Key = report.Key }.ToUrl();
 										using (var a = A(editUrl, css: "btn-xs btn-default btn"))
-											Write(Manager.Globalization.Strings.View);
+											Write(ManagerServer.Globalization.Strings.View);
 
 									}
 									using (var td = Td(style: "text-align: center; width: 100px; white-space: nowrap"))

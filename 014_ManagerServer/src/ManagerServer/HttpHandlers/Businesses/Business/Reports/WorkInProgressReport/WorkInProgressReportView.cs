@@ -10,7 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 		{
 			get
 			{
-				return Manager.Globalization.Strings.Billable_time;
+				return ManagerServer.Globalization.Strings.Billable_time;
 			}
 		}
 
@@ -38,13 +38,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 		{
 			var vm = new Report.ViewModel();
 
-			vm.Subtitle = String.Format(Manager.Globalization.Strings.For_the_period_from_XXX_to_XXX, report.From.ToLocalShortDisplayString(), report.To.ToLocalShortDisplayString());
+			vm.Subtitle = String.Format(ManagerServer.Globalization.Strings.For_the_period_from_XXX_to_XXX, report.From.ToLocalShortDisplayString(), report.To.ToLocalShortDisplayString());
 
-			vm.Columns.Add(new Report.Column { Name = Manager.Globalization.Strings.Opening_balance, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
-			vm.Columns.Add(new Report.Column { Name = Manager.Globalization.Strings.Additions, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
-			vm.Columns.Add(new Report.Column { Name = Manager.Globalization.Strings.Invoiced, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
-			vm.Columns.Add(new Report.Column { Name = Manager.Globalization.Strings.Adjustments, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
-			vm.Columns.Add(new Report.Column { Name = Manager.Globalization.Strings.Closing_balance, Total = true, IsBold = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
+			vm.Columns.Add(new Report.Column { Name = ManagerServer.Globalization.Strings.Opening_balance, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
+			vm.Columns.Add(new Report.Column { Name = ManagerServer.Globalization.Strings.Additions, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
+			vm.Columns.Add(new Report.Column { Name = ManagerServer.Globalization.Strings.Invoiced, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
+			vm.Columns.Add(new Report.Column { Name = ManagerServer.Globalization.Strings.Adjustments, Total = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
+			vm.Columns.Add(new Report.Column { Name = ManagerServer.Globalization.Strings.Closing_balance, Total = true, IsBold = true, NumberStyle = Report.NumberStyle.CurrencyParentheses });
 
 			var customers = Objects.Get(FileID.Value).OfType<Manager.Model.Customer>().ToDictionary(x => x.Key);
 

@@ -1,5 +1,5 @@
 using HttpFramework.Html;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Master;
 

@@ -1,6 +1,6 @@
 using HttpFramework;
 using HttpFramework.Html;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Extensions;

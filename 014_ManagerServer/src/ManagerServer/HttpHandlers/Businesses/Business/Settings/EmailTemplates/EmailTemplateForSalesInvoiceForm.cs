@@ -1,5 +1,5 @@
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.EmailTemplates {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Serialization = Manager.Serialization;
 using HttpResponseException = HttpFramework.HttpResponseException;

@@ -1,6 +1,6 @@
 using HttpFramework;
 using ManagerServer.Extensions;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Master.Currencies;
 using Manager.Query;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ForeignCurrencies {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using HttpException = HttpFramework.HttpException;
 using HttpResponseException = HttpFramework.HttpResponseException;

@@ -1,6 +1,6 @@
 using System;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ReceiptRules {

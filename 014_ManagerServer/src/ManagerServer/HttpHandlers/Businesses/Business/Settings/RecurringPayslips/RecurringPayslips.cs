@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using ManagerServer.Extensions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPayslips

@@ -1,5 +1,5 @@
 using Manager.Client;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;

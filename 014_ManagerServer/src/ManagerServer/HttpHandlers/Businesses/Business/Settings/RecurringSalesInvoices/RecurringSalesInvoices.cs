@@ -1,5 +1,5 @@
 using HttpFramework;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using System;

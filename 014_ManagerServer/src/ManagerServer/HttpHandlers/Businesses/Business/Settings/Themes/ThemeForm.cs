@@ -1,6 +1,6 @@
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Themes

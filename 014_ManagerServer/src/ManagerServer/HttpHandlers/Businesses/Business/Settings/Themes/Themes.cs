@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework.Html;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ManagerServer.Extensions;
 

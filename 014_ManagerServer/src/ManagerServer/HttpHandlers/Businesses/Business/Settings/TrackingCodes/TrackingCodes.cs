@@ -1,4 +1,4 @@
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using System.Linq;
 

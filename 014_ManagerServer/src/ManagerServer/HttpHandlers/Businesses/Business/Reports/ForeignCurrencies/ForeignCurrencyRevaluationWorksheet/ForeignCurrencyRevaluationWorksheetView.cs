@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using static Manager.Model.CurrencyRevaluation;
 using Manager.Query.GeneralLedger;

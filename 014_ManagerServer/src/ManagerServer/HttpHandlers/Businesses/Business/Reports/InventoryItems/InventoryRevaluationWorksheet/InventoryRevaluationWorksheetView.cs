@@ -4,7 +4,7 @@ using ProtoBuf;
 using ManagerServer.Extensions;
 using Manager;
 using Manager.Query.GeneralLedger;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using System.Collections.Generic;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryItems.InventoryRevaluationWorksheet

@@ -1,6 +1,6 @@
 using FastMember;
 using NakedObjects;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using ProtoBuf;
 

@@ -1,7 +1,7 @@
 using System.IO;
 using FastMember;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
 using ManagerServer.Extensions;

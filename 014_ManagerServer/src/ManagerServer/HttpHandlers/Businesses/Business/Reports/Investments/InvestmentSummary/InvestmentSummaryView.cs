@@ -1,6 +1,6 @@
 using FastMember;
 using Manager;
-using Manager.Globalization;
+using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
 using ManagerServer.Extensions;

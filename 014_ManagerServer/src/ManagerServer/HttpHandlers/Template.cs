@@ -1,0 +1,79 @@
+using System;
+using System.Threading.Tasks;
+using HttpFramework;
+using ManagerServer.Extensions;
+using ManagerServer.Globalization;
+
+namespace ManagerServer.HttpHandlers
+{
+    /// <summary>
+    /// The frame of every page: head with the stylesheets and scripts, the top bar, and the content
+    /// area. The older pages wrap their content in `using (new Template(this, title))`; the newer
+    /// ones derive from it and write their content in InnerGet.
+    /// </summary>
+    public class Template : HttpHandler, IDisposable
+    {
+        readonly HttpHandler page;
+
+        public Template()
+        {
+            page = this;
+        }
+
+        public Template(HttpHandler page, string title)
+        {
+            this.page = page;
+            Begin(title);
+        }
+
+        internal virtual string GetTitle() => GetType().Name;
+
+        public override void Get()
+        {
+            using (new Template(this, GetTitle()))
+                InnerGet();
+        }
+
+        public override Task PostAsync() => InnerPost();
+
+        protected virtual void InnerGet()
+        {
+        }
+
+        protected virtual Task InnerPost() => throw new HttpException(405);
+
+        void Begin(string title)
+        {
+            var version = "?v=" + typeof(Template).Assembly.GetName().Version;
+            page.Write("<!DOCTYPE html><html><head><meta charset=\"utf-8\" />");
+            page.Write("<meta name=\"viewport\" content=\"width=device-width, initial-scale=1\" />");
+            page.Title(title);
+            page.LinkStylesheet("resources/bootstrap/css/bootstrap.css" + version);
+            page.LinkStylesheet("resources/fontawesome/css/fontawesome.css" + version);
+            page.LinkStylesheet("resources/fontawesome/css/solid.css" + version);
+            page.Script("resources/tailwind/tailwind.js" + version);
+            page.Write("</head><body style=\"background-color: #f5f5f5\">");
+            using (page.Div(style: "background-color: #333; padding: 10px 20px; margin-bottom: 20px"))
+            {
+                using (page.A(new Businesses.Businesses().ToUrl(), style: "color: #fff; font-weight: bold; margin-right: 20px"))
+                    page.Write(Strings.Businesses);
+                var user = page.Application == null ? null : page.GetCurrentUser();
+                if (user != null && (user.Type == Manager.Model.UserType.Administrator || user.Type == Manager.Model.UserType.Root))
+                {
+                    using (page.A(new Users.Users().ToUrl(), style: "color: #fff; margin-right: 20px"))
+                        page.Write(Strings.Users);
+                }
+                using (page.A(new Preferences.Preferences().ToUrl(), style: "color: #fff; margin-right: 20px"))
+                    page.Write(Strings.Preferences);
+                using (page.A(new About.About().ToUrl(), style: "color: #fff; margin-right: 20px"))
+                    page.Write("About");
+            }
+            page.Write("<div class=\"container\" style=\"max-width: 1000px; margin: 0 auto\">");
+        }
+
+        public void Dispose()
+        {
+            page.Write("</div></body></html>");
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using Manager;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.FileProviders;
+
+namespace ManagerServer
+{
+    /// <summary>
+    /// The server: answers every path with its handler class on 127.0.0.1. Settings (appsettings.json,
+    /// environment, or --Name value): DataFolder (default: "Manager" under the user's local data),
+    /// Port (default 8080), Edition (Server, Cloud, Enterprise, Free, Windows; default Server).
+    /// The files the pages link live under /resources (the folder "resources" beside the program).
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Build(args).Run();
+        }
+
+        public static WebApplication Build(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            var settings = builder.Configuration;
+            if (!string.IsNullOrWhiteSpace(settings["DataFolder"]))
+                ApplicationData.BaseDirectory = settings["DataFolder"];
+            var edition = new[] { Edition.Server, Edition.Cloud, Edition.Enterprise, Edition.Free, Edition.Windows }
+                .FirstOrDefault(x => string.Equals(x.Name, settings["Edition"], StringComparison.OrdinalIgnoreCase)) ?? Edition.Server;
+            Edition.Current = edition;
+            builder.WebHost.UseUrls("http://127.0.0.1:" + (settings["Port"] ?? "8080"));
+
+            var app = builder.Build();
+            var application = new HttpApplication(typeof(Program).Assembly) { Edition = edition };
+            LanguageInfo.UpdateStrings(Manager.Query.Language.GetLanguage(application.Objects).Name);
+
+            var resources = Path.Combine(AppContext.BaseDirectory, "resources");
+            if (Directory.Exists(resources))
+                app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(resources), RequestPath = "/resources" });
+            app.Run(context =>
+            {
+                if (context.Request.Path == "/")
+                {
+                    context.Response.Redirect(new HttpHandlers.Login().ToUrl());
+                    return System.Threading.Tasks.Task.CompletedTask;
+                }
+                HttpHandlers.Preferences.Formats.Apply(application.Objects);
+                return application.ProcessRequest(context);
+            });
+            return app;
+        }
+    }
+}

@@ -1,0 +1,410 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Text;
+using HttpFramework.Html;
+
+namespace HttpFramework.Html
+{
+    /// <summary>An open tag; disposing it writes the closing tag.</summary>
+    public sealed class Element : IDisposable
+    {
+        readonly HttpHandler handler;
+        readonly string tag;
+
+        internal Element(HttpHandler handler, string tag)
+        {
+            this.handler = handler;
+            this.tag = tag;
+        }
+
+        public void Dispose() => handler.Write("</" + tag + ">");
+    }
+}
+
+namespace HttpFramework
+{
+    /// <summary>
+    /// The HTML writers of a page. Each opens its tag at once and closes it when disposed, so pages
+    /// nest them with using blocks. The pages were written against two orders of parameters and
+    /// several spellings of the same attribute (class, cssClass, class_, …): every spelling is
+    /// accepted and the first one given is written.
+    /// </summary>
+    public abstract partial class HttpHandler
+    {
+        protected static string Pick(params string[] values) => values.FirstOrDefault(x => x != null);
+
+        static string Attributes(string id, string @class, string style, string title, string dataBind, Tuple<string, string>[] attributes, (string, object)[] more)
+        {
+            var sb = new StringBuilder();
+            void Add(string name, object value)
+            {
+                if (value == null || value is false)
+                    return;
+                sb.Append(' ').Append(name);
+                if (value is true)
+                    return;
+                sb.Append("=\"").Append(WebUtility.HtmlEncode(value.ToString())).Append('"');
+            }
+            Add("id", id);
+            Add("class", @class);
+            Add("style", style);
+            Add("title", title);
+            Add("data-bind", dataBind);
+            foreach (var (name, value) in more)
+                Add(name, value);
+            foreach (var a in attributes ?? new Tuple<string, string>[0])
+                if (a != null)
+                    Add(a.Item1, a.Item2);
+            return sb.ToString();
+        }
+
+        /// <summary>Writes the opening tag and returns what closes it.</summary>
+        public Element Open(string tag, string id, string @class, string style, string title, string dataBind, Tuple<string, string>[] attributes, params (string, object)[] more)
+        {
+            Write("<" + tag + Attributes(id, @class, style, title, dataBind, attributes, more) + ">");
+            return new Element(this, tag);
+        }
+
+        void Void(string tag, string id, string @class, string style, string title, string dataBind, Tuple<string, string>[] attributes, params (string, object)[] more)
+        {
+            Write("<" + tag + Attributes(id, @class, style, title, dataBind, attributes, more) + " />");
+        }
+
+        void Input(string type, string id, string @class, string name, string style, string value, bool? disabled, string placeholder, string dataBind, bool? autofocus, int? tabIndex, Tuple<string, string>[] attributes, params (string, object)[] more)
+        {
+            Void("input", id, @class, style, null, dataBind, attributes, new (string, object)[] { ("type", type), ("name", name), ("value", value), ("disabled", disabled), ("placeholder", placeholder), ("autofocus", autofocus), ("tabindex", tabIndex) }.Concat(more).ToArray());
+        }
+
+        public Element Html(string id = null, string @class = null, string dir = null, string lang = null)
+        {
+            Write("<!DOCTYPE html>");
+            return Open("html", id, @class, null, null, null, null, ("dir", dir), ("lang", lang));
+        }
+
+        public Element Head() => Open("head", null, null, null, null, null, null);
+
+        public Element Body(string style = null, string @class = null, string id = null) => Open("body", id, @class, style, null, null, null);
+
+        public void Title(string text)
+        {
+            using (Open("title", null, null, null, null, null, null))
+                Write(WebUtility.HtmlEncode(text ?? ""));
+        }
+
+        public Element Style() => Open("style", null, null, null, null, null, null);
+
+        public void Link(string rel, string type, string href) => Void("link", null, null, null, null, null, null, ("rel", rel), ("type", type), ("href", href));
+
+        public void LinkStylesheet(string href) => Link("stylesheet", "text/css", href);
+
+        /// <summary>A script block to write into.</summary>
+        public Element Script() => Open("script", null, null, null, null, null, null);
+
+        /// <summary>A script loaded from src.</summary>
+        public void Script(string src)
+        {
+            using (Open("script", null, null, null, null, null, null, ("src", src)))
+            {
+            }
+        }
+
+        public void Br() => Write("<br />");
+
+        public void Hr(string style = null, string @class = null) => Void("hr", null, @class, style, null, null, null);
+
+        public Element PrimaryLink(string url) => Open("a", null, "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600 hover:bg-blue-700", null, null, null, null, ("href", url));
+
+        public Element SuccessLink(string url) => Open("a", null, "inline-block rounded px-4 py-2 font-bold text-white bg-green-600 hover:bg-green-700", null, null, null, null, ("href", url));
+
+        public Element DefaultLink(string url) => Open("a", null, "inline-block rounded px-4 py-2 font-bold border border-neutral-300 bg-white hover:bg-neutral-100", null, null, null, null, ("href", url));
+
+        public Element PrimaryButton(string name = null, string value = null, string type = "submit") => Open("button", null, "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600 hover:bg-blue-700", null, null, null, null, ("type", type), ("name", name), ("value", value));
+
+        public Element Span(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("span", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element P(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("p", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element H1(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("h1", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element H2(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("h2", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element H3(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("h3", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element H4(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("h4", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element H5(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("h5", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Ul(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("ul", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Ol(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("ol", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Li(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("li", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element THead(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("thead", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element TBody(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("tbody", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element TFoot(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("tfoot", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Nav(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("nav", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Small(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("small", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Strong(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("strong", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element B(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("b", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element I(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("i", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element U(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("u", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Pre(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("pre", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Code(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("code", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Button(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("button", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Section(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("section", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Header(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("header", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Footer(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("footer", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Main(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("main", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Dl(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("dl", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Dt(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("dt", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Dd(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("dd", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Blockquote(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("blockquote", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Fieldset(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("fieldset", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Legend(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("legend", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Caption(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("caption", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        /// <summary>Positions 1-5 are the older pages' order (id, class, style, title, data-bind); the newer pages pass nine, with the class 7th and the style 8th.</summary>
+        public Element Div(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string role = null, string class7 = null, string style8 = null, string dir = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("div", id, Pick(@class, class7, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style8, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Table(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("table", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Label(string id = null, string @class = null, string style = null, string @for = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("label", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);
+        }
+
+        public Element Tr(string id = null, string @class = null, string style = null, string title = null, string[] classes2 = null, string cssClass = null, string class_ = null, string Class = null, string style_ = null, string Style = null, string bind = null, string dataBind = null, string data_bind = null)
+        {
+            return Open("tr", id, Pick(@class, cssClass, class_, Class, classes2 == null || classes2.Length == 0 ? null : string.Join(" ", classes2)), Pick(style, style_, Style), title, Pick(dataBind, bind, data_bind), null);
+        }
+
+        public Element Td(string id = null, string @class = null, string style = null, string title = null, int? colspan = null, int? rowspan = null, int? ColSpan = null, int? colspan_ = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null, Tuple<string, string>[] attributes = null)
+        {
+            var e = Open("td", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes, ("colspan", colspan ?? ColSpan ?? colspan_), ("rowspan", rowspan));
+            return e;
+        }
+
+        public Element Th(string id = null, string @class = null, string style = null, string title = null, int? colspan = null, int? rowspan = null, int? ColSpan = null, int? colspan_ = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null, Tuple<string, string>[] attributes = null)
+        {
+            var e = Open("th", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes, ("colspan", colspan ?? ColSpan ?? colspan_), ("rowspan", rowspan));
+            return e;
+        }
+
+        /// <summary>A link; the 17 positions are href, id, class, style, title, data-bind, onclick, rel, target, then unused ones.</summary>
+        public Element A(string href = null, string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string onclick = null, string rel = null, string target = null, string p10 = null, string p11 = null, string p12 = null, string p13 = null, string p14 = null, string p15 = null, string p16 = null, string p17 = null, string url = null, string download = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("a", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes, ("href", href ?? url), ("onclick", onclick), ("rel", rel), ("target", target), ("download", download));
+        }
+
+        public void Img(string src = null, string style = null, string alt = null, string id = null, string @class = null, string title = null, string width = null, string height = null, string url = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null)
+        {
+            Void("img", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), null, ("src", src ?? url), ("alt", alt), ("width", width), ("height", height));
+        }
+
+        /// <summary>A form; positions: action, id, method, enctype, target, name, class, role, style, onsubmit.</summary>
+        public Element Form(string action = null, string id = null, string method = null, string enctype = null, string target = null, string name = null, string @class = null, string role = null, string style = null, string onsubmit = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("form", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind), attributes, ("action", action), ("method", method ?? "POST"), ("enctype", enctype), ("target", target), ("name", name), ("role", role), ("onsubmit", onsubmit));
+        }
+
+        public Element PostForm(string action = null, string id = null, string enctype = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string style = null, string @class = null, string dataBind = null)
+        {
+            return Form(action, id, "POST", enctype, @class: Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), style: Pick(style, style_, Style, styles), dataBind: Pick(dataBind, bind, databind, data_bind));
+        }
+
+        /// <summary>A text box; positions: id, class, name, style, width (px), value, disabled, placeholder, data-bind, maxlength, autofocus, then unused ones.</summary>
+        public void InputText(string id = null, string @class = null, string name = null, string style = null, int? width = null, string value = null, bool? disabled = null, string placeholder = null, string dataBind = null, string maxlength = null, bool? autofocus = null, string p12 = null, string p13 = null, string p14 = null, string p15 = null, string p16 = null, int? tabIndex = null, bool? @readonly = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attribs = null)
+        {
+            Input("text", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles) is string st && width != null ? "width: " + width + "px; " + st : width != null ? "width: " + width + "px" : Pick(style, style_, Style, styles), value, disabled, placeholder, Pick(dataBind, bind, databind, data_bind), autofocus, tabIndex, attribs, ("maxlength", maxlength), ("readonly", @readonly));
+        }
+
+        /// <summary>The newer pages' short form: id, name, value, autofocus.</summary>
+        public void InputText(string id, string name, string value, bool autofocus)
+        {
+            Input("text", id, null, name, null, value, null, null, null, autofocus, null, null);
+        }
+
+        public void InputPassword(string id = null, string @class = null, string name = null, string style = null, string value = null, string placeholder = null, int? tabIndex = null, bool? autofocus = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null)
+        {
+            Input("password", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, null, placeholder, Pick(dataBind, bind, databind, data_bind), autofocus, tabIndex, null);
+        }
+
+        public void InputHidden(string id = null, string name = null, string value = null, string style = null, string dataBind = null, Tuple<string, string>[] attribs = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null)
+        {
+            Input("hidden", id, Pick(cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, null, null, Pick(dataBind, bind, databind, data_bind), null, null, attribs);
+        }
+
+        /// <summary>A submit button; positions: id, class, style, name, title, value.</summary>
+        public void InputSubmit(string id = null, string @class = null, string style = null, string name = null, string title = null, string value = null, string text = null, int? tabIndex = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null)
+        {
+            Input("submit", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), Pick(value, text), disabled, null, Pick(dataBind, bind, databind, data_bind), null, tabIndex, title == null ? null : new[] { Tuple.Create("title", title) });
+        }
+
+        public void InputFile(string id = null, string name = null, string accept = null, bool? multiple = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string style = null, string @class = null)
+        {
+            Input("file", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), null, null, null, null, null, null, null, ("accept", accept), ("multiple", multiple));
+        }
+
+        public void InputCheckbox(string id = null, string name = null, string value = null, bool? checked_ = null, bool? disabled = null, string style = null, string @class = null, bool? @checked = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null)
+        {
+            Input("checkbox", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, disabled, null, Pick(dataBind, bind, databind, data_bind), null, null, null, ("checked", checked_ ?? @checked));
+        }
+
+        public void InputRadio(string id = null, string name = null, string value = null, bool? checked_ = null, bool? disabled = null, string style = null, string @class = null, bool? @checked = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null)
+        {
+            Input("radio", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, disabled, null, Pick(dataBind, bind, databind, data_bind), null, null, null, ("checked", checked_ ?? @checked));
+        }
+
+        public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null, Tuple<string, string>[] attributes = null)
+        {
+            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind), attributes, ("name", name), ("multiple", multiple), ("disabled", disabled));
+        }
+
+        /// <summary>An option; its text is display (or text, else the value).</summary>
+        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null)
+        {
+            using (Open("option", id, @class, style, null, null, null, ("value", value), ("selected", selected), ("disabled", disabled), ("data", data)))
+                Write(System.Net.WebUtility.HtmlEncode(display ?? text ?? value ?? ""));
+        }
+
+        public Element OptGroup(string label = null, string id = null, string @class = null, string style = null)
+        {
+            return Open("optgroup", id, @class, style, null, null, null, ("label", label));
+        }
+
+        public Element Textarea(string id = null, string @class = null, string name = null, string style = null, int? rows = null, string placeholder = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string dataBind = null)
+        {
+            return Open("textarea", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind), null, ("name", name), ("rows", rows), ("placeholder", placeholder));
+        }
+
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Primitives;
+
+namespace HttpFramework
+{
+    public static class Serialization
+    {
+        public static string BytesToUrlString(byte[] bytes) =>
+            System.Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
+        public static byte[] UrlStringToBytes(string value)
+        {
+            value = value.Replace('-', '+').Replace('_', '/');
+            return System.Convert.FromBase64String(value + new string('=', (4 - value.Length % 4) % 4));
+        }
+
+        /// <summary>A new T whose public fields and properties take the posted values of the same names.</summary>
+        public static T Parse<T>(this IFormCollection form) where T : new()
+        {
+            var o = new T();
+            foreach (var key in form.Keys)
+                SetMember(o, key, form[key]);
+            return o;
+        }
+
+        /// <summary>Sets the public field or property of that name (the most derived one) from text.</summary>
+        public static bool SetMember(object o, string name, StringValues values)
+        {
+            for (var type = o.GetType(); type != null; type = type.BaseType)
+            {
+                const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+                var field = type.GetField(name, flags);
+                if (field != null && !field.IsInitOnly)
+                {
+                    field.SetValue(o, Convert(values, field.FieldType));
+                    return true;
+                }
+                var property = type.GetProperty(name, flags);
+                if (property != null && property.CanWrite && property.GetIndexParameters().Length == 0)
+                {
+                    property.SetValue(o, Convert(values, property.PropertyType));
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public static object Convert(StringValues values, Type type)
+        {
+            if (type.IsArray)
+            {
+                var itemType = type.GetElementType();
+                var items = values.SelectMany(x => (x ?? "").Split(',')).Where(x => x != "").ToArray();
+                var array = Array.CreateInstance(itemType, items.Length);
+                for (var i = 0; i < items.Length; i++)
+                    array.SetValue(ConvertOne(items[i], itemType), i);
+                return array;
+            }
+            // A checked box posts "true" next to its hidden "false": any "true" wins.
+            if (type == typeof(bool) || type == typeof(bool?))
+                return values.Count == 0 ? (type == typeof(bool) ? (object)false : null) : values.Any(x => string.Equals(x, "true", StringComparison.OrdinalIgnoreCase) || x == "on");
+            return ConvertOne(values.LastOrDefault(), type);
+        }
+
+        static object ConvertOne(string text, Type type)
+        {
+            var underlying = Nullable.GetUnderlyingType(type);
+            if (string.IsNullOrEmpty(text))
+                return underlying != null || !type.IsValueType ? (type == typeof(string) ? text : null) : Activator.CreateInstance(type);
+            type = underlying ?? type;
+            if (type == typeof(string))
+                return text;
+            if (type == typeof(Guid))
+                return Guid.Parse(text);
+            if (type.IsEnum)
+                return Enum.Parse(type, text);
+            if (type == typeof(DateTime))
+                return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            if (type == typeof(bool))
+                return text == "true" || text == "on";
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+
+namespace Manager.Model
+{
+    // The objects of the application's own store (Guid.Empty): businesses, users, preferences.
+
+    public sealed class Business : Object
+    {
+        public string Name;
+    }
+
+    public enum UserType
+    {
+        Administrator,
+        Root,
+        Free,
+        Restricted,
+        ReadOnly,
+    }
+
+    public sealed class User : Object
+    {
+        public string Name;
+        public string Username;
+        public string Password;
+        public string Session;
+        public UserType Type;
+        public Guid[] Businesses;
+    }
+
+    public enum AccessType
+    {
+        None,
+        Write,
+        FullAccess,
+        CustomAccess,
+        ReadWriteCustom,
+        PartialAccess,
+        NotPermitted,
+        Restricted,
+        RestrictedAccess,
+    }
+
+    public enum PermittedActions
+    {
+        View_Create_Update_Delete,
+        View_Create_Update,
+        View_Create,
+        View,
+        AddUpdateRead,
+        AddAndRead,
+        Read,
+    }
+
+    /// <summary>What a user may do in one business; the tab, report and setting rights join with the model issue.</summary>
+    public sealed class UserPermissions : Object
+    {
+        public Guid User;
+        public Guid Business;
+        public AccessType AccessType;
+        public PermittedActions PermittedActions;
+        public bool BankAccounts;
+        public Guid[] BankAccounts2;
+        public bool CashAccounts;
+        public Guid[] CashAccounts2;
+        public bool Reports;
+        public bool Settings;
+    }
+
+    /// <summary>The language preference: Key is Serialization.Language, Value the language name.</summary>
+    public sealed class Language : Object
+    {
+        public string Value;
+    }
+
+    public sealed class Logo : Object
+    {
+        public string ContentType;
+        public byte[] Content;
+    }
+
+    public sealed class BankAccount : Object
+    {
+        public string Name;
+    }
+
+    public sealed class CashAccount : Object
+    {
+        public string Name;
+    }
+}
+
+namespace Manager.Model
+{
+    /// <summary>The number format preference: Value is the name of the culture whose separators are used.</summary>
+    public sealed class NumberFormat : Object
+    {
+        public string Value;
+    }
+
+    /// <summary>The date format preference: Value is the short date pattern.</summary>
+    public sealed class DateFormat : Object
+    {
+        public string Value;
+    }
+
+    /// <summary>The time zone preference: the offset from UTC in minutes.</summary>
+    public sealed class Timezone : Object
+    {
+        public int Value;
+    }
+}

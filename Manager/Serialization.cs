@@ -1,0 +1,13 @@
+using System;
+
+namespace Manager
+{
+    /// <summary>Fixed keys of the single-instance settings objects.</summary>
+    public static class Serialization
+    {
+        public static readonly Guid Language = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f60");
+        public static readonly Guid NumberFormat = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f61");
+        public static readonly Guid DateFormat = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f62");
+        public static readonly Guid Timezone = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f63");
+    }
+}
