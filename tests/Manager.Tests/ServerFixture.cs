@@ -1,0 +1,45 @@
+using System.Net;
+using Microsoft.AspNetCore.Builder;
+
+namespace Manager.Tests;
+
+/// <summary>The server started in this process on a free loopback port, over an empty data folder.</summary>
+public sealed class ServerFixture : IAsyncLifetime
+{
+    WebApplication app;
+    public string Url { get; private set; }
+    public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "manager-tests-" + Guid.NewGuid().ToString("N"));
+
+    public async Task InitializeAsync()
+    {
+        app = ManagerServer.Program.Build(new[] { "--DataFolder", DataFolder, "--Port", "0" });
+        await app.StartAsync();
+        Url = app.Urls.First();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await app.StopAsync();
+        Directory.Delete(DataFolder, true);
+    }
+
+    /// <summary>A client keeping its own cookies, not following redirects.</summary>
+    public HttpClient Client() =>
+        new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { BaseAddress = new Uri(Url) };
+
+    public async Task<HttpClient> Administrator()
+    {
+        var client = Client();
+        var response = await client.PostAsync("/login", Form(("Username", "administrator"), ("Password", "")));
+        Assert.Equal("/businesses", response.Headers.Location?.ToString());
+        return client;
+    }
+
+    public static FormUrlEncodedContent Form(params (string, string)[] values) =>
+        new FormUrlEncodedContent(values.Select(x => new KeyValuePair<string, string>(x.Item1, x.Item2)));
+}
+
+[CollectionDefinition("server")]
+public sealed class ServerCollection : ICollectionFixture<ServerFixture>
+{
+}
