@@ -1,0 +1,11 @@
+using System.Text.Json.Serialization;
+
+namespace TxCollector.Desktop.Abstractions.Dto.Start {
+  public class ProductInfo {
+    [JsonPropertyName("name")]
+    public string Name { get; set; }
+
+    [JsonPropertyName("version")]
+    public string Version { get; set; }
+  }
+}
