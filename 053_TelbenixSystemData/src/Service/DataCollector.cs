@@ -23,6 +23,8 @@ using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.Support;
 using Telbenix.SystemData.Abstractions.System;
 using Telbenix.SystemData.Support;
+using Helpers.Interfaces.Exceptions;
+using IxdeTro.Interface.Models.Validators;
 
 namespace Telbenix.SystemData.Service
 {

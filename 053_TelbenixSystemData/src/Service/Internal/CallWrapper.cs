@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Extensions.Logging;
-using Telbenix.SystemData.InternalAbstractions;
+using Helpers.Interfaces.Exceptions;
 
 namespace Telbenix.SystemData.Service.Internal
 {

@@ -1,0 +1,79 @@
+using IxdeTro.Interface;
+using IxdeTro.Interface.Base;
+using IxdeTro.Interface.Crl;
+using IxdeTro.Interface.Crypt.DecryptOperations;
+using IxdeTro.Interface.Crypt.EncryptOperations;
+using IxdeTro.Interface.Enums;
+using IxdeTro.Interface.Exceptions;
+using IxdeTro.Interface.ReenroleManager;
+using IxdeTro.Interface.Support;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Telbenix.SystemData;
+using Telbenix.SystemData.Abstractions;
+using Telbenix.SystemData.Abstractions.Enums;
+
+namespace Diagnostics.Tests;
+
+/// <summary>
+/// Crypto library of a machine with no crypto provider: every call fails as the real one does there.
+/// </summary>
+internal sealed class NoProviderIxdeTro : IIxdeTro
+{
+    private static T Fail<T>() => throw new CryptoProviderNotFoundException(unchecked((int)0x80090017));
+    public ICspVersion GetCspVersion(CspType cspType = CspType.Type_4) => Fail<ICspVersion>();
+    public ILicenseValidationResult ValidateLicense(CspType cspType = CspType.Type_4) => Fail<ILicenseValidationResult>();
+    public IIxdeTroHash Hash => Fail<IIxdeTroHash>();
+    public IIxdeTroSign Sign => Fail<IIxdeTroSign>();
+    public IIxdeTroVerifySign VerifySign => Fail<IIxdeTroVerifySign>();
+    public IIxdeTroEncrypt Encrypt => Fail<IIxdeTroEncrypt>();
+    public IIxdeTroDecrypt Decrypt => Fail<IIxdeTroDecrypt>();
+    public ITxCrlManager CrlManager => Fail<ITxCrlManager>();
+    public ITxReenroleManager ReenroleManager => Fail<ITxReenroleManager>();
+    public IIxdeTroCertificateOperations IxdeTroCertificateOperations => Fail<IIxdeTroCertificateOperations>();
+    public IIxdeTroToken Token => Fail<IIxdeTroToken>();
+}
+
+public static class SystemDataHost
+{
+    public static IServiceProvider Build() => new ServiceCollection()
+        .AddSingleton<ILoggerFactory>(NullLoggerFactory.Instance)
+        .AddSingleton(typeof(ILogger<>), typeof(Logger<>))
+        .AddSingleton<IIxdeTro, NoProviderIxdeTro>()
+        .AddTxSystemData()
+        .BuildServiceProvider();
+}
+
+public class SystemDataTests
+{
+    [Fact]
+    public void UnixCollectorReadsThisMachine()
+    {
+        var collector = SystemDataHost.Build().GetRequiredService<IDataCollector>();
+
+        var os = collector.GetOsData;
+        Assert.Equal(SystemType.Linux, os.SystemType);
+        Assert.Equal(File.ReadAllText("/etc/machine-id").Trim(), os.ProductId);
+        Assert.Equal("x" + (Environment.Is64BitOperatingSystem ? "64" : "32"), os.Architecture);
+
+        var pc = collector.GetPcInfo;
+        Assert.Equal(Environment.MachineName, pc.Name);
+        Assert.True(pc.RamInfo.TotalSize.Bytes >= pc.RamInfo.AvailableSize.Bytes && pc.RamInfo.AvailableSize.Bytes > 0);
+        var root = Assert.Single(pc.FileStorageInfos);
+        Assert.Equal("/", root.RootPath);
+        Assert.True(root.TotalSize.Bytes > 0);
+
+        Assert.Equal(Environment.IsPrivilegedProcess, collector.GetUserInSystemInfo.IsUserAdmin);
+    }
+
+    [Fact]
+    public void CryptoPartsAreAbsentWithoutProvider()
+    {
+        var collector = SystemDataHost.Build().GetRequiredService<IDataCollector>();
+
+        Assert.Null(collector.GetSoftwareInfo.CryptoProviders);
+        Assert.Null(collector.GetStorages);
+        Assert.Null(collector.GetCertificates(StorageType.My, CancellationToken.None));
+    }
+}
