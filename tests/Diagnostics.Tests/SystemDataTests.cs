@@ -37,12 +37,13 @@ internal sealed class NoProviderIxdeTro : IIxdeTro
 
 public static class SystemDataHost
 {
-    public static IServiceProvider Build() => new ServiceCollection()
+    public static IServiceCollection Services() => new ServiceCollection()
         .AddSingleton<ILoggerFactory>(NullLoggerFactory.Instance)
         .AddSingleton(typeof(ILogger<>), typeof(Logger<>))
         .AddSingleton<IIxdeTro, NoProviderIxdeTro>()
-        .AddTxSystemData()
-        .BuildServiceProvider();
+        .AddTxSystemData();
+
+    public static IServiceProvider Build() => Services().BuildServiceProvider();
 }
 
 public class SystemDataTests
