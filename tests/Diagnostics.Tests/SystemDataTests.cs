@@ -61,9 +61,11 @@ public class SystemDataTests
         var pc = collector.GetPcInfo;
         Assert.Equal(Environment.MachineName, pc.Name);
         Assert.True(pc.RamInfo.TotalSize.Bytes >= pc.RamInfo.AvailableSize.Bytes && pc.RamInfo.AvailableSize.Bytes > 0);
-        var root = Assert.Single(pc.FileStorageInfos);
-        Assert.Equal("/", root.RootPath);
-        Assert.True(root.TotalSize.Bytes > 0);
+        // Only a root file system on a /dev device is listed (not overlay, tmpfs).
+        var rootOnDevice = File.ReadLines("/proc/mounts").Select(line => line.Split(' '))
+            .Any(fields => fields[1] == "/" && fields[0].StartsWith("/dev"));
+        Assert.Equal(rootOnDevice ? ["/"] : [], pc.FileStorageInfos.Select(disk => disk.RootPath));
+        Assert.All(pc.FileStorageInfos, disk => Assert.True(disk.TotalSize.Bytes > 0));
 
         Assert.Equal(Environment.IsPrivilegedProcess, collector.GetUserInSystemInfo.IsUserAdmin);
     }

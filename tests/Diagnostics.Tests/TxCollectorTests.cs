@@ -91,7 +91,7 @@ public class TxCollectorTests : IClassFixture<ApiFixture>
         Assert.Equal(File.ReadAllText("/etc/machine-id").Trim(), start.RootElement.GetProperty("pcId").GetString());
         Assert.Equal("BelsaNia", start.RootElement.GetProperty("product").GetProperty("name").GetString());
         using var pc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "pc.json")));
-        Assert.Equal("/", pc.RootElement.GetProperty("disks")[0].GetProperty("rootPath").GetString());
+        Assert.True(pc.RootElement.GetProperty("ram").GetProperty("fullMb").GetDouble() > 0);
         Assert.True(File.Exists(Path.Combine(dir, "software.json")));
         Assert.Equal(((MemoryStream)archive.DataStream).ToArray(), File.ReadAllBytes(Path.Combine(dir, "files", "Old", "BelsaNia.Log.zip")));
         Assert.Contains("main logs", File.ReadAllText(Path.Combine(dir, "files", "comments.txt")));
