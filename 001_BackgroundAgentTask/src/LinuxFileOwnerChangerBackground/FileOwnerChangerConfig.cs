@@ -19,9 +19,9 @@ namespace BackgroundAgentTask.LinuxFileOwnerChangerBackground
         /// <summary>
         /// В какой период менять права файлов и директорий агента для нового пользователя
         /// </summary>
-        public TimeSpan ChangePeriod => TimeSpan.FromSeconds(_configSection.GetValue(
+        public TimeSpan ChangePeriod => TimeSpan.FromMinutes(_configSection.GetValue(
             "ChangePeriodInMinutes",
-            TimeSpan.FromMinutes(30).TotalSeconds)
+            TimeSpan.FromMinutes(30).TotalMinutes)
         );
 
         /// <summary>

@@ -1,4 +1,3 @@
-using MasterAgentTypes.Models;
 using NLog;
 using System;
 using System.Diagnostics;

@@ -8,6 +8,8 @@ namespace MasterAgentIntegration.Interface.Enums
         HasNotMasterInAddress,
         Success,
         NeedUpdate,
-        PortEnds
+        PortEnds,
+        ServerTimeout,
+        Fail
     }
 }

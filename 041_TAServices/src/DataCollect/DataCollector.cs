@@ -3,7 +3,6 @@ using TA.Services.Models.DataCollect;
 using Microsoft.Extensions.Logging;
 using System.IO.Compression;
 using BelsaNia.Interfaces.SystemInfo;
-using Telbenix.SystemData.Abstractions;
 
 namespace TA.Services.DataCollect;
 

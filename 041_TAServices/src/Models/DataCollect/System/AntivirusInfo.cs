@@ -1,5 +1,6 @@
 using System;
 using System.Text.Json.Serialization;
+using Telbenix.SystemData.Abstractions.Enums;
 
 namespace TA.Services.Models.DataCollect.System
 {
