@@ -7,6 +7,7 @@ using Telbenix.SystemData.Models;
 using Telbenix.SystemData.Abstractions.CryptoAdapter;
 using Telbenix.SystemData.Support;
 using System.Text;
+using Helpers.Exceptions;
 using Helpers.Interfaces.Exceptions;
 
 namespace Telbenix.SystemData

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Extensions.Logging;
-using Helpers.Interfaces.Exceptions;
+using Telbenix.SystemData.InternalAbstractions;
 
 namespace Telbenix.SystemData.Service.Internal
 {
