@@ -120,6 +120,8 @@ namespace HttpFramework
                     return null;
                 case string s:
                     return s;
+                case byte[] bytes:
+                    return bytes.Length == 0 ? null : Serialization.BytesToUrlString(bytes);
                 case bool b:
                     return b ? "true" : null;
                 case Guid g:

@@ -51,6 +51,8 @@ namespace HttpFramework
 
         public static object Convert(StringValues values, Type type)
         {
+            if (type == typeof(byte[]))
+                return string.IsNullOrEmpty(values.LastOrDefault()) ? null : UrlStringToBytes(values.LastOrDefault());
             if (type.IsArray)
             {
                 var itemType = type.GetElementType();

@@ -139,11 +139,25 @@ namespace Manager
         }
 
         /// <summary>Writes the objects and deletes the keys in one commit.</summary>
-        public static void Process(Guid fileId, Model.Object[] put, Guid[] delete, string userName = null, string description = null)
+        public static void Process(Guid fileId, Model.Object[] put, Guid[] delete, string userName = null, string description = null) =>
+            Process(FileName(fileId), put, delete, userName, description);
+
+        // The newer pages name a business by the UTF-8 bytes of its file name (its key as 32 hex digits).
+
+        public static void Process(byte[] fileId, Model.Object[] put, string userName = null, string description = null) =>
+            Process(FileName(Encoding.UTF8.GetString(fileId)), put, null, userName, description);
+
+        public static void Process(byte[] fileId, Model.Object put, string userName = null, string description = null) =>
+            Process(fileId, new[] { put }, userName, description);
+
+        public static void Process(byte[] fileId, Guid delete, string userName = null, string description = null) =>
+            Process(FileName(Encoding.UTF8.GetString(fileId)), null, new[] { delete }, userName, description);
+
+        static void Process(string path, Model.Object[] put, Guid[] delete, string userName, string description)
         {
             lock (sync)
             {
-                using (var connection = Open(FileName(fileId)))
+                using (var connection = Open(path))
                 {
                     var commit = new Commit { Key = Guid.NewGuid(), User = userName, Timestamp = DateTime.UtcNow, Description = description };
                     connection.RunInTransaction(() =>

@@ -46,6 +46,12 @@ public sealed class PageTests(ServerFixture server)
         Assert.Equal("/businesses", created.Headers.Location?.ToString());
         Assert.Contains("Acme &amp; Sons", await admin.GetStringAsync("/businesses"));
 
+        // The newer business pages name the business by its file name: its frame shows the name.
+        var file = Path.GetFileNameWithoutExtension(Directory.GetFiles(server.DataFolder, "*.manager").Single(x => !x.EndsWith("application.manager") && !x.EndsWith("audit.manager")));
+        var history = await admin.GetStringAsync("/history2?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file)));
+        Assert.Contains("Acme &amp; Sons", history);
+        Assert.Contains("nothing to fix", history);
+
         Assert.Equal("OK", await admin.GetStringAsync("/reset"));
         admin = await server.Administrator();
         Assert.DoesNotContain("Acme", await admin.GetStringAsync("/businesses"));

@@ -48,12 +48,16 @@ namespace ManagerServer.HttpHandlers
             page.Write("<!DOCTYPE html><html><head><meta charset=\"utf-8\" />");
             page.Write("<meta name=\"viewport\" content=\"width=device-width, initial-scale=1\" />");
             page.Title(title);
-            page.LinkStylesheet("resources/bootstrap/css/bootstrap.css" + version);
+            // The older pages (wrapped in a Template) are written for Bootstrap, the newer ones
+            // (derived from it) for Tailwind; the two don't mix on one page.
+            if (page is Template)
+                page.Script("resources/tailwind/tailwind.js" + version);
+            else
+                page.LinkStylesheet("resources/bootstrap/css/bootstrap.css" + version);
             page.LinkStylesheet("resources/fontawesome/css/fontawesome.css" + version);
             page.LinkStylesheet("resources/fontawesome/css/solid.css" + version);
-            page.Script("resources/tailwind/tailwind.js" + version);
             page.Write("</head><body style=\"background-color: #f5f5f5\">");
-            using (page.Div(style: "background-color: #333; padding: 10px 20px; margin-bottom: 20px"))
+            using (page.Div(style: "background-color: #333; padding: 10px 20px; margin-bottom: 20px; font-family: 'Helvetica Neue', Helvetica, Arial, sans-serif"))
             {
                 using (page.A(new Businesses.Businesses().ToUrl(), style: "color: #fff; font-weight: bold; margin-right: 20px"))
                     page.Write(Strings.Businesses);

@@ -25,7 +25,7 @@ namespace ManagerServer.HttpHandlers.Businesses
         protected override void InnerGet()
         {
             var user = this.GetCurrentUser();
-            var businesses = Objects.Get(Guid.Empty).OfType<Business>()
+            var businesses = Objects.Get(Guid.Empty).OfType<Manager.Model.Business>()
                 .Where(x => user == null || user.Type == UserType.Administrator || (user.Businesses != null && user.Businesses.Contains(x.Key)))
                 .OrderBy(x => x.Name).ToArray();
             using (Div(null, null, null, null, null, null, "bg-white border border-neutral-300 shadow p-16 mx-auto max-w-prose"))

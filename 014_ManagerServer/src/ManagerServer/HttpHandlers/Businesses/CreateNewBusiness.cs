@@ -36,7 +36,7 @@ namespace ManagerServer.HttpHandlers.Businesses
                 Response.Redirect(ToUrl());
                 return;
             }
-            var business = new Business { Key = Guid.NewGuid(), Name = name };
+            var business = new Manager.Model.Business { Key = Guid.NewGuid(), Name = name };
             ApplicationData.Process(business.Key, new Manager.Model.Object[0], null);
             Objects.Put(Guid.Empty, business);
             Response.Redirect(new Businesses().ToUrl());

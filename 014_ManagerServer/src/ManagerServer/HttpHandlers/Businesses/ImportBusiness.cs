@@ -35,7 +35,7 @@ namespace ManagerServer.HttpHandlers.Businesses
                 Response.Redirect(ToUrl());
                 return Task.CompletedTask;
             }
-            var business = new Business { Key = Guid.NewGuid(), Name = Path.GetFileNameWithoutExtension(file.FileName) };
+            var business = new Manager.Model.Business { Key = Guid.NewGuid(), Name = Path.GetFileNameWithoutExtension(file.FileName) };
             File.WriteAllBytes(Path.Combine(ApplicationData.BaseDirectory, business.Key.ToString("N") + ".manager"), file.Content);
             Objects.Put(Guid.Empty, business);
             Response.Redirect(new Businesses().ToUrl());

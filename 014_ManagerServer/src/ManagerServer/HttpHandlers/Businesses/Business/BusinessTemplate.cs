@@ -1,0 +1,49 @@
+using System;
+using System.Linq;
+using System.Text;
+using Manager.Model;
+using ManagerServer.Extensions;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business
+{
+    /// <summary>
+    /// The frame of a page inside one business: the business name above the page's title, then
+    /// the page's content (InnerGet2). These pages name the business by the UTF-8 bytes of its
+    /// file name, the business key as 32 hex digits.
+    /// </summary>
+    public abstract class BusinessTemplate : Template
+    {
+        public new byte[] FileID;
+
+        /// <summary>The key of the business these pages name by file name.</summary>
+        protected Guid BusinessKey => FileID == null ? Guid.Empty : Guid.ParseExact(Encoding.UTF8.GetString(FileID), "N");
+
+        protected sealed override void InnerGet()
+        {
+            var name = Objects.GetBusinessName(BusinessKey);
+            using (Div(null, null, null, null, null, null, "mb-4 text-neutral-500 font-bold"))
+                Write(System.Net.WebUtility.HtmlEncode(name ?? ""));
+            using (Div(null, null, null, null, null, null, "text-2xl font-bold mb-4"))
+                Write(GetTitle());
+            InnerGet2();
+        }
+
+        protected virtual void InnerGet2()
+        {
+        }
+
+        /// <summary>The name the changes made by this page are recorded under.</summary>
+        protected string GetUserName()
+        {
+            var user = this.GetCurrentUser();
+            return user?.Name ?? user?.Username;
+        }
+    }
+
+    /// <summary>A button in a page's title bar leading to another page.</summary>
+    public sealed class TitleButton
+    {
+        public string Name;
+        public HttpHandler HttpHandler;
+    }
+}
