@@ -121,6 +121,21 @@ namespace HttpFramework
 
         public Element PrimaryButton(string name = null, string value = null, string type = "submit") => Open("button", null, "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600 hover:bg-blue-700", null, null, null, null, ("type", type), ("name", name), ("value", value));
 
+        /// <summary>A white bordered panel (the newer pages' card).</summary>
+        public Element Panel(string @class = null, string style = null) => Open("div", null, ("bg-white border border-neutral-300 shadow rounded " + @class).Trim(), style, null, null, null);
+
+        /// <summary>A plain button; positions: id, class, style, name, title, value, onclick, data-bind, type.</summary>
+        public void InputButton(string id = null, string @class = null, string style = null, string name = null, string title = null, string value = null, string onclick = null, string dataBind = null, string type = null) =>
+            Input(type ?? "button", id, @class, name, style, value, null, null, dataBind, null, null, title == null ? null : new[] { Tuple.Create("title", title) }, ("onclick", onclick));
+
+        /// <summary>The newer pages' text box: name, placeholder, autofocus, value, style, disabled.</summary>
+        public void InputText2(string name, string placeholder = null, bool autofocus = false, string value = null, string style = null, bool disabled = false) =>
+            Input("text", null, "w-full rounded border border-neutral-300 px-3 py-2", name, style, value, disabled, placeholder, null, autofocus, null, null);
+
+        /// <summary>The newer pages' text area: name, class, style, read-only.</summary>
+        public Element Textarea2(string name, string @class = null, string style = null, bool IsReadOnly = false) =>
+            Open("textarea", null, @class, style, null, null, null, ("name", name), ("readonly", IsReadOnly));
+
         public Element Span(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, Tuple<string, string>[] attributes = null)
         {
             return Open("span", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind), attributes);

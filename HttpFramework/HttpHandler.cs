@@ -112,6 +112,24 @@ namespace HttpFramework
             return query.Count == 0 ? path : path + "?" + string.Join("&", query);
         }
 
+        /// <summary>The same, leading back to the page whose address are these UTF-8 bytes.</summary>
+        public string ToUrl(byte[] referrer)
+        {
+            if (referrer == null)
+                return ToUrl();
+            var saved = Referrer;
+            Referrer = Guid.NewGuid();
+            referrers[Referrer.Value] = Encoding.UTF8.GetString(referrer);
+            try
+            {
+                return ToUrl();
+            }
+            finally
+            {
+                Referrer = saved;
+            }
+        }
+
         static string ToQueryValue(object value)
         {
             switch (value)
