@@ -66,6 +66,12 @@ public sealed class PageTests(ServerFixture server)
         var preferences = await admin.GetStringAsync("/preferences");
         await admin.PostAsync("/language-form", Form(("Key", Manager.Serialization.Language.ToString()), ("Value", "en-US")));
         Assert.Contains("Deutsch", preferences);
+        Assert.Contains("123,456,789.00", preferences);
+
+        await admin.PostAsync("/number-format-form", Form(("Value", "de-DE")));
+        var german = await admin.GetStringAsync("/preferences");
+        await admin.PostAsync("/number-format-form", Form(("Value", "en-US")));
+        Assert.Contains("123.456.789,00", german);
 
         var logo = new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 1, 2, 3 }) { Headers = { ContentType = new("image/png") } }, "File", "logo.png" } };
         await admin.PostAsync("/logo-form", logo);

@@ -1,0 +1,21 @@
+using System;
+using System.Threading;
+
+namespace ManagerServer.Extensions
+{
+    /// <summary>Amounts and dates as the pages show them, in the current culture (the preferences set it).</summary>
+    internal static class DecimalExtensions
+    {
+        internal static string ToNumberString(this decimal value)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            return value.ToString("N2", culture);
+        }
+
+        internal static string ToLocalShortDisplayString(this DateTime value)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            return value.ToString(culture.DateTimeFormat.ShortDatePattern, culture);
+        }
+    }
+}
