@@ -24,7 +24,10 @@ public sealed class PageTests(ServerFixture server)
     public async Task A_user_added_on_the_users_page_signs_in_with_the_password()
     {
         var admin = await server.Administrator();
-        var added = await admin.PostAsync("/users", Form(("Name", "Jane Roe"), ("Username", "jane"), ("Password", "s3cret")));
+        await admin.PostAsync("/create-new-business", Form(("Name", "Jane's shop")));
+        await admin.PostAsync("/create-new-business", Form(("Name", "Other shop")));
+        var shop = System.Text.RegularExpressions.Regex.Match(await admin.GetStringAsync("/users"), "<option value=\"([^\"]+)\">Jane&#39;s shop<").Groups[1].Value;
+        var added = await admin.PostAsync("/users", Form(("Name", "Jane Roe"), ("Username", "jane"), ("Password", "s3cret"), ("Type", "Restricted"), ("Businesses", shop)));
         Assert.Equal(HttpStatusCode.Redirect, added.StatusCode);
         Assert.Contains("Jane Roe", await admin.GetStringAsync("/users"));
 
@@ -33,8 +36,11 @@ public sealed class PageTests(ServerFixture server)
         Assert.Equal(HttpStatusCode.OK, bad.StatusCode);
         var good = await jane.PostAsync("/login", Form(("Username", "JANE"), ("Password", "s3cret")));
         Assert.Equal("/businesses", good.Headers.Location?.ToString());
-        // Jane is no administrator: the users page refuses her.
+        // Jane is no administrator: the users page refuses her, and she sees only her business.
         Assert.Contains("You are not authorised", await jane.GetStringAsync("/users"));
+        var hers = await jane.GetStringAsync("/businesses");
+        Assert.Contains("Jane&#39;s shop", hers);
+        Assert.DoesNotContain("Other shop", hers);
     }
 
     [Fact]
@@ -47,7 +53,7 @@ public sealed class PageTests(ServerFixture server)
         Assert.Contains("Acme &amp; Sons", await admin.GetStringAsync("/businesses"));
 
         // The newer business pages name the business by its file name: its frame shows the name.
-        var file = Path.GetFileNameWithoutExtension(Directory.GetFiles(server.DataFolder, "*.manager").Single(x => !x.EndsWith("application.manager") && !x.EndsWith("audit.manager")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Acme & Sons").Key.ToString("N");
         var history = await admin.GetStringAsync("/history2?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file)));
         Assert.Contains("Acme &amp; Sons", history);
         Assert.Contains("nothing to fix", history);

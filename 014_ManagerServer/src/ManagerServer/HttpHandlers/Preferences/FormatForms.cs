@@ -9,8 +9,8 @@ using ManagerServer.Globalization;
 namespace ManagerServer.HttpHandlers.Preferences
 {
     /// <summary>
-    /// The formats the pages show numbers, dates and times in. Program applies them to each request
-    /// (Formats.Apply); each form below stores one of them in the application's store.
+    /// The language and the formats the pages show numbers, dates and times in. Program applies them
+    /// to each request (Formats.Apply); each form below stores one of them in the application's store.
     /// </summary>
     static class Formats
     {
@@ -20,6 +20,7 @@ namespace ManagerServer.HttpHandlers.Preferences
         internal static void Apply(ObjectStore objects)
         {
             var all = objects.Get(Guid.Empty).ToArray();
+            LanguageInfo.UpdateStrings(all.OfType<Language>().SingleOrDefault(x => x.Key == Manager.Serialization.Language)?.Value);
             var culture = (CultureInfo)CultureInfo.GetCultureInfo("en-US").Clone();
             var number = all.OfType<NumberFormat>().FirstOrDefault()?.Value;
             if (number != null && NumberCultures.Contains(number))

@@ -7,7 +7,7 @@ using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Users
 {
-    /// <summary>The users who may sign in, and a form adding one (administrators only).</summary>
+    /// <summary>The users who may sign in, and a form adding one with its type and the businesses it may open (administrators only).</summary>
     public sealed class Users : HtmlResource
     {
         /// <summary>Keys of the two built-in accounts (the administrator and vendor support).</summary>
@@ -65,6 +65,18 @@ namespace ManagerServer.HttpHandlers.Users
                             using (Label()) Write(Strings.Password);
                             InputPassword(name: "Password", @class: "form-control");
                         }
+                        using (Div(null, "form-group"))
+                        using (Select(null, "form-control", name: "Type"))
+                        {
+                            foreach (var type in new[] { UserType.Restricted, UserType.ReadOnly, UserType.Administrator })
+                                Option(value: type.ToString(), selected: type == UserType.Restricted, text: type.ToString());
+                        }
+                        using (Div(null, "form-group"))
+                        using (Select(null, "form-control", name: "Businesses", multiple: true))
+                        {
+                            foreach (var business in Objects.Get(Guid.Empty).OfType<Manager.Model.Business>().OrderBy(x => x.Name))
+                                Option(value: business.Key.ToString(), text: business.Name);
+                        }
                         InputSubmit(@class: "btn btn-primary", value: Strings.Create);
                     }
                 }
@@ -82,7 +94,6 @@ namespace ManagerServer.HttpHandlers.Users
                 return;
             }
             form.Key = Guid.NewGuid();
-            form.Type = UserType.Restricted;
             form.Password = BCrypt.Net.BCrypt.HashPassword(form.Password);
             Objects.Put(Guid.Empty, form);
             Response.Redirect(ToUrl());
