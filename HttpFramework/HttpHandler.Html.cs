@@ -86,10 +86,11 @@ namespace HttpFramework
 
         public Element Body(string style = null, string @class = null, string id = null) => Open("body", id, @class, style, null, null, null);
 
+        /// <summary>The page title, written as markup like Write (the strings may hold character references).</summary>
         public void Title(string text)
         {
             using (Open("title", null, null, null, null, null, null))
-                Write(WebUtility.HtmlEncode(text ?? ""));
+                Write(text ?? "");
         }
 
         public Element Style() => Open("style", null, null, null, null, null, null);
@@ -404,11 +405,11 @@ namespace HttpFramework
             return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind), attributes, ("name", name), ("multiple", multiple), ("disabled", disabled));
         }
 
-        /// <summary>An option; its text is display (or text, else the value).</summary>
+        /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>
         public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null)
         {
             using (Open("option", id, @class, style, null, null, null, ("value", value), ("selected", selected), ("disabled", disabled), ("data", data)))
-                Write(System.Net.WebUtility.HtmlEncode(display ?? text ?? value ?? ""));
+                Write(display ?? text ?? value ?? "");
         }
 
         public Element OptGroup(string label = null, string id = null, string @class = null, string style = null)

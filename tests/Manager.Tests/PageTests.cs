@@ -96,5 +96,6 @@ public sealed class PageTests(ServerFixture server)
         Assert.Contains("Awake after 0ms", await slept.Content.ReadAsStringAsync());
         Assert.Contains("Manager " + typeof(ManagerServer.Program).Assembly.GetName().Version!.ToString(3), await client.GetStringAsync("/about"));
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/no-such-page")).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync("/about?FileID=not-a-key")).StatusCode);
     }
 }

@@ -75,7 +75,7 @@ namespace ManagerServer.HttpHandlers.Users
                         using (Select(null, "form-control", name: "Businesses", multiple: true))
                         {
                             foreach (var business in Objects.Get(Guid.Empty).OfType<Manager.Model.Business>().OrderBy(x => x.Name))
-                                Option(value: business.Key.ToString(), text: business.Name);
+                                Option(value: business.Key.ToString(), text: System.Net.WebUtility.HtmlEncode(business.Name));
                         }
                         InputSubmit(@class: "btn btn-primary", value: Strings.Create);
                     }
