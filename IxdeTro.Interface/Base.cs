@@ -10,11 +10,11 @@ namespace IxdeTro.Interface.Base
     {
         /// <summary>Address of the time-stamp server used for CAdES-T signatures.</summary>
         string TspServerAddress { get; }
-        StoreLocation StoreLocationDefault { get; }
+        StoreLocation? StoreLocationDefault { get; }
         /// <summary>Data larger than this (bytes) goes through a temporary file.</summary>
         int MaxFileSizeInMemory { get; }
         string TempFilePath { get; }
-        bool DisableCheckPrivateKeyDateValidity { get; }
+        bool? DisableCheckPrivateKeyDateValidity { get; }
         IProxySettings ProxySettings { get; }
     }
 

@@ -18,6 +18,8 @@ namespace IxdeTro.Interface.Crl.Entities
     {
         public string SerialNumber { get; set; }
         public DateTime RevocationDate { get; set; }
+        /// <summary>CRL reason code (RFC 5280), null when the entry has none.</summary>
+        public int? ReasonCode { get; set; }
     }
 
     /// <summary>A parsed certificate revocation list.</summary>
@@ -26,12 +28,13 @@ namespace IxdeTro.Interface.Crl.Entities
         public byte[] RawData { get; set; }
         public int Version { get; set; }
         public string Type { get; set; }
-        public X500DistinguishedName IssuerName { get; set; }
-        public string IssuerDn { get; set; }
+        public string IssuerName { get; set; }
+        public X500DistinguishedName IssuerDn { get; set; }
         public DateTime ThisUpdate { get; set; }
         public DateTime? NextUpdate { get; set; }
-        public Oid SignatureAlgorithm { get; set; }
+        public string SignatureAlgorithm { get; set; }
         public X509ExtensionCollection Extensions { get; set; } = new();
-        public List<X509CrlEntry> X509CrlEntries { get; set; } = new();
+        /// <summary>Revoked entries by upper-case hex serial number.</summary>
+        public Dictionary<string, X509CrlEntry> X509CrlEntries { get; set; } = new();
     }
 }

@@ -38,12 +38,10 @@ namespace IxdeTro.Interface.Data.ReenroleManager
     }
 
     /// <summary>Request for a certificate with a new key in a provider container.</summary>
-    public class CertRequestParams
+    public class CertRequestParams : CspParams
     {
         public string DN { get; set; }
-        public CspType LocalProvider { get; set; }
         public string StorageName { get; set; }
-        public StoreLocation StoreLocation { get; set; } = StoreLocation.CurrentUser;
         public string Password { get; set; }
         public bool ExportedKey { get; set; }
         public string EKU { get; set; }
@@ -56,10 +54,9 @@ namespace IxdeTro.Interface.Data.ReenroleManager
     }
 
     /// <summary>Request for a certificate with a new key on a token.</summary>
-    public class TokenCertRequestParams
+    public class TokenCertRequestParams : CspParams
     {
         public string DN { get; set; }
-        public CspType LocalProvider { get; set; }
         public ITokenInfo TokenInfo { get; set; }
         public string EKU { get; set; }
         public string CertTemplate { get; set; }
@@ -68,24 +65,20 @@ namespace IxdeTro.Interface.Data.ReenroleManager
     }
 
     /// <summary>Installs an issued certificate next to its key.</summary>
-    public class InstallCertificateParams
+    public class InstallCertificateParams : CspParams
     {
-        public byte[] Certificate { get; set; }
+        public X509Certificate2Tx Certificate { get; set; }
         public string ContainerName { get; set; }
-        public CspType LocalProvider { get; set; }
         public string Password { get; set; }
-        public StoreLocation StoreLocation { get; set; } = StoreLocation.CurrentUser;
         public ITokenInfo TokenInfo { get; set; }
         public bool RemoveOtherFromToken { get; set; }
     }
 
     /// <summary>Copies a key container as a backup.</summary>
-    public class BackupKeyParams
+    public class BackupKeyParams : CspParams
     {
         public string ContainerName { get; set; }
-        public CspType LocalProvider { get; set; }
         public string StorageName { get; set; }
-        public StoreLocation StoreLocation { get; set; } = StoreLocation.CurrentUser;
         public string SenderPassword { get; set; }
         public string ResponderPassword { get; set; }
         public int BackupCount { get; set; }
@@ -93,13 +86,11 @@ namespace IxdeTro.Interface.Data.ReenroleManager
     }
 
     /// <summary>Copies a key container under a new name.</summary>
-    public class CreateContainerDublicateParams
+    public class CreateContainerDublicateParams : CspParams
     {
         public string ContainerName { get; set; }
         public string NewName { get; set; }
-        public CspType LocalProvider { get; set; }
         public string StorageName { get; set; }
-        public StoreLocation StoreLocation { get; set; } = StoreLocation.CurrentUser;
         public string Password { get; set; }
         public string ResponderPassword { get; set; }
         public string ProviderName { get; set; }
@@ -107,14 +98,10 @@ namespace IxdeTro.Interface.Data.ReenroleManager
         public bool CrossRegDubl { get; set; }
     }
 
-    /// <summary>Kinds of key storage of a provider.</summary>
-    public static class CspStorageTypes
+    /// <summary>Storage kind of the token readers.</summary>
+    public static class StorageType
     {
-        public const int Registry = 1;
-        public const int HdImage = 2;
-        public const int Fat12 = 3;
-        public const int Token = 4;
-        public const int Ds = 5;
+        public const int Readers = IxdeTro.Interface.Enums.CspStorageTypes.Token;
     }
 }
 
@@ -123,6 +110,20 @@ namespace IxdeTro.Interface.Models.Validators
     /// <summary>Which checks a certificate validator runs.</summary>
     public class CommonValidatorParams
     {
+        public CommonValidatorParams() { }
+
+        /// <summary>A copy of the checks of another parameter set.</summary>
+        public CommonValidatorParams(CommonValidatorParams other)
+        {
+            CheckTimeValidity = other.CheckTimeValidity;
+            CheckPrivateCertValidity = other.CheckPrivateCertValidity;
+            CheckChain = other.CheckChain;
+            CheckCrl = other.CheckCrl;
+            CheckSelfSign = other.CheckSelfSign;
+            OnlyGost = other.OnlyGost;
+            ValidatePrivateKey = other.ValidatePrivateKey;
+        }
+
         public bool CheckTimeValidity { get; set; }
         public bool CheckPrivateCertValidity { get; set; }
         public bool CheckChain { get; set; }
@@ -136,5 +137,18 @@ namespace IxdeTro.Interface.Models.Validators
     public class ReenroleValidatorParams : CommonValidatorParams
     {
         public DateTime DateForValidate { get; set; } = DateTime.Now;
+    }
+}
+
+namespace IxdeTro.Interface.Enums
+{
+    /// <summary>Kinds of key storage of a provider.</summary>
+    public static class CspStorageTypes
+    {
+        public const int Registry = 1;
+        public const int HdImage = 2;
+        public const int Fat12 = 3;
+        public const int Token = 4;
+        public const int Ds = 5;
     }
 }

@@ -201,7 +201,7 @@ namespace IxdeTro.Interface.Exceptions
 
     public class OpenMessageException : IxdeTroException
     {
-        public enum Direction { Open, Coding, Decoding, ForEncrypt, Decrypting }
+        public enum Direction { Open, Coding, Decoding, ForEncrypt, Decrypting, Decrypt }
 
         public OpenMessageException(Direction direction, int cryptoErrorCode)
             : base(ErrorCodes.CspException, $"Не удалось открыть криптосообщение ({direction})", cryptoErrorCode)
@@ -234,7 +234,13 @@ namespace IxdeTro.Interface.Exceptions
 
     public class KeyNotSupportedAlghorithmException : IxdeTroException
     {
-        public KeyNotSupportedAlghorithmException(int cryptoErrorCode, string message) : base(ErrorCodes.GostR3412XNotSupported, message, cryptoErrorCode) { }
+        public KeyNotSupportedAlghorithmException(int cryptoErrorCode, IRecipientInfo recipient)
+            : base(ErrorCodes.GostR3412XNotSupported, $"Ключ получателя {recipient?.SerialNumber} не поддерживает алгоритм шифрования", cryptoErrorCode)
+        {
+            Recipient = recipient;
+        }
+
+        public IRecipientInfo Recipient { get; }
     }
 
     public class InvalidMessageTypeException : IxdeTroException

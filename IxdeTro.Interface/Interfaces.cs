@@ -153,43 +153,43 @@ namespace IxdeTro.Interface.Support.CertInfo
 {
     public interface ICertInfo
     {
-        string? Cn { get; }
-        string? O { get; }
-        string? Inn { get; }
-        string? InnFl { get; }
-        string? InnStrict { get; }
-        string? InnFlStrict { get; }
-        string SerialNumber { get; }
-        DateTime NotBefore { get; }
-        DateTime NotAfter { get; }
-        string? Issuer { get; }
-        string? IssuerCn { get; }
-        string? IssuerO { get; }
-        string Thumb { get; }
-        string? RootThumb { get; }
-        string? RootSerialNumber { get; }
-        string? RootCn { get; }
-        string? Rns { get; }
-        string? RnsFss { get; }
-        string? Eku { get; }
-        string? SurName { get; }
-        string? GivenName { get; }
-        string? Country { get; }
-        string? State { get; }
-        string? Locality { get; }
-        string? Street { get; }
-        string? Ou { get; }
-        string? Title { get; }
-        string? Ogrn { get; }
-        string? Snils { get; }
-        bool IsFL63Cert { get; }
-        string PublicKeyBodyInBase64 { get; }
-        string? PublicKeyOid { get; }
-        string? Email { get; }
-        string? CnReal { get; }
+        string? Cn { get; set; }
+        string? O { get; set; }
+        string? Inn { get; set; }
+        string? InnFl { get; set; }
+        string? InnStrict { get; set; }
+        string? InnFlStrict { get; set; }
+        string SerialNumber { get; set; }
+        DateTime NotBefore { get; set; }
+        DateTime NotAfter { get; set; }
+        string? Issuer { get; set; }
+        string? IssuerCn { get; set; }
+        string? IssuerO { get; set; }
+        string Thumb { get; set; }
+        string? RootThumb { get; set; }
+        string? RootSerialNumber { get; set; }
+        string? RootCn { get; set; }
+        string? Rns { get; set; }
+        string? RnsFss { get; set; }
+        string? Eku { get; set; }
+        string? SurName { get; set; }
+        string? GivenName { get; set; }
+        string? Country { get; set; }
+        string? State { get; set; }
+        string? Locality { get; set; }
+        string? Street { get; set; }
+        string? Ou { get; set; }
+        string? Title { get; set; }
+        string? Ogrn { get; set; }
+        string? Snils { get; set; }
+        bool IsFL63Cert { get; set; }
+        string PublicKeyBodyInBase64 { get; set; }
+        string? PublicKeyOid { get; set; }
+        string? Email { get; set; }
+        string? CnReal { get; set; }
         string? ProviderName { get; set; }
-        string? StoreName { get; }
-        string? Ogrnip { get; }
+        string? StoreName { get; set; }
+        string? Ogrnip { get; set; }
         DateTime? NotAfterPrivateKey { get; set; }
         DateTime? NotBeforePrivateKey { get; set; }
         bool HasCryptoProLicence { get; set; }

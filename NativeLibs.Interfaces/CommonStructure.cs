@@ -6,17 +6,25 @@ using IxdeTro.Interface.Data.InternalAbstract;
 // structures.
 namespace NativeLibs.Interfaces.CommonObject.CommonStructure
 {
+    using NativeLibs.Interfaces.CommonObject;
     [StructLayout(LayoutKind.Sequential)]
     public struct CRYPTOAPI_BLOB
     {
         public int cbData;
         public IntPtr pbData;
+
+        /// <summary>The encoded certificate of the context.</summary>
+        public CRYPTOAPI_BLOB(CERT_CONTEXT certContext)
+        {
+            cbData = certContext.cbCertEncoded;
+            pbData = certContext.pbCertEncoded;
+        }
     }
 
     [StructLayout(LayoutKind.Sequential)]
     public struct CRYPT_INTEGER_BLOB
     {
-        public int cbData;
+        public uint cbData;
         public IntPtr pbData;
     }
 
@@ -25,6 +33,9 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     {
         public int dwLowDateTime;
         public int dwHighDateTime;
+
+        public DateTime ToDateTime() =>
+            DateTime.FromFileTimeUtc(((long)(uint)dwHighDateTime << 32) | (uint)dwLowDateTime);
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -32,6 +43,12 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     {
         [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
         public CRYPTOAPI_BLOB Parameters;
+
+        public CRYPT_ALGORITHM_IDENTIFIER(string objId)
+        {
+            pszObjId = objId;
+            Parameters = default;
+        }
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -47,6 +64,14 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     {
         public CRYPT_ALGORITHM_IDENTIFIER Algorithm;
         public CRYPT_BIT_BLOB PublicKey;
+
+        /// <summary>A native copy of the structure (the blobs still point at the original data).</summary>
+        public NativeLibs.Interfaces.Handles.SafeLocalAllocHandle GetIntPtr()
+        {
+            var handle = new NativeLibs.Interfaces.Handles.SafeLocalAllocHandle(Marshal.SizeOf<CERT_PUBLIC_KEY_INFO>());
+            Marshal.StructureToPtr(this, handle.DangerousGetHandle(), false);
+            return handle;
+        }
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -115,8 +140,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
         public int dwVersion;
         public CRYPT_ALGORITHM_IDENTIFIER SignatureAlgorithm;
         public CRYPTOAPI_BLOB Issuer;
-        public System.Runtime.InteropServices.ComTypes.FILETIME ThisUpdate;
-        public System.Runtime.InteropServices.ComTypes.FILETIME NextUpdate;
+        public long ThisUpdate;
+        public long NextUpdate;
         public int cCRLEntry;
         public IntPtr rgCRLEntry;
         public int cExtension;
@@ -127,7 +152,7 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     public struct CRL_ENTRY
     {
         public CRYPTOAPI_BLOB SerialNumber;
-        public System.Runtime.InteropServices.ComTypes.FILETIME RevocationDate;
+        public long RevocationDate;
         public int cExtension;
         public IntPtr rgExtension;
     }
@@ -135,8 +160,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential)]
     public struct CRYPT_ATTRIBUTE
     {
-        [MarshalAs(UnmanagedType.LPStr)] public string pszObjId;
-        public int cValue;
+        public IntPtr pszObjId;
+        public uint cValue;
         public IntPtr rgValue;
     }
 
@@ -153,7 +178,7 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential)]
     public struct CMSG_STREAM_INFO
     {
-        public int cbContent;
+        public uint cbContent;
         public StreamOutputCallback pfnStreamOutput;
         public IntPtr pvArg;
     }
@@ -163,7 +188,7 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     {
         public int cbSize;
         public IntPtr pCertInfo;
-        public IntPtr hCryptProvOrhNCryptKey;
+        public IntPtr hCryptProv;
         public int dwKeySpec;
         public CRYPT_ALGORITHM_IDENTIFIER HashAlgorithm;
         public IntPtr pvHashAuxInfo;
@@ -176,6 +201,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential)]
     public struct CMSG_SIGNED_ENCODE_INFO
     {
+        public CMSG_SIGNED_ENCODE_INFO(int size) : this() { cbSize = size; }
+
         public int cbSize;
         public int cSigners;
         public IntPtr rgSigners;
@@ -200,7 +227,7 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     public struct CMSG_CTRL_DECRYPT_PARA
     {
         public int cbSize;
-        public IntPtr hCryptProv;
+        public SafeCryptProvHandle hKey;
         public int dwKeySpec;
         public int dwRecipientIndex;
     }
@@ -208,14 +235,16 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential)]
     public struct CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA
     {
-        public int cbSize;
+        public uint cbSize;
         public int dwSignerIndex;
-        public CRYPTOAPI_BLOB blob;
+        public CRYPT_INTEGER_BLOB blob;
     }
 
     [StructLayout(LayoutKind.Sequential)]
     public struct CRYPT_ENCRYPT_MESSAGE_PARA
     {
+        public CRYPT_ENCRYPT_MESSAGE_PARA(int size) : this() { cbSize = size; }
+
         public int cbSize;
         public int dwMsgEncodingType;
         public IntPtr hCryptProv;
@@ -238,8 +267,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public struct CRYPT_KEY_PROV_INFO
     {
-        public string pwszContainerName;
-        public string pwszProvName;
+        public IntPtr pwszContainerName;
+        public IntPtr pwszProvName;
         public int dwProvType;
         public int dwFlags;
         public int cProvParam;
@@ -250,14 +279,14 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential)]
     public struct CERT_ENHKEY_USAGE
     {
-        public int cUsageIdentifier;
+        public uint cUsageIdentifier;
         public IntPtr rgpszUsageIdentifier;
     }
 
     [StructLayout(LayoutKind.Sequential)]
     public struct CERT_USAGE_MATCH
     {
-        public int dwType;
+        public CertUsageMatchType dwType;
         public CERT_ENHKEY_USAGE Usage;
     }
 
@@ -296,7 +325,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     public struct CERT_CHAIN_CONTEXT
     {
         public int cbSize;
-        public CERT_TRUST_STATUS TrustStatus;
+        public uint dwErrorStatus;
+        public uint dwInfoStatus;
         public int cChain;
         public IntPtr rgpChain;
         public int cLowerQualityChainContext;
@@ -334,7 +364,7 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     {
         public int cbSize;
         [MarshalAs(UnmanagedType.LPStr)] public string pszOID;
-        public string pwszName;
+        public IntPtr pwszName;
         public int dwGroupId;
         public int Algid;
         public CRYPTOAPI_BLOB ExtraInfo;
@@ -347,7 +377,7 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
         public int dwSubjectChoice;
         public IntPtr pCertContext;
         public int dwFlags;
-        public IntPtr pwszPassword;
+        [MarshalAs(UnmanagedType.LPWStr)] public string pwszPassword;
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -383,7 +413,16 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     public struct CERT_ALT_NAME_ENTRY
     {
         public int dwAltNameChoice;
-        public IntPtr pwszValue;
+        public CERT_ALT_NAME_ENTRY_VALUE Value;
+    }
+
+    /// <summary>The union of CERT_ALT_NAME_ENTRY; every member is a pointer.</summary>
+    [StructLayout(LayoutKind.Explicit)]
+    public struct CERT_ALT_NAME_ENTRY_VALUE
+    {
+        [FieldOffset(0)] public IntPtr pwszRfc822Name;
+        [FieldOffset(0)] public IntPtr pwszDNSName;
+        [FieldOffset(0)] public IntPtr pwszURL;
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -415,8 +454,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public struct CRYPT_ENROLLMENT_NAME_VALUE_PAIR
     {
-        public string pwszName;
-        public string pwszValue;
+        public IntPtr pwszName;
+        public IntPtr pwszValue;
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -441,20 +480,52 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
         public IntPtr rgCapability;
     }
 
-    /// <summary>SIMPLEBLOB header with the GOST 28147-89 wrapped session key.</summary>
+    /// <summary>SIMPLEBLOB with the GOST 28147-89 wrapped session key.</summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct CRYPT_SIMPLEBLOB
+    public unsafe struct CRYPT_SIMPLEBLOB
     {
         public byte bType;
         public byte bVersion;
         public short reserved;
-        public int aiKeyAlg;
-        public int Magic;
-        public int EncryptKeyAlgId;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)] public byte[] bSV;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)] public byte[] bEncryptedKey;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)] public byte[] bMacKey;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)] public byte[] bEncryptionParamSet;
+        public uint aiKeyAlg;
+        public uint Magic;
+        public uint EncryptKeyAlgId;
+        public fixed byte bSV[8];
+        public fixed byte bEncryptedKey[32];
+        public fixed byte bMacKey[4];
+        // DER of the parameter set OID (9 bytes for the GOST 28147-89 sets).
+        public fixed byte bEncryptionParamSet[9];
+    }
+
+    /// <summary>Extended version of the provider (PP_VERSION_EX).</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct PROV_PP_VERSION_EX
+    {
+        public uint PKZI_Build;
+        public uint SKZI_Build;
+        public uint TypeDecimal;
+    }
+
+    /// <summary>GOST public key blob: header, then the encoded key parameters and the key.</summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public unsafe struct CRYPT_PUBLICKEYBLOB
+    {
+        public byte bType;
+        public byte bVersion;
+        public short reserved;
+        public uint aiKeyAlg;
+        public uint Magic;
+        public uint BitLen;
+        public fixed byte bParamsAndKey[1];
+    }
+
+    /// <summary>CERT_EXTENSION with the OID as a native string pointer and the flag as BOOL.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CERT_EXTENSION_Unsafe
+    {
+        public IntPtr pszObjId;
+        public int fCritical;
+        public CRYPTOAPI_BLOB Value;
     }
 
     /// <summary>Slot and kind of a token, as the native library reports them.</summary>
@@ -499,5 +570,21 @@ namespace NativeLibs.Interfaces.CommonObject.UnsafeStructVersion
             this.pbData = pbData;
             this.cbData = cbData;
         }
+    }
+
+
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct CRYPT_ATTRIBUTE_unsafe
+    {
+        public byte* pszObjId;
+        public int cValue;
+        public DATA_BLOB_unsafe* rgValue;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public unsafe struct CRYPT_ATTRIBUTES_unsafe
+    {
+        public int cAttr;
+        public CRYPT_ATTRIBUTE_unsafe* rgAttr;
     }
 }

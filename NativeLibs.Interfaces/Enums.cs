@@ -43,7 +43,7 @@ namespace NativeLibs.Interfaces
     }
 }
 
-namespace NativeLibs.Interfaces.Handles
+namespace NativeLibs.Interfaces.Enums
 {
     public enum CryptMsgParamType
     {
@@ -67,10 +67,6 @@ namespace NativeLibs.Interfaces.Handles
         CMSG_ENCODED_MESSAGE = 29,
         CmsgEncodedMessage = 29
     }
-}
-
-namespace NativeLibs.Interfaces.Enums
-{
     public enum CertFindType
     {
         CERT_FIND_ANY = 0,
@@ -102,34 +98,8 @@ namespace NativeLibs.Interfaces.Enums
         Gost2012_512 = 0x4
     }
 
-    public enum CryptExportKeyBlobType
-    {
-        SIMPLEBLOB = 0x1,
-        PUBLICKEYBLOB = 0x6,
-        PublicKeyBlob = 0x6,
-        PublickeyBlob = 0x6,
-        PRIVATEKEYBLOB = 0x7
-    }
 
-    [Flags]
-    public enum CryptExportKeyTypes
-    {
-        None = 0
-    }
 
-    public enum CryptGetKeyParamFlags
-    {
-        KP_IV = 1,
-        KpIv = 1,
-        KP_PADDING = 3,
-        KP_MODE = 4,
-        KpMode = 4,
-        KP_ALGID = 7,
-        KP_BLOCKLEN = 8,
-        KP_CERTIFICATE = 26,
-        KP_X = 14,
-        KP_DHOID = 106
-    }
 
     public enum CryptHashProperty
     {
@@ -163,6 +133,20 @@ namespace NativeLibs.Interfaces.Enums
 
 namespace NativeLibs.Interfaces.CommonObject
 {
+    public enum CryptGetKeyParamFlags
+    {
+        KP_IV = 1,
+        KpIv = 1,
+        KP_PADDING = 3,
+        KP_MODE = 4,
+        KpMode = 4,
+        KP_ALGID = 7,
+        KP_BLOCKLEN = 8,
+        KP_CERTIFICATE = 26,
+        KP_X = 14,
+        KP_DHOID = 106
+    }
+
     [Flags]
     public enum CryptAcquireContextFlags : uint
     {
@@ -223,6 +207,21 @@ namespace NativeLibs.Interfaces.CommonObject
 
 namespace NativeLibs.Interfaces.CommonObject.Enums
 {
+    public enum CryptExportKeyBlobType
+    {
+        SIMPLEBLOB = 0x1,
+        PUBLICKEYBLOB = 0x6,
+        PublicKeyBlob = 0x6,
+        PublickeyBlob = 0x6,
+        PRIVATEKEYBLOB = 0x7
+    }
+
+    [Flags]
+    public enum CryptExportKeyTypes
+    {
+        None = 0
+    }
+
     [Flags]
     public enum CertNameStrTypeAndFlags
     {

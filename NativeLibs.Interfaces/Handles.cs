@@ -51,6 +51,7 @@ namespace NativeLibs.Interfaces.Handles
     public class SafeCryptMsgHandle : SafeHandleZeroOrMinusOneIsInvalid
     {
         public SafeCryptMsgHandle() : base(true) { }
+        public SafeCryptMsgHandle(IntPtr handle) : base(true) { SetHandle(handle); }
         public SafeCryptMsgHandle(IntPtr handle, bool ownsHandle) : base(ownsHandle) { SetHandle(handle); }
 
         protected override bool ReleaseHandle() => NativeDestroy.Api?.CryptMsgClose(handle) ?? true;
@@ -132,6 +133,8 @@ namespace NativeLibs.Interfaces.CommonObject
 
         public static SafeCryptProvHandle InvalidHandle => new SafeCryptProvHandle(IntPtr.Zero, false);
 
+        public static implicit operator IntPtr(SafeCryptProvHandle handle) => handle?.DangerousGetHandle() ?? IntPtr.Zero;
+
         protected override bool ReleaseHandle() => NativeDestroy.Api?.CryptReleaseContext(handle, 0) ?? true;
     }
 
@@ -139,6 +142,7 @@ namespace NativeLibs.Interfaces.CommonObject
     public class SafeKeyHandle : SafeHandleZeroOrMinusOneIsInvalid
     {
         public SafeKeyHandle() : base(true) { }
+        public SafeKeyHandle(IntPtr handle) : base(true) { SetHandle(handle); }
         public SafeKeyHandle(IntPtr handle, bool ownsHandle) : base(ownsHandle) { SetHandle(handle); }
 
         public static SafeKeyHandle InvalidHandle => new SafeKeyHandle(IntPtr.Zero, false);

@@ -124,6 +124,23 @@ namespace NativeLibs.Interfaces
         string CertNameToStr(int dwCertEncodingType, ref CommonStructure.CRYPTOAPI_BLOB pName, CertNameStrTypeAndFlags dwStrType);
         string CertGetNameString(IntPtr pCertContext, int dwType, int dwFlags, [MarshalAs(UnmanagedType.LPStr)]string pvTypePara);
         bool CryptUIWizImport(int dwFlags, IntPtr hwndParent, IntPtr pwszWizardTitle, ref CommonStructure.CRYPTUI_WIZ_IMPORT_SRC_INFO pImportSrc, StoreHandle hCertStore);
+        // Call forms of the library that differ from the provider's signatures only in integer
+        // types or in passing a pointer where the provider takes a handle.
+        string CertGetNameString(IntPtr pCertContext, uint dwType, int dwFlags, string pvTypePara) =>
+            CertGetNameString(pCertContext, (int)dwType, dwFlags, pvTypePara);
+        bool CertGetCertificateContextProperty(IntPtr pCertContext, uint dwPropId, byte[] pvData, ref int pcbData) =>
+            CertGetCertificateContextProperty(pCertContext, (int)dwPropId, pvData, ref pcbData);
+        bool CryptDecodeObject(uint dwCertEncodingType, string lpszStructType, byte[] pbEncoded, int cbEncoded, int dwFlags, byte[] pvStructInfo, ref int pcbStructInfo) =>
+            CryptDecodeObject((int)dwCertEncodingType, lpszStructType, pbEncoded, cbEncoded, dwFlags, pvStructInfo, ref pcbStructInfo);
+        IntPtr CertOpenStore(IntPtr lpszStoreProvider, uint dwMsgAndCertEncodingType, IntPtr hCryptProv, uint dwFlags, string pvPara) =>
+            CertOpenStore(lpszStoreProvider.ToInt32(), dwMsgAndCertEncodingType, hCryptProv, dwFlags, pvPara);
+        bool CryptAcquireCertificatePrivateKey(IntPtr pCert, CryptAcquireCertificatePrivateKeyFlags dwFlags, IntPtr pvReserved, ref SafeCryptProvHandle phCryptProv, ref uint pdwKeySpec, ref bool pfCallerFreeProv, IVellaTecTokenLogon tokenLogon) =>
+            CryptAcquireCertificatePrivateKey(pCert, (int)dwFlags, pvReserved, ref phCryptProv, ref pdwKeySpec, ref pfCallerFreeProv, tokenLogon);
+        bool CryptExportPublicKeyInfo(IntPtr hCryptProvOrNCryptKey, CryptKeySpec dwKeySpec, int dwCertEncodingType, IntPtr pInfo, ref int pcbInfo) =>
+            CryptExportPublicKeyInfo(hCryptProvOrNCryptKey, (int)dwKeySpec, dwCertEncodingType, pInfo, ref pcbInfo);
+        SafeCertContextHandle CertDuplicateCertificateContext(IntPtr pCertContext) =>
+            NativeDestroy.Api.CertDuplicateCertificateContext(pCertContext);
+
         unsafe bool GetFullTokenInfo(ref CommonStructure.TokenInfo pTokenInfo, ref CommonStructure.StorageInfo pvData);
         CryptAlgorithmFlags CheckSupportedAlgorithms(ref CommonStructure.TokenInfo pTokenInfo);
     }

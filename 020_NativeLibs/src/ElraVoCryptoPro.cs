@@ -736,7 +736,7 @@ namespace NativeLibs
         public bool CryptDecryptMessage(ref  CommonStructure.CRYPT_DECRYPT_MESSAGE_PARA pDecryptPara, byte[] pbEncryptedBlob, int cbEncryptedBlob,
                                        byte[] pbDecrypted, ref int pcbDecrypted, IntPtr ppXchgCert)
         {
-            bool Res = CryptoApi.CryptDecryptMessage(ref pDecryptPara, pbEncryptedBlob, cbEncryptedBlob, pbDecrypted, ref pcbDecrypted, pbEncryptedBlob);
+            bool Res = CryptoApi.CryptDecryptMessage(ref pDecryptPara, pbEncryptedBlob, cbEncryptedBlob, pbDecrypted, ref pcbDecrypted, ppXchgCert);
             return ErrorHandler<bool>(Res, "CryptDecryptMessage");
         }
 

@@ -9,6 +9,7 @@ using IxdeTro.Helper;
 using IxdeTro.Helper.Static;
 using IxdeTro.Interface;
 using IxdeTro.Interface.Base;
+using IxdeTro.Delegates;
 using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.Exceptions;
 using ErrorCodes = IxdeTro.Interface.Exceptions.ErrorCodes;

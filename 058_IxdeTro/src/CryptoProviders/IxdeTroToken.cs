@@ -40,7 +40,7 @@ namespace IxdeTro.CryptoProviders
                 SlotId = tokenInfo.SlotId,
                 TokenType = tokenInfo.TokenType
             };
-            return _nativeApi.CheckSupportedAlgorithms(ref tokenInfoLocal);
+            return (CryptAlgorithm)_nativeApi.CheckSupportedAlgorithms(ref tokenInfoLocal);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Security.Cryptography.Xml;
 // ReSharper disable UnusedParameter.Compiler
 #pragma warning disable CS0219 
 #pragma warning disable CS8632

@@ -9,6 +9,7 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using IxdeTro.Helper.Static;
+using IxdeTro.Helper.X509Helper;
 using IxdeTro.Interface.Base;
 using IxdeTro.Interface.Data.InternalAbstract;
 using IxdeTro.Interface.Support.CertInfo;

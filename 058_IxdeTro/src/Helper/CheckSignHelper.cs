@@ -21,6 +21,7 @@ using IxdeTro.Interface.Exceptions;
 using IxdeTro.InternalInterfaces;
 using IxdeTro.Model;
 
+using SignerInfo = IxdeTro.Model.SignerInfo;
 namespace IxdeTro.Helper;
 
 /// <summary>
@@ -117,7 +118,7 @@ internal class CheckSignHelper : IDisposable
     {
         // The signer count is a single int, so the buffer size is fixed at sizeof(int).
         int signersPcbData = sizeof(int);
-        bool success = _cryptoNativeApi.CryptMsgGetParam(_cryptMsgHandle, CryptMsgParamType.CMSG_SIGNER_COUNT_PARAM, 0, out var signers, ref signersPcbData);
+        bool success = _cryptoNativeApi.CryptMsgGetParam(_cryptMsgHandle, CryptMsgParamType.CMSG_SIGNER_COUNT_PARAM, 0, out int signers, ref signersPcbData);
         if (!success)
         {
             throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.CryptoSdkCannotEncode,

@@ -285,7 +285,7 @@ namespace IxdeTro.Helper
             // throwing.
             if (!_cryptoNativeApi.CertGetCertificateChain(IntPtr.Zero, pcertPtr, IntPtr.Zero, IntPtr.Zero, ref chainPara,
                     CommonConst.CERT_CHAIN_REVOCATION_CHECK_CHAIN_EXCLUDE_ROOT, IntPtr.Zero,
-                    ref chainHandler, _tokenLogon))
+                    out chainHandler, _tokenLogon))
                 return false;
 
             using (chainHandler)
@@ -628,7 +628,7 @@ namespace IxdeTro.Helper
         /// </summary>
         /// <param name="sourceStreamLength">Длина входного потока байт</param>
         /// <param name="destenyStream">Выходной поток</param>
-        public CMSG_STREAM_INFO CreateStreamInfo(long sourceStreamLength, Stream destenyStream)
+        public CMSG_STREAM_INFO CreateStreamInfo(long sourceStreamLength, Stream destenyStream = null)
         {
             var randomStreamInfo = new CMSG_STREAM_INFO
             {
@@ -778,7 +778,7 @@ namespace IxdeTro.Helper
                     var ufPtr = handle.DangerousGetHandle();
                     // Revocation is checked from cache only, so the chain build does not go to the
                     // network.
-                    if (_cryptoNativeApi.CertGetCertificateChain(IntPtr.Zero, certInf, ufPtr, IntPtr.Zero, ref chainPara, CommonConst.CERT_CHAIN_REVOCATION_CHECK_CACHE_ONLY, IntPtr.Zero, ref chainHandler, _tokenLogon))
+                    if (_cryptoNativeApi.CertGetCertificateChain(IntPtr.Zero, certInf, ufPtr, IntPtr.Zero, ref chainPara, CommonConst.CERT_CHAIN_REVOCATION_CHECK_CACHE_ONLY, IntPtr.Zero, out chainHandler, _tokenLogon))
                     {
                         if (chainHandler.IsInvalid) return;
 

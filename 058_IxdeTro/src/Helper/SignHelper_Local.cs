@@ -27,6 +27,7 @@ using IxdeTro.InternalInterfaces;
 using IxdeTro.InternalInterfaces.Enums;
 using OpenMessageException = IxdeTro.Interface.Exceptions.OpenMessageException;
 
+using AlgorithmIdentifier = Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier;
 namespace IxdeTro.Helper
 {
     /// <summary>

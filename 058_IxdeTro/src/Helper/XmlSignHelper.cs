@@ -20,6 +20,7 @@ using IxdeTro.Model;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
+using NativeLibs.Interfaces.CommonObject.CommonModel.Helpers;
 using NativeLibs.Interfaces.Handles;
 
 namespace IxdeTro.Helper;

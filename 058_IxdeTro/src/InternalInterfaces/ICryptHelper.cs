@@ -51,7 +51,7 @@ namespace IxdeTro.InternalInterfaces
 		/// Builds the streaming callback structure for a message whose source length is known in
 		/// advance.
 		/// </summary>
-		CMSG_STREAM_INFO CreateStreamInfo(long sourceStreamLength, Stream destenyStream);
+		CMSG_STREAM_INFO CreateStreamInfo(long sourceStreamLength, Stream destenyStream = null);
 
 		/// <summary>
 		/// Feeds the whole source stream to the message handle. It checks cancellation between

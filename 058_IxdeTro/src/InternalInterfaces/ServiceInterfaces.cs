@@ -99,12 +99,12 @@ namespace IxdeTro.InternalInterfaces
     internal interface IXDocXmlSignHelper
     {
         XElement SignXml( byte[] bodyHash, XmlSigner certInfo, XmlDocType docType, bool bSilentFlag, XDocument xmlDocument, CancellationToken cancellationToken = default, SoapXmlSigner signer = default, bool skipReference = false);
-        (XElement, string?) GetSignedInfo( byte[] bodyHash, int hashAlgorithm, XmlDocType docType, XmlSigner? signer, bool skipReference = false, XElement[]? signatureRefElements = default);
+        (XElement, string?) GetSignedInfo(byte[] bodyHash, int hashAlgorithm, XmlDocType docType, XmlSigner? signer = null, bool skipReference = false, XElement[]? nodesToTransform = default);
         XElement CreateSignatureElement( nint certContext, XElement nodeSignInfo, string? referenceId, byte[] signature, XmlDocType docType, XmlSigner signer, XElement? qualifyingProperties = default, string? propGuid = default);
         (string?, XElement?, XElement?) CreateXmlQualifyingProperties( XmlSigner certInfo, byte[] certBody, XmlDocType docType, int hashAlgorithm, XDocument xmlDocument, CancellationToken cancellationToken = default);
         byte[] GetCanonicalizeSignedInfo(XElement signedInfoNode, XmlDocType docType);
         byte[] CalculateElementHash(Stream xmlDoc, string prefixes, XmlDocType docType, nint certContext, Stream? textNodesStream = null, CancellationToken cancellationToken = default);
-        byte[] CalculateElementHash(Stream xmlDoc, string prefixes, XmlDocType docType, int hashAlgorithm, Stream? textNodesStream = null, CancellationToken cancellationToken = default);
+        byte[] CalculateElementHash(Stream prepared, string prefixesForTransform, XmlDocType type, int hashAlgorithm, Stream? textNodesStream = null, CancellationToken cancellationToken = default);
         byte[] CalculateElementHash(XElement xmlDoc, XmlDocType docType, int hashAlgorithm, Stream? textNodesStream = null, CancellationToken cancellationToken = default);
         XElement SignXades( byte[] bodyHash, X509Certificate2Tx cert, string signGuid, string rootId, bool bSilentFlag, XDocument xmlDocument, CancellationToken cancellationToken = default);
         byte[] HashData(byte[] data, int hashAlgorithm, CancellationToken cancellationToken);

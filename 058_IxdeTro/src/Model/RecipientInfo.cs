@@ -1,4 +1,6 @@
 using NativeLibs.Interfaces.CommonObject;
+using CommonStructure = NativeLibs.Interfaces.CommonObject.CommonStructure;
+using UnsafeStructVersion = NativeLibs.Interfaces.CommonObject.UnsafeStructVersion;
 using IxdeTro.Extensions;
 using IxdeTro.Interface.Data;
 using IxdeTro.Helper.Static;

@@ -41,7 +41,8 @@ internal sealed class HeapBlockRetainer : IDisposable
         AllocBytes((OperatingSystem.IsWindows() ? Encoding.Unicode : Encoding.UTF32).GetBytes((text ?? "") + "\0"));
 
     /// <summary>Zero-terminated UTF-8 string.</summary>
-    public IntPtr AllocString(string text) => AllocBytes(Encoding.UTF8.GetBytes((text ?? "") + "\0"));
+    public IntPtr AllocString(string text, Encoding encoding = null) =>
+        AllocBytes((encoding ?? Encoding.UTF8).GetBytes((text ?? "") + "\0"));
 
     public void Dispose()
     {

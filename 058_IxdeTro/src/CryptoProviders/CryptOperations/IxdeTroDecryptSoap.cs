@@ -11,7 +11,6 @@ using IxdeTro.Interface.Data.InternalAbstract;
 using IxdeTro.Interface.Exceptions;
 using IxdeTro.Model;
 using static IxdeTro.Model.Internal.EncryptSoapElements;
-using IxdeTro.Model.Internal.SignSoapElements;
 using IxdeTro.Extensions;
 using IxdeTro.Helper.StreamHelper;
 using IxdeTro.Interface.Data;

@@ -118,8 +118,8 @@ namespace IxdeTro.CryptoProviders.CryptOperations
     {
       switch (algorithm)
       {
-        case IxdeTro.Interface.Enums.CryptAlgorithm.GostCryptoPro2015:
-        case IxdeTro.Interface.Enums.CryptAlgorithm.Gost2012_256:
+        case global::IxdeTro.Interface.Enums.CryptAlgorithm.GostCryptoPro2015:
+        case global::IxdeTro.Interface.Enums.CryptAlgorithm.Gost2012_256:
         {
           IRecipientInfo info = null;
           try

@@ -20,6 +20,7 @@ using IxdeTro.InternalInterfaces;
 using IxdeTro.Model;
 using IxdeTro.SignHashHelper;
 
+using TokenInfo = NativeLibs.Interfaces.CommonObject.CommonStructure.TokenInfo;
 namespace IxdeTro.CryptoProviders.ReenroleManager
 {
     /// <summary>

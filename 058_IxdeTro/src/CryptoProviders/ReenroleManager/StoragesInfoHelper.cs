@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using CommonStructure = NativeLibs.Interfaces.CommonObject.CommonStructure;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
@@ -84,7 +85,7 @@ internal class StoragesInfoHelper
                 Type = CspStorageTypes.Token,
                 HasSpace = true,
                 SerialNumber = storageInfo.SerialNumber.ToStringUtf8(),
-                TokenInfo = new()
+                TokenInfo = new Model.TokenInfo
                 {
                     SlotId = storageInfo.TokenInfo.SlotId,
                     TokenType = storageInfo.TokenInfo.TokenType,
@@ -124,7 +125,7 @@ internal class StoragesInfoHelper
 
             var storageInfo = new StorageInfo {HasSpace = true, Name = readerName};
             if (!_cryptoNativeApi.CryptAcquireContext(out var ntQueryKeySafeCryptProvHandle, providerId, providerName,
-                    providerType, CryptAcquireContextFlags.CRYPT_NEWKEYSET | CryptAcquireContextFlags.CRYPT_SILENT,
+                    providerType, (uint)(CryptAcquireContextFlags.CRYPT_NEWKEYSET | CryptAcquireContextFlags.CRYPT_SILENT),
                     _tokenLogon))
             {
                 var errCode = _cryptoNativeApi.GetLastError;

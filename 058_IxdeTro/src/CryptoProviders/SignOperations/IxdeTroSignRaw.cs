@@ -1,3 +1,4 @@
+using CommonStructure = NativeLibs.Interfaces.CommonObject.CommonStructure;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.Enums;

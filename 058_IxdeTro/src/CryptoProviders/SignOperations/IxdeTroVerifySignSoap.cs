@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Microsoft.Extensions.DependencyInjection;
+using CommonStructure = NativeLibs.Interfaces.CommonObject.CommonStructure;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.Enums;
@@ -65,7 +66,7 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
     {
         // Documents above MaxFileSizeInMemory are verified from temporary files. Smaller ones are
         // loaded whole into an XmlDocument.
-        if (StreamHelper.StreamChecker.IsHugeFile(signedContent,
+        if (Helper.StreamHelper.StreamChecker.IsHugeFile(signedContent,
                 _crossCryptoSettings.MaxFileSizeInMemory))
         {
             return VerifyXDoc(signedContent, cancellationToken);

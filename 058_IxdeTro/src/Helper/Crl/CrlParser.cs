@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using CommonStructure = NativeLibs.Interfaces.CommonObject.CommonStructure;
 using NativeLibs.Interfaces;
 using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;

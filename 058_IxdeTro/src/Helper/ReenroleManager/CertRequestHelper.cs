@@ -20,7 +20,7 @@ namespace IxdeTro.Helper.ReenroleManager
     /// Static helpers for building a re-enrolment certificate request: DN parsing, per-provider
     /// algorithm choice, container naming and native encoding.
     /// </summary>
-    internal static class CertRequestHelper
+    internal static partial class CertRequestHelper
     {
         /// <summary>
         /// Splits a DN into ordered key/value pairs, keeping duplicate keys. With bSkipQM the

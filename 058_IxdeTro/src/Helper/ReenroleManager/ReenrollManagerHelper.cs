@@ -18,7 +18,7 @@ namespace IxdeTro.Helper.ReenroleManager
         /// Native provider type number and provider name for each CSP category; unknown categories
         /// give (0, null).
         /// </summary>
-        public static (int Type, string Name) TranslateCryptoProviderCategory(CspType localCspType)
+        public static (int Type, string Name) TranslateCryptoProviderCategory(this CspType localCspType)
         {
             switch (localCspType)
             {

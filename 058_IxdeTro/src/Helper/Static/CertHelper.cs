@@ -410,7 +410,7 @@ namespace IxdeTro.Helper.Static
         /// The array is pinned only while the structure is copied and the action runs. The handle
         /// is freed even if the action throws.
         /// </summary>
-        public static void ByteArrayToStructureExecAction<T>(byte[] bytes, Action<T> action) where T : struct
+        public static void ByteArrayToStructureExecAction<T>(this byte[] bytes, Action<T> action) where T : struct
         {
             T stuff;
             GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);

@@ -10,13 +10,13 @@ namespace IxdeTro.Helper.Static
     /// <summary>
     /// Stream hashing by algorithm name through the token-aware IncrementalHash.
     /// </summary>
-    internal class HashHelper
+    internal static class HashHelper
     {
         /// <summary>
         /// Hashes from the stream's current position to its end; the stream is not rewound.
         /// Cancellation is checked before each 32 KB block.
         /// </summary>
-        public static byte[] HashDataByAlg(Stream dataToHash, string algName, IVellaTecTokenLogon tokenLogon, ICryptoLoggerAdapter logger, CancellationToken cancellationToken = default)
+        public static byte[] HashDataByAlg(this Stream dataToHash, string algName, IVellaTecTokenLogon tokenLogon, ICryptoLoggerAdapter logger, CancellationToken cancellationToken = default)
         {
             using (IncrementalHash cngHash = IncrementalHash.CreateHash(algName, tokenLogon, logger))
             {

@@ -14,6 +14,6 @@ internal static class StreamChecker
         stream != null && (forWrite ? stream.CanWrite : stream.CanRead);
 
     /// <summary>True when the stream is longer than the in-memory limit of the settings.</summary>
-    public static bool IsHugeFile(Stream stream, int maxFileSizeInMemory) =>
+    public static bool IsHugeFile(this Stream stream, int maxFileSizeInMemory) =>
         stream.CanSeek && stream.Length > maxFileSizeInMemory;
 }
