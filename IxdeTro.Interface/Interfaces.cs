@@ -313,6 +313,16 @@ namespace IxdeTro.Interface.Base
         ITxReenroleManager ReenroleManager { get; }
         IIxdeTroCertificateOperations IxdeTroCertificateOperations { get; }
         IIxdeTroToken Token { get; }
+
+        /// <summary>Opens a certificate store of the provider.</summary>
+        ITxCertStore OpenStore(StoreLocation storeLocation, string storeName = "My");
+
+        IX509CertificateTx2Validator CreateValidator(CommonValidatorParams parameters);
+
+        IX509CertificateTx2Validator CreateValidatorForReenroll(ReenroleValidatorParams parameters);
+
+        /// <summary>A certificate from its base64 body, checked by the validator when one is given.</summary>
+        X509Certificate2Tx CreateCertByPublicKeyBase64(string value, IX509CertificateTx2Validator validator = null);
     }
 
     public interface ICryptoLoggerAdapter

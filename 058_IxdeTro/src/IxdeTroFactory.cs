@@ -31,18 +31,18 @@ public static class IxdeTroFactory
     /// <summary>
     ///     Создание сущности <seealso cref="IIxdeTro" /> для работы с криптопровайдерами
     /// </summary>
-    /// <param name="settings">Параметры для пользвательской настройки библиотеки</param>
-    /// <param name="crossCryptoLogon">Параметры для входа в криптопровайдера</param>
+    /// <param name="crossCryptoSettings">Параметры для пользвательской настройки библиотеки</param>
+    /// <param name="tokenLogon">Параметры для входа в криптопровайдера</param>
     /// <param name="logger">Адаптер для логгирования</param>
     /// <returns></returns>
-    public static IIxdeTro Create(ICrossCryptoSettings settings,
-        ICrossCryptoTokenLogon crossCryptoLogon = null,
-        ICrossCryptoContainerNameEnquirer nameEnquirer = null, ICryptoLoggerAdapter logger = null)
+    public static IIxdeTro Create(ICrossCryptoSettings crossCryptoSettings,
+        ICrossCryptoTokenLogon tokenLogon = null,
+        ICrossCryptoContainerNameEnquirer containerNameEnquirer = null, ICryptoLoggerAdapter logger = null)
     {
         // Each call builds its own service collection and provider, so singletons are not shared
         // between returned instances.
         var provider = VellaTecProviderExtention
-            .AddIxdeTro(new ServiceCollection(), settings, crossCryptoLogon, nameEnquirer, logger).BuildServiceProvider();
+            .AddIxdeTro(new ServiceCollection(), crossCryptoSettings, tokenLogon, containerNameEnquirer, logger).BuildServiceProvider();
         return provider.GetService<IIxdeTro>();
     }
 

@@ -7,6 +7,10 @@ using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.ReenroleManager;
 using IxdeTro.Interface.Support;
 using IxdeTro.InternalInterfaces;
+using System.Security.Cryptography.X509Certificates;
+using IxdeTro.Interface.Data.InternalAbstract;
+using IxdeTro.Interface.Exceptions;
+using IxdeTro.Interface.Models.Validators;
 
 
 
@@ -78,5 +82,27 @@ namespace IxdeTro.CryptoProviders
 
         /// <inheritdoc />
         public IIxdeTroToken Token { get; }
+
+        /// <inheritdoc />
+        public ITxCertStore OpenStore(StoreLocation storeLocation, string storeName = "My") =>
+            IxdeTroCertificateOperations.OpenStore(storeLocation, storeName);
+
+        /// <inheritdoc />
+        public IX509CertificateTx2Validator CreateValidator(CommonValidatorParams parameters) =>
+            IxdeTroCertificateOperations.CreateValidator(parameters);
+
+        /// <inheritdoc />
+        public IX509CertificateTx2Validator CreateValidatorForReenroll(ReenroleValidatorParams parameters) =>
+            IxdeTroCertificateOperations.CreateValidatorForReenroll(parameters);
+
+        /// <inheritdoc />
+        public X509Certificate2Tx CreateCertByPublicKeyBase64(string value, IX509CertificateTx2Validator validator = null)
+        {
+            var certificate = IxdeTroCertificateOperations.CreateCertByPublicKeyBase64(value);
+            if (validator == null || validator.TryValidate(certificate, out var error))
+                return certificate;
+            certificate.Dispose();
+            throw new IxdeTroException(ErrorCodes.CAPI_CertNotFound, error);
+        }
     }
 }
