@@ -89,13 +89,7 @@ namespace IxdeTro.Interface.Data.ReenroleManager
     public class CreateContainerDublicateParams : CspParams
     {
         public string ContainerName { get; set; }
-        public string NewName { get; set; }
-        public string StorageName { get; set; }
         public string Password { get; set; }
-        public string ResponderPassword { get; set; }
-        public string ProviderName { get; set; }
-        public int ProviderType { get; set; }
-        public bool CrossRegDubl { get; set; }
     }
 
     /// <summary>Storage kind of the token readers.</summary>

@@ -1,0 +1,158 @@
+// Stand-in for the native crypto provider (the CSP library behind NativeLibs.General.CryptoApi). It keeps
+// its own key containers and certificate stores in a directory, makes its own GOST R 34.10-2012 keys and
+// self-signed certificates, and does the hashing, signing and verifying with BouncyCastle. Licence
+// validation always answers that no valid licence is installed.
+using System.Runtime.InteropServices;
+using System.Text;
+using Org.BouncyCastle.Asn1.CryptoPro;
+using Org.BouncyCastle.Asn1.Rosstandart;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+
+namespace CryptoProvider.StandIn;
+
+/// <summary>Loads the forwarding library and registers the managed exports with it.</summary>
+public static unsafe class CryptoProviderStandIn
+{
+    private static readonly object Sync = new();
+    private static bool _installed;
+
+    /// <summary>Directory of the containers (keys/) and stores (stores/&lt;location&gt;/&lt;name&gt;/).</summary>
+    public static string Home { get; private set; }
+
+    /// <summary>
+    /// Makes the stand-in answer the provider calls of this process. The home directory comes from the
+    /// argument, else TXCRYPTO_STANDIN_HOME, else a folder under the temporary directory.
+    /// </summary>
+    public static void Install(string home = null)
+    {
+        lock (Sync)
+        {
+            Home = home ?? Environment.GetEnvironmentVariable("TXCRYPTO_STANDIN_HOME")
+                ?? Path.Combine(Path.GetTempPath(), "txcrypto-standin");
+            if (_installed) return;
+            var path = Path.Combine(AppContext.BaseDirectory, "libtxcryptoapi.so");
+            var library = NativeLibrary.Load(path);
+            var register = (delegate* unmanaged<byte*, nint, int>)NativeLibrary.GetExport(library, "StandIn_Register");
+            foreach (var (name, function) in Exports.Table())
+            {
+                var bytes = Encoding.ASCII.GetBytes(name + "\0");
+                fixed (byte* p = bytes)
+                {
+                    if (register(p, function) == 0)
+                        throw new InvalidOperationException($"The stand-in library has no export {name}");
+                }
+            }
+
+            _installed = true;
+        }
+    }
+
+    /// <summary>Name of the container that holds the stand-in's default signer key.</summary>
+    public const string DefaultContainer = "standin-signer";
+
+    /// <summary>
+    /// Makes sure the current user's My store holds a certificate with a key: on first use a key
+    /// pair is generated in <see cref="DefaultContainer"/> and a self-signed certificate issued for it.
+    /// </summary>
+    internal static void EnsureDefaultIdentity()
+    {
+        var store = KeyStorage.StoreDirectory(0x10000, "My");
+        if (Directory.EnumerateFiles(store, "*.cer").Any()) return;
+        var key = KeyStorage.CreateContainer(DefaultContainer);
+        var certificate = KeyStorage.IssueSelfSigned(key, "CN=Stand-in signer,O=Stand-in", 1);
+        KeyStorage.AddCertificate(store, certificate.GetEncoded(), DefaultContainer);
+    }
+}
+
+/// <summary>Files of the stand-in: PKCS#8 keys per container and DER certificates per store.</summary>
+internal static class KeyStorage
+{
+    private static readonly SecureRandom Random = new();
+
+    public static string StoreDirectory(long locationFlags, string name)
+    {
+        var location = (locationFlags & 0x20000) != 0 ? "LocalMachine" : "CurrentUser";
+        var dir = Path.Combine(CryptoProviderStandIn.Home, "stores", location, name);
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    private static string KeyPath(string container)
+    {
+        var dir = Path.Combine(CryptoProviderStandIn.Home, "keys");
+        Directory.CreateDirectory(dir);
+        return Path.Combine(dir, string.Concat(container.Split(Path.GetInvalidFileNameChars())) + ".key");
+    }
+
+    /// <summary>GOST R 34.10-2012 (256) parameters, curve tc26 set A.</summary>
+    public static ECGost3410Parameters Parameters256()
+    {
+        var curve = RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA;
+        return new ECGost3410Parameters(new ECNamedDomainParameters(curve, ECGost3410NamedCurves.GetByOid(curve)),
+            curve, RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
+    }
+
+    public static AsymmetricCipherKeyPair CreateContainer(string container)
+    {
+        var generator = new ECKeyPairGenerator("ECGOST3410");
+        generator.Init(new ECKeyGenerationParameters(Parameters256(), Random));
+        var pair = generator.GenerateKeyPair();
+        File.WriteAllBytes(KeyPath(container), PrivateKeyInfoFactory.CreatePrivateKeyInfo(pair.Private).GetDerEncoded());
+        return pair;
+    }
+
+    public static bool ContainerExists(string container) => File.Exists(KeyPath(container));
+
+    public static AsymmetricCipherKeyPair LoadContainer(string container)
+    {
+        var path = KeyPath(container);
+        if (!File.Exists(path)) return null;
+        var priv = (ECPrivateKeyParameters)PrivateKeyFactory.CreateKey(File.ReadAllBytes(path));
+        var q = priv.Parameters.G.Multiply(priv.D).Normalize();
+        return new AsymmetricCipherKeyPair(new ECPublicKeyParameters("ECGOST3410", q, priv.Parameters), priv);
+    }
+
+    public static void DeleteContainer(string container) => File.Delete(KeyPath(container));
+
+    public static X509Certificate IssueSelfSigned(AsymmetricCipherKeyPair key, string subject, int years)
+    {
+        var generator = new X509V3CertificateGenerator();
+        generator.SetSerialNumber(new BigInteger(64, Random));
+        generator.SetIssuerDN(new X509Name(subject));
+        generator.SetSubjectDN(new X509Name(subject));
+        generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+        generator.SetNotAfter(DateTime.UtcNow.AddYears(years));
+        generator.SetPublicKey(key.Public);
+        generator.AddExtension(X509Extensions.KeyUsage, true,
+            new KeyUsage(KeyUsage.DigitalSignature | KeyUsage.NonRepudiation | KeyUsage.KeyEncipherment | KeyUsage.KeyAgreement));
+        return generator.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", key.Private));
+    }
+
+    /// <summary>Adds the certificate to the store directory, linked to its key container when given.</summary>
+    public static string AddCertificate(string storeDir, byte[] raw, string container)
+    {
+        var thumb = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(raw));
+        File.WriteAllBytes(Path.Combine(storeDir, thumb + ".cer"), raw);
+        if (container != null)
+            File.WriteAllText(Path.Combine(storeDir, thumb + ".container"), container);
+        return thumb;
+    }
+
+    /// <summary>The container linked to a certificate in any store, or null.</summary>
+    public static string FindContainer(byte[] raw)
+    {
+        var thumb = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(raw));
+        var root = Path.Combine(CryptoProviderStandIn.Home, "stores");
+        if (!Directory.Exists(root)) return null;
+        var link = Directory.EnumerateFiles(root, thumb + ".container", SearchOption.AllDirectories).FirstOrDefault();
+        return link == null ? null : File.ReadAllText(link).Trim();
+    }
+}

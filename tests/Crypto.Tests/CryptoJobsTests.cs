@@ -1,0 +1,101 @@
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using CryptoProvider.StandIn;
+using IxdeTro;
+using IxdeTro.Interface.Base;
+using IxdeTro.Interface.Enums;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
+
+namespace Crypto.Tests;
+
+/// <summary>The crypto jobs through IIxdeTro as IxdeTroFactory builds it, over the provider stand-in.</summary>
+public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
+{
+    public sealed class Settings : ICrossCryptoSettings
+    {
+        public string TspServerAddress => "http://127.0.0.1:9/tsp";
+        public StoreLocation? StoreLocationDefault => StoreLocation.CurrentUser;
+        public int MaxFileSizeInMemory => 1 << 20;
+        public string TempFilePath => Path.GetTempPath();
+        public bool? DisableCheckPrivateKeyDateValidity => true;
+        public IProxySettings ProxySettings => null;
+    }
+
+    public sealed class Library : IDisposable
+    {
+        public Library()
+        {
+            CryptoProviderStandIn.Install(Directory.CreateTempSubdirectory("crypto-tests").FullName);
+            IxdeTroFactory.Initialize();
+            IxdeTro = IxdeTroFactory.Create(new Settings());
+        }
+
+        public IIxdeTro IxdeTro { get; }
+
+        public void Dispose() => IxdeTroFactory.DeInitialize();
+    }
+
+    private readonly IIxdeTro _ixdeTro;
+
+    public CryptoJobsTests(Library library) => _ixdeTro = library.IxdeTro;
+
+    [Fact]
+    public void Hash_GostR3411_2012_256_OfRfc6986Message()
+    {
+        var message = Encoding.ASCII.GetBytes("012345678901234567890123456789012345678901234567890123456789012");
+
+        var hash = _ixdeTro.Hash.CalcHash(new MemoryStream(message), HashAlgorithm.Gost_R3411_12_256);
+
+        Assert.Equal("9D151EEFD8590B89DAA6BA6CB74AF9275DD051026BB149A452FD84E5E57B5500", Convert.ToHexString(hash));
+    }
+
+    [Fact]
+    public void StoreListing_ReturnsTheProviderCertificates()
+    {
+        var certificates = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().ToList();
+
+        var certificate = Assert.Single(certificates);
+        Assert.Contains("CN=Stand-in signer", certificate.Subject);
+        Assert.Equal("1.2.643.7.1.1.1.1", certificate.PublicKey.Oid.Value);
+    }
+
+    [Fact]
+    public void SignData_ThenVerifyWithTheCertificateKey()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var content = Encoding.UTF8.GetBytes("document to sign");
+        using var signature = new MemoryStream();
+
+        _ixdeTro.Sign.Raw.SignData(new MemoryStream(content), signature, certificate);
+
+        var digest = new Gost3411_2012_256Digest();
+        digest.BlockUpdate(content, 0, content.Length);
+        var hash = new byte[32];
+        digest.DoFinal(hash, 0);
+        Assert.True(Verify(certificate, hash, signature.ToArray()));
+        hash[0] ^= 1;
+        Assert.False(Verify(certificate, hash, signature.ToArray()));
+    }
+
+    [Fact]
+    public void ValidateLicense_WithoutLicence_IsNotValid()
+    {
+        Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
+    }
+
+    /// <summary>GOST R 34.10-2012 check of a provider signature (s||r, reversed) with the certificate's key.</summary>
+    private static bool Verify(X509Certificate2 certificate, byte[] hash, byte[] signature)
+    {
+        var key = (ECPublicKeyParameters)PublicKeyFactory.CreateKey(
+            Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo.GetInstance(certificate.PublicKey.ExportSubjectPublicKeyInfo()));
+        var sr = (byte[])signature.Clone();
+        Array.Reverse(sr);
+        var verifier = new ECGost3410Signer();
+        verifier.Init(false, key);
+        return verifier.VerifySignature(hash, new BigInteger(1, sr, 32, 32), new BigInteger(1, sr, 0, 32));
+    }
+}
