@@ -91,8 +91,10 @@ namespace NativeLibs.Interfaces
     [Flags]
     public enum PkcsTypes : uint
     {
-        PKCS7_SIGNER_HASH_ONLY = 0,
-        PKCS7_SIGNER_CMS = 0x40
+        /// <summary>CMSG_SIGNED; the content is the hash given in pvHashAuxInfo.</summary>
+        PKCS7_SIGNER_HASH_ONLY = 2,
+        /// <summary>CMSG_SIGNED.</summary>
+        PKCS7_SIGNER_CMS = 2
     }
 
     public enum EncryptionMode

@@ -17,7 +17,7 @@ using ComFileTime = System.Runtime.InteropServices.ComTypes.FILETIME;
 
 namespace CryptoProvider.StandIn;
 
-internal static unsafe class Exports
+internal static unsafe partial class Exports
 {
     private const int NteBadHash = unchecked((int)0x80090002);
     private const int NteBadAlgId = unchecked((int)0x80090008);
@@ -43,6 +43,7 @@ internal static unsafe class Exports
     private sealed class HashState { public int AlgId; public IDigest Digest; public byte[] Value; public Provider Provider; }
     private sealed class KeyState { public AsymmetricKeyParameter Public; public AsymmetricKeyParameter Private; }
     private sealed class Store { public string Dir; public List<nint> Contexts = new(); }
+
 
     private sealed class CertContext
     {
@@ -523,6 +524,7 @@ internal static unsafe class Exports
     private static nint CertOpenStore(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if ((int)a0 == 1) return OpenMessageStore(a4);
             if ((int)a0 != 10 || a4 == 0) return Fail(NteBadType);
             var name = new StringBuilder();
             for (var p = (int*)a4; *p != 0; p++) name.Append(char.ConvertFromUtf32(*p));
@@ -747,5 +749,13 @@ internal static unsafe class Exports
         E("CertGetNameString", &CertGetNameString),
         E("CertNameToStr", &CertNameToStr),
         E("CertGetIntendedKeyUsage", &CertGetIntendedKeyUsage),
+        E("CryptMsgOpenToEncode", &CryptMsgOpenToEncode),
+        E("CryptMsgOpenToDecode", &CryptMsgOpenToDecode),
+        E("CryptMsgUpdate", &CryptMsgUpdate),
+        E("CryptMsgGetParam", &CryptMsgGetParam),
+        E("CryptMsgControl", &CryptMsgControl),
+        E("CryptMsgClose", &CryptMsgClose),
+        E("CertGetSubjectCertificateFromStore", &CertGetSubjectCertificateFromStore),
+        E("CryptEncodeObject", &CryptEncodeObject),
     };
 }

@@ -82,6 +82,26 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void SignPkcs7Detached_ThenVerify()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var content = Encoding.UTF8.GetBytes("contract text");
+        using var signature = new MemoryStream();
+
+        _ixdeTro.Sign.Pkcs7.Sign(new MemoryStream(content), signature, certificate);
+
+        signature.Position = 0;
+        var result = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream(content), signature);
+        var signer = Assert.Single(result.Signers);
+        Assert.True(signer.IsValidSign);
+        Assert.Equal(certificate.Thumbprint, signer.SignerCert.Thumbprint);
+
+        signature.Position = 0;
+        var tampered = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream(Encoding.UTF8.GetBytes("contract text!")), signature);
+        Assert.False(Assert.Single(tampered.Signers).IsValidSign);
+    }
+
+    [Fact]
     public void ValidateLicense_WithoutLicence_IsNotValid()
     {
         Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
