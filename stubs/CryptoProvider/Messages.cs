@@ -40,6 +40,7 @@ internal static unsafe partial class Exports
         // decoding
         public bool Parsed;
         public SignedData Signed;
+        public EnvelopedData Enveloped;
         public readonly MemoryStream Content = new();
     }
 
@@ -69,6 +70,7 @@ internal static unsafe partial class Exports
     private static nint CryptMsgOpenToEncode(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if ((int)a2 == 3) return OpenEnveloped(a3, a5);
             if (((int)a2 & 0xFF) != 2) return Fail(CryptEInvalidMsgType);
             var info = Marshal.PtrToStructure<CMSG_SIGNED_ENCODE_INFO>(a3);
             if (info.cSigners != 1) return Fail(CryptEInvalidMsgType);
@@ -147,6 +149,7 @@ internal static unsafe partial class Exports
     private static nint CryptMsgUpdate(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (Get<Envelope>(a0) is { } envelope) return UpdateEnveloped(envelope, Bytes(a1, (int)a2), a3 != 0);
             var message = Get<Message>(a0);
             if (message == null) return Fail(NteBadUid);
             var data = Bytes(a1, (int)a2);
@@ -163,6 +166,13 @@ internal static unsafe partial class Exports
             try
             {
                 var content = BcContentInfo.GetInstance(Asn1Object.FromByteArray(message.Data.ToArray()));
+                if (content.ContentType.Equals(CmsObjectIdentifiers.EnvelopedData))
+                {
+                    message.Enveloped = EnvelopedData.GetInstance(content.Content);
+                    message.Parsed = true;
+                    return 1;
+                }
+
                 if (!content.ContentType.Equals(CmsObjectIdentifiers.SignedData)) return Fail(CryptEInvalidMsgType);
                 message.Signed = SignedData.GetInstance(content.Content);
             }
@@ -222,6 +232,7 @@ internal static unsafe partial class Exports
             if ((int)a1 == 2 && message.Encode)
                 return message.Output == null ? Fail(CryptEStreamMsgNotReady) : Output(message.Output, a3, length);
             if (!message.Parsed) return Fail(CryptEStreamMsgNotReady);
+            if (message.Enveloped != null) return EnvelopedParam(message, (int)a1, (int)a2, a3, length);
             switch ((int)a1)
             {
                 case 1:
@@ -234,7 +245,63 @@ internal static unsafe partial class Exports
                 {
                     var signer = SignerAt(message, (int)a2);
                     if (signer == null) return Fail(CryptESignerNotFound);
-                    var id = IssuerAndSerialNumber.GetInstance(signer.SignerID.ID);
+                    return OutputIssuerSerial(IssuerAndSerialNumber.GetInstance(signer.SignerID.ID), a3, length);
+                }
+                case 9:
+                {
+                    var signer = SignerAt(message, (int)a2);
+                    if (signer?.AuthenticatedAttributes == null) return Fail(CryptESignerNotFound);
+                    return OutputAttributes(signer.AuthenticatedAttributes, a3, length);
+                }
+                default:
+                    return Fail(NteBadType);
+            }
+        });
+
+    /// <summary>Parameters of a decoded enveloped message: type, recipient count and id, content algorithm.</summary>
+    private static nint EnvelopedParam(Message message, int param, int index, nint buffer, int* length)
+    {
+        var recipients = RecipientsOf(message.Enveloped);
+        switch (param)
+        {
+            case 1:
+                return Output(BitConverter.GetBytes(3), buffer, length);
+            case 17:
+                return Output(BitConverter.GetBytes(recipients.Length), buffer, length);
+            case 19:
+                if (index >= recipients.Length) return Fail(CryptESignerNotFound);
+                var id = KeyTransRecipientInfo.GetInstance(recipients[index].Info).RecipientIdentifier.ID;
+                return OutputIssuerSerial(IssuerAndSerialNumber.GetInstance(id), buffer, length);
+            case 15:
+            {
+                var algorithm = message.Enveloped.EncryptedContentInfo.ContentEncryptionAlgorithm;
+                var oid = System.Text.Encoding.ASCII.GetBytes(algorithm.Algorithm.Id + "\0");
+                var parameters = algorithm.Parameters?.GetEncoded(Asn1Encodable.Der) ?? Array.Empty<byte>();
+                var header = Marshal.SizeOf<CRYPT_ALGORITHM_IDENTIFIER>();
+                var size = header + oid.Length + parameters.Length;
+                if (buffer == 0 || *length < size)
+                {
+                    *length = size;
+                    return buffer == 0 ? 1 : Fail(ErrorMoreData);
+                }
+
+                Marshal.Copy(oid, 0, buffer + header, oid.Length);
+                Marshal.Copy(parameters, 0, buffer + header + oid.Length, parameters.Length);
+                *(nint*)buffer = buffer + header;
+                *(int*)(buffer + IntPtr.Size) = parameters.Length;
+                *(nint*)(buffer + 2 * IntPtr.Size) = buffer + header + oid.Length;
+                *length = size;
+                return 1;
+            }
+            default:
+                return Fail(NteBadType);
+        }
+    }
+
+    /// <summary>A CERT_INFO holding only issuer and serial number (little-endian), in the caller's buffer.</summary>
+    private static nint OutputIssuerSerial(IssuerAndSerialNumber id, nint a3, int* length)
+    {
+                {
                     var serial = id.SerialNumber.Value.ToByteArrayUnsigned();
                     Array.Reverse(serial);
                     var issuer = id.Name.GetEncoded(Asn1Encodable.Der);
@@ -256,16 +323,7 @@ internal static unsafe partial class Exports
                     *length = size;
                     return 1;
                 }
-                case 9:
-                {
-                    var signer = SignerAt(message, (int)a2);
-                    if (signer?.AuthenticatedAttributes == null) return Fail(CryptESignerNotFound);
-                    return OutputAttributes(signer.AuthenticatedAttributes, a3, length);
-                }
-                default:
-                    return Fail(NteBadType);
-            }
-        });
+    }
 
     /// <summary>CRYPT_ATTRIBUTES with its attributes, OIDs and values laid out in the caller's buffer.</summary>
     private static nint OutputAttributes(Asn1Set attributes, nint buffer, int* length)
@@ -322,6 +380,7 @@ internal static unsafe partial class Exports
         {
             var message = Get<Message>(a0);
             if (message?.Parsed != true) return Fail(NteBadUid);
+            if ((int)a2 == 2 && message.Enveloped != null) return Decrypt(message, a3);
             if ((int)a2 != 1) return Fail(NteBadType);
             var info = Marshal.PtrToStructure<CERT_INFO>(a3);
             var serial = Bytes(info.SerialNumber.pbData, info.SerialNumber.cbData);

@@ -102,6 +102,24 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void EncryptPkcs7_ThenDecrypt()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var content = Encoding.UTF8.GetBytes("secret payload");
+        using var encrypted = new MemoryStream();
+
+        _ixdeTro.Encrypt.Pkcs7.Encrypt(new MemoryStream(content), encrypted, new[] { certificate },
+            cryptType: CryptType.BerEncoding, algorithm: CryptAlgorithm.GOST_R_3411_2012256);
+
+        Assert.False(encrypted.ToArray().AsSpan().IndexOf(content) >= 0);
+        encrypted.Position = 0;
+        using var decrypted = new MemoryStream();
+        _ixdeTro.Decrypt.Pkcs7.Decrypt(encrypted, decrypted, out var recipient);
+        Assert.Equal(content, decrypted.ToArray());
+        Assert.Equal(certificate.SerialNumber, recipient.SerialNumber, ignoreCase: true);
+    }
+
+    [Fact]
     public void ValidateLicense_WithoutLicence_IsNotValid()
     {
         Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
