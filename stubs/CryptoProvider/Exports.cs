@@ -442,7 +442,8 @@ internal static unsafe partial class Exports
         var certificate = new X509CertificateParser().ReadCertificate(raw);
         var context = new CertContext { Raw = raw, Certificate = certificate, References = 1 };
         var spki = certificate.CertificateStructure.SubjectPublicKeyInfo;
-        var serial = certificate.SerialNumber.ToByteArrayUnsigned();
+        // The blob holds the INTEGER contents (with its sign byte), least significant byte first.
+        var serial = certificate.SerialNumber.ToByteArray();
         Array.Reverse(serial);
         var algParams = spki.Algorithm.Parameters?.GetDerEncoded() ?? Array.Empty<byte>();
         var publicKey = spki.PublicKey.GetBytes();

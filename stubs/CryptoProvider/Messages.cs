@@ -302,7 +302,7 @@ internal static unsafe partial class Exports
     private static nint OutputIssuerSerial(IssuerAndSerialNumber id, nint a3, int* length)
     {
                 {
-                    var serial = id.SerialNumber.Value.ToByteArrayUnsigned();
+                    var serial = id.SerialNumber.Value.ToByteArray();
                     Array.Reverse(serial);
                     var issuer = id.Name.GetEncoded(Asn1Encodable.Der);
                     var header = Marshal.SizeOf<CERT_INFO>();
