@@ -1,0 +1,172 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Egor92.MvvmNavigation.Abstractions;
+using obveLin.Models;
+using obveLin.Navigation;
+using obveLin.Services;
+using obveLin.Util;
+using obveLin.ViewModels;
+using obveLin.Views;
+
+namespace obveLin.Tests;
+
+public class ScreenTests
+{
+    private static (Window Window, NavigationManagerContainer Navigation) Host()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        return (window, navigation);
+    }
+
+    [AvaloniaFact]
+    public void SettingsPageShowsTheMountsAndTheirSelectionDrivesMountAndUnmount()
+    {
+        var (window, navigation) = Host();
+        var service = new MockQuaronexMountService();
+        var a = new QuaronexMount { MountName = "a", MountPath = "/tmp/a", Enabled = true };
+        var b = new QuaronexMount { MountName = "b", MountPath = "/tmp/b" };
+        service.MountsConfig.Mounts.Add(a);
+        service.MountsConfig.Mounts.Add(b);
+        var mounts = new MountsViewModel(navigation, service, new MockQuaronexManagerInterop());
+        navigation.MainNavigationManager.Register("PreferencesView", () => new PreferencesView(),
+            () => new PreferencesViewModel(navigation, mounts, new NotificationDrawerViewModel(new NotificationService(), new UrlOpenerService())));
+
+        navigation.MainNavigationManager.Navigate("PreferencesView");
+        Assert.IsType<PreferencesView>(window.FindControl<ContentControl>("MainFrame")!.Content);
+
+        Assert.False(mounts.HasSelectedMounts);
+        a.IsSelected = true;
+        Assert.Null(mounts.IsSelectAllStateChecked);
+        Assert.True(mounts.CanUnmountSelected);
+        Assert.False(mounts.MountSelectedCommand.CanExecute(null));
+
+        mounts.IsSelectAllStateChecked = true;
+        mounts.MountSelectedCommand.Execute(null);
+        Assert.True(b.Enabled);
+        mounts.UnmountSelectedCommand.Execute(null);
+        Assert.Equal(2, service.UnmountCallCount);
+    }
+
+    [AvaloniaFact]
+    public void TrayMenuHasOpenAndMountPerMountAndTogglesTheMount()
+    {
+        HeadlessApp.MountService.MountsConfig.Mounts.Clear();
+        var mount = new QuaronexMount { MountName = "data", MountPath = "/tmp/data" };
+        HeadlessApp.MountService.MountsConfig.Mounts.Add(mount);
+        var (_, navigation) = Host();
+        var tray = new TrayIconViewModel("Tray", navigation, HeadlessApp.MountService, new MountConfigService(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), () => { }, () => { });
+
+        var item = Assert.Single(tray.EnabledMounts);
+        Assert.Equal("data", item.Header);
+        var open = item.Menu!.Items.OfType<NativeMenuItem>().First();
+        var toggle = item.Menu.Items.OfType<NativeMenuItem>().Last();
+        Assert.False(open.IsEnabled);
+        Assert.Equal("Mount disabled", open.ToolTip);
+        Assert.Equal("Mount", toggle.Header);
+
+        toggle.Command!.Execute(null);
+
+        Assert.True(mount.Enabled);
+        Assert.Equal("Unmount", Assert.Single(tray.EnabledMounts).Menu!.Items.OfType<NativeMenuItem>().Last().Header);
+    }
+
+    [AvaloniaFact]
+    public void NewMountWizardListsPairedBucketsAndWontContinueWithoutALicence()
+    {
+        var (window, navigation) = Host();
+        var interop = new MockQuaronexManagerInterop();
+        interop.PairS3Bucket("data", "prod.s3c");
+        var mounts = new MountsViewModel(navigation, new MockQuaronexMountService(), interop);
+        navigation.DialogNavigationManager.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+
+        mounts.CreateNewMountCommand.Execute(null);
+
+        var step = Assert.IsType<NewMountSelectBucketsView>(window.FindControl<ContentControl>("DialogFrame")!.Content);
+        var vm = Assert.IsType<NewMountSelectBucketsViewModel>(step.DataContext);
+        var row = Assert.Single(vm.BucketListVM.Buckets);
+        Assert.Equal("data", row.Name);
+        Assert.False(row.IsAccessible);
+        vm.BucketListVM.SelectAllCommand.Execute(null);
+        Assert.False(vm.ContinueCommand.CanExecute(null));
+    }
+
+    [AvaloniaFact]
+    public async Task LicenceActivationIsRefusedAndTheDialogStays()
+    {
+        using var home = new ObveLinHome();
+        var (window, navigation) = Host();
+        var license = new LicenseViewModel(navigation, new QuaronexManagerInterop(null), null);
+        navigation.DialogNavigationManager.Register("LicenseView", () => new LicenseView(), () => license);
+        navigation.DialogNavigationManager.Navigate("LicenseView");
+        Assert.False(license.ActivateCommand.CanExecute(null));
+
+        license.LicenseText = "AAAA-BBBB-CCCC";
+        await license.ActivateCommand.ExecuteAsync(null);
+
+        Assert.Equal("LicenseView", navigation.DialogNavigationManager.Current);
+        Assert.Equal("Not installed", license.LicenseStatus);
+        Assert.False(File.Exists(Locations.LicenseFile));
+    }
+
+    [AvaloniaFact]
+    public void NotificationsDrawerFoldsRepeatedErrorsAndDismissesThem()
+    {
+        var notifications = new NotificationService();
+        var drawer = new NotificationDrawerViewModel(notifications, new UrlOpenerService());
+        var window = new Window { Content = new NotificationDrawerView { DataContext = drawer } };
+        window.Show();
+
+        notifications.ReportError("Mount", new Exception("Mount A failed\nstderr text"), "background-error:mount", "a");
+        notifications.ReportError("Mount", new Exception("Mount A failed again"), "background-error:mount", "a");
+        notifications.ReportError("Mount", new Exception("Mount B failed"), "background-error:mount", "b");
+
+        Assert.True(drawer.HasNotifications);
+        Assert.Equal(2, drawer.Notifications.Count);
+        var folded = drawer.Notifications.Single(n => n.Subject == "a");
+        Assert.Equal(2, folded.OccurrenceCount);
+        Assert.Equal("Mount A failed again", folded.Message);
+        Assert.Equal(2, ((ErrorNotificationPayload)folded.Payload!).Occurrences.Count);
+
+        notifications.Dismiss("background-error:mount", "b");
+        drawer.DismissNotificationCommand.Execute(folded.Id);
+        Assert.False(drawer.HasNotifications);
+    }
+
+    [AvaloniaFact]
+    public void ErrorDialogShowsTheStderrLineAndOffersTheRecovery()
+    {
+        bool recovered = false;
+        var e = new MountMightBeInUseException("miravio exit code 1 failed comparison.\n\nStdout:  \n\nStderr: device busy\nmore", new RecoveryOption(() => recovered = true, "Force unmount"));
+        var dialog = new CustomErrorDialog("Unmount", e);
+        dialog.Show();
+        var model = Assert.IsType<CustomErrorDialogModel>(dialog.DataContext);
+
+        Assert.Equal("device busy", model.Summary);
+        Assert.True(model.HasDetails);
+        Assert.Equal("Force unmount", model.RecoveryTitle);
+        model.RecoveryCommand.Execute(null);
+        Assert.True(recovered);
+    }
+
+    [AvaloniaFact]
+    public async Task ReportIssueSuccessPageTellsWhereTheReportIs()
+    {
+        var (window, navigation) = Host();
+        navigation.DialogNavigationManager.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(),
+            () => new ReportIssueSuccessViewModel(navigation, new UrlOpenerService()));
+
+        navigation.DialogNavigationManager.Navigate("ReportIssueSuccess", new Dictionary<string, string>
+        {
+            ["title"] = "Mount fails", ["steps"] = "Enable it", ["path"] = "/tmp/reports/report.zip",
+        });
+
+        var vm = Assert.IsType<ReportIssueSuccessViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("report.zip", vm.ReportFileName);
+        vm.FinishCommand.Execute(null);
+        Assert.Null(navigation.DialogNavigationManager.Current);
+        await Task.CompletedTask;
+    }
+}
