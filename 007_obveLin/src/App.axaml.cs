@@ -97,7 +97,8 @@ public partial class App : Application
             var drawer = new NotificationDrawerViewModel(services.GetRequiredService<INotificationService>(),
                 services.GetRequiredService<IUrlOpenerService>(), () => preferences!.IsDrawerOpen = false);
             preferences = new PreferencesViewModel(navigation,
-                new MountsViewModel(navigation, services.GetRequiredService<IQuaronexMountService>(), interop), drawer);
+                new MountsViewModel(navigation, services.GetRequiredService<IQuaronexMountService>(), interop), drawer,
+                services.GetRequiredService<IQuaronexMountService>());
             return preferences;
         });
         var dialogs = navigation.DialogNavigationManager;

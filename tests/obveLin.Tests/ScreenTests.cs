@@ -32,7 +32,7 @@ public class ScreenTests
         service.MountsConfig.Mounts.Add(b);
         var mounts = new MountsViewModel(navigation, service, new MockQuaronexManagerInterop());
         navigation.MainNavigationManager.Register("PreferencesView", () => new PreferencesView(),
-            () => new PreferencesViewModel(navigation, mounts, new NotificationDrawerViewModel(new NotificationService(), new UrlOpenerService())));
+            () => new PreferencesViewModel(navigation, mounts, new NotificationDrawerViewModel(new NotificationService(), new UrlOpenerService()), service));
 
         navigation.MainNavigationManager.Navigate("PreferencesView");
         Assert.IsType<PreferencesView>(window.FindControl<ContentControl>("MainFrame")!.Content);
@@ -168,5 +168,36 @@ public class ScreenTests
         vm.FinishCommand.Execute(null);
         Assert.Null(navigation.DialogNavigationManager.Current);
         await Task.CompletedTask;
+    }
+}
+
+public class CacheDialogTests
+{
+    [AvaloniaFact]
+    public async Task PinnedTreeListsThePinsAndUnpinnedCacheClears()
+    {
+        using var home = new ObveLinHome();
+        var cache = Path.Combine(home.Root, "disk-cache");
+        var metadata = Path.Combine(home.Root, "metadata");
+        Directory.CreateDirectory(Path.Combine(cache, "blocks"));
+        Directory.CreateDirectory(metadata);
+        File.WriteAllText(Path.Combine(metadata, "entry"), "m");
+        File.WriteAllText(Path.Combine(cache, "blocks", "a"), "x");
+        File.WriteAllText(Path.Combine(cache, "pinned.tsv"), "file\ts3://data/docs/a.txt\t1536\tcomplete\nfile\ts3://data/b.txt\t10\tpending\n");
+        var vm = new ClearCachesDialogViewModel(metadata, cache, diskCacheEnabled: true);
+        new ClearCachesDialog { DataContext = vm }.Show();
+
+        await vm.ShowPinnedSelectionCommand.ExecuteAsync(null);
+        var bucket = Assert.Single(vm.PinnedTreeRoots);
+        bucket.IsChecked = true;
+        Assert.Equal(["s3://data/b.txt", "s3://data/docs/a.txt"], bucket.GetCheckedUris().Order());
+        Assert.Equal(PinnedFileStatus.Partial, bucket.AggregateStatus);
+
+        await vm.ClearUnpinnedDiskCacheCommand.ExecuteAsync(null);
+        await vm.ClearMetadataCacheCommand.ExecuteAsync(null);
+        Assert.False(vm.HasError, vm.StatusMessage);
+        Assert.False(Directory.Exists(Path.Combine(cache, "blocks")));
+        Assert.Empty(Directory.GetFileSystemEntries(metadata));
+        Assert.True(File.Exists(Path.Combine(cache, "pinned.tsv")));
     }
 }

@@ -18,6 +18,9 @@ public partial class PinnedItemNode : ObservableObject
     public ObservableCollection<PinnedItemNode> Children { get; } = new();
     public PinnedItemNode? Parent { get; set; }
 
+    public bool IsDirectory => NodeType != PinnedNodeType.File;
+    public bool IsFile => NodeType == PinnedNodeType.File;
+
     public string SizeDisplay => FormatSize(AggregateSize);
 
     public long AggregateSize { get; private set; }

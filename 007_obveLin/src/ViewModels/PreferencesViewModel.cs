@@ -1,6 +1,8 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using obveLin.Navigation;
+using obveLin.Services;
+using obveLin.Views;
 
 namespace obveLin.ViewModels;
 
@@ -16,11 +18,28 @@ public partial class PreferencesViewModel : ViewModelBase
     [ObservableProperty]
     private bool _isDrawerOpen;
 
-    public PreferencesViewModel(INavigationManagerContainer navigationManagerContainer, MountsViewModel mounts, NotificationDrawerViewModel notifications)
+    private readonly IQuaronexMountService _mountService;
+
+    public PreferencesViewModel(INavigationManagerContainer navigationManagerContainer, MountsViewModel mounts, NotificationDrawerViewModel notifications,
+        IQuaronexMountService mountService)
         : base("PreferencesView", navigationManagerContainer)
     {
         Mounts = mounts;
         Notifications = notifications;
+        _mountService = mountService;
+    }
+
+    /// <summary>
+    /// Opens the cache dialog on the configured metadata and disk caches.
+    /// </summary>
+    [RelayCommand]
+    private void ClearCaches()
+    {
+        var config = _mountService.MountsConfig;
+        new ClearCachesDialog
+        {
+            DataContext = new ClearCachesDialogViewModel(config.MetadataCacheLocation, config.CacheOptions.DiskCacheLocation, config.CacheOptions.DiskCacheEnabled),
+        }.Show();
     }
 
     [RelayCommand]
