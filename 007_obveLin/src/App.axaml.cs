@@ -103,6 +103,7 @@ public partial class App : Application
         });
         var dialogs = navigation.DialogNavigationManager;
         dialogs.Register("LicenseView", () => new LicenseView(), () => new LicenseViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
+        dialogs.Register("ImportCredentials", () => new ImportCredentialsView(), () => new ImportCredentialsViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
         dialogs.Register("ReportIssue", () => new ReportIssueView(), () => new ReportIssueViewModel(navigation, services.GetRequiredService<ISystemInfoService>()));
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());

@@ -201,3 +201,31 @@ public class CacheDialogTests
         Assert.True(File.Exists(Path.Combine(cache, "pinned.tsv")));
     }
 }
+
+public class CredentialsScreenTests
+{
+    [AvaloniaFact]
+    public void ImportedCredentialFileIsListedAndOtherFilesAreRefused()
+    {
+        using var home = new ObveLinHome();
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var vm = new ImportCredentialsViewModel(navigation, new QuaronexManagerInterop(null), null);
+        navigation.DialogNavigationManager.Register("ImportCredentials", () => new ImportCredentialsView(), () => vm);
+        navigation.DialogNavigationManager.Navigate("ImportCredentials");
+        var good = Path.Combine(home.Root, "prod.s3c");
+        var bad = Path.Combine(home.Root, "notes.txt");
+        File.WriteAllText(good, "[default]\n");
+        File.WriteAllText(bad, "x");
+
+        vm.Import(good);
+        vm.Import(bad);
+
+        var credential = Assert.Single(vm.Credentials);
+        Assert.Equal("prod.s3c", credential.FileName);
+        Assert.Equal("s3", credential.Type);
+        Assert.True(vm.ShowGlobalLicenseWarning);
+    }
+}

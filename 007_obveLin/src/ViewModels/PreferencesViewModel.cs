@@ -49,5 +49,8 @@ public partial class PreferencesViewModel : ViewModelBase
     private void OpenLicense() => NavigationManagerContainer.DialogNavigationManager.Navigate("LicenseView");
 
     [RelayCommand]
+    private void ImportCredentials() => NavigationManagerContainer.DialogNavigationManager.Navigate("ImportCredentials");
+
+    [RelayCommand]
     private void ReportIssue() => NavigationManagerContainer.DialogNavigationManager.Navigate("ReportIssue");
 }
