@@ -103,6 +103,8 @@ public partial class App : Application
         });
         var dialogs = navigation.DialogNavigationManager;
         dialogs.Register("LicenseView", () => new LicenseView(), () => new LicenseViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
+        dialogs.Register("EditCacheOptions", () => new Border { Background = Avalonia.Media.Brushes.White, Padding = new Thickness(24), Width = 640, Child = new EditCacheOptionsView() },
+            () => new EditCacheOptionsViewModel(navigation, services.GetRequiredService<IQuaronexMountService>()));
         dialogs.Register("ImportCredentials", () => new ImportCredentialsView(), () => new ImportCredentialsViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
         dialogs.Register("ReportIssue", () => new ReportIssueView(), () => new ReportIssueViewModel(navigation, services.GetRequiredService<ISystemInfoService>()));
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));

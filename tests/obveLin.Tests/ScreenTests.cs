@@ -229,3 +229,31 @@ public class CredentialsScreenTests
         Assert.True(vm.ShowGlobalLicenseWarning);
     }
 }
+
+public class CacheOptionsScreenTests
+{
+    [AvaloniaFact]
+    public void CacheSizeAndEnvironmentVariablesAreValidatedAndSaved()
+    {
+        var service = new MockQuaronexMountService();
+        service.MountsConfig.CustomEnvVars = new() { ["QUARONEX_OPTIONS"] = "-x", ["OLD"] = "1" };
+        var vm = new EditCacheOptionsViewModel(null!, service);
+        new Window { Content = new EditCacheOptionsView { DataContext = vm } }.Show();
+        Assert.Equal(["QUARONEX_OPTIONS", "OLD", ""], vm.CustomEnvVars.Select(o => o.Key));
+
+        vm.BlockStorageCacheSize = "lots";
+        Assert.True(vm.HasErrors);
+        Assert.Equal(10240, service.MountsConfig.CacheOptions.DiskCacheSizeMB);
+        vm.BlockStorageCacheSize = "2048";
+        Assert.Equal(2048, service.MountsConfig.CacheOptions.DiskCacheSizeMB);
+
+        vm.CustomEnvVars[^1].Key = "BAD-NAME";
+        Assert.DoesNotContain("BAD-NAME", service.MountsConfig.CustomEnvVars.Keys);
+        vm.CustomEnvVars[^2].Key = "NEW_VAR";
+        vm.CustomEnvVars[^2].Value = "2";
+        vm.RemoveCustomEnvVarCommand.Execute(vm.CustomEnvVars[1]);
+        vm.RemoveCustomEnvVarCommand.Execute(vm.CustomEnvVars[0]);
+
+        Assert.Equal(new Dictionary<string, string> { ["QUARONEX_OPTIONS"] = "-x", ["NEW_VAR"] = "2" }, service.MountsConfig.CustomEnvVars);
+    }
+}

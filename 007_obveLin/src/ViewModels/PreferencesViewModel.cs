@@ -49,6 +49,9 @@ public partial class PreferencesViewModel : ViewModelBase
     private void OpenLicense() => NavigationManagerContainer.DialogNavigationManager.Navigate("LicenseView");
 
     [RelayCommand]
+    private void EditCacheOptions() => NavigationManagerContainer.DialogNavigationManager.Navigate("EditCacheOptions");
+
+    [RelayCommand]
     private void ImportCredentials() => NavigationManagerContainer.DialogNavigationManager.Navigate("ImportCredentials");
 
     [RelayCommand]
