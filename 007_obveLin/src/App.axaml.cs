@@ -97,11 +97,15 @@ public partial class App : Application
             var drawer = new NotificationDrawerViewModel(services.GetRequiredService<INotificationService>(),
                 services.GetRequiredService<IUrlOpenerService>(), () => preferences!.IsDrawerOpen = false);
             preferences = new PreferencesViewModel(navigation,
-                new MountsViewModel(navigation, services.GetRequiredService<IQuaronexMountService>(), interop), drawer);
+                new MountsViewModel(navigation, services.GetRequiredService<IQuaronexMountService>(), interop), drawer,
+                services.GetRequiredService<IQuaronexMountService>());
             return preferences;
         });
         var dialogs = navigation.DialogNavigationManager;
         dialogs.Register("LicenseView", () => new LicenseView(), () => new LicenseViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
+        dialogs.Register("EditCacheOptions", () => new Border { Background = Avalonia.Media.Brushes.White, Padding = new Thickness(24), Width = 640, Child = new EditCacheOptionsView() },
+            () => new EditCacheOptionsViewModel(navigation, services.GetRequiredService<IQuaronexMountService>()));
+        dialogs.Register("ImportCredentials", () => new ImportCredentialsView(), () => new ImportCredentialsViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
         dialogs.Register("ReportIssue", () => new ReportIssueView(), () => new ReportIssueViewModel(navigation, services.GetRequiredService<ISystemInfoService>()));
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
