@@ -32,7 +32,18 @@ namespace Eto.Headless
         private static readonly BlockingCollection<Action> UiQueue = new BlockingCollection<Action>();
         private static volatile bool _quit;
 
-        public static object Create(Type handlerType) => DispatchProxy.Create(handlerType, typeof(HandlerProxy));
+        private Type _handlerType;
+
+        public static object Create(Type handlerType)
+        {
+            object proxy = DispatchProxy.Create(handlerType, typeof(HandlerProxy));
+            var handler = (HandlerProxy)proxy;
+            handler._handlerType = handlerType;
+            // Controls start enabled and visible, as on every platform.
+            handler._values["Enabled"] = true;
+            handler._values["Visible"] = true;
+            return proxy;
+        }
 
         private Widget Widget => _values.TryGetValue("Widget", out object widget) ? (Widget)widget : null;
 
@@ -41,7 +52,20 @@ namespace Eto.Headless
             string name = method.Name;
             if (name.StartsWith("set_", StringComparison.Ordinal) && args.Length == 1)
             {
-                _values[name.Substring(4)] = args[0];
+                string property = name.Substring(4);
+                bool changed = !_values.TryGetValue(property, out object old) || !Equals(old, args[0]);
+                _values[property] = args[0];
+                // A loaded control raises the change events a user's edit would (SelectedIndex
+                // also changes the selected value and key).
+                if (changed && Widget is Control control && control.Loaded)
+                {
+                    Raise(control, "On" + property + "Changed", EventArgs.Empty);
+                    if (property == "SelectedIndex")
+                    {
+                        Raise(control, "OnSelectedValueChanged", EventArgs.Empty);
+                        Raise(control, "OnSelectedKeyChanged", EventArgs.Empty);
+                    }
+                }
                 return null;
             }
             if (name.StartsWith("get_", StringComparison.Ordinal) && args.Length == 0)
@@ -49,6 +73,10 @@ namespace Eto.Headless
 
             switch (name)
             {
+                case "ShowDialog":
+                    if (_handlerType == typeof(MessageBox.IHandler))
+                        return DefaultAnswer();
+                    break;
                 case "Show":
                 case "ShowModal":
                 case "ShowModalAsync":
@@ -72,6 +100,21 @@ namespace Eto.Headless
                     break;
             }
             return Default(method.ReturnType);
+        }
+
+        /// <summary>A message box is answered with its default button, as pressing Enter would.</summary>
+        private DialogResult DefaultAnswer()
+        {
+            var buttons = _values.TryGetValue("Buttons", out object b) ? (MessageBoxButtons)b : MessageBoxButtons.OK;
+            var defaultButton = _values.TryGetValue("DefaultButton", out object d) ? (MessageBoxDefaultButton)d : MessageBoxDefaultButton.Default;
+            switch (defaultButton)
+            {
+                case MessageBoxDefaultButton.No: return DialogResult.No;
+                case MessageBoxDefaultButton.Cancel: return DialogResult.Cancel;
+                case MessageBoxDefaultButton.OK: // the same value as Yes
+                    return buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.Ok;
+            }
+            return buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.Ok;
         }
 
         private static object Default(Type type)

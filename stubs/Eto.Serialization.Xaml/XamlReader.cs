@@ -48,7 +48,13 @@ namespace Eto.Serialization.Xaml
                     if (target is Widget widget)
                         widget.ID = attribute.Value;
                     if (target != owner)
-                        owner.GetType().GetField(attribute.Value, Members)?.SetValue(owner, target);
+                    {
+                        FieldInfo field = owner.GetType().GetField(attribute.Value, Members);
+                        if (field != null)
+                            field.SetValue(owner, target);
+                        else
+                            owner.GetType().GetProperty(attribute.Value, Members)?.SetValue(owner, target);
+                    }
                     continue;
                 }
                 if (attribute.Name.Namespace != XNamespace.None)
@@ -112,7 +118,8 @@ namespace Eto.Serialization.Xaml
             object current = property.GetValue(target);
             if (current is IList || current != null && current.GetType().GetMethod("Add") != null && !(current is Eto.Forms.Control))
             {
-                MethodInfo add = current.GetType().GetMethods().First(m => m.Name == "Add" && m.GetParameters().Length == 1);
+                var adds = current.GetType().GetMethods().Where(m => m.Name == "Add" && m.GetParameters().Length == 1).ToList();
+                MethodInfo add = adds.FirstOrDefault(m => m.GetParameters()[0].ParameterType.IsInstanceOfType(value)) ?? adds.First();
                 add.Invoke(current, new[] { Coerce(value, add.GetParameters()[0].ParameterType) });
                 return;
             }

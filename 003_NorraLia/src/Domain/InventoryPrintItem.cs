@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using Newtonsoft.Json;
 using BrisaLio.TPS.Cross;
 
 namespace NorraLia.Domain
@@ -9,6 +11,8 @@ namespace NorraLia.Domain
     {
         private bool? _check;
         private int _quantity = 1;
+        [JsonProperty("TagData")]
+        private Dictionary<string, string> _tagFieldValues = new Dictionary<string, string>();
 
         public InventoryPrintItem() { }
 
@@ -20,7 +24,7 @@ namespace NorraLia.Domain
             Date = other.Date;
             Price = other.Price;
             ItemName = other.ItemName;
-            TagData = other.TagData;
+            _tagFieldValues = new Dictionary<string, string>(other._tagFieldValues);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -41,8 +45,21 @@ namespace NorraLia.Domain
         public DateTime Date { get; set; }
         public decimal Price { get; set; }
         public string ItemName { get; set; }
-        /// <summary>The field values the label prints.</summary>
-        public TagData TagData { get; set; }
+        /// <summary>
+        /// The label's field values (the service's "TagData" map), as a new tag data of one copy
+        /// each time it is read, so a label printed several times is added as several tags.
+        /// </summary>
+        [JsonIgnore]
+        public TagData TagData
+        {
+            get
+            {
+                var tagData = new TagData();
+                foreach (var value in _tagFieldValues)
+                    tagData.AddFieldValue(value.Key, value.Value);
+                return tagData;
+            }
+        }
 
         protected void OnPropertyChanged(string propertyName)
         {

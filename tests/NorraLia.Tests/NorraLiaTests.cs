@@ -1,0 +1,153 @@
+using System.Text;
+using Eto.Forms;
+using NorraLia.Components;
+using NorraLia.Domain;
+using NorraLia.Service;
+using static NorraLia.Tests.NorraLiaFixture;
+
+namespace NorraLia.Tests;
+
+[Collection("NorraLia")]
+public class NorraLiaTests
+{
+    private readonly NorraLiaFixture _fixture;
+
+    public NorraLiaTests(NorraLiaFixture fixture) => _fixture = fixture;
+
+    private static async Task<ConsignorAccount> SignIn(string password = "secret")
+    {
+        var panel = new AddConsignorPanel();
+        ConsignorAccount account = null;
+        panel.OnConsignorAccountSignIn += (s, e) => account = e.ConsignorAccount;
+        panel.StoreText.Text = "Main Street";
+        panel.ConsignorIdText.Text = "C100";
+        panel.PasswordText.Text = password;
+        await panel.SignInAsync();
+        return account ?? new ConsignorAccount { AssignedId = panel.ErrorText.Text };
+    }
+
+    private void AssertPrinterReceived(string expected)
+    {
+        _fixture.Printer.WaitFor(bytes => Encoding.ASCII.GetString(bytes).Contains(expected), NorraLiaFixture.Timeout);
+        Assert.Contains(expected, _fixture.Printer.ReceivedText);
+    }
+
+    [Fact]
+    public void Startup_downloads_the_print_configuration_and_starts_the_print_server()
+    {
+        Assert.True(_fixture.StartupClosed);
+        Assert.True(File.Exists(Path.Combine(ConfigurationService.configSaveParentFolder, "Configuration", "TPS.config")));
+        Assert.Contains("CAPrinter", PrintService.Instance.PrintServer.TagPrinterNames);
+        Assert.NotNull(PrintService.Instance.ConfiguredPrinter);
+    }
+
+    [Fact]
+    public async Task Signing_in_through_the_main_form_saves_the_account_and_opens_its_inventory()
+    {
+        var form = new MainForm();
+        var accounts = Field<ConsignorAccountPanel>(form, "ConsignorAccountPanel");
+        var content = Field<Panel>(form, "ContentPanel");
+        accounts.Select(accounts.Items.Single(i => i.CreateNewConsignor));
+        var add = Assert.IsType<AddConsignorPanel>(content.Content);
+
+        add.StoreText.Text = "Main Street";
+        add.ConsignorIdText.Text = "C100";
+        add.PasswordText.Text = "wrong";
+        await add.SignInAsync();
+        Assert.Equal("Error: Wrong consignor id or password", add.ErrorText.Text);
+
+        add.PasswordText.Text = "secret";
+        await add.SignInAsync();
+        var consignor = Assert.IsType<ConsignorPanel>(content.Content);
+        Assert.Equal("C100", consignor.ConsignorAccount.AssignedId);
+        Assert.Equal("Main Street", consignor.LocationName.Text);
+        Assert.Contains("\"C100\"", File.ReadAllText(Path.Combine(_fixture.Home, "account-store.json")));
+    }
+
+    [Fact]
+    public async Task The_inventory_list_follows_the_filter_and_the_created_since_date()
+    {
+        var account = await SignIn();
+        var panel = new ConsignorPanel(account);
+        new Form { Content = panel }.Show();
+        var grid = Field<ConsignorInventoryPanel>(panel, "ConsignorInventoryPanel").ConsignorPanelGrid;
+        string[] Skus() => (grid.DataStore as IEnumerable<InventoryPrintItem>)?.Select(i => i.SKU).OrderBy(s => s).ToArray() ?? new string[0];
+
+        Assert.True(WaitUntil(() => Skus().SequenceEqual(new[] { "10042", "10043" })), string.Join(",", Skus()));
+
+        panel.Filter.SelectedIndex = 0;
+        Assert.True(WaitUntil(() => Skus().Length == 3), string.Join(",", Skus()));
+
+        panel.CreatedSince.Value = new DateTime(2026, 11, 1);
+        Assert.True(WaitUntil(() => Skus().SequenceEqual(new[] { "10042", "10043" })), string.Join(",", Skus()));
+    }
+
+    [Fact]
+    public async Task Printing_labels_sends_the_tags_to_the_printer_and_marks_the_items_printed()
+    {
+        var account = await SignIn();
+        var items = (await InventoryService.LoadInventory(account, new InventoryService.InventorySearchOptions { NoLabelPrinted = true })).Data;
+        var item = items.Single(i => i.SKU == "10043");
+        item.Check = true;
+        var window = new PrintLabelWindow(account, new List<InventoryPrintItem> { item });
+        window.ShowModal();
+        Field<CheckBox>(window, "PrintTotalQuantity").Checked = true;
+
+        window.OnPrint(this, EventArgs.Empty);
+
+        AssertPrinterReceived("\"$8.00\"");
+        AssertPrinterReceived("\"10043\"");
+        Assert.True(WaitUntil(() => Field<Label>(window, "PrintingStatus").Text == "Sent to printer successfully"));
+        Assert.True(WaitUntil(() => _fixture.Service.Items.Single(i => i.SKU == "10043").LabelPrinted));
+        var notification = _fixture.Service.PrintedNotifications.Last(n => n["printed"]![0]!.ToString() == "10043");
+        Assert.Equal(2, (int)notification["totalLabelsPrinted"]!);
+        Assert.Equal("Price Tag", (string)notification["tagType"]!);
+    }
+
+    [Fact]
+    public async Task Mark_as_printed_retries_until_the_service_accepts_it()
+    {
+        var account = await SignIn();
+        var panel = new ConsignorPanel(account);
+        new Form { Content = panel }.Show();
+        var inventory = Field<ConsignorInventoryPanel>(panel, "ConsignorInventoryPanel");
+        Assert.True(WaitUntil(() => (inventory.ConsignorPanelGrid.DataStore as IEnumerable<InventoryPrintItem>)?.Any(i => i.SKU == "10042") == true),
+            string.Join(",", (inventory.ConsignorPanelGrid.DataStore as IEnumerable<InventoryPrintItem>)?.Select(i => i.SKU) ?? new string[0]) + " " + Field<Label>(inventory, "ErrorText").Text);
+        foreach (var item in (IEnumerable<InventoryPrintItem>)inventory.ConsignorPanelGrid.DataStore)
+            item.Check = item.SKU == "10042";
+        int before = _fixture.Service.PrintedNotifications.Count;
+        _fixture.Service.FailNextPrintedNotifications = 1;
+
+        Field<Button>(panel, "MarkAsPrinted").PerformClick();
+
+        Assert.True(WaitUntil(() => _fixture.Service.Items.Single(i => i.SKU == "10042").LabelPrinted), $"{_fixture.Service.PrintedNotifications.Count - before} notifications, {Field<ConsignorInventoryPanel>(panel, "ConsignorInventoryPanel").SelectedPrintItems.Count} selected");
+        Assert.Equal(before + 2, _fixture.Service.PrintedNotifications.Count);
+    }
+
+    [Theory]
+    [InlineData("Restart Printer", "^@\r\n")]
+    [InlineData("Calibrate Printer", "xa\r\n")]
+    [InlineData("Dark", "\r\nD12\r\n")]
+    [InlineData("Factory Reset Printer", "^default\r\n")]
+    public void The_printer_menu_sends_its_command_to_the_printer(string menuItem, string expected)
+    {
+        var form = new MainForm();
+        var item = form.Menu.Items.GetSubmenu("&Printer").Items.OfType<ButtonMenuItem>()
+            .SelectMany(i => new[] { i }.Concat(i.Items.OfType<ButtonMenuItem>()))
+            .Single(i => i.Text == menuItem);
+
+        item.PerformClick();
+
+        AssertPrinterReceived(expected);
+    }
+
+    [Fact]
+    public void The_print_panel_shows_the_printer_status()
+    {
+        var panel = new PrintPanel();
+        new Form { Content = panel }.Show();
+        var status = Field<Label>(panel, "PrintServerStatus");
+        Assert.True(WaitUntil(() => status.Text?.EndsWith("Connected") == true), status.Text);
+        Assert.Equal("LP 2844 Connected", status.Text);
+    }
+}
