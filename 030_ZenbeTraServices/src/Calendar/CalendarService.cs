@@ -1,5 +1,4 @@
 using DynamicData;
-using ZenbeTra.Core.IoC;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;

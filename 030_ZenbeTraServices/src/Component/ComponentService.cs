@@ -8,8 +8,6 @@ using ZenbeTra.Core;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Localization;
 using ZenbeTra.Logging;
-using ZenbeTra.Models.Component;
-using ZenbeTra.Models.Device;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Device;
 using ZenbeTra.Services.Device.Exceptions;
@@ -195,7 +193,7 @@ namespace ZenbeTra.Services.Component
                         // The inner exception is preferred for both the log text and the toast
                         // choice. Only connection, play and fisheye failures get their own
                         // message; everything else shows the generic play error.
-                        _ = Log.Error("Error when reconnecting: {0}", ex.InnerException?.Message ?? ex.Message);
+                        Log.Error("Error when reconnecting: {0}", ex.InnerException?.Message ?? ex.Message);
                         if (ex.InnerException != null)
                         {
                             if (ex.InnerException is CouldNotConnectToDeviceException)

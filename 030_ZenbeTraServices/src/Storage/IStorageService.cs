@@ -1,6 +1,7 @@
 using ZenbeTra.Models;
 
 namespace ZenbeTra.Services.Storage;
+using Device = ZenbeTra.Models.Device;
 using User = ZenbeTra.Models.User;
 
 /// <summary>

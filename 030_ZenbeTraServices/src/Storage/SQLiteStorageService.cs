@@ -13,6 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 namespace ZenbeTra.Services.Storage;
+using Device = ZenbeTra.Models.Device;
 using User = ZenbeTra.Models.User;
 /// <summary>
 /// Stores users, their devices with channels, and favourite views through one shared context; the

@@ -11,7 +11,11 @@ namespace ZenbeTra.Core.Parallel
     {
         public static void Post(Action action) => Dispatcher.UIThread.Post(action);
 
+        public static void Post(Action action, DispatcherPriority priority) => Dispatcher.UIThread.Post(action, priority);
+
         public static Task InvokeAsync(Action action) => Dispatcher.UIThread.InvokeAsync(action).GetTask();
+
+        public static Task InvokeAsync(Action action, DispatcherPriority priority) => Dispatcher.UIThread.InvokeAsync(action, priority).GetTask();
 
         public static Task InvokeAsync(Func<Task> action) => Dispatcher.UIThread.InvokeAsync(action);
 

@@ -1,6 +1,6 @@
 using Splat;
 
-namespace ZenbeTra.Core.IoC
+namespace ZenbeTra.Core
 {
     /// <summary>
     /// Finds the services and view models that the host registered in Splat's locator (the one
