@@ -24,10 +24,30 @@ public class MessageDialog : Window
     public static readonly StyledProperty<object> MessageDialogContentProperty =
         AvaloniaProperty.Register<MessageDialog, object>(nameof(MessageDialogContent));
 
+    public static readonly StyledProperty<bool> ShowCloseButtonProperty =
+        AvaloniaProperty.Register<MessageDialog, bool>(nameof(ShowCloseButton));
+
+    public static readonly StyledProperty<string> ContentCloseButtonProperty =
+        AvaloniaProperty.Register<MessageDialog, string>(nameof(ContentCloseButton), "\u2715");
+
     public object MessageDialogContent
     {
         get => GetValue(MessageDialogContentProperty);
         set => SetValue(MessageDialogContentProperty, value);
+    }
+
+    /// <summary>Shows a button that closes the dialog without running any option.</summary>
+    public bool ShowCloseButton
+    {
+        get => GetValue(ShowCloseButtonProperty);
+        set => SetValue(ShowCloseButtonProperty, value);
+    }
+
+    /// <summary>Caption of the close button (a cross by default).</summary>
+    public string ContentCloseButton
+    {
+        get => GetValue(ContentCloseButtonProperty);
+        set => SetValue(ContentCloseButtonProperty, value);
     }
 
     public MessageDialog()
@@ -52,13 +72,29 @@ public class MessageDialog : Window
         };
         buttons.Bind(ItemsControl.ItemsSourceProperty, new Binding(nameof(DialogViewModel.Options)));
 
+        var close = new Button
+        {
+            HorizontalAlignment = HorizontalAlignment.Right,
+            [!ContentProperty] = this[!ContentCloseButtonProperty],
+            [!IsVisibleProperty] = this[!ShowCloseButtonProperty]
+        };
+        close.Click += (_, _) => Close();
+        DockPanel.SetDock(close, Dock.Right);
+
         Content = new StackPanel
         {
             Margin = new Thickness(16),
             Spacing = 12,
             Children =
             {
-                new TextBlock { FontSize = 16, FontWeight = FontWeight.SemiBold, [!TextBlock.TextProperty] = new Binding(nameof(DialogViewModel.Title)) },
+                new DockPanel
+                {
+                    Children =
+                    {
+                        close,
+                        new TextBlock { FontSize = 16, FontWeight = FontWeight.SemiBold, [!TextBlock.TextProperty] = new Binding(nameof(DialogViewModel.Title)) }
+                    }
+                },
                 new TextBlock { TextWrapping = TextWrapping.Wrap, [!TextBlock.TextProperty] = new Binding(nameof(MessageDialogViewModel.Message)) },
                 new TextBlock
                 {
@@ -77,7 +113,7 @@ public class MessageDialog : Window
     }
 
     public MessageDialog(WindowLevel level, MessageType type, string title, string message,
-        System.Collections.Generic.IEnumerable<DialogOption> options, string messageSecondary = null) : this()
+        System.Collections.Generic.IEnumerable<DialogOption> options = null, string messageSecondary = null) : this()
     {
         DataContext = new MessageDialogViewModel(level, type, title, message, options, messageSecondary);
     }

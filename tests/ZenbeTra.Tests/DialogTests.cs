@@ -4,20 +4,40 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Threading;
 using ZenbeTra.CustomWindow;
-using ZenbeTra.Cryptography;
-using ZenbeTra.Dialogs;
-using ZenbeTra.Dialogs.Prompt;
 using ZenbeTra.Models.Enums;
+using ZenbeTra.Services.Dialogs;
+using ZenbeTra.Services.Navigation;
 
 namespace ZenbeTra.Tests;
 
-public class DialogTests
+public class DialogServiceTests
 {
-    private static PromptDialogOption<T>[] Options<T>(Action<T> onConfirm) => new[]
+    /// <summary>
+    /// Runs a dialog call over a main window, as the app does: the dialog opens as the top
+    /// window's child; act types and presses keys in it; the call's answer comes back.
+    /// </summary>
+    private static T Run<T>(Func<DialogService, Task<T>> call, Action<Window> act)
     {
-        new PromptDialogOption<T> { Caption = "OK", IsPrimary = true, Validate = true, Command = (_, v) => onConfirm(v), HotKey = new KeyGesture(Key.Enter) },
-        new PromptDialogOption<T> { Caption = "Cancel", HotKey = new KeyGesture(Key.Escape) }
-    };
+        var main = new Window();
+        main.Show();
+        NavigationViewStack.Current.Add(main);
+        try
+        {
+            var task = call(new DialogService());
+            Dispatcher.UIThread.RunJobs();
+            var dialog = Assert.Single(main.OwnedWindows);
+            act(dialog);
+            Dispatcher.UIThread.RunJobs();
+            Assert.True(task.IsCompleted);
+            Assert.False(dialog.IsVisible);
+            return task.Result;
+        }
+        finally
+        {
+            NavigationViewStack.Current.Clear();
+            main.Close();
+        }
+    }
 
     private static void Press(Window window, PhysicalKey key)
     {
@@ -26,59 +46,53 @@ public class DialogTests
     }
 
     [AvaloniaFact]
-    public void TextPromptGivesWhatWasTypedOnlyWhenValid()
+    public void PromptTextGivesWhatWasTypedAndRefusesEmptyText()
     {
-        string result = null;
-        var rule = new PromptDialogValidationRule<string> { Rule = v => !string.IsNullOrWhiteSpace(v), Message = "Empty" };
-        var dialog = new PromptTextDialog(WindowLevel.Normal, MessageType.Info, "Name", "Type a name", "name", "",
-            new[] { rule }, Options<string>(v => result = v));
-        dialog.Show();
-        Dispatcher.UIThread.RunJobs();
+        var result = Run(s => s.PromptText(WindowLevel.Normal, MessageType.Info, "Name", "Type a name"), dialog =>
+        {
+            Press(dialog, PhysicalKey.Enter);
+            Assert.True(dialog.IsVisible);
+            dialog.KeyTextInput("  Gate 2 ");
+            Press(dialog, PhysicalKey.Enter);
+        });
 
-        // Empty text fails the rule: the dialog stays open and gives nothing.
-        Press(dialog, PhysicalKey.Enter);
-        Assert.True(dialog.IsVisible);
-        Assert.Null(result);
-
-        dialog.KeyTextInput("Gate 2");
-        Press(dialog, PhysicalKey.Enter);
-        Assert.Equal("Gate 2", result);
-        Assert.False(dialog.IsVisible);
+        Assert.Equal((true, "Gate 2"), result);
     }
 
     [AvaloniaFact]
-    public void PasswordPromptGivesNothingOnCancel()
+    public void PromptPasswordGivesNothingOnCancel()
     {
-        CryptoString result = null;
-        var dialog = new PromptPasswordDialog(WindowLevel.Normal, MessageType.Info, "Password", "Device password", "password", null,
-            Array.Empty<PromptDialogValidationRule<CryptoString>>(), Options<CryptoString>(v => result = v));
-        dialog.Show();
-        Dispatcher.UIThread.RunJobs();
+        var result = Run(s => s.PromptPassword(WindowLevel.Normal, MessageType.Info, "Password", "Device password"), dialog =>
+        {
+            dialog.KeyTextInput("secret");
+            Press(dialog, PhysicalKey.Escape);
+        });
 
-        dialog.KeyTextInput("secret");
-        Press(dialog, PhysicalKey.Escape);
-        Assert.Null(result);
-        Assert.False(dialog.IsVisible);
+        Assert.False(result.Item1);
+        Assert.Null(result.Item2);
 
-        dialog = new PromptPasswordDialog(WindowLevel.Normal, MessageType.Info, "Password", "Device password", "password", null,
-            Array.Empty<PromptDialogValidationRule<CryptoString>>(), Options<CryptoString>(v => result = v));
-        dialog.Show();
-        Dispatcher.UIThread.RunJobs();
-        dialog.KeyTextInput("secret");
-        Press(dialog, PhysicalKey.Enter);
-        Assert.Equal("secret", result?.ToString());
+        var typed = Run(s => s.PromptPassword(WindowLevel.Normal, MessageType.Info, "Password", "Device password"), dialog =>
+        {
+            dialog.KeyTextInput("secret");
+            Press(dialog, PhysicalKey.Enter);
+        });
+        Assert.True(typed.Item1);
+        Assert.Equal("secret", typed.Item2.ToString());
     }
 
     [AvaloniaFact]
-    public void TimePickerPromptGivesTheSelectedTime()
+    public void TimePickerGivesTheSelectedTime()
     {
-        TimeSpan? result = null;
-        var dialog = new TimePickerDialog(WindowLevel.Normal, MessageType.Info, "Time", "Start at", Array.Empty<PromptDialogValidationRule<TimeSpan>>(),
-            Options<TimeSpan>(v => result = v), null, new TimeSpan(10, 30, 0), TimeSpan.Zero);
-        dialog.Show();
-        Dispatcher.UIThread.RunJobs();
+        var result = Run(s => s.OpenTimePicker(WindowLevel.Normal, MessageType.Info, "Time", "Start at", new TimeSpan(10, 30, 0), TimeSpan.Zero),
+            dialog => Press(dialog, PhysicalKey.Enter));
 
-        Press(dialog, PhysicalKey.Enter);
-        Assert.Equal(new TimeSpan(10, 30, 0), result);
+        Assert.Equal((true, new TimeSpan(10, 30, 0)), result);
+    }
+
+    [AvaloniaFact]
+    public void ConfirmAnswersYesOrNo()
+    {
+        Assert.True(Run(s => s.Confirm(WindowLevel.Normal, MessageType.Warning, "Remove", "Remove the device?"), d => Press(d, PhysicalKey.Enter)));
+        Assert.False(Run(s => s.Confirm(WindowLevel.Normal, MessageType.Warning, "Remove", "Remove the device?"), d => Press(d, PhysicalKey.Escape)));
     }
 }

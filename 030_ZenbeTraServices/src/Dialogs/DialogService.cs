@@ -21,6 +21,7 @@ using ZenbeTra.Services.Navigation;
 using Localizer = ZenbeTra.Localization.Localizer;
 
 namespace ZenbeTra.Services.Dialogs;
+using Device = ZenbeTra.Models.Device;
 
 public class DialogService : IDialogService
 {
