@@ -7,5 +7,14 @@ namespace ZenbeTra.Core.ViewModel
     /// </summary>
     public class ViewModelBase : ReactiveObject
     {
+        /// <summary>Called when the view opens, with the navigation parameter.</summary>
+        public virtual void OnInitialized(object parameter)
+        {
+        }
+
+        /// <summary>Called when the view has closed.</summary>
+        public virtual void OnFinalized()
+        {
+        }
     }
 }

@@ -1,0 +1,16 @@
+namespace ZenbeTra.Services.Analytics;
+
+/// <summary>
+/// Usage reports of the app: views entered and left, sessions.
+/// </summary>
+public interface IAnalyticsService
+{
+    /// <summary>A view was opened; isMain tells a main view from a modal one.</summary>
+    void ReportEnterView(string viewName, bool isMain);
+
+    void ReportExitView();
+
+    void SendViewData();
+
+    void SendSessionLogin(double sessionHours, string userType, string language);
+}
