@@ -373,4 +373,13 @@ namespace ZenbeTra.Models.Enums
         ISIC,
         SimNext
     }
+
+    /// <summary>What happened to an item, sent with change messages (e.g. "DevicesUpdated").</summary>
+    public enum CRUDOperation
+    {
+        Create,
+        Read,
+        Update,
+        Delete
+    }
 }

@@ -13,4 +13,11 @@ public interface IAnalyticsService
     void SendViewData();
 
     void SendSessionLogin(double sessionHours, string userType, string language);
+
+    void RefreshInstanceToken();
+
+    void SendDeviceData(ZenbeTra.Models.User user);
+
+    /// <summary>Token renewal was refused; the last valid login and now.</summary>
+    void SendTimeValidationToken(string userType, string language, DateTime lastLogin, DateTime now);
 }

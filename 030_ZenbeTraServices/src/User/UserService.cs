@@ -12,7 +12,7 @@ using ZenbeTra.Services.CallazoAccount;
 using ZenbeTra.Services.Message;
 using ZenbeTra.Services.Storage;
 using ZenbeTra.Services.User.Exceptions;
-using ZenbeTra.Storage.Exceptions;
+using ZenbeTra.Services.Storage.Exceptions;
 using ZenbeTra.Web;
 using ZenbeTra.Web.Extensions;
 using ZenbeTra.Web.Requests;

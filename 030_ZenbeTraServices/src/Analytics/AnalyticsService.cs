@@ -1,0 +1,33 @@
+using ZenbeTra.Logging;
+
+namespace ZenbeTra.Services.Analytics;
+
+/// <summary>
+/// Keeps the usage reports in the log: the analytics server they went to is not part of this
+/// tree, so nothing leaves the machine.
+/// </summary>
+public class AnalyticsService : IAnalyticsService
+{
+    private string _currentView;
+
+    public void ReportEnterView(string viewName, bool isMain)
+    {
+        _currentView = viewName;
+        Log.Info("Analytics: enter view {0} (main: {1})", viewName, isMain);
+    }
+
+    public void ReportExitView() => Log.Info("Analytics: exit view {0}", _currentView);
+
+    public void SendViewData() => Log.Info("Analytics: view data, current view {0}", _currentView);
+
+    public void SendSessionLogin(double sessionHours, string userType, string language)
+        => Log.Info("Analytics: session of {0:F2} h, user {1}, language {2}", sessionHours, userType, language);
+
+    public void RefreshInstanceToken() => Log.Info("Analytics: instance token refreshed");
+
+    public void SendDeviceData(ZenbeTra.Models.User user)
+        => Log.Info("Analytics: user {0} has {1} devices", user?.Id, user?.Devices?.Count ?? 0);
+
+    public void SendTimeValidationToken(string userType, string language, DateTime lastLogin, DateTime now)
+        => Log.Info("Analytics: token of user {0} ({1}) refused, last valid login {2:o}, now {3:o}", userType, language, lastLogin, now);
+}
