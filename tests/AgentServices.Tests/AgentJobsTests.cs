@@ -1,0 +1,119 @@
+using System.IO.Compression;
+using System.Xml.Linq;
+using BackgroundAgentTask.Di;
+using BackgroundAgentTask.OldVersionsCleanerBackground;
+using BelsaNia.Interfaces.SystemInfo;
+using CommonInfoProvider.Linux;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging.Abstractions;
+using NLog;
+using NLog.Config;
+using TA.Services;
+using TA.Services.DataCollect;
+using TA.Services.DataCollect.Logs;
+using TA.Services.DataCollect.System;
+using TA.Services.Interfaces.DataCollect;
+using TA.Services.Interfaces.Support;
+using TA.Services.LoggingProvider;
+using TA.Services.Support;
+
+namespace AgentServices.Tests;
+
+public class AgentJobsTests
+{
+    [Fact]
+    public void Agent_version_comes_from_version_json_when_the_flag_file_is_beside_it()
+    {
+        // data/UseVersionFromJson and data/version.json are copied beside the test assembly.
+        Assert.Equal("3.2.7.1", AgentActualVersion.Version);
+        var info = new CommonInfoLinux();
+        Assert.Equal("3.2.7.1", info.CurrentVersion);
+        Assert.Equal(6, info.ProtocolVersion);
+        Assert.Equal(Path.Combine(Directory.GetParent(info.ExecutableFolder)!.FullName, "BelsaNiaLaunch.sh"), info.ExecutablePath);
+    }
+
+    [Fact]
+    public async Task Old_versions_cleaner_keeps_current_minus_two_micro_versions_and_archives_logs()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        string home = agent.HomeFolder;
+        Directory.CreateDirectory(Path.Combine(home, "3.2.3", "Log"));
+        File.WriteAllText(Path.Combine(home, "3.2.3", "Log", "a.log"), "old log");
+        Directory.CreateDirectory(Path.Combine(home, "3.2.4.9"));
+        Directory.CreateDirectory(Path.Combine(home, "3.2.5"));
+        Directory.CreateDirectory(Path.Combine(home, "not-a-version"));
+
+        var provider = new ServiceCollection()
+            .AddLogging()
+            .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+            {
+                ["TaBackgroundService:UseDelay"] = "false"
+            }).Build())
+            .AddSingleton<ICommonInfo>(agent)
+            .AddSingleton<IFolderInfo>(agent)
+            .AddSingleton<IVersionsAssistant, VersionsAssistant>()
+            .AddOldVersionsCleanerBackgroundService()
+            .BuildServiceProvider();
+        var service = provider.GetServices<IHostedService>().Single();
+        await service.StartAsync(CancellationToken.None);
+        for (int i = 0; i < 100 && Directory.Exists(Path.Combine(home, "3.2.4.9")); i++) await Task.Delay(100);
+        await service.StopAsync(CancellationToken.None);
+
+        Assert.False(Directory.Exists(Path.Combine(home, "3.2.3")));
+        Assert.False(Directory.Exists(Path.Combine(home, "3.2.4.9")));
+        Assert.True(Directory.Exists(Path.Combine(home, "3.2.5")));
+        Assert.True(Directory.Exists(agent.ExecutableFolder));
+        Assert.True(Directory.Exists(Path.Combine(home, "not-a-version")));
+        using (var zip = ZipFile.OpenRead(Path.Combine(home, "OldTALogs", "3.2.3.0", OldVersionsCleaner.ArchiveFileName)))
+            Assert.Contains(zip.Entries, e => e.Name == "a.log");
+        Assert.True(File.Exists(Path.Combine(home, "OldTALogs", "3.2.4.9", OldVersionsCleaner.LogsNotFoundFileName)));
+    }
+
+    [Fact]
+    public void Extended_logging_switch_rewrites_NLog_config_and_log_folder_is_the_file_target_folder()
+    {
+        string configPath = Path.Combine(AppContext.BaseDirectory, "NLog.config");
+        LogManager.Configuration = new XmlLoggingConfiguration(configPath);
+        var provider = new AgentLogProviderNLog();
+        Assert.False(provider.ExtendedLogging);
+
+        provider.SwitchGlobalLogLevel();
+        Assert.True(provider.ExtendedLogging);
+        Assert.Equal("Trace", MinLevelInFile(configPath));
+
+        provider.SwitchGlobalLogLevel();
+        Assert.False(provider.ExtendedLogging);
+        Assert.Equal("Info", MinLevelInFile(configPath));
+        Assert.Equal(Path.Combine(AppContext.BaseDirectory, "Log"), provider.GetCurrentLogDir());
+    }
+
+    [Fact]
+    public async Task Diagnostic_archive_holds_the_logs_without_request_traces_and_the_system_data()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        Directory.CreateDirectory(Path.Combine(agent.ExecutableFolder, "Log", "RequestTrace"));
+        File.WriteAllText(Path.Combine(agent.ExecutableFolder, "Log", "BelsaNia.log"), "main log");
+        File.WriteAllText(Path.Combine(agent.ExecutableFolder, "Log", "RequestTrace", "trace.log"), "trace");
+        var system = new FakeSystemData();
+        var collectors = new ISpecificDataCollector[]
+        {
+            new LogsCollector(NullLogger<LogsCollector>.Instance, agent),
+            new SystemInfoCollector(NullLogger<SystemInfoCollector>.Instance, system, agent)
+        };
+        var collector = new DataCollector(NullLogger<DataCollector>.Instance, agent, collectors, system);
+        var outDir = Directory.CreateTempSubdirectory("ta-archive").FullName;
+
+        string archive = await collector.Collect(outDir, excludeRequestTraceLogs: true);
+
+        Assert.Equal($"3.2.7.1_{DateTime.Now:dd.MM.yyyy}_machine-1_user1.zip", Path.GetFileName(archive));
+        using var zip = ZipFile.OpenRead(archive);
+        Assert.Contains("system_info.json", zip.Entries.Select(e => e.Name));
+        using var logs = new ZipArchive(zip.Entries.Single(e => e.Name == "BelsaNia.Log.zip").Open());
+        Assert.Equal(new[] { "BelsaNia.log" }, logs.Entries.Select(e => e.FullName));
+    }
+
+    private static string? MinLevelInFile(string path) =>
+        XDocument.Load(path).Descendants(XName.Get("logger", "http://www.nlog-project.org/schemas/NLog.xsd")).Single().Attribute("minlevel")?.Value;
+}

@@ -1,0 +1,107 @@
+using BelsaNia.Interfaces.SystemInfo;
+using ByteSizeLib;
+using Helpers.Interfaces;
+using TA.Services.Interfaces.LifeTimeControlling;
+using TA.Ui.Interfaces;
+using TA.Ui.Interfaces.Icon;
+using TA.Ui.Interfaces.Models;
+using Telbenix.SystemData.Abstractions;
+using Telbenix.SystemData.Abstractions.Enums;
+using Telbenix.SystemData.Abstractions.Hardware;
+using Telbenix.SystemData.Abstractions.Software;
+using Telbenix.SystemData.Abstractions.Support;
+using Telbenix.SystemData.Abstractions.System;
+using Updater.Interfaces;
+
+namespace AgentServices.Tests;
+
+/// <summary>An agent installed in a temporary home folder: HomeFolder/Version is its executable folder.</summary>
+public sealed class FakeCommonInfo : ICommonInfo
+{
+    public FakeCommonInfo(string version)
+    {
+        CurrentVersion = version;
+        HomeFolder = Directory.CreateTempSubdirectory("ta-home").FullName;
+        Directory.CreateDirectory(ExecutableFolder);
+    }
+    public string CurrentVersion { get; }
+    public int ProtocolVersion => 6;
+    public string HomeFolder { get; }
+    public string ExecutableFolder => Path.Combine(HomeFolder, CurrentVersion);
+    public string EnvironmentFolder => HomeFolder;
+    public string ExecutablePath => Path.Combine(HomeFolder, "BelsaNiaLaunch.sh");
+}
+
+public sealed class FakeTray : ITrayAccessor
+{
+    public List<(bool IsTerminal, string Version)> Modes { get; } = new();
+    public void AppendModeInfo(bool isTerminal, string masterVersion) => Modes.Add((isTerminal, masterVersion));
+    public void TurnOnTrayIcon() { }
+    public void TurnOffTrayIcon() { }
+}
+
+public sealed class FakeUi : IUiOperation
+{
+    public List<NotificationInfo> Notifications { get; } = new();
+    public Task<string> SelectDirectoryByUser(string description) => Task.FromResult(string.Empty);
+    public void QueueNotification(NotificationInfo notificationInfo) => Notifications.Add(notificationInfo);
+    public Task ShowMasterAgentUnavailableErrorWindow() => Task.CompletedTask;
+    public Task ShowCpLicenseExpiredWindow() => Task.CompletedTask;
+    public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => Task.CompletedTask;
+    public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
+}
+
+public sealed class FakeUpdaterManager : IUpdaterManager
+{
+    public int Signals;
+    public void SignalUpdate() => Interlocked.Increment(ref Signals);
+}
+
+public sealed class FakeRestart : IRestartAgentService
+{
+    public TaskCompletionSource Restarted { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    public void RestartAgentNow() => Restarted.TrySetResult();
+}
+
+public sealed class NoOwnerChange : IFileOwnerChanger
+{
+    public void ChangeDirectoryOwnerRecursive(string dirPath) { }
+    public void ChangeFileOwner(string filePath) { }
+}
+
+/// <summary>A fixed description of a Linux machine.</summary>
+public sealed class FakeSystemData : IDataCollector, IOSData, IPcInfo, IUserInSystemInfo, ISoftwareInfo, ICpuInfo, IRamInfo
+{
+    public IOSData GetOsData => this;
+    public IPcInfo GetPcInfo => this;
+    public IUserInSystemInfo GetUserInSystemInfo => this;
+    public IAppInfo GetAppInfo => null;
+    public ISoftwareInfo GetSoftwareInfo => this;
+    public IList<ICryptoStorage> GetStorages => new List<ICryptoStorage>();
+    public IList<ICertInStorageInfo> GetCertificates(StorageType storageType, CancellationToken cancellationToken) => new List<ICertInStorageInfo>();
+
+    public string Name => "Debian GNU/Linux 13";
+    public string Architecture => "x64";
+    public bool? IsServer => false;
+    public SystemType SystemType => SystemType.Linux;
+    public IVersionInfo Version => null;
+    public string ProductId => "machine-1";
+    public CompatibilityMode CompatibilityMode => CompatibilityMode.None;
+
+    string IPcInfo.Name => "pc-1";
+    public ICpuInfo CpuInfo => this;
+    public IRamInfo RamInfo => this;
+    public IList<IFileStorageInfo> FileStorageInfos => new List<IFileStorageInfo>();
+    string ICpuInfo.Name => "cpu";
+    public string CoresCount => "4";
+    public ByteSize TotalSize => ByteSize.FromMegaBytes(4096);
+    public ByteSize AvailableSize => ByteSize.FromMegaBytes(1024);
+
+    public bool IsUserAdmin => false;
+    public string UserName => "DOMAIN\\user1";
+
+    public ICryptoProviders CryptoProviders => null;
+    public IEnumerable<IBrowserInfo> Browsers => Array.Empty<IBrowserInfo>();
+    public IDrivers Drivers => null;
+    public IEnumerable<IAntivirusInfo> Antiviruses => Array.Empty<IAntivirusInfo>();
+}
