@@ -96,7 +96,7 @@ public class SmartPeriod : IStatisticsSendWay
                     // so empty statistics give 0.
                     ulong succeededMethodCallCounter = _methodStatistics.Values
                         .SelectMany(q => q.Values)
-                        .Where(q => q.CallResultType == MethodCallResultType.Succeeded)
+                        .Where(q => q.CallResultType == MethodCallResultType.Success)
                         .Aggregate(0UL, (currentSum, methodInfo) => currentSum + methodInfo.CallCount);
 
                     // Equal to the threshold does not send; e.g. with a threshold of 100, 100
