@@ -12,6 +12,7 @@ using NLog;
 using NLog.Config;
 using TA.Services;
 using TA.Services.DataCollect;
+using TA.Services.Http;
 using TA.Services.DataCollect.Logs;
 using TA.Services.DataCollect.System;
 using TA.Services.Interfaces.DataCollect;
@@ -32,6 +33,25 @@ public class AgentJobsTests
         Assert.Equal("3.2.7.1", info.CurrentVersion);
         Assert.Equal(6, info.ProtocolVersion);
         Assert.Equal(Path.Combine(Directory.GetParent(info.ExecutableFolder)!.FullName, "BelsaNiaLaunch.sh"), info.ExecutablePath);
+    }
+
+    [Fact]
+    public void Protocol_version_comes_from_the_protocolVersion_argument()
+    {
+        var run = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet",
+            $"\"{typeof(Program).Assembly.Location}\" --protocolVersion=9") { RedirectStandardOutput = true })!;
+        string output = run.StandardOutput.ReadToEnd().Trim();
+        run.WaitForExit();
+        Assert.Equal("3.2.7.1 9", output);
+        Assert.Equal(6, AgentActualVersion.ProtocolVersion);
+    }
+
+    [Fact]
+    public void Client_session_check_passes_on_Linux_without_the_Windows_TCP_table()
+    {
+        var check = new ClientSessionCheckService(new NetworkMonitor.Services.Client.Impl.DefaultClientLookup(),
+            NullLogger<ClientSessionCheckService>.Instance);
+        Assert.True(check.CheckClientSession(new Microsoft.AspNetCore.Http.DefaultHttpContext().Connection));
     }
 
     [Fact]
