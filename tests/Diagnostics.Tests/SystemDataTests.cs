@@ -7,6 +7,8 @@ using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.Exceptions;
 using IxdeTro.Interface.ReenroleManager;
 using IxdeTro.Interface.Support;
+using IxdeTro.Interface.Models.Validators;
+using IxdeTro.Interface.Data.InternalAbstract;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -33,6 +35,10 @@ internal sealed class NoProviderIxdeTro : IIxdeTro
     public ITxReenroleManager ReenroleManager => Fail<ITxReenroleManager>();
     public IIxdeTroCertificateOperations IxdeTroCertificateOperations => Fail<IIxdeTroCertificateOperations>();
     public IIxdeTroToken Token => Fail<IIxdeTroToken>();
+    public ITxCertStore OpenStore(System.Security.Cryptography.X509Certificates.StoreLocation storeLocation, string storeName = "My") => Fail<ITxCertStore>();
+    public IX509CertificateTx2Validator CreateValidator(CommonValidatorParams parameters) => Fail<IX509CertificateTx2Validator>();
+    public IX509CertificateTx2Validator CreateValidatorForReenroll(ReenroleValidatorParams parameters) => Fail<IX509CertificateTx2Validator>();
+    public X509Certificate2Tx CreateCertByPublicKeyBase64(string value, IX509CertificateTx2Validator validator = null) => Fail<X509Certificate2Tx>();
 }
 
 public static class SystemDataHost
