@@ -8,8 +8,10 @@ namespace Telbenix.Optimization.Abstractions
     public interface IConfig
     {
         int BufferSize { get; }
-        long MaxFileSizeInMemory { get; }
+        int MaxFileSizeInMemory { get; }
         bool AlwaysInMemory { get; }
+        /// <summary>Folder of the temporary files that hold data past MaxFileSizeInMemory.</summary>
+        string TempFolderPath { get; }
     }
 
     public interface IStreamHandler

@@ -19,8 +19,9 @@ namespace Telbenix.Optimization
     public class Config : IConfig
     {
         public int BufferSize { get; set; } = 81920;
-        public long MaxFileSizeInMemory { get; set; } = 50 * 1024 * 1024;
+        public int MaxFileSizeInMemory { get; set; } = 50 * 1024 * 1024;
         public bool AlwaysInMemory { get; set; }
+        public string TempFolderPath { get; set; } = Path.GetTempPath();
     }
 
     public class StreamHandler : IStreamHandler
@@ -39,7 +40,7 @@ namespace Telbenix.Optimization
                 return new MemoryStream((int)Math.Max(0, estimatedLength));
             }
 
-            return new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite, FileShare.None,
+            return new FileStream(Path.Combine(_config.TempFolderPath, Path.GetRandomFileName()), FileMode.Create, FileAccess.ReadWrite, FileShare.None,
                 _config.BufferSize, FileOptions.DeleteOnClose | FileOptions.Asynchronous);
         }
     }

@@ -69,8 +69,8 @@ public class CrossCryptoCallback : TA.IxdeTro.Abstractions.ICrossCryptoCallback
         try
         {
             var tokenType = GetTokenType(req.Type);
-            var result = _currentPasswordHandler.TryGetPasswordFromUser(tokenType, req.MaxPinLen, req.InputTryLeft,
-                req.MaxTryCount, req.WrongLastInput);
+            var result = _currentPasswordHandler.TryGetPasswordFromUser(tokenType, req.MaxPinLen, (int)req.InputTryLeft,
+                (int)req.MaxTryCount, req.WrongLastInput);
             return new RequestResult() { InputSuccess = result.SuccessButtonClick, PinCode = result.ResultPassword };
         }
         catch(PasswordProcessingException e)

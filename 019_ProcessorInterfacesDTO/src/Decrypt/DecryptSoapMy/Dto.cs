@@ -1,0 +1,11 @@
+using System.Text.Json.Serialization;
+
+namespace Processor.Interfaces.DTO.Decrypt.DecryptSoapMy;
+
+public class InputDto : DecryptInputDto
+{
+}
+
+public class OutputDto : DecryptOutputDto
+{
+}

@@ -1,0 +1,17 @@
+using System.Text.Json.Serialization;
+using System;
+using Processor.Interfaces.DTO.BaseInfo;
+
+namespace Processor.Interfaces.DTO.Hash.GetHash;
+
+public class InputDto : MinimalInputUniversalObjectDto
+{
+    [JsonPropertyName("hashObjectKey")]
+    public Guid HashObjectKey { get; set; }
+}
+
+public class OutputDto
+{
+    [JsonPropertyName("hash")]
+    public string Hash { get; set; }
+}
