@@ -33,6 +33,9 @@ namespace Telbenix.Optimization.Base64Converter.Abstractions
         /// <summary>Base64 text in <paramref name="base64"/> (read from its start) to the bytes it holds.</summary>
         Task<Stream> Decode(Stream base64, bool ignoreWhiteSpaces = false);
 
+        /// <summary>Base64 text to the bytes it holds.</summary>
+        Task<Stream> Decode(string base64);
+
         /// <summary>Bytes of <paramref name="data"/> (read from its start) to base64 text.</summary>
         Task<Stream> Encode(Stream data);
     }

@@ -68,6 +68,9 @@ namespace Telbenix.Optimization.Base64Converter
                 ? FromBase64TransformMode.IgnoreWhiteSpaces
                 : FromBase64TransformMode.DoNotIgnoreWhiteSpaces), base64.Length * 3 / 4);
 
+        public Task<Stream> Decode(string base64)
+            => Decode(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(base64 ?? string.Empty)));
+
         public Task<Stream> Encode(Stream data)
             => Transform(data, new ToBase64Transform(), (data.Length + 2) / 3 * 4);
 

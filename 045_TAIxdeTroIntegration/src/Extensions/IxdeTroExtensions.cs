@@ -213,8 +213,9 @@ public static class IxdeTroExtensions
         };
     }
 
-    public static ITokenInfo ConvertTokenInfo(this TokenInfoExtended tokenInfo)
-        => TxCrossTokenInfo.ConvertTokenInfo(tokenInfo);
+    public static AdditionalCertParams CreateDefaultInfoFromInputDto(this MinimalInputUniversalObjectDto input,
+        bool onlyGost = false)
+        => AdditionalCertParams.CreateDefaultInfoFromInputDto(input, onlyGost);
 
     public static string DescribeCert(this X509Certificate2Tx cert)
         => cert == null ? "[нет сертификата]" : $"[{cert.Subject}] [{cert.Thumbprint}] [{cert.SerialNumber}]";

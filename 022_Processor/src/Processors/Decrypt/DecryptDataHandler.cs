@@ -1,3 +1,4 @@
+using AdditionalCertParams = TA.IxdeTro.Integration.Model.AdditionalCertParams;
 using Helpers.Interfaces;
 using Helpers.StreamOperations;
 using Microsoft.Extensions.Logging;

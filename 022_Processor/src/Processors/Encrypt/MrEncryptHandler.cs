@@ -1,3 +1,4 @@
+using Processor.Interfaces;
 using Helpers.StreamOperations;
 using Microsoft.Extensions.Logging;
 using Processor.Interfaces.DTO.BaseInfo;

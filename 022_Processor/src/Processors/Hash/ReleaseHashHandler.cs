@@ -1,3 +1,4 @@
+using Processor.Interfaces;
 using Processor.Interfaces.DTO.Const;
 using Processor.Interfaces.DTO.Hash.ReleaseHash;
 using IxdeTro.Interface.Base;

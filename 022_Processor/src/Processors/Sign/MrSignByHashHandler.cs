@@ -1,3 +1,4 @@
+using Common = Processor.Interfaces.DTO.Sign.Common;
 using Microsoft.Extensions.Logging;
 using Processor.Interfaces;
 using Processor.Interfaces.DTO.Const;

@@ -1,3 +1,4 @@
+using Common = Processor.Interfaces.DTO.Sign.Common;
 using System;
 using Helpers.StreamOperations;
 using Microsoft.Extensions.Logging;

@@ -1,3 +1,4 @@
+using AdditionalCertParams = TA.IxdeTro.Integration.Model.AdditionalCertParams;
 using Microsoft.Extensions.Logging;
 using Processor.Interfaces;
 using Processor.Interfaces.DTO.Const;

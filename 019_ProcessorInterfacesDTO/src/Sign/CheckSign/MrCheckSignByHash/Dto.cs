@@ -14,4 +14,14 @@ public class InputDto : MinimalInputUniversalObjectDto
 
 public class OutputDto : CheckSignBaseDto
 {
+    public static OutputDto Convert(CheckSignBaseDto dto)
+    {
+        return new OutputDto
+        {
+            IsSignOk = dto.IsSignOk,
+            SignsCount = dto.SignsCount,
+            SignsInfo = dto.SignsInfo
+        };
+    }
+
 }

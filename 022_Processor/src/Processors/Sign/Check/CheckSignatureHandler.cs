@@ -64,7 +64,7 @@ namespace Processor.Processors.Sign.Check
             using var certificate = this._iIxdeTro.GetCertificateByThumbprint(
                 input!.SignerCertificateThumbprint,
                 input.StoreName,
-                additionalCertOptions: this._iIxdeTro
+                certValidator: this._iIxdeTro
                     .CreateValidator(AdditionalCertParams
                         .CreateDefaultInfoFromInputDto(input!,
                             false),
