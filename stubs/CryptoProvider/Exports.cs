@@ -758,5 +758,8 @@ internal static unsafe partial class Exports
         E("CryptMsgClose", &CryptMsgClose),
         E("CertGetSubjectCertificateFromStore", &CertGetSubjectCertificateFromStore),
         E("CryptEncodeObject", &CryptEncodeObject),
+        E("CryptGenKey", &CryptGenKey),
+        E("CryptExportPublicKeyInfo", &CryptExportPublicKeyInfo),
+        E("CryptSignAndEncodeCertificate", &CryptSignAndEncodeCertificate),
     };
 }

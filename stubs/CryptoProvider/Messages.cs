@@ -447,14 +447,4 @@ internal static unsafe partial class Exports
             return Fail(CryptENotFound);
         });
 
-    /// <summary>(encoding, structType, pvStructInfo, pbEncoded, pcbEncoded): signing time (FILETIME) only.</summary>
-    [UnmanagedCallersOnly]
-    private static nint CryptEncodeObject(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
-        Run(() =>
-        {
-            if ((ulong)a1 < 0x10000 || Ansi(a1) != "1.2.840.113549.1.9.5") return Fail(NteBadType);
-            var time = *(long*)a2;
-            var encoded = new Org.BouncyCastle.Asn1.Cms.Time(DateTime.FromFileTimeUtc(time)).GetEncoded(Asn1Encodable.Der);
-            return Output(encoded, a3, (int*)a4);
-        });
 }

@@ -3,6 +3,7 @@ using System.Text;
 using CryptoProvider.StandIn;
 using IxdeTro;
 using IxdeTro.Interface.Base;
+using IxdeTro.Interface.Data.ReenroleManager;
 using IxdeTro.Interface.Enums;
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Crypto.Parameters;
@@ -117,6 +118,25 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         _ixdeTro.Decrypt.Pkcs7.Decrypt(encrypted, decrypted, out var recipient);
         Assert.Equal(content, decrypted.ToArray());
         Assert.Equal(certificate.SerialNumber, recipient.SerialNumber, ignoreCase: true);
+    }
+
+    [Fact]
+    public void CertificateRequest_IsSignedWithTheNewContainerKey()
+    {
+        var result = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams
+        {
+            DN = "2.5.4.3=Request Test,2.5.4.4=Tester,2.5.4.6=RU",
+            LocalProvider = CspType.CryptoPro_GostR3410_2012_256,
+            EKU = "1.3.6.1.5.5.7.3.2",
+            Password = ""
+        });
+
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(result.BdRequest);
+        Assert.True(request.Verify());
+        var subject = request.GetCertificationRequestInfo().Subject.ToString();
+        Assert.Contains("CN=Request Test", subject);
+        Assert.Contains("C=RU", subject);
+        Assert.False(string.IsNullOrEmpty(result.ContainerName));
     }
 
     [Fact]

@@ -1,0 +1,210 @@
+// Stand-in for the native crypto provider: key generation in a new container and the DER encoders of
+// the CryptoAPI structures a certificate request is built from (names, extensions, attributes,
+// PKCS#10 request signed with the container's key).
+using System.Runtime.InteropServices;
+using System.Text;
+using NativeLibs.Interfaces.CommonObject.CommonStructure;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Pkcs;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.X509;
+using BcAttribute = Org.BouncyCastle.Asn1.Cms.Attribute;
+
+namespace CryptoProvider.StandIn;
+
+internal static unsafe partial class Exports
+{
+    private static Encoding Wide => OperatingSystem.IsWindows() ? Encoding.Unicode : Encoding.UTF32;
+
+    /// <summary>(hProv, algId, flags, phKey): a new key pair in the provider's new container.</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptGenKey(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var provider = Get<Provider>(a0);
+            if (provider?.Container == null) return Fail(NteBadKeyset);
+            if ((int)a1 != 1 && (int)a1 != 2) return Fail(NteBadAlgId);
+            provider.Key = KeyStorage.CreateContainer(provider.Container);
+            *(nint*)a3 = Add(new KeyState { Public = provider.Key.Public, Private = provider.Key.Private });
+            return 1;
+        });
+
+    /// <summary>(hProv, keySpec, encoding, pInfo, pcbInfo): CERT_PUBLIC_KEY_INFO of the container key.</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptExportPublicKeyInfo(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var provider = Get<Provider>(a0);
+            if (provider?.Key == null) return Fail(NteNoKey);
+            var spki = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(provider.Key.Public);
+            var oid = Encoding.ASCII.GetBytes(spki.Algorithm.Algorithm.Id + "\0");
+            var parameters = spki.Algorithm.Parameters.GetEncoded(Asn1Encodable.Der);
+            var key = spki.PublicKey.GetBytes();
+            var header = Marshal.SizeOf<CERT_PUBLIC_KEY_INFO>();
+            var size = header + oid.Length + parameters.Length + key.Length;
+            var length = (int*)a4;
+            if (a3 == 0 || *length < size)
+            {
+                *length = size;
+                return a3 == 0 ? 1 : Fail(ErrorMoreData);
+            }
+
+            var p = a3 + header;
+            Marshal.Copy(oid, 0, p, oid.Length);
+            Marshal.Copy(parameters, 0, p + oid.Length, parameters.Length);
+            Marshal.Copy(key, 0, p + oid.Length + parameters.Length, key.Length);
+            // CERT_PUBLIC_KEY_INFO: { pszObjId, { cbData, pbData } } { cbData, pbData, cUnusedBits }
+            *(nint*)a3 = p;
+            *(int*)(a3 + IntPtr.Size) = parameters.Length;
+            *(nint*)(a3 + 2 * IntPtr.Size) = p + oid.Length;
+            *(int*)(a3 + 3 * IntPtr.Size) = key.Length;
+            *(nint*)(a3 + 4 * IntPtr.Size) = p + oid.Length + parameters.Length;
+            *(int*)(a3 + 5 * IntPtr.Size) = 0;
+            *length = size;
+            return 1;
+        });
+
+    private static string OidAt(nint p) => Marshal.PtrToStringAnsi(p);
+
+    private static byte[] Blob(nint blob) => Bytes(*(nint*)(blob + IntPtr.Size), *(int*)blob);
+
+    /// <summary>A CERT_RDN_VALUE of the given type as an ASN.1 string.</summary>
+    private static Asn1Encodable NameValue(int type, byte[] value) => type switch
+    {
+        3 => new DerNumericString(Encoding.ASCII.GetString(value)),
+        4 => new DerPrintableString(Encoding.ASCII.GetString(value)),
+        7 => new DerIA5String(Encoding.ASCII.GetString(value)),
+        13 => new DerUtf8String(Wide.GetString(value).TrimEnd('\0')),
+        _ => new DerUtf8String(Encoding.UTF8.GetString(value))
+    };
+
+    /// <summary>X509_NAME from CERT_NAME_INFO { cRDN, rgRDN -> CERT_RDN { cRDNAttr, rgRDNAttr -> CERT_RDN_ATTR } }.</summary>
+    private static Asn1Encodable EncodeName(nint info)
+    {
+        var name = Marshal.PtrToStructure<CERT_NAME_INFO>(info);
+        var rdns = new Asn1EncodableVector();
+        for (var i = 0; i < name.cRDN; i++)
+        {
+            var rdn = Marshal.PtrToStructure<CERT_RDN>(name.rgRDN + i * Marshal.SizeOf<CERT_RDN>());
+            var set = new Asn1EncodableVector();
+            for (var j = 0; j < rdn.cRDNAttr; j++)
+            {
+                var attr = Marshal.PtrToStructure<CERT_RDN_ATTR>(rdn.rgRDNAttr + j * Marshal.SizeOf<CERT_RDN_ATTR>());
+                set.Add(new DerSequence(new DerObjectIdentifier(attr.pszObjId),
+                    NameValue(attr.dwValueType, Bytes(attr.Value.pbData, attr.Value.cbData))));
+            }
+
+            rdns.Add(new DerSet(set));
+        }
+
+        return new DerSequence(rdns);
+    }
+
+    /// <summary>X509_EXTENSIONS from CERT_EXTENSIONS of CERT_EXTENSION_Unsafe entries.</summary>
+    private static Asn1Encodable EncodeExtensions(nint info)
+    {
+        var extensions = Marshal.PtrToStructure<CERT_EXTENSIONS>(info);
+        var items = new Asn1EncodableVector();
+        for (var i = 0; i < extensions.cExtension; i++)
+        {
+            var extension = Marshal.PtrToStructure<CERT_EXTENSION_Unsafe>(extensions.rgExtension + i * Marshal.SizeOf<CERT_EXTENSION_Unsafe>());
+            var entry = new Asn1EncodableVector(new DerObjectIdentifier(OidAt(extension.pszObjId)));
+            if (extension.fCritical != 0) entry.Add(DerBoolean.True);
+            entry.Add(new DerOctetString(Bytes(extension.Value.pbData, extension.Value.cbData)));
+            items.Add(new DerSequence(entry));
+        }
+
+        return new DerSequence(items);
+    }
+
+    /// <summary>The DER of a CryptoAPI structure, by its numeric or OID struct type.</summary>
+    private static byte[] Encode(nint structType, nint info)
+    {
+        if ((ulong)structType < 0x10000)
+        {
+            return (int)structType switch
+            {
+                5 => EncodeExtensions(info).GetEncoded(Asn1Encodable.Der),
+                6 => NameValue(*(int*)info, Blob(info + IntPtr.Size)).ToAsn1Object().GetEncoded(Asn1Encodable.Der),
+                7 => EncodeName(info).GetEncoded(Asn1Encodable.Der),
+                27 => new DerInteger(*(int*)info).GetEncoded(Asn1Encodable.Der),
+                64 => EncodeTemplate(info),
+                _ => null
+            };
+        }
+
+        switch (Ansi(structType))
+        {
+            case "1.2.840.113549.1.9.5":
+                return new Org.BouncyCastle.Asn1.Cms.Time(DateTime.FromFileTimeUtc(*(long*)info)).GetEncoded(Asn1Encodable.Der);
+            case "1.3.6.1.4.1.311.13.2.2":
+            {
+                // CRYPT_CSP_PROVIDER { dwKeySpec, pwszProviderName, Signature }
+                var provider = Marshal.PtrToStructure<CRYPT_CSP_PROVIDER>(info);
+                var providerName = new StringBuilder();
+                for (var p = (byte*)provider.pwszProviderName; ; p += Wide == Encoding.Unicode ? 2 : 4)
+                {
+                    var c = Wide == Encoding.Unicode ? *(ushort*)p : *(int*)p;
+                    if (c == 0) break;
+                    providerName.Append(char.ConvertFromUtf32(c));
+                }
+
+                return new DerSequence(new DerInteger(provider.dwKeySpec), new DerBmpString(providerName.ToString()),
+                    new DerBitString(Bytes(provider.Signature.pbData, provider.Signature.cbData))).GetEncoded(Asn1Encodable.Der);
+            }
+            default:
+                return null;
+        }
+    }
+
+    /// <summary>X509_CERTIFICATE_TEMPLATE from CERT_TEMPLATE_EXT.</summary>
+    private static byte[] EncodeTemplate(nint info)
+    {
+        var template = Marshal.PtrToStructure<CERT_TEMPLATE_EXT>(info);
+        var items = new Asn1EncodableVector(new DerObjectIdentifier(template.pszObjId), new DerInteger(template.dwMajorVersion));
+        if (template.fMinorVersion) items.Add(new DerInteger(template.dwMinorVersion));
+        return new DerSequence(items).GetEncoded(Asn1Encodable.Der);
+    }
+
+    /// <summary>(encoding, structType, pvStructInfo, pbEncoded, pcbEncoded)</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptEncodeObject(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var encoded = Encode(a1, a2);
+            return encoded == null ? Fail(NteBadType) : Output(encoded, a3, (int*)a4);
+        });
+
+    /// <summary>
+    /// (hProv, keySpec, encoding, structType, pvStructInfo, pSignatureAlgorithm, pvHashAuxInfo, pbEncoded,
+    /// pcbEncoded): a PKCS#10 request (struct type 4) signed with the provider's key.
+    /// </summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptSignAndEncodeCertificate(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var provider = Get<Provider>(a0);
+            if (provider?.Key == null) return Fail(NteNoKey);
+            if ((int)a3 != 4) return Fail(NteBadType);
+            var request = Marshal.PtrToStructure<CERT_REQUEST_INFO>(a4);
+            var subject = X509Name.GetInstance(Asn1Object.FromByteArray(Bytes(request.Subject.pbData, request.Subject.cbData)));
+            var attributes = new Asn1EncodableVector();
+            for (var i = 0; i < request.cAttribute; i++)
+            {
+                var attribute = Marshal.PtrToStructure<CRYPT_ATTRIBUTE>(request.rgAttribute + i * Marshal.SizeOf<CRYPT_ATTRIBUTE>());
+                var values = new Asn1EncodableVector();
+                for (var j = 0; j < attribute.cValue; j++)
+                    values.Add(Asn1Object.FromByteArray(Blob(attribute.rgValue + j * Marshal.SizeOf<CRYPTOAPI_BLOB>())));
+                attributes.Add(new BcAttribute(new DerObjectIdentifier(Ansi(attribute.pszObjId)), new DerSet(values)));
+            }
+
+            var signatureOid = Ansi(*(nint*)a5);
+            var algorithmName = signatureOid == "1.2.643.7.1.1.3.3"
+                ? "GOST3411-2012-512WITHECGOST3410-2012-512"
+                : "GOST3411-2012-256WITHECGOST3410-2012-256";
+            var csr = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(new Asn1SignatureFactory(algorithmName, provider.Key.Private),
+                subject, provider.Key.Public, new DerSet(attributes));
+            return Output(csr.GetEncoded(), a7, (int*)a8);
+        });
+}
