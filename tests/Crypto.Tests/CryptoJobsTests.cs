@@ -140,6 +140,24 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void SignXml_ThenVerify()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var document = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><doc xmlns:a=\"urn:a\"><a:item>1</a:item></doc>");
+        using var signed = new MemoryStream();
+
+        _ixdeTro.Sign.Xml.Sign(new MemoryStream(document), signed, new IxdeTro.Interface.Data.XmlSigner { Certificate = certificate });
+
+        signed.Position = 0;
+        var result = _ixdeTro.VerifySign.Xml.Verify(signed);
+        Assert.True(Assert.Single(result.Signers).IsValidSign);
+
+        var tampered = Encoding.UTF8.GetString(signed.ToArray()).Replace("<a:item>1</a:item>", "<a:item>2</a:item>");
+        Assert.Throws<IxdeTro.Interface.Exceptions.TxArgumentException>(
+            () => _ixdeTro.VerifySign.Xml.Verify(new MemoryStream(Encoding.UTF8.GetBytes(tampered))));
+    }
+
+    [Fact]
     public void ValidateLicense_WithoutLicence_IsNotValid()
     {
         Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
