@@ -11,8 +11,8 @@ namespace IxdeTro.Interface.Base
         /// <summary>Address of the time-stamp server used for CAdES-T signatures.</summary>
         string TspServerAddress { get; }
         StoreLocation? StoreLocationDefault { get; }
-        /// <summary>Data larger than this (bytes) goes through a temporary file.</summary>
-        int MaxFileSizeInMemory { get; }
+        /// <summary>Data larger than this (bytes) goes through a temporary file; null sets no limit.</summary>
+        int? MaxFileSizeInMemory { get; }
         string TempFilePath { get; }
         bool? DisableCheckPrivateKeyDateValidity { get; }
         IProxySettings ProxySettings { get; }

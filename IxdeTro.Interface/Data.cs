@@ -92,11 +92,6 @@ namespace IxdeTro.Interface.Data.ReenroleManager
         public string Password { get; set; }
     }
 
-    /// <summary>Storage kind of the token readers.</summary>
-    public static class StorageType
-    {
-        public const int Readers = IxdeTro.Interface.Enums.CspStorageTypes.Token;
-    }
 }
 
 namespace IxdeTro.Interface.Models.Validators

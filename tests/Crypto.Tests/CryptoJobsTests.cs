@@ -20,7 +20,7 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     {
         public string TspServerAddress => "http://127.0.0.1:9/tsp";
         public StoreLocation? StoreLocationDefault => StoreLocation.CurrentUser;
-        public int MaxFileSizeInMemory => 1 << 20;
+        public int? MaxFileSizeInMemory => 1 << 20;
         public string TempFilePath => Path.GetTempPath();
         public bool? DisableCheckPrivateKeyDateValidity => true;
         public IProxySettings ProxySettings => null;

@@ -13,7 +13,7 @@ internal static class StreamChecker
     public static bool CheckStreamForWork(this Stream stream, bool forWrite = false) =>
         stream != null && (forWrite ? stream.CanWrite : stream.CanRead);
 
-    /// <summary>True when the stream is longer than the in-memory limit of the settings.</summary>
-    public static bool IsHugeFile(this Stream stream, int maxFileSizeInMemory) =>
-        stream.CanSeek && stream.Length > maxFileSizeInMemory;
+    /// <summary>True when the stream is longer than the in-memory limit of the settings (none when null).</summary>
+    public static bool IsHugeFile(this Stream stream, int? maxFileSizeInMemory) =>
+        maxFileSizeInMemory.HasValue && stream.CanSeek && stream.Length > maxFileSizeInMemory.Value;
 }
