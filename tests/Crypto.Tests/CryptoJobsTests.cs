@@ -28,16 +28,22 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
 
     public sealed class Library : IDisposable
     {
+        private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("crypto-tests");
+
         public Library()
         {
-            CryptoProviderStandIn.Install(Directory.CreateTempSubdirectory("crypto-tests").FullName);
+            CryptoProviderStandIn.Install(_home.FullName);
             IxdeTroFactory.Initialize();
             IxdeTro = IxdeTroFactory.Create(new Settings());
         }
 
         public IIxdeTro IxdeTro { get; }
 
-        public void Dispose() => IxdeTroFactory.DeInitialize();
+        public void Dispose()
+        {
+            IxdeTroFactory.DeInitialize();
+            _home.Delete(true);
+        }
     }
 
     private readonly IIxdeTro _ixdeTro;
