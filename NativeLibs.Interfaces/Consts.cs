@@ -97,10 +97,11 @@ namespace NativeLibs.Interfaces
         PKCS7_SIGNER_CMS = 2
     }
 
+    /// <summary>KP_MODE values: CRYPT_MODE_CBC and CRYPT_MODE_CFB.</summary>
     public enum EncryptionMode
     {
         CBCMode = 1,
-        CFBPadding = 1
+        CFBPadding = 4
     }
 
     public enum CspFlagCryptImportKey

@@ -41,7 +41,16 @@ internal static unsafe partial class Exports
 
     private sealed class Provider { public int Type; public string Container; public AsymmetricCipherKeyPair Key; }
     private sealed class HashState { public int AlgId; public IDigest Digest; public byte[] Value; public Provider Provider; }
-    private sealed class KeyState { public AsymmetricKeyParameter Public; public AsymmetricKeyParameter Private; }
+    private sealed class KeyState
+    {
+        public AsymmetricKeyParameter Public;
+        public AsymmetricKeyParameter Private;
+        /// <summary>Symmetric key (GOST 28147-89 session key or agreed key-encryption key).</summary>
+        public byte[] Secret;
+        public byte[] Iv;
+        public int Mode = 4;
+        public IBufferedCipher Cipher;
+    }
     private sealed class Store { public string Dir; public List<nint> Contexts = new(); }
 
 
@@ -761,5 +770,11 @@ internal static unsafe partial class Exports
         E("CryptGenKey", &CryptGenKey),
         E("CryptExportPublicKeyInfo", &CryptExportPublicKeyInfo),
         E("CryptSignAndEncodeCertificate", &CryptSignAndEncodeCertificate),
+        E("CryptExportKey", &CryptExportKey),
+        E("CryptImportKey", &CryptImportKey),
+        E("CryptSetKeyParam", &CryptSetKeyParam),
+        E("CryptGetKeyParam", &CryptGetKeyParam),
+        E("CryptEncrypt", &CryptEncrypt),
+        E("CryptDecrypt", &CryptDecrypt),
     };
 }

@@ -8,6 +8,7 @@ using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using BcAttribute = Org.BouncyCastle.Asn1.Cms.Attribute;
 
@@ -23,6 +24,12 @@ internal static unsafe partial class Exports
         Run(() =>
         {
             var provider = Get<Provider>(a0);
+            if ((int)a1 == 0x661E)
+            {
+                *(nint*)a3 = Add(new KeyState { Secret = SecureRandom.GetNextBytes(Random, 32), Iv = SecureRandom.GetNextBytes(Random, 8) });
+                return 1;
+            }
+
             if (provider?.Container == null) return Fail(NteBadKeyset);
             if ((int)a1 != 1 && (int)a1 != 2) return Fail(NteBadAlgId);
             provider.Key = KeyStorage.CreateContainer(provider.Container);

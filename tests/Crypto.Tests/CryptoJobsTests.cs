@@ -127,6 +127,22 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void EncryptRaw_ThenDecrypt()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var content = Encoding.UTF8.GetBytes(new string('x', 40000) + "tail");
+        using var encrypted = new MemoryStream();
+
+        var keys = _ixdeTro.Encrypt.Raw.EncryptData(new MemoryStream(content), encrypted, certificate, certificate);
+
+        Assert.NotEqual(content, encrypted.ToArray());
+        encrypted.Position = 0;
+        using var decrypted = new MemoryStream();
+        _ixdeTro.Decrypt.Raw.Decrypt(encrypted, decrypted, certificate, certificate, keys);
+        Assert.Equal(content, decrypted.ToArray());
+    }
+
+    [Fact]
     public void CertificateRequest_IsSignedWithTheNewContainerKey()
     {
         var result = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams

@@ -1,0 +1,205 @@
+// Stand-in for the native crypto provider: key blobs and symmetric encryption. A PUBLICKEYBLOB is the
+// blob header, the DER of the key parameters and the 64-byte key; importing it under an own private key
+// gives the agreed key-encryption key. A SIMPLEBLOB carries a GOST 28147-89 session key wrapped under
+// that key (with UKM and MAC). Data is encrypted with GOST 28147-89 in CFB (or CBC) mode.
+using System.Runtime.InteropServices;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Paddings;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+
+namespace CryptoProvider.StandIn;
+
+internal static unsafe partial class Exports
+{
+    private const byte PublicKeyBlob = 6;
+    private const byte SimpleBlob = 1;
+    private const uint PublicKeyMagic = 0x3147414D;
+    private static readonly byte[] ParamSetDer = new DerObjectIdentifier(ParamSetOid).GetEncoded();
+
+    private static byte[] ExportPublic(ECPublicKeyParameters key)
+    {
+        var spki = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key);
+        var parameters = spki.Algorithm.Parameters.GetEncoded(Asn1Encodable.Der);
+        var point = Asn1OctetString.GetInstance(Asn1Object.FromByteArray(spki.PublicKey.GetBytes())).GetOctets();
+        var blob = new byte[16 + parameters.Length + point.Length];
+        blob[0] = PublicKeyBlob;
+        blob[1] = 0x20;
+        BitConverter.GetBytes(spki.Algorithm.Algorithm.Id == "1.2.643.7.1.1.1.2" ? 0x2E3D : 0x2E49).CopyTo(blob, 4);
+        BitConverter.GetBytes(PublicKeyMagic).CopyTo(blob, 8);
+        BitConverter.GetBytes(point.Length * 4).CopyTo(blob, 12);
+        parameters.CopyTo(blob, 16);
+        point.CopyTo(blob, 16 + parameters.Length);
+        return blob;
+    }
+
+    private static ECPublicKeyParameters ImportPublic(byte[] blob)
+    {
+        using var reader = new Asn1InputStream(blob.AsSpan(16).ToArray());
+        var parameters = reader.ReadObject();
+        var parametersLength = parameters.GetEncoded(Asn1Encodable.Der).Length;
+        var point = blob.AsSpan(16 + parametersLength).ToArray();
+        var spki = new SubjectPublicKeyInfo(
+            new AlgorithmIdentifier(new DerObjectIdentifier(point.Length == 128 ? "1.2.643.7.1.1.1.2" : "1.2.643.7.1.1.1.1"), parameters),
+            new DerOctetString(point).GetEncoded());
+        return (ECPublicKeyParameters)PublicKeyFactory.CreateKey(spki);
+    }
+
+    private static byte[] WrapKey(byte[] kek, byte[] sessionKey)
+    {
+        var ukm = SecureRandom.GetNextBytes(Random, 8);
+        var diversified = Digest("1.2.643.7.1.1.2.2", kek.Concat(ukm).ToArray());
+        var blob = new byte[16 + 8 + 32 + 4 + ParamSetDer.Length];
+        blob[0] = SimpleBlob;
+        blob[1] = 0x20;
+        BitConverter.GetBytes(0x661E).CopyTo(blob, 4);
+        BitConverter.GetBytes(0x374A51FD).CopyTo(blob, 8);
+        BitConverter.GetBytes(0x661E).CopyTo(blob, 12);
+        ukm.CopyTo(blob, 16);
+        Gost28147(true, diversified, sessionKey).CopyTo(blob, 24);
+        Mac(diversified, sessionKey).CopyTo(blob, 56);
+        ParamSetDer.CopyTo(blob, 60);
+        return blob;
+    }
+
+    private static byte[] UnwrapKey(byte[] kek, byte[] blob)
+    {
+        var diversified = Digest("1.2.643.7.1.1.2.2", kek.Concat(blob.AsSpan(16, 8).ToArray()).ToArray());
+        var sessionKey = Gost28147(false, diversified, blob.AsSpan(24, 32).ToArray());
+        return Mac(diversified, sessionKey).AsSpan().SequenceEqual(blob.AsSpan(56, 4)) ? sessionKey : null;
+    }
+
+    /// <summary>(hKey, hExpKey, blobType, flags, pbData, pdwDataLen)</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptExportKey(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var key = Get<KeyState>(a0);
+            if (key == null) return Fail(NteBadUid);
+            switch ((int)a2)
+            {
+                case PublicKeyBlob:
+                    if (key.Public is not ECPublicKeyParameters pub) return Fail(NteBadType);
+                    return Output(ExportPublic(pub), a4, (int*)a5);
+                case SimpleBlob:
+                    var exchange = Get<KeyState>(a1);
+                    if (key.Secret == null || exchange?.Secret == null) return Fail(NteBadType);
+                    return Output(WrapKey(exchange.Secret, key.Secret), a4, (int*)a5);
+                default:
+                    return Fail(NteBadType);
+            }
+        });
+
+    /// <summary>(hProv, pbData, dwDataLen, hPubKey, flags, phKey)</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptImportKey(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var blob = Bytes(a1, (int)a2);
+            var with = Get<KeyState>(a3);
+            KeyState imported;
+            if (blob[0] == PublicKeyBlob)
+            {
+                var pub = ImportPublic(blob);
+                imported = with?.Private is ECPrivateKeyParameters own
+                    ? new KeyState { Secret = AgreeKey(own, pub, Array.Empty<byte>()) }
+                    : new KeyState { Public = pub };
+            }
+            else if (blob[0] == SimpleBlob)
+            {
+                if (with?.Secret == null) return Fail(NteNoKey);
+                var sessionKey = UnwrapKey(with.Secret, blob);
+                if (sessionKey == null) return Fail(NteBadKeyset);
+                imported = new KeyState { Secret = sessionKey, Iv = new byte[8] };
+            }
+            else
+            {
+                return Fail(NteBadType);
+            }
+
+            *(nint*)a5 = Add(imported);
+            return 1;
+        });
+
+    /// <summary>(hKey, param, pbData, flags): KP_IV (1), KP_PADDING (3), KP_MODE (4).</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptSetKeyParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var key = Get<KeyState>(a0);
+            if (key?.Secret == null) return Fail(NteBadUid);
+            switch ((int)a1)
+            {
+                case 1: key.Iv = Bytes(a2, 8); break;
+                case 3: break;
+                case 4: key.Mode = *(int*)a2; break;
+                default: return Fail(NteBadType);
+            }
+
+            key.Cipher = null;
+            return 1;
+        });
+
+    /// <summary>(hKey, param, pbData, pdwDataLen, flags): KP_IV, KP_MODE, KP_ALGID, KP_BLOCKLEN.</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptGetKeyParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var key = Get<KeyState>(a0);
+            if (key?.Secret == null) return Fail(NteBadUid);
+            return (int)a1 switch
+            {
+                1 => Output(key.Iv, a2, (int*)a3),
+                4 => Output(BitConverter.GetBytes(key.Mode), a2, (int*)a3),
+                7 => Output(BitConverter.GetBytes(0x661E), a2, (int*)a3),
+                8 => Output(BitConverter.GetBytes(64), a2, (int*)a3),
+                _ => Fail(NteBadType)
+            };
+        });
+
+    private static IBufferedCipher CipherOf(KeyState key, bool encrypt)
+    {
+        if (key.Cipher != null) return key.Cipher;
+        IBufferedCipher cipher = key.Mode == 1
+            ? new PaddedBufferedBlockCipher(new CbcBlockCipher(new Gost28147Engine()), new Pkcs7Padding())
+            : new BufferedBlockCipher(new CfbBlockCipher(new Gost28147Engine(), 64));
+        cipher.Init(encrypt, new ParametersWithIV(new KeyParameter(key.Secret), key.Iv));
+        return key.Cipher = cipher;
+    }
+
+    /// <summary>Runs a block of data through the key's cipher in place; the final call finishes the stream.</summary>
+    private static nint Crypt(nint hKey, bool encrypt, bool final, nint data, int* length, int capacity)
+    {
+        var key = Get<KeyState>(hKey);
+        if (key?.Secret == null) return Fail(NteBadUid);
+        var cipher = CipherOf(key, encrypt);
+        var input = Bytes(data, *length);
+        var output = final ? cipher.DoFinal(input) : cipher.ProcessBytes(input);
+        output ??= Array.Empty<byte>();
+        if (final) key.Cipher = null;
+        if (output.Length > capacity)
+        {
+            *length = output.Length;
+            return Fail(ErrorMoreData);
+        }
+
+        Marshal.Copy(output, 0, data, output.Length);
+        *length = output.Length;
+        return 1;
+    }
+
+    /// <summary>(hKey, hHash, final, flags, pbData, pdwDataLen, dwBufLen)</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptEncrypt(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() => Crypt(a0, true, a2 != 0, a4, (int*)a5, (int)a6));
+
+    /// <summary>(hKey, hHash, final, flags, pbData, pdwDataLen)</summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptDecrypt(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() => Crypt(a0, false, a2 != 0, a4, (int*)a5, *(int*)a5 + 16));
+}
