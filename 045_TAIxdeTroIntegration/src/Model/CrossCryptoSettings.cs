@@ -57,7 +57,7 @@ public class CrossCryptoSettings : ICrossCryptoSettings
 
     public string TspServerAddress { get; set; }
     
-    public int MaxFileSizeInMemory { get; set; }
+    public int? MaxFileSizeInMemory { get; set; }
     
     public StoreLocation? StoreLocationDefault { get; }
     
