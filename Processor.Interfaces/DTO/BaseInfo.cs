@@ -9,5 +9,6 @@ public class MinimalInputUniversalObjectDto
     public bool CheckChain { get; set; }
     public bool CheckCrl { get; set; }
     public bool CheckTimeValidity { get; set; }
-    public string? StoreName { get; set; }
+    /// <summary>The certificate store; "My" (personal) when the request names none.</summary>
+    public string? StoreName { get; set; } = "My";
 }
