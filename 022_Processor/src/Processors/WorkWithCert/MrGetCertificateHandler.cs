@@ -18,7 +18,7 @@ internal class MrGetCertificateHandler: ProcessHandlerBase<InputDto, OutputDto>
     private readonly ILogger<MrGetCertificateHandler> _logger;
 
     /// <inheritdoc />
-    public override string[] Methods { get; } = { Processor.Interfaces.DTO.Const.MethodNames.MrGetCertificate };
+    public override string[] Methods { get; } = { global::Processor.Interfaces.DTO.Const.MethodNames.MrGetCertificate };
 
     /// <inheritdoc />
     public MrGetCertificateHandler(IIxdeTro iIxdeTro, ILogger<MrGetCertificateHandler> logger)

@@ -23,7 +23,7 @@ internal class MrGetCertsInfoFromSignHandler : ProcessHandlerBase<InputDto, Outp
     private readonly ICertConverter _certConverter;
 
     /// <inheritdoc />
-    public override string[] Methods { get; } = { Processor.Interfaces.DTO.Const.MethodNames.MrGetCertsInfoFromSign };
+    public override string[] Methods { get; } = { global::Processor.Interfaces.DTO.Const.MethodNames.MrGetCertsInfoFromSign };
 
     /// <inheritdoc />
     public MrGetCertsInfoFromSignHandler(ILogger<MrGetCertsInfoFromSignHandler> logger, IIxdeTro iIxdeTro, IBase64Converter base64Converter, ICertConverter certConverter)
