@@ -3,6 +3,7 @@ using System.Text;
 using CryptoProvider.StandIn;
 using IxdeTro;
 using IxdeTro.Interface.Base;
+using IxdeTro.Interface.Data.ReenroleManager;
 using IxdeTro.Interface.Enums;
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Crypto.Parameters;
@@ -19,7 +20,7 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     {
         public string TspServerAddress => "http://127.0.0.1:9/tsp";
         public StoreLocation? StoreLocationDefault => StoreLocation.CurrentUser;
-        public int MaxFileSizeInMemory => 1 << 20;
+        public int? MaxFileSizeInMemory => 1 << 20;
         public string TempFilePath => Path.GetTempPath();
         public bool? DisableCheckPrivateKeyDateValidity => true;
         public IProxySettings ProxySettings => null;
@@ -27,16 +28,22 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
 
     public sealed class Library : IDisposable
     {
+        private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("crypto-tests");
+
         public Library()
         {
-            CryptoProviderStandIn.Install(Directory.CreateTempSubdirectory("crypto-tests").FullName);
+            CryptoProviderStandIn.Install(_home.FullName);
             IxdeTroFactory.Initialize();
             IxdeTro = IxdeTroFactory.Create(new Settings());
         }
 
         public IIxdeTro IxdeTro { get; }
 
-        public void Dispose() => IxdeTroFactory.DeInitialize();
+        public void Dispose()
+        {
+            IxdeTroFactory.DeInitialize();
+            _home.Delete(true);
+        }
     }
 
     private readonly IIxdeTro _ixdeTro;
@@ -117,6 +124,43 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         _ixdeTro.Decrypt.Pkcs7.Decrypt(encrypted, decrypted, out var recipient);
         Assert.Equal(content, decrypted.ToArray());
         Assert.Equal(certificate.SerialNumber, recipient.SerialNumber, ignoreCase: true);
+    }
+
+    [Fact]
+    public void CertificateRequest_IsSignedWithTheNewContainerKey()
+    {
+        var result = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams
+        {
+            DN = "2.5.4.3=Request Test,2.5.4.4=Tester,2.5.4.6=RU",
+            LocalProvider = CspType.CryptoPro_GostR3410_2012_256,
+            EKU = "1.3.6.1.5.5.7.3.2",
+            Password = ""
+        });
+
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(result.BdRequest);
+        Assert.True(request.Verify());
+        var subject = request.GetCertificationRequestInfo().Subject.ToString();
+        Assert.Contains("CN=Request Test", subject);
+        Assert.Contains("C=RU", subject);
+        Assert.False(string.IsNullOrEmpty(result.ContainerName));
+    }
+
+    [Fact]
+    public void SignXml_ThenVerify()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var document = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><doc xmlns:a=\"urn:a\"><a:item>1</a:item></doc>");
+        using var signed = new MemoryStream();
+
+        _ixdeTro.Sign.Xml.Sign(new MemoryStream(document), signed, new IxdeTro.Interface.Data.XmlSigner { Certificate = certificate });
+
+        signed.Position = 0;
+        var result = _ixdeTro.VerifySign.Xml.Verify(signed);
+        Assert.True(Assert.Single(result.Signers).IsValidSign);
+
+        var tampered = Encoding.UTF8.GetString(signed.ToArray()).Replace("<a:item>1</a:item>", "<a:item>2</a:item>");
+        Assert.Throws<IxdeTro.Interface.Exceptions.TxArgumentException>(
+            () => _ixdeTro.VerifySign.Xml.Verify(new MemoryStream(Encoding.UTF8.GetBytes(tampered))));
     }
 
     [Fact]
