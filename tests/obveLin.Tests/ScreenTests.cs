@@ -257,3 +257,24 @@ public class CacheOptionsScreenTests
         Assert.Equal(new Dictionary<string, string> { ["QUARONEX_OPTIONS"] = "-x", ["NEW_VAR"] = "2" }, service.MountsConfig.CustomEnvVars);
     }
 }
+
+public class ReportIssueScreenTests
+{
+    [AvaloniaFact]
+    public async Task ReportZipHoldsTheReportSystemInfoLogAndConfig()
+    {
+        using var home = new ObveLinHome();
+        Logger.Log("report test line");
+        File.WriteAllText(Locations.ConfigurationFilePath, "{}");
+        var vm = new ReportIssueViewModel(null!, new SystemInfoService()) { Title = "Mount fails", StepsToReproduce = "Enable it" };
+        new Window { Content = new ReportIssueView { DataContext = vm } }.Show();
+        await vm.LoadSystemInfoTask;
+
+        var zip = await vm.generateReportInternalAsync();
+
+        using var archive = System.IO.Compression.ZipFile.OpenRead(zip);
+        Assert.Superset(new HashSet<string> { "issue_report.txt", "system_info.txt", "config.json" }, archive.Entries.Select(e => e.FullName).ToHashSet());
+        using var report = new StreamReader(archive.GetEntry("issue_report.txt")!.Open());
+        Assert.Contains("Mount fails", report.ReadToEnd());
+    }
+}
