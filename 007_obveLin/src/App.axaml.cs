@@ -108,7 +108,9 @@ public partial class App : Application
         dialogs.Register("ImportCredentials", () => new ImportCredentialsView(), () => new ImportCredentialsViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
         dialogs.Register("ReportIssue", () => new ReportIssueView(), () => new ReportIssueViewModel(navigation, services.GetRequiredService<ISystemInfoService>()));
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
+        dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         dialogs.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
     }
 

@@ -74,23 +74,51 @@ public class ScreenTests
     }
 
     [AvaloniaFact]
-    public void NewMountWizardListsPairedBucketsAndWontContinueWithoutALicence()
+    public void NewMountWizardGreysOutProvidersWithoutALicence()
     {
         var (window, navigation) = Host();
         var interop = new MockQuaronexManagerInterop();
         interop.PairS3Bucket("data", "prod.s3c");
         var mounts = new MountsViewModel(navigation, new MockQuaronexMountService(), interop);
-        navigation.DialogNavigationManager.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        navigation.DialogNavigationManager.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
 
         mounts.CreateNewMountCommand.Execute(null);
 
-        var step = Assert.IsType<NewMountSelectBucketsView>(window.FindControl<ContentControl>("DialogFrame")!.Content);
-        var vm = Assert.IsType<NewMountSelectBucketsViewModel>(step.DataContext);
-        var row = Assert.Single(vm.BucketListVM.Buckets);
-        Assert.Equal("data", row.Name);
-        Assert.False(row.IsAccessible);
-        vm.BucketListVM.SelectAllCommand.Execute(null);
-        Assert.False(vm.ContinueCommand.CanExecute(null));
+        var step = Assert.IsType<NewMountSelectProvidersView>(window.FindControl<ContentControl>("DialogFrame")!.Content);
+        var vm = Assert.IsType<NewMountSelectProvidersViewModel>(step.DataContext);
+        var row = Assert.Single(vm.ProviderListViewModel.Providers);
+        Assert.Equal(new ProviderInfo("prod", TextCredTypeToLongNameConverter.ToLongName("s3"), true), row.Provider);
+        vm.ProviderListViewModel.ToggleProviderCommand.Execute(row);
+        Assert.False(row.IsSelected);
+        Assert.False(vm.NextCommand.CanExecute(null));
+    }
+
+    [AvaloniaFact]
+    public void WizardStepsLeadFromProvidersToBucketsToANewMount()
+    {
+        var (window, navigation) = Host();
+        var interop = new MockQuaronexManagerInterop();
+        interop.PairS3Bucket("data", "prod.s3c");
+        var service = new MockQuaronexMountService();
+        var mounts = new MountsViewModel(navigation, service, interop);
+        var dialogs = navigation.DialogNavigationManager;
+        dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
+        dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
+        mounts.CreateNewMountCommand.Execute(null);
+
+        // Each step clears itself with Forward or Backward when its buttons are pressed.
+        dialogs.ClearView(NavArg.Forward);
+        Assert.Equal(MountsViewModel.NewMountNavKey, dialogs.Current);
+        dialogs.ClearView(NavArg.Backward);
+        Assert.Equal(NewMountSelectProvidersViewModel.Key, dialogs.Current);
+        dialogs.ClearView(NavArg.Forward);
+        dialogs.ClearView(NavArg.Forward);
+
+        Assert.Equal("NewMountSuccess", dialogs.Current);
+        var mount = Assert.Single(service.MountsConfig.Mounts);
+        Assert.Equal("cloud", mount.MountName);
+        Assert.False(mount.Enabled);
     }
 
     [AvaloniaFact]

@@ -94,30 +94,51 @@ public partial class MountsViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Opens the wizard on the paired buckets; when it goes forward, the mount it describes is added
-    /// (disabled) under the user's home folder.
+    /// Opens the wizard: providers, then their buckets; going forward from the buckets adds the
+    /// mount (disabled) under the user's home folder and shows the success page.
     /// </summary>
     [RelayCommand]
     private void CreateNewMount()
     {
         _interop.ReReadInstalledLicense();
-        _newMount = new NewMountPayLoad
-        {
-            SelectedProviderPairs = QuaronexManagerInterop.GenerateBucketsFilterForCloudRoot(_interop, ""),
-        };
-        NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
-            new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        _newMount = new NewMountPayLoad();
+        OpenProviders();
     }
+
+    private void OpenProviders() => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSelectProvidersViewModel.Key,
+        new NewMountSelectProvidersViewModel(NavigationManagerContainer, _newMount!, QuaronexManagerInterop.GenerateBucketsFilterForCloudRoot(_interop, "")));
 
     private void OnDialogCleared(object? sender, NavigationEventArgs e)
     {
-        if ((string)e.NavigationKey != NewMountNavKey || _newMount == null) return;
-        var payload = _newMount;
-        _newMount = null;
-        if (e.NavigationArg is not NavArg.Forward) return;
-        var mount = payload.Mount;
+        if (_newMount == null) return;
+        var step = (string)e.NavigationKey;
+        var forward = e.NavigationArg is NavArg.Forward;
+        if (step == NewMountSelectProvidersViewModel.Key && forward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
+                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        }
+        else if (step == NewMountNavKey && !forward)
+        {
+            OpenProviders();
+        }
+        else if (step == NewMountNavKey)
+        {
+            AddMount(_newMount.Mount);
+            _newMount = null;
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("NewMountSuccess", new NewMountSuccessViewModel(NavigationManagerContainer));
+        }
+        else if (step == NewMountSelectProvidersViewModel.Key)
+        {
+            _newMount = null;
+        }
+    }
+
+    private void AddMount(QuaronexMount mount)
+    {
         var name = mount.CloudRootProtocolStyle.Length == 0 ? "cloud" : CloudPathUtil.BucketNameFromUri(mount.CloudRootProtocolStyle).Replace('/', '_');
-        for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '-')}-{i}";
+        var baseName = name;
+        for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{baseName}-{i}";
         mount.MountName = name;
         mount.MountPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "miraVio", name);
         Mounts.Add(mount);
