@@ -76,7 +76,7 @@ public partial class App : Application
         collection.AddSingleton(new MountConfigService(Locations.ConfigurationFilePath));
         collection.AddSingleton<IQuaronexManagerInterop>(_ => new QuaronexManagerInterop(null));
         collection.AddSingleton<IPlatformOperations>(_ => OperatingSystem.IsMacOS() ? new MacPlatformOperations() : new LinuxPlatformOperations());
-        collection.AddSingleton<INotificationService, NotificationService>();
+        collection.AddSingleton<INotificationService>(new NotificationService(toasts: true));
         collection.AddSingleton(sp => new QuaronexMountService(sp.GetRequiredService<MountConfigService>(),
             sp.GetRequiredService<IPlatformOperations>(), sp.GetRequiredService<INotificationService>()));
         collection.AddSingleton<IQuaronexMountService>(sp => sp.GetRequiredService<QuaronexMountService>());

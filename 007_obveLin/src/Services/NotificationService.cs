@@ -7,9 +7,10 @@ namespace obveLin.Services;
 /// <summary>
 /// The rows of the notifications drawer, newest first. Notifications with a tag collapse as their
 /// CollapseMode says: Replace drops the earlier row with the same tag and subject, Combine folds a
-/// repeated error into the earlier row and counts it.
+/// repeated error into the earlier row and counts it. With toasts on, the newest notification
+/// also pops up as a toast; closing the toast marks it read.
 /// </summary>
-public class NotificationService : INotificationService
+public class NotificationService(bool toasts = false) : INotificationService
 {
     public ObservableCollection<Notification> Notifications { get; } = [];
 
@@ -27,6 +28,17 @@ public class NotificationService : INotificationService
             Notifications.Remove(same);
         }
         Notifications.Insert(0, notification);
+        if (toasts)
+        {
+            TrayNotifications.ShowNotification(notification.Title, notification.Message, notification.Type switch
+            {
+                NotificationType.Error => "❌",
+                NotificationType.Warning => "⚠️",
+                NotificationType.UpdateAvailable => "⬆️",
+                _ => "ℹ️",
+            }, notificationId: notification.Id, onUserDismissed: () => notification.IsRead = true,
+                occurrenceCount: notification.OccurrenceCount, totalCount: Notifications.Count);
+        }
     }
 
     public void ReportError(string title, Exception e, string? tag = null, string? subject = null,
@@ -52,20 +64,22 @@ public class NotificationService : INotificationService
         AddNotification(notification);
     }
 
-    public void RemoveNotification(string id)
-    {
-        foreach (var n in Notifications.Where(n => n.Id == id).ToList()) Notifications.Remove(n);
-    }
+    public void RemoveNotification(string id) => Remove(Notifications.Where(n => n.Id == id).ToList());
 
-    public void Dismiss(string tag, string? subject = null)
-    {
-        foreach (var n in Notifications.Where(n => n.Tag == tag && (subject == null || n.Subject == subject)).ToList())
-        {
-            Notifications.Remove(n);
-        }
-    }
+    public void Dismiss(string tag, string? subject = null) =>
+        Remove(Notifications.Where(n => n.Tag == tag && (subject == null || n.Subject == subject)).ToList());
 
     public void DismissAllWithTag(string tag) => Dismiss(tag);
 
-    public void ClearAll() => Notifications.Clear();
+    public void ClearAll() => Remove(Notifications.ToList());
+
+    private void Remove(List<Notification> removed)
+    {
+        foreach (var n in removed)
+        {
+            Notifications.Remove(n);
+            if (toasts) TrayNotifications.CloseNotification(n.Id);
+        }
+        if (toasts && removed.Count > 0) TrayNotifications.UpdateActiveCount(Notifications.Count);
+    }
 }
