@@ -76,7 +76,7 @@ public partial class App : Application
         collection.AddSingleton(new MountConfigService(Locations.ConfigurationFilePath));
         collection.AddSingleton<IQuaronexManagerInterop>(_ => new QuaronexManagerInterop(null));
         collection.AddSingleton<IPlatformOperations>(_ => OperatingSystem.IsMacOS() ? new MacPlatformOperations() : new LinuxPlatformOperations());
-        collection.AddSingleton<INotificationService, NotificationService>();
+        collection.AddSingleton<INotificationService>(new NotificationService(toasts: true));
         collection.AddSingleton(sp => new QuaronexMountService(sp.GetRequiredService<MountConfigService>(),
             sp.GetRequiredService<IPlatformOperations>(), sp.GetRequiredService<INotificationService>()));
         collection.AddSingleton<IQuaronexMountService>(sp => sp.GetRequiredService<QuaronexMountService>());
@@ -108,7 +108,9 @@ public partial class App : Application
         dialogs.Register("ImportCredentials", () => new ImportCredentialsView(), () => new ImportCredentialsViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
         dialogs.Register("ReportIssue", () => new ReportIssueView(), () => new ReportIssueViewModel(navigation, services.GetRequiredService<ISystemInfoService>()));
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
+        dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         dialogs.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
     }
 
