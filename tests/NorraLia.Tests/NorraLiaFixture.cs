@@ -54,6 +54,7 @@ public sealed class NorraLiaFixture : IDisposable
         PrintService.Instance.Stop();
         Service.DisposeAsync().AsTask().Wait();
         Printer.Dispose();
+        Directory.Delete(Home, true);
     }
 }
 
