@@ -69,6 +69,7 @@ namespace BrisaLio.TPS.PrintServer
             printServerThreadWorker.PrintTagResult += PrintServerThreadWorker_PrintTagResult;
             printServerThreadWorker.PrintReceiptResult += (sender, e) => _printServer.OnPrintReceipt(e);
             printServerThreadWorker.PrintUnhandledException += PrintServerThreadWorker_PrintUnhandledException;
+            printServerThreadWorker.PrinterStatusChangedEvent += (sender, e) => _printServer.OnPrinterStatusChanged(e);
             printServerThreadWorker.InternalPrinterStatusChangedEvent += PrintServerThreadWorker_InternalPrinterStatusChangedEvent;
             printServerThreadWorker.UsbDeviceConnectionEvent += PrintServerThreadWorker_UsbDeviceConnectionEvent;
         }

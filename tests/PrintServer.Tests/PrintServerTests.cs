@@ -123,7 +123,17 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         };
         string file = Path.Combine(_fixture.Folder, "Configuration", "User", "TagPrinters", "Back Room.config");
 
+        var ready = new ManualResetEventSlim();
+        EventHandler<BrisaLio.TPS.PrintServer.PrinterStatusChangedEventArgs> statusChanged = (s, e) =>
+        {
+            if (e.PrinterConfigurationItem.Name == "Back Room" && e.Status == PrinterStatus.Ready)
+                ready.Set();
+        };
+        _fixture.Server.PrinterStatusChangedEvent += statusChanged;
+
         Assert.True(_fixture.Server.ConfigurePrinter(PrinterType.Tag, descriptor, out var errors), errors?.ToString());
+        Assert.True(ready.Wait(Timeout));
+        _fixture.Server.PrinterStatusChangedEvent -= statusChanged;
         Assert.Contains("ClassName:=TcpConnection", File.ReadAllText(file));
         Assert.Contains("Back Room", _fixture.Server.TagPrinterNames);
 
