@@ -47,6 +47,51 @@ public class AgentJobsTests
     }
 
     [Fact]
+    public async Task Restart_starts_the_launcher_again_and_stops_the_running_agent()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        string marker = Path.Combine(agent.HomeFolder, "restarted");
+        File.WriteAllText(agent.ExecutablePath, $"#!/bin/bash\necho again > '{marker}'\n");
+        var tray = new FakeTray();
+        var lifetime = new Microsoft.Extensions.Hosting.Internal.ApplicationLifetime(NullLogger<Microsoft.Extensions.Hosting.Internal.ApplicationLifetime>.Instance);
+        using var locker = new Helpers.Business.ApplicationLocker(Path.Combine(agent.HomeFolder, "agent.lock"));
+        Assert.True(locker.Lock());
+        var restart = new TA.Services.LifeTimeControlling.RestartAgentService(locker, lifetime,
+            new TA.Services.LifeTimeControlling.TaUiConnector(tray, new FakeUi()), NullLogger<TA.Services.LifeTimeControlling.RestartAgentService>.Instance,
+            new TA.Services.LifeTimeControlling.Linux.LinuxApplicationStarter(NullLogger<TA.Services.LifeTimeControlling.Linux.LinuxApplicationStarter>.Instance), agent);
+
+        restart.RestartAgentNow();
+
+        Assert.True(lifetime.ApplicationStopping.IsCancellationRequested);
+        for (int i = 0; i < 50 && !File.Exists(marker); i++) await Task.Delay(100);
+        Assert.Equal("again", File.ReadAllText(marker).Trim());
+    }
+
+    [Fact]
+    public async Task Owner_changer_takes_the_Log_folder_and_nohup_out_every_period_in_minutes()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        Directory.CreateDirectory(Path.Combine(agent.ExecutableFolder, "Log"));
+        File.WriteAllText(Path.Combine(agent.HomeFolder, "nohup.out"), "");
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["TaBackgroundService:UseDelay"] = "false",
+            ["FileOwnerChanger:ChangePeriodInMinutes"] = "2"
+        }).Build();
+        var config = new BackgroundAgentTask.LinuxFileOwnerChangerBackground.FileOwnerChangerConfig(configuration);
+        var changer = new NoOwnerChange();
+        var service = new BackgroundAgentTask.LinuxFileOwnerChangerBackground.LinuxFileOwnerChangerService(config, changer,
+            NullLogger<BackgroundAgentTask.LinuxFileOwnerChangerBackground.LinuxFileOwnerChangerService>.Instance, agent, configuration);
+
+        await service.StartAsync(CancellationToken.None);
+        for (int i = 0; i < 50 && changer.Changed.Count < 2; i++) await Task.Delay(100);
+        await service.StopAsync(CancellationToken.None);
+
+        Assert.Equal(TimeSpan.FromMinutes(2), config.ChangePeriod);
+        Assert.Equal(new[] { Path.Combine(agent.ExecutableFolder, "Log"), Path.Combine(agent.HomeFolder, "nohup.out") }, changer.Changed);
+    }
+
+    [Fact]
     public void Client_session_check_passes_on_Linux_without_the_Windows_TCP_table()
     {
         var check = new ClientSessionCheckService(new NetworkMonitor.Services.Client.Impl.DefaultClientLookup(),

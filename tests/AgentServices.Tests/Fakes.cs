@@ -65,8 +65,9 @@ public sealed class FakeRestart : IRestartAgentService
 
 public sealed class NoOwnerChange : IFileOwnerChanger
 {
-    public void ChangeDirectoryOwnerRecursive(string dirPath) { }
-    public void ChangeFileOwner(string filePath) { }
+    public List<string> Changed { get; } = new();
+    public void ChangeDirectoryOwnerRecursive(string dirPath) => Changed.Add(dirPath);
+    public void ChangeFileOwner(string filePath) => Changed.Add(filePath);
 }
 
 /// <summary>A fixed description of a Linux machine.</summary>
