@@ -181,17 +181,17 @@ namespace QuataVik.Legacy
             return GetSignatureIdList(signProcInfo, requests);
         }
 
-        Task<(bool Result, byte[] Value)> ILegacyApiGateway.ReadData(Guid idOwner, Guid idDocument, SignProcessInfo signProcInfo, byte[] data)
+        Task<(bool Success, byte[]? Data)> ILegacyApiGateway.ReadData(Guid idOwner, Guid idDocument, SignProcessInfo signProcInfo, byte[] data)
         {
             return ReadData(idOwner, idDocument, signProcInfo, data);
         }
 
-        Task<(bool Result, Guid Value)> ILegacyApiGateway.SaveData(Guid idOwner, Guid idDocument, Guid idMaster, SignProcessInfo signProcInfo, byte[] data, Guid idFile)
+        Task<(bool Success, Guid IdFile)> ILegacyApiGateway.SaveData(Guid idOwner, Guid idDocument, Guid idMaster, SignProcessInfo signProcInfo, byte[] data, Guid idFile)
         {
             return SaveData(idOwner, idDocument, idMaster, signProcInfo, data, idFile);
         }
 
-        Task<(bool Result, Guid Value)> ILegacyApiGateway.SaveContractData(Guid idOwner, Guid idCompany, Guid idRequest, Guid idDocument, Guid idMaster, SignProcessInfo signProcInfo, byte[] data, Guid idFile)
+        Task<(bool Success, Guid IdFile)> ILegacyApiGateway.SaveContractData(Guid idOwner, Guid idCompany, Guid idRequest, Guid idDocument, Guid idMaster, SignProcessInfo signProcInfo, byte[] data, Guid idFile)
         {
             return SaveContractData(idOwner, idCompany, idRequest, idDocument, idMaster, signProcInfo, data, idFile);
         }

@@ -2,8 +2,7 @@ using System;
 using FellowOakDicom;
 using Newtonsoft.Json;
 using QuataVik.Services;
-using QuataVik.Services.Storage.Minio;
-using QuataVik.Services.Thumbs;
+using static QuataVik.Services.Thumbs;
 
 
 namespace MinIOS3;

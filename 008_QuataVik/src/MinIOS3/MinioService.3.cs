@@ -113,7 +113,7 @@ namespace MinIOS3
 			public ConcurrentDictionary<string, byte> inProgress = null!;
 			public ConcurrentDictionary<string, DateTime> recentlyProcessed = null!;
 			public CancellationTokenSource processingCts = null!;
-			public WatcherProcessingContext watcherContext = null!;
+			public WatcherContext watcherContext = null!;
 			public int readyPrimaryClaimedForProcessing;
 			public CancellationTokenSource? periodicCts;
 			public WatcherFilterScope scope = null!;

@@ -1,4 +1,5 @@
 namespace QuataVik.Services;
+using QuataVik.Services.Abstractions;
 
 /// <summary>
 /// Snapshot of one local folder: its state, file count and detail text.

@@ -1,4 +1,4 @@
-namespace QuataVik.Services;
+namespace QuataVik.Services.Abstractions;
 
 /// <summary>
 /// Carries one device command request; IdDevice and SampleLimit may be null.

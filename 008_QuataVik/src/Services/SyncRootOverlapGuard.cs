@@ -1,15 +1,5 @@
 namespace QuataVik.Services;
 
-/// <summary>How two root folders overlap.</summary>
-internal enum SyncRootOverlapKind
-{
-    /// <summary>The two roots are the same folder.</summary>
-    Identical,
-
-    /// <summary>One root is an ancestor of the other.</summary>
-    Nested,
-}
-
 /// <summary>
 /// Why a selected root was not accepted. <paramref name="ConflictingRoot"/> is the
 /// configured root the rejected folder overlaps and <paramref name="Message"/> is the

@@ -14,14 +14,6 @@ namespace QuataVik.ViewModels;
 public sealed partial class PairingRulesViewModel : ViewModelBase
 {
     /// <summary>
-    /// Pairs the envelopes read from the sample with the sampled files that could not be used, so
-    /// one dry run reports both.
-    /// </summary>
-    private sealed record SampleComposition(
-        IReadOnlyList<SampledEnvelope> Envelopes,
-        IReadOnlyList<UnusableSample> Unusable);
-
-    /// <summary>
     /// Dry runs the selected profile's pairing policy, or the unsaved editor policy when there is
     /// one, against a sample of the profile folder. Returns null when nothing can be tested; the
     /// status text then says why. Nothing is sent and nothing is written.

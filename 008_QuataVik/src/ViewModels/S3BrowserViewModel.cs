@@ -12,7 +12,7 @@ using Avalonia.Platform.Storage;
 using QuataVik.Services.Abstractions;
 using QuataVik.Services.Storage.Abstractions;
 using System.Threading;
-using QuataVik.Services.Thumbs;
+using static QuataVik.Services.Thumbs;
 using NLog;
 using System.Runtime.CompilerServices;
 using System.IO;

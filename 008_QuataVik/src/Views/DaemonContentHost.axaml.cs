@@ -62,9 +62,9 @@ public class DaemonContentHost : UserControl
         _host.Content = _viewFactory!.Create<DaemonView>();
     }
 
-    public void ShowOverlay(Control view, double? width = null)
+    public void ShowOverlay(Control view, double? maxHeight = null)
     {
-        _overlay.Show(view, width);
+        _overlay.Show(view, maxHeight);
     }
 
     public void CloseOverlay()

@@ -108,7 +108,7 @@ namespace QuataVik.Legacy.Sign
             signatureAppearance.SetVisibleSignature(signatureRect, signaturePlacement.PageNumber, _fieldNameAllocator.Allocate(pdfReader));
             PdfTemplate template = pdfStamp.SignatureAppearance.GetLayer(2);
             InsertTextIntoSignatureTemplate(textLines, signatureRect, template, baseFont);
-            signatureAppearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+            signatureAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
             signatureAppearance.CryptoDictionary = _pdfSignatureService.CreatePdfSignature(certificate, DateTime.Now, signatureAppearance.Reason, signatureAppearance.Location);
             // The build result is discarded; a failure here still yields Ok if bytes were written.
             _ = _pdfSignatureService.TryBuildSignature(signatureAppearance, certificate, 8192);

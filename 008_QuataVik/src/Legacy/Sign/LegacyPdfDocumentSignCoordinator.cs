@@ -50,7 +50,7 @@ internal sealed class LegacyPdfDocumentSignCoordinator
                 // which is why already-signed input is refused above.
                 using var stamper = PdfStamper.CreateSignature(oldFile, outputStream, '\0');
                 var appearance = stamper.SignatureAppearance;
-                var renderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                var renderingMode = PdfSignatureAppearance.SignatureRender.Description;
                 // Page 1 is used to size the visible signature, so a document with no pages throws
                 // here and ends in the catch as Error.
                 var pageSize = oldFile.GetPageSize(1);
@@ -75,7 +75,7 @@ internal sealed class LegacyPdfDocumentSignCoordinator
                     return (ProcessSignature.Error, null);
                 }
 
-                appearance.SignatureRenderingMode = renderingMode;
+                appearance.Render = renderingMode;
                 appearance.CryptoDictionary = _pdfSignatureService.CreatePdfSignature(certificate, signatureDate, appearance.Reason, appearance.Location);
                 // 8192 bytes are reserved for the encoded CMS blob; the hex placeholder takes 8192
                 // * 2 + 2 = 16386 characters including the angle brackets.

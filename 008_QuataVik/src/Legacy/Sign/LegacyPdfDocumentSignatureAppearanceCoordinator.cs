@@ -17,7 +17,7 @@ namespace QuataVik.Legacy.Sign
         /// Returns false only for an unknown visibility type, leaving the appearance untouched.
         /// renderingMode is changed only for Graphic, and all cases place the field on page 1.
         /// </summary>
-        internal bool TryConfigure(PdfSignatureAppearance appearance, PdfStamper pdfStamp, Rectangle pageRect, SignProcessInfo signProcInfo, ref PdfSignatureAppearance.RenderingMode renderingMode)
+        internal bool TryConfigure(PdfSignatureAppearance appearance, PdfStamper pdfStamp, Rectangle pageRect, SignProcessInfo signProcInfo, ref PdfSignatureAppearance.SignatureRender renderingMode)
         {
             switch (signProcInfo.GetSignatureType())
             {
@@ -74,7 +74,7 @@ namespace QuataVik.Legacy.Sign
                         // text strips.
                         var rect = new Rectangle(pageRect.Left + 150f, pageRect.Bottom + 15f, pageRect.Right - 150f, pageRect.Bottom + 15f + 13f);
                         appearance.SetVisibleSignature(rect, 1, "Xdent Propojka");
-                        renderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                        renderingMode = PdfSignatureAppearance.SignatureRender.Graphic;
                         if (TryGetSignatureImage(signProcInfo.Image, out Image image))
                         {
                             appearance.SignatureGraphic = image;

@@ -16,12 +16,12 @@ internal interface ILegacySignPersistenceGateway
         SignProcessInfo signProcInfo,
         Guid idOwner);
 
-    Task<(bool, Guid)> SaveSignedDocumentAsync(
+    Task<(bool Success, Guid NewDocumentId)> SaveSignedDocumentAsync(
         SignatureRequest signRequestItem,
         SignProcessInfo signProcInfo,
         byte[] outputData);
 
-    Task<(bool, Guid)> SaveSignedContractAsync(
+    Task<(bool Success, Guid NewFileId)> SaveSignedContractAsync(
         SignatureRequest signRequestItem,
         SignProcessInfo signProcInfo,
         Guid idMasterAdmin,

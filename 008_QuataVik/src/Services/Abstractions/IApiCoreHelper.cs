@@ -3,7 +3,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Thumbs;
+using static QuataVik.Services.Thumbs;
 using QuataVik.DTO.Propojka;
 
 namespace QuataVik.Services.Abstractions;

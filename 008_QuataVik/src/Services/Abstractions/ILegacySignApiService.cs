@@ -16,7 +16,7 @@ internal interface ILegacySignApiService
     /// <summary>
     /// Result bytes come back in the tuple, so read them only when the flag is true.
     /// </summary>
-    Task<(bool, byte[])> ReadDataAsync(
+    Task<(bool Success, byte[] DataToSign)> ReadDataAsync(
         ILegacyApiGateway netFunc,
         Guid idOwner,
         Guid idDocument,
@@ -26,7 +26,7 @@ internal interface ILegacySignApiService
     /// <summary>
     /// The returned Guid identifies the saved file.
     /// </summary>
-    Task<(bool, Guid)> SaveDataAsync(
+    Task<(bool Success, Guid IdFile)> SaveDataAsync(
         ILegacyApiGateway netFunc,
         Guid idOwner,
         Guid idDocument,
@@ -38,7 +38,7 @@ internal interface ILegacySignApiService
     /// <summary>
     /// Saves signed contract data tied to a company and request.
     /// </summary>
-    Task<(bool, Guid)> SaveContractDataAsync(
+    Task<(bool Success, Guid IdFile)> SaveContractDataAsync(
         ILegacyApiGateway netFunc,
         Guid idOwner,
         Guid idCompany,

@@ -29,7 +29,7 @@ internal interface ILegacyAppOrchestrator
 
 internal interface ILegacyAuthApiClient
 {
-    Task<(bool, JsonWebToken)> JsAuthAsync(string mainServer, string authTokenType, string authToken, Guid idUser);
+    Task<(bool Success, JsonWebToken? Token)> JsAuthAsync(string mainServer, string authTokenType, string authToken, Guid idUser);
 }
 
 internal interface ILegacyCommandArgumentParser

@@ -1,22 +1,6 @@
 namespace QuataVik.Services.Abstractions;
 
 /// <summary>
-/// Runtime session container slot.
-/// </summary>
-public enum SessionSlot
-{
-    /// <summary>
-    /// Primary authenticated session used by desktop services.
-    /// </summary>
-    Main = 0,
-
-    /// <summary>
-    /// Profile session used for external data profile cloud transport.
-    /// </summary>
-    Profile = 1
-}
-
-/// <summary>
 /// Runtime session state for the loaded Api.Core token.
 /// Reads of Bearer/Refresh/ExpiresAt delegate to the active slot.
 /// </summary>

@@ -10,7 +10,7 @@ using Flurl.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;
-using Thumbs;
+using static QuataVik.Services.Thumbs;
 using QuataVik.DTO.Propojka;
 using QuataVik.Services.Abstractions;
 using QuataVik.Services.Logging;

@@ -18,7 +18,7 @@ internal sealed class LegacyApiRequestExecutor(
     ILegacyAuthorizationHeaderApplier authorizationHeaderApplier)
 {
     public Task<(bool Success, string Response)> ExecuteSignAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,
@@ -34,7 +34,7 @@ internal sealed class LegacyApiRequestExecutor(
     }
 
     public Task<(bool Success, string Response)> ExecutePrescriptionAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,
@@ -50,7 +50,7 @@ internal sealed class LegacyApiRequestExecutor(
     }
 
     public Task<(bool Success, string Response)> ExecuteEpoukazAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,
@@ -66,7 +66,7 @@ internal sealed class LegacyApiRequestExecutor(
     }
 
     public Task<(bool Success, string Response)> ExecutePaymentAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,
@@ -82,7 +82,7 @@ internal sealed class LegacyApiRequestExecutor(
     }
 
     public Task<(bool Success, string Response)> ExecuteCsszAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,
@@ -98,7 +98,7 @@ internal sealed class LegacyApiRequestExecutor(
     }
 
     public Task<(bool Success, string Response)> ExecutePosAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,
@@ -114,7 +114,7 @@ internal sealed class LegacyApiRequestExecutor(
     }
 
     public async Task<(bool Success, string Response)> ExecuteAsync(
-        Api api,
+        QuataVik.Legacy.Api api,
         int type,
         object? sourceObject,
         bool authorize,

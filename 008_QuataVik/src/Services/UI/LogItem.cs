@@ -1,7 +1,6 @@
 using Avalonia;
 using Avalonia.Media;
 using ReactiveUI;
-using QuataVik.Logger;
 using QuataVik.Services.Abstractions;
 
 namespace QuataVik.Services.UI;

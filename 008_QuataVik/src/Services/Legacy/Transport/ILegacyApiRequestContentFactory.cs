@@ -8,5 +8,5 @@ namespace QuataVik.Services.Legacy.Transport;
 /// </summary>
 internal interface ILegacyApiRequestContentFactory
 {
-    bool TryCreate(Api api, object sourceObject, out HttpContent content);
+    bool TryCreate(QuataVik.Legacy.Api api, object sourceObject, out HttpContent content);
 }

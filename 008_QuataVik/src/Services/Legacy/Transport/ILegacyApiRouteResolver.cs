@@ -8,5 +8,5 @@ namespace QuataVik.Services.Legacy.Transport;
 /// </summary>
 internal interface ILegacyApiRouteResolver
 {
-    bool TryResolve(string mainServer, Api api, int type, out string apiAddress, out HttpMethod httpMethod);
+    bool TryResolve(string mainServer, QuataVik.Legacy.Api api, int type, out string apiAddress, out HttpMethod httpMethod);
 }

@@ -1,0 +1,6 @@
+namespace QuataVik.Services.Abstractions;
+
+/// <summary>Endpoint and keys of the S3 storage the app talks to.</summary>
+public sealed record S3ConnectionProfile
+{
+}

@@ -1,0 +1,6 @@
+namespace QuataVik.Services.Setup;
+
+/// <summary>Steps of the S3 setup wizard.</summary>
+public enum S3SetupStep
+{
+}
