@@ -3607,7 +3607,7 @@ public class MainForm : Window, ILegacyCommandHost, ILegacyEpoukazRuntimeHost, I
         var initState = SessionState.InitState;
         logger.Debug("RunCommandFromArgumentAsync init-gate precheck. InitState={InitState}", initState);
         // A failed init is retried for each new command.
-        if (initState is LegacyInitState.None or LegacyInitState.Failed)
+        if (initState is LegacyInitState.NotStarted or LegacyInitState.Failed)
         {
             StartInit();
         }

@@ -26,6 +26,7 @@ internal static class PairingPolicyCatalog
     internal const string FilterRuleKind = "filter";
 
     internal const string CandidateRuleKind = "candidate";
+    internal const string TargetKindClientIdentifier = "ClientIdentifier";
 
     /// <summary>Local cap for captured text values compiled into pairing profiles.</summary>
     internal const int MaxCaptureGroups = 16;

@@ -66,14 +66,14 @@ internal static class PairingPolicyValidator
         if (pairing.Normalization is null)
         {
             issues.Add(new PairingPolicyIssue(
-                $"The normalization mode is missing; the server accepts only \"{PairingPolicyCatalog.NormalizationTrimOnlyExact}\".",
+                $"The normalization mode is missing; the server accepts only \"{PairingPolicyCatalog.NormalizationMode}\".",
                 null,
                 null));
         }
-        else if (!string.Equals(pairing.Normalization.Mode, PairingPolicyCatalog.NormalizationTrimOnlyExact, StringComparison.Ordinal))
+        else if (!string.Equals(pairing.Normalization.Mode, PairingPolicyCatalog.NormalizationMode, StringComparison.Ordinal))
         {
             issues.Add(new PairingPolicyIssue(
-                $"The normalization mode is \"{pairing.Normalization.Mode}\"; the server accepts only \"{PairingPolicyCatalog.NormalizationTrimOnlyExact}\".",
+                $"The normalization mode is \"{pairing.Normalization.Mode}\"; the server accepts only \"{PairingPolicyCatalog.NormalizationMode}\".",
                 null,
                 null));
         }
@@ -81,14 +81,14 @@ internal static class PairingPolicyValidator
         if (pairing.Resolution is null)
         {
             issues.Add(new PairingPolicyIssue(
-                $"The resolution mode is missing; the server accepts only \"{PairingPolicyCatalog.ResolutionPriorityTiers}\".",
+                $"The resolution mode is missing; the server accepts only \"{PairingPolicyCatalog.ResolutionMode}\".",
                 null,
                 null));
         }
-        else if (!string.Equals(pairing.Resolution.Mode, PairingPolicyCatalog.ResolutionPriorityTiers, StringComparison.Ordinal))
+        else if (!string.Equals(pairing.Resolution.Mode, PairingPolicyCatalog.ResolutionMode, StringComparison.Ordinal))
         {
             issues.Add(new PairingPolicyIssue(
-                $"The resolution mode is \"{pairing.Resolution.Mode}\"; the server accepts only \"{PairingPolicyCatalog.ResolutionPriorityTiers}\".",
+                $"The resolution mode is \"{pairing.Resolution.Mode}\"; the server accepts only \"{PairingPolicyCatalog.ResolutionMode}\".",
                 null,
                 null));
         }
@@ -135,7 +135,7 @@ internal static class PairingPolicyValidator
         // The code is matched case-insensitively, so lower-case or mixed-case server text still
         // counts as a pairing rejection.
         var markerIndex = message.IndexOf(
-            PairingPolicyCatalog.PairingRulesRejectionCode,
+            PairingPolicyCatalog.InvalidPairingRulesErrorCode,
             StringComparison.OrdinalIgnoreCase);
         if (markerIndex < 0)
         {
@@ -145,7 +145,7 @@ internal static class PairingPolicyValidator
         var detail = ExtractServerDetail(message, markerIndex);
         return detail is null
             ? "The server rejected the pairing policy (INVALID_PAIRING_RULES). Review the rules: one of them does not follow the pairing contract."
-            : $"The server rejected the pairing policy ({PairingPolicyCatalog.PairingRulesRejectionCode}): {detail}";
+            : $"The server rejected the pairing policy ({PairingPolicyCatalog.InvalidPairingRulesErrorCode}): {detail}";
     }
 
     // -- Target allowlist -----------------------------------------------------
@@ -302,10 +302,10 @@ internal static class PairingPolicyValidator
             return;
         }
 
-        if (rule.Kind is not null && !string.Equals(rule.Kind, PairingPolicyCatalog.RuleKindCandidate, StringComparison.Ordinal))
+        if (rule.Kind is not null && !string.Equals(rule.Kind, PairingPolicyCatalog.CandidateRuleKind, StringComparison.Ordinal))
         {
             issues.Add(new PairingPolicyIssue(
-                $"{location} has kind \"{rule.Kind}\"; supported kinds are {PairingPolicyCatalog.RuleKindCandidate} and {PairingPolicyCatalog.RuleKindFilter}.",
+                $"{location} has kind \"{rule.Kind}\"; supported kinds are {PairingPolicyCatalog.CandidateRuleKind} and {PairingPolicyCatalog.FilterRuleKind}.",
                 index,
                 ruleId));
             // An unknown kind stops the checks for this rule, so no priority, selector or target
@@ -366,7 +366,7 @@ internal static class PairingPolicyValidator
             var valueType = PairingPolicyCatalog.ResolveValueType(condition.Selector);
             // Any value type other than the string type counts as typed. Ordering operators need a
             // typed selector, and string-only operators need an untyped one.
-            var typedSelector = !string.Equals(valueType, PairingPolicyCatalog.ValueTypeString, StringComparison.Ordinal);
+            var typedSelector = !string.Equals(valueType, PairingPolicyCatalog.StringValueType, StringComparison.Ordinal);
 
             // The else-if chain reports at most one operator problem per condition.
             if (!PairingPolicyCatalog.IsSupportedConditionOperator(condition.Operator))
@@ -401,11 +401,11 @@ internal static class PairingPolicyValidator
 
             // NumberStyles.None accepts digits only. Inputs like "-1", "+3" and " 3" are rejected,
             // and a value above int.MaxValue fails as overflow.
-            if (string.Equals(condition.Operator, PairingPolicyCatalog.ConditionOperatorLength, StringComparison.Ordinal)
+            if (string.Equals(condition.Operator, PairingPolicyCatalog.LengthOperator, StringComparison.Ordinal)
                 && !int.TryParse(condition.EqualsValue, NumberStyles.None, CultureInfo.InvariantCulture, out _))
             {
                 issues.Add(new PairingPolicyIssue(
-                    $"{conditionLocation} uses the {PairingPolicyCatalog.ConditionOperatorLength} operator, so \"equals\" must be a non-negative whole number.",
+                    $"{conditionLocation} uses the {PairingPolicyCatalog.LengthOperator} operator, so \"equals\" must be a non-negative whole number.",
                     index,
                     ruleId));
                 // A bad length value skips the typed-value check, so each condition gets at most
@@ -413,11 +413,11 @@ internal static class PairingPolicyValidator
                 continue;
             }
 
-            if (string.Equals(condition.Operator, PairingPolicyCatalog.ConditionOperatorRegex, StringComparison.Ordinal)
+            if (string.Equals(condition.Operator, PairingPolicyCatalog.RegexOperator, StringComparison.Ordinal)
                 && !IsUsableRegex(condition.EqualsValue))
             {
                 issues.Add(new PairingPolicyIssue(
-                    $"{conditionLocation} uses the {PairingPolicyCatalog.ConditionOperatorRegex} operator, so \"equals\" must be a valid regular expression of at most {PairingPolicyValidator.MaxRegexPatternLength} characters.",
+                    $"{conditionLocation} uses the {PairingPolicyCatalog.RegexOperator} operator, so \"equals\" must be a valid regular expression of at most {PairingPolicyValidator.MaxRegexPatternLength} characters.",
                     index,
                     ruleId));
                 continue;
@@ -516,10 +516,10 @@ internal static class PairingPolicyValidator
 
         switch (kind)
         {
-            case PairingPolicyCatalog.SelectorKindDicomTag:
+            case PairingPolicyCatalog.DicomTagKind:
                 if (string.IsNullOrWhiteSpace(selector.Keyword))
                 {
-                    Add($"{location} uses a {PairingPolicyCatalog.SelectorKindDicomTag} selector but has no keyword; provide the DICOM keyword, for example PatientID.");
+                    Add($"{location} uses a {PairingPolicyCatalog.DicomTagKind} selector but has no keyword; provide the DICOM keyword, for example PatientID.");
                 }
                 else if (!PairingPolicyCatalog.IsValidDicomKeyword(selector.Keyword))
                 {
@@ -528,7 +528,7 @@ internal static class PairingPolicyValidator
 
                 break;
 
-            case PairingPolicyCatalog.SelectorKindVixWinField:
+            case PairingPolicyCatalog.VixWinFieldKind:
                 ValidateClosedField(
                     selector.Field,
                     PairingPolicyCatalog.VixWinFields,
@@ -538,7 +538,7 @@ internal static class PairingPolicyValidator
                     Add);
                 break;
 
-            case PairingPolicyCatalog.SelectorKindTiffTag:
+            case PairingPolicyCatalog.TiffTagKind:
                 // The limits are inclusive: tag 1 to 65535, IFD index 0 to 31, type 1 to 12. Each
                 // member is reported on its own, so a selector can get up to three issues.
                 ValidateTiffRange(selector.Tag, 1, 65535, "tag", location, Add);
@@ -546,7 +546,7 @@ internal static class PairingPolicyValidator
                 ValidateTiffRange(selector.Type, 1, 12, "type", location, Add);
                 break;
 
-            case PairingPolicyCatalog.SelectorKindSignature:
+            case PairingPolicyCatalog.SignatureKind:
                 ValidateClosedField(
                     selector.Format,
                     PairingPolicyCatalog.SignatureFormats,
@@ -556,7 +556,7 @@ internal static class PairingPolicyValidator
                     Add);
                 break;
 
-            case PairingPolicyCatalog.SelectorKindFilesystemField:
+            case PairingPolicyCatalog.FilesystemFieldKind:
                 ValidateClosedField(
                     selector.Field,
                     PairingPolicyCatalog.FilesystemFields,
@@ -566,7 +566,7 @@ internal static class PairingPolicyValidator
                     Add);
                 break;
 
-            case PairingPolicyCatalog.SelectorKindIdentifierCandidate:
+            case PairingPolicyCatalog.IdentifierCandidateKind:
                 ValidateClosedField(
                     selector.Field,
                     PairingPolicyCatalog.IdentifierCandidateFields,
@@ -576,10 +576,10 @@ internal static class PairingPolicyValidator
                     Add);
                 break;
 
-            case PairingPolicyCatalog.SelectorKindSidecar:
+            case PairingPolicyCatalog.SidecarKind:
                 if (string.IsNullOrWhiteSpace(selector.Extension))
                 {
-                    Add($"{location} uses a {PairingPolicyCatalog.SelectorKindSidecar} selector but has no extension; the extension must start with a dot followed by letters or digits (for example .json).");
+                    Add($"{location} uses a {PairingPolicyCatalog.SidecarKind} selector but has no extension; the extension must start with a dot followed by letters or digits (for example .json).");
                 }
                 else if (!PairingPolicyCatalog.IsValidSidecarExtension(selector.Extension))
                 {
@@ -776,7 +776,7 @@ internal static class PairingPolicyValidator
         // A missing value gets its own message that states the allowed range.
         if (value is null)
         {
-            add($"{location} uses a {PairingPolicyCatalog.SelectorKindTiffTag} selector but has no {memberDescription}; the {memberDescription} must be a whole number from {minimum} to {maximum}.");
+            add($"{location} uses a {PairingPolicyCatalog.TiffTagKind} selector but has no {memberDescription}; the {memberDescription} must be a whole number from {minimum} to {maximum}.");
         }
         else if (value < minimum || value > maximum)
         {
@@ -827,7 +827,7 @@ internal static class PairingPolicyValidator
         // This strips JSON punctuation left on either end of the remainder. For example,
         // `INVALID_PAIRING_RULES": "bad rule"}` leaves `": "bad rule"}` after the code, which
         // trims to `bad rule`. Characters in the middle are kept.
-        var afterCode = message[(codeIndex + PairingPolicyCatalog.PairingRulesRejectionCode.Length)..]
+        var afterCode = message[(codeIndex + PairingPolicyCatalog.InvalidPairingRulesErrorCode.Length)..]
             .Trim(' ', '\t', '\r', '\n', ':', '"', '\'', ',', '}', ']', '[', '{');
         // Only a remainder made up entirely of trimmed characters is treated as no detail. The
         // caller then shows the generic rejection text.
@@ -867,7 +867,7 @@ internal static class PairingPolicyValidator
             // Blank strings are dropped so they do not add stray spaces to the joined text.
             var meaningful = strings
                 .Where(value => !string.IsNullOrWhiteSpace(value))
-                .Where(value => !string.Equals(value, PairingPolicyCatalog.PairingRulesRejectionCode, StringComparison.OrdinalIgnoreCase))
+                .Where(value => !string.Equals(value, PairingPolicyCatalog.InvalidPairingRulesErrorCode, StringComparison.OrdinalIgnoreCase))
                 .ToList();
             // A JSON object with no useful text returns false, so the caller falls back to the
             // text after the code.

@@ -16,8 +16,7 @@ internal sealed class S3WatchTransport : IS3WatchTransport
             request.Overwrite,
             6000,
             progress: new Progress<StorageTransferProgress>(request.OnProgress),
-            logLine: _ => { },
-            token: token,
+            ct: token,
             onFileCompleted: request.OnFileCompleted);
     }
 }
