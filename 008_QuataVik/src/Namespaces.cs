@@ -12,7 +12,6 @@ namespace QuataVik.Services.TransferQueues.Abstractions { }
 namespace QuataVik.Services.Common { }
 namespace QuataVik.Services.History { }
 namespace QuataVik.Services.RomexisPairing { }
-namespace QuataVik.Services.FileAccess { }
 namespace QuataVik.Services.S3 { }
 namespace QuataVik.Services.Ext { }
 namespace QuataVik.AppLogging { }

@@ -344,7 +344,7 @@ namespace QuataVik.Legacy
             try
             {
                 // Unit-test mode: use pre-loaded cert from file/base64, skip store access and picker
-                var unitTestCert = Infrastructure.Storage.CertUnitTestHelper.GetUnitTestCert();
+                var unitTestCert = QuataVik.Helpers.CertUnitTestHelper.GetUnitTestCert();
                 // A unit-test certificate wins over everything else: the keychain, the store, the
                 // thumbprint and the picker are never touched.
                 if (unitTestCert is not null)

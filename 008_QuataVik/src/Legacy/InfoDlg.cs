@@ -38,8 +38,8 @@ namespace QuataVik.Legacy {
                     if (!bResult) bResource = true;
 
                     if (bResource) {
-                        _lblMain.Content = Resources.INFO_DLG_MAIN;
-                        _lblWait.Content = Resources.INFO_DLG_WAIT;
+                        _lblMain.Content = Properties.Resources.INFO_DLG_MAIN;
+                        _lblWait.Content = Properties.Resources.INFO_DLG_WAIT;
                     } else {
                         _lblMain.Content = _mainForm.ExFunc.GetXmlLocalizedString(xmlReader, "INFO_DLG_MAIN", lng);
                         _lblWait.Content = _mainForm.ExFunc.GetXmlLocalizedString(xmlReader, "INFO_DLG_WAIT", lng);

@@ -10,6 +10,7 @@ using QuataVik.Services.Constants;
 using QuataVik.Services.Logging;
 using QuataVik.Services.Legacy;
 using TextCopy;
+using Flurl.Http;
 
 namespace QuataVik.Legacy;
 
@@ -116,7 +117,7 @@ internal partial class IoFunc
                 // fileUrlRef holds the URL that succeeded, so the document is loaded again from
                 // that URL rather than parsed from the text already stored in xmlData.XmlFile.
                 xmlData.XmlDoc = XDocument.Load(fileUrlRef.Value ?? string.Empty);
-                mForm.WriteLogItemStatus((logRes == LogFlag.None) ? LogFlag.None : LogFlag.Ok);
+                mForm.WriteLogItemStatus((logRes == LogFlag.None) ? LogFlag.None : LogFlag.Success);
                 return true;
             }
 
@@ -232,7 +233,7 @@ internal partial class IoFunc
                 {
                     fileUrl.Value = fileUrlPath;
                     WriteLogFile("XMLDLOK", fileUrlPath);
-                    mForm.WriteLogItemStatus((logRes == LogFlag.None) ? LogFlag.None : LogFlag.Ok);
+                    mForm.WriteLogItemStatus((logRes == LogFlag.None) ? LogFlag.None : LogFlag.Success);
                     mForm.UpdateProgressBar(100);
                     return true;
                 }
@@ -304,7 +305,7 @@ internal partial class IoFunc
 
             // CBCT devices get their data merged into an INI file instead of having raw bytes
             // written to each target path.
-            if (pDevInfo.CheckFlag(SettingsFlag.SetSpecificForCbct))
+            if (pDevInfo.CheckFlag(Define.DeviceFlagUpdateIni))
             {
                 UpdateIniFile(ref pDevInfo, pDevInfo.FileData);
             }
@@ -464,7 +465,7 @@ internal partial class IoFunc
             {
                 // With WebUrlFullMethod the whole WebServiceData is handed to a process start,
                 // otherwise it is split into URL and post body.
-                if (pDevInfo.CheckFlag(SettingsFlag.WebUrlFullMethod))
+                if (pDevInfo.CheckFlag(Define.DeviceFlagDirectCall))
                 {
                     // V této metodě bychom se měli spolehnout na to, v jakém údaji je uložen URL i se postData.
                     return await mForm.TryStartProcessWithElevationHandlingAsync(
@@ -855,7 +856,7 @@ internal partial class IoFunc
         {
             fullFilePathList.Clear();
 
-            if (pDevInfo.CheckFlag(SettingsFlag.FilePathAsIs))
+            if (pDevInfo.CheckFlag(Define.DeviceFlagFilePathAbsolute))
             {
                 // FilePathAsIs bypasses every path rule and uses FileName unchanged.
                 fullFilePathList.Add(pDevInfo.FileName);

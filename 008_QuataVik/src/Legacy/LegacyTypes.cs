@@ -240,6 +240,8 @@ internal enum PacketType
     Confirm = 2,
     Error = 3,
     Completed = 4,
+    Partial = 5,
+    Undefined = 6,
 }
 
 internal struct Param

@@ -83,8 +83,8 @@ namespace QuataVik.Legacy
 
             // On failure the executor's Value is dropped and dataObject returned instead, so
             // TryEnsureApiSuccess receives the caller's string, not the server's error body.
-            return request.Result
-                ? (true, request.Value)
+            return request.Success
+                ? (true, request.Response)
                 : (false, dataObject);
         }
         internal async Task<(bool Result, string Value)> ProcessWebApi(Api xApi, ApiPrescription pType, object sourceObject, string dataObject, PrescriptionProcessInfo prescriptionProcInfo)
@@ -99,8 +99,8 @@ namespace QuataVik.Legacy
         {
             var request = await _requestExecutor.ExecutePrescriptionAsync(xApi, type, sourceObject, bAuthorize, prescriptionProcInfo);
 
-            return request.Result
-                ? (true, request.Value)
+            return request.Success
+                ? (true, request.Response)
                 : (false, dataObject);
         }
         internal async Task<(bool Result, string Value)> ProcessWebApi(Api xApi, ApiEpoukaz pType, object sourceObject, string dataObject, EpoukazProcessInfo epoukazProcInfo)
@@ -115,8 +115,8 @@ namespace QuataVik.Legacy
         {
             var request = await _requestExecutor.ExecuteEpoukazAsync(xApi, type, sourceObject, bAuthorize, epoukazProcInfo);
 
-            return request.Result
-                ? (true, request.Value)
+            return request.Success
+                ? (true, request.Response)
                 : (false, dataObject);
         }
         internal async Task<(bool Result, string Value)> ProcessWebApi(Api xApi, ApiPaymentTerminal pType, object sourceObject, string dataObject, PaymentProcessInfo paymentProcInfo)
@@ -131,8 +131,8 @@ namespace QuataVik.Legacy
         {
             var request = await _requestExecutor.ExecutePaymentAsync(xApi, type, sourceObject, bAuthorize, paymentProcInfo);
 
-            return request.Result
-                ? (true, request.Value)
+            return request.Success
+                ? (true, request.Response)
                 : (false, dataObject);
         }
         /// <summary>
@@ -151,8 +151,8 @@ namespace QuataVik.Legacy
         {
             var request = await _requestExecutor.ExecuteCsszAsync(xAPI, type, sourceObject, bAuthorize, csszepodaniProcInfo);
 
-            return request.Result
-                ? (true, request.Value)
+            return request.Success
+                ? (true, request.Response)
                 : (false, dataObject);
         }
         internal async Task<(bool Result, string Value)> ProcessWebApi(Api xApi, Apipos gType, object sourceObject, string dataObject, PosProcessInfo posProcessInfo)
@@ -167,8 +167,8 @@ namespace QuataVik.Legacy
         {
             var request = await _requestExecutor.ExecutePosAsync(xApi, type, sourceObject, bAuthorize, paymentProcInfo);
 
-            return request.Result
-                ? (true, request.Value)
+            return request.Success
+                ? (true, request.Response)
                 : (false, dataObject);
         }
 

@@ -180,8 +180,8 @@ namespace QuataVik.NewExtLogic
 				var epoukazProcessInfo = CreateEpoukazProcessInfo(args, requestId, commandData.CertificateThumbprint);
 
 				var certificateSelectionResult = await _runtimeHost.SelectCertificateAsync(
-					parentFormSignal: null,
-					epoukazProcessInfo: epoukazProcessInfo);
+					certificate: null,
+					processInfo: epoukazProcessInfo);
 
 				// A Selected outcome that carries no certificate is treated as a failure too.
 				// Signing later needs a certificate with a private key.

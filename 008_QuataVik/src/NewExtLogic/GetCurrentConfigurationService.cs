@@ -75,13 +75,13 @@ internal sealed class GetCurrentConfigurationService
                     requestContext.RequestId,
                     (abortCommand, ct) => _deviceBootstrapService.CompleteCurrentConfigurationRequestAsync(
                         requestContext,
-                        isSuccess: false,
-                        responseDescription: abortCommand.Message,
-                        payload: null,
+                        success: false,
+                        message: abortCommand.Message,
+                        snapshot: null,
                         token: ct,
                         finalOutcome: AbortedFinalOutcome,
                         abortReasonCode: abortCommand.AbortReasonCode,
-                        abortReasonMessage: abortCommand.Message)));
+                        abortMessage: abortCommand.Message)));
 
             // Settings are stored before Collect so the snapshot reflects the settings just loaded
             // for this device.
@@ -97,9 +97,9 @@ internal sealed class GetCurrentConfigurationService
 
             var completed = await _deviceBootstrapService.CompleteCurrentConfigurationRequestAsync(
                 requestContext,
-                isSuccess: true,
-                responseDescription: "Current configuration snapshot collected.",
-                payload: snapshot,
+                success: true,
+                message: "Current configuration snapshot collected.",
+                snapshot: snapshot,
                 token: token);
 
             if (!completed)
@@ -126,9 +126,9 @@ internal sealed class GetCurrentConfigurationService
                 // registration.
                 await _deviceBootstrapService.CompleteCurrentConfigurationRequestAsync(
                     requestContext,
-                    isSuccess: false,
-                    responseDescription: ex.Message,
-                    payload: null,
+                    success: false,
+                    message: ex.Message,
+                    snapshot: null,
                     token: token);
             }
 

@@ -72,7 +72,7 @@ internal sealed class LocalFolderStatusProbe : ILocalFolderStatusProbe
             return count == 0
                 ? new LocalFolderStatus(normalizedFolder, LocalFolderState.Empty, 0,
                     "The folder exists but holds nothing yet.")
-                : new LocalFolderStatus(normalizedFolder, LocalFolderState.Healthy, count,
+                : new LocalFolderStatus(normalizedFolder, LocalFolderState.Ready, count,
                     (count >= MaxFilesCounted ? $"At least {MaxFilesCounted}" : count.ToString(
                         System.Globalization.CultureInfo.InvariantCulture)) + " entries.");
         }

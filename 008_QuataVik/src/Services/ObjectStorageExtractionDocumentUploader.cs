@@ -105,10 +105,9 @@ internal sealed class ObjectStorageExtractionDocumentUploader : IExtractionDocum
             if (string.IsNullOrWhiteSpace(uploaderHost))
                 throw new InvalidOperationException("The S3 host was not provided by ApiCore for this deployment. Connect to ApiCore so the device profile brings its S3 endpoint, or run the S3 setup wizard to fetch and cache it.");
             await provider.ConnectAsync(new ObjectStorageConnectionOptions(
-                EndpointHost: uploaderHost,
+                Endpoint: uploaderHost,
                 AccessKey: accessKey,
-                SecretKey: secretKey,
-                Region: null)).ConfigureAwait(false);
+                SecretKey: secretKey)).ConfigureAwait(false);
         }
 
         return provider;

@@ -6,6 +6,6 @@ namespace QuataVik.Services.Abstractions;
 internal sealed record PropojkaCommandRequestContext(
 	Guid RequestId,
 	string CompleteRequestEp,
-	string Path,
-	Guid? IdDevice,
-	int? SampleLimit);
+	string Path = "",
+	Guid? IdDevice = null,
+	int? SampleLimit = null);

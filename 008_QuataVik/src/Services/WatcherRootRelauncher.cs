@@ -66,7 +66,7 @@ internal sealed class WatcherRootRelauncher
             }
 
             checkedCount++;
-            var resolution = _resolver.ResolveDetailed(item.ExternalDataProfileId);
+            var resolution = _resolver.ResolveDetailed(item.ExternalDataProfileId, item.LocalFolder);
             // Phase 53/165: track when this watcher first showed a root that differs from the one it
             // runs on, so a bounded drain-timeout can relaunch a wedged transfer. Exclusive with the
             // hysteresis below; cleared the moment the roots agree or a relaunch proceeds.

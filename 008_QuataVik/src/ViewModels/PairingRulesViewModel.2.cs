@@ -108,12 +108,12 @@ namespace QuataVik.ViewModels
         }
 
         /// <summary>
-        /// A folder that could not be read still counts as ready. Only Missing, NotFolder,
-        /// NotHealthy and TooLarge are treated as problems.
+        /// A folder that could not be read still counts as ready. Only Missing and NotADirectory
+        /// are treated as problems.
         /// </summary>
-        public bool IsFolderReady => FolderState is LocalFolderState.Ready or LocalFolderState.CouldNotBeRead;
+        public bool IsFolderReady => FolderState is LocalFolderState.Ready or LocalFolderState.Unreadable;
 
-        public bool IsFolderProblem => FolderState is LocalFolderState.Missing or LocalFolderState.NotFolder or LocalFolderState.NotHealthy or LocalFolderState.TooLarge;
+        public bool IsFolderProblem => FolderState is LocalFolderState.Missing or LocalFolderState.NotADirectory;
 
         public PairingRuleEditorRow? SelectedEditorRule
         {

@@ -49,7 +49,7 @@ public sealed partial class PairingRulesViewModel
         // an empty one as Unconfigured.
         var status = _folderProbe is null
             ? new LocalFolderStatus(effective, string.IsNullOrWhiteSpace(effective)
-                ? LocalFolderState.Unconfigured : LocalFolderState.Present, 0,
+                ? LocalFolderState.NotConfigured : LocalFolderState.Ready, 0,
                 "Folder presence is not checked in this build.")
             : await _folderProbe.ProbeAsync(effective, cancellationToken);
 

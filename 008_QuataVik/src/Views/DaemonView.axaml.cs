@@ -44,12 +44,12 @@ public partial class DaemonView : UserControl
         var hideButton = LegacyUiControlResolver.Required<Button>(this, nameof(HideButton));
         var quitButton = LegacyUiControlResolver.Required<Button>(this, nameof(QuitButton));
 
-        lblRunning.Text = Resources.DAEMON_SERVICE_RUNNING;
-        lblHint.Text = Resources.DAEMON_HINT_TEXT;
+        lblRunning.Text = Properties.Resources.DAEMON_SERVICE_RUNNING;
+        lblHint.Text = Properties.Resources.DAEMON_HINT_TEXT;
         openTestButton.Content = "Testovací Funkce";
-        openS3Button.Content = Resources.DAEMON_BTN_S3_DEBUG;
-        hideButton.Content = Resources.DAEMON_BTN_HIDE;
-        quitButton.Content = Resources.DAEMON_BTN_QUIT;
+        openS3Button.Content = Properties.Resources.DAEMON_BTN_S3_DEBUG;
+        hideButton.Content = Properties.Resources.DAEMON_BTN_HIDE;
+        quitButton.Content = Properties.Resources.DAEMON_BTN_QUIT;
 
         // Does nothing when the view is not hosted in a Window.
         hideButton.Click += (_, _) => ResolveWindow()?.Hide();

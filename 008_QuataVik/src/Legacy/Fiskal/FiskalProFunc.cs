@@ -377,7 +377,7 @@ namespace QuataVik.Legacy.Fiskal
 
         internal static string FormatLenHex(ReadOnlySpan<byte> bytes)
         {
-            return $"len={bytes.Length} hex={ToHex(bytes)}";
+            return $"len={bytes.Length} hex={Convert.ToHexString(bytes)}";
         }
 
         internal static bool HasSuccessCommands(CommandHolder cmd)

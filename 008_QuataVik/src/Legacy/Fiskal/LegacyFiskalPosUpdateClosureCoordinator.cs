@@ -98,9 +98,9 @@ internal sealed class LegacyFiskalPosUpdateClosureCoordinator
         // s before the fallback.
         var success = await _requestUpdateCoordinator.TrySendWithRetriesAsync(
             () => context.SendUpdateAsync(posProcessInfo, posUpdateReq, posUpdateRes),
-            attempts: 2,
-            delayBetweenAttempts: TimeSpan.FromMilliseconds(2000),
-            onRetryDelay: () => _logger.Info("posUpdateRequest: sleeping after failure"));
+            retryCount: 2,
+            retryDelay: TimeSpan.FromMilliseconds(2000),
+            onRetry: () => _logger.Info("posUpdateRequest: sleeping after failure"));
 
         if (!success)
         {

@@ -46,7 +46,7 @@ internal sealed class LegacyPaymentTerminalTransportOrchestrator
             _socketTransport,
             baseIp,
             port,
-            connectTimeoutMs: 500,
+            scanTimeoutMs: 500,
             reportProgress,
             reportHit,
             IsHostReachable,

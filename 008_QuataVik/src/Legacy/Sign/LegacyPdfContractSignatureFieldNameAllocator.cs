@@ -17,7 +17,7 @@ namespace QuataVik.Legacy.Sign
 
         internal string Allocate(PdfReader pdfReader)
         {
-            return Allocate(pdfReader.AcroFields.GetSignatureNames());
+            return Allocate(pdfReader.AcroFields.GetSignatureNames().ToList());
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ internal sealed class LegacyPdfDocumentSignCoordinator
                 // Duplicity rather than being signed a second time.
                 if (GetFileSignaturesCount(oldFile) > 0)
                 {
-                    return (fileDataSource.Length > 0 ? ProcessSignature.Duplicity : ProcessSignature.Error, fileDataSource);
+                    return (fileDataSource.Length > 0 ? ProcessSignature.AlreadySigned : ProcessSignature.Error, fileDataSource);
                 }
 
                 // CreateSignature writes a new file rather than appending an incremental revision,

@@ -74,7 +74,7 @@ namespace QuataVik.Legacy.Sign
                         // text strips.
                         var rect = new Rectangle(pageRect.Left + 150f, pageRect.Bottom + 15f, pageRect.Right - 150f, pageRect.Bottom + 15f + 13f);
                         appearance.SetVisibleSignature(rect, 1, "Xdent Propojka");
-                        renderingMode = PdfSignatureAppearance.SignatureRender.Graphic;
+                        renderingMode = PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
                         if (TryGetSignatureImage(signProcInfo.Image, out Image image))
                         {
                             appearance.SignatureGraphic = image;

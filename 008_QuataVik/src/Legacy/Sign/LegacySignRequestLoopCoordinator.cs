@@ -29,7 +29,7 @@ internal sealed class LegacySignRequestLoopCoordinator
 		// Starts true so that the first request may save signature settings. It is cleared after
 		// the first Success and never set back, so settings are saved at most once per run.
 		var saveSignatureSettings = true;
-		_mainForm.UpdateProgressBar(0, 100);
+		_mainForm.UpdateProgressBar(0, 100, 0);
 
 		for (var i = 0; i < requests.Count; i++)
 		{

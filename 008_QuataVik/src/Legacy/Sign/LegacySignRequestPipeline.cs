@@ -128,7 +128,7 @@ internal sealed class LegacySignRequestPipeline
 
 		_ports.WriteLogFile("SaveData", "1");
 		_ports.WriteLogItemStatus(LogFlag.Success);
-		_ports.WriteLogItem(signature == ProcessSignature.AlreadySigned ? LogFlag.SignAlreadySigned : LogFlag.OkDone, context.ParamData);
+		_ports.WriteLogItem(signature == ProcessSignature.AlreadySigned ? LogFlag.SignAlreadySigned : LogFlag.SignOk, context.ParamData);
 
 		// The results of tagging and of saving settings are not checked, so once the upload
 		// succeeds the request counts as Success.

@@ -71,6 +71,23 @@ public sealed record ExternalDataPairingRuleSettings
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public ExternalDataPairingV2TargetSettings? Target { get; init; }
 
+    /// <summary>Version 1 rules: the section and key of the extracted metadata the value is read from.</summary>
+    [JsonPropertyName("sourceSection")]
+    [JsonProperty("sourceSection", NullValueHandling = NullValueHandling.Ignore)]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public string? SourceSection { get; init; }
+
+    [JsonPropertyName("sourceKey")]
+    [JsonProperty("sourceKey", NullValueHandling = NullValueHandling.Ignore)]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public string? SourceKey { get; init; }
+
+    /// <summary>Version 1 rules: the field the value is written to.</summary>
+    [JsonPropertyName("targetField")]
+    [JsonProperty("targetField", NullValueHandling = NullValueHandling.Ignore)]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public string? TargetField { get; init; }
+
     [System.Text.Json.Serialization.JsonIgnore]
     [Newtonsoft.Json.JsonIgnore]
     public bool IsFilter => string.Equals(Kind, "filter", StringComparison.Ordinal);

@@ -16,7 +16,7 @@ public static class CertificateExtensionsHelper
     /// A certificate counts as qualified if it has a QC statements extension, or if its certificate
     /// policies text contains a listed policy prefix. A null certificate throws.
     /// </summary>
-    public static bool IsQualifiedCertificate(X509Certificate2 certificate)
+    public static bool IsQualifiedCertificate(this X509Certificate2 certificate)
     {
         if (certificate is null)
         {

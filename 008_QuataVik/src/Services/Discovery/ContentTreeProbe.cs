@@ -160,7 +160,7 @@ internal sealed class ContentTreeProbe : IContentTreeProbe
             // Content sampling never enables selector requests: probe profiles
             // describe what a source IS, not which fields a specific pairing wants.
             extraction = await extractors.TryExtractAsync(
-                file, [], cancellationToken: cancellationToken).ConfigureAwait(false);
+                file, [], token: cancellationToken).ConfigureAwait(false);
         }
         catch (Exception ex)
         {

@@ -1,7 +1,6 @@
 using System.Security.Cryptography;
 using Microsoft.Data.SqlClient;
 using QuataVik.Services.Abstractions;
-using QuataVik.Services.FileAccess;
 using QuataVik.Services.Logging;
 
 namespace QuataVik.Services.Discovery;

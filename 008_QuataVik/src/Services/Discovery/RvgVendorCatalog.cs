@@ -65,20 +65,20 @@ internal sealed class RvgVendorCatalog
     /// back to the folder searches.
     /// </remarks>
     private static RvgVendorDescriptor VixWinStandalone() => new(
-        id: "vixwin-standalone",
-        displayName: "VixWin Platinum (Gendex) - standalone",
-        applicationHintTemplates: new[]
+        Id: "vixwin-standalone",
+        DisplayName: "VixWin Platinum (Gendex) - standalone",
+        ApplicationFolderTemplates: new[]
         {
             @"{Drive_C}\VixWin", @"{ProgramFiles}\VixWin",
             @"{ProgramFilesX86}\VixWin", "{Applications}/VixWin",
         },
-        dataMarkers: new[]
+        DataMarkers: new[]
         {
             Extension(".tif", required: true), Extension(".tiff", required: false),
             Extension(".jpg", required: false), Extension(".jpeg", required: false),
             File("PATS.DBF", required: false), File("PATS.CDX", required: false),
         },
-        locationProbes: PlatformMap(
+        ProbesByPlatform: PlatformMap(
             windows: new RvgLocationProbe[]
             {
                 Search(WindowsGendexDatabase, "VXDATA", "DefaultImageDrive"),
@@ -100,11 +100,11 @@ internal sealed class RvgVendorCatalog
                 RootSearch("{Documents}", "VIXWIN"),
                 RootSearch("{Home}", "VIXWIN"),
             }),
-        physicalReference: "TIFF images (tif, tiff, jpg, jpeg); PATS.DBF/PATS.CDX holds " +
+        DataFormatNotes: "TIFF images (tif, tiff, jpg, jpeg); PATS.DBF/PATS.CDX holds " +
             "patients and PTSN (C(8)) is the authoritative patient id; files are named " +
             "<patientId><2-char index>.<ext>, with tags 270 (232-byte old header) and " +
             "315 (512-byte new header).",
-        caveats: new[]
+        Notes: new[]
         {
             "The documented data root is the registry value DefaultImageDrive with the " +
             "folder name chosen by Dbmode (0 prefers VXIMAGES, 1 prefers VXDATA); this " +
@@ -116,7 +116,7 @@ internal sealed class RvgVendorCatalog
             "merely named VixWin proves nothing, so it is reported only as application " +
             "evidence.",
         },
-        relationRequired: false);
+        UsesServerDatabase: false);
 
     /// <summary>
     /// VixWin used as a bridge to another dental system, so the images sit in VXIMAGES.
@@ -126,19 +126,19 @@ internal sealed class RvgVendorCatalog
     /// bridge entry searches VXIMAGES first.
     /// </remarks>
     private static RvgVendorDescriptor VixWinBridge() => new(
-        id: "vixwin-bridge",
-        displayName: "VixWin Platinum (Gendex) - bridge",
-        applicationHintTemplates: new[]
+        Id: "vixwin-bridge",
+        DisplayName: "VixWin Platinum (Gendex) - bridge",
+        ApplicationFolderTemplates: new[]
         {
             @"{Drive_C}\VixWin", @"{ProgramFiles}\VixWin",
             @"{ProgramFilesX86}\VixWin", "{Applications}/VixWin",
         },
-        dataMarkers: new[]
+        DataMarkers: new[]
         {
             Extension(".tif", required: true), Extension(".tiff", required: false),
             Extension(".jpg", required: false), File("PATS.DBF", required: false),
         },
-        locationProbes: PlatformMap(
+        ProbesByPlatform: PlatformMap(
             windows: new RvgLocationProbe[]
             {
                 Search(WindowsGendexDatabase, "VXIMAGES", "DefaultImageDrive"),
@@ -154,15 +154,15 @@ internal sealed class RvgVendorCatalog
                 Search("{Home}/.wine/drive_c", "VXIMAGES"),
                 RootSearch("{Documents}", "VIXWIN"),
             }),
-        physicalReference: "Same TIFF and header layout as the standalone store, but " +
+        DataFormatNotes: "Same TIFF and header layout as the standalone store, but " +
             "images are written into VXIMAGES while the practice database stays with the " +
             "bridging application.",
-        caveats: new[]
+        Notes: new[]
         {
             "Selected when a practice bridges VixWin into a third-party system instead of " +
             "running it standalone.",
         },
-        relationRequired: false);
+        UsesServerDatabase: false);
 
     /// <summary>
     /// Sidexis 4 by Dentsply Sirona, with its documented uninstall GUIDs.
@@ -173,19 +173,19 @@ internal sealed class RvgVendorCatalog
     /// previews in a P_&lt;bucket&gt;/P_&lt;patient&gt; layout.
     /// </remarks>
     private static RvgVendorDescriptor Sidexis() => new(
-        id: "sidexis",
-        displayName: "Dentsply Sirona Sidexis 4",
-        applicationHintTemplates: new[]
+        Id: "sidexis",
+        DisplayName: "Dentsply Sirona Sidexis 4",
+        ApplicationFolderTemplates: new[]
         {
             @"{ProgramFiles}\Dentsply Sirona", @"{ProgramFilesX86}\Dentsply Sirona",
             "{Applications}/Sidexis",
         },
-        dataMarkers: new[]
+        DataMarkers: new[]
         {
             Extension(".dcm", required: true), File("MediaShare.config", required: false),
             Extension(".jpg", required: false), Extension(".png", required: false),
         },
-        locationProbes: PlatformMap(
+        ProbesByPlatform: PlatformMap(
             windows: new RvgLocationProbe[]
             {
                 InstallLocation("{1C9606B3-CE52-4C0B-9D61-5D948EF54C92}"),
@@ -211,17 +211,17 @@ internal sealed class RvgVendorCatalog
                 RootSearch("{Documents}", "SIDEXIS-S3"),
                 RootSearch("{Documents}", "SIDEXIS"),
             }),
-        physicalReference: "PDATA holds the practice database, PDATASEC the newer " +
+        DataFormatNotes: "PDATA holds the practice database, PDATASEC the newer " +
             "patient image store laid out as P_<PatientKey/100 padded to 4>\\P_<PatientKey " +
             "padded to 6>, with *_RasterImage.dcm per image and *.preview.jpg / " +
             "*.snapshot.png previews; older data is 16-bit TIFF.",
-        caveats: new[]
+        Notes: new[]
         {
             "Seven Uninstall GUIDs are documented; the locator reads InstallLocation from " +
             "each and lets the markers decide, so extra GUIDs can be appended here without " +
             "touching code.",
         },
-        relationRequired: false);
+        UsesServerDatabase: false);
 
     /// <summary>
     /// Planmeca Romexis, whose data root is kept in its database rather than in the install folder.
@@ -233,18 +233,18 @@ internal sealed class RvgVendorCatalog
     /// when no server or database answers.
     /// </remarks>
     private static RvgVendorDescriptor Romexis() => new(
-        id: "planmeca-romexis",
-        displayName: "Planmeca Romexis",
-        applicationHintTemplates: new[]
+        Id: "planmeca-romexis",
+        DisplayName: "Planmeca Romexis",
+        ApplicationFolderTemplates: new[]
         {
             @"{ProgramFiles}\Planmeca", @"{ProgramFilesX86}\Planmeca",
             "{Applications}/Romexis",
         },
-        dataMarkers: new[]
+        DataMarkers: new[]
         {
             Extension(".img", required: false), Directory("Files", required: false),
         },
-        locationProbes: PlatformMap(
+        ProbesByPlatform: PlatformMap(
             windows: new RvgLocationProbe[]
             {
                 InstallLocation("{A9256EA8-FAD2-4B23-90A9-B78CD122C0BF}"),
@@ -262,10 +262,10 @@ internal sealed class RvgVendorCatalog
                 Search("{Home}/.wine/drive_c", "romexis_images"),
                 RootSearch("{Documents}", @"ROMEXIS"),
             }),
-        physicalReference: "romexis_images\\<YY>\\<MM>\\<person_id>\\I<image_id>.img; " +
+        DataFormatNotes: "romexis_images\\<YY>\\<MM>\\<person_id>\\I<image_id>.img; " +
             "the .img payload is DICOM, TIFF or JPEG depending on the device, and the " +
             "database - not the install folder - is what names the data root.",
-        caveats: new[]
+        Notes: new[]
         {
             "The data root is stored in the Romexis database, not in the installation folder, " +
             "so the locator asks the database (read-only, RBA_Server_Param_S param_number = 1) " +
@@ -274,8 +274,8 @@ internal sealed class RvgVendorCatalog
             "A database answer is reported even when the folder markers do not confirm it, so " +
             "the evidence of such a candidate names the database as its source.",
         },
-        relationRequired: true,
-        relationHintPath: "sconfig/romexis_server.properties");
+        UsesServerDatabase: true,
+        ServerConfigRelativePath: "sconfig/romexis_server.properties");
 
     /// <summary>
     /// Carestream / Trophy / Kodak, covering the legacy and current folder layouts.
@@ -290,9 +290,9 @@ internal sealed class RvgVendorCatalog
     /// markers decide.
     /// </remarks>
     private static RvgVendorDescriptor Carestream() => new(
-        id: "carestream-trophy",
-        displayName: "Carestream / Kodak / Trophy",
-        applicationHintTemplates: new[]
+        Id: "carestream-trophy",
+        DisplayName: "Carestream / Kodak / Trophy",
+        ApplicationFolderTemplates: new[]
         {
             @"{ProgramFilesX86}\Carestream\CSImaging8",
             @"{ProgramFilesX86}\Carestream\CSImaging",
@@ -300,13 +300,13 @@ internal sealed class RvgVendorCatalog
             @"{ProgramFilesX86}\Kodak\KODAK Dental Imaging Software",
             "{Applications}/Carestream",
         },
-        dataMarkers: new[]
+        DataMarkers: new[]
         {
             Extension(".rvg", required: false), Extension(".pano", required: false),
             Extension(".crio", required: false), Extension(".tif", required: false),
             File("FILEDATA.TXT", required: false),
         },
-        locationProbes: PlatformMap(
+        ProbesByPlatform: PlatformMap(
             windows: new RvgLocationProbe[]
             {
                 InstallLocation("Carestream Imaging"),
@@ -330,11 +330,11 @@ internal sealed class RvgVendorCatalog
                 RootSearch("{Documents}", "CARESTREAM"),
                 RootSearch("{Home}", "CARESTREAM"),
             }),
-        physicalReference: "Legacy roots: RVG_TROPHY_3 (A.RVG\\A0000001\\FILEDATA.TXT), " +
+        DataFormatNotes: "Legacy roots: RVG_TROPHY_3 (A.RVG\\A0000001\\FILEDATA.TXT), " +
             "RVG_TROPHY (folders such as A.RVG with patient folders inside) and " +
             "RVG_TROPHY_2 (patient folders directly below); extensions .rvg, .pano, .crio " +
             "and .tif, and DICOM exports carry a technical patient id derived from the path.",
-        caveats: new[]
+        Notes: new[]
         {
             "The vendor documents define no registry value for the Carestream data root: " +
             "the documented default candidates are <CommonDocuments>\\Carestream\\DB and " +
@@ -347,25 +347,25 @@ internal sealed class RvgVendorCatalog
             "Application presence is confirmed by TW.exe in the vendor documents, which is " +
             "not checked here.",
         },
-        relationRequired: false);
+        UsesServerDatabase: false);
 
     /// <summary>
     /// Vatech EzDent-i, with the FMData store and its Sub0 buckets.
     /// </summary>
     private static RvgVendorDescriptor EzDent() => new(
-        id: "vatech-ezdent",
-        displayName: "Vatech EzDent-i",
-        applicationHintTemplates: new[]
+        Id: "vatech-ezdent",
+        DisplayName: "Vatech EzDent-i",
+        ApplicationFolderTemplates: new[]
         {
             @"{ProgramFilesX86}\VATECH", @"{ProgramFiles}\VATECH", "{Applications}/VATECH",
         },
-        dataMarkers: new[]
+        DataMarkers: new[]
         {
             Directory("Files", required: true), Extension(".dcm", required: false),
             Extension(".raw", required: false), Extension(".tag", required: false),
             Extension(".jpg", required: false),
         },
-        locationProbes: PlatformMap(
+        ProbesByPlatform: PlatformMap(
             windows: new RvgLocationProbe[]
             {
                 InstallLocation("{2617D3CD-6F49-4736-A65D-DFC495117885}"),
@@ -386,16 +386,16 @@ internal sealed class RvgVendorCatalog
                 RootSearch("{Documents}", "EZDENT-S3"),
                 RootSearch("{Documents}", "EZDENT"),
             }),
-        physicalReference: "FMData holds the store with images one level below in Files, " +
+        DataFormatNotes: "FMData holds the store with images one level below in Files, " +
             "buckets named Sub0<YYMM><n>, and files named <prefix><YYYYMMDD>_<HHMMSS>_<internal>_<suffix> " +
             "in .dcm, .raw, .tag, .jpg or .bmp; folder names are not patient-bound.",
-        caveats: new[]
+        Notes: new[]
         {
             "The documented default root is under Program Files (x86); the vendor documents " +
             "note it is changeable and may live on a network path, which is why the searches " +
             "cover the machine's usual roots.",
         },
-        relationRequired: false);
+        UsesServerDatabase: false);
 
     /// <summary>
     /// Keys compare case-insensitively, so "Windows" and "windows" find the same list. macOS and
@@ -424,7 +424,7 @@ internal sealed class RvgVendorCatalog
         string folderName,
         string? registryValueName = null) =>
         registryValueName is null
-            ? new RvgLocationProbe(RvgProbeKind.FolderSearch, rootTemplate, FolderName: folderName)
+            ? new RvgLocationProbe(RvgProbeKind.FolderSearch, rootTemplate, SearchFor: folderName)
             : new RvgLocationProbe(RvgProbeKind.RegistryValue, rootTemplate, registryValueName,
                 folderName);
 
@@ -433,7 +433,7 @@ internal sealed class RvgVendorCatalog
     /// upper-case vendor folder names such as "VIXWIN" or "SIDEXIS-S3".
     /// </summary>
     private static RvgLocationProbe RootSearch(string rootTemplate, string folderName)
-        => new(RvgProbeKind.VendorRootFolderSearch, rootTemplate, FolderName: folderName);
+        => new(RvgProbeKind.VendorRootFolderSearch, rootTemplate, SearchFor: folderName);
 
     /// <summary>
     /// A fixed path with placeholders only, such as {PublicDocuments}\Carestream\DB. No folder name
@@ -455,7 +455,7 @@ internal sealed class RvgVendorCatalog
     /// </summary>
     private static RvgLocationProbe InstallLocation(string keySuffix)
         => new(RvgProbeKind.RegistryValue, WindowsRegistryUninstall + keySuffix,
-            RegistryValueName: "InstallLocation");
+            ValueName: "InstallLocation");
 
     /// <summary>
     /// A folder with this exact name that confirms a candidate, such as "Files" for EzDent and

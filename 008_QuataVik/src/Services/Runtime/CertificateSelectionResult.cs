@@ -16,7 +16,7 @@ internal readonly record struct CertificateSelectionResult(
     /// Only this factory carries a certificate. Every other outcome has a null Certificate and
     /// RememberSelection false, so read Certificate only after matching Selected.
     /// </summary>
-    public static CertificateSelectionResult Selected(X509Certificate2 certificate, bool rememberSelection)
+    public static CertificateSelectionResult Selected(X509Certificate2 certificate, bool rememberSelection = false)
         => new(CertificateSelectionOutcome.Selected, certificate, rememberSelection);
 
     public static CertificateSelectionResult Cancelled()

@@ -37,7 +37,7 @@ public sealed class PropojkaSetupStorageAction
                 return new PropojkaSetupStorageResult(false, "The storage did not accept the connection.", kind);
             }
 
-            await foreach (var _ in provider.ListObjectsAsync(request.Bucket, string.Empty, cancellationToken).ConfigureAwait(false))
+            await foreach (var _ in provider.ListObjectsAsync(request.Bucket, string.Empty, ct: cancellationToken).ConfigureAwait(false))
             {
                 break;
             }

@@ -99,7 +99,7 @@ internal sealed class ActivationService : IActivationService
             // Falls back to the first argument the helper recognizes as a scheme link.
             protocolUri = request.Args == null
                 ? null
-                : Array.Find(request.Args, StartupHelpers.IsXdentUri);
+                : Array.Find(request.Args, StartupHelpers.IsTorterexUri);
         }
 
         if (!string.IsNullOrWhiteSpace(protocolUri) &&
@@ -114,7 +114,7 @@ internal sealed class ActivationService : IActivationService
 
     private Task DispatchArgsCoreAsync(string[] args, ActivationSource source, CancellationToken token)
     {
-        var protocolUri = Array.Find(args, StartupHelpers.IsXdentUri);
+        var protocolUri = Array.Find(args, StartupHelpers.IsTorterexUri);
         if (!string.IsNullOrWhiteSpace(protocolUri) &&
             ShouldSkipDuplicateProtocol(protocolUri))
         {

@@ -46,7 +46,7 @@ internal sealed class AppLifecycleCoordinator : IAppLifecycleCoordinator
     private readonly SemaphoreSlim _processorGate = new(1, 1);
     private readonly CancellationTokenSource _lifecycleCts = new();
     private readonly TaskCompletionSource _startupAdmission = new(TaskCreationOptions.RunContinuationsAsynchronously);
-    private AppLifecycleState _state = AppLifecycleState.Created;
+    private AppLifecycleState _state = AppLifecycleState.Booting;
     private Task _intentProcessorTask = Task.CompletedTask;
     private Task _recoveryTask = Task.CompletedTask;
     private CancellationTokenSource? _recoveryCts;

@@ -35,7 +35,7 @@ namespace QuataVik.Services.Startup
       // The restart hint is read only for CLI launches that are not already daemon. Because of the
       // short-circuit it is also left in place when RunAsDaemon is true.
       if (!isDaemon
-        && request.Source == ActivationSource.Cli
+        && request.Source == ActivationSource.Startup
         && (_appSettings?.GetLocal().RunAsDaemon == true
           || DaemonRestartHintStore.TryConsumeDaemonRestartHint()))
       {

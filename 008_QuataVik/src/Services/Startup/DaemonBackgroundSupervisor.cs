@@ -22,7 +22,7 @@ namespace QuataVik.Services.Startup
       TimeSpan period,
       string errorMessage,
       Func<CancellationToken, Task> tickAsync,
-      CancellationToken token)
+      CancellationToken token = default)
     {
       if (string.IsNullOrWhiteSpace(loopName))
         throw new ArgumentException("Loop name is required", nameof(loopName));

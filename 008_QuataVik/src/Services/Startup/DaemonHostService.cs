@@ -114,10 +114,10 @@ internal sealed class DaemonHostService : IDaemonHostService
     private void StartMemoryDiagnosticsLoop(StartupContext context)
     {
         _backgroundSupervisor.StartPeriodicLoop(
-            key: "daemon:memory",
-            interval: TimeSpan.FromMinutes(10),
-            failureLogMessage: "Periodic memory diagnostics failed",
-            workAsync: _ =>
+            loopName: "daemon:memory",
+            period: TimeSpan.FromMinutes(10),
+            errorMessage: "Periodic memory diagnostics failed",
+            tickAsync: _ =>
             {
                 LogMemoryFootprint(context);
                 return Task.CompletedTask;
@@ -383,10 +383,10 @@ internal sealed class DaemonHostService : IDaemonHostService
     private void StartAutoRefreshLoop(StartupContext context)
     {
         _backgroundSupervisor.StartPeriodicLoop(
-            key: "daemon:auto-refresh",
-            interval: TimeSpan.FromMinutes(11),
-            failureLogMessage: "Periodic settings refresh failed",
-            workAsync: token => AttemptInitAndRecreateWatchersAsync(context, token, forceWatcherReinit: false));
+            loopName: "daemon:auto-refresh",
+            period: TimeSpan.FromMinutes(11),
+            errorMessage: "Periodic settings refresh failed",
+            tickAsync: token => AttemptInitAndRecreateWatchersAsync(context, token, forceWatcherReinit: false));
     }
 
     private void StartPeriodicUpdateLoop()
@@ -395,19 +395,19 @@ internal sealed class DaemonHostService : IDaemonHostService
         // are started again.
         var intervalMinutes = _appSettings.GetLocal().UpdateIntervalMinutes;
         _backgroundSupervisor.StartPeriodicLoop(
-            key: "daemon:periodic-update",
-            interval: TimeSpan.FromMinutes(intervalMinutes),
-            failureLogMessage: "Periodic update check failed",
-            workAsync: _updateOrchestrator.CheckPeriodicAsync);
+            loopName: "daemon:periodic-update",
+            period: TimeSpan.FromMinutes(intervalMinutes),
+            errorMessage: "Periodic update check failed",
+            tickAsync: _updateOrchestrator.CheckPeriodicAsync);
     }
 
     private void StartPeriodicAuditSnapshotLoop()
     {
         _backgroundSupervisor.StartPeriodicLoop(
-            key: "daemon:audit-snapshot",
-            interval: TimeSpan.FromMinutes(5),
-            failureLogMessage: "Periodic audit snapshot publish failed",
-            workAsync: async token => await _auditSnapshotPublisher.PublishNowAsync(token));
+            loopName: "daemon:audit-snapshot",
+            period: TimeSpan.FromMinutes(5),
+            errorMessage: "Periodic audit snapshot publish failed",
+            tickAsync: async token => await _auditSnapshotPublisher.PublishNowAsync(token));
     }
 
     private async Task ShowQuitOverlayAsync(StartupContext context)

@@ -15,7 +15,7 @@ public interface IDaemonBackgroundSupervisor
         TimeSpan period,
         string errorMessage,
         Func<CancellationToken, Task> tickAsync,
-        CancellationToken token);
+        CancellationToken token = default);
 
     /// <summary>
     /// Stops every loop started through StartPeriodicLoop.

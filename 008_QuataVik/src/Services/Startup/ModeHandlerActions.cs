@@ -131,7 +131,7 @@ internal static class ModeHandlerActions
     await mainForm.SettingsCSSZePodani();
 
     // Only Check mode runs certificate diagnostics; test mode loads settings and exits.
-    if (mainForm.Mode == Legacy.ModeFlag.Check)
+    if (mainForm.Mode == QuataVik.Legacy.ModeFlag.Check)
       await mainForm.RunCheckCertificateDiagnostics();
 
     await mainForm.ExitPrg(false, mainForm.Mode, true, mainForm.CurrentLanguage, null);

@@ -125,7 +125,7 @@ internal sealed class UpdateOrchestrator : IUpdateOrchestrator
                 wasVisible = updateWindow.Window.IsVisible;
                 wasInTaskbar = updateWindow.Window.ShowInTaskbar;
                 updateWindow.SetMode(AppWindowMode.Update);
-                _uiVisibility.Reveal(updateWindow.Window, forceShow: false, "manual:update");
+                _uiVisibility.Reveal(updateWindow.Window, showInTaskbar: false, "manual:update");
                 ShowWindow(updateWindow.Window);
                 mainVm = EnsureMainViewModel(updateWindow.Window);
                 mainVm?.StartUpdateUi();
@@ -151,9 +151,9 @@ internal sealed class UpdateOrchestrator : IUpdateOrchestrator
                     updateFound = true;
                     _scheduler.InvokeOnUi(() => mainVm?.SetUpdateVersions(fromVersion, toVersion));
                 },
-                mockUpdateToExecute: mockUi,
-                ensureApplySafetyAsync: EnsureUpdateApplySafetyAsync,
-                ct: token).WaitAsync(token);
+                onNoUpdateAsync: mockUi,
+                beforeApplyAsync: EnsureUpdateApplySafetyAsync,
+                cancellationToken: token).WaitAsync(token);
         }
         catch (OperationCanceledException)
         {

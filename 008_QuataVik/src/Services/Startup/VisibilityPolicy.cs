@@ -25,7 +25,7 @@ internal sealed class VisibilityPolicy : IVisibilityPolicy
         // config; anything else shows it unless in Daemon mode.
         var showWindow = context.Request.ShowWindow ??
                          (context.IsProtocolActivation ? false :
-                          context.Request.Source == StartupSource.Startup ? _appConfig.Get<bool>("Local:Ui:Show:Startup") : context.Mode != AppMode.Daemon);
+                          context.Request.Source == ActivationSource.Startup ? _appConfig.Get<bool>("Local:Ui:Show:Startup") : context.Mode != AppMode.Daemon);
 
         // The taskbar entry appears only in Command mode and only when the window is shown.
         var showInTaskbar = context.Mode == AppMode.Command && showWindow;

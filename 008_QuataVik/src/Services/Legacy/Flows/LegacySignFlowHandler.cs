@@ -29,9 +29,9 @@ internal sealed class LegacySignFlowHandler : ILegacySignFlowHandler
 
         var isSuccess = await _pipeline.ExecuteAsync(
             (int)processInfo.Status,
-            (int)ProcessState.ReadyForSigning,
-            (int)ProcessState.WaitingForSignature,
-            (int)ProcessState.SignatureFinished,
+            (int)SignProfileType.None,
+            (int)SignProfileType.Sign,
+            (int)SignProfileType.CertificateInfo,
             () => processSignAsync(processInfo),
             () => viewCertificateInfoAsync(processInfo));
 
