@@ -270,7 +270,7 @@ namespace QuataVik.ViewModels
                 // sample from one where every file was unusable.
                 if (composition.Envelopes.Count == 0)
                 {
-                    RenderFiles(runProfile, response: null, composition, preview: false);
+                    RenderFiles(runProfile, response: null, composition, preflight: false);
                     StatusText = composition.Unusable.Count == 0
                         ? "The sampled folder contains no files to dry run."
                         : "No sampled file produced a sendable envelope.";
@@ -288,13 +288,13 @@ namespace QuataVik.ViewModels
                 if (response is null)
                 {
                     // The detail of a failed dry run is shown in the error band.
-                    RenderFiles(runProfile, response: null, composition, preview: false);
+                    RenderFiles(runProfile, response: null, composition, preflight: false);
                     return;
                 }
 
                 var ruleHits = BuildRuleHits(response);
                 LogDryRun(runProfile, composition, response, usesEditorPolicy);
-                RenderFiles(runProfile, response, composition, preview: false);
+                RenderFiles(runProfile, response, composition, preflight: false);
                 PopulateRules(runProfile, composition.Envelopes, ruleHits);
                 ResultSummary = BuildResultSummary(response.Summary);
                 StatusText = usesEditorPolicy
@@ -355,7 +355,7 @@ namespace QuataVik.ViewModels
                 }
 
                 var (runProfile, composition, _) = prepared.Value;
-                RenderFiles(runProfile, response: null, composition, preview: true);
+                RenderFiles(runProfile, response: null, composition, preflight: true);
                 // A row counts as identified only when its identifier text is non-empty and does
                 // not start with '('. Text in parentheses is treated as having no identifier.
                 var identified = Files.Count(row =>

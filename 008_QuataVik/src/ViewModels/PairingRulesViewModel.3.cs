@@ -159,7 +159,8 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
             // A local profile whose id is already listed is skipped, so configured profiles take
             // precedence over local documents.
             if (Profiles.Any(option => option.ProfileId == document.IdExternalDataProfile)) continue;
-            var profile = new ExternalDataProfileSettings(Profiles.Count + 1, document.IdExternalDataProfile, document.Path);
+            var profile = new ExternalDataProfileSettings(Profiles.Count + 1, document.IdExternalDataProfile, document.Path,
+                "", "", "", "", "", "", "", "", "", "", "", "", "", "", null, null, null);
             Profiles.Add(new PairingProfileOption(document.IdExternalDataProfile, document.Name + " · " + document.IdExternalDataProfile.ToString("D") + " (local)", document.Path, null, null, profile));
         }
     }

@@ -220,18 +220,18 @@ namespace QuataVik.ViewModels
                 var (metadata, metadataNote) = BuildMetadata(envelope, sample);
 
                 var row = new PairingFileRow(
-                    displayName: sample?.FileName ?? (string.IsNullOrWhiteSpace(displayName) ? "(unnamed sample)" : displayName),
-                    relativePath: sample?.RelativePath ?? (string.IsNullOrWhiteSpace(displayName) ? "(unnamed sample)" : displayName),
-                    sizeBytes: sample?.SizeBytes,
-                    status: NormalizeOutcome(result.Outcome),
-                    statusBrush: StatusBrush(NormalizeOutcome(result.Outcome)),
-                    rule: DescribeDecidingRule(result),
-                    where: BuildWhenGateText(rule, envelope),
-                    registration: result.IdClient?.ToString() ?? string.Empty,
+                    DisplayName: sample?.FileName ?? (string.IsNullOrWhiteSpace(displayName) ? "(unnamed sample)" : displayName),
+                    RelativePath: sample?.RelativePath ?? (string.IsNullOrWhiteSpace(displayName) ? "(unnamed sample)" : displayName),
+                    SizeBytes: sample?.SizeBytes,
+                    Status: NormalizeOutcome(result.Outcome),
+                    StatusBrush: StatusBrush(NormalizeOutcome(result.Outcome)),
+                    DecidingRule: DescribeDecidingRule(result),
+                    WhenGate: BuildWhenGateText(rule, envelope),
+                    MatchedClient: result.IdClient?.ToString() ?? string.Empty,
                     // What the file yields, from the metadata its envelope carried.
-                    extractedText: BuildExtractedText(metadata, metadataNote),
+                    ExtractedText: BuildExtractedText(metadata, metadataNote),
                     // The server's own report for this file, shown verbatim in the Details panel.
-                    diagnostic: result.Diagnostic is null ? "(the server returned no diagnostic for this outcome)" : result.Diagnostic.ToString(Formatting.Indented))
+                    Diagnostic: result.Diagnostic is null ? "(the server returned no diagnostic for this outcome)" : result.Diagnostic.ToString(Formatting.Indented))
                 {
                     IdentifierText = PairingTextSegment.Concat(identifierSegments),
                     IdentifierSegments = identifierSegments,
@@ -261,17 +261,17 @@ namespace QuataVik.ViewModels
             {
                 // Preflight turns every sample without a row into a preflight row. Otherwise each
                 // unanswered sample gets a no-result row.
-                this.Files.Add(preflight ? this.BuildPreflightRow(profile, sample) : new PairingFileRow(
-                    displayName: sample.FileName,
-                    relativePath: sample.RelativePath,
-                    sizeBytes: sample.SizeBytes,
-                    status: NoResultStatus,
-                    statusBrush: StatusBrush(NoResultStatus),
-                    rule: "-",
-                    where: "-",
-                    registration: string.Empty,
-                    extractedText: "-",
-                    diagnostic: "The server returned no result row for this file.")
+                this.Files.Add(preflight ? BuildPreflightRow(profile, sample) : new PairingFileRow(
+                    DisplayName: sample.FileName,
+                    RelativePath: sample.RelativePath,
+                    SizeBytes: sample.SizeBytes,
+                    Status: NoResultStatus,
+                    StatusBrush: StatusBrush(NoResultStatus),
+                    DecidingRule: "-",
+                    WhenGate: "-",
+                    MatchedClient: string.Empty,
+                    ExtractedText: "-",
+                    Diagnostic: "The server returned no result row for this file.")
                 {
                     IdentifierText = "(the server returned no result for this file)",
                     IdentifierSegments = ExplainSegments("(the server returned no result for this file)", PairingValueKind.NotCompared),
@@ -284,16 +284,16 @@ namespace QuataVik.ViewModels
             foreach (UnusableSample unusable in composition.Unusable)
             {
                 this.Files.Add(new PairingFileRow(
-                    displayName: unusable.FileName,
-                    relativePath: unusable.RelativePath,
-                    sizeBytes: unusable.SizeBytes,
-                    status: NotSentStatus,
-                    statusBrush: StatusBrush(NotSentStatus),
-                    rule: "-",
-                    where: "-",
-                    registration: string.Empty,
-                    extractedText: "-",
-                    diagnostic: unusable.Reason)
+                    DisplayName: unusable.FileName,
+                    RelativePath: unusable.RelativePath,
+                    SizeBytes: unusable.SizeBytes,
+                    Status: NotSentStatus,
+                    StatusBrush: StatusBrush(NotSentStatus),
+                    DecidingRule: "-",
+                    WhenGate: "-",
+                    MatchedClient: string.Empty,
+                    ExtractedText: "-",
+                    Diagnostic: unusable.Reason)
                 {
                     IdentifierText = "(this file was not sent)",
                     IdentifierSegments = ExplainSegments("(this file was not sent)", PairingValueKind.NotCompared),

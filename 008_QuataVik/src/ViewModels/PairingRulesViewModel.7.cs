@@ -19,10 +19,10 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
     /// status text then says why. Nothing is sent and nothing is written.
     /// </summary>
     private async Task<(PairingProfileOption Profile, SampleComposition Composition, bool UsedPolicy)?>
-        ComposeRuleTestAsync(
-            bool refusePolicyIssues,
+        PrepareRunAsync(
             CancellationToken token,
-            Action<PairingProfileOption, SampledEnvelope>? onEnvelope)
+            bool refusePolicyIssues,
+            Action<PairingProfileOption, SampledEnvelope>? onEnvelope = null)
     {
         // Clears the previous run first, so an early return below never leaves stale results next
         // to the new status text.
@@ -74,7 +74,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
         // properties are set after it.
         var scan = await Task.Run(
             () => _autoDetectService.DetectAsync(
-                new PairingAutoDetectRequest(folder, scanMaxFiles, IncludeSelectorScan: false, ScanSettings: scanSettings),
+                new PairingAutoDetectRequest(folder, scanMaxFiles, Scan: scanSettings),
                 token),
             token).ConfigureAwait(true);
         SampleSummary = BuildSampleSummary(scan);
@@ -87,8 +87,8 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
             composition = await ComposeSampleAsync(
                 folder,
                 scanMaxFiles,
-                pairingSettings: pairingSettings,
-                legacyPairingSettings: runProfile.LegacyPairing,
+                pairing: pairingSettings,
+                legacyPairing: runProfile.LegacyPairing,
                 sidecarSelectors: sidecarSelectors,
                 token: token,
                 onEnvelope: onEnvelope is null

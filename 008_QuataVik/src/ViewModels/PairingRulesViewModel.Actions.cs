@@ -39,9 +39,9 @@ public sealed partial class PairingRulesViewModel
             if (!string.Equals(_scanFolderOverride, overrideText, StringComparison.Ordinal))
             {
                 _scanFolderOverride = overrideText;
-                _ = this.RaisePropertyChanged(nameof(ScanFolderOverride));
-                _ = this.RaisePropertyChanged(nameof(HasScanFolderOverride));
-                _ = this.RaisePropertyChanged(nameof(ScanFolderLabel));
+                this.RaisePropertyChanged(nameof(ScanFolderOverride));
+                this.RaisePropertyChanged(nameof(HasScanFolderOverride));
+                this.RaisePropertyChanged(nameof(ScanFolderLabel));
             }
         }
 
@@ -308,7 +308,7 @@ public sealed partial class PairingRulesViewModel
             _editorSelection = profile is null ? PairingFileSelectionSettings.Empty : PairingFileSelectionSettings.FromProfile(profile.Profile);
             // The backing field is set directly, so the change notification is raised by hand.
             _policyJsonText = string.Empty;
-            _ = this.RaisePropertyChanged(nameof(PolicyJsonText));
+            this.RaisePropertyChanged(nameof(PolicyJsonText));
             PolicyErrorText = string.Empty;
 
             var pairing = profile?.Pairing;
@@ -392,10 +392,10 @@ public sealed partial class PairingRulesViewModel
         // Only the first ClientIdentifier entry is used. Its TypeCode, or an empty string, becomes
         // the type code field.
         _clientIdentifierTypeCode = clientIdentifier?.TypeCode ?? string.Empty;
-        _ = this.RaisePropertyChanged(nameof(AllowPersonalId));
-        _ = this.RaisePropertyChanged(nameof(AllowIdExternal));
-        _ = this.RaisePropertyChanged(nameof(AllowClientIdentifier));
-        _ = this.RaisePropertyChanged(nameof(ClientIdentifierTypeCode));
+        this.RaisePropertyChanged(nameof(AllowPersonalId));
+        this.RaisePropertyChanged(nameof(AllowIdExternal));
+        this.RaisePropertyChanged(nameof(AllowClientIdentifier));
+        this.RaisePropertyChanged(nameof(ClientIdentifierTypeCode));
     }
 
     private bool MoveSelectedRule(int direction)
@@ -478,13 +478,13 @@ public sealed partial class PairingRulesViewModel
                         ? "."
                         : ", " + filterCount.ToString(CultureInfo.InvariantCulture)
                             + " skip filter(s): a file matched by any filter is excluded before upload.");
-            _ = this.RaisePropertyChanged(nameof(HasEditorRules));
-            _ = this.RaisePropertyChanged(nameof(HasPolicyIssues));
-            _ = this.RaisePropertyChanged(nameof(HasPolicyWarnings));
-            _ = this.RaisePropertyChanged(nameof(CanExportPolicy));
-            _ = this.RaisePropertyChanged(nameof(CanAddCondition));
-            _ = this.RaisePropertyChanged(nameof(HasDetectedRules));
-            _ = this.RaisePropertyChanged(nameof(DetectedRulesSummary));
+            this.RaisePropertyChanged(nameof(HasEditorRules));
+            this.RaisePropertyChanged(nameof(HasPolicyIssues));
+            this.RaisePropertyChanged(nameof(HasPolicyWarnings));
+            this.RaisePropertyChanged(nameof(CanExportPolicy));
+            this.RaisePropertyChanged(nameof(CanAddCondition));
+            this.RaisePropertyChanged(nameof(HasDetectedRules));
+            this.RaisePropertyChanged(nameof(DetectedRulesSummary));
             NotifyRunTargetChanged();
         }
         finally

@@ -476,7 +476,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
             _fileFilterText = next;
             // The change is raised before the tree is flattened, so bindings see the new text
             // while FileTree still holds the old nodes.
-            _ = this.RaisePropertyChanged();
+            this.RaisePropertyChanged();
             FlattenFileTree();
         }
     }

@@ -268,7 +268,7 @@ public class S3BrowserViewModel : ViewModelBase
             throw new InvalidOperationException(StatusText);
         }
 
-        return _dataStorageProvider.ListObjectsAsync(bucket, prefix, recursive: false, includeVersions: false);
+        return _dataStorageProvider.ListObjectsAsync(bucket, prefix, recursive: false, versions: false);
     }
 
     private async Task ListRootAsync()

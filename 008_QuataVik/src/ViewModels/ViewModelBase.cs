@@ -16,7 +16,7 @@ public abstract class ViewModelBase : ReactiveObject
     }
 
     /// <summary>The provider given to the constructor, else the running application's one.</summary>
-    protected IServiceProvider? Services => _services ?? App.Current?.Services;
+    protected IServiceProvider? ServiceProvider => _services ?? App.Current?.Services;
 
-    protected T? GetService<T>() where T : class => Services?.GetService<T>();
+    protected T? GetService<T>() where T : class => ServiceProvider?.GetService<T>();
 }

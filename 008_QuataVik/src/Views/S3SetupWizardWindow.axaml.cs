@@ -111,7 +111,7 @@ public partial class S3SetupWizardWindow : Window
     private void FocusInlineInputOfCurrentStep()
     {
         var step = (DataContext as S3SetupWizardViewModel)?.CurrentStep;
-        if (step is null || step.InlineInput == SetupInlineInput.None || _inputFocusedStep == step.Id)
+        if (step is null || step.InlineInput == PropojkaSetupInlineInput.None || _inputFocusedStep == step.Id)
         {
             return;
         }

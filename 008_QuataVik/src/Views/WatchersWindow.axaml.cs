@@ -24,9 +24,9 @@ public partial class WatchersWindow : Window
         // manager itself, not a wrapper.
         DataContext = _watcherManager;
 
-        var addButton = this.Required<Button>("AddButton")
+        var addButton = LegacyUiControlResolver.Required<Button>(this, "AddButton")
             ?? throw new InvalidOperationException("Missing required control 'AddButton'.");
-        var closeButton = this.Required<Button>("CloseButton")
+        var closeButton = LegacyUiControlResolver.Required<Button>(this, "CloseButton")
             ?? throw new InvalidOperationException("Missing required control 'CloseButton'.");
 
         addButton.Click += async (_, __) => await OnAddAsync();
