@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using QuataVik.Services;
 using QuataVik.Services.Abstractions;
@@ -32,21 +33,71 @@ public partial class App : Application
 
     public override void OnFrameworkInitializationCompleted()
     {
-        var services = new ServiceCollection();
-        services.AddTorterexServices();
-        Services = services.BuildServiceProvider();
-
+        BuildServices();
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
-            var args = desktop.Args ?? [];
-            IsDaemon = Services.GetRequiredService<IAppModeResolver>()
-                .Resolve(new StartupRequest(args, ActivationSource.Startup)) == AppMode.Daemon;
             desktop.Exit += (_, _) => _lifetimeCts.Cancel();
-            var lifecycle = Services.GetRequiredService<IAppLifecycleCoordinator>();
-            StartupTask = lifecycle.RunStartupAsync(args, _lifetimeCts.Token);
+            StartupTask = StartAsync(desktop.Args ?? [], _lifetimeCts.Token);
+            StartupTask.ContinueWith(
+                task => NLog.LogManager.GetCurrentClassLogger().Error(task.Exception, "Startup failed."),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
 
         base.OnFrameworkInitializationCompleted();
+    }
+
+    /// <summary>
+    /// Runs the startup sequence for the command line: the mode it names (a window, a
+    /// <c>torterex:</c> link, the daemon) through the lifecycle and startup coordinators.
+    /// </summary>
+    internal Task StartAsync(string[] args, CancellationToken token)
+    {
+        IsDaemon = Services.GetRequiredService<IAppModeResolver>()
+            .Resolve(new StartupRequest(args, ActivationSource.Startup)) == AppMode.Daemon;
+        return Services.GetRequiredService<IAppLifecycleCoordinator>().RunStartupAsync(args, token);
+    }
+
+    /// <summary>A fresh service provider with the local settings loaded.</summary>
+    internal void BuildServices()
+    {
+        var services = new ServiceCollection();
+        services.AddTorterexServices();
+        Services = services.BuildServiceProvider();
+        LoadLocalSettings(Services.GetRequiredService<IAppConfig>());
+    }
+
+    /// <summary>
+    /// Copies the local settings into the app configuration: appsettings.json beside the program,
+    /// then environment variables "QUATAVIK_Local__Ui__Show__Startup=true" style, which win.
+    /// </summary>
+    internal static void LoadLocalSettings(IAppConfig appConfig)
+    {
+        var configuration = new ConfigurationBuilder()
+            .SetBasePath(AppContext.BaseDirectory)
+            .AddJsonFile("appsettings.json", optional: true)
+            .AddEnvironmentVariables("QUATAVIK_")
+            .Build();
+        foreach (var (key, value) in configuration.AsEnumerable())
+        {
+            if (value is null)
+            {
+                continue;
+            }
+
+            // Flags and numbers are stored typed, the way the app sets them itself.
+            if (bool.TryParse(value, out var flag))
+            {
+                appConfig.Set(key, flag);
+            }
+            else if (long.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var number))
+            {
+                appConfig.Set(key, number);
+            }
+            else
+            {
+                appConfig.Set(key, value);
+            }
+        }
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
 using Avalonia;
+using NLog;
+using QuataVik.Infrastructure.Runtime;
 using ReactiveUI.Avalonia;
 
 namespace QuataVik;
@@ -12,6 +14,7 @@ internal static class Program
     [STAThread]
     public static int Main(string[] args)
     {
+        ConfigureLogging();
         return BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
     }
 
@@ -21,4 +24,15 @@ internal static class Program
             .WithInterFont()
             .UseReactiveUI(_ => { })
             .LogToTrace();
+
+    /// <summary>Info and above go to logs/quatavik.log in the app data folder, and to the console.</summary>
+    private static void ConfigureLogging()
+    {
+        var logFile = Path.Combine(AppPathResolver.GetAppDataRoot(), "logs", "quatavik.log");
+        LogManager.Setup().LoadConfiguration(builder =>
+        {
+            builder.ForLogger().FilterMinLevel(NLog.LogLevel.Info).WriteToFile(logFile);
+            builder.ForLogger().FilterMinLevel(NLog.LogLevel.Info).WriteToConsole();
+        });
+    }
 }
