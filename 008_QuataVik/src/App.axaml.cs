@@ -50,11 +50,12 @@ public partial class App : Application
     /// Runs the startup sequence for the command line: the mode it names (a window, a
     /// <c>torterex:</c> link, the daemon) through the lifecycle and startup coordinators.
     /// </summary>
-    internal Task StartAsync(string[] args, CancellationToken token)
+    internal async Task StartAsync(string[] args, CancellationToken token)
     {
-        IsDaemon = Services.GetRequiredService<IAppModeResolver>()
-            .Resolve(new StartupRequest(args, ActivationSource.Startup)) == AppMode.Daemon;
-        return Services.GetRequiredService<IAppLifecycleCoordinator>().RunStartupAsync(args, token);
+        await Services.GetRequiredService<IAppLifecycleCoordinator>().RunStartupAsync(args, token);
+        // The startup records a daemon start in the settings; the mode is not resolved a second
+        // time here, because resolving consumes a pending daemon restart hint.
+        IsDaemon = Services.GetRequiredService<IAppSettings>().GetLocal().RunAsDaemon;
     }
 
     /// <summary>A fresh service provider with the local settings loaded.</summary>
