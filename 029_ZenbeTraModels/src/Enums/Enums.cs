@@ -278,14 +278,6 @@ namespace ZenbeTra.Models.Enums
         Error
     }
 
-    public enum UserType
-    {
-        Null,
-        Local,
-        Visitor,
-        CallazoAccount
-    }
-
     public enum GlobalSettingsEnum
     {
         LoggedUser,
@@ -380,5 +372,14 @@ namespace ZenbeTra.Models.Enums
         File,
         ISIC,
         SimNext
+    }
+
+    /// <summary>What happened to an item, sent with change messages (e.g. "DevicesUpdated").</summary>
+    public enum CRUDOperation
+    {
+        Create,
+        Read,
+        Update,
+        Delete
     }
 }
