@@ -493,8 +493,9 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
         public fixed byte bSV[8];
         public fixed byte bEncryptedKey[32];
         public fixed byte bMacKey[4];
-        // DER of the parameter set OID (9 bytes for the GOST 28147-89 sets).
-        public fixed byte bEncryptionParamSet[9];
+        // DER of Gost28147-89-BlobParameters, SEQUENCE { encryptionParamSet OID } (13 bytes for the
+        // GOST 28147-89 sets).
+        public fixed byte bEncryptionParamSet[13];
     }
 
     /// <summary>Extended version of the provider (PP_VERSION_EX).</summary>
@@ -516,7 +517,8 @@ namespace NativeLibs.Interfaces.CommonObject.CommonStructure
         public uint aiKeyAlg;
         public uint Magic;
         public uint BitLen;
-        public fixed byte bParamsAndKey[1];
+        // DER of the key parameters, then the key (about 87 bytes for GOST R 34.10-2012 256).
+        public fixed byte bParamsAndKey[87];
     }
 
     /// <summary>CERT_EXTENSION with the OID as a native string pointer and the flag as BOOL.</summary>

@@ -111,6 +111,14 @@ internal static class KeyStorage
 
     public static bool ContainerExists(string container) => File.Exists(KeyPath(container));
 
+    /// <summary>A key pair that is not stored (ephemeral keys of key agreement).</summary>
+    public static AsymmetricCipherKeyPair CreateEphemeral()
+    {
+        var generator = new ECKeyPairGenerator("ECGOST3410");
+        generator.Init(new ECKeyGenerationParameters(Parameters256(), Random));
+        return generator.GenerateKeyPair();
+    }
+
     public static AsymmetricCipherKeyPair LoadContainer(string container)
     {
         var path = KeyPath(container);

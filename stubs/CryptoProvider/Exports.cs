@@ -776,5 +776,28 @@ internal static unsafe partial class Exports
         E("CryptGetKeyParam", &CryptGetKeyParam),
         E("CryptEncrypt", &CryptEncrypt),
         E("CryptDecrypt", &CryptDecrypt),
+        E("CertAlgIdToOID", &CertAlgIdToOID),
     };
+
+    private static readonly Dictionary<int, nint> AlgOids = new();
+
+    /// <summary>(algId): the OID of a key algorithm as a static ANSI string, or null.</summary>
+    [UnmanagedCallersOnly]
+    private static nint CertAlgIdToOID(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var oid = (int)a0 switch
+            {
+                0x2E49 or 0xAA46 or 0xAA47 => "1.2.643.7.1.1.1.1",
+                0x2E3D or 0xAA42 or 0xAA43 => "1.2.643.7.1.1.1.2",
+                0x2E23 or 0xAA24 or 0xAA25 => "1.2.643.2.2.19",
+                _ => null
+            };
+            if (oid == null) return Fail(NteBadAlgId);
+            lock (Sync)
+            {
+                if (!AlgOids.TryGetValue((int)a0, out var p)) AlgOids[(int)a0] = p = Marshal.StringToHGlobalAnsi(oid);
+                return p;
+            }
+        });
 }

@@ -20,7 +20,8 @@ internal static unsafe partial class Exports
     private const byte PublicKeyBlob = 6;
     private const byte SimpleBlob = 1;
     private const uint PublicKeyMagic = 0x3147414D;
-    private static readonly byte[] ParamSetDer = new DerObjectIdentifier(ParamSetOid).GetEncoded();
+    /// <summary>Gost28147-89-BlobParameters: SEQUENCE { encryptionParamSet }.</summary>
+    private static readonly byte[] ParamSetDer = new DerSequence(new DerObjectIdentifier(ParamSetOid)).GetEncoded();
 
     private static byte[] ExportPublic(ECPublicKeyParameters key)
     {
@@ -32,7 +33,7 @@ internal static unsafe partial class Exports
         blob[1] = 0x20;
         BitConverter.GetBytes(spki.Algorithm.Algorithm.Id == "1.2.643.7.1.1.1.2" ? 0x2E3D : 0x2E49).CopyTo(blob, 4);
         BitConverter.GetBytes(PublicKeyMagic).CopyTo(blob, 8);
-        BitConverter.GetBytes(point.Length * 4).CopyTo(blob, 12);
+        BitConverter.GetBytes(point.Length * 8).CopyTo(blob, 12);
         parameters.CopyTo(blob, 16);
         point.CopyTo(blob, 16 + parameters.Length);
         return blob;
@@ -138,6 +139,7 @@ internal static unsafe partial class Exports
                 case 1: key.Iv = Bytes(a2, 8); break;
                 case 3: break;
                 case 4: key.Mode = *(int*)a2; break;
+                case 7: break;
                 default: return Fail(NteBadType);
             }
 
@@ -145,12 +147,14 @@ internal static unsafe partial class Exports
             return 1;
         });
 
-    /// <summary>(hKey, param, pbData, pdwDataLen, flags): KP_IV, KP_MODE, KP_ALGID, KP_BLOCKLEN.</summary>
+    /// <summary>(hKey, param, pbData, pdwDataLen, flags): KP_IV, KP_MODE, KP_ALGID, KP_BLOCKLEN; KP_DHOID of public keys.</summary>
     [UnmanagedCallersOnly]
     private static nint CryptGetKeyParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
             var key = Get<KeyState>(a0);
+            if ((int)a1 == 106 && key?.Public is ECPublicKeyParameters pub && pub.Parameters is ECNamedDomainParameters named)
+                return Output(System.Text.Encoding.ASCII.GetBytes(named.Name.Id + "\0"), a2, (int*)a3);
             if (key?.Secret == null) return Fail(NteBadUid);
             return (int)a1 switch
             {

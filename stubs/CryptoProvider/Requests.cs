@@ -30,6 +30,14 @@ internal static unsafe partial class Exports
                 return 1;
             }
 
+            if (provider != null && provider.Container == null && (int)a1 != 1 && (int)a1 != 2)
+            {
+                // An ephemeral key pair for key agreement, on the curve set with PP_DHOID.
+                var pair = KeyStorage.CreateEphemeral();
+                *(nint*)a3 = Add(new KeyState { Public = pair.Public, Private = pair.Private });
+                return 1;
+            }
+
             if (provider?.Container == null) return Fail(NteBadKeyset);
             if ((int)a1 != 1 && (int)a1 != 2) return Fail(NteBadAlgId);
             provider.Key = KeyStorage.CreateContainer(provider.Container);

@@ -143,6 +143,22 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void EncryptXml_ThenDecrypt()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var document = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><doc><item>secret</item></doc>");
+        using var encrypted = new MemoryStream();
+
+        _ixdeTro.Encrypt.Xml.Encrypt(new MemoryStream(document), encrypted, certificate);
+
+        Assert.DoesNotContain("secret", Encoding.UTF8.GetString(encrypted.ToArray()));
+        encrypted.Position = 0;
+        using var decrypted = new MemoryStream();
+        _ixdeTro.Decrypt.Xml.Decrypt(encrypted, decrypted);
+        Assert.Contains("<item>secret</item>", Encoding.UTF8.GetString(decrypted.ToArray()));
+    }
+
+    [Fact]
     public void CertificateRequest_IsSignedWithTheNewContainerKey()
     {
         var result = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams

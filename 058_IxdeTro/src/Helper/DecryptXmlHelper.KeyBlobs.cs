@@ -31,7 +31,7 @@ namespace IxdeTro.Helper
                 var macKey = sessionKey.ReadOctetString();
 
                 var parameters = transport.ReadSequence(new Asn1Tag(TagClass.ContextSpecific, 0));
-                var paramSetEncoded = parameters.ReadEncodedValue().ToArray();
+                var paramSet = parameters.ReadObjectIdentifier();
                 var publicKeyInfo = parameters.ReadEncodedValue().ToArray();
                 var ukm = parameters.ReadOctetString();
 
@@ -46,7 +46,11 @@ namespace IxdeTro.Helper
                 CopyFixed(ukm, blob.bSV, 8);
                 CopyFixed(encryptedKey, blob.bEncryptedKey, 32);
                 CopyFixed(macKey, blob.bMacKey, 4);
-                CopyFixed(paramSetEncoded, blob.bEncryptionParamSet, 9);
+                var blobParameters = new AsnWriter(AsnEncodingRules.DER);
+                blobParameters.PushSequence();
+                blobParameters.WriteObjectIdentifier(paramSet);
+                blobParameters.PopSequence();
+                CopyFixed(blobParameters.Encode(), blob.bEncryptionParamSet, 13);
 
                 return (blob, DecodePublicKeyInfo(publicKeyInfo, heapBlocks));
             }

@@ -370,9 +370,9 @@ internal class EncryptHelper : IEncryptHelper
 
     private void WriteEncryptResultLikeXml(Stream destenyStream, EncryptedData dataToSerialize)
     {
-        // The serialized result is written at the current position, which comes straight after the
-        // ciphertext already in the stream.
-        destenyStream.Flush();
+        // The ciphertext in the stream is already held by the CipherValue, so the serialized result
+        // replaces it; written after it, the output would not be an XML document.
+        destenyStream.SetLength(0);
 
         var xmlnsAtt = new XmlSerializerNamespaces();
         xmlnsAtt.Add("", "http://www.w3.org/2001/04/xmlenc#");
@@ -389,7 +389,8 @@ internal class EncryptHelper : IEncryptHelper
     /// </summary>
     private void WriteEncryptResultLikeSoap(Stream destinationStream, EncryptedData dataToSerialize)
     {
-        destinationStream.Flush();
+        // As for XML: the envelope replaces the ciphertext the CipherValue already holds.
+        destinationStream.SetLength(0);
 
         var serializer = new XmlSerializer(typeof(EncryptedData));
         var xmlnsAtt   = new XmlSerializerNamespaces();
