@@ -196,6 +196,28 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void SignSoap_ThenVerify()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var envelope = Encoding.UTF8.GetBytes(
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><S:Envelope xmlns:S=\"http://schemas.xmlsoap.org/soap/envelope/\" " +
+            "xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\">" +
+            "<S:Header/><S:Body wsu:Id=\"body\"><request>42</request></S:Body></S:Envelope>");
+        using var signed = new MemoryStream();
+
+        _ixdeTro.Sign.Soap.Sign(new MemoryStream(envelope), signed,
+            new[] { new IxdeTro.Interface.Data.SoapXmlSigner { Certificate = certificate, Id = "body", Actor = "http://smev.gosuslugi.ru/actors/smev" } });
+
+        signed.Position = 0;
+        var result = _ixdeTro.VerifySign.Soap.Verify(signed);
+        Assert.True(Assert.Single(result.Signers).IsValidSign);
+
+        var tampered = Encoding.UTF8.GetString(signed.ToArray()).Replace("<request>42</request>", "<request>43</request>");
+        Assert.Throws<IxdeTro.Interface.Exceptions.TxArgumentException>(
+            () => _ixdeTro.VerifySign.Soap.Verify(new MemoryStream(Encoding.UTF8.GetBytes(tampered))));
+    }
+
+    [Fact]
     public void ValidateLicense_WithoutLicence_IsNotValid()
     {
         Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
