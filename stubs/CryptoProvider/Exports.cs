@@ -777,6 +777,8 @@ internal static unsafe partial class Exports
         E("CryptEncrypt", &CryptEncrypt),
         E("CryptDecrypt", &CryptDecrypt),
         E("CertAlgIdToOID", &CertAlgIdToOID),
+        E("CertGetCertificateChain", &CertGetCertificateChain),
+        E("CertFreeCertificateChain", &CertFreeCertificateChain),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();

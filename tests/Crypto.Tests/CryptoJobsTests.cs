@@ -68,6 +68,15 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         var certificate = Assert.Single(certificates);
         Assert.Contains("CN=Stand-in signer", certificate.Subject);
         Assert.Equal("1.2.643.7.1.1.1.1", certificate.PublicKey.Oid.Value);
+        Assert.Equal("Stand-in signer", certificate.CompanyName);
+        Assert.Equal(certificate.Thumbprint, certificate.RootThumb, ignoreCase: true);
+
+        var validator = _ixdeTro.CreateValidator(new IxdeTro.Interface.Models.Validators.CommonValidatorParams
+        {
+            CheckTimeValidity = true,
+            CheckChain = true
+        });
+        Assert.Single(_ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates(validator));
     }
 
     [Fact]
