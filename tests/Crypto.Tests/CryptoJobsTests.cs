@@ -68,6 +68,15 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         var certificate = Assert.Single(certificates);
         Assert.Contains("CN=Stand-in signer", certificate.Subject);
         Assert.Equal("1.2.643.7.1.1.1.1", certificate.PublicKey.Oid.Value);
+        Assert.Equal("Stand-in signer", certificate.CompanyName);
+        Assert.Equal(certificate.Thumbprint, certificate.RootThumb, ignoreCase: true);
+
+        var validator = _ixdeTro.CreateValidator(new IxdeTro.Interface.Models.Validators.CommonValidatorParams
+        {
+            CheckTimeValidity = true,
+            CheckChain = true
+        });
+        Assert.Single(_ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates(validator));
     }
 
     [Fact]
@@ -127,6 +136,38 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void EncryptRaw_ThenDecrypt()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var content = Encoding.UTF8.GetBytes(new string('x', 40000) + "tail");
+        using var encrypted = new MemoryStream();
+
+        var keys = _ixdeTro.Encrypt.Raw.EncryptData(new MemoryStream(content), encrypted, certificate, certificate);
+
+        Assert.NotEqual(content, encrypted.ToArray());
+        encrypted.Position = 0;
+        using var decrypted = new MemoryStream();
+        _ixdeTro.Decrypt.Raw.Decrypt(encrypted, decrypted, certificate, certificate, keys);
+        Assert.Equal(content, decrypted.ToArray());
+    }
+
+    [Fact]
+    public void EncryptXml_ThenDecrypt()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var document = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><doc><item>secret</item></doc>");
+        using var encrypted = new MemoryStream();
+
+        _ixdeTro.Encrypt.Xml.Encrypt(new MemoryStream(document), encrypted, certificate);
+
+        Assert.DoesNotContain("secret", Encoding.UTF8.GetString(encrypted.ToArray()));
+        encrypted.Position = 0;
+        using var decrypted = new MemoryStream();
+        _ixdeTro.Decrypt.Xml.Decrypt(encrypted, decrypted);
+        Assert.Contains("<item>secret</item>", Encoding.UTF8.GetString(decrypted.ToArray()));
+    }
+
+    [Fact]
     public void CertificateRequest_IsSignedWithTheNewContainerKey()
     {
         var result = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams
@@ -161,6 +202,28 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         var tampered = Encoding.UTF8.GetString(signed.ToArray()).Replace("<a:item>1</a:item>", "<a:item>2</a:item>");
         Assert.Throws<IxdeTro.Interface.Exceptions.TxArgumentException>(
             () => _ixdeTro.VerifySign.Xml.Verify(new MemoryStream(Encoding.UTF8.GetBytes(tampered))));
+    }
+
+    [Fact]
+    public void SignSoap_ThenVerify()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var envelope = Encoding.UTF8.GetBytes(
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><S:Envelope xmlns:S=\"http://schemas.xmlsoap.org/soap/envelope/\" " +
+            "xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\">" +
+            "<S:Header/><S:Body wsu:Id=\"body\"><request>42</request></S:Body></S:Envelope>");
+        using var signed = new MemoryStream();
+
+        _ixdeTro.Sign.Soap.Sign(new MemoryStream(envelope), signed,
+            new[] { new IxdeTro.Interface.Data.SoapXmlSigner { Certificate = certificate, Id = "body", Actor = "http://smev.gosuslugi.ru/actors/smev" } });
+
+        signed.Position = 0;
+        var result = _ixdeTro.VerifySign.Soap.Verify(signed);
+        Assert.True(Assert.Single(result.Signers).IsValidSign);
+
+        var tampered = Encoding.UTF8.GetString(signed.ToArray()).Replace("<request>42</request>", "<request>43</request>");
+        Assert.Throws<IxdeTro.Interface.Exceptions.TxArgumentException>(
+            () => _ixdeTro.VerifySign.Soap.Verify(new MemoryStream(Encoding.UTF8.GetBytes(tampered))));
     }
 
     [Fact]
