@@ -306,3 +306,41 @@ public class ReportIssueScreenTests
         Assert.Contains("Mount fails", report.ReadToEnd());
     }
 }
+
+public class EditMountScreenTests
+{
+    [AvaloniaFact]
+    public void EditMountChecksItsValuesAndWritesThemIntoTheMount()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var service = new MockQuaronexMountService();
+        var mount = new QuaronexMount { MountName = "data", MountPath = "/tmp/data", CloudRoot = "/quaronex/s3/data/reports" };
+        service.MountsConfig.Mounts.Add(mount);
+        service.MountsConfig.Mounts.Add(new QuaronexMount { MountName = "other", MountPath = "/tmp/other" });
+        navigation.DialogNavigationManager.Register(EditMountViewModel.Key, () => new EditMountView());
+        new MountsViewModel(navigation, service, new MockQuaronexManagerInterop()).EditMountCommand.Execute(mount);
+        var vm = Assert.IsType<EditMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.True(vm.ShowKeyPrefix);
+        Assert.Equal("reports", vm.KeyPrefix);
+
+        vm.KeyPrefix = "../secret";
+        vm.SaveCommand.Execute(null);
+        Assert.True(vm.HasKeyPrefixError);
+        vm.KeyPrefix = "2024";
+        vm.MountName = "OTHER";
+        vm.SaveCommand.Execute(null);
+        Assert.Equal("data", mount.MountName);
+
+        vm.MountName = "data-2024";
+        vm.IsReadOnly = true;
+        vm.SaveCommand.Execute(null);
+
+        Assert.Equal("data-2024", mount.MountName);
+        Assert.Equal("/quaronex/s3/data/2024", mount.CloudRoot);
+        Assert.True(mount.ReadOnly);
+        Assert.Null(navigation.DialogNavigationManager.Current);
+    }
+}

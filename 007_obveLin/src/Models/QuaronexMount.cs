@@ -48,6 +48,11 @@ public partial class QuaronexMount : ObservableValidator
     [ObservableProperty]
     private List<ProviderBucketPairs> _filteredBuckets = [];
 
+    /// <summary>Mount options: read-only files, POSIX metadata, real-time collaboration sync.</summary>
+    [ObservableProperty] private bool _readOnly;
+    [ObservableProperty] private bool _posixMetadata;
+    [ObservableProperty] private bool _collaborationSync;
+
     [JsonIgnore] public bool IsMounted => Enabled && !InProgress;
     [JsonIgnore] public bool CanToggle => !InProgress;
     [JsonIgnore] public string ToggleToolTip => InProgress ? "Mount state changing" : Enabled ? "Unmount" : "Mount";

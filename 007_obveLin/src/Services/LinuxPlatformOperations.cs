@@ -27,6 +27,7 @@ public class LinuxPlatformOperations : IPlatformOperations
         {
             RunSingleThreaded = mountsConfig.SingleThreaded,
             FilesystemLogging = mountsConfig.FilesystemLogging,
+            IsReadOnly = mount.ReadOnly,
         };
         ProcessStartInfo startInfo = exe.DefaultStartInfo();
         var process = new ForegroundMacfuseProcess(startInfo, mount.MountPath, mount.CloudRoot ?? "/quaronex/", mount.MountName, config, cancellationToken);

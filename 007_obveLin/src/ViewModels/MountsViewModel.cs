@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using Egor92.MvvmNavigation.Abstractions;
 using obveLin.Models;
@@ -92,6 +93,11 @@ public partial class MountsViewModel : ViewModelBase
             }
         }
     }
+
+    /// <summary>Opens the edit dialog of a mount (the rows' Edit action).</summary>
+    [RelayCommand]
+    private void EditMount(QuaronexMount mount) => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(EditMountViewModel.Key,
+        new EditMountViewModel(NavigationManagerContainer, _mountService, mount, Ioc.Default.GetService<IFilesService>()));
 
     /// <summary>
     /// Opens the wizard: providers, then their buckets; going forward from the buckets adds the
