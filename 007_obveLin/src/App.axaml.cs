@@ -112,6 +112,7 @@ public partial class App : Application
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         dialogs.Register(EditMountViewModel.Key, () => new EditMountView());
+        dialogs.Register("PairBucket", () => new PairBucketView(), () => new PairBucketViewModel(navigation, interop));
         dialogs.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
     }
 

@@ -344,3 +344,42 @@ public class EditMountScreenTests
         Assert.Null(navigation.DialogNavigationManager.Current);
     }
 }
+
+public class PairBucketScreenTests
+{
+    [AvaloniaFact]
+    public async Task BucketsArePairedWithTheChosenAccess()
+    {
+        using var home = new ObveLinHome();
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var interop = new QuaronexManagerInterop(null);
+        File.WriteAllText(Path.Combine(home.Root, "prod.s3c"), "[default]\n");
+        interop.ImportCredentialFile(Path.Combine(home.Root, "prod.s3c"), out _, out _);
+        var vm = new PairBucketViewModel(navigation, interop);
+        navigation.DialogNavigationManager.Register("PairBucket", () => new PairBucketView(), () => vm);
+        navigation.DialogNavigationManager.Navigate("PairBucket");
+
+        Assert.Equal(["prod.s3c"], vm.CredentialsFiles);
+        await vm.PairBucketCommand.ExecuteAsync(null);
+        Assert.Empty(interop.ReadCredentialsAndPairings().Pairings);
+
+        vm.AzureBucketName = "data";
+        vm.SelectedCredentialsType = PairBucketViewModel.FileCredentials;
+        vm.SelectedCredentialsFile = "prod.s3c";
+        await vm.PairBucketCommand.ExecuteAsync(null);
+        vm.SelectedCloudProvider = "Azure";
+        Assert.Empty(vm.CredentialsFiles);
+        Assert.Contains(PairBucketViewModel.SasCredentials, vm.CredentialsTypes);
+        vm.AzureAccountName = "acct";
+        vm.AzureBucketName = "box";
+        vm.SelectedCredentialsType = PairBucketViewModel.SasCredentials;
+        vm.SharedAccessSignature = "sv=1&sig=x";
+        await vm.PairBucketCommand.ExecuteAsync(null);
+
+        var pairings = interop.ReadCredentialsAndPairings().Pairings.Select(p => (p.BucketName, p.CredentialFile)).ToList();
+        Assert.Equal([("az://acct/box", "sv=1&sig=x"), ("s3://data", "prod.s3c")], pairings);
+    }
+}

@@ -61,6 +61,10 @@ public partial class ImportCredentialsViewModel : ViewModelBase
     }
 
     [RelayCommand]
+    private void PairBucket() => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("PairBucket",
+        new PairBucketViewModel(NavigationManagerContainer, _interop));
+
+    [RelayCommand]
     private void AddNewLicense() => NavigationManagerContainer.DialogNavigationManager.Navigate("LicenseView");
 
     [RelayCommand]
