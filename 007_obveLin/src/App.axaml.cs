@@ -110,6 +110,7 @@ public partial class App : Application
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         dialogs.Register(EditMountViewModel.Key, () => new EditMountView());
         dialogs.Register("PairBucket", () => new PairBucketView(), () => new PairBucketViewModel(navigation, interop));

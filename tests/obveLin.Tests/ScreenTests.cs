@@ -104,6 +104,7 @@ public class ScreenTests
         var dialogs = navigation.DialogNavigationManager;
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         mounts.CreateNewMountCommand.Execute(null);
 
@@ -114,10 +115,16 @@ public class ScreenTests
         Assert.Equal(NewMountSelectProvidersViewModel.Key, dialogs.Current);
         dialogs.ClearView(NavArg.Forward);
         dialogs.ClearView(NavArg.Forward);
+        var configure = Assert.IsType<NewMountConfigureMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("cloud", configure.MountName);
+        configure.MountName = "team";
+        configure.IsReadOnly = true;
+        configure.NextCommand.Execute(null);
 
         Assert.Equal("NewMountSuccess", dialogs.Current);
         var mount = Assert.Single(service.MountsConfig.Mounts);
-        Assert.Equal("cloud", mount.MountName);
+        Assert.Equal("team", mount.MountName);
+        Assert.True(mount.ReadOnly);
         Assert.False(mount.Enabled);
     }
 

@@ -32,7 +32,12 @@ public partial class EditMountViewModel : ViewModelBase
     [ObservableProperty] private char? _selectedDriveLetter;
 
     public EditMountViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, QuaronexMount mount, IFilesService? filesService)
-        : base(Key, navigationManagerContainer)
+        : this(Key, navigationManagerContainer, mountService, mount, filesService)
+    {
+    }
+
+    protected EditMountViewModel(string navKey, INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, QuaronexMount mount, IFilesService? filesService)
+        : base(navKey, navigationManagerContainer)
     {
         _mountService = mountService;
         _filesService = filesService;
@@ -84,6 +89,13 @@ public partial class EditMountViewModel : ViewModelBase
     [RelayCommand]
     private void Save()
     {
+        if (!Apply()) return;
+        _mountService.SaveConfiguration();
+        NavigationManagerContainer.DialogNavigationManager.ClearView(NavArg.Submit);
+    }
+
+    protected bool Apply()
+    {
         ValidateKeyPrefix();
         string path = IsWindows ? (SelectedDriveLetter is { } letter ? $"{letter}:" : MountPath)
             : MountUnderVolumes ? Path.Combine("/Volumes", MountName.Trim()) : MountPath;
@@ -100,7 +112,7 @@ public partial class EditMountViewModel : ViewModelBase
         if (error != null)
         {
             DisplayErrorIfFail(new InvalidOperationException(error), "Editing mount");
-            return;
+            return false;
         }
         _mount.MountName = MountName.Trim();
         _mount.MountPath = path;
@@ -108,10 +120,32 @@ public partial class EditMountViewModel : ViewModelBase
         _mount.ReadOnly = IsReadOnly;
         _mount.PosixMetadata = EnablePosix;
         _mount.CollaborationSync = EnableChangeNotifications;
-        _mountService.SaveConfiguration();
-        NavigationManagerContainer.DialogNavigationManager.ClearView(NavArg.Submit);
+        return true;
     }
 
     [RelayCommand]
     private void Cancel() => NavigationManagerContainer.DialogNavigationManager.ClearView(NavArg.Cancel);
+}
+
+/// <summary>
+/// The wizard's configure step: the same fields for the mount being created; Next keeps them in it.
+/// </summary>
+public partial class NewMountConfigureMountViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, QuaronexMount mount, IFilesService? filesService)
+    : EditMountViewModel(NewMountConfigureMountViewModel.StepKey, navigationManagerContainer, mountService, mount, filesService)
+{
+    public const string StepKey = "NewMountConfigureMount";
+
+    public bool IsBusy => false;
+
+    [RelayCommand]
+    private void Next()
+    {
+        if (Apply()) NavigationManagerContainer.DialogNavigationManager.ClearView(NavArg.Forward);
+    }
+
+    [RelayCommand]
+    private void Back() => NavigationManagerContainer.DialogNavigationManager.ClearView(NavArg.Backward);
+
+    [RelayCommand]
+    private void Close() => NavigationManagerContainer.DialogNavigationManager.ClearView(NavArg.Cancel);
 }

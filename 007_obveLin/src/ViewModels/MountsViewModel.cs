@@ -100,8 +100,8 @@ public partial class MountsViewModel : ViewModelBase
         new EditMountViewModel(NavigationManagerContainer, _mountService, mount, Ioc.Default.GetService<IFilesService>()));
 
     /// <summary>
-    /// Opens the wizard: providers, then their buckets; going forward from the buckets adds the
-    /// mount (disabled) under the user's home folder and shows the success page.
+    /// Opens the wizard: providers, their buckets, then the mount's name, folder and options; going
+    /// forward from there adds the mount (disabled) and shows the success page.
     /// </summary>
     [RelayCommand]
     private void CreateNewMount()
@@ -130,9 +130,25 @@ public partial class MountsViewModel : ViewModelBase
         }
         else if (step == NewMountNavKey)
         {
-            AddMount(_newMount.Mount);
+            NameNewMount(_newMount.Mount);
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
+                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey && forward)
+        {
+            Mounts.Add(_newMount.Mount);
+            _mountService.SaveConfiguration();
             _newMount = null;
             NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("NewMountSuccess", new NewMountSuccessViewModel(NavigationManagerContainer));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey)
+        {
+            _newMount = null;
         }
         else if (step == NewMountSelectProvidersViewModel.Key)
         {
@@ -140,14 +156,13 @@ public partial class MountsViewModel : ViewModelBase
         }
     }
 
-    private void AddMount(QuaronexMount mount)
+    /// <summary>A free name after the bucket ("cloud" for all providers) and a folder under ~/miraVio.</summary>
+    private void NameNewMount(QuaronexMount mount)
     {
         var name = mount.CloudRootProtocolStyle.Length == 0 ? "cloud" : CloudPathUtil.BucketNameFromUri(mount.CloudRootProtocolStyle).Replace('/', '_');
         var baseName = name;
         for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{baseName}-{i}";
         mount.MountName = name;
         mount.MountPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "miraVio", name);
-        Mounts.Add(mount);
-        _mountService.SaveConfiguration();
     }
 }
