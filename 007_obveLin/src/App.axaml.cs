@@ -111,6 +111,7 @@ public partial class App : Application
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
         dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         dialogs.Register(EditMountViewModel.Key, () => new EditMountView());
         dialogs.Register("PairBucket", () => new PairBucketView(), () => new PairBucketViewModel(navigation, interop));

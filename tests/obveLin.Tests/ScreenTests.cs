@@ -105,6 +105,7 @@ public class ScreenTests
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
         dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         mounts.CreateNewMountCommand.Execute(null);
 
@@ -120,6 +121,11 @@ public class ScreenTests
         configure.MountName = "team";
         configure.IsReadOnly = true;
         configure.NextCommand.Execute(null);
+        var summary = Assert.IsType<NewMountSummaryViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("team", summary.Wizard.Mount.Name);
+        Assert.Equal("All buckets", summary.BucketCountLabel);
+        summary.EnableAfterCreation = false;
+        summary.CreateMountCommand.Execute(null);
 
         Assert.Equal("NewMountSuccess", dialogs.Current);
         var mount = Assert.Single(service.MountsConfig.Mounts);

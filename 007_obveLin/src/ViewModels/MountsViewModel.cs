@@ -20,6 +20,7 @@ public partial class MountsViewModel : ViewModelBase
     private readonly IQuaronexMountService _mountService;
     private readonly IQuaronexManagerInterop _interop;
     private NewMountPayLoad? _newMount;
+    private NewMountSummaryViewModel? _summary;
 
     public MountsViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, IQuaronexManagerInterop interop)
         : base("MountsView", navigationManagerContainer)
@@ -100,8 +101,8 @@ public partial class MountsViewModel : ViewModelBase
         new EditMountViewModel(NavigationManagerContainer, _mountService, mount, Ioc.Default.GetService<IFilesService>()));
 
     /// <summary>
-    /// Opens the wizard: providers, their buckets, then the mount's name, folder and options; going
-    /// forward from there adds the mount (disabled) and shows the success page.
+    /// Opens the wizard: providers, their buckets, the mount's name, folder and options, then a
+    /// summary; creating it there adds the mount (mounted at once when asked) and shows success.
     /// </summary>
     [RelayCommand]
     private void CreateNewMount()
@@ -141,12 +142,24 @@ public partial class MountsViewModel : ViewModelBase
         }
         else if (step == NewMountConfigureMountViewModel.StepKey && forward)
         {
+            _summary = new NewMountSummaryViewModel(NavigationManagerContainer, _newMount);
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSummaryViewModel.StepKey, _summary);
+        }
+        else if (step == NewMountSummaryViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountSummaryViewModel.StepKey && forward)
+        {
+            // Enabling the added mount starts it through the mount service.
             Mounts.Add(_newMount.Mount);
             _mountService.SaveConfiguration();
+            _newMount.Mount.Enabled = _summary?.EnableAfterCreation == true;
             _newMount = null;
             NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("NewMountSuccess", new NewMountSuccessViewModel(NavigationManagerContainer));
         }
-        else if (step == NewMountConfigureMountViewModel.StepKey)
+        else if (step is NewMountConfigureMountViewModel.StepKey or NewMountSummaryViewModel.StepKey)
         {
             _newMount = null;
         }
