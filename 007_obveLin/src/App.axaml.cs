@@ -119,12 +119,14 @@ public partial class App : Application
     }
 
     /// <summary>
-    /// Reminds of an installed licence that ends within 30 days, unless the reminder was put off.
+    /// Reminds of an installed licence that ends within 30 days or has ended, unless the reminder
+    /// was put off.
     /// </summary>
     private static void ShowLicenseExpiryReminder(IServiceProvider services)
     {
         var interop = services.GetRequiredService<IQuaronexManagerInterop>();
-        if (!interop.InstalledLicense.Valid) return;
+        var license = interop.InstalledLicense;
+        if (!license.Valid && !license.DataErrors.Any(e => e.SourceException is ExpiredLicenseException)) return;
         var status = interop.InstalledLicense.GetExpiryStatus();
         if (!status.ShouldRenew || !LicenseNotificationHelper.ShouldShowLicenseNotification(status)) return;
         var navigation = services.GetRequiredService<INavigationManagerContainer>();

@@ -396,3 +396,26 @@ public class PairBucketScreenTests
         Assert.Equal([("az://acct/box", "sv=1&sig=x"), ("s3://data", "prod.s3c")], pairings);
     }
 }
+
+public class LicenseReminderScreenTests
+{
+    [AvaloniaFact]
+    public void ExpiredLicenceReminderOffersRenewalAndCloses()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        navigation.DialogNavigationManager.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
+        // The test double's licence has no expiry time, so it reads as expired.
+        var vm = new LicenseExpiryNotificationViewModel("LicenseExpiryNotification", navigation, new MockQuaronexManagerInterop());
+        navigation.DialogNavigationManager.NavigateEphemeral("LicenseExpiryNotification", vm);
+
+        Assert.Equal("Object Mount License Expired", vm.Title);
+        var view = (Control)window.FindControl<ContentControl>("DialogFrame")!.Content!;
+        Assert.All(Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(view).OfType<Button>(), b => Assert.NotNull(b.Command));
+        Assert.Equal("Renew License", vm.SecondaryButtonText);
+        vm.handleSecondaryActionCommand.Execute(null);
+        Assert.Null(navigation.DialogNavigationManager.Current);
+    }
+}
