@@ -118,6 +118,10 @@ public class ScreenTests
         dialogs.ClearView(NavArg.Forward);
         var configure = Assert.IsType<NewMountConfigureMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
         Assert.Equal("cloud", configure.MountName);
+        configure.MountPath = Path.GetTempPath();
+        Assert.True(configure.IsMountPathInUse);
+        configure.MountPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Assert.False(configure.IsMountPathInUse);
         configure.MountName = "team";
         configure.IsReadOnly = true;
         configure.NextCommand.Execute(null);

@@ -136,6 +136,27 @@ public partial class NewMountConfigureMountViewModel(INavigationManagerContainer
     public const string StepKey = "NewMountConfigureMount";
 
     public bool IsBusy => false;
+    public string ReadOnlyCheckBoxAutomationId => "ReadOnlyCheckBox";
+    public bool ShowMacPerformanceTip => OperatingSystem.IsMacOS();
+    public bool IsMountPathInfoVisible => !IsWindows && !MountUnderVolumes;
+
+    /// <summary>True when the chosen folder holds files, which the mount would hide while it is up.</summary>
+    public bool IsMountPathInUse => Directory.Exists(MountPath) && Directory.EnumerateFileSystemEntries(MountPath).Any();
+    public string MountPathInfoBackground => IsMountPathInUse ? "#FFFFFBEB" : "#FFEFF6FF";
+    public string MountPathInfoBorderBrush => IsMountPathInUse ? "#FFFDE68A" : "#FFDBEAFE";
+    public string MountPathInfoIconBrush => IsMountPathInUse ? "#FFD97706" : "#FF2563EB";
+    public string MountPathInfoTextBrush => IsMountPathInUse ? "#FF92400E" : "#FF1E40AF";
+
+    protected override void OnPropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        base.OnPropertyChanged(e);
+        if (e.PropertyName is nameof(MountPath) or nameof(MountUnderVolumes))
+        {
+            foreach (var name in (string[])[nameof(IsMountPathInfoVisible), nameof(IsMountPathInUse), nameof(MountPathInfoBackground),
+                         nameof(MountPathInfoBorderBrush), nameof(MountPathInfoIconBrush), nameof(MountPathInfoTextBrush)])
+                base.OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs(name));
+        }
+    }
 
     [RelayCommand]
     private void Next()
