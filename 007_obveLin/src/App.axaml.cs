@@ -110,17 +110,23 @@ public partial class App : Application
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
+        dialogs.Register(EditMountViewModel.Key, () => new EditMountView());
+        dialogs.Register("PairBucket", () => new PairBucketView(), () => new PairBucketViewModel(navigation, interop));
         dialogs.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
     }
 
     /// <summary>
-    /// Reminds of an installed licence that ends within 30 days, unless the reminder was put off.
+    /// Reminds of an installed licence that ends within 30 days or has ended, unless the reminder
+    /// was put off.
     /// </summary>
     private static void ShowLicenseExpiryReminder(IServiceProvider services)
     {
         var interop = services.GetRequiredService<IQuaronexManagerInterop>();
-        if (!interop.InstalledLicense.Valid) return;
+        var license = interop.InstalledLicense;
+        if (!license.Valid && !license.DataErrors.Any(e => e.SourceException is ExpiredLicenseException)) return;
         var status = interop.InstalledLicense.GetExpiryStatus();
         if (!status.ShouldRenew || !LicenseNotificationHelper.ShouldShowLicenseNotification(status)) return;
         var navigation = services.GetRequiredService<INavigationManagerContainer>();

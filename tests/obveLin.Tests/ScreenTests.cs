@@ -104,6 +104,8 @@ public class ScreenTests
         var dialogs = navigation.DialogNavigationManager;
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         mounts.CreateNewMountCommand.Execute(null);
 
@@ -114,10 +116,25 @@ public class ScreenTests
         Assert.Equal(NewMountSelectProvidersViewModel.Key, dialogs.Current);
         dialogs.ClearView(NavArg.Forward);
         dialogs.ClearView(NavArg.Forward);
+        var configure = Assert.IsType<NewMountConfigureMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("cloud", configure.MountName);
+        configure.MountPath = Path.GetTempPath();
+        Assert.True(configure.IsMountPathInUse);
+        configure.MountPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Assert.False(configure.IsMountPathInUse);
+        configure.MountName = "team";
+        configure.IsReadOnly = true;
+        configure.NextCommand.Execute(null);
+        var summary = Assert.IsType<NewMountSummaryViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("team", summary.Wizard.Mount.Name);
+        Assert.Equal("All buckets", summary.BucketCountLabel);
+        summary.EnableAfterCreation = false;
+        summary.CreateMountCommand.Execute(null);
 
         Assert.Equal("NewMountSuccess", dialogs.Current);
         var mount = Assert.Single(service.MountsConfig.Mounts);
-        Assert.Equal("cloud", mount.MountName);
+        Assert.Equal("team", mount.MountName);
+        Assert.True(mount.ReadOnly);
         Assert.False(mount.Enabled);
     }
 
@@ -304,5 +321,105 @@ public class ReportIssueScreenTests
         Assert.Superset(new HashSet<string> { "issue_report.txt", "system_info.txt", "config.json" }, archive.Entries.Select(e => e.FullName).ToHashSet());
         using var report = new StreamReader(archive.GetEntry("issue_report.txt")!.Open());
         Assert.Contains("Mount fails", report.ReadToEnd());
+    }
+}
+
+public class EditMountScreenTests
+{
+    [AvaloniaFact]
+    public void EditMountChecksItsValuesAndWritesThemIntoTheMount()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var service = new MockQuaronexMountService();
+        var mount = new QuaronexMount { MountName = "data", MountPath = "/tmp/data", CloudRoot = "/quaronex/s3/data/reports" };
+        service.MountsConfig.Mounts.Add(mount);
+        service.MountsConfig.Mounts.Add(new QuaronexMount { MountName = "other", MountPath = "/tmp/other" });
+        navigation.DialogNavigationManager.Register(EditMountViewModel.Key, () => new EditMountView());
+        new MountsViewModel(navigation, service, new MockQuaronexManagerInterop()).EditMountCommand.Execute(mount);
+        var vm = Assert.IsType<EditMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.True(vm.ShowKeyPrefix);
+        Assert.Equal("reports", vm.KeyPrefix);
+
+        vm.KeyPrefix = "../secret";
+        vm.SaveCommand.Execute(null);
+        Assert.True(vm.HasKeyPrefixError);
+        vm.KeyPrefix = "2024";
+        vm.MountName = "OTHER";
+        vm.SaveCommand.Execute(null);
+        Assert.Equal("data", mount.MountName);
+
+        vm.MountName = "data-2024";
+        vm.IsReadOnly = true;
+        vm.SaveCommand.Execute(null);
+
+        Assert.Equal("data-2024", mount.MountName);
+        Assert.Equal("/quaronex/s3/data/2024", mount.CloudRoot);
+        Assert.True(mount.ReadOnly);
+        Assert.Null(navigation.DialogNavigationManager.Current);
+    }
+}
+
+public class PairBucketScreenTests
+{
+    [AvaloniaFact]
+    public async Task BucketsArePairedWithTheChosenAccess()
+    {
+        using var home = new ObveLinHome();
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var interop = new QuaronexManagerInterop(null);
+        File.WriteAllText(Path.Combine(home.Root, "prod.s3c"), "[default]\n");
+        interop.ImportCredentialFile(Path.Combine(home.Root, "prod.s3c"), out _, out _);
+        var vm = new PairBucketViewModel(navigation, interop);
+        navigation.DialogNavigationManager.Register("PairBucket", () => new PairBucketView(), () => vm);
+        navigation.DialogNavigationManager.Navigate("PairBucket");
+
+        Assert.Equal(["prod.s3c"], vm.CredentialsFiles);
+        await vm.PairBucketCommand.ExecuteAsync(null);
+        Assert.Empty(interop.ReadCredentialsAndPairings().Pairings);
+
+        vm.AzureBucketName = "data";
+        vm.SelectedCredentialsType = PairBucketViewModel.FileCredentials;
+        vm.SelectedCredentialsFile = "prod.s3c";
+        await vm.PairBucketCommand.ExecuteAsync(null);
+        vm.SelectedCloudProvider = "Azure";
+        Assert.Empty(vm.CredentialsFiles);
+        Assert.Contains(PairBucketViewModel.SasCredentials, vm.CredentialsTypes);
+        vm.AzureAccountName = "acct";
+        vm.AzureBucketName = "box";
+        vm.SelectedCredentialsType = PairBucketViewModel.SasCredentials;
+        vm.SharedAccessSignature = "sv=1&sig=x";
+        await vm.PairBucketCommand.ExecuteAsync(null);
+
+        var pairings = interop.ReadCredentialsAndPairings().Pairings.Select(p => (p.BucketName, p.CredentialFile)).ToList();
+        Assert.Equal([("az://acct/box", "sv=1&sig=x"), ("s3://data", "prod.s3c")], pairings);
+    }
+}
+
+public class LicenseReminderScreenTests
+{
+    [AvaloniaFact]
+    public void ExpiredLicenceReminderOffersRenewalAndCloses()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        navigation.DialogNavigationManager.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
+        // The test double's licence has no expiry time, so it reads as expired.
+        var vm = new LicenseExpiryNotificationViewModel("LicenseExpiryNotification", navigation, new MockQuaronexManagerInterop());
+        navigation.DialogNavigationManager.NavigateEphemeral("LicenseExpiryNotification", vm);
+
+        Assert.Equal("Object Mount License Expired", vm.Title);
+        var view = (Control)window.FindControl<ContentControl>("DialogFrame")!.Content!;
+        Assert.All(Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(view).OfType<Button>(), b => Assert.NotNull(b.Command));
+        Assert.Equal("Renew License", vm.SecondaryButtonText);
+        vm.handleSecondaryActionCommand.Execute(null);
+        Assert.Null(navigation.DialogNavigationManager.Current);
     }
 }

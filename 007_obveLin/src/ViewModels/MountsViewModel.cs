@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using Egor92.MvvmNavigation.Abstractions;
 using obveLin.Models;
@@ -19,6 +20,7 @@ public partial class MountsViewModel : ViewModelBase
     private readonly IQuaronexMountService _mountService;
     private readonly IQuaronexManagerInterop _interop;
     private NewMountPayLoad? _newMount;
+    private NewMountSummaryViewModel? _summary;
 
     public MountsViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, IQuaronexManagerInterop interop)
         : base("MountsView", navigationManagerContainer)
@@ -93,9 +95,14 @@ public partial class MountsViewModel : ViewModelBase
         }
     }
 
+    /// <summary>Opens the edit dialog of a mount (the rows' Edit action).</summary>
+    [RelayCommand]
+    private void EditMount(QuaronexMount mount) => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(EditMountViewModel.Key,
+        new EditMountViewModel(NavigationManagerContainer, _mountService, mount, Ioc.Default.GetService<IFilesService>()));
+
     /// <summary>
-    /// Opens the wizard: providers, then their buckets; going forward from the buckets adds the
-    /// mount (disabled) under the user's home folder and shows the success page.
+    /// Opens the wizard: providers, their buckets, the mount's name, folder and options, then a
+    /// summary; creating it there adds the mount (mounted at once when asked) and shows success.
     /// </summary>
     [RelayCommand]
     private void CreateNewMount()
@@ -124,9 +131,37 @@ public partial class MountsViewModel : ViewModelBase
         }
         else if (step == NewMountNavKey)
         {
-            AddMount(_newMount.Mount);
+            NameNewMount(_newMount.Mount);
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
+                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey && forward)
+        {
+            _summary = new NewMountSummaryViewModel(NavigationManagerContainer, _newMount);
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSummaryViewModel.StepKey, _summary);
+        }
+        else if (step == NewMountSummaryViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountSummaryViewModel.StepKey && forward)
+        {
+            // Enabling the added mount starts it through the mount service.
+            Mounts.Add(_newMount.Mount);
+            _mountService.SaveConfiguration();
+            _newMount.Mount.Enabled = _summary?.EnableAfterCreation == true;
             _newMount = null;
             NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("NewMountSuccess", new NewMountSuccessViewModel(NavigationManagerContainer));
+        }
+        else if (step is NewMountConfigureMountViewModel.StepKey or NewMountSummaryViewModel.StepKey)
+        {
+            _newMount = null;
         }
         else if (step == NewMountSelectProvidersViewModel.Key)
         {
@@ -134,14 +169,13 @@ public partial class MountsViewModel : ViewModelBase
         }
     }
 
-    private void AddMount(QuaronexMount mount)
+    /// <summary>A free name after the bucket ("cloud" for all providers) and a folder under ~/miraVio.</summary>
+    private void NameNewMount(QuaronexMount mount)
     {
         var name = mount.CloudRootProtocolStyle.Length == 0 ? "cloud" : CloudPathUtil.BucketNameFromUri(mount.CloudRootProtocolStyle).Replace('/', '_');
         var baseName = name;
         for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{baseName}-{i}";
         mount.MountName = name;
         mount.MountPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "miraVio", name);
-        Mounts.Add(mount);
-        _mountService.SaveConfiguration();
     }
 }
