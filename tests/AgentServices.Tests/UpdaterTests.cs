@@ -38,22 +38,7 @@ public class UpdaterTests
 
         await using var server = await UpdateServerHost.StartAsync(TcpPortHelper.GetRandomPortNumber(), "3.2.8.0", package);
         var restart = new FakeRestart();
-        var provider = new ServiceCollection()
-            .AddLogging()
-            .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-            {
-                ["Updater:UpdateServerAddress"] = server.Address
-            }).Build())
-            .AddSingleton<IFolderInfo>(agent)
-            .AddSingleton<IAgentVersionInfo>(agent)
-            .AddSingleton<IInitialProxy, FakeInitialProxy>()
-            .AddSingleton<IHttpClientCreator, HttpClientCreator>()
-            .AddSingleton<IFileOwnerChanger, NoOwnerChange>()
-            .AddSingleton<Telbenix.SystemData.Abstractions.IDataCollector, FakeSystemData>()
-            .AddSingleton<IUiOperation, FakeUi>()
-            .AddSingleton<IRestartAgentService>(restart)
-            .AddUpdater()
-            .BuildServiceProvider();
+        var provider = BuildProvider(agent, server, restart, new FakeUi());
         var hosted = provider.GetServices<IHostedService>().ToList();
         foreach (var service in hosted) await service.StartAsync(CancellationToken.None);
 
@@ -68,6 +53,46 @@ public class UpdaterTests
         Assert.Equal("added", Read(home, "Scripts/added.sh"));
         Assert.Equal("old run", Read(home, "3.2.7.1/Scripts/run.sh"));
         Assert.Equal(sameBefore, File.GetLastWriteTimeUtc(Path.Combine(home, "Scripts/same.sh")));
+    }
+
+    [Fact]
+    public async Task No_update_when_the_server_is_closed_or_has_the_same_version_and_a_network_error_is_shown()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        var ui = new FakeUi();
+        var server = await UpdateServerHost.StartAsync(TcpPortHelper.GetRandomPortNumber(), "3.2.7.1", Directory.CreateTempSubdirectory("ta-package").FullName);
+        var downloader = BuildProvider(agent, server, new FakeRestart(), ui).GetRequiredService<Updater.Internal.Interfaces.IUpdateDownloader>();
+
+        Assert.False((await downloader.DownloadUpdateAsync()).DownloadSuccess);
+        server.Version = "3.2.8.0";
+        server.Open = false;
+        Assert.False((await downloader.DownloadUpdateAsync()).DownloadSuccess);
+        Assert.Empty(ui.Notifications);
+        Assert.False(Directory.Exists(Path.Combine(agent.HomeFolder, "3.2.8.0")));
+
+        await server.DisposeAsync();
+        Assert.False((await downloader.DownloadUpdateAsync()).DownloadSuccess);
+        Assert.Single(ui.Notifications);
+    }
+
+    private static ServiceProvider BuildProvider(FakeCommonInfo agent, UpdateServerHost server, FakeRestart restart, FakeUi ui)
+    {
+        return new ServiceCollection()
+            .AddLogging()
+            .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+            {
+                ["Updater:UpdateServerAddress"] = server.Address
+            }).Build())
+            .AddSingleton<IFolderInfo>(agent)
+            .AddSingleton<IAgentVersionInfo>(agent)
+            .AddSingleton<IInitialProxy, FakeInitialProxy>()
+            .AddSingleton<IHttpClientCreator, HttpClientCreator>()
+            .AddSingleton<IFileOwnerChanger, NoOwnerChange>()
+            .AddSingleton<Telbenix.SystemData.Abstractions.IDataCollector, FakeSystemData>()
+            .AddSingleton<IUiOperation>(ui)
+            .AddSingleton<IRestartAgentService>(restart)
+            .AddUpdater()
+            .BuildServiceProvider();
     }
 
     private static void Write(string root, string relative, string text)
