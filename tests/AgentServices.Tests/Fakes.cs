@@ -45,7 +45,13 @@ public sealed class FakeUi : IUiOperation
     public List<NotificationInfo> Notifications { get; } = new();
     public Task<string> SelectDirectoryByUser(string description) => Task.FromResult(string.Empty);
     public void QueueNotification(NotificationInfo notificationInfo) => Notifications.Add(notificationInfo);
-    public Task ShowMasterAgentUnavailableErrorWindow() => Task.CompletedTask;
+    public int UnavailableWindows;
+    public Task ShowMasterAgentUnavailableErrorWindow()
+    {
+        UnavailableWindows++;
+        Console.WriteLine("master agent unavailable window");
+        return Task.CompletedTask;
+    }
     public Task ShowCpLicenseExpiredWindow() => Task.CompletedTask;
     public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => Task.CompletedTask;
     public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();

@@ -84,4 +84,17 @@ public class MasterAgentTests
         await operation.PingMaster();
         Assert.Equal((false, string.Empty), tray.Modes.Last());
     }
+
+    [Fact]
+    public void Agent_shows_the_error_window_and_exits_after_the_configured_failed_pings()
+    {
+        var run = Process.Start(new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\" master-gone") { RedirectStandardOutput = true })!;
+        string output = run.StandardOutput.ReadToEnd();
+        run.WaitForExit();
+
+        Assert.Equal(255, run.ExitCode);
+        // AgentInitialized fails first, so the third failure is the second ping.
+        Assert.Equal(new[] { "ping 1, windows 0", "master agent unavailable window" },
+            output.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+    }
 }
