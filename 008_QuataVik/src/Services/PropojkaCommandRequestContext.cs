@@ -1,4 +1,4 @@
-namespace QuataVik.Services;
+namespace QuataVik.Services.Abstractions;
 
 /// <summary>
 /// Carries one device command request; IdDevice and SampleLimit may be null.
@@ -6,6 +6,6 @@ namespace QuataVik.Services;
 internal sealed record PropojkaCommandRequestContext(
 	Guid RequestId,
 	string CompleteRequestEp,
-	string Path,
-	Guid? IdDevice,
-	int? SampleLimit);
+	string Path = "",
+	Guid? IdDevice = null,
+	int? SampleLimit = null);
