@@ -9,5 +9,13 @@ namespace Manager
         public static readonly Guid NumberFormat = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f61");
         public static readonly Guid DateFormat = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f62");
         public static readonly Guid Timezone = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f63");
+        public static readonly Guid LockDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f64");
+        public static readonly Guid BaseCurrency = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f65");
+
+        // The type keys custom fields are filed under.
+        public static readonly Guid BankAccount = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");
+        public static readonly Guid BankTransaction = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02");
+        public static readonly Guid Customer = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f03");
+        public static readonly Guid SalesInvoice = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
     }
 }

@@ -79,15 +79,6 @@ namespace Manager.Model
         public byte[] Content;
     }
 
-    public sealed class BankAccount : Object
-    {
-        public string Name;
-    }
-
-    public sealed class CashAccount : Object
-    {
-        public string Name;
-    }
 }
 
 namespace Manager.Model

@@ -1,0 +1,34 @@
+using System;
+using System.Threading;
+using Manager.Model.Master;
+
+namespace ManagerServer.Extensions
+{
+    /// <summary>How an amount names its currency: not at all, by its symbol, or by its code.</summary>
+    public enum CurrencySymbol
+    {
+        None,
+        Short,
+        Long,
+    }
+
+    /// <summary>Amounts in a currency as the pages show them, in the current culture's number format.</summary>
+    internal static class CurrencyExtensions
+    {
+        internal static string ToCurrencyString(this decimal value, Currency currency, CurrencySymbol symbol = CurrencySymbol.Short)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var number = Math.Abs(value).ToString("N" + (currency?.DecimalPlaces ?? 2), culture);
+            var sign = value < 0 ? "-" : "";
+            if (currency == null || symbol == CurrencySymbol.None)
+                return sign + number;
+            return symbol == CurrencySymbol.Long ? sign + currency.Code + " " + number : sign + currency.Symbol + number;
+        }
+
+        internal static string ToCurrencyString(this decimal value, Guid? currency, CurrencySymbol symbol = CurrencySymbol.Short) =>
+            value.ToCurrencyString(Currencies.Get(currency), symbol);
+
+        internal static string ToCurrencyString(this decimal value, Guid currency, CurrencySymbol symbol = CurrencySymbol.Short) =>
+            value.ToCurrencyString(Currencies.Get(currency), symbol);
+    }
+}

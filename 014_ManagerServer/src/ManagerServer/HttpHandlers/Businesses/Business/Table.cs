@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using ManagerServer.Extensions;
+using ManagerServer.Globalization;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business
+{
+    /// <summary>Carries a page's title from Template's GetTitle to the one the lists override.</summary>
+    public abstract class TitledTemplate : Template
+    {
+        internal sealed override string GetTitle() => GetListTitle();
+
+        private protected abstract string GetListTitle();
+    }
+
+    /// <summary>
+    /// A list page of a business: its buttons, then one row per object with a cell per column,
+    /// the links to edit or view each row, and the sums of the columns that ask for them.
+    /// </summary>
+    public abstract class Table : TitledTemplate
+    {
+        public sealed class Column
+        {
+            public string Name;
+            public Type Type;
+            public bool IsOptional;
+            public bool Sum;
+            public bool IsBold;
+            public bool IsUnsortable;
+        }
+
+        public sealed class Cell
+        {
+            public object Value;
+            /// <summary>A link the cell's text leads to.</summary>
+            public HttpFramework.HttpHandler HttpHandler;
+        }
+
+        public sealed class Row
+        {
+            public Cell[] Cells;
+            public HttpFramework.HttpHandler Edit;
+            public HttpFramework.HttpHandler View;
+        }
+
+        private protected sealed override string GetListTitle() => GetTitle();
+
+        protected new abstract string GetTitle();
+
+        protected abstract Column[] GetColumns();
+
+        protected abstract IEnumerable<Row> GetRows();
+
+        protected virtual TitleButton[] GetPrimaryButtons() => new TitleButton[0];
+
+        protected virtual TitleButton[] GetFooterButtons() => new TitleButton[0];
+
+        protected virtual bool Searchable() => true;
+
+        protected virtual void PreGet()
+        {
+        }
+
+        protected override void InnerGet()
+        {
+            PreGet();
+            using (Div(style: "margin-bottom: 10px"))
+            {
+                using (Span(@class: "text-2xl font-bold", style: "margin-right: 20px"))
+                    Write(WebUtility.HtmlEncode(GetTitle()));
+                foreach (var b in GetPrimaryButtons())
+                    using (PrimaryLink(b.HttpHandler.ToUrl()))
+                        Write(WebUtility.HtmlEncode(b.Name));
+            }
+            var columns = GetColumns();
+            var rows = GetRows().ToArray();
+            var links = rows.Any(x => x.Edit != null || x.View != null);
+            using (Table(@class: "bg-white border border-neutral-300", style: "border-collapse: collapse; min-width: 600px"))
+            {
+                using (Tr())
+                {
+                    if (links)
+                        using (Th())
+                            Write("");
+                    foreach (var c in columns)
+                        using (Th(style: "padding: 6px; text-align: " + Align(c)))
+                            Write(WebUtility.HtmlEncode(c.Name));
+                }
+                foreach (var r in rows)
+                    using (Tr())
+                    {
+                        if (links)
+                            using (Td(style: "padding: 6px; white-space: nowrap"))
+                            {
+                                if (r.Edit != null)
+                                    using (A(r.Edit.ToUrl(), style: "margin-right: 6px"))
+                                        Write(Strings.Edit);
+                                if (r.View != null)
+                                    using (A(r.View.ToUrl()))
+                                        Write(Strings.View);
+                            }
+                        for (var i = 0; i < columns.Length; i++)
+                        {
+                            var cell = r.Cells != null && i < r.Cells.Length ? r.Cells[i] : null;
+                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "")))
+                            {
+                                if (cell?.HttpHandler != null)
+                                    using (A(cell.HttpHandler.ToUrl()))
+                                        Write(Text(cell.Value));
+                                else
+                                    Write(Text(cell?.Value));
+                            }
+                        }
+                    }
+                if (columns.Any(x => x.Sum))
+                    using (Tr(style: "font-weight: bold; border-top: 1px solid #ccc"))
+                    {
+                        if (links)
+                            using (Td())
+                                Write("");
+                        for (var i = 0; i < columns.Length; i++)
+                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i])))
+                                if (columns[i].Sum)
+                                    Write(Text(columns[i].Type == typeof(int) ? (object)rows.Sum(x => x.Cells[i].Value is int n ? n : 0) : rows.Sum(x => x.Cells[i].Value is decimal m ? m : 0m)));
+                    }
+            }
+            using (Div(style: "margin-top: 10px"))
+                foreach (var b in GetFooterButtons())
+                    using (DefaultLink(b.HttpHandler.ToUrl()))
+                        Write(WebUtility.HtmlEncode(b.Name));
+        }
+
+        static string Align(Column c) => c.Type == typeof(decimal) || c.Type == typeof(int) ? "right" : "left";
+
+        static string Text(object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return "";
+                case decimal m:
+                    return m.ToNumberString();
+                case DateTime d:
+                    return d.ToLocalShortDisplayString();
+                default:
+                    return WebUtility.HtmlEncode(value.ToString());
+            }
+        }
+    }
+}

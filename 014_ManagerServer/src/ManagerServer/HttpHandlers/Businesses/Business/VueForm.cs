@@ -1,0 +1,208 @@
+using System;
+using System.Collections;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading.Tasks;
+using HttpFramework;
+using Manager.Model.Attributes;
+using ManagerServer.Extensions;
+using ManagerServer.Globalization;
+using Microsoft.Extensions.Primitives;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business
+{
+    /// <summary>Base of every page that creates or edits an object of a business.</summary>
+    public abstract class Form : Template
+    {
+        /// <summary>After saving a new object, its key is added to the referrer (the page goes to the new object).</summary>
+        public bool AppendKeyToReferrer;
+
+        /// <summary>A field name as words: BillingAddress → Billing address.</summary>
+        internal static string Words(string name) =>
+            string.Concat(name.Select((c, i) => i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]) ? " " + char.ToLowerInvariant(c) : c.ToString()));
+    }
+
+    /// <summary>
+    /// A form over one object of type T: shown filled from the stored object (Key) or new, posted
+    /// back as fields of the same names. A field marked [Required] in the model must not be empty:
+    /// such a post is refused (400) and nothing is stored.
+    /// </summary>
+    public abstract class VueForm<T> : Form where T : Manager.Model.Object, new()
+    {
+        protected virtual string Text => Words(typeof(T).Name);
+
+        internal override string GetTitle() => Text;
+
+        protected virtual void PreGet(T o)
+        {
+        }
+
+        protected virtual void BeforeCreateOrUpdate(T o)
+        {
+        }
+
+        protected T GetObject()
+        {
+            var o = Key == null ? null : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value);
+            return o ?? new T { Key = Key ?? Guid.Empty };
+        }
+
+        protected override void InnerGet()
+        {
+            var o = GetObject();
+            PreGet(o);
+            using (PostForm(ToUrl()))
+            {
+                InnerGet(o);
+                using (Div(style: "margin-top: 20px"))
+                    InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: Key == null ? Strings.Create : Strings.Update);
+            }
+        }
+
+        /// <summary>The fields of the form, filled from the object.</summary>
+        protected abstract void InnerGet(T o);
+
+        protected override Task InnerPost()
+        {
+            var o = GetObject();
+            var form = Request.Form;
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name != nameof(Manager.Model.Object.Key)))
+            {
+                if (field.FieldType.IsArray && field.FieldType.GetElementType().IsClass && field.FieldType.GetElementType() != typeof(string))
+                {
+                    if (form.Keys.Any(x => x.StartsWith(field.Name + "[")))
+                        field.SetValue(o, ParseLines(field.FieldType.GetElementType(), field.Name, form));
+                }
+                else if (form.ContainsKey(field.Name))
+                    field.SetValue(o, Serialization.Convert(form[field.Name], field.FieldType));
+                else if (field.FieldType == typeof(bool) && form.ContainsKey(field.Name + ".Present"))
+                    field.SetValue(o, false);
+            }
+
+            var missing = typeof(T).GetFields().Where(x => x.GetCustomAttribute<RequiredAttribute>() != null && IsEmpty(x.GetValue(o))).Select(x => Words(x.Name)).ToArray();
+            if (missing.Length > 0)
+            {
+                Response.StatusCode = (int)HttpStatusCode.BadRequest;
+                Write(WebUtility.HtmlEncode(string.Join(", ", missing) + " required"));
+                return Task.CompletedTask;
+            }
+
+            if (Key == null)
+                o.Key = Guid.NewGuid();
+            BeforeCreateOrUpdate(o);
+            Objects.Put(FileID.Value, o, this.GetCurrentUser()?.Username);
+
+            var back = Referrer == null ? null : HttpHandler.UrlFromGuid(Referrer.Value);
+            if (back != null)
+                Response.Redirect(AppendKeyToReferrer ? back + (back.Contains("?") ? "&" : "?") + "Key=" + o.Key : back);
+            else
+                Write(o.Key.ToString());
+            return Task.CompletedTask;
+        }
+
+        static bool IsEmpty(object value) => value == null || (value is string s && string.IsNullOrWhiteSpace(s)) || (value is Guid g && g == Guid.Empty);
+
+        /// <summary>The lines posted as Name[i].Field; a line with no value is left out.</summary>
+        static Array ParseLines(Type type, string name, Microsoft.AspNetCore.Http.IFormCollection form)
+        {
+            var lines = new ArrayList();
+            for (var i = 0; form.Keys.Any(x => x.StartsWith(name + "[" + i + "].")); i++)
+            {
+                var line = Activator.CreateInstance(type);
+                var any = false;
+                foreach (var key in form.Keys.Where(x => x.StartsWith(name + "[" + i + "].")))
+                {
+                    var value = form[key];
+                    if (!StringValues.IsNullOrEmpty(value) && value.Any(x => !string.IsNullOrWhiteSpace(x)))
+                        any |= Serialization.SetMember(line, key.Substring((name + "[" + i + "].").Length), value);
+                }
+                if (any)
+                    lines.Add(line);
+            }
+            return lines.ToArray(type);
+        }
+    }
+
+    /// <summary>A form built from its model: one labelled input for each public field of T.</summary>
+    public abstract class NakedVueForm<T> : VueForm<T> where T : Manager.Model.Object, new()
+    {
+        protected override void InnerGet(T o)
+        {
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name != nameof(Manager.Model.Object.Key) && !typeof(IDictionary).IsAssignableFrom(x.FieldType)))
+            {
+                using (Div(style: "margin-bottom: 12px"))
+                {
+                    using (Label(@for: field.Name, style: "display: block; font-weight: bold"))
+                        Write(WebUtility.HtmlEncode(Words(field.Name)) + (field.GetCustomAttribute<RequiredAttribute>() != null ? " *" : ""));
+                    var type = field.FieldType;
+                    if (type.IsArray && type.GetElementType().IsClass && type.GetElementType() != typeof(string))
+                        Lines(field.Name, type.GetElementType(), (Array)field.GetValue(o));
+                    else
+                        Input(field, field.Name, field.GetValue(o));
+                }
+            }
+        }
+
+        void Lines(string name, Type type, Array lines)
+        {
+            var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
+            var count = Math.Max(3, (lines?.Length ?? 0) + 1);
+            using (Table(@class: "border-collapse"))
+            {
+                using (Tr())
+                    foreach (var f in fields)
+                        using (Th(style: "text-align: left; padding-right: 8px"))
+                            Write(WebUtility.HtmlEncode(Words(f.Name)));
+                for (var i = 0; i < count; i++)
+                {
+                    var line = lines != null && i < lines.Length ? lines.GetValue(i) : null;
+                    using (Tr())
+                        foreach (var f in fields)
+                            using (Td(style: "padding-right: 8px"))
+                                Input(f, name + "[" + i + "]." + f.Name, line == null ? null : f.GetValue(line));
+                }
+            }
+        }
+
+        void Input(FieldInfo field, string name, object value)
+        {
+            var type = Nullable.GetUnderlyingType(field.FieldType) ?? field.FieldType;
+            var references = field.GetCustomAttribute<ReferencesAttribute>();
+            const string style = "border: 1px solid #ccc; padding: 4px";
+            if (references != null)
+            {
+                using (Select(id: name, name: name, style: style))
+                {
+                    Option(value: "", text: "");
+                    foreach (var x in Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x)).OrderBy(x => x.ToString()))
+                        Option(value: x.Key.ToString(), selected: value is Guid g && g == x.Key, innerText: x.ToString());
+                }
+            }
+            else if (type.IsEnum)
+            {
+                using (Select(id: name, name: name, style: style))
+                    foreach (var x in Enum.GetNames(type))
+                        Option(value: x, selected: value != null && value.ToString() == x, innerText: Words(x));
+            }
+            else if (type == typeof(bool))
+            {
+                InputHidden(name: name + ".Present", value: "true");
+                InputCheckbox(id: name, name: name, value: "true", @checked: value is true);
+            }
+            else if (type == typeof(DateTime))
+            {
+                var date = value is DateTime d && d != default ? d : Manager.DateTimeWithTimeZone.Today;
+                Write("<input type=\"date\" id=\"" + WebUtility.HtmlEncode(name) + "\" name=\"" + WebUtility.HtmlEncode(name) + "\" value=\"" + date.ToString("yyyy-MM-dd") + "\" style=\"" + style + "\" />");
+            }
+            else if (field.Name.EndsWith("Address") || field.Name == "Notes")
+            {
+                using (Textarea(id: name, name: name, style: style + "; width: 300px"))
+                    Write(WebUtility.HtmlEncode(value as string ?? ""));
+            }
+            else
+                InputText(id: name, name: name, style: style, value: value is IFormattable f ? f.ToString(null, System.Globalization.CultureInfo.InvariantCulture) : value?.ToString());
+        }
+    }
+}

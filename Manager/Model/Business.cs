@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using Manager.Model.Attributes;
+using Manager.Model.Enums;
+
+namespace Manager.Model
+{
+    // The objects of one business: accounts, contacts and transactions. The ledger
+    // (Manager.Query.GeneralLedger) is computed from them.
+
+    public sealed class BankAccount : Object
+    {
+        [Required]
+        public string Name;
+        public string Code;
+        public Guid? Currency;
+        public decimal StartingBalance;
+        public decimal? CreditLimit;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => Name;
+    }
+
+    public sealed class CashAccount : Object
+    {
+        [Required]
+        public string Name;
+        public string Code;
+        public Guid? Currency;
+        public decimal StartingBalance;
+
+        public override string ToString() => Name;
+    }
+
+    public sealed class Customer : Object
+    {
+        [Required]
+        public string Name;
+        public string Code;
+        public string BillingAddress;
+        public string Email;
+        public decimal? CreditLimit;
+        public Guid? Currency;
+        /// <summary>The trade control account the customer's balance is kept in (the default one when not set).</summary>
+        public Guid? ControlAccount;
+        public bool Inactive;
+        public Dictionary<Guid, string> CustomFields;
+
+        /// <summary>The control account of this customer among the business's trade control accounts, or null for the default.</summary>
+        public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
+            ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
+
+        public override string ToString() => Name;
+    }
+
+    public sealed class Supplier : Object
+    {
+        [Required]
+        public string Name;
+        public string Code;
+        public string BillingAddress;
+        public string Email;
+        public Guid? Currency;
+        public Guid? ControlAccount;
+        public bool Inactive;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>An account of the chart of accounts (balance sheet side).</summary>
+    public sealed class BalanceSheetAccount : Object
+    {
+        public string Name;
+        public string Code;
+        public bool ControlAccount;
+        public ControlAccountType ControlAccountType;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>An account of the chart of accounts (profit and loss side).</summary>
+    public sealed class ProfitAndLossStatementAccount : Object
+    {
+        public string Name;
+        public string Code;
+
+        public override string ToString() => Name;
+    }
+
+    public sealed class TransactionLine
+    {
+        [References(typeof(ProfitAndLossStatementAccount))]
+        public Guid? Account;
+        public Guid? Item;
+        public string Description;
+        public decimal? Qty;
+        public decimal Amount;
+        public Guid? TaxCode;
+        public decimal? DiscountAmount;
+
+        public TransactionLine Clone() => (TransactionLine)MemberwiseClone();
+    }
+
+    public sealed class SalesInvoice : Object
+    {
+        public DateTime IssueDate;
+        public DateTime? DueDate;
+        public string Reference;
+        /// <summary>The customer invoiced.</summary>
+        [Required, References(typeof(Customer))]
+        public Guid? To;
+        public string BillingAddress;
+        public string Description;
+        public Guid? Currency;
+        public TransactionLine[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => "#" + Reference;
+    }
+
+    public sealed class BankReceipt : Object
+    {
+        public DateTime Date;
+        public string Reference;
+        [Required, References(typeof(BankAccount))]
+        public Guid? BankAccount;
+        public string Payer;
+        /// <summary>The customer paying, where the receipt settles a customer's balance.</summary>
+        [References(typeof(Customer))]
+        public Guid? Customer;
+        /// <summary>The invoice paid, where the receipt settles one.</summary>
+        [References(typeof(SalesInvoice))]
+        public Guid? SalesInvoice;
+        public string Description;
+        public TransactionLine[] Lines;
+        public BankClearStatus BankClearStatus;
+        public DateTime? BankClearDate;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+    }
+
+    public sealed class BankPayment : Object
+    {
+        public DateTime Date;
+        public string Reference;
+        [Required, References(typeof(BankAccount))]
+        public Guid? BankAccount;
+        public string Payee;
+        [References(typeof(Supplier))]
+        public Guid? Supplier;
+        public string Description;
+        public TransactionLine[] Lines;
+        public BankClearStatus BankClearStatus;
+        public DateTime? BankClearDate;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+    }
+
+    /// <summary>A bank statement the books were reconciled to: the account and the statement's date.</summary>
+    public sealed class BankReconciliationStatement : Object
+    {
+        public DateTime Date;
+        [References(typeof(BankAccount))]
+        public Guid BankAccount;
+    }
+
+    /// <summary>The closing balance a bank statement shows for an account at a date.</summary>
+    public sealed class AccountReconciliationBalance : Object
+    {
+        [References(typeof(BankAccount))]
+        public Guid Account;
+        public DateTime Date;
+        public decimal ClosingBalance;
+    }
+
+    public sealed class CustomField : Object
+    {
+        public string Name;
+        public Guid Type;
+        public int? Position;
+        public string DefaultValue;
+        public bool DisplayOnList;
+        public CustomFieldStyle FieldType;
+        public CustomFieldSize FieldSize;
+        public string DropdownValues;
+    }
+
+    /// <summary>No transaction dated on or before Date can be created (key Serialization.LockDate).</summary>
+    public sealed class LockDate : Object
+    {
+        public DateTime? Date;
+    }
+
+    /// <summary>The base currency of the business (key Serialization.BaseCurrency); none means amounts carry no currency.</summary>
+    public sealed class BaseCurrency : Object
+    {
+        public Guid? Currency;
+    }
+}

@@ -1,0 +1,64 @@
+namespace Manager.Model.Enums
+{
+    public enum BankClearStatus
+    {
+        Cleared,
+        Pending,
+    }
+
+    public enum RoundingMethod
+    {
+        None,
+        RoundDown,
+        RoundToNearest,
+    }
+
+    public enum ControlAccountType
+    {
+        Trade,
+        NonTrade,
+    }
+
+    public enum CustomFieldStyle
+    {
+        Free,
+        MultiLine,
+        List,
+        Value,
+    }
+
+    public enum CustomFieldSize
+    {
+        Small,
+        Medium,
+        Large,
+    }
+
+    public enum AccountingBasis
+    {
+        Accrual,
+        Cash,
+    }
+
+    /// <summary>What a ledger entry came from.</summary>
+    public enum TransactionType
+    {
+        StartingBalance,
+        SalesInvoice,
+        PurchaseInvoice,
+        BankReceipt,
+        BankPayment,
+        CashReceipt,
+        CashPayment,
+        JournalEntry,
+    }
+
+    public enum ChartOfAccountsCategory
+    {
+        Assets,
+        Liabilities,
+        Equity,
+        Income,
+        Expenses,
+    }
+}

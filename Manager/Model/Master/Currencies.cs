@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+
+namespace Manager.Model.Master
+{
+    /// <summary>A currency of the world list (ISO 4217), keyed by a fixed Guid made from its code.</summary>
+    public sealed class Currency
+    {
+        public Guid Key;
+        public string Code;
+        public string Name;
+        public string Symbol;
+        public int DecimalPlaces = 2;
+
+        public override string ToString() => Code + " - " + Name;
+    }
+
+    public static class Currencies
+    {
+        static Currency Make(string code, string name, string symbol, int decimals = 2)
+        {
+            var bytes = new byte[16];
+            System.Text.Encoding.ASCII.GetBytes(code).CopyTo(bytes, 0);
+            return new Currency { Key = new Guid(bytes), Code = code, Name = name, Symbol = symbol, DecimalPlaces = decimals };
+        }
+
+        public static readonly Currency[] All =
+        {
+            Make("AUD", "Australian dollar", "$"),
+            Make("CAD", "Canadian dollar", "$"),
+            Make("CHF", "Swiss franc", "CHF"),
+            Make("CNY", "Chinese yuan", "¥"),
+            Make("EUR", "Euro", "€"),
+            Make("GBP", "Pound sterling", "£"),
+            Make("INR", "Indian rupee", "₹"),
+            Make("JPY", "Japanese yen", "¥", 0),
+            Make("NZD", "New Zealand dollar", "$"),
+            Make("USD", "United States dollar", "$"),
+            Make("ZAR", "South African rand", "R"),
+        };
+
+        public static Currency Get(Guid key) => All.SingleOrDefault(x => x.Key == key);
+
+        public static Currency Get(Guid? key) => key == null ? null : Get(key.Value);
+    }
+}

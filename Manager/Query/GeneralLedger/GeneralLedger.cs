@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Manager.Model;
+using Manager.Model.Enums;
+
+namespace Manager.Query.GeneralLedger
+{
+    /// <summary>One posting: a debit (positive) or credit (negative) to an account, and to a sub-account
+    /// (the bank account, the customer) where the account is a control account.</summary>
+    public sealed class GeneralLedgerTransaction
+    {
+        public Guid Source;
+        public TransactionType TransactionType;
+        public DateTime Date;
+        public Guid Account;
+        public Guid? Subaccount;
+        public string Description;
+        public decimal Amount;
+    }
+
+    /// <summary>An account as the summary lists it, with its balance.</summary>
+    public interface IGeneralLedgerAccount
+    {
+        Guid Key { get; }
+        string Name { get; }
+        ChartOfAccountsCategory Category { get; }
+    }
+
+    public sealed class GeneralLedgerAccount : IGeneralLedgerAccount
+    {
+        public Guid Key { get; set; }
+        public string Name { get; set; }
+        public ChartOfAccountsCategory Category { get; set; }
+        public decimal Balance;
+    }
+
+    /// <summary>The ledger of one business: every posting its transactions make, in double entry.</summary>
+    public static class GeneralLedger
+    {
+        // The built-in accounts the transactions post to.
+        public static readonly Guid CashAtBank = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");
+        public static readonly Guid CashOnHand = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02");
+        public static readonly Guid AccountsReceivable = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f03");
+        public static readonly Guid AccountsPayable = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
+        public static readonly Guid Suspense = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f05");
+        public static readonly Guid RetainedEarnings = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f06");
+
+        public static IEnumerable<GeneralLedgerTransaction> GetTransactions(IEnumerable<Model.Object> objects)
+        {
+            var all = objects.ToArray();
+            foreach (var a in all.OfType<BankAccount>().Where(x => x.StartingBalance != 0))
+            {
+                yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = CashAtBank, Subaccount = a.Key, Amount = a.StartingBalance };
+                yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = RetainedEarnings, Amount = -a.StartingBalance };
+            }
+            foreach (var a in all.OfType<CashAccount>().Where(x => x.StartingBalance != 0))
+            {
+                yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = CashOnHand, Subaccount = a.Key, Amount = a.StartingBalance };
+                yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = RetainedEarnings, Amount = -a.StartingBalance };
+            }
+            // A sales invoice: the customer owes the total; each line is income of its account.
+            foreach (var i in all.OfType<SalesInvoice>())
+            {
+                var lines = i.Lines ?? new TransactionLine[0];
+                var total = lines.Sum(LineTotal);
+                yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.SalesInvoice, Date = i.IssueDate, Account = AccountsReceivable, Subaccount = i.To, Description = i.Description, Amount = total };
+                foreach (var line in lines)
+                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.SalesInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = -LineTotal(line) };
+            }
+            // A receipt: money into the bank; lines credit their accounts, or the customer paying.
+            foreach (var r in all.OfType<BankReceipt>())
+            {
+                var lines = r.Lines ?? new TransactionLine[0];
+                var total = lines.Sum(x => x.Amount);
+                yield return new GeneralLedgerTransaction { Source = r.Key, TransactionType = TransactionType.BankReceipt, Date = r.Date, Account = CashAtBank, Subaccount = r.BankAccount, Description = r.Description, Amount = total };
+                foreach (var line in lines)
+                {
+                    var customer = r.Customer != null && line.Account == null;
+                    yield return new GeneralLedgerTransaction { Source = r.Key, TransactionType = TransactionType.BankReceipt, Date = r.Date, Account = customer ? AccountsReceivable : line.Account ?? Suspense, Subaccount = customer ? r.Customer : null, Description = line.Description ?? r.Description, Amount = -line.Amount };
+                }
+            }
+            foreach (var p in all.OfType<BankPayment>())
+            {
+                var lines = p.Lines ?? new TransactionLine[0];
+                var total = lines.Sum(x => x.Amount);
+                yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = CashAtBank, Subaccount = p.BankAccount, Description = p.Description, Amount = -total };
+                foreach (var line in lines)
+                {
+                    var supplier = p.Supplier != null && line.Account == null;
+                    yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount };
+                }
+            }
+        }
+
+        /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>
+        public static decimal LineTotal(TransactionLine line) => (line.Qty ?? 1m) * line.Amount - (line.DiscountAmount ?? 0m);
+
+        /// <summary>The balance of each account (debits positive) as at the date (all when null).</summary>
+        public static Dictionary<Guid, decimal> GetBalances(IEnumerable<Model.Object> objects, DateTime? asAt = null) =>
+            GetTransactions(objects).Where(x => asAt == null || x.Date <= asAt.Value).GroupBy(x => x.Account).ToDictionary(x => x.Key, x => x.Sum(y => y.Amount));
+
+        /// <summary>The balance of each sub-account (bank account, customer, supplier) of one account.</summary>
+        public static Dictionary<Guid, decimal> GetSubaccountBalances(IEnumerable<Model.Object> objects, Guid account, DateTime? asAt = null) =>
+            GetTransactions(objects).Where(x => x.Account == account && x.Subaccount != null && (asAt == null || x.Date <= asAt.Value)).GroupBy(x => x.Subaccount.Value).ToDictionary(x => x.Key, x => x.Sum(y => y.Amount));
+
+        /// <summary>What the customer still owes on one invoice: its total less the receipts naming it.</summary>
+        public static decimal GetBalanceDue(IEnumerable<Model.Object> objects, SalesInvoice invoice)
+        {
+            var paid = objects.OfType<BankReceipt>().Where(x => x.SalesInvoice == invoice.Key).Sum(x => (x.Lines ?? new TransactionLine[0]).Sum(y => y.Amount));
+            return (invoice.Lines ?? new TransactionLine[0]).Sum(LineTotal) - paid;
+        }
+
+        /// <summary>The accounts with their balances, grouped as the summary shows them.</summary>
+        public static GeneralLedgerAccount[] GetAccounts(IEnumerable<Model.Object> objects)
+        {
+            var all = objects.ToArray();
+            var balances = GetBalances(all);
+            var accounts = new List<GeneralLedgerAccount>
+            {
+                new GeneralLedgerAccount { Key = CashAtBank, Name = "Cash at bank", Category = ChartOfAccountsCategory.Assets },
+                new GeneralLedgerAccount { Key = CashOnHand, Name = "Cash on hand", Category = ChartOfAccountsCategory.Assets },
+                new GeneralLedgerAccount { Key = AccountsReceivable, Name = "Accounts receivable", Category = ChartOfAccountsCategory.Assets },
+                new GeneralLedgerAccount { Key = AccountsPayable, Name = "Accounts payable", Category = ChartOfAccountsCategory.Liabilities },
+                new GeneralLedgerAccount { Key = RetainedEarnings, Name = "Retained earnings", Category = ChartOfAccountsCategory.Equity },
+                new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
+            };
+            accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets }));
+            accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Income }));
+            foreach (var a in accounts)
+                a.Balance = balances.TryGetValue(a.Key, out var b) ? b : 0m;
+            return accounts.ToArray();
+        }
+    }
+}
