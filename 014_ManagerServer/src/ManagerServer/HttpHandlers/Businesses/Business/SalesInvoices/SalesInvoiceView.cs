@@ -1,0 +1,47 @@
+using System.Linq;
+using Manager.Model;
+using Manager.Query.GeneralLedger;
+using ManagerServer.Extensions;
+using ManagerServer.Globalization;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
+{
+    /// <summary>The sales invoice as the customer sees it: lines, total and the balance still due.</summary>
+    internal sealed class SalesInvoiceView : View<SalesInvoice>
+    {
+        internal override string GetTitle() => Strings.SalesInvoice;
+
+        protected override void UpdateViewData(ViewData o)
+        {
+            var invoice = Object;
+            if (invoice == null)
+                return;
+            var objects = Objects.Get(BusinessKey);
+            var customer = objects.OfType<Customer>().SingleOrDefault(x => x.Key == invoice.To);
+            var currency = invoice.Currency ?? customer?.Currency ?? objects.OfType<BaseCurrency>().SingleOrDefault()?.Currency;
+            o.title = Strings.SalesInvoice;
+            o.reference = invoice.Reference;
+            o.description = invoice.Description;
+            o.recipient.name = customer?.Name;
+            o.recipient.address = invoice.BillingAddress ?? customer?.BillingAddress;
+            o.fields.Add(new ViewData.Field { label = Strings.Date, text = invoice.IssueDate.ToLocalShortDisplayString() });
+            if (!string.IsNullOrWhiteSpace(invoice.Reference))
+                o.fields.Add(new ViewData.Field { label = Strings.Reference, text = invoice.Reference });
+            o.table.columns.Add(new ViewData.Column { label = Strings.Description });
+            o.table.columns.Add(new ViewData.Column { label = Strings.Qty, nowrap = true, align = "center" });
+            o.table.columns.Add(new ViewData.Column { label = Strings.Amount, nowrap = true, align = "right" });
+            foreach (var line in invoice.Lines ?? new TransactionLine[0])
+            {
+                var row = new ViewData.Row();
+                row.cells.Add(new ViewData.Cell { text = line.Description });
+                row.cells.Add(new ViewData.Cell { text = line.Qty?.ToString() });
+                row.cells.Add(new ViewData.Cell { text = GeneralLedger.LineTotal(line).ToCurrencyString(currency, CurrencySymbol.None), number = true });
+                o.table.rows.Add(row);
+            }
+            o.table.totals.Add(new ViewData.Total { label = Strings.Total, text = (invoice.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal).ToCurrencyString(currency, CurrencySymbol.Short), number = true });
+            o.table.totals.Add(new ViewData.Total { label = Strings.BalanceDue, text = GeneralLedger.GetBalanceDue(objects, invoice).ToCurrencyString(currency, CurrencySymbol.Short), number = true, emphasis = true });
+            if (!string.IsNullOrWhiteSpace(invoice.Notes))
+                o.custom_fields.Add(new ViewData.CustomField { label = Strings.Notes, text = invoice.Notes });
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using static Manager.Tests.ServerFixture;
+
+namespace Manager.Tests;
+
+[Collection("server")]
+public sealed class BusinessPageTests(ServerFixture server)
+{
+    async Task<(HttpClient admin, string file)> Business(string name)
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", name)));
+        var key = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == name).Key;
+        return (admin, key.ToString());
+    }
+
+    static async Task<string> Create(HttpClient client, string page, string file, params (string, string)[] fields)
+    {
+        var response = await client.PostAsync(page + "?FileID=" + file, Form(fields));
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        return await response.Content.ReadAsStringAsync();
+    }
+
+    [Fact]
+    public async Task A_customer_is_entered_listed_and_an_empty_name_is_refused()
+    {
+        var (admin, file) = await Business("Customer shop");
+        Assert.Contains("name=\"Name\"", await admin.GetStringAsync("/customer-form?FileID=" + file));
+        var key = await Create(admin, "/customer-form", file, ("Name", "Alpha Ltd"), ("Code", "C1"), ("BillingAddress", "1 Main St"));
+        Assert.Contains("Alpha Ltd", await admin.GetStringAsync("/customers?FileID=" + file));
+
+        var refused = await admin.PostAsync("/customer-form?FileID=" + file, Form(("Name", " "), ("Code", "C2")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.DoesNotContain("C2", await admin.GetStringAsync("/customers?FileID=" + file));
+
+        // Editing keeps the key and changes the stored customer.
+        await admin.PostAsync("/customer-form?FileID=" + file + "&Key=" + key, Form(("Name", "Alpha Limited")));
+        Assert.Contains("Alpha Limited", await admin.GetStringAsync("/customers?FileID=" + file));
+        Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Customer>());
+    }
+
+    [Fact]
+    public async Task An_invoice_and_a_receipt_show_in_the_balances_and_the_summary()
+    {
+        var (admin, file) = await Business("Ledger shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Beta Co"));
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "1000"));
+        var income = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = income, Name = "Sales" });
+
+        var invoice = await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-03-01"), ("Reference", "INV-7"), ("To", customer),
+            ("Lines[0].Description", "Widgets"), ("Lines[0].Qty", "3"), ("Lines[0].Amount", "50"), ("Lines[0].Account", income.ToString()),
+            ("Lines[1].Description", ""), ("Lines[1].Amount", ""));
+        Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.SalesInvoice>().Single().Lines);
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", invoice),
+            ("Payer", "Beta Co"), ("Lines[0].Amount", "60"));
+
+        var invoices = await admin.GetStringAsync("/sales-invoices?FileID=" + file);
+        Assert.Contains("INV-7", invoices);
+        Assert.Contains("150.00", invoices);
+        Assert.Contains("90.00", invoices);
+        Assert.Contains("90.00", await admin.GetStringAsync("/customers?FileID=" + file));
+
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Cash at bank</td><td[^>]*>1,060.00", summary);
+        Assert.Matches("Main bank</td><td[^>]*>1,060.00", summary);
+        Assert.Matches("Accounts receivable</td><td[^>]*>90.00", summary);
+        Assert.Matches("Sales</td><td[^>]*>150.00", summary);
+
+        // The receipt without a bank account is refused and leaves the balances as they were.
+        var refused = await admin.PostAsync("/receipt-form?FileID=" + file, Form(("Date", "2026-03-06"), ("Lines[0].Amount", "5")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.BankReceipt>());
+    }
+}
