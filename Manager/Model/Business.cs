@@ -65,6 +65,10 @@ namespace Manager.Model
         public Guid? ControlAccount;
         public bool Inactive;
 
+        /// <summary>The control account of this supplier among the business's payables control accounts, or null for the default.</summary>
+        public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
+            ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
+
         public override string ToString() => Name;
     }
 

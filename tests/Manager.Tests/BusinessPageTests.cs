@@ -73,4 +73,22 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.BankReceipt>());
     }
+
+    [Fact]
+    public async Task Autocomplete_answers_matching_customers_and_their_invoices_as_json()
+    {
+        var (admin, file) = await Business("Autocomplete shop");
+        var alpha = await Create(admin, "/customer-form", file, ("Name", "Alpha Ltd"), ("Code", "C1"));
+        var gamma = await Create(admin, "/customer-form", file, ("Name", "Gamma plc"));
+        await Create(admin, "/customer-form", file, ("Name", "Alphonse (gone)"), ("Inactive", "true"));
+        await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-01-02"), ("Reference", "A-1"), ("To", alpha), ("Lines[0].Amount", "10"));
+        await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-01-03"), ("Reference", "G-1"), ("To", gamma), ("Lines[0].Amount", "20"));
+
+        var customers = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/customer-autocomplete?FileID=" + file + "&Page=1&Term=alp")).RootElement;
+        Assert.Equal(new[] { "C1 Alpha Ltd" }, customers.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
+        Assert.False(customers.GetProperty("more").GetBoolean());
+
+        var invoices = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/sales-invoice-autocomplete?FileID=" + file + "&Page=1&FilterBy=" + gamma)).RootElement;
+        Assert.Equal(new[] { "Invoice #G-1" }, invoices.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
+    }
 }

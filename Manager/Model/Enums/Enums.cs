@@ -17,6 +17,7 @@ namespace Manager.Model.Enums
     {
         Trade,
         NonTrade,
+        Payables,
     }
 
     public enum CustomFieldStyle
