@@ -79,8 +79,8 @@ public static class AvaloniaExtension
         {
             if (window.Screens.ScreenCount != 1)
             {
-                var point = System.Windows.Forms.Control.MousePosition;
-                var screen = window.Screens.ScreenFromPoint(new PixelPoint(point.X, point.Y));
+                // No cross-platform mouse position in Avalonia: the screen holding the window stands for the one under the mouse.
+                var screen = window.Screens.ScreenFromWindow(window);
 
                 // Width or Height is NaN when not set explicitly, so no centre can be computed.
                 if (screen is null || double.IsNaN(window.Width) || double.IsNaN(window.Height))

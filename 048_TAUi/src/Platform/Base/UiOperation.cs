@@ -9,7 +9,6 @@ using Microsoft.Extensions.Logging;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Models;
 using TA.Ui.Support;
-using TA.Ui.Window.CryptoPro.View;
 using TA.Ui.Window.CryptoPro.ViewModel;
 using TA.Ui.Window.Notifications.View;
 using TA.Ui.Window.Notifications.ViewModel;

@@ -13,17 +13,7 @@ namespace TA.Ui.Window.Common.View;
 /// not shown.
 /// </summary>
 [PreviewableWindow(typeof(LicenseWillExpireSoon), typeof(LicenseExpired), typeof(TokenLocked))]
-public class Instruction : BaseMessageWindow
+public partial class Instruction : BaseMessageWindow
 {
     public Instruction() { InitializeComponent(); }
-
-    [ExcludeFromCodeCoverage]
-    private void InitializeComponent(bool loadXaml = true, bool attachDevTools = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-        
-    }
 }

@@ -3,7 +3,6 @@ using ReactiveUI;
 using System;
 using System.Reactive;
 using TA.Ui.Common.Support;
-using TA.Ui.Common.Support.Mvvm;
 using TA.Ui.Window.Base.Model;
 
 namespace TA.Ui.Window.Common.ViewModel;

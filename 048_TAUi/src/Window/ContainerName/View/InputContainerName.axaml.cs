@@ -8,7 +8,7 @@ using TA.Ui.Window.Base.View;
 namespace TA.Ui.Window.ContainerName.View;
 
 [PreviewableWindow]
-public class InputContainerName : BaseMessageWindow
+public partial class InputContainerName : BaseMessageWindow
 {
     public InputContainerName() { InitializeComponent(); }
 
@@ -23,16 +23,6 @@ public class InputContainerName : BaseMessageWindow
             input.CaretIndex = input.Text.Length;
         }
         input.Focus();
-    }
-
-    [ExcludeFromCodeCoverage]
-    private void InitializeComponent(bool loadXaml = true, bool attachDevTools = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-        
     }
 
 }

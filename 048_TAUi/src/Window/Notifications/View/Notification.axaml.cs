@@ -10,13 +10,12 @@ using Avalonia.Markup.Xaml;
 using TA.Ui.Interfaces.Attributes;
 using TA.Ui.Platform.Win;
 using TA.Ui.Window.Base.View;
-using System.Windows.Forms;
 using Helpers.UnixTerminal;
 
 namespace TA.Ui.Window.Notifications.View;
 
 [PreviewableWindow]
-public class Notification : BaseCustomWindow
+public partial class Notification : BaseCustomWindow
 {
 	private readonly int[] _screenResolution;
 
@@ -65,9 +64,12 @@ public class Notification : BaseCustomWindow
 
 	private int[] CalculateTaskBar()
 	{
+		// Avalonia's primary screen stands for the WinForms one (the program targets net10.0 on Linux too).
+		if (Screens.Primary == null)
+			return TryGetXrandrData();
 		return [
-			Screen.PrimaryScreen.WorkingArea.Right,
-			Screen.PrimaryScreen.WorkingArea.Bottom
+			Screens.Primary.WorkingArea.Right,
+			Screens.Primary.WorkingArea.Bottom
 		];
 	}
 
@@ -80,18 +82,8 @@ public class Notification : BaseCustomWindow
 		}
 
 		Position = PixelPoint.FromPoint(new Point(_screenResolution[0] - Width - 20, _screenResolution[1] - Height - taskbarSize), 1);
-		Windows.RemoveFromAltTab(this);
+		TA.Ui.Platform.Win.Windows.RemoveFromAltTab(this);
 
 		base.OnOpened(e);
-	}
-
-	[GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.2.5.0")]
-	[ExcludeFromCodeCoverage]
-	public void InitializeComponent([global::System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Remove unused parameter", Justification = "Required for backwards-compatibility")] bool loadXaml = true, [global::System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Remove unused parameter", Justification = "Required for backwards-compatibility")] bool attachDevTools = true)
-	{
-		if (loadXaml)
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

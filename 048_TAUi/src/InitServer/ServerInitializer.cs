@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+using BelsaNia.Interfaces;
+using MasterAgentIntegration.Di;
+using MasterAgentIntegration.Interface.Models;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using NLog.Extensions.Logging;
+using TA.Constants.Ports;
+using TA.Services.Interfaces.LoggingProvider;
+using TA.Services.LoggingProvider;
+using TA.Ui.Common.Support;
+using TA.Ui.Interfaces;
+using TA.Ui.Interfaces.ContainerNameRequest;
+using TA.Ui.Interfaces.Icon;
+using TA.Ui.Window.ContainerName;
+using TA.Ui.Window.Token;
+using Telbenix.SystemData;
+using Transport.Interfaces;
+using Transport.Middleware;
+
+namespace TA.Ui.InitServer;
+
+/// <summary>
+/// Builds and starts the agent's local server: Kestrel on loopback with the HTTP, HTTPS and
+/// WebSocket ports from appsettings.json (section AgentPorts; 0 takes the default ports of
+/// TA.Constants), the modules' services and the UI's services; the built provider is then handed
+/// to the tray icon.
+/// </summary>
+public abstract class ServerInitializer : IBootstrapper, IUiInitializer
+{
+    protected readonly INotifyIcon NotifyIcon;
+
+    protected ServerInitializer(INotifyIcon notifyIcon)
+    {
+        NotifyIcon = notifyIcon;
+        InitializeServices = RegisterUiServices;
+        GetRequiredService = provider => NotifyIcon.InitServiceCollection(provider);
+    }
+
+    public Action<IServiceCollection> InitializeServices { get; set; }
+
+    public Action<IServiceProvider> GetRequiredService { get; set; }
+
+    /// <summary>
+    /// The started server; null until TryStartServerAgent has run, or when it failed.
+    /// </summary>
+    public WebApplication? Server { get; private set; }
+
+    public IAgentPortsForUsing? Ports { get; private set; }
+
+    /// <summary>
+    /// Starts the server off the UI thread; a failure is logged and leaves the tray running.
+    /// </summary>
+    public Task TryStartServerAgent(params string[] args)
+    {
+        return Task.Run(async () =>
+        {
+            try
+            {
+                await StartServerAgent(args);
+            }
+            catch (Exception e)
+            {
+                LoggerHelper.LogErrorOfWork(e, "Не удалось запустить сервер агента");
+            }
+        });
+    }
+
+    private async Task StartServerAgent(string[] args)
+    {
+        WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions
+        {
+            Args = args,
+            ContentRootPath = AppContext.BaseDirectory
+        });
+        builder.Logging.ClearProviders();
+        builder.Logging.AddNLog();
+
+        IConfigurationSection portsSection = builder.Configuration.GetSection("AgentPorts");
+        Ports = new AgentPortsForUsing(
+            PortOrDefault(portsSection, "WssPort", DefaultPorts.DefaultWssPort),
+            PortOrDefault(portsSection, "HttpsPort", DefaultPorts.DefaultHttpsPort),
+            PortOrDefault(portsSection, "HttpPort", DefaultPorts.DefaultHttpPort));
+        LoggerHelper.LogInfo($"Запуск сервера агента. {Ports}");
+
+        X509Certificate2 certificate = CreateLoopbackCertificate();
+        builder.WebHost.ConfigureKestrel(options =>
+        {
+            options.Listen(IPAddress.Loopback, Ports.ActualHttpPort);
+            options.Listen(IPAddress.Loopback, Ports.ActualHttpsPort, o => o.UseHttps(certificate));
+            options.Listen(IPAddress.Loopback, Ports.ActualWssPort, o => o.UseHttps(certificate));
+        });
+
+        builder.Services.AddSingleton(Ports);
+        builder.Services.AddControllers();
+        Run(builder.Services);
+
+        WebApplication app = builder.Build();
+        app.UseMiddleware<CustomRequestLoggingMiddleware>();
+        app.UseWebSockets();
+        app.MapControllers();
+        // [Agent modules] the modules' endpoints and middlewares join here as their modules come
+        // into the build (043 controllers, 022 processor WebSocket handling).
+
+        await app.StartAsync();
+        Server = app;
+        LoggerHelper.LogInfo("Сервер агента запущен");
+
+        GetRequiredService(app.Services);
+    }
+
+    /// <summary>
+    /// Registers the modules' and the UI's services into the server's collection.
+    /// </summary>
+    public void Run(IServiceCollection services)
+    {
+        DeployCrossPlatform(services);
+        DeploySystemDependency(services);
+        InitializeServices(services);
+    }
+
+    /// <summary>
+    /// The modules' registrations shared by every system.
+    /// </summary>
+    public virtual void DeployCrossPlatform(IServiceCollection services)
+    {
+        services.AddTxSystemData();
+        services.AddMasterAgentIntegration();
+        // [Agent modules] registrations still to join as their modules come into the build:
+        // AddSwServices, AddSwControllers (042-044), AddSqliteContext (032/033), Deploy of
+        // 034/036/038/039/045, ProcessorInfrastructure.Deploy (022), 001's AddMasterPingBackgroundServices,
+        // AddFileOwnerChangerBackgroundService, AddOldVersionsCleanerBackgroundService, AddStatInfo (031),
+        // AddUpdater (012).
+    }
+
+    /// <summary>
+    /// The system's own registrations (041's DeployLinux / DeployWindows and the platform's UI classes).
+    /// </summary>
+    public abstract void DeploySystemDependency(IServiceCollection services);
+
+    /// <summary>
+    /// The UI's services: the tray icon, the windows' handlers and the tray actions.
+    /// </summary>
+    protected virtual void RegisterUiServices(IServiceCollection services)
+    {
+        services.AddSingleton(NotifyIcon);
+        services.AddSingleton<ITrayAccessor>(NotifyIcon);
+        services.AddSingleton<IPasswordInputHandlerUi, PasswordInputHandler>();
+        services.AddSingleton<IPasswordHandler, PasswordUiHandler>();
+        services.AddSingleton<IContainerNameHandler, ContainerNameHandler>();
+        // [Agent services] 041's DeployLinux/DeployWindows registers the log provider (its
+        // Infrastructure.cs is not in the build yet); until then it is registered here.
+        services.AddSingleton<IAgentLogProvider>(_ => new AgentLogProviderNLog());
+    }
+
+    private static int PortOrDefault(IConfigurationSection section, string key, int defaultPort)
+    {
+        int port = section.GetValue<int>(key);
+        return port == 0 ? defaultPort : port;
+    }
+
+    /// <summary>
+    /// A self-signed certificate for localhost and 127.0.0.1, made at start, for the HTTPS and WSS ports.
+    /// </summary>
+    private static X509Certificate2 CreateLoopbackCertificate()
+    {
+        using RSA rsa = RSA.Create(2048);
+        var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var san = new SubjectAlternativeNameBuilder();
+        san.AddDnsName("localhost");
+        san.AddIpAddress(IPAddress.Loopback);
+        request.CertificateExtensions.Add(san.Build());
+        using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+        return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+    }
+}
