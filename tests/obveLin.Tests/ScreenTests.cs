@@ -51,13 +51,21 @@ public class ScreenTests
     }
 
     [AvaloniaFact]
-    public void TrayMenuHasOpenAndMountPerMountAndTogglesTheMount()
+    public async Task TrayMenuOpensSettingsQuitsAndTogglesEachMount()
     {
         HeadlessApp.MountService.MountsConfig.Mounts.Clear();
         var mount = new QuaronexMount { MountName = "data", MountPath = "/tmp/data" };
         HeadlessApp.MountService.MountsConfig.Mounts.Add(mount);
         var (_, navigation) = Host();
-        var tray = new TrayIconViewModel("Tray", navigation, HeadlessApp.MountService, new MountConfigService(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), () => { }, () => { });
+        int shown = 0, quit = 0;
+        var tray = new TrayIconViewModel("Tray", navigation, HeadlessApp.MountService, new MountConfigService(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), () => quit++, () => shown++);
+        navigation.MainNavigationManager.Register("PreferencesView", () => new ContentControl());
+
+        tray.OpenSettingsCommand.Execute(null);
+        Assert.Equal((1, "PreferencesView"), (shown, navigation.MainNavigationManager.Current));
+        // No mount is up, so Quit needs no confirmation.
+        await tray.QuitApplicationCommand.ExecuteAsync(null);
+        Assert.Equal(1, quit);
 
         var item = Assert.Single(tray.EnabledMounts);
         Assert.Equal("data", item.Header);
