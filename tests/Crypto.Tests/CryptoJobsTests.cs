@@ -227,6 +227,15 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void CspVersion_NamesTheProvider()
+    {
+        var version = _ixdeTro.GetCspVersion(CspType.CryptoPro_GostR3410_2012_256);
+
+        Assert.StartsWith("Stand-in", version.ProvName);
+        Assert.Equal(5u, version.MajorVer);
+    }
+
+    [Fact]
     public void ValidateLicense_WithoutLicence_IsNotValid()
     {
         Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
