@@ -58,6 +58,11 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         var hash = _ixdeTro.Hash.CalcHash(new MemoryStream(message), HashAlgorithm.Gost_R3411_12_256);
 
         Assert.Equal("9D151EEFD8590B89DAA6BA6CB74AF9275DD051026BB149A452FD84E5E57B5500", Convert.ToHexString(hash));
+
+        var block = _ixdeTro.Hash.InitHashByBlock(HashAlgorithm.Gost_R3411_12_256);
+        Assert.True(_ixdeTro.Hash.HashBlockData(block, new MemoryStream(message, 0, 20)));
+        Assert.True(_ixdeTro.Hash.HashBlockData(block, new MemoryStream(message, 20, message.Length - 20)));
+        Assert.Equal(hash, _ixdeTro.Hash.GetHash(block, true));
     }
 
     [Fact]
