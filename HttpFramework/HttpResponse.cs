@@ -43,6 +43,9 @@ namespace HttpFramework
 
         public readonly StringBuilder Output = new StringBuilder();
 
+        /// <summary>Adds text to what the response sends (the older pages write errors this way).</summary>
+        public void Write(string text) => Output.Append(text);
+
         public new CookieWriter Cookies => new CookieWriter(Inner.Cookies);
 
         public string RedirectLocation

@@ -191,6 +191,17 @@ namespace Manager.Model
         public string DropdownValues;
     }
 
+    /// <summary>Time spent for a customer, billable on a later sales invoice.</summary>
+    public sealed class BillableTimeEntry : Object
+    {
+        public DateTime Date;
+        [References(typeof(Customer))]
+        public Guid? Customer;
+        public string Description;
+        public int? Hours;
+        public int? Minutes;
+    }
+
     /// <summary>No transaction dated on or before Date can be created (key Serialization.LockDate).</summary>
     public sealed class LockDate : Object
     {

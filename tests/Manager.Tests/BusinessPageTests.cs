@@ -91,4 +91,18 @@ public sealed class BusinessPageTests(ServerFixture server)
         var invoices = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/sales-invoice-autocomplete?FileID=" + file + "&Page=1&FilterBy=" + gamma)).RootElement;
         Assert.Equal(new[] { "Invoice #G-1" }, invoices.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
     }
+
+    [Fact]
+    public async Task A_bank_reconciliation_statement_and_its_closing_balance_are_entered()
+    {
+        var (admin, file) = await Business("Reconciled shop");
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "500"));
+        Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/bank-reconciliation-statement-form?FileID=" + file + "&BankAccount=" + bank)).StatusCode);
+        await Create(admin, "/bank-reconciliation-statement-form", file, ("Date", "2026-03-31"), ("BankAccount", bank));
+        await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "500"));
+        var stored = new ObjectStore().Get(Guid.Parse(file));
+        Assert.Equal(new DateTime(2026, 3, 31), stored.OfType<Manager.Model.BankReconciliationStatement>().Single(x => x.BankAccount == Guid.Parse(bank)).Date);
+        Assert.Equal(500m, stored.OfType<Manager.Model.AccountReconciliationBalance>().Single(x => x.Account == Guid.Parse(bank)).ClosingBalance);
+
+    }
 }

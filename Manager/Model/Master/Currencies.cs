@@ -3,20 +3,20 @@ using System.Linq;
 
 namespace Manager.Model.Master
 {
-    /// <summary>A currency of the world list (ISO 4217), keyed by a fixed Guid made from its code.</summary>
-    public sealed class Currency
-    {
-        public Guid Key;
-        public string Code;
-        public string Name;
-        public string Symbol;
-        public int DecimalPlaces = 2;
-
-        public override string ToString() => Code + " - " + Name;
-    }
-
     public static class Currencies
     {
+        /// <summary>A currency of the world list (ISO 4217), keyed by a fixed Guid made from its code.</summary>
+        public sealed class Currency
+        {
+            public Guid Key;
+            public string Code;
+            public string Name;
+            public string Symbol;
+            public int DecimalPlaces = 2;
+
+            public override string ToString() => Code + " - " + Name;
+        }
+
         static Currency Make(string code, string name, string symbol, int decimals = 2)
         {
             var bytes = new byte[16];

@@ -15,7 +15,7 @@ namespace ManagerServer.Extensions
     /// <summary>Amounts in a currency as the pages show them, in the current culture's number format.</summary>
     internal static class CurrencyExtensions
     {
-        internal static string ToCurrencyString(this decimal value, Currency currency, CurrencySymbol symbol = CurrencySymbol.Short)
+        internal static string ToCurrencyString(this decimal value, Currencies.Currency currency, CurrencySymbol symbol = CurrencySymbol.Short)
         {
             var culture = Thread.CurrentThread.CurrentCulture;
             var number = Math.Abs(value).ToString("N" + (currency?.DecimalPlaces ?? 2), culture);

@@ -1,7 +1,6 @@
 using HttpFramework;
 using Manager.Model;
 using ManagerServer.Extensions;
-using ManagerServer.Model;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -65,7 +64,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         /// <summary>
         /// Inner method to display the form fields.
         /// </summary>
-        protected virtual void InnerGet()
+        protected override void InnerGet()
         {
 
         }

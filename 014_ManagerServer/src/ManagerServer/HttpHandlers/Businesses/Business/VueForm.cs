@@ -14,10 +14,28 @@ using Microsoft.Extensions.Primitives;
 namespace ManagerServer.HttpHandlers.Businesses.Business
 {
     /// <summary>Base of every page that creates or edits an object of a business.</summary>
-    public abstract class Form : Template
+    public abstract class Form : HtmlResource
     {
         /// <summary>After saving a new object, its key is added to the referrer (the page goes to the new object).</summary>
         public bool AppendKeyToReferrer;
+
+        /// <summary>The page with the form's fields (InnerGet) inside a form posting back to it.</summary>
+        internal virtual string GetTitle() => GetType().Name;
+
+        protected virtual void InnerGet()
+        {
+        }
+
+        public override void Get()
+        {
+            using (new Template(this, GetTitle()))
+            using (PostForm(ToUrl()))
+            {
+                InnerGet();
+                using (Div(style: "margin-top: 20px"))
+                    InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: Key == null ? Strings.Create : Strings.Update);
+            }
+        }
 
         /// <summary>A field name as words: BillingAddress → Billing address.</summary>
         internal static string Words(string name) =>
@@ -53,18 +71,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
             var o = GetObject();
             PreGet(o);
-            using (PostForm(ToUrl()))
-            {
-                InnerGet(o);
-                using (Div(style: "margin-top: 20px"))
-                    InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: Key == null ? Strings.Create : Strings.Update);
-            }
+            InnerGet(o);
         }
 
         /// <summary>The fields of the form, filled from the object.</summary>
         protected abstract void InnerGet(T o);
 
-        protected override Task InnerPost()
+        public override void Post()
         {
             var o = GetObject();
             var form = Request.Form;
@@ -86,7 +99,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             {
                 Response.StatusCode = (int)HttpStatusCode.BadRequest;
                 Write(WebUtility.HtmlEncode(string.Join(", ", missing) + " required"));
-                return Task.CompletedTask;
+                return;
             }
 
             if (Key == null)
@@ -99,7 +112,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 Response.Redirect(AppendKeyToReferrer ? back + (back.Contains("?") ? "&" : "?") + "Key=" + o.Key : back);
             else
                 Write(o.Key.ToString());
-            return Task.CompletedTask;
         }
 
         static bool IsEmpty(object value) => value == null || (value is string s && string.IsNullOrWhiteSpace(s)) || (value is Guid g && g == Guid.Empty);

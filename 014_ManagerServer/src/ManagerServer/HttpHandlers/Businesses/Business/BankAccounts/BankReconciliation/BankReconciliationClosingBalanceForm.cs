@@ -5,11 +5,8 @@ using Manager;
 using Manager.Model;
 using Manager.Query;
 using Manager.Model.Enums;
-using Manager.Derived;
-using Manager.Caching;
 using Manager.Model.Master;
 using ManagerServer.Extensions;
-using Globalization;
 using HttpFramework;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconciliation
