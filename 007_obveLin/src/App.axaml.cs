@@ -76,7 +76,7 @@ public partial class App : Application
         collection.AddSingleton(new MountConfigService(Locations.ConfigurationFilePath));
         collection.AddSingleton<IQuaronexManagerInterop>(_ => new QuaronexManagerInterop(null));
         collection.AddSingleton<IPlatformOperations>(_ => OperatingSystem.IsMacOS() ? new MacPlatformOperations() : new LinuxPlatformOperations());
-        collection.AddSingleton<INotificationService, NotificationService>();
+        collection.AddSingleton<INotificationService>(new NotificationService(toasts: true));
         collection.AddSingleton(sp => new QuaronexMountService(sp.GetRequiredService<MountConfigService>(),
             sp.GetRequiredService<IPlatformOperations>(), sp.GetRequiredService<INotificationService>()));
         collection.AddSingleton<IQuaronexMountService>(sp => sp.GetRequiredService<QuaronexMountService>());
@@ -108,17 +108,25 @@ public partial class App : Application
         dialogs.Register("ImportCredentials", () => new ImportCredentialsView(), () => new ImportCredentialsViewModel(navigation, interop, services.GetRequiredService<IFilesService>()));
         dialogs.Register("ReportIssue", () => new ReportIssueView(), () => new ReportIssueViewModel(navigation, services.GetRequiredService<ISystemInfoService>()));
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
+        dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
+        dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
+        dialogs.Register(EditMountViewModel.Key, () => new EditMountView());
+        dialogs.Register("PairBucket", () => new PairBucketView(), () => new PairBucketViewModel(navigation, interop));
         dialogs.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
     }
 
     /// <summary>
-    /// Reminds of an installed licence that ends within 30 days, unless the reminder was put off.
+    /// Reminds of an installed licence that ends within 30 days or has ended, unless the reminder
+    /// was put off.
     /// </summary>
     private static void ShowLicenseExpiryReminder(IServiceProvider services)
     {
         var interop = services.GetRequiredService<IQuaronexManagerInterop>();
-        if (!interop.InstalledLicense.Valid) return;
+        var license = interop.InstalledLicense;
+        if (!license.Valid && !license.DataErrors.Any(e => e.SourceException is ExpiredLicenseException)) return;
         var status = interop.InstalledLicense.GetExpiryStatus();
         if (!status.ShouldRenew || !LicenseNotificationHelper.ShouldShowLicenseNotification(status)) return;
         var navigation = services.GetRequiredService<INavigationManagerContainer>();

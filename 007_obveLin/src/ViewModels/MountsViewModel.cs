@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Input;
 using Egor92.MvvmNavigation.Abstractions;
 using obveLin.Models;
@@ -19,6 +20,7 @@ public partial class MountsViewModel : ViewModelBase
     private readonly IQuaronexMountService _mountService;
     private readonly IQuaronexManagerInterop _interop;
     private NewMountPayLoad? _newMount;
+    private NewMountSummaryViewModel? _summary;
 
     public MountsViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, IQuaronexManagerInterop interop)
         : base("MountsView", navigationManagerContainer)
@@ -93,34 +95,87 @@ public partial class MountsViewModel : ViewModelBase
         }
     }
 
+    /// <summary>Opens the edit dialog of a mount (the rows' Edit action).</summary>
+    [RelayCommand]
+    private void EditMount(QuaronexMount mount) => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(EditMountViewModel.Key,
+        new EditMountViewModel(NavigationManagerContainer, _mountService, mount, Ioc.Default.GetService<IFilesService>()));
+
     /// <summary>
-    /// Opens the wizard on the paired buckets; when it goes forward, the mount it describes is added
-    /// (disabled) under the user's home folder.
+    /// Opens the wizard: providers, their buckets, the mount's name, folder and options, then a
+    /// summary; creating it there adds the mount (mounted at once when asked) and shows success.
     /// </summary>
     [RelayCommand]
     private void CreateNewMount()
     {
         _interop.ReReadInstalledLicense();
-        _newMount = new NewMountPayLoad
-        {
-            SelectedProviderPairs = QuaronexManagerInterop.GenerateBucketsFilterForCloudRoot(_interop, ""),
-        };
-        NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
-            new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        _newMount = new NewMountPayLoad();
+        OpenProviders();
     }
+
+    private void OpenProviders() => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSelectProvidersViewModel.Key,
+        new NewMountSelectProvidersViewModel(NavigationManagerContainer, _newMount!, QuaronexManagerInterop.GenerateBucketsFilterForCloudRoot(_interop, "")));
 
     private void OnDialogCleared(object? sender, NavigationEventArgs e)
     {
-        if ((string)e.NavigationKey != NewMountNavKey || _newMount == null) return;
-        var payload = _newMount;
-        _newMount = null;
-        if (e.NavigationArg is not NavArg.Forward) return;
-        var mount = payload.Mount;
+        if (_newMount == null) return;
+        var step = (string)e.NavigationKey;
+        var forward = e.NavigationArg is NavArg.Forward;
+        if (step == NewMountSelectProvidersViewModel.Key && forward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
+                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        }
+        else if (step == NewMountNavKey && !forward)
+        {
+            OpenProviders();
+        }
+        else if (step == NewMountNavKey)
+        {
+            NameNewMount(_newMount.Mount);
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
+                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+        }
+        else if (step == NewMountConfigureMountViewModel.StepKey && forward)
+        {
+            _summary = new NewMountSummaryViewModel(NavigationManagerContainer, _newMount);
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSummaryViewModel.StepKey, _summary);
+        }
+        else if (step == NewMountSummaryViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountSummaryViewModel.StepKey && forward)
+        {
+            // Enabling the added mount starts it through the mount service.
+            Mounts.Add(_newMount.Mount);
+            _mountService.SaveConfiguration();
+            _newMount.Mount.Enabled = _summary?.EnableAfterCreation == true;
+            _newMount = null;
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("NewMountSuccess", new NewMountSuccessViewModel(NavigationManagerContainer));
+        }
+        else if (step is NewMountConfigureMountViewModel.StepKey or NewMountSummaryViewModel.StepKey)
+        {
+            _newMount = null;
+        }
+        else if (step == NewMountSelectProvidersViewModel.Key)
+        {
+            _newMount = null;
+        }
+    }
+
+    /// <summary>A free name after the bucket ("cloud" for all providers) and a folder under ~/miraVio.</summary>
+    private void NameNewMount(QuaronexMount mount)
+    {
         var name = mount.CloudRootProtocolStyle.Length == 0 ? "cloud" : CloudPathUtil.BucketNameFromUri(mount.CloudRootProtocolStyle).Replace('/', '_');
-        for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '-')}-{i}";
+        var baseName = name;
+        for (int i = 2; Mounts.Any(m => m.MountName == name); i++) name = $"{baseName}-{i}";
         mount.MountName = name;
         mount.MountPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "miraVio", name);
-        Mounts.Add(mount);
-        _mountService.SaveConfiguration();
     }
 }

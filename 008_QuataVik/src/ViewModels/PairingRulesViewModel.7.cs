@@ -14,23 +14,15 @@ namespace QuataVik.ViewModels;
 public sealed partial class PairingRulesViewModel : ViewModelBase
 {
     /// <summary>
-    /// Pairs the envelopes read from the sample with the sampled files that could not be used, so
-    /// one dry run reports both.
-    /// </summary>
-    private sealed record SampleComposition(
-        IReadOnlyList<SampledEnvelope> Envelopes,
-        IReadOnlyList<UnusableSample> Unusable);
-
-    /// <summary>
     /// Dry runs the selected profile's pairing policy, or the unsaved editor policy when there is
     /// one, against a sample of the profile folder. Returns null when nothing can be tested; the
     /// status text then says why. Nothing is sent and nothing is written.
     /// </summary>
     private async Task<(PairingProfileOption Profile, SampleComposition Composition, bool UsedPolicy)?>
-        ComposeRuleTestAsync(
-            bool refusePolicyIssues,
+        PrepareRunAsync(
             CancellationToken token,
-            Action<PairingProfileOption, SampledEnvelope>? onEnvelope)
+            bool refusePolicyIssues,
+            Action<PairingProfileOption, SampledEnvelope>? onEnvelope = null)
     {
         // Clears the previous run first, so an early return below never leaves stale results next
         // to the new status text.
@@ -82,7 +74,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
         // properties are set after it.
         var scan = await Task.Run(
             () => _autoDetectService.DetectAsync(
-                new PairingAutoDetectRequest(folder, scanMaxFiles, IncludeSelectorScan: false, ScanSettings: scanSettings),
+                new PairingAutoDetectRequest(folder, scanMaxFiles, Scan: scanSettings),
                 token),
             token).ConfigureAwait(true);
         SampleSummary = BuildSampleSummary(scan);
@@ -95,8 +87,8 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
             composition = await ComposeSampleAsync(
                 folder,
                 scanMaxFiles,
-                pairingSettings: pairingSettings,
-                legacyPairingSettings: runProfile.LegacyPairing,
+                pairing: pairingSettings,
+                legacyPairing: runProfile.LegacyPairing,
                 sidecarSelectors: sidecarSelectors,
                 token: token,
                 onEnvelope: onEnvelope is null

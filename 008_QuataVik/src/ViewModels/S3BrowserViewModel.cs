@@ -12,7 +12,7 @@ using Avalonia.Platform.Storage;
 using QuataVik.Services.Abstractions;
 using QuataVik.Services.Storage.Abstractions;
 using System.Threading;
-using QuataVik.Services.Thumbs;
+using static QuataVik.Services.Thumbs;
 using NLog;
 using System.Runtime.CompilerServices;
 using System.IO;
@@ -268,7 +268,7 @@ public class S3BrowserViewModel : ViewModelBase
             throw new InvalidOperationException(StatusText);
         }
 
-        return _dataStorageProvider.ListObjectsAsync(bucket, prefix, recursive: false, includeVersions: false);
+        return _dataStorageProvider.ListObjectsAsync(bucket, prefix, recursive: false, versions: false);
     }
 
     private async Task ListRootAsync()
