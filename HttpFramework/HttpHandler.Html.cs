@@ -414,6 +414,12 @@ namespace HttpFramework
             return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("name", name), ("multiple", multiple), ("disabled", disabled));
         }
 
+        /// <summary>The older pages' positional form: id, class, style, title, data-bind, name, multiple.</summary>
+        public Element Select(string id, string @class, string style, string title, string dataBind, string name, bool multiple)
+        {
+            return Open("select", id, @class, style, title, dataBind, null, ("name", name), ("multiple", multiple ? (bool?)true : null));
+        }
+
         /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>
         public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null)
         {

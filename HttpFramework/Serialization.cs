@@ -22,8 +22,26 @@ namespace HttpFramework
         public static T Parse<T>(this IFormCollection form) where T : new()
         {
             var o = new T();
-            foreach (var key in form.Keys)
+            // Arrays of objects come as Name[i].Member (Name alone may carry their count).
+            var nested = form.Keys.Where(x => x.IndexOf('[') > 0 && x.IndexOf("].", StringComparison.Ordinal) > 0).GroupBy(x => x.Substring(0, x.IndexOf('['))).ToArray();
+            foreach (var key in form.Keys.Where(x => x.IndexOf('[') < 0 && !nested.Any(y => y.Key == x)))
                 SetMember(o, key, form[key]);
+            foreach (var group in nested)
+            {
+                var field = typeof(T).GetField(group.Key, BindingFlags.Public | BindingFlags.Instance);
+                if (field == null || !field.FieldType.IsArray)
+                    continue;
+                var items = group.Select(x => (Index: int.TryParse(x.Substring(x.IndexOf('[') + 1, x.IndexOf(']') - x.IndexOf('[') - 1), out var i) ? i : -1, Member: x.Substring(x.IndexOf("].", StringComparison.Ordinal) + 2), Key: x)).Where(x => x.Index >= 0 && x.Index < 10000).ToArray();
+                var array = Array.CreateInstance(field.FieldType.GetElementType(), items.Length == 0 ? 0 : items.Max(x => x.Index) + 1);
+                for (var i = 0; i < array.Length; i++)
+                {
+                    var item = Activator.CreateInstance(field.FieldType.GetElementType());
+                    foreach (var x in items.Where(x => x.Index == i))
+                        SetMember(item, x.Member, form[x.Key]);
+                    array.SetValue(item, i);
+                }
+                field.SetValue(o, array);
+            }
             return o;
         }
 

@@ -1,4 +1,7 @@
 using System;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Manager
 {
@@ -17,5 +20,16 @@ namespace Manager
         public static readonly Guid BankTransaction = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02");
         public static readonly Guid Customer = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f03");
         public static readonly Guid SalesInvoice = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
+    
+
+        /// <summary>The key custom fields and the audit trail file a type under: the field of this class named
+        /// after the type where there is one, else a key made from the type's name.</summary>
+        public static Guid GetGuidByType(Type type)
+        {
+            var field = typeof(Serialization).GetField(type.Name, BindingFlags.Public | BindingFlags.Static);
+            if (field != null && field.FieldType == typeof(Guid))
+                return (Guid)field.GetValue(null);
+            return new Guid(MD5.HashData(Encoding.UTF8.GetBytes(type.FullName)));
+        }
     }
 }

@@ -105,4 +105,21 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(500m, stored.OfType<Manager.Model.AccountReconciliationBalance>().Single(x => x.Account == Guid.Parse(bank)).ClosingBalance);
 
     }
+
+    [Fact]
+    public async Task Customers_pasted_from_a_spreadsheet_are_imported_into_the_chosen_columns()
+    {
+        var (admin, file) = await Business("Import shop");
+        Assert.Contains("/import-customers", await admin.GetStringAsync("/customers?FileID=" + file));
+        var content = "C7\tDelta GmbH\t12.5\nC8\t\"Epsilon, Inc\"\t\n";
+        var preview = await admin.PostAsync("/import-customers?FileID=" + file, Form(("Content", content)));
+        Assert.Contains("Columns[2].FieldName", await preview.Content.ReadAsStringAsync());
+
+        var imported = await admin.PostAsync("/import-customers?FileID=" + file, Form(("Content", content), ("Import", "true"), ("Columns", "3"),
+            ("Columns[0].FieldName", "Code"), ("Columns[1].FieldName", "Name"), ("Columns[2].FieldName", "")));
+        Assert.Equal(HttpStatusCode.Redirect, imported.StatusCode);
+        var customers = new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Customer>().OrderBy(x => x.Code).ToArray();
+        Assert.Equal(new[] { "Delta GmbH", "Epsilon, Inc" }, customers.Select(x => x.Name));
+        Assert.Equal(new[] { "C7", "C8" }, customers.Select(x => x.Code));
+    }
 }

@@ -16,6 +16,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
             new TitleButton { Name = Strings.NewCustomer, HttpHandler = new CustomerForm { FileID = FileID, Referrer = ToReferrer() } },
         };
 
+        protected override TitleButton[] GetFooterButtons() => new[]
+        {
+            new TitleButton { Name = Strings.Import, HttpHandler = new ImportCustomers { FileID = FileID } },
+        };
+
         protected override Column[] GetColumns() => new[]
         {
             new Column { Name = Strings.Code, IsOptional = true },
