@@ -124,6 +124,23 @@ namespace Manager.Model
         public override string ToString() => "#" + Reference;
     }
 
+    public sealed class PurchaseInvoice : Object
+    {
+        public DateTime IssueDate;
+        public DateTime? DueDate;
+        public string Reference;
+        /// <summary>The supplier who invoiced.</summary>
+        [Required, References(typeof(Supplier))]
+        public Guid? From;
+        public string Description;
+        public Guid? Currency;
+        public TransactionLine[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => "#" + Reference;
+    }
+
     public sealed class BankReceipt : Object
     {
         public DateTime Date;
@@ -154,6 +171,9 @@ namespace Manager.Model
         public string Payee;
         [References(typeof(Supplier))]
         public Guid? Supplier;
+        /// <summary>The purchase invoice paid, where the payment settles one.</summary>
+        [References(typeof(PurchaseInvoice))]
+        public Guid? PurchaseInvoice;
         public string Description;
         public TransactionLine[] Lines;
         public BankClearStatus BankClearStatus;

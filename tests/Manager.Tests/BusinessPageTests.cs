@@ -122,4 +122,28 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(new[] { "Delta GmbH", "Epsilon, Inc" }, customers.Select(x => x.Name));
         Assert.Equal(new[] { "C7", "C8" }, customers.Select(x => x.Code));
     }
+
+    [Fact]
+    public async Task A_purchase_invoice_and_its_payment_show_in_the_supplier_balance_and_the_summary()
+    {
+        var (admin, file) = await Business("Buying shop");
+        var supplier = await Create(admin, "/supplier-form", file, ("Name", "Zeta Supplies"));
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "300"));
+        var rent = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" });
+        var invoice = await Create(admin, "/purchase-invoice-form", file, ("IssueDate", "2026-02-01"), ("Reference", "P-1"), ("From", supplier),
+            ("Lines[0].Description", "February"), ("Lines[0].Amount", "200"), ("Lines[0].Account", rent.ToString()));
+
+        // A new payment starts in the bank account the link names.
+        Assert.Matches("<option value=\"" + bank + "\" selected", await admin.GetStringAsync("/payment-form?FileID=" + file + "&BankAccount=" + bank));
+        await Create(admin, "/payment-form", file, ("Date", "2026-02-10"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", invoice), ("Lines[0].Amount", "120"));
+
+        Assert.Contains("80.00", await admin.GetStringAsync("/suppliers?FileID=" + file));
+        Assert.Contains("80.00", await admin.GetStringAsync("/purchase-invoices?FileID=" + file));
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Cash at bank</td><td[^>]*>180.00", summary);
+        Assert.Matches("Accounts payable</td><td[^>]*>80.00", summary);
+        Assert.Matches("Rent</td><td[^>]*>200.00", summary);
+        Assert.Matches("Retained earnings \\(current\\)</td><td[^>]*>-200.00", summary);
+    }
 }

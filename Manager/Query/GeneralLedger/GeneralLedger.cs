@@ -68,6 +68,14 @@ namespace Manager.Query.GeneralLedger
                 foreach (var line in lines)
                     yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.SalesInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = -LineTotal(line) };
             }
+            // A purchase invoice: the business owes the supplier the total; each line is an expense of its account.
+            foreach (var i in all.OfType<PurchaseInvoice>())
+            {
+                var lines = i.Lines ?? new TransactionLine[0];
+                yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = AccountsPayable, Subaccount = i.From, Description = i.Description, Amount = -lines.Sum(LineTotal) };
+                foreach (var line in lines)
+                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = LineTotal(line) };
+            }
             // A receipt: money into the bank; lines credit their accounts, or the customer paying.
             foreach (var r in all.OfType<BankReceipt>())
             {
@@ -111,6 +119,13 @@ namespace Manager.Query.GeneralLedger
             return (invoice.Lines ?? new TransactionLine[0]).Sum(LineTotal) - paid;
         }
 
+        /// <summary>What the business still owes on one purchase invoice: its total less the payments naming it.</summary>
+        public static decimal GetBalanceDue(IEnumerable<Model.Object> objects, PurchaseInvoice invoice)
+        {
+            var paid = objects.OfType<BankPayment>().Where(x => x.PurchaseInvoice == invoice.Key).Sum(x => (x.Lines ?? new TransactionLine[0]).Sum(y => y.Amount));
+            return (invoice.Lines ?? new TransactionLine[0]).Sum(LineTotal) - paid;
+        }
+
         /// <summary>The accounts with their balances, grouped as the summary shows them.</summary>
         public static GeneralLedgerAccount[] GetAccounts(IEnumerable<Model.Object> objects)
         {
@@ -126,7 +141,8 @@ namespace Manager.Query.GeneralLedger
                 new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
             };
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets }));
-            accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Income }));
+            // A profit and loss account is income while its balance is a credit, an expense while a debit.
+            accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));
             foreach (var a in accounts)
                 a.Balance = balances.TryGetValue(a.Key, out var b) ? b : 0m;
             return accounts.ToArray();

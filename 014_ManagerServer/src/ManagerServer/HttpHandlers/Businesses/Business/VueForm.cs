@@ -64,7 +64,18 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         protected T GetObject()
         {
             var o = Key == null ? null : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value);
-            return o ?? new T { Key = Key ?? Guid.Empty };
+            if (o != null)
+                return o;
+            // A new object takes the values the page's own fields were given (e.g. the bank account it is for).
+            o = new T { Key = Key ?? Guid.Empty };
+            foreach (var field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                var target = typeof(T).GetField(field.Name);
+                var value = field.GetValue(this);
+                if (target != null && value != null && target.FieldType.IsAssignableFrom(field.FieldType))
+                    target.SetValue(o, value);
+            }
+            return o;
         }
 
         protected override void InnerGet()

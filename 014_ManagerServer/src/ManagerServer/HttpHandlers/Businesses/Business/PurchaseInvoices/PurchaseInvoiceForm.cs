@@ -1,0 +1,11 @@
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
+{
+    /// <summary>
+    /// The Vue form base class supplies all behaviour for purchase invoices.
+    /// </summary>
+    internal sealed class PurchaseInvoiceForm : NakedVueForm<PurchaseInvoice>
+    {
+    }
+}
