@@ -93,17 +93,26 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task A_bank_reconciliation_statement_and_its_closing_balance_are_entered()
+    public async Task A_bank_reconciliation_sets_the_statement_against_the_cleared_balance()
     {
         var (admin, file) = await Business("Reconciled shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "500"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Cleared payer"), ("Lines[0].Amount", "100"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-20"), ("BankAccount", bank), ("Payer", "Pending payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
         Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/bank-reconciliation-statement-form?FileID=" + file + "&BankAccount=" + bank)).StatusCode);
-        await Create(admin, "/bank-reconciliation-statement-form", file, ("Date", "2026-03-31"), ("BankAccount", bank));
-        await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "500"));
-        var stored = new ObjectStore().Get(Guid.Parse(file));
-        Assert.Equal(new DateTime(2026, 3, 31), stored.OfType<Manager.Model.BankReconciliationStatement>().Single(x => x.BankAccount == Guid.Parse(bank)).Date);
-        Assert.Equal(500m, stored.OfType<Manager.Model.AccountReconciliationBalance>().Single(x => x.Account == Guid.Parse(bank)).ClosingBalance);
+        var statement = await Create(admin, "/bank-reconciliation-statement-form", file, ("Date", "2026-03-31"), ("BankAccount", bank));
+        var balance = await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "600"));
 
+        var page = await admin.GetStringAsync("/bank-reconciliation-transactions?FileID=" + file + "&BankReconciliationStatement=" + statement);
+        Assert.Contains(">Reconciled<", page);
+        Assert.Contains("Pending payer", page);
+        Assert.Contains(">Pending<", page);
+
+        // The statement showing the pending receipt too is not what the books have cleared.
+        await admin.PostAsync("/bank-reconciliation-closing-balance-form?FileID=" + file + "&Key=" + balance, Form(("Key", balance), ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "640")));
+        page = await admin.GetStringAsync("/bank-reconciliation-transactions?FileID=" + file + "&BankReconciliationStatement=" + statement);
+        Assert.Contains(">Not Reconciled<", page);
+        Assert.Contains("40.00", page);
     }
 
     [Fact]

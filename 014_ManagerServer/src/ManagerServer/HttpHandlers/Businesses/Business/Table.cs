@@ -7,6 +7,27 @@ using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business
 {
+    public enum SpanLabelStyle
+    {
+        Default,
+        Success,
+        Warning,
+        Danger,
+    }
+
+    /// <summary>A coloured label a list shows in a cell (a status).</summary>
+    public sealed class SpanLabel
+    {
+        public string Text;
+        public SpanLabelStyle Style;
+
+        internal string ToHtml()
+        {
+            var colour = Style == SpanLabelStyle.Success ? "#5cb85c" : Style == SpanLabelStyle.Warning ? "#f0ad4e" : Style == SpanLabelStyle.Danger ? "#d9534f" : "#777";
+            return "<span style=\"background-color: " + colour + "; color: #fff; padding: 2px 6px; border-radius: 3px; font-size: 12px\">" + WebUtility.HtmlEncode(Text) + "</span>";
+        }
+    }
+
     /// <summary>Carries a page's title from Template's GetTitle to the one the lists override.</summary>
     public abstract class TitledTemplate : Template
     {
@@ -144,6 +165,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     return m.ToNumberString();
                 case DateTime d:
                     return d.ToLocalShortDisplayString();
+                case SpanLabel l:
+                    return l.ToHtml();
                 default:
                     return WebUtility.HtmlEncode(value.ToString());
             }

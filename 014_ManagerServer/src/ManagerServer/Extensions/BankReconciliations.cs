@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using Manager.Model;
+using Manager.Model.Enums;
+
+namespace ManagerServer.Extensions
+{
+    /// <summary>A closing balance of a bank statement, set against the account's cleared balance in the books at that date.</summary>
+    public sealed class BankReconciliationItem
+    {
+        public Guid BankAccountID;
+        public DateTime ClosingBalanceDate;
+        public decimal ClosingBalance;
+        public decimal ClearedBalance;
+
+        public decimal Difference => ClosingBalance - ClearedBalance;
+
+        public bool IsReconciled => Difference == 0;
+    }
+
+    public static class BankReconciliations
+    {
+        /// <summary>
+        /// One item for each closing balance entered for a bank account. The cleared balance is the
+        /// starting balance with the receipts and payments cleared (on their clear date, else their
+        /// date) on or before the statement date; pending ones are left out.
+        /// </summary>
+        public static BankReconciliationItem[] GetBankReconciliationItems(this HttpHandler httpHandler)
+        {
+            var objects = httpHandler.Objects.Get(httpHandler.FileID.Value);
+            var bankAccounts = objects.OfType<BankAccount>().ToDictionary(x => x.Key);
+            var receipts = objects.OfType<BankReceipt>().Where(x => x.BankClearStatus == BankClearStatus.Cleared).ToArray();
+            var payments = objects.OfType<BankPayment>().Where(x => x.BankClearStatus == BankClearStatus.Cleared).ToArray();
+            return objects.OfType<AccountReconciliationBalance>().Where(x => bankAccounts.ContainsKey(x.Account)).Select(x => new BankReconciliationItem
+            {
+                BankAccountID = x.Account,
+                ClosingBalanceDate = x.Date,
+                ClosingBalance = x.ClosingBalance,
+                ClearedBalance = bankAccounts[x.Account].StartingBalance
+                    + receipts.Where(y => y.BankAccount == x.Account && (y.BankClearDate ?? y.Date) <= x.Date).Sum(y => (y.Lines ?? new TransactionLine[0]).Sum(z => z.Amount))
+                    - payments.Where(y => y.BankAccount == x.Account && (y.BankClearDate ?? y.Date) <= x.Date).Sum(y => (y.Lines ?? new TransactionLine[0]).Sum(z => z.Amount)),
+            }).ToArray();
+        }
+    }
+}
