@@ -1,0 +1,21 @@
+using Avalonia;
+using Avalonia.Headless;
+
+[assembly: AvaloniaTestApplication(typeof(AgentStart.Tests.HeadlessApp))]
+
+namespace AgentStart.Tests;
+
+/// <summary>
+/// The agent's theme and styles without its start (tray, server): windows are built and driven headless.
+/// </summary>
+public class HeadlessApp : TA.Ui.App
+{
+    public override void OnFrameworkInitializationCompleted()
+    {
+    }
+
+    public static AppBuilder BuildAvaloniaApp()
+    {
+        return AppBuilder.Configure<HeadlessApp>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+    }
+}
