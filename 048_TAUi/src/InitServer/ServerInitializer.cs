@@ -4,6 +4,9 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Threading;
 using BelsaNia.Interfaces;
 using MasterAgentIntegration.Di;
 using MasterAgentIntegration.Interface.Models;
@@ -111,6 +114,9 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         // [Agent modules] the modules' endpoints and middlewares join here as their modules come
         // into the build (043 controllers, 022 processor WebSocket handling).
 
+        // A stop of the server (e.g. SIGTERM) ends the UI loop too, so Program.Main returns.
+        app.Lifetime.ApplicationStopping.Register(() => Dispatcher.UIThread.Post(() =>
+            (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.Shutdown()));
         await app.StartAsync();
         Server = app;
         LoggerHelper.LogInfo("Сервер агента запущен");
