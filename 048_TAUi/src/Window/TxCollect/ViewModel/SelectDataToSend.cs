@@ -42,7 +42,7 @@ namespace TA.Ui.Window.TxCollect.ViewModel
             // moment; later changes to NeedSendOldLogs do not reach it.
             await _uiOperation.ShowWindowWrapper(async () =>
             {
-                var window = new SendProcess()
+                var window = new View.SendProcess()
                 {
                     DataContext = new ViewModel.SendProcess(_uiOperation, _serviceDataCollector, _swExplorer,
                         NeedSendOldLogs)

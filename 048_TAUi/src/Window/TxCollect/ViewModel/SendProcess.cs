@@ -70,7 +70,7 @@ namespace TA.Ui.Window.TxCollect.ViewModel
                 LoggerHelper.LogInfo("Открываем окно успешного завершения отправки данных");
                 await _uiOperation.ShowWindowWrapper(async () =>
                 {
-                    var window = new SuccessSent()
+                    var window = new View.SuccessSent()
                     {
                         DataContext = new ViewModel.SuccessSent(diagNumber)
                     };
@@ -91,7 +91,7 @@ namespace TA.Ui.Window.TxCollect.ViewModel
                 
                 await _uiOperation.ShowWindowWrapper(async () =>
                 {
-                    var window = new ProxyServerSettingsError()
+                    var window = new View.ProxyServerSettingsError()
                     {
                         DataContext = new ViewModel.ProxyServerSettingsError(_swExplorer)
                     };
