@@ -51,13 +51,21 @@ public class ScreenTests
     }
 
     [AvaloniaFact]
-    public void TrayMenuHasOpenAndMountPerMountAndTogglesTheMount()
+    public async Task TrayMenuOpensSettingsQuitsAndTogglesEachMount()
     {
         HeadlessApp.MountService.MountsConfig.Mounts.Clear();
         var mount = new QuaronexMount { MountName = "data", MountPath = "/tmp/data" };
         HeadlessApp.MountService.MountsConfig.Mounts.Add(mount);
         var (_, navigation) = Host();
-        var tray = new TrayIconViewModel("Tray", navigation, HeadlessApp.MountService, new MountConfigService(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), () => { }, () => { });
+        int shown = 0, quit = 0;
+        var tray = new TrayIconViewModel("Tray", navigation, HeadlessApp.MountService, new MountConfigService(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), () => quit++, () => shown++);
+        navigation.MainNavigationManager.Register("PreferencesView", () => new ContentControl());
+
+        tray.OpenSettingsCommand.Execute(null);
+        Assert.Equal((1, "PreferencesView"), (shown, navigation.MainNavigationManager.Current));
+        // No mount is up, so Quit needs no confirmation.
+        await tray.QuitApplicationCommand.ExecuteAsync(null);
+        Assert.Equal(1, quit);
 
         var item = Assert.Single(tray.EnabledMounts);
         Assert.Equal("data", item.Header);
@@ -74,23 +82,68 @@ public class ScreenTests
     }
 
     [AvaloniaFact]
-    public void NewMountWizardListsPairedBucketsAndWontContinueWithoutALicence()
+    public void NewMountWizardGreysOutProvidersWithoutALicence()
     {
         var (window, navigation) = Host();
         var interop = new MockQuaronexManagerInterop();
         interop.PairS3Bucket("data", "prod.s3c");
         var mounts = new MountsViewModel(navigation, new MockQuaronexMountService(), interop);
-        navigation.DialogNavigationManager.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        navigation.DialogNavigationManager.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
 
         mounts.CreateNewMountCommand.Execute(null);
 
-        var step = Assert.IsType<NewMountSelectBucketsView>(window.FindControl<ContentControl>("DialogFrame")!.Content);
-        var vm = Assert.IsType<NewMountSelectBucketsViewModel>(step.DataContext);
-        var row = Assert.Single(vm.BucketListVM.Buckets);
-        Assert.Equal("data", row.Name);
-        Assert.False(row.IsAccessible);
-        vm.BucketListVM.SelectAllCommand.Execute(null);
-        Assert.False(vm.ContinueCommand.CanExecute(null));
+        var step = Assert.IsType<NewMountSelectProvidersView>(window.FindControl<ContentControl>("DialogFrame")!.Content);
+        var vm = Assert.IsType<NewMountSelectProvidersViewModel>(step.DataContext);
+        var row = Assert.Single(vm.ProviderListViewModel.Providers);
+        Assert.Equal(new ProviderInfo("prod", TextCredTypeToLongNameConverter.ToLongName("s3"), true), row.Provider);
+        vm.ProviderListViewModel.ToggleProviderCommand.Execute(row);
+        Assert.False(row.IsSelected);
+        Assert.False(vm.NextCommand.CanExecute(null));
+    }
+
+    [AvaloniaFact]
+    public void WizardStepsLeadFromProvidersToBucketsToANewMount()
+    {
+        var (window, navigation) = Host();
+        var interop = new MockQuaronexManagerInterop();
+        interop.PairS3Bucket("data", "prod.s3c");
+        var service = new MockQuaronexMountService();
+        var mounts = new MountsViewModel(navigation, service, interop);
+        var dialogs = navigation.DialogNavigationManager;
+        dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
+        dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
+        dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
+        mounts.CreateNewMountCommand.Execute(null);
+
+        // Each step clears itself with Forward or Backward when its buttons are pressed.
+        dialogs.ClearView(NavArg.Forward);
+        Assert.Equal(MountsViewModel.NewMountNavKey, dialogs.Current);
+        dialogs.ClearView(NavArg.Backward);
+        Assert.Equal(NewMountSelectProvidersViewModel.Key, dialogs.Current);
+        dialogs.ClearView(NavArg.Forward);
+        dialogs.ClearView(NavArg.Forward);
+        var configure = Assert.IsType<NewMountConfigureMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("cloud", configure.MountName);
+        configure.MountPath = Path.GetTempPath();
+        Assert.True(configure.IsMountPathInUse);
+        configure.MountPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        Assert.False(configure.IsMountPathInUse);
+        configure.MountName = "team";
+        configure.IsReadOnly = true;
+        configure.NextCommand.Execute(null);
+        var summary = Assert.IsType<NewMountSummaryViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal("team", summary.Wizard.Mount.Name);
+        Assert.Equal("All buckets", summary.BucketCountLabel);
+        summary.EnableAfterCreation = false;
+        summary.CreateMountCommand.Execute(null);
+
+        Assert.Equal("NewMountSuccess", dialogs.Current);
+        var mount = Assert.Single(service.MountsConfig.Mounts);
+        Assert.Equal("team", mount.MountName);
+        Assert.True(mount.ReadOnly);
+        Assert.False(mount.Enabled);
     }
 
     [AvaloniaFact]
@@ -255,5 +308,126 @@ public class CacheOptionsScreenTests
         vm.RemoveCustomEnvVarCommand.Execute(vm.CustomEnvVars[0]);
 
         Assert.Equal(new Dictionary<string, string> { ["QUARONEX_OPTIONS"] = "-x", ["NEW_VAR"] = "2" }, service.MountsConfig.CustomEnvVars);
+    }
+}
+
+public class ReportIssueScreenTests
+{
+    [AvaloniaFact]
+    public async Task ReportZipHoldsTheReportSystemInfoLogAndConfig()
+    {
+        using var home = new ObveLinHome();
+        Logger.Log("report test line");
+        File.WriteAllText(Locations.ConfigurationFilePath, "{}");
+        var vm = new ReportIssueViewModel(null!, new SystemInfoService()) { Title = "Mount fails", StepsToReproduce = "Enable it" };
+        new Window { Content = new ReportIssueView { DataContext = vm } }.Show();
+        await vm.LoadSystemInfoTask;
+
+        var zip = await vm.generateReportInternalAsync();
+
+        using var archive = System.IO.Compression.ZipFile.OpenRead(zip);
+        Assert.Superset(new HashSet<string> { "issue_report.txt", "system_info.txt", "config.json" }, archive.Entries.Select(e => e.FullName).ToHashSet());
+        using var report = new StreamReader(archive.GetEntry("issue_report.txt")!.Open());
+        Assert.Contains("Mount fails", report.ReadToEnd());
+    }
+}
+
+public class EditMountScreenTests
+{
+    [AvaloniaFact]
+    public void EditMountChecksItsValuesAndWritesThemIntoTheMount()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var service = new MockQuaronexMountService();
+        var mount = new QuaronexMount { MountName = "data", MountPath = "/tmp/data", CloudRoot = "/quaronex/s3/data/reports" };
+        service.MountsConfig.Mounts.Add(mount);
+        service.MountsConfig.Mounts.Add(new QuaronexMount { MountName = "other", MountPath = "/tmp/other" });
+        navigation.DialogNavigationManager.Register(EditMountViewModel.Key, () => new EditMountView());
+        new MountsViewModel(navigation, service, new MockQuaronexManagerInterop()).EditMountCommand.Execute(mount);
+        var vm = Assert.IsType<EditMountViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.True(vm.ShowKeyPrefix);
+        Assert.Equal("reports", vm.KeyPrefix);
+
+        vm.KeyPrefix = "../secret";
+        vm.SaveCommand.Execute(null);
+        Assert.True(vm.HasKeyPrefixError);
+        vm.KeyPrefix = "2024";
+        vm.MountName = "OTHER";
+        vm.SaveCommand.Execute(null);
+        Assert.Equal("data", mount.MountName);
+
+        vm.MountName = "data-2024";
+        vm.IsReadOnly = true;
+        vm.SaveCommand.Execute(null);
+
+        Assert.Equal("data-2024", mount.MountName);
+        Assert.Equal("/quaronex/s3/data/2024", mount.CloudRoot);
+        Assert.True(mount.ReadOnly);
+        Assert.Null(navigation.DialogNavigationManager.Current);
+    }
+}
+
+public class PairBucketScreenTests
+{
+    [AvaloniaFact]
+    public async Task BucketsArePairedWithTheChosenAccess()
+    {
+        using var home = new ObveLinHome();
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        var interop = new QuaronexManagerInterop(null);
+        File.WriteAllText(Path.Combine(home.Root, "prod.s3c"), "[default]\n");
+        interop.ImportCredentialFile(Path.Combine(home.Root, "prod.s3c"), out _, out _);
+        var vm = new PairBucketViewModel(navigation, interop);
+        navigation.DialogNavigationManager.Register("PairBucket", () => new PairBucketView(), () => vm);
+        navigation.DialogNavigationManager.Navigate("PairBucket");
+
+        Assert.Equal(["prod.s3c"], vm.CredentialsFiles);
+        await vm.PairBucketCommand.ExecuteAsync(null);
+        Assert.Empty(interop.ReadCredentialsAndPairings().Pairings);
+
+        vm.AzureBucketName = "data";
+        vm.SelectedCredentialsType = PairBucketViewModel.FileCredentials;
+        vm.SelectedCredentialsFile = "prod.s3c";
+        await vm.PairBucketCommand.ExecuteAsync(null);
+        vm.SelectedCloudProvider = "Azure";
+        Assert.Empty(vm.CredentialsFiles);
+        Assert.Contains(PairBucketViewModel.SasCredentials, vm.CredentialsTypes);
+        vm.AzureAccountName = "acct";
+        vm.AzureBucketName = "box";
+        vm.SelectedCredentialsType = PairBucketViewModel.SasCredentials;
+        vm.SharedAccessSignature = "sv=1&sig=x";
+        await vm.PairBucketCommand.ExecuteAsync(null);
+
+        var pairings = interop.ReadCredentialsAndPairings().Pairings.Select(p => (p.BucketName, p.CredentialFile)).ToList();
+        Assert.Equal([("az://acct/box", "sv=1&sig=x"), ("s3://data", "prod.s3c")], pairings);
+    }
+}
+
+public class LicenseReminderScreenTests
+{
+    [AvaloniaFact]
+    public void ExpiredLicenceReminderOffersRenewalAndCloses()
+    {
+        var window = new MainWindow();
+        var navigation = new NavigationManagerContainer(new MainNavigationManager(window.FindControl<ContentControl>("MainFrame")!),
+            new DialogNavigationManager(window.FindControl<ContentControl>("DialogFrame")!));
+        window.Show();
+        navigation.DialogNavigationManager.Register("LicenseExpiryNotification", () => new LicenseExpiryNotificationView());
+        // The test double's licence has no expiry time, so it reads as expired.
+        var vm = new LicenseExpiryNotificationViewModel("LicenseExpiryNotification", navigation, new MockQuaronexManagerInterop());
+        navigation.DialogNavigationManager.NavigateEphemeral("LicenseExpiryNotification", vm);
+
+        Assert.Equal("Object Mount License Expired", vm.Title);
+        var view = (Control)window.FindControl<ContentControl>("DialogFrame")!.Content!;
+        Assert.All(Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(view).OfType<Button>(), b => Assert.NotNull(b.Command));
+        Assert.Equal("Renew License", vm.SecondaryButtonText);
+        vm.handleSecondaryActionCommand.Execute(null);
+        Assert.Null(navigation.DialogNavigationManager.Current);
     }
 }
