@@ -1,0 +1,167 @@
+// Stand-in for Dahua.PlaySDK (the vendor's P/Invoke wrapper over its native decoder/renderer): ports
+// that take the stream, play, pause and keep a played time, write the shown frame as a picture file
+// and record the fisheye (dewarp) settings and commands they are given. Nothing is decoded or drawn.
+using System.Collections.Concurrent;
+
+namespace Dahua.PlaySDK;
+
+public enum FISHEYE_OPERATETYPE { GET_PARAM = 1, SET_PARAMS = 2, FISHEYE_SET = 3 }
+
+public struct FISHEYE_OPTPARAM
+{
+    public int mountMode;
+    public int calibrateMode;
+    public int viewMode;
+}
+
+public struct FISHEYE_EPTZPARAM
+{
+    public int ePtzCmd;
+    public int winId;
+    public int arg1;
+    public int arg2;
+}
+
+public static class PlaySDKNative
+{
+    public const int PLAY_ERROR_PORT = 2;
+    public const int PLAY_ORDER_ERROR = 2;
+    public const int PLAY_NOT_OPENED = 5;
+
+    public sealed class Port
+    {
+        public bool Open;
+        public bool Playing;
+        public bool Paused;
+        public long Bytes;
+        public uint PlayedMs;
+        public bool Fisheye;
+        public FISHEYE_OPTPARAM FisheyeParams;
+        public List<FISHEYE_EPTZPARAM> Eptz = new();
+    }
+
+    /// <summary>The ports in use (for a host that wants to see what plays).</summary>
+    public static ConcurrentDictionary<int, Port> Ports { get; } = new();
+
+    [ThreadStatic] private static int _lastError;
+
+    public static int LastErrorCode => _lastError;
+
+    private static Port Get(int port, bool open = true)
+    {
+        if (Ports.TryGetValue(port, out var p) && (!open || p.Open)) return p;
+        _lastError = open ? PLAY_NOT_OPENED : PLAY_ERROR_PORT;
+        return null;
+    }
+
+    public static bool PLAY_GetFreePort(out int plPort)
+    {
+        for (plPort = 1; plPort < 512; plPort++)
+            if (Ports.TryAdd(plPort, new Port())) return true;
+        _lastError = PLAY_ERROR_PORT;
+        return false;
+    }
+
+    public static bool PLAY_ReleasePort(int nPort) => Ports.TryRemove(nPort, out _);
+
+    public static bool PLAY_OpenStream(int nPort, IntPtr pFileHeadBuf, uint nSize, uint nBufPoolSize)
+    {
+        var port = Get(nPort, false);
+        if (port == null) return false;
+        port.Open = true;
+        return true;
+    }
+
+    public static bool PLAY_CloseStream(int nPort)
+    {
+        var port = Get(nPort);
+        if (port == null) return false;
+        port.Open = port.Playing = false;
+        return true;
+    }
+
+    public static bool PLAY_Play(int nPort, IntPtr hWnd)
+    {
+        var port = Get(nPort);
+        if (port == null) return false;
+        port.Playing = true;
+        port.Paused = false;
+        return true;
+    }
+
+    public static bool PLAY_Stop(int nPort)
+    {
+        var port = Get(nPort, false);
+        if (port == null) return false;
+        port.Playing = false;
+        return true;
+    }
+
+    public static bool PLAY_Pause(int nPort, uint nPause)
+    {
+        var port = Get(nPort);
+        if (port == null || !port.Playing) return false;
+        port.Paused = nPause != 0;
+        return true;
+    }
+
+    public static bool PLAY_InputData(int nPort, IntPtr pBuf, uint nSize)
+    {
+        var port = Get(nPort);
+        if (port == null) return false;
+        port.Bytes += nSize;
+        return true;
+    }
+
+    public static uint PLAY_GetPlayedTimeEx(int nPort) => Get(nPort)?.PlayedMs ?? 0;
+
+    public static bool PLAY_SetPlayedTimeEx(int nPort, uint nTime)
+    {
+        var port = Get(nPort);
+        if (port == null) return false;
+        port.PlayedMs = nTime;
+        return true;
+    }
+
+    public static bool PLAY_GetPictureSize(int nPort, ref int pWidth, ref int pHeight)
+    {
+        if (Get(nPort) == null) return false;
+        pWidth = 64;
+        pHeight = 48;
+        return true;
+    }
+
+    /// <summary>Writes the frame the port shows to sFileName (a BMP picture).</summary>
+    public static bool PLAY_CatchPicEx(int nPort, string sFileName, int ePicfomat)
+    {
+        var port = Get(nPort);
+        if (port == null || !port.Playing) return false;
+        File.WriteAllBytes(sFileName, Dahua.NetSDK.Frame.Bitmap(64, 48, 128));
+        return true;
+    }
+
+    public static bool PLAY_StartFisheye(int nPort)
+    {
+        var port = Get(nPort);
+        if (port == null) return false;
+        port.Fisheye = true;
+        return true;
+    }
+
+    public static bool PLAY_OptFisheyeParams(int nPort, FISHEYE_OPERATETYPE operatetype, ref FISHEYE_OPTPARAM pOptParam)
+    {
+        var port = Get(nPort);
+        if (port == null || !port.Fisheye) return false;
+        if (operatetype == FISHEYE_OPERATETYPE.GET_PARAM) pOptParam = port.FisheyeParams;
+        else port.FisheyeParams = pOptParam;
+        return true;
+    }
+
+    public static bool PLAY_FisheyeEptzUpdate(int nPort, ref FISHEYE_EPTZPARAM pEptzParam)
+    {
+        var port = Get(nPort);
+        if (port == null || !port.Fisheye) return false;
+        lock (port.Eptz) port.Eptz.Add(pEptzParam);
+        return true;
+    }
+}
