@@ -6,6 +6,7 @@ namespace TA.SW.Abstractions.Enums.Crypto
     public enum CryptoProviderInstallationResult
     {
         Success,
-        InstalledWithDemoLicense
+        InstalledWithDemoLicense,
+        NotSupported
     }
 }

@@ -1,13 +1,13 @@
 namespace TA.SW.Abstractions.Enums.UrlProvider
 {
     /// <summary>
-    /// Base page for ISwUrlProvider URLs; Master is the zero default.
+    /// Base page for ISwUrlProvider URLs; ConfigStartPage is the zero default.
     /// </summary>
     public enum SwPage
     {
-        Master,
+        ConfigStartPage,
         AutoSign,
         AutoImport,
-        SetupProxy
+        SetupProxyServer
     }
 }

@@ -6,7 +6,7 @@ namespace TA.SW.Abstractions.Enums.UrlProvider
     public enum UtmCampaign
     {
         UserRequest,
-        NetworkUpdateError,
+        NetworkError,
         Other
     }
 }

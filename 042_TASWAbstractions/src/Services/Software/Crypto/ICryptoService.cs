@@ -5,7 +5,6 @@ using TA.SW.Abstractions.Enums.Crypto;
 using TA.SW.Abstractions.Models.Software.Crypto;
 using TA.SW.Abstractions.Models.Software.Crypto.v2.Info;
 using IxdeTro.Interface.Base;
-using IxdeTro.Interface.Token;
 
 namespace TA.SW.Abstractions.Services.Software.Crypto
 {
