@@ -1,0 +1,124 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using Amazon.Runtime;
+using Amazon.S3;
+using Amazon.S3.Model;
+using Microsoft.Extensions.DependencyInjection;
+using QuataVik.Services;
+using QuataVik.Services.Abstractions;
+using QuataVik.Services.Startup;
+using QuataVik.Services.Storage.Providers.AwsS3;
+
+namespace QuataVik.Tests;
+
+/// <summary>The folder watchers the daemon starts from its profiles, uploading into a local S3 (moto).</summary>
+public sealed class WatcherUploadTests
+{
+    [Fact]
+    public async Task A_source_profile_uploads_the_files_already_there_and_the_new_ones()
+    {
+        using var s3 = MotoServer.Start();
+        var folder = Directory.CreateTempSubdirectory("quatavik-watch-").FullName;
+        File.WriteAllText(Path.Combine(folder, "before.txt"), "already there");
+        using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
+            new AmazonS3Config { ServiceURL = s3.Url, ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
+        await client.PutBucketAsync("clinic");
+
+        var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
+        var config = services.GetRequiredService<IAppConfig>();
+        App.LoadLocalSettings(config);
+        config.Set("Local:S3Endpoint", s3.Url);
+        config.Set("Local:S3:WithSsl", false);
+        config.Set("ExternalDataProfiles:0:Path", folder);
+        config.Set("ExternalDataProfiles:0:SyncRole", "SOURCE");
+        config.Set("ExternalDataProfiles:0:SourceRights", "READ_WRITE");
+        config.Set("ExternalDataProfiles:0:Bucket", "Clinic");
+        config.Set("ExternalDataProfiles:0:BucketPath", "/xray/");
+        config.Set("ExternalDataProfiles:0:AccessKey", "key");
+        config.Set("ExternalDataProfiles:0:SecretKey", "secret");
+
+        // The backfill (full sync of what is already in the folder) runs on its period, shortened here.
+        AwsS3StorageProvider.WatcherPeriodicFullSyncInterval = TimeSpan.FromSeconds(2);
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+        await services.GetRequiredService<IWatchersBootstrapper>().StartFromProfilesAsync(cts.Token);
+        Assert.Equal("Ok", config.Get<string>("Health:Profiles"));
+
+        Assert.Equal("already there", await WaitForObjectAsync(client, "xray/before.txt", cts.Token));
+        File.WriteAllText(Path.Combine(folder, "after.txt"), "new one");
+        Assert.Equal("new one", await WaitForObjectAsync(client, "xray/after.txt", cts.Token));
+
+        await services.GetRequiredService<IWatchersBootstrapper>().ClearAllAsync(CancellationToken.None);
+    }
+
+    private static async Task<string> WaitForObjectAsync(IAmazonS3 client, string key, CancellationToken token)
+    {
+        while (true)
+        {
+            try
+            {
+                using var response = await client.GetObjectAsync("clinic", key, token);
+                using var reader = new StreamReader(response.ResponseStream);
+                return await reader.ReadToEndAsync(token);
+            }
+            catch (AmazonS3Exception ex) when (ex.StatusCode == HttpStatusCode.NotFound)
+            {
+                await Task.Delay(500, token);
+            }
+        }
+    }
+}
+
+/// <summary>Python's moto S3 server on a free loopback port, for the length of a test.</summary>
+internal sealed class MotoServer : IDisposable
+{
+    private readonly Process _process;
+
+    private MotoServer(Process process, string url)
+    {
+        _process = process;
+        Url = url;
+    }
+
+    public string Url { get; }
+
+    public static MotoServer Start()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var process = Process.Start(new ProcessStartInfo("python3", $"-m moto.server -H 127.0.0.1 -p {port}")
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        })!;
+        process.OutputDataReceived += (_, _) => { };
+        process.ErrorDataReceived += (_, _) => { };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        var deadline = DateTime.UtcNow.AddSeconds(30);
+        while (DateTime.UtcNow < deadline)
+        {
+            try
+            {
+                using var probe = new TcpClient();
+                probe.Connect(IPAddress.Loopback, port);
+                return new MotoServer(process, $"http://127.0.0.1:{port}");
+            }
+            catch (SocketException)
+            {
+                Thread.Sleep(200);
+            }
+        }
+
+        process.Kill();
+        throw new InvalidOperationException("moto server did not start");
+    }
+
+    public void Dispose()
+    {
+        _process.Kill();
+        _process.Dispose();
+    }
+}
