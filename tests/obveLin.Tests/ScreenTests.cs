@@ -1,5 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using Egor92.MvvmNavigation.Abstractions;
 using obveLin.Models;
 using obveLin.Navigation;
@@ -48,6 +49,44 @@ public class ScreenTests
         Assert.True(b.Enabled);
         mounts.UnmountSelectedCommand.Execute(null);
         Assert.Equal(2, service.UnmountCallCount);
+    }
+
+    [AvaloniaFact]
+    public void MountRowsShowEachMountWithItsStateAndMountAndEditActions()
+    {
+        var (window, navigation) = Host();
+        var service = new MockQuaronexMountService();
+        var a = new QuaronexMount { MountName = "a", MountPath = "/tmp/a", Enabled = true, ReadOnly = true };
+        var b = new QuaronexMount { MountName = "b", MountPath = "/tmp/b", CloudRoot = "/quaronex/s3/photos" };
+        service.MountsConfig.Mounts.Add(a);
+        service.MountsConfig.Mounts.Add(b);
+        var mounts = new MountsViewModel(navigation, service, new MockQuaronexManagerInterop());
+        navigation.MainNavigationManager.Register("MountsView", () => new MountsView(), () => mounts);
+        navigation.DialogNavigationManager.Register(EditMountViewModel.Key, () => new EditMountView());
+        navigation.MainNavigationManager.Navigate("MountsView");
+        window.UpdateLayout();
+
+        var rows = window.GetVisualDescendants().OfType<Grid>().Where(g => g.Name == "MountRow").ToList();
+        Assert.Equal(2, rows.Count);
+        string[] Texts(Grid row) => row.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible && !string.IsNullOrEmpty(t.Text)).Select(t => t.Text!).ToArray();
+        Assert.Equal(["a", "Open Mount", "Read-Only", "POSIX Off", "Off", "Multi-cloud"], Texts(rows[0]));
+        Assert.Equal(["b", "●", "Not mounted", "Read/Write", "POSIX Off", "Off", "s3://photos"], Texts(rows[1]));
+
+        // The switch mounts and unmounts its row's mount.
+        var toggle = rows[1].GetVisualDescendants().OfType<ToggleSwitch>().Single();
+        Assert.False(toggle.IsChecked);
+        toggle.IsChecked = true;
+        Assert.True(b.Enabled);
+        a.Enabled = false;
+        Assert.False(rows[0].GetVisualDescendants().OfType<ToggleSwitch>().Single().IsChecked);
+
+        // More actions → Edit Mount opens the edit dialog of that row's mount.
+        var more = rows[1].GetVisualDescendants().OfType<Button>().Single(x => x.Name == "MoreActionsButton");
+        more.Flyout!.ShowAt(more);
+        var edit = ((MenuFlyout)more.Flyout).Items.OfType<MenuItem>().Single();
+        edit.Command!.Execute(edit.CommandParameter);
+        var dialog = Assert.IsType<EditMountView>(window.FindControl<ContentControl>("DialogFrame")!.Content);
+        Assert.Equal("b", Assert.IsType<EditMountViewModel>(dialog.DataContext).MountName);
     }
 
     [AvaloniaFact]

@@ -95,6 +95,10 @@ public partial class MountsViewModel : ViewModelBase
         }
     }
 
+    /// <summary>Opens a mounted folder in the file manager (the rows' Open Mount link).</summary>
+    [RelayCommand]
+    private void OpenMount(QuaronexMount mount) => PathUtil.OpenPathInFileManager(mount.MountPath);
+
     /// <summary>Opens the edit dialog of a mount (the rows' Edit action).</summary>
     [RelayCommand]
     private void EditMount(QuaronexMount mount) => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(EditMountViewModel.Key,
