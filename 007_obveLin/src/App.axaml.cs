@@ -110,7 +110,9 @@ public partial class App : Application
         dialogs.Register("ReportIssueSuccess", () => new ReportIssueSuccessView(), () => new ReportIssueSuccessViewModel(navigation, services.GetRequiredService<IUrlOpenerService>()));
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
+        dialogs.Register(MountsViewModel.PairBucketsNavKey, () => new NewMountPairBucketsView());
         dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSetScopeViewModel.StepKey, () => new NewMountSetScopeView());
         dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         dialogs.Register(EditMountViewModel.Key, () => new EditMountView());

@@ -152,6 +152,7 @@ public class ScreenTests
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.NewMountNavKey, () => new NewMountSelectBucketsView());
         dialogs.Register(NewMountConfigureMountViewModel.StepKey, () => new NewMountConfigureMountView());
+        dialogs.Register(NewMountSetScopeViewModel.StepKey, () => new NewMountSetScopeView());
         dialogs.Register(NewMountSummaryViewModel.StepKey, () => new NewMountSummaryView());
         dialogs.Register("NewMountSuccess", () => new NewMountSuccessView());
         mounts.CreateNewMountCommand.Execute(null);
@@ -172,6 +173,11 @@ public class ScreenTests
         configure.MountName = "team";
         configure.IsReadOnly = true;
         configure.NextCommand.Execute(null);
+        // Without a licence the bucket can't be mounted: the scope step offers none and stays.
+        var scope = Assert.IsType<NewMountSetScopeViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Empty(scope.AvailableBuckets);
+        Assert.False(scope.NextCommand.CanExecute(null));
+        dialogs.ClearView(NavArg.Forward);
         var summary = Assert.IsType<NewMountSummaryViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
         Assert.Equal("team", summary.Wizard.Mount.Name);
         Assert.Equal("All buckets", summary.BucketCountLabel);
@@ -183,6 +189,47 @@ public class ScreenTests
         Assert.Equal("team", mount.MountName);
         Assert.True(mount.ReadOnly);
         Assert.False(mount.Enabled);
+    }
+
+    [AvaloniaFact]
+    public async Task ProvidersWithoutBucketsLeadToPairingAndTheScopeMountsAllOrTheTickedBuckets()
+    {
+        var (window, navigation) = Host();
+        var interop = new MockQuaronexManagerInterop();
+        var mounts = new MountsViewModel(navigation, new MockQuaronexMountService(), interop);
+        var dialogs = navigation.DialogNavigationManager;
+        dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
+        dialogs.Register(MountsViewModel.PairBucketsNavKey, () => new NewMountPairBucketsView());
+        mounts.CreateNewMountCommand.Execute(null);
+        var providers = Assert.IsType<NewMountSelectProvidersViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        providers.ProviderListViewModel.Providers.Add(new ProviderItemViewModel(new ProviderBucketPairs("prod", "s3", [])));
+        providers.ProviderListViewModel.Providers[0].IsSelected = true;
+        providers.NextCommand.Execute(null);
+
+        // The provider lists no bucket: the pair step names one, paired through the back end.
+        var pair = Assert.IsType<NewMountPairBucketsViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
+        Assert.Equal(MountsViewModel.PairBucketsNavKey, dialogs.Current);
+        pair.FilterBucket = "bad name";
+        Assert.False(pair.PairBucketCommand.CanExecute(null));
+        pair.FilterBucket = "photos";
+        await pair.PairBucketCommand.ExecuteAsync(null);
+        Assert.True(pair.ContinueCommand.CanExecute(null));
+        Assert.Equal(("s3://photos", "prod.s3c"), (interop.CredentialsListing.Pairings.Single().BucketName, interop.CredentialsListing.Pairings.Single().CredentialFile));
+
+        // The scope step, given buckets the licence lets mount, over the view model directly.
+        var payload = new NewMountPayLoad { SelectedProviderPairs = [new ProviderBucketPairs("prod", "s3",
+            [new BucketInfo { Name = "a", CanMount = true }, new BucketInfo { Name = "b", CanMount = true }, new BucketInfo { Name = "c" }])] };
+        var scope = new NewMountSetScopeViewModel(Host().Navigation, payload);
+        Assert.Equal(["a", "b"], scope.AvailableBuckets.Select(b => b.BucketName));
+        scope.NextCommand.Execute(null);
+        Assert.Equal(("/quaronex/s3/", 0), (payload.Mount.CloudRoot, payload.Mount.FilteredBuckets.Count));
+
+        scope.SelectSpecificBucketsCommand.Execute(null);
+        Assert.False(scope.NextCommand.CanExecute(null));
+        scope.SelectBucketsViewModel.BucketListVM.SourceItems.Items.Single(b => b.BucketName == "b").IsSelected = true;
+        scope.NextCommand.Execute(null);
+        Assert.Equal("/quaronex/s3/b", payload.Mount.CloudRoot);
+        Assert.Equal(["b"], payload.Mount.FilteredBuckets.Single().BucketNames);
     }
 
     [AvaloniaFact]

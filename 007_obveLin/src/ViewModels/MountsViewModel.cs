@@ -16,11 +16,13 @@ namespace obveLin.ViewModels;
 public partial class MountsViewModel : ViewModelBase
 {
     public const string NewMountNavKey = "NewMountSelectBuckets";
+    public const string PairBucketsNavKey = "NewMountPairBuckets";
 
     private readonly IQuaronexMountService _mountService;
     private readonly IQuaronexManagerInterop _interop;
     private NewMountPayLoad? _newMount;
     private NewMountSummaryViewModel? _summary;
+    private string _bucketsStep = NewMountNavKey;
 
     public MountsViewModel(INavigationManagerContainer navigationManagerContainer, IQuaronexMountService mountService, IQuaronexManagerInterop interop)
         : base("MountsView", navigationManagerContainer)
@@ -105,8 +107,9 @@ public partial class MountsViewModel : ViewModelBase
         new EditMountViewModel(NavigationManagerContainer, _mountService, mount, Ioc.Default.GetService<IFilesService>()));
 
     /// <summary>
-    /// Opens the wizard: providers, their buckets, the mount's name, folder and options, then a
-    /// summary; creating it there adds the mount (mounted at once when asked) and shows success.
+    /// Opens the wizard: providers, their buckets (or, when they list none, pairing buckets by
+    /// name), the mount's name, folder and options, its scope (all buckets or some), then a summary;
+    /// creating it there adds the mount (mounted at once when asked) and shows success.
     /// </summary>
     [RelayCommand]
     private void CreateNewMount()
@@ -126,14 +129,15 @@ public partial class MountsViewModel : ViewModelBase
         var forward = e.NavigationArg is NavArg.Forward;
         if (step == NewMountSelectProvidersViewModel.Key && forward)
         {
-            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
-                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+            var nothingListed = _newMount.SelectedProviderPairs.Count > 0 && _newMount.SelectedProviderPairs.All(p => p.Buckets.Count == 0);
+            _bucketsStep = nothingListed ? PairBucketsNavKey : NewMountNavKey;
+            OpenBucketsStep();
         }
-        else if (step == NewMountNavKey && !forward)
+        else if (step is NewMountNavKey or PairBucketsNavKey && e.NavigationArg is NavArg.Backward)
         {
             OpenProviders();
         }
-        else if (step == NewMountNavKey)
+        else if (step is NewMountNavKey or PairBucketsNavKey && forward)
         {
             NameNewMount(_newMount.Mount);
             NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
@@ -141,18 +145,25 @@ public partial class MountsViewModel : ViewModelBase
         }
         else if (step == NewMountConfigureMountViewModel.StepKey && e.NavigationArg is NavArg.Backward)
         {
-            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountNavKey,
-                new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount));
+            OpenBucketsStep();
         }
         else if (step == NewMountConfigureMountViewModel.StepKey && forward)
+        {
+            OpenScope();
+        }
+        else if (step == NewMountSetScopeViewModel.StepKey && e.NavigationArg is NavArg.Backward)
+        {
+            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
+                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+        }
+        else if (step == NewMountSetScopeViewModel.StepKey && forward)
         {
             _summary = new NewMountSummaryViewModel(NavigationManagerContainer, _newMount);
             NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSummaryViewModel.StepKey, _summary);
         }
         else if (step == NewMountSummaryViewModel.StepKey && e.NavigationArg is NavArg.Backward)
         {
-            NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountConfigureMountViewModel.StepKey,
-                new NewMountConfigureMountViewModel(NavigationManagerContainer, _mountService, _newMount.Mount, Ioc.Default.GetService<IFilesService>()));
+            OpenScope();
         }
         else if (step == NewMountSummaryViewModel.StepKey && forward)
         {
@@ -163,15 +174,19 @@ public partial class MountsViewModel : ViewModelBase
             _newMount = null;
             NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral("NewMountSuccess", new NewMountSuccessViewModel(NavigationManagerContainer));
         }
-        else if (step is NewMountConfigureMountViewModel.StepKey or NewMountSummaryViewModel.StepKey)
-        {
-            _newMount = null;
-        }
-        else if (step == NewMountSelectProvidersViewModel.Key)
+        else if (step is NewMountConfigureMountViewModel.StepKey or NewMountSetScopeViewModel.StepKey or NewMountSummaryViewModel.StepKey
+                 or NewMountNavKey or PairBucketsNavKey or NewMountSelectProvidersViewModel.Key)
         {
             _newMount = null;
         }
     }
+
+    private void OpenBucketsStep() => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(_bucketsStep, _bucketsStep == NewMountNavKey
+        ? new NewMountSelectBucketsViewModel(NewMountNavKey, NavigationManagerContainer, _newMount!)
+        : new NewMountPairBucketsViewModel(PairBucketsNavKey, NavigationManagerContainer, _newMount!, _interop));
+
+    private void OpenScope() => NavigationManagerContainer.DialogNavigationManager.NavigateEphemeral(NewMountSetScopeViewModel.StepKey,
+        new NewMountSetScopeViewModel(NavigationManagerContainer, _newMount!));
 
     /// <summary>A free name after the bucket ("cloud" for all providers) and a folder under ~/miraVio.</summary>
     private void NameNewMount(QuaronexMount mount)
