@@ -409,6 +409,12 @@ namespace HttpFramework
             Input("radio", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, disabled, null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, null, null, ("checked", checked_ ?? @checked));
         }
 
+        /// <summary>The older pages' positional form: id, class, style, name, value, data-bind, checked.</summary>
+        public void InputRadio(string id, string @class, string style, string name, string value, string dataBind, bool @checked)
+        {
+            Input("radio", id, @class, name, style, value, null, null, dataBind, null, null, null, ("checked", @checked ? (bool?)true : null));
+        }
+
         public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null)
         {
             return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("name", name), ("multiple", multiple), ("disabled", disabled));

@@ -72,6 +72,21 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
+    public sealed class InventoryItem : Object
+    {
+        public string Code;
+        [Required]
+        public string Name;
+        public string Description;
+        public string UnitName;
+        public decimal? PurchasePrice;
+        public decimal? SalePrice;
+        public bool Inactive;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
+    }
+
     /// <summary>An account of the chart of accounts (balance sheet side).</summary>
     public sealed class BalanceSheetAccount : Object
     {
@@ -96,6 +111,7 @@ namespace Manager.Model
     {
         [References(typeof(ProfitAndLossStatementAccount))]
         public Guid? Account;
+        [References(typeof(InventoryItem))]
         public Guid? Item;
         public string Description;
         public decimal? Qty;

@@ -155,4 +155,26 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Rent</td><td[^>]*>200.00", summary);
         Assert.Matches("Retained earnings \\(current\\)</td><td[^>]*>-200.00", summary);
     }
+
+    [Fact]
+    public async Task Inventory_items_sharing_a_code_are_merged_and_invoices_follow_the_kept_one()
+    {
+        var (admin, file) = await Business("Stock shop");
+        var kept = await Create(admin, "/inventory-item-form", file, ("Code", "W1"), ("Name", "Widget"), ("SalePrice", "5"));
+        var twin = await Create(admin, "/inventory-item-form", file, ("Code", "W1 "), ("Name", "Widget (old)"));
+        await Create(admin, "/inventory-item-form", file, ("Code", "G1"), ("Name", "Gadget"));
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Eta"));
+        var invoice = await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-05-01"), ("To", customer), ("Lines[0].Item", twin), ("Lines[0].Qty", "4"), ("Lines[0].Amount", "5"));
+
+        var page = await admin.GetStringAsync("/merge-inventory-items?FileID=" + file);
+        Assert.Contains("Widget (old)", page);
+        Assert.DoesNotContain("Gadget", page);
+        var merged = await admin.PostAsync("/merge-inventory-items?FileID=" + file, Form(("NewKey", kept), ("OldKeys", kept + "," + twin)));
+        Assert.Equal(HttpStatusCode.Redirect, merged.StatusCode);
+
+        var stored = new ObjectStore().Get(Guid.Parse(file));
+        Assert.Equal(new[] { "Gadget", "Widget" }, stored.OfType<Manager.Model.InventoryItem>().Select(x => x.Name).OrderBy(x => x));
+        Assert.Equal(Guid.Parse(kept), stored.OfType<Manager.Model.SalesInvoice>().Single(x => x.Key == Guid.Parse(invoice)).Lines[0].Item);
+        Assert.Matches("Widget</td><td[^>]*></td><td[^>]*>5.00</td><td[^>]*>4.00", await admin.GetStringAsync("/inventory-items?FileID=" + file));
+    }
 }

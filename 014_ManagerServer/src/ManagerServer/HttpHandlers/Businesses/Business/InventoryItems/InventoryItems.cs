@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Linq;
+using Manager.Model;
+using ManagerServer.Globalization;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryItems
+{
+    /// <summary>The inventory items of the business with their prices and the quantity sold.</summary>
+    public sealed class InventoryItems : Table
+    {
+        protected override string GetTitle() => Strings.InventoryItems;
+
+        protected override TitleButton[] GetPrimaryButtons() => new[]
+        {
+            new TitleButton { Name = Strings.NewInventoryItem, HttpHandler = new InventoryItemForm { FileID = FileID, Referrer = ToReferrer() } },
+        };
+
+        protected override TitleButton[] GetFooterButtons() => new[]
+        {
+            new TitleButton { Name = Strings.Import, HttpHandler = new ImportInventoryItems { FileID = FileID } },
+            new TitleButton { Name = Strings.FindAndMerge, HttpHandler = new MergeInventoryItems { FileID = FileID } },
+        };
+
+        protected override Column[] GetColumns() => new[]
+        {
+            new Column { Name = Strings.Code, IsOptional = true },
+            new Column { Name = Strings.Name },
+            new Column { Name = Strings.PurchaseCost, Type = typeof(decimal) },
+            new Column { Name = Strings.SalePrice, Type = typeof(decimal) },
+            new Column { Name = Strings.Qty, Type = typeof(decimal) },
+        };
+
+        protected override IEnumerable<Row> GetRows()
+        {
+            var objects = Objects.Get(FileID.Value);
+            var lines = objects.OfType<SalesInvoice>().SelectMany(x => x.Lines ?? new TransactionLine[0]).Where(x => x.Item != null).ToArray();
+            var referrer = ToReferrer();
+            return objects.OfType<InventoryItem>().OrderBy(x => x.Code).ThenBy(x => x.Name).Select(x => new Row
+            {
+                Edit = new InventoryItemForm { FileID = FileID, Key = x.Key, Referrer = referrer },
+                Cells = new[]
+                {
+                    new Cell { Value = x.Code },
+                    new Cell { Value = x.Name },
+                    new Cell { Value = x.PurchasePrice },
+                    new Cell { Value = x.SalePrice },
+                    new Cell { Value = lines.Where(y => y.Item == x.Key).Sum(y => y.Qty ?? 1m) },
+                },
+            }).ToArray();
+        }
+    }
+}
