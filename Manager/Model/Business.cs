@@ -140,6 +140,41 @@ namespace Manager.Model
         public override string ToString() => "#" + Reference;
     }
 
+    public sealed class SalesQuote : Object
+    {
+        public DateTime IssueDate;
+        public DateTime? ExpiryDate;
+        public string Reference;
+        [Required, References(typeof(Customer))]
+        public Guid? Customer;
+        public string BillingAddress;
+        /// <summary>A short summary the quote is listed under (earlier ones are offered as you type).</summary>
+        public string QuoteSummary;
+        public Guid? Currency;
+        public TransactionLine[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => "#" + Reference;
+    }
+
+    public sealed class PurchaseOrder : Object
+    {
+        public DateTime Date;
+        public DateTime? DeliveryDate;
+        public string Reference;
+        [Required, References(typeof(Supplier))]
+        public Guid? Supplier;
+        public string DeliveryAddress;
+        public string Description;
+        public Guid? Currency;
+        public TransactionLine[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => "#" + Reference;
+    }
+
     public sealed class PurchaseInvoice : Object
     {
         public DateTime IssueDate;

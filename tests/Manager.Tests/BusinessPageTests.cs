@@ -177,4 +177,22 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(Guid.Parse(kept), stored.OfType<Manager.Model.SalesInvoice>().Single(x => x.Key == Guid.Parse(invoice)).Lines[0].Item);
         Assert.Matches("Widget</td><td[^>]*></td><td[^>]*>5.00</td><td[^>]*>4.00", await admin.GetStringAsync("/inventory-items?FileID=" + file));
     }
+
+    [Fact]
+    public async Task Quotes_and_orders_are_listed_without_touching_the_ledger()
+    {
+        var (admin, file) = await Business("Quoting shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Theta"));
+        var supplier = await Create(admin, "/supplier-form", file, ("Name", "Iota"));
+        await Create(admin, "/sales-quote-form", file, ("IssueDate", "2026-06-01"), ("Reference", "Q-1"), ("Customer", customer), ("QuoteSummary", "Fit-out"), ("Lines[0].Qty", "2"), ("Lines[0].Amount", "70"));
+        await Create(admin, "/purchase-order-form", file, ("Date", "2026-06-02"), ("Reference", "PO-1"), ("Supplier", supplier), ("Lines[0].Amount", "30"));
+        var refused = await admin.PostAsync("/purchase-order-form?FileID=" + file, Form(("Date", "2026-06-03"), ("Reference", "PO-2")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+
+        Assert.Matches("Q-1</td><td[^>]*>Theta</td><td[^>]*>Fit-out</td><td[^>]*>140.00", await admin.GetStringAsync("/sales-quotes?FileID=" + file));
+        var orders = await admin.GetStringAsync("/purchase-orders?FileID=" + file);
+        Assert.Contains("PO-1", orders);
+        Assert.DoesNotContain("PO-2", orders);
+        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore().Get(Guid.Parse(file))), x => x.Amount != 0);
+    }
 }
