@@ -43,6 +43,7 @@ namespace Manager.Model
         public decimal? CreditLimit;
         public Guid? Currency;
         /// <summary>The trade control account the customer's balance is kept in (the default one when not set).</summary>
+        [References(typeof(BalanceSheetAccount))]
         public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
@@ -62,6 +63,7 @@ namespace Manager.Model
         public string BillingAddress;
         public string Email;
         public Guid? Currency;
+        [References(typeof(BalanceSheetAccount))]
         public Guid? ControlAccount;
         public bool Inactive;
 
@@ -81,8 +83,17 @@ namespace Manager.Model
         public string UnitName;
         public decimal? PurchasePrice;
         public decimal? SalePrice;
+        /// <summary>The tax code a sales line of this item starts with.</summary>
+        public Guid? TaxCode;
+        /// <summary>The inventory control account the item is kept in (the default one when not set).</summary>
+        [References(typeof(BalanceSheetAccount))]
+        public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
+
+        /// <summary>The control account of this item among the business's inventory control accounts, or null for the default.</summary>
+        public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
+            ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
 
         public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }

@@ -18,6 +18,7 @@ namespace Manager.Model.Enums
         Trade,
         NonTrade,
         Payables,
+        Inventory,
     }
 
     public enum CustomFieldStyle
