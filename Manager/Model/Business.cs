@@ -43,6 +43,7 @@ namespace Manager.Model
         public decimal? CreditLimit;
         public Guid? Currency;
         /// <summary>The trade control account the customer's balance is kept in (the default one when not set).</summary>
+        [References(typeof(BalanceSheetAccount))]
         public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
@@ -62,6 +63,7 @@ namespace Manager.Model
         public string BillingAddress;
         public string Email;
         public Guid? Currency;
+        [References(typeof(BalanceSheetAccount))]
         public Guid? ControlAccount;
         public bool Inactive;
 
@@ -70,6 +72,30 @@ namespace Manager.Model
             ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
 
         public override string ToString() => Name;
+    }
+
+    public sealed class InventoryItem : Object
+    {
+        public string Code;
+        [Required]
+        public string Name;
+        public string Description;
+        public string UnitName;
+        public decimal? PurchasePrice;
+        public decimal? SalePrice;
+        /// <summary>The tax code a sales line of this item starts with.</summary>
+        public Guid? TaxCode;
+        /// <summary>The inventory control account the item is kept in (the default one when not set).</summary>
+        [References(typeof(BalanceSheetAccount))]
+        public Guid? ControlAccount;
+        public bool Inactive;
+        public Dictionary<Guid, string> CustomFields;
+
+        /// <summary>The control account of this item among the business's inventory control accounts, or null for the default.</summary>
+        public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
+            ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
+
+        public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }
 
     /// <summary>An account of the chart of accounts (balance sheet side).</summary>
@@ -96,6 +122,7 @@ namespace Manager.Model
     {
         [References(typeof(ProfitAndLossStatementAccount))]
         public Guid? Account;
+        [References(typeof(InventoryItem))]
         public Guid? Item;
         public string Description;
         public decimal? Qty;
@@ -115,6 +142,41 @@ namespace Manager.Model
         [Required, References(typeof(Customer))]
         public Guid? To;
         public string BillingAddress;
+        public string Description;
+        public Guid? Currency;
+        public TransactionLine[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => "#" + Reference;
+    }
+
+    public sealed class SalesQuote : Object
+    {
+        public DateTime IssueDate;
+        public DateTime? ExpiryDate;
+        public string Reference;
+        [Required, References(typeof(Customer))]
+        public Guid? Customer;
+        public string BillingAddress;
+        /// <summary>A short summary the quote is listed under (earlier ones are offered as you type).</summary>
+        public string QuoteSummary;
+        public Guid? Currency;
+        public TransactionLine[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => "#" + Reference;
+    }
+
+    public sealed class PurchaseOrder : Object
+    {
+        public DateTime Date;
+        public DateTime? DeliveryDate;
+        public string Reference;
+        [Required, References(typeof(Supplier))]
+        public Guid? Supplier;
+        public string DeliveryAddress;
         public string Description;
         public Guid? Currency;
         public TransactionLine[] Lines;

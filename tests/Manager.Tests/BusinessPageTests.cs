@@ -155,4 +155,46 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Rent</td><td[^>]*>200.00", summary);
         Assert.Matches("Retained earnings \\(current\\)</td><td[^>]*>-200.00", summary);
     }
+
+    [Fact]
+    public async Task Inventory_items_sharing_a_code_are_merged_and_invoices_follow_the_kept_one()
+    {
+        var (admin, file) = await Business("Stock shop");
+        var kept = await Create(admin, "/inventory-item-form", file, ("Code", "W1"), ("Name", "Widget"), ("SalePrice", "5"));
+        var twin = await Create(admin, "/inventory-item-form", file, ("Code", "W1 "), ("Name", "Widget (old)"));
+        await Create(admin, "/inventory-item-form", file, ("Code", "G1"), ("Name", "Gadget"));
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Eta"));
+        var invoice = await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-05-01"), ("To", customer), ("Lines[0].Item", twin), ("Lines[0].Qty", "4"), ("Lines[0].Amount", "5"));
+
+        var page = await admin.GetStringAsync("/merge-inventory-items?FileID=" + file);
+        Assert.Contains("Widget (old)", page);
+        Assert.DoesNotContain("Gadget", page);
+        var merged = await admin.PostAsync("/merge-inventory-items?FileID=" + file, Form(("NewKey", kept), ("OldKeys", kept + "," + twin)));
+        Assert.Equal(HttpStatusCode.Redirect, merged.StatusCode);
+
+        var stored = new ObjectStore().Get(Guid.Parse(file));
+        Assert.Equal(new[] { "Gadget", "Widget" }, stored.OfType<Manager.Model.InventoryItem>().Select(x => x.Name).OrderBy(x => x));
+        Assert.Equal(Guid.Parse(kept), stored.OfType<Manager.Model.SalesInvoice>().Single(x => x.Key == Guid.Parse(invoice)).Lines[0].Item);
+        Assert.Matches("Widget</td><td[^>]*></td><td[^>]*>5.00</td><td[^>]*>4.00", await admin.GetStringAsync("/inventory-items?FileID=" + file));
+        var found = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/inventory-item-autocomplete?FileID=" + file + "&Page=1&Term=gad")).RootElement;
+        Assert.Equal(new[] { "G1 - Gadget" }, found.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
+    }
+
+    [Fact]
+    public async Task Quotes_and_orders_are_listed_without_touching_the_ledger()
+    {
+        var (admin, file) = await Business("Quoting shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Theta"));
+        var supplier = await Create(admin, "/supplier-form", file, ("Name", "Iota"));
+        await Create(admin, "/sales-quote-form", file, ("IssueDate", "2026-06-01"), ("Reference", "Q-1"), ("Customer", customer), ("QuoteSummary", "Fit-out"), ("Lines[0].Qty", "2"), ("Lines[0].Amount", "70"));
+        await Create(admin, "/purchase-order-form", file, ("Date", "2026-06-02"), ("Reference", "PO-1"), ("Supplier", supplier), ("Lines[0].Amount", "30"));
+        var refused = await admin.PostAsync("/purchase-order-form?FileID=" + file, Form(("Date", "2026-06-03"), ("Reference", "PO-2")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+
+        Assert.Matches("Q-1</td><td[^>]*>Theta</td><td[^>]*>Fit-out</td><td[^>]*>140.00", await admin.GetStringAsync("/sales-quotes?FileID=" + file));
+        var orders = await admin.GetStringAsync("/purchase-orders?FileID=" + file);
+        Assert.Contains("PO-1", orders);
+        Assert.DoesNotContain("PO-2", orders);
+        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore().Get(Guid.Parse(file))), x => x.Amount != 0);
+    }
 }
