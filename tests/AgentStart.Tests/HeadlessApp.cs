@@ -16,6 +16,6 @@ public class HeadlessApp : TA.Ui.App
 
     public static AppBuilder BuildAvaloniaApp()
     {
-        return AppBuilder.Configure<HeadlessApp>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+        return AppBuilder.Configure<HeadlessApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
     }
 }
