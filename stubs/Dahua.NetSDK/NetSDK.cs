@@ -354,3 +354,19 @@ public static class NETClient
         string pchCardid, ref NET_RECORD_STATUS pRecordStatus, int waittime)
         => NetSDKNative.QueryRecordStatus(lLoginID, nChannelID, tmMonth, ref pRecordStatus);
 }
+
+public delegate void fRealDataCallBackEx2(IntPtr lRealHandle, uint dwDataType, IntPtr pBuffer, uint dwBufSize, IntPtr param, IntPtr dwUser);
+public delegate void fAudioDataCallBack(IntPtr lTalkHandle, IntPtr pDataBuf, uint dwBufSize, byte byAudioFlag, IntPtr dwUser);
+public delegate void fDownLoadPosCallBack(IntPtr lPlayHandle, uint dwTotalSize, uint dwDownLoadSize, IntPtr dwUser);
+public delegate int fDataCallBack(IntPtr lRealHandle, uint dwDataType, IntPtr pBuffer, uint dwBufSize, IntPtr dwUser);
+public delegate bool fMessCallBackEx(int lCommand, IntPtr lLoginID, IntPtr pBuf, uint dwBufLen, IntPtr pchDVRIP, int nDVRPort, bool bAlarmAckFlag, int nEventID, IntPtr dwUser);
+
+public struct USER_MANAGE_INFO_NEW
+{
+    public uint dwSize;
+}
+
+public struct DHDEV_SYSTEM_ATTR_CFG
+{
+    public uint dwSize;
+}

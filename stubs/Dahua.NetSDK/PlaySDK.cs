@@ -165,3 +165,19 @@ public static class PlaySDKNative
         return true;
     }
 }
+
+public delegate void fIVSInfoCallbackFunc(IntPtr pIVSBuf, long nIVSType, long nIVSBufLen, long nFrameSeq, IntPtr pReserved, IntPtr pUserData);
+public delegate void DrawCBFun(int nPort, IntPtr hDc, int nUser);
+public delegate void fDrawCBFunEx(int nPort, int regionNum, IntPtr hDc, IntPtr pUserData);
+public delegate void fEncChangeCBFun(int nPort, IntPtr pUserData);
+public delegate void fCBDecode(int nPort, IntPtr pBuf, int nSize, IntPtr pFrameInfo, IntPtr pUserData, long nReserved);
+public delegate void FileRefDoneCBFunEX(int nPort, bool bIndexCreated, int nUser);
+public delegate void FileEndCBFun(int nPort, int nUser);
+public delegate void CbFishEyeInfoFun(int nPort, byte byCorrectMode, ushort wRadius, ushort wCircleX, ushort wCircleY,
+    uint widthRatio, uint heightRatio, byte gain, byte denoiseLevel, byte installStyle, int pUserData);
+
+public struct FISHEYE_POINT2D
+{
+    public int x;
+    public int y;
+}

@@ -36,8 +36,8 @@ namespace ZenbeTra.Controls.Buttons
                 Placement = PlacementMode.BottomEdgeAlignedLeft,
                 PlacementAnchor = Avalonia.Controls.Primitives.PopupPositioning.PopupAnchor.BottomLeft,
                 PlacementGravity = Avalonia.Controls.Primitives.PopupPositioning.PopupGravity.Bottom,
-                [!Flyout.HorizontalOffsetProperty] = this[!HorizontalOffsetProperty],
-                [!Flyout.VerticalOffsetProperty] = this[!VerticalOffsetProperty],
+                [!Avalonia.Controls.Flyout.HorizontalOffsetProperty] = this[!HorizontalOffsetProperty],
+                [!Avalonia.Controls.Flyout.VerticalOffsetProperty] = this[!VerticalOffsetProperty],
             };
 
             if (FlyoutContent == null)
