@@ -29,6 +29,10 @@ public class TestApp : Application
         {
             Source = new Uri("avares://ZenbeTra.Dialogs/src/Themes/Dialogs.axaml")
         });
+        Resources.MergedDictionaries.Add(new Avalonia.Markup.Xaml.Styling.ResourceInclude(new Uri("avares://ZenbeTra.Tests"))
+        {
+            Source = new Uri("avares://ZenbeTra.Controls/src/Themes/Theme.axaml")
+        });
     }
 
     public static AppBuilder BuildAvaloniaApp() =>

@@ -1,0 +1,73 @@
+using System.Reactive;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using ReactiveUI;
+using ZenbeTra.Controls;
+using ZenbeTra.Controls.Buttons;
+using ZenbeTra.Models.Enums;
+
+namespace ZenbeTra.Tests;
+
+public class PTZControlTests
+{
+    private static (Window, PTZControl) Show()
+    {
+        var window = new Window { Width = 400, Height = 400 };
+        window.Styles.Add(new StyleInclude(new Uri("avares://ZenbeTra.Tests"))
+        {
+            Source = new Uri("avares://ZenbeTra.Controls/src/Control/PTZControl.axaml")
+        });
+        var ptz = new PTZControl { IsExpanded = true };
+        window.Content = ptz;
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        return (window, ptz);
+    }
+
+    private static Point CenterOf(Window window, Control control) =>
+        control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), window)!.Value;
+
+    [AvaloniaFact]
+    public void PressingAnArrowStartsItsCommandAndReleasingStopsIt()
+    {
+        var (window, ptz) = Show();
+        var started = new List<PTZCommand>();
+        ptz.StartPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(c => { started.Add(c); return Unit.Default; });
+        Dispatcher.UIThread.RunJobs();
+
+        var up = ptz.GetVisualDescendants().OfType<CustomButton>().Single(b => b.Name == "Up");
+        var at = CenterOf(window, up);
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(new[] { PTZCommand.Up }, started);
+        Assert.True(ptz.IsEnabled);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void ReleasingResetDisablesThePanelUntilAPngIconComes()
+    {
+        var (window, ptz) = Show();
+        ptz.StartPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(_ => Unit.Default);
+
+        ((System.Windows.Input.ICommand)ptz.StopPtzCommand).Execute(PTZCommand.Up);
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(ptz.IsEnabled);
+
+        ((System.Windows.Input.ICommand)ptz.StopPtzCommand).Execute(PTZCommand.Reset);
+        Dispatcher.UIThread.RunJobs();
+        Assert.False(ptz.IsEnabled);
+
+        ptz.PTZButtonIcon = new Uri("avares://ZenbeTra.Controls/Resources/PTZControl/PTZ.png");
+        Assert.True(ptz.IsEnabled);
+        window.Close();
+    }
+}
