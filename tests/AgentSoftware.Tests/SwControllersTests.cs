@@ -18,6 +18,7 @@ using TA.SW.Controllers.DI;
 namespace AgentSoftware.Tests;
 
 /// <summary>The software controllers as the agent serves them: an application part of a loopback Kestrel host.</summary>
+[Collection("crypto provider stand-in")]
 public sealed class SwControllersTests : IAsyncLifetime
 {
     private sealed class Settings : ICrossCryptoSettings

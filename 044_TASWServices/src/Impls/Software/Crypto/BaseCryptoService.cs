@@ -59,9 +59,9 @@ public abstract class BaseCryptoService : ICryptoService
 
     public abstract Task CleanCryptoProvider(CryptoProCleaningDescription cleaningDescription);
 
-    public abstract System.Collections.Generic.Dictionary<string, string> GetLibStatus(CryptoProviderType cryptoProvider, TokenType tokenLib);
+    public abstract global::System.Collections.Generic.Dictionary<string, string> GetLibStatus(CryptoProviderType cryptoProvider, TokenType tokenLib);
 
-    public abstract System.Collections.Generic.Dictionary<string, string> SetLibStatus(CryptoProviderType cryptoProvider, TokenType tokenLib,System.Collections.Generic.Dictionary<string, string> statusParams);
+    public abstract global::System.Collections.Generic.Dictionary<string, string> SetLibStatus(CryptoProviderType cryptoProvider, TokenType tokenLib,global::System.Collections.Generic.Dictionary<string, string> statusParams);
 
     public CryptoProviderVersionInfo GetInstalledCryptoProviderVersionInfo()
     {
