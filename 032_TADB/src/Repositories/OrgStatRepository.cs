@@ -4,15 +4,34 @@ using TA.DB.Abstractions.Repositories;
 
 namespace TA.DB.Repositories
 {
-    /// <summary>
-    /// Adds no members of its own; it exists so IOrgStatRepository resolves to the generic
-    /// repository.
-    /// </summary>
     public class OrgStatRepository<TContext> : Repository<TContext, OrgStat>, IOrgStatRepository
         where TContext : DbContext
     {
         public OrgStatRepository(TContext context) : base(context)
         {
+        }
+
+        /// <summary>
+        /// Adds one to the organisation's counter, making its row on the first success.
+        /// </summary>
+        public void IncrementSuccess(Guid orgId)
+        {
+            var stat = DbSet.FirstOrDefault(q => q.OrgId == orgId);
+            if (stat == null)
+            {
+                DbSet.Add(new OrgStat { Id = Guid.NewGuid(), OrgId = orgId, SuccessCount = 1 });
+                return;
+            }
+
+            stat.SuccessCount++;
+        }
+
+        public void ResetAll()
+        {
+            foreach (var stat in DbSet)
+            {
+                stat.SuccessCount = 0;
+            }
         }
     }
 }

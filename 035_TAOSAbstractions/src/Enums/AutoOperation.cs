@@ -6,5 +6,9 @@ namespace TA.OS.Abstractions.Enums;
 public enum AutoOperation
 {
 	Import,
-	Sign
+	Sign,
+	// The names its callers use (034, 031).
+	ImportHistory = Import,
+	ConfirmationSign = Sign,
+	SignSending = Sign
 }

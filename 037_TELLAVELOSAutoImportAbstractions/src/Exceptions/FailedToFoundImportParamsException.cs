@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace TELLAVEL.OS.AutoImport.Abstractions.Exceptions
+namespace TA.OS.AutoImport.Abstractions.Exceptions
 {
     [Serializable]
     public class FailedToFoundImportParamsException : OSAutoImportBaseException

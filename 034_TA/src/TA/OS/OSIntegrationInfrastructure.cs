@@ -23,7 +23,7 @@ public static class OSIntegrationInfrastructure
         // singletons, so they must not hold scoped dependencies directly and go through a scope
         // instead.
         services
-            .AddSingleton<IRetryOSApiOperation, RetryOSApiOperation>()
+            .AddSingleton<TA.OS.Abstractions.Interfaces.Services.IRetryOSApiOperation, TA.OS.Services.RetryOSApiOperation>()
             .AddSingleton<IOSIntegrationConfig, OSIntegrationConfig>()
             .AddScoped<IOSAuthService, OSAuthService>()
             .AddSingleton<IOrgStatDbAdapter, OrgStatDbAdapter>();

@@ -9,5 +9,6 @@ public enum CertWorkStatus
 	Correct,
 	CryptoError,
 	NotFoundPrivateKey,
-	Expired
+	Expired,
+	WrongPin
 }

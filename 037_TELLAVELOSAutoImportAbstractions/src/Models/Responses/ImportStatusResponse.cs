@@ -1,7 +1,7 @@
-using TELLAVEL.OS.AutoImport.Abstractions.Enums;
-using TELLAVEL.OS.AutoImport.Abstractions.Models.Responses;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Models.Responses;
 
-namespace TELLAVEL.OS.AutoImport.Abstractions.Models.Responses
+namespace TA.OS.AutoImport.Abstractions.Models.Responses
 {
     public class ImportStatusResponse : CommonResponse
     {

@@ -7,7 +7,7 @@ namespace TA.OS.Services;
 /// <summary>
 /// Стратегия повтора при работе с API ГИС ЭДО
 /// </summary>
-public class RetryOSApiOperation: IRetryOSApiOperation
+public class RetryOSApiOperation: TA.OS.Abstractions.Interfaces.Services.IRetryOSApiOperation
 {
     private readonly IOSIntegrationConfig            _osIntegrationConfig;
     private readonly ILogger<RetryOSApiOperation> _logger;
@@ -21,7 +21,7 @@ public class RetryOSApiOperation: IRetryOSApiOperation
 
     /// <inheritdoc />
     public async Task<T> RetryOperation<T>(
-        Func<Task<(T method, bool needRetry)>> operation, 
+        Func<Task<(T, bool IsNeedRetry)>> operation, 
         T resWhenRetryNotNormalEnd,
         CancellationToken cancellationToken,
         string operationName)

@@ -1,7 +1,7 @@
 using Microsoft.Extensions.Configuration;
-using TELLAVEL.OS.Abstractions.Interfaces.Configs;
+using TA.OS.Abstractions.Interfaces.Configs;
 
-namespace TELLAVEL.OS.Configs
+namespace TA.OS.Configs
 {
     /// <summary>
     /// OS client application integration config.

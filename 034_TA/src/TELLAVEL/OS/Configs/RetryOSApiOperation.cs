@@ -1,8 +1,8 @@
 using Microsoft.Extensions.Configuration;
 using System;
-using TELLAVEL.OS.Abstractions.Interfaces.Configs;
+using TA.OS.Abstractions.Interfaces.Configs;
 
-namespace TELLAVEL.OS.Configs
+namespace TA.OS.Configs
 {
     /// <summary>
     /// Retry api operations configuration.

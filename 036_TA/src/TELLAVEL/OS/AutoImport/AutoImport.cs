@@ -1,17 +1,17 @@
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Interfaces;
 using System;
-using TELLAVEL.Services.Interfaces.ServiceProviderAdapter;
+using TA.Services.Interfaces.ServiceProviderAdapter;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoImport.Abstractions.Enums;
-using TELLAVEL.OS.AutoImport.Abstractions.Exceptions;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Db;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Notifications;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Sync;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Watcher;
-using TELLAVEL.OS.AutoImport.Abstractions.Models.DB;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Exceptions;
+using TA.OS.AutoImport.Abstractions.Interfaces.Db;
+using TA.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TA.OS.AutoImport.Abstractions.Interfaces.Notifications;
+using TA.OS.AutoImport.Abstractions.Interfaces.Sync;
+using TA.OS.AutoImport.Abstractions.Interfaces.Watcher;
+using TA.OS.AutoImport.Abstractions.Models.DB;
 
-namespace TELLAVEL.OS.AutoImport
+namespace TA.OS.AutoImport
 {
     /// <inheritdoc/>
     public class AutoImport : IAutoImport

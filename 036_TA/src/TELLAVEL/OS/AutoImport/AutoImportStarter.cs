@@ -1,15 +1,15 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Configs;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Watcher;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Interfaces.Configs;
+using TA.OS.AutoImport.Abstractions.Interfaces.Watcher;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.DependencyInjection;
 using AuthorizationService.Abstractions.Client;
-using TELLAVEL.Services.Interfaces.Proxy;
+using TA.Services.Interfaces.Proxy;
 
-namespace TELLAVEL.OS.AutoImport;
+namespace TA.OS.AutoImport;
 
 /// <inheritdoc/>
 public class AutoImportStarter : IAutoImportStarter

@@ -1,13 +1,13 @@
 using System;
 using System.IO;
-using TELLAVEL.OS.AutoImport.Abstractions.Enums;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Interfaces;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.Services.Interfaces.ServiceProviderAdapter;
+using TA.Services.Interfaces.ServiceProviderAdapter;
 using Helpers.Interfaces;
 
 
-namespace TELLAVEL.OS.AutoImport;
+namespace TA.OS.AutoImport;
 /// <inheritdoc cref="IDirectoryPreparer"/>
 public class DirectoryPreparer : IDirectoryPreparer
 {

@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
 using System.Threading;
-using TELLAVEL.OS.AutoImport.Abstractions.Enums;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Sync;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TA.OS.AutoImport.Abstractions.Interfaces.Sync;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoImport.Abstractions.Models;
-using TELLAVEL.OS.AutoImport.Abstractions.Models.Parameters;
+using TA.OS.AutoImport.Abstractions.Models;
+using TA.OS.AutoImport.Abstractions.Models.Parameters;
 
-namespace TELLAVEL.OS.AutoImport;
+namespace TA.OS.AutoImport;
 
 /// <inheritdoc cref="IOldErrorFileHandler"/>
 public class OldErrorFileHandler : IOldErrorFileHandler

@@ -134,7 +134,7 @@ public class PerformCommands : IPerformCommands
     {
         var packageSignResult = await _signPayloadProcessor.ProcessPayload(input, packageChainId, performCommandsArgs);
 
-        foreach (var packageInfo in packageSignResult.PackageSignResults.Where(p => p.SignStatus == SignStatus.MorePackageNeed))
+        foreach (var packageInfo in packageSignResult.PackageSignResults.Where(p => p.SignStatus == SignStatus.WaitingForAdditionalSign))
         {
             SignInputDTO signInput = await _requestClient.GetSignInput(performCommandsArgs, packageChainId, packageInfo.PackageId.ToString());
 

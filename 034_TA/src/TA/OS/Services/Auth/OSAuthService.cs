@@ -4,7 +4,6 @@ using Helpers;
 using Helpers.Network;
 using Helpers.Serializations;
 using Microsoft.Extensions.Logging;
-using TA.DB.Abstractions.Constants;
 using TA.OS.Abstractions.Constants;
 using TA.OS.Abstractions.Enums.Auth;
 using TA.OS.Abstractions.Exceptions;
@@ -15,7 +14,6 @@ using TA.OS.Services.Auth.Models;
 using TA.Services.Interfaces.Http;
 using TA.Services.Interfaces.Http.Enums;
 using TA.IxdeTro.Abstractions.CryptoOperationAdapter;
-using IxdeTro.Interface.Constants;
 using IxdeTro.Interface.Enums;
 using IxdeTro.Interface.Exceptions;
 
@@ -75,7 +73,7 @@ public class OSAuthService: IOSAuthService
         CancellationToken cancellationToken)
     {
         var (apiStatus, serverCode, result) = await MakeAuthOnServer(abonentId, certToAuthInfo, cancellationToken);
-        if (apiStatus != ApiAuthStatus.Ok)
+        if (apiStatus != ApiAuthStatus.Success)
             return new CertAuthResult
             {
                 ApiStatus            = apiStatus,
@@ -122,24 +120,24 @@ public class OSAuthService: IOSAuthService
             // not an API error.
             var authResult = SerializationHelpers.JsonDeserialize<CertAuthResponse>(str);
 
-            return (ApiAuthStatus.Ok, 200, authResult.Token);
+            return (ApiAuthStatus.Success, 200, authResult.Token);
         }
         catch (HttpRequestException ex)
         {
             // Every HttpRequestException is treated as lost connectivity, including DNS or TLS
             // failures.
             _logger.LogError(ex, $"Возник HttpRequestException при запросе авторизации - считаем, что проблемы с интернетом.");
-            return (ApiAuthStatus.NoInternet, -1, string.Empty);
+            return (ApiAuthStatus.NoInternetConnection, -1, string.Empty);
         }
         catch (OSCertAutException ex)
         {
             _logger.LogError(ex, "Ну тип тут " + ex.CertAuthResult.PropertyList());
-            return (ApiAuthStatus.NotAuthorized, -1, string.Empty);
+            return (ApiAuthStatus.NoAccess, -1, string.Empty);
         }
         catch (Exception e)
         {
             _logger.LogError(e, $"Ошибка при попытке авторизоваться по сертификату для абонента - [{abonentId}] с отпечатком - [{certToAuthInfo.Thumb}]");
-            return (ApiAuthStatus.CommonExceptionAtAuth, -1, string.Empty);
+            return (ApiAuthStatus.OtherError, -1, string.Empty);
         }
     }
 
@@ -173,7 +171,7 @@ public class OSAuthService: IOSAuthService
             {
                 ApiStatus            = authResult.apiStatus,
                 ResultToken        = Encoding.UTF8.GetString(destinationMemoryStream.ToArray()),
-                CertStatus            = CertWorkStatus.Ok
+                CertStatus            = CertWorkStatus.Correct
             };
 
         }
@@ -186,7 +184,7 @@ public class OSAuthService: IOSAuthService
             {
                 certStatus = GetCertWorkStatus(tas.ErrorCode);
                 var otherCertStatus = GetCertWorkStatus(ex.ErrorCode);
-                if (certStatus == CertWorkStatus.OtherCryptoError)
+                if (certStatus == CertWorkStatus.CryptoError)
                 {
                     certStatus = otherCertStatus;
                 }
@@ -208,24 +206,24 @@ public class OSAuthService: IOSAuthService
             _logger.LogError(e, $"Не удалось выполнить дешифровку для абонента - [{abonentId}] с отпечатком - [{certToAuthInfo.Thumb}] после получения токена!");
             return new CertAuthResult
             {
-                CertStatus           = CertWorkStatus.OtherCryptoError,
+                CertStatus           = CertWorkStatus.CryptoError,
                 ApiStatus = authResult.apiStatus
             };
         }
     }
 
-    private CertWorkStatus GetCertWorkStatus(int cryptoErrorCode)
+    private CertWorkStatus GetCertWorkStatus(ErrorCodes cryptoErrorCode)
     {
         // Several distinct certificate faults, including a missing certificate or damaged
         // container, are all reported as expired; only a wrong PIN has its own status.
         return (ErrorCodes)cryptoErrorCode switch
         {
-            ErrorCodes.CRYPTOPRO_ERROR_CERT_EXPIRED        => CertWorkStatus.CertExpired,
-            ErrorCodes.CRYPTOPRO_ERROR_CERT_SIGNATURE_FAIL => CertWorkStatus.CertExpired,
-            ErrorCodes.CRYPTOPRO_ERROR_CERT_NOT_FOUND      => CertWorkStatus.CertExpired,
+            ErrorCodes.CRYPTOPRO_ERROR_CERT_EXPIRED        => CertWorkStatus.Expired,
+            ErrorCodes.CRYPTOPRO_ERROR_CERT_SIGNATURE_FAIL => CertWorkStatus.Expired,
+            ErrorCodes.CRYPTOPRO_ERROR_CERT_NOT_FOUND      => CertWorkStatus.Expired,
             ErrorCodes.CRYPTOPRO_ERROR_PIN_INCORRECT       => CertWorkStatus.WrongPin,
-            ErrorCodes.CRYPTOPRO_ERROR_CONTAINERS_DAMAGED => CertWorkStatus.CertExpired,
-            _                                              => CertWorkStatus.OtherCryptoError
+            ErrorCodes.CRYPTOPRO_ERROR_CONTAINERS_DAMAGED => CertWorkStatus.Expired,
+            _                                              => CertWorkStatus.CryptoError
         };
     }
 
@@ -265,7 +263,7 @@ public class OSAuthService: IOSAuthService
         // 401 is checked before the general client error range so it gets its own status.
         if (response == HttpStatusCode.Unauthorized)
         {
-            return ApiAuthStatus.NotAuthorized;
+            return ApiAuthStatus.NoAccess;
         }
 
         if (response.IsClientError())
@@ -282,9 +280,9 @@ public class OSAuthService: IOSAuthService
         // the helper defines a good code.
         if (response.IsGoodHttpCode())
         {
-            return ApiAuthStatus.Ok;
+            return ApiAuthStatus.Success;
         }
 
-        return ApiAuthStatus.CommonExceptionAtAuth;
+        return ApiAuthStatus.OtherError;
     }
 }

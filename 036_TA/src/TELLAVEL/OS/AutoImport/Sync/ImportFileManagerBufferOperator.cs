@@ -2,16 +2,16 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using Helpers.Serializations;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoImport.Abstractions.Const;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Configs;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Sync;
-using TELLAVEL.OS.AutoImport.Abstractions.Models;
+using TA.OS.AutoImport.Abstractions.Const;
+using TA.OS.AutoImport.Abstractions.Interfaces.Configs;
+using TA.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TA.OS.AutoImport.Abstractions.Interfaces.Sync;
+using TA.OS.AutoImport.Abstractions.Models;
 using BelsaNia.Interfaces.SystemInfo;
 
 // ReSharper disable InvertIf
 
-namespace TELLAVEL.OS.AutoImport.Sync;
+namespace TA.OS.AutoImport.Sync;
 
 /// <inheritdoc />
 public class ImportFileManagerBufferOperator : IImportFileManagerBufferOperator

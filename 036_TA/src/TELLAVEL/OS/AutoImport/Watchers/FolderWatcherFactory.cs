@@ -3,15 +3,15 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Configs;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Sync;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Watcher;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Interfaces.Configs;
+using TA.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TA.OS.AutoImport.Abstractions.Interfaces.Sync;
+using TA.OS.AutoImport.Abstractions.Interfaces.Watcher;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoImport.Abstractions.Models.Parameters;
+using TA.OS.AutoImport.Abstractions.Models.Parameters;
 
-namespace TELLAVEL.OS.AutoImport.Watchers;
+namespace TA.OS.AutoImport.Watchers;
 
 /// <inheritdoc cref="IFolderWatcherFactory"/>
 public abstract class FolderWatcherFactory : IFolderWatcherFactory

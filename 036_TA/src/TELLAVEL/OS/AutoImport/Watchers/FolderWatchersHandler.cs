@@ -1,10 +1,10 @@
 using System.Collections.Concurrent;
 using Helpers.Strings;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Watcher;
+using TA.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TA.OS.AutoImport.Abstractions.Interfaces.Watcher;
 
-namespace TELLAVEL.OS.AutoImport.Watchers;
+namespace TA.OS.AutoImport.Watchers;
 
 /// <inheritdoc cref="IFolderWatchersHandler" />
 public sealed class FolderWatchersHandler(

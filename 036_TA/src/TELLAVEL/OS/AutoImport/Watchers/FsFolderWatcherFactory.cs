@@ -1,11 +1,11 @@
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Configs;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.ImportParams;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Sync;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces.Watcher;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Interfaces.Configs;
+using TA.OS.AutoImport.Abstractions.Interfaces.ImportParams;
+using TA.OS.AutoImport.Abstractions.Interfaces.Sync;
+using TA.OS.AutoImport.Abstractions.Interfaces.Watcher;
 
-namespace TELLAVEL.OS.AutoImport.Watchers;
+namespace TA.OS.AutoImport.Watchers;
 
 /// <inheritdoc cref="IFolderWatcherFactory"/>
 public class FsFolderWatcherFactory(

@@ -1,24 +1,24 @@
 using Helpers.Exceptions;
 using Helpers.Network;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.DB.Abstractions.Enums;
-using TELLAVEL.OS.AutoSign.Abstractions.Config;
-using TELLAVEL.OS.AutoSign.Abstractions.Services;
-using TELLAVEL.OS.AutoSign.Abstractions.Services.DB;
-using TELLAVEL.OS.AutoSign.Abstractions.Services.Notification;
-using TELLAVEL.OS.AutoSign.Abstractions.Services.Support;
-using TELLAVEL.OS.AutoSign.Models;
-using TELLAVEL.OS.Abstractions.Enums.Auth;
-using TELLAVEL.OS.Abstractions.Exceptions;
-using TELLAVEL.OS.PerformCommands.Abstractions;
-using TELLAVEL.OS.PerformCommands.Abstractions.Exceptions;
-using TELLAVEL.OS.PerformCommands.Abstractions.Utils;
-using TELLAVEL.Services.Abstractions.UserOrgProvider.ClientModels;
+using TA.DB.Abstractions.Enums;
+using TA.OS.AutoSign.Abstractions.Config;
+using TA.OS.AutoSign.Abstractions.Services;
+using TA.OS.AutoSign.Abstractions.Services.DB;
+using TA.OS.AutoSign.Abstractions.Services.Notification;
+using TA.OS.AutoSign.Abstractions.Services.Support;
+using TA.OS.AutoSign.Models;
+using TA.OS.Abstractions.Enums.Auth;
+using TA.OS.Abstractions.Exceptions;
+using TA.OS.PerformCommands.Abstractions;
+using TA.OS.PerformCommands.Abstractions.Exceptions;
+using TA.OS.PerformCommands.Abstractions.Utils;
+using TA.Services.Abstractions.UserOrgProvider.ClientModels;
 using IxdeTro.Interface.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
-using TELLAVEL.OS.AutoSign.Abstractions.Models.DB;
+using TA.OS.AutoSign.Abstractions.Models.DB;
 
-namespace TELLAVEL.OS.AutoSign.Services;
+namespace TA.OS.AutoSign.Services;
 
 /// <summary>
 /// Runs the automatic-signing loop for the single organization given as OrgData. Each failure path

@@ -136,13 +136,13 @@ public class SignPackageProcessor : ISignPackageProcessor
             string calculatedHashToSign = null;
             switch (imageSignType)
             {
-                case SignType.MrSignObjectSign:
+                case SignType.SignImage:
                     await HandleMrSign(packageChainId, packageId, input, certInfo, res);
                     break;
-                case SignType.MrSignAttach:
+                case SignType.SignAttached:
                     await HandleSignAttached(packageChainId, packageId, input, certInfo, res, sessionId, isInputAsDownload, performCommandsArgs);
                     break;
-                case SignType.MrSignByHash:
+                case SignType.SignHash:
                     calculatedHashToSign = GetHashToSign(input, baseDto, certInfo);
                     await HandleSignHash(packageChainId, packageId, calculatedHashToSign, certInfo, res);
                     break;
@@ -154,13 +154,13 @@ public class SignPackageProcessor : ISignPackageProcessor
                     break;
                 // The second HandleMrSign sees the signature stored by the first and signs that
                 // signature into SignatureSign, so the order of these two calls matters.
-                case SignType.Composite:
+                case SignType.SignSignature:
                     await HandleMrSign(packageChainId, packageId, input, certInfo, res);
                     await HandleMrSign(packageChainId, packageId, input, certInfo, res);
                     break;
                 // The hash signature is stored first, so the following HandleMrSign signs that
                 // signature rather than the input and writes to SignatureSign.
-                case SignType.SignHashWithMrCmsFormat:
+                case SignType.SignHashSignature:
                     calculatedHashToSign = GetHashToSign(input, baseDto, certInfo);
                     await HandleSignHash(packageChainId, packageId, calculatedHashToSign, certInfo, res);
                     await HandleMrSign(packageChainId, packageId, input, certInfo, res);

@@ -2,15 +2,15 @@ using System.Text;
 using Microsoft.Extensions.Logging;
 using Processor.Interfaces.DTO.Const;
 using Processor.Interfaces.DTO.Decrypt.DecryptSoapMy;
-using TELLAVEL.OS.PerformCommands.Abstractions;
-using TELLAVEL.OS.PerformCommands.Abstractions.Config;
-using TELLAVEL.OS.PerformCommands.Abstractions.Interfaces.Processing;
-using TELLAVEL.OS.PerformCommands.Abstractions.Interfaces.Processing.CommandOperator.Handler;
-using TELLAVEL.OS.PerformCommands.Abstractions.Interfaces.Transport;
-using TELLAVEL.OS.PerformCommands.Abstractions.Models;
+using TA.OS.PerformCommands.Abstractions;
+using TA.OS.PerformCommands.Abstractions.Config;
+using TA.OS.PerformCommands.Abstractions.Interfaces.Processing;
+using TA.OS.PerformCommands.Abstractions.Interfaces.Processing.CommandOperator.Handler;
+using TA.OS.PerformCommands.Abstractions.Interfaces.Transport;
+using TA.OS.PerformCommands.Abstractions.Models;
 using Telbenix.Optimization.Base64Converter.Abstractions;
 
-namespace TELLAVEL.OS.PerformCommands.Processing;
+namespace TA.OS.PerformCommands.Processing;
 
 /// <summary>
 /// Decrypts every image of one package through the local crypto agent and collects the results in
@@ -129,8 +129,8 @@ public class DecryptPackageProcessor : IDecryptPackageProcessor
     {
         return decryptType switch
         {
-            DecryptType.MrDecrypt => ConstructMrDecrypt(input, certThumbprint),
-            DecryptType.SoapMyDecrypt => ConstructDecryptSOAPMy(input),
+            DecryptType.Default => ConstructMrDecrypt(input, certThumbprint),
+            DecryptType.SOAP => ConstructDecryptSOAPMy(input),
             _ => throw new Exception($"Для пакета [{packageId}] из цепочки [{packageChainId}] получен не известный способ дешифровки {decryptType}.")
         };
     }
@@ -139,8 +139,8 @@ public class DecryptPackageProcessor : IDecryptPackageProcessor
     {
         return decryptType switch
         {
-            DecryptType.MrDecrypt => MethodNames.MrDecrypt,
-            DecryptType.SoapMyDecrypt => MethodNames.DecryptSoapMy,
+            DecryptType.Default => MethodNames.MrDecrypt,
+            DecryptType.SOAP => MethodNames.DecryptSoapMy,
             _ => throw new Exception($"Для пакета [{packageId}] из цепочки [{packageChainId}] получен не известный способ дешифровки {decryptType}.")
         };
     }

@@ -1,8 +1,8 @@
-using TELLAVEL.OS.PerformCommands.Abstractions;
-using TELLAVEL.OS.PerformCommands.Abstractions.Interfaces.Models;
-using TELLAVEL.OS.PerformCommands.Models;
+using TA.OS.PerformCommands.Abstractions;
+using TA.OS.PerformCommands.Abstractions.Interfaces.Models;
+using TA.OS.PerformCommands.Models;
 
-namespace TELLAVEL.OS.PerformCommands.ResponseProcessing;
+namespace TA.OS.PerformCommands.ResponseProcessing;
 
 /// <summary>
 /// Wraps any agent response object as a command object without changing it.

@@ -5,19 +5,19 @@ using System.Text.Json;
 using Helpers.Serializations;
 using Helpers.Strings;
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.Abstractions.Constants;
-using TELLAVEL.OS.Abstractions.Exceptions;
-using TELLAVEL.OS.Abstractions.Interfaces.Configs;
-using TELLAVEL.OS.PerformCommands.Abstractions;
-using TELLAVEL.OS.PerformCommands.Abstractions.Config;
-using TELLAVEL.OS.PerformCommands.Abstractions.Interfaces.Transport;
-using TELLAVEL.OS.PerformCommands.Abstractions.Models;
-using TELLAVEL.OS.PerformCommands.Enums;
-using TELLAVEL.Services.Interfaces.Http;
-using TELLAVEL.Services.Interfaces.Http.Enums;
+using TA.OS.Abstractions.Constants;
+using TA.OS.Abstractions.Exceptions;
+using TA.OS.Abstractions.Interfaces.Configs;
+using TA.OS.PerformCommands.Abstractions;
+using TA.OS.PerformCommands.Abstractions.Config;
+using TA.OS.PerformCommands.Abstractions.Interfaces.Transport;
+using TA.OS.PerformCommands.Abstractions.Models;
+using TA.OS.PerformCommands.Enums;
+using TA.Services.Interfaces.Http;
+using TA.Services.Interfaces.Http.Enums;
 using Telbenix.Optimization.Abstractions;
 
-namespace TELLAVEL.OS.PerformCommands.Transport;
+namespace TA.OS.PerformCommands.Transport;
 
 /// <summary>
 /// Wraps every call to the integration API: adds the session token header, logs bodies when
@@ -239,7 +239,7 @@ public class RequestClient : IRequestClient
 
     private HttpClient InitHttpClient(IHttpClientCreator clientCreator)
     {
-        var client = clientCreator.Create(HttpClientType.Standard);
+        var client = clientCreator.Create(HttpClientType.Base);
         client.BaseAddress = new Uri(_integrationConfig.EndPointInfo.IntegrationApiAddress);
         return client;
     }

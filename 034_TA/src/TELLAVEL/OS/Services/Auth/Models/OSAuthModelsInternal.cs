@@ -1,7 +1,7 @@
 using System;
 using System.Text.Json.Serialization;
 
-namespace TELLAVEL.OS.Services.Auth.Models
+namespace TA.OS.Services.Auth.Models
 {
     /// <summary>
     /// Body sent for certificate login; JSON names are pinned so renaming properties does not

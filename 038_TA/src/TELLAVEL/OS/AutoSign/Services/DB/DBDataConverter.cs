@@ -2,11 +2,11 @@ using Helpers.Checkers;
 
 using Microsoft.Extensions.Logging;
 
-using TELLAVEL.DB.Abstractions.Models.AutoSign;
-using TELLAVEL.OS.AutoSign.Abstractions.Models.DB;
-using TELLAVEL.OS.AutoSign.Abstractions.Services.DB;
+using TA.DB.Abstractions.Models.AutoSign;
+using TA.OS.AutoSign.Abstractions.Models.DB;
+using TA.OS.AutoSign.Abstractions.Services.DB;
 
-namespace TELLAVEL.OS.AutoSign.Services.DB;
+namespace TA.OS.AutoSign.Services.DB;
 
 public class DBDataConverter : IDBDataConverter
 {

@@ -1,10 +1,10 @@
 using Microsoft.Extensions.Logging;
-using TELLAVEL.OS.AutoSign.Abstractions.Config;
-using TELLAVEL.OS.AutoSign.Abstractions.Services.Notification;
-using TELLAVEL.OS.AutoSign.Abstractions.Services.Support;
+using TA.OS.AutoSign.Abstractions.Config;
+using TA.OS.AutoSign.Abstractions.Services.Notification;
+using TA.OS.AutoSign.Abstractions.Services.Support;
 using Telbenix.SystemData.Abstractions.CryptoAdapter;
 
-namespace TELLAVEL.OS.AutoSign.Services.Support;
+namespace TA.OS.AutoSign.Services.Support;
 
 /// <summary>
 /// Licence check with a one-time user notification for an invalid licence.

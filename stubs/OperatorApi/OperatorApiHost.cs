@@ -1,0 +1,115 @@
+// Stands in for the operator's integration API and auth service:
+// POST /api/v1/auth/certificate issues a session token, enveloped (PKCS#7) to the certificate sent;
+// the document-exchange routes take that token in the Session-token header and answer 401 when it is
+// unknown or expired, or 401 with ApiErrorCode 1150 when the abonent's tariff has expired;
+// pending-package-chains lists the chains queued with POST /stub/package-chains.
+using System.Collections.Concurrent;
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+
+namespace Stubs.OperatorApi;
+
+public sealed class OperatorApiHost : IAsyncDisposable
+{
+    private const string BasePerformPath = "/api/v1/document-exchange";
+    // The agent reads the property names as written (PascalCase).
+    private static readonly JsonSerializerOptions Json = new();
+    private readonly WebApplication _app;
+
+    private OperatorApiHost(WebApplication app, int port)
+    {
+        _app = app;
+        Port = port;
+    }
+
+    public int Port { get; }
+    public string Address => $"http://127.0.0.1:{Port}";
+    public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromMinutes(30);
+    public ConcurrentDictionary<string, (Guid AbonentId, DateTime ExpiresAt)> Sessions { get; } = new();
+    public ConcurrentDictionary<Guid, bool> TariffExpiredAbonents { get; } = new();
+    public ConcurrentQueue<Guid> PendingPackageChains { get; } = new();
+    public ConcurrentQueue<string> Requests { get; } = new();
+
+    public static async Task<OperatorApiHost> StartAsync(int port)
+    {
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.Logging.ClearProviders();
+        builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
+        var app = builder.Build();
+        var host = new OperatorApiHost(app, port);
+        app.Use(async (context, next) =>
+        {
+            host.Requests.Enqueue($"{context.Request.Method} {context.Request.Path}");
+            await next();
+        });
+        app.MapPost("/api/v1/auth/certificate", async (HttpRequest request) =>
+        {
+            using var body = await JsonDocument.ParseAsync(request.Body);
+            var abonentId = body.RootElement.GetProperty("AbonentId").GetGuid();
+            X509Certificate2 certificate;
+            try
+            {
+                certificate = X509CertificateLoader.LoadCertificate(
+                    Convert.FromBase64String(body.RootElement.GetProperty("CertificateBody").GetString()));
+            }
+            catch (Exception e) when (e is FormatException or CryptographicException)
+            {
+                return Error(HttpStatusCode.Unauthorized, 0, "The certificate can't be read");
+            }
+            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+            host.Sessions[token] = (abonentId, DateTime.UtcNow + host.TokenLifetime);
+            var envelope = new EnvelopedCms(new ContentInfo(Encoding.UTF8.GetBytes(token)));
+            envelope.Encrypt(new CmsRecipient(certificate));
+            return Results.Json(new { Token = Convert.ToBase64String(envelope.Encode()) }, Json);
+        });
+        app.MapGet(BasePerformPath + "/pending-package-chains", (HttpRequest request) =>
+            host.Authorize(request) ?? Results.Json(new { PackageChainIds = host.TakePendingChains() }, Json));
+        app.MapPost("/stub/package-chains", (Guid id) =>
+        {
+            host.PendingPackageChains.Enqueue(id);
+            return Results.Ok();
+        });
+        await app.StartAsync();
+        return host;
+    }
+
+    private List<Guid> TakePendingChains()
+    {
+        var chains = new List<Guid>();
+        while (PendingPackageChains.TryDequeue(out var id))
+        {
+            chains.Add(id);
+        }
+        return chains;
+    }
+
+    /// <summary>Null when the session token is good; else the 401 answer.</summary>
+    private IResult Authorize(HttpRequest request)
+    {
+        var token = request.Headers["Session-token"].ToString();
+        if (!Sessions.TryGetValue(token, out var session) || session.ExpiresAt < DateTime.UtcNow)
+        {
+            return Error(HttpStatusCode.Unauthorized, 0, "The session token is unknown or expired");
+        }
+        return TariffExpiredAbonents.ContainsKey(session.AbonentId)
+            ? Error(HttpStatusCode.Unauthorized, 1150, "The abonent's tariff has expired")
+            : null;
+    }
+
+    private static IResult Error(HttpStatusCode status, int apiErrorCode, string description) =>
+        Results.Json(new { Details = description, ApiErrorCode = apiErrorCode, CommonDescription = description, StatusCode = (int)status },
+            Json, statusCode: (int)status);
+
+    public async ValueTask DisposeAsync()
+    {
+        await _app.StopAsync();
+        await _app.DisposeAsync();
+    }
+}
