@@ -1,9 +1,13 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using TA.DB;
+using TA.DB.Abstractions.Enums;
 using TA.DB.Abstractions.Models;
+using TA.DB.Abstractions.Models.AutoSign;
 using TA.DB.Abstractions.Services;
 using TA.DB.Contexts;
+using TA.OS.AutoSign;
+using TA.OS.AutoSign.Abstractions.Services.DB;
 
 namespace AgentOperator.Tests;
 
@@ -17,6 +21,8 @@ public sealed class DbTests : IDisposable
         var services = new ServiceCollection();
         _dbPath = services.AddSqliteContext($"operator-{Guid.NewGuid():N}.db");
         services.AddSqliteRepositories();
+        services.AddLogging();
+        AutoSignInfrastructure.Deploy(services);
         _provider = services.BuildServiceProvider();
     }
 
@@ -91,6 +97,45 @@ public sealed class DbTests : IDisposable
             db.OrgStatRepository.ResetAll();
             db.Save();
             Assert.All(db.OrgStatRepository.All().AsNoTracking().ToList(), q => Assert.Equal(0, q.SuccessCount));
+        }
+    }
+
+    [Fact]
+    public void Auto_sign_starts_only_enabled_organisations_with_a_good_token_and_certificate()
+    {
+        var orgs = new[] { NewOrg("7700000004"), NewOrg("7700000005"), NewOrg("7700000006") };
+        using (var scope = _provider.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<IDbWorker>();
+            var i = 0;
+            foreach (var org in orgs)
+            {
+                db.OrgRepository.Insert(org);
+                var cert = new Cert
+                {
+                    Id = Guid.NewGuid(), Thumb = $"thumb{i}", ExpireDate = DateTime.Now.AddYears(1), OwnerGivenName = "I",
+                    OwnerSurName = "I", CompanyName = org.ShortName, CompanyInn = org.Inn, Body = "MIIB", SearchString = "c",
+                    Status = i == 2 ? CertStatus.TariffExpired : CertStatus.Normal
+                };
+                db.CertRepository.Insert(cert);
+                db.AutoSignSettingsRepository.Insert(new AutoSignSettings
+                {
+                    Id = Guid.NewGuid(), OrgId = org.Id, CertId = cert.Id, IsEnabled = true, IsTokenExpired = i == 1,
+                    DateOfAdd = DateTime.Now
+                });
+                i++;
+            }
+            db.Save();
+        }
+
+        using (var scope = _provider.CreateScope())
+        {
+            var active = scope.ServiceProvider.GetRequiredService<IAutoSignDbAdapter>().GetAllActiveOrg();
+
+            var org = Assert.Single(active);
+            Assert.Equal(orgs[0].Id, org.Id);
+            Assert.Equal(orgs[0].OsAbonentId, org.OSAbonentId);
+            Assert.Equal("thumb0", org.Cert.Thumb);
         }
     }
 }

@@ -12,8 +12,6 @@ using TA.OS.Abstractions.Enums.Auth;
 using TA.OS.Abstractions.Exceptions;
 using TA.OS.PerformCommands.Abstractions;
 using TA.OS.PerformCommands.Abstractions.Exceptions;
-using TA.OS.PerformCommands.Abstractions.Utils;
-using TA.Services.Abstractions.UserOrgProvider.ClientModels;
 using IxdeTro.Interface.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
 using TA.OS.AutoSign.Abstractions.Models.DB;
@@ -95,8 +93,8 @@ public class AutoSignWorker : IAutoSignWorker
                 if (_operateOrgData.Cert.ExpireDate < DateTime.Now)
                 {
                     _logger.LogWarning($"Сертификат для организации с id [{_operateOrgData.Id}] истек");
-                    _autoSignDbAdapter.SetCertStatus(_operateOrgData.Id, CertStatus.CertExpired);
-                    _autoSignNotificationProvider.HandleNotificationWihCertError(CertStatus.CertExpired, _operateOrgData);
+                    _autoSignDbAdapter.SetCertStatus(_operateOrgData.Id, CertStatus.Expired);
+                    _autoSignNotificationProvider.HandleNotificationWihCertError(CertStatus.Expired, _operateOrgData);
                     await _autoSignOperator.StopAutoSign(_operateOrgData.Id);
                     break;
                 }
@@ -176,13 +174,13 @@ public class AutoSignWorker : IAutoSignWorker
                     //Обработка отдельных ошибок
                     CertStatus certStatus = ixdeTroException.ErrorCode switch
                     {
-                        ErrorCodes.CertExpired      => CertStatus.CertExpired,
-                        ErrorCodes.CertChainInvalid => CertStatus.Invalid,
-                        ErrorCodes.CertNoPrivateKey => CertStatus.NotInstalled,
-                        ErrorCodes.CertRevoked      => CertStatus.Invalid,
-                        ErrorCodes.General          => CertStatus.Invalid,
-                        ErrorCodes.TimeoutRA        => CertStatus.Invalid,
-                        _                           => CertStatus.NotInstalled
+                        ErrorCodes.CertExpired      => CertStatus.Expired,
+                        ErrorCodes.CertChainInvalid => CertStatus.CryptoError,
+                        ErrorCodes.CertNoPrivateKey => CertStatus.PrivateKeyNotFound,
+                        ErrorCodes.CertRevoked      => CertStatus.CryptoError,
+                        ErrorCodes.General          => CertStatus.CryptoError,
+                        ErrorCodes.TimeoutRA        => CertStatus.CryptoError,
+                        _                           => CertStatus.PrivateKeyNotFound
                     };
 
                     SetCertStatus(certStatus);
@@ -247,13 +245,13 @@ public class AutoSignWorker : IAutoSignWorker
     {
         _logger.LogError(ex, $"Ошибка при попытке авторизации при работе с организацией [{_operateOrgData.Id}]");
         
-        if (ex.CertAuthResult.ApiStatus != ApiAuthStatus.Normal)
+        if (ex.CertAuthResult.ApiStatus != ApiAuthStatus.Success)
         {
             await HandleApiAuthError(cancellationToken, ex);
             return;
         }
         
-        if (ex.CertAuthResult.CertStatus != CertWorkStatus.Normal)
+        if (ex.CertAuthResult.CertStatus != CertWorkStatus.Correct)
         {
             HandleCertStatus(ex);
             return;
@@ -274,18 +272,18 @@ public class AutoSignWorker : IAutoSignWorker
                 _logger.LogWarning($"ОС при авторизации вернул статус нет доступа. Расскажем об этом юзеру и отключим автоподпись. Проблемная организация [{_operateOrgData}]");
                 SetTokenExpired();
                 break;
-            case ApiAuthStatus.UnexpectedAuthResult:
+            case ApiAuthStatus.OtherError:
                 _logger.LogCritical($"Неожиданный статус код ответа от ОС при авторизации [{ex.CertAuthResult.ServerResponseCode}]. " +
                                     $"Будем считать что произошла ошибка сервера! Обрабатываем данные для организации [{_operateOrgData}]");
                 await HandleServerError(cancellationToken);
                 break;
-            case ApiAuthStatus.ServerProblem:
+            case ApiAuthStatus.ServerError:
                 await HandleServerError(cancellationToken);
                 break;
-            case ApiAuthStatus.NoConnectorConnection:
+            case ApiAuthStatus.NoInternetConnection:
                 HandleNoConnection();
                 break;
-            case ApiAuthStatus.TokenExpired:
+            case ApiAuthStatus.ClientError:
                 _logger.LogWarning($"Неожиданный статус код при попытке авторизации для организации с id=[{_operateOrgData.Id}]. Проставим статус на истекший токен и остановим автоподпись!");
                 SetTokenExpired();
                 break;
@@ -301,18 +299,18 @@ public class AutoSignWorker : IAutoSignWorker
         // Обработка связанная со статусом сертификата.
         switch (ex.CertAuthResult.CertStatus)
         {
-            case CertWorkStatus.NotFilled:
+            case CertWorkStatus.None:
                 _logger.LogCritical($"Не проставлен статус для работы с сертификатом при условии что апи статус норма! Данные по организации [{_operateOrgData}]");
                 StopAllWorkWithOrg();
                 break;
-            case CertWorkStatus.NotInstalled:
-                SetCertStatus(CertStatus.NotInstalled);
+            case CertWorkStatus.NotFoundPrivateKey:
+                SetCertStatus(CertStatus.PrivateKeyNotFound);
                 break;
             case CertWorkStatus.Expired:
-                SetCertStatus(CertStatus.CertExpired);
+                SetCertStatus(CertStatus.Expired);
                 break;
-            case CertWorkStatus.Invalid:
-                SetCertStatus(CertStatus.Invalid);
+            case CertWorkStatus.CryptoError:
+                SetCertStatus(CertStatus.CryptoError);
                 break;
             default:
                 // The message prints ApiStatus, not CertStatus.
@@ -389,7 +387,7 @@ public class AutoSignWorker : IAutoSignWorker
         _logger.LogInformation($"Проставляем для сертификата c id [{_operateOrgData.Cert.Id}] статус [{certStatus}]");
         _autoSignDbAdapter.SetCertStatus(_operateOrgData.Id, certStatus);
         // NoError is only recorded; it neither notifies nor stops signing.
-        if (certStatus == CertStatus.NoError)
+        if (certStatus == CertStatus.Normal)
             return;
        _autoSignNotificationProvider.HandleNotificationWihCertError(certStatus, _operateOrgData);
        Task.Run(() => _autoSignOperator.StopAutoSignIfExist(_operateOrgData.Id));
