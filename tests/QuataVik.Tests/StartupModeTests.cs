@@ -1,3 +1,6 @@
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
@@ -46,6 +49,50 @@ public sealed class StartupModeTests
         Assert.True(visible);
         Assert.Equal(AppWindowMode.Command, mode);
     }
+
+    [Fact]
+    public async Task A_polled_probefile_link_is_answered_to_the_back_end()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var file = Path.Combine(Directory.CreateTempSubdirectory("quatavik-probe-").FullName, "scan_8501011234.txt");
+        File.WriteAllText(file, "probe me");
+        var requestId = Guid.NewGuid();
+        (await http.PostAsync("/standin/requests", Json(new
+        {
+            IdPropojkaRequest = requestId,
+            CommandData = new { Path = file, CompleteRequestEp = "Propojka/PropojkaRequest/CompleteProbeFile" },
+        }))).EnsureSuccessStatusCode();
+
+        // A link as the web front end makes it: the request id and the user's tokens, the token's
+        // audience naming the back end.
+        static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        var bearer = B64("{\"alg\":\"none\"}") + "." + B64(JsonSerializer.Serialize(new Dictionary<string, object>
+        {
+            ["UserId"] = Guid.NewGuid().ToString(),
+            ["aud"] = backEnd.Url + "/",
+            ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(),
+        })) + ".sig";
+        var link = "torterex:probefile v2data=" + B64($"id={requestId}&auth={{\"bt\":\"{bearer}\",\"rt\":\"refresh\"}}");
+
+        await StartAsync(link);
+
+        JsonNode? request = null;
+        for (var attempt = 0; attempt < 60 && request?["Completion"] is null or JsonValue; attempt++)
+        {
+            await Task.Delay(500);
+            request = JsonNode.Parse(await http.GetStringAsync($"/standin/requests/{requestId}"));
+        }
+
+        Assert.Equal("CompleteProbeFile", (string?)request!["CompletedAt"]);
+        Assert.True((bool)request["Completion"]!["Success"]!);
+        Assert.False(string.IsNullOrEmpty((string?)request["IdDevice"]));
+        var envelope = request["Completion"]!["Envelope"]!;
+        Assert.Contains("scan_8501011234.txt", envelope.ToJsonString());
+    }
+
+    private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
 
     [Fact]
     public async Task The_daemon_starts_without_a_window_and_opens_it_from_the_tray()

@@ -18,7 +18,7 @@ public sealed class WatcherUploadTests
     [Fact]
     public async Task A_source_profile_uploads_the_files_already_there_and_the_new_ones()
     {
-        using var s3 = MotoServer.Start();
+        using var s3 = LoopbackServer.Start(port => $"-m moto.server -H 127.0.0.1 -p {port}");
         var folder = Directory.CreateTempSubdirectory("quatavik-watch-").FullName;
         File.WriteAllText(Path.Combine(folder, "before.txt"), "already there");
         using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
@@ -69,12 +69,12 @@ public sealed class WatcherUploadTests
     }
 }
 
-/// <summary>Python's moto S3 server on a free loopback port, for the length of a test.</summary>
-internal sealed class MotoServer : IDisposable
+/// <summary>A Python server (moto's S3, a stand-in) on a free loopback port, for the length of a test.</summary>
+internal sealed class LoopbackServer : IDisposable
 {
     private readonly Process _process;
 
-    private MotoServer(Process process, string url)
+    private LoopbackServer(Process process, string url)
     {
         _process = process;
         Url = url;
@@ -82,13 +82,13 @@ internal sealed class MotoServer : IDisposable
 
     public string Url { get; }
 
-    public static MotoServer Start()
+    public static LoopbackServer Start(Func<int, string> arguments)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        var process = Process.Start(new ProcessStartInfo("python3", $"-m moto.server -H 127.0.0.1 -p {port}")
+        var process = Process.Start(new ProcessStartInfo("python3", arguments(port))
         {
             RedirectStandardOutput = true,
             RedirectStandardError = true,
@@ -104,7 +104,7 @@ internal sealed class MotoServer : IDisposable
             {
                 using var probe = new TcpClient();
                 probe.Connect(IPAddress.Loopback, port);
-                return new MotoServer(process, $"http://127.0.0.1:{port}");
+                return new LoopbackServer(process, $"http://127.0.0.1:{port}");
             }
             catch (SocketException)
             {
@@ -113,7 +113,7 @@ internal sealed class MotoServer : IDisposable
         }
 
         process.Kill();
-        throw new InvalidOperationException("moto server did not start");
+        throw new InvalidOperationException("the server did not start: " + arguments(port));
     }
 
     public void Dispose()
