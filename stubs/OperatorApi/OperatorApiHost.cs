@@ -2,7 +2,9 @@
 // POST /api/v1/auth/certificate issues a session token, enveloped (PKCS#7) to the certificate sent;
 // the document-exchange routes take that token in the Session-token header and answer 401 when it is
 // unknown or expired, or 401 with ApiErrorCode 1150 when the abonent's tariff has expired;
-// pending-package-chains lists the chains queued with POST /stub/package-chains.
+// pending-package-chains lists the chains queued with POST /stub/package-chains (body: optional
+// {"Decrypt": <decryption data>, "Sign": <signing data>}), decryption-data and signing-data give them
+// back, and processing-error, decrypt and sign record what the agent posts (GET /stub/results).
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
@@ -36,6 +38,8 @@ public sealed class OperatorApiHost : IAsyncDisposable
     public ConcurrentDictionary<Guid, bool> TariffExpiredAbonents { get; } = new();
     public ConcurrentQueue<Guid> PendingPackageChains { get; } = new();
     public ConcurrentQueue<string> Requests { get; } = new();
+    public ConcurrentDictionary<Guid, JsonElement> ChainData { get; } = new();
+    public ConcurrentQueue<JsonElement> Posted { get; } = new();
 
     public static async Task<OperatorApiHost> StartAsync(int port)
     {
@@ -71,14 +75,51 @@ public sealed class OperatorApiHost : IAsyncDisposable
         });
         app.MapGet(BasePerformPath + "/pending-package-chains", (HttpRequest request) =>
             host.Authorize(request) ?? Results.Json(new { PackageChainIds = host.TakePendingChains() }, Json));
-        app.MapPost("/stub/package-chains", (Guid id) =>
+        app.MapGet(BasePerformPath + "/decryption-data", (HttpRequest request, Guid packageChainId) =>
+            host.Authorize(request) ?? host.ChainPart(packageChainId, "Decrypt"));
+        app.MapGet(BasePerformPath + "/signing-data", (HttpRequest request, Guid packageChainId) =>
+            host.Authorize(request) ?? host.ChainPart(packageChainId, "Sign"));
+        foreach (var route in new[] { "processing-error", "decrypt", "sign" })
         {
+            app.MapPost(BasePerformPath + "/" + route, async (HttpRequest request) =>
+            {
+                if (host.Authorize(request) is { } denied)
+                {
+                    return denied;
+                }
+                using var body = await JsonDocument.ParseAsync(request.Body);
+                var posted = body.RootElement.Clone();
+                host.Posted.Enqueue(posted);
+                // Every package signed is complete: no further signature is asked for.
+                return route != "sign"
+                    ? Results.Ok()
+                    : Results.Json(new
+                    {
+                        PackageChainId = posted.GetProperty("PackageChainId").GetGuid(),
+                        PackageSignResults = posted.GetProperty("SignedPackages").EnumerateArray()
+                            .Select(q => new { PackageId = q.GetProperty("PackageId").GetGuid(), SignStatus = "Signed" })
+                    }, Json);
+            });
+        }
+        app.MapPost("/stub/package-chains", async (HttpRequest request, Guid id) =>
+        {
+            if (request.ContentLength > 0)
+            {
+                using var body = await JsonDocument.ParseAsync(request.Body);
+                host.ChainData[id] = body.RootElement.Clone();
+            }
             host.PendingPackageChains.Enqueue(id);
             return Results.Ok();
         });
+        app.MapGet("/stub/results", () => Results.Json(host.Posted, Json));
         await app.StartAsync();
         return host;
     }
+
+    private IResult ChainPart(Guid packageChainId, string part) =>
+        ChainData.TryGetValue(packageChainId, out var data) && data.TryGetProperty(part, out var value)
+            ? Results.Json(value, Json)
+            : Results.NotFound();
 
     private List<Guid> TakePendingChains()
     {
