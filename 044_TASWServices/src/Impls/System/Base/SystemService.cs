@@ -8,7 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using TA.SW.Abstractions.Enums;
 using TA.SW.Abstractions.Enums.System;
-using TA.SW.Abstractions.Models.Base;
 using TA.SW.Abstractions.Models.System;
 using TA.SW.Abstractions.Services.System;
 using TA.Services.Interfaces.ServiceProviderAdapter;
