@@ -6,8 +6,10 @@ namespace TA.SW.Abstractions.Models.Shortcut
         public int? IconVersion { get; set; }
     }
 
-    public class NewShortcutInfo : ShortcutInfo
+    public class NewShortcutInfo
     {
+        public string TargetUrl { get; set; }
+        public int IconVersion { get; set; }
         public string Name { get; set; }
         public string OldName { get; set; }
         public string IconPath { get; set; }

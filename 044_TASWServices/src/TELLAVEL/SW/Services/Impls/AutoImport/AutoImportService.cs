@@ -2,21 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using TELLAVEL.DB.Abstractions.Models;
-using TELLAVEL.DB.Abstractions.Services;
-using TELLAVEL.OS.AutoImport.Abstractions.Enums;
-using TELLAVEL.OS.AutoImport.Abstractions.Interfaces;
-using TELLAVEL.OS.AutoImport.Abstractions.Models.DB;
-using TELLAVEL.OS.AutoImport.Helpers;
-using TELLAVEL.SW.Abstractions.Exceptions.AutoImport;
-using TELLAVEL.SW.Abstractions.Exceptions.Base;
-using TELLAVEL.SW.Abstractions.Models.AutoImport;
-using TELLAVEL.SW.Abstractions.Services.AutoImport;
-using TELLAVEL.SW.Services.Models.AutoImport;
+using TA.DB.Abstractions.Models;
+using TA.DB.Abstractions.Services;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.OS.AutoImport.Abstractions.Models.DB;
+using TA.OS.AutoImport.Helpers;
+using TA.SW.Abstractions.Exceptions.AutoImport;
+using TA.SW.Abstractions.Exceptions.Base;
+using TA.SW.Abstractions.Models.AutoImport;
+using TA.SW.Abstractions.Services.AutoImport;
+using TA.SW.Services.Models.AutoImport;
 using Helpers.Interfaces;
 using Microsoft.Extensions.Logging;
 
-namespace TELLAVEL.SW.Services.Impls.AutoImport
+namespace TA.SW.Services.Impls.AutoImport
 {
     public class AutoImportService : IAutoImportService
     {
@@ -24,14 +24,14 @@ namespace TELLAVEL.SW.Services.Impls.AutoImport
         private readonly IDbWorker _dbWorker;
         private readonly IFileSystemAssistant _fileSystemAssistant;
         private readonly IDirectoryPreparer _directoryPreparer;
-        private readonly TELLAVEL.OS.AutoImport.Abstractions.Interfaces.IAutoImport _autoImport;
+        private readonly TA.OS.AutoImport.Abstractions.Interfaces.IAutoImport _autoImport;
 
         public AutoImportService(
             ILogger<AutoImportService> logger,
             IDbWorker dbWorker,
             IFileSystemAssistant fileSystemAssistant,
             IDirectoryPreparer directoryPreparer,
-            TELLAVEL.OS.AutoImport.Abstractions.Interfaces.IAutoImport autoImport)
+            TA.OS.AutoImport.Abstractions.Interfaces.IAutoImport autoImport)
         {
             _logger = logger;
             _dbWorker = dbWorker;
