@@ -267,12 +267,15 @@ namespace IxdeTro.Interface.Exceptions
     /// <summary>Decryption failed for the recipient found, with the message's algorithm.</summary>
     public class DecryptException : IxdeTroException
     {
-        public DecryptException(Exception innerException, IRecipientInfo recipient, object algorithm)
+        public DecryptException(Exception innerException, IRecipientInfo recipient, Enums.CryptAlgorithm algorithm)
             : base(innerException, ErrorCodes.DecryptError, $"Ошибка расшифрования ({algorithm}): {innerException?.Message}")
         {
             Recipient = recipient;
+            CryptAlgorithm = algorithm;
         }
 
         public IRecipientInfo Recipient { get; }
+
+        public Enums.CryptAlgorithm CryptAlgorithm { get; }
     }
 }

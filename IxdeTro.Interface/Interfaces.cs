@@ -246,7 +246,7 @@ namespace IxdeTro.Interface
         byte[]? GetHash(Guid idBlockHash, bool releaseBlockHash);
         bool ReleaseBlockHashObject(Guid idBlockHash);
         byte[]? CalcHash(Stream contentToHash);
-        byte[]? CalcHash(Stream contentToHash, HashAlgorithm hshAlg);
+        byte[]? CalcHash(Stream contentToHash, HashAlgorithm hashAlgorithm);
     }
 
     public interface IIxdeTroSignPkcs7

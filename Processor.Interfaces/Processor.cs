@@ -146,8 +146,3 @@ namespace Processor.Interfaces.Exceptions
         public PasswordProcessingException(string message) : base(message) { }
     }
 }
-
-// ProcessorInfrastructure imports this namespace; none of its report models is used by the processor.
-namespace Processor.Interfaces.Reporting.Models
-{
-}

@@ -5,7 +5,6 @@ using Processor.DelayService;
 using Processor.Interfaces;
 using Processor.Interfaces.DelayService;
 using Processor.Interfaces.Logging;
-using Processor.Interfaces.Reporting.Models;
 using Processor.Interfaces.Support;
 using Processor.Logging;
 using Processor.Support;

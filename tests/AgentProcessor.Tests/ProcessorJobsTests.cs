@@ -1,19 +1,36 @@
+using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using BelsaNia.Interfaces.SystemInfo;
 using CryptoProvider.StandIn;
-using IxdeTro;
 using IxdeTro.Interface.Base;
 using Microsoft.Extensions.Configuration;
+using Helpers.Business;
+using Helpers.Interfaces.Business;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Hosting;
 using Processor;
 using Processor.Interfaces;
 using Processor.Interfaces.Exceptions;
-using Processor.Interfaces.Support;
-using Processor.Support;
-using Telbenix.Optimization.JsonToStreamOperations.Abstractions;
+using StatInfo.Interfaces.Enums;
+using StatInfo.Interfaces.Services;
+using TA.Domain.Enums.Crypto;
+using TA.IxdeTro.Wrapper;
+using TA.Services.Interfaces.LoggingProvider;
+using TA.Services.Interfaces.Proxy;
+using TA.Services.LoggingProvider;
+using TA.Services.Interfaces.Proxy.Models;
+using TA.Services.Interfaces.TokenOperations;
+using TA.Ui.Interfaces;
+using TA.Ui.Interfaces.ContainerNameRequest;
+using TA.Ui.Interfaces.Models;
+using Telbenix.SystemData;
+using Transport.Interfaces;
+using Transport.Interfaces.Details;
+using Transport.Interfaces.DTO;
+using Transport.Interfaces.Enums;
+using Transport.Interfaces.WebSocketHandling;
 
 namespace AgentProcessor.Tests;
 
@@ -23,26 +40,32 @@ namespace AgentProcessor.Tests;
 /// </summary>
 public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 {
-    private static readonly string[] Handlers =
-    [
-        "GetVersionHandler", "MrCalcHashHandler", "MrSignHandler", "MrCheckSignHandler", "EncryptDataHandler",
-        "DecryptDataHandler", "GetCertificatesFromStoreHandler"
-    ];
-
-    public sealed class Settings : ICrossCryptoSettings
-    {
-        public string TspServerAddress => "http://127.0.0.1:9/tsp";
-        public StoreLocation? StoreLocationDefault => StoreLocation.CurrentUser;
-        public int? MaxFileSizeInMemory => 1 << 20;
-        public string TempFilePath => Path.GetTempPath();
-        public bool? DisableCheckPrivateKeyDateValidity => true;
-        public IProxySettings ProxySettings => null;
-    }
-
     public sealed class Version : IAgentVersionInfo
     {
         public string CurrentVersion => "3.1.4";
         public int ProtocolVersion => 1;
+    }
+
+    /// <summary>What the agent's host gives the processor: its windows, the token driver check, statistics.</summary>
+    public sealed class Host : IUiOperation, IContainerNameHandler, ITokenDriverService, IStatisticsCollector,
+        IInitialProxy, IPasswordHandler, IBelsaNiaSerializer
+    {
+        public Task<string> SelectDirectoryByUser(string description) => Task.FromResult(string.Empty);
+        public void QueueNotification(NotificationInfo notificationInfo) { }
+        public Task ShowMasterAgentUnavailableErrorWindow() => Task.CompletedTask;
+        public Task ShowCpLicenseExpiredWindow() => Task.CompletedTask;
+        public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => Task.CompletedTask;
+        public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
+        public string ReceiveContainerName(string previousContainerName) => previousContainerName;
+        public bool ValidateTokenDriver(CryptoProviderType cryptoProvider = CryptoProviderType.CryptoPro) => true;
+        public void AddMethod(string methodName, TimeSpan elapsedTime, MethodCallResultType methodCallResultType) { }
+        public ProxySettings RawSettings => null;
+        public Lazy<IWebProxy> LazyWebProxy { get; } = new(() => null);
+        public ProcessingType ProcessingType => ProcessingType.Ui;
+        public ResultOfInputPin TryGetPasswordFromUser(string tokenType, uint pinMaxLength, int inputTryLeft, int maxTryCount,
+            bool wrongLastInput) => new(false, null);
+        public void AddHandler(IWebSocketHandler handler) { }
+        public T Deserialize<T>(string json) => JsonSerializer.Deserialize<T>(json);
     }
 
     public sealed class Agent : IDisposable
@@ -52,26 +75,30 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         public Agent()
         {
             CryptoProviderStandIn.Install(_home);
-            IxdeTroFactory.Initialize();
+            IxdeTroFactoryWrapper.Initialize();
+            NLog.LogManager.Configuration ??= new NLog.Config.LoggingConfiguration();
             var services = new ServiceCollection();
+            var host = new Host();
             TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
-            services
+            ProcessorInfrastructure.Deploy(services);
+            services.AddTxSystemData()
                 .AddLogging()
-                .AddSingleton<IConfiguration>(new ConfigurationBuilder().Build())
-                .AddSingleton<ICrossCryptoSettings, Settings>()
+                .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+                {
+                    ["CrossCryptoSettings:TspServerAddress"] = "http://127.0.0.1:9/tsp",
+                    ["CrossCryptoSettings:DisableCheckPrivateKeyDateValidity"] = "true"
+                }).Build())
+                .AddSingleton<IInitialProxy>(host)
                 .AddSingleton<IAgentVersionInfo, Version>()
-                .AddScoped<IIxdeTro>(p => IxdeTroFactory.Create(p.GetRequiredService<ICrossCryptoSettings>()))
-                .AddScoped<IDoclinerStatus, DoclinerStatus>()
-                .AddScoped<ICertificateLicenseInfo, CertificateLicenseInfo>()
-                .AddScoped<IProcessorSupport, ProcessorSupport>();
-            foreach (var type in typeof(ProcessorSupport).Assembly.GetTypes().Where(t => Handlers.Contains(t.Name)))
-            {
-                services.AddScoped(typeof(IProcessHandlerBase), p => ActivatorUtilities.CreateInstance(p, type));
-            }
-
-            Telbenix.Optimization.Infrastructure.Deploy(services);
-            Telbenix.Optimization.Base64Converter.Infrastructure.Deploy(services);
-            Telbenix.Optimization.JsonToStreamOperations.Infrastructure.Deploy(services);
+                .AddSingleton<IUiOperation>(host)
+                .AddSingleton<IContainerNameHandler>(host)
+                .AddSingleton<IPasswordHandler>(host)
+                .AddSingleton<IBelsaNiaSerializer>(host)
+                .AddSingleton<IAgentLogProvider, AgentLogProviderNLog>()
+                .AddSingleton<IApplicationLocker>(new ApplicationLocker(Path.Combine(_home, "agent.lock")))
+                .AddSingleton<IHostApplicationLifetime, Microsoft.Extensions.Hosting.Internal.ApplicationLifetime>()
+                .AddSingleton<ITokenDriverService>(host)
+                .AddSingleton<IStatisticsCollector>(host);
             Provider = services.BuildServiceProvider();
         }
 
@@ -80,7 +107,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         public void Dispose()
         {
             Provider.Dispose();
-            IxdeTroFactory.DeInitialize();
+            IxdeTroFactoryWrapper.DeInitialize();
             Directory.Delete(_home, true);
         }
     }
@@ -89,19 +116,14 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 
     public ProcessorJobsTests(Agent agent) => _agent = agent;
 
-    /// <summary>The processor's way: method name, handler, input type, handler call, answer.</summary>
+    /// <summary>A client's request through the processor, as the agent's endpoints pass it on.</summary>
     private async Task<JsonElement> Call(object request)
     {
         using var scope = _agent.Provider.CreateScope();
-        var json = scope.ServiceProvider.GetRequiredService<IJsonToStreamOperations>();
-        var support = scope.ServiceProvider.GetRequiredService<IProcessorSupport>();
-        var input = new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(request));
-
-        var handler = support.GetProcessorHandler(await support.RetrieveMethodName(input));
-        var dto = await json.DeserializeObject(input, handler.InputType);
-        var task = (Task)handler.HandlerMainMethodInfo.Invoke(handler.Handler, [dto, new AdditionalRequestParams()])!;
-        await task;
-        var answer = await json.SerializeObject(task.GetType().GetProperty("Result")!.GetValue(task)!);
+        var processor = scope.ServiceProvider.GetRequiredService<IProcessor>();
+        var answer = await processor.Process(new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(request)), "trace-1",
+            CancellationToken.None);
+        answer.Position = 0;
         return JsonDocument.Parse(answer).RootElement.Clone();
     }
 
@@ -181,10 +203,14 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     }
 
     [Fact]
-    public async Task UnknownMethodAndEmptyContent_AreRefused()
+    public async Task UnknownMethodAndEmptyContent_AreAnsweredAsErrors()
     {
-        await Assert.ThrowsAsync<MethodHandlerNotFoundException>(() => Call(new { MethodName = "NoSuchMethod" }));
-        await Assert.ThrowsAsync<ArgumentException>(
-            () => Call(new { MethodName = "MrSign", content = "", cert_thumb = Thumbprint(), sign_format = "Ds" }));
+        var unknown = await Call(new { MethodName = "NoSuchMethod" });
+        var empty = await Call(new { MethodName = "MrSign", content = "", cert_thumb = Thumbprint(), sign_format = "Ds" });
+
+        Assert.Equal(typeof(MethodHandlerNotFoundException).ToString(), unknown.GetProperty("category").GetString());
+        Assert.Contains("trace-1", unknown.GetProperty("errorInfo").GetString());
+        Assert.Equal(typeof(ArgumentException).ToString(), empty.GetProperty("category").GetString());
+        Assert.False(string.IsNullOrEmpty(empty.GetProperty("error").GetString()));
     }
 }

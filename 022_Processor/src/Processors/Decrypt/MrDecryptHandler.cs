@@ -13,7 +13,6 @@ using TA.IxdeTro.Abstractions.CryptoOperationAdapter;
 using TA.IxdeTro.Integration.Extensions;
 using IxdeTro.Interface.Base;
 using TA.IxdeTro.Integration.Support;
-using IxdeTro.Interface.Data.TxExceptions;
 
 namespace Processor.Processors.Decrypt;
 

@@ -3,13 +3,10 @@ using System.Threading.Tasks;
 using Helpers;
 using Microsoft.Extensions.Logging;
 using TA.IxdeTro.Wrapper;
-using TA.IxdeTro.Wrapper.CertificateSearchOptions;
-using TA.IxdeTro.Wrapper.Options.CertVerify;
 using Processor.Interfaces;
 using Processor.Interfaces.DTO.Const;
 using Processor.Interfaces.DTO.Hash.GetHash;
 using IxdeTro.Interface.Base;
-using IxdeTro.Interface.Base.Interfaces;
 using IxdeTro.Interface.Enums;
 
 namespace Processor.Processors.Hash {
