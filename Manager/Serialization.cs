@@ -14,6 +14,7 @@ namespace Manager
         public static readonly Guid Timezone = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f63");
         public static readonly Guid LockDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f64");
         public static readonly Guid BaseCurrency = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f65");
+        public static readonly Guid License = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f66");
 
         // The type keys custom fields are filed under.
         public static readonly Guid BankAccount = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");

@@ -12,14 +12,14 @@ namespace ManagerServer.HttpHandlers
         public override void Get()
         {
             var license = Objects.Get(System.Guid.Empty)
-                .OfType<Manager.Model.License>().Single(x => x.Key == Serialization.License);
+                .OfType<Manager.Model.License>().Single(x => x.Key == Manager.Serialization.License);
             Write(license.IsDelinquent.ToString());
         }
 
         public override void Post()
         {
             var license = Objects.Get(System.Guid.Empty)
-                .OfType<Manager.Model.License>().Single(x => x.Key == Serialization.License);
+                .OfType<Manager.Model.License>().Single(x => x.Key == Manager.Serialization.License);
             license.IsDelinquent = Value;
             Objects.Put(System.Guid.Empty, license);
             Write("OK");

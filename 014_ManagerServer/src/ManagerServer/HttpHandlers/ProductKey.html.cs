@@ -88,7 +88,7 @@ namespace ManagerServer.HttpHandlers
                 return;
             }
 
-            var data = Serialization.Parse<FormData>(await Request.ReadFormAsync());
+            var data = HttpFramework.Serialization.Parse<FormData>(await Request.ReadFormAsync());
 
             if (string.IsNullOrWhiteSpace(data.Value))
             {
@@ -128,7 +128,7 @@ namespace ManagerServer.HttpHandlers
 
             await File.WriteAllTextAsync(Path.Combine(ApplicationData.BaseDirectory, "key"), data.Value);
 
-            Response.Redirect(new ProductKeySuccess().ToUrl());
+            Response.Redirect(new About.ProductKeySuccess().ToUrl());
         }
 
         public sealed class FormData

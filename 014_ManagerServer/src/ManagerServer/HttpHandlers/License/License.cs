@@ -33,7 +33,7 @@ namespace ManagerServer.HttpHandlers.License
                             {
                                 using (A("https://store.vendor.example/purchase", @class: "btn btn-primary btn-block", style: "font-weight: bold"))
                                     Write("Purchase License");
-                                using (A(new LicenseForm().ToUrl(), @class: "btn btn-default btn-block", style: "font-weight: bold"))
+                                using (A(new ProductKey().ToUrl(), @class: "btn btn-default btn-block", style: "font-weight: bold"))
                                     Write("Enter Product Key");
                             }
                         }

@@ -1,0 +1,14 @@
+using System;
+
+namespace Manager.Model
+{
+    /// <summary>The licence of this server, in the application's store (Guid.Empty) under
+    /// Serialization.License: a free trial from Timestamp until billing marks it paid.</summary>
+    public sealed class License : Object
+    {
+        public bool IsTrial;
+        public bool IsDelinquent;
+        public DateTime Timestamp;
+        public string CustomerToken;
+    }
+}
