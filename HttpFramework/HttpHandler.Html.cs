@@ -420,10 +420,11 @@ namespace HttpFramework
             return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("name", name), ("multiple", multiple), ("disabled", disabled));
         }
 
-        /// <summary>The older pages' positional form: id, class, style, title, data-bind, name, multiple.</summary>
-        public Element Select(string id, string @class, string style, string title, string dataBind, string name, bool multiple)
+        /// <summary>The older pages' positional form: id, class, style, data-bind, title, name, multiple, attributes
+        /// (the settings pages pass their select2 binding fourth).</summary>
+        public Element Select(string id, string @class, string style, string dataBind, string title, string name, bool multiple, Tuple<string, string>[] attributes = null)
         {
-            return Open("select", id, @class, style, title, dataBind, null, ("name", name), ("multiple", multiple ? (bool?)true : null));
+            return Open("select", id, @class, style, title, dataBind, attributes, ("name", name), ("multiple", multiple ? (bool?)true : null));
         }
 
         /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>
