@@ -25,19 +25,23 @@ namespace IxdeTro.Interface.Enums
         CryptoPro_GostR3410_2012_512 = 81
     }
 
-    /// <summary>Encryption algorithm of PKCS#7 messages.</summary>
+    /// <summary>
+    /// Encryption algorithm of PKCS#7 messages; a token's supported set combines them (the GOST values are
+    /// the native <c>CryptAlgorithmFlags</c> bits it is cast from).
+    /// </summary>
+    [System.Flags]
     public enum CryptAlgorithm
     {
         Unknown = 0,
-        Tx1 = 1,
-        Gost2001 = 2,
-        Gost2012_256 = 3,
-        Gost2012_512 = 4,
-        GostCryptoPro2015 = 5,
-        GOST_R_3411_2012256 = 6,
-        GOST_R_3411_2012256_K1 = 7,
-        GOST_R_3411_2012256_K2 = 8,
-        Convert = 9
+        Gost2001 = 0x1,
+        Gost2012_256 = 0x2,
+        Gost2012_512 = 0x4,
+        Tx1 = 0x8,
+        GostCryptoPro2015 = 0x10,
+        GOST_R_3411_2012256 = 0x20,
+        GOST_R_3411_2012256_K1 = 0x40,
+        GOST_R_3411_2012256_K2 = 0x80,
+        Convert = 0x100
     }
 
     /// <summary>Encoding of encrypted output.</summary>
