@@ -93,16 +93,108 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task A_bank_reconciliation_statement_and_its_closing_balance_are_entered()
+    public async Task A_bank_reconciliation_sets_the_statement_against_the_cleared_balance()
     {
         var (admin, file) = await Business("Reconciled shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "500"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Cleared payer"), ("Lines[0].Amount", "100"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-20"), ("BankAccount", bank), ("Payer", "Pending payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
         Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/bank-reconciliation-statement-form?FileID=" + file + "&BankAccount=" + bank)).StatusCode);
-        await Create(admin, "/bank-reconciliation-statement-form", file, ("Date", "2026-03-31"), ("BankAccount", bank));
-        await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "500"));
-        var stored = new ObjectStore().Get(Guid.Parse(file));
-        Assert.Equal(new DateTime(2026, 3, 31), stored.OfType<Manager.Model.BankReconciliationStatement>().Single(x => x.BankAccount == Guid.Parse(bank)).Date);
-        Assert.Equal(500m, stored.OfType<Manager.Model.AccountReconciliationBalance>().Single(x => x.Account == Guid.Parse(bank)).ClosingBalance);
+        var statement = await Create(admin, "/bank-reconciliation-statement-form", file, ("Date", "2026-03-31"), ("BankAccount", bank));
+        var balance = await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "600"));
 
+        var page = await admin.GetStringAsync("/bank-reconciliation-transactions?FileID=" + file + "&BankReconciliationStatement=" + statement);
+        Assert.Contains(">Reconciled<", page);
+        Assert.Contains("Pending payer", page);
+        Assert.Contains(">Pending<", page);
+
+        // The statement showing the pending receipt too is not what the books have cleared.
+        await admin.PostAsync("/bank-reconciliation-closing-balance-form?FileID=" + file + "&Key=" + balance, Form(("Key", balance), ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "640")));
+        page = await admin.GetStringAsync("/bank-reconciliation-transactions?FileID=" + file + "&BankReconciliationStatement=" + statement);
+        Assert.Contains(">Not Reconciled<", page);
+        Assert.Contains("40.00", page);
+    }
+
+    [Fact]
+    public async Task Customers_pasted_from_a_spreadsheet_are_imported_into_the_chosen_columns()
+    {
+        var (admin, file) = await Business("Import shop");
+        Assert.Contains("/import-customers", await admin.GetStringAsync("/customers?FileID=" + file));
+        var content = "C7\tDelta GmbH\t12.5\nC8\t\"Epsilon, Inc\"\t\n";
+        var preview = await admin.PostAsync("/import-customers?FileID=" + file, Form(("Content", content)));
+        Assert.Contains("Columns[2].FieldName", await preview.Content.ReadAsStringAsync());
+
+        var imported = await admin.PostAsync("/import-customers?FileID=" + file, Form(("Content", content), ("Import", "true"), ("Columns", "3"),
+            ("Columns[0].FieldName", "Code"), ("Columns[1].FieldName", "Name"), ("Columns[2].FieldName", "")));
+        Assert.Equal(HttpStatusCode.Redirect, imported.StatusCode);
+        var customers = new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Customer>().OrderBy(x => x.Code).ToArray();
+        Assert.Equal(new[] { "Delta GmbH", "Epsilon, Inc" }, customers.Select(x => x.Name));
+        Assert.Equal(new[] { "C7", "C8" }, customers.Select(x => x.Code));
+    }
+
+    [Fact]
+    public async Task A_purchase_invoice_and_its_payment_show_in_the_supplier_balance_and_the_summary()
+    {
+        var (admin, file) = await Business("Buying shop");
+        var supplier = await Create(admin, "/supplier-form", file, ("Name", "Zeta Supplies"));
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "300"));
+        var rent = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" });
+        var invoice = await Create(admin, "/purchase-invoice-form", file, ("IssueDate", "2026-02-01"), ("Reference", "P-1"), ("From", supplier),
+            ("Lines[0].Description", "February"), ("Lines[0].Amount", "200"), ("Lines[0].Account", rent.ToString()));
+
+        // A new payment starts in the bank account the link names.
+        Assert.Matches("<option value=\"" + bank + "\" selected", await admin.GetStringAsync("/payment-form?FileID=" + file + "&BankAccount=" + bank));
+        await Create(admin, "/payment-form", file, ("Date", "2026-02-10"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", invoice), ("Lines[0].Amount", "120"));
+
+        Assert.Contains("80.00", await admin.GetStringAsync("/suppliers?FileID=" + file));
+        Assert.Contains("80.00", await admin.GetStringAsync("/purchase-invoices?FileID=" + file));
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Cash at bank</td><td[^>]*>180.00", summary);
+        Assert.Matches("Accounts payable</td><td[^>]*>80.00", summary);
+        Assert.Matches("Rent</td><td[^>]*>200.00", summary);
+        Assert.Matches("Retained earnings \\(current\\)</td><td[^>]*>-200.00", summary);
+    }
+
+    [Fact]
+    public async Task Inventory_items_sharing_a_code_are_merged_and_invoices_follow_the_kept_one()
+    {
+        var (admin, file) = await Business("Stock shop");
+        var kept = await Create(admin, "/inventory-item-form", file, ("Code", "W1"), ("Name", "Widget"), ("SalePrice", "5"));
+        var twin = await Create(admin, "/inventory-item-form", file, ("Code", "W1 "), ("Name", "Widget (old)"));
+        await Create(admin, "/inventory-item-form", file, ("Code", "G1"), ("Name", "Gadget"));
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Eta"));
+        var invoice = await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-05-01"), ("To", customer), ("Lines[0].Item", twin), ("Lines[0].Qty", "4"), ("Lines[0].Amount", "5"));
+
+        var page = await admin.GetStringAsync("/merge-inventory-items?FileID=" + file);
+        Assert.Contains("Widget (old)", page);
+        Assert.DoesNotContain("Gadget", page);
+        var merged = await admin.PostAsync("/merge-inventory-items?FileID=" + file, Form(("NewKey", kept), ("OldKeys", kept + "," + twin)));
+        Assert.Equal(HttpStatusCode.Redirect, merged.StatusCode);
+
+        var stored = new ObjectStore().Get(Guid.Parse(file));
+        Assert.Equal(new[] { "Gadget", "Widget" }, stored.OfType<Manager.Model.InventoryItem>().Select(x => x.Name).OrderBy(x => x));
+        Assert.Equal(Guid.Parse(kept), stored.OfType<Manager.Model.SalesInvoice>().Single(x => x.Key == Guid.Parse(invoice)).Lines[0].Item);
+        Assert.Matches("Widget</td><td[^>]*></td><td[^>]*>5.00</td><td[^>]*>4.00", await admin.GetStringAsync("/inventory-items?FileID=" + file));
+        var found = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/inventory-item-autocomplete?FileID=" + file + "&Page=1&Term=gad")).RootElement;
+        Assert.Equal(new[] { "G1 - Gadget" }, found.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
+    }
+
+    [Fact]
+    public async Task Quotes_and_orders_are_listed_without_touching_the_ledger()
+    {
+        var (admin, file) = await Business("Quoting shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Theta"));
+        var supplier = await Create(admin, "/supplier-form", file, ("Name", "Iota"));
+        await Create(admin, "/sales-quote-form", file, ("IssueDate", "2026-06-01"), ("Reference", "Q-1"), ("Customer", customer), ("QuoteSummary", "Fit-out"), ("Lines[0].Qty", "2"), ("Lines[0].Amount", "70"));
+        await Create(admin, "/purchase-order-form", file, ("Date", "2026-06-02"), ("Reference", "PO-1"), ("Supplier", supplier), ("Lines[0].Amount", "30"));
+        var refused = await admin.PostAsync("/purchase-order-form?FileID=" + file, Form(("Date", "2026-06-03"), ("Reference", "PO-2")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+
+        Assert.Matches("Q-1</td><td[^>]*>Theta</td><td[^>]*>Fit-out</td><td[^>]*>140.00", await admin.GetStringAsync("/sales-quotes?FileID=" + file));
+        var orders = await admin.GetStringAsync("/purchase-orders?FileID=" + file);
+        Assert.Contains("PO-1", orders);
+        Assert.DoesNotContain("PO-2", orders);
+        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore().Get(Guid.Parse(file))), x => x.Amount != 0);
     }
 }
