@@ -13,7 +13,17 @@ using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
 using Telbenix.SystemData;
 using TA.Api.Abstractions.Models;
+using Helpers.FileSystem;
+using Helpers.Interfaces;
+using IxdeTro.Interface.Enums;
+using TA.Domain.Enums.Crypto;
+using TA.Services.Interfaces.TokenOperations;
+using TA.SW.Abstractions.Models.Software.Crypto;
+using TA.SW.Abstractions.Services.Common;
+using TA.SW.Abstractions.Services.Software.Crypto;
 using TA.SW.Controllers.DI;
+using TA.SW.Services.Impls.Common;
+using TA.SW.Services.Impls.Software.Crypto;
 
 namespace AgentSoftware.Tests;
 
@@ -31,6 +41,12 @@ public sealed class SwControllersTests : IAsyncLifetime
         public IProxySettings ProxySettings => null;
     }
 
+    // The token driver check has no implementation yet; the routes used here do not reach it.
+    private sealed class NoTokenDriverCheck : ITokenDriverService
+    {
+        public bool ValidateTokenDriver(CryptoProviderType cryptoProvider) => throw new NotSupportedException();
+    }
+
     private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("sw-tests");
     private WebApplication _app = null!;
     private HttpClient _client = null!;
@@ -41,7 +57,11 @@ public sealed class SwControllersTests : IAsyncLifetime
         IxdeTroFactory.Initialize();
         var builder = WebApplication.CreateBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
-        builder.Services.AddSingleton<IIxdeTro>(IxdeTroFactory.Create(new Settings())).AddTxSystemData();
+        builder.Services.AddSingleton<IIxdeTro>(IxdeTroFactory.Create(new Settings())).AddTxSystemData()
+            .AddSingleton<IFileSystemAssistant, FileSystemAssistant>()
+            .AddSingleton<IFileDownloader>(new FileDownloader(null!))
+            .AddSingleton<ITokenDriverService, NoTokenDriverCheck>()
+            .AddScoped<ICryptoService, LinuxCryptoService>();
         builder.Services.AddApiVersioning().AddMvc();
         builder.Services.AddSwControllers();
         _app = builder.Build();
@@ -67,5 +87,16 @@ public sealed class SwControllersTests : IAsyncLifetime
         Assert.Equal(HttpStatusCode.NotImplemented, response.StatusCode);
         var error = await response.Content.ReadFromJsonAsync<ErrorDescription>();
         Assert.Contains("not supported", error!.Message);
+    }
+
+    [Fact]
+    public async Task Crypto_provider_version_answers_the_installed_version()
+    {
+        var csp = _app.Services.GetRequiredService<IIxdeTro>().GetCspVersion(CspType.CryptoPro);
+
+        var info = await _client.GetFromJsonAsync<CryptoProviderVersionInfo>("api/v1/system/software/cryptoprovider/version");
+
+        Assert.Equal(CryptoProviderType.CryptoPro, info!.Type);
+        Assert.Equal($"{csp.MajorVer}.{csp.MinorVer}.{csp.BuildVer}", info.Version);
     }
 }
