@@ -1,4 +1,7 @@
 using System.Net;
+using System.Net.Http.Json;
+using System.Text;
+using System.Text.Json;
 using Microsoft.Extensions.DependencyInjection;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -36,6 +39,46 @@ public class HostTests
             Assert.Same(icon, icon.Provider.GetRequiredService<ITrayAccessor>());
             Assert.IsType<TA.Ui.Window.Token.PasswordUiHandler>(icon.Provider.GetRequiredService<IPasswordHandler>());
             Assert.NotNull(icon.Provider.GetRequiredService<ITrayActions>());
+        }
+        finally
+        {
+            await server.Server!.StopAsync();
+        }
+    }
+
+    [Fact]
+    public async Task A_client_request_over_http_or_web_socket_is_answered_by_the_processor()
+    {
+        var server = new TA.Ui.Platform.Unix.ServiceAgentInitialization(new Icon());
+
+        await server.TryStartServerAgent();
+        try
+        {
+            using var client = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{server.Ports!.ActualHttpPort}/") };
+            async Task<JsonElement> Post(object request)
+            {
+                HttpResponseMessage response = await client.PostAsJsonAsync("", request);
+                return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.Clone();
+            }
+            var content = Convert.ToBase64String(Encoding.UTF8.GetBytes("012345678901234567890123456789012345678901234567890123456789012"));
+
+            var version = await Post(new { MethodName = "GetVersion" });
+            var hash = await Post(new { MethodName = "MrCalcHash", content });
+            var unknown = await Post(new { MethodName = "NoSuchMethod" });
+
+            Assert.Equal(TA.Services.AgentActualVersion.Version, version.GetProperty("version").GetString());
+            Assert.Equal("9D151EEFD8590B89DAA6BA6CB74AF9275DD051026BB149A452FD84E5E57B5500",
+                Convert.ToHexString(Convert.FromBase64String(hash.GetProperty("hash_content").GetString()!)));
+            Assert.Equal("Processor.Interfaces.Exceptions.MethodHandlerNotFoundException", unknown.GetProperty("category").GetString());
+
+            using var socket = new System.Net.WebSockets.ClientWebSocket();
+            await socket.ConnectAsync(new Uri($"ws://127.0.0.1:{server.Ports.ActualHttpPort}/"), CancellationToken.None);
+            await socket.SendAsync(JsonSerializer.SerializeToUtf8Bytes(new { MethodName = "GetVersion" }),
+                System.Net.WebSockets.WebSocketMessageType.Text, true, CancellationToken.None);
+            var buffer = new byte[4096];
+            var received = await socket.ReceiveAsync(buffer, CancellationToken.None);
+            Assert.Equal(TA.Services.AgentActualVersion.Version,
+                JsonDocument.Parse(buffer.AsMemory(0, received.Count)).RootElement.GetProperty("version").GetString());
         }
         finally
         {

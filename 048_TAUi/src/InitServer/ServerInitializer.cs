@@ -8,18 +8,30 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
 using BelsaNia.Interfaces;
+using Helpers.Business;
+using Helpers.Interfaces.Business;
 using MasterAgentIntegration.Di;
 using MasterAgentIntegration.Interface.Models;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using NLog.Extensions.Logging;
+using Processor;
+using StatInfo.Interfaces.MethodStatistics;
+using StatInfo.Interfaces.Services;
+using StatInfo.Models.MethodStatistics;
+using StatInfo.Services;
+using TA.IxdeTro.Integration;
+using TA.IxdeTro.Wrapper;
 using TA.Constants.Ports;
 using TA.Services.Interfaces.LoggingProvider;
 using TA.Services.LoggingProvider;
+using TA.Services.Interfaces.Proxy;
+using TA.Services.Proxy;
 using TA.Ui.Common.Support;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.ContainerNameRequest;
@@ -28,6 +40,7 @@ using TA.Ui.Window.ContainerName;
 using TA.Ui.Window.Token;
 using Telbenix.SystemData;
 using Transport.Interfaces;
+using Transport.Interfaces.Details;
 using Transport.Middleware;
 
 namespace TA.Ui.InitServer;
@@ -103,6 +116,7 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
             options.Listen(IPAddress.Loopback, Ports.ActualWssPort, o => o.UseHttps(certificate));
         });
 
+        InitializeCrypto();
         builder.Services.AddSingleton(Ports);
         builder.Services.AddControllers();
         Run(builder.Services);
@@ -111,8 +125,12 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         app.UseMiddleware<CustomRequestLoggingMiddleware>();
         app.UseWebSockets();
         app.MapControllers();
+        // The clients' JSON requests: a POST to / and a web socket on any path, answered by 022's processor.
+        app.MapWhen(c => HttpMethods.IsPost(c.Request.Method) && c.Request.Path == "/" && !c.WebSockets.IsWebSocketRequest,
+            a => a.Run(ProcessorEndpoints.ProcessHttp));
+        app.MapWhen(c => c.WebSockets.IsWebSocketRequest, a => a.Run(ProcessorEndpoints.ProcessWebSocket));
         // [Agent modules] the modules' endpoints and middlewares join here as their modules come
-        // into the build (043 controllers, 022 processor WebSocket handling).
+        // into the build (043 controllers).
 
         // A stop of the server (e.g. SIGTERM) ends the UI loop too, so Program.Main returns.
         app.Lifetime.ApplicationStopping.Register(() => Dispatcher.UIThread.Post(() =>
@@ -141,11 +159,30 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
     {
         services.AddTxSystemData();
         services.AddMasterAgentIntegration();
+        IxdeTroIntegrationInfrastructure.Deploy(services);
+        ProcessorInfrastructure.Deploy(services);
+        services.AddSingleton<IInitialProxy, InitialProxy>();
+        services.AddSingleton<IBelsaNiaSerializer, BelsaNiaSerializer>();
+        services.AddSingleton<IApplicationLocker>(new ApplicationLocker(Path.Combine(AppContext.BaseDirectory, "BelsaNia.lock")));
+        // The processor's method statistics (031); AddStatInfo, with its sending worker, joins below.
+        services.AddSingleton<MethodStatistics>()
+            .AddSingleton<IMethodStatistics>(x => x.GetRequiredService<MethodStatistics>())
+            .AddSingleton<IStatisticsSaver>(x => x.GetRequiredService<MethodStatistics>())
+            .AddSingleton<IStatisticsCollector, StatisticsCollector>();
         // [Agent modules] registrations still to join as their modules come into the build:
         // AddSwServices, AddSwControllers (042-044), AddSqliteContext (032/033), Deploy of
-        // 034/036/038/039/045, ProcessorInfrastructure.Deploy (022), 001's AddMasterPingBackgroundServices,
+        // 034/036/038/039, 001's AddMasterPingBackgroundServices,
         // AddFileOwnerChangerBackgroundService, AddOldVersionsCleanerBackgroundService, AddStatInfo (031),
         // AddUpdater (012).
+    }
+
+    /// <summary>
+    /// Loads the crypto provider before the crypto modules are registered; without it the crypto
+    /// jobs answer that the library is not initialized.
+    /// </summary>
+    protected virtual void InitializeCrypto()
+    {
+        IxdeTroFactoryWrapper.Initialize();
     }
 
     /// <summary>

@@ -1,5 +1,9 @@
+using BelsaNia.Interfaces.SystemInfo;
+using CommonInfoProvider.Linux;
+using CryptoProvider.StandIn;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using TA.Services.Interfaces.TokenOperations;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -15,8 +19,23 @@ public class ServiceAgentInitialization : ServerInitializer
     {
     }
 
+    /// <summary>
+    /// The native crypto provider is not on this machine: its stand-in (stubs/CryptoProvider) is
+    /// installed in its place before the provider is loaded.
+    /// </summary>
+    protected override void InitializeCrypto()
+    {
+        CryptoProviderStandIn.Install();
+        base.InitializeCrypto();
+    }
+
     public override void DeploySystemDependency(IServiceCollection services)
     {
+        services.AddSingleton<CommonInfoLinux>();
+        services.AddSingleton<ICommonInfo>(x => x.GetRequiredService<CommonInfoLinux>());
+        services.AddSingleton<IAgentVersionInfo>(x => x.GetRequiredService<CommonInfoLinux>());
+        services.AddSingleton<IFolderInfo>(x => x.GetRequiredService<CommonInfoLinux>());
+        services.AddSingleton<ITokenDriverService, UnixTokenDriverService>();
         // [Agent services] services.DeployLinux(); joins here when 041's Infrastructure.cs is in the build.
         services.AddSingleton<IUiOperation, UnixUiOperation>();
         // [Agent software] the Linux TraySettingsActions/TrayHelpActions (ITraySettingsActions,
