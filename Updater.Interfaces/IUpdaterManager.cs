@@ -17,6 +17,13 @@ namespace Updater.Interfaces
         /// </summary>
         string UpdateServerAddress { get; }
 
+        /// <summary>
+        /// The same address without the trailing slash, and the name of the version file under it.
+        /// </summary>
+        string UpdateUri { get; }
+
+        string VersionFileName { get; }
+
         TimeSpan CheckUpdatePeriod { get; }
     }
 

@@ -23,6 +23,8 @@ namespace Updater
 
         public string UpdateServerAddress => _section.GetValue("UpdateServerAddress", "http://127.0.0.1:18012/update/");
 
+        public string UpdateUri => UpdateServerAddress.TrimEnd('/');
+
         public TimeSpan CheckUpdatePeriod => TimeSpan.FromMinutes(_section.GetValue("CheckUpdatePeriodInMinutes", 60));
 
         public string HomePath => _folderInfo.HomeFolder;

@@ -3,8 +3,8 @@ using Microsoft.Extensions.DependencyInjection;
 using TA.SW.Abstractions.Configurations;
 using TA.SW.Abstractions.Services;
 using TA.SW.Abstractions.Services.ActiveX;
-using TA.SW.Abstractions.Services.AutoImport;
-using TA.SW.Abstractions.Services.AutoSign;
+// using TA.SW.Abstractions.Services.AutoImport;
+// using TA.SW.Abstractions.Services.AutoSign;
 using TA.SW.Abstractions.Services.Common;
 using TA.SW.Abstractions.Services.CertificateManagement;
 using TA.SW.Abstractions.Services.Proxy;
@@ -17,8 +17,8 @@ using TA.SW.Abstractions.Services.TrustedSites;
 using TA.SW.Services.Configurations;
 using TA.SW.Services.Impls;
 using TA.SW.Services.Impls.ActiveX;
-using TA.SW.Services.Impls.AutoImport;
-using TA.SW.Services.Impls.AutoSign;
+// using TA.SW.Services.Impls.AutoImport;
+// using TA.SW.Services.Impls.AutoSign;
 using TA.SW.Services.Impls.Common;
 using TA.SW.Services.Impls.CertificateManagement;
 using TA.SW.Services.Impls.Proxy;
@@ -54,8 +54,9 @@ public static class SwServicesInitialization
             .AddSingleton<ISwUrlProvider, SwUrlProvider>()
             .AddSingleton<ITrustedSitesService, TrustedSitesService>()
             .AddSingleton<ISwExplorer, SwExplorer>()
-            .AddScoped<IAutoSignService, AutoSignService>()
-            .AddScoped<IAutoImportService, AutoImportService>()
+            // Out of the build until their DTOs and 036/037/038 contracts are in (README, Agent software):
+            // .AddScoped<IAutoSignService, AutoSignService>()
+            // .AddScoped<IAutoImportService, AutoImportService>()
             .AddScoped<IProxyService, ProxyService>()
             .AddScoped<ICertificateManagementService, CertificateManagementService>()
             .AddHostedService<BackgroundService.InstallationStatsSenderBackground.InstallationStatsSender>();

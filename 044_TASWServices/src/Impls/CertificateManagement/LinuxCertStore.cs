@@ -119,8 +119,8 @@ public class LinuxCertStore : ICertificateStore, IDisposable
             _logger.LogInformation(e.ErrorCode.ToString());
             // These two library error codes mean "not present" and give false; any other library
             // error propagates.
-            if (e.ErrorCode == HError.STORE_CANNOT_BUILD_CERT_CHAIN ||
-                e.ErrorCode == HError.STORE_CERTIFICATE_NOT_FOUND)
+            if (e.ErrorCode == ErrorCodes.CertChainInvalid ||
+                e.ErrorCode == ErrorCodes.CAPI_CertNotFound)
             {
                 exists = false;
             }

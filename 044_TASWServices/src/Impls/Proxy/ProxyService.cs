@@ -235,14 +235,12 @@ namespace TA.SW.Services.Impls.Proxy
 
         private static IWebProxy CreateProxy(ProxySettings proxySettings)
         {
-            // HTTP and HTTPS proxies with credentials are rejected before any request is sent.
-            if (proxySettings.ConnectionProtocolType == ConnectionProtocolType.HTTP ||
-                proxySettings.ConnectionProtocolType == ConnectionProtocolType.HTTPS)
+            // HTTP proxies with credentials are rejected before any request is sent (the stored protocols name no HTTPS).
+            if (proxySettings.ConnectionProtocolType == ConnectionProtocolType.Http)
             {
                 if (proxySettings.AuthData != null)
                 {
-                    throw new BadProxySettingsException($"Протоколы {ConnectionProtocolType.HTTP} и " +
-                                                        $"{ConnectionProtocolType.HTTPS} не поддерживают аутентификацию");
+                    throw new BadProxySettingsException($"Протокол {ConnectionProtocolType.Http} не поддерживает аутентификацию");
                 }
             }
 

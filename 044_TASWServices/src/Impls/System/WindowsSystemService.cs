@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using Telbenix.SystemData.Abstractions;
 using Telbenix.SystemData.Abstractions.Enums;
+using Telbenix.SystemData.Enums;
 using TA.Services.Interfaces.ServiceProviderAdapter;
 using TA.SW.Abstractions.Exceptions;
 using TA.SW.Abstractions.Exceptions.System;

@@ -26,7 +26,6 @@ using TA.SW.Abstractions.Models.Software.Crypto;
 using TA.SW.Abstractions.Services.Common;
 
 using IxdeTro.Interface.Base;
-using IxdeTro.Interface.Info;
 
 namespace TA.SW.Services.Impls.Software.Crypto;
 
