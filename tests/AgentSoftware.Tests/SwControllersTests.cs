@@ -1,11 +1,10 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Security.Cryptography.X509Certificates;
 using CryptoProvider.StandIn;
 using IxdeTro;
 using IxdeTro.Interface;
+using BelsaNia.Interfaces.SystemInfo;
 using IxdeTro.Interface.Base;
-using IxdeTro.Interface.Support;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -19,11 +18,9 @@ using IxdeTro.Interface.Enums;
 using TA.Domain.Enums.Crypto;
 using TA.Services.Interfaces.TokenOperations;
 using TA.SW.Abstractions.Models.Software.Crypto;
-using TA.SW.Abstractions.Services.Common;
-using TA.SW.Abstractions.Services.Software.Crypto;
+using TA.Services.Interfaces.Http;
 using TA.SW.Controllers.DI;
-using TA.SW.Services.Impls.Common;
-using TA.SW.Services.Impls.Software.Crypto;
+using TA.SW.Services;
 
 namespace AgentSoftware.Tests;
 
@@ -31,16 +28,6 @@ namespace AgentSoftware.Tests;
 [Collection("crypto provider stand-in")]
 public sealed class SwControllersTests : IAsyncLifetime
 {
-    private sealed class Settings : ICrossCryptoSettings
-    {
-        public string TspServerAddress => "http://127.0.0.1:9/tsp";
-        public StoreLocation? StoreLocationDefault => StoreLocation.CurrentUser;
-        public int? MaxFileSizeInMemory => 1 << 20;
-        public string TempFilePath => Path.GetTempPath();
-        public bool? DisableCheckPrivateKeyDateValidity => true;
-        public IProxySettings ProxySettings => null;
-    }
-
     // The token driver check has no implementation yet; the routes used here do not reach it.
     private sealed class NoTokenDriverCheck : ITokenDriverService
     {
@@ -48,6 +35,7 @@ public sealed class SwControllersTests : IAsyncLifetime
     }
 
     private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("sw-tests");
+    private readonly TestAgent _agent = new();
     private WebApplication _app = null!;
     private HttpClient _client = null!;
 
@@ -57,11 +45,13 @@ public sealed class SwControllersTests : IAsyncLifetime
         IxdeTroFactory.Initialize();
         var builder = WebApplication.CreateBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
-        builder.Services.AddSingleton<IIxdeTro>(IxdeTroFactory.Create(new Settings())).AddTxSystemData()
+        // What the host gives the software module from other groups, then the module as the host adds it.
+        builder.Services.AddSingleton<IIxdeTro>(IxdeTroFactory.Create(new SwCryptoServiceTests.Settings())).AddTxSystemData()
             .AddSingleton<IFileSystemAssistant, FileSystemAssistant>()
-            .AddSingleton<IFileDownloader>(new FileDownloader(null!))
             .AddSingleton<ITokenDriverService, NoTokenDriverCheck>()
-            .AddScoped<ICryptoService, LinuxCryptoService>();
+            .AddSingleton<IHttpClientCreator, PlainHttpClientCreator>()
+            .AddSingleton<ICommonInfo>(_agent).AddSingleton<IAgentVersionInfo>(_agent);
+        builder.Services.AddSwServices().AddLinuxSwServices();
         builder.Services.AddApiVersioning().AddMvc();
         builder.Services.AddSwControllers();
         _app = builder.Build();
@@ -77,6 +67,7 @@ public sealed class SwControllersTests : IAsyncLifetime
         await _app.DisposeAsync();
         IxdeTroFactory.DeInitialize();
         _home.Delete(true);
+        _agent.Dispose();
     }
 
     [Fact]
@@ -98,5 +89,42 @@ public sealed class SwControllersTests : IAsyncLifetime
 
         Assert.Equal(CryptoProviderType.CryptoPro, info!.Type);
         Assert.Equal($"{csp.MajorVer}.{csp.MinorVer}.{csp.BuildVer}", info.Version);
+    }
+
+    [Fact]
+    public async Task Crypto_provider_info_answers_the_installed_version_without_an_active_licence()
+    {
+        var csp = _app.Services.GetRequiredService<IIxdeTro>().GetCspVersion(CspType.CryptoPro);
+
+        var info = await _client.GetFromJsonAsync<CryptoProviderInfo>("api/v1/system/software/cryptoprovider/info");
+
+        Assert.Equal((csp.MajorVer.ToString(), csp.MinorVer.ToString(), csp.BuildVer.ToString()), (info!.Major, info.Minor, info.Build));
+        Assert.False(info.IsActive);
+    }
+
+    [Fact]
+    public async Task Install_over_an_installed_provider_is_refused_with_its_version()
+    {
+        using var response = await _client.PostAsJsonAsync("api/v1/system/software/cryptoprovider/install",
+            new CryptoProviderSetupDescription { CryptoProviderType = CryptoProviderType.CryptoPro, SetupUrl = "http://127.0.0.1:9/cp.msi" });
+
+        Assert.Equal(HttpStatusCode.Conflict, response.StatusCode);
+        Assert.Equal(CryptoProviderType.CryptoPro, (await response.Content.ReadFromJsonAsync<CryptoProviderVersionInfo>())!.Type);
+    }
+
+    [Fact]
+    public async Task Licence_routes_answer_their_documented_errors_and_activation_is_refused()
+    {
+        using var license = await _client.GetAsync("api/v1/system/software/cryptoprovider/license");
+        using var level = await _client.GetAsync("api/v1/system/software/cryptoprovider/LicenseErrorLevel");
+        using var activate = await _client.PostAsJsonAsync("api/v1/system/software/cryptoprovider/activateCSP",
+            new CryptoProviderActivateInfo { Serial = "40400-00000-11111-22222-33333" });
+
+        // The licence key cannot be read (403); the licence tool of the provider is not installed here (409).
+        Assert.Equal(HttpStatusCode.Forbidden, license.StatusCode);
+        Assert.NotEmpty((await license.Content.ReadFromJsonAsync<ErrorDescription>())!.Message);
+        Assert.Equal(HttpStatusCode.Conflict, level.StatusCode);
+        Assert.Contains("не найден", (await level.Content.ReadFromJsonAsync<ErrorDescription>())!.Message);
+        Assert.Equal(HttpStatusCode.InternalServerError, activate.StatusCode);
     }
 }

@@ -1,5 +1,12 @@
+using System.Text.Json;
+using BelsaNia.Interfaces.SystemInfo;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging.Abstractions;
+using TA.Services.Interfaces.Http;
+using TA.SW.Services;
+using TA.SW.Services.BackgroundService.InstallationStatsSenderBackground;
 using TA.SW.Abstractions.Enums.UrlProvider;
 using TA.SW.Services.Configurations;
 using TA.SW.Services.Impls.Support;
@@ -24,5 +31,37 @@ public class SwServicesTests
             provider.GetUrl(SwPage.SetupProxyServer, UtmMedium.ErrorResolve, UtmCampaign.NetworkError));
         Assert.Equal("http://127.0.0.1:5000/setup/import/42?utm_source=belsania&utm_medium=context_menu&utm_campaign=user_request",
             provider.GetUrlWithDefaultUtm(SwPage.AutoImport, null, "42"));
+    }
+
+    [Fact]
+    public async Task Installer_id_left_in_the_home_folder_is_sent_and_moved_to_the_version_folder()
+    {
+        using var agent = new TestAgent();
+        File.WriteAllText(Path.Combine(agent.HomeFolder, "inst42.sourceWithRestart"), "");
+        var posts = new List<string>();
+        var (server, address) = await LoopbackServer.Start(async context =>
+            posts.Add(context.Request.Path + " " + await new StreamReader(context.Request.Body).ReadToEndAsync()));
+        await using var _ = server;
+        var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["SwConfiguration:InstallationServiceUrlBackend"] = address.ToString().TrimEnd('/'),
+            ["SwConfiguration:LogStatsUrlPath"] = "/api/stats/install",
+        }).Build();
+        await using var provider = new ServiceCollection().AddLogging().AddSingleton<IConfiguration>(config)
+            .AddSingleton<ICommonInfo>(agent).AddSingleton<IAgentVersionInfo>(agent)
+            .AddSingleton<IHttpClientCreator, PlainHttpClientCreator>()
+            .AddSwServices().BuildServiceProvider();
+        var sender = provider.GetServices<IHostedService>().OfType<InstallationStatsSender>().Single();
+
+        await sender.StartAsync(CancellationToken.None);
+        await sender.ExecuteTask!;
+
+        var post = Assert.Single(posts);
+        Assert.StartsWith("/api/stats/install ", post);
+        var body = JsonDocument.Parse(post[post.IndexOf(' ')..]).RootElement;
+        Assert.Equal(("inst42", true, agent.CurrentVersion),
+            (body.GetProperty("installerId").GetString(), body.GetProperty("isRestart").GetBoolean(), body.GetProperty("version").GetString()));
+        Assert.Equal(["inst42.source"], Directory.GetFiles(agent.ExecutableFolder).Select(Path.GetFileName));
+        Assert.Empty(Directory.GetFiles(agent.HomeFolder));
     }
 }

@@ -22,6 +22,7 @@ namespace TA.SW.Controllers.Versions.v1.System.Software;
 [ApiVersion("1.0")]
 [Route("api/v{version:apiVersion}/system/software/[controller]")]
 [ApiController]
+[SwExceptionFilter]
 public class CryptoProviderController : ControllerBase
 {
     private readonly ILogger<CryptoProviderController> _logger;

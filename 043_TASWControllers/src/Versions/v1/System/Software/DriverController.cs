@@ -15,6 +15,7 @@ namespace TA.SW.Controllers.Versions.v1.System.Software;
 [ApiVersion("1.0")]
 [Route("api/v{version:apiVersion}/system/software/[controller]")]
 [ApiController]
+[SwExceptionFilter]
 public class DriverController : ControllerBase
 {
     private readonly IDataCollector _dataCollector;

@@ -1,0 +1,42 @@
+using BelsaNia.Interfaces.SystemInfo;
+using TA.Services.Interfaces.Http;
+using TA.Services.Interfaces.Http.Enums;
+
+namespace AgentSoftware.Tests;
+
+/// <summary>An agent installed in a temporary home folder: HomeFolder/Version is its executable folder.</summary>
+public sealed class TestAgent : ICommonInfo, IDisposable
+{
+    public TestAgent()
+    {
+        HomeFolder = Directory.CreateTempSubdirectory("sw-agent").FullName;
+        Directory.CreateDirectory(ExecutableFolder);
+    }
+    public string CurrentVersion => "3.4.1.7";
+    public int ProtocolVersion => 6;
+    public string HomeFolder { get; }
+    public string ExecutableFolder => Path.Combine(HomeFolder, CurrentVersion);
+    public string EnvironmentFolder => HomeFolder;
+    public string ExecutablePath => Path.Combine(HomeFolder, "BelsaNiaLaunch.sh");
+    public void Dispose() => Directory.Delete(HomeFolder, true);
+}
+
+/// <summary>HTTP clients without the agent's proxy settings.</summary>
+public sealed class PlainHttpClientCreator : IHttpClientCreator
+{
+    public HttpClient Create(HttpClientType httpClientType = HttpClientType.Base) => new();
+}
+
+/// <summary>A loopback Kestrel server on a free port answering every request with the given handler.</summary>
+public static class LoopbackServer
+{
+    public static async Task<(Microsoft.AspNetCore.Builder.WebApplication App, Uri Address)> Start(Microsoft.AspNetCore.Http.RequestDelegate handler)
+    {
+        var builder = Microsoft.AspNetCore.Builder.WebApplication.CreateBuilder();
+        Microsoft.AspNetCore.Hosting.HostingAbstractionsWebHostBuilderExtensions.UseUrls(builder.WebHost, "http://127.0.0.1:0");
+        var app = builder.Build();
+        Microsoft.AspNetCore.Builder.RunExtensions.Run(app, handler);
+        await app.StartAsync();
+        return (app, new Uri(app.Urls.First()));
+    }
+}
