@@ -1,6 +1,8 @@
 using BelsaNia.Interfaces.SystemInfo;
 using TA.Services.Interfaces.Http;
 using TA.Services.Interfaces.Http.Enums;
+using TA.Ui.Interfaces;
+using TA.Ui.Interfaces.Models;
 
 namespace AgentSoftware.Tests;
 
@@ -39,4 +41,16 @@ public static class LoopbackServer
         await app.StartAsync();
         return (app, new Uri(app.Urls.First()));
     }
+}
+
+/// <summary>The tray's UI: runs the wrapped window logic at once and keeps the queued notifications.</summary>
+public sealed class UiOperation : IUiOperation
+{
+    public List<NotificationInfo> Notifications { get; } = new();
+    public Task<string> SelectDirectoryByUser(string description) => throw new NotSupportedException();
+    public void QueueNotification(NotificationInfo notificationInfo) => Notifications.Add(notificationInfo);
+    public Task ShowMasterAgentUnavailableErrorWindow() => throw new NotSupportedException();
+    public Task ShowCpLicenseExpiredWindow() => throw new NotSupportedException();
+    public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => throw new NotSupportedException();
+    public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
 }

@@ -10,6 +10,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Telbenix.SystemData;
+using TA.SW.Abstractions.Services.CertificateManagement;
+using TA.SW.Services;
+using TA.Ui.Interfaces;
 using TA.Domain.Enums.Crypto;
 using TA.SW.Services.Impls.Common;
 using TA.SW.Services.Impls.Software.Crypto;
@@ -43,6 +46,8 @@ public sealed class SwCryptoServiceTests : IDisposable
             .AddSingleton<IIxdeTro>(IxdeTroFactory.Create(new Settings()))
             .AddSingleton<IFileSystemAssistant, FileSystemAssistant>()
             .AddTxSystemData()
+            .AddSingleton<IUiOperation, UiOperation>()
+            .AddSwServices().AddLinuxSwServices()
             .BuildServiceProvider();
     }
 
@@ -63,5 +68,21 @@ public sealed class SwCryptoServiceTests : IDisposable
 
         Assert.Equal(CryptoProviderType.CryptoPro, info.Type);
         Assert.Equal($"{csp.MajorVer}.{csp.MinorVer}.{csp.BuildVer}", info.Version);
+    }
+
+    [Fact]
+    public async Task CA_certificate_is_installed_into_the_users_store_once()
+    {
+        using var key = System.Security.Cryptography.RSA.Create(2048);
+        using var cert = new CertificateRequest("CN=Test CA", key, System.Security.Cryptography.HashAlgorithmName.SHA256,
+            System.Security.Cryptography.RSASignaturePadding.Pkcs1).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+        using var scope = _services.CreateScope();
+        var service = scope.ServiceProvider.GetRequiredService<ICertificateManagementService>();
+        Assert.DoesNotContain(cert.Thumbprint, service.GetCACertThumbs(), StringComparer.OrdinalIgnoreCase);
+
+        await service.InstallCACert(Convert.ToBase64String(cert.RawData));
+        await service.InstallCACert(Convert.ToBase64String(cert.RawData));
+
+        Assert.Single(service.GetCACertThumbs(), t => string.Equals(t, cert.Thumbprint, StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -6,7 +6,11 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging.Abstractions;
 using TA.Services.Interfaces.Http;
 using TA.SW.Services;
+using TA.Domain.Enums.Crypto;
+using TA.Services.Interfaces.TokenOperations;
 using TA.SW.Services.BackgroundService.InstallationStatsSenderBackground;
+using TA.SW.Services.BackgroundService.NotifyAboutUpdateTokenBackground;
+using TA.Ui.Interfaces;
 using TA.SW.Abstractions.Enums.UrlProvider;
 using TA.SW.Services.Configurations;
 using TA.SW.Services.Impls.Support;
@@ -63,5 +67,33 @@ public class SwServicesTests
             (body.GetProperty("installerId").GetString(), body.GetProperty("isRestart").GetBoolean(), body.GetProperty("version").GetString()));
         Assert.Equal(["inst42.source"], Directory.GetFiles(agent.ExecutableFolder).Select(Path.GetFileName));
         Assert.Empty(Directory.GetFiles(agent.HomeFolder));
+    }
+
+    private sealed class TokenDrivers : ITokenDriverService
+    {
+        public int Checks;
+        public bool ValidateTokenDriver(CryptoProviderType cryptoProvider) => ++Checks == 1;
+    }
+
+    [Fact]
+    public async Task Missing_token_drivers_are_told_to_the_user_once()
+    {
+        using var agent = new TestAgent();
+        var drivers = new TokenDrivers();
+        var ui = new UiOperation();
+        var config = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+            { ["SwConfiguration:TokenUpdateNotifier:BetweenCheckTime"] = "00:00:00.050" }).Build();
+        await using var provider = new ServiceCollection().AddLogging().AddSingleton<IConfiguration>(config)
+            .AddSingleton<ITokenDriverService>(drivers).AddSingleton<IUiOperation>(ui).AddSingleton<ICommonInfo>(agent)
+            .AddSingleton<IAgentVersionInfo>(agent).AddSingleton<IHttpClientCreator, PlainHttpClientCreator>()
+            .AddSwServices().AddWindowsSwServices().BuildServiceProvider();
+        var notifier = provider.GetServices<IHostedService>().OfType<NotifyAboutUpdateTokenBackground>().Single();
+
+        await notifier.StartAsync(CancellationToken.None);
+        await notifier.ExecuteTask!.WaitAsync(TimeSpan.FromSeconds(10));
+
+        // A first check finds the drivers; the second does not, and checking stops after the notification.
+        Assert.Equal(2, drivers.Checks);
+        Assert.NotNull(Assert.Single(ui.Notifications).ButtonSettings.OnSuccessButtonClickCommand);
     }
 }
