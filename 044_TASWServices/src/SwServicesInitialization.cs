@@ -4,7 +4,7 @@ using TA.SW.Abstractions.Configurations;
 using TA.SW.Abstractions.Services;
 using TA.SW.Abstractions.Services.ActiveX;
 // using TA.SW.Abstractions.Services.AutoImport;
-// using TA.SW.Abstractions.Services.AutoSign;
+using TA.SW.Abstractions.Services.AutoSign;
 using TA.SW.Abstractions.Services.Common;
 using TA.SW.Abstractions.Services.CertificateManagement;
 using TA.SW.Abstractions.Services.Proxy;
@@ -18,7 +18,7 @@ using TA.SW.Services.Configurations;
 using TA.SW.Services.Impls;
 using TA.SW.Services.Impls.ActiveX;
 // using TA.SW.Services.Impls.AutoImport;
-// using TA.SW.Services.Impls.AutoSign;
+using TA.SW.Services.Impls.AutoSign;
 using TA.SW.Services.Impls.Common;
 using TA.SW.Services.Impls.CertificateManagement;
 using TA.SW.Services.Impls.Proxy;
@@ -54,8 +54,8 @@ public static class SwServicesInitialization
             .AddSingleton<ISwUrlProvider, SwUrlProvider>()
             .AddSingleton<ITrustedSitesService, TrustedSitesService>()
             .AddSingleton<ISwExplorer, SwExplorer>()
-            // Out of the build until their DTOs and 036/037/038 contracts are in (README, Agent software):
-            // .AddScoped<IAutoSignService, AutoSignService>()
+            .AddScoped<IAutoSignService, AutoSignService>()
+            // Out of the build until its DTOs and 037's contracts are in (README, Agent software):
             // .AddScoped<IAutoImportService, AutoImportService>()
             .AddScoped<IProxyService, ProxyService>()
             .AddScoped<ICertificateManagementService, CertificateManagementService>()

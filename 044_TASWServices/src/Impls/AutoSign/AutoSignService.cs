@@ -141,8 +141,8 @@ public class AutoSignService : IAutoSignService
         dbInfo.Cert.ExpireDate = autoSignSettingsDto.FpCertDataBase.CertExpDate;
         dbInfo.Cert.OwnerGivenName = autoSignSettingsDto.FpCertDataBase.OwnerGivenName;
         dbInfo.Cert.OwnerSurName = autoSignSettingsDto.FpCertDataBase.OwnerSurName;
-        // A new certificate always starts with status None, whatever status the previous one had.
-        dbInfo.Cert.Status = CertStatus.None;
+        // A new certificate always starts with status Normal, whatever status the previous one had.
+        dbInfo.Cert.Status = CertStatus.Normal;
         // Thumbprints are stored in lower case, matching what ConvertCertInfo writes for new
         // entries.
         dbInfo.Cert.Thumb = autoSignSettingsDto.FpCertDataBase.CertThumbprint.ToLower();
@@ -339,7 +339,7 @@ public class AutoSignService : IAutoSignService
 
             var store = _ixdeTro
                .IxdeTroCertificateOperations
-               .OpenStore(System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser, defaultStoreString);
+               .OpenStore(global::System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser, defaultStoreString);
 
             var additionalParams = new AdditionalCertParams(true, true, defaultStoreString, true, true);
 
@@ -494,7 +494,7 @@ public class AutoSignService : IAutoSignService
             Id = Guid.NewGuid(),
             OwnerGivenName = autoSignSettingsDto.FpCertDataBase.OwnerGivenName,
             OwnerSurName = autoSignSettingsDto.FpCertDataBase.OwnerSurName,
-            Status = CertStatus.None,
+            Status = CertStatus.Normal,
             Thumb = autoSignSettingsDto.FpCertDataBase.CertThumbprint.ToLower(),
             SearchString = PrepareSearchStringForCert(autoSignSettingsDto),
             HasIntegratedLicense = autoSignSettingsDto.FpCertDataBase.IncludeCryptoProLicense

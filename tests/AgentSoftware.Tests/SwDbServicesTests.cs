@@ -6,7 +6,16 @@ using Microsoft.Extensions.DependencyInjection;
 using TA.DB;
 using TA.DB.Abstractions.Enums;
 using TA.DB.Abstractions.Models;
+using TA.DB.Abstractions.Models.AutoSign;
 using TA.DB.Abstractions.Repositories;
+using IIxdeTro = IxdeTro.Interface.Base.IIxdeTro;
+using Telbenix.SystemData;
+using TA.OS.AutoSign.Abstractions.Models.DB;
+using TA.OS.AutoSign.Abstractions.Services;
+using TA.SW.Abstractions.Exceptions.AutoSign;
+using TA.SW.Abstractions.Models.AutoSign.Input;
+using TA.SW.Abstractions.Models.Base;
+using TA.SW.Abstractions.Services.AutoSign;
 using TA.OS.Abstractions.Interfaces.Configs;
 using TA.OS.Configs;
 using TA.SW.Abstractions.Exceptions.Proxy;
@@ -19,8 +28,11 @@ using Updater.Interfaces;
 
 namespace AgentSoftware.Tests;
 
-/// <summary>Proxy settings kept in the agent's SQLite database and checked through a loopback HTTP proxy.</summary>
-public sealed class SwProxyServiceTests : IAsyncLifetime
+/// <summary>
+/// The services over the agent's SQLite database: proxy settings checked through a loopback HTTP proxy,
+/// auto-sign settings of organisations.
+/// </summary>
+public sealed class SwDbServicesTests : IAsyncLifetime
 {
     private sealed class CollectorSettings : ITxCollectorDesktopSettings
     {
@@ -28,6 +40,19 @@ public sealed class SwProxyServiceTests : IAsyncLifetime
         public IProxySettings ProxySettings => null;
     }
 
+    // Records the organisations whose auto-signing is started.
+    private sealed class AutoSign : IAutoSign
+    {
+        public readonly List<(Guid OrgId, string Token)> Started = new();
+        public Task Start(CancellationToken cancellationToken) => Task.CompletedTask;
+        public void StartAutoSignForOrg(AutoSignSettings autoSignSettings, string token) => Started.Add((autoSignSettings.OrgId, token));
+        public void StartAutoSignForOrg(AutoSignSettings autoSignSettings) => Started.Add((autoSignSettings.OrgId, null!));
+        public void StartAutoSignForOrg(OrgData orgData) => throw new NotSupportedException();
+        public Task StopAutoSignForOrg(Guid orgId) => Task.CompletedTask;
+        public Task StopAutoSignIfExist(Guid orgId) => Task.CompletedTask;
+    }
+
+    private readonly AutoSign _autoSign = new();
     private readonly TestAgent _agent = new();
     private readonly List<string> _proxied = new();
     private int _proxyAnswer = 200;
@@ -56,7 +81,9 @@ public sealed class SwProxyServiceTests : IAsyncLifetime
         var services = new ServiceCollection().AddLogging().AddSingleton<IConfiguration>(config)
             .AddSingleton<IOSIntegrationConfig, OSIntegrationConfig>()
             .AddSingleton<IUpdaterConfig>(new UpdaterConfig(config, _agent))
-            .AddSingleton<ITxCollectorDesktopSettings, CollectorSettings>();
+            .AddSingleton<ITxCollectorDesktopSettings, CollectorSettings>()
+            // The auto-sign test signature (the crypto library) is not reached here.
+            .AddSingleton<IAutoSign>(_autoSign).AddSingleton<IIxdeTro>(_ => null!).AddTxSystemData();
         _dbPath = services.AddSqliteContext($"sw-{Guid.NewGuid():N}.db");
         services.AddSqliteRepositories().AddSwServices().AddLinuxSwServices();
         _provider = services.BuildServiceProvider();
@@ -112,5 +139,36 @@ public sealed class SwProxyServiceTests : IAsyncLifetime
         await Assert.ThrowsAsync<BadProxySettingsException>(() => service.CheckConnection(Http(closedPort), CancellationToken.None));
         _proxyAnswer = 407;
         await Assert.ThrowsAsync<ProxyAuthenticationRequiredException>(() => service.CheckConnection(Http(_proxyPort), CancellationToken.None));
+    }
+
+    private static AutoSignSettingsDto Org(string inn, DateTime certExpDate) => new()
+    {
+        OrgAuthData = new OrgAuthData { AbonentId = Guid.NewGuid(), Name = "Romashka", Inn = inn, AccessToken = "token-" + inn },
+        FpCertDataBase = new FpCertDataBase { CertThumbprint = "AB12" + inn, CertExpDate = certExpDate, CompanyInn = inn,
+            CompanyName = "OOO Romashka", OwnerSurName = "Ivanov", OwnerGivenName = "Ivan", CertBody = "MII=" }
+    };
+
+    [Fact]
+    public void Auto_sign_settings_are_stored_found_by_search_and_started_with_the_token()
+    {
+        var added = InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(Org("7701", DateTime.Now.AddYears(1))));
+
+        var found = InScope(sp => sp.GetRequiredService<IAutoSignService>().GetAllOrgs("romashka").ToList());
+
+        Assert.Equal(added.OrgId, Assert.Single(found).OrgId);
+        Assert.Equal(("7701", "ab127701", true), (found[0].OrgData.Inn, found[0].FpCertData.CertThumbprint, found[0].IsEnabled));
+        Assert.Equal([(added.OrgId, "token-7701")], _autoSign.Started);
+    }
+
+    [Fact]
+    public void Auto_sign_refuses_an_expired_certificate_and_a_second_setting_for_the_same_org_and_certificate()
+    {
+        var org = Org("7702", DateTime.Now.AddYears(1));
+        InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(org));
+
+        Assert.Throws<WrongOrgParametersException>(() =>
+            InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(Org("7703", DateTime.Now.AddDays(-1)))));
+        Assert.Throws<OrgAlreadyExistException>(() => InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(org)));
+        Assert.Single(InScope(sp => sp.GetRequiredService<IAutoSignService>().GetAllOrgs("").ToList()));
     }
 }
