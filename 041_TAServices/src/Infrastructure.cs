@@ -52,7 +52,9 @@ public static class Infrastructure
 		// and resolution returns the last one.
 		services.AddSingleton<ICommonTerminalCollector, CommonTerminalCollector>();
 		services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, AntivirusInfoCollector>());
-		services.DeployCommon().AddSingleton<IProcessRunAdapter, ProcessRunAdapter>().AddSingleton<IApplicationStarter, WindowsApplicationStarter>();
+		// The process runner the Windows collectors use is 053's IProcessRunner (registered by AddTxSystemData):
+		// no part holds an IProcessRunAdapter of its own.
+		services.DeployCommon().AddSingleton<IApplicationStarter, WindowsApplicationStarter>();
 	}
 
 	public static void DeployLinux(this IServiceCollection services)
@@ -74,7 +76,7 @@ public static class Infrastructure
 			.AddScoped<ITokenDriverService, TokenDriverService>()
 			.AddSingleton<IUiConnector, TaUiConnector>()
 			.AddSingleton<IAgentLogProvider>(AgentLogProvider)
-			.AddSingleton<IDeduplicator, Deduplicator>()
+			// IDeduplicator/Deduplicator: no part names a member of it, so it is not written (README).
 			.AddSingleton<IQueueHandlerConfig, QueueHandlerConfig>()
 			.AddSingleton<IQueueHandlersProvider, QueueHandlersProvider>()
 			.AddSingleton<IHttpClientCreator, HttpClientCreator>()
