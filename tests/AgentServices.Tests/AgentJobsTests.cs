@@ -155,28 +155,59 @@ public class AgentJobsTests
     }
 
     [Fact]
-    public async Task Diagnostic_archive_holds_the_logs_without_request_traces_and_the_system_data()
+    public async Task Diagnostic_archive_from_the_hosts_container_holds_the_logs_without_request_traces_and_the_system_data()
     {
         var agent = new FakeCommonInfo("3.2.7.1");
         Directory.CreateDirectory(Path.Combine(agent.ExecutableFolder, "Log", "RequestTrace"));
         File.WriteAllText(Path.Combine(agent.ExecutableFolder, "Log", "BelsaNia.log"), "main log");
         File.WriteAllText(Path.Combine(agent.ExecutableFolder, "Log", "RequestTrace", "trace.log"), "trace");
-        var system = new FakeSystemData();
-        var collectors = new ISpecificDataCollector[]
+        // As 048's host: the crypto provider (its stand-in here) loaded, the shared modules, then the system's own.
+        CryptoProvider.StandIn.CryptoProviderStandIn.Install(agent.HomeFolder);
+        TA.IxdeTro.Wrapper.IxdeTroFactoryWrapper.Initialize();
+        try
         {
-            new LogsCollector(NullLogger<LogsCollector>.Instance, agent),
-            new SystemInfoCollector(NullLogger<SystemInfoCollector>.Instance, system, agent)
-        };
-        var collector = new DataCollector(NullLogger<DataCollector>.Instance, agent, collectors, system);
-        var outDir = Directory.CreateTempSubdirectory("ta-archive").FullName;
+            var services = new ServiceCollection().AddLogging()
+                .AddSingleton<IConfiguration>(new ConfigurationBuilder().Build())
+                .AddSingleton<ICommonInfo>(agent).AddSingleton<IFolderInfo>(agent);
+            Telbenix.SystemData.Di.AddTxSystemData(services);
+            TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
+            // The crypto library as 022's ProcessorInfrastructure makes it, without the UI's logon callback.
+            services.AddScoped(_ => TA.IxdeTro.Wrapper.IxdeTroFactoryWrapper.Create(new CryptoSettings()));
+            services.DeployLinux();
+            using var provider = services.BuildServiceProvider();
+            var outDir = Directory.CreateTempSubdirectory("ta-archive").FullName;
 
-        string archive = await collector.Collect(outDir, excludeRequestTraceLogs: true);
+            string archive = await provider.GetRequiredService<IDataCollector>().Collect(outDir, excludeRequestTraceLogs: true);
 
-        Assert.Equal($"3.2.7.1_{DateTime.Now:dd.MM.yyyy}_machine-1_user1.zip", Path.GetFileName(archive));
-        using var zip = ZipFile.OpenRead(archive);
-        Assert.Contains("system_info.json", zip.Entries.Select(e => e.Name));
-        using var logs = new ZipArchive(zip.Entries.Single(e => e.Name == "BelsaNia.Log.zip").Open());
-        Assert.Equal(new[] { "BelsaNia.log" }, logs.Entries.Select(e => e.FullName));
+            Assert.StartsWith($"3.2.7.1_{DateTime.Now:dd.MM.yyyy}_", Path.GetFileName(archive));
+            using var zip = ZipFile.OpenRead(archive);
+            Assert.Contains("system_info.json", zip.Entries.Select(e => e.Name));
+            Assert.Contains("crypto_providers_info.json", zip.Entries.Select(e => e.Name));
+            using var logs = new ZipArchive(zip.Entries.Single(e => e.Name == "BelsaNia.Log.zip").Open());
+            Assert.Equal(new[] { "BelsaNia.log" }, logs.Entries.Select(e => e.FullName));
+        }
+        finally
+        {
+            TA.IxdeTro.Wrapper.IxdeTroFactoryWrapper.DeInitialize();
+        }
+    }
+
+    [Fact]
+    public void Token_driver_check_fails_when_a_library_named_in_CryptoPro_settings_is_missing()
+    {
+        var cryptoPro = new FakeCryptoPro();
+        var check = new TA.Services.TokenOperations.TokenDriverService(NullLogger<TA.Services.TokenOperations.TokenDriverService>.Instance, cryptoPro,
+            new TA.Services.TokenOperations.Configurations.TokenDriverValidator(NullLogger<TA.Services.TokenOperations.Configurations.TokenDriverValidator>.Instance));
+        string library = Path.GetTempFileName();
+        cryptoPro.Libs[IxdeTro.Interface.Base.TokenType.JaCarta] = new() { ["ProviderPath"] = library };
+        Assert.True(check.ValidateTokenDriver());
+
+        cryptoPro.Libs[IxdeTro.Interface.Base.TokenType.VipNet_ruTOKEN] = new() { ["ProviderPath"] = library, ["Library"] = library + ".gone" };
+        Assert.False(check.ValidateTokenDriver());
+        Assert.True(check.ValidateTokenDriver(TA.Domain.Enums.Crypto.CryptoProviderType.CryptoServerCsp));
+
+        cryptoPro.Installed = false;
+        Assert.Throws<TA.SW.Abstractions.Exceptions.Crypto.CryptoProviderNotFoundException>(() => check.ValidateTokenDriver());
     }
 
     private static string? MinLevelInFile(string path) =>

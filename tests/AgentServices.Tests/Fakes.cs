@@ -112,3 +112,50 @@ public sealed class FakeSystemData : IDataCollector, IOSData, IPcInfo, IUserInSy
     public IDrivers Drivers => null;
     public IEnumerable<IAntivirusInfo> Antiviruses => Array.Empty<IAntivirusInfo>();
 }
+
+/// <summary>CryptoPro's settings: whether it is installed and the token libraries each token type names.</summary>
+public sealed class FakeCryptoPro : Telbenix.SystemData.Abstractions.CryptoAdapter.ICryptoProInfoAdapter
+{
+    public bool Installed = true;
+    public Dictionary<IxdeTro.Interface.Base.TokenType, Dictionary<string, string>> Libs { get; } = new();
+    public bool IsCryptoExist() => Installed;
+    public Dictionary<string, string> GetLibStatus(IxdeTro.Interface.Base.TokenType tokenLib) => Libs.GetValueOrDefault(tokenLib);
+    public int GetCurrentLicenseErrorLevel() => 0;
+    public Dictionary<string, string> SetLibStatus(IxdeTro.Interface.Base.TokenType tokenLib, Dictionary<string, string> statusParams) => throw new NotSupportedException();
+    public bool? IsLicenseValid() => throw new NotSupportedException();
+    public bool? IsLicenseValid(string majorVersion, string minorVersion) => throw new NotSupportedException();
+    public DateTime? InstallCryptoDate() => throw new NotSupportedException();
+    public Telbenix.SystemData.Abstractions.CryptoAdapter.Models.LicenseInformation GetLicenseInfo(string majorVersion, string minorVersion) => throw new NotSupportedException();
+    public Telbenix.SystemData.Abstractions.CryptoAdapter.Models.LicenseInformation GetLicenseInfo() => throw new NotSupportedException();
+    public Telbenix.SystemData.Abstractions.CryptoAdapter.Enums.CryptoProInstallStatusOfPasswordSave SetPasswordSaveAlways() => throw new NotSupportedException();
+    public string GetProductIdentificatorOfCurrentVersion() => throw new NotSupportedException();
+    public string GetCurrentLicense() => throw new NotSupportedException();
+    public bool? ActivateCryptoPro(string serial) => throw new NotSupportedException();
+    public bool? CheckRgnStatus() => throw new NotSupportedException();
+    public string GetCspVersion() => throw new NotSupportedException();
+    public void SetCurrentLicenseErrorLevel(int licErrorLevel) => throw new NotSupportedException();
+}
+
+/// <summary>The installer id and the organisations' auto-operation counts that the statistics report reads.</summary>
+public sealed class FakeAgentRecords : TA.SW.Abstractions.Services.Common.IIdSourceFileWorker, TA.OS.Abstractions.Interfaces.Services.IOrgStatDbAdapter
+{
+    public TA.SW.Abstractions.Models.Common.SourceFileInfo GetActualIdFromHomeDir() => null;
+    public string GetActualIdFromVersionDir() => "installer-7";
+    public void IncrementSuccessOperationsCount(Guid orgId) { }
+    public void ResetAllSuccessOperations() { }
+    public IReadOnlyCollection<TA.OS.Abstractions.Models.AutoOperationUsageDto> GetOperationUsagesByInn(TA.OS.Abstractions.Enums.AutoOperation operation) =>
+        operation == TA.OS.Abstractions.Enums.AutoOperation.ImportHistory
+            ? new[] { new TA.OS.Abstractions.Models.AutoOperationUsageDto { Inn = "7701000001", SuccessCount = 3 } }
+            : Array.Empty<TA.OS.Abstractions.Models.AutoOperationUsageDto>();
+}
+
+/// <summary>The crypto library's settings, which the agent takes from its configuration.</summary>
+public sealed class CryptoSettings : IxdeTro.Interface.Base.ICrossCryptoSettings
+{
+    public string TspServerAddress => "http://127.0.0.1:9/tsp";
+    public System.Security.Cryptography.X509Certificates.StoreLocation? StoreLocationDefault => System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser;
+    public int? MaxFileSizeInMemory => 1 << 20;
+    public string TempFilePath => Path.GetTempPath();
+    public bool? DisableCheckPrivateKeyDateValidity => true;
+    public IxdeTro.Interface.Base.IProxySettings ProxySettings => null;
+}

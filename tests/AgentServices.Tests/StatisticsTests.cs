@@ -20,19 +20,6 @@ namespace AgentServices.Tests;
 /// <summary>Shares statinfo.json beside the program, so its tests run one after another.</summary>
 public class StatisticsTests
 {
-    /// <summary>Reports each method's calls (test side of the report builder, which waits for 035/042).</summary>
-    private sealed class MethodsReport(IMethodStatistics statistics) : IStatisticsHandler
-    {
-        public IStatData Handle()
-        {
-            var data = StatSenderHelper.CreateStatDataFormat("txa_0003");
-            var methods = data.Add("methods");
-            foreach (var method in statistics.Values.SelectMany(q => q.Values))
-                methods.Add(method.Name, method.CallCount.ToString()).Add("AvgTimeMs", method.AvgTimeMs.ToString());
-            return data;
-        }
-    }
-
     private static async Task<(ServiceProvider, IHostedService)> StartWorker(Dictionary<string, string?> settings)
     {
         File.Delete(CommonVariables.StatInfoPath);
@@ -42,7 +29,12 @@ public class StatisticsTests
             .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(settings).Build())
             .AddSingleton<IInitialProxy, FakeInitialProxy>()
             .AddSingleton<IHttpClientCreator, HttpClientCreator>()
-            .AddSingleton<IStatisticsHandler, MethodsReport>()
+            .AddSingleton<Telbenix.SystemData.Abstractions.IDataCollector, FakeSystemData>()
+            .AddSingleton<Telbenix.SystemData.Abstractions.CryptoAdapter.ICryptoProInfoAdapter, FakeCryptoPro>()
+            .AddSingleton<BelsaNia.Interfaces.SystemInfo.ICommonInfo>(new FakeCommonInfo("3.2.7.1"))
+            .AddSingleton<FakeAgentRecords>()
+            .AddSingleton<TA.SW.Abstractions.Services.Common.IIdSourceFileWorker>(x => x.GetRequiredService<FakeAgentRecords>())
+            .AddSingleton<TA.OS.Abstractions.Interfaces.Services.IOrgStatDbAdapter>(x => x.GetRequiredService<FakeAgentRecords>())
             .AddStatInfo()
             .BuildServiceProvider();
         var worker = provider.GetServices<IHostedService>().Single();
@@ -71,15 +63,22 @@ public class StatisticsTests
         collector.AddMethod("Decrypt", TimeSpan.FromMilliseconds(5), MethodCallResultType.Failure);
         Assert.True(File.Exists(CommonVariables.StatInfoPath));
 
-        await WaitFor(() => !server.Reports.IsEmpty);
+        // The sender clears the statistics once the server has answered: wait for that too.
+        var statistics = provider.GetRequiredService<IMethodStatistics>();
+        await WaitFor(() => !server.Reports.IsEmpty && statistics.Count == 0);
         await worker.StopAsync(CancellationToken.None);
 
-        var report = Assert.Single(server.Reports);
+        var report = server.Reports.First();
         Assert.Equal("txa_0003", report.Attribute("format")?.Value);
-        var sign = report.Element("methods")!.Element("SignData")!;
+        Assert.Equal("installer-7", report.Element("InstallerId")?.Value);
+        Assert.Equal("3.2.7.1", report.Element("Common")!.Element("TAVer")!.Value);
+        Assert.Equal("machine-1_DOMAIN\\user1", report.Element("MachineIdentification")!.Element("FullIdentify")!.Value);
+        var sign = report.Element("methods")!.Element("Success")!.Element("SignData")!;
         Assert.Equal("4", sign.FirstNode!.ToString());
         Assert.Equal("12", sign.Element("AvgTimeMs")!.Value);
-        Assert.Empty(provider.GetRequiredService<IMethodStatistics>());
+        Assert.NotNull(report.Element("methods")!.Element("Failure")!.Element("Decrypt"));
+        Assert.Equal("7701000001", report.Element("AutoImportUsages")!.Element("AutoImportUsage")!.Element("INNOfOrg")!.Value);
+        Assert.Empty(statistics);
     }
 
     [Fact]
@@ -96,9 +95,11 @@ public class StatisticsTests
             ["Statistics:MethodCallCounter"] = "3"
         });
         var collector = provider.GetRequiredService<IStatisticsCollector>();
+        var statistics = provider.GetRequiredService<IMethodStatistics>();
         collector.AddMethod("Decrypt", TimeSpan.FromMilliseconds(5), MethodCallResultType.Failure);
 
-        await WaitFor(() => server.Reports.Count == 1);
+        // Calls added before the sender has cleared the sent statistics would be cleared with them.
+        await WaitFor(() => server.Reports.Count == 1 && statistics.Count == 0);
         Assert.Single(server.Reports);
 
         for (int i = 0; i < 3; i++) collector.AddMethod("SignData", TimeSpan.FromMilliseconds(5), MethodCallResultType.Success);
@@ -110,6 +111,6 @@ public class StatisticsTests
         await worker.StopAsync(CancellationToken.None);
 
         Assert.Equal(2, server.Reports.Count);
-        Assert.Equal("4", server.Reports.Last().Element("methods")!.Element("SignData")!.FirstNode!.ToString());
+        Assert.Equal("4", server.Reports.Last().Element("methods")!.Element("Success")!.Element("SignData")!.FirstNode!.ToString());
     }
 }

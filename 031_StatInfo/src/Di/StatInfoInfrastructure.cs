@@ -15,8 +15,7 @@ namespace StatInfo.Di;
 public static class StatInfoInfrastructure
 {
     /// <summary>
-    /// The statistics worker and what it uses; the report builder (IStatisticsHandler) is registered
-    /// with it when it builds (see README).
+    /// The statistics worker and what it uses, with the report builder (IStatisticsHandler).
     /// </summary>
     public static IServiceCollection AddStatInfo(this IServiceCollection services)
     {
@@ -27,6 +26,7 @@ public static class StatInfoInfrastructure
             .AddSingleton<IMainConfiguration, MainConfiguration>()
             .AddSingleton<IStatisticsCollector, StatisticsCollector>()
             .AddSingleton<IStatisticsSendWayCommonActions, StatisticsSendWayCommonActions>()
+            .AddSingleton<IStatisticsHandler, StatisticsHandler>()
             .AddSingleton<IStatisticsSendWay, Period>()
             .AddSingleton<IStatisticsSendWay, SmartPeriod>()
             .AddSingleton<IStatisticsSendWayFactory, StatisticsSendWayFactory>()

@@ -27,6 +27,8 @@ namespace TA.Services.LifeTimeControlling.Linux
             _logger.LogInformation($"Запуск команды chmod");
             using var chmod = ProcessRunner.CreateProcessFor("chmod", $"+x {execPath}");
             chmod.Start();
+            // bash runs the launcher at once, so chmod must have ended first.
+            chmod.WaitForExit();
             _logger.LogInformation($"Окончание работы chmod");
             
             _logger.LogInformation($"Запуск нового ТА через bash");
