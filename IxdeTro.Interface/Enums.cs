@@ -27,7 +27,9 @@ namespace IxdeTro.Interface.Enums
 
     /// <summary>
     /// Encryption algorithm of PKCS#7 messages; a token's supported set combines them (the GOST values are
-    /// the native <c>CryptAlgorithmFlags</c> bits it is cast from).
+    /// the native <c>CryptAlgorithmFlags</c> bits it is cast from). The ciphers stand under two names each:
+    /// GOST 28147-89 (Gost2001, the default Tx1), Magma (Gost2012_256, K1) and Kuznyechik (Gost2012_512, K2),
+    /// as 045 reads a token's set (Magma, Kuznechick) and converts the algorithm the helper finds in a message.
     /// </summary>
     [System.Flags]
     public enum CryptAlgorithm
@@ -36,22 +38,27 @@ namespace IxdeTro.Interface.Enums
         Gost2001 = 0x1,
         Gost2012_256 = 0x2,
         Gost2012_512 = 0x4,
-        Tx1 = 0x8,
+        Tx1 = Gost2001,
         GostCryptoPro2015 = 0x10,
-        GOST_R_3411_2012256 = 0x20,
-        GOST_R_3411_2012256_K1 = 0x40,
-        GOST_R_3411_2012256_K2 = 0x80,
+        GOST_R_3411_2012256 = Gost2001,
+        GOST_R_3411_2012256_K1 = Gost2012_256,
+        GOST_R_3411_2012256_K2 = Gost2012_512,
         Convert = 0x100
     }
 
-    /// <summary>Encoding of encrypted output.</summary>
+    /// <summary>
+    /// Encoding of an encrypted message: BER, streamed block by block (CryptMsgOpenToEncode/Update), or
+    /// DER, the whole message at once (CryptEncryptMessage). The older names that callers still pass
+    /// (the interface's default, which the helper's default BerEncoding matches, 045's client encodings,
+    /// the trial round trip) stand for one of the two.
+    /// </summary>
     public enum CryptType
     {
-        Simple = 0,
-        Base64 = 1,
-        Base16 = 2,
-        DerEncoding = 3,
-        BerEncoding = 4
+        BerEncoding = 0,
+        DerEncoding = 1,
+        Simple = BerEncoding,
+        Base64 = BerEncoding,
+        Base16 = DerEncoding
     }
 
     /// <summary>Key algorithm of a certificate.</summary>

@@ -64,11 +64,14 @@ public static unsafe class CryptoProviderStandIn
     /// </summary>
     internal static void EnsureDefaultIdentity()
     {
-        var store = KeyStorage.StoreDirectory(0x10000, "My");
-        if (Directory.EnumerateFiles(store, "*.cer").Any()) return;
-        var key = KeyStorage.CreateContainer(DefaultContainer);
-        var certificate = KeyStorage.IssueSelfSigned(key, "CN=Stand-in signer,O=Stand-in", 1);
-        KeyStorage.AddCertificate(store, certificate.GetEncoded(), DefaultContainer);
+        lock (Sync)
+        {
+            var store = KeyStorage.StoreDirectory(0x10000, "My");
+            if (Directory.EnumerateFiles(store, "*.cer").Any()) return;
+            var key = KeyStorage.CreateContainer(DefaultContainer);
+            var certificate = KeyStorage.IssueSelfSigned(key, "CN=Stand-in signer,O=Stand-in", 1);
+            KeyStorage.AddCertificate(store, certificate.GetEncoded(), DefaultContainer);
+        }
     }
 }
 
@@ -141,6 +144,11 @@ internal static class KeyStorage
         generator.SetPublicKey(key.Public);
         generator.AddExtension(X509Extensions.KeyUsage, true,
             new KeyUsage(KeyUsage.DigitalSignature | KeyUsage.NonRepudiation | KeyUsage.KeyEncipherment | KeyUsage.KeyAgreement));
+        // A self-signed certificate names its own key as the authority's, as the agent's re-enrolment
+        // check (LoadAllCerts) asks for an AuthorityKeyIdentifier.
+        var keyId = SubjectKeyIdentifier.CreateSha1KeyIdentifier(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key.Public));
+        generator.AddExtension(X509Extensions.SubjectKeyIdentifier, false, keyId);
+        generator.AddExtension(X509Extensions.AuthorityKeyIdentifier, false, new AuthorityKeyIdentifier(keyId.GetKeyIdentifier()));
         return generator.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", key.Private));
     }
 

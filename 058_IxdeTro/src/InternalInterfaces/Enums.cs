@@ -9,13 +9,16 @@ namespace IxdeTro.InternalInterfaces.Enums
         Xades
     }
 
-    /// <summary>PKCS#7 (CAdES) signature forms.</summary>
+    /// <summary>
+    /// PKCS#7 (CAdES) signature forms. The attached forms are one (SignHelper.MrSignEx keeps the content
+    /// in the message for CadesT_Attach, the name it tests, and stamps the time only for CadesT_Detach).
+    /// </summary>
     internal enum PkcsSignType
     {
         CadesBes_Detach,
         CadesBes_Attach,
-        CadesB_Attach,
         CadesT_Detach,
-        CadesT_Attach
+        CadesB_Attach = CadesBes_Attach,
+        CadesT_Attach = CadesBes_Attach
     }
 }
