@@ -5,6 +5,11 @@
 // pending-package-chains lists the chains queued with POST /stub/package-chains (body: optional
 // {"Decrypt": <decryption data>, "Sign": <signing data>}), decryption-data and signing-data give them
 // back, and processing-error, decrypt and sign record what the agent posts (GET /stub/results).
+// Auto-import: POST /connect/token renews an access token for a refresh token (OAuth 2 refresh_token
+// grant; POST /stub/tokens issues a first pair); /api/v1/import/upload takes a file (whole, or in
+// chunks with Index, FileSize and ImportItemId) with a Bearer access token, importDraftAsync imports
+// it as a draft (an .xml file must be well-formed XML; 400 with ApiErrorCode 1230 when done before)
+// and /api/v1/import/status tells how the import ended; GET /stub/drafts lists the drafts.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
@@ -40,6 +45,18 @@ public sealed class OperatorApiHost : IAsyncDisposable
     public ConcurrentQueue<string> Requests { get; } = new();
     public ConcurrentDictionary<Guid, JsonElement> ChainData { get; } = new();
     public ConcurrentQueue<JsonElement> Posted { get; } = new();
+    public ConcurrentDictionary<string, DateTime> AccessTokens { get; } = new();
+    public ConcurrentDictionary<string, DateTime> RefreshTokens { get; } = new();
+    public ConcurrentDictionary<Guid, ImportItem> ImportItems { get; } = new();
+
+    /// <summary>An uploaded file; Status is null until its draft import is asked for.</summary>
+    public sealed class ImportItem
+    {
+        public string FileName { get; set; }
+        public MemoryStream Content { get; } = new();
+        public string Status { get; set; }
+        public string Message { get; set; }
+    }
 
     public static async Task<OperatorApiHost> StartAsync(int port)
     {
@@ -112,6 +129,72 @@ public sealed class OperatorApiHost : IAsyncDisposable
             return Results.Ok();
         });
         app.MapGet("/stub/results", () => Results.Json(host.Posted, Json));
+        app.MapPost("/stub/tokens", () => host.IssueTokens());
+        app.MapPost("/connect/token", async (HttpRequest request) =>
+        {
+            var form = await request.ReadFormAsync();
+            return form["grant_type"] == "refresh_token" && host.RefreshTokens.TryRemove(form["refresh_token"].ToString(), out var expires)
+                   && expires > DateTime.UtcNow
+                ? host.IssueTokens()
+                : Results.Json(new { error = "invalid_grant" }, Json, statusCode: 400);
+        });
+        app.MapPost("/api/v1/import/upload", async (HttpRequest request) =>
+        {
+            if (host.AuthorizeBearer(request) is { } denied)
+            {
+                return denied;
+            }
+            var form = await request.ReadFormAsync();
+            var file = form.Files.FirstOrDefault();
+            if (file == null || file.Length == 0)
+            {
+                return Error(HttpStatusCode.BadRequest, 0, "No file");
+            }
+            // A chunk names its item; a whole file gets a new one.
+            var id = Guid.TryParse(form["ImportItemId"], out var itemId) ? itemId : Guid.NewGuid();
+            var item = host.ImportItems.GetOrAdd(id, _ => new ImportItem { FileName = file.FileName });
+            lock (item)
+            {
+                file.CopyTo(item.Content);
+            }
+            return Results.Json(id, Json);
+        });
+        app.MapPost("/api/v1/documents/importDraftAsync", (HttpRequest request, Guid importItemId) =>
+        {
+            if (host.AuthorizeBearer(request) is { } denied)
+            {
+                return denied;
+            }
+            if (!host.ImportItems.TryGetValue(importItemId, out var item))
+            {
+                return Error(HttpStatusCode.BadRequest, 0, "Unknown import item");
+            }
+            if (item.Status != null)
+            {
+                return Error(HttpStatusCode.BadRequest, 1230, "The file is already imported");
+            }
+            item.Status = "InProgress";
+            try
+            {
+                if (item.FileName.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                {
+                    System.Xml.Linq.XDocument.Load(new MemoryStream(item.Content.ToArray()));
+                }
+                (item.Status, item.Message) = ("Success", "Draft created");
+            }
+            catch (System.Xml.XmlException e)
+            {
+                (item.Status, item.Message) = ("Error", e.Message);
+            }
+            return Results.Ok();
+        });
+        app.MapGet("/api/v1/import/status", (HttpRequest request, Guid importItemId) =>
+            host.AuthorizeBearer(request) ?? (host.ImportItems.TryGetValue(importItemId, out var item) && item.Status != null
+                ? Results.Json(new { ImportItemId = importItemId, item.Status, item.Message }, Json)
+                : Results.NotFound()));
+        app.MapGet("/stub/drafts", () => Results.Json(host.ImportItems
+            .Where(q => q.Value.Status == "Success")
+            .Select(q => new { Id = q.Key, q.Value.FileName, Content = Encoding.UTF8.GetString(q.Value.Content.ToArray()) }), Json));
         await app.StartAsync();
         return host;
     }
@@ -142,6 +225,27 @@ public sealed class OperatorApiHost : IAsyncDisposable
         return TariffExpiredAbonents.ContainsKey(session.AbonentId)
             ? Error(HttpStatusCode.Unauthorized, 1150, "The abonent's tariff has expired")
             : null;
+    }
+
+    private IResult IssueTokens()
+    {
+        var access = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+        var refresh = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+        AccessTokens[access] = DateTime.UtcNow + TokenLifetime;
+        RefreshTokens[refresh] = DateTime.UtcNow.AddDays(30);
+        return Results.Json(new
+        {
+            access_token = access, refresh_token = refresh, expires_in = (int)TokenLifetime.TotalSeconds,
+            refresh_expires_in = (int)TimeSpan.FromDays(30).TotalSeconds
+        }, Json);
+    }
+
+    private IResult AuthorizeBearer(HttpRequest request)
+    {
+        var header = request.Headers.Authorization.ToString();
+        return header.StartsWith("Bearer ") && AccessTokens.TryGetValue(header[7..], out var expires) && expires > DateTime.UtcNow
+            ? null
+            : Error(HttpStatusCode.Unauthorized, 0, "The access token is unknown or expired");
     }
 
     private static IResult Error(HttpStatusCode status, int apiErrorCode, string description) =>

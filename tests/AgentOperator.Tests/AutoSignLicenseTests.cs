@@ -14,7 +14,7 @@ namespace AgentOperator.Tests;
 public class AutoSignLicenseTests
 {
     /// <summary>The tray: records the notifications queued.</summary>
-    private sealed class Tray : IUiOperation
+    internal sealed class Tray : IUiOperation
     {
         public List<NotificationInfo> Notifications { get; } = new();
         public void QueueNotification(NotificationInfo notificationInfo) => Notifications.Add(notificationInfo);

@@ -24,6 +24,7 @@ using TA.Services.Interfaces.Http;
 using Helpers.Network;
 using Helpers.Serializations;
 using TA.OS.AutoImport.Helpers;
+using TA.OS.PerformCommands.Abstractions.Models;
 
 namespace TA.OS.AutoImport.Api;
 

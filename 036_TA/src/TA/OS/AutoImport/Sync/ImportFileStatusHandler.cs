@@ -84,6 +84,8 @@ namespace TA.OS.AutoImport.Sync
                 case AutoImportStatus.WaitToTryAgain:
                 case AutoImportStatus.CheckStatus:
                 case AutoImportStatus.SuccessButWaitCheckStatus:
+                case AutoImportStatus.InQueueForImportDraft:
+                case AutoImportStatus.InQueueForImportDraftCheck:
                     return true;
             }
         }
@@ -107,6 +109,11 @@ namespace TA.OS.AutoImport.Sync
                 case AutoImportStatus.Import:
                 case AutoImportStatus.WaitToTryAgain:
                 case AutoImportStatus.TryLaterRepeatedly:
+                case AutoImportStatus.InProcessUploading:
+                case AutoImportStatus.InQueueForImportDraft:
+                case AutoImportStatus.InProcessImportDraft:
+                case AutoImportStatus.InQueueForImportDraftCheck:
+                case AutoImportStatus.InProcessImportDraftCheck:
                 {
                     status = newStatus;
                     break;
@@ -115,6 +122,7 @@ namespace TA.OS.AutoImport.Sync
                 case AutoImportStatus.WaitToSendRetry:
                 case AutoImportStatus.ErrorWaitToReCheck:
                 case AutoImportStatus.Error:
+                case AutoImportStatus.NotAuthError:
                 {
                     willRemove = true;
                     break;
@@ -127,6 +135,9 @@ namespace TA.OS.AutoImport.Sync
                     break;
                 }
                 case AutoImportStatus.WillNotSendBecauseBadFormat:
+                case AutoImportStatus.UploadingError:
+                case AutoImportStatus.ImportDraftError:
+                case AutoImportStatus.ImportDraftCheckError:
                 {
                     // Rejected files are moved aside so they are not picked up again.
                     MoveFileToNonImported(importFileInfo.PathToFile);
