@@ -45,6 +45,16 @@ public sealed class OperatorApiHost : IAsyncDisposable
     public ConcurrentQueue<string> Requests { get; } = new();
     public ConcurrentDictionary<Guid, JsonElement> ChainData { get; } = new();
     public ConcurrentQueue<JsonElement> Posted { get; } = new();
+    /// <summary>
+    /// Envelopes (PKCS#7) content to a certificate (DER); by default with .NET's CMS, which takes RSA
+    /// certificates; a GOST certificate needs the crypto provider (the tests set the crypto stand-in's).
+    /// </summary>
+    public Func<byte[], byte[], byte[]> Envelope { get; set; } = (certificate, content) =>
+    {
+        var envelope = new EnvelopedCms(new ContentInfo(content));
+        envelope.Encrypt(new CmsRecipient(X509CertificateLoader.LoadCertificate(certificate)));
+        return envelope.Encode();
+    };
     public ConcurrentDictionary<string, DateTime> AccessTokens { get; } = new();
     public ConcurrentDictionary<string, DateTime> RefreshTokens { get; } = new();
     public ConcurrentDictionary<Guid, ImportItem> ImportItems { get; } = new();
@@ -74,21 +84,19 @@ public sealed class OperatorApiHost : IAsyncDisposable
         {
             using var body = await JsonDocument.ParseAsync(request.Body);
             var abonentId = body.RootElement.GetProperty("AbonentId").GetGuid();
-            X509Certificate2 certificate;
+            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+            byte[] envelope;
             try
             {
-                certificate = X509CertificateLoader.LoadCertificate(
-                    Convert.FromBase64String(body.RootElement.GetProperty("CertificateBody").GetString()));
+                envelope = host.Envelope(Convert.FromBase64String(body.RootElement.GetProperty("CertificateBody").GetString()),
+                    Encoding.UTF8.GetBytes(token));
             }
             catch (Exception e) when (e is FormatException or CryptographicException)
             {
                 return Error(HttpStatusCode.Unauthorized, 0, "The certificate can't be read");
             }
-            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
             host.Sessions[token] = (abonentId, DateTime.UtcNow + host.TokenLifetime);
-            var envelope = new EnvelopedCms(new ContentInfo(Encoding.UTF8.GetBytes(token)));
-            envelope.Encrypt(new CmsRecipient(certificate));
-            return Results.Json(new { Token = Convert.ToBase64String(envelope.Encode()) }, Json);
+            return Results.Json(new { Token = Convert.ToBase64String(envelope) }, Json);
         });
         app.MapGet(BasePerformPath + "/pending-package-chains", (HttpRequest request) =>
             host.Authorize(request) ?? Results.Json(new { PackageChainIds = host.TakePendingChains() }, Json));

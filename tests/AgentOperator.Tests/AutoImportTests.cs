@@ -26,6 +26,8 @@ using TA.Ui.Interfaces;
 
 namespace AgentOperator.Tests;
 
+using Org = TA.DB.Abstractions.Models.Org;
+
 /// <summary>The agent's host with auto-import over the operator API stand-in and a real SQLite file.</summary>
 public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
 {

@@ -11,6 +11,8 @@ using TA.OS.AutoSign.Abstractions.Services.DB;
 
 namespace AgentOperator.Tests;
 
+using Org = TA.DB.Abstractions.Models.Org;
+
 public sealed class DbTests : IDisposable
 {
     private readonly string _dbPath;
