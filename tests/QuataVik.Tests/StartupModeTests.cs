@@ -65,19 +65,55 @@ public sealed class StartupModeTests
             CommandData = new { Path = file, CompleteRequestEp = "Propojka/PropojkaRequest/CompleteProbeFile" },
         }))).EnsureSuccessStatusCode();
 
-        // A link as the web front end makes it: the request id and the user's tokens, the token's
-        // audience naming the back end.
+        await StartAsync(Link("probefile", requestId, backEnd.Url));
+
+        var request = await CompletedAsync(http, requestId);
+        Assert.Equal("CompleteProbeFile", (string?)request!["CompletedAt"]);
+        Assert.True((bool)request["Completion"]!["Success"]!);
+        Assert.False(string.IsNullOrEmpty((string?)request["IdDevice"]));
+        var envelope = request["Completion"]!["Envelope"]!;
+        Assert.Contains("scan_8501011234.txt", envelope.ToJsonString());
+    }
+
+    [Fact]
+    public async Task A_getcurrentconfiguration_link_handed_to_the_daemon_answers_the_snapshot()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var requestId = Guid.NewGuid();
+        (await http.PostAsync("/standin/requests", Json(new { IdPropojkaRequest = requestId, CommandData = new { } }))).EnsureSuccessStatusCode();
+
+        // The running daemon gets the link a second start hands over (the link run alone ends the
+        // program once answered, and with it the test's UI thread).
+        await StartAsync("--daemon");
+        var app = await HeadlessApp.RunAsync(() => Task.FromResult((App)Application.Current!));
+        await app.Services.GetRequiredService<IAppLifecycleCoordinator>().RunProtocolActivationAsync(
+            Link("getcurrentconfiguration", requestId, backEnd.Url), ActivationSource.ForwardedArgs, false, false, CancellationToken.None);
+
+        var request = await CompletedAsync(http, requestId);
+        Assert.Equal("CompleteGetCurrentConfiguration", (string?)request["CompletedAt"]);
+        var snapshot = request["Completion"]!["Snapshot"]!;
+        Assert.Equal(backEnd.Url + "/", (string?)snapshot["Session"]!["ApiCoreUrl"]);
+        Assert.Equal((string?)request["IdDevice"], (string?)snapshot["Device"]!["IdDevice"]);
+    }
+
+    /// <summary>A link as the web front end makes it: the request id and the user's tokens, the token's audience naming the back end.</summary>
+    private static string Link(string command, Guid requestId, string backEndUrl)
+    {
         static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         var bearer = B64("{\"alg\":\"none\"}") + "." + B64(JsonSerializer.Serialize(new Dictionary<string, object>
         {
             ["UserId"] = Guid.NewGuid().ToString(),
-            ["aud"] = backEnd.Url + "/",
+            ["aud"] = backEndUrl + "/",
             ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(),
         })) + ".sig";
-        var link = "torterex:probefile v2data=" + B64($"id={requestId}&auth={{\"bt\":\"{bearer}\",\"rt\":\"refresh\"}}");
+        return $"torterex:{command} v2data=" + B64($"id={requestId}&auth={{\"bt\":\"{bearer}\",\"rt\":\"refresh\"}}");
+    }
 
-        await StartAsync(link);
-
+    /// <summary>The stand-in's record of the request once the agent completed it.</summary>
+    private static async Task<JsonNode> CompletedAsync(HttpClient http, Guid requestId)
+    {
         JsonNode? request = null;
         for (var attempt = 0; attempt < 60 && request?["Completion"] is null or JsonValue; attempt++)
         {
@@ -85,11 +121,7 @@ public sealed class StartupModeTests
             request = JsonNode.Parse(await http.GetStringAsync($"/standin/requests/{requestId}"));
         }
 
-        Assert.Equal("CompleteProbeFile", (string?)request!["CompletedAt"]);
-        Assert.True((bool)request["Completion"]!["Success"]!);
-        Assert.False(string.IsNullOrEmpty((string?)request["IdDevice"]));
-        var envelope = request["Completion"]!["Envelope"]!;
-        Assert.Contains("scan_8501011234.txt", envelope.ToJsonString());
+        return request!;
     }
 
     private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
