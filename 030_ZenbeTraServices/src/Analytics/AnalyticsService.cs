@@ -30,4 +30,12 @@ public class AnalyticsService : IAnalyticsService
 
     public void SendTimeValidationToken(string userType, string language, DateTime lastLogin, DateTime now)
         => Log.Info("Analytics: token of user {0} ({1}) refused, last valid login {2:o}, now {3:o}", userType, language, lastLogin, now);
+
+    private readonly string _userId = Guid.NewGuid().ToString();
+
+    public string GetUserId() => _userId;
+
+    public void SendTimeRelayOrP2pInfo(string userType, string language, VideoUsageTelemetry telemetry)
+        => Log.Info("Analytics: user {0} ({1}, {2}) video relay {3} sessions {4:F1} min, P2P {5} sessions {6:F1} min",
+            telemetry.UserId, userType, language, telemetry.RelaySessions, telemetry.RelayMinutes, telemetry.P2PSessions, telemetry.P2PMinutes);
 }

@@ -20,4 +20,10 @@ public interface IAnalyticsService
 
     /// <summary>Token renewal was refused; the last valid login and now.</summary>
     void SendTimeValidationToken(string userType, string language, DateTime lastLogin, DateTime now);
+
+    /// <summary>The id the reports are sent under.</summary>
+    string GetUserId();
+
+    /// <summary>Video watched through the relay or P2P (DeviceService's session report).</summary>
+    void SendTimeRelayOrP2pInfo(string userType, string language, VideoUsageTelemetry telemetry);
 }

@@ -1,4 +1,3 @@
-using DeviceId;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using IBCS;
@@ -11,13 +10,8 @@ using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Models.Results;
-using ZenbeTra.Services.Canvas;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device.Exceptions;
-using ZenbeTra.Services.RecentChannelService;
-using ZenbeTra.Services.Tools;
-using ZenbeTra.Services.WebRecording;
-using ZenbeTra.Models.Eptz;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,7 +21,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
-using ZenbeTra.Services.Tools.FileSystem;
 using Size = System.Drawing.Size;
 
 namespace ZenbeTra.Services.Device;

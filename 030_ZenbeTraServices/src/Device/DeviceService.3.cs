@@ -1,7 +1,7 @@
+using Microsoft.Maui.Graphics;
 namespace ZenbeTra.Services.Device
 {
     using ZenbeTra.Cryptography;
-    using ZenbeTra.Services.Conversation;
     using System.Collections.Concurrent;
     using System.Drawing;
     using System.Drawing.Imaging;
@@ -12,33 +12,19 @@ namespace ZenbeTra.Services.Device
     using Dahua.NetSDK;
     using Dahua.PlaySDK;
     using IBCS;
-    using Microsoft.Maui.Graphics;
     using ZenbeTra.Core;
-    using ZenbeTra.Core.Extensions;
-    using ZenbeTra.Core.Network;
     using ZenbeTra.Core.Parallel;
-    using ZenbeTra.Dialogs.Common;
     using ZenbeTra.Logging;
     using ZenbeTra.Models;
-    using ZenbeTra.Models.Alarms;
     using ZenbeTra.Models.Enums;
-    using ZenbeTra.Models.Metrics;
     using ZenbeTra.Models.Results;
-    using ZenbeTra.PrimaryToast;
-    using ZenbeTra.PrimaryToast.Enums;
-    using ZenbeTra.Resources;
     using ZenbeTra.Services.Analytics;
     using ZenbeTra.Services.Component;
     using ZenbeTra.Services.Device.Exceptions;
-    using ZenbeTra.Services.Importer;
     using ZenbeTra.Services.Message;
-    using ZenbeTra.Services.Media;
-    using ZenbeTra.Services.Multimedia;
-    using ZenbeTra.Services.Multimedia.Exceptions;
     using ZenbeTra.Services.Toast;
     using ZenbeTra.Services.Tunneling;
     using ZenbeTra.Services.User;
-    using ZenbeTra.ViewModels.Components;
     using ZenbeTraModels = ZenbeTra.Models;
 
     public partial class DeviceService : IDeviceService

@@ -1,3 +1,6 @@
+using ICSharpCode.SharpZipLib.Zip;
+using Microsoft.Maui.Graphics.Platform;
+using IImage = Microsoft.Maui.Graphics.IImage;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Drawing.Imaging;
@@ -9,8 +12,6 @@ using Avalonia.Media.Imaging;
 using Avalonia.Threading;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
-using ICSharpCode.SharpZipLib.Zip;
-using Microsoft.Maui.Graphics.Platform;
 using Newtonsoft.Json;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Localization;
@@ -25,7 +26,6 @@ using VVEye.Libt2u;
 using static Dahua.PlaySDK.PlaySDKNative;
 using ChannelInfoDto = ZenbeTra.Web.DTO.ChannelInfoDto;
 using DeviceInfoDto = ZenbeTra.Web.DTO.DeviceInfoDto;
-using IImage = Microsoft.Maui.Graphics.IImage;
 using Timer = System.Timers.Timer;
 
 namespace ZenbeTra.Services.Device;
@@ -850,6 +850,7 @@ public partial class DeviceService : IDeviceService
             TryDisconnectChannelAsync(sdkport, false);
         }
 
+#if OTHER_VERSION // another vendor's config code (VideoSlimInfo, guirensubconfig…), called by nothing; ChangeStreamTypeAsync (DeviceService.SDK.cs) is built (README)
         
         /// <summary>
         /// Writes the tile's current width and height as the only resolution of the selected
@@ -1262,6 +1263,7 @@ public partial class DeviceService : IDeviceService
                 return restartsomething;
             });
         }
+#endif
         
         /// <summary>
         /// Seeks a playback tile. The current playback is stopped, then restarted with playbackTime

@@ -1,12 +1,11 @@
+using ICSharpCode.SharpZipLib.Zip;
 using Avalonia;
 using Avalonia.Threading;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
-using ICSharpCode.SharpZipLib.Zip;
 using ZenbeTra.Core;
 using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Parallel;
-using ZenbeTra.Data.Extensions;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;

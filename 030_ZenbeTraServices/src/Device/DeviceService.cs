@@ -1,17 +1,12 @@
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using IBCS;
-using ZenbeTra.Core.Extensions;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Data;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
-using ZenbeTra.Models.ArgumentsClasses;
 using ZenbeTra.Models.Enums;
-using ZenbeTra.Models.Exceptions;
 using ZenbeTra.Models.Results;
-using ZenbeTra.Models.Web;
-using ZenbeTra.Models.WebTunneling;
 using ZenbeTra.Services.Analytics;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device.Exceptions;
@@ -29,24 +24,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using VVEye.Libt2u;
 using ZenbeTra.Services.Toast;
-using ZenbeTra.Services.Public;
 using System.IO;
-using ZenbeTra.Models.Recordings;
-using ZenbeTra.Models.Enums.WebServices;
 using System.ComponentModel;
-using ZenbeTra.Models.Recordings.WebRecordings;
 using System.Net;
-using static ZenbeTra.Models.Exceptions.ExceptionHelper;
-using ZenbeTra.Services.Device.ViewOptions;
 using System.Net.Http.Json;
-using ZenbeTra.Core.Extensions.ByteArrays;
 using System.Runtime.CompilerServices;
 using Avalonia.Threading;
 using System.Runtime.InteropServices;
-using ZenbeTra.Services.Configuration;
-using static ZenbeTra.Services.Device.ViewOptions.VoiceTalkOptions;
-using static ZenbeTra.Services.Device.ViewOptions.NetworkOptions;
-using ZenbeTra.Services.Device.Components.Channel.NetworkDevice;
 using System.ComponentModel.DataAnnotations;
 namespace ZenbeTra.Services.Device
 {
@@ -505,6 +489,7 @@ namespace ZenbeTra.Services.Device
             }
         }
 
+#if OTHER_COPY // other copy; DeviceService.9.cs's is built (README)
         public async Task<DeviceInfoResult> GetInfo(Models.Device device, bool keepOnline)
         {
             // A missing device or a zero login id returns a failed result instead of throwing.
@@ -676,6 +661,7 @@ namespace ZenbeTra.Services.Device
             }
             return response;
         }
+#endif
         private static bool TryGetProductName(ZenbeTra.Models.Device device)
         {
             try
@@ -1037,6 +1023,7 @@ namespace ZenbeTra.Services.Device
         /// This is async void, so callers cannot await it, and exceptions after the first await are
         /// not seen by the caller.
         /// </summary>
+#if OTHER_COPY // other copy; DeviceService.9.cs's is built (README)
         public async void LogoutDevice(Models.Device device)
         {
             bool logoutFailed = false;
@@ -1093,6 +1080,7 @@ namespace ZenbeTra.Services.Device
             }          
         }
 
+#endif
         public nint TryLoginDevice(string address, ushort servicePort, string user, string password, ref NET_DEVICEINFO_Ex deviceInfo, ref int error, bool secure, EM_LOGIN_SPAC_CAP_TYPE cap = EM_LOGIN_SPAC_CAP_TYPE.TCP)
         {
             // Secure mode uses the high-security login and copies the device info and error code
