@@ -20,6 +20,13 @@ namespace HttpFramework.Html
 
         public void Dispose() => handler.Write("</" + tag + ">");
     }
+
+    // The typed tags some pages declare (using (Div div = Div(...))): each closes as its Element.
+    public sealed class Div : IDisposable { readonly Element e; Div(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Div(Element e) => new Div(e); }
+    public sealed class Table : IDisposable { readonly Element e; Table(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Table(Element e) => new Table(e); }
+    public sealed class Tr : IDisposable { readonly Element e; Tr(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Tr(Element e) => new Tr(e); }
+    public sealed class Td : IDisposable { readonly Element e; Td(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Td(Element e) => new Td(e); }
+    public sealed class Form : IDisposable { readonly Element e; Form(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Form(Element e) => new Form(e); }
 }
 
 namespace HttpFramework
@@ -106,6 +113,14 @@ namespace HttpFramework
         public void Script(string src)
         {
             using (Open("script", null, null, null, null, null, null, ("src", src)))
+            {
+            }
+        }
+
+        /// <summary>A script loaded from src with its data- attributes (the card checkout button).</summary>
+        public void Script(string src, string @class, Tuple<string, string>[] data)
+        {
+            using (Open("script", null, @class, null, null, null, data?.Select(x => Tuple.Create("data-" + x.Item1, x.Item2)).ToArray(), ("src", src)))
             {
             }
         }
@@ -366,6 +381,12 @@ namespace HttpFramework
             placeholder = placeholder ?? Placeholder ?? placeHolder;
             tabIndex = tabIndex ?? tabindex;
             Input("text", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles) is string st && width != null ? "width: " + width + "px; " + st : width != null ? "width: " + width + "px" : Pick(style, style_, Style, styles), value, disabled, placeholder, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), autofocus, tabIndex, attribs, ("maxlength", maxlength), ("readonly", @readonly), ("required", required));
+        }
+
+        /// <summary>The billing pages' order: id, class, data-bind, style, name, value, autofocus, placeholder, maxlength, title, disabled, attributes.</summary>
+        public void InputText(string id, string @class, string dataBind, string style, string name, string value = null, bool autofocus = false, string placeholder = null, string maxlength = null, string title = null, bool disabled = false, Tuple<string, string>[] attributes = null)
+        {
+            Input("text", id, @class, name, style, value, disabled, placeholder, dataBind, autofocus, null, attributes, ("maxlength", maxlength), ("title", title));
         }
 
         /// <summary>The newer pages' short form: id, name, value, autofocus.</summary>

@@ -25,6 +25,9 @@ namespace Manager
 
         public void Remove(Guid fileId, Guid key, string userName = null) => ApplicationData.Process(fileId, null, new[] { key }, userName);
 
+        /// <summary>The billing customer of this server: the token of its licence (none during a trial never billed).</summary>
+        public string CustomerToken => Get(Guid.Empty).OfType<Model.License>().SingleOrDefault(x => x.Key == Serialization.License)?.CustomerToken;
+
         public string GetBusinessName(Guid fileId) => Get(Guid.Empty).OfType<Model.Business>().SingleOrDefault(x => x.Key == fileId)?.Name;
 
         public SQLiteConnection SQLiteConnection(Guid fileId) => ApplicationData.Open(ApplicationData.FileName(fileId));

@@ -10,5 +10,7 @@ namespace Manager.Model
         public bool IsDelinquent;
         public DateTime Timestamp;
         public string CustomerToken;
+        /// <summary>A delinquent licence whose card was just updated is let through until then.</summary>
+        public DateTime? SuppressDelinquentUntil;
     }
 }

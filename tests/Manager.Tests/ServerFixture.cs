@@ -7,12 +7,15 @@ namespace Manager.Tests;
 public sealed class ServerFixture : IAsyncLifetime
 {
     WebApplication app;
+    /// <summary>The billing back end stand-in the server's RpcUrl and SubscriptionUrl point at.</summary>
+    public Stubs.ManagerRPC.Server.BillingServerHost Billing { get; private set; }
     public string Url { get; private set; }
     public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "manager-tests-" + Guid.NewGuid().ToString("N"));
 
     public async Task InitializeAsync()
     {
-        app = ManagerServer.Program.Build(new[] { "--DataFolder", DataFolder, "--Port", "0" });
+        Billing = await Stubs.ManagerRPC.Server.BillingServerHost.StartAsync(0);
+        app = ManagerServer.Program.Build(new[] { "--DataFolder", DataFolder, "--Port", "0", "--RpcUrl", Billing.Address, "--SubscriptionUrl", Billing.Address });
         await app.StartAsync();
         Url = app.Urls.First();
     }
@@ -20,6 +23,7 @@ public sealed class ServerFixture : IAsyncLifetime
     public async Task DisposeAsync()
     {
         await app.StopAsync();
+        await Billing.DisposeAsync();
         Directory.Delete(DataFolder, true);
     }
 

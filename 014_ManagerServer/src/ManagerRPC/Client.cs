@@ -505,6 +505,9 @@ namespace ManagerRPC
         /// requests always go directly to the server.
         /// </summary>
         WebClient webClient = new WebClient() { Proxy = null };
+
+        /// <summary>Where the calls go: the host's RpcUrl setting (a loopback stand-in here).</summary>
+        public static string Url = "https://rpc.example/";
         
         public CloudEditionSignUpResponse CloudEditionSignUp(CloudEditionSignUpRequest request)
         {
@@ -773,7 +776,7 @@ namespace ManagerRPC
             // protobuf message with no envelope. UploadData blocks until the reply arrives. It
             // throws WebException on a non-success HTTP status or a transport failure, so such
             // errors reach the caller as exceptions rather than as a response object.
-            byte[] output = webClient.UploadData("https://rpc.example/" + ToShortString(guid), "POST", memoryStream.ToArray());
+            byte[] output = webClient.UploadData(Url + ToShortString(guid), "POST", memoryStream.ToArray());
             // The reply bytes are read as RESPONSE with no check of the status or the length.
             // Fields the server leaves out keep their defaults, which means false for the bool
             // flags and null for the nullable fields.

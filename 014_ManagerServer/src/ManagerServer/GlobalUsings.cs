@@ -3,3 +3,6 @@
 global using HttpFramework;
 global using Edition = Manager.Edition;
 global using LanguageInfo = Manager.Globalization.LanguageInfo;
+
+// CreditCardDetails imports Manager.Utilities and uses none of its members.
+namespace Manager.Utilities { }

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.AspNetCore.Http;
 using Sentry.Extensibility;
 

@@ -15,7 +15,7 @@ namespace ManagerServer
 				// effect until restart.
 				if (!liveMode.HasValue)
 				{
-					var stripeFile = System.IO.Path.Combine(IO.Data.Current, "stripe");
+					var stripeFile = System.IO.Path.Combine(Manager.Objects.BaseDirectory, "stripe");
 					if (!System.IO.File.Exists(stripeFile))
 						liveMode = true;
 					else

@@ -9,6 +9,8 @@ using ManagerServer.Extensions;
 
 namespace ManagerServer.HttpHandlers.Billing
 {
+    using License = Manager.Model.License;
+
     internal sealed class CreditCardDetails : HtmlResource
     {
         public sealed class FormData

@@ -17,6 +17,9 @@ namespace ManagerServer.HttpHandlers.Billing
 {
 	internal sealed class StartSubscription : HtmlResource
 	{
+		/// <summary>The vendor's account server (the host's SubscriptionUrl setting).</summary>
+		public static string Url = "http://my.vendor.example:8080/";
+
 		public string currency;
 		public string email;
 
@@ -148,7 +151,7 @@ namespace ManagerServer.HttpHandlers.Billing
 			{
 				nameValueCollection.Add("Debug", true.ToString());
 			}
-			StartSubscription.JsonResponse jsonResponse = JsonConvert.DeserializeObject<StartSubscription.JsonResponse>(Encoding.UTF8.GetString(webClient.UploadValues("http://my.vendor.example:8080/start-subscription", nameValueCollection)));
+			StartSubscription.JsonResponse jsonResponse = JsonConvert.DeserializeObject<StartSubscription.JsonResponse>(Encoding.UTF8.GetString(webClient.UploadValues(Url + "start-subscription", nameValueCollection)));
 			if (!jsonResponse.OK)
 			{
 				using (new Template(this, "Update Billing Currency"))
