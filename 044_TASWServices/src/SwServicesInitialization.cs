@@ -3,7 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 using TA.SW.Abstractions.Configurations;
 using TA.SW.Abstractions.Services;
 using TA.SW.Abstractions.Services.ActiveX;
-// using TA.SW.Abstractions.Services.AutoImport;
+using TA.SW.Abstractions.Services.AutoImport;
 using TA.SW.Abstractions.Services.AutoSign;
 using TA.SW.Abstractions.Services.Common;
 using TA.SW.Abstractions.Services.CertificateManagement;
@@ -17,7 +17,7 @@ using TA.SW.Abstractions.Services.TrustedSites;
 using TA.SW.Services.Configurations;
 using TA.SW.Services.Impls;
 using TA.SW.Services.Impls.ActiveX;
-// using TA.SW.Services.Impls.AutoImport;
+using TA.SW.Services.Impls.AutoImport;
 using TA.SW.Services.Impls.AutoSign;
 using TA.SW.Services.Impls.Common;
 using TA.SW.Services.Impls.CertificateManagement;
@@ -55,8 +55,7 @@ public static class SwServicesInitialization
             .AddSingleton<ITrustedSitesService, TrustedSitesService>()
             .AddSingleton<ISwExplorer, SwExplorer>()
             .AddScoped<IAutoSignService, AutoSignService>()
-            // Out of the build until its DTOs and 037's contracts are in (README, Agent software):
-            // .AddScoped<IAutoImportService, AutoImportService>()
+            .AddScoped<IAutoImportService, AutoImportService>()
             .AddScoped<IProxyService, ProxyService>()
             .AddScoped<ICertificateManagementService, CertificateManagementService>()
             .AddHostedService<BackgroundService.InstallationStatsSenderBackground.InstallationStatsSender>();

@@ -16,6 +16,17 @@ using TA.SW.Abstractions.Exceptions.AutoSign;
 using TA.SW.Abstractions.Models.AutoSign.Input;
 using TA.SW.Abstractions.Models.Base;
 using TA.SW.Abstractions.Services.AutoSign;
+using Helpers.FileSystem;
+using Helpers.Interfaces;
+using TA.OS.AutoImport;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.SW.Abstractions.Exceptions.AutoImport;
+using TA.SW.Abstractions.Models.AutoImport;
+using AuthData = TA.SW.Abstractions.Models.AutoImport.AuthData;
+using ProxyAuthData = TA.SW.Abstractions.Models.Proxy.AuthData;
+using TA.SW.Abstractions.Services.AutoImport;
+using AutoImportOrgData = TA.OS.AutoImport.Abstractions.Models.DB.OrgData;
 using TA.OS.Abstractions.Interfaces.Configs;
 using TA.OS.Configs;
 using TA.SW.Abstractions.Exceptions.Proxy;
@@ -30,7 +41,7 @@ namespace AgentSoftware.Tests;
 
 /// <summary>
 /// The services over the agent's SQLite database: proxy settings checked through a loopback HTTP proxy,
-/// auto-sign settings of organisations.
+/// auto-sign and auto-import settings of organisations.
 /// </summary>
 public sealed class SwDbServicesTests : IAsyncLifetime
 {
@@ -52,7 +63,20 @@ public sealed class SwDbServicesTests : IAsyncLifetime
         public Task StopAutoSignIfExist(Guid orgId) => Task.CompletedTask;
     }
 
+    // Records the organisations whose auto-import is started.
+    private sealed class AutoImport : IAutoImport
+    {
+        public readonly List<AutoImportOrgData> Started = new();
+        public bool IsAutoImportActive => true;
+        public void StartAllAutoImportForNormalOrg() { }
+        public StartAutoImportResult StartAutoImport(AutoImportOrgData orgData) { Started.Add(orgData); return StartAutoImportResult.Success; }
+        public void StopAllAutoImport() { }
+        public void StopAutoImport(Guid orgId) { }
+        public void StopAutoImportForever(Guid orgId, AutoImportProblem problem) { }
+    }
+
     private readonly AutoSign _autoSign = new();
+    private readonly AutoImport _autoImport = new();
     private readonly TestAgent _agent = new();
     private readonly List<string> _proxied = new();
     private int _proxyAnswer = 200;
@@ -83,7 +107,8 @@ public sealed class SwDbServicesTests : IAsyncLifetime
             .AddSingleton<IUpdaterConfig>(new UpdaterConfig(config, _agent))
             .AddSingleton<ITxCollectorDesktopSettings, CollectorSettings>()
             // The auto-sign test signature (the crypto library) is not reached here.
-            .AddSingleton<IAutoSign>(_autoSign).AddSingleton<IIxdeTro>(_ => null!).AddTxSystemData();
+            .AddSingleton<IAutoSign>(_autoSign).AddSingleton<IAutoImport>(_autoImport)
+            .AddSingleton<IDirectoryPreparer, DirectoryPreparer>().AddSingleton<IFileSystemAssistant, FileSystemAssistant>().AddSingleton<IIxdeTro>(_ => null!).AddTxSystemData();
         _dbPath = services.AddSqliteContext($"sw-{Guid.NewGuid():N}.db");
         services.AddSqliteRepositories().AddSwServices().AddLinuxSwServices();
         _provider = services.BuildServiceProvider();
@@ -98,7 +123,7 @@ public sealed class SwDbServicesTests : IAsyncLifetime
         _agent.Dispose();
     }
 
-    private ProxySettings Http(int port, AuthData? auth = null) =>
+    private ProxySettings Http(int port, ProxyAuthData? auth = null) =>
         new() { ConnectionProtocolType = ConnectionProtocolType.Http, Address = "127.0.0.1", Port = port, AuthData = auth };
 
     private T InScope<T>(Func<IServiceProvider, T> action)
@@ -134,7 +159,7 @@ public sealed class SwDbServicesTests : IAsyncLifetime
 
         // Credentials on an HTTP proxy are refused before any request; a proxy nobody listens on is a bad setting.
         await Assert.ThrowsAsync<BadProxySettingsException>(() =>
-            service.CheckConnection(Http(_proxyPort, new AuthData { Login = "u", Password = "p" }), CancellationToken.None));
+            service.CheckConnection(Http(_proxyPort, new ProxyAuthData { Login = "u", Password = "p" }), CancellationToken.None));
         Assert.Empty(_proxied);
         await Assert.ThrowsAsync<BadProxySettingsException>(() => service.CheckConnection(Http(closedPort), CancellationToken.None));
         _proxyAnswer = 407;
@@ -170,5 +195,24 @@ public sealed class SwDbServicesTests : IAsyncLifetime
             InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(Org("7703", DateTime.Now.AddDays(-1)))));
         Assert.Throws<OrgAlreadyExistException>(() => InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(org)));
         Assert.Single(InScope(sp => sp.GetRequiredService<IAutoSignService>().GetAllOrgs("").ToList()));
+    }
+
+    [Fact]
+    public void Auto_import_org_is_stored_with_its_folder_started_and_its_folder_is_refused_to_another_org()
+    {
+        var folder = Path.Combine(_agent.HomeFolder, "import", "7701");
+        var authData = new AuthData { AbonentId = Guid.NewGuid(), Name = "Romashka", Inn = "7701", AccessToken = "a",
+            RefreshToken = "r", AccessTokenExpTime = DateTime.Now.AddHours(1), RefreshTokenExpTime = DateTime.Now.AddDays(1) };
+
+        var added = InScope(sp => sp.GetRequiredService<IAutoImportService>().AddOrg(new InputOrg { OrgAuthData = authData, DirectoryPath = folder }));
+
+        Assert.True(Directory.Exists(folder));
+        Assert.Equal((added.OrgId, folder), (Assert.Single(_autoImport.Started).OrgId, _autoImport.Started[0].PathToFolder));
+        var found = Assert.Single(InScope(sp => sp.GetRequiredService<IAutoImportService>().GetAllOrgs("romashka").ToList()));
+        Assert.Equal(("7701", false, true), (found.SavedOrg.Inn, found.IsExpired, found.IsEnabled));
+        Assert.True(InScope(sp => sp.GetRequiredService<IAutoImportService>().CheckOrgExist(authData.AbonentId)).Exist);
+        Assert.Throws<DirectoryAlreadyInUseException>(() => InScope(sp => sp.GetRequiredService<IAutoImportService>().CheckDirectory(folder)));
+        Assert.Throws<BadDirectoryException>(() => InScope(sp => sp.GetRequiredService<IAutoImportService>()
+            .AddOrg(new InputOrg { OrgAuthData = authData, DirectoryPath = folder })));
     }
 }
