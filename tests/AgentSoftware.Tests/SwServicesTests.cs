@@ -17,6 +17,7 @@ using TA.SW.Services.Impls.Support;
 
 namespace AgentSoftware.Tests;
 
+[Collection("crypto provider stand-in")]
 public class SwServicesTests
 {
     private static SwConfiguration Config() => new(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
@@ -95,5 +96,30 @@ public class SwServicesTests
         // A first check finds the drivers; the second does not, and checking stops after the notification.
         Assert.Equal(2, drivers.Checks);
         Assert.NotNull(Assert.Single(ui.Notifications).ButtonSettings.OnSuccessButtonClickCommand);
+    }
+
+    [Fact]
+    public async Task Settings_page_opens_in_the_browser_with_its_utm_tags()
+    {
+        // The desktop's opener (xdg-open) is a script on PATH that logs the address it is given.
+        var bin = Directory.CreateTempSubdirectory("sw-bin");
+        var opener = Path.Combine(bin.FullName, "xdg-open");
+        File.WriteAllText(opener, "#!/bin/sh\nprintf '%s\\n' \"$1\" >> \"$0.log\"\n");
+        File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", bin.FullName + ":" + path);
+        try
+        {
+            new SwExplorer(NullLogger<SwExplorer>.Instance, new SwUrlProvider(Config(), NullLogger<SwUrlProvider>.Instance)).OpenSetupProxyServerUrl();
+
+            for (var i = 0; i < 100 && !File.Exists(opener + ".log"); i++) await Task.Delay(100);
+            Assert.Equal(["http://127.0.0.1:5000/setup/proxy?utm_source=belsania&utm_medium=context_menu&utm_campaign=user_request"],
+                File.ReadAllLines(opener + ".log"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+            bin.Delete(true);
+        }
     }
 }
