@@ -54,3 +54,32 @@ public sealed class UiOperation : IUiOperation
     public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => throw new NotSupportedException();
     public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
 }
+
+/// <summary>The desktop's opener (xdg-open): a script put first on PATH that logs the addresses it is given.</summary>
+public sealed class FakeOpener : IDisposable
+{
+    private readonly DirectoryInfo _bin = Directory.CreateTempSubdirectory("sw-bin");
+    private readonly string? _path = Environment.GetEnvironmentVariable("PATH");
+
+    public FakeOpener()
+    {
+        var opener = Path.Combine(_bin.FullName, "xdg-open");
+        File.WriteAllText(opener, "#!/bin/sh\nprintf '%s\\n' \"$1\" >> \"$0.log\"\n");
+        File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        Environment.SetEnvironmentVariable("PATH", _bin.FullName + ":" + _path);
+    }
+
+    /// <summary>The addresses opened so far, once there are at least <paramref name="count"/> (or 5 s have passed).</summary>
+    public async Task<string[]> Opened(int count)
+    {
+        var log = Path.Combine(_bin.FullName, "xdg-open.log");
+        for (var i = 0; i < 50 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++) await Task.Delay(100);
+        return File.Exists(log) ? File.ReadAllLines(log) : [];
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("PATH", _path);
+        _bin.Delete(true);
+    }
+}

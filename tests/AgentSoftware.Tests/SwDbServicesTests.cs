@@ -16,6 +16,11 @@ using TA.SW.Abstractions.Exceptions.AutoSign;
 using TA.SW.Abstractions.Models.AutoSign.Input;
 using TA.SW.Abstractions.Models.Base;
 using TA.SW.Abstractions.Services.AutoSign;
+using Keys = TA.Constants.TempDataStorage.Keys;
+using TA.Services.Interfaces.ServiceProviderAdapter;
+using TA.Services.Interfaces.Support;
+using TA.Services.ServiceProviderAdapter;
+using TA.Services.Support;
 using Helpers.FileSystem;
 using Helpers.Interfaces;
 using TA.OS.AutoImport;
@@ -43,6 +48,7 @@ namespace AgentSoftware.Tests;
 /// The services over the agent's SQLite database: proxy settings checked through a loopback HTTP proxy,
 /// auto-sign and auto-import settings of organisations.
 /// </summary>
+[Collection("crypto provider stand-in")]
 public sealed class SwDbServicesTests : IAsyncLifetime
 {
     private sealed class CollectorSettings : ITxCollectorDesktopSettings
@@ -101,6 +107,7 @@ public sealed class SwDbServicesTests : IAsyncLifetime
             ["SwConfiguration:InstallationServiceUrlBackend"] = "http://install.example",
             ["SwConfiguration:PingUrlPath"] = "/ping",
             ["Updater:UpdateServerAddress"] = "http://update.example/update/",
+            ["SwConfiguration:InstallationServiceUrl"] = "http://127.0.0.1:5000/setup",
         }).Build();
         var services = new ServiceCollection().AddLogging().AddSingleton<IConfiguration>(config)
             .AddSingleton<IOSIntegrationConfig, OSIntegrationConfig>()
@@ -108,6 +115,7 @@ public sealed class SwDbServicesTests : IAsyncLifetime
             .AddSingleton<ITxCollectorDesktopSettings, CollectorSettings>()
             // The auto-sign test signature (the crypto library) is not reached here.
             .AddSingleton<IAutoSign>(_autoSign).AddSingleton<IAutoImport>(_autoImport)
+            .AddSingleton<IServiceProviderAdapter, ServiceProviderAdapter>().AddScoped<ITempDataStorageAdapter, TempDataStorageAdapter>()
             .AddSingleton<IDirectoryPreparer, DirectoryPreparer>().AddSingleton<IFileSystemAssistant, FileSystemAssistant>().AddSingleton<IIxdeTro>(_ => null!).AddTxSystemData();
         _dbPath = services.AddSqliteContext($"sw-{Guid.NewGuid():N}.db");
         services.AddSqliteRepositories().AddSwServices().AddLinuxSwServices();
@@ -214,5 +222,19 @@ public sealed class SwDbServicesTests : IAsyncLifetime
         Assert.Throws<DirectoryAlreadyInUseException>(() => InScope(sp => sp.GetRequiredService<IAutoImportService>().CheckDirectory(folder)));
         Assert.Throws<BadDirectoryException>(() => InScope(sp => sp.GetRequiredService<IAutoImportService>()
             .AddOrg(new InputOrg { OrgAuthData = authData, DirectoryPath = folder })));
+    }
+
+    [Fact]
+    public async Task After_start_the_saved_page_opens_once_and_not_again_without_a_system_restart()
+    {
+        using var opener = new FakeOpener();
+        InScope(sp => { sp.GetRequiredService<ITempDataStorageAdapter>().AppendNewOneTimeAccessData(Keys.AfterStartMnArguments, "/install?step=2"); return 0; });
+
+        _provider.AfterStartAction()();
+        InScope(sp => { sp.GetRequiredService<ITempDataStorageAdapter>().AppendNewOneTimeAccessData(Keys.AfterStartMnArguments, "/install?step=3"); return 0; });
+        _provider.AfterStartAction()();
+
+        Assert.Equal(["http://127.0.0.1:5000/setup/install?step=2"], await opener.Opened(2));
+        Assert.True(InScope(sp => sp.GetRequiredService<ITempDataStorageAdapter>().CheckKeyExist(Keys.LastAgentStartup)));
     }
 }

@@ -101,25 +101,11 @@ public class SwServicesTests
     [Fact]
     public async Task Settings_page_opens_in_the_browser_with_its_utm_tags()
     {
-        // The desktop's opener (xdg-open) is a script on PATH that logs the address it is given.
-        var bin = Directory.CreateTempSubdirectory("sw-bin");
-        var opener = Path.Combine(bin.FullName, "xdg-open");
-        File.WriteAllText(opener, "#!/bin/sh\nprintf '%s\\n' \"$1\" >> \"$0.log\"\n");
-        File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
-        var path = Environment.GetEnvironmentVariable("PATH");
-        Environment.SetEnvironmentVariable("PATH", bin.FullName + ":" + path);
-        try
-        {
-            new SwExplorer(NullLogger<SwExplorer>.Instance, new SwUrlProvider(Config(), NullLogger<SwUrlProvider>.Instance)).OpenSetupProxyServerUrl();
+        using var opener = new FakeOpener();
 
-            for (var i = 0; i < 100 && !File.Exists(opener + ".log"); i++) await Task.Delay(100);
-            Assert.Equal(["http://127.0.0.1:5000/setup/proxy?utm_source=belsania&utm_medium=context_menu&utm_campaign=user_request"],
-                File.ReadAllLines(opener + ".log"));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("PATH", path);
-            bin.Delete(true);
-        }
+        new SwExplorer(NullLogger<SwExplorer>.Instance, new SwUrlProvider(Config(), NullLogger<SwUrlProvider>.Instance)).OpenSetupProxyServerUrl();
+
+        Assert.Equal(["http://127.0.0.1:5000/setup/proxy?utm_source=belsania&utm_medium=context_menu&utm_campaign=user_request"],
+            await opener.Opened(1));
     }
 }
