@@ -113,4 +113,33 @@ public class StatisticsTests
         Assert.Equal(2, server.Reports.Count);
         Assert.Equal("4", server.Reports.Last().Element("methods")!.Element("Success")!.Element("SignData")!.FirstNode!.ToString());
     }
+
+    [Fact]
+    public async Task Http_clients_go_through_the_proxy_kept_in_the_database()
+    {
+        // The statistics stand-in plays the proxy: it gets the request for a host that does not resolve.
+        await using var proxy = await StatisticsServerHost.StartAsync(TcpPortHelper.GetRandomPortNumber());
+        var services = new ServiceCollection().AddLogging();
+        string dbPath = TA.DB.DbInitialization.AddSqliteContext(services, $"services-{Guid.NewGuid():N}.db");
+        TA.DB.DbInitialization.AddSqliteRepositories(services);
+        TA.Services.Infrastructure.DeployLinux(services);
+        using (var provider = services.BuildServiceProvider())
+        {
+            using (var scope = provider.CreateScope())
+            {
+                var proxies = scope.ServiceProvider.GetRequiredService<TA.DB.Abstractions.Repositories.IRepository<TA.DB.Abstractions.Models.ProxyParams>>();
+                proxies.Insert(new() { ConnectionProtocolType = TA.DB.Abstractions.Enums.ConnectionProtocolType.Http, Address = "127.0.0.1", Port = proxy.Port, Login = "agent", Password = "secret" });
+                proxies.Save();
+            }
+            Assert.Equal("agent", provider.GetRequiredService<IInitialProxy>().RawSettings.AuthData.Login);
+
+            using var client = provider.GetRequiredService<IHttpClientCreator>().Create(TA.Services.Interfaces.Http.Enums.HttpClientType.Statistics);
+            using var answer = await client.PostAsync("http://statistics.invalid/stat", new StringContent("<stat format=\"txa_0003\" />"));
+
+            answer.EnsureSuccessStatusCode();
+            Assert.Equal("txa_0003", Assert.Single(proxy.Reports).Attribute("format")?.Value);
+        }
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        File.Delete(dbPath);
+    }
 }
