@@ -68,6 +68,28 @@ public class AgentJobsTests
     }
 
     [Fact]
+    public void Restart_that_cannot_start_the_launcher_keeps_the_agent_running_locked_and_in_the_tray()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        var tray = new FakeTray();
+        var lifetime = new Microsoft.Extensions.Hosting.Internal.ApplicationLifetime(NullLogger<Microsoft.Extensions.Hosting.Internal.ApplicationLifetime>.Instance);
+        string lockPath = Path.Combine(agent.HomeFolder, "agent.lock");
+        using var locker = new Helpers.Business.ApplicationLocker(lockPath);
+        Assert.True(locker.Lock());
+        // The Windows starter runs the launcher itself, and there is none in the home folder.
+        var restart = new TA.Services.LifeTimeControlling.RestartAgentService(locker, lifetime,
+            new TA.Services.LifeTimeControlling.TaUiConnector(tray, new FakeUi()), NullLogger<TA.Services.LifeTimeControlling.RestartAgentService>.Instance,
+            new TA.Services.LifeTimeControlling.Windows.WindowsApplicationStarter(NullLogger<TA.Services.LifeTimeControlling.Windows.WindowsApplicationStarter>.Instance), agent);
+
+        Assert.ThrowsAny<Exception>(restart.RestartAgentNow);
+
+        Assert.False(lifetime.ApplicationStopping.IsCancellationRequested);
+        Assert.Equal(new[] { "off", "on" }, tray.Icon);
+        using var other = new Helpers.Business.ApplicationLocker(lockPath);
+        Assert.False(other.Lock());
+    }
+
+    [Fact]
     public async Task Owner_changer_takes_the_Log_folder_and_nohup_out_every_period_in_minutes()
     {
         var agent = new FakeCommonInfo("3.2.7.1");
@@ -208,6 +230,30 @@ public class AgentJobsTests
 
         cryptoPro.Installed = false;
         Assert.Throws<TA.SW.Abstractions.Exceptions.Crypto.CryptoProviderNotFoundException>(() => check.ValidateTokenDriver());
+    }
+
+    [Fact]
+    public async Task Queue_runs_at_most_TasksCountLimit_handlers_at_once_and_handles_every_item()
+    {
+        var config = new TA.Services.Queue.QueueHandlerConfig(new ConfigurationBuilder().AddInMemoryCollection(
+            new Dictionary<string, string?> { ["QueueHandlerConfig:TasksCountLimit"] = "2" }).Build());
+        using var queue = new TA.Services.Queue.QueueHandler<int>(NullLogger<TA.Services.Queue.QueueHandler<int>>.Instance, config, "Upload");
+        int running = 0, most = 0;
+        var handled = new System.Collections.Concurrent.ConcurrentBag<int>();
+        queue.HandleElement += async item =>
+        {
+            int now = Interlocked.Increment(ref running);
+            lock (handled) most = Math.Max(most, now);
+            await Task.Delay(100);
+            Interlocked.Decrement(ref running);
+            handled.Add(item);
+        };
+
+        for (int i = 1; i <= 5; i++) queue.AddToQueue(i);
+        for (int i = 0; i < 100 && handled.Count < 5; i++) await Task.Delay(50);
+
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, handled.Order());
+        Assert.Equal(2, most);
     }
 
     private static string? MinLevelInFile(string path) =>

@@ -36,8 +36,9 @@ public sealed class FakeTray : ITrayAccessor
 {
     public List<(bool IsTerminal, string Version)> Modes { get; } = new();
     public void AppendModeInfo(bool isTerminal, string masterVersion) => Modes.Add((isTerminal, masterVersion));
-    public void TurnOnTrayIcon() { }
-    public void TurnOffTrayIcon() { }
+    public List<string> Icon { get; } = new();
+    public void TurnOnTrayIcon() => Icon.Add("on");
+    public void TurnOffTrayIcon() => Icon.Add("off");
 }
 
 public sealed class FakeUi : IUiOperation

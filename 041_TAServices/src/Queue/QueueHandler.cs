@@ -65,8 +65,14 @@ namespace TA.Services.Queue
             {
                 if (_queue.IsEmpty)
                 {
+                    // An item added after the check above finds this worker not yet completed and
+                    // starts none, so the check is made again under the lock; a worker that ends
+                    // clears itself there, and the next AddToQueue starts a new one.
                     lock (_locker)
                     {
+                        if (!_queue.IsEmpty)
+                            continue;
+                        _handler = null;
                     }
                     break;
                 }
