@@ -20,7 +20,8 @@ namespace AgentServices.Tests;
 /// <summary>Shares statinfo.json beside the program, so its tests run one after another.</summary>
 public class StatisticsTests
 {
-    private static async Task<(ServiceProvider, IHostedService)> StartWorker(Dictionary<string, string?> settings)
+    /// <summary>The first calls are recorded before the worker starts, so its first send finds them however slow the machine.</summary>
+    private static async Task<(ServiceProvider, IHostedService)> StartWorker(Dictionary<string, string?> settings, Action<IStatisticsCollector> firstCalls)
     {
         File.Delete(CommonVariables.StatInfoPath);
         settings["TaBackgroundService:UseDelay"] = "false";
@@ -37,6 +38,7 @@ public class StatisticsTests
             .AddSingleton<TA.OS.Abstractions.Interfaces.Services.IOrgStatDbAdapter>(x => x.GetRequiredService<FakeAgentRecords>())
             .AddStatInfo()
             .BuildServiceProvider();
+        firstCalls(provider.GetRequiredService<IStatisticsCollector>());
         var worker = provider.GetServices<IHostedService>().Single();
         await worker.StartAsync(CancellationToken.None);
         return (provider, worker);
@@ -56,11 +58,12 @@ public class StatisticsTests
             ["Statistics:ServerAddress"] = server.Address,
             ["Statistics:StatisticsSendWayType"] = "Period",
             ["Statistics:CheckStatsPeriodInSeconds"] = "1.5"
+        }, collector =>
+        {
+            foreach (var ms in new[] { 10, 10, 10, 20 })
+                collector.AddMethod("SignData", TimeSpan.FromMilliseconds(ms), MethodCallResultType.Success);
+            collector.AddMethod("Decrypt", TimeSpan.FromMilliseconds(5), MethodCallResultType.Failure);
         });
-        var collector = provider.GetRequiredService<IStatisticsCollector>();
-        foreach (var ms in new[] { 10, 10, 10, 20 })
-            collector.AddMethod("SignData", TimeSpan.FromMilliseconds(ms), MethodCallResultType.Success);
-        collector.AddMethod("Decrypt", TimeSpan.FromMilliseconds(5), MethodCallResultType.Failure);
         Assert.True(File.Exists(CommonVariables.StatInfoPath));
 
         // The sender clears the statistics once the server has answered: wait for that too.
@@ -93,10 +96,9 @@ public class StatisticsTests
             ["Statistics:NotSucceededSendPeriod:MaxSeconds"] = "0.2",
             ["Statistics:WakeUpPeriodInSeconds"] = "0.2",
             ["Statistics:MethodCallCounter"] = "3"
-        });
+        }, collector => collector.AddMethod("Decrypt", TimeSpan.FromMilliseconds(5), MethodCallResultType.Failure));
         var collector = provider.GetRequiredService<IStatisticsCollector>();
         var statistics = provider.GetRequiredService<IMethodStatistics>();
-        collector.AddMethod("Decrypt", TimeSpan.FromMilliseconds(5), MethodCallResultType.Failure);
 
         // Calls added before the sender has cleared the sent statistics would be cleared with them.
         await WaitFor(() => server.Reports.Count == 1 && statistics.Count == 0);
