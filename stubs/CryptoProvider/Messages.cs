@@ -27,6 +27,9 @@ internal static unsafe partial class Exports
     {
         public bool Encode;
         public bool Detached;
+        // signing or verifying by hash: the content is the hash itself (the message digest)
+        public byte[] Hash;
+        public bool HashOnly;
         public readonly MemoryStream Data = new();
         public nint StreamOutput;
         public nint StreamArg;
@@ -87,6 +90,8 @@ internal static unsafe partial class Exports
                 Signer = context.Certificate,
                 HashOid = string.IsNullOrEmpty(signer.HashAlgorithm.pszObjId) ? HashOidOf(context.Certificate) : signer.HashAlgorithm.pszObjId
             };
+            if (signer.pvHashAuxInfo != 0)
+                message.Hash = Bytes(signer.pvHashAuxInfo + 1, Marshal.ReadByte(signer.pvHashAuxInfo));
             for (var i = 0; i < signer.cAuthAttr; i++)
             {
                 var attribute = Marshal.PtrToStructure<CRYPT_ATTRIBUTE>(signer.rgAuthAttr + i * Marshal.SizeOf<CRYPT_ATTRIBUTE>());
@@ -118,12 +123,15 @@ internal static unsafe partial class Exports
         message.StreamArg = *(nint*)((byte*)streamInfo + 2 * IntPtr.Size);
     }
 
-    /// <summary>(encoding, flags, type, hProv, pRecipientInfo, pStreamInfo, PIN callback, context)</summary>
+    /// <summary>
+    /// (encoding, flags, type, hProv, pRecipientInfo, pStreamInfo, PIN callback, context); type 18 checks a
+    /// detached signature by the hash of its content, given as the bare content.
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptMsgOpenToDecode(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
-            var message = new Message { Detached = ((int)a1 & 0x5) != 0 };
+            var message = new Message { Detached = ((int)a1 & 0x5) != 0, HashOnly = (int)a2 == 18 };
             SetStream(message, a5);
             return Add(message);
         });
@@ -191,14 +199,17 @@ internal static unsafe partial class Exports
             return 1;
         });
 
-    /// <summary>SignedData with one signer: content type, message digest and the given attributes are signed.</summary>
+    /// <summary>
+    /// SignedData with one signer: content type, message digest (of the content, or the hash given for it)
+    /// and the given attributes are signed.
+    /// </summary>
     private static byte[] EncodeSigned(Message message)
     {
         var content = message.Data.ToArray();
         var attributes = new Asn1EncodableVector
         {
             new BcAttribute(CmsAttributes.ContentType, new DerSet(CmsObjectIdentifiers.Data)),
-            new BcAttribute(CmsAttributes.MessageDigest, new DerSet(new DerOctetString(Digest(message.HashOid, content))))
+            new BcAttribute(CmsAttributes.MessageDigest, new DerSet(new DerOctetString(message.Hash ?? Digest(message.HashOid, content))))
         };
         foreach (var attribute in message.Attributes) attributes.Add(attribute);
         var signedAttributes = new DerSet(attributes);
@@ -402,7 +413,8 @@ internal static unsafe partial class Exports
             var hashOid = signer.DigestAlgorithm.Algorithm.Id;
             var attributes = new Org.BouncyCastle.Asn1.Cms.AttributeTable(signer.AuthenticatedAttributes);
             var digest = attributes[CmsAttributes.MessageDigest]?.AttrValues[0] as Asn1OctetString;
-            if (digest == null || !digest.GetOctets().AsSpan().SequenceEqual(Digest(hashOid, message.Content.ToArray())))
+            var contentHash = message.HashOnly ? message.Content.ToArray() : Digest(hashOid, message.Content.ToArray());
+            if (digest == null || !digest.GetOctets().AsSpan().SequenceEqual(contentHash))
                 return Fail(NteBadSignature);
             var signature = signer.EncryptedDigest.GetOctets();
             var providerOrder = (byte[])signature.Clone();

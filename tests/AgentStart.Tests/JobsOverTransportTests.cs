@@ -95,6 +95,22 @@ public class JobsOverTransportTests : IClassFixture<JobsOverTransportTests.Agent
     }
 
     [Fact]
+    public async Task A_signature_made_over_a_hash_verifies_against_that_hash_only()
+    {
+        var thumb = await Thumbprint();
+        var hash = (await Post(new { MethodName = "MrCalcHashThumb", content = B64("act 3"), cert_thumb = thumb })).GetProperty("hash_content").GetString();
+        var other = (await Post(new { MethodName = "MrCalcHashThumb", content = B64("act 4"), cert_thumb = thumb })).GetProperty("hash_content").GetString();
+
+        var signed = await Post(new { MethodName = "MrSignByHash", content = hash, cert_thumb = thumb, sign_format = "Ds" });
+        var good = await Post(new { MethodName = "MrCheckSignByHash", hash_content = hash, sign_content = signed.GetProperty("sign_content").GetString() });
+        var bad = await Post(new { MethodName = "MrCheckSignByHash", hash_content = other, sign_content = signed.GetProperty("sign_content").GetString() });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.Equal(thumb, good.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
+        Assert.False(bad.GetProperty("isSignOK").GetBoolean(), bad.ToString());
+    }
+
+    [Fact]
     public async Task MrEncrypt_then_MrDecrypt_gives_the_content_back()
     {
         var thumb = await Thumbprint();
