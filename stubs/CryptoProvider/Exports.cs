@@ -779,6 +779,9 @@ internal static unsafe partial class Exports
         E("CertAlgIdToOID", &CertAlgIdToOID),
         E("CertGetCertificateChain", &CertGetCertificateChain),
         E("CertFreeCertificateChain", &CertFreeCertificateChain),
+        E("CryptQueryObject", &CryptQueryObject),
+        E("CertFreeCRLContext", &CertFreeCRLContext),
+        E("CertFindExtension", &CertFindExtension),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();

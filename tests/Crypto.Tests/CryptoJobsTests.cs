@@ -246,6 +246,39 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         Assert.False(_ixdeTro.ValidateLicense(CspType.CryptoPro_GostR3410_2012_256).IsValid);
     }
 
+    [Fact]
+    public void ValidateCrl_RefusesACertificateThatTheListAtItsDistributionPointRevokes()
+    {
+        const string url = "http://127.0.0.1:19310/ca.crl";
+        using var key = System.Security.Cryptography.ECDsa.Create();
+        var request = new CertificateRequest("CN=Revoked", key,
+            System.Security.Cryptography.HashAlgorithmName.SHA256);
+        request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+        request.CertificateExtensions.Add(CertificateRevocationListBuilder.BuildCrlDistributionPointExtension(new[] { url }));
+        using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+        var list = new CertificateRevocationListBuilder();
+        list.AddEntry(certificate, DateTimeOffset.UtcNow.AddHours(-1), X509RevocationReason.KeyCompromise);
+        var crl = list.Build(certificate, 1, DateTimeOffset.UtcNow.AddDays(7), System.Security.Cryptography.HashAlgorithmName.SHA256);
+        using var server = new System.Net.HttpListener { Prefixes = { "http://127.0.0.1:19310/" } };
+        server.Start();
+        var served = Task.Run(() =>
+        {
+            var context = server.GetContext();
+            context.Response.OutputStream.Write(crl);
+            context.Response.Close();
+        });
+
+        var revoked = _ixdeTro.IxdeTroCertificateOperations.ValidateCrl(
+            _ixdeTro.CreateCertByPublicKeyBase64(Convert.ToBase64String(certificate.RawData)), X509RevocationMode.Online);
+        var parsed = _ixdeTro.CrlManager.GetCrlByBin(Encoding.ASCII.GetBytes(System.Security.Cryptography.PemEncoding.WriteString("X509 CRL", crl)));
+
+        served.Wait();
+        Assert.False(revoked);
+        Assert.Equal(1, parsed.X509CrlEntries[certificate.SerialNumber].ReasonCode);
+        Assert.Equal("CN=Revoked", parsed.IssuerName);
+        Assert.Equal("Base CRL", parsed.Type);
+    }
+
     /// <summary>GOST R 34.10-2012 check of a provider signature (s||r, reversed) with the certificate's key.</summary>
     private static bool Verify(X509Certificate2 certificate, byte[] hash, byte[] signature)
     {
