@@ -782,6 +782,8 @@ internal static unsafe partial class Exports
         E("CryptQueryObject", &CryptQueryObject),
         E("CertFreeCRLContext", &CertFreeCRLContext),
         E("CertFindExtension", &CertFindExtension),
+        E("GetTokenStorages", &GetTokenStorages),
+        E("GetFirstTokenCertificate", &GetFirstTokenCertificate),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();

@@ -111,6 +111,18 @@ public class JobsOverTransportTests : IClassFixture<JobsOverTransportTests.Agent
     }
 
     [Fact]
+    public async Task The_token_is_listed_among_the_storages_and_its_certificate_found_on_it()
+    {
+        var storages = await Post(new { MethodName = "GetStoragesInfo" });
+        var token = Assert.Single(storages.GetProperty("storages").EnumerateArray(), s => s.GetProperty("type").GetInt32() == 4);
+
+        var found = await Post(new { MethodName = "FindExistingCertificateInToken", tokenInfo = token.GetProperty("tokenInfo") });
+
+        Assert.Equal("Stand-in token", token.GetProperty("shortName").GetString());
+        Assert.True(DateTime.Parse(found.GetProperty("result").GetString()) > DateTime.Now.AddMonths(11), found.ToString());
+    }
+
+    [Fact]
     public async Task MrEncrypt_then_MrDecrypt_gives_the_content_back()
     {
         var thumb = await Thumbprint();
