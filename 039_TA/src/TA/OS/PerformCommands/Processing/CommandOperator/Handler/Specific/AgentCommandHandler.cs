@@ -32,7 +32,7 @@ namespace TA.OS.PerformCommands.Processing.CommandOperator.Handler.Specific
         #region Interface Impl.
         public string HandlerType => HandlerTypeName.Agent;
 
-        public async Task<ICommandObject> ExecuteCommand(string commandName, object? message, Guid packageId, Guid packageChainId, bool operateLikeBase64)
+        public async Task<ICommandObject> ExecuteCommand(string commandName, object? message, Guid packageChainId, Guid packageId, bool operateLikeBase64)
         {
             // Commands outside the allow-list are rejected before any handler lookup, so an
             // unknown name never reaches the processor.
