@@ -260,6 +260,9 @@ public sealed class OperatorApiHost : IAsyncDisposable
         Results.Json(new { Details = description, ApiErrorCode = apiErrorCode, CommonDescription = description, StatusCode = (int)status },
             Json, statusCode: (int)status);
 
+    /// <summary>Ends when the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+    public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
+
     public async ValueTask DisposeAsync()
     {
         await _app.StopAsync();

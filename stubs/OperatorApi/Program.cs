@@ -9,4 +9,4 @@ foreach (var abonent in args.Skip(1))
     host.TariffExpiredAbonents[Guid.Parse(abonent)] = true;
 }
 Console.WriteLine($"Operator API stand-in on {host.Address}");
-await Task.Delay(Timeout.Infinite);
+await host.WaitForShutdownAsync();
