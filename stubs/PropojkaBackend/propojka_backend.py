@@ -8,6 +8,14 @@ The PropojkaRequest queue is held in memory:
   POST /api/Propojka/GetPropojkaRequestAndSetDeviceId  {"IdPropojkaRequest", "IdDevice"}
        -> {"commandDataBase64": base64(JSON of CommandData)}, records the device
   POST /api/Propojka/PropojkaRequest/Complete<Command>  the agent's result -> true
+  POST /standin/profiles              [ExternalDataProfile, ...]  the device's external data profiles
+  GET  /api/Propojka/GetExternalDataProfiles[AWS]?idDevice=  -> those profiles
+  POST /standin/clients               [{"IdClient": guid, "Identifiers": {"<typeCode>": "<value>"}}]
+  POST /api/Devices/DryRunPropojkaPairing  {"pairing", "files"} -> each file's pairing outcome
+       against the clients (the pairing policy's candidate rules, by priority, read from the
+       file's metadata envelope)
+  GET  /api/PropojkaRequest/GetCompanyApiAuth  -> {"bt", "rt"}: tokens of the company's API account
+  GET  /ExternalApps/Devices/<file>.xml   the settings files in ExternalApps/Devices beside this file
 (the agent's calls come under /api/). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
 
@@ -15,10 +23,90 @@ Usage: python3 propojka_backend.py PORT   (prints "listening PORT" once it accep
 """
 import base64
 import json
+import os
+import re
 import sys
+import time
+import uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 REQUESTS = {}
+PROFILES = []
+CLIENTS = []
+API_ACCOUNT = str(uuid.uuid4())
+HERE = os.path.dirname(os.path.abspath(__file__))
+
+
+def b64url(data):
+    return base64.urlsafe_b64encode(data).decode("ascii").rstrip("=")
+
+
+def selector_values(selector, envelope):
+    """The values a rule's selector reads from a file's metadata envelope (as the agent's filters do)."""
+    extractors = envelope.get("sourceExtractors") or {}
+    candidates = extractors.get("identifierCandidates") or {}
+    metadata = extractors.get("metadata") or {}
+    kind = selector.get("kind")
+    keys = {"identifierCandidate": (candidates, selector.get("field") or ""),
+            "dicomTag": (candidates, "dicom." + str(selector.get("keyword"))),
+            "filename": (metadata, "filepath.fileName"),
+            "folder": (metadata, "filepath.parentFolderName"),
+            "path": (metadata, "filepath.fullPath"),
+            "filesystemField": (metadata, "filepath." + str(selector.get("field")))}
+    if kind not in keys:
+        return []
+    source, key = keys[kind]
+    raw = source.get(key)
+    values = raw if isinstance(raw, list) else [raw]
+    found = []
+    for value in values:
+        if value is None or isinstance(value, (dict, list)) or not str(value).strip():
+            continue
+        extract = selector.get("extract") or {}
+        pattern = extract.get("pattern") or ""
+        if pattern:
+            match = re.search(re.sub(r"\(\?<(?![=!])", "(?P<", pattern), str(value))
+            group = extract.get("value")
+            if not match or (group and match.group(group) is None):
+                continue
+            value = match.group(group) if group else match.group(0)
+        if str(value) not in found:
+            found.append(str(value))
+    return found
+
+
+def field(obj, name):
+    """A member of a request body, its name in any case (as an ASP.NET Core back end binds them)."""
+    return next((value for key, value in (obj or {}).items() if key.lower() == name.lower()), None)
+
+
+def dry_run(body):
+    rules = [r for r in ((field(body, "pairing") or {}).get("rules") or [])
+             if r.get("kind") != "filter" and r.get("selector")]
+    rules.sort(key=lambda r: r.get("priority") or 0)
+    results = []
+    summary = {"total": 0, "paired": 0, "notFound": 0, "ambiguous": 0}
+    for item in field(body, "files") or []:
+        envelope = field(item, "fileMetadataEnvelope") or {}
+        result = {"displayName": field(item, "displayName"), "outcome": "notFound", "idClient": None,
+                  "ruleId": None, "priority": None, "rules": []}
+        for rule in rules:
+            type_code = (rule.get("target") or {}).get("typeCode")
+            values = selector_values(rule["selector"], envelope)
+            ids = sorted({c["IdClient"] for c in CLIENTS for code, known in (c.get("Identifiers") or {}).items()
+                          if known in values and (not type_code or code == type_code)})
+            state = "noValue" if not values else "matched" if len(ids) == 1 else "ambiguous" if ids else "notFound"
+            result["rules"].append({"ruleId": rule.get("ruleId"), "priority": rule.get("priority"),
+                                    "value": values[0] if values else None, "values": values,
+                                    "state": state, "matched": state == "matched"})
+            if result["outcome"] == "notFound" and state in ("matched", "ambiguous"):
+                result["outcome"] = "paired" if state == "matched" else "ambiguous"
+                if state == "matched":
+                    result.update(idClient=ids[0], ruleId=rule.get("ruleId"), priority=rule.get("priority"))
+        summary["total"] += 1
+        summary[result["outcome"]] += 1
+        results.append(result)
+    return {"results": results, "summary": summary}
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -45,8 +133,33 @@ class Handler(BaseHTTPRequestHandler):
         bearer = auth.lower().startswith("bearer ") and len(auth) > len("bearer ")
         return bearer or bool((self.headers.get("idTorterexUser") or "").strip())
 
+    def _send_file(self, path):
+        with open(path, "rb") as handle:
+            data = handle.read()
+        self.send_response(200)
+        self.send_header("Content-Type", "application/xml")
+        self.send_header("Content-Length", str(len(data)))
+        self.end_headers()
+        self.wfile.write(data)
+
     def do_GET(self):
         path = self.path.split("?", 1)[0].rstrip("/")
+        if path.startswith("/ExternalApps/Devices/"):
+            local = os.path.join(HERE, "ExternalApps", "Devices", os.path.basename(path))
+            if os.path.isfile(local):
+                return self._send_file(local)
+            return self._send(404, {"message": "not found"})
+        if path.startswith("/api/"):
+            if not self._authorized():
+                return self._send(401, {"message": "bearer token required"})
+            path = path[len("/api"):]
+            if path in ("/Propojka/GetExternalDataProfiles", "/Propojka/GetExternalDataProfilesAWS"):
+                return self._send(200, PROFILES)
+            if path == "/PropojkaRequest/GetCompanyApiAuth":
+                host = self.headers.get("Host") or "127.0.0.1"
+                claims = {"UserId": API_ACCOUNT, "aud": "http://%s/" % host, "exp": int(time.time()) + 3600}
+                bearer = b64url(b'{"alg":"none"}') + "." + b64url(json.dumps(claims).encode("utf-8")) + ".sig"
+                return self._send(200, {"bt": bearer, "rt": "refresh-" + API_ACCOUNT})
         if path.startswith("/standin/requests/"):
             key = path.rsplit("/", 1)[1].lower()
             if key in REQUESTS:
@@ -63,6 +176,12 @@ class Handler(BaseHTTPRequestHandler):
             REQUESTS[key] = {"IdPropojkaRequest": key, "CommandData": body.get("CommandData") or {},
                              "IdDevice": None, "Completion": None, "CompletedAt": None}
             return self._send(200, REQUESTS[key])
+        if path == "/standin/profiles":
+            PROFILES[:] = body
+            return self._send(200, PROFILES)
+        if path == "/standin/clients":
+            CLIENTS[:] = body
+            return self._send(200, CLIENTS)
         if not self._authorized():
             return self._send(401, {"message": "bearer token required"})
         key = str(body.get("IdPropojkaRequest", "")).lower()
@@ -73,6 +192,8 @@ class Handler(BaseHTTPRequestHandler):
             request["IdDevice"] = body.get("IdDevice")
             data = json.dumps(request["CommandData"]).encode("utf-8")
             return self._send(200, {"commandDataBase64": base64.b64encode(data).decode("ascii")})
+        if path == "/Devices/DryRunPropojkaPairing":
+            return self._send(200, dry_run(body))
         if path.startswith("/Propojka/PropojkaRequest/Complete"):
             if request is None:
                 return self._send(404, {"message": "unknown PropojkaRequest"})

@@ -1,3 +1,5 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -5,6 +7,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Microsoft.Extensions.DependencyInjection;
+using QuataVik.Services.Abstractions;
 using QuataVik.Services.Startup;
 using QuataVik.ViewModels;
 using QuataVik.Views;
@@ -76,6 +79,35 @@ public sealed class StartupModeTests
     }
 
     [Fact]
+    public async Task A_polled_rundryrun_link_pairs_the_profile_folder_on_the_back_end()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var folder = Directory.CreateTempSubdirectory("quatavik-dryrun-").FullName;
+        File.WriteAllText(Path.Combine(folder, "8501011234_novak.txt"), "known");
+        File.WriteAllText(Path.Combine(folder, "9002021235_svoboda.txt"), "unknown");
+        var client = Guid.NewGuid();
+        var requestId = Guid.NewGuid();
+        // The device's profile with a rule reading the birth number from the file name, and one client.
+        (await http.PostAsync("/standin/profiles", new StringContent($$$"""
+            [{"IdExternalDataProfile": "{{{Guid.NewGuid()}}}", "Path": {{{JsonSerializer.Serialize(folder)}}}, "SyncRole": "SOURCE", "Bucket": "clinic",
+              "Pairing": {"version": 2, "rules": [{"ruleId": "rc", "priority": 1, "selector": {"kind": "filename",
+                "extract": {"pattern": "^(?<rc>\\d{10})_", "value": "rc"}}, "target": {"kind": "clientIdentifier", "typeCode": "RC"}}]}}]
+            """))).EnsureSuccessStatusCode();
+        (await http.PostAsync("/standin/clients", Json(new[] { new { IdClient = client, Identifiers = new { RC = "8501011234" } } }))).EnsureSuccessStatusCode();
+        (await http.PostAsync("/standin/requests", Json(new { IdPropojkaRequest = requestId, CommandData = new { SampleLimit = 10 } }))).EnsureSuccessStatusCode();
+
+        await StartAsync(Link("rundryrun", requestId, backEnd.Url));
+
+        var result = (await CompletedAsync(http, requestId))["Completion"]!["Result"]!;
+        Assert.Equal(1, (int)result["summary"]!["paired"]!);
+        var paired = result["results"]!.AsArray().Single(file => (string?)file!["outcome"] == "paired")!;
+        Assert.Equal(client.ToString(), (string?)paired["idClient"]);
+        Assert.Equal("8501011234", (string?)paired["rules"]![0]!["value"]);
+    }
+
+    [Fact]
     public async Task A_getcurrentconfiguration_link_handed_to_the_daemon_answers_the_snapshot()
     {
         var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
@@ -84,18 +116,54 @@ public sealed class StartupModeTests
         var requestId = Guid.NewGuid();
         (await http.PostAsync("/standin/requests", Json(new { IdPropojkaRequest = requestId, CommandData = new { } }))).EnsureSuccessStatusCode();
 
-        // The running daemon gets the link a second start hands over (the link run alone ends the
-        // program once answered, and with it the test's UI thread).
-        await StartAsync("--daemon");
-        var app = await HeadlessApp.RunAsync(() => Task.FromResult((App)Application.Current!));
-        await app.Services.GetRequiredService<IAppLifecycleCoordinator>().RunProtocolActivationAsync(
-            Link("getcurrentconfiguration", requestId, backEnd.Url), ActivationSource.ForwardedArgs, false, false, CancellationToken.None);
+        await HandToDaemonAsync(Link("getcurrentconfiguration", requestId, backEnd.Url));
 
         var request = await CompletedAsync(http, requestId);
         Assert.Equal("CompleteGetCurrentConfiguration", (string?)request["CompletedAt"]);
         var snapshot = request["Completion"]!["Snapshot"]!;
         Assert.Equal(backEnd.Url + "/", (string?)snapshot["Session"]!["ApiCoreUrl"]);
         Assert.Equal((string?)request["IdDevice"], (string?)snapshot["Device"]!["IdDevice"]);
+    }
+
+    [Fact]
+    public async Task A_check_link_loads_the_settings_files_and_shows_the_result_with_the_certificate_diagnostics()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        // A certificate with its key in the user's store, from no token provider: not counted.
+        using var rsa = RSA.Create(2048);
+        using var certificate = new CertificateRequest("CN=not a token", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(certificate);
+
+        await HandToDaemonAsync(Link("check", Guid.NewGuid(), backEnd.Url), "Local:Ui:AutoAcknowledgeCheckResult");
+        store.Remove(certificate);
+
+        var viewModel = await HeadlessApp.RunAsync(() => Task.FromResult((MainViewModel)((Window)HeadlessApp.Lifetime.MainWindow!).DataContext!));
+        Assert.Equal("Check success", viewModel.TopMessage);
+        var lines = string.Join(" ", viewModel.Log.Items.Select(item => item.DisplayLeft));
+        Assert.Contains("Log xml cssz epodani parse", lines);
+        Assert.Contains("Nebyly nalezeny žádné tokenové/smart-card", lines);
+    }
+
+    /// <summary>
+    /// The running daemon gets the link a second start hands over (a link run alone ends the program
+    /// once answered, and with it the test's UI thread). Flags given are set on first.
+    /// </summary>
+    private static async Task<App> HandToDaemonAsync(string link, params string[] flags)
+    {
+        await StartAsync("--daemon");
+        var app = await HeadlessApp.RunAsync(() => Task.FromResult((App)Application.Current!));
+        foreach (var flag in flags)
+        {
+            app.Services.GetRequiredService<IAppConfig>().Set(flag, true);
+        }
+
+        await app.Services.GetRequiredService<IAppLifecycleCoordinator>().RunProtocolActivationAsync(
+            link, ActivationSource.ForwardedArgs, false, false, CancellationToken.None);
+        return app;
     }
 
     /// <summary>A link as the web front end makes it: the request id and the user's tokens, the token's audience naming the back end.</summary>
