@@ -52,7 +52,10 @@ public partial class App : Application
     /// </summary>
     internal async Task StartAsync(string[] args, CancellationToken token)
     {
-        await Services.GetRequiredService<IAppLifecycleCoordinator>().RunStartupAsync(args, token);
+        var startup = Services.GetRequiredService<IAppLifecycleCoordinator>().RunStartupAsync(args, token);
+        // "--automation <command>" runs once the startup finished (it never throws).
+        _ = Services.GetRequiredService<IAutomationHookService>().RunIfRequestedAsync(args, startup, token);
+        await startup;
         // The startup records a daemon start in the settings; the mode is not resolved a second
         // time here, because resolving consumes a pending daemon restart hint.
         IsDaemon = Services.GetRequiredService<IAppSettings>().GetLocal().RunAsDaemon;

@@ -195,6 +195,21 @@ public sealed class StartupModeTests
     private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
 
     [Fact]
+    public async Task The_automation_hook_opens_the_daemon_window_once_started()
+    {
+        var (lifetime, window, _, _, _) = await StartAsync("--daemon", "--automation", "tray-open", "--automation-delay-ms", "0");
+        Assert.Null(window);
+
+        for (var attempt = 0; attempt < 50 && lifetime.MainWindow is null; attempt++)
+        {
+            await Task.Delay(100);
+        }
+
+        var shown = await HeadlessApp.RunAsync(() => Task.FromResult(Assert.IsType<MainWindow>(lifetime.MainWindow)));
+        Assert.Equal(AppWindowMode.Daemon, shown.CurrentMode);
+    }
+
+    [Fact]
     public async Task The_daemon_starts_without_a_window_and_opens_it_from_the_tray()
     {
         var (lifetime, window, _, _, _) = await StartAsync("--daemon");
