@@ -15,6 +15,8 @@ The PropojkaRequest queue is held in memory:
        against the clients (the pairing policy's candidate rules, by priority, read from the
        file's metadata envelope)
   GET  /api/PropojkaRequest/GetCompanyApiAuth  -> {"bt", "rt"}: tokens of the company's API account
+  POST /standin/terminal-scripts      {"<name>": "<text>", ...}  the terminal scripts
+  GET  /api/ExternalTools/TerminalScripts  -> a ZIP of those scripts
   GET  /ExternalApps/Devices/<file>.xml   the settings files in ExternalApps/Devices beside this file
 (the agent's calls come under /api/). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
@@ -22,17 +24,20 @@ loopback the agent's user-id header (401 otherwise). Unknown requests and paths 
 Usage: python3 propojka_backend.py PORT   (prints "listening PORT" once it accepts connections)
 """
 import base64
+import io
 import json
 import os
 import re
 import sys
 import time
 import uuid
+import zipfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 REQUESTS = {}
 PROFILES = []
 CLIENTS = []
+SCRIPTS = {}
 API_ACCOUNT = str(uuid.uuid4())
 HERE = os.path.dirname(os.path.abspath(__file__))
 
@@ -133,11 +138,12 @@ class Handler(BaseHTTPRequestHandler):
         bearer = auth.lower().startswith("bearer ") and len(auth) > len("bearer ")
         return bearer or bool((self.headers.get("idTorterexUser") or "").strip())
 
-    def _send_file(self, path):
-        with open(path, "rb") as handle:
-            data = handle.read()
+    def _send_file(self, path, data=None, content_type="application/xml"):
+        if data is None:
+            with open(path, "rb") as handle:
+                data = handle.read()
         self.send_response(200)
-        self.send_header("Content-Type", "application/xml")
+        self.send_header("Content-Type", content_type)
         self.send_header("Content-Length", str(len(data)))
         self.end_headers()
         self.wfile.write(data)
@@ -155,6 +161,12 @@ class Handler(BaseHTTPRequestHandler):
             path = path[len("/api"):]
             if path in ("/Propojka/GetExternalDataProfiles", "/Propojka/GetExternalDataProfilesAWS"):
                 return self._send(200, PROFILES)
+            if path == "/ExternalTools/TerminalScripts":
+                archive = io.BytesIO()
+                with zipfile.ZipFile(archive, "w") as scripts:
+                    for name, text in SCRIPTS.items():
+                        scripts.writestr(name, text)
+                return self._send_file(None, archive.getvalue(), "application/zip")
             if path == "/PropojkaRequest/GetCompanyApiAuth":
                 host = self.headers.get("Host") or "127.0.0.1"
                 claims = {"UserId": API_ACCOUNT, "aud": "http://%s/" % host, "exp": int(time.time()) + 3600}
@@ -179,6 +191,10 @@ class Handler(BaseHTTPRequestHandler):
         if path == "/standin/profiles":
             PROFILES[:] = body
             return self._send(200, PROFILES)
+        if path == "/standin/terminal-scripts":
+            SCRIPTS.clear()
+            SCRIPTS.update(body)
+            return self._send(200, sorted(SCRIPTS))
         if path == "/standin/clients":
             CLIENTS[:] = body
             return self._send(200, CLIENTS)
