@@ -70,6 +70,14 @@ public struct NET_TIME
     public DateTime ToDateTime() => new DateTime((int)dwYear, (int)dwMonth, (int)dwDay, (int)dwHour, (int)dwMinute, (int)dwSecond);
 }
 
+public struct NET_RECT
+{
+    public int nLeft;
+    public int nTop;
+    public int nRight;
+    public int nBottom;
+}
+
 public struct NET_RECORDFILE_INFO
 {
     public uint ch;
@@ -77,7 +85,7 @@ public struct NET_RECORDFILE_INFO
     public NET_TIME endtime;
 }
 
-public static class NetSDKNative
+public static partial class NetSDKNative
 {
     public const int NET_ERROR = -1;
     public const int NET_NETWORK_ERROR = unchecked((int)0x80000002);
@@ -102,6 +110,7 @@ public static class NetSDKNative
         public bool Playback;
         public bool Paused;
         public int Speed;
+        public DateTime Started = DateTime.UtcNow;
     }
 
     private static readonly ConcurrentDictionary<IntPtr, Session> Sessions = new();
@@ -348,7 +357,7 @@ public static class NetSDKNative
 }
 
 /// <summary>The SDK's managed helper class (over NetSDKNative).</summary>
-public static class NETClient
+public static partial class NETClient
 {
     public static bool QueryRecordStatus(IntPtr lLoginID, int nChannelID, EM_QUERY_RECORD_TYPE emType, DateTime tmMonth,
         string pchCardid, ref NET_RECORD_STATUS pRecordStatus, int waittime)
@@ -360,13 +369,3 @@ public delegate void fAudioDataCallBack(IntPtr lTalkHandle, IntPtr pDataBuf, uin
 public delegate void fDownLoadPosCallBack(IntPtr lPlayHandle, uint dwTotalSize, uint dwDownLoadSize, IntPtr dwUser);
 public delegate int fDataCallBack(IntPtr lRealHandle, uint dwDataType, IntPtr pBuffer, uint dwBufSize, IntPtr dwUser);
 public delegate bool fMessCallBackEx(int lCommand, IntPtr lLoginID, IntPtr pBuf, uint dwBufLen, IntPtr pchDVRIP, int nDVRPort, bool bAlarmAckFlag, int nEventID, IntPtr dwUser);
-
-public struct USER_MANAGE_INFO_NEW
-{
-    public uint dwSize;
-}
-
-public struct DHDEV_SYSTEM_ATTR_CFG
-{
-    public uint dwSize;
-}

@@ -7,28 +7,47 @@ namespace Dahua.PlaySDK;
 
 public enum FISHEYE_OPERATETYPE { GET_PARAM = 1, SET_PARAMS = 2, FISHEYE_SET = 3 }
 
+public struct FISHEYE_SIZE
+{
+    public int w;
+    public int h;
+}
+
 public struct FISHEYE_OPTPARAM
 {
-    public int mountMode;
-    public int calibrateMode;
-    public int viewMode;
+    // The mount and calibrate modes are the caller's own enums (kept as given).
+    public Enum mainMountMode;
+    public Enum mainCalibrateMode;
+    public int originX;
+    public int originY;
+    public int radius;
+    public FISHEYE_SIZE mainStreamSize;
+}
+
+public enum FISHEYE_EPTZCMD
+{
+    FOUR_WARP_MOVE_WINS_ZOOM_OUT = 1,
+    FOUR_WARP_CENTER_ROTATION_SETEX = 2
 }
 
 public struct FISHEYE_EPTZPARAM
 {
-    public int ePtzCmd;
+    public FISHEYE_EPTZCMD ePtzCmd;
     public int winId;
     public int arg1;
     public int arg2;
+    public int arg3;
+    public int[] reserved0;
+    public int[] reserved1;
 }
 
-public static class PlaySDKNative
+public static partial class PlaySDKNative
 {
     public const int PLAY_ERROR_PORT = 2;
     public const int PLAY_ORDER_ERROR = 2;
     public const int PLAY_NOT_OPENED = 5;
 
-    public sealed class Port
+    public sealed partial class Port
     {
         public bool Open;
         public bool Playing;
@@ -47,7 +66,7 @@ public static class PlaySDKNative
 
     public static int LastErrorCode => _lastError;
 
-    private static Port Get(int port, bool open = true)
+    internal static Port Get(int port, bool open = true)
     {
         if (Ports.TryGetValue(port, out var p) && (!open || p.Open)) return p;
         _lastError = open ? PLAY_NOT_OPENED : PLAY_ERROR_PORT;

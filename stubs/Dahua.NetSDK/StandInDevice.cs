@@ -26,6 +26,19 @@ public sealed class StandInDevice : IDisposable
     public string User { get; }
     public string Password { get; }
     public List<string> ChannelNames { get; }
+
+    /// <summary>The model the device reports (its type: NVR, IPC, DVR…).</summary>
+    public string Model { get; set; } = "NVR";
+
+    public int WebPort { get; set; } = 80;
+
+    /// <summary>Channels with a PTZ head.</summary>
+    public HashSet<int> PtzChannels { get; } = new();
+
+    /// <summary>Rights of the login user: 1 live, 2 playback, 3 backup (download).</summary>
+    public List<int> UserRights { get; } = new() { 1, 2, 3 };
+
+    public int Talks { get; private set; }
     public ushort Port => (ushort)((IPEndPoint)_listener.LocalEndpoint).Port;
 
     /// <summary>Recordings by channel: (start, end) of each file.</summary>
@@ -78,6 +91,17 @@ public sealed class StandInDevice : IDisposable
         var channel = request.Length > 1 && int.TryParse(request[1], out var c) ? c : 0;
         switch (request[0])
         {
+            case "TYPE":
+                return "OK " + Model;
+            case "WEBPORT":
+                return "OK " + WebPort;
+            case "PTZCAPS":
+                return "OK " + (PtzChannels.Contains(channel) ? 1 : 0);
+            case "USERS":
+                return "OK " + User + string.Concat(UserRights.Select(r => ":" + r));
+            case "TALK":
+                lock (this) Talks++;
+                return "OK";
             case "NAMES":
                 return "OK " + string.Join("|", ChannelNames);
             case "PLAY":

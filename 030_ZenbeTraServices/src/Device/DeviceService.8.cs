@@ -433,7 +433,7 @@ namespace ZenbeTra.Services.Device
             // does not run on the UI thread.
             Task.Run(() =>
             {
-                playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, (int)channel.Index, IntPtr.Zero, stream);
+                playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, (int)channel.Index, IntPtr.Zero, (RealPlayType)stream);
 
                 if (playerHandle == IntPtr.Zero)
                 {
@@ -586,7 +586,7 @@ namespace ZenbeTra.Services.Device
 
             await Task.Run(() =>
             {
-                playerHandle = NETClient.RealPlay(loginId, (int)channel.Index, IntPtr.Zero, stream);
+                playerHandle = NETClient.RealPlay(loginId, (int)channel.Index, IntPtr.Zero, (RealPlayType)stream);
 
                 if (playerHandle == IntPtr.Zero)
                 {

@@ -86,7 +86,7 @@ namespace ZenbeTra.Services.Device
             var components = _componentService.GetAllComponents(); 
             // PLAY_PlaySoundShare and PLAY_PlaySound both run because the operator is a
             // non-short-circuit '|'. The result is true if either call succeeds.
-            bool isPlayingAudio = PLAYSDKNative.PLAY_PlaySoundShare(sdkPort) | PLAYSDKNative.PLAY_PlaySound(sdkPort);
+            bool isPlayingAudio = PlaySDKNative.PLAY_PlaySoundShare(sdkPort) | PlaySDKNative.PLAY_PlaySound(sdkPort);
             // If neither sound call succeeded, the method returns false and leaves every view flag
             // unchanged.
             if (!isPlayingAudio) return isPlayingAudio;
@@ -98,7 +98,7 @@ namespace ZenbeTra.Services.Device
                 // it to 64 again.
                 if (component.CurrentVisualization.ViewType == ViewType.RealTime)
                 {
-                    PLAYSDKNative.PLAY_SetPlaySpeed(sdkPort, 1f);
+                    PlaySDKNative.PLAY_SetPlaySpeed(sdkPort, 1f);
                 }
                 if (channel is not null)
                 {
@@ -122,7 +122,7 @@ namespace ZenbeTra.Services.Device
             if (sdkPort == 0) return false;
             // Shared sound is stopped first. The result of this stop is what the method returns,
             // even when later steps do nothing.
-            bool stopped = PLAYSDKNative.PLAY_StopSoundShare(sdkPort);
+            bool stopped = PlaySDKNative.PLAY_StopSoundShare(sdkPort);
             bool isNoiseReduction = false;
             var channel = _connectedChannels.FirstOrDefault(c => c.ConnectedPorts.Contains(sdkPort));
             var component = _componentService.GetComponentForPort(sdkPort);
@@ -145,7 +145,7 @@ namespace ZenbeTra.Services.Device
                 {
                     // In live view, playback speed goes back to 64 when sound stops, matching the
                     // speed of 1 that StartAudio sets.
-                    PLAYSDKNative.PLAY_SetPlaySpeed(sdkPort, 64f);
+                    PlaySDKNative.PLAY_SetPlaySpeed(sdkPort, 64f);
                 }
                 else if (component.CurrentVisualization.ViewType == ViewType.Recorded && stopped)
                 {
