@@ -41,6 +41,8 @@ namespace ZenbeTra.Models
         [NotMapped] [JsonIgnore] [Reactive] public bool IsPlayingAudio { get; set; }
         [NotMapped] [JsonIgnore] [Reactive] public bool IsPlayingBidirectional { get; set; }
         [NotMapped] [JsonIgnore] [Reactive] public bool IsRecording { get; set; }
+        /// <summary>True from the stream's start until its first frames arrive.</summary>
+        [NotMapped] [JsonIgnore] [Reactive] public bool IsConnecting { get; set; }
         [NotMapped] [JsonIgnore] [Reactive] public bool RecordingSelected { get; set; }
 
         /// <summary>True for the synthetic "whole device" entry of Device.ObservableChannelsMenuItem.</summary>

@@ -106,6 +106,21 @@ namespace ZenbeTra.Models
         [Reactive]
         public nint LoginId { get; set; }
 
+        /// <summary>Connect timeout (ms), network timeout (ms) and connect attempts of the SDK.</summary>
+        [NotMapped] [JsonIgnore] public int ConnectTimeout { get; set; } = 5000;
+        [NotMapped] [JsonIgnore] public int NetworkTimeout { get; set; } = 5000;
+        [NotMapped] [JsonIgnore] public int TryConnectTimes { get; set; } = 1;
+
+        /// <summary>Address, service port, user, password and login of the device (for the SDK login).</summary>
+        public void Deconstruct(out string address, out ushort servicePort, out string user, out string password, out nint loginId)
+        {
+            address = Address;
+            servicePort = ServicePort;
+            user = UserName;
+            password = Password;
+            loginId = LoginId;
+        }
+
         [NotMapped]
         [JsonIgnore]
         [Reactive]

@@ -54,6 +54,24 @@ public class Visualization : ReactiveObject
     [Reactive] public bool IsExpanderFisheye { get; set; }
     [Reactive] public FisheyePosition FisheyePosition { get; set; }
     [Reactive] public FisheyeVisualization FisheyeVisualization { get; set; }
+
+    /// <summary>The fisheye settings above as one value.</summary>
+    public FisheyeSettings Fisheye => new(FisheyePosition, FisheyeVisualization, IsFisheyeActive);
+
+    /// <summary>Into how many parts the tile's view is split (null: not split).</summary>
+    [Reactive] public int? Split { get; set; }
+
+    /// <summary>What the tile plays: the main window, a recording, a video (null: none of them).</summary>
+    [Reactive] public bool? IsPlayingMainWindow { get; set; }
+    [Reactive] public bool? IsPlayingRecord { get; set; }
+    [Reactive] public bool? IsPlayingVideo { get; set; }
+    [Reactive] public bool IsPlaying { get; set; }
+
+    /// <summary>The stream's login and data.</summary>
+    public VisualizationData Data { get; set; } = new();
+
+    /// <summary>The selected part of a split view.</summary>
+    [Reactive] public int CurrentIndex { get; set; }
     
     /// <summary>
     /// Clears only the flag and level; offset, width and height keep their last values until the

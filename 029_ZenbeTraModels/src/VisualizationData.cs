@@ -1,3 +1,4 @@
+using System;
 namespace ZenbeTra.Models;
 
 /// <summary>
@@ -9,4 +10,10 @@ public class VisualizationData
     public int Height { get; set; }
     public long BaudRate { get; set; }
     public bool Rendering { get; set; }
+
+    /// <summary>The login the stream runs on.</summary>
+    public nint LoginID { get; set; }
+
+    /// <summary>The time of the frame shown (playback).</summary>
+    public DateTime? Time { get; set; }
 }

@@ -313,7 +313,7 @@ public static partial class NETClient
     public static bool SetNetworkParam(NET_PARAM param) => true;
 
     /// <summary>Channel titles (config "ChannelTitle") and the web port (config "Web") from the device.</summary>
-    public static bool GetNewDevConfig(IntPtr lLoginID, int lChannel, string strCommand, ref object obj, Type typeName, int waittime, IntPtr reserved)
+    public static bool GetNewDevConfig(IntPtr lLoginID, int lChannel, string strCommand, ref object obj, Type typeName, int waittime, IntPtr reserved = default)
     {
         object[] one = { obj };
         if (!GetNewDevConfig(lLoginID, lChannel, strCommand, ref one, typeName, waittime)) return false;

@@ -43,7 +43,7 @@ public struct NET_OUT_LOGIN_WITH_HIGHLEVEL_SECURITY
 
 public struct NET_SNAP_PARAMS
 {
-    public uint Channel;
+    public int Channel;
     public uint Quality;
     public uint ImageSize;
     public uint mode;

@@ -45,6 +45,25 @@ public static partial class PlaySDKNative
         public Dictionary<int, bool> Ivs = new();
         public bool PrivateData;
         public (int Width, int Height) View;
+        public CbFishEyeInfoFun FisheyeInfo;
+        public int Enhance = -1;
+    }
+
+    public static bool PLAY_SetFishEyeInfoCallBack(int nPort, CbFishEyeInfoFun pFishEyeInfoFun, int pUserData)
+    {
+        var port = Get(nPort, false);
+        if (port == null) return false;
+        port.FisheyeInfo = pFishEyeInfoFun;
+        return true;
+    }
+
+    /// <summary>Picture enhancement (noise reduction) level of the port; -1 turns it off.</summary>
+    public static bool PLAY_SetSEnhanceMode(int nPort, int level)
+    {
+        var port = Get(nPort, false);
+        if (port == null) return false;
+        port.Enhance = level;
+        return true;
     }
 
     public static bool PLAY_SetEngine(int nPort, DecodeType decodeType, RenderType renderType)
@@ -197,6 +216,12 @@ public static partial class PlaySDKNative
         pRetLen = Marshal.SizeOf<NET_TIME>();
         return true;
     }
+}
+
+/// <summary>The play library's background decoding (none runs in the stand-in).</summary>
+public static class PlaySdk
+{
+    public static void CancelBackgroundThread() { }
 }
 
 /// <summary>The SDK's managed helper over PlaySDKNative.</summary>

@@ -92,7 +92,10 @@ public class ComponentServiceTests
         public bool IsOnGrid { get; init; } = true;
         public Visualization CurrentVisualization { get; set; } = new();
         public VideoRecord CurrentRecord { get; set; }
-        public ComponentConnection CurrentConnection { get; } = new();
+        public ComponentConnection CurrentConnection { get; set; } = new();
+        public nint BidirectionalHandle { get; set; }
+        public void Refresh() { }
+        public void HideControls() { }
         public VisualizationData CurrentData { get; } = new();
         public IntPtr Handler => IntPtr.Zero;
         public void Connect(Channel channel, int sdkPort) { CurrentConnection.Channel = channel; CurrentConnection.SDKPort = sdkPort; }

@@ -31,6 +31,9 @@ public class AnalyticsService : IAnalyticsService
     public void SendTimeValidationToken(string userType, string language, DateTime lastLogin, DateTime now)
         => Log.Info("Analytics: token of user {0} ({1}) refused, last valid login {2:o}, now {3:o}", userType, language, lastLogin, now);
 
+    public void AddDisconnection(ZenbeTra.Models.Enums.Connection connection, Enum.DisconnectionType type)
+        => Log.Info("Analytics: {0} connection ended ({1})", connection, type);
+
     private readonly string _userId = Guid.NewGuid().ToString();
 
     public string GetUserId() => _userId;

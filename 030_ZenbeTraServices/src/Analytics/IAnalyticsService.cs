@@ -21,6 +21,9 @@ public interface IAnalyticsService
     /// <summary>Token renewal was refused; the last valid login and now.</summary>
     void SendTimeValidationToken(string userType, string language, DateTime lastLogin, DateTime now);
 
+    /// <summary>A device connection of the given kind ended.</summary>
+    void AddDisconnection(ZenbeTra.Models.Enums.Connection connection, Enum.DisconnectionType type);
+
     /// <summary>The id the reports are sent under.</summary>
     string GetUserId();
 

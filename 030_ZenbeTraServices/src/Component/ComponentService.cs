@@ -253,6 +253,10 @@ namespace ZenbeTra.Services.Component
             });
         }
 
+        public IVideoGridItem CurrentComponent { get; set; }
+
+        public ComponentGrid GetCurrentGrid() => new(GetAllActiveComponents().ToList());
+
         public void DeleteComponents()
         {
             _components.Clear();

@@ -31,7 +31,16 @@ public interface IComponentService
     Task ReactivateComponent(IVideoGridItem component);
 
     void DeleteComponents();
+
+    /// <summary>The tile the user picked last.</summary>
+    IVideoGridItem CurrentComponent { get; set; }
+
+    /// <summary>The tiles of the grid on screen.</summary>
+    ComponentGrid GetCurrentGrid();
 }
+
+/// <summary>The tiles of a grid.</summary>
+public record ComponentGrid(IEnumerable<IVideoGridItem> Children);
 
 /// <summary>
 /// A grid tile that shows a channel's stream or a recording (VideoGridItem in the controls).
@@ -52,7 +61,22 @@ public interface IVideoGridItem
 
     VideoRecord CurrentRecord { get; set; }
 
-    ComponentConnection CurrentConnection { get; }
+    ComponentConnection CurrentConnection { get; set; }
+
+    /// <summary>The tile's status and aspect are those of its visualization.</summary>
+    ComponentStatus Status { get => CurrentVisualization.Status; set => CurrentVisualization.Status = value; }
+
+    AspectRatio AspectRatio { get => CurrentVisualization.AspectRatio; set => CurrentVisualization.AspectRatio = value; }
+
+    /// <summary>The SDK port the tile shows.</summary>
+    int CurrentId => CurrentConnection?.SDKPort ?? 0;
+
+    /// <summary>Handle of the two-way talk opened from this tile.</summary>
+    nint BidirectionalHandle { get; set; }
+
+    void Refresh();
+
+    void HideControls();
 
     VisualizationData CurrentData { get; }
 

@@ -27,6 +27,7 @@ namespace ZenbeTra.Services.Device;
 
 public partial class DeviceService : IDeviceService
 {
+#if OTHER_VERSION // another version's connect (alarm grid sessions, split-view distribution), called by nothing (README)
     /// <summary>
     /// Links a channel to an SDK port for live view or playback, and records the port and player
     /// handle in the lookup maps. Only one connect runs at a time; a caller waiting more than 30
@@ -246,6 +247,7 @@ public partial class DeviceService : IDeviceService
 
         return new ChannelResult {ChannelId = channel.Id, GridIndex = component.Index, Erro = 0, IsSuccess = true, Message = "Success"};
     }
+#endif
 
     /// <summary>
     /// Stops whatever runs on the port (live view, playback, recording, download, fisheye), then

@@ -1,3 +1,4 @@
+using static Dahua.NetSDK.NETClient;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -665,6 +666,7 @@ public partial class DeviceService : IDeviceService
 			videoHeight, true);
 	}
 
+#if OTHER_VERSION // the host's file player of another version (Base_UI, Player, IVSConfig window, WindowsPort); PlayFile is written in DeviceService.Half.cs (README)
 	public Task<bool> PlayFile(string path, ViewType viewType = ViewType.FIVE, FileInformation information = null, bool skipIVSConfig = false)
 	{
 		if (path == null)
@@ -953,6 +955,7 @@ public partial class DeviceService : IDeviceService
 
 		return Task.FromResult(true);
 	}
+#endif
 
 	public void SetPlayBackVolume(int sdkPort, uint volume = 50)
 	{

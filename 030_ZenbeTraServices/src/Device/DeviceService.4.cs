@@ -1,3 +1,5 @@
+using ConnectionStatus = ZenbeTra.Models.Enums.ConnectionStatus;
+using ZenbeTra.Core.Extension;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Graphics.Platform;
 using Avalonia.Media.Imaging;

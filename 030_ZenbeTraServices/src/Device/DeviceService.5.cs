@@ -1292,6 +1292,7 @@ public partial class DeviceService : IDeviceService
                     {
                         var connection = component.CurrentConnection;
                         var channel = connection.Channel;
+#if OTHER_VERSION // another vendor's camera check (Tcamera_check) (README)
                         var cache=channel.depCams;
                             {
                             Tcamera_check.Tcamera_Extended_(channel.Device.LoginId, 0, ref cache);
@@ -1311,6 +1312,7 @@ public partial class DeviceService : IDeviceService
                             }
 
                             connection.Channel.CameraPersistentCache = cache;
+#endif
                         // DisconnectChannelAsync runs only after a successful restart.
                         // ConnectRecordAsync runs either way.
                         DisconnectChannelAsync?.Invoke(component, isVideoSynchronization);

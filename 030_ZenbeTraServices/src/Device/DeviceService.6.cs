@@ -53,8 +53,8 @@ public partial class DeviceService : IDeviceService
 					StartAudio(sdkport);
 
 					Task.Run(() => _toastService.ShowQueue(string.Format(Localizer.Instance["Audio.Resumed"], component.CurrentConnection.Channel.Name),
-						MessageType.Information, component.ViewType, state: ToastState.MessageInformation,
-						title: Localizer.Instance["Audio.Resumed"]));
+						MessageType.Information, component.ViewType, stateKey: ToastState.MessageInformation,
+						secondaryMessage: Localizer.Instance["Audio.Resumed"]));
 				}
 			}
 			else

@@ -526,7 +526,7 @@ namespace ZenbeTra.Services.Device
                     try
                     {
                         // Introduce a delay based on the device index
-                        var action = () => device.ConnectionType = Connection.Offline;
+                        Action action = () => device.ConnectionType = Connection.Offline;
                         ParallelHelper.Post(action);
 
                         await Task.Delay(1000 * devices.IndexOf(device));

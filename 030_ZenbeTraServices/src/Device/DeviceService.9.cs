@@ -191,6 +191,7 @@ public partial class DeviceService : IDeviceService
         }
     }
 
+#if OTHER_VERSION // needs an image processing service the class lacks; nothing calls it (README)
     [UsedImplicitly]
     public async Task SetFishEyeParameters(
         int sdkPort,
@@ -271,4 +272,5 @@ public partial class DeviceService : IDeviceService
             throw fisheyeException;
         }
     }
+#endif
 }

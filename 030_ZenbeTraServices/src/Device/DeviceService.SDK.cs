@@ -207,7 +207,7 @@ namespace ZenbeTra.Services.Device
                 {
                     // The StreamType value is cast straight to RealPlayType, so the Main and Extra
                     // values of both enums must stay aligned.
-                    playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, channel.Index, channel.Device.UID, (RealPlayType)stream);
+                    playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, channel.Index, IntPtr.Zero, (RealPlayType)stream);
 
                     if (playerHandle == IntPtr.Zero)
                         playError = NetSDKNative.LastErrorCode;

@@ -788,7 +788,7 @@ namespace ZenbeTra.Services.Device
             for (int i = 0; i < channelNameArray.Length; i++)
             {
                 channelNameArray[i] = (AV_CFG_ChannelName)channelNameArrayObject[i];
-                channelList.Add(channelNameArray[i].szName.ToString());
+                channelList.Add(Encoding.ASCII.GetString(channelNameArray[i].szName).TrimEnd('\0'));
             }
             return channelList;
         }
@@ -822,7 +822,9 @@ namespace ZenbeTra.Services.Device
                     var isConnected = NetSDKNative.CLIENT_Connect(deviceAddress, deviceServicePort, device.ConnectTimeout, device.NetworkTimeout, device.TryConnectTimes);
                    
                     if(isConnected == IntPtr.Zero) Log.Warning($"[{nameof(LoginDevice)}] Error connect dvr,{nameof(device.ConnectTimeout)}:{device.ConnectTimeout},{nameof(device.NetworkTimeout)}:{device.NetworkTimeout},{nameof(device.TryConnectTimes)}: {device.TryConnectTimes}");
-                    var login = TryLoginDevice(deviceAddress, deviceServicePort, deviceUser, devicePassword, ref _deviceInfo, ref errorCode, false);
+                    var deviceInfo = new NET_DEVICEINFO_Ex();
+                    var login = TryLoginDevice(deviceAddress, deviceServicePort, deviceUser, devicePassword, ref deviceInfo, ref errorCode, false);
+                    if (login != IntPtr.Zero) _deviceInfo[login] = deviceInfo;
                     // The status follows only the login result. The CLIENT_Connect result above is
                     // just logged.
                     device.ConnectionStatus = login != IntPtr.Zero ? ConnectionStatus.Connected : ConnectionStatus.Disconnected;

@@ -12,7 +12,7 @@ public interface IToastService
 {
     Task ShowQueue(string message, MessageType messageType, ViewType context, Action? action = null, string? secondaryMessage = null, ToastState stateKey = ToastState.None, string? currentStatus = null);
 
-    Task Show(string message, int seconds, MessageType messageType, Action? action = null, string? secondaryMessage = null);
+    Task Show(string message, int seconds = 5, MessageType messageType = MessageType.Info, Action? action = null, string? secondaryMessage = null);
 
     void Register(IToastReceiver overlay);
 

@@ -157,7 +157,7 @@ namespace ZenbeTra.Services.Toast
 		/// <param name="messageType">The message type of the toast.</param>
 		/// <param name="action">Optional action to execute when the user performs an action on the toast message.</param>
 		/// <param name="secondaryMessage">Secondary message to show to the user.</param>
-		public async Task Show(string message, int seconds, MessageType messageType, Action? action = null, string? secondaryMessage = null)
+		public async Task Show(string message, int seconds = 5, MessageType messageType = MessageType.Info, Action? action = null, string? secondaryMessage = null)
 		{
 			// The history insert is posted through ParallelHelper, while the unread count below is
 			// updated at once outside any lock.

@@ -30,6 +30,12 @@ namespace ZenbeTra.Core.Extension
                 : "***";
 
         /// <summary>
+        /// The value moved linearly from one range to another, e.g. 50 of 0..100 gives 64 of 0..128.
+        /// </summary>
+        public static int ConvertRange(this int value, int fromStart, int fromEnd, int toStart, int toEnd)
+            => (int)Math.Round(toStart + (value - fromStart) * (double)(toEnd - toStart) / (fromEnd - fromStart));
+
+        /// <summary>
         /// All items but the last one.
         /// </summary>
         public static IEnumerable<T> DropLast<T>(this IEnumerable<T> source) => source.SkipLast(1);

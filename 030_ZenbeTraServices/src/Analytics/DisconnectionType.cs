@@ -1,0 +1,9 @@
+namespace ZenbeTra.Services.Analytics.Enum;
+
+/// <summary>Why a device connection ended (analytics).</summary>
+public enum DisconnectionType
+{
+    User,
+    Network,
+    Device
+}
