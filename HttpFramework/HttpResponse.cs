@@ -43,6 +43,9 @@ namespace HttpFramework
 
         public readonly StringBuilder Output = new StringBuilder();
 
+        /// <summary>Bytes a handler writes (a file), sent when the handler is done.</summary>
+        public readonly MemoryStream OutputStream = new MemoryStream();
+
         /// <summary>Adds text to what the response sends (the older pages write errors this way).</summary>
         public void Write(string text) => Output.Append(text);
 
@@ -57,6 +60,11 @@ namespace HttpFramework
         /// <summary>Sends what was written so far.</summary>
         public async Task FlushOutput()
         {
+            if (OutputStream.Length > 0)
+            {
+                await Inner.Body.WriteAsync(OutputStream.ToArray());
+                OutputStream.SetLength(0);
+            }
             if (Output.Length == 0)
                 return;
             if (!Inner.HasStarted && string.IsNullOrEmpty(Inner.ContentType))

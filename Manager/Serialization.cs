@@ -15,6 +15,8 @@ namespace Manager
         public static readonly Guid LockDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f64");
         public static readonly Guid BaseCurrency = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f65");
         public static readonly Guid License = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f66");
+        public static readonly Guid StartDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f67");
+        public static readonly Guid BusinessDetails = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f68");
 
         // The type keys custom fields are filed under.
         public static readonly Guid BankAccount = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");

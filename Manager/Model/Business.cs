@@ -146,6 +146,9 @@ namespace Manager.Model
         public Guid? Currency;
         public TransactionLine[] Lines;
         public string Notes;
+        /// <summary>The footer the invoice's view ends with.</summary>
+        [References(typeof(SalesInvoiceFooter))]
+        public Guid? Footer;
         public Dictionary<Guid, string> CustomFields;
 
         public override string ToString() => "#" + Reference;
@@ -290,9 +293,52 @@ namespace Manager.Model
         public DateTime? Date;
     }
 
+    /// <summary>The date the books start (key Serialization.StartDate); none: the first transaction's.</summary>
+    public sealed class StartDate : Object
+    {
+        public DateTime? Date;
+    }
+
+    /// <summary>The name, identifier and address the business prints and sends emails under (key Serialization.BusinessDetails).</summary>
+    public sealed class BusinessDetails : Object
+    {
+        public string BusinessName;
+        public string BusinessIdentifier;
+        public string BusinessContactInformation;
+        public string Country;
+    }
+
     /// <summary>The base currency of the business (key Serialization.BaseCurrency); none means amounts carry no currency.</summary>
     public sealed class BaseCurrency : Object
     {
         public Guid? Currency;
+    }
+}
+
+namespace Manager.Model
+{
+    /// <summary>The keys of the built-in accounts of the chart of accounts (the ledger posts to them).</summary>
+    public static class ChartOfAccounts
+    {
+        public static readonly Guid CashAtBank = Query.GeneralLedger.GeneralLedger.CashAtBank;
+        public static readonly Guid CashOnHand = Query.GeneralLedger.GeneralLedger.CashOnHand;
+        public static readonly Guid RetainedEarnings = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
+        public static readonly Guid Suspense = Query.GeneralLedger.GeneralLedger.Suspense;
+    }
+
+    /// <summary>A stored cash summary report: cash in and out by account over one or more periods.</summary>
+    public sealed class CashSummary : Object
+    {
+        public sealed class Period
+        {
+            public DateTime From;
+            public DateTime To;
+        }
+
+        public string Title;
+        public string Description;
+        public Period[] Periods;
+        public string Footer;
+        public bool AccountCodes;
     }
 }

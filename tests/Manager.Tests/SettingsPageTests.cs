@@ -21,4 +21,42 @@ public sealed class SettingsPageTests(ServerFixture server)
         Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
         Assert.Matches("Main bank</td><td[^>]*>€250.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
+
+    [Fact]
+    public async Task A_footer_saved_in_the_settings_shows_on_the_sales_invoice_it_is_chosen_for()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Footer shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Footer shop").Key;
+        var q = "?FileID=" + file;
+        Assert.Contains("New Footer", await admin.GetStringAsync("/sales-invoice-footers" + q));
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/sales-invoice-footer-form" + q, Form(("Name", ""), ("Content", "x")))).StatusCode);
+        var footer = await (await admin.PostAsync("/sales-invoice-footer-form" + q, Form(("Name", "Bank details"), ("Content", "Pay to IBAN 123")))).Content.ReadAsStringAsync();
+        Assert.Contains("Bank details", await admin.GetStringAsync("/sales-invoice-footers" + q));
+
+        var customer = await (await admin.PostAsync("/customer-form" + q, Form(("Name", "Gamma")))).Content.ReadAsStringAsync();
+        Assert.Contains("Bank details", await admin.GetStringAsync("/sales-invoice-form" + q));
+        var invoice = await (await admin.PostAsync("/sales-invoice-form" + q, Form(("IssueDate", "2026-04-01"), ("To", customer), ("Footer", footer)))).Content.ReadAsStringAsync();
+        Assert.Contains("Pay to IBAN 123", await admin.GetStringAsync("/sales-invoice-view?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file.ToString("N"))) + "&Key=" + invoice));
+    }
+
+    [Fact]
+    public async Task The_start_date_and_the_logo_are_saved_and_the_logo_is_served_back()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Logo shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Logo shop").Key;
+        var key = Manager.Serialization.StartDate.ToString();
+        Assert.Contains("Start Date", await admin.GetStringAsync("/start-date-form?FileID=" + file + "&Key=" + key));
+        await admin.PostAsync("/start-date-form?FileID=" + file + "&Key=" + key, Form(("Key", key), ("Date", "2026-01-01")));
+        Assert.Equal(new DateTime(2026, 1, 1), new ObjectStore().Get(file).OfType<Manager.Model.StartDate>().Single().Date);
+
+        var upload = new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 0x89, 0x50, 0x4e, 0x47 }) { Headers = { ContentType = new("image/png") } }, "File", "logo.png" } };
+        Assert.Equal(HttpStatusCode.Redirect, (await admin.PostAsync("/business-logo-form?FileID=" + file, upload)).StatusCode);
+        var logo = new ObjectStore().Get(file).OfType<Manager.Model.Logo>().Single();
+        Assert.Contains("/business-logo?", await admin.GetStringAsync("/business-logo-form?FileID=" + file));
+        var served = await admin.GetAsync("/business-logo?FileID=" + file + "&Key=" + logo.Key);
+        Assert.Equal("image/png", served.Content.Headers.ContentType?.MediaType);
+        Assert.Equal(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, await served.Content.ReadAsByteArrayAsync());
+    }
 }

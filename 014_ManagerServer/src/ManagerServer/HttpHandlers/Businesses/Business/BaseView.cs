@@ -88,6 +88,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             foreach (var f in o.custom_fields)
                 using (Div(style: "margin-top: 10px"))
                     Write("<b>" + WebUtility.HtmlEncode(f.label) + "</b><br />" + WebUtility.HtmlEncode(f.text ?? "").Replace("\n", "<br />"));
+            foreach (var f in o.footers)
+                using (Div(style: "margin-top: 20px"))
+                    Write(WebUtility.HtmlEncode(f).Replace("\n", "<br />"));
         }
     }
 

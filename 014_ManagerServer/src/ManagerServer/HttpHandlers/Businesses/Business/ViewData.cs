@@ -66,5 +66,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         public List<Field> fields = new List<Field>();
         public List<CustomField> custom_fields = new List<CustomField>();
         public Table table = new Table();
+        /// <summary>The footer texts written at the bottom of the sheet.</summary>
+        public List<string> footers = new List<string>();
     }
 }

@@ -27,7 +27,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 					{
 						// Options are sent as the type's serialization Guid, which Post matches
 						// against each object's type.
-						Option(value: Serialization.GetGuidByType(x.Type).ToString(), text: x.Type.FullName + " (" + x.Count + ")");
+						Option(value: Manager.Serialization.GetGuidByType(x.Type).ToString(), text: x.Type.FullName + " (" + x.Count + ")");
 					}
 				}
 
@@ -50,7 +50,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 			{
 				// ToArray takes a snapshot first so removing objects doesn't change the sequence
 				// being enumerated.
-				foreach (var x in Objects.Get(FileID.Value).Where(x => Serialization.GetGuidByType(x.GetType()) == form.Type.Value).ToArray())
+				foreach (var x in Objects.Get(FileID.Value).Where(x => Manager.Serialization.GetGuidByType(x.GetType()) == form.Type.Value).ToArray())
 				{
 					Objects.Remove(FileID.Value, x.Key);
 					deleted++;

@@ -42,6 +42,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
             o.table.totals.Add(new ViewData.Total { label = Strings.BalanceDue, text = GeneralLedger.GetBalanceDue(objects, invoice).ToCurrencyString(currency, CurrencySymbol.Short), number = true, emphasis = true });
             if (!string.IsNullOrWhiteSpace(invoice.Notes))
                 o.custom_fields.Add(new ViewData.CustomField { label = Strings.Notes, text = invoice.Notes });
+            var footer = objects.OfType<SalesInvoiceFooter>().SingleOrDefault(x => x.Key == invoice.Footer);
+            if (footer != null)
+                o.footers.Add(footer.Content);
         }
     }
 }

@@ -1,0 +1,49 @@
+using System.Net;
+using netDumbster.smtp;
+using static Manager.Tests.ServerFixture;
+
+namespace Manager.Tests;
+
+[Collection("server")]
+public sealed class RepairPageTests(ServerFixture server)
+{
+    async Task<(HttpClient admin, Guid file)> Business(string name)
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", name)));
+        return (admin, new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == name).Key);
+    }
+
+    [Fact]
+    public async Task Purge_removes_the_objects_of_the_type_chosen_and_only_those()
+    {
+        var (admin, file) = await Business("Purge shop");
+        var q = "?FileID=" + file;
+        await admin.PostAsync("/customer-form" + q, Form(("Name", "One")));
+        await admin.PostAsync("/customer-form" + q, Form(("Name", "Two")));
+        await admin.PostAsync("/supplier-form" + q, Form(("Name", "Kept")));
+        var type = Manager.Serialization.GetGuidByType(typeof(Manager.Model.Customer)).ToString();
+        Assert.Contains("Manager.Model.Customer (2)", await admin.GetStringAsync("/purge" + q));
+
+        Assert.Equal("Deleted 0 objects", await (await admin.PostAsync("/purge" + q, Form(("Type", "")))).Content.ReadAsStringAsync());
+        Assert.Equal("Deleted 2 objects", await (await admin.PostAsync("/purge" + q, Form(("Type", type)))).Content.ReadAsStringAsync());
+        Assert.Empty(new ObjectStore().Get(file).OfType<Manager.Model.Customer>());
+        Assert.Single(new ObjectStore().Get(file).OfType<Manager.Model.Supplier>());
+    }
+
+    [Fact]
+    public async Task The_email_test_sends_a_message_to_the_business_address_and_reports_a_failed_server()
+    {
+        var (admin, file) = await Business("Mail shop");
+        using var smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
+        var sent = await admin.PostAsync("/email-test?FileID=" + file, Form(("Email", "owner@shop.test"), ("Host", "127.0.0.1"), ("Port", smtp.Configuration.Port.ToString())));
+        Assert.Equal("Test email successfully sent", await sent.Content.ReadAsStringAsync());
+        var message = Assert.Single(smtp.ReceivedEmail);
+        Assert.Equal("owner@shop.test", message.FromAddress.ToString());
+        Assert.Contains("Mail shop", message.Headers["From"]);
+
+        smtp.Stop();
+        var failed = await admin.PostAsync("/email-test?FileID=" + file, Form(("Host", "127.0.0.1"), ("Port", smtp.Configuration.Port.ToString())));
+        Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
+    }
+}
