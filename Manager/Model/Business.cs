@@ -109,6 +109,23 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
+    /// <summary>A control account of the balance sheet the user added (its sub-accounts are the objects posted to it).</summary>
+    public sealed class BalanceSheetControlAccount : Object
+    {
+        public string Name;
+        public string Code;
+
+        public override string ToString() => Name;
+    }
+
+    public sealed class ProfitAndLossStatementControlAccount : Object
+    {
+        public string Name;
+        public string Code;
+
+        public override string ToString() => Name;
+    }
+
     /// <summary>An account of the chart of accounts (profit and loss side).</summary>
     public sealed class ProfitAndLossStatementAccount : Object
     {

@@ -19,6 +19,8 @@ namespace Manager.Model.Enums
         NonTrade,
         Payables,
         Inventory,
+        CashAtBank,
+        CashOnHand,
     }
 
     public enum CustomFieldStyle

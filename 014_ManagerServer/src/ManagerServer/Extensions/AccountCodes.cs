@@ -1,5 +1,6 @@
 using System.Linq;
 using Manager;
+using Model = Manager.Model;
 
 namespace ManagerServer.Extensions
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Manager;
+using Model = Manager.Model;
 
 namespace ManagerServer.Extensions
 {
@@ -23,7 +24,7 @@ namespace ManagerServer.Extensions
             var businessDetails =
                 httpHandler.Objects.Get((Guid)httpHandler.FileID)
                     .OfType<Model.BusinessDetails>()
-                    .FirstOrDefault(x => x.Key == Serialization.BusinessDetails);
+                    .FirstOrDefault(x => x.Key == Manager.Serialization.BusinessDetails);
 
             if (businessDetails != null)
             {

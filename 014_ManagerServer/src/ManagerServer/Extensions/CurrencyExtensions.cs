@@ -30,5 +30,19 @@ namespace ManagerServer.Extensions
 
         internal static string ToCurrencyString(this decimal value, Guid currency, CurrencySymbol symbol = CurrencySymbol.Short) =>
             value.ToCurrencyString(Currencies.Get(currency), symbol);
+
+        /// <summary>No amount: no text.</summary>
+        internal static string ToCurrencyString(this decimal? value, Guid? currency, CurrencySymbol symbol = CurrencySymbol.Short) =>
+            value == null ? null : value.Value.ToCurrencyString(currency, symbol);
+
+        /// <summary>A negative amount in parentheses: -250 → (250.00).</summary>
+        internal static string ToCurrencyStringWithParentheses(this decimal value, Guid? currency) =>
+            value < 0 ? "(" + (-value).ToCurrencyString(currency) + ")" : value.ToCurrencyString(currency);
+
+        /// <summary>A debit (positive) or credit (negative) amount named as such.</summary>
+        internal static string ToCurrencyStringAsDrCr(this decimal value, Guid? currency) =>
+            value > 0 ? string.Format(Globalization.Strings.XXX_Dr, value.ToCurrencyString(currency))
+            : value < 0 ? string.Format(Globalization.Strings.XXX_Cr, (-value).ToCurrencyString(currency))
+            : value.ToCurrencyString(currency);
     }
 }

@@ -12,6 +12,8 @@ namespace ManagerServer.Extensions
             return value.ToString("N2", culture);
         }
 
+        internal static string ToNumberString(this decimal? value) => value?.ToNumberString();
+
         internal static string ToLocalShortDisplayString(this DateTime value)
         {
             var culture = Thread.CurrentThread.CurrentCulture;

@@ -7,6 +7,9 @@ namespace ManagerServer.Extensions
 {
     internal static class HttpHandlerExtensions
     {
+        /// <summary>The objects of the handler's business.</summary>
+        internal static Manager.Database GetEntityObjects(this HttpHandler httpHandler) => httpHandler.Objects.Get(httpHandler.FileID.Value);
+
         internal static bool IsAdministrator(this HttpHandler httpHandler)
         {
             var edition = ((HttpApplication)httpHandler.Application).Edition;

@@ -8,7 +8,7 @@ using Manager;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 {
-  public abstract class Report : HtmlResource
+  public abstract partial class Report : HtmlResource
   {
     public sealed class ViewModel
     {

@@ -1,0 +1,46 @@
+using System.Linq;
+using System.Net;
+using ManagerServer.Extensions;
+using ManagerServer.Globalization;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business
+{
+    /// <summary>
+    /// The postings behind a figure of a report (drill-down): date, description and amount of each,
+    /// and their sum. None (null) means the account asked for is unknown.
+    /// </summary>
+    public abstract class TransactionViewer : HtmlResource
+    {
+        protected virtual string GetTitle() => Strings.Transactions;
+
+        protected abstract Manager.Query.Transaction[] GetTransactions();
+
+        public override void Get()
+        {
+            var transactions = GetTransactions() ?? new Manager.Query.Transaction[0];
+            var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value);
+            using (new Template(this, GetTitle()))
+            using (Table(@class: "bg-white border border-neutral-300", style: "border-collapse: collapse; min-width: 600px"))
+            {
+                using (Tr())
+                {
+                    using (Th(style: "padding: 6px; text-align: left")) Write(Strings.Date);
+                    using (Th(style: "padding: 6px; text-align: left")) Write(Strings.Description);
+                    using (Th(style: "padding: 6px; text-align: right")) Write(Strings.Amount);
+                }
+                foreach (var t in transactions)
+                    using (Tr())
+                    {
+                        using (Td(style: "padding: 6px")) Write(t.Date.ToLocalShortDisplayString());
+                        using (Td(style: "padding: 6px")) Write(WebUtility.HtmlEncode(t.Description ?? ""));
+                        using (Td(style: "padding: 6px; text-align: right")) Write(t.BaseAmount.ToCurrencyString(baseCurrency));
+                    }
+                using (Tr(style: "font-weight: bold"))
+                {
+                    using (Td(colspan: 2)) Write("");
+                    using (Td(style: "padding: 6px; text-align: right")) Write(transactions.Sum(x => x.BaseAmount).ToCurrencyString(baseCurrency));
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using static Manager.Tests.ServerFixture;
+
+namespace Manager.Tests;
+
+[Collection("server")]
+public sealed class ReportPageTests(ServerFixture server)
+{
+    [Fact]
+    public async Task The_cash_summary_saved_shows_the_cash_in_and_out_of_each_period_and_an_unknown_one_goes_back_to_the_list()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Report shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Report shop").Key;
+        var q = "?FileID=" + file;
+        var bank = await (await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Main bank"), ("StartingBalance", "1000")))).Content.ReadAsStringAsync();
+        var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" } });
+        await admin.PostAsync("/receipt-form" + q, Form(("Date", "2026-03-05"), ("BankAccount", bank), ("Lines[0].Amount", "60"), ("Lines[0].Account", sales.ToString())));
+        await admin.PostAsync("/receipt-form" + q, Form(("Date", "2026-02-10"), ("BankAccount", bank), ("Lines[0].Amount", "5"), ("Lines[0].Account", sales.ToString())));
+        await admin.PostAsync("/payment-form" + q, Form(("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "25"), ("Lines[0].Account", rent.ToString())));
+
+        var report = await (await admin.PostAsync("/cash-summary-form" + q, Form(("Title", "Q1 cash"), ("Footer", "Checked"),
+            ("Periods[0].From", "2026-03-01"), ("Periods[0].To", "2026-03-31"), ("Periods[1].From", "2026-02-01"), ("Periods[1].To", "2026-02-28")))).Content.ReadAsStringAsync();
+        Assert.Contains("/cash-summary-view?", await admin.GetStringAsync("/cash-summary-list" + q));
+        var text = Regex.Replace(await admin.GetStringAsync("/cash-summary-view" + q + "&Key=" + report), "<[^>]+>", " ");
+        Assert.Matches(@"Sales\s+60\.00\s+5\.00", text);
+        Assert.Matches(@"Rent\s+25\.00\s+-", text);
+        Assert.Matches(@"Cash at the beginning of the period\s+1,005\.00\s+1,000\.00", text);
+        Assert.Matches(@"Cash at the end of the period\s+1,040\.00\s+1,005\.00", text);
+
+        var unknown = await admin.GetAsync("/cash-summary-view" + q + "&Key=" + Guid.NewGuid());
+        Assert.StartsWith("/cash-summary-list", unknown.Headers.Location?.ToString());
+    }
+}
