@@ -21,6 +21,9 @@ namespace HttpFramework.Html
         public void Dispose() => handler.Write("</" + tag + ">");
     }
 
+    /// <summary>A tag already closed when it was written.</summary>
+    public sealed class Closed : IDisposable { public static readonly Closed Instance = new Closed(); public void Dispose() { } }
+
     // The typed tags some pages declare (using (Div div = Div(...))): each closes as its Element.
     public sealed class Div : IDisposable { readonly Element e; Div(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Div(Element e) => new Div(e); }
     public sealed class Table : IDisposable { readonly Element e; Table(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Table(Element e) => new Table(e); }
@@ -109,12 +112,13 @@ namespace HttpFramework
         /// <summary>A script block to write into.</summary>
         public Element Script() => Open("script", null, null, null, null, null, null);
 
-        /// <summary>A script loaded from src.</summary>
-        public void Script(string src)
+        /// <summary>A script loaded from src (written whole; the pages that dispose it close nothing more).</summary>
+        public IDisposable Script(string src)
         {
             using (Open("script", null, null, null, null, null, null, ("src", src)))
             {
             }
+            return HttpFramework.Html.Closed.Instance;
         }
 
         /// <summary>A script loaded from src with its data- attributes (the card checkout button).</summary>

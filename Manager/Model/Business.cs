@@ -109,6 +109,15 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
+    /// <summary>A theme: a Liquid template the printable sheets of the business can be written with.</summary>
+    public sealed class PrintTemplate : Object
+    {
+        public string Name;
+        public string Template;
+
+        public override string ToString() => Name;
+    }
+
     /// <summary>A control account of the balance sheet the user added (its sub-accounts are the objects posted to it).</summary>
     public sealed class BalanceSheetControlAccount : Object
     {

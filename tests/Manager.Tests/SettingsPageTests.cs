@@ -59,4 +59,21 @@ public sealed class SettingsPageTests(ServerFixture server)
         Assert.Equal("image/png", served.Content.Headers.ContentType?.MediaType);
         Assert.Equal(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, await served.Content.ReadAsByteArrayAsync());
     }
+
+    [Fact]
+    public async Task A_theme_saved_writes_its_preview_through_its_liquid_template()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Theme shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Theme shop").Key;
+        Assert.Contains("ace/ace.js", await admin.GetStringAsync("/theme-form" + q));
+        var liquid = "<h1>{{ title }}</h1>{% for f in fields %}[{{ f.label }}]{% endfor %}<p>{{ recipient.name | upcase }}</p>{{ table.totals[2].number | times: 2 }}";
+        var key = await (await admin.PostAsync("/theme-form" + q, Form(("Name", "Plain"), ("Template", liquid)))).Content.ReadAsStringAsync();
+        Assert.Contains("Plain", await admin.GetStringAsync("/themes" + q));
+
+        var preview = await admin.GetStringAsync("/theme-view" + q + "&Key=" + key + "&Template=" + key);
+        Assert.Contains("<h1>Lorem Ipsum</h1>[Reference][Date]<p>NORTHWIND TRADERS</p>246.44", preview);
+        // Without a theme the plain sheet is written.
+        Assert.Contains("Northwind Traders</div>", await admin.GetStringAsync("/theme-view" + q + "&Key=" + key));
+    }
 }

@@ -46,51 +46,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
             var o = new ViewData();
             UpdateViewData(o);
-            using (Div(style: "font-size: 24px; font-weight: bold"))
-                Write(WebUtility.HtmlEncode(o.title ?? ""));
-            using (Table(style: "width: 100%; margin: 10px 0"))
-            using (Tr())
-            {
-                using (Td(style: "vertical-align: top"))
-                {
-                    using (Div(style: "font-weight: bold"))
-                        Write(WebUtility.HtmlEncode(o.recipient.name ?? ""));
-                    Write(WebUtility.HtmlEncode(o.recipient.address ?? "").Replace("\n", "<br />"));
-                }
-                using (Td(style: "vertical-align: top; text-align: right"))
-                    foreach (var f in o.fields)
-                        using (Div())
-                            Write("<b>" + WebUtility.HtmlEncode(f.label) + "</b> " + WebUtility.HtmlEncode(f.text ?? ""));
-            }
-            if (!string.IsNullOrWhiteSpace(o.description))
-                using (Div(style: "margin: 10px 0"))
-                    Write(WebUtility.HtmlEncode(o.description));
-            using (Table(style: "width: 100%; border-collapse: collapse"))
-            {
-                using (Tr())
-                    foreach (var c in o.table.columns)
-                        using (Th(style: "border-bottom: 1px solid #000; text-align: " + (c.align ?? "left") + (c.nowrap ? "; white-space: nowrap" : "")))
-                            Write(WebUtility.HtmlEncode(c.label));
-                foreach (var r in o.table.rows)
-                    using (Tr())
-                        for (var i = 0; i < r.cells.Count; i++)
-                            using (Td(style: "text-align: " + (i < o.table.columns.Count ? o.table.columns[i].align ?? "left" : "left")))
-                                Write(WebUtility.HtmlEncode(r.cells[i].text ?? ""));
-                foreach (var t in o.table.totals)
-                    using (Tr())
-                    {
-                        using (Td(colspan: Math.Max(1, o.table.columns.Count - 1), style: "text-align: right" + (t.emphasis ? "; font-weight: bold" : "")))
-                            Write(WebUtility.HtmlEncode(t.label));
-                        using (Td(style: "text-align: right" + (t.emphasis ? "; font-weight: bold" : "")))
-                            Write(WebUtility.HtmlEncode(t.text ?? ""));
-                    }
-            }
-            foreach (var f in o.custom_fields)
-                using (Div(style: "margin-top: 10px"))
-                    Write("<b>" + WebUtility.HtmlEncode(f.label) + "</b><br />" + WebUtility.HtmlEncode(f.text ?? "").Replace("\n", "<br />"));
-            foreach (var f in o.footers)
-                using (Div(style: "margin-top: 20px"))
-                    Write(WebUtility.HtmlEncode(f).Replace("\n", "<br />"));
+            o.Write(this);
         }
     }
 

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Net;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business
 {
@@ -48,7 +50,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
             public string label;
             public string text;
-            public bool number;
+            /// <summary>The amount the text shows (for a theme to compute with).</summary>
+            public decimal? number;
             public bool emphasis;
         }
 
@@ -68,5 +71,56 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         public Table table = new Table();
         /// <summary>The footer texts written at the bottom of the sheet.</summary>
         public List<string> footers = new List<string>();
+
+        /// <summary>Writes the plain sheet: title, recipient and fields, lines and totals, custom fields, footers.</summary>
+        internal void Write(HttpFramework.HttpHandler page)
+        {
+            var o = this;
+            using (page.Div(style: "font-size: 24px; font-weight: bold"))
+                page.Write(WebUtility.HtmlEncode(o.title ?? ""));
+            using (page.Table(style: "width: 100%; margin: 10px 0"))
+            using (page.Tr())
+            {
+                using (page.Td(style: "vertical-align: top"))
+                {
+                    using (page.Div(style: "font-weight: bold"))
+                        page.Write(WebUtility.HtmlEncode(o.recipient.name ?? ""));
+                    page.Write(WebUtility.HtmlEncode(o.recipient.address ?? "").Replace("\n", "<br />"));
+                }
+                using (page.Td(style: "vertical-align: top; text-align: right"))
+                    foreach (var f in o.fields)
+                        using (page.Div())
+                            page.Write("<b>" + WebUtility.HtmlEncode(f.label) + "</b> " + WebUtility.HtmlEncode(f.text ?? ""));
+            }
+            if (!string.IsNullOrWhiteSpace(o.description))
+                using (page.Div(style: "margin: 10px 0"))
+                    page.Write(WebUtility.HtmlEncode(o.description));
+            using (page.Table(style: "width: 100%; border-collapse: collapse"))
+            {
+                using (page.Tr())
+                    foreach (var c in o.table.columns)
+                        using (page.Th(style: "border-bottom: 1px solid #000; text-align: " + (c.align ?? "left") + (c.nowrap ? "; white-space: nowrap" : "")))
+                            page.Write(WebUtility.HtmlEncode(c.label));
+                foreach (var r in o.table.rows)
+                    using (page.Tr())
+                        for (var i = 0; i < r.cells.Count; i++)
+                            using (page.Td(style: "text-align: " + (i < o.table.columns.Count ? o.table.columns[i].align ?? "left" : "left")))
+                                page.Write(WebUtility.HtmlEncode(r.cells[i].text ?? ""));
+                foreach (var t in o.table.totals)
+                    using (page.Tr())
+                    {
+                        using (page.Td(colspan: Math.Max(1, o.table.columns.Count - 1), style: "text-align: right" + (t.emphasis ? "; font-weight: bold" : "")))
+                            page.Write(WebUtility.HtmlEncode(t.label));
+                        using (page.Td(style: "text-align: right" + (t.emphasis ? "; font-weight: bold" : "")))
+                            page.Write(WebUtility.HtmlEncode(t.text ?? ""));
+                    }
+            }
+            foreach (var f in o.custom_fields)
+                using (page.Div(style: "margin-top: 10px"))
+                    page.Write("<b>" + WebUtility.HtmlEncode(f.label) + "</b><br />" + WebUtility.HtmlEncode(f.text ?? "").Replace("\n", "<br />"));
+            foreach (var f in o.footers)
+                using (page.Div(style: "margin-top: 20px"))
+                    page.Write(WebUtility.HtmlEncode(f).Replace("\n", "<br />"));
+        }
     }
 }

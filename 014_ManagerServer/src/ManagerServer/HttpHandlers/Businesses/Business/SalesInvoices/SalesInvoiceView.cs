@@ -38,8 +38,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
                 row.cells.Add(new ViewData.Cell { text = GeneralLedger.LineTotal(line).ToCurrencyString(currency, CurrencySymbol.None), number = true });
                 o.table.rows.Add(row);
             }
-            o.table.totals.Add(new ViewData.Total { label = Strings.Total, text = (invoice.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal).ToCurrencyString(currency, CurrencySymbol.Short), number = true });
-            o.table.totals.Add(new ViewData.Total { label = Strings.BalanceDue, text = GeneralLedger.GetBalanceDue(objects, invoice).ToCurrencyString(currency, CurrencySymbol.Short), number = true, emphasis = true });
+            var total = (invoice.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal);
+            var due = GeneralLedger.GetBalanceDue(objects, invoice);
+            o.table.totals.Add(new ViewData.Total { label = Strings.Total, text = total.ToCurrencyString(currency, CurrencySymbol.Short), number = total });
+            o.table.totals.Add(new ViewData.Total { label = Strings.BalanceDue, text = due.ToCurrencyString(currency, CurrencySymbol.Short), number = due, emphasis = true });
             if (!string.IsNullOrWhiteSpace(invoice.Notes))
                 o.custom_fields.Add(new ViewData.CustomField { label = Strings.Notes, text = invoice.Notes });
             var footer = objects.OfType<SalesInvoiceFooter>().SingleOrDefault(x => x.Key == invoice.Footer);
