@@ -40,7 +40,7 @@ public class CollectionStore
     }
 
     /// <summary>
-    /// New diagnostic number: the day and the collection's sequence number on it, e.g. 2612130007.
+    /// New diagnostic number: the day and the collection's sequence number on it, e.g. 261213007 (nine digits: the agent shows it in three groups of three).
     /// </summary>
     public string Start(StartBody body)
     {
@@ -55,7 +55,7 @@ public class CollectionStore
         {
             var day = DateTime.UtcNow.ToString("yyMMdd");
             var number = Directory.GetDirectories(_root, day + "*").Length + 1;
-            while (Directory.Exists(Path.Combine(_root, diag = $"{day}{number:D4}")))
+            while (Directory.Exists(Path.Combine(_root, diag = $"{day}{number:D3}")))
                 number++;
             Directory.CreateDirectory(Path.Combine(_root, diag));
         }

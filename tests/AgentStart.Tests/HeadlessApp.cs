@@ -2,6 +2,8 @@ using Avalonia;
 using Avalonia.Headless;
 
 [assembly: AvaloniaTestApplication(typeof(AgentStart.Tests.HeadlessApp))]
+// The agent's servers share the default ports of TA.Constants: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace AgentStart.Tests;
 

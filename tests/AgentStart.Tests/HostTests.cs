@@ -11,7 +11,7 @@ namespace AgentStart.Tests;
 
 public class HostTests
 {
-    private sealed class Icon : INotifyIcon
+    internal sealed class Icon : INotifyIcon
     {
         public IServiceProvider Provider;
         public void AppendModeInfo(bool isTerminal, string masterVersion) { }

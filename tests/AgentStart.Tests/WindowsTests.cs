@@ -38,19 +38,18 @@ public class WindowsTests
     [AvaloniaFact]
     public void Pin_prompt_closes_only_with_a_password_and_cancel_returns_an_empty_one()
     {
-        // Built, not shown: showing it headless ends the test process in the SVG CSS rendering (README).
         var viewModel = new TA.Ui.Window.Token.ViewModel.PasswordInput { MaxPasswordLength = 8 };
         var window = new TA.Ui.Window.Token.View.PasswordInput { DataContext = viewModel };
-        int closed = 0;
-        viewModel.ClosingRequest += (_, _) => closed++;
+        window.AddCloseEvent();
+        window.Show();
 
         viewModel.OkButtonClickCommand();
-        Assert.Equal(0, closed);
+        Assert.True(window.IsVisible);
 
         viewModel.ResultPassword = "12345678";
         viewModel.OkButtonClickCommand();
         Assert.True(viewModel.UserSuccessButtonPress);
-        Assert.Equal(1, closed);
+        Assert.False(window.IsVisible);
 
         var cancelled = new TA.Ui.Window.Token.ViewModel.PasswordInput { ResultPassword = "1234" };
         cancelled.CancelButtonClickCommand();

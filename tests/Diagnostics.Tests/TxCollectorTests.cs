@@ -86,7 +86,7 @@ public class TxCollectorTests : IClassFixture<ApiFixture>
         await collector.SendFile(archive, CancellationToken.None);
 
         var dir = Path.Combine(_api.DataFolder, collector.DiagNumber);
-        Assert.Matches(@"^\d{10}$", collector.DiagNumber);
+        Assert.Matches(@"^\d{9}$", collector.DiagNumber);
         using var start = JsonDocument.Parse(File.ReadAllText(Path.Combine(dir, "start.json")));
         Assert.Equal(File.ReadAllText("/etc/machine-id").Trim(), start.RootElement.GetProperty("pcId").GetString());
         Assert.Equal("BelsaNia", start.RootElement.GetProperty("product").GetProperty("name").GetString());

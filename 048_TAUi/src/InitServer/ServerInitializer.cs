@@ -18,6 +18,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using NLog.Extensions.Logging;
 using Processor;
@@ -28,7 +29,27 @@ using StatInfo.Services;
 using TA.IxdeTro.Integration;
 using TA.IxdeTro.Wrapper;
 using TA.Constants.Ports;
+using Helpers.FileSystem;
+using Helpers.Interfaces;
+using TA.Services.DataCollect;
+using TA.Services.DataCollect.Crypto;
+using TA.Services.DataCollect.Logs;
+using TA.Services.DataCollect.System;
+using TA.Services.Interfaces.DataCollect;
 using TA.Services.Interfaces.LoggingProvider;
+using TA.Services.Interfaces.Support;
+using TA.Services.Interfaces.TxCollect;
+using TA.Services.Support;
+using TA.Services.TxCollect;
+using TA.Services.TxCollect.Models;
+using TA.SW.Abstractions.Configurations;
+using TA.SW.Abstractions.Services.Common;
+using TA.SW.Abstractions.Services.Support;
+using TA.SW.Services.Configurations;
+using TA.SW.Services.Impls.Common;
+using TA.SW.Services.Impls.Support;
+using TxCollector.Desktop;
+using TxCollector.Desktop.Abstractions.Interfaces.Settings;
 using TA.Services.LoggingProvider;
 using TA.Services.Interfaces.Proxy;
 using TA.Services.Proxy;
@@ -169,6 +190,24 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
             .AddSingleton<IMethodStatistics>(x => x.GetRequiredService<MethodStatistics>())
             .AddSingleton<IStatisticsSaver>(x => x.GetRequiredService<MethodStatistics>())
             .AddSingleton<IStatisticsCollector, StatisticsCollector>();
+        // [Agent services] until 041's DeployLinux/DeployWindows builds, the services behind the
+        // tray's Help items (archive, service data upload to ApiBaseAddress) one by one.
+        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, CryptoProvidersCollector>());
+        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, CryptoStoragesCollector>());
+        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, LogsCollector>());
+        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, SystemInfoCollector>());
+        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, BrowserCollector>());
+        services.AddSingleton<TA.Services.Interfaces.DataCollect.IDataCollector, DataCollector>()
+            .AddSingleton<IVersionsAssistant, VersionsAssistant>()
+            .AddSingleton<IFileSystemAssistant, FileSystemAssistant>()
+            .AddSingleton<ITxCollectorDesktopSettings, TxCollectorDesktopSettings>()
+            .AddSingleton<IServiceDataCollector, ServiceDataCollector>()
+            .AddTxCollectorDesktop();
+        // [Agent software] until AddSwServices builds, the software services the tray's menu uses.
+        services.AddSingleton<ISwConfiguration, SwConfiguration>()
+            .AddSingleton<ISwUrlProvider, SwUrlProvider>()
+            .AddSingleton<ISwExplorer, SwExplorer>()
+            .AddSingleton<IIdSourceFileWorker, IdSourceFileWorker>();
         // [Agent modules] registrations still to join as their modules come into the build:
         // AddSwServices, AddSwControllers (042-044), AddSqliteContext (032/033), Deploy of
         // 034/036/038/039, 001's AddMasterPingBackgroundServices,

@@ -2,7 +2,6 @@ using BelsaNia.Interfaces.SystemInfo;
 using CommonInfoProvider.Linux;
 using CryptoProvider.StandIn;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
 using TA.Services.Interfaces.TokenOperations;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
@@ -38,14 +37,8 @@ public class ServiceAgentInitialization : ServerInitializer
         services.AddSingleton<ITokenDriverService, UnixTokenDriverService>();
         // [Agent services] services.DeployLinux(); joins here when 041's Infrastructure.cs is in the build.
         services.AddSingleton<IUiOperation, UnixUiOperation>();
-        // [Agent software] the Linux TraySettingsActions/TrayHelpActions (ITraySettingsActions,
-        // ITrayHelpActions) need TA.SW.Abstractions (042) and join here once it builds; until then
-        // the tray actions get none and the settings/help items do nothing.
-        services.AddSingleton<ITrayActions>(sp => new TrayIcon.UnixTrayActions(
-            sp.GetRequiredService<ILogger<TrayIcon.UnixTrayActions>>(),
-            sp.GetService<ITraySettingsActions>(),
-            sp.GetService<ITrayHelpActions>(),
-            sp,
-            sp.GetRequiredService<IUiOperation>()));
+        services.AddSingleton<ITraySettingsActions, TrayIcon.UnixTraySettingsActions>();
+        services.AddSingleton<ITrayHelpActions, TrayIcon.UnixTrayHelpActions>();
+        services.AddSingleton<ITrayActions, TrayIcon.UnixTrayActions>();
     }
 }
