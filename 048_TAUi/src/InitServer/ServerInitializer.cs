@@ -18,30 +18,22 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using NLog.Extensions.Logging;
+using BackgroundAgentTask.Di;
+using NetworkMonitor.Services.Client.Impl;
+using NetworkMonitor.Services.Client.Interfaces;
 using Processor;
 using StatInfo.Interfaces.MethodStatistics;
 using StatInfo.Interfaces.Services;
 using StatInfo.Models.MethodStatistics;
 using StatInfo.Services;
+using Updater;
 using TA.IxdeTro.Integration;
 using TA.IxdeTro.Wrapper;
 using TA.Constants.Ports;
 using Helpers.FileSystem;
 using Helpers.Interfaces;
-using TA.Services.DataCollect;
-using TA.Services.DataCollect.Crypto;
-using TA.Services.DataCollect.Logs;
-using TA.Services.DataCollect.System;
-using TA.Services.Interfaces.DataCollect;
-using TA.Services.Interfaces.LoggingProvider;
-using TA.Services.Interfaces.Support;
-using TA.Services.Interfaces.TxCollect;
-using TA.Services.Support;
-using TA.Services.TxCollect;
-using TA.Services.TxCollect.Models;
 using TA.SW.Abstractions.Configurations;
 using TA.SW.Abstractions.Services.Common;
 using TA.SW.Abstractions.Services.Support;
@@ -49,10 +41,6 @@ using TA.SW.Services.Configurations;
 using TA.SW.Services.Impls.Common;
 using TA.SW.Services.Impls.Support;
 using TxCollector.Desktop;
-using TxCollector.Desktop.Abstractions.Interfaces.Settings;
-using TA.Services.LoggingProvider;
-using TA.Services.Interfaces.Proxy;
-using TA.Services.Proxy;
 using TA.Ui.Common.Support;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.ContainerNameRequest;
@@ -182,27 +170,20 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         services.AddMasterAgentIntegration();
         IxdeTroIntegrationInfrastructure.Deploy(services);
         ProcessorInfrastructure.Deploy(services);
-        services.AddSingleton<IInitialProxy, InitialProxy>();
         services.AddSingleton<IBelsaNiaSerializer, BelsaNiaSerializer>();
         services.AddSingleton<IApplicationLocker>(new ApplicationLocker(Path.Combine(AppContext.BaseDirectory, "BelsaNia.lock")));
-        // The processor's method statistics (031); AddStatInfo, with its sending worker, joins below.
+        services.AddSingleton<IFileSystemAssistant, FileSystemAssistant>();
+        services.AddSingleton<IClientLookup, DefaultClientLookup>();
+        services.AddTxCollectorDesktop();
+        // The processor's method statistics (031); AddStatInfo (its report builder reads 034's
+        // IOrgStatDbAdapter) joins with the operator's modules.
         services.AddSingleton<MethodStatistics>()
             .AddSingleton<IMethodStatistics>(x => x.GetRequiredService<MethodStatistics>())
             .AddSingleton<IStatisticsSaver>(x => x.GetRequiredService<MethodStatistics>())
             .AddSingleton<IStatisticsCollector, StatisticsCollector>();
-        // [Agent services] until 041's DeployLinux/DeployWindows builds, the services behind the
-        // tray's Help items (archive, service data upload to ApiBaseAddress) one by one.
-        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, CryptoProvidersCollector>());
-        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, CryptoStoragesCollector>());
-        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, LogsCollector>());
-        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, SystemInfoCollector>());
-        services.TryAddEnumerable(ServiceDescriptor.Singleton<ISpecificDataCollector, BrowserCollector>());
-        services.AddSingleton<TA.Services.Interfaces.DataCollect.IDataCollector, DataCollector>()
-            .AddSingleton<IVersionsAssistant, VersionsAssistant>()
-            .AddSingleton<IFileSystemAssistant, FileSystemAssistant>()
-            .AddSingleton<ITxCollectorDesktopSettings, TxCollectorDesktopSettings>()
-            .AddSingleton<IServiceDataCollector, ServiceDataCollector>()
-            .AddTxCollectorDesktop();
+        services.AddUpdater();
+        services.AddMasterPingBackgroundServices();
+        services.AddOldVersionsCleanerBackgroundService();
         // [Agent software] until AddSwServices builds, the software services the tray's menu uses.
         services.AddSingleton<ISwConfiguration, SwConfiguration>()
             .AddSingleton<ISwUrlProvider, SwUrlProvider>()
@@ -210,9 +191,7 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
             .AddSingleton<IIdSourceFileWorker, IdSourceFileWorker>();
         // [Agent modules] registrations still to join as their modules come into the build:
         // AddSwServices, AddSwControllers (042-044), AddSqliteContext (032/033), Deploy of
-        // 034/036/038/039, 001's AddMasterPingBackgroundServices,
-        // AddFileOwnerChangerBackgroundService, AddOldVersionsCleanerBackgroundService, AddStatInfo (031),
-        // AddUpdater (012).
+        // 034/036/038/039.
     }
 
     /// <summary>
@@ -239,9 +218,6 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         services.AddSingleton<IPasswordInputHandlerUi, PasswordInputHandler>();
         services.AddSingleton<IPasswordHandler, PasswordUiHandler>();
         services.AddSingleton<IContainerNameHandler, ContainerNameHandler>();
-        // [Agent services] 041's DeployLinux/DeployWindows registers the log provider (its
-        // Infrastructure.cs is not in the build yet); until then it is registered here.
-        services.AddSingleton<IAgentLogProvider>(_ => new AgentLogProviderNLog());
     }
 
     private static int PortOrDefault(IConfigurationSection section, string key, int defaultPort)

@@ -2,7 +2,10 @@ using BelsaNia.Interfaces.SystemInfo;
 using CommonInfoProvider.Linux;
 using CryptoProvider.StandIn;
 using Microsoft.Extensions.DependencyInjection;
-using TA.Services.Interfaces.TokenOperations;
+using BackgroundAgentTask.Di;
+using Helpers.FileSystem.Linux;
+using Helpers.Interfaces;
+using TA.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -34,8 +37,9 @@ public class ServiceAgentInitialization : ServerInitializer
         services.AddSingleton<ICommonInfo>(x => x.GetRequiredService<CommonInfoLinux>());
         services.AddSingleton<IAgentVersionInfo>(x => x.GetRequiredService<CommonInfoLinux>());
         services.AddSingleton<IFolderInfo>(x => x.GetRequiredService<CommonInfoLinux>());
-        services.AddSingleton<ITokenDriverService, UnixTokenDriverService>();
-        // [Agent services] services.DeployLinux(); joins here when 041's Infrastructure.cs is in the build.
+        services.DeployLinux();
+        services.AddSingleton<IFileOwnerChanger, LinuxFileOwnerChanger>();
+        services.AddFileOwnerChangerBackgroundService();
         services.AddSingleton<IUiOperation, UnixUiOperation>();
         services.AddSingleton<ITraySettingsActions, TrayIcon.UnixTraySettingsActions>();
         services.AddSingleton<ITrayHelpActions, TrayIcon.UnixTrayHelpActions>();

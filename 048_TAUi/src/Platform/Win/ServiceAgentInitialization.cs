@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using TA.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -16,7 +17,7 @@ public class ServiceAgentInitialization : ServerInitializer
 
     public override void DeploySystemDependency(IServiceCollection services)
     {
-        // [Agent services] services.DeployWindows(); joins here when 041's Infrastructure.cs is in the build.
+        services.DeployWindows();
         services.AddSingleton<IUiOperation, WinUiOperation>();
         services.AddSingleton<ITraySettingsActions, WinTraySettingsActions>();
         services.AddSingleton<ITrayHelpActions, WinTrayHelpActions>();
