@@ -779,6 +779,11 @@ internal static unsafe partial class Exports
         E("CertAlgIdToOID", &CertAlgIdToOID),
         E("CertGetCertificateChain", &CertGetCertificateChain),
         E("CertFreeCertificateChain", &CertFreeCertificateChain),
+        E("CryptQueryObject", &CryptQueryObject),
+        E("CertFreeCRLContext", &CertFreeCRLContext),
+        E("CertFindExtension", &CertFindExtension),
+        E("GetTokenStorages", &GetTokenStorages),
+        E("GetFirstTokenCertificate", &GetFirstTokenCertificate),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();
