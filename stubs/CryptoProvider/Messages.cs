@@ -232,7 +232,10 @@ internal static unsafe partial class Exports
     private static BcSignerInfo SignerAt(Message message, int index) =>
         index < message.Signed.SignerInfos.Count ? BcSignerInfo.GetInstance(message.Signed.SignerInfos[index]) : null;
 
-    /// <summary>(hMsg, paramType, index, pvData, pcbData): type, signer count, signer id, signed attributes, content.</summary>
+    /// <summary>
+    /// (hMsg, paramType, index, pvData, pcbData): type, signer count, signer id, signed attributes, content, a
+    /// signer's signature value (encrypted digest) and the whole message as it stands.
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptMsgGetParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
@@ -264,6 +267,13 @@ internal static unsafe partial class Exports
                     if (signer?.AuthenticatedAttributes == null) return Fail(CryptESignerNotFound);
                     return OutputAttributes(signer.AuthenticatedAttributes, a3, length);
                 }
+                case 27:
+                {
+                    var signer = SignerAt(message, (int)a2);
+                    return signer == null ? Fail(CryptESignerNotFound) : Output(signer.EncryptedDigest.GetOctets(), a3, length);
+                }
+                case 29:
+                    return Output(new BcContentInfo(CmsObjectIdentifiers.SignedData, message.Signed).GetEncoded(Asn1Encodable.Der), a3, length);
                 default:
                     return Fail(NteBadType);
             }
@@ -384,7 +394,10 @@ internal static unsafe partial class Exports
         return 1;
     }
 
-    /// <summary>(hMsg, flags, ctrlType, pvCtrlPara): 1 verifies the signer named by the CERT_INFO.</summary>
+    /// <summary>
+    /// (hMsg, flags, ctrlType, pvCtrlPara): 1 verifies the signer named by the CERT_INFO; 14 adds an encoded
+    /// attribute to a signer's unsigned attributes (a signature time stamp).
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptMsgControl(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
@@ -392,6 +405,7 @@ internal static unsafe partial class Exports
             var message = Get<Message>(a0);
             if (message?.Parsed != true) return Fail(NteBadUid);
             if ((int)a2 == 2 && message.Enveloped != null) return Decrypt(message, a3);
+            if ((int)a2 == 14) return AddUnsignedAttribute(message, Marshal.PtrToStructure<CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA>(a3));
             if ((int)a2 != 1) return Fail(NteBadType);
             var info = Marshal.PtrToStructure<CERT_INFO>(a3);
             var serial = Bytes(info.SerialNumber.pbData, info.SerialNumber.cbData);
@@ -422,6 +436,23 @@ internal static unsafe partial class Exports
             var hash = Digest(hashOid, signer.AuthenticatedAttributes.GetEncoded(Asn1Encodable.Der));
             return VerifyHashValue(key, hash, providerOrder) ? 1 : Fail(NteBadSignature);
         });
+
+    private static nint AddUnsignedAttribute(Message message, CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA para)
+    {
+        var signer = SignerAt(message, para.dwSignerIndex);
+        if (signer == null) return Fail(CryptESignerNotFound);
+        var attributes = new Asn1EncodableVector();
+        if (signer.UnauthenticatedAttributes != null)
+            foreach (Asn1Encodable attribute in signer.UnauthenticatedAttributes) attributes.Add(attribute);
+        attributes.Add(BcAttribute.GetInstance(Asn1Object.FromByteArray(Bytes(para.blob.pbData, (int)para.blob.cbData))));
+        var signers = message.Signed.SignerInfos.Cast<Asn1Encodable>().ToArray();
+        signers[para.dwSignerIndex] = new BcSignerInfo(signer.SignerID, signer.DigestAlgorithm, signer.AuthenticatedAttributes,
+            signer.DigestEncryptionAlgorithm, signer.EncryptedDigest, new DerSet(attributes));
+        var signed = message.Signed;
+        message.Signed = new SignedData(signed.DigestAlgorithms, signed.EncapContentInfo, signed.Certificates, signed.CRLs,
+            new DerSet(signers));
+        return 1;
+    }
 
     [UnmanagedCallersOnly]
     private static nint CryptMsgClose(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>

@@ -143,6 +143,7 @@ internal static unsafe partial class Exports
                 5 => EncodeExtensions(info).GetEncoded(Asn1Encodable.Der),
                 6 => NameValue(*(int*)info, Blob(info + IntPtr.Size)).ToAsn1Object().GetEncoded(Asn1Encodable.Der),
                 7 => EncodeName(info).GetEncoded(Asn1Encodable.Der),
+                22 => EncodeAttribute(Marshal.PtrToStructure<CRYPT_ATTRIBUTE>(info)),
                 27 => new DerInteger(*(int*)info).GetEncoded(Asn1Encodable.Der),
                 64 => EncodeTemplate(info),
                 _ => null
@@ -171,6 +172,19 @@ internal static unsafe partial class Exports
             default:
                 return null;
         }
+    }
+
+    /// <summary>PKCS_ATTRIBUTE: the attribute's OID and its values, each given DER-encoded.</summary>
+    private static byte[] EncodeAttribute(CRYPT_ATTRIBUTE attribute)
+    {
+        var values = new Asn1EncodableVector();
+        for (var i = 0; i < attribute.cValue; i++)
+        {
+            var blob = Marshal.PtrToStructure<CRYPTOAPI_BLOB>(attribute.rgValue + i * Marshal.SizeOf<CRYPTOAPI_BLOB>());
+            values.Add(Asn1Object.FromByteArray(Bytes(blob.pbData, blob.cbData)));
+        }
+
+        return new DerSequence(new DerObjectIdentifier(Ansi(attribute.pszObjId)), new DerSet(values)).GetEncoded(Asn1Encodable.Der);
     }
 
     /// <summary>X509_CERTIFICATE_TEMPLATE from CERT_TEMPLATE_EXT.</summary>

@@ -85,7 +85,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
                 .AddLogging()
                 .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
                 {
-                    ["CrossCryptoSettings:TspServerAddress"] = "http://127.0.0.1:9/tsp",
+                    ["CrossCryptoSettings:TspServerAddress"] = "http://127.0.0.1:19304/",
                     ["CrossCryptoSettings:DisableCheckPrivateKeyDateValidity"] = "true"
                 }).Build())
                 .AddSingleton<IInitialProxy>(host)
@@ -168,6 +168,20 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.True(good.GetProperty("isSignOK").GetBoolean());
         Assert.Equal(thumb, good.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
         Assert.False(bad.GetProperty("isSignOK").GetBoolean());
+    }
+
+    [Fact]
+    public async Task MrSign_WithoutAFormat_IsTimeStampedByTheTsaAndVerifies()
+    {
+        using var tsa = new TspServer.StandIn.TspServerStandIn("http://127.0.0.1:19304/");
+        var signed = await Call(new { MethodName = "MrSign", content = B64("contract"), cert_thumb = Thumbprint() });
+        var signature = signed.GetProperty("sign_content").GetString();
+
+        var check = await Call(new { MethodName = "MrCheckSign", content = B64("contract"), sgn_content = signature });
+
+        Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
+        var signer = new Org.BouncyCastle.Cms.CmsSignedData(Convert.FromBase64String(signature)).GetSignerInfos().GetSigners().Single();
+        Assert.NotNull(signer.UnsignedAttributes[Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdAASignatureTimeStampToken]);
     }
 
     [Fact]
