@@ -68,6 +68,28 @@ public class AgentJobsTests
     }
 
     [Fact]
+    public void Restart_that_cannot_start_the_launcher_keeps_the_agent_running_locked_and_in_the_tray()
+    {
+        var agent = new FakeCommonInfo("3.2.7.1");
+        var tray = new FakeTray();
+        var lifetime = new Microsoft.Extensions.Hosting.Internal.ApplicationLifetime(NullLogger<Microsoft.Extensions.Hosting.Internal.ApplicationLifetime>.Instance);
+        string lockPath = Path.Combine(agent.HomeFolder, "agent.lock");
+        using var locker = new Helpers.Business.ApplicationLocker(lockPath);
+        Assert.True(locker.Lock());
+        // The Windows starter runs the launcher itself, and there is none in the home folder.
+        var restart = new TA.Services.LifeTimeControlling.RestartAgentService(locker, lifetime,
+            new TA.Services.LifeTimeControlling.TaUiConnector(tray, new FakeUi()), NullLogger<TA.Services.LifeTimeControlling.RestartAgentService>.Instance,
+            new TA.Services.LifeTimeControlling.Windows.WindowsApplicationStarter(NullLogger<TA.Services.LifeTimeControlling.Windows.WindowsApplicationStarter>.Instance), agent);
+
+        Assert.ThrowsAny<Exception>(restart.RestartAgentNow);
+
+        Assert.False(lifetime.ApplicationStopping.IsCancellationRequested);
+        Assert.Equal(new[] { "off", "on" }, tray.Icon);
+        using var other = new Helpers.Business.ApplicationLocker(lockPath);
+        Assert.False(other.Lock());
+    }
+
+    [Fact]
     public async Task Owner_changer_takes_the_Log_folder_and_nohup_out_every_period_in_minutes()
     {
         var agent = new FakeCommonInfo("3.2.7.1");
@@ -155,28 +177,83 @@ public class AgentJobsTests
     }
 
     [Fact]
-    public async Task Diagnostic_archive_holds_the_logs_without_request_traces_and_the_system_data()
+    public async Task Diagnostic_archive_from_the_hosts_container_holds_the_logs_without_request_traces_and_the_system_data()
     {
         var agent = new FakeCommonInfo("3.2.7.1");
         Directory.CreateDirectory(Path.Combine(agent.ExecutableFolder, "Log", "RequestTrace"));
         File.WriteAllText(Path.Combine(agent.ExecutableFolder, "Log", "BelsaNia.log"), "main log");
         File.WriteAllText(Path.Combine(agent.ExecutableFolder, "Log", "RequestTrace", "trace.log"), "trace");
-        var system = new FakeSystemData();
-        var collectors = new ISpecificDataCollector[]
+        // As 048's host: the crypto provider (its stand-in here) loaded, the shared modules, then the system's own.
+        CryptoProvider.StandIn.CryptoProviderStandIn.Install(agent.HomeFolder);
+        TA.IxdeTro.Wrapper.IxdeTroFactoryWrapper.Initialize();
+        try
         {
-            new LogsCollector(NullLogger<LogsCollector>.Instance, agent),
-            new SystemInfoCollector(NullLogger<SystemInfoCollector>.Instance, system, agent)
+            var services = new ServiceCollection().AddLogging()
+                .AddSingleton<IConfiguration>(new ConfigurationBuilder().Build())
+                .AddSingleton<ICommonInfo>(agent).AddSingleton<IFolderInfo>(agent);
+            Telbenix.SystemData.Di.AddTxSystemData(services);
+            TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
+            // The crypto library as 022's ProcessorInfrastructure makes it, without the UI's logon callback.
+            services.AddScoped(_ => TA.IxdeTro.Wrapper.IxdeTroFactoryWrapper.Create(new CryptoSettings()));
+            services.DeployLinux();
+            using var provider = services.BuildServiceProvider();
+            var outDir = Directory.CreateTempSubdirectory("ta-archive").FullName;
+
+            string archive = await provider.GetRequiredService<IDataCollector>().Collect(outDir, excludeRequestTraceLogs: true);
+
+            Assert.StartsWith($"3.2.7.1_{DateTime.Now:dd.MM.yyyy}_", Path.GetFileName(archive));
+            using var zip = ZipFile.OpenRead(archive);
+            Assert.Contains("system_info.json", zip.Entries.Select(e => e.Name));
+            Assert.Contains("crypto_providers_info.json", zip.Entries.Select(e => e.Name));
+            using var logs = new ZipArchive(zip.Entries.Single(e => e.Name == "BelsaNia.Log.zip").Open());
+            Assert.Equal(new[] { "BelsaNia.log" }, logs.Entries.Select(e => e.FullName));
+        }
+        finally
+        {
+            TA.IxdeTro.Wrapper.IxdeTroFactoryWrapper.DeInitialize();
+        }
+    }
+
+    [Fact]
+    public void Token_driver_check_fails_when_a_library_named_in_CryptoPro_settings_is_missing()
+    {
+        var cryptoPro = new FakeCryptoPro();
+        var check = new TA.Services.TokenOperations.TokenDriverService(NullLogger<TA.Services.TokenOperations.TokenDriverService>.Instance, cryptoPro,
+            new TA.Services.TokenOperations.Configurations.TokenDriverValidator(NullLogger<TA.Services.TokenOperations.Configurations.TokenDriverValidator>.Instance));
+        string library = Path.GetTempFileName();
+        cryptoPro.Libs[IxdeTro.Interface.Base.TokenType.JaCarta] = new() { ["ProviderPath"] = library };
+        Assert.True(check.ValidateTokenDriver());
+
+        cryptoPro.Libs[IxdeTro.Interface.Base.TokenType.VipNet_ruTOKEN] = new() { ["ProviderPath"] = library, ["Library"] = library + ".gone" };
+        Assert.False(check.ValidateTokenDriver());
+        Assert.True(check.ValidateTokenDriver(TA.Domain.Enums.Crypto.CryptoProviderType.CryptoServerCsp));
+
+        cryptoPro.Installed = false;
+        Assert.Throws<TA.SW.Abstractions.Exceptions.Crypto.CryptoProviderNotFoundException>(() => check.ValidateTokenDriver());
+    }
+
+    [Fact]
+    public async Task Queue_runs_at_most_TasksCountLimit_handlers_at_once_and_handles_every_item()
+    {
+        var config = new TA.Services.Queue.QueueHandlerConfig(new ConfigurationBuilder().AddInMemoryCollection(
+            new Dictionary<string, string?> { ["QueueHandlerConfig:TasksCountLimit"] = "2" }).Build());
+        using var queue = new TA.Services.Queue.QueueHandler<int>(NullLogger<TA.Services.Queue.QueueHandler<int>>.Instance, config, "Upload");
+        int running = 0, most = 0;
+        var handled = new System.Collections.Concurrent.ConcurrentBag<int>();
+        queue.HandleElement += async item =>
+        {
+            int now = Interlocked.Increment(ref running);
+            lock (handled) most = Math.Max(most, now);
+            await Task.Delay(100);
+            Interlocked.Decrement(ref running);
+            handled.Add(item);
         };
-        var collector = new DataCollector(NullLogger<DataCollector>.Instance, agent, collectors, system);
-        var outDir = Directory.CreateTempSubdirectory("ta-archive").FullName;
 
-        string archive = await collector.Collect(outDir, excludeRequestTraceLogs: true);
+        for (int i = 1; i <= 5; i++) queue.AddToQueue(i);
+        for (int i = 0; i < 100 && handled.Count < 5; i++) await Task.Delay(50);
 
-        Assert.Equal($"3.2.7.1_{DateTime.Now:dd.MM.yyyy}_machine-1_user1.zip", Path.GetFileName(archive));
-        using var zip = ZipFile.OpenRead(archive);
-        Assert.Contains("system_info.json", zip.Entries.Select(e => e.Name));
-        using var logs = new ZipArchive(zip.Entries.Single(e => e.Name == "BelsaNia.Log.zip").Open());
-        Assert.Equal(new[] { "BelsaNia.log" }, logs.Entries.Select(e => e.FullName));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, handled.Order());
+        Assert.Equal(2, most);
     }
 
     private static string? MinLevelInFile(string path) =>
