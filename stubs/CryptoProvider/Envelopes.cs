@@ -101,6 +101,26 @@ internal static unsafe partial class Exports
         return new BcContentInfo(CmsObjectIdentifiers.EnvelopedData, enveloped).GetEncoded(Asn1Encodable.Der);
     }
 
+    /// <summary>
+    /// (pEncryptPara, cRecipientCert, rgpRecipientCert, pbToBeEncrypted, cbToBeEncrypted, pbEncryptedBlob,
+    /// pcbEncryptedBlob): the whole enveloped message at once (DER) for the recipients' certificate contexts.
+    /// </summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptEncryptMessage(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var envelope = new Envelope();
+            for (var i = 0; i < (int)a1; i++)
+            {
+                var context = Context(*(nint*)(a2 + i * IntPtr.Size));
+                if (context == null) return Fail(CryptENotFound);
+                envelope.Recipients.Add(context.Certificate);
+            }
+
+            envelope.Data.Write(Bytes(a3, (int)a4));
+            return Output(EncodeEnveloped(envelope), a5, (int*)a6);
+        });
+
     /// <summary>Opens an enveloped message for encoding (type 3); the recipients are CERT_INFO pointers.</summary>
     private static nint OpenEnveloped(nint info, nint streamInfo)
     {

@@ -784,6 +784,7 @@ internal static unsafe partial class Exports
         E("CertFindExtension", &CertFindExtension),
         E("GetTokenStorages", &GetTokenStorages),
         E("GetFirstTokenCertificate", &GetFirstTokenCertificate),
+        E("CryptEncryptMessage", &CryptEncryptMessage),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();

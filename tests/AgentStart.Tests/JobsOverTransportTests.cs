@@ -131,8 +131,13 @@ public class JobsOverTransportTests : IClassFixture<JobsOverTransportTests.Agent
         var envelope = encrypted.GetProperty("enc_content").GetString();
         var decrypted = await Post(new { MethodName = "MrDecrypt", enc_content = envelope, cert_thumb = thumb });
 
+        // Base16 (1) has the whole message encoded at once (DER) instead of streamed (BER).
+        var der = await Post(new { MethodName = "MrEncrypt", content = B64("secret"), publicKeysArrayThumb = new[] { thumb }, encodingType = 1 });
+        var derDecrypted = await Post(new { MethodName = "MrDecrypt", enc_content = der.GetProperty("enc_content").GetString(), cert_thumb = thumb });
+
         Assert.DoesNotContain("secret", Encoding.UTF8.GetString(Convert.FromBase64String(envelope)));
         Assert.Equal(B64("secret"), decrypted.GetProperty("dec_content").GetString());
+        Assert.Equal(B64("secret"), derDecrypted.GetProperty("dec_content").GetString());
     }
 
     [Fact]
