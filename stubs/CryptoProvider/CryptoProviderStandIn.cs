@@ -133,6 +133,21 @@ internal static class KeyStorage
 
     public static void DeleteContainer(string container) => File.Delete(KeyPath(container));
 
+    /// <summary>The names of the stored containers.</summary>
+    public static string[] Containers()
+    {
+        var dir = Path.Combine(CryptoProviderStandIn.Home, "keys");
+        return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.key").Select(Path.GetFileNameWithoutExtension).Order().ToArray() : [];
+    }
+
+    /// <summary>The certificate linked to the container (in a store or on the token), or null.</summary>
+    public static byte[] CertificateOf(string container)
+    {
+        var link = Directory.EnumerateFiles(CryptoProviderStandIn.Home, "*.container", SearchOption.AllDirectories)
+            .FirstOrDefault(f => File.ReadAllText(f).Trim() == container);
+        return link == null ? null : File.ReadAllBytes(Path.ChangeExtension(link, ".cer"));
+    }
+
     public static X509Certificate IssueSelfSigned(AsymmetricCipherKeyPair key, string subject, int years)
     {
         var generator = new X509V3CertificateGenerator();

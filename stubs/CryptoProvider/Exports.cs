@@ -39,7 +39,15 @@ internal static unsafe partial class Exports
     private static readonly Dictionary<nint, object> Handles = new();
     private static readonly Dictionary<nint, CertContext> Contexts = new();
 
-    private sealed class Provider { public int Type; public string Container; public AsymmetricCipherKeyPair Key; }
+    private sealed class Provider
+    {
+        public int Type;
+        public string Container;
+        public AsymmetricCipherKeyPair Key;
+        /// <summary>The reader a context was opened on (\\.\reader\container), and its enumeration position.</summary>
+        public string Reader;
+        public int Next;
+    }
     private sealed class HashState { public int AlgId; public IDigest Digest; public byte[] Value; public Provider Provider; }
     private sealed class KeyState
     {
@@ -48,6 +56,8 @@ internal static unsafe partial class Exports
         /// <summary>Symmetric key (GOST 28147-89 session key or agreed key-encryption key).</summary>
         public byte[] Secret;
         public byte[] Iv;
+        /// <summary>The container of a user key.</summary>
+        public string Container;
         public int Mode = 4;
         public IBufferedCipher Cipher;
     }
@@ -62,6 +72,8 @@ internal static unsafe partial class Exports
         public nint Info;
         public int References;
         public readonly List<nint> Blocks = new();
+        /// <summary>The key container bound to the context (CERT_KEY_PROV_INFO_PROP_ID), if set.</summary>
+        public string Container;
     }
 
     private static nint Add(object value)
@@ -168,14 +180,26 @@ internal static unsafe partial class Exports
         return slash >= 0 ? trimmed[(slash + 1)..] : trimmed;
     }
 
+    /// <summary>The reader of a fully qualified container name (\\.\reader\container), or null.</summary>
+    private static string ReaderName(string name) =>
+        name != null && name.StartsWith(@"\\.\") ? name[4..].Split('\\')[0] : null;
+
     /// <summary>(phProv, container, provider name, type, flags, PIN callback, context)</summary>
     [UnmanagedCallersOnly]
     private static nint CryptAcquireContext(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
             var flags = (uint)a4;
-            var container = ContainerName(Ansi(a1));
-            var provider = new Provider { Type = (int)a3 };
+            var name = Ansi(a1);
+            var provider = new Provider { Type = (int)a3, Reader = ReaderName(name) };
+            // A reader's own context (\\.\reader\) holds no container: it enumerates the reader's.
+            var container = provider.Reader != null && name.TrimEnd('\\').Length == provider.Reader.Length + 4 ? null : ContainerName(name);
+            if (provider.Reader != null && container == null && (flags & 0x10) == 0)
+            {
+                *(nint*)a0 = Add(provider);
+                return 1;
+            }
+
             *(nint*)a0 = 0;
             if ((flags & 0x10) != 0)
             {
@@ -236,14 +260,34 @@ internal static unsafe partial class Exports
                     break;
                 case 36:
                     if (provider.Container == null) return Fail(NteBadKeyset);
-                    data = Encoding.ASCII.GetBytes("HDIMAGE\\\\" + provider.Container + "\0");
+                    data = Encoding.ASCII.GetBytes((provider.Reader == TokenName ? "SCARD\\" + TokenSerial + "\\" : "HDIMAGE\\\\")
+                                                   + provider.Container + "\0");
                     break;
+                case 2:
+                {
+                    // The containers of the reader: the token's on the token, the others elsewhere.
+                    if (((int)a4 & 1) != 0) provider.Next = 0;
+                    TokenCertificates();
+                    var containers = provider.Reader == TokenName
+                        ? new[] { TokenContainer }
+                        : KeyStorage.Containers().Where(c => c != TokenContainer).ToArray();
+                    if (provider.Next >= containers.Length) return Fail(ErrorNoMoreItems);
+                    data = Encoding.ASCII.GetBytes(containers[provider.Next] + "\0");
+                    if (a2 != 0 && *(int*)a3 >= data.Length) provider.Next++;
+                    _lastError = 0;
+                    break;
+                }
                 case 115:
                     if (provider.Container == null) return Fail(NteBadKeyset);
                     data = Encoding.ASCII.GetBytes("\\\\.\\HDIMAGE\\" + provider.Container + "\0");
                     break;
                 case 114:
-                    return Fail(ErrorNoMoreItems);
+                    // The readers with their media: the token (nickname, reader name, media serial).
+                    if (((int)a4 & 1) != 0) provider.Next = 0;
+                    if (provider.Next > 0) return Fail(ErrorNoMoreItems);
+                    data = Encoding.ASCII.GetBytes(TokenName + "\0" + TokenName + "\0" + "standin_" + TokenSerial + "\0");
+                    if (a2 != 0 && *(int*)a3 >= data.Length) provider.Next++;
+                    break;
                 case 158:
                     // Licence validation: the stand-in has no licence and makes none.
                     return Fail(NteFail);
@@ -421,7 +465,7 @@ internal static unsafe partial class Exports
         {
             var provider = Get<Provider>(a0);
             if (provider?.Key == null) return Fail(NteNoKey);
-            *(nint*)a2 = Add(new KeyState { Public = provider.Key.Public, Private = provider.Key.Private });
+            *(nint*)a2 = Add(new KeyState { Public = provider.Key.Public, Private = provider.Key.Private, Container = provider.Container });
             return 1;
         });
 
@@ -621,8 +665,34 @@ internal static unsafe partial class Exports
             var store = Get<Store>(a0);
             var context = Context(a1);
             if (store == null || context == null) return Fail(NteBadUid);
-            KeyStorage.AddCertificate(store.Dir, context.Raw, KeyStorage.FindContainer(context.Raw));
+            KeyStorage.AddCertificate(store.Dir, context.Raw, context.Container ?? KeyStorage.FindContainer(context.Raw));
             return 1;
+        });
+
+    /// <summary>(pCertContext, propId, flags, pvData): binds the key container of a CRYPT_KEY_PROV_INFO (property 2).</summary>
+    [UnmanagedCallersOnly]
+    private static nint CertSetCertificateContextProperty(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var context = Context(a0);
+            if (context == null) return Fail(NteBadUid);
+            if ((int)a1 != 2) return Fail(NteBadType);
+            var info = Marshal.PtrToStructure<CRYPT_KEY_PROV_INFO>(a3);
+            context.Container = ContainerName(Marshal.PtrToStringUni(info.pwszContainerName));
+            return 1;
+        });
+
+    /// <summary>(encoding, pPublicKey1, pPublicKey2): the same key algorithm and key.</summary>
+    [UnmanagedCallersOnly]
+    private static nint CertComparePublicKeyInfo(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var first = Marshal.PtrToStructure<CERT_PUBLIC_KEY_INFO>(a1);
+            var second = Marshal.PtrToStructure<CERT_PUBLIC_KEY_INFO>(a2);
+            _lastError = 0;
+            return first.Algorithm.pszObjId == second.Algorithm.pszObjId &&
+                   Bytes(first.PublicKey.pbData, first.PublicKey.cbData).AsSpan()
+                       .SequenceEqual(Bytes(second.PublicKey.pbData, second.PublicKey.cbData)) ? 1 : 0;
         });
 
     /// <summary>(pCertContext, propId, pvData, pcbData): property 2 is the key container (CRYPT_KEY_PROV_INFO).</summary>
@@ -632,7 +702,7 @@ internal static unsafe partial class Exports
         {
             var context = Context(a0);
             if (context == null) return Fail(NteBadUid);
-            var container = (int)a1 == 2 ? KeyStorage.FindContainer(context.Raw) : null;
+            var container = (int)a1 == 2 ? context.Container ?? KeyStorage.FindContainer(context.Raw) : null;
             if (container == null) return Fail(CryptENotFound);
             var header = Marshal.SizeOf<CRYPT_KEY_PROV_INFO>();
             var wide = OperatingSystem.IsWindows() ? Encoding.Unicode : Encoding.UTF32;
@@ -785,6 +855,8 @@ internal static unsafe partial class Exports
         E("GetTokenStorages", &GetTokenStorages),
         E("GetFirstTokenCertificate", &GetFirstTokenCertificate),
         E("CryptEncryptMessage", &CryptEncryptMessage),
+        E("CertSetCertificateContextProperty", &CertSetCertificateContextProperty),
+        E("CertComparePublicKeyInfo", &CertComparePublicKeyInfo),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();

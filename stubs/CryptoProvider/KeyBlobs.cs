@@ -155,6 +155,8 @@ internal static unsafe partial class Exports
             var key = Get<KeyState>(a0);
             if ((int)a1 == 106 && key?.Public is ECPublicKeyParameters pub && pub.Parameters is ECNamedDomainParameters named)
                 return Output(System.Text.Encoding.ASCII.GetBytes(named.Name.Id + "\0"), a2, (int*)a3);
+            if ((int)a1 == 26 && key?.Container != null)
+                return KeyStorage.CertificateOf(key.Container) is { } certificate ? Output(certificate, a2, (int*)a3) : Fail(CryptENotFound);
             if (key?.Secret == null) return Fail(NteBadUid);
             return (int)a1 switch
             {

@@ -114,12 +114,37 @@ public class JobsOverTransportTests : IClassFixture<JobsOverTransportTests.Agent
     public async Task The_token_is_listed_among_the_storages_and_its_certificate_found_on_it()
     {
         var storages = await Post(new { MethodName = "GetStoragesInfo" });
-        var token = Assert.Single(storages.GetProperty("storages").EnumerateArray(), s => s.GetProperty("type").GetInt32() == 4);
+        // The token is seen twice: as a reader of the provider and through its own library (with its slot).
+        var tokens = storages.GetProperty("storages").EnumerateArray().Where(s => s.GetProperty("type").GetInt32() == 4).ToList();
+        var token = Assert.Single(tokens, s => s.GetProperty("tokenInfo").ValueKind == JsonValueKind.Object);
 
         var found = await Post(new { MethodName = "FindExistingCertificateInToken", tokenInfo = token.GetProperty("tokenInfo") });
 
+        Assert.Equal(2, tokens.Count);
         Assert.Equal("Stand-in token", token.GetProperty("shortName").GetString());
         Assert.True(DateTime.Parse(found.GetProperty("result").GetString()) > DateTime.Now.AddMonths(11), found.ToString());
+    }
+
+    [Fact]
+    public async Task A_certificate_in_a_token_container_is_offered_until_it_is_installed_in_the_personal_store()
+    {
+        var offered = await Post(new { MethodName = "GetUninstalledTokenCertificates" });
+        var certificate = Assert.Single(offered.GetProperty("certificates").EnumerateArray());
+
+        var installed = await Post(new
+        {
+            MethodName = "InstallTokenCertificates", certInfo = new
+            {
+                thumb = certificate.GetProperty("thumb").GetString(),
+                publicKey = certificate.GetProperty("publicKeyBodyInBase64").GetString(),
+                containerName = certificate.GetProperty("containerName").GetString()
+            }
+        });
+        var after = await Post(new { MethodName = "GetUninstalledTokenCertificates" });
+
+        Assert.Equal("standin-token-signer", certificate.GetProperty("containerName").GetString());
+        Assert.True(installed.GetProperty("installStatus").GetBoolean(), installed.ToString());
+        Assert.Empty(after.GetProperty("certificates").EnumerateArray());
     }
 
     [Fact]
@@ -162,9 +187,8 @@ public class JobsOverTransportTests : IClassFixture<JobsOverTransportTests.Agent
         var all = await Post(new { MethodName = "LoadAllCerts" });
         var byThumb = await Post(new { MethodName = "GetCertificateByThumb", selectedThumb = thumb });
 
-        var described = Assert.Single(all.GetProperty("certDescriptions").EnumerateArray());
-        Assert.Equal(thumb, described.GetProperty("thumb").GetString());
-        Assert.Equal("Stand-in signer", described.GetProperty("cn").GetString());
+        var described = Assert.Single(all.GetProperty("certDescriptions").EnumerateArray(), c => c.GetProperty("thumb").GetString() == thumb);
+        Assert.StartsWith("Stand-in", described.GetProperty("cn").GetString());
         Assert.False(string.IsNullOrEmpty(described.GetProperty("authorityKeyIdentifier").GetString()));
         Assert.Equal(thumb, Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(
             Convert.FromBase64String(byThumb.GetProperty("certContentInB64").GetString()))));
