@@ -50,7 +50,8 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
         _api = await OperatorApiHost.StartAsync(port);
     }
 
-    private async Task StartAgent(params (string Folder, string RefreshToken)[] orgs)
+    /// <summary>Organisations with a folder, a refresh token and an access token the stand-in does not know, out of date or not.</summary>
+    private async Task StartAgent(params (string Folder, string RefreshToken, bool AccessTokenInDate)[] orgs)
     {
         var builder = new HostApplicationBuilder(new HostApplicationBuilderSettings { DisableDefaults = true });
         builder.Configuration.AddInMemoryCollection(new Dictionary<string, string>
@@ -59,7 +60,10 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
             ["AuthServiceConfig:Address"] = _api.Address,
             ["TaBackgroundService:UseDelay"] = "false",
             ["OSAutoImportConfig:SleepingTime"] = "00:00:00.2",
-            ["OSAutoImportConfig:ImportDraftAsyncChecks:FirstDelay"] = "00:00:00.1"
+            ["OSAutoImportConfig:ImportDraftAsyncChecks:FirstDelay"] = "00:00:00.1",
+            // Files above 6 bytes go up in 5-byte chunks.
+            ["OSAutoImportConfig:MaxIndivisibleFileSize"] = "6",
+            ["OSAutoImportConfig:ChunkSize"] = "5"
         });
         var services = builder.Services;
         services.AddSqliteContext(Path.Combine(_home, "agent.db"));
@@ -77,14 +81,14 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
         using (var scope = _host.Services.CreateScope())
         {
             var db = scope.ServiceProvider.GetRequiredService<IDbWorker>();
-            foreach (var (folder, refreshToken) in orgs)
+            foreach (var (folder, refreshToken, accessTokenInDate) in orgs)
             {
                 var org = new Org { Id = Guid.NewGuid(), Inn = "7700000001", ShortName = "Org " + folder, SearchString = folder, DateOfAdd = DateTime.Now };
                 db.OrgRepository.Insert(org);
                 db.OrgAuthInfoRepository.Insert(new OrgAuthInfo
                 {
                     Id = Guid.NewGuid(), OrgId = org.Id, AccessToken = "stale", RefreshToken = refreshToken,
-                    AccessTokenExpTime = DateTime.UtcNow.AddMinutes(-1), RefreshTokenExpTime = DateTime.UtcNow.AddDays(1)
+                    AccessTokenExpTime = DateTime.UtcNow.AddMinutes(accessTokenInDate ? 5 : -1), RefreshTokenExpTime = DateTime.UtcNow.AddDays(1)
                 });
                 db.AutoImportSettingsRepository.Insert(new AutoImportSettings
                 {
@@ -128,7 +132,7 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
     public async Task A_dropped_file_is_imported_as_a_draft_and_deleted_and_a_bad_one_is_moved_aside()
     {
         var folder = Path.Combine(_home, "in");
-        await StartAgent((folder, await IssueRefreshToken()));
+        await StartAgent((folder, await IssueRefreshToken(), false));
         await WaitFor(() => Directory.Exists(folder));
 
         File.WriteAllText(Path.Combine(folder, "good.xml"), "<doc>1</doc>");
@@ -138,6 +142,7 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
         var draft = Assert.Single(_api.ImportItems.Values, q => q.Status == "Success");
         Assert.Equal("good.xml", draft.FileName);
         Assert.Equal("<doc>1</doc>", System.Text.Encoding.UTF8.GetString(draft.Content.ToArray()));
+        Assert.Equal(3 + 1, _api.Requests.Count(q => q == "POST /api/v1/import/upload"));
     }
 
     [Fact]
@@ -145,7 +150,8 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
     {
         var folder = Path.Combine(_home, "in");
         Directory.CreateDirectory(folder);
-        await StartAgent(("relative/folder", "any"), (folder, "refused"));
+        // The access token is refused (401), then so is the refresh token.
+        await StartAgent(("relative/folder", "any", false), (folder, "refused", true));
         File.WriteAllText(Path.Combine(folder, "a.txt"), "text");
 
         await WaitFor(() => _tray.Notifications.Count == 2);
@@ -155,5 +161,7 @@ public sealed class AutoImportTests : IAsyncLifetime, IFolderInfo
         Assert.Single(db.OrgAuthInfoRepository.All().Where(q => q.IsExpired));
         Assert.True(File.Exists(Path.Combine(folder, "a.txt")));
         Assert.Empty(_api.ImportItems);
+        Assert.Contains("POST /api/v1/import/upload", _api.Requests);
+        Assert.Contains("POST /connect/token", _api.Requests);
     }
 }
