@@ -49,12 +49,14 @@ public sealed class OperatorApiHost : IAsyncDisposable
     /// Envelopes (PKCS#7) content to a certificate (DER); by default with .NET's CMS, which takes RSA
     /// certificates; a GOST certificate needs the crypto provider (the tests set the crypto stand-in's).
     /// </summary>
-    public Func<byte[], byte[], byte[]> Envelope { get; set; } = (certificate, content) =>
+    public Func<byte[], byte[], byte[]> Envelope { get; set; } = EnvelopeCms;
+
+    public static byte[] EnvelopeCms(byte[] certificate, byte[] content)
     {
         var envelope = new EnvelopedCms(new ContentInfo(content));
         envelope.Encrypt(new CmsRecipient(X509CertificateLoader.LoadCertificate(certificate)));
         return envelope.Encode();
-    };
+    }
     public ConcurrentDictionary<string, DateTime> AccessTokens { get; } = new();
     public ConcurrentDictionary<string, DateTime> RefreshTokens { get; } = new();
     public ConcurrentDictionary<Guid, ImportItem> ImportItems { get; } = new();
