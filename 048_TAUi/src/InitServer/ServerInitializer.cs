@@ -20,18 +20,27 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using NLog.Extensions.Logging;
+using BackgroundAgentTask.Di;
+using NetworkMonitor.Services.Client.Impl;
+using NetworkMonitor.Services.Client.Interfaces;
 using Processor;
 using StatInfo.Interfaces.MethodStatistics;
 using StatInfo.Interfaces.Services;
 using StatInfo.Models.MethodStatistics;
 using StatInfo.Services;
+using Updater;
 using TA.IxdeTro.Integration;
 using TA.IxdeTro.Wrapper;
 using TA.Constants.Ports;
-using TA.Services.Interfaces.LoggingProvider;
-using TA.Services.LoggingProvider;
-using TA.Services.Interfaces.Proxy;
-using TA.Services.Proxy;
+using Helpers.FileSystem;
+using Helpers.Interfaces;
+using TA.SW.Abstractions.Configurations;
+using TA.SW.Abstractions.Services.Common;
+using TA.SW.Abstractions.Services.Support;
+using TA.SW.Services.Configurations;
+using TA.SW.Services.Impls.Common;
+using TA.SW.Services.Impls.Support;
+using TxCollector.Desktop;
 using TA.Ui.Common.Support;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.ContainerNameRequest;
@@ -161,19 +170,28 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         services.AddMasterAgentIntegration();
         IxdeTroIntegrationInfrastructure.Deploy(services);
         ProcessorInfrastructure.Deploy(services);
-        services.AddSingleton<IInitialProxy, InitialProxy>();
         services.AddSingleton<IBelsaNiaSerializer, BelsaNiaSerializer>();
         services.AddSingleton<IApplicationLocker>(new ApplicationLocker(Path.Combine(AppContext.BaseDirectory, "BelsaNia.lock")));
-        // The processor's method statistics (031); AddStatInfo, with its sending worker, joins below.
+        services.AddSingleton<IFileSystemAssistant, FileSystemAssistant>();
+        services.AddSingleton<IClientLookup, DefaultClientLookup>();
+        services.AddTxCollectorDesktop();
+        // The processor's method statistics (031); AddStatInfo (its report builder reads 034's
+        // IOrgStatDbAdapter) joins with the operator's modules.
         services.AddSingleton<MethodStatistics>()
             .AddSingleton<IMethodStatistics>(x => x.GetRequiredService<MethodStatistics>())
             .AddSingleton<IStatisticsSaver>(x => x.GetRequiredService<MethodStatistics>())
             .AddSingleton<IStatisticsCollector, StatisticsCollector>();
+        services.AddUpdater();
+        services.AddMasterPingBackgroundServices();
+        services.AddOldVersionsCleanerBackgroundService();
+        // [Agent software] until AddSwServices builds, the software services the tray's menu uses.
+        services.AddSingleton<ISwConfiguration, SwConfiguration>()
+            .AddSingleton<ISwUrlProvider, SwUrlProvider>()
+            .AddSingleton<ISwExplorer, SwExplorer>()
+            .AddSingleton<IIdSourceFileWorker, IdSourceFileWorker>();
         // [Agent modules] registrations still to join as their modules come into the build:
         // AddSwServices, AddSwControllers (042-044), AddSqliteContext (032/033), Deploy of
-        // 034/036/038/039, 001's AddMasterPingBackgroundServices,
-        // AddFileOwnerChangerBackgroundService, AddOldVersionsCleanerBackgroundService, AddStatInfo (031),
-        // AddUpdater (012).
+        // 034/036/038/039.
     }
 
     /// <summary>
@@ -200,9 +218,6 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         services.AddSingleton<IPasswordInputHandlerUi, PasswordInputHandler>();
         services.AddSingleton<IPasswordHandler, PasswordUiHandler>();
         services.AddSingleton<IContainerNameHandler, ContainerNameHandler>();
-        // [Agent services] 041's DeployLinux/DeployWindows registers the log provider (its
-        // Infrastructure.cs is not in the build yet); until then it is registered here.
-        services.AddSingleton<IAgentLogProvider>(_ => new AgentLogProviderNLog());
     }
 
     private static int PortOrDefault(IConfigurationSection section, string key, int defaultPort)
