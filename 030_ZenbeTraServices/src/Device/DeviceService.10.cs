@@ -1,4 +1,3 @@
-using DeviceId;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using IBCS;
@@ -11,13 +10,8 @@ using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Models.Results;
-using ZenbeTra.Services.Canvas;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device.Exceptions;
-using ZenbeTra.Services.RecentChannelService;
-using ZenbeTra.Services.Tools;
-using ZenbeTra.Services.WebRecording;
-using ZenbeTra.Models.Eptz;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,13 +21,13 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
-using ZenbeTra.Services.Tools.FileSystem;
 using Size = System.Drawing.Size;
 
 namespace ZenbeTra.Services.Device;
 
 public partial class DeviceService : IDeviceService
 {
+#if OTHER_VERSION // another version's connect (alarm grid sessions, split-view distribution), called by nothing (README)
     /// <summary>
     /// Links a channel to an SDK port for live view or playback, and records the port and player
     /// handle in the lookup maps. Only one connect runs at a time; a caller waiting more than 30
@@ -253,6 +247,7 @@ public partial class DeviceService : IDeviceService
 
         return new ChannelResult {ChannelId = channel.Id, GridIndex = component.Index, Erro = 0, IsSuccess = true, Message = "Success"};
     }
+#endif
 
     /// <summary>
     /// Stops whatever runs on the port (live view, playback, recording, download, fisheye), then

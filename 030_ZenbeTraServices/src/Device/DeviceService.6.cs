@@ -3,25 +3,15 @@ using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Extension;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Core.Utils;
-using ZenbeTra.Core.Writers;
-using ZenbeTra.Data.EntityFrameworkCore;
 using ZenbeTra.Localization;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Models.Results;
-using ZenbeTra.Models.Web;
-using ZenbeTra.Services.Bitrate;
 using ZenbeTra.Services.Component;
-using ZenbeTra.Services.Connection;
 using ZenbeTra.Services.Device.Exceptions;
-using ZenbeTra.Services.Device.Persistence;
-using ZenbeTra.Services.Network;
-using ZenbeTra.Services.RecordTime;
-using ZenbeTra.Services.Recording;
 using ZenbeTra.Services.Toast;
 using ZenbeTra.Services.User;
-using ZenbeTra.Services.Web;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -34,7 +24,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using static Dahua.NetSDK.NetSDKNative;
 using static Dahua.PlaySDK.PlaySDKNative;
-using Overlay = ZenbeTra.Models.Overlay;
 using ZenbeTra.Core;
 using Timer = System.Timers.Timer;
 
@@ -64,8 +53,8 @@ public partial class DeviceService : IDeviceService
 					StartAudio(sdkport);
 
 					Task.Run(() => _toastService.ShowQueue(string.Format(Localizer.Instance["Audio.Resumed"], component.CurrentConnection.Channel.Name),
-						MessageType.Information, component.ViewType, state: ToastState.MessageInformation,
-						title: Localizer.Instance["Audio.Resumed"]));
+						MessageType.Information, component.ViewType, stateKey: ToastState.MessageInformation,
+						secondaryMessage: Localizer.Instance["Audio.Resumed"]));
 				}
 			}
 			else
