@@ -27,6 +27,7 @@ internal static class PairingFileSampler
         }
 
         if (string.Equals(Path.GetFileName(path), SyncDatabaseFileName, StringComparison.OrdinalIgnoreCase)
+            || string.Equals(Path.GetFileName(path), SyncRootIdentity.MarkerFileName, StringComparison.OrdinalIgnoreCase)
             || IsInFolder(path, "_thumbnails"))
         {
             return true;

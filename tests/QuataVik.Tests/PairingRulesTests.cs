@@ -1,0 +1,49 @@
+using System.Text;
+using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection;
+using QuataVik.Services;
+using QuataVik.Services.Abstractions;
+using QuataVik.ViewModels;
+
+namespace QuataVik.Tests;
+
+/// <summary>The Pairing rules window's rule tester: the profile's policy dry run on the server over a sample of its folder.</summary>
+public sealed class PairingRulesTests
+{
+    [Fact]
+    public async Task The_rule_tester_dry_runs_the_profile_policy_over_its_folder()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        (await http.PostAsync("/standin/clients", new StringContent(JsonSerializer.Serialize(new[]
+        {
+            new { IdClient = Guid.NewGuid(), Identifiers = new { RC = "8501011234" } },
+            new { IdClient = Guid.NewGuid(), Identifiers = new { RC = "9002021235" } },
+            new { IdClient = Guid.NewGuid(), Identifiers = new { RC = "9002021235" } },
+        }), Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+        var folder = Directory.CreateTempSubdirectory("quatavik-rules-").FullName;
+        foreach (var name in new[] { "8501011234_novak.txt", "9002021235_twins.txt", "7803031236_new.txt" })
+        {
+            File.WriteAllText(Path.Combine(folder, name), name);
+        }
+
+        var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
+        var config = services.GetRequiredService<IAppConfig>();
+        config.Set("ExternalDataProfiles:0:IdExternalDataProfile", Guid.NewGuid().ToString());
+        config.Set("ExternalDataProfiles:0:Path", folder);
+        config.Set("ExternalDataProfiles:0:SyncRole", "SOURCE");
+        config.Set("ExternalDataProfiles:0:Pairing", """
+            {"version": 2, "rules": [{"ruleId": "rc", "priority": 1, "selector": {"kind": "filename",
+              "extract": {"pattern": "^(?<rc>\\d{10})_", "value": "rc"}}, "target": {"kind": "clientIdentifier", "typeCode": "RC"}}]}
+            """);
+        services.GetRequiredService<ISessionStateService>().Login(Guid.NewGuid(), backEnd.Url + "/", "bearer", "refresh", SessionSlot.S3, false);
+        var rules = services.GetRequiredService<PairingRulesViewModel>();
+
+        await rules.RunAsync();
+
+        Assert.Equal("Dry run complete.", rules.StatusText);
+        // The folder's root marker, the app's own file, is no sample.
+        Assert.Equal("Result: 3 file(s), PAIRED 1, NOT_FOUND 1, AMBIGUOUS 1", rules.ResultSummary);
+    }
+}
