@@ -30,6 +30,7 @@ public sealed class WatcherUploadTests
         App.LoadLocalSettings(config);
         config.Set("Local:S3Endpoint", s3.Url);
         config.Set("Local:S3:WithSsl", false);
+        config.Set("ExternalDataProfiles:0:IdExternalDataProfile", Guid.NewGuid());
         config.Set("ExternalDataProfiles:0:Path", folder);
         config.Set("ExternalDataProfiles:0:SyncRole", "SOURCE");
         config.Set("ExternalDataProfiles:0:SourceRights", "READ_WRITE");
@@ -47,6 +48,13 @@ public sealed class WatcherUploadTests
         Assert.Equal("already there", await WaitForObjectAsync(client, "xray/before.txt", cts.Token));
         File.WriteAllText(Path.Combine(folder, "after.txt"), "new one");
         Assert.Equal("new one", await WaitForObjectAsync(client, "xray/after.txt", cts.Token));
+
+        // What the daemon answers the back end's GetWatcherStatus with.
+        var status = await services.GetRequiredService<DaemonCommandProcessor>().ProcessAsync(
+            new() { MessageId = "m", CorrelationId = "c", CommandType = "GetWatcherStatus" }, cts.Token);
+        var payload = System.Text.Json.JsonSerializer.SerializeToNode(status.Payload)!;
+        Assert.True((bool)payload["isDaemon"]!);
+        Assert.Equal(1, (int)payload["connectedProfiles"]!);
 
         await services.GetRequiredService<IWatchersBootstrapper>().ClearAllAsync(CancellationToken.None);
     }
