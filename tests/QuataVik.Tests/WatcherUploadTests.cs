@@ -59,6 +59,39 @@ public sealed class WatcherUploadTests
         await services.GetRequiredService<IWatchersBootstrapper>().ClearAllAsync(CancellationToken.None);
     }
 
+    [Fact]
+    public async Task The_storage_browser_mirrors_the_profile_bucket_path_to_a_local_folder()
+    {
+        using var s3 = LoopbackServer.Start(port => $"-m moto.server -H 127.0.0.1 -p {port}");
+        using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
+            new AmazonS3Config { ServiceURL = s3.Url, ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
+        await client.PutBucketAsync("clinic");
+        await client.PutObjectAsync(new PutObjectRequest { BucketName = "clinic", Key = "xray/a.txt", ContentBody = "a" });
+        await client.PutObjectAsync(new PutObjectRequest { BucketName = "clinic", Key = "xray/sub/b.txt", ContentBody = "b" });
+        await client.PutObjectAsync(new PutObjectRequest { BucketName = "clinic", Key = "other/c.txt", ContentBody = "c" });
+        var local = Directory.CreateTempSubdirectory("quatavik-mirror-").FullName;
+        File.WriteAllText(Path.Combine(local, "stale.txt"), "not in the bucket");
+
+        var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
+        var config = services.GetRequiredService<IAppConfig>();
+        App.LoadLocalSettings(config);
+        config.Set("Local:S3Endpoint", s3.Url);
+        config.Set("Local:S3:WithSsl", false);
+        config.Set("ExternalDataProfiles:0:Path", local);
+        config.Set("ExternalDataProfiles:0:SyncRole", "SOURCE");
+        config.Set("ExternalDataProfiles:0:Bucket", "Clinic");
+        config.Set("ExternalDataProfiles:0:BucketPath", "/xray/");
+        config.Set("ExternalDataProfiles:0:AccessKey", "key");
+        config.Set("ExternalDataProfiles:0:SecretKey", "secret");
+        var browser = services.GetRequiredService<QuataVik.ViewModels.S3BrowserViewModel>();
+
+        await browser.StartMirrorToLocalAsync(local, overwrite: true, removeExtraneous: true);
+
+        Assert.Equal(["a.txt", Path.Combine("sub", "b.txt")],
+            Directory.GetFiles(local, "*", SearchOption.AllDirectories).Select(file => Path.GetRelativePath(local, file)).Order());
+        Assert.Equal("b", File.ReadAllText(Path.Combine(local, "sub", "b.txt")));
+    }
+
     private static async Task<string> WaitForObjectAsync(IAmazonS3 client, string key, CancellationToken token)
     {
         while (true)
