@@ -195,6 +195,32 @@ public sealed class StartupModeTests
     private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
 
     [Fact]
+    public async Task The_daemon_tool_windows_open()
+    {
+        await StartAsync("--daemon");
+
+        var shown = await HeadlessApp.RunAsync(() =>
+        {
+            var factory = ((App)Application.Current!).Services.GetRequiredService<IViewFactory>();
+            Window[] windows = [factory.Create<WatchersWindow>(), factory.Create<PairingRulesWindow>(), factory.Create<S3SetupWizardWindow>(), factory.Create<ExternalDataProfileWindow>()];
+            foreach (var window in windows)
+            {
+                window.Show();
+            }
+
+            var visible = windows.Count(window => window.IsVisible);
+            foreach (var window in windows)
+            {
+                window.Close();
+            }
+
+            return Task.FromResult(visible);
+        });
+
+        Assert.Equal(4, shown);
+    }
+
+    [Fact]
     public async Task The_automation_hook_opens_the_daemon_window_once_started()
     {
         var (lifetime, window, _, _, _) = await StartAsync("--daemon", "--automation", "tray-open", "--automation-delay-ms", "0");
