@@ -241,7 +241,7 @@ public static partial class NetSDKNative
         var reply = Ask(lLoginID, "USERS");
         if (reply == null) return false;
         var users = Marshal.PtrToStructure<USER_MANAGE_INFO_NEW>(info);
-        var rightNames = new[] { "Live", "Playback", "Backup" };
+        var rightNames = new[] { "Live", "Playback", "FileBackup" };
         for (var i = 0; i < rightNames.Length; i++)
         {
             users.rightList[i].dwID = (uint)(i + 1);

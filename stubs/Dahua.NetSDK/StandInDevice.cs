@@ -19,7 +19,7 @@ public sealed class StandInDevice : IDisposable
         Password = password;
         ChannelNames = channelNames.ToList();
         _listener.Start();
-        _ = AcceptAsync();
+        _ = Task.Run(AcceptAsync); // off the caller's context: the device answers while its caller waits
     }
 
     public string Serial { get; }
@@ -35,7 +35,7 @@ public sealed class StandInDevice : IDisposable
     /// <summary>Channels with a PTZ head.</summary>
     public HashSet<int> PtzChannels { get; } = new();
 
-    /// <summary>Rights of the login user: 1 live, 2 playback, 3 backup (download).</summary>
+    /// <summary>Rights of the login user: 1 live, 2 playback, 3 file backup (download).</summary>
     public List<int> UserRights { get; } = new() { 1, 2, 3 };
 
     public int Talks { get; private set; }

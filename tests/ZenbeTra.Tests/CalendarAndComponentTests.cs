@@ -83,7 +83,7 @@ public class CalendarServiceTests
 
 public class ComponentServiceTests
 {
-    private class Tile : IVideoGridItem
+    internal class Tile : IVideoGridItem
     {
         public Guid Id { get; } = Guid.NewGuid();
         public int Index { get; init; }

@@ -843,6 +843,8 @@ namespace ZenbeTra.Services.Device
                     if (login == IntPtr.Zero) throw ExceptionHelper.Convert(errorCode, -1);
                     return login;
                 });
+                device.LoginId = loginIDValue;
+                if (!_connectedDevices.Contains(device)) _connectedDevices.Add(device);
                 return new DeviceResult()
                 {
                     LoginId = loginIDValue,

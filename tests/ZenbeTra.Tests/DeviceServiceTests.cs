@@ -1,0 +1,152 @@
+using System.Collections.ObjectModel;
+using System.Net;
+using System.Net.Sockets;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Dahua.NetSDK;
+using Dahua.PlaySDK;
+using Splat;
+using ZenbeTra.Models;
+using ZenbeTra.Models.Enums;
+using ZenbeTra.Services.Analytics;
+using ZenbeTra.Services.CallazoAccount;
+using ZenbeTra.Services.Component;
+using ZenbeTra.Services.Cryptography;
+using ZenbeTra.Services.Device;
+using ZenbeTra.Services.Device.Exceptions;
+using ZenbeTra.Services.GlobalSettings;
+using ZenbeTra.Services.Information;
+using ZenbeTra.Services.Message;
+using ZenbeTra.Services.Storage;
+using ZenbeTra.Services.Toast;
+using ZenbeTra.Services.Tunneling;
+using ZenbeTra.Services.User;
+
+namespace ZenbeTra.Tests;
+
+public class DeviceServiceTests : AppDataTest
+{
+    private readonly StandInDevice _camera = new("SN-1", "admin", "secret", "Door", "Yard");
+    private SQLiteStorageService _storage;
+    private ComponentService _components;
+
+    /// <summary>DeviceService as a host builds it, over the camera SDK stand-in.</summary>
+    private DeviceService Start()
+    {
+        var analytics = new AnalyticsService();
+        Locator.CurrentMutable.RegisterConstant<IAnalyticsService>(analytics);
+        var settings = new FileGlobalSettingsService(new CryptographyService());
+        _storage = new SQLiteStorageService(new InformationService(), settings);
+        var account = new CallazoAccountService(new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9/") });
+        var users = new UserService(_storage, new MessageService(), new InformationService(), account, settings);
+        var toasts = new ToastService(new MessageService());
+        _components = new ComponentService(toasts);
+        return new DeviceService(_components, analytics, new TunnelingService(), toasts, users, new MessageService());
+    }
+
+    private ZenbeTra.Models.Device Camera(string password = "secret", ushort? port = null)
+    {
+        var device = new ZenbeTra.Models.Device
+        {
+            Id = Guid.NewGuid().ToString(), Serial = "SN-1", Name = "Hall", Address = "127.0.0.1",
+            ServicePort = port ?? _camera.Port, UserName = "admin", Password = password
+        };
+        device.Channels = new ObservableCollection<Channel>(new[] { "Door", "Yard" }
+            .Select((name, i) => new Channel { Id = i + 1, Name = name, Index = i, Device = device }));
+        return device;
+    }
+
+    private ComponentServiceTests.Tile Tile(int index, ViewType view = ViewType.LiveView)
+    {
+        var tile = new ComponentServiceTests.Tile { Index = index, ViewType = view };
+        _components.RegisterComponent(tile);
+        return tile;
+    }
+
+    private void Stop()
+    {
+        _camera.Dispose();
+        _storage._context.Dispose();
+    }
+
+    [AvaloniaFact]
+    public async Task LogsInPlaysLiveAndPlaybackSnapsMovesListsDaysAndLogsOut()
+    {
+        var service = Start();
+        _camera.Recordings.Add((0, new DateTime(2026, 11, 3, 10, 0, 0), new DateTime(2026, 11, 3, 11, 0, 0)));
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+        Assert.Contains(device, service.ConnectedDevices);
+
+        var live = Tile(0);
+        Assert.True(await service.PlayChannel(device.Channels[1], live, StreamType.Main));
+        Dispatcher.UIThread.RunJobs();
+        var port = live.CurrentConnection.SDKPort;
+        Assert.Same(device.Channels[1], live.CurrentConnection.Channel);
+        Assert.True(PlaySDKNative.Ports[port].Playing);
+
+        var picture = Path.Combine(Folder, "snap.bmp");
+        Assert.True(service.SnapPicture(port, picture));
+        Assert.Equal((byte)'B', File.ReadAllBytes(picture)[0]);
+
+        service.SendCommand(device.Channels[1], PTZCommand.Up, 0, 4);
+        service.StopCommand(device.Channels[1], PTZCommand.Up);
+        Assert.Equal(new[] { $"1 {(int)PTZCommand.Up} 0 4 0 False", $"1 {(int)PTZCommand.Up} 0 0 0 True" }, _camera.Commands);
+
+        var days = await service.GetDatesWithRecords(device.Channels[0], new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), StreamType.Main);
+        Assert.Equal(new[] { new DateTime(2026, 11, 3) }, days.Dates);
+
+        var playback = Tile(1, ViewType.Record);
+        Assert.True(await service.PlayChannelInterval(device.Channels[0], playback, new DateTime(2026, 11, 3, 10, 0, 0),
+            new DateTime(2026, 11, 3, 11, 0, 0), null));
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(PlaySDKNative.Ports[playback.CurrentConnection.SDKPort].Playing);
+        service.PausePlayback(playback.CurrentConnection.SDKPort);
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(PlaySDKNative.Ports[playback.CurrentConnection.SDKPort].Paused);
+
+        await service.DisconnectDevice(device);
+        Assert.Equal(IntPtr.Zero, device.LoginId);
+        Assert.Empty(service.ConnectedDevices);
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task DownloadsARecordingOnlyWithTheUsersBackupRight()
+    {
+        var service = Start();
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+        var file = Path.Combine(Folder, "door.dav");
+        var finished = new TaskCompletionSource<bool>();
+        var start = new DateTime(2026, 11, 3, 10, 0, 0);
+
+        Assert.True(service.DownloadRecord(device.Channels[0], start, start.AddSeconds(3), file, null, ok => finished.TrySetResult(ok)));
+        Assert.True(await finished.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+        Assert.True(new FileInfo(file).Length > 0);
+
+        _camera.UserRights.Remove(3);
+        Assert.Throws<UserPermissionDownloadException>(() =>
+            service.DownloadRecord(device.Channels[0], start, start.AddSeconds(3), file, null, null));
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task WrongPasswordAndAnOfflineDeviceAreRefused()
+    {
+        var service = Start();
+        var wrong = await service.ConnectDevice(Camera("wrong"));
+        Assert.False(wrong.IsSuccess);
+        Assert.Equal(IntPtr.Zero, wrong.LoginId);
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var closedPort = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var offline = await service.ConnectDevice(Camera(port: closedPort));
+        Assert.False(offline.IsSuccess);
+        Assert.Empty(service.ConnectedDevices);
+        Assert.Equal(0, _camera.Logins);
+        Stop();
+    }
+}
