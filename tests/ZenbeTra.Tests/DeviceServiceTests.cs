@@ -9,6 +9,7 @@ using Splat;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Analytics;
+using ZenbeTra.Services.Calendar;
 using ZenbeTra.Services.CallazoAccount;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Cryptography;
@@ -93,8 +94,10 @@ public class DeviceServiceTests : AppDataTest
         service.StopCommand(device.Channels[1], PTZCommand.Up);
         Assert.Equal(new[] { $"1 {(int)PTZCommand.Up} 0 4 0 False", $"1 {(int)PTZCommand.Up} 0 0 0 True" }, _camera.Commands);
 
-        var days = await service.GetDatesWithRecords(device.Channels[0], new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), StreamType.Main);
-        Assert.Equal(new[] { new DateTime(2026, 11, 3) }, days.Dates);
+        device.Channels[0].RecordingSelected = true;
+        var calendar = new CalendarService(service) { IsChannelsSelected = true, UpdateMonthMode = () => { }, CurrentMonth = new DateTime(2026, 11, 1) };
+        await calendar.UpdateCalendar(new List<ZenbeTra.Models.Device> { device }, StreamType.Main);
+        Assert.Equal(new[] { new DateTime(2026, 11, 3) }, calendar.DaysWithRecordings);
 
         var playback = Tile(1, ViewType.Record);
         Assert.True(await service.PlayChannelInterval(device.Channels[0], playback, new DateTime(2026, 11, 3, 10, 0, 0),
