@@ -46,4 +46,22 @@ public sealed class RepairPageTests(ServerFixture server)
         var failed = await admin.PostAsync("/email-test?FileID=" + file, Form(("Host", "127.0.0.1"), ("Port", smtp.Configuration.Port.ToString())));
         Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
     }
+
+    [Fact]
+    public async Task Fix_receipts_marks_paid_by_other_a_receipt_whose_lines_name_another_customer()
+    {
+        var (admin, file) = await Business("Fix shop");
+        var (a, b) = (Guid.NewGuid(), Guid.NewGuid());
+        Manager.Model.Receipt Receipt(Guid? customer, params Guid?[] lines) => new() { Key = Guid.NewGuid(), PaidBy = Manager.Model.Enums.PayerPayeeType.Customer, Customer = customer,
+            Lines = lines.Select(x => new Manager.Model.Receipt.Line { AccountsReceivableCustomer = x, Amount = 1 }).ToArray() };
+        var mixed = Receipt(a, a, b);
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { mixed, Receipt(a, a, a), Receipt(a, (Guid?)null), Receipt(null, b) });
+        var fileId = "?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file.ToString("N")));
+
+        Assert.Contains("OK - 1", await admin.GetStringAsync("/fix-receipts" + fileId));
+        var receipts = new ObjectStore().Get(file).OfType<Manager.Model.Receipt>().ToArray();
+        Assert.Equal(Manager.Model.Enums.PayerPayeeType.Other, receipts.Single(x => x.Key == mixed.Key).PaidBy);
+        Assert.Equal(3, receipts.Count(x => x.PaidBy == Manager.Model.Enums.PayerPayeeType.Customer));
+        Assert.Contains("OK - 0", await admin.GetStringAsync("/fix" + fileId));
+    }
 }

@@ -38,6 +38,14 @@ namespace Manager.Model.Enums
         Large,
     }
 
+    /// <summary>Who paid a receipt (or was paid by a payment).</summary>
+    public enum PayerPayeeType
+    {
+        Other,
+        Customer,
+        Supplier,
+    }
+
     public enum AccountingBasis
     {
         Accrual,
