@@ -76,4 +76,25 @@ public sealed class SettingsPageTests(ServerFixture server)
         // Without a theme the plain sheet is written.
         Assert.Contains("Northwind Traders</div>", await admin.GetStringAsync("/theme-view" + q + "&Key=" + key));
     }
+
+    [Fact]
+    public async Task A_receipt_rule_is_prefilled_from_an_imported_receipt_listed_and_deleted_in_a_batch()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Rule shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Rule shop").Key;
+        var bank = await (await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Rule bank")))).Content.ReadAsStringAsync();
+        var prefilled = await admin.GetStringAsync("/receipt-rule-form" + q + "&BankAccount=" + bank + "&Description=STRIPE%20PAYOUT");
+        Assert.Contains("value=\"STRIPE PAYOUT\"", prefilled);
+        Assert.Matches("<option value=\"" + bank + "\" selected", prefilled);
+
+        var rule = await (await admin.PostAsync("/receipt-rule-form" + q, Form(("IfBankAccountIs", bank), ("Conditions[0].AndDescriptionContains", "PAYOUT"), ("Payer", "Card processor")))).Content.ReadAsStringAsync();
+        var list = await admin.GetStringAsync("/receipt-rules" + q);
+        Assert.Contains("Card processor", list);
+        Assert.Contains("Rule bank", list);
+        Assert.Contains("/receipt-rule-batch-operations?", list);
+
+        Assert.Equal("1", await (await admin.PostAsync("/receipt-rule-batch-operations" + q, Form(("Keys", rule)))).Content.ReadAsStringAsync());
+        Assert.DoesNotContain("Card processor", await admin.GetStringAsync("/receipt-rules" + q));
+    }
 }

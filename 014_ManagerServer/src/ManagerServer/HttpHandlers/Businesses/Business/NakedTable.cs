@@ -40,17 +40,27 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             return form;
         }
 
+        /// <summary>The batch page the list links below itself (none by default).</summary>
+        protected virtual BatchOperations GetBatchOperations() => null;
+
+        protected override TitleButton[] GetFooterButtons() =>
+            GetBatchOperations() is BatchOperations batch ? new[] { new TitleButton { Name = Globalization.Strings.BatchDelete, HttpHandler = batch } } : new TitleButton[0];
+
         protected override TitleButton[] GetPrimaryButtons() =>
             NewForm(null) is HttpFramework.HttpHandler form ? new[] { new TitleButton { Name = GetButton(), HttpHandler = form } } : new TitleButton[0];
 
         protected override Column[] GetColumns() =>
             Fields.Select(x => new Column { Name = Business.Form.Words(x.Name), Type = Nullable.GetUnderlyingType(x.FieldType) ?? x.FieldType }).ToArray();
 
+        /// <summary>A referenced object shows by its name.</summary>
+        object Value(FieldInfo field, object value) =>
+            value is Guid g && field.GetCustomAttribute<Manager.Model.Attributes.ReferencesAttribute>() != null ? Objects.Get(FileID.Value).SingleOrDefault(g)?.ToString() : value;
+
         protected override IEnumerable<Row> GetRows() =>
             Objects.Get(FileID.Value).OfType<T>().OrderBy(x => x.ToString()).Select(o => new Row
             {
                 Edit = NewForm(o.Key),
-                Cells = Fields.Select(f => new Cell { Value = f.GetValue(o) }).ToArray()
+                Cells = Fields.Select(f => new Cell { Value = Value(f, f.GetValue(o)) }).ToArray()
             });
     }
 }

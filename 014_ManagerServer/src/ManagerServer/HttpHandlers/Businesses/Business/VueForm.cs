@@ -61,6 +61,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
         }
 
+        /// <summary>Lets a form fill a new object from the page's own fields (e.g. an imported transaction's); source is the object it is made from, if any.</summary>
+        protected virtual void OnSource(T form, Manager.Model.Object source)
+        {
+        }
+
         protected T GetObject()
         {
             var o = Key == null ? null : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value);
@@ -75,6 +80,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 if (target != null && value != null && target.FieldType.IsAssignableFrom(field.FieldType))
                     target.SetValue(o, value);
             }
+            OnSource(o, null);
             return o;
         }
 
