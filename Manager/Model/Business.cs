@@ -350,6 +350,8 @@ namespace Manager.Model
         public static readonly Guid CashOnHand = Query.GeneralLedger.GeneralLedger.CashOnHand;
         public static readonly Guid RetainedEarnings = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
         public static readonly Guid Suspense = Query.GeneralLedger.GeneralLedger.Suspense;
+        /// <summary>The account starting balances are posted against: the ledger posts them to retained earnings.</summary>
+        public static readonly Guid StartingBalanceEquity = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
     }
 
     /// <summary>A stored cash summary report: cash in and out by account over one or more periods.</summary>

@@ -33,4 +33,25 @@ public sealed class ReportPageTests(ServerFixture server)
         var unknown = await admin.GetAsync("/cash-summary-view" + q + "&Key=" + Guid.NewGuid());
         Assert.StartsWith("/cash-summary-list", unknown.Headers.Location?.ToString());
     }
+
+    [Fact]
+    public async Task Starting_balances_show_as_at_the_start_date_with_debits_and_credits_that_agree()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Start shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Start shop").Key;
+        var key = Manager.Serialization.StartDate.ToString();
+        await admin.PostAsync("/start-date-form" + q + "&Key=" + key, Form(("Key", key), ("Date", "2026-01-01")));
+        await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Main bank"), ("StartingBalance", "1000")));
+        await admin.PostAsync("/cash-account-form" + q, Form(("Name", "Till"), ("StartingBalance", "200")));
+
+        var page = await admin.GetStringAsync("/starting-balances" + q);
+        var text = Regex.Replace(page, "<[^>]+>", " ");
+        Assert.Matches(@"As at 1/1/2026", text);
+        Assert.Matches(@"Cash at bank\s+1,000\.00", text);
+        Assert.Matches(@"Cash on hand\s+200\.00", text);
+        Assert.Matches(@"Retained earnings\s+-?\s+1,200\.00", text);
+        var drill = Regex.Match(page, "href=\"(/starting-balance-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
+        Assert.Contains("1,000.00", await admin.GetStringAsync(drill));
+    }
 }

@@ -14,6 +14,9 @@ namespace ManagerServer.Extensions
 
         internal static string ToNumberString(this decimal? value) => value?.ToNumberString();
 
+        /// <summary>No date: no text.</summary>
+        internal static string ToLocalShortDisplayString(this DateTime? value) => value?.ToLocalShortDisplayString();
+
         internal static string ToLocalShortDisplayString(this DateTime value)
         {
             var culture = Thread.CurrentThread.CurrentCulture;
