@@ -35,6 +35,9 @@ public class HostTests
             using var client = new HttpClient();
             HttpResponseMessage response = await client.GetAsync($"http://127.0.0.1:{server.Ports!.ActualHttpPort}/");
             Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+            // The modules' controllers (043) are served by the same host.
+            response = await client.GetAsync($"http://127.0.0.1:{server.Ports!.ActualHttpPort}/api/v1/system/software/cryptoprovider/version");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
 
             Assert.Same(icon, icon.Provider.GetRequiredService<ITrayAccessor>());
             Assert.IsType<TA.Ui.Window.Token.PasswordUiHandler>(icon.Provider.GetRequiredService<IPasswordHandler>());

@@ -24,22 +24,20 @@ using BackgroundAgentTask.Di;
 using NetworkMonitor.Services.Client.Impl;
 using NetworkMonitor.Services.Client.Interfaces;
 using Processor;
-using StatInfo.Interfaces.MethodStatistics;
-using StatInfo.Interfaces.Services;
-using StatInfo.Models.MethodStatistics;
-using StatInfo.Services;
+using StatInfo.Di;
+using TA.DB;
+using TA.OS;
+using TA.OS.AutoImport.Di;
+using TA.OS.AutoSign;
+using TA.OS.PerformCommands;
+using TA.SW.Controllers.DI;
+using TA.SW.Services;
 using Updater;
 using TA.IxdeTro.Integration;
 using TA.IxdeTro.Wrapper;
 using TA.Constants.Ports;
 using Helpers.FileSystem;
 using Helpers.Interfaces;
-using TA.SW.Abstractions.Configurations;
-using TA.SW.Abstractions.Services.Common;
-using TA.SW.Abstractions.Services.Support;
-using TA.SW.Services.Configurations;
-using TA.SW.Services.Impls.Common;
-using TA.SW.Services.Impls.Support;
 using TxCollector.Desktop;
 using TA.Ui.Common.Support;
 using TA.Ui.Interfaces;
@@ -147,6 +145,7 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         await app.StartAsync();
         Server = app;
         LoggerHelper.LogInfo("Сервер агента запущен");
+        app.Services.AfterStartAction()();
 
         GetRequiredService(app.Services);
     }
@@ -175,23 +174,19 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         services.AddSingleton<IFileSystemAssistant, FileSystemAssistant>();
         services.AddSingleton<IClientLookup, DefaultClientLookup>();
         services.AddTxCollectorDesktop();
-        // The processor's method statistics (031); AddStatInfo (its report builder reads 034's
-        // IOrgStatDbAdapter) joins with the operator's modules.
-        services.AddSingleton<MethodStatistics>()
-            .AddSingleton<IMethodStatistics>(x => x.GetRequiredService<MethodStatistics>())
-            .AddSingleton<IStatisticsSaver>(x => x.GetRequiredService<MethodStatistics>())
-            .AddSingleton<IStatisticsCollector, StatisticsCollector>();
+        services.AddStatInfo();
         services.AddUpdater();
         services.AddMasterPingBackgroundServices();
         services.AddOldVersionsCleanerBackgroundService();
-        // [Agent software] until AddSwServices builds, the software services the tray's menu uses.
-        services.AddSingleton<ISwConfiguration, SwConfiguration>()
-            .AddSingleton<ISwUrlProvider, SwUrlProvider>()
-            .AddSingleton<ISwExplorer, SwExplorer>()
-            .AddSingleton<IIdSourceFileWorker, IdSourceFileWorker>();
-        // [Agent modules] registrations still to join as their modules come into the build:
-        // AddSwServices, AddSwControllers (042-044), AddSqliteContext (032/033), Deploy of
-        // 034/036/038/039.
+        services.AddSwServices();
+        services.AddApiVersioning().AddMvc();
+        services.AddSwControllers();
+        services.AddSqliteContext("BelsaNia.db");
+        services.AddSqliteRepositories();
+        OSIntegrationInfrastructure.Deploy(services);
+        OSAutoImportInfrastructure.Deploy(services);
+        AutoSignInfrastructure.Deploy(services);
+        PerformCommandsInfrastructure.Deploy(services);
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ using BackgroundAgentTask.Di;
 using Helpers.FileSystem.Linux;
 using Helpers.Interfaces;
 using TA.Services;
+using TA.SW.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -40,6 +41,7 @@ public class ServiceAgentInitialization : ServerInitializer
         services.DeployLinux();
         services.AddSingleton<IFileOwnerChanger, LinuxFileOwnerChanger>();
         services.AddFileOwnerChangerBackgroundService();
+        services.AddLinuxSwServices();
         services.AddSingleton<IUiOperation, UnixUiOperation>();
         services.AddSingleton<ITraySettingsActions, TrayIcon.UnixTraySettingsActions>();
         services.AddSingleton<ITrayHelpActions, TrayIcon.UnixTrayHelpActions>();

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using TA.Services;
+using TA.SW.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -18,6 +19,7 @@ public class ServiceAgentInitialization : ServerInitializer
     public override void DeploySystemDependency(IServiceCollection services)
     {
         services.DeployWindows();
+        services.AddWindowsSwServices();
         services.AddSingleton<IUiOperation, WinUiOperation>();
         services.AddSingleton<ITraySettingsActions, WinTraySettingsActions>();
         services.AddSingleton<ITrayHelpActions, WinTrayHelpActions>();
