@@ -1,3 +1,5 @@
+using BelsaNia.Interfaces.SystemInfo;
+using CommonInfoProvider.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using TA.Services;
 using TA.SW.Services;
@@ -18,6 +20,10 @@ public class ServiceAgentInitialization : ServerInitializer
 
     public override void DeploySystemDependency(IServiceCollection services)
     {
+        services.AddSingleton<CommonInfoWindows>();
+        services.AddSingleton<ICommonInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.AddSingleton<IAgentVersionInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.AddSingleton<IFolderInfo>(x => x.GetRequiredService<CommonInfoWindows>());
         services.DeployWindows();
         services.AddWindowsSwServices();
         services.AddSingleton<IUiOperation, WinUiOperation>();
