@@ -106,23 +106,28 @@ public class TrayHelpTests : IAsyncLifetime
     }
 
     [AvaloniaFact]
-    public async Task Build_archive_writes_the_collected_data_to_the_chosen_folder()
+    public async Task Build_archive_asks_again_for_an_unusable_folder_and_writes_the_collected_data_to_the_chosen_one()
     {
-        PickedFolder.Folder = Directory.CreateTempSubdirectory("archive-").FullName;
+        string folder = Directory.CreateTempSubdirectory("archive-").FullName;
+        PickedFolder.Folder = Path.Combine(folder, "missing");
         var server = await ClickHelpItem(p => p.ToolTipPrepareArchiveWithServiceData, _apiAddress);
         try
         {
+            var error = await Opened<TA.Ui.Window.DataCollect.View.UnavailableDirectorySelectionError>();
+            PickedFolder.Folder = folder;
+            await ((TA.Ui.Window.DataCollect.ViewModel.UnavailableDirectorySelectionError)error.DataContext!).PrimaryButtonCommand.Execute();
+
             var window = await Opened<TA.Ui.Window.DataCollect.View.SuccessCollect>();
             string archive = ((TA.Ui.Window.DataCollect.ViewModel.SuccessCollect)window.DataContext!).ArchivePath;
 
-            Assert.Equal(PickedFolder.Folder, Path.GetDirectoryName(archive));
+            Assert.Equal(folder, Path.GetDirectoryName(archive));
             using (var zip = ZipFile.OpenRead(archive))
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("Data/"));
         }
         finally
         {
             await server.Server!.StopAsync();
-            Directory.Delete(PickedFolder.Folder, true);
+            Directory.Delete(folder, true);
         }
     }
 
