@@ -79,6 +79,7 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
         public int ProtocolVersion => 1;
     }
 
+    private const string TsaAddress = "http://127.0.0.1:19410/";
     private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("operator-crypto");
     private IIxdeTro _ixdeTro;
     private OperatorApiHost _api;
@@ -109,7 +110,7 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
             .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
             {
                 ["OSIntegrationConfig:OSEndPointInfo:IntegrationApiAddress"] = _api.Address,
-                ["CrossCryptoSettings:TspServerAddress"] = "http://127.0.0.1:9/tsp",
+                ["CrossCryptoSettings:TspServerAddress"] = TsaAddress,
                 ["CrossCryptoSettings:DisableCheckPrivateKeyDateValidity"] = "true"
             }).Build())
             .AddSingleton<IInitialProxy>(agent).AddSingleton<IAgentVersionInfo>(agent).AddSingleton<IUiOperation>(new AutoSignLicenseTests.Tray())
@@ -173,14 +174,10 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
         Assert.Equal(org.OSAbonentId, _api.Sessions[org.AccessToken].AbonentId);
     }
 
-    /// <summary>
-    /// The chain's signing step asks for nothing: the processor signs images as CAdES-T and hashes as
-    /// CAdES-BES, and the crypto provider stand-in does not give a signature's encrypted digest
-    /// (CMSG_ENCRYPTED_DIGEST) nor is there a time-stamp server.
-    /// </summary>
     [Fact]
-    public async Task A_package_chain_is_decrypted_and_the_results_posted_back()
+    public async Task A_package_chain_is_decrypted_signed_and_posted_back()
     {
+        using var tsa = new TspServer.StandIn.TspServerStandIn(TsaAddress);
         using var scope = _provider.CreateScope();
         var org = new OrgData { Id = Guid.NewGuid(), OSAbonentId = Guid.NewGuid() };
         var args = Args(scope, org);
@@ -193,18 +190,31 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
                 PackageChainId = chain, SessionId = "s1", CertificateThumbprint = org.Cert.Thumb,
                 PackagesForDecrypt = new[] { new { PackageId = package, Images = new[] { new { Id = image, Image = secret, DecryptType = 0 } } } }
             },
-            Sign = new { PackageChainId = chain, SessionId = "s1", PackagesForSign = Array.Empty<object>() }
+            Sign = new
+            {
+                PackageChainId = chain, SessionId = "s1",
+                PackagesForSign = new[]
+                {
+                    new
+                    {
+                        PackageId = package, Certificates = new[] { new { Thumbprint = org.Cert.Thumb } },
+                        Images = new[] { new { Id = image, SignType = 0, Image = Convert.ToBase64String("contract"u8.ToArray()) } }
+                    }
+                }
+            }
         });
         _api.PendingPackageChains.Enqueue(chain);
 
         await scope.ServiceProvider.GetRequiredService<IPerformCommands>().LaunchPerformCommands(args);
 
         var posted = _api.Posted.ToList();
-        Assert.Equal(2, posted.Count);
+        Assert.True(posted.Count == 2, string.Join("\n", posted));
         var decrypted = posted[0].GetProperty("DecryptedPackages")[0].GetProperty("DecryptedImages")[0];
         Assert.Equal(image, decrypted.GetProperty("ImageId").GetGuid());
         Assert.Equal("secret"u8.ToArray(), Convert.FromBase64String(decrypted.GetProperty("Image").GetString()));
-        Assert.Equal(chain, posted[1].GetProperty("PackageChainId").GetGuid());
+        var signature = posted[1].GetProperty("SignedPackages")[0].GetProperty("SignedImages")[0].GetProperty("Signature").GetString();
+        var check = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream("contract"u8.ToArray()), new MemoryStream(Convert.FromBase64String(signature)));
+        Assert.True(Assert.Single(check.Signers).IsValidSign);
         Assert.Equal(new[] { org.Id }, _stats.Successes);
     }
 }
