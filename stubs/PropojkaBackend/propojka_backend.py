@@ -7,7 +7,7 @@ The PropojkaRequest queue is held in memory:
   GET  /standin/requests/<guid>       the request as the agent left it (device, completion body)
   POST /api/Propojka/GetPropojkaRequestAndSetDeviceId  {"IdPropojkaRequest", "IdDevice"}
        -> {"commandDataBase64": base64(JSON of CommandData)}, records the device
-  POST /api/Propojka/PropojkaRequest/Complete<Command>  the agent's result -> true
+  POST /api/<...>/PropojkaRequest/Complete[<Command>]  the agent's result -> true
   POST /standin/profiles              [ExternalDataProfile, ...]  the device's external data profiles
   GET  /api/Propojka/GetExternalDataProfiles[AWS]?idDevice=  -> those profiles
   POST /standin/clients               [{"IdClient": guid, "Identifiers": {"<typeCode>": "<value>"}}]
@@ -182,6 +182,9 @@ class Handler(BaseHTTPRequestHandler):
         path = self.path.split("?", 1)[0].rstrip("/")
         if path.startswith("/api/"):
             path = path[len("/api"):]
+        # Routes match in any case, as on the ASP.NET Core back end.
+        path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing")
+                     if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
             key = str(body["IdPropojkaRequest"]).lower()
@@ -210,7 +213,7 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(200, {"commandDataBase64": base64.b64encode(data).decode("ascii")})
         if path == "/Devices/DryRunPropojkaPairing":
             return self._send(200, dry_run(body))
-        if path.startswith("/Propojka/PropojkaRequest/Complete"):
+        if "/propojkarequest/complete" in path.lower():
             if request is None:
                 return self._send(404, {"message": "unknown PropojkaRequest"})
             request["Completion"] = body

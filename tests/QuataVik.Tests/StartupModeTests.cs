@@ -148,6 +148,43 @@ public sealed class StartupModeTests
         Assert.Contains("Nebyly nalezeny žádné tokenové/smart-card", lines);
     }
 
+    [Fact]
+    public async Task An_ereceptnew_link_signs_the_prescription_with_the_named_certificate()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. Test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var requestId = Guid.NewGuid();
+        (await http.PostAsync("/standin/requests", Json(new
+        {
+            IdPropojkaRequest = requestId,
+            CommandData = new
+            {
+                CertificateThumbprint = doctor.Thumbprint,
+                XmlEnvelopeToSign = "<ZalozeniPredpisu><Lek>Ibalgin 400</Lek></ZalozeniPredpisu>",
+                Endpoint = "https://erecept.example/ZalozeniPredpisu",
+                CompleteRequestEp = "Propojka/PropojkaRequest/CompleteEreceptNew",
+            },
+        }))).EnsureSuccessStatusCode();
+
+        await HandToDaemonAsync(Link("ereceptnew", requestId, backEnd.Url));
+        store.Remove(doctor);
+
+        var completion = (await CompletedAsync(http, requestId))["Completion"]!;
+        Assert.Equal("https://erecept.example/ZalozeniPredpisu", (string?)completion["EpToCall"]);
+        var signed = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        signed.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String((string)completion["SignedEnvelopeBase64"]!)));
+        var signature = new System.Security.Cryptography.Xml.SignedXml(signed);
+        signature.LoadXml((System.Xml.XmlElement)signed.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!);
+        Assert.True(signature.CheckSignature(doctor, true));
+    }
+
     /// <summary>
     /// The running daemon gets the link a second start hands over (a link run alone ends the program
     /// once answered, and with it the test's UI thread). Flags given are set on first.

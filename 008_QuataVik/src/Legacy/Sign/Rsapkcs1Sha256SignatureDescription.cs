@@ -11,8 +11,9 @@ public sealed class Rsapkcs1Sha256SignatureDescription : SignatureDescription
     public Rsapkcs1Sha256SignatureDescription()
     {
         // Holds the framework type names, pairing RSA keys with SHA-256 and the PKCS#1 v1.5
-        // formatter and deformatter.
-        KeyAlgorithm = typeof(RSA).FullName;
+        // formatter and deformatter. The key type is read back with Type.GetType, which finds RSA
+        // (outside the core library) only by its assembly-qualified name.
+        KeyAlgorithm = typeof(RSA).AssemblyQualifiedName;
         DigestAlgorithm = typeof(SHA256).FullName;
         FormatterAlgorithm = typeof(RSAPKCS1SignatureFormatter).FullName;
         DeformatterAlgorithm = typeof(RSAPKCS1SignatureDeformatter).FullName;
