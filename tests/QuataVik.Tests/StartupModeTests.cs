@@ -148,8 +148,10 @@ public sealed class StartupModeTests
         Assert.Contains("Nebyly nalezeny žádné tokenové/smart-card", lines);
     }
 
-    [Fact]
-    public async Task An_ereceptnew_link_signs_the_prescription_with_the_named_certificate()
+    [Theory]
+    [InlineData("ereceptnew", "<ZalozeniPredpisu><Lek>Ibalgin 400</Lek></ZalozeniPredpisu>")]
+    [InlineData("epoukaz", "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><cuep:ZalozeniPoukazu xmlns:cuep=\"http://www.sukl.cz/erp/cuep\"><cuep:Pomucka>berle</cuep:Pomucka></cuep:ZalozeniPoukazu></soap:Body></soap:Envelope>")]
+    public async Task An_e_prescription_link_signs_its_envelope_with_the_named_certificate(string command, string envelope)
     {
         var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
         using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
@@ -167,19 +169,23 @@ public sealed class StartupModeTests
             CommandData = new
             {
                 CertificateThumbprint = doctor.Thumbprint,
-                XmlEnvelopeToSign = "<ZalozeniPredpisu><Lek>Ibalgin 400</Lek></ZalozeniPredpisu>",
+                XmlEnvelopeToSign = envelope,
                 Endpoint = "https://erecept.example/ZalozeniPredpisu",
-                CompleteRequestEp = "Propojka/PropojkaRequest/CompleteEreceptNew",
+                CompleteRequestEp = "Propojka/PropojkaRequest/Complete" + command,
             },
         }))).EnsureSuccessStatusCode();
 
-        await HandToDaemonAsync(Link("ereceptnew", requestId, backEnd.Url));
+        await HandToDaemonAsync(Link(command, requestId, backEnd.Url));
         store.Remove(doctor);
 
         var completion = (await CompletedAsync(http, requestId))["Completion"]!;
         Assert.Equal("https://erecept.example/ZalozeniPredpisu", (string?)completion["EpToCall"]);
+        var envelopeSent = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        envelopeSent.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String((string)completion["SignedEnvelopeBase64"]!)));
+        // The element holding the signature is what is signed (the whole document or the SOAP body's payload).
+        var signatureElement = envelopeSent.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!;
         var signed = new System.Xml.XmlDocument { PreserveWhitespace = true };
-        signed.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String((string)completion["SignedEnvelopeBase64"]!)));
+        signed.AppendChild(signed.ImportNode(signatureElement.ParentNode!, true));
         var signature = new System.Security.Cryptography.Xml.SignedXml(signed);
         signature.LoadXml((System.Xml.XmlElement)signed.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!);
         Assert.True(signature.CheckSignature(doctor, true));
