@@ -1,5 +1,8 @@
+using BelsaNia.Interfaces.SystemInfo;
+using CommonInfoProvider.Windows;
 using Microsoft.Extensions.DependencyInjection;
 using TA.Services;
+using TA.SW.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -17,7 +20,12 @@ public class ServiceAgentInitialization : ServerInitializer
 
     public override void DeploySystemDependency(IServiceCollection services)
     {
+        services.AddSingleton<CommonInfoWindows>();
+        services.AddSingleton<ICommonInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.AddSingleton<IAgentVersionInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.AddSingleton<IFolderInfo>(x => x.GetRequiredService<CommonInfoWindows>());
         services.DeployWindows();
+        services.AddWindowsSwServices();
         services.AddSingleton<IUiOperation, WinUiOperation>();
         services.AddSingleton<ITraySettingsActions, WinTraySettingsActions>();
         services.AddSingleton<ITrayHelpActions, WinTrayHelpActions>();
