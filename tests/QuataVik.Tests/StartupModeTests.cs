@@ -148,6 +148,49 @@ public sealed class StartupModeTests
         Assert.Contains("Nebyly nalezeny žádné tokenové/smart-card", lines);
     }
 
+    [Theory]
+    [InlineData("ereceptnew", "<ZalozeniPredpisu><Lek>Ibalgin 400</Lek></ZalozeniPredpisu>")]
+    [InlineData("epoukaz", "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><cuep:ZalozeniPoukazu xmlns:cuep=\"http://www.sukl.cz/erp/cuep\"><cuep:Pomucka>berle</cuep:Pomucka></cuep:ZalozeniPoukazu></soap:Body></soap:Envelope>")]
+    public async Task An_e_prescription_link_signs_its_envelope_with_the_named_certificate(string command, string envelope)
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. Test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var requestId = Guid.NewGuid();
+        (await http.PostAsync("/standin/requests", Json(new
+        {
+            IdPropojkaRequest = requestId,
+            CommandData = new
+            {
+                CertificateThumbprint = doctor.Thumbprint,
+                XmlEnvelopeToSign = envelope,
+                Endpoint = "https://erecept.example/ZalozeniPredpisu",
+                CompleteRequestEp = "Propojka/PropojkaRequest/Complete" + command,
+            },
+        }))).EnsureSuccessStatusCode();
+
+        await HandToDaemonAsync(Link(command, requestId, backEnd.Url));
+        store.Remove(doctor);
+
+        var completion = (await CompletedAsync(http, requestId))["Completion"]!;
+        Assert.Equal("https://erecept.example/ZalozeniPredpisu", (string?)completion["EpToCall"]);
+        var envelopeSent = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        envelopeSent.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String((string)completion["SignedEnvelopeBase64"]!)));
+        // The element holding the signature is what is signed (the whole document or the SOAP body's payload).
+        var signatureElement = envelopeSent.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!;
+        var signed = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        signed.AppendChild(signed.ImportNode(signatureElement.ParentNode!, true));
+        var signature = new System.Security.Cryptography.Xml.SignedXml(signed);
+        signature.LoadXml((System.Xml.XmlElement)signed.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!);
+        Assert.True(signature.CheckSignature(doctor, true));
+    }
+
     /// <summary>
     /// The running daemon gets the link a second start hands over (a link run alone ends the program
     /// once answered, and with it the test's UI thread). Flags given are set on first.
