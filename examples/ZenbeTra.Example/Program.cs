@@ -1,5 +1,5 @@
 // One short example: the host's part of a camera viewer. It starts the stand-in camera on loopback,
-// builds 030's services as a host does, logs in, and shows a window with the PTZ control (its
+// builds 030's services as a host does, logs in, and shows a window with a grid tile playing a channel, the PTZ control (its
 // commands go to the device through DeviceService) and buttons opening the text, password and time
 // prompts. `--smoke` presses "Up" once, prints what the device recorded and exits.
 using System.Collections.ObjectModel;
@@ -55,7 +55,12 @@ public class App : Application
         var users = new UserService(new SQLiteStorageService(new InformationService(), settings), new MessageService(),
             new InformationService(), new CallazoAccountService(new HttpClient()), settings);
         var toasts = new ToastService(new MessageService());
-        var devices = new DeviceService(new ComponentService(toasts), analytics, new TunnelingService(), toasts, users, new MessageService());
+        var components = new ComponentService(toasts);
+        var devices = new DeviceService(components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        Locator.CurrentMutable.RegisterConstant<IUserService>(users);
+        Locator.CurrentMutable.RegisterConstant<IDeviceService>(devices);
+        var tile = new VideoGridItem(0, ViewType.LiveView) { Height = 120 };
+        components.RegisterComponent(tile);
         var dialogs = new DialogService();
 
         var device = new Device { Id = Guid.NewGuid().ToString(), Serial = "EX-1", Name = "Example", Address = "127.0.0.1",
@@ -75,13 +80,13 @@ public class App : Application
         StackPanel buttons = null;
         var window = new Window
         {
-            Title = "ZenbeTra example", Width = 480, Height = 420,
+            Title = "ZenbeTra example", Width = 480, Height = 560,
             Content = new StackPanel
             {
                 Margin = new Thickness(12), Spacing = 8,
                 Children =
                 {
-                    status, ptz,
+                    status, tile, ptz,
                     (buttons = new StackPanel
                     {
                         Orientation = Orientation.Horizontal, Spacing = 8,
@@ -102,7 +107,9 @@ public class App : Application
         {
             var login = await devices.ConnectDevice(device);
             status.Text = login.IsSuccess ? $"Logged in to {device.Serial} ({device.Channels[0].Name})" : "Login failed: " + login.Message;
+            var playing = login.IsSuccess && await devices.PlayChannel(device.Channels[0], tile, StreamType.Main);
             if (!Smoke) return;
+            Console.WriteLine($"tile: {tile.CurrentConnection.Channel?.Name} on port {tile.CurrentConnection.SDKPort}, playing {playing}");
             ((System.Windows.Input.ICommand)ptz.StartPtzCommand).Execute(PTZCommand.Up);
             ((System.Windows.Input.ICommand)ptz.StopPtzCommand).Execute(PTZCommand.Up);
             Console.WriteLine(status.Text);

@@ -88,7 +88,7 @@ public class ComponentServiceTests
         public Guid Id { get; } = Guid.NewGuid();
         public int Index { get; init; }
         public ViewType ViewType { get; init; }
-        public bool IsEnabled { get; init; } = true;
+        public bool IsEnabled { get; set; } = true;
         public bool IsOnGrid { get; init; } = true;
         public Visualization CurrentVisualization { get; set; } = new();
         public VideoRecord CurrentRecord { get; set; }

@@ -6,6 +6,7 @@ using Avalonia.Threading;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using Splat;
+using ZenbeTra.Controls;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Analytics;
@@ -42,7 +43,10 @@ public class DeviceServiceTests : AppDataTest
         var users = new UserService(_storage, new MessageService(), new InformationService(), account, settings);
         var toasts = new ToastService(new MessageService());
         _components = new ComponentService(toasts);
-        return new DeviceService(_components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        var devices = new DeviceService(_components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        Locator.CurrentMutable.RegisterConstant<IUserService>(users);
+        Locator.CurrentMutable.RegisterConstant<IDeviceService>(devices);
+        return devices;
     }
 
     private ZenbeTra.Models.Device Camera(string password = "secret", ushort? port = null)
@@ -79,11 +83,13 @@ public class DeviceServiceTests : AppDataTest
         Assert.True((await service.ConnectDevice(device)).IsSuccess);
         Assert.Contains(device, service.ConnectedDevices);
 
-        var live = Tile(0);
+        var live = new VideoGridItem(0, ViewType.LiveView);
+        _components.RegisterComponent(live);
         Assert.True(await service.PlayChannel(device.Channels[1], live, StreamType.Main));
         Dispatcher.UIThread.RunJobs();
         var port = live.CurrentConnection.SDKPort;
         Assert.Same(device.Channels[1], live.CurrentConnection.Channel);
+        Assert.Equal(ComponentStatus.Connecting, live.CurrentVisualization.Status);
         Assert.True(PlaySDKNative.Ports[port].Playing);
 
         var picture = Path.Combine(Folder, "snap.bmp");

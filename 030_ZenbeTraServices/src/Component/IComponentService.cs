@@ -53,7 +53,7 @@ public interface IVideoGridItem
 
     ViewType ViewType { get; }
 
-    bool IsEnabled { get; }
+    bool IsEnabled { get; set; }
 
     bool IsOnGrid { get; }
 

@@ -28,7 +28,7 @@ namespace ZenbeTra.Controls;
 /// running. The player and the message are bound to the same status, so exactly one of them is
 /// visible.
 /// </summary>
-public class VideoGridItem : DockPanel, IVideoGridItem
+public partial class VideoGridItem : DockPanel, IVideoGridItem
 {
     #region Constructor / Destructor
 
@@ -193,7 +193,7 @@ public class VideoGridItem : DockPanel, IVideoGridItem
                 ConverterParameter = ComponentStatus.Streaming,
                 Mode = BindingMode.OneWay
             },
-            [!TextBlock.FontSizeProperty] = this[!TextSizeProperty],
+            [!TextBlock.FontSizeProperty] = new Binding(nameof(TextSize)) { Source = this },
             FontWeight = FontWeight.ExtraBold,
             Margin = new Thickness(10, 0),
             TextAlignment = Avalonia.Media.TextAlignment.Justify,
@@ -434,6 +434,7 @@ public class VideoGridItem : DockPanel, IVideoGridItem
 
     bool IVideoGridItem.IsEnabled
     {
+        get => IsEnabled;
         set => IsEnabled = value;
     }
 
