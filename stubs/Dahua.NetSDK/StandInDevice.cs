@@ -49,6 +49,8 @@ public sealed class StandInDevice : IDisposable
 
     public int Logins { get; private set; }
 
+    private readonly List<TcpClient> _clients = new();
+
     private async Task AcceptAsync()
     {
         while (!_stop.IsCancellationRequested)
@@ -56,6 +58,7 @@ public sealed class StandInDevice : IDisposable
             TcpClient client;
             try { client = await _listener.AcceptTcpClientAsync(_stop.Token); }
             catch { return; }
+            lock (_clients) _clients.Add(client);
             _ = ServeAsync(client);
         }
     }
@@ -129,10 +132,12 @@ public sealed class StandInDevice : IDisposable
         }
     }
 
+    /// <summary>The device goes offline: it stops listening and drops its connections.</summary>
     public void Dispose()
     {
         _stop.Cancel();
         _listener.Stop();
+        lock (_clients) _clients.ForEach(c => c.Dispose());
     }
 }
 

@@ -158,4 +158,22 @@ public class DeviceServiceTests : AppDataTest
         Assert.Equal(0, _camera.Logins);
         Stop();
     }
+
+    [AvaloniaFact]
+    public async Task ADeviceGoingOfflineIsMarkedAndQueuedToReconnect()
+    {
+        var service = Start();
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+        Assert.Equal(ConnectionStatus.Connected, device.ConnectionStatus);
+
+        _camera.Dispose();
+        service.SendCommand(device.Channels[0], PTZCommand.Up, 0, 1);
+        for (var i = 0; i < 50 && device.ConnectionStatus != ConnectionStatus.Reconnecting; i++) await Task.Delay(100);
+
+        Assert.Equal(ConnectionStatus.Reconnecting, device.ConnectionStatus);
+        Assert.False(device.IsDeviceOnline);
+        Assert.Equal(Connection.Stopped, device.ConnectionType);
+        _storage._context.Dispose();
+    }
 }
