@@ -58,6 +58,12 @@ public sealed class SettingsPageTests(ServerFixture server)
         var served = await admin.GetAsync("/business-logo?FileID=" + file + "&Key=" + logo.Key);
         Assert.Equal("image/png", served.Content.Headers.ContentType?.MediaType);
         Assert.Equal(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, await served.Content.ReadAsByteArrayAsync());
+
+        // The logo heads the business's sales invoices.
+        var customer = await (await admin.PostAsync("/customer-form?FileID=" + file, Form(("Name", "Delta")))).Content.ReadAsStringAsync();
+        var invoice = await (await admin.PostAsync("/sales-invoice-form?FileID=" + file, Form(("IssueDate", "2026-04-01"), ("To", customer)))).Content.ReadAsStringAsync();
+        var view = await admin.GetStringAsync("/sales-invoice-view?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file.ToString("N"))) + "&Key=" + invoice);
+        Assert.Matches("<img [^>]*src=\"/business-logo\\?", view);
     }
 
     [Fact]

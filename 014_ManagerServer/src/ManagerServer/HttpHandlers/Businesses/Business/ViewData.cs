@@ -62,6 +62,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public List<Total> totals = new List<Total>();
         }
 
+        /// <summary>The address of the business's logo, shown above the sheet (none: no logo).</summary>
+        public string logo;
         public string title;
         public string reference;
         public string description;
@@ -76,6 +78,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         internal void Write(HttpFramework.HttpHandler page)
         {
             var o = this;
+            if (o.logo != null)
+                page.Img(o.logo, style: "max-width: 300px; max-height: 150px; margin-bottom: 10px");
             using (page.Div(style: "font-size: 24px; font-weight: bold"))
                 page.Write(WebUtility.HtmlEncode(o.title ?? ""));
             using (page.Table(style: "width: 100%; margin: 10px 0"))

@@ -20,6 +20,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
             var customer = objects.OfType<Customer>().SingleOrDefault(x => x.Key == invoice.To);
             var currency = invoice.Currency ?? customer?.Currency ?? objects.OfType<BaseCurrency>().SingleOrDefault()?.Currency;
             o.title = Strings.SalesInvoice;
+            var logo = objects.OfType<Logo>().FirstOrDefault();
+            if (logo != null)
+                o.logo = new Settings.Logo.BusinessLogo { FileID = BusinessKey, Key = logo.Key }.ToUrl();
             o.reference = invoice.Reference;
             o.description = invoice.Description;
             o.recipient.name = customer?.Name;
