@@ -91,6 +91,9 @@ public sealed class BillingServerHost : IAsyncDisposable
             ? new GetEmailTrackingBeaconResponse { OK = true, Ticks = ticks }
             : new GetEmailTrackingBeaconResponse { OK = true, NotFound = true };
 
+    /// <summary>Completes when the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+    public Task WaitForShutdownAsync() => app.WaitForShutdownAsync();
+
     public async ValueTask DisposeAsync()
     {
         await app.StopAsync();

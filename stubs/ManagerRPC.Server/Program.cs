@@ -6,4 +6,4 @@ using Stubs.ManagerRPC.Server;
 int port = args.Length > 0 ? int.Parse(args[0]) : 19810;
 await using var host = await BillingServerHost.StartAsync(port);
 Console.WriteLine($"Billing stand-in on {host.Address}");
-await Task.Delay(Timeout.Infinite);
+await host.WaitForShutdownAsync();

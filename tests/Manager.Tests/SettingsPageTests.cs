@@ -103,4 +103,16 @@ public sealed class SettingsPageTests(ServerFixture server)
         Assert.Equal("1", await (await admin.PostAsync("/receipt-rule-batch-operations" + q, Form(("Keys", rule)))).Content.ReadAsStringAsync());
         Assert.DoesNotContain("Card processor", await admin.GetStringAsync("/receipt-rules" + q));
     }
+
+    [Fact]
+    public async Task A_control_account_is_saved_from_its_form_and_one_without_a_name_is_refused()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Control shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Control shop").Key;
+        Assert.Contains("name=\"Code\"", await admin.GetStringAsync("/control-account-for-customers-form?FileID=" + file));
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/control-account-for-customers-form?FileID=" + file, Form(("Name", ""), ("Code", "1100")))).StatusCode);
+        await admin.PostAsync("/control-account-for-customers-form?FileID=" + file, Form(("Name", "Trade debtors"), ("Code", "1100")));
+        Assert.Equal("1100", new ObjectStore().Get(file).OfType<Manager.Model.ControlAccountForCustomers>().Single().Code);
+    }
 }

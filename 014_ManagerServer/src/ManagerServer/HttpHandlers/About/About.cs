@@ -5,6 +5,7 @@ using Manager.Query;
 using System;
 using System.Linq;
 using Tuple = System.Tuple<string, string>;
+using Language = Manager.Query.Language;
 
 namespace ManagerServer.HttpHandlers.About
 {
