@@ -64,11 +64,14 @@ public static unsafe class CryptoProviderStandIn
     /// </summary>
     internal static void EnsureDefaultIdentity()
     {
-        var store = KeyStorage.StoreDirectory(0x10000, "My");
-        if (Directory.EnumerateFiles(store, "*.cer").Any()) return;
-        var key = KeyStorage.CreateContainer(DefaultContainer);
-        var certificate = KeyStorage.IssueSelfSigned(key, "CN=Stand-in signer,O=Stand-in", 1);
-        KeyStorage.AddCertificate(store, certificate.GetEncoded(), DefaultContainer);
+        lock (Sync)
+        {
+            var store = KeyStorage.StoreDirectory(0x10000, "My");
+            if (Directory.EnumerateFiles(store, "*.cer").Any()) return;
+            var key = KeyStorage.CreateContainer(DefaultContainer);
+            var certificate = KeyStorage.IssueSelfSigned(key, "CN=Stand-in signer,O=Stand-in", 1);
+            KeyStorage.AddCertificate(store, certificate.GetEncoded(), DefaultContainer);
+        }
     }
 }
 
@@ -130,6 +133,21 @@ internal static class KeyStorage
 
     public static void DeleteContainer(string container) => File.Delete(KeyPath(container));
 
+    /// <summary>The names of the stored containers.</summary>
+    public static string[] Containers()
+    {
+        var dir = Path.Combine(CryptoProviderStandIn.Home, "keys");
+        return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.key").Select(Path.GetFileNameWithoutExtension).Order().ToArray() : [];
+    }
+
+    /// <summary>The certificate linked to the container (in a store or on the token), or null.</summary>
+    public static byte[] CertificateOf(string container)
+    {
+        var link = Directory.EnumerateFiles(CryptoProviderStandIn.Home, "*.container", SearchOption.AllDirectories)
+            .FirstOrDefault(f => File.ReadAllText(f).Trim() == container);
+        return link == null ? null : File.ReadAllBytes(Path.ChangeExtension(link, ".cer"));
+    }
+
     public static X509Certificate IssueSelfSigned(AsymmetricCipherKeyPair key, string subject, int years)
     {
         var generator = new X509V3CertificateGenerator();
@@ -141,6 +159,11 @@ internal static class KeyStorage
         generator.SetPublicKey(key.Public);
         generator.AddExtension(X509Extensions.KeyUsage, true,
             new KeyUsage(KeyUsage.DigitalSignature | KeyUsage.NonRepudiation | KeyUsage.KeyEncipherment | KeyUsage.KeyAgreement));
+        // A self-signed certificate names its own key as the authority's, as the agent's re-enrolment
+        // check (LoadAllCerts) asks for an AuthorityKeyIdentifier.
+        var keyId = SubjectKeyIdentifier.CreateSha1KeyIdentifier(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(key.Public));
+        generator.AddExtension(X509Extensions.SubjectKeyIdentifier, false, keyId);
+        generator.AddExtension(X509Extensions.AuthorityKeyIdentifier, false, new AuthorityKeyIdentifier(keyId.GetKeyIdentifier()));
         return generator.Generate(new Asn1SignatureFactory("GOST3411-2012-256WITHECGOST3410-2012-256", key.Private));
     }
 

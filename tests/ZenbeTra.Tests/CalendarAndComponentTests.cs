@@ -83,7 +83,7 @@ public class CalendarServiceTests
 
 public class ComponentServiceTests
 {
-    private class Tile : IVideoGridItem
+    internal class Tile : IVideoGridItem
     {
         public Guid Id { get; } = Guid.NewGuid();
         public int Index { get; init; }
@@ -92,7 +92,10 @@ public class ComponentServiceTests
         public bool IsOnGrid { get; init; } = true;
         public Visualization CurrentVisualization { get; set; } = new();
         public VideoRecord CurrentRecord { get; set; }
-        public ComponentConnection CurrentConnection { get; } = new();
+        public ComponentConnection CurrentConnection { get; set; } = new();
+        public nint BidirectionalHandle { get; set; }
+        public void Refresh() { }
+        public void HideControls() { }
         public VisualizationData CurrentData { get; } = new();
         public IntPtr Handler => IntPtr.Zero;
         public void Connect(Channel channel, int sdkPort) { CurrentConnection.Channel = channel; CurrentConnection.SDKPort = sdkPort; }

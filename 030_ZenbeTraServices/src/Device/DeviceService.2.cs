@@ -1,3 +1,4 @@
+using static Dahua.NetSDK.NETClient;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -5,25 +6,20 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Avalonia.Controls;
 using Avalonia.Threading;
-using DeviceId;
 using ZenbeTra.Core;
 using ZenbeTra.Localization;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Models.Results;
-using ZenbeTra.Services.Config;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device.Exceptions;
 using ZenbeTra.Services.Tunneling.Exceptions;
-using ZenbeTra.Web.Client;
 using static ZenbeTra.Core.Parallel.ParallelHelper;
 using ZenbeTra.Core.Extension;
 using Dahua.PlaySDK;
 using Dahua.NetSDK;
-using ZenbeTra.Models.ConnectionTask;
 using System.Runtime.Versioning;
-using BitmapEncoder = ZenbeTra.Services.Component.BitmapEncoder;
 using ZenbeTra.Models.Extensions;
 
 namespace ZenbeTra.Services.Device;
@@ -670,6 +666,7 @@ public partial class DeviceService : IDeviceService
 			videoHeight, true);
 	}
 
+#if OTHER_VERSION // the host's file player of another version (Base_UI, Player, IVSConfig window, WindowsPort); PlayFile is written in DeviceService.Half.cs (README)
 	public Task<bool> PlayFile(string path, ViewType viewType = ViewType.FIVE, FileInformation information = null, bool skipIVSConfig = false)
 	{
 		if (path == null)
@@ -958,6 +955,7 @@ public partial class DeviceService : IDeviceService
 
 		return Task.FromResult(true);
 	}
+#endif
 
 	public void SetPlayBackVolume(int sdkPort, uint volume = 50)
 	{

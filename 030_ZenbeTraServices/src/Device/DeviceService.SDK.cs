@@ -1,12 +1,11 @@
+using ICSharpCode.SharpZipLib.Zip;
 using Avalonia;
 using Avalonia.Threading;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
-using ICSharpCode.SharpZipLib.Zip;
 using ZenbeTra.Core;
 using static ZenbeTra.Core.Constants;
 using ZenbeTra.Core.Parallel;
-using ZenbeTra.Data.Extensions;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
@@ -208,7 +207,7 @@ namespace ZenbeTra.Services.Device
                 {
                     // The StreamType value is cast straight to RealPlayType, so the Main and Extra
                     // values of both enums must stay aligned.
-                    playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, channel.Index, channel.Device.UID, (RealPlayType)stream);
+                    playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, channel.Index, IntPtr.Zero, (RealPlayType)stream);
 
                     if (playerHandle == IntPtr.Zero)
                         playError = NetSDKNative.LastErrorCode;

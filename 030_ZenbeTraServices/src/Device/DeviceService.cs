@@ -1,17 +1,12 @@
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using IBCS;
-using ZenbeTra.Core.Extensions;
 using ZenbeTra.Core.Parallel;
 using ZenbeTra.Data;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
-using ZenbeTra.Models.ArgumentsClasses;
 using ZenbeTra.Models.Enums;
-using ZenbeTra.Models.Exceptions;
 using ZenbeTra.Models.Results;
-using ZenbeTra.Models.Web;
-using ZenbeTra.Models.WebTunneling;
 using ZenbeTra.Services.Analytics;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device.Exceptions;
@@ -29,24 +24,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using VVEye.Libt2u;
 using ZenbeTra.Services.Toast;
-using ZenbeTra.Services.Public;
 using System.IO;
-using ZenbeTra.Models.Recordings;
-using ZenbeTra.Models.Enums.WebServices;
 using System.ComponentModel;
-using ZenbeTra.Models.Recordings.WebRecordings;
 using System.Net;
-using static ZenbeTra.Models.Exceptions.ExceptionHelper;
-using ZenbeTra.Services.Device.ViewOptions;
 using System.Net.Http.Json;
-using ZenbeTra.Core.Extensions.ByteArrays;
 using System.Runtime.CompilerServices;
 using Avalonia.Threading;
 using System.Runtime.InteropServices;
-using ZenbeTra.Services.Configuration;
-using static ZenbeTra.Services.Device.ViewOptions.VoiceTalkOptions;
-using static ZenbeTra.Services.Device.ViewOptions.NetworkOptions;
-using ZenbeTra.Services.Device.Components.Channel.NetworkDevice;
 using System.ComponentModel.DataAnnotations;
 namespace ZenbeTra.Services.Device
 {
@@ -102,7 +86,7 @@ namespace ZenbeTra.Services.Device
             var components = _componentService.GetAllComponents(); 
             // PLAY_PlaySoundShare and PLAY_PlaySound both run because the operator is a
             // non-short-circuit '|'. The result is true if either call succeeds.
-            bool isPlayingAudio = PLAYSDKNative.PLAY_PlaySoundShare(sdkPort) | PLAYSDKNative.PLAY_PlaySound(sdkPort);
+            bool isPlayingAudio = PlaySDKNative.PLAY_PlaySoundShare(sdkPort) | PlaySDKNative.PLAY_PlaySound(sdkPort);
             // If neither sound call succeeded, the method returns false and leaves every view flag
             // unchanged.
             if (!isPlayingAudio) return isPlayingAudio;
@@ -114,7 +98,7 @@ namespace ZenbeTra.Services.Device
                 // it to 64 again.
                 if (component.CurrentVisualization.ViewType == ViewType.RealTime)
                 {
-                    PLAYSDKNative.PLAY_SetPlaySpeed(sdkPort, 1f);
+                    PlaySDKNative.PLAY_SetPlaySpeed(sdkPort, 1f);
                 }
                 if (channel is not null)
                 {
@@ -138,7 +122,7 @@ namespace ZenbeTra.Services.Device
             if (sdkPort == 0) return false;
             // Shared sound is stopped first. The result of this stop is what the method returns,
             // even when later steps do nothing.
-            bool stopped = PLAYSDKNative.PLAY_StopSoundShare(sdkPort);
+            bool stopped = PlaySDKNative.PLAY_StopSoundShare(sdkPort);
             bool isNoiseReduction = false;
             var channel = _connectedChannels.FirstOrDefault(c => c.ConnectedPorts.Contains(sdkPort));
             var component = _componentService.GetComponentForPort(sdkPort);
@@ -161,7 +145,7 @@ namespace ZenbeTra.Services.Device
                 {
                     // In live view, playback speed goes back to 64 when sound stops, matching the
                     // speed of 1 that StartAudio sets.
-                    PLAYSDKNative.PLAY_SetPlaySpeed(sdkPort, 64f);
+                    PlaySDKNative.PLAY_SetPlaySpeed(sdkPort, 64f);
                 }
                 else if (component.CurrentVisualization.ViewType == ViewType.Recorded && stopped)
                 {
@@ -505,6 +489,7 @@ namespace ZenbeTra.Services.Device
             }
         }
 
+#if OTHER_COPY // other copy; DeviceService.9.cs's is built (README)
         public async Task<DeviceInfoResult> GetInfo(Models.Device device, bool keepOnline)
         {
             // A missing device or a zero login id returns a failed result instead of throwing.
@@ -676,6 +661,7 @@ namespace ZenbeTra.Services.Device
             }
             return response;
         }
+#endif
         private static bool TryGetProductName(ZenbeTra.Models.Device device)
         {
             try
@@ -802,7 +788,7 @@ namespace ZenbeTra.Services.Device
             for (int i = 0; i < channelNameArray.Length; i++)
             {
                 channelNameArray[i] = (AV_CFG_ChannelName)channelNameArrayObject[i];
-                channelList.Add(channelNameArray[i].szName.ToString());
+                channelList.Add(Encoding.ASCII.GetString(channelNameArray[i].szName).TrimEnd('\0'));
             }
             return channelList;
         }
@@ -836,7 +822,9 @@ namespace ZenbeTra.Services.Device
                     var isConnected = NetSDKNative.CLIENT_Connect(deviceAddress, deviceServicePort, device.ConnectTimeout, device.NetworkTimeout, device.TryConnectTimes);
                    
                     if(isConnected == IntPtr.Zero) Log.Warning($"[{nameof(LoginDevice)}] Error connect dvr,{nameof(device.ConnectTimeout)}:{device.ConnectTimeout},{nameof(device.NetworkTimeout)}:{device.NetworkTimeout},{nameof(device.TryConnectTimes)}: {device.TryConnectTimes}");
-                    var login = TryLoginDevice(deviceAddress, deviceServicePort, deviceUser, devicePassword, ref _deviceInfo, ref errorCode, false);
+                    var deviceInfo = new NET_DEVICEINFO_Ex();
+                    var login = TryLoginDevice(deviceAddress, deviceServicePort, deviceUser, devicePassword, ref deviceInfo, ref errorCode, false);
+                    if (login != IntPtr.Zero) _deviceInfo[login] = deviceInfo;
                     // The status follows only the login result. The CLIENT_Connect result above is
                     // just logged.
                     device.ConnectionStatus = login != IntPtr.Zero ? ConnectionStatus.Connected : ConnectionStatus.Disconnected;
@@ -855,6 +843,8 @@ namespace ZenbeTra.Services.Device
                     if (login == IntPtr.Zero) throw ExceptionHelper.Convert(errorCode, -1);
                     return login;
                 });
+                device.LoginId = loginIDValue;
+                if (!_connectedDevices.Contains(device)) _connectedDevices.Add(device);
                 return new DeviceResult()
                 {
                     LoginId = loginIDValue,
@@ -1037,6 +1027,7 @@ namespace ZenbeTra.Services.Device
         /// This is async void, so callers cannot await it, and exceptions after the first await are
         /// not seen by the caller.
         /// </summary>
+#if OTHER_COPY // other copy; DeviceService.9.cs's is built (README)
         public async void LogoutDevice(Models.Device device)
         {
             bool logoutFailed = false;
@@ -1093,6 +1084,7 @@ namespace ZenbeTra.Services.Device
             }          
         }
 
+#endif
         public nint TryLoginDevice(string address, ushort servicePort, string user, string password, ref NET_DEVICEINFO_Ex deviceInfo, ref int error, bool secure, EM_LOGIN_SPAC_CAP_TYPE cap = EM_LOGIN_SPAC_CAP_TYPE.TCP)
         {
             // Secure mode uses the high-security login and copies the device info and error code

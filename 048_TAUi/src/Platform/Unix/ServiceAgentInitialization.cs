@@ -2,8 +2,11 @@ using BelsaNia.Interfaces.SystemInfo;
 using CommonInfoProvider.Linux;
 using CryptoProvider.StandIn;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using TA.Services.Interfaces.TokenOperations;
+using BackgroundAgentTask.Di;
+using Helpers.FileSystem.Linux;
+using Helpers.Interfaces;
+using TA.Services;
+using TA.SW.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -35,17 +38,13 @@ public class ServiceAgentInitialization : ServerInitializer
         services.AddSingleton<ICommonInfo>(x => x.GetRequiredService<CommonInfoLinux>());
         services.AddSingleton<IAgentVersionInfo>(x => x.GetRequiredService<CommonInfoLinux>());
         services.AddSingleton<IFolderInfo>(x => x.GetRequiredService<CommonInfoLinux>());
-        services.AddSingleton<ITokenDriverService, UnixTokenDriverService>();
-        // [Agent services] services.DeployLinux(); joins here when 041's Infrastructure.cs is in the build.
+        services.DeployLinux();
+        services.AddSingleton<IFileOwnerChanger, LinuxFileOwnerChanger>();
+        services.AddFileOwnerChangerBackgroundService();
+        services.AddLinuxSwServices();
         services.AddSingleton<IUiOperation, UnixUiOperation>();
-        // [Agent software] the Linux TraySettingsActions/TrayHelpActions (ITraySettingsActions,
-        // ITrayHelpActions) need TA.SW.Abstractions (042) and join here once it builds; until then
-        // the tray actions get none and the settings/help items do nothing.
-        services.AddSingleton<ITrayActions>(sp => new TrayIcon.UnixTrayActions(
-            sp.GetRequiredService<ILogger<TrayIcon.UnixTrayActions>>(),
-            sp.GetService<ITraySettingsActions>(),
-            sp.GetService<ITrayHelpActions>(),
-            sp,
-            sp.GetRequiredService<IUiOperation>()));
+        services.AddSingleton<ITraySettingsActions, TrayIcon.UnixTraySettingsActions>();
+        services.AddSingleton<ITrayHelpActions, TrayIcon.UnixTrayHelpActions>();
+        services.AddSingleton<ITrayActions, TrayIcon.UnixTrayActions>();
     }
 }

@@ -1,5 +1,8 @@
+using BelsaNia.Interfaces.SystemInfo;
+using CommonInfoProvider.Windows;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
+using TA.Services;
+using TA.SW.Services;
 using TA.Ui.InitServer;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
@@ -17,16 +20,15 @@ public class ServiceAgentInitialization : ServerInitializer
 
     public override void DeploySystemDependency(IServiceCollection services)
     {
-        // [Agent services] services.DeployWindows(); joins here when 041's Infrastructure.cs is in the build.
+        services.AddSingleton<CommonInfoWindows>();
+        services.AddSingleton<ICommonInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.AddSingleton<IAgentVersionInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.AddSingleton<IFolderInfo>(x => x.GetRequiredService<CommonInfoWindows>());
+        services.DeployWindows();
+        services.AddWindowsSwServices();
         services.AddSingleton<IUiOperation, WinUiOperation>();
-        // [Agent software] the Windows TraySettingsActions/TrayHelpActions (ITraySettingsActions,
-        // ITrayHelpActions) need TA.SW.Abstractions (042) and join here once it builds; until then
-        // the tray actions get none and the settings/help items do nothing.
-        services.AddSingleton<ITrayActions>(sp => new WinTrayActions(
-            sp.GetRequiredService<ILogger<WinTrayActions>>(),
-            sp.GetService<ITraySettingsActions>(),
-            sp.GetService<ITrayHelpActions>(),
-            sp,
-            sp.GetRequiredService<IUiOperation>()));
+        services.AddSingleton<ITraySettingsActions, WinTraySettingsActions>();
+        services.AddSingleton<ITrayHelpActions, WinTrayHelpActions>();
+        services.AddSingleton<ITrayActions, WinTrayActions>();
     }
 }
