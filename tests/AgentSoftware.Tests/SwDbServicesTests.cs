@@ -16,6 +16,22 @@ using TA.SW.Abstractions.Exceptions.AutoSign;
 using TA.SW.Abstractions.Models.AutoSign.Input;
 using TA.SW.Abstractions.Models.Base;
 using TA.SW.Abstractions.Services.AutoSign;
+using Keys = TA.Constants.TempDataStorage.Keys;
+using TA.Services.Interfaces.ServiceProviderAdapter;
+using TA.Services.Interfaces.Support;
+using TA.Services.ServiceProviderAdapter;
+using TA.Services.Support;
+using Helpers.FileSystem;
+using Helpers.Interfaces;
+using TA.OS.AutoImport;
+using TA.OS.AutoImport.Abstractions.Enums;
+using TA.OS.AutoImport.Abstractions.Interfaces;
+using TA.SW.Abstractions.Exceptions.AutoImport;
+using TA.SW.Abstractions.Models.AutoImport;
+using AuthData = TA.SW.Abstractions.Models.AutoImport.AuthData;
+using ProxyAuthData = TA.SW.Abstractions.Models.Proxy.AuthData;
+using TA.SW.Abstractions.Services.AutoImport;
+using AutoImportOrgData = TA.OS.AutoImport.Abstractions.Models.DB.OrgData;
 using TA.OS.Abstractions.Interfaces.Configs;
 using TA.OS.Configs;
 using TA.SW.Abstractions.Exceptions.Proxy;
@@ -30,8 +46,9 @@ namespace AgentSoftware.Tests;
 
 /// <summary>
 /// The services over the agent's SQLite database: proxy settings checked through a loopback HTTP proxy,
-/// auto-sign settings of organisations.
+/// auto-sign and auto-import settings of organisations.
 /// </summary>
+[Collection("crypto provider stand-in")]
 public sealed class SwDbServicesTests : IAsyncLifetime
 {
     private sealed class CollectorSettings : ITxCollectorDesktopSettings
@@ -52,7 +69,20 @@ public sealed class SwDbServicesTests : IAsyncLifetime
         public Task StopAutoSignIfExist(Guid orgId) => Task.CompletedTask;
     }
 
+    // Records the organisations whose auto-import is started.
+    private sealed class AutoImport : IAutoImport
+    {
+        public readonly List<AutoImportOrgData> Started = new();
+        public bool IsAutoImportActive => true;
+        public void StartAllAutoImportForNormalOrg() { }
+        public StartAutoImportResult StartAutoImport(AutoImportOrgData orgData) { Started.Add(orgData); return StartAutoImportResult.Success; }
+        public void StopAllAutoImport() { }
+        public void StopAutoImport(Guid orgId) { }
+        public void StopAutoImportForever(Guid orgId, AutoImportProblem problem) { }
+    }
+
     private readonly AutoSign _autoSign = new();
+    private readonly AutoImport _autoImport = new();
     private readonly TestAgent _agent = new();
     private readonly List<string> _proxied = new();
     private int _proxyAnswer = 200;
@@ -77,13 +107,16 @@ public sealed class SwDbServicesTests : IAsyncLifetime
             ["SwConfiguration:InstallationServiceUrlBackend"] = "http://install.example",
             ["SwConfiguration:PingUrlPath"] = "/ping",
             ["Updater:UpdateServerAddress"] = "http://update.example/update/",
+            ["SwConfiguration:InstallationServiceUrl"] = "http://127.0.0.1:5000/setup",
         }).Build();
         var services = new ServiceCollection().AddLogging().AddSingleton<IConfiguration>(config)
             .AddSingleton<IOSIntegrationConfig, OSIntegrationConfig>()
             .AddSingleton<IUpdaterConfig>(new UpdaterConfig(config, _agent))
             .AddSingleton<ITxCollectorDesktopSettings, CollectorSettings>()
             // The auto-sign test signature (the crypto library) is not reached here.
-            .AddSingleton<IAutoSign>(_autoSign).AddSingleton<IIxdeTro>(_ => null!).AddTxSystemData();
+            .AddSingleton<IAutoSign>(_autoSign).AddSingleton<IAutoImport>(_autoImport)
+            .AddSingleton<IServiceProviderAdapter, ServiceProviderAdapter>().AddScoped<ITempDataStorageAdapter, TempDataStorageAdapter>()
+            .AddSingleton<IDirectoryPreparer, DirectoryPreparer>().AddSingleton<IFileSystemAssistant, FileSystemAssistant>().AddSingleton<IIxdeTro>(_ => null!).AddTxSystemData();
         _dbPath = services.AddSqliteContext($"sw-{Guid.NewGuid():N}.db");
         services.AddSqliteRepositories().AddSwServices().AddLinuxSwServices();
         _provider = services.BuildServiceProvider();
@@ -98,7 +131,7 @@ public sealed class SwDbServicesTests : IAsyncLifetime
         _agent.Dispose();
     }
 
-    private ProxySettings Http(int port, AuthData? auth = null) =>
+    private ProxySettings Http(int port, ProxyAuthData? auth = null) =>
         new() { ConnectionProtocolType = ConnectionProtocolType.Http, Address = "127.0.0.1", Port = port, AuthData = auth };
 
     private T InScope<T>(Func<IServiceProvider, T> action)
@@ -134,7 +167,7 @@ public sealed class SwDbServicesTests : IAsyncLifetime
 
         // Credentials on an HTTP proxy are refused before any request; a proxy nobody listens on is a bad setting.
         await Assert.ThrowsAsync<BadProxySettingsException>(() =>
-            service.CheckConnection(Http(_proxyPort, new AuthData { Login = "u", Password = "p" }), CancellationToken.None));
+            service.CheckConnection(Http(_proxyPort, new ProxyAuthData { Login = "u", Password = "p" }), CancellationToken.None));
         Assert.Empty(_proxied);
         await Assert.ThrowsAsync<BadProxySettingsException>(() => service.CheckConnection(Http(closedPort), CancellationToken.None));
         _proxyAnswer = 407;
@@ -170,5 +203,38 @@ public sealed class SwDbServicesTests : IAsyncLifetime
             InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(Org("7703", DateTime.Now.AddDays(-1)))));
         Assert.Throws<OrgAlreadyExistException>(() => InScope(sp => sp.GetRequiredService<IAutoSignService>().AddNewSettings(org)));
         Assert.Single(InScope(sp => sp.GetRequiredService<IAutoSignService>().GetAllOrgs("").ToList()));
+    }
+
+    [Fact]
+    public void Auto_import_org_is_stored_with_its_folder_started_and_its_folder_is_refused_to_another_org()
+    {
+        var folder = Path.Combine(_agent.HomeFolder, "import", "7701");
+        var authData = new AuthData { AbonentId = Guid.NewGuid(), Name = "Romashka", Inn = "7701", AccessToken = "a",
+            RefreshToken = "r", AccessTokenExpTime = DateTime.Now.AddHours(1), RefreshTokenExpTime = DateTime.Now.AddDays(1) };
+
+        var added = InScope(sp => sp.GetRequiredService<IAutoImportService>().AddOrg(new InputOrg { OrgAuthData = authData, DirectoryPath = folder }));
+
+        Assert.True(Directory.Exists(folder));
+        Assert.Equal((added.OrgId, folder), (Assert.Single(_autoImport.Started).OrgId, _autoImport.Started[0].PathToFolder));
+        var found = Assert.Single(InScope(sp => sp.GetRequiredService<IAutoImportService>().GetAllOrgs("romashka").ToList()));
+        Assert.Equal(("7701", false, true), (found.SavedOrg.Inn, found.IsExpired, found.IsEnabled));
+        Assert.True(InScope(sp => sp.GetRequiredService<IAutoImportService>().CheckOrgExist(authData.AbonentId)).Exist);
+        Assert.Throws<DirectoryAlreadyInUseException>(() => InScope(sp => sp.GetRequiredService<IAutoImportService>().CheckDirectory(folder)));
+        Assert.Throws<BadDirectoryException>(() => InScope(sp => sp.GetRequiredService<IAutoImportService>()
+            .AddOrg(new InputOrg { OrgAuthData = authData, DirectoryPath = folder })));
+    }
+
+    [Fact]
+    public async Task After_start_the_saved_page_opens_once_and_not_again_without_a_system_restart()
+    {
+        using var opener = new FakeOpener();
+        InScope(sp => { sp.GetRequiredService<ITempDataStorageAdapter>().AppendNewOneTimeAccessData(Keys.AfterStartMnArguments, "/install?step=2"); return 0; });
+
+        _provider.AfterStartAction()();
+        InScope(sp => { sp.GetRequiredService<ITempDataStorageAdapter>().AppendNewOneTimeAccessData(Keys.AfterStartMnArguments, "/install?step=3"); return 0; });
+        _provider.AfterStartAction()();
+
+        Assert.Equal(["http://127.0.0.1:5000/setup/install?step=2"], await opener.Opened(2));
+        Assert.True(InScope(sp => sp.GetRequiredService<ITempDataStorageAdapter>().CheckKeyExist(Keys.LastAgentStartup)));
     }
 }

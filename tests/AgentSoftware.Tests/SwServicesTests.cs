@@ -17,6 +17,7 @@ using TA.SW.Services.Impls.Support;
 
 namespace AgentSoftware.Tests;
 
+[Collection("crypto provider stand-in")]
 public class SwServicesTests
 {
     private static SwConfiguration Config() => new(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
@@ -95,5 +96,16 @@ public class SwServicesTests
         // A first check finds the drivers; the second does not, and checking stops after the notification.
         Assert.Equal(2, drivers.Checks);
         Assert.NotNull(Assert.Single(ui.Notifications).ButtonSettings.OnSuccessButtonClickCommand);
+    }
+
+    [Fact]
+    public async Task Settings_page_opens_in_the_browser_with_its_utm_tags()
+    {
+        using var opener = new FakeOpener();
+
+        new SwExplorer(NullLogger<SwExplorer>.Instance, new SwUrlProvider(Config(), NullLogger<SwUrlProvider>.Instance)).OpenSetupProxyServerUrl();
+
+        Assert.Equal(["http://127.0.0.1:5000/setup/proxy?utm_source=belsania&utm_medium=context_menu&utm_campaign=user_request"],
+            await opener.Opened(1));
     }
 }
