@@ -97,6 +97,7 @@ public class WindowsTests
         window.Show();
 
         Assert.Equal("/Assets/icons/BaseMessageWindow/CrossError.svg", viewModel.OverlayIconPath);
+        Assert.NotNull(window.Icon);
         await viewModel.PrimaryButtonCommand.Execute();
 
         Assert.False(window.IsVisible);

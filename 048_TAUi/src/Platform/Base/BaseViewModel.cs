@@ -1,4 +1,7 @@
 using System;
+using System.ComponentModel;
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml.Converters;
 using Avalonia.Media.Imaging;
 using ReactiveUI;
 using TA.Ui.Support;
@@ -13,11 +16,20 @@ public abstract class BaseViewModel : ReactiveObject
 {
     private Bitmap? _bitMapIcon;
 
+    /// <summary>
+    /// The windows bind their Icon to IconPath: a resource path becomes a WindowIcon through
+    /// Avalonia's XAML icon converter (the path is absolute, as a binding has no base address).
+    /// </summary>
+    static BaseViewModel()
+    {
+        TypeDescriptor.AddAttributes(typeof(WindowIcon), new TypeConverterAttribute(typeof(IconTypeConverter)));
+    }
+
     public event EventHandler? ClosingRequest;
 
     public virtual string Title { get; set; } = "Garnetix-Агент";
 
-    public virtual string IconPath { get; set; } = "/Assets/taAvaloniaSupport.ico";
+    public virtual string IconPath { get; set; } = "avares://BelsaNia/Assets/taAvaloniaSupport.ico";
 
     public Bitmap? BitMapIcon => _bitMapIcon ??= ImageHelper.LoadFromResource(IconPath);
 
