@@ -268,9 +268,7 @@ internal static unsafe partial class Exports
                     // The containers of the reader: the token's on the token, the others elsewhere.
                     if (((int)a4 & 1) != 0) provider.Next = 0;
                     TokenCertificates();
-                    var containers = provider.Reader == TokenName
-                        ? new[] { TokenContainer }
-                        : KeyStorage.Containers().Where(c => c != TokenContainer).ToArray();
+                    var containers = KeyStorage.Containers().Where(c => IsTokenKey(c) == (provider.Reader == TokenName)).ToArray();
                     if (provider.Next >= containers.Length) return Fail(ErrorNoMoreItems);
                     data = Encoding.ASCII.GetBytes(containers[provider.Next] + "\0");
                     if (a2 != 0 && *(int*)a3 >= data.Length) provider.Next++;
@@ -854,6 +852,10 @@ internal static unsafe partial class Exports
         E("CertFindExtension", &CertFindExtension),
         E("GetTokenStorages", &GetTokenStorages),
         E("GetFirstTokenCertificate", &GetFirstTokenCertificate),
+        E("TokenAcquireContext", &TokenAcquireContext),
+        E("TokenFindKeyById", &TokenFindKeyById),
+        E("TokenGenerateKeyPair", &TokenGenerateKeyPair),
+        E("TokenCreateCSR", &TokenCreateCSR),
         E("CryptEncryptMessage", &CryptEncryptMessage),
         E("CertSetCertificateContextProperty", &CertSetCertificateContextProperty),
         E("CertComparePublicKeyInfo", &CertComparePublicKeyInfo),

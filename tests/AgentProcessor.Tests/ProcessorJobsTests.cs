@@ -227,4 +227,48 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.Equal(typeof(ArgumentException).ToString(), empty.GetProperty("category").GetString());
         Assert.False(string.IsNullOrEmpty(empty.GetProperty("error").GetString()));
     }
+
+    [Fact]
+    public async Task CreateCertificateRequest_OnTheToken_MakesTheKeyThereAndSignsTheRequestWithIt()
+    {
+        var answer = await Call(new
+        {
+            MethodName = "CreateCertificateRequest", dn = "2.5.4.3=Token Holder,2.5.4.4=Ivanov,1.2.643.100.4=7701234567,2.5.4.6=RU",
+            localProvider = 80, eku = "1.3.6.1.5.5.7.3.2", altNames = Array.Empty<object>(), tokenInfo = new { slotId = 0, tokenType = 1 }
+        });
+
+        Assert.True(answer.TryGetProperty("bdRequest", out _), answer.ToString());
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(Convert.FromBase64String(answer.GetProperty("bdRequest").GetString()));
+        var container = Encoding.UTF8.GetString(Convert.FromBase64String(answer.GetProperty("containerName").GetString())).Split("||")[0];
+        var subject = (Org.BouncyCastle.Asn1.Asn1Sequence)request.GetCertificationRequestInfo().Subject.ToAsn1Object();
+        var inn = ((Org.BouncyCastle.Asn1.Asn1Sequence)((Org.BouncyCastle.Asn1.Asn1Set)subject[2])[0])[1];
+        var extensions = request.GetRequestedExtensions();
+        Assert.True(request.Verify());
+        Assert.StartsWith("ivanov_7701234567_", container);
+        Assert.IsType<Org.BouncyCastle.Asn1.DerNumericString>(inn);
+        Assert.Equal("СКЗИ Рутокен ЭЦП", Org.BouncyCastle.Asn1.DerUtf8String.GetInstance(
+            extensions.GetExtension(new("1.2.643.100.111")).GetParsedValue()).GetString());
+        Assert.Contains("1.3.6.1.5.5.7.3.2", extensions.GetExtension(new("1.3.6.1.4.1.311.21.7")).GetParsedValue().ToString());
+    }
+
+    [Fact]
+    public async Task GetExtVersionAndGetCspVersion_AnswerTheAgentAndProviderVersions()
+    {
+        var agent = await Call(new { MethodName = "GetExtVersion" });
+        var csp = await Call(new { MethodName = "GetCspVersion" });
+
+        Assert.Equal("3.1.4", agent.GetProperty("result").GetString());
+        Assert.StartsWith("Stand-in", csp.GetProperty("name").GetString());
+        Assert.Equal(5, csp.GetProperty("major").GetInt32());
+    }
+
+    /// <summary>Without the provider's configuration tool on the machine, its licence is not vouched for.</summary>
+    [Fact]
+    public async Task TestMethod_ReportsTheProviderVersionAndNoValidLicence()
+    {
+        var answer = await Call(new { MethodName = "TestMethod", checkCp = true, localCspType = "80" });
+
+        Assert.StartsWith("5.", answer.GetProperty("cpVersion").GetString());
+        Assert.Equal("Не удалось проверить валидность лицензии Крипто-Про!", answer.GetProperty("cryptoLicense").GetString());
+    }
 }
