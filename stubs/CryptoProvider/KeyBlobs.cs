@@ -127,12 +127,27 @@ internal static unsafe partial class Exports
             return 1;
         });
 
-    /// <summary>(hKey, param, pbData, flags): KP_IV (1), KP_PADDING (3), KP_MODE (4).</summary>
+    /// <summary>
+    /// (hKey, param, pbData, flags): KP_IV (1), KP_PADDING (3), KP_MODE (4); KP_CERTIFICATE (26) of a user key
+    /// writes the DER certificate into its container (containers/ in the home directory).
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptSetKeyParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
             var key = Get<KeyState>(a0);
+            if ((int)a1 == 26 && key?.Container != null)
+            {
+                // The length of the DER SEQUENCE from its header: short form, or 0x8n and n length bytes.
+                var header = Bytes(a2, 6);
+                var length = header[1] < 0x80 ? 2 + header[1]
+                    : 2 + (header[1] & 0x7F) + header.Skip(2).Take(header[1] & 0x7F).Aggregate(0, (n, b) => (n << 8) | b);
+                var dir = Path.Combine(CryptoProviderStandIn.Home, "containers");
+                Directory.CreateDirectory(dir);
+                KeyStorage.AddCertificate(dir, Bytes(a2, length), key.Container);
+                return 1;
+            }
+
             if (key?.Secret == null) return Fail(NteBadUid);
             switch ((int)a1)
             {

@@ -131,7 +131,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     {
         using var scope = _agent.Provider.CreateScope();
         return scope.ServiceProvider.GetRequiredService<IIxdeTro>().OpenStore(StoreLocation.CurrentUser)
-            .GetAllCertificates().Single().Thumbprint;
+            .GetAllCertificates().Single(c => c.Subject.Contains("Stand-in signer")).Thumbprint;
     }
 
     private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
@@ -212,8 +212,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     {
         var answer = await Call(new { MethodName = "GetCertificatesFromStore" });
 
-        var cert = Assert.Single(answer.GetProperty("certificates").EnumerateArray());
-        Assert.Equal(Thumbprint(), cert.GetProperty("thumb").GetString());
+        Assert.Contains(answer.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == Thumbprint());
     }
 
     [Fact]
@@ -270,5 +269,41 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 
         Assert.StartsWith("5.", answer.GetProperty("cpVersion").GetString());
         Assert.Equal("Не удалось проверить валидность лицензии Крипто-Про!", answer.GetProperty("cryptoLicense").GetString());
+    }
+
+    [Fact]
+    public async Task CreateCertificateRequest_ThenInstallCertificate_TheIssuedCertificateSignsWithTheRequestKey()
+    {
+        var requested = await Call(new
+        {
+            MethodName = "CreateCertificateRequest", dn = "2.5.4.3=Re-enrolled,2.5.4.4=Petrov", localProvider = 80,
+            eku = "1.3.6.1.5.5.7.3.2", altNames = Array.Empty<object>(), password = ""
+        });
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(Convert.FromBase64String(requested.GetProperty("bdRequest").GetString()));
+        var ca = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator("ECGOST3410");
+        ca.Init(new Org.BouncyCastle.Crypto.Parameters.ECKeyGenerationParameters(
+            Org.BouncyCastle.Asn1.Rosstandart.RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA, new Org.BouncyCastle.Security.SecureRandom()));
+        var issuer = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+        issuer.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(7));
+        issuer.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=Test CA"));
+        issuer.SetSubjectDN(request.GetCertificationRequestInfo().Subject);
+        issuer.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+        issuer.SetNotAfter(DateTime.UtcNow.AddYears(1));
+        issuer.SetPublicKey(request.GetPublicKey());
+        var issued = issuer.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory(
+            "GOST3411-2012-256WITHECGOST3410-2012-256", ca.GenerateKeyPair().Private)).GetEncoded();
+
+        var installed = await Call(new
+        {
+            MethodName = "InstallCertificate", base64Cert = Convert.ToBase64String(issued),
+            containerNameBase64 = requested.GetProperty("containerName").GetString(), localCspType = 80, password = ""
+        });
+        var thumb = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(issued));
+        var signed = await Call(new { MethodName = "MrSign", content = B64("act"), cert_thumb = thumb, sign_format = "Ds" });
+        var check = await Call(new { MethodName = "MrCheckSign", content = B64("act"), sgn_content = signed.GetProperty("sign_content").GetString() });
+
+        Assert.True(string.IsNullOrEmpty(installed.GetProperty("callBackResult").GetString()), installed.ToString());
+        Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
+        Assert.Equal(thumb, check.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
     }
 }
