@@ -306,4 +306,21 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
         Assert.Equal(thumb, check.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
     }
+
+    [Fact]
+    public async Task DeleteContainerFromCsp_RemovesTheRequestContainerAndReportsOneThatIsGone()
+    {
+        var requested = await Call(new
+        {
+            MethodName = "CreateCertificateRequest", dn = "2.5.4.3=Withdrawn,2.5.4.4=Sidorov", localProvider = 80,
+            eku = "1.3.6.1.5.5.7.3.2", altNames = Array.Empty<object>(), password = ""
+        });
+        var container = requested.GetProperty("containerName").GetString();
+
+        var deleted = await Call(new { MethodName = "DeleteContainerFromCsp", localCspType = 80, containerName = container });
+        var again = await Call(new { MethodName = "DeleteContainerFromCsp", localCspType = 80, containerName = container });
+
+        Assert.True(string.IsNullOrEmpty(deleted.GetProperty("result").GetString()), deleted.ToString());
+        Assert.Contains("Не удалось удалить контейнер", again.GetProperty("result").GetString());
+    }
 }
