@@ -58,7 +58,9 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
         public string ReceiveContainerName(string previousContainerName) => previousContainerName;
         public bool ValidateTokenDriver(CryptoProviderType cryptoProvider = CryptoProviderType.CryptoPro) => true;
-        public void AddMethod(string methodName, TimeSpan elapsedTime, MethodCallResultType methodCallResultType) { }
+        public System.Collections.Concurrent.ConcurrentQueue<(string, MethodCallResultType)> Calls { get; } = new();
+        public void AddMethod(string methodName, TimeSpan elapsedTime, MethodCallResultType methodCallResultType) =>
+            Calls.Enqueue((methodName, methodCallResultType));
         public ProxySettings RawSettings => null;
         public Lazy<IWebProxy> LazyWebProxy { get; } = new(() => null);
         public ProcessingType ProcessingType => ProcessingType.Ui;
@@ -78,7 +80,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
             IxdeTroFactoryWrapper.Initialize();
             NLog.LogManager.Configuration ??= new NLog.Config.LoggingConfiguration();
             var services = new ServiceCollection();
-            var host = new Host();
+            var host = Host = new Host();
             TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
             ProcessorInfrastructure.Deploy(services);
             services.AddTxSystemData()
@@ -103,6 +105,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         }
 
         public ServiceProvider Provider { get; }
+        public Host Host { get; }
 
         public void Dispose()
         {
@@ -322,5 +325,40 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 
         Assert.True(string.IsNullOrEmpty(deleted.GetProperty("result").GetString()), deleted.ToString());
         Assert.Contains("Не удалось удалить контейнер", again.GetProperty("result").GetString());
+    }
+
+    [Fact]
+    public async Task Statistics_CountASuccessAndAnUnsupportedMethodAlsoAsAFailure()
+    {
+        await Call(new { MethodName = "GetExtVersion" });
+        await Call(new { MethodName = "NoSuchStatMethod" });
+
+        Assert.Contains(("GetExtVersion", MethodCallResultType.Success), _agent.Host.Calls);
+        Assert.Equal(new[] { MethodCallResultType.Unsupported, MethodCallResultType.Failure },
+            _agent.Host.Calls.Where(c => c.Item1 == "NoSuchStatMethod").Select(c => c.Item2));
+    }
+
+    [Fact]
+    public async Task ActiveDelay_HoldsTheRequestAndACancelDuringItEndsTheRequestAsCanceled()
+    {
+        var config = _agent.Provider.GetRequiredService<IConfiguration>();
+        config["DelayService:IsActive"] = "true";
+        config["DelayService:MinimumDelaySec"] = config["DelayService:MaximumDelaySec"] = "1";
+        try
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            await Call(new { MethodName = "GetVersion" });
+            Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(0.9), watch.Elapsed.ToString());
+
+            using var scope = _agent.Provider.CreateScope();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => scope.ServiceProvider.GetRequiredService<IProcessor>().Process(
+                new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(new { MethodName = "GetCspVersion" })), "trace-2",
+                new CancellationTokenSource(100).Token));
+            Assert.Contains(("GetCspVersion", MethodCallResultType.Canceled), _agent.Host.Calls);
+        }
+        finally
+        {
+            config["DelayService:IsActive"] = "false";
+        }
     }
 }
