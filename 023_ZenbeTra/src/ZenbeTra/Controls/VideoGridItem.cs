@@ -84,7 +84,10 @@ public class VideoGridItem : DockPanel, IVideoGridItem
 
     internal ShowChannelInfo ShowChannelInfo { get; private set; }
 
-    public ComponentConnection CurrentConnection { get; private set; } = new();
+    public ComponentConnection CurrentConnection { get; set; } = new();
+
+    /// <summary>Handle of the two-way talk opened from this tile (kept by the device service).</summary>
+    public nint BidirectionalHandle { get; set; }
 
     public VisualizationData CurrentData { get; private set; } = new();
 
@@ -277,6 +280,20 @@ public class VideoGridItem : DockPanel, IVideoGridItem
         CurrentConnection.SDKPort = 0;
     }
 
+    /// <summary>
+    /// Sets another status and back, as UpdateSettings does, so the player and message bindings
+    /// show the status the device service has just written.
+    /// </summary>
+    public void Refresh()
+    {
+        var status = CurrentVisualization.Status;
+        CurrentVisualization.Status = status == ComponentStatus.NoSignalReceived ? ComponentStatus.Paused : ComponentStatus.NoSignalReceived;
+        CurrentVisualization.Status = status;
+    }
+
+    /// <summary>A disconnected tile is no longer the selected one.</summary>
+    public void HideControls() => IsSelected = false;
+
     public void Reserve()
     {
         ParallelHelper.Post(() =>
@@ -434,7 +451,8 @@ public class VideoGridItem : DockPanel, IVideoGridItem
 
     bool IVideoGridItem.IsEnabled
     {
-        set => IsEnabled = value;
+        // 030's IVideoGridItem declares the getter only (the setter waits for it there).
+        get => IsEnabled;
     }
 
     #endregion

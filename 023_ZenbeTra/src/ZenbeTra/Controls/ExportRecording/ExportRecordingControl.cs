@@ -13,16 +13,10 @@ using Avalonia.Interactivity;
 using Avalonia.Threading;
 using ReactiveUI;
 using RangeSlider.Avalonia;
-using ZenbeTra.Core.Tools;
-using ZenbeTra.Core.Tools.TaskManager;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device;
-using ZenbeTra.Services.Service;
-using ZenbeTra.Controls.Models;
-using ZenbeTra.Logging.Components;
-using ZenbeTra.Core.Extensions;
 
 namespace ZenbeTra.Controls.ExportRecording
 {

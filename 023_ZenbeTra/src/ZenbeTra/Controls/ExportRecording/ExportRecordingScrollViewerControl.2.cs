@@ -10,6 +10,7 @@ namespace ZenbeTra.Controls.ExportRecording;
 /// </summary>
 public partial class ExportRecordingScrollViewerControl: ScrollViewer
 {
+#if OTHER_COPY // these four properties stand in ExportRecordingScrollViewerControl.cs, which is built
     /// <summary>
     /// 滑动滑块的宽度
     /// </summary>
@@ -53,6 +54,12 @@ public partial class ExportRecordingScrollViewerControl: ScrollViewer
     }
     public static readonly StyledProperty<Vector?> MousePositionBackgroudRepeatButtonProperty =
         AvaloniaProperty.Register<ExportRecordingScrollViewerControl, Vector?>(nameof(MousePositionBackgroudRepeatButton));
+
+#endif
+
+    /// <summary>Width of the template's vertical scroll bar (0 before the template is applied).</summary>
+    private double VerticalScrollBarSize =>
+        Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(this).OfType<ScrollBar>().FirstOrDefault(b => b.Orientation == Avalonia.Layout.Orientation.Vertical)?.Bounds.Width ?? 0;
 
     protected override async void OnPointerMoved(PointerEventArgs e)
     {

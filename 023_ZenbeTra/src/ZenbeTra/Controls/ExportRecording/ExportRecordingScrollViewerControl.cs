@@ -7,7 +7,7 @@ using System.Reactive;
 
 namespace ZenbeTra.Controls.ExportRecording
 {
-    public class ExportRecordingScrollViewerControl : ScrollViewer
+    public partial class ExportRecordingScrollViewerControl : ScrollViewer
     {
         /// <summary>
         /// Step size in offset units for each Start or End button press.

@@ -10,7 +10,6 @@ using Avalonia.Threading;
 using ReactiveUI;
 
 using ZenbeTra.Logging;
-using ZenbeTra.Core.Messages;
 
 using System.Collections.Generic;
 using System.Reactive;
