@@ -50,7 +50,7 @@ public class VideoGridItem : DockPanel, IVideoGridItem
     private const int RefreshRate = 750;
     public Guid Id { get; set; }
 
-    public int TextSize
+    public double TextSize
     {
         get => GetValue(TextSizeProperty);
         set => SetValue(TextSizeProperty, value);
@@ -106,8 +106,8 @@ public class VideoGridItem : DockPanel, IVideoGridItem
     public VisualEffect VisualEffect { get; set; }
 
     // Avalonia styled properties
-    public static readonly StyledProperty<int> TextSizeProperty =
-        AvaloniaProperty.Register<VideoGridItem, int>(nameof(TextSize), 16);
+    public static readonly StyledProperty<double> TextSizeProperty =
+        AvaloniaProperty.Register<VideoGridItem, double>(nameof(TextSize), 16); // a double: it is bound to the status text's FontSize
 
     public static readonly StyledProperty<AspectRatio> AspectRatioProperty =
         AvaloniaProperty.Register<VideoGridItem, AspectRatio>(nameof(AspectRatio), AspectRatio.Original);

@@ -1,0 +1,151 @@
+using System.Collections.ObjectModel;
+using System.Reactive;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Dahua.NetSDK;
+using ReactiveUI;
+using Splat;
+using ZenbeTra.Controls;
+using ZenbeTra.Controls.Timeline;
+using ZenbeTra.CustomWindow;
+using ZenbeTra.Models;
+using ZenbeTra.Models.Enums;
+using ZenbeTra.Services.Analytics;
+using ZenbeTra.Services.CallazoAccount;
+using ZenbeTra.Services.Component;
+using ZenbeTra.Services.Cryptography;
+using ZenbeTra.Services.Device;
+using ZenbeTra.Services.Dialogs;
+using ZenbeTra.Services.GlobalSettings;
+using ZenbeTra.Services.Information;
+using ZenbeTra.Services.Message;
+using ZenbeTra.Services.Navigation;
+using ZenbeTra.Services.Storage;
+using ZenbeTra.Services.Toast;
+using ZenbeTra.Services.Tunneling;
+using ZenbeTra.Services.User;
+
+namespace ZenbeTraViewer;
+
+/// <summary>
+/// A 2×2 grid of tiles (live "Door", playback of "Yard"), the PTZ pad sending to the device service,
+/// the playback timeline seeking the played recording, and buttons opening the three prompts.
+/// The camera is the SDK stand-in on 127.0.0.1 (user admin, password secret).
+/// </summary>
+public class ViewerWindow : Window
+{
+    public static readonly DateTime RecordStart = DateTime.Today.AddHours(10);
+
+    public StandInDevice Camera { get; } = new("SN-1", "admin", "secret", "Door", "Yard");
+    public DeviceService Devices { get; }
+    public ZenbeTra.Models.Device Device { get; }
+    public PTZControl Ptz { get; } = new() { IsExpanded = true };
+    public TimelineSlider Timeline { get; } = new() { Minimum = 0, Maximum = 3600, StartTime = RecordStart };
+    public List<VideoGridItem> Tiles { get; } = new();
+    public Task Started { get; }
+
+    private readonly TextBlock _answer = new() { Text = "-" };
+
+    public ViewerWindow()
+    {
+        Title = "ZenbeTra viewer";
+        Width = 1000;
+        Height = 700;
+        Camera.Recordings.Add((1, RecordStart, RecordStart.AddHours(1)));
+
+        // Services as a host builds them (README, ZenbeTra).
+        var analytics = new AnalyticsService();
+        var settings = new FileGlobalSettingsService(new CryptographyService());
+        var storage = new SQLiteStorageService(new InformationService(), settings);
+        var account = new CallazoAccountService(new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9/") });
+        var users = new UserService(storage, new MessageService(), new InformationService(), account, settings);
+        var toasts = new ToastService(new MessageService());
+        var components = new ComponentService(toasts);
+        Devices = new DeviceService(components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        Locator.CurrentMutable.RegisterConstant<IAnalyticsService>(analytics);
+        Locator.CurrentMutable.RegisterConstant<IUserService>(users);
+        Locator.CurrentMutable.RegisterConstant<IDeviceService>(Devices);
+
+        Device = new ZenbeTra.Models.Device
+        {
+            Id = Guid.NewGuid().ToString(), Serial = "SN-1", Name = "Hall", Address = "127.0.0.1",
+            ServicePort = Camera.Port, UserName = "admin", Password = "secret"
+        };
+        Device.Channels = new ObservableCollection<Channel>(new[] { "Door", "Yard" }
+            .Select((name, i) => new Channel { Id = i + 1, Name = name, Index = i, Device = Device }));
+
+        var grid = new UniformGrid { Rows = 2, Columns = 2 };
+        for (var i = 0; i < 4; i++)
+        {
+            var tile = new VideoGridItem(i, i == 1 ? ViewType.Record : ViewType.Live);
+            components.RegisterComponent(tile);
+            Tiles.Add(tile);
+            grid.Children.Add(tile);
+        }
+
+        // PTZ on the live channel; the pad's speed index is the step sent to the device.
+        Ptz.StartPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(command =>
+        {
+            Devices.SendCommand(Device.Channels[0], command, 0, Math.Max(1, Ptz.SpeedSelectedIndex + 1));
+            Console.WriteLine($"PTZ {command} sent");
+            return Unit.Default;
+        });
+        // Letting go of the timeline's thumb seeks the playback tile to the chosen time.
+        Timeline.ThumbDragCompletedCommand = ReactiveCommand.CreateFromTask<object>(async _ =>
+        {
+            var time = RecordStart.AddSeconds(Timeline.Value);
+            await Devices.SetPlaybackTime(Tiles[1].CurrentConnection.SDKPort, time);
+            Console.WriteLine($"playback at {time:HH:mm:ss}");
+        });
+
+        var dialogs = new DialogService();
+        var buttons = new StackPanel { Orientation = Avalonia.Layout.Orientation.Horizontal, Spacing = 8 };
+        buttons.Children.Add(Prompt("Text…", async () => Show(await dialogs.PromptText(WindowLevel.Normal, MessageType.Info, "Name", "Name of the view"))));
+        buttons.Children.Add(Prompt("Password…", async () =>
+        {
+            var (ok, password) = await dialogs.PromptPassword(WindowLevel.Normal, MessageType.Info, "Password", "Device password");
+            Show((ok, ok ? new string('*', password.ToString().Length) : null));
+        }));
+        buttons.Children.Add(Prompt("Time…", async () => Show(await dialogs.OpenTimePicker(WindowLevel.Normal, MessageType.Info, "Time", "Play from", new TimeSpan(10, 30, 0), TimeSpan.Zero))));
+        buttons.Children.Add(_answer);
+
+        var side = new DockPanel { Width = 260 };
+        DockPanel.SetDock(buttons, Dock.Bottom);
+        side.Children.Add(buttons);
+        side.Children.Add(Ptz);
+        var layout = new DockPanel();
+        DockPanel.SetDock(side, Dock.Right);
+        DockPanel.SetDock(Timeline, Dock.Bottom);
+        layout.Children.Add(side);
+        layout.Children.Add(Timeline);
+        layout.Children.Add(grid);
+        Content = layout;
+
+        NavigationViewStack.Current.Add(this);
+        Started = StartAsync();
+        Closed += (_, _) => { NavigationViewStack.Current.Remove(this); Camera.Dispose(); };
+    }
+
+    /// <summary>Logs in to the camera, plays "Door" live in the first tile and "Yard"'s recording in the second.</summary>
+    private async Task StartAsync()
+    {
+        var login = await Devices.ConnectDevice(Device);
+        Console.WriteLine($"login to {Device.Address}:{Device.ServicePort}: {login.IsSuccess}");
+        if (!login.IsSuccess) return;
+        Console.WriteLine($"live Door: {await Devices.PlayChannel(Device.Channels[0], Tiles[0], StreamType.Main)}");
+        Console.WriteLine($"playback Yard: {await Devices.PlayChannelInterval(Device.Channels[1], Tiles[1], RecordStart, RecordStart.AddHours(1), null)}");
+    }
+
+    private static Button Prompt(string text, Func<Task> open)
+    {
+        var button = new Button { Content = text };
+        button.Click += async (_, _) => await open();
+        return button;
+    }
+
+    private void Show<T>((bool Ok, T Value) answer)
+    {
+        _answer.Text = answer.Ok ? $"{answer.Value}" : "(cancelled)";
+        Console.WriteLine($"prompt: {_answer.Text}");
+    }
+}
