@@ -21,7 +21,7 @@ public class ViewerApp : Application
         var baseUri = new Uri("avares://ZenbeTraViewer");
         foreach (var resources in new[] { "avares://ZenbeTra.Controls/src/Themes/Theme.axaml", "avares://ZenbeTra.Dialogs/src/Themes/Dialogs.axaml" })
             Resources.MergedDictionaries.Add(new ResourceInclude(baseUri) { Source = new Uri(resources) });
-        foreach (var styles in new[] { "Themes/Styles.axaml", "Control/PTZControl.axaml", "CompiledAvaloniaXaml/TimelineSlider.axaml" })
+        foreach (var styles in new[] { "Themes/Styles.axaml", "Control/PTZControl.axaml", "CompiledAvaloniaXaml/TimelineSlider.axaml", "ZenbeTra/Controls/TimeSelectors/CustomTimePicker.axaml" })
             Styles.Add(new StyleInclude(baseUri) { Source = new Uri("avares://ZenbeTra.Controls/src/" + styles) });
     }
 
