@@ -6,9 +6,11 @@ using Avalonia.Threading;
 using Dahua.NetSDK;
 using Dahua.PlaySDK;
 using Splat;
+using ZenbeTra.Controls;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Analytics;
+using ZenbeTra.Services.Calendar;
 using ZenbeTra.Services.CallazoAccount;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Cryptography;
@@ -41,7 +43,10 @@ public class DeviceServiceTests : AppDataTest
         var users = new UserService(_storage, new MessageService(), new InformationService(), account, settings);
         var toasts = new ToastService(new MessageService());
         _components = new ComponentService(toasts);
-        return new DeviceService(_components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        var devices = new DeviceService(_components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        Locator.CurrentMutable.RegisterConstant<IUserService>(users);
+        Locator.CurrentMutable.RegisterConstant<IDeviceService>(devices);
+        return devices;
     }
 
     private ZenbeTra.Models.Device Camera(string password = "secret", ushort? port = null)
@@ -78,11 +83,13 @@ public class DeviceServiceTests : AppDataTest
         Assert.True((await service.ConnectDevice(device)).IsSuccess);
         Assert.Contains(device, service.ConnectedDevices);
 
-        var live = Tile(0);
+        var live = new VideoGridItem(0, ViewType.LiveView);
+        _components.RegisterComponent(live);
         Assert.True(await service.PlayChannel(device.Channels[1], live, StreamType.Main));
         Dispatcher.UIThread.RunJobs();
         var port = live.CurrentConnection.SDKPort;
         Assert.Same(device.Channels[1], live.CurrentConnection.Channel);
+        Assert.Equal(ComponentStatus.Connecting, live.CurrentVisualization.Status);
         Assert.True(PlaySDKNative.Ports[port].Playing);
 
         var picture = Path.Combine(Folder, "snap.bmp");
@@ -93,8 +100,10 @@ public class DeviceServiceTests : AppDataTest
         service.StopCommand(device.Channels[1], PTZCommand.Up);
         Assert.Equal(new[] { $"1 {(int)PTZCommand.Up} 0 4 0 False", $"1 {(int)PTZCommand.Up} 0 0 0 True" }, _camera.Commands);
 
-        var days = await service.GetDatesWithRecords(device.Channels[0], new DateTime(2026, 11, 1), new DateTime(2026, 11, 30), StreamType.Main);
-        Assert.Equal(new[] { new DateTime(2026, 11, 3) }, days.Dates);
+        device.Channels[0].RecordingSelected = true;
+        var calendar = new CalendarService(service) { IsChannelsSelected = true, UpdateMonthMode = () => { }, CurrentMonth = new DateTime(2026, 11, 1) };
+        await calendar.UpdateCalendar(new List<ZenbeTra.Models.Device> { device }, StreamType.Main);
+        Assert.Equal(new[] { new DateTime(2026, 11, 3) }, calendar.DaysWithRecordings);
 
         var playback = Tile(1, ViewType.Record);
         Assert.True(await service.PlayChannelInterval(device.Channels[0], playback, new DateTime(2026, 11, 3, 10, 0, 0),

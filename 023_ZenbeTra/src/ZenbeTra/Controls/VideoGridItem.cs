@@ -28,7 +28,7 @@ namespace ZenbeTra.Controls;
 /// running. The player and the message are bound to the same status, so exactly one of them is
 /// visible.
 /// </summary>
-public class VideoGridItem : DockPanel, IVideoGridItem
+public partial class VideoGridItem : DockPanel, IVideoGridItem
 {
     #region Constructor / Destructor
 
@@ -50,7 +50,7 @@ public class VideoGridItem : DockPanel, IVideoGridItem
     private const int RefreshRate = 750;
     public Guid Id { get; set; }
 
-    public double TextSize
+    public int TextSize
     {
         get => GetValue(TextSizeProperty);
         set => SetValue(TextSizeProperty, value);
@@ -84,10 +84,7 @@ public class VideoGridItem : DockPanel, IVideoGridItem
 
     internal ShowChannelInfo ShowChannelInfo { get; private set; }
 
-    public ComponentConnection CurrentConnection { get; set; } = new();
-
-    /// <summary>Handle of the two-way talk opened from this tile (kept by the device service).</summary>
-    public nint BidirectionalHandle { get; set; }
+    public ComponentConnection CurrentConnection { get; private set; } = new();
 
     public VisualizationData CurrentData { get; private set; } = new();
 
@@ -106,8 +103,8 @@ public class VideoGridItem : DockPanel, IVideoGridItem
     public VisualEffect VisualEffect { get; set; }
 
     // Avalonia styled properties
-    public static readonly StyledProperty<double> TextSizeProperty =
-        AvaloniaProperty.Register<VideoGridItem, double>(nameof(TextSize), 16); // a double: it is bound to the status text's FontSize
+    public static readonly StyledProperty<int> TextSizeProperty =
+        AvaloniaProperty.Register<VideoGridItem, int>(nameof(TextSize), 16);
 
     public static readonly StyledProperty<AspectRatio> AspectRatioProperty =
         AvaloniaProperty.Register<VideoGridItem, AspectRatio>(nameof(AspectRatio), AspectRatio.Original);
@@ -196,7 +193,7 @@ public class VideoGridItem : DockPanel, IVideoGridItem
                 ConverterParameter = ComponentStatus.Streaming,
                 Mode = BindingMode.OneWay
             },
-            [!TextBlock.FontSizeProperty] = this[!TextSizeProperty],
+            [!TextBlock.FontSizeProperty] = new Binding(nameof(TextSize)) { Source = this },
             FontWeight = FontWeight.ExtraBold,
             Margin = new Thickness(10, 0),
             TextAlignment = Avalonia.Media.TextAlignment.Justify,
@@ -279,20 +276,6 @@ public class VideoGridItem : DockPanel, IVideoGridItem
         CurrentConnection.ConnectionTime = DateTime.MaxValue;
         CurrentConnection.SDKPort = 0;
     }
-
-    /// <summary>
-    /// Sets another status and back, as UpdateSettings does, so the player and message bindings
-    /// show the status the device service has just written.
-    /// </summary>
-    public void Refresh()
-    {
-        var status = CurrentVisualization.Status;
-        CurrentVisualization.Status = status == ComponentStatus.NoSignalReceived ? ComponentStatus.Paused : ComponentStatus.NoSignalReceived;
-        CurrentVisualization.Status = status;
-    }
-
-    /// <summary>A disconnected tile is no longer the selected one.</summary>
-    public void HideControls() => IsSelected = false;
 
     public void Reserve()
     {
@@ -451,8 +434,8 @@ public class VideoGridItem : DockPanel, IVideoGridItem
 
     bool IVideoGridItem.IsEnabled
     {
-        // 030's IVideoGridItem declares the getter only (the setter waits for it there).
         get => IsEnabled;
+        set => IsEnabled = value;
     }
 
     #endregion
