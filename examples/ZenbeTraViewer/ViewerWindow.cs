@@ -90,6 +90,12 @@ public class ViewerWindow : Window
             Console.WriteLine($"PTZ {command} sent");
             return Unit.Default;
         });
+        // Set after the start command (which replaces it): letting go of a direction stops the move.
+        Ptz.StopPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(command =>
+        {
+            Devices.StopCommand(Device.Channels[0], command);
+            return Unit.Default;
+        });
         // Letting go of the timeline's thumb seeks the playback tile to the chosen time.
         Timeline.ThumbDragCompletedCommand = ReactiveCommand.CreateFromTask<object>(async _ =>
         {

@@ -25,12 +25,13 @@ public class ViewerExampleTests : AppDataTest
         await window.Started;
         Dispatcher.UIThread.RunJobs();
 
-        var left = window.Ptz.GetVisualDescendants().OfType<CustomButton>().Single(b => b.Name == "Left");
-        var at = left.TranslatePoint(new Point(left.Bounds.Width / 2, left.Bounds.Height / 2), window)!.Value;
+        var leftButton = window.Ptz.GetVisualDescendants().OfType<CustomButton>().Single(b => b.Name == "Left");
+        var at = leftButton.TranslatePoint(new Point(leftButton.Bounds.Width / 2, leftButton.Bounds.Height / 2), window)!.Value;
         window.MouseDown(at, MouseButton.Left);
         window.MouseUp(at, MouseButton.Left);
         Dispatcher.UIThread.RunJobs();
-        Assert.Contains(window.Camera.Commands, c => c.Split(' ')[1] == ((int)PTZCommand.Left).ToString());
+        var left = ((int)PTZCommand.Left).ToString();
+        Assert.Equal(new[] { "False", "True" }, window.Camera.Commands.Select(c => c.Split(' ')).Where(c => c[1] == left).Select(c => c[^1]));
 
         var port = window.Tiles[1].CurrentConnection.SDKPort;
         Assert.True(PlaySDKNative.Ports[port].Playing);
