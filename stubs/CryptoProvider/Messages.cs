@@ -27,6 +27,9 @@ internal static unsafe partial class Exports
     {
         public bool Encode;
         public bool Detached;
+        // signing or verifying by hash: the content is the hash itself (the message digest)
+        public byte[] Hash;
+        public bool HashOnly;
         public readonly MemoryStream Data = new();
         public nint StreamOutput;
         public nint StreamArg;
@@ -87,6 +90,8 @@ internal static unsafe partial class Exports
                 Signer = context.Certificate,
                 HashOid = string.IsNullOrEmpty(signer.HashAlgorithm.pszObjId) ? HashOidOf(context.Certificate) : signer.HashAlgorithm.pszObjId
             };
+            if (signer.pvHashAuxInfo != 0)
+                message.Hash = Bytes(signer.pvHashAuxInfo + 1, Marshal.ReadByte(signer.pvHashAuxInfo));
             for (var i = 0; i < signer.cAuthAttr; i++)
             {
                 var attribute = Marshal.PtrToStructure<CRYPT_ATTRIBUTE>(signer.rgAuthAttr + i * Marshal.SizeOf<CRYPT_ATTRIBUTE>());
@@ -118,12 +123,15 @@ internal static unsafe partial class Exports
         message.StreamArg = *(nint*)((byte*)streamInfo + 2 * IntPtr.Size);
     }
 
-    /// <summary>(encoding, flags, type, hProv, pRecipientInfo, pStreamInfo, PIN callback, context)</summary>
+    /// <summary>
+    /// (encoding, flags, type, hProv, pRecipientInfo, pStreamInfo, PIN callback, context); type 18 checks a
+    /// detached signature by the hash of its content, given as the bare content.
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptMsgOpenToDecode(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
-            var message = new Message { Detached = ((int)a1 & 0x5) != 0 };
+            var message = new Message { Detached = ((int)a1 & 0x5) != 0, HashOnly = (int)a2 == 18 };
             SetStream(message, a5);
             return Add(message);
         });
@@ -191,14 +199,17 @@ internal static unsafe partial class Exports
             return 1;
         });
 
-    /// <summary>SignedData with one signer: content type, message digest and the given attributes are signed.</summary>
+    /// <summary>
+    /// SignedData with one signer: content type, message digest (of the content, or the hash given for it)
+    /// and the given attributes are signed.
+    /// </summary>
     private static byte[] EncodeSigned(Message message)
     {
         var content = message.Data.ToArray();
         var attributes = new Asn1EncodableVector
         {
             new BcAttribute(CmsAttributes.ContentType, new DerSet(CmsObjectIdentifiers.Data)),
-            new BcAttribute(CmsAttributes.MessageDigest, new DerSet(new DerOctetString(Digest(message.HashOid, content))))
+            new BcAttribute(CmsAttributes.MessageDigest, new DerSet(new DerOctetString(message.Hash ?? Digest(message.HashOid, content))))
         };
         foreach (var attribute in message.Attributes) attributes.Add(attribute);
         var signedAttributes = new DerSet(attributes);
@@ -221,7 +232,10 @@ internal static unsafe partial class Exports
     private static BcSignerInfo SignerAt(Message message, int index) =>
         index < message.Signed.SignerInfos.Count ? BcSignerInfo.GetInstance(message.Signed.SignerInfos[index]) : null;
 
-    /// <summary>(hMsg, paramType, index, pvData, pcbData): type, signer count, signer id, signed attributes, content.</summary>
+    /// <summary>
+    /// (hMsg, paramType, index, pvData, pcbData): type, signer count, signer id, signed attributes, content, a
+    /// signer's signature value (encrypted digest) and the whole message as it stands.
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptMsgGetParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
@@ -253,6 +267,13 @@ internal static unsafe partial class Exports
                     if (signer?.AuthenticatedAttributes == null) return Fail(CryptESignerNotFound);
                     return OutputAttributes(signer.AuthenticatedAttributes, a3, length);
                 }
+                case 27:
+                {
+                    var signer = SignerAt(message, (int)a2);
+                    return signer == null ? Fail(CryptESignerNotFound) : Output(signer.EncryptedDigest.GetOctets(), a3, length);
+                }
+                case 29:
+                    return Output(new BcContentInfo(CmsObjectIdentifiers.SignedData, message.Signed).GetEncoded(Asn1Encodable.Der), a3, length);
                 default:
                     return Fail(NteBadType);
             }
@@ -373,7 +394,10 @@ internal static unsafe partial class Exports
         return 1;
     }
 
-    /// <summary>(hMsg, flags, ctrlType, pvCtrlPara): 1 verifies the signer named by the CERT_INFO.</summary>
+    /// <summary>
+    /// (hMsg, flags, ctrlType, pvCtrlPara): 1 verifies the signer named by the CERT_INFO; 14 adds an encoded
+    /// attribute to a signer's unsigned attributes (a signature time stamp).
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptMsgControl(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
@@ -381,6 +405,7 @@ internal static unsafe partial class Exports
             var message = Get<Message>(a0);
             if (message?.Parsed != true) return Fail(NteBadUid);
             if ((int)a2 == 2 && message.Enveloped != null) return Decrypt(message, a3);
+            if ((int)a2 == 14) return AddUnsignedAttribute(message, Marshal.PtrToStructure<CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA>(a3));
             if ((int)a2 != 1) return Fail(NteBadType);
             var info = Marshal.PtrToStructure<CERT_INFO>(a3);
             var serial = Bytes(info.SerialNumber.pbData, info.SerialNumber.cbData);
@@ -402,7 +427,8 @@ internal static unsafe partial class Exports
             var hashOid = signer.DigestAlgorithm.Algorithm.Id;
             var attributes = new Org.BouncyCastle.Asn1.Cms.AttributeTable(signer.AuthenticatedAttributes);
             var digest = attributes[CmsAttributes.MessageDigest]?.AttrValues[0] as Asn1OctetString;
-            if (digest == null || !digest.GetOctets().AsSpan().SequenceEqual(Digest(hashOid, message.Content.ToArray())))
+            var contentHash = message.HashOnly ? message.Content.ToArray() : Digest(hashOid, message.Content.ToArray());
+            if (digest == null || !digest.GetOctets().AsSpan().SequenceEqual(contentHash))
                 return Fail(NteBadSignature);
             var signature = signer.EncryptedDigest.GetOctets();
             var providerOrder = (byte[])signature.Clone();
@@ -410,6 +436,23 @@ internal static unsafe partial class Exports
             var hash = Digest(hashOid, signer.AuthenticatedAttributes.GetEncoded(Asn1Encodable.Der));
             return VerifyHashValue(key, hash, providerOrder) ? 1 : Fail(NteBadSignature);
         });
+
+    private static nint AddUnsignedAttribute(Message message, CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA para)
+    {
+        var signer = SignerAt(message, para.dwSignerIndex);
+        if (signer == null) return Fail(CryptESignerNotFound);
+        var attributes = new Asn1EncodableVector();
+        if (signer.UnauthenticatedAttributes != null)
+            foreach (Asn1Encodable attribute in signer.UnauthenticatedAttributes) attributes.Add(attribute);
+        attributes.Add(BcAttribute.GetInstance(Asn1Object.FromByteArray(Bytes(para.blob.pbData, (int)para.blob.cbData))));
+        var signers = message.Signed.SignerInfos.Cast<Asn1Encodable>().ToArray();
+        signers[para.dwSignerIndex] = new BcSignerInfo(signer.SignerID, signer.DigestAlgorithm, signer.AuthenticatedAttributes,
+            signer.DigestEncryptionAlgorithm, signer.EncryptedDigest, new DerSet(attributes));
+        var signed = message.Signed;
+        message.Signed = new SignedData(signed.DigestAlgorithms, signed.EncapContentInfo, signed.Certificates, signed.CRLs,
+            new DerSet(signers));
+        return 1;
+    }
 
     [UnmanagedCallersOnly]
     private static nint CryptMsgClose(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>

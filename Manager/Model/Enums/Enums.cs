@@ -19,6 +19,8 @@ namespace Manager.Model.Enums
         NonTrade,
         Payables,
         Inventory,
+        CashAtBank,
+        CashOnHand,
     }
 
     public enum CustomFieldStyle
@@ -34,6 +36,14 @@ namespace Manager.Model.Enums
         Small,
         Medium,
         Large,
+    }
+
+    /// <summary>Who paid a receipt (or was paid by a payment).</summary>
+    public enum PayerPayeeType
+    {
+        Other,
+        Customer,
+        Supplier,
     }
 
     public enum AccountingBasis

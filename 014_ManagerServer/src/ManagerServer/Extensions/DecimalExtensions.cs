@@ -12,6 +12,11 @@ namespace ManagerServer.Extensions
             return value.ToString("N2", culture);
         }
 
+        internal static string ToNumberString(this decimal? value) => value?.ToNumberString();
+
+        /// <summary>No date: no text.</summary>
+        internal static string ToLocalShortDisplayString(this DateTime? value) => value?.ToLocalShortDisplayString();
+
         internal static string ToLocalShortDisplayString(this DateTime value)
         {
             var culture = Thread.CurrentThread.CurrentCulture;
