@@ -82,6 +82,19 @@ public class HostTests
             var received = await socket.ReceiveAsync(buffer, CancellationToken.None);
             Assert.Equal(TA.Services.AgentActualVersion.Version,
                 JsonDocument.Parse(buffer.AsMemory(0, received.Count)).RootElement.GetProperty("version").GetString());
+
+            // A hash begun by one message is continued by the next ones on the same socket.
+            async Task<JsonElement> Send(object request)
+            {
+                await socket.SendAsync(JsonSerializer.SerializeToUtf8Bytes(request),
+                    System.Net.WebSockets.WebSocketMessageType.Text, true, CancellationToken.None);
+                var answer = await socket.ReceiveAsync(buffer, CancellationToken.None);
+                return JsonDocument.Parse(buffer.AsMemory(0, answer.Count)).RootElement.Clone();
+            }
+            var key = (await Send(new { MethodName = "GetHashObjectByHash", hashAlgorithm = "ProvGost2012256" })).GetProperty("hashObjectKey").GetString();
+            Assert.True((await Send(new { MethodName = "HashData", hashObjectKey = key, data = content })).GetProperty("result").GetBoolean());
+            Assert.Equal(hash.GetProperty("hash_content").GetString(),
+                (await Send(new { MethodName = "GetHash", hashObjectKey = key })).GetProperty("hash").GetString());
         }
         finally
         {

@@ -36,13 +36,18 @@ public static class ProcessorEndpoints
     }
 
     /// <summary>
-    /// One request per message, each in its own scope; a PIN asked while it runs goes to the client
-    /// over the same socket (ClientPasswordHandler).
+    /// One request per message, all of a connection in one scope (a hash begun by one request is
+    /// continued by the next); a PIN asked while it runs goes to the client over the same socket
+    /// (ClientPasswordHandler).
     /// </summary>
     public static async Task ProcessWebSocket(HttpContext context)
     {
         using WebSocket socket = await context.WebSockets.AcceptWebSocketAsync();
         var handler = new SocketHandler(socket, context.RequestAborted);
+        using IServiceScope scope = context.RequestServices.CreateScope();
+        scope.ServiceProvider.GetServices<IPasswordHandler>()
+            .Single(h => h.ProcessingType == ProcessingType.StandardLowerFrontEnd).AddHandler(handler);
+        var processor = scope.ServiceProvider.GetRequiredService<IProcessor>();
         while (socket.State == WebSocketState.Open)
         {
             Stream request = await handler.ReceiveMessage();
@@ -50,10 +55,6 @@ public static class ProcessorEndpoints
             {
                 break;
             }
-            using IServiceScope scope = context.RequestServices.CreateScope();
-            scope.ServiceProvider.GetServices<IPasswordHandler>()
-                .Single(h => h.ProcessingType == ProcessingType.StandardLowerFrontEnd).AddHandler(handler);
-            var processor = scope.ServiceProvider.GetRequiredService<IProcessor>();
             await using Stream answer = await processor.Process(request, context.TraceIdentifier, context.RequestAborted);
             if (answer != null)
             {
