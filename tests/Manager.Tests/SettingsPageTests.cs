@@ -116,3 +116,33 @@ public sealed class SettingsPageTests(ServerFixture server)
         Assert.Equal("1100", new ObjectStore().Get(file).OfType<Manager.Model.ControlAccountForCustomers>().Single().Code);
     }
 }
+
+[Collection("server")]
+public sealed class CurrencyAndEmailTemplatePageTests(ServerFixture server)
+{
+    [Fact]
+    public async Task A_foreign_currency_is_listed_greyed_when_inactive_and_deleted_through_its_batch_page()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Currency shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Currency shop").Key;
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/foreign-currency-form" + q, Form(("Code", "CHF"), ("Name", "")))).StatusCode);
+        var key = await (await admin.PostAsync("/foreign-currency-form" + q, Form(("Code", "CHF"), ("Name", "Swiss franc"), ("Inactive", "true")))).Content.ReadAsStringAsync();
+        var list = await admin.GetStringAsync("/foreign-currencies" + q);
+        Assert.Matches("<tr style=\"color: #999\">.*Swiss franc", list);
+        Assert.Contains("/foreign-currency-batch-operations" + q, list);
+        Assert.Equal("1", await (await admin.PostAsync("/foreign-currency-batch-operations" + q, Form(("Keys", key)))).Content.ReadAsStringAsync());
+        Assert.DoesNotContain("Swiss franc", await admin.GetStringAsync("/objects" + q));
+    }
+
+    [Fact]
+    public async Task An_email_template_is_saved_from_its_form()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Template shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Template shop").Key;
+        await admin.PostAsync("/email-template-for-sales-invoice-form?FileID=" + file, Form(("Subject", "Your invoice"), ("Body", "Attached.")));
+        Assert.Equal("Attached.", new ObjectStore().Get(file).OfType<Manager.Model.EmailTemplateForSalesInvoice>().Single().Body);
+        Assert.Contains("Your invoice", await admin.GetStringAsync("/objects?FileID=" + file));
+    }
+}

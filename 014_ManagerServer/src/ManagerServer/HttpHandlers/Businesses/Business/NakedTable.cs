@@ -40,12 +40,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             return form;
         }
 
-        /// <summary>The batch page the list links below itself (none by default).</summary>
-        protected virtual BatchOperations GetBatchOperations() => null;
-
-        protected override TitleButton[] GetFooterButtons() =>
-            GetBatchOperations() is BatchOperations batch ? new[] { new TitleButton { Name = Globalization.Strings.BatchDelete, HttpHandler = batch } } : new TitleButton[0];
-
         protected override TitleButton[] GetPrimaryButtons() =>
             NewForm(null) is HttpFramework.HttpHandler form ? new[] { new TitleButton { Name = GetButton(), HttpHandler = form } } : new TitleButton[0];
 

@@ -7,7 +7,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business;
 
 internal sealed class Objects : Table
 {
-	internal override string GetTitle()
+	protected override string GetTitle()
 		=> "Objects";
 
 	protected override Column[] GetColumns()

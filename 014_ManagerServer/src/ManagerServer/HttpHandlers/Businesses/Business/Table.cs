@@ -44,6 +44,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     {
         public sealed class Column
         {
+            public Column()
+            {
+            }
+
+            /// <summary>A column with its id (the name its optional columns are saved under).</summary>
+            public Column(string id) => Id = id;
+
+            public string Id;
             public string Name;
             public Type Type;
             public bool IsOptional;
@@ -64,6 +72,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public Cell[] Cells;
             public HttpFramework.HttpHandler Edit;
             public HttpFramework.HttpHandler View;
+            /// <summary>An inactive object's row shows greyed.</summary>
+            public bool Inactive;
         }
 
         private protected sealed override string GetListTitle() => GetTitle();
@@ -76,7 +86,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected virtual TitleButton[] GetPrimaryButtons() => new TitleButton[0];
 
-        protected virtual TitleButton[] GetFooterButtons() => new TitleButton[0];
+        /// <summary>The batch page the list links below itself (none by default); it gets the list's business.</summary>
+        protected virtual BatchOperations GetBatchOperations() => null;
+
+        protected virtual TitleButton[] GetFooterButtons()
+        {
+            if (GetBatchOperations() is not BatchOperations batch)
+                return new TitleButton[0];
+            batch.FileID ??= FileID;
+            return new[] { new TitleButton { Name = Strings.BatchDelete, HttpHandler = batch } };
+        }
 
         protected virtual bool Searchable() => true;
 
@@ -110,7 +129,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                             Write(WebUtility.HtmlEncode(c.Name));
                 }
                 foreach (var r in rows)
-                    using (Tr())
+                    using (Tr(style: r.Inactive ? "color: #999" : null))
                     {
                         if (links)
                             using (Td(style: "padding: 6px; white-space: nowrap"))

@@ -7,7 +7,7 @@ using Manager.Model;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ForeignCurrencies {
    internal sealed class ForeignCurrencies : Table {
 
-      internal override string GetTitle() {
+      protected override string GetTitle() {
          return Strings.ForeignCurrencies;
       }
 
