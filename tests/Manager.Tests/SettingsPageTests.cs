@@ -146,3 +146,25 @@ public sealed class CurrencyAndEmailTemplatePageTests(ServerFixture server)
         Assert.Contains("Your invoice", await admin.GetStringAsync("/objects?FileID=" + file));
     }
 }
+
+[Collection("server")]
+public sealed class NamedSettingsPageTests(ServerFixture server)
+{
+    [Fact]
+    public async Task Tracking_codes_payers_and_members_saved_from_their_forms_show_in_their_lists()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Named shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Named shop").Key;
+        Assert.Contains("value: Name", await admin.GetStringAsync("/tracking-code-form" + q));
+        await admin.PostAsync("/tracking-code-form" + q, Form(("Name", "Project X")));
+        await admin.PostAsync("/expense-claims-payer-form" + q, Form(("Name", "Dana")));
+        await admin.PostAsync("/member-form" + q, Form(("Name", "Partner A")));
+        await admin.PostAsync("/member-sub-account-form" + q, Form(("Name", "Drawings")));
+        Assert.Contains("Project X", await admin.GetStringAsync("/tracking-codes" + q));
+        Assert.Contains("Dana", await admin.GetStringAsync("/expense-claims-payers" + q));
+        var members = await admin.GetStringAsync("/capital-accounts" + q);
+        Assert.Contains("Partner A", members);
+        Assert.Contains("Drawings", members);
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Manager.Model
+{
+    /// <summary>A code a transaction line can carry to report by project, branch, …</summary>
+    public sealed class TrackingCode : Object
+    {
+        [Required]
+        public string Name;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>Someone who pays business expenses and claims them back.</summary>
+    public sealed class ExpenseClaimsPayer : Object
+    {
+        [Required]
+        public string Name;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>A member's capital account.</summary>
+    public sealed class CapitalAccount : Object
+    {
+        public string Name;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>A sub-account every member's capital account has (drawings, …).</summary>
+    public sealed class CapitalSubaccount : Object
+    {
+        public string Name;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>Whether new purchase orders' amounts include tax.</summary>
+    public sealed class PurchaseOrderAmountsTaxInclusiveDefault : Object
+    {
+        public bool Value;
+    }
+}
