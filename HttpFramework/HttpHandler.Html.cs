@@ -19,6 +19,25 @@ namespace HttpFramework.Html
         }
 
         public void Dispose() => handler.Write("</" + tag + ">");
+
+        /// <summary>Writes the element's content (markup, like the page's Write) and closes it: Label().Write("Name").</summary>
+        public void Write(string content)
+        {
+            handler.Write(content);
+            Dispose();
+        }
+
+        internal HttpHandler Handler => handler;
+    }
+
+    /// <summary>A select some pages hold to write its options (select.Option(value: …, text: …)).</summary>
+    public sealed class Select : IDisposable
+    {
+        readonly Element e;
+        Select(Element e) { this.e = e; }
+        public void Dispose() => e.Dispose();
+        public static implicit operator Select(Element e) => new Select(e);
+        public void Option(string value = null, string text = null, bool? selected = null) => e.Handler.Option(value: value, text: text ?? "", selected: selected);
     }
 
     /// <summary>A tag already closed when it was written.</summary>

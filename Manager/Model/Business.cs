@@ -106,6 +106,8 @@ namespace Manager.Model
         public bool ControlAccount;
         public ControlAccountType ControlAccountType;
 
+        public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+
         public override string ToString() => Name;
     }
 
@@ -140,6 +142,8 @@ namespace Manager.Model
     {
         public string Name;
         public string Code;
+
+        public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 
         public override string ToString() => Name;
     }

@@ -42,4 +42,32 @@ namespace Manager.Model
     {
         public bool Value;
     }
+
+    /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>
+    public sealed class PayslipEarningsItem : Object
+    {
+        public string Name;
+        public Guid? Account;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>A deduction line of a payslip and the liability account it is posted to.</summary>
+    public sealed class PayslipDeductionItem : Object
+    {
+        public string Name;
+        public Guid? Account;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>An employer's contribution on a payslip: its expense and the liability it makes.</summary>
+    public sealed class PayslipContributionItem : Object
+    {
+        public string Name;
+        public Guid? ExpenseAccount;
+        public Guid? LiabilityAccount;
+
+        public override string ToString() => Name;
+    }
 }

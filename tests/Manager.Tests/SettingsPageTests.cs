@@ -167,4 +167,18 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         Assert.Contains("Partner A", members);
         Assert.Contains("Drawings", members);
     }
+
+    [Fact]
+    public async Task A_payslip_earnings_item_is_saved_with_its_account()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Payroll shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Payroll shop").Key;
+        var page = await admin.GetStringAsync("/payslip-earnings-item-form?FileID=" + file);
+        Assert.Contains("Name</label>", page);
+        Assert.Contains("<option", page);
+        var account = Guid.NewGuid().ToString();
+        await admin.PostAsync("/payslip-earnings-item-form?FileID=" + file, Form(("Name", "Overtime"), ("Account", account)));
+        Assert.Equal(account, new ObjectStore().Get(file).OfType<Manager.Model.PayslipEarningsItem>().Single().Account.ToString());
+    }
 }

@@ -4,7 +4,6 @@ using ManagerServer.Globalization;
 using Manager.Model;
 using HttpException = HttpFramework.HttpException;
 using HttpResponseException = HttpFramework.HttpResponseException;
-using Object = Manager.Model.Object;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.PayslipItems
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ManagerServer.Globalization;
 using Manager.Model;
-using Object = Manager.Model.Object;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.PayslipItems
 {
