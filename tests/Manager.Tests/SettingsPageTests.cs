@@ -116,3 +116,69 @@ public sealed class SettingsPageTests(ServerFixture server)
         Assert.Equal("1100", new ObjectStore().Get(file).OfType<Manager.Model.ControlAccountForCustomers>().Single().Code);
     }
 }
+
+[Collection("server")]
+public sealed class CurrencyAndEmailTemplatePageTests(ServerFixture server)
+{
+    [Fact]
+    public async Task A_foreign_currency_is_listed_greyed_when_inactive_and_deleted_through_its_batch_page()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Currency shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Currency shop").Key;
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/foreign-currency-form" + q, Form(("Code", "CHF"), ("Name", "")))).StatusCode);
+        var key = await (await admin.PostAsync("/foreign-currency-form" + q, Form(("Code", "CHF"), ("Name", "Swiss franc"), ("Inactive", "true")))).Content.ReadAsStringAsync();
+        var list = await admin.GetStringAsync("/foreign-currencies" + q);
+        Assert.Matches("<tr style=\"color: #999\">.*Swiss franc", list);
+        Assert.Contains("/foreign-currency-batch-operations" + q, list);
+        Assert.Equal("1", await (await admin.PostAsync("/foreign-currency-batch-operations" + q, Form(("Keys", key)))).Content.ReadAsStringAsync());
+        Assert.DoesNotContain("Swiss franc", await admin.GetStringAsync("/objects" + q));
+    }
+
+    [Fact]
+    public async Task An_email_template_is_saved_from_its_form()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Template shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Template shop").Key;
+        await admin.PostAsync("/email-template-for-sales-invoice-form?FileID=" + file, Form(("Subject", "Your invoice"), ("Body", "Attached.")));
+        Assert.Equal("Attached.", new ObjectStore().Get(file).OfType<Manager.Model.EmailTemplateForSalesInvoice>().Single().Body);
+        Assert.Contains("Your invoice", await admin.GetStringAsync("/objects?FileID=" + file));
+    }
+}
+
+[Collection("server")]
+public sealed class NamedSettingsPageTests(ServerFixture server)
+{
+    [Fact]
+    public async Task Tracking_codes_payers_and_members_saved_from_their_forms_show_in_their_lists()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Named shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Named shop").Key;
+        Assert.Contains("value: Name", await admin.GetStringAsync("/tracking-code-form" + q));
+        await admin.PostAsync("/tracking-code-form" + q, Form(("Name", "Project X")));
+        await admin.PostAsync("/expense-claims-payer-form" + q, Form(("Name", "Dana")));
+        await admin.PostAsync("/member-form" + q, Form(("Name", "Partner A")));
+        await admin.PostAsync("/member-sub-account-form" + q, Form(("Name", "Drawings")));
+        Assert.Contains("Project X", await admin.GetStringAsync("/tracking-codes" + q));
+        Assert.Contains("Dana", await admin.GetStringAsync("/expense-claims-payers" + q));
+        var members = await admin.GetStringAsync("/capital-accounts" + q);
+        Assert.Contains("Partner A", members);
+        Assert.Contains("Drawings", members);
+    }
+
+    [Fact]
+    public async Task A_payslip_earnings_item_is_saved_with_its_account()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Payroll shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Payroll shop").Key;
+        var page = await admin.GetStringAsync("/payslip-earnings-item-form?FileID=" + file);
+        Assert.Contains("Name</label>", page);
+        Assert.Contains("<option", page);
+        var account = Guid.NewGuid().ToString();
+        await admin.PostAsync("/payslip-earnings-item-form?FileID=" + file, Form(("Name", "Overtime"), ("Account", account)));
+        Assert.Equal(account, new ObjectStore().Get(file).OfType<Manager.Model.PayslipEarningsItem>().Single().Account.ToString());
+    }
+}
