@@ -18,7 +18,12 @@ The PropojkaRequest queue is held in memory:
   POST /standin/terminal-scripts      {"<name>": "<text>", ...}  the terminal scripts
   GET  /api/ExternalTools/TerminalScripts  -> a ZIP of those scripts
   GET  /ExternalApps/Devices/<file>.xml   the settings files in ExternalApps/Devices beside this file
-(the agent's calls come under /api/). Agent calls must carry the user: a bearer token, or on
+  POST /standin/sign-batches          {"IdBatch": guid, "Documents": [{"IdOwner", "DataType", "PdfBase64"}]}
+       queues one signature request per document of the batch
+  GET  /standin/sign-batches/<guid>   the batch's requests (State) and the files uploaded for them
+  POST /api/DocumentSign/GetRequests|PDFBytes|DocInfo|SetRequestState|SaveSettings and
+  PUT  /api/Gallery/Upload|FileSystemTag  the PDF signing link's calls on those requests
+(the agent's calls come under /api/, in any case). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
 
 Usage: python3 propojka_backend.py PORT   (prints "listening PORT" once it accepts connections)
@@ -38,6 +43,9 @@ REQUESTS = {}
 PROFILES = []
 CLIENTS = []
 SCRIPTS = {}
+SIGN_REQUESTS = []
+DOCUMENTS = {}
+FILES = {}
 API_ACCOUNT = str(uuid.uuid4())
 HERE = os.path.dirname(os.path.abspath(__file__))
 
@@ -78,6 +86,10 @@ def selector_values(selector, envelope):
         if str(value) not in found:
             found.append(str(value))
     return found
+
+
+SIGN_ROUTES = ("/DocumentSign/GetRequests", "/DocumentSign/PDFBytes", "/DocumentSign/DocInfo", "/DocumentSign/SetRequestState",
+               "/DocumentSign/SaveSettings", "/Gallery/Upload", "/Gallery/FileSystemTag")
 
 
 def field(obj, name):
@@ -172,19 +184,61 @@ class Handler(BaseHTTPRequestHandler):
                 claims = {"UserId": API_ACCOUNT, "aud": "http://%s/" % host, "exp": int(time.time()) + 3600}
                 bearer = b64url(b'{"alg":"none"}') + "." + b64url(json.dumps(claims).encode("utf-8")) + ".sig"
                 return self._send(200, {"bt": bearer, "rt": "refresh-" + API_ACCOUNT})
+        if path.startswith("/standin/sign-batches/"):
+            return self._send(200, self._batch(path.rsplit("/", 1)[1]))
         if path.startswith("/standin/requests/"):
             key = path.rsplit("/", 1)[1].lower()
             if key in REQUESTS:
                 return self._send(200, REQUESTS[key])
         self._send(404, {"message": "not found"})
 
+    do_PUT = lambda self: self.do_POST()
+
+    @staticmethod
+    def _batch(id_batch):
+        requests = [r for r in SIGN_REQUESTS if r["IdBatch"] == str(id_batch).lower()]
+        files = [f for f in FILES.values() if f["IdMaster"] in [r["IdDocument"] for r in requests]]
+        return {"Requests": requests, "Files": files}
+
+    def _sign(self, path, body):
+        """The signing link's calls: its batch's requests, each document's bytes and info, the
+        signed file's upload (kept with its tags) and each request's final state."""
+        if path == "/DocumentSign/GetRequests":
+            batch = str(field(body, "IdBatch")).lower()
+            return self._send(200, [r for r in SIGN_REQUESTS if r["IdBatch"] == batch and r["State"] == "OPEN"])
+        if path in ("/DocumentSign/PDFBytes", "/DocumentSign/DocInfo"):
+            document = DOCUMENTS.get(str(field(body, "IdDocument")))
+            if document is None:
+                return self._send(404, {"ExceptionMessage": "unknown document"})
+            if path == "/DocumentSign/PDFBytes":
+                return self._send(200, document["Content"])
+            return self._send(200, {"DateCreated": document["DateCreated"], "DataType": document["DataType"]})
+        if path == "/DocumentSign/SetRequestState":
+            request = next((r for r in SIGN_REQUESTS if r["IdRequest"] == str(field(body, "IdRequest"))), None)
+            if request is None:
+                return self._send(404, {"ExceptionMessage": "unknown request"})
+            request["State"] = field(body, "State")
+            return self._send(200, True)
+        if path == "/Gallery/Upload":
+            id_file = str(uuid.uuid4())
+            FILES[id_file] = {"IdFile": id_file, "Tags": [], **{k: field(body, k) for k in
+                              ("IdOwner", "IdMaster", "DataType", "Filename", "MimeType", "Content", "LockReport")}}
+            return self._send(200, id_file)
+        if path == "/Gallery/FileSystemTag":
+            stored = FILES.get(str(field(body, "IdFile")))
+            if stored is None:
+                return self._send(404, {"ExceptionMessage": "unknown file"})
+            stored["Tags"].append(field(body, "TagCode"))
+            return self._send(200, True)
+        return self._send(200, True)  # DocumentSign/SaveSettings: the signer's settings are not kept
+
     def do_POST(self):
         path = self.path.split("?", 1)[0].rstrip("/")
-        if path.startswith("/api/"):
+        if path.lower().startswith("/api/"):
             path = path[len("/api"):]
         # Routes match in any case, as on the ASP.NET Core back end.
         path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing")
-                     if route.lower() == path.lower()), path)
+                     + SIGN_ROUTES if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
             key = str(body["IdPropojkaRequest"]).lower()
@@ -201,8 +255,19 @@ class Handler(BaseHTTPRequestHandler):
         if path == "/standin/clients":
             CLIENTS[:] = body
             return self._send(200, CLIENTS)
+        if path == "/standin/sign-batches":
+            for document in body.get("Documents") or []:
+                id_document = str(uuid.uuid4())
+                DOCUMENTS[id_document] = {"Content": document["PdfBase64"], "DataType": document.get("DataType") or "REPORT",
+                                          "DateCreated": time.strftime("%Y-%m-%dT%H:%M:%S")}
+                SIGN_REQUESTS.append({"IdRequest": str(uuid.uuid4()), "IdOwner": document["IdOwner"], "IdCompany": str(uuid.uuid4()),
+                                      "IdBatch": str(body["IdBatch"]).lower(), "Expiration": "2099-01-01T00:00:00",
+                                      "SignatureDate": time.strftime("%Y-%m-%dT%H:%M:%S"), "IdDocument": id_document, "State": "OPEN"})
+            return self._send(200, self._batch(body["IdBatch"]))
         if not self._authorized():
             return self._send(401, {"message": "bearer token required"})
+        if path in SIGN_ROUTES:
+            return self._sign(path, body)
         key = str(body.get("IdPropojkaRequest", "")).lower()
         request = REQUESTS.get(key)
         if path == "/Propojka/GetPropojkaRequestAndSetDeviceId":

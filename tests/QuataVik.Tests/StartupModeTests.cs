@@ -191,6 +191,47 @@ public sealed class StartupModeTests
         Assert.True(signature.CheckSignature(doctor, true));
     }
 
+    [Fact]
+    public async Task A_sign_link_signs_the_batch_PDFs_with_the_named_certificate_and_uploads_them()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. Podpis", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        using var pdf = new MemoryStream();
+        var report = new iTextSharp.text.Document();
+        iTextSharp.text.pdf.PdfWriter.GetInstance(report, pdf);
+        report.Open();
+        report.Add(new iTextSharp.text.Paragraph("Lekarska zprava"));
+        report.Close();
+        var batch = Guid.NewGuid();
+        (await http.PostAsync("/standin/sign-batches", Json(new
+        {
+            IdBatch = batch,
+            Documents = new[] { new { IdOwner = Guid.NewGuid(), DataType = "REPORT", PdfBase64 = Convert.ToBase64String(pdf.ToArray()) } },
+        }))).EnsureSuccessStatusCode();
+        // The legacy link: the settings' attributes in plain Base64 (back end, batch, signer's certificate, user's token).
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{batch}\" location=\"CURRENT_USER\" " +
+                   $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\" lockReport=\"0\"";
+
+        await HandToDaemonAsync("torterex:sign " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        store.Remove(doctor);
+
+        var signed = JsonNode.Parse(await http.GetStringAsync($"/standin/sign-batches/{batch}"))!;
+        Assert.Equal("SUCCESS", (string?)signed["Requests"]![0]!["State"]);
+        var file = signed["Files"]![0]!;
+        Assert.Equal("SIGNED", (string?)file["Tags"]![0]);
+        var reader = new iTextSharp.text.pdf.PdfReader(Convert.FromBase64String((string)file["Content"]!));
+        var signature = reader.AcroFields.VerifySignature(reader.AcroFields.GetSignatureNames().Single());
+        Assert.True(signature.Verify());
+        Assert.Contains("MUDr. Podpis", signature.SigningCertificate.SubjectDN.ToString());
+    }
+
     /// <summary>
     /// The running daemon gets the link a second start hands over (a link run alone ends the program
     /// once answered, and with it the test's UI thread). Flags given are set on first.
