@@ -192,6 +192,51 @@ public sealed class StartupModeTests
     }
 
     [Fact]
+    public async Task An_e_prescription_sent_through_the_hub_is_signed_by_the_running_daemon()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        await using var hub = Stubs.PropojkaHub.DaemonHubStandIn.Build("http://127.0.0.1:0");
+        await hub.StartAsync();
+        using var hubHttp = new HttpClient { BaseAddress = new Uri(hub.Urls.First()) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. Hub", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var requestId = Guid.NewGuid();
+        (await http.PostAsync("/standin/requests", Json(new
+        {
+            IdPropojkaRequest = requestId,
+            CommandData = new { CertificateThumbprint = doctor.Thumbprint, XmlEnvelopeToSign = "<ZalozeniPredpisu><Lek>Paralen</Lek></ZalozeniPredpisu>",
+                Endpoint = "https://erecept.example/Zalozeni", CompleteRequestEp = "Propojka/PropojkaRequest/CompleteEreceptNew" },
+        }))).EnsureSuccessStatusCode();
+        // The daemon with the user's session and its tenant, connected to the hub.
+        await StartAsync("--daemon");
+        var services = await HeadlessApp.RunAsync(() => Task.FromResult(((App)Application.Current!).Services));
+        var tenant = Guid.NewGuid();
+        services.GetRequiredService<IAppConfig>().Set("Realtime:HubUrl", hubHttp.BaseAddress + "hub");
+        services.GetRequiredService<IAppConfig>().Set("ApiCore:TenantId", tenant);
+        services.GetRequiredService<ISessionStateService>().Login(Guid.NewGuid(), backEnd.Url + "/", Bearer(backEnd.Url), "refresh", SessionSlot.Ephemeral, false);
+        var realtime = services.GetRequiredService<IDaemonRealtimeClient>();
+        await realtime.StartAsync(CancellationToken.None);
+
+        (await hubHttp.PostAsync("/standin/commands", Json(new
+        {
+            SchemaVersion = "v1", MessageId = Guid.NewGuid().ToString(), CorrelationId = requestId.ToString(),
+            TenantId = tenant, CommandType = "EreceptNew", TimestampUtc = DateTime.UtcNow,
+        }))).EnsureSuccessStatusCode();
+
+        var completion = (await CompletedAsync(http, requestId))["Completion"]!;
+        await realtime.StopAsync(CancellationToken.None);
+        store.Remove(doctor);
+        Assert.Equal("https://erecept.example/Zalozeni", (string?)completion["EpToCall"]);
+        Assert.Contains("SignatureValue", Encoding.UTF8.GetString(Convert.FromBase64String((string)completion["SignedEnvelopeBase64"]!)));
+    }
+
+    [Fact]
     public async Task A_sign_link_signs_the_batch_PDFs_with_the_named_certificate_and_uploads_them()
     {
         var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
@@ -252,16 +297,16 @@ public sealed class StartupModeTests
 
     /// <summary>A link as the web front end makes it: the request id and the user's tokens, the token's audience naming the back end.</summary>
     private static string Link(string command, Guid requestId, string backEndUrl)
+        => $"torterex:{command} v2data=" + B64($"id={requestId}&auth={{\"bt\":\"{Bearer(backEndUrl)}\",\"rt\":\"refresh\"}}");
+
+    private static string Bearer(string backEndUrl) => B64("{\"alg\":\"none\"}") + "." + B64(JsonSerializer.Serialize(new Dictionary<string, object>
     {
-        static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        var bearer = B64("{\"alg\":\"none\"}") + "." + B64(JsonSerializer.Serialize(new Dictionary<string, object>
-        {
-            ["UserId"] = Guid.NewGuid().ToString(),
-            ["aud"] = backEndUrl + "/",
-            ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(),
-        })) + ".sig";
-        return $"torterex:{command} v2data=" + B64($"id={requestId}&auth={{\"bt\":\"{bearer}\",\"rt\":\"refresh\"}}");
-    }
+        ["UserId"] = Guid.NewGuid().ToString(),
+        ["aud"] = backEndUrl + "/",
+        ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(),
+    })) + ".sig";
+
+    private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
     /// <summary>The stand-in's record of the request once the agent completed it.</summary>
     private static async Task<JsonNode> CompletedAsync(HttpClient http, Guid requestId)

@@ -48,6 +48,7 @@ private static readonly string[] RedactableMetadataPrefixes = [ "dicom.", "tiff.
     private readonly IApiCoreHelper _apiCoreHelper;
     private readonly IWatcherManager _watcherManager;
     private readonly IProfileFolderResolver? _folderResolver;
+    private readonly IActivationContext? _activationContext;
     private readonly FastLog _logger = FastLog.Wrap(LogManager.GetCurrentClassLogger());
     public DaemonCommandProcessor(
         IAppConfig appConfig,
@@ -62,7 +63,8 @@ private static readonly string[] RedactableMetadataPrefixes = [ "dicom.", "tiff.
         IMetadataSourceExtractor metadataSourceExtractor,
         IApiCoreHelper apiCoreHelper,
         IWatcherManager watcherManager,
-        IProfileFolderResolver? profileFolderResolver = null)
+        IProfileFolderResolver? profileFolderResolver = null,
+        IActivationContext? activationContext = null)
     {
         _appConfig = appConfig;
         _appSettings = appSettings;
@@ -77,6 +79,7 @@ private static readonly string[] RedactableMetadataPrefixes = [ "dicom.", "tiff.
         _apiCoreHelper = apiCoreHelper;
         _watcherManager = watcherManager;
         _folderResolver = profileFolderResolver;
+        _activationContext = activationContext;
     }
     internal static DaemonCommandRoute ResolveRoute(string? commandType)
     {
@@ -179,6 +182,10 @@ private static readonly string[] RedactableMetadataPrefixes = [ "dicom.", "tiff.
         try
         {
             var startupContext = BuildRealtimeStartupContext(desktop, protocolUri);
+            // As for a link handed over: the main window's init must not take the process
+            // arguments for the command, nor run a mode of its own; the runner runs this one.
+            _activationContext?.SuppressNextInitUriConsumption();
+            _activationContext?.SuppressNextStartupModeExecution();
             await _legacyCommandRunner.RunAsync(startupContext, token).ConfigureAwait(false);
             return BuildResult(command, true, $"{commandType} command dispatched to legacy execution pipeline.", new
             {
