@@ -129,6 +129,14 @@ public static partial class PlaySDKNative
         var port = Get(nPort);
         if (port == null) return false;
         port.Bytes += nSize;
+        if (port.RecordFile != null)
+        {
+            // A port that records writes what it is given into its file (the stand-in does not re-encode).
+            var data = new byte[nSize];
+            System.Runtime.InteropServices.Marshal.Copy(pBuf, data, 0, (int)nSize);
+            using var file = new FileStream(port.RecordFile, FileMode.Append);
+            file.Write(data);
+        }
         return true;
     }
 

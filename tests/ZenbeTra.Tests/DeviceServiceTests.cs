@@ -176,4 +176,87 @@ public class DeviceServiceTests : AppDataTest
         Assert.Equal(Connection.Stopped, device.ConnectionType);
         _storage._context.Dispose();
     }
+
+    /// <summary>Logs in to the stand-in camera and plays its second channel live in a grid tile.</summary>
+    private async Task<(DeviceService, ZenbeTra.Models.Device, VideoGridItem)> PlayLive()
+    {
+        var service = Start();
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+        var live = new VideoGridItem(0, ViewType.LiveView);
+        _components.RegisterComponent(live);
+        Assert.True(await service.PlayChannel(device.Channels[1], live, StreamType.Main));
+        Dispatcher.UIThread.RunJobs();
+        return (service, device, live);
+    }
+
+    [AvaloniaFact]
+    public async Task TwoWayTalkOpensOnTheDeviceAndCloses()
+    {
+        var (service, device, live) = await PlayLive();
+        Assert.True((await service.StartBidirectional(device.Channels[1])).Success);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(1, _camera.Talks);
+        Assert.NotEqual(IntPtr.Zero, live.BidirectionalHandle);
+        Assert.True(device.Channels[1].IsPlayingBidirectional);
+
+        service.StopAudioBidirectionalChannel(live.CurrentConnection.SDKPort);
+        Dispatcher.UIThread.RunJobs();
+        Assert.False(device.Channels[1].IsPlayingBidirectional);
+        Assert.False(NETClient.StopTalk(live.BidirectionalHandle));
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task RecordsALiveChannelToAFileUntilStopped()
+    {
+        var (service, device, live) = await PlayLive();
+        var port = live.CurrentConnection.SDKPort;
+        var file = Path.Combine(Folder, "yard.dav");
+        Assert.True(await service.StartRecording(port, file));
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(device.Channels[1].IsRecording);
+        Assert.Equal((byte)'B', File.ReadAllBytes(file)[0]);
+
+        Assert.True(await service.StopRecording(port));
+        Assert.False(device.Channels[1].IsRecording);
+        Assert.False(await service.StopRecording(port));
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task ConvertsAFileThroughAPlayPort()
+    {
+        var service = Start();
+        var source = Path.Combine(Folder, "in.dav");
+        var target = Path.Combine(Folder, "out.avi");
+        var content = Enumerable.Range(0, 20000).Select(i => (byte)i).ToArray();
+        File.WriteAllBytes(source, content);
+        var progress = new List<double>();
+
+        Assert.Equal(1, await service.ConvertFile(7, source, target, FileFormat.AVI, progress.Add));
+        Assert.Equal(content, File.ReadAllBytes(target));
+        Assert.True(progress.Count > 0 && progress[^1] == 1);
+        Assert.False(service.IsConvertingFile(7));
+        Assert.Equal(0, await service.ConvertFile(7, Path.Combine(Folder, "missing.dav"), target, FileFormat.AVI));
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task DewarpsAFisheyeChannelAndRotatesItsWindows()
+    {
+        var (service, device, live) = await PlayLive();
+        var port = live.CurrentConnection.SDKPort;
+        await service.StartFisheyeAsync(port, FisheyeVisualization.OriginalWithThreeSecondaries, FisheyePosition.Ceiling, live);
+        await service.StartFisheyeAsync(port, FisheyeVisualization.OriginalWithThreeSecondaries, FisheyePosition.Ceiling);
+        Assert.True(live.CurrentVisualization.IsFisheyeActive);
+        Assert.Equal(FisheyeVisualization.OriginalWithThreeSecondaries, live.CurrentVisualization.FisheyeVisualization);
+
+        // A drag in the lower right window (not the main one) rotates it: move mode, then the rotation.
+        service.MoveFisheye(IntPtr.Zero, new EptzCommandParameter { InitialX = 0.75, InitialY = 0.75, DeltaX = 4, DeltaY = 3 }, port);
+        var sent = PlaySDKNative.Ports[port].Eptz;
+        Assert.Equal(new[] { FISHEYE_EPTZCMD.FOUR_WARP_MOVE_WINS_ZOOM_OUT, FISHEYE_EPTZCMD.FOUR_WARP_CENTER_ROTATION_SETEX }, sent.Select(e => e.ePtzCmd));
+        Assert.Equal((3, 2, 4, 6), (sent[1].winId, sent[1].arg1, sent[1].arg2, sent[1].arg3));
+        Stop();
+    }
 }
