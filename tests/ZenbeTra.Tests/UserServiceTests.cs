@@ -11,6 +11,7 @@ using ZenbeTra.Services.Information;
 using ZenbeTra.Services.Message;
 using ZenbeTra.Services.Storage;
 using ZenbeTra.Services.User;
+using System.Reflection;
 using ZenbeTra.Web.Requests;
 
 namespace ZenbeTra.Tests;
@@ -19,6 +20,7 @@ public class UserServiceTests : AppDataTest
 {
     private readonly AccountServer _server = new("access-1", "refresh-1");
     private SQLiteStorageService _storage;
+    private readonly MessageService _messages = new();
 
     /// <summary>The services as a host builds them, the account client pointed at the loopback server.</summary>
     private UserService Start()
@@ -27,7 +29,7 @@ public class UserServiceTests : AppDataTest
         var settings = new FileGlobalSettingsService(new CryptographyService());
         _storage = new SQLiteStorageService(new InformationService(), settings);
         var account = new CallazoAccountService(new HttpClient { BaseAddress = _server.BaseAddress }, "access-1");
-        return new UserService(_storage, new MessageService(), new InformationService(), account, settings);
+        return new UserService(_storage, _messages, new InformationService(), account, settings);
     }
 
     private static ZenbeTra.Models.Device NewDevice(string serial)
@@ -76,6 +78,43 @@ public class UserServiceTests : AppDataTest
 
         Assert.True(await users.RemoveDevice(added));
         Assert.DoesNotContain(_server.Items("devices"), d => (string)d["serialNumber"] == "AB2");
+        _storage._context.Dispose();
+    }
+
+    /// <summary>A host's listener of the account's state ("UserStatusChanged").</summary>
+    private class StatusReceiver : IMessageReceiver
+    {
+        public System.Threading.Channels.Channel<object> Statuses { get; } = System.Threading.Channels.Channel.CreateUnbounded<object>();
+        public void OnMessageReceived(string message, params object[] parameters) => Statuses.Writer.TryWrite(parameters[0]);
+        public async Task<object> Next() => await Statuses.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10));
+    }
+
+    /// <summary>The renewal timer (every 4 hours, 10 minutes after a failure) comes due once.</summary>
+    private static void RenewNow(UserService users)
+        => typeof(UserService).GetMethod("OnTimerElapsed", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(users, new object[] { null, null });
+
+    [Fact]
+    public async Task RenewsTheCloudTokensAndGoesOfflineWhenTheRenewalIsRefused()
+    {
+        var users = Start();
+        var cloud = await users.CreateUser("Ana", "ana@example.test");
+        cloud.Credentials.RefreshToken = "refresh-1";
+        await users.SetCurrentUser(cloud);
+        // The host's sign-in keeps the time of the last valid login.
+        new FileGlobalSettingsService(new CryptographyService()).SetString(nameof(GlobalSettingsEnum.LastLoginValid), DateTime.Now.ToString());
+        var receiver = new StatusReceiver();
+        _messages.Register(receiver, "UserStatusChanged");
+
+        RenewNow(users);
+        Assert.Equal(AccessType.Cloud, await receiver.Next());
+        var credentials = users.GetCurrentUser().Credentials;
+        Assert.Equal((_server.AccessToken, _server.RefreshToken), (credentials.AccessToken, credentials.RefreshToken));
+        Assert.True(await users.AddDevice(NewDevice("AB3")));
+
+        credentials.RefreshToken = "revoked";
+        RenewNow(users);
+        Assert.Equal(AccessType.Offline, await receiver.Next());
+        ((System.Timers.Timer)typeof(UserService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(users)!).Stop();
         _storage._context.Dispose();
     }
 }
