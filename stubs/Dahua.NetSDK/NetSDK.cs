@@ -315,7 +315,7 @@ public static partial class NetSDKNative
         => Ask(lLoginID, $"PTZ {nChannelID} {dwPTZCommand} {lParam1} {lParam2} {lParam3} {dwStop}") != null;
 
     /// <summary>Downloads the recordings of a channel between two times into sSavedFileName: the
-    /// frames go to the file, progress to the callback until the downloaded size reaches the total.</summary>
+    /// frames go to the file, then the callback is told the downloaded size reached the total.</summary>
     public static IntPtr CLIENT_DownloadByTimeEx(IntPtr lLoginID, int nChannelId, int nRecordFileType, ref NET_TIME tmStart,
         ref NET_TIME tmEnd, string sSavedFileName, fTimeDownLoadPosCallBack cbTimeDownLoadPos, IntPtr dwUserData,
         IntPtr fDownLoadDataCallBack, IntPtr dwDataUser, IntPtr pReserved)
@@ -327,10 +327,16 @@ public static partial class NetSDKNative
         var info = new NET_RECORDFILE_INFO { ch = (uint)nChannelId, starttime = tmStart, endtime = tmEnd };
         var seconds = Math.Max(1, (int)(tmEnd.ToDateTime() - tmStart.ToDateTime()).TotalSeconds);
         var frame = Frame.Bitmap(64, 48, (byte)(nChannelId * 40));
-        Task.Run(() =>
+        Task.Run(async () =>
         {
+            // The device sends one second of the recording every 50 ms (a download takes time; the
+            // caller has its handle before the end is reported).
             using (var file = File.Create(sSavedFileName))
-                for (var s = 0; s < seconds && !stop.IsCancellationRequested; s++) file.Write(frame);
+                for (var s = 0; s < seconds && !stop.IsCancellationRequested; s++)
+                {
+                    await Task.Delay(50);
+                    file.Write(frame);
+                }
             if (stop.IsCancellationRequested) return;
             var total = (uint)Math.Max(1, seconds * frame.Length / 1024);
             cbTimeDownLoadPos?.Invoke(handle, total, total, 0, info, dwUserData);
