@@ -11,6 +11,9 @@ public static class ServiceConstants
     public static class SoftwareUpdate
     {
         public static bool IsBeta = Constants.Features.IsBetaCronos;
+
+        /// <summary>The update server's address (a setting of the host).</summary>
+        public static string Address = "https://api-cronos.example/";
     }
 
     public static class SoftwareSurvey

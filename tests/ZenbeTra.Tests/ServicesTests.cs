@@ -139,3 +139,20 @@ public class MessageAndToastTests
         Assert.Equal(new object[] { 1, 2, 0 }, counter.Messages.Select(m => m[0]));
     }
 }
+
+public class SoftwareUpdateTests
+{
+    [Fact]
+    public async Task ReadsTheLatestReleaseFromTheUpdateServer()
+    {
+        using var server = new Cronos.Server.CronosServer();
+        ZenbeTra.Services.ServiceConstants.SoftwareUpdate.Address = server.BaseAddress.ToString();
+        var updates = new ZenbeTra.Services.SoftwareUpdate.SoftwareUpdateService();
+        Assert.False(await updates.CheckLastVersion());
+
+        server.Publish("ZENBETRAMAC", updates.IsBeta ? "beta" : "prod", "999.1.0", server.BaseAddress + "files/ZenbeTra.zip");
+        Assert.True(await updates.CheckLastVersion());
+        Assert.Equal(new Version(999, 1, 0), updates.Cronos.RemoteVersion);
+        Assert.True(await updates.ExistsUpdate());
+    }
+}

@@ -179,11 +179,11 @@ namespace ZenbeTra.Services.SoftwareUpdate
 
                 var cronosUrl = RuntimeInformation.IsOSPlatform(OSPlatform.Windows)
                     ? IsBeta
-                        ? "https://api-cronos.example/v1/version/SW/ZENBETRAWIN/beta/latest"
-                        : "https://api-cronos.example/v1/version/SW/ZENBETRAWIN/prod/latest"
+                        ? $"{ServiceConstants.SoftwareUpdate.Address}v1/version/SW/ZENBETRAWIN/beta/latest"
+                        : $"{ServiceConstants.SoftwareUpdate.Address}v1/version/SW/ZENBETRAWIN/prod/latest"
                     : IsBeta
-                        ? "https://api-cronos.example/v1/version/SW/ZENBETRAMAC/beta/latest"
-                        : "https://api-cronos.example/v1/version/SW/ZENBETRAMAC/prod/latest";
+                        ? $"{ServiceConstants.SoftwareUpdate.Address}v1/version/SW/ZENBETRAMAC/beta/latest"
+                        : $"{ServiceConstants.SoftwareUpdate.Address}v1/version/SW/ZENBETRAMAC/prod/latest";
 
                 var value = await DownloadString(webClient, cronosUrl, 2000, tokenSource);
 
