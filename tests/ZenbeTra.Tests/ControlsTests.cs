@@ -71,3 +71,36 @@ public class PTZControlTests
         window.Close();
     }
 }
+
+public class LiveVideoCustomGridControlTests
+{
+    [AvaloniaFact]
+    public void WhenTheSectionsOverflowOnlyTheLastExpandedOneStaysOpen()
+    {
+        var scope = new NameScope();
+        var noise = new NoiseReductionControl { Name = "Part_NoiseReductionControl", IsExpanded = true };
+        var fishEye = new FishEyeControl { Name = "Part_FishEyeControl", IsExpanded = true };
+        var device = new Expander { Name = "Part_DeviceExpander", MinHeight = 1000, IsExpanded = true };
+        var favorite = new Expander { Name = "Part_FavoriteExpander", IsExpanded = true };
+        var layout = new Expander { Name = "Part_ExpandedLayout", IsExpanded = true };
+        var ptz = new PTZControl { Name = "Part_ExpanderPTZ" };
+        var grid = new LiveVideoCustomGridControl { Height = 300, LastExpanderType = ExpanderType.PTZ };
+        foreach (var c in new Control[] { noise, fishEye, device, favorite, layout, ptz })
+        {
+            grid.Children.Add(c);
+            scope.Register(c.Name!, c);
+        }
+        NameScope.SetNameScope(grid, scope);
+        var window = new Window { Width = 300, Height = 300, Content = grid };
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        grid.Height = 280;
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.True(ptz.IsExpanded);
+        Assert.False(noise.IsExpanded);
+        Assert.False(fishEye.IsExpanded);
+        Assert.False(device.IsExpanded || favorite.IsExpanded || layout.IsExpanded);
+        window.Close();
+    }
+}
