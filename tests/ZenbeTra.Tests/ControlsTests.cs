@@ -104,3 +104,17 @@ public class LiveVideoCustomGridControlTests
         window.Close();
     }
 }
+
+public class ToastOverlayTests
+{
+    [AvaloniaFact]
+    public void AToastShowsItsMessageAndSecondLine()
+    {
+        var overlay = new ToastOverlay();
+        overlay.Show(new ZenbeTra.Models.Toast { Message = "Door offline", SecondaryMessage = "Reconnecting", DisplayTime = TimeSpan.FromSeconds(5) });
+        Dispatcher.UIThread.RunJobs();
+
+        var text = Assert.IsType<TextBlock>(Assert.IsType<Border>(Assert.Single(overlay.Children)).Child);
+        Assert.Equal("Door offline\nReconnecting", text.Text);
+    }
+}

@@ -348,7 +348,7 @@ namespace ZenbeTra.Controls
                             // StaysOpenOnClick lets several analytics layers be toggled in one
                             // visit. The checkbox icons only mirror state: IsHitTestVisible =
                             // false routes clicks to the menu item's command. The three items send
-                            // IVS.Rule, IVS.AlarmTemp and IVS.Motion to the same handler, which
+                            // IVS.TripwiresIntrusion, IVS.AlarmEvents and IVS.MotionDetection to the same handler, which
                             // tells them apart by that parameter.
                             StaysOpenOnClick = true,
                             Classes = { "WithCheckbox" },
@@ -366,7 +366,7 @@ namespace ZenbeTra.Controls
                                 Converter = new ForegroundHighlightColorConverter()
                             },
                             Command = new Command<IVS>(OnIVSChanged),
-                            CommandParameter = IVS.Rule,
+                            CommandParameter = IVS.TripwiresIntrusion,
                             Icon = new CheckBox
                             {
                                 Width = 20,
@@ -399,7 +399,7 @@ namespace ZenbeTra.Controls
                                 Converter = new ForegroundHighlightColorConverter()
                             },
                             Command = new Command<IVS>(OnIVSChanged),
-                            CommandParameter = IVS.AlarmTemp,
+                            CommandParameter = IVS.AlarmEvents,
                             Icon = new CheckBox
                             {
                                 Width = 20,
@@ -433,7 +433,7 @@ namespace ZenbeTra.Controls
                                 Converter = new ForegroundHighlightColorConverter()
                             },
                             Command = new Command<IVS>(OnIVSChanged),
-                            CommandParameter = IVS.Motion,
+                            CommandParameter = IVS.MotionDetection,
                             Icon = new CheckBox
                             {
                                 Width = 20,
