@@ -43,6 +43,21 @@ namespace Manager.Model
         public bool Value;
     }
 
+    /// <summary>Whether new sales invoices' amounts include tax.</summary>
+    public sealed class SalesInvoiceAmountsTaxInclusiveDefault : Object
+    {
+        public bool Value;
+    }
+
+    /// <summary>The balance sheet account cash on hand is kept in.</summary>
+    public sealed class BalanceSheetCashOnHandAccount : Object
+    {
+        public string Name;
+        public string Code;
+
+        public override string ToString() => Name;
+    }
+
     /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>
     public sealed class PayslipEarningsItem : Object
     {

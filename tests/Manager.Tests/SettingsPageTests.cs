@@ -169,6 +169,18 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task The_sales_quote_tax_inclusive_default_is_the_sales_invoice_one()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Tax default shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Tax default shop").Key;
+        var key = Guid.NewGuid().ToString();
+        Assert.Contains("checked: Value", await admin.GetStringAsync("/credit-note-amounts-tax-inclusive-default-form?FileID=" + file));
+        await admin.PostAsync("/sales-quote-amounts-tax-inclusive-default-form?FileID=" + file + "&Key=" + key, Form(("Key", key), ("Value", "true")));
+        Assert.True(new ObjectStore().Get(file).OfType<Manager.Model.SalesInvoiceAmountsTaxInclusiveDefault>().Single().Value);
+    }
+
+    [Fact]
     public async Task A_payslip_earnings_item_is_saved_with_its_account()
     {
         var admin = await server.Administrator();
