@@ -21,5 +21,8 @@ public static class ServiceConstants
         public static bool IsBeta = Constants.Features.IsBetaCronos;
 
         public static bool IsProd = true;
+
+        /// <summary>The survey server's address (a setting of the host).</summary>
+        public static string Address = "https://api.updates.example/";
     }
 }

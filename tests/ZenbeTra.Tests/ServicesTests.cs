@@ -140,7 +140,7 @@ public class MessageAndToastTests
     }
 }
 
-public class SoftwareUpdateTests
+public class SoftwareUpdateAndSurveyTests
 {
     [Fact]
     public async Task ReadsTheLatestReleaseFromTheUpdateServer()
@@ -154,5 +154,18 @@ public class SoftwareUpdateTests
         Assert.True(await updates.CheckLastVersion());
         Assert.Equal(new Version(999, 1, 0), updates.Cronos.RemoteVersion);
         Assert.True(await updates.ExistsUpdate());
+    }
+
+    [Fact]
+    public async Task FindsASurveyOnlyWhenOneIsPublished()
+    {
+        using var server = new Cronos.Server.CronosServer();
+        ZenbeTra.Services.ServiceConstants.SoftwareSurvey.Address = server.BaseAddress.ToString();
+        var surveys = new ZenbeTra.Services.Survey.SoftwareSurveyService();
+        Assert.False(await surveys.ExistsSurvey());
+
+        server.Publish("ZENBETRA-PESQUISA-MACOS", surveys.IsBeta ? "beta" : "prod", "1.0.2", server.BaseAddress + "surveys/1");
+        Assert.True(await surveys.ExistsSurvey());
+        Assert.Equal(new Version(1, 0, 2), surveys.Cronos.RemoteVersion);
     }
 }

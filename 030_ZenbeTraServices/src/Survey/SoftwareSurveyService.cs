@@ -47,15 +47,15 @@ namespace ZenbeTra.Services.Survey
 					// and with neither flag the dev endpoint is used.
 					string apiUrl = RuntimeInformation.IsOSPlatform(OSPlatform.Windows)
 						? IsBeta
-								? "https://api.updates.example/v1/version/SW/ZENBETRA-PESQUISA-WINDOWS/beta/latest"
+								? $"{ServiceConstants.SoftwareSurvey.Address}v1/version/SW/ZENBETRA-PESQUISA-WINDOWS/beta/latest"
 								: IsProd
-									? "https://api.updates.example/v1/version/SW/ZENBETRA-PESQUISA-WINDOWS/prod/latest"
-									: "https://api.updates.example/v1/version/SW/ZENBETRA-PESQUISA-WINDOWS/dev/latest"
+									? $"{ServiceConstants.SoftwareSurvey.Address}v1/version/SW/ZENBETRA-PESQUISA-WINDOWS/prod/latest"
+									: $"{ServiceConstants.SoftwareSurvey.Address}v1/version/SW/ZENBETRA-PESQUISA-WINDOWS/dev/latest"
 						: IsBeta
-								? "https://api.updates.example/v1/version/SW/ZENBETRA-PESQUISA-MACOS/beta/latest"
+								? $"{ServiceConstants.SoftwareSurvey.Address}v1/version/SW/ZENBETRA-PESQUISA-MACOS/beta/latest"
 								: IsProd
-									? "https://api.updates.example/v1/version/SW/ZENBETRA-PESQUISA-MACOS/prod/latest"
-									: "https://api.updates.example/v1/version/SW/ZENBETRA-PESQUISA-MACOS/dev/latest";
+									? $"{ServiceConstants.SoftwareSurvey.Address}v1/version/SW/ZENBETRA-PESQUISA-MACOS/prod/latest"
+									: $"{ServiceConstants.SoftwareSurvey.Address}v1/version/SW/ZENBETRA-PESQUISA-MACOS/dev/latest";
 
 					// waitTime is passed on but DownloadString does not read it.
 					var result = await DownloadString(webClient, apiUrl, 2000, tokenSource);
