@@ -10,6 +10,7 @@ using Avalonia.Media;
 using ReactiveUI;
 using ZenbeTra.Controls.Drawing;
 using ZenbeTra.Converters;
+using Avalonia.Input;
 using ZenbeTra.Core.Input;
 using ZenbeTra.Localization;
 using ZenbeTra.Models.Enums;

@@ -53,5 +53,25 @@ namespace ZenbeTra.Controls
             if (!zoom)
                 OnDigitalZoom(DigitalZoomEventType.Off, 0, 0);
         }
+
+        // The menu's and the toolbar's playback and picture items: each goes on to the grid for
+        // this tile, like the other On* calls.
+        private void OnToggleExpand()
+        {
+            CloseMenuHamburguer();
+            _parent.OnToggleExpand(Index, _type);
+        }
+
+        private void OnPlayBackDirection() => _parent.OnPlayBackDirection(Index, SdkComponent);
+
+        private void OnPlayLoop() => _parent.OnPlayLoop(Index, SdkComponent);
+
+        private void ColorAdjustments() => _parent.OnColorAdjustments(Index, SdkComponent);
+
+        private void NoiseReductionToggleButtonTapped(object sender, Avalonia.Interactivity.RoutedEventArgs e)
+        {
+            CloseMenuHamburguer();
+            _parent.OnNoiseReduction(Index, SdkComponent);
+        }
     }
 }
