@@ -23,6 +23,9 @@ The PropojkaRequest queue is held in memory:
   GET  /standin/sign-batches/<guid>   the batch's requests (State) and the files uploaded for them
   POST /api/DocumentSign/GetRequests|PDFBytes|DocInfo|SetRequestState|SaveSettings and
   PUT  /api/Gallery/Upload|FileSystemTag  the PDF signing link's calls on those requests
+  POST /standin/users                 [{"Email", "Password"}]  the accounts that may sign in
+  POST /api/User/AuthByCredentials    {"Email", "Password"} -> {"BearerToken", "RefreshToken", "BearerExpiration"}
+       for a known account (an unsigned token naming the user and this back end), else 401
 (the agent's calls come under /api/, in any case). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
 
@@ -44,6 +47,7 @@ PROFILES = []
 CLIENTS = []
 SCRIPTS = {}
 SIGN_REQUESTS = []
+USERS = {}
 DOCUMENTS = {}
 FILES = {}
 API_ACCOUNT = str(uuid.uuid4())
@@ -180,10 +184,7 @@ class Handler(BaseHTTPRequestHandler):
                         scripts.writestr(name, text)
                 return self._send_file(None, archive.getvalue(), "application/zip")
             if path == "/PropojkaRequest/GetCompanyApiAuth":
-                host = self.headers.get("Host") or "127.0.0.1"
-                claims = {"UserId": API_ACCOUNT, "aud": "http://%s/" % host, "exp": int(time.time()) + 3600}
-                bearer = b64url(b'{"alg":"none"}') + "." + b64url(json.dumps(claims).encode("utf-8")) + ".sig"
-                return self._send(200, {"bt": bearer, "rt": "refresh-" + API_ACCOUNT})
+                return self._send(200, {"bt": self._token(API_ACCOUNT, int(time.time()) + 3600), "rt": "refresh-" + API_ACCOUNT})
         if path.startswith("/standin/sign-batches/"):
             return self._send(200, self._batch(path.rsplit("/", 1)[1]))
         if path.startswith("/standin/requests/"):
@@ -193,6 +194,11 @@ class Handler(BaseHTTPRequestHandler):
         self._send(404, {"message": "not found"})
 
     do_PUT = lambda self: self.do_POST()
+
+    def _token(self, user_id, expires):
+        """An unsigned bearer token naming the user and this back end (its audience)."""
+        claims = {"UserId": user_id, "aud": "http://%s/" % (self.headers.get("Host") or "127.0.0.1"), "exp": expires}
+        return b64url(b'{"alg":"none"}') + "." + b64url(json.dumps(claims).encode("utf-8")) + ".sig"
 
     @staticmethod
     def _batch(id_batch):
@@ -255,6 +261,17 @@ class Handler(BaseHTTPRequestHandler):
         if path == "/standin/clients":
             CLIENTS[:] = body
             return self._send(200, CLIENTS)
+        if path == "/standin/users":
+            USERS.clear()
+            USERS.update({str(field(u, "Email")).lower(): {"Password": field(u, "Password"), "UserId": str(uuid.uuid4())} for u in body})
+            return self._send(200, sorted(USERS))
+        if path.lower() == "/user/authbycredentials":
+            user = USERS.get(str(field(body, "Email") or "").lower())
+            if user is None or user["Password"] != field(body, "Password"):
+                return self._send(401, {"message": "Invalid e-mail or password."})
+            expires = int(time.time()) + 3600
+            return self._send(200, {"BearerToken": self._token(user["UserId"], expires), "RefreshToken": "refresh-" + user["UserId"],
+                                    "BearerExpiration": time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(expires))})
         if path == "/standin/sign-batches":
             for document in body.get("Documents") or []:
                 id_document = str(uuid.uuid4())
