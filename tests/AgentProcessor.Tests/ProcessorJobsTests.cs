@@ -58,7 +58,9 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
         public string ReceiveContainerName(string previousContainerName) => previousContainerName;
         public bool ValidateTokenDriver(CryptoProviderType cryptoProvider = CryptoProviderType.CryptoPro) => true;
-        public void AddMethod(string methodName, TimeSpan elapsedTime, MethodCallResultType methodCallResultType) { }
+        public System.Collections.Concurrent.ConcurrentQueue<(string, MethodCallResultType)> Calls { get; } = new();
+        public void AddMethod(string methodName, TimeSpan elapsedTime, MethodCallResultType methodCallResultType) =>
+            Calls.Enqueue((methodName, methodCallResultType));
         public ProxySettings RawSettings => null;
         public Lazy<IWebProxy> LazyWebProxy { get; } = new(() => null);
         public ProcessingType ProcessingType => ProcessingType.Ui;
@@ -78,7 +80,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
             IxdeTroFactoryWrapper.Initialize();
             NLog.LogManager.Configuration ??= new NLog.Config.LoggingConfiguration();
             var services = new ServiceCollection();
-            var host = new Host();
+            var host = Host = new Host();
             TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
             ProcessorInfrastructure.Deploy(services);
             services.AddTxSystemData()
@@ -103,6 +105,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         }
 
         public ServiceProvider Provider { get; }
+        public Host Host { get; }
 
         public void Dispose()
         {
@@ -131,7 +134,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     {
         using var scope = _agent.Provider.CreateScope();
         return scope.ServiceProvider.GetRequiredService<IIxdeTro>().OpenStore(StoreLocation.CurrentUser)
-            .GetAllCertificates().Single().Thumbprint;
+            .GetAllCertificates().Single(c => c.Subject.Contains("Stand-in signer")).Thumbprint;
     }
 
     private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
@@ -212,8 +215,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     {
         var answer = await Call(new { MethodName = "GetCertificatesFromStore" });
 
-        var cert = Assert.Single(answer.GetProperty("certificates").EnumerateArray());
-        Assert.Equal(Thumbprint(), cert.GetProperty("thumb").GetString());
+        Assert.Contains(answer.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == Thumbprint());
     }
 
     [Fact]
@@ -226,5 +228,137 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.Contains("trace-1", unknown.GetProperty("errorInfo").GetString());
         Assert.Equal(typeof(ArgumentException).ToString(), empty.GetProperty("category").GetString());
         Assert.False(string.IsNullOrEmpty(empty.GetProperty("error").GetString()));
+    }
+
+    [Fact]
+    public async Task CreateCertificateRequest_OnTheToken_MakesTheKeyThereAndSignsTheRequestWithIt()
+    {
+        var answer = await Call(new
+        {
+            MethodName = "CreateCertificateRequest", dn = "2.5.4.3=Token Holder,2.5.4.4=Ivanov,1.2.643.100.4=7701234567,2.5.4.6=RU",
+            localProvider = 80, eku = "1.3.6.1.5.5.7.3.2", altNames = Array.Empty<object>(), tokenInfo = new { slotId = 0, tokenType = 1 }
+        });
+
+        Assert.True(answer.TryGetProperty("bdRequest", out _), answer.ToString());
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(Convert.FromBase64String(answer.GetProperty("bdRequest").GetString()));
+        var container = Encoding.UTF8.GetString(Convert.FromBase64String(answer.GetProperty("containerName").GetString())).Split("||")[0];
+        var subject = (Org.BouncyCastle.Asn1.Asn1Sequence)request.GetCertificationRequestInfo().Subject.ToAsn1Object();
+        var inn = ((Org.BouncyCastle.Asn1.Asn1Sequence)((Org.BouncyCastle.Asn1.Asn1Set)subject[2])[0])[1];
+        var extensions = request.GetRequestedExtensions();
+        Assert.True(request.Verify());
+        Assert.StartsWith("ivanov_7701234567_", container);
+        Assert.IsType<Org.BouncyCastle.Asn1.DerNumericString>(inn);
+        Assert.Equal("СКЗИ Рутокен ЭЦП", Org.BouncyCastle.Asn1.DerUtf8String.GetInstance(
+            extensions.GetExtension(new("1.2.643.100.111")).GetParsedValue()).GetString());
+        Assert.Contains("1.3.6.1.5.5.7.3.2", extensions.GetExtension(new("1.3.6.1.4.1.311.21.7")).GetParsedValue().ToString());
+    }
+
+    [Fact]
+    public async Task GetExtVersionAndGetCspVersion_AnswerTheAgentAndProviderVersions()
+    {
+        var agent = await Call(new { MethodName = "GetExtVersion" });
+        var csp = await Call(new { MethodName = "GetCspVersion" });
+
+        Assert.Equal("3.1.4", agent.GetProperty("result").GetString());
+        Assert.StartsWith("Stand-in", csp.GetProperty("name").GetString());
+        Assert.Equal(5, csp.GetProperty("major").GetInt32());
+    }
+
+    /// <summary>Without the provider's configuration tool on the machine, its licence is not vouched for.</summary>
+    [Fact]
+    public async Task TestMethod_ReportsTheProviderVersionAndNoValidLicence()
+    {
+        var answer = await Call(new { MethodName = "TestMethod", checkCp = true, localCspType = "80" });
+
+        Assert.StartsWith("5.", answer.GetProperty("cpVersion").GetString());
+        Assert.Equal("Не удалось проверить валидность лицензии Крипто-Про!", answer.GetProperty("cryptoLicense").GetString());
+    }
+
+    [Fact]
+    public async Task CreateCertificateRequest_ThenInstallCertificate_TheIssuedCertificateSignsWithTheRequestKey()
+    {
+        var requested = await Call(new
+        {
+            MethodName = "CreateCertificateRequest", dn = "2.5.4.3=Re-enrolled,2.5.4.4=Petrov", localProvider = 80,
+            eku = "1.3.6.1.5.5.7.3.2", altNames = Array.Empty<object>(), password = ""
+        });
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(Convert.FromBase64String(requested.GetProperty("bdRequest").GetString()));
+        var ca = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator("ECGOST3410");
+        ca.Init(new Org.BouncyCastle.Crypto.Parameters.ECKeyGenerationParameters(
+            Org.BouncyCastle.Asn1.Rosstandart.RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA, new Org.BouncyCastle.Security.SecureRandom()));
+        var issuer = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+        issuer.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(7));
+        issuer.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=Test CA"));
+        issuer.SetSubjectDN(request.GetCertificationRequestInfo().Subject);
+        issuer.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+        issuer.SetNotAfter(DateTime.UtcNow.AddYears(1));
+        issuer.SetPublicKey(request.GetPublicKey());
+        var issued = issuer.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory(
+            "GOST3411-2012-256WITHECGOST3410-2012-256", ca.GenerateKeyPair().Private)).GetEncoded();
+
+        var installed = await Call(new
+        {
+            MethodName = "InstallCertificate", base64Cert = Convert.ToBase64String(issued),
+            containerNameBase64 = requested.GetProperty("containerName").GetString(), localCspType = 80, password = ""
+        });
+        var thumb = Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(issued));
+        var signed = await Call(new { MethodName = "MrSign", content = B64("act"), cert_thumb = thumb, sign_format = "Ds" });
+        var check = await Call(new { MethodName = "MrCheckSign", content = B64("act"), sgn_content = signed.GetProperty("sign_content").GetString() });
+
+        Assert.True(string.IsNullOrEmpty(installed.GetProperty("callBackResult").GetString()), installed.ToString());
+        Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
+        Assert.Equal(thumb, check.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
+    }
+
+    [Fact]
+    public async Task DeleteContainerFromCsp_RemovesTheRequestContainerAndReportsOneThatIsGone()
+    {
+        var requested = await Call(new
+        {
+            MethodName = "CreateCertificateRequest", dn = "2.5.4.3=Withdrawn,2.5.4.4=Sidorov", localProvider = 80,
+            eku = "1.3.6.1.5.5.7.3.2", altNames = Array.Empty<object>(), password = ""
+        });
+        var container = requested.GetProperty("containerName").GetString();
+
+        var deleted = await Call(new { MethodName = "DeleteContainerFromCsp", localCspType = 80, containerName = container });
+        var again = await Call(new { MethodName = "DeleteContainerFromCsp", localCspType = 80, containerName = container });
+
+        Assert.True(string.IsNullOrEmpty(deleted.GetProperty("result").GetString()), deleted.ToString());
+        Assert.Contains("Не удалось удалить контейнер", again.GetProperty("result").GetString());
+    }
+
+    [Fact]
+    public async Task Statistics_CountASuccessAndAnUnsupportedMethodAlsoAsAFailure()
+    {
+        await Call(new { MethodName = "GetExtVersion" });
+        await Call(new { MethodName = "NoSuchStatMethod" });
+
+        Assert.Contains(("GetExtVersion", MethodCallResultType.Success), _agent.Host.Calls);
+        Assert.Equal(new[] { MethodCallResultType.Unsupported, MethodCallResultType.Failure },
+            _agent.Host.Calls.Where(c => c.Item1 == "NoSuchStatMethod").Select(c => c.Item2));
+    }
+
+    [Fact]
+    public async Task ActiveDelay_HoldsTheRequestAndACancelDuringItEndsTheRequestAsCanceled()
+    {
+        var config = _agent.Provider.GetRequiredService<IConfiguration>();
+        config["DelayService:IsActive"] = "true";
+        config["DelayService:MinimumDelaySec"] = config["DelayService:MaximumDelaySec"] = "1";
+        try
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            await Call(new { MethodName = "GetVersion" });
+            Assert.True(watch.Elapsed >= TimeSpan.FromSeconds(0.9), watch.Elapsed.ToString());
+
+            using var scope = _agent.Provider.CreateScope();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => scope.ServiceProvider.GetRequiredService<IProcessor>().Process(
+                new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(new { MethodName = "GetCspVersion" })), "trace-2",
+                new CancellationTokenSource(100).Token));
+            Assert.Contains(("GetCspVersion", MethodCallResultType.Canceled), _agent.Host.Calls);
+        }
+        finally
+        {
+            config["DelayService:IsActive"] = "false";
+        }
     }
 }
