@@ -282,7 +282,7 @@ namespace Manager.Model
     {
         public DateTime Date;
         [References(typeof(BankAccount))]
-        public Guid BankAccount;
+        public Guid? BankAccount;
     }
 
     /// <summary>The closing balance a bank statement shows for an account at a date.</summary>
@@ -372,5 +372,25 @@ namespace Manager.Model
         public Period[] Periods;
         public string Footer;
         public bool AccountCodes;
+    }
+}
+
+namespace Manager.Model
+{
+    /// <summary>Money moved from one bank or cash account of the business to another.</summary>
+    public sealed class InterAccountTransfer : Object
+    {
+        public DateTime Date;
+        public string Reference;
+        public string Description;
+        [Required]
+        public Guid? PaidFrom;
+        [Required]
+        public Guid? ReceivedIn;
+        public decimal Amount;
+        public BankClearStatus PaidFromClearStatus;
+        public DateTime? PaidFromClearDate;
+        public BankClearStatus ReceivedInClearStatus;
+        public DateTime? ReceivedInClearDate;
     }
 }

@@ -54,4 +54,30 @@ public sealed class ReportPageTests(ServerFixture server)
         var drill = Regex.Match(page, "href=\"(/starting-balance-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
         Assert.Contains("1,000.00", await admin.GetStringAsync(drill));
     }
+
+    [Fact]
+    public async Task The_bank_reconciliation_statement_adds_pending_deposits_and_less_pending_withdrawals_to_the_bank_balance()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Statement shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Statement shop").Key;
+        async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q, Form(fields))).Content.ReadAsStringAsync();
+        var bank = await Post("/bank-account-form", ("Name", "Main bank"), ("StartingBalance", "1000"));
+        var savings = await Post("/bank-account-form", ("Name", "Savings"));
+        await Post("/receipt-form", ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "100"));
+        await Post("/receipt-form", ("Date", "2026-03-20"), ("BankAccount", bank), ("Description", "Late payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
+        await Post("/payment-form", ("Date", "2026-03-25"), ("BankAccount", bank), ("Description", "Slow payee"), ("BankClearDate", "2026-04-02"), ("Lines[0].Amount", "30"));
+        await Post("/inter-account-transfer-form", ("Date", "2026-03-15"), ("PaidFrom", bank), ("ReceivedIn", savings), ("Amount", "200"));
+        var statement = await Post("/bank-reconciliation-statement-form", ("Date", "2026-03-31"), ("BankAccount", bank));
+        var view = "/bank-reconciliation-statement-view" + q + "&Key=" + statement;
+        Assert.StartsWith("/bank-reconciliation-closing-balance-form?", (await admin.GetAsync(view)).Headers.Location?.ToString());
+        await Post("/bank-reconciliation-closing-balance-form", ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "900"));
+
+        var text = Regex.Replace(await admin.GetStringAsync(view), "<[^>]+>", " ");
+        Assert.Matches(@"Closing balance as per bank\s+900\.00", text);
+        Assert.Matches(@"Late payer\s+40\.00", text);
+        Assert.Matches(@"Slow payee\s+30\.00", text);
+        Assert.Matches(@"Adjusted closing balance as per bank statement\s+910\.00", text);
+        Assert.Matches(@"Closing balance as per balance sheet\s+910\.00", text);
+    }
 }

@@ -193,4 +193,23 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         await admin.PostAsync("/payslip-earnings-item-form?FileID=" + file, Form(("Name", "Overtime"), ("Account", account)));
         Assert.Equal(account, new ObjectStore().Get(file).OfType<Manager.Model.PayslipEarningsItem>().Single().Account.ToString());
     }
+
+    [Fact]
+    public async Task Exchange_rates_saved_are_listed_by_date_and_the_starting_rate_holds_before_them()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Rates shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Rates shop").Key;
+        var q = "?FileID=" + file;
+        var key = Manager.Serialization.BaseCurrency.ToString();
+        await admin.PostAsync("/base-currency-form" + q + "&Key=" + key, Form(("Key", key), ("Currency", Manager.Model.Master.Currencies.All.Single(x => x.Code == "EUR").Key.ToString())));
+        var usd = await (await admin.PostAsync("/foreign-currency-form" + q, Form(("Code", "USD"), ("Name", "US dollar"), ("StartingExchangeRate", "1.05")))).Content.ReadAsStringAsync();
+        await admin.PostAsync("/start-date-form" + q + "&Key=" + Manager.Serialization.StartDate, Form(("Key", Manager.Serialization.StartDate.ToString()), ("Date", "2026-01-01")));
+        Assert.Contains("1 EUR =", await admin.GetStringAsync("/exchange-rate-form" + q));
+        await admin.PostAsync("/exchange-rate-form" + q, Form(("Date", "2026-03-01"), ("Rates", "1"), ("Rates[0].Currency", usd), ("Rates[0].Rate", "1.10")));
+
+        var list = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/exchange-rates" + q), "<[^>]+>", " ");
+        Assert.Matches(@"3/1/2026\s+1\.10", list);
+        Assert.Matches(@"1/1/2026\s+1\.05", list);
+    }
 }

@@ -63,6 +63,7 @@ namespace Manager.Model.Enums
         CashReceipt,
         CashPayment,
         JournalEntry,
+        InterAccountTransfer,
     }
 
     public enum ChartOfAccountsCategory

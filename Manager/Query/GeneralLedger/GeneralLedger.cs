@@ -99,6 +99,11 @@ namespace Manager.Query.GeneralLedger
                     yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount };
                 }
             }
+            // A transfer: money out of one bank or cash account into another.
+            var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
+            foreach (var t in all.OfType<InterAccountTransfer>())
+                foreach (var (account, amount) in new[] { (t.PaidFrom, -t.Amount), (t.ReceivedIn, t.Amount) })
+                    yield return new GeneralLedgerTransaction { Source = t.Key, TransactionType = TransactionType.InterAccountTransfer, Date = t.Date, Account = account != null && cashAccounts.Contains(account.Value) ? CashOnHand : CashAtBank, Subaccount = account, Description = t.Description, Amount = amount };
         }
 
         /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>

@@ -65,7 +65,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
 
                         if (currency.HasValue)
                             using (this.Span(null, "input-group-addon input-sm"))
-                                this.Write(Currencies.Get(currency.Value).Code);
+                                this.Write(Manager.Model.Master.Currencies.Get(currency.Value).Code);
                     }
                 }
             }

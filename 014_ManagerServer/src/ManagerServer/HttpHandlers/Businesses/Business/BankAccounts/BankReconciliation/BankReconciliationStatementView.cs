@@ -5,14 +5,12 @@ using Manager;
 using Manager.Model;
 using Manager.Query;
 using Manager.Model.Enums;
-using Manager.Derived;
-using Manager.Caching;
-using ManagerServer.HttpHandlers.Businesses.Business.BankTransactions;
+using BankReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
+using BankPaymentForm = ManagerServer.HttpHandlers.Businesses.Business.Payments.PaymentForm;
 using ManagerServer.HttpHandlers.Businesses.Business.InterAccountTransfers;
 using ManagerServer.HttpHandlers.Businesses.Business.Reports;
 using Manager.Model.Master;
 using ManagerServer.Extensions;
-using Globalization;
 using HttpFramework;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconciliation

@@ -4,7 +4,7 @@ using ManagerServer.Extensions;
 using Manager;
 using ManagerServer.Globalization;
 using Manager.Model;
-using Manager.Model.Master.Currencies;
+using static Manager.Model.Master.Currencies;
 using Manager.Query;
 using System;
 using System.Linq;

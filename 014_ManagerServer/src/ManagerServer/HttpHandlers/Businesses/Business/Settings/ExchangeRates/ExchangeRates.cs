@@ -2,7 +2,7 @@ using HttpFramework;
 using ManagerServer.Extensions;
 using ManagerServer.Globalization;
 using Manager.Model;
-using Manager.Model.Master.Currencies;
+using static Manager.Model.Master.Currencies;
 using Manager.Query;
 using System;
 using System.Collections.Generic;
