@@ -199,6 +199,8 @@ namespace Manager
 
         public Model.Object SingleOrDefault(Guid key) => objects.SingleOrDefault(x => x.Key == key);
 
+        public T SingleOrDefault<T>(Guid key) where T : Model.Object => objects.OfType<T>().SingleOrDefault(x => x.Key == key);
+
         public IEnumerator<Model.Object> GetEnumerator() => ((IEnumerable<Model.Object>)objects).GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => objects.GetEnumerator();

@@ -105,6 +105,8 @@ namespace Manager.Model
         public string Code;
         public bool ControlAccount;
         public ControlAccountType ControlAccountType;
+        public Guid? Group;
+        public int? Position;
 
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 
@@ -354,6 +356,8 @@ namespace Manager.Model
         public static readonly Guid CashOnHand = Query.GeneralLedger.GeneralLedger.CashOnHand;
         public static readonly Guid RetainedEarnings = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
         public static readonly Guid Suspense = Query.GeneralLedger.GeneralLedger.Suspense;
+        public static readonly Guid AccountsReceivable = Query.GeneralLedger.GeneralLedger.AccountsReceivable;
+        public static readonly Guid AccountsPayable = Query.GeneralLedger.GeneralLedger.AccountsPayable;
         /// <summary>The account starting balances are posted against: the ledger posts them to retained earnings.</summary>
         public static readonly Guid StartingBalanceEquity = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
     }

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 
 namespace Manager.Model
@@ -9,6 +10,9 @@ namespace Manager.Model
         [Required]
         public string Name;
         public string Code;
+        /// <summary>The group of the chart of accounts it shows under, and its place there.</summary>
+        public Guid? Group;
+        public int? Position;
 
         public override string ToString() => Name;
     }

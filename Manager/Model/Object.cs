@@ -7,6 +7,8 @@ namespace Manager.Model
     {
         public Guid Key;
 
+        public static Guid GetGuidByType(Type type) => Serialization.GetGuidByType(type);
+
         /// <summary>Points every reference to oldKey (in this object's fields, its lines' fields and key
         /// arrays) at newKey instead; true when anything changed. The object's own Key stays.</summary>
         public bool Replace(Guid oldKey, Guid newKey) => Replace(this, oldKey, newKey, true);

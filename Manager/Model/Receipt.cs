@@ -12,6 +12,9 @@ namespace Manager.Model
         {
             public Guid? Account;
             public Guid? AccountsReceivableCustomer;
+            public Guid? AccountsPayableSupplier;
+            public Guid? SpecialAccount;
+            public Guid? Division;
             public string Description;
             public decimal Amount;
         }

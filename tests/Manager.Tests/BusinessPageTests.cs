@@ -197,4 +197,23 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.DoesNotContain("PO-2", orders);
         Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore().Get(Guid.Parse(file))), x => x.Amount != 0);
     }
+
+    [Fact]
+    public async Task A_journal_entry_moves_balances_to_a_customer_and_one_without_narration_is_refused()
+    {
+        var (admin, file) = await Business("Journal shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Delta"));
+        var sales = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" });
+        await Create(admin, "/journal-entry-form", file, ("Date", "2026-05-01"), ("Narration", "Fee charged"),
+            ("Lines[0].Account", Manager.Model.ChartOfAccounts.AccountsReceivable.ToString()), ("Lines[0].AccountsReceivableCustomer", customer), ("Lines[0].Debit", "70"),
+            ("Lines[1].Account", sales.ToString()), ("Lines[1].Credit", "70"));
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsync("/journal-entry-form?FileID=" + file, Form(("Date", "2026-05-02"), ("Narration", "")))).StatusCode);
+
+        Assert.Matches(@"Fee charged</td><td[^>]*>70\.00", await admin.GetStringAsync("/journal-entries?FileID=" + file));
+        Assert.Contains("70.00", await admin.GetStringAsync("/customers?FileID=" + file));
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Accounts receivable</td><td[^>]*>70.00", summary);
+        Assert.Matches("Sales</td><td[^>]*>70.00", summary);
+    }
 }

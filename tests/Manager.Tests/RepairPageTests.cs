@@ -64,4 +64,26 @@ public sealed class RepairPageTests(ServerFixture server)
         Assert.Equal(3, receipts.Count(x => x.PaidBy == Manager.Model.Enums.PayerPayeeType.Customer));
         Assert.Contains("OK - 0", await admin.GetStringAsync("/fix" + fileId));
     }
+
+    [Fact]
+    public async Task Fix_journal_entries_moves_lines_posted_to_a_customer_onto_receivables_and_special_accounts_take_divisions()
+    {
+        var (admin, file) = await Business("Journal fix shop");
+        var (customer, loans, division) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        var entry = new Manager.Model.JournalEntry { Key = Guid.NewGuid(), Narration = "Old", Lines = new[] { new Manager.Model.JournalEntry.Line { Account = customer, Debit = 5 }, new Manager.Model.JournalEntry.Line { Account = loans, Division = division, Credit = 5 } } };
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.Customer { Key = customer, Name = "Epsilon" }, new Manager.Model.BalanceSheetAccount { Key = loans, Name = "Loans" }, new Manager.Model.Division { Key = division, Name = "North" }, entry });
+        var fileId = "?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file.ToString("N")));
+
+        Assert.Equal("1", await (await admin.PostAsync("/fix-journal-entries" + fileId, Form())).Content.ReadAsStringAsync());
+        var line = new ObjectStore().Get(file).OfType<Manager.Model.JournalEntry>().Single().Lines[0];
+        Assert.Equal((Manager.Model.ChartOfAccounts.AccountsReceivable, customer), (line.Account.Value, line.AccountsReceivableCustomer.Value));
+
+        await admin.PostAsync("/create-special-accounts" + fileId, Form(("Key", loans.ToString())));
+        var objects = new ObjectStore().Get(file).ToArray();
+        var control = objects.OfType<Manager.Model.ControlAccountForSpecialAccounts>().Single();
+        Assert.Equal("Loans (Code)", control.Name);
+        var special = objects.OfType<Manager.Model.SpecialAccount>().Single(x => x.Name == "North");
+        line = objects.OfType<Manager.Model.JournalEntry>().Single().Lines[1];
+        Assert.Equal((control.Key, special.Key), (line.Account.Value, line.SpecialAccount.Value));
+    }
 }

@@ -212,4 +212,17 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         Assert.Matches(@"3/1/2026\s+1\.10", list);
         Assert.Matches(@"1/1/2026\s+1\.05", list);
     }
+
+    [Fact]
+    public async Task A_recurring_journal_entry_is_listed_with_its_interval_and_flagged_when_due_after_its_end()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Recurring shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Recurring shop").Key;
+        await admin.PostAsync("/recurring-journal-entry-form" + q, Form(("Narration", "Depreciation"), ("NextIssueDate", "2026-06-01"), ("Interval", "2"), ("PeriodType", "Week"), ("ExpirationType", "Date"), ("UntilDate", "2026-05-01")));
+
+        var list = await admin.GetStringAsync("/recurring-journal-entries" + q);
+        Assert.Contains("Every 2 Week", list);
+        Assert.Matches("color: #dc2626\">6/1/2026", list);
+    }
 }

@@ -74,4 +74,20 @@ namespace Manager.Model.Enums
         Income,
         Expenses,
     }
+
+    /// <summary>The unit of a recurring transaction's interval.</summary>
+    public enum Period
+    {
+        Day,
+        Week,
+        Month,
+        Year,
+    }
+
+    /// <summary>When a recurring transaction stops: never, or after a date.</summary>
+    public enum ExpirationType
+    {
+        Never,
+        Date,
+    }
 }

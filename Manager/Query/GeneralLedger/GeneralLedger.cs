@@ -99,6 +99,10 @@ namespace Manager.Query.GeneralLedger
                     yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount };
                 }
             }
+            // A journal entry: each line debits or credits its account (a customer, supplier or special account as its sub-account).
+            foreach (var j in all.OfType<JournalEntry>())
+                foreach (var line in j.Lines ?? new JournalEntry.Line[0])
+                    yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m) };
             // A transfer: money out of one bank or cash account into another.
             var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
             foreach (var t in all.OfType<InterAccountTransfer>())

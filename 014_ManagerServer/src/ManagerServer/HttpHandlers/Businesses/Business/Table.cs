@@ -65,6 +65,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public object Value;
             /// <summary>A link the cell's text leads to.</summary>
             public HttpFramework.HttpHandler HttpHandler;
+            /// <summary>A value that needs attention shows red.</summary>
+            public bool IsFlagged;
         }
 
         public sealed class Row
@@ -144,7 +146,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         for (var i = 0; i < columns.Length; i++)
                         {
                             var cell = r.Cells != null && i < r.Cells.Length ? r.Cells[i] : null;
-                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "")))
+                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "") + (cell?.IsFlagged == true ? "; color: #dc2626" : "")))
                             {
                                 if (cell?.HttpHandler != null)
                                     using (A(cell.HttpHandler.ToUrl()))

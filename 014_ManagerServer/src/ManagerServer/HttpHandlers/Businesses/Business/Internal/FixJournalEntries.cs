@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Manager;
 using Manager.Model;
 using Manager.Model.Master;
+using AccountKeys = Manager.Model.ChartOfAccounts;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 {

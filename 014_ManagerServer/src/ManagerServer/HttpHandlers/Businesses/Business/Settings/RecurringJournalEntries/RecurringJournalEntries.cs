@@ -9,7 +9,7 @@ using Manager.Model.Enums;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringJournalEntries {
    internal sealed class RecurringJournalEntries : Table {
 
-      internal override string GetTitle() {
+      protected override string GetTitle() {
          return Strings.RecurringJournalEntries;
       }
 

@@ -1,0 +1,11 @@
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.JournalEntries
+{
+    /// <summary>
+    /// The Vue form base class supplies all behaviour for journal entries.
+    /// </summary>
+    internal sealed class JournalEntryForm : NakedVueForm<JournalEntry>
+    {
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+
+namespace Manager.Model
+{
+    /// <summary>A journal entry: lines debiting and crediting accounts directly. A line to the
+    /// receivables or payables account names the customer or supplier; a line to a special accounts
+    /// control account names the special account.</summary>
+    public sealed class JournalEntry : Object
+    {
+        public sealed class Line
+        {
+            public Guid? Account;
+            public Guid? AccountsReceivableCustomer;
+            public Guid? AccountsPayableSupplier;
+            public Guid? SpecialAccount;
+            public Guid? Division;
+            public string Description;
+            public decimal? Debit;
+            public decimal? Credit;
+        }
+
+        public DateTime Date;
+        public string Reference;
+        [Required]
+        public string Narration;
+        public Line[] Lines;
+        public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => Narration;
+    }
+
+    /// <summary>A payment in its newer form: paid from a bank or cash account to a supplier (or other
+    /// payee), each line to an account or to the payable of a supplier.</summary>
+    public sealed class Payment : Object
+    {
+        public sealed class Line
+        {
+            public Guid? Account;
+            public Guid? AccountsReceivableCustomer;
+            public Guid? AccountsPayableSupplier;
+            public Guid? SpecialAccount;
+            public Guid? Division;
+            public string Description;
+            public decimal Amount;
+        }
+
+        public DateTime Date;
+        public string Reference;
+        public Guid? PaidFrom;
+        public string Payee;
+        public string Description;
+        public Line[] Lines;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+    }
+
+    /// <summary>A division of the business (the older way of coding lines to a part of it).</summary>
+    public sealed class Division : Object
+    {
+        public string Name;
+        public bool Inactive;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>A sub-account of a special accounts control account.</summary>
+    public sealed class SpecialAccount : Object
+    {
+        public string Name;
+        public string Code;
+        public Guid? ControlAccount;
+        public bool Inactive;
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>A journal entry issued again every Interval periods from NextIssueDate (none: stopped),
+    /// until UntilDate when ExpirationType is Date.</summary>
+    public sealed class RecurringJournalEntry : Object
+    {
+        public DateTime? NextIssueDate;
+        public int? Interval;
+        public Enums.Period PeriodType;
+        public Enums.ExpirationType ExpirationType;
+        public DateTime? UntilDate;
+        public string Reference;
+        [Required]
+        public string Narration;
+        public JournalEntry.Line[] Lines;
+    }
+}
