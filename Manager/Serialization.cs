@@ -21,6 +21,8 @@ namespace Manager
         // The type keys custom fields are filed under.
         public static readonly Guid BankAccount = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");
         public static readonly Guid BankTransaction = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02");
+        /// <summary>The key of the email template customer statements are sent with.</summary>
+        public static readonly Guid EmailTemplateCustomerStatement = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f69");
         public static readonly Guid Customer = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f03");
         public static readonly Guid SalesInvoice = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
     

@@ -40,6 +40,8 @@ namespace Manager.Model
         public string Code;
         public string BillingAddress;
         public string Email;
+        public string Telephone;
+        public string BusinessIdentifier;
         public decimal? CreditLimit;
         public Guid? Currency;
         /// <summary>The trade control account the customer's balance is kept in (the default one when not set).</summary>
@@ -175,6 +177,9 @@ namespace Manager.Model
         public Guid? To;
         public string BillingAddress;
         public string Description;
+        public string PurchaseOrderNumber;
+        /// <summary>A short summary the invoice is listed under.</summary>
+        public string InvoiceSummary;
         public Guid? Currency;
         public TransactionLine[] Lines;
         public string Notes;
@@ -182,6 +187,8 @@ namespace Manager.Model
         [References(typeof(SalesInvoiceFooter))]
         public Guid? Footer;
         public Dictionary<Guid, string> CustomFields;
+
+        public DateTime? GetDueDate() => DueDate;
 
         public override string ToString() => "#" + Reference;
     }

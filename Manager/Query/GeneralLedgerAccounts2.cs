@@ -11,7 +11,18 @@ namespace Manager.Query
     public sealed class Transaction
     {
         public Guid Source;
-        public TransactionType TransactionType;
+        /// <summary>The transaction the posting belongs to (its Source).</summary>
+        public Guid? Key => Source;
+        public Model.Enums.TransactionType TransactionType;
+        /// <summary>The kind of posting as the statements name it.</summary>
+        public TransactionType? Type;
+        /// <summary>The sales or purchase invoice the posting is of or settles.</summary>
+        public Guid? Invoice;
+        public string Reference;
+        /// <summary>The posting's amount in the account's own currency.</summary>
+        public decimal AccountAmount;
+        /// <summary>A posting moving money within one account (none are made yet).</summary>
+        public bool IntraAccountTransaction;
         public DateTime Date;
         public Guid Account;
         public Guid? Subaccount;
@@ -47,8 +58,8 @@ namespace Manager.Query
                 Subaccount = x.Subaccount,
                 Description = x.Description,
                 BaseAmount = x.Amount,
-                IsCashTransaction = x.TransactionType is TransactionType.BankReceipt or TransactionType.BankPayment or TransactionType.CashReceipt or TransactionType.CashPayment,
-                IsOpeningBalance = x.TransactionType == TransactionType.StartingBalance,
+                IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,
+                IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
             }).Where(x => basis == AccountingBasis.Accrual || x.IsCashTransaction || x.IsOpeningBalance).ToLookup(x => x.Account);
             return GeneralLedger.GeneralLedger.GetAccounts(all).Where(x => transactions.Contains(x.Key)).Select(x => new Account
             {

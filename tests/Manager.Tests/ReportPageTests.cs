@@ -80,4 +80,29 @@ public sealed class ReportPageTests(ServerFixture server)
         Assert.Matches(@"Adjusted closing balance as per bank statement\s+910\.00", text);
         Assert.Matches(@"Closing balance as per balance sheet\s+910\.00", text);
     }
+
+    [Fact]
+    public async Task A_customer_statement_shows_unpaid_invoices_by_age_and_the_transactions_with_a_running_balance()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Statement customer shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Statement customer shop").Key;
+        async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q, Form(fields))).Content.ReadAsStringAsync();
+        var customer = await Post("/customer-form", ("Name", "Zeta"));
+        var bank = await Post("/bank-account-form", ("Name", "Main bank"));
+        var first = await Post("/sales-invoice-form", ("IssueDate", "2026-01-10"), ("DueDate", "2026-01-20"), ("Reference", "1"), ("To", customer), ("Lines[0].Amount", "100"));
+        await Post("/sales-invoice-form", ("IssueDate", "2026-03-20"), ("Reference", "2"), ("To", customer), ("Lines[0].Amount", "50"));
+        await Post("/receipt-form", ("Date", "2026-02-15"), ("Reference", "R1"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", first), ("Lines[0].Amount", "40"));
+
+        var unpaid = await admin.PostAsync("/customer-statements-form" + q, Form(("StatementType", "UnpaidInvoices"), ("To", "2026-03-31")));
+        var list = await admin.GetStringAsync(unpaid.Headers.Location!.ToString());
+        Assert.Matches(@"Zeta</td>.*110\.00", list);
+        var text = Regex.Replace(await admin.GetStringAsync("/customer-statement" + q + "&Key=" + customer + "&To=2026-03-31"), "<[^>]+>", " ");
+        Assert.Matches(@"Invoice 1\s+100\.00\s+70 days\s+60\.00", text);
+        Assert.Matches(@"Current\s+50\.00.*61-90 days overdue\s+60\.00.*Total\s+110\.00", text);
+        var moves = await admin.PostAsync("/customer-statements-form" + q, Form(("StatementType", "Transactions"), ("From", "2026-02-01"), ("To", "2026-03-31")));
+        Assert.Matches(@"Zeta</td>.*>2<.*110\.00", await admin.GetStringAsync(moves.Headers.Location!.ToString()));
+        text = Regex.Replace(await admin.GetStringAsync("/customer-statement" + q + "&Key=" + customer + "&From=2026-02-01&To=2026-03-31"), "<[^>]+>", " ");
+        Assert.Matches(@"Opening balance\s+100\.00\s+100\.00 Dr\s+2/15/2026\s+Receipt R1\s+40\.00\s+60\.00 Dr\s+3/20/2026\s+Invoice 2\s+50\.00\s+110\.00 Dr", text);
+    }
 }

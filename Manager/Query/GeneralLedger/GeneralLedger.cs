@@ -6,6 +6,8 @@ using Manager.Model.Enums;
 
 namespace Manager.Query.GeneralLedger
 {
+    using TransactionType = Manager.Model.Enums.TransactionType;
+
     /// <summary>One posting: a debit (positive) or credit (negative) to an account, and to a sub-account
     /// (the bank account, the customer) where the account is a control account.</summary>
     public sealed class GeneralLedgerTransaction

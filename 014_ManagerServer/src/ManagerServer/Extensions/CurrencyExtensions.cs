@@ -40,9 +40,9 @@ namespace ManagerServer.Extensions
             value < 0 ? "(" + (-value).ToCurrencyString(currency) + ")" : value.ToCurrencyString(currency);
 
         /// <summary>A debit (positive) or credit (negative) amount named as such.</summary>
-        internal static string ToCurrencyStringAsDrCr(this decimal value, Guid? currency) =>
-            value > 0 ? string.Format(Globalization.Strings.XXX_Dr, value.ToCurrencyString(currency))
-            : value < 0 ? string.Format(Globalization.Strings.XXX_Cr, (-value).ToCurrencyString(currency))
-            : value.ToCurrencyString(currency);
+        internal static string ToCurrencyStringAsDrCr(this decimal value, Guid? currency, CurrencySymbol symbol = CurrencySymbol.Short) =>
+            value > 0 ? string.Format(Globalization.Strings.XXX_Dr, value.ToCurrencyString(currency, symbol))
+            : value < 0 ? string.Format(Globalization.Strings.XXX_Cr, (-value).ToCurrencyString(currency, symbol))
+            : value.ToCurrencyString(currency, symbol);
     }
 }

@@ -69,6 +69,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public bool IsFlagged;
         }
 
+        /// <summary>An amount shown in its currency (none: no symbol).</summary>
+        public sealed class CurrencyAmount
+        {
+            public readonly decimal Value;
+            public readonly Guid? Currency;
+
+            public CurrencyAmount(decimal value, Guid? currency)
+            {
+                Value = value;
+                Currency = currency;
+            }
+        }
+
         public sealed class Row
         {
             public Cell[] Cells;
@@ -184,6 +197,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     return "";
                 case decimal m:
                     return m.ToNumberString();
+                case CurrencyAmount a:
+                    return WebUtility.HtmlEncode(a.Value.ToCurrencyString(a.Currency));
                 case DateTime d:
                     return d.ToLocalShortDisplayString();
                 case SpanLabel l:

@@ -25,6 +25,24 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected virtual bool CanHaveAttachments() => true;
 
+        /// <summary>The kinds of transaction the sheet offers to be copied into.</summary>
+        public sealed class CopyToOptions
+        {
+            public bool BankTransactions;
+            public bool CashTransactions;
+        }
+
+        protected virtual CopyToOptions GetCopyToOptions() => null;
+
+        /// <summary>The key of the email template the sheet is sent with (none: not sent).</summary>
+        protected virtual Guid? GetGuid() => null;
+
+        /// <summary>The custom fields of the object type with the values the object holds for them.</summary>
+        protected IEnumerable<ViewData.CustomField> GetCustomFields(Guid type, Dictionary<Guid, string> values) =>
+            Objects.Get(FileID.Value).OfType<Manager.Model.CustomField>().Where(x => x.Type == type).OrderBy(x => x.Position).ThenBy(x => x.Name)
+                .Where(x => values != null && values.TryGetValue(x.Key, out var v) && !string.IsNullOrWhiteSpace(v))
+                .Select(x => new ViewData.CustomField { label = x.Name, text = values[x.Key] });
+
         protected abstract void UpdateViewData(ViewData o);
 
         public override void Get()

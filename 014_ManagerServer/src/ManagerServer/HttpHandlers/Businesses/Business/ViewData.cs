@@ -12,8 +12,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     {
         public sealed class Recipient
         {
+            public string code;
             public string name;
             public string address;
+            public string email;
+            public string identifier;
+            public string telephone;
         }
 
         public sealed class Field

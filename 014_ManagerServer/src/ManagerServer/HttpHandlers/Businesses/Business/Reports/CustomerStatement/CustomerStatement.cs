@@ -52,7 +52,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 			return new Guid?(Manager.Serialization.EmailTemplateCustomerStatement);
 		}
 
-		protected override void UpdateViewData(View.ViewData o)
+		protected override void UpdateViewData(ViewData o)
 		{
 			o.title = ManagerServer.Globalization.Strings.Statement;
 			// SingleOrDefault throws if two customers share this Key; no match leaves the view
@@ -66,12 +66,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 			}
 			if (this.From.HasValue)
 			{
-				o.fields.Add(new View.ViewData.Field() { label = ManagerServer.Globalization.Strings.FromDate, text = this.From.Value.ToLocalShortDisplayString() });
-				o.fields.Add(new View.ViewData.Field() { label = ManagerServer.Globalization.Strings.ToDate, text = this.To.ToLocalShortDisplayString() });
+				o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.FromDate, text = this.From.Value.ToLocalShortDisplayString() });
+				o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.ToDate, text = this.To.ToLocalShortDisplayString() });
 			}
 			else
 			{
-				o.fields.Add(new View.ViewData.Field() { label = ManagerServer.Globalization.Strings.Date, text = this.To.ToLocalShortDisplayString() });
+				o.fields.Add(new ViewData.Field() { label = ManagerServer.Globalization.Strings.Date, text = this.To.ToLocalShortDisplayString() });
 			}
 			o.recipient.code = customer.Code;
 			o.recipient.name = customer.Name;
@@ -140,30 +140,30 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				// The PO column is shown only if at least one remaining invoice has a number, so
 				// that every row has the same number of cells as the header.
 				bool hasPurchaseOrderNumbers = salesInvoices.Values.Any((Manager.Model.SalesInvoice x) => !string.IsNullOrWhiteSpace(x.PurchaseOrderNumber));
-				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
 				if (hasPurchaseOrderNumbers)
 				{
-					o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.AbbreviatedPurchaseOrderNumber, align = "center" });
+					o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.AbbreviatedPurchaseOrderNumber, align = "center" });
 				}
-				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Invoice, align = "center", nowrap = true });
-				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
-				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.InvoiceTotal, align = "right", nowrap = true });
-				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Overdue, align = "center", nowrap = true });
-				o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance_due, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Invoice, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.InvoiceTotal, align = "right", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Overdue, align = "center", nowrap = true });
+				o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance_due, align = "right", nowrap = true });
 				decimal total = decimal.Zero;
 				foreach (Manager.Model.SalesInvoice invoice in salesInvoices.Values.OrderBy((Manager.Model.SalesInvoice x) => x.IssueDate))
 				{
-					View.ViewData.Row row = new View.ViewData.Row();
-					row.cells.Add(new View.ViewData.Cell() { text = invoice.IssueDate.ToLocalShortDisplayString() });
+					ViewData.Row row = new ViewData.Row();
+					row.cells.Add(new ViewData.Cell() { text = invoice.IssueDate.ToLocalShortDisplayString() });
 					if (hasPurchaseOrderNumbers)
 					{
-						row.cells.Add(new View.ViewData.Cell() { text = invoice.PurchaseOrderNumber });
+						row.cells.Add(new ViewData.Cell() { text = invoice.PurchaseOrderNumber });
 					}
-					row.cells.Add(new View.ViewData.Cell() { text = invoice.Reference });
-					row.cells.Add(new View.ViewData.Cell() { text = invoice.InvoiceSummary.IfEmptyReplaceWith(ManagerServer.Globalization.Strings.Invoice + " " + invoice.Reference) });
+					row.cells.Add(new ViewData.Cell() { text = invoice.Reference });
+					row.cells.Add(new ViewData.Cell() { text = invoice.InvoiceSummary.IfEmptyReplaceWith(ManagerServer.Globalization.Strings.Invoice + " " + invoice.Reference) });
 					// Shows the invoice total with no currency symbol; the balance-due cell uses
 					// the short symbol.
-					row.cells.Add(new View.ViewData.Cell() { text = invoiceTotals[new Guid?(invoice.Key)].ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) });
+					row.cells.Add(new ViewData.Cell() { text = invoiceTotals[new Guid?(invoice.Key)].ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) });
 					string overdue;
 					DateTime? dueDate = invoice.GetDueDate();
 					if (dueDate.HasValue)
@@ -193,11 +193,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 					{
 						overdue = "-";
 					}
-					row.cells.Add(new View.ViewData.Cell() { text = overdue });
+					row.cells.Add(new ViewData.Cell() { text = overdue });
 					o.table.rows.Add(row);
 					// The cell is added after the row has been attached to the table, so it still
 					// lands in that row.
-					row.cells.Add(new View.ViewData.Cell() { text = salesInvoiceBalances[invoice.Key].ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+					row.cells.Add(new ViewData.Cell() { text = salesInvoiceBalances[invoice.Key].ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
 					total += salesInvoiceBalances[invoice.Key];
 				}
 				// An invoice with no due date is treated as due on To, so it counts as current.
@@ -225,12 +225,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 					.Where((Manager.Model.SalesInvoice y) => (y.GetDueDate() ?? date) < days90)
 					.Where((Manager.Model.SalesInvoice x) => salesInvoiceBalances.ContainsKey(x.Key))
 					.Sum((Manager.Model.SalesInvoice y) => salesInvoiceBalances[y.Key]);
-				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings.Current, number = current, text = current.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._1_30_days_overdue, number = overdue1To30, text = overdue1To30.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._31_60_days_overdue, number = overdue31To60, text = overdue31To60.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._61_90_days_overdue, number = overdue61To90, text = overdue61To90.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings._90plus_days_overdue, number = overdue90Plus, text = overdue90Plus.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
-				o.table.totals.Add(new View.ViewData.Total() { label = ManagerServer.Globalization.Strings.Total, emphasis = true, number = total, text = total.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings.Current, number = current, text = current.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._1_30_days_overdue, number = overdue1To30, text = overdue1To30.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._31_60_days_overdue, number = overdue31To60, text = overdue31To60.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._61_90_days_overdue, number = overdue61To90, text = overdue61To90.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings._90plus_days_overdue, number = overdue90Plus, text = overdue90Plus.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
+				o.table.totals.Add(new ViewData.Total() { label = ManagerServer.Globalization.Strings.Total, emphasis = true, number = total, text = total.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.Short) });
 				return;
 			}
 			// Ledger layout: all of the customer's postings up to To, excluding intra-account
@@ -241,11 +241,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				.OrderBy((Manager.Query.Transaction x) => x.Date)
 				.ThenByDescending((Manager.Query.Transaction x) => x.AccountAmount > decimal.Zero)
 				.ToArray();
-			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
-			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
-			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Debit, align = "right", nowrap = true });
-			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Credit, align = "right", nowrap = true });
-			o.table.columns.Add(new View.ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance, align = "right", nowrap = true });
+			o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Date, align = "center", nowrap = true });
+			o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Description });
+			o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Debit, align = "right", nowrap = true });
+			o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Credit, align = "right", nowrap = true });
+			o.table.columns.Add(new ViewData.Column() { label = ManagerServer.Globalization.Strings.Balance, align = "right", nowrap = true });
 			// Everything before From becomes the opening balance. A zero opening balance gets no
 			// row.
 			decimal balance = accountTransactions
@@ -253,21 +253,21 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				.Sum((Manager.Query.Transaction x) => x.AccountAmount);
 			if (balance != decimal.Zero)
 			{
-				View.ViewData.Row openingRow = new View.ViewData.Row();
-				openingRow.cells.Add(new View.ViewData.Cell() { text = this.From.Value.ToLocalShortDisplayString() });
-				openingRow.cells.Add(new View.ViewData.Cell() { text = ManagerServer.Globalization.Strings.Opening_balance });
-				openingRow.cells.Add(new View.ViewData.Cell() { text = balance > decimal.Zero ? balance.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
+				ViewData.Row openingRow = new ViewData.Row();
+				openingRow.cells.Add(new ViewData.Cell() { text = this.From.Value.ToLocalShortDisplayString() });
+				openingRow.cells.Add(new ViewData.Cell() { text = ManagerServer.Globalization.Strings.Opening_balance });
+				openingRow.cells.Add(new ViewData.Cell() { text = balance > decimal.Zero ? balance.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
 				// Negative amounts go in the Credit column, shown as positive numbers.
-				openingRow.cells.Add(new View.ViewData.Cell() { text = balance < decimal.Zero ? (balance * decimal.MinusOne).ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
-				openingRow.cells.Add(new View.ViewData.Cell() { text = balance.ToCurrencyStringAsDrCr(currency, ManagerServer.Extensions.CurrencySymbol.None) });
+				openingRow.cells.Add(new ViewData.Cell() { text = balance < decimal.Zero ? (balance * decimal.MinusOne).ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
+				openingRow.cells.Add(new ViewData.Cell() { text = balance.ToCurrencyStringAsDrCr(currency, ManagerServer.Extensions.CurrencySymbol.None) });
 				o.table.rows.Add(openingRow);
 			}
 			// Zero-amount postings are skipped; they would not change the running balance.
 			foreach (Manager.Query.Transaction transaction in accountTransactions.Where((Manager.Query.Transaction x) => x.Date >= this.From.Value && x.AccountAmount != decimal.Zero))
 			{
 				balance += transaction.AccountAmount;
-				View.ViewData.Row row = new View.ViewData.Row();
-				row.cells.Add(new View.ViewData.Cell() { text = transaction.Date.ToLocalShortDisplayString() });
+				ViewData.Row row = new ViewData.Row();
+				row.cells.Add(new ViewData.Cell() { text = transaction.Date.ToLocalShortDisplayString() });
 				string description;
 				Manager.Query.TransactionType? type = transaction.Type;
 				// The description is built per transaction type. Payments out to the customer are
@@ -352,10 +352,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 					// Any other type shows its raw Description, which may be empty.
 					description = transaction.Description;
 				}
-				row.cells.Add(new View.ViewData.Cell() { text = description });
-				row.cells.Add(new View.ViewData.Cell() { text = transaction.AccountAmount > decimal.Zero ? transaction.AccountAmount.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
-				row.cells.Add(new View.ViewData.Cell() { text = transaction.AccountAmount < decimal.Zero ? (transaction.AccountAmount * decimal.MinusOne).ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
-				row.cells.Add(new View.ViewData.Cell() { text = balance.ToCurrencyStringAsDrCr(currency, ManagerServer.Extensions.CurrencySymbol.None) });
+				row.cells.Add(new ViewData.Cell() { text = description });
+				row.cells.Add(new ViewData.Cell() { text = transaction.AccountAmount > decimal.Zero ? transaction.AccountAmount.ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
+				row.cells.Add(new ViewData.Cell() { text = transaction.AccountAmount < decimal.Zero ? (transaction.AccountAmount * decimal.MinusOne).ToCurrencyString(currency, ManagerServer.Extensions.CurrencySymbol.None) : null });
+				row.cells.Add(new ViewData.Cell() { text = balance.ToCurrencyStringAsDrCr(currency, ManagerServer.Extensions.CurrencySymbol.None) });
 				o.table.rows.Add(row);
 			}
 		}

@@ -47,7 +47,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 				}
 				using (Div(null, "controls"))
 				{
-					using (Select(width: "200px", data_bind: "value: StatementType, select2"))
+					using (Select(style: "width: 200px", data_bind: "value: StatementType, select2"))
 					{
 						Option(null, null, null, StatementType.UnpaidInvoices.ToString(), null, Strings.UnpaidInvoices);
 						Option(null, null, null, StatementType.Transactions.ToString(), null, Strings.Transactions);

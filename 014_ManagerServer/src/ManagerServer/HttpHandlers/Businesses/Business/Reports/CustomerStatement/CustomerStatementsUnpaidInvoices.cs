@@ -1,6 +1,5 @@
 using Manager;
 using ManagerServer.Globalization;
-using Manager.Migration;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;
