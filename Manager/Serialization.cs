@@ -17,12 +17,14 @@ namespace Manager
         public static readonly Guid License = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f66");
         public static readonly Guid StartDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f67");
         public static readonly Guid BusinessDetails = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f68");
+        public static readonly Guid SalesQuoteDefaultHeading = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6a");
+        public static readonly Guid SalesQuoteDefaultNotes = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6b");
+        /// <summary>The key of the email template customer statements are sent with.</summary>
+        public static readonly Guid EmailTemplateCustomerStatement = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f69");
 
         // The type keys custom fields are filed under.
         public static readonly Guid BankAccount = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");
         public static readonly Guid BankTransaction = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02");
-        /// <summary>The key of the email template customer statements are sent with.</summary>
-        public static readonly Guid EmailTemplateCustomerStatement = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f69");
         public static readonly Guid Customer = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f03");
         public static readonly Guid SalesInvoice = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
     

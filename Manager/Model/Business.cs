@@ -310,6 +310,7 @@ namespace Manager.Model
         public int? Position;
         public string DefaultValue;
         public bool DisplayOnList;
+        public bool DisplayOnView;
         public CustomFieldStyle FieldType;
         public CustomFieldSize FieldSize;
         public string DropdownValues;
@@ -345,6 +346,18 @@ namespace Manager.Model
         public string BusinessIdentifier;
         public string BusinessContactInformation;
         public string Country;
+    }
+
+    /// <summary>The heading a new sales quote is written under (key Serialization.SalesQuoteDefaultHeading).</summary>
+    public sealed class SalesQuoteDefaultHeading : Object
+    {
+        public string Value;
+    }
+
+    /// <summary>The notes a new sales quote starts with (key Serialization.SalesQuoteDefaultNotes).</summary>
+    public sealed class SalesQuoteDefaultNotes : Object
+    {
+        public string Value;
     }
 
     /// <summary>The base currency of the business (key Serialization.BaseCurrency); none means amounts carry no currency.</summary>

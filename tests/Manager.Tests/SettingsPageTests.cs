@@ -225,4 +225,38 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         Assert.Contains("Every 2 Week", list);
         Assert.Matches("color: #dc2626\">6/1/2026", list);
     }
+
+    [Fact]
+    public async Task The_default_quote_notes_saved_start_a_new_sales_quote()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Quote defaults shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Quote defaults shop").Key;
+        var (notes, heading) = (Manager.Serialization.SalesQuoteDefaultNotes.ToString(), Manager.Serialization.SalesQuoteDefaultHeading.ToString());
+        Assert.Contains("placeholder=\"Quote\"", await admin.GetStringAsync("/sales-quote-default-heading-form?FileID=" + file + "&Key=" + heading));
+        await admin.PostAsync("/sales-quote-default-heading-form?FileID=" + file + "&Key=" + heading, Form(("Key", heading), ("Value", "Proposal")));
+        await admin.PostAsync("/sales-quote-default-notes-form?FileID=" + file + "&Key=" + notes, Form(("Key", notes), ("Value", "Valid for 30 days")));
+
+        Assert.Equal("Proposal", new ObjectStore().Get(file).OfType<Manager.Model.SalesQuoteDefaultHeading>().Single().Value);
+        Assert.Contains("Valid for 30 days", await admin.GetStringAsync("/sales-quote-form?FileID=" + file));
+    }
+
+    [Fact]
+    public async Task A_custom_field_saved_shows_on_the_customer_statement_and_line_fields_get_no_style()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Custom field shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Custom field shop").Key;
+        var q = "?FileID=" + file;
+        var type = Manager.Serialization.Customer.ToString();
+        Assert.Contains("Show Custom Field as Column", await admin.GetStringAsync("/custom-field-form" + q + "&Type=" + type));
+        Assert.DoesNotContain("Show Custom Field as Column", await admin.GetStringAsync("/custom-field-form" + q + "&Type=" + Manager.Serialization.GetGuidByType(typeof(Manager.Model.JournalEntry.Line))));
+        var field = await (await admin.PostAsync("/custom-field-form" + q, Form(("Name", "VAT number"), ("Type", type), ("DisplayOnView", "true"), ("FieldType", "DropdownList")))).Content.ReadAsStringAsync();
+        Assert.Equal(Manager.Model.Enums.CustomFieldStyle.List, new ObjectStore().Get(file).OfType<Manager.Model.CustomField>().Single().FieldType);
+        Assert.Contains("VAT number", await admin.GetStringAsync("/custom-fields" + q + "&Type=" + type));
+
+        var customer = new Manager.Model.Customer { Key = Guid.NewGuid(), Name = "Eta", CustomFields = new() { [Guid.Parse(field)] = "DE123" } };
+        new ObjectStore().Put(file, customer);
+        Assert.Matches("VAT number.*DE123", await admin.GetStringAsync("/customer-statement" + q + "&Key=" + customer.Key + "&To=2026-03-31"));
+    }
 }

@@ -29,6 +29,11 @@ namespace Manager.Model.Enums
         MultiLine,
         List,
         Value,
+        Image,
+        // The names the custom field form gives the same styles.
+        SingleLineText = Free,
+        ParagraphText = MultiLine,
+        DropdownList = List,
     }
 
     public enum CustomFieldSize

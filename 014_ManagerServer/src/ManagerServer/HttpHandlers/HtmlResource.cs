@@ -57,6 +57,17 @@ namespace ManagerServer.HttpHandlers
             }
         }
 
+        /// <summary>A text input in the long positional form the older settings forms write it.</summary>
+        internal void InputText(string id, string @class, string name, string style, string value, string title, bool disabled, string placeholder, string dataBind, string maxlength, bool autofocus, string pattern, string min, string max, bool? required, Tuple<string, string>[] attributes) {
+            InputText(id: id, @class: @class, name: name, style: style, value: value, disabled: disabled, placeholder: placeholder, dataBind: dataBind, maxlength: maxlength, autofocus: autofocus, required: required, attribs: attributes);
+        }
+
+        /// <summary>An empty text area in the long positional form the older settings forms write it.</summary>
+        internal void Textarea(string id, string @class, string style, string name, string placeholder, string title, string maxlength, string dataBind, string rows, bool? required, bool disabled, Tuple<string, string>[] attributes) {
+            using (Textarea(id: id, @class: @class, name: name, style: style, placeholder: placeholder, dataBind: dataBind, required: required)) {
+            }
+        }
+
         internal void InputDate(string dataBindValue = null, string placeholder = null) {
             InputText(@class: "form-control input-sm", width: 100, style: "margin-bottom: 0px; text-align: center", autofocus: false, placeholder: placeholder, dataBind: $"datePicker: {dataBindValue}");
         }

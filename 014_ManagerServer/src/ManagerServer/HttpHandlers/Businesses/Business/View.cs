@@ -39,7 +39,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         /// <summary>The custom fields of the object type with the values the object holds for them.</summary>
         protected IEnumerable<ViewData.CustomField> GetCustomFields(Guid type, Dictionary<Guid, string> values) =>
-            Objects.Get(FileID.Value).OfType<Manager.Model.CustomField>().Where(x => x.Type == type).OrderBy(x => x.Position).ThenBy(x => x.Name)
+            Objects.Get(FileID.Value).OfType<Manager.Model.CustomField>().Where(x => x.Type == type && x.DisplayOnView).OrderBy(x => x.Position).ThenBy(x => x.Name)
                 .Where(x => values != null && values.TryGetValue(x.Key, out var v) && !string.IsNullOrWhiteSpace(v))
                 .Select(x => new ViewData.CustomField { label = x.Name, text = values[x.Key] });
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.SalesQuotes
@@ -7,5 +8,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesQuotes
     /// </summary>
     internal sealed class SalesQuoteForm : NakedVueForm<SalesQuote>
     {
+        /// <summary>A new quote starts with the default notes of the settings.</summary>
+        protected override void PreGet(SalesQuote o)
+        {
+            if (Key == null)
+                o.Notes ??= Objects.Get(FileID.Value).OfType<SalesQuoteDefaultNotes>().SingleOrDefault(x => x.Key == Manager.Serialization.SalesQuoteDefaultNotes)?.Value;
+        }
     }
 }
