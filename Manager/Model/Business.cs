@@ -62,12 +62,14 @@ namespace Manager.Model
         [Required]
         public string Name;
         public string Code;
-        public string BillingAddress;
+        public string Address;
         public string Email;
+        public string Telephone;
         public Guid? Currency;
         [References(typeof(BalanceSheetAccount))]
         public Guid? ControlAccount;
         public bool Inactive;
+        public Dictionary<Guid, string> CustomFields;
 
         /// <summary>The control account of this supplier among the business's payables control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
@@ -241,6 +243,8 @@ namespace Manager.Model
         public TransactionLine[] Lines;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+
+        public DateTime? GetDueDate() => DueDate;
 
         public override string ToString() => "#" + Reference;
     }

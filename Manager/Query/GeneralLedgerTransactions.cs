@@ -14,7 +14,7 @@ namespace Manager.Query
         SalesInvoice,
         CreditNote,
         LateFee,
-        PurchaseInvoice,
+        /// <summary>A purchase invoice's own posting: what the business owes on it.</summary>
         PurchaseInvoicePayment,
         PurchaseCreditNote,
         PurchaseOpeningBalance,
@@ -42,7 +42,7 @@ namespace Manager.Query
             var all = objects.Get(fileId).ToArray();
             var sources = all.ToDictionary(x => x.Key);
             return GeneralLedger.GeneralLedger.GetTransactions(all)
-                .Where(x => basis == AccountingBasis.Accrual || (x.TransactionType != Model.Enums.TransactionType.SalesInvoice && x.TransactionType != Model.Enums.TransactionType.PurchaseInvoice))
+                .Where(x => basis != AccountingBasis.Cash || (x.TransactionType != Model.Enums.TransactionType.SalesInvoice && x.TransactionType != Model.Enums.TransactionType.PurchaseInvoice))
                 .Select(x =>
                 {
                     sources.TryGetValue(x.Source, out var source);
@@ -60,7 +60,8 @@ namespace Manager.Query
                     {
                         Source = x.Source,
                         TransactionType = x.TransactionType,
-                        Type = Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null,
+                        Type = x.TransactionType == Model.Enums.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
+                            : Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null,
                         Date = x.Date,
                         Account = x.Subaccount ?? x.Account,
                         Description = x.Description,

@@ -105,4 +105,24 @@ public sealed class ReportPageTests(ServerFixture server)
         text = Regex.Replace(await admin.GetStringAsync("/customer-statement" + q + "&Key=" + customer + "&From=2026-02-01&To=2026-03-31"), "<[^>]+>", " ");
         Assert.Matches(@"Opening balance\s+100\.00\s+100\.00 Dr\s+2/15/2026\s+Receipt R1\s+40\.00\s+60\.00 Dr\s+3/20/2026\s+Invoice 2\s+50\.00\s+110\.00 Dr", text);
     }
+
+    [Fact]
+    public async Task A_supplier_statement_shows_what_is_owed_on_each_invoice_and_the_postings_in_a_period()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Statement supplier shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Statement supplier shop").Key;
+        async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q, Form(fields))).Content.ReadAsStringAsync();
+        var supplier = await Post("/supplier-form", ("Name", "Theta"), ("Address", "1 Mill Lane"));
+        var bank = await Post("/bank-account-form", ("Name", "Main bank"));
+        var first = await Post("/purchase-invoice-form", ("IssueDate", "2026-02-01"), ("DueDate", "2026-02-10"), ("Reference", "P1"), ("From", supplier), ("Lines[0].Amount", "200"));
+        await Post("/purchase-invoice-form", ("IssueDate", "2026-03-25"), ("Reference", "P2"), ("From", supplier), ("Lines[0].Amount", "30"));
+        await Post("/payment-form", ("Date", "2026-02-20"), ("Reference", "C1"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", first), ("Lines[0].Amount", "120"));
+
+        Assert.Matches(@"Theta</td>.*>2<.*110\.00", await admin.GetStringAsync("/supplier-statements-unpaid-invoices" + q + "&To=2026-03-31"));
+        var text = Regex.Replace(await admin.GetStringAsync("/supplier-statement" + q + "&Supplier=" + supplier + "&To=2026-03-31"), "<[^>]+>", " ");
+        Assert.Matches(@"1 Mill Lane.*Invoice P1\s+200\.00\s+49 days\s+80\.00.*31-60 days overdue\s+80\.00.*Total\s+110\.00", text);
+        text = Regex.Replace(await admin.GetStringAsync("/supplier-statement" + q + "&Supplier=" + supplier + "&From=2026-02-15&To=2026-03-31"), "<[^>]+>", " ");
+        Assert.Matches(@"Opening balance\s+200\.00\s+200\.00 Cr\s+2/20/2026\s+120\.00\s+80\.00 Cr\s+3/25/2026\s+Invoice P2\s+30\.00\s+110\.00 Cr", text);
+    }
 }

@@ -55,6 +55,8 @@ namespace Manager.Model.Enums
     {
         Accrual,
         Cash,
+        /// <summary>Invoices with what has been paid on them (as accrual, for the statements).</summary>
+        Paid,
     }
 
     /// <summary>What a ledger entry came from.</summary>
