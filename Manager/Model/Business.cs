@@ -165,6 +165,8 @@ namespace Manager.Model
         public decimal Amount;
         public Guid? TaxCode;
         public decimal? DiscountAmount;
+        [References(typeof(TrackingCode))]
+        public Guid? TrackingCode;
 
         public TransactionLine Clone() => (TransactionLine)MemberwiseClone();
     }
@@ -384,6 +386,14 @@ namespace Manager.Model
         public static readonly Guid AccountsPayable = Query.GeneralLedger.GeneralLedger.AccountsPayable;
         /// <summary>The account starting balances are posted against: the ledger posts them to retained earnings.</summary>
         public static readonly Guid StartingBalanceEquity = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
+    }
+
+    /// <summary>A stored tracking exception report: the profit and loss postings of a period with no tracking code.</summary>
+    public sealed class TrackingExceptionReport : Object
+    {
+        public DateTime? From;
+        public DateTime? To;
+        public string Description;
     }
 
     /// <summary>A stored cash summary report: cash in and out by account over one or more periods.</summary>

@@ -19,6 +19,7 @@ namespace Manager.Model
             public string Description;
             public decimal? Debit;
             public decimal? Credit;
+            public Guid? TrackingCode;
         }
 
         public DateTime Date;

@@ -28,6 +28,7 @@ namespace Manager.Query
         public Guid? Subaccount;
         public string Description;
         public decimal BaseAmount;
+        public Guid? TrackingCode;
         public bool IsCashTransaction;
         public bool IsOpeningBalance;
     }
@@ -58,6 +59,7 @@ namespace Manager.Query
                 Subaccount = x.Subaccount,
                 Description = x.Description,
                 BaseAmount = x.Amount,
+                TrackingCode = x.TrackingCode,
                 IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,
                 IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
             }).Where(x => basis == AccountingBasis.Accrual || x.IsCashTransaction || x.IsOpeningBalance).ToLookup(x => x.Account);

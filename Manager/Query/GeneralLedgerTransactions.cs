@@ -67,6 +67,7 @@ namespace Manager.Query
                         Description = x.Description,
                         BaseAmount = x.Amount,
                         AccountAmount = x.Amount,
+                        TrackingCode = x.TrackingCode,
                         Invoice = invoice,
                         Reference = reference,
                         IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment,

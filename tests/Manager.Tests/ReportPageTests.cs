@@ -125,4 +125,30 @@ public sealed class ReportPageTests(ServerFixture server)
         text = Regex.Replace(await admin.GetStringAsync("/supplier-statement" + q + "&Supplier=" + supplier + "&From=2026-02-15&To=2026-03-31"), "<[^>]+>", " ");
         Assert.Matches(@"Opening balance\s+200\.00\s+200\.00 Cr\s+2/20/2026\s+120\.00\s+80\.00 Cr\s+3/25/2026\s+Invoice P2\s+30\.00\s+110\.00 Cr", text);
     }
+
+    [Fact]
+    public async Task The_tracking_exception_report_shows_the_profit_and_loss_postings_of_the_period_without_a_tracking_code()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Tracking shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Tracking shop").Key;
+        var q = "?FileID=" + file;
+        async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q, Form(fields))).Content.ReadAsStringAsync();
+        var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" } });
+        var shop = await Post("/tracking-code-form", ("Name", "Shop A"));
+        var bank = await Post("/bank-account-form", ("Name", "Main bank"));
+        await Post("/receipt-form", ("Date", "2026-02-01"), ("BankAccount", bank), ("Lines[0].Amount", "100"), ("Lines[0].Account", sales.ToString()), ("Lines[0].TrackingCode", shop));
+        await Post("/receipt-form", ("Date", "2026-02-02"), ("BankAccount", bank), ("Lines[0].Amount", "30"), ("Lines[0].Account", sales.ToString()));
+        await Post("/payment-form", ("Date", "2026-03-03"), ("BankAccount", bank), ("Lines[0].Amount", "20"), ("Lines[0].Account", rent.ToString()));
+        await Post("/payment-form", ("Date", "2026-04-03"), ("BankAccount", bank), ("Lines[0].Amount", "5"), ("Lines[0].Account", rent.ToString()));
+        var report = await Post("/tracking-exception-report-form", ("From", "2026-01-01"), ("To", "2026-03-31"));
+        Assert.Contains("/tracking-exception-report-view?", await admin.GetStringAsync("/tracking-exception-report-list" + q));
+
+        var page = await admin.GetStringAsync("/tracking-exception-report-view" + q + "&Key=" + report);
+        var text = Regex.Replace(page, "<[^>]+>", " ");
+        Assert.Matches(@"Sales\s+30\.00 Cr.*Rent\s+20\.00 Dr\s+(&nbsp;\s+)?10\.00 Cr", text);
+        var drill = Regex.Match(page, "href=\"(/tracking-exception-report-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
+        Assert.Matches(@"2/2/2026\s+-30\.00\s+-30\.00\s*$", Regex.Replace(await admin.GetStringAsync(drill), "<[^>]+>", " ").TrimEnd());
+    }
 }

@@ -19,6 +19,8 @@ namespace Manager.Query.GeneralLedger
         public Guid? Subaccount;
         public string Description;
         public decimal Amount;
+        /// <summary>The tracking code of the line the posting comes from (none for the bank or control account side).</summary>
+        public Guid? TrackingCode;
     }
 
     /// <summary>An account as the summary lists it, with its balance.</summary>
@@ -68,7 +70,7 @@ namespace Manager.Query.GeneralLedger
                 var total = lines.Sum(LineTotal);
                 yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.SalesInvoice, Date = i.IssueDate, Account = AccountsReceivable, Subaccount = i.To, Description = i.Description, Amount = total };
                 foreach (var line in lines)
-                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.SalesInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = -LineTotal(line) };
+                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.SalesInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = -LineTotal(line), TrackingCode = line.TrackingCode };
             }
             // A purchase invoice: the business owes the supplier the total; each line is an expense of its account.
             foreach (var i in all.OfType<PurchaseInvoice>())
@@ -76,7 +78,7 @@ namespace Manager.Query.GeneralLedger
                 var lines = i.Lines ?? new TransactionLine[0];
                 yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = AccountsPayable, Subaccount = i.From, Description = i.Description, Amount = -lines.Sum(LineTotal) };
                 foreach (var line in lines)
-                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = LineTotal(line) };
+                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = LineTotal(line), TrackingCode = line.TrackingCode };
             }
             // A receipt: money into the bank; lines credit their accounts, or the customer paying.
             foreach (var r in all.OfType<BankReceipt>())
@@ -87,7 +89,7 @@ namespace Manager.Query.GeneralLedger
                 foreach (var line in lines)
                 {
                     var customer = r.Customer != null && line.Account == null;
-                    yield return new GeneralLedgerTransaction { Source = r.Key, TransactionType = TransactionType.BankReceipt, Date = r.Date, Account = customer ? AccountsReceivable : line.Account ?? Suspense, Subaccount = customer ? r.Customer : null, Description = line.Description ?? r.Description, Amount = -line.Amount };
+                    yield return new GeneralLedgerTransaction { Source = r.Key, TransactionType = TransactionType.BankReceipt, Date = r.Date, Account = customer ? AccountsReceivable : line.Account ?? Suspense, Subaccount = customer ? r.Customer : null, Description = line.Description ?? r.Description, Amount = -line.Amount, TrackingCode = line.TrackingCode };
                 }
             }
             foreach (var p in all.OfType<BankPayment>())
@@ -98,13 +100,13 @@ namespace Manager.Query.GeneralLedger
                 foreach (var line in lines)
                 {
                     var supplier = p.Supplier != null && line.Account == null;
-                    yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount };
+                    yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount, TrackingCode = line.TrackingCode };
                 }
             }
             // A journal entry: each line debits or credits its account (a customer, supplier or special account as its sub-account).
             foreach (var j in all.OfType<JournalEntry>())
                 foreach (var line in j.Lines ?? new JournalEntry.Line[0])
-                    yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m) };
+                    yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m), TrackingCode = line.TrackingCode };
             // A transfer: money out of one bank or cash account into another.
             var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
             foreach (var t in all.OfType<InterAccountTransfer>())

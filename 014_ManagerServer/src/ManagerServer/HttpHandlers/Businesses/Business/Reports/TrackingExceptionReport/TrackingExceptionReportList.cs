@@ -136,7 +136,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 	internal sealed class TrackingExceptionReportTransactions : TransactionViewer
 	{
 		public Guid AccountID;
-		public DateTime From;
+		public DateTime? From;
 		public DateTime To;
 
 		protected override global::Manager.Query.Transaction[] GetTransactions()
