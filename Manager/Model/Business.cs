@@ -17,6 +17,7 @@ namespace Manager.Model
         public Guid? Currency;
         public decimal StartingBalance;
         public decimal? CreditLimit;
+        public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
 
         public override string ToString() => Name;

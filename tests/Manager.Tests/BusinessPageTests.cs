@@ -216,4 +216,21 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Accounts receivable</td><td[^>]*>70.00", summary);
         Assert.Matches("Sales</td><td[^>]*>70.00", summary);
     }
+
+    [Fact]
+    public async Task Tracking_code_currency_and_invoice_summary_autocompletes_answer_the_matching_entries()
+    {
+        var (admin, file) = await Business("Autocomplete shop");
+        await Create(admin, "/tracking-code-form", file, ("Name", "North branch"));
+        await Create(admin, "/tracking-code-form", file, ("Name", "South branch"));
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Iota"));
+        await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-01-05"), ("To", customer), ("InvoiceSummary", "Garden work"));
+        await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-01-06"), ("To", customer), ("InvoiceSummary", "Roof repair"));
+
+        var codes = await admin.GetStringAsync("/tracking-codes-autocomplete?FileID=" + file + "&Term=north&Page=1");
+        Assert.Contains("North branch", codes);
+        Assert.DoesNotContain("South branch", codes);
+        Assert.Matches("\"value\":\\s*\"EUR\"", await admin.GetStringAsync("/currency-autocomplete?FileID=" + file + "&Term=euro&Page=1"));
+        Assert.Equal("[ \"Roof repair\" ]", await admin.GetStringAsync("/sales-invoice-summary-autocomplete?FileID=" + file + "&query=roof"));
+    }
 }

@@ -1,4 +1,5 @@
 using HttpFramework;
+using Manager;
 using Manager.Query;
 using ManagerServer.Extensions;
 using System.Linq;
