@@ -220,7 +220,7 @@ public sealed class BusinessPageTests(ServerFixture server)
     [Fact]
     public async Task Tracking_code_currency_and_invoice_summary_autocompletes_answer_the_matching_entries()
     {
-        var (admin, file) = await Business("Autocomplete shop");
+        var (admin, file) = await Business("Lookup shop");
         await Create(admin, "/tracking-code-form", file, ("Name", "North branch"));
         await Create(admin, "/tracking-code-form", file, ("Name", "South branch"));
         var customer = await Create(admin, "/customer-form", file, ("Name", "Iota"));
