@@ -57,6 +57,19 @@ namespace Manager.Model
         public Dictionary<Guid, string> CustomFields;
     }
 
+    /// <summary>A file attached to an object, kept encrypted (AES) in the cloud store under Account/File until
+    /// fetched into the business's own file (IsLocal).</summary>
+    public sealed class Attachment : Object
+    {
+        public Guid Object;
+        public string Name;
+        public Guid Account;
+        public Guid File;
+        public bool IsLocal;
+        public byte[] AesKey;
+        public byte[] AesIV;
+    }
+
     /// <summary>A division of the business (the older way of coding lines to a part of it).</summary>
     public sealed class Division : Object
     {

@@ -86,4 +86,40 @@ public sealed class RepairPageTests(ServerFixture server)
         line = objects.OfType<Manager.Model.JournalEntry>().Single().Lines[1];
         Assert.Equal((control.Key, special.Key), (line.Account.Value, line.SpecialAccount.Value));
     }
+
+    [Fact]
+    public async Task Fix_attachments_fetches_each_remote_attachment_from_the_store_and_keeps_it_decrypted()
+    {
+        var (admin, file) = await Business("Attachment shop");
+        using var moto = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3", "-m moto.server -H 127.0.0.1 -p 19850") { RedirectStandardError = true, RedirectStandardOutput = true })!;
+        try
+        {
+            using var s3 = new HttpClient { BaseAddress = new Uri(server.AttachmentsUrl) };
+            for (var i = 0; i < 100 && !await Up(s3); i++)
+                await Task.Delay(100);
+            using var aes = System.Security.Cryptography.Aes.Create();
+            var content = System.Text.Encoding.UTF8.GetBytes("Receipt scan");
+            var attachment = new Manager.Model.Attachment { Key = Guid.NewGuid(), Name = "scan.pdf", Account = Guid.NewGuid(), File = Guid.NewGuid(), AesKey = aes.Key, AesIV = aes.IV };
+            (await s3.PutAsync(attachment.Account + "", null)).EnsureSuccessStatusCode();
+            var upload = new ByteArrayContent(aes.CreateEncryptor().TransformFinalBlock(content, 0, content.Length)) { Headers = { ContentType = new("application/octet-stream") } };
+            upload.Headers.Add("x-amz-acl", "public-read");
+            (await s3.PutAsync(attachment.Account + "/" + attachment.File, upload)).EnsureSuccessStatusCode();
+            new ObjectStore().Put(file, attachment);
+
+            Assert.Contains("scan.pdf", await admin.GetStringAsync("/fix-attachments?FileID=" + file));
+            Assert.True(new ObjectStore().Get(file).OfType<Manager.Model.Attachment>().Single().IsLocal);
+            using var db = new ObjectStore().SQLiteConnection(file);
+            Assert.Equal(content, db.Find<Manager.ApplicationData.Blob>(attachment.Key).Content);
+        }
+        finally
+        {
+            moto.Kill(true);
+        }
+
+        static async Task<bool> Up(HttpClient s3)
+        {
+            try { return (await s3.GetAsync("")).IsSuccessStatusCode; }
+            catch (HttpRequestException) { return false; }
+        }
+    }
 }

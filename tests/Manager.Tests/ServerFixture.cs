@@ -10,12 +10,14 @@ public sealed class ServerFixture : IAsyncLifetime
     /// <summary>The billing back end stand-in the server's RpcUrl and SubscriptionUrl point at.</summary>
     public Stubs.ManagerRPC.Server.BillingServerHost Billing { get; private set; }
     public string Url { get; private set; }
+    /// <summary>The local S3 (moto) the attachments test serves the store from.</summary>
+    public string AttachmentsUrl { get; } = "http://127.0.0.1:19850/";
     public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "manager-tests-" + Guid.NewGuid().ToString("N"));
 
     public async Task InitializeAsync()
     {
         Billing = await Stubs.ManagerRPC.Server.BillingServerHost.StartAsync(0);
-        app = ManagerServer.Program.Build(new[] { "--DataFolder", DataFolder, "--Port", "0", "--RpcUrl", Billing.Address, "--SubscriptionUrl", Billing.Address });
+        app = ManagerServer.Program.Build(new[] { "--DataFolder", DataFolder, "--Port", "0", "--RpcUrl", Billing.Address, "--SubscriptionUrl", Billing.Address, "--AttachmentsUrl", AttachmentsUrl });
         await app.StartAsync();
         Url = app.Urls.First();
     }

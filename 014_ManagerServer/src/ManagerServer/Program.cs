@@ -12,7 +12,7 @@ namespace ManagerServer
 {
     /// <summary>
     /// The server: answers every path with its handler class on 127.0.0.1. Settings (appsettings.json,
-    /// environment, or --Name value): RpcUrl and SubscriptionUrl (the billing back end), SentryDsn, DataFolder (default: "Manager" under the user's local data),
+    /// environment, or --Name value): RpcUrl and SubscriptionUrl (the billing back end), AttachmentsUrl (the S3 store attachments are fetched from), SentryDsn, DataFolder (default: "Manager" under the user's local data),
     /// Port (default 8080), Edition (Server, Cloud, Enterprise, Free, Windows; default Server).
     /// The files the pages link live under /resources (the folder "resources" beside the program).
     /// </summary>
@@ -34,6 +34,7 @@ namespace ManagerServer
             Edition.Current = edition;
             ManagerRPC.Client.Url = settings["RpcUrl"] ?? ManagerRPC.Client.Url;
             HttpHandlers.Billing.StartSubscription.Url = settings["SubscriptionUrl"] ?? HttpHandlers.Billing.StartSubscription.Url;
+            HttpHandlers.Attachments.FixAttachments.Url = settings["AttachmentsUrl"] ?? HttpHandlers.Attachments.FixAttachments.Url;
             // Errors go to Sentry when a SentryDsn is set (none: the SDK stays off); the filter drops aborted uploads.
             builder.WebHost.UseSentry(o => { o.Dsn = settings["SentryDsn"] ?? ""; o.AddExceptionFilter(new SentryExceptionFilter()); });
             builder.WebHost.UseUrls("http://127.0.0.1:" + (settings["Port"] ?? "8080"));

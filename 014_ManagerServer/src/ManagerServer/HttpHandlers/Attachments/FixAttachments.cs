@@ -12,6 +12,9 @@ namespace ManagerServer.HttpHandlers.Attachments
 {
 	internal sealed class FixAttachments : HtmlResource
 	{
+		/// <summary>Where the attachments are fetched from (the host's AttachmentsUrl setting).</summary>
+		internal static string Url = "http://iii.s3-website-us-east-1.amazonaws.com/";
+
 		public FixAttachments()
 		{
 		}
@@ -28,7 +31,7 @@ namespace ManagerServer.HttpHandlers.Attachments
 				Manager.Model.Attachment attachment = array[i];
 				string tempFileName = Path.GetTempFileName();
 				Path.GetTempFileName();
-				object[] objArray = new object[] { "http://iii.s3-website-us-east-1.amazonaws.com/", attachment.Account, "/", attachment.File };
+				object[] objArray = new object[] { Url, attachment.Account, "/", attachment.File };
 				webClient.DownloadFile(string.Concat(objArray), tempFileName);
 				this.Write(attachment.Name);
 				this.Br();
