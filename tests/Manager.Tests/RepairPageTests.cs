@@ -71,12 +71,17 @@ public sealed class RepairPageTests(ServerFixture server)
         var (admin, file) = await Business("Journal fix shop");
         var (customer, loans, division) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
         var entry = new Manager.Model.JournalEntry { Key = Guid.NewGuid(), Narration = "Old", Lines = new[] { new Manager.Model.JournalEntry.Line { Account = customer, Debit = 5 }, new Manager.Model.JournalEntry.Line { Account = loans, Division = division, Credit = 5 } } };
-        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.Customer { Key = customer, Name = "Epsilon" }, new Manager.Model.BalanceSheetAccount { Key = loans, Name = "Loans" }, new Manager.Model.Division { Key = division, Name = "North" }, entry });
+        var receipt = new Manager.Model.Receipt { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 2), ReceivedIn = Guid.NewGuid(), Lines = new[] { new Manager.Model.Receipt.Line { Account = customer, Amount = 5 } } };
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.Customer { Key = customer, Name = "Epsilon" }, new Manager.Model.BalanceSheetAccount { Key = loans, Name = "Loans" }, new Manager.Model.Division { Key = division, Name = "North" }, entry, receipt, new Manager.Model.BankAccount { Key = receipt.ReceivedIn.Value, Name = "Main bank" } });
         var fileId = "?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file.ToString("N")));
 
-        Assert.Equal("1", await (await admin.PostAsync("/fix-journal-entries" + fileId, Form())).Content.ReadAsStringAsync());
+        Assert.Equal("2", await (await admin.PostAsync("/fix-journal-entries" + fileId, Form())).Content.ReadAsStringAsync());
         var line = new ObjectStore().Get(file).OfType<Manager.Model.JournalEntry>().Single().Lines[0];
         Assert.Equal((Manager.Model.ChartOfAccounts.AccountsReceivable, customer), (line.Account.Value, line.AccountsReceivableCustomer.Value));
+        // The receipt now settles the customer's balance in the books: it moved from the customer's key to receivables.
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Main bank</td><td[^>]*>5.00", summary);
+        Assert.Matches("Accounts receivable</td><td[^>]*>0.00", summary);
 
         await admin.PostAsync("/create-special-accounts" + fileId, Form(("Key", loans.ToString())));
         var objects = new ObjectStore().Get(file).ToArray();

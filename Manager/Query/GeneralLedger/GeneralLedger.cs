@@ -103,12 +103,23 @@ namespace Manager.Query.GeneralLedger
                     yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount, TrackingCode = line.TrackingCode };
                 }
             }
+            var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
+            // A receipt or payment in the newer form: money into (out of) a bank or cash account; each line to its
+            // account, the receivable or payable of the customer or supplier it names, or a special account.
+            foreach (var (o, date, account, lines, sign) in all.OfType<Receipt>().Select(r => ((Model.Object)r, r.Date, r.ReceivedIn, (r.Lines ?? new Receipt.Line[0]).Select(x => (x.Account, x.AccountsReceivableCustomer, x.AccountsPayableSupplier, x.SpecialAccount, x.Description, x.Amount)).ToArray(), 1m))
+                .Concat(all.OfType<Payment>().Select(p => ((Model.Object)p, p.Date, p.PaidFrom, (p.Lines ?? new Payment.Line[0]).Select(x => (x.Account, x.AccountsReceivableCustomer, x.AccountsPayableSupplier, x.SpecialAccount, x.Description, x.Amount)).ToArray(), -1m))))
+            {
+                var cash = account != null && cashAccounts.Contains(account.Value);
+                var type = sign > 0 ? (cash ? TransactionType.CashReceipt : TransactionType.BankReceipt) : (cash ? TransactionType.CashPayment : TransactionType.BankPayment);
+                yield return new GeneralLedgerTransaction { Source = o.Key, TransactionType = type, Date = date, Account = cash ? CashOnHand : CashAtBank, Subaccount = account, Amount = sign * lines.Sum(x => x.Amount) };
+                foreach (var line in lines)
+                    yield return new GeneralLedgerTransaction { Source = o.Key, TransactionType = type, Date = date, Account = line.Account ?? (line.AccountsReceivableCustomer != null ? AccountsReceivable : line.AccountsPayableSupplier != null ? AccountsPayable : Suspense), Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description, Amount = -sign * line.Amount };
+            }
             // A journal entry: each line debits or credits its account (a customer, supplier or special account as its sub-account).
             foreach (var j in all.OfType<JournalEntry>())
                 foreach (var line in j.Lines ?? new JournalEntry.Line[0])
                     yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m), TrackingCode = line.TrackingCode };
             // A transfer: money out of one bank or cash account into another.
-            var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
             foreach (var t in all.OfType<InterAccountTransfer>())
                 foreach (var (account, amount) in new[] { (t.PaidFrom, -t.Amount), (t.ReceivedIn, t.Amount) })
                     yield return new GeneralLedgerTransaction { Source = t.Key, TransactionType = TransactionType.InterAccountTransfer, Date = t.Date, Account = account != null && cashAccounts.Contains(account.Value) ? CashOnHand : CashAtBank, Subaccount = account, Description = t.Description, Amount = amount };
