@@ -79,6 +79,8 @@ public sealed class ReportPageTests(ServerFixture server)
         Assert.Matches(@"Slow payee\s+30\.00", text);
         Assert.Matches(@"Adjusted closing balance as per bank statement\s+910\.00", text);
         Assert.Matches(@"Closing balance as per balance sheet\s+910\.00", text);
+        // The transfer out cleared: the books' cleared balance is the statement's.
+        Assert.Contains(">Reconciled<", await admin.GetStringAsync("/bank-reconciliation-statement-list" + q + "&BankAccount=" + bank));
     }
 
     [Fact]

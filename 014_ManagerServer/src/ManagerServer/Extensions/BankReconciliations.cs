@@ -22,23 +22,21 @@ namespace ManagerServer.Extensions
     {
         /// <summary>
         /// One item for each closing balance entered for a bank account. The cleared balance is the
-        /// starting balance with the receipts and payments cleared (on their clear date, else their
+        /// starting balance with the receipts, payments and transfers cleared (on their clear date, else their
         /// date) on or before the statement date; pending ones are left out.
         /// </summary>
         public static BankReconciliationItem[] GetBankReconciliationItems(this HttpHandler httpHandler)
         {
             var objects = httpHandler.Objects.Get(httpHandler.FileID.Value);
             var bankAccounts = objects.OfType<BankAccount>().ToDictionary(x => x.Key);
-            var receipts = objects.OfType<BankReceipt>().Where(x => x.BankClearStatus == BankClearStatus.Cleared).ToArray();
-            var payments = objects.OfType<BankPayment>().Where(x => x.BankClearStatus == BankClearStatus.Cleared).ToArray();
+            // What the bank has cleared: starting balances, receipts, payments and transfers marked cleared.
+            var cleared = Manager.Query.BankTransactions.GetBankTransactions(httpHandler.Objects, httpHandler.FileID.Value).Where(x => x.Status == BankClearStatus.Cleared).ToArray();
             return objects.OfType<AccountReconciliationBalance>().Where(x => bankAccounts.ContainsKey(x.Account)).Select(x => new BankReconciliationItem
             {
                 BankAccountID = x.Account,
                 ClosingBalanceDate = x.Date,
                 ClosingBalance = x.ClosingBalance,
-                ClearedBalance = bankAccounts[x.Account].StartingBalance
-                    + receipts.Where(y => y.BankAccount == x.Account && (y.BankClearDate ?? y.Date) <= x.Date).Sum(y => (y.Lines ?? new TransactionLine[0]).Sum(z => z.Amount))
-                    - payments.Where(y => y.BankAccount == x.Account && (y.BankClearDate ?? y.Date) <= x.Date).Sum(y => (y.Lines ?? new TransactionLine[0]).Sum(z => z.Amount)),
+                ClearedBalance = cleared.Where(y => y.Account == x.Account && (y.ClearDate ?? y.Date) <= x.Date).Sum(y => y.Amount),
             }).ToArray();
         }
     }
