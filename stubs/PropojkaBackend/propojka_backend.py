@@ -26,6 +26,14 @@ The PropojkaRequest queue is held in memory:
   POST /standin/users                 [{"Email", "Password"}]  the accounts that may sign in
   POST /api/User/AuthByCredentials    {"Email", "Password"} -> {"BearerToken", "RefreshToken", "BearerExpiration"}
        for a known account (an unsigned token naming the user and this back end), else 401
+  POST /standin/global-settings       {...}  the global settings (default: updates off, no metadata cap)
+  GET  /api/Propojka/GetGlobalSettings  -> those settings
+  POST /standin/device-settings       {...}  the Settings every device gets (default: service on, syncing)
+  POST /api/Propojka/GetSetCreateDeviceSettings  {"IdDevice", "PublicCert", "Version", "Name", ...}
+       records (or updates) the device for the signed-in user in this back end's company -> its device settings
+  GET  /standin/devices/<guid>        the device as the agent last reported it
+  GET  /api/Devices/GetPropojkaDeviceProfiles|GetPropojkaDeviceProfile?idDevice=  -> the device's
+       external data profiles (those of /standin/profiles), one with the storage endpoint for the single one
 (the agent's calls come under /api/, in any case). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
 
@@ -51,6 +59,10 @@ USERS = {}
 DOCUMENTS = {}
 FILES = {}
 API_ACCOUNT = str(uuid.uuid4())
+COMPANY = str(uuid.uuid4())
+GLOBAL_SETTINGS = {"UpdateEnabled": False, "UpdateUrl": ""}
+DEVICE_SETTINGS = {"IsServiceEnabled": True, "IsSyncActive": True}
+DEVICES = {}
 HERE = os.path.dirname(os.path.abspath(__file__))
 
 
@@ -183,8 +195,19 @@ class Handler(BaseHTTPRequestHandler):
                     for name, text in SCRIPTS.items():
                         scripts.writestr(name, text)
                 return self._send_file(None, archive.getvalue(), "application/zip")
+            if path == "/Propojka/GetGlobalSettings":
+                return self._send(200, GLOBAL_SETTINGS)
+            if path in ("/Devices/GetPropojkaDeviceProfiles", "/Devices/GetPropojkaDeviceProfile"):
+                device = (re.search(r"idDevice=([^&]+)", self.path) or [None, None])[1]
+                profiles = [{**p, "IdDevice": device} for p in PROFILES]
+                if path.endswith("s"):
+                    return self._send(200, profiles)
+                return self._send(200, next((p for p in profiles if p.get("StorageEndpoint")), profiles[0] if profiles else None))
             if path == "/PropojkaRequest/GetCompanyApiAuth":
                 return self._send(200, {"bt": self._token(API_ACCOUNT, int(time.time()) + 3600), "rt": "refresh-" + API_ACCOUNT})
+        if path.startswith("/standin/devices/"):
+            device = DEVICES.get(path.rsplit("/", 1)[1].lower())
+            return self._send(200 if device else 404, device or {"message": "unknown device"})
         if path.startswith("/standin/sign-batches/"):
             return self._send(200, self._batch(path.rsplit("/", 1)[1]))
         if path.startswith("/standin/requests/"):
@@ -199,6 +222,28 @@ class Handler(BaseHTTPRequestHandler):
         """An unsigned bearer token naming the user and this back end (its audience)."""
         claims = {"UserId": user_id, "aud": "http://%s/" % (self.headers.get("Host") or "127.0.0.1"), "exp": expires}
         return b64url(b'{"alg":"none"}') + "." + b64url(json.dumps(claims).encode("utf-8")) + ".sig"
+
+    def _user(self):
+        """The signed-in user: the loopback user-id header, else the bearer token's UserId."""
+        user = (self.headers.get("idTorterexUser") or "").strip()
+        if user:
+            return user
+        try:
+            payload = (self.headers.get("Authorization") or "").split(" ", 1)[1].split(".")[1]
+            return json.loads(base64.urlsafe_b64decode(payload + "=" * (-len(payload) % 4))).get("UserId")
+        except (IndexError, ValueError):
+            return None
+
+    def _device(self, body):
+        """The device the agent reports, kept with the user and company it belongs to, and its settings."""
+        key = str(field(body, "IdDevice")).lower()
+        device = DEVICES.setdefault(key, {"IdDevice": key, "IdCompany": COMPANY,
+                                          "DateCreated": time.strftime("%Y-%m-%dT%H:%M:%S")})
+        device.update({k: field(body, k) for k in ("PublicCert", "Version", "Name", "DeviceInfoJson") if field(body, k) is not None})
+        if field(body, "AuditSnapshotJson") is not None:
+            device["AuditSnapshotJson"] = field(body, "AuditSnapshotJson")
+        device.update(IdUser=self._user() or str(uuid.UUID(int=0)), LogLevel="Info", LogLevelOverridesJson="{}", Settings=dict(DEVICE_SETTINGS))
+        return device
 
     @staticmethod
     def _batch(id_batch):
@@ -243,7 +288,8 @@ class Handler(BaseHTTPRequestHandler):
         if path.lower().startswith("/api/"):
             path = path[len("/api"):]
         # Routes match in any case, as on the ASP.NET Core back end.
-        path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing")
+        path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing",
+                                          "/Propojka/GetSetCreateDeviceSettings")
                      + SIGN_ROUTES if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
@@ -254,6 +300,11 @@ class Handler(BaseHTTPRequestHandler):
         if path == "/standin/profiles":
             PROFILES[:] = body
             return self._send(200, PROFILES)
+        if path in ("/standin/global-settings", "/standin/device-settings"):
+            settings = GLOBAL_SETTINGS if path == "/standin/global-settings" else DEVICE_SETTINGS
+            settings.clear()
+            settings.update(body)
+            return self._send(200, settings)
         if path == "/standin/terminal-scripts":
             SCRIPTS.clear()
             SCRIPTS.update(body)
@@ -293,6 +344,8 @@ class Handler(BaseHTTPRequestHandler):
             request["IdDevice"] = body.get("IdDevice")
             data = json.dumps(request["CommandData"]).encode("utf-8")
             return self._send(200, {"commandDataBase64": base64.b64encode(data).decode("ascii")})
+        if path == "/Propojka/GetSetCreateDeviceSettings":
+            return self._send(200, self._device(body))
         if path == "/Devices/DryRunPropojkaPairing":
             return self._send(200, dry_run(body))
         if "/propojkarequest/complete" in path.lower():
