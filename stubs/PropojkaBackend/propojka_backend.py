@@ -9,7 +9,8 @@ The PropojkaRequest queue is held in memory:
        -> {"commandDataBase64": base64(JSON of CommandData)}, records the device
   POST /api/<...>/PropojkaRequest/Complete[<Command>]  the agent's result -> true
   POST /standin/profiles              [ExternalDataProfile, ...]  the device's external data profiles
-  GET  /api/Propojka/GetExternalDataProfiles[AWS]?idDevice=  -> those profiles
+  GET  /api/Propojka/GetExternalDataProfiles[AWS]?idDevice=  -> those profiles (their S3 keys
+       encrypted to the certificate the device reported, if it did)
   POST /standin/clients               [{"IdClient": guid, "Identifiers": {"<typeCode>": "<value>"}}]
   POST /api/Devices/DryRunPropojkaPairing  {"pairing", "files"} -> each file's pairing outcome
        against the clients (the pairing policy's candidate rules, by priority, read from the
@@ -33,7 +34,9 @@ The PropojkaRequest queue is held in memory:
        records (or updates) the device for the signed-in user in this back end's company -> its device settings
   GET  /standin/devices/<guid>        the device as the agent last reported it
   GET  /api/Devices/GetPropojkaDeviceProfiles|GetPropojkaDeviceProfile?idDevice=  -> the device's
-       external data profiles (those of /standin/profiles), one with the storage endpoint for the single one
+       external data profiles (those of /standin/profiles), one with the storage endpoint for the single one;
+       with ?idEquipment= the profile of that id
+  POST /api/Devices/SavePropojkaDeviceProfile  a profile (by IdExternalDataProfile) saved over the stored one, keys kept
 (the agent's calls come under /api/, in any case). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
 
@@ -102,6 +105,21 @@ def selector_values(selector, envelope):
         if str(value) not in found:
             found.append(str(value))
     return found
+
+
+def sealed(profile, id_device):
+    """The profile as the device gets it: its S3 keys encrypted to the certificate the device
+    reported (RSA-OAEP, SHA-256); unchanged for a device that reported none."""
+    pem = (DEVICES.get(str(id_device).lower()) or {}).get("PublicCert")
+    if not pem:
+        return profile
+    from cryptography import x509
+    from cryptography.hazmat.primitives import hashes
+    from cryptography.hazmat.primitives.asymmetric import padding
+    key = x509.load_pem_x509_certificate(pem.encode("ascii")).public_key()
+    oaep = padding.OAEP(mgf=padding.MGF1(hashes.SHA256()), algorithm=hashes.SHA256(), label=None)
+    return {**profile, **{name: base64.b64encode(key.encrypt(str(profile[name]).encode("utf-8"), oaep)).decode("ascii")
+                          for name in ("AccessKey", "SecretKey") if profile.get(name)}}
 
 
 SIGN_ROUTES = ("/DocumentSign/GetRequests", "/DocumentSign/PDFBytes", "/DocumentSign/DocInfo", "/DocumentSign/SetRequestState",
@@ -187,8 +205,11 @@ class Handler(BaseHTTPRequestHandler):
             if not self._authorized():
                 return self._send(401, {"message": "bearer token required"})
             path = path[len("/api"):]
+            device = (re.search(r"idDevice=([^&]+)", self.path) or [None, None])[1]
+            for profile in PROFILES if device else []:
+                profile.setdefault("IdDevice", device)  # the device that fetches them owns them
             if path in ("/Propojka/GetExternalDataProfiles", "/Propojka/GetExternalDataProfilesAWS"):
-                return self._send(200, PROFILES)
+                return self._send(200, [sealed(p, device) for p in PROFILES])
             if path == "/ExternalTools/TerminalScripts":
                 archive = io.BytesIO()
                 with zipfile.ZipFile(archive, "w") as scripts:
@@ -198,8 +219,10 @@ class Handler(BaseHTTPRequestHandler):
             if path == "/Propojka/GetGlobalSettings":
                 return self._send(200, GLOBAL_SETTINGS)
             if path in ("/Devices/GetPropojkaDeviceProfiles", "/Devices/GetPropojkaDeviceProfile"):
-                device = (re.search(r"idDevice=([^&]+)", self.path) or [None, None])[1]
                 profiles = [{**p, "IdDevice": device} for p in PROFILES]
+                equipment = (re.search(r"idEquipment=([^&]+)", self.path) or [None, None])[1]
+                if equipment:
+                    return self._send(200, next((p for p in PROFILES if str(p.get("IdExternalDataProfile")).lower() == equipment.lower()), None))
                 if path.endswith("s"):
                     return self._send(200, profiles)
                 return self._send(200, next((p for p in profiles if p.get("StorageEndpoint")), profiles[0] if profiles else None))
@@ -289,7 +312,7 @@ class Handler(BaseHTTPRequestHandler):
             path = path[len("/api"):]
         # Routes match in any case, as on the ASP.NET Core back end.
         path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing",
-                                          "/Propojka/GetSetCreateDeviceSettings")
+                                          "/Propojka/GetSetCreateDeviceSettings", "/Devices/SavePropojkaDeviceProfile")
                      + SIGN_ROUTES if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
@@ -344,6 +367,13 @@ class Handler(BaseHTTPRequestHandler):
             request["IdDevice"] = body.get("IdDevice")
             data = json.dumps(request["CommandData"]).encode("utf-8")
             return self._send(200, {"commandDataBase64": base64.b64encode(data).decode("ascii")})
+        if path == "/Devices/SavePropojkaDeviceProfile":
+            key = str(field(body, "IdExternalDataProfile")).lower()
+            stored = next((p for p in PROFILES if str(p.get("IdExternalDataProfile")).lower() == key), None)
+            if stored is None:
+                return self._send(404, {"message": "unknown profile"})
+            stored.update({k: v for k, v in body.items() if k not in ("AccessKey", "SecretKey", "IdDevice")})
+            return self._send(200, True)
         if path == "/Propojka/GetSetCreateDeviceSettings":
             return self._send(200, self._device(body))
         if path == "/Devices/DryRunPropojkaPairing":

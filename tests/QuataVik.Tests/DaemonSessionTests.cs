@@ -63,14 +63,14 @@ public sealed class DaemonSessionTests
             ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(),
         })) + ".sig";
     }
+}
 
-    /// <summary>The Windows registry's current-user values, in memory.</summary>
-    private sealed class MemoryRegistry : IRegistryStore
-    {
-        private readonly Dictionary<string, string> _values = new(StringComparer.OrdinalIgnoreCase);
+/// <summary>The Windows registry's current-user values, in memory (on Linux the program keeps none).</summary>
+internal sealed class MemoryRegistry : IRegistryStore
+{
+    private readonly Dictionary<string, string> _values = new(StringComparer.OrdinalIgnoreCase);
 
-        public string? Get(string subKeyPath, string valueName) => _values.GetValueOrDefault(subKeyPath + ":" + valueName);
+    public string? Get(string subKeyPath, string valueName) => _values.GetValueOrDefault(subKeyPath + ":" + valueName);
 
-        public void Set(string subKeyPath, string valueName, string value) => _values[subKeyPath + ":" + valueName] = value;
-    }
+    public void Set(string subKeyPath, string valueName, string value) => _values[subKeyPath + ":" + valueName] = value;
 }

@@ -1,6 +1,9 @@
+using Amazon.Runtime;
+using Amazon.S3;
 using Microsoft.Extensions.DependencyInjection;
 using QuataVik.Services;
 using QuataVik.Services.Abstractions;
+using QuataVik.Services.Setup;
 using QuataVik.ViewModels;
 
 namespace QuataVik.Tests;
@@ -40,5 +43,44 @@ public sealed class S3SetupSignInTests
         {
             session.Logout(clearRegistry: true);
         }
+    }
+
+    [Fact]
+    public async Task The_wizard_runs_its_steps_up_to_the_daemon_against_the_back_end_and_the_bucket()
+    {
+        using var s3 = LoopbackServer.Start(port => $"-m moto.server -H 127.0.0.1 -p {port}");
+        using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
+            new AmazonS3Config { ServiceURL = s3.Url, ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
+        await client.PutBucketAsync("clinic");
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        (await http.PostAsync("/standin/users", new StringContent("""[{"Email": "lekar@klinika.test", "Password": "heslo"}]"""))).EnsureSuccessStatusCode();
+        // The device's profile: its folder, bucket and S3 keys (the back end encrypts them to the device's certificate).
+        var profile = Guid.NewGuid();
+        var folder = Directory.CreateTempSubdirectory("quatavik-wizard-").FullName;
+        File.WriteAllText(Path.Combine(folder, "8501011234.txt"), "scan");
+        (await http.PostAsync("/standin/profiles", new StringContent(System.Text.Json.JsonSerializer.Serialize(new[]
+        {
+            new { IdExternalDataProfile = profile, Name = "Rentgen", Path = folder,
+                  SyncRole = "SOURCE", Bucket = "clinic", AccessKey = "key", SecretKey = "secret", StorageEndpoint = s3.Url },
+        })))).EnsureSuccessStatusCode();
+        // The session slots the sign-in stores are read back from the registry (held in memory).
+        var services = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(new MemoryRegistry()).BuildServiceProvider();
+        services.GetRequiredService<IAppConfig>().Set("ApiCore:Url", backEnd.Url + "/");
+        var wizard = services.GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
+        wizard.Email = "lekar@klinika.test";
+        wizard.Password = "heslo";
+        wizard.ExtractFilePath = true;
+        await wizard.SignInAsync();
+
+        await wizard.RunAutomaticAsync();
+
+        // Device, sign-in, data folder, storage, pairing policy and extraction are done; the daemon is not running.
+        Assert.StartsWith("Automatic stopped at step 7", wizard.AutomaticSummary);
+        Assert.All(wizard.Steps.Take(6), step => Assert.True(step.IsDone, step.Title + ": " + step.Detail));
+        http.DefaultRequestHeaders.Add("idTorterexUser", Guid.NewGuid().ToString());
+        var saved = System.Text.Json.Nodes.JsonNode.Parse(await http.GetStringAsync($"/api/Devices/GetPropojkaDeviceProfile?idEquipment={profile}"))!;
+        Assert.NotNull(saved["Pairing"]);
     }
 }

@@ -323,6 +323,27 @@ public sealed class StartupModeTests
 
     private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
 
+    /// <summary>Only a build that Velopack installed reads the update feed; this one reports so and applies nothing.</summary>
+    [Fact]
+    public async Task The_update_check_of_a_build_not_installed_by_Velopack_reports_no_update_it_could_apply()
+    {
+        await StartAsync("--daemon");
+        var (status, noUpdate) = await HeadlessApp.RunAsync(async () =>
+        {
+            var services = ((App)Application.Current!).Services;
+            services.GetRequiredService<IAppConfig>().Set("Local:Update:CustomFeedUrl", "http://127.0.0.1:19699/api/propojka/update/prod/");
+            var updater = services.GetRequiredService<IUpdaterService>();
+            var noUpdate = false;
+            await updater.CheckAndApplyAsync([], onNoUpdateAsync: () => Task.FromResult(noUpdate = true));
+            return (await updater.CheckAvailabilityAsync(), noUpdate);
+        });
+
+        Assert.True(noUpdate);
+        Assert.False(status.IsInstalled);
+        Assert.False(status.CanApply);
+        Assert.Contains("not installed", status.ErrorMessage);
+    }
+
     [Fact]
     public async Task The_daemon_tool_windows_open()
     {
@@ -331,7 +352,8 @@ public sealed class StartupModeTests
         var shown = await HeadlessApp.RunAsync(() =>
         {
             var factory = ((App)Application.Current!).Services.GetRequiredService<IViewFactory>();
-            Window[] windows = [factory.Create<WatchersWindow>(), factory.Create<PairingRulesWindow>(), factory.Create<S3SetupWizardWindow>(), factory.Create<ExternalDataProfileWindow>()];
+            Window[] windows = [factory.Create<WatchersWindow>(), factory.Create<PairingRulesWindow>(), factory.Create<S3SetupWizardWindow>(), factory.Create<ExternalDataProfileWindow>(), new AlertWindow()];
+            Assert.IsType<S3SetupWizardViewModel>(windows[2].DataContext);
             foreach (var window in windows)
             {
                 window.Show();
@@ -346,7 +368,7 @@ public sealed class StartupModeTests
             return Task.FromResult(visible);
         });
 
-        Assert.Equal(4, shown);
+        Assert.Equal(5, shown);
     }
 
     [Fact]

@@ -22,6 +22,15 @@ internal static class ViewRegistration
         services.AddTransient<LogViewModel>();
         services.AddTransient<CertificateSelectViewModel>();
         services.AddTransient<S3BrowserViewModel>();
+        // The setup wizard's steps run on these services (without them each step reports it is not wired).
+        services.AddTransient(sp => new PropojkaSetupWizardServices(
+            sp.GetRequiredService<IAppSettings>(),
+            sp.GetRequiredService<IProfileFolderResolver>(),
+            sp.GetRequiredService<IApiCoreHelper>(),
+            sp.GetRequiredService<IDeviceCertificateService>(),
+            new PropojkaSetupStorageRunner(ActivatorUtilities.CreateInstance<Setup.PropojkaSetupStorageAction>(sp)),
+            sp.GetRequiredService<IWatcherManager>(),
+            new PropojkaSetupDeviceBootstrap(sp.GetRequiredService<ILegacyDeviceBootstrapService>())));
         // Built through a factory so the constructor gets exactly these two dependencies from the
         // container.
         services.AddTransient<MainWindow>(sp => new MainWindow(

@@ -359,9 +359,12 @@ public sealed class S3SetupWizardViewModel : ViewModelBase
         {
             // The loop works on a snapshot because every RunStepAsync calls Refresh, which clears
             // and refills Steps. Iterating Steps directly would throw once the collection changed.
-            foreach (var step in Steps.ToList())
+            foreach (var listed in Steps.ToList())
             {
                 cancellationToken.ThrowIfCancellationRequested();
+                // The step as the last Refresh left it: the snapshot's state and runnability are
+                // from before the earlier steps ran.
+                var step = Steps.FirstOrDefault(candidate => candidate.Id == listed.Id) ?? listed;
 
                 // The Done step only summarises the other steps, so the automatic run never
                 // executes it.

@@ -28,10 +28,12 @@ public partial class S3SetupWizardWindow : Window
     }
 
     /// <summary>Lets the window create the pairing window through the view factory.</summary>
-    public S3SetupWizardWindow(IViewFactory viewFactory)
+    public S3SetupWizardWindow(IViewFactory viewFactory, IViewModelFactory? viewModelFactory = null)
     {
         _viewFactory = viewFactory;
         InitializeComponent();
+        // The wizard's model, unless the XAML set one.
+        DataContext ??= viewModelFactory?.Create<S3SetupWizardViewModel>();
         WireKeyboardAffordances();
     }
 
