@@ -64,6 +64,8 @@ public partial class App : Application
     /// <summary>A fresh service provider with the local settings loaded.</summary>
     internal void BuildServices()
     {
+        // The device links read and write code page 1250, which .NET serves only through this provider.
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         var services = new ServiceCollection();
         services.AddTorterexServices();
         Services = services.BuildServiceProvider();

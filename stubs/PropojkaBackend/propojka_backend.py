@@ -24,6 +24,13 @@ The PropojkaRequest queue is held in memory:
   GET  /standin/sign-batches/<guid>   the batch's requests (State) and the files uploaded for them
   POST /api/DocumentSign/GetRequests|PDFBytes|DocInfo|SetRequestState|SaveSettings and
   PUT  /api/Gallery/Upload|FileSystemTag  the PDF signing link's calls on those requests
+  POST /standin/epodani              {"IdRequest", "IdOwner", "DataBase64"}  an e-Podani (CSSZ) submission to sign
+  GET  /standin/epodani/<guid>        the submission with the status and signature the agent sent
+  POST /api/CSSZePodaniSign/ReadData|UpdateRequest, /api/PrescriptionSign/SaveSettings  the e-Podani link's calls
+  POST /standin/pos                  {"IdRequest", "Commands": [CommandHolder, ...]}  a fiscal (POS) request and its
+       device command script
+  GET  /standin/pos/<guid>            the request with the status updates the agent sent
+  POST /api/POS/GetRequestData|UpdateRequest  the fiscal link's calls
   POST /standin/users                 [{"Email", "Password"}]  the accounts that may sign in
   POST /api/User/AuthByCredentials    {"Email", "Password"} -> {"BearerToken", "RefreshToken", "BearerExpiration"}
        for a known account (an unsigned token naming the user and this back end), else 401
@@ -58,6 +65,8 @@ PROFILES = []
 CLIENTS = []
 SCRIPTS = {}
 SIGN_REQUESTS = []
+EPODANI = {}
+POS = {}
 USERS = {}
 DOCUMENTS = {}
 FILES = {}
@@ -122,6 +131,7 @@ def sealed(profile, id_device):
                           for name in ("AccessKey", "SecretKey") if profile.get(name)}}
 
 
+EPODANI_ROUTES = ("/CSSZePodaniSign/ReadData", "/CSSZePodaniSign/UpdateRequest", "/PrescriptionSign/SaveSettings")
 SIGN_ROUTES = ("/DocumentSign/GetRequests", "/DocumentSign/PDFBytes", "/DocumentSign/DocInfo", "/DocumentSign/SetRequestState",
                "/DocumentSign/SaveSettings", "/Gallery/Upload", "/Gallery/FileSystemTag")
 
@@ -231,6 +241,12 @@ class Handler(BaseHTTPRequestHandler):
         if path.startswith("/standin/devices/"):
             device = DEVICES.get(path.rsplit("/", 1)[1].lower())
             return self._send(200 if device else 404, device or {"message": "unknown device"})
+        if path.startswith("/standin/pos/"):
+            request = POS.get(path.rsplit("/", 1)[1].lower())
+            return self._send(200 if request else 404, request or {"message": "unknown request"})
+        if path.startswith("/standin/epodani/"):
+            submission = EPODANI.get(path.rsplit("/", 1)[1].lower())
+            return self._send(200 if submission else 404, submission or {"message": "unknown submission"})
         if path.startswith("/standin/sign-batches/"):
             return self._send(200, self._batch(path.rsplit("/", 1)[1]))
         if path.startswith("/standin/requests/"):
@@ -306,6 +322,19 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(200, True)
         return self._send(200, True)  # DocumentSign/SaveSettings: the signer's settings are not kept
 
+    def _epodani(self, path, body):
+        """The e-Podani link's calls: the submission's data to sign, then its status and signature."""
+        if path == "/PrescriptionSign/SaveSettings":
+            return self._send(200, True)  # the signer's settings are not kept
+        key = str(field(body, "idCSSZePodaniRequest") or field(body, "idRequest")).lower()
+        submission = EPODANI.get(key)
+        if submission is None:
+            return self._send(404, {"ExceptionMessage": "unknown request"})
+        if path == "/CSSZePodaniSign/ReadData":
+            return self._send(200, {k: submission[k] for k in ("idRequest", "idOwner", "created", "nempriBase64")})
+        submission.update(statusCode=field(body, "statusCode"), signatureBase64=field(body, "signatureBase64"))
+        return self._send(200, True)
+
     def do_POST(self):
         path = self.path.split("?", 1)[0].rstrip("/")
         if path.lower().startswith("/api/"):
@@ -313,7 +342,7 @@ class Handler(BaseHTTPRequestHandler):
         # Routes match in any case, as on the ASP.NET Core back end.
         path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing",
                                           "/Propojka/GetSetCreateDeviceSettings", "/Devices/SavePropojkaDeviceProfile")
-                     + SIGN_ROUTES if route.lower() == path.lower()), path)
+                     + SIGN_ROUTES + EPODANI_ROUTES + ("/POS/GetRequestData", "/POS/UpdateRequest") if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
             key = str(body["IdPropojkaRequest"]).lower()
@@ -346,6 +375,15 @@ class Handler(BaseHTTPRequestHandler):
             expires = int(time.time()) + 3600
             return self._send(200, {"BearerToken": self._token(user["UserId"], expires), "RefreshToken": "refresh-" + user["UserId"],
                                     "BearerExpiration": time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(expires))})
+        if path == "/standin/pos":
+            key = str(body["IdRequest"]).lower()
+            POS[key] = {"IdRequest": key, "IdInvoice": body.get("IdInvoice"), "Commands": body.get("Commands") or [], "Updates": []}
+            return self._send(200, POS[key])
+        if path == "/standin/epodani":
+            key = str(body["IdRequest"]).lower()
+            EPODANI[key] = {"idRequest": key, "idOwner": body.get("IdOwner"), "created": time.strftime("%Y-%m-%dT%H:%M:%S"),
+                            "nempriBase64": body.get("DataBase64"), "statusCode": "NEW", "signatureBase64": None}
+            return self._send(200, EPODANI[key])
         if path == "/standin/sign-batches":
             for document in body.get("Documents") or []:
                 id_document = str(uuid.uuid4())
@@ -359,6 +397,16 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(401, {"message": "bearer token required"})
         if path in SIGN_ROUTES:
             return self._sign(path, body)
+        if path in EPODANI_ROUTES:
+            return self._epodani(path, body)
+        if path in ("/POS/GetRequestData", "/POS/UpdateRequest"):
+            request = POS.get(str(field(body, "IdRequest")).lower())
+            if request is None:
+                return self._send(404, {"ExceptionMessage": "unknown request"})
+            if path == "/POS/GetRequestData":
+                return self._send(200, {k: request[k] for k in ("IdRequest", "IdInvoice", "Commands")})
+            request["Updates"].append(body)
+            return self._send(200, {"Status": True, "Timeout": False})
         key = str(body.get("IdPropojkaRequest", "")).lower()
         request = REQUESTS.get(key)
         if path == "/Propojka/GetPropojkaRequestAndSetDeviceId":

@@ -277,6 +277,70 @@ public sealed class StartupModeTests
         Assert.Contains("MUDr. Podpis", signature.SigningCertificate.SubjectDN.ToString());
     }
 
+    [Fact]
+    public async Task An_epodani_link_signs_the_submission_with_the_named_certificate_and_returns_the_signature()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. ePodani", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var request = Guid.NewGuid();
+        var nempri = Encoding.UTF8.GetBytes("<NEMPRI><Pojistenec>8501011234</Pojistenec></NEMPRI>");
+        (await http.PostAsync("/standin/epodani", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
+                   $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:epodani " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        store.Remove(doctor);
+
+        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/epodani/{request}"))!;
+        Assert.Equal("EXT_SIGNED", (string?)submission["statusCode"]);
+        // A detached CMS signature of the submission's bytes by the doctor's certificate.
+        var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(nempri), true);
+        cms.Decode(Convert.FromBase64String((string)submission["signatureBase64"]!));
+        cms.CheckSignature(true);
+        Assert.Equal(doctor.Thumbprint, cms.SignerInfos[0].Certificate!.Thumbprint);
+    }
+
+    [Fact]
+    public async Task A_pos_link_prints_the_receipt_on_the_fiscal_device_and_reports_it_done()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-fiskal-").FullName, "journal.txt");
+        var deviceScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/FiskalPro/fiskal_device.py");
+        using var device = LoopbackServer.Start(port => $"\"{deviceScript}\" {port} \"{journal}\"");
+        var request = Guid.NewGuid();
+        // The back end's script for the receipt: open, one item, close; each must be acknowledged.
+        string[] receipt = ["FTOPEN", "FTITEM;Ibalgin 400;1;89.00;1", "FTCLOSE;89.00"];
+        (await http.PostAsync("/standin/pos", Json(new
+        {
+            IdRequest = request,
+            Commands = receipt.Select((command, i) => new { Command = command, CheckOk = true, ShouldLog = true, Timeout = 5000, IsLast = i == receipt.Length - 1 }),
+        }))).EnsureSuccessStatusCode();
+        var port = new Uri(device.Url).Port;
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SALE\" profile=\"pos\" id=\"{request}\" terminal=\"FiskalPro\" " +
+                   $"ip=\"127.0.0.1\" port=\"{port}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:pos " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+        JsonNode? updates = null;
+        for (var attempt = 0; attempt < 60 && updates?.AsArray().Count is null or < 3; attempt++)
+        {
+            await Task.Delay(500);
+            updates = JsonNode.Parse(await http.GetStringAsync($"/standin/pos/{request}"))!["Updates"];
+        }
+
+        Assert.Equal(["EXT_INIT", "EXT_TERMINAL_SEND", "EXT_COMPLETED_OK"], updates!.AsArray().Select(update => (string?)update!["StatusCode"]));
+        Assert.Equal(receipt, File.ReadAllLines(journal));
+    }
+
     /// <summary>
     /// The running daemon gets the link a second start hands over (a link run alone ends the program
     /// once answered, and with it the test's UI thread). Flags given are set on first.
