@@ -31,6 +31,7 @@ The PropojkaRequest queue is held in memory:
        device command script
   GET  /standin/pos/<guid>            the request with the status updates the agent sent
   POST /api/POS/GetRequestData|UpdateRequest  the fiscal link's calls
+  POST /api/PaymentTerminal/UpdateRequest  the card payment link's status updates (on a request queued the same way)
   POST /standin/users                 [{"Email", "Password"}]  the accounts that may sign in
   POST /api/User/AuthByCredentials    {"Email", "Password"} -> {"BearerToken", "RefreshToken", "BearerExpiration"}
        for a known account (an unsigned token naming the user and this back end), else 401
@@ -342,7 +343,7 @@ class Handler(BaseHTTPRequestHandler):
         # Routes match in any case, as on the ASP.NET Core back end.
         path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing",
                                           "/Propojka/GetSetCreateDeviceSettings", "/Devices/SavePropojkaDeviceProfile")
-                     + SIGN_ROUTES + EPODANI_ROUTES + ("/POS/GetRequestData", "/POS/UpdateRequest") if route.lower() == path.lower()), path)
+                     + SIGN_ROUTES + EPODANI_ROUTES + ("/POS/GetRequestData", "/POS/UpdateRequest", "/PaymentTerminal/UpdateRequest") if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
             key = str(body["IdPropojkaRequest"]).lower()
@@ -399,7 +400,7 @@ class Handler(BaseHTTPRequestHandler):
             return self._sign(path, body)
         if path in EPODANI_ROUTES:
             return self._epodani(path, body)
-        if path in ("/POS/GetRequestData", "/POS/UpdateRequest"):
+        if path in ("/POS/GetRequestData", "/POS/UpdateRequest", "/PaymentTerminal/UpdateRequest"):
             request = POS.get(str(field(body, "IdRequest")).lower())
             if request is None:
                 return self._send(404, {"ExceptionMessage": "unknown request"})

@@ -330,15 +330,65 @@ public sealed class StartupModeTests
 
         await HandToDaemonAsync("torterex:pos " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
 
-        JsonNode? updates = null;
-        for (var attempt = 0; attempt < 60 && updates?.AsArray().Count is null or < 3; attempt++)
+        var updates = await TerminalUpdatesAsync(http, request, "EXT_COMPLETED_OK");
+        Assert.Equal(["EXT_INIT", "EXT_TERMINAL_SEND", "EXT_COMPLETED_OK"], updates.Select(update => (string?)update!["StatusCode"]));
+        Assert.Equal(receipt, File.ReadAllLines(journal));
+    }
+
+    [Fact]
+    public async Task A_payment_link_has_the_card_terminal_take_the_amount_and_reports_the_approval()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-payment-").FullName, "journal.txt");
+        var terminalScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PaymentTerminal/payment_terminal.py");
+        using var terminal = LoopbackServer.Start(port => $"\"{terminalScript}\" {port} \"{journal}\"");
+        var request = Guid.NewGuid();
+        (await http.PostAsync("/standin/pos", Json(new { IdRequest = request }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SALE\" profile=\"card\" id=\"{request}\" connectionID=\"{Guid.NewGuid()}\" " +
+                   $"terminal=\"IngenicoAt\" ip=\"127.0.0.1\" port=\"{new Uri(terminal.Url).Port}\" amount=\"89.00\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:payment " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+        var completed = (await TerminalUpdatesAsync(http, request, "EXT_COMPLETED_OK")).Last()!;
+        Assert.Equal("000", (string?)completed["ResponseCode"]);
+        Assert.Equal("000001", (string?)completed["TransactionId"]);
+        Assert.Equal("T00 B8900", File.ReadAllLines(journal)[0]);
+    }
+
+    [Fact]
+    public async Task An_rvg_link_hands_the_patient_to_the_imaging_software_web_service()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-rvg-").FullName, "journal.txt");
+        var serviceScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/RvgWebService/rvg_webservice.py");
+        using var imaging = LoopbackServer.Start(port => $"\"{serviceScript}\" {port} \"{journal}\"");
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"RVG_WEB\" profile=\"patient\" " +
+                   $"webserviceData=\"{imaging.Url}/import?patient=8501011234&amp;name=Novak\" log=\"0\"";
+
+        await HandToDaemonAsync("torterex:rvg " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+        for (var attempt = 0; attempt < 20 && !File.Exists(journal); attempt++)
         {
-            await Task.Delay(500);
-            updates = JsonNode.Parse(await http.GetStringAsync($"/standin/pos/{request}"))!["Updates"];
+            await Task.Delay(250);
         }
 
-        Assert.Equal(["EXT_INIT", "EXT_TERMINAL_SEND", "EXT_COMPLETED_OK"], updates!.AsArray().Select(update => (string?)update!["StatusCode"]));
-        Assert.Equal(receipt, File.ReadAllLines(journal));
+        Assert.Equal("/import patient=8501011234&name=Novak", File.ReadAllLines(journal).Single());
+    }
+
+    /// <summary>The status updates the agent sent for a terminal request, once one has the final status (or after 30 s).</summary>
+    private static async Task<JsonArray> TerminalUpdatesAsync(HttpClient http, Guid request, string finalStatus)
+    {
+        var updates = new JsonArray();
+        for (var attempt = 0; attempt < 60 && !updates.Any(update => (string?)update!["StatusCode"] == finalStatus); attempt++)
+        {
+            await Task.Delay(500);
+            updates = JsonNode.Parse(await http.GetStringAsync($"/standin/pos/{request}"))!["Updates"]!.AsArray();
+        }
+
+        return updates;
     }
 
     /// <summary>

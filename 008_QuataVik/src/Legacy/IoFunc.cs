@@ -480,13 +480,17 @@ internal partial class IoFunc
                 // https://stackoverflow.com/questions/8285491/making-httpwebrequest-post-use-utf-8-charset
                 var utf8Encoding = new UTF8Encoding();
                 var postBuffer = utf8Encoding.GetBytes(sPostData);
+                // The bytes themselves are the form body (handed to PostUrlEncodedAsync they were
+                // serialized as an object's properties, and the data was lost).
+                var postContent = new ByteArrayContent(postBuffer);
+                postContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
 
                 // Any status is allowed so that non-200 answers are logged with their code rather
                 // than thrown.
                 var response = await OutboundHttp.DefaultFlurlClient.Request(sUrl)
                                                  .AllowAnyHttpStatus()
                                                  .WithHeader("User-Agent", "xDent")
-                                                 .PostUrlEncodedAsync(new ByteArrayContent(postBuffer));
+                                                 .PostAsync(postContent);
 
                 if (response.StatusCode != 200)
                 {
