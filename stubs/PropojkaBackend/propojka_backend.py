@@ -24,9 +24,10 @@ The PropojkaRequest queue is held in memory:
   GET  /standin/sign-batches/<guid>   the batch's requests (State) and the files uploaded for them
   POST /api/DocumentSign/GetRequests|PDFBytes|DocInfo|SetRequestState|SaveSettings and
   PUT  /api/Gallery/Upload|FileSystemTag  the PDF signing link's calls on those requests
-  POST /standin/epodani              {"IdRequest", "IdOwner", "DataBase64"}  an e-Podani (CSSZ) submission to sign
-  GET  /standin/epodani/<guid>        the submission with the status and signature the agent sent
-  POST /api/CSSZePodaniSign/ReadData|UpdateRequest, /api/PrescriptionSign/SaveSettings  the e-Podani link's calls
+  POST /standin/submissions          {"IdRequest", "IdOwner", "DataBase64"}  an e-Podani (CSSZ) submission or an
+       e-prescription to sign
+  GET  /standin/submissions/<guid>    the submission with the status and signed data the agent sent
+  POST /api/CSSZePodaniSign|PrescriptionSign/ReadData|UpdateRequest|SaveSettings  the e-Podani and prescription links' calls
   POST /standin/pos                  {"IdRequest", "Commands": [CommandHolder, ...]}  a fiscal (POS) request and its
        device command script
   GET  /standin/pos/<guid>            the request with the status updates the agent sent
@@ -66,7 +67,7 @@ PROFILES = []
 CLIENTS = []
 SCRIPTS = {}
 SIGN_REQUESTS = []
-EPODANI = {}
+SUBMISSIONS = {}
 POS = {}
 USERS = {}
 DOCUMENTS = {}
@@ -132,7 +133,7 @@ def sealed(profile, id_device):
                           for name in ("AccessKey", "SecretKey") if profile.get(name)}}
 
 
-EPODANI_ROUTES = ("/CSSZePodaniSign/ReadData", "/CSSZePodaniSign/UpdateRequest", "/PrescriptionSign/SaveSettings")
+SUBMISSION_ROUTES = tuple("/%s/%s" % (c, a) for c in ("CSSZePodaniSign", "PrescriptionSign") for a in ("ReadData", "UpdateRequest", "SaveSettings"))
 SIGN_ROUTES = ("/DocumentSign/GetRequests", "/DocumentSign/PDFBytes", "/DocumentSign/DocInfo", "/DocumentSign/SetRequestState",
                "/DocumentSign/SaveSettings", "/Gallery/Upload", "/Gallery/FileSystemTag")
 
@@ -245,8 +246,8 @@ class Handler(BaseHTTPRequestHandler):
         if path.startswith("/standin/pos/"):
             request = POS.get(path.rsplit("/", 1)[1].lower())
             return self._send(200 if request else 404, request or {"message": "unknown request"})
-        if path.startswith("/standin/epodani/"):
-            submission = EPODANI.get(path.rsplit("/", 1)[1].lower())
+        if path.startswith("/standin/submissions/"):
+            submission = SUBMISSIONS.get(path.rsplit("/", 1)[1].lower())
             return self._send(200 if submission else 404, submission or {"message": "unknown submission"})
         if path.startswith("/standin/sign-batches/"):
             return self._send(200, self._batch(path.rsplit("/", 1)[1]))
@@ -323,17 +324,22 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(200, True)
         return self._send(200, True)  # DocumentSign/SaveSettings: the signer's settings are not kept
 
-    def _epodani(self, path, body):
-        """The e-Podani link's calls: the submission's data to sign, then its status and signature."""
-        if path == "/PrescriptionSign/SaveSettings":
+    def _submission(self, path, body):
+        """The e-Podani and prescription links' calls: the submission's data to sign, then its status
+        and the signature (e-Podani) or signed document (prescription)."""
+        if path.endswith("/SaveSettings"):
             return self._send(200, True)  # the signer's settings are not kept
-        key = str(field(body, "idCSSZePodaniRequest") or field(body, "idRequest")).lower()
-        submission = EPODANI.get(key)
+        key = str(field(body, "idCSSZePodaniRequest") or field(body, "IdPrescriptionRequest") or field(body, "idRequest")).lower()
+        submission = SUBMISSIONS.get(key)
         if submission is None:
             return self._send(404, {"ExceptionMessage": "unknown request"})
         if path == "/CSSZePodaniSign/ReadData":
-            return self._send(200, {k: submission[k] for k in ("idRequest", "idOwner", "created", "nempriBase64")})
-        submission.update(statusCode=field(body, "statusCode"), signatureBase64=field(body, "signatureBase64"))
+            return self._send(200, {"idRequest": key, "idOwner": submission["IdOwner"], "created": submission["Created"],
+                                    "nempriBase64": submission["DataBase64"]})
+        if path == "/PrescriptionSign/ReadData":
+            return self._send(200, {"IdRequest": key, "IdOwner": submission["IdOwner"], "IdMedicalPrescription": str(uuid.uuid4()),
+                                    "Created": submission["Created"], "SourceXml": submission["DataBase64"]})
+        submission.update(StatusCode=field(body, "statusCode"), Signed=field(body, "signatureBase64") or field(body, "OutputXml"))
         return self._send(200, True)
 
     def do_POST(self):
@@ -343,7 +349,7 @@ class Handler(BaseHTTPRequestHandler):
         # Routes match in any case, as on the ASP.NET Core back end.
         path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing",
                                           "/Propojka/GetSetCreateDeviceSettings", "/Devices/SavePropojkaDeviceProfile")
-                     + SIGN_ROUTES + EPODANI_ROUTES + ("/POS/GetRequestData", "/POS/UpdateRequest", "/PaymentTerminal/UpdateRequest") if route.lower() == path.lower()), path)
+                     + SIGN_ROUTES + SUBMISSION_ROUTES + ("/POS/GetRequestData", "/POS/UpdateRequest", "/PaymentTerminal/UpdateRequest") if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
             key = str(body["IdPropojkaRequest"]).lower()
@@ -380,11 +386,11 @@ class Handler(BaseHTTPRequestHandler):
             key = str(body["IdRequest"]).lower()
             POS[key] = {"IdRequest": key, "IdInvoice": body.get("IdInvoice"), "Commands": body.get("Commands") or [], "Updates": []}
             return self._send(200, POS[key])
-        if path == "/standin/epodani":
+        if path == "/standin/submissions":
             key = str(body["IdRequest"]).lower()
-            EPODANI[key] = {"idRequest": key, "idOwner": body.get("IdOwner"), "created": time.strftime("%Y-%m-%dT%H:%M:%S"),
-                            "nempriBase64": body.get("DataBase64"), "statusCode": "NEW", "signatureBase64": None}
-            return self._send(200, EPODANI[key])
+            SUBMISSIONS[key] = {"IdRequest": key, "IdOwner": body.get("IdOwner"), "Created": time.strftime("%Y-%m-%dT%H:%M:%S"),
+                                "DataBase64": body.get("DataBase64"), "StatusCode": "NEW", "Signed": None}
+            return self._send(200, SUBMISSIONS[key])
         if path == "/standin/sign-batches":
             for document in body.get("Documents") or []:
                 id_document = str(uuid.uuid4())
@@ -398,8 +404,8 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(401, {"message": "bearer token required"})
         if path in SIGN_ROUTES:
             return self._sign(path, body)
-        if path in EPODANI_ROUTES:
-            return self._epodani(path, body)
+        if path in SUBMISSION_ROUTES:
+            return self._submission(path, body)
         if path in ("/POS/GetRequestData", "/POS/UpdateRequest", "/PaymentTerminal/UpdateRequest"):
             request = POS.get(str(field(body, "IdRequest")).lower())
             if request is None:

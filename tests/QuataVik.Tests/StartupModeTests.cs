@@ -291,20 +291,51 @@ public sealed class StartupModeTests
         store.Add(doctor);
         var request = Guid.NewGuid();
         var nempri = Encoding.UTF8.GetBytes("<NEMPRI><Pojistenec>8501011234</Pojistenec></NEMPRI>");
-        (await http.PostAsync("/standin/epodani", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
+        (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
         var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
                    $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
 
         await HandToDaemonAsync("torterex:epodani " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
         store.Remove(doctor);
 
-        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/epodani/{request}"))!;
-        Assert.Equal("EXT_SIGNED", (string?)submission["statusCode"]);
+        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
+        Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
         // A detached CMS signature of the submission's bytes by the doctor's certificate.
         var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(nempri), true);
-        cms.Decode(Convert.FromBase64String((string)submission["signatureBase64"]!));
+        cms.Decode(Convert.FromBase64String((string)submission["Signed"]!));
         cms.CheckSignature(true);
         Assert.Equal(doctor.Thumbprint, cms.SignerInfos[0].Certificate!.Thumbprint);
+    }
+
+    [Fact]
+    public async Task A_legacy_prescription_link_signs_the_prescription_document_with_the_named_certificate()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. Recept", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var request = Guid.NewGuid();
+        var prescription = "<Predpis><Lek>Ibalgin 400</Lek></Predpis>";
+        (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(prescription)) }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
+                   $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:prescription " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        store.Remove(doctor);
+
+        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
+        Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
+        var signed = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        signed.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String((string)submission["Signed"]!)));
+        Assert.Equal("Ibalgin 400", signed.DocumentElement!["Lek"]!.InnerText);
+        var signature = new System.Security.Cryptography.Xml.SignedXml(signed);
+        signature.LoadXml((System.Xml.XmlElement)signed.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!);
+        Assert.True(signature.CheckSignature(doctor, true));
     }
 
     [Fact]
