@@ -10,6 +10,7 @@ using Helpers.Business;
 using Helpers.Interfaces.Business;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using NLog.Extensions.Logging;
 using Processor;
 using Processor.Interfaces;
 using Processor.Interfaces.Exceptions;
@@ -26,6 +27,7 @@ using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.ContainerNameRequest;
 using TA.Ui.Interfaces.Models;
 using Telbenix.SystemData;
+using Telbenix.SystemData.Abstractions.CryptoAdapter;
 using Transport.Interfaces;
 using Transport.Interfaces.Details;
 using Transport.Interfaces.DTO;
@@ -54,7 +56,12 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         public void QueueNotification(NotificationInfo notificationInfo) { }
         public Task ShowMasterAgentUnavailableErrorWindow() => Task.CompletedTask;
         public Task ShowCpLicenseExpiredWindow() => Task.CompletedTask;
-        public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => Task.CompletedTask;
+        public List<DateTime> ExpiryWindows { get; } = new();
+        public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate)
+        {
+            ExpiryWindows.Add(expirationDate);
+            return Task.CompletedTask;
+        }
         public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
         public string ReceiveContainerName(string previousContainerName) => previousContainerName;
         public bool ValidateTokenDriver(CryptoProviderType cryptoProvider = CryptoProviderType.CryptoPro) => true;
@@ -78,18 +85,28 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             CryptoProviderStandIn.Install(_home);
             IxdeTroFactoryWrapper.Initialize();
-            NLog.LogManager.Configuration ??= new NLog.Config.LoggingConfiguration();
+            // The agent's log as its NLog.config writes it: one file, from Info up.
+            var log = new NLog.Config.LoggingConfiguration();
+            log.AddRule(NLog.LogLevel.Info, NLog.LogLevel.Fatal, new NLog.Targets.FileTarget("file") { FileName = LogFile });
+            NLog.LogManager.Configuration = log;
+            Provider = Build(Host = new Host());
+        }
+
+        public string LogFile => Path.Combine(_home, "Log", "agent.log");
+
+        /// <summary>The processor's container as the agent's host builds it, with these settings added.</summary>
+        public ServiceProvider Build(Host host, params (string Key, string Value)[] settings)
+        {
             var services = new ServiceCollection();
-            var host = Host = new Host();
             TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
             ProcessorInfrastructure.Deploy(services);
             services.AddTxSystemData()
-                .AddLogging()
+                .AddLogging(b => b.AddNLog())
                 .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
                 {
                     ["CrossCryptoSettings:TspServerAddress"] = "http://127.0.0.1:19304/",
                     ["CrossCryptoSettings:DisableCheckPrivateKeyDateValidity"] = "true"
-                }).Build())
+                }).AddInMemoryCollection(settings.Select(s => KeyValuePair.Create(s.Key, (string?)s.Value))).Build())
                 .AddSingleton<IInitialProxy>(host)
                 .AddSingleton<IAgentVersionInfo, Version>()
                 .AddSingleton<IUiOperation>(host)
@@ -101,7 +118,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
                 .AddSingleton<IHostApplicationLifetime, Microsoft.Extensions.Hosting.Internal.ApplicationLifetime>()
                 .AddSingleton<ITokenDriverService>(host)
                 .AddSingleton<IStatisticsCollector>(host);
-            Provider = services.BuildServiceProvider();
+            return services.BuildServiceProvider();
         }
 
         public ServiceProvider Provider { get; }
@@ -120,11 +137,11 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     public ProcessorJobsTests(Agent agent) => _agent = agent;
 
     /// <summary>A client's request through the processor, as the agent's endpoints pass it on.</summary>
-    private async Task<JsonElement> Call(object request)
+    private async Task<JsonElement> Call(object request, string traceId = "trace-1", IServiceProvider provider = null)
     {
-        using var scope = _agent.Provider.CreateScope();
+        using var scope = (provider ?? _agent.Provider).CreateScope();
         var processor = scope.ServiceProvider.GetRequiredService<IProcessor>();
-        var answer = await processor.Process(new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(request)), "trace-1",
+        var answer = await processor.Process(new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(request)), traceId,
             CancellationToken.None);
         answer.Position = 0;
         return JsonDocument.Parse(answer).RootElement.Clone();
@@ -360,5 +377,54 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             config["DelayService:IsActive"] = "false";
         }
+    }
+
+    [Fact]
+    public async Task AProcessedRequestAndItsAnswer_LandInTheAgentLog()
+    {
+        await Call(new { MethodName = "GetVersion" }, "trace-log");
+        NLog.LogManager.Flush();
+
+        var log = File.ReadAllText(_agent.LogFile);
+        Assert.Contains("Идентификатор запроса: [trace-log]. Запрос пришедший по websocket: '{\"MethodName\":\"GetVersion\"}'", log);
+        Assert.Contains("Идентификатор запроса: [trace-log]. Ответ отправленный по websocket: '{\"version\":\"3.1.4\"", log);
+    }
+
+    /// <summary>A request too big for a log line is archived beside the log; a failed one even without extended logging.</summary>
+    [Fact]
+    public async Task AFailedRequestTooBigForTheLogLine_IsArchivedUnderRequestTrace()
+    {
+        using var provider = _agent.Build(new Host());
+        ((Telbenix.Optimization.Config)provider.GetRequiredService<Telbenix.Optimization.Abstractions.IConfig>()).MaxFileSizeInMemory = 1024;
+        var request = new { MethodName = "MrSign", content = B64(new string('a', 2048)), cert_thumb = "00", sign_format = "Ds" };
+
+        var answer = await Call(request, "trace-big", provider);
+
+        Assert.True(answer.TryGetProperty("error", out _), answer.ToString());
+        var archive = Assert.Single(Directory.GetFiles(Path.Combine(Path.GetDirectoryName(_agent.LogFile)!, "RequestTrace", "trace-big"),
+            "request.zip", SearchOption.AllDirectories));
+        using var zip = System.IO.Compression.ZipFile.OpenRead(archive);
+        Assert.Equal(JsonSerializer.Serialize(request), new StreamReader(zip.GetEntry("request.json")!.Open()).ReadToEnd());
+    }
+
+    /// <summary>
+    /// After a signature with a key that has no licence of its own, the provider's licence (the cpconfig stand-in,
+    /// error level 6) expiring within Processor:CpLicenseExpirationThreshold (30 days) raises the window.
+    /// </summary>
+    [Theory]
+    [InlineData(10, true)]
+    [InlineData(40, false)]
+    public async Task CryptoProLicenceExpiringWithinTheThreshold_RaisesTheWindow(int daysLeft, bool window)
+    {
+        var state = Directory.CreateTempSubdirectory("cpconfig").FullName;
+        Environment.SetEnvironmentVariable("CPCONFIG_STANDIN_HOME", state);
+        File.WriteAllText(Path.Combine(state, "license-expires"), DateTime.Today.AddDays(daysLeft).ToString("yyyy-MM-dd"));
+        var host = new Host();
+        using var provider = _agent.Build(host, ("SystemData:CryptoProDir", Path.Combine(AppContext.BaseDirectory, "CpConfig")));
+        provider.GetRequiredService<ICryptoProInfoAdapter>().SetCurrentLicenseErrorLevel(6);
+
+        await Call(new { MethodName = "MrSign", content = B64("contract"), cert_thumb = Thumbprint(), sign_format = "Ds" }, provider: provider);
+
+        Assert.Equal(window ? [DateTime.Today.AddDays(daysLeft).AddMilliseconds(-1)] : Array.Empty<DateTime>(), host.ExpiryWindows);
     }
 }

@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Telbenix.SystemData.Abstractions.CryptoAdapter;
@@ -17,22 +18,25 @@ namespace Telbenix.SystemData.Service.Unix;
 /// </summary>
 public class CryptoProInfoAdapter : ICryptoProInfoAdapter, ITokenLibHandler
 {
-    private const string BaseCryptoDir = "/opt/cprocsp";
+    /// <summary>
+    /// The provider's folder: the setting SystemData:CryptoProDir, else /opt/cprocsp.
+    /// </summary>
+    private readonly string BaseCryptoDir;
 
     /// <summary>
     /// Утилита для работы с параметрами Крипто-Про
     /// </summary>
-    private const string CpConfigPath = "/opt/cprocsp/sbin/amd64/cpconfig";
+    private string CpConfigPath => $"{BaseCryptoDir}/sbin/amd64/cpconfig";
 
     /// <summary>
     /// Утилита для работы функциями Крипто-Про
     /// </summary>
-    private const string CspTestPath = "/opt/cprocsp/bin/amd64/csptest";
+    private string CspTestPath => $"{BaseCryptoDir}/bin/amd64/csptest";
 
     /// <summary>
     /// Утилита для получения детальной информации о Крипто-Про
     /// </summary>
-    private const string CspTestFPath = "/opt/cprocsp/bin/amd64/csptestf";
+    private string CspTestFPath => $"{BaseCryptoDir}/bin/amd64/csptestf";
 
     private readonly ILogger<CryptoProInfoAdapter> _logger;
     private readonly IxdeTro.Interface.Base.IIxdeTro _ixdeTro;
@@ -46,6 +50,7 @@ public class CryptoProInfoAdapter : ICryptoProInfoAdapter, ITokenLibHandler
         _logger = logger;
         _ixdeTro = ixdeTro;
         _processRunner = serviceProvider.GetRequiredService<IProcessRunner>();
+        BaseCryptoDir = serviceProvider.GetService<IConfiguration>()?["SystemData:CryptoProDir"] ?? "/opt/cprocsp";
     }
 
     public bool? IsLicenseValid()
