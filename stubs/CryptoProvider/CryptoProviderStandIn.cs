@@ -71,6 +71,7 @@ public static unsafe class CryptoProviderStandIn
             var key = KeyStorage.CreateContainer(DefaultContainer);
             var certificate = KeyStorage.IssueSelfSigned(key, "CN=Stand-in signer,O=Stand-in", 1);
             KeyStorage.AddCertificate(store, certificate.GetEncoded(), DefaultContainer);
+            KeyStorage.AddCertificate(KeyStorage.ContainerDirectory(DefaultContainer), certificate.GetEncoded(), DefaultContainer);
         }
     }
 }
@@ -96,11 +97,15 @@ internal static class KeyStorage
     }
 
     /// <summary>GOST R 34.10-2012 (256) parameters, curve tc26 set A.</summary>
-    public static ECGost3410Parameters Parameters256()
+    public static ECGost3410Parameters Parameters256() => Parameters(RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA.Id);
+
+    /// <summary>GOST R 34.10 parameters of a named curve (OID), with the hash of its key size.</summary>
+    public static ECGost3410Parameters Parameters(string curveOid)
     {
-        var curve = RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA;
-        return new ECGost3410Parameters(new ECNamedDomainParameters(curve, ECGost3410NamedCurves.GetByOid(curve)),
-            curve, RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
+        var curve = new Org.BouncyCastle.Asn1.DerObjectIdentifier(curveOid);
+        var domain = ECGost3410NamedCurves.GetByOid(curve) ?? throw new ArgumentException("Unknown curve " + curveOid);
+        return new ECGost3410Parameters(new ECNamedDomainParameters(curve, domain), curve,
+            domain.N.BitLength > 256 ? RosstandartObjectIdentifiers.id_tc26_gost_3411_12_512 : RosstandartObjectIdentifiers.id_tc26_gost_3411_12_256, null);
     }
 
     public static AsymmetricCipherKeyPair CreateContainer(string container)
@@ -108,17 +113,34 @@ internal static class KeyStorage
         var generator = new ECKeyPairGenerator("ECGOST3410");
         generator.Init(new ECKeyGenerationParameters(Parameters256(), Random));
         var pair = generator.GenerateKeyPair();
-        File.WriteAllBytes(KeyPath(container), PrivateKeyInfoFactory.CreatePrivateKeyInfo(pair.Private).GetDerEncoded());
+        SaveContainer(container, (ECPrivateKeyParameters)pair.Private);
         return pair;
+    }
+
+    /// <summary>Writes the private key into the container (PKCS#8); the password, when given, protects it.</summary>
+    public static void SaveContainer(string container, ECPrivateKeyParameters key, string password = null)
+    {
+        File.WriteAllBytes(KeyPath(container), PrivateKeyInfoFactory.CreatePrivateKeyInfo(key).GetDerEncoded());
+        if (!string.IsNullOrEmpty(password)) File.WriteAllText(Path.ChangeExtension(KeyPath(container), ".pin"), PasswordHash(password));
+    }
+
+    private static string PasswordHash(string password) =>
+        Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(password)));
+
+    /// <summary>Whether the password opens the container: a container made without one takes any.</summary>
+    public static bool PasswordOpens(string container, string password)
+    {
+        var pin = Path.ChangeExtension(KeyPath(container), ".pin");
+        return !File.Exists(pin) || File.ReadAllText(pin) == PasswordHash(password ?? "");
     }
 
     public static bool ContainerExists(string container) => File.Exists(KeyPath(container));
 
     /// <summary>A key pair that is not stored (ephemeral keys of key agreement).</summary>
-    public static AsymmetricCipherKeyPair CreateEphemeral()
+    public static AsymmetricCipherKeyPair CreateEphemeral(string curveOid = null)
     {
         var generator = new ECKeyPairGenerator("ECGOST3410");
-        generator.Init(new ECKeyGenerationParameters(Parameters256(), Random));
+        generator.Init(new ECKeyGenerationParameters(curveOid == null ? Parameters256() : Parameters(curveOid), Random));
         return generator.GenerateKeyPair();
     }
 
@@ -131,7 +153,12 @@ internal static class KeyStorage
         return new AsymmetricCipherKeyPair(new ECPublicKeyParameters("ECGOST3410", q, priv.Parameters), priv);
     }
 
-    public static void DeleteContainer(string container) => File.Delete(KeyPath(container));
+    public static void DeleteContainer(string container)
+    {
+        File.Delete(KeyPath(container));
+        File.Delete(Path.ChangeExtension(KeyPath(container), ".pin"));
+        Directory.Delete(ContainerDirectory(container), true);
+    }
 
     /// <summary>The names of the stored containers.</summary>
     public static string[] Containers()
@@ -140,9 +167,19 @@ internal static class KeyStorage
         return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.key").Select(Path.GetFileNameWithoutExtension).Order().ToArray() : [];
     }
 
-    /// <summary>The certificate linked to the container (in a store or on the token), or null.</summary>
+    /// <summary>The directory of the certificate kept in a container (KP_CERTIFICATE).</summary>
+    public static string ContainerDirectory(string container)
+    {
+        var dir = Path.Combine(CryptoProviderStandIn.Home, "containers", string.Concat(container.Split(Path.GetInvalidFileNameChars())));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>The certificate kept in the container, else the one linked to it (in a store or on the token), or null.</summary>
     public static byte[] CertificateOf(string container)
     {
+        var own = Directory.EnumerateFiles(ContainerDirectory(container), "*.cer").FirstOrDefault();
+        if (own != null) return File.ReadAllBytes(own);
         var link = Directory.EnumerateFiles(CryptoProviderStandIn.Home, "*.container", SearchOption.AllDirectories)
             .FirstOrDefault(f => File.ReadAllText(f).Trim() == container);
         return link == null ? null : File.ReadAllBytes(Path.ChangeExtension(link, ".cer"));

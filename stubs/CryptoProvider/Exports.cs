@@ -29,6 +29,7 @@ internal static unsafe partial class Exports
     private const int NteBadUid = unchecked((int)0x80090001);
     private const int NteFail = unchecked((int)0x80090020);
     private const int CryptENotFound = unchecked((int)0x80092004);
+    private const int ScardWWrongChv = unchecked((int)0x8010006B);
     private const int ErrorMoreData = 234;
     private const int ErrorNoMoreItems = 259;
 
@@ -47,6 +48,10 @@ internal static unsafe partial class Exports
         /// <summary>The reader a context was opened on (\\.\reader\container), and its enumeration position.</summary>
         public string Reader;
         public int Next;
+        /// <summary>The container password given with PP_SIGNATURE_PIN or PP_KEYEXCHANGE_PIN.</summary>
+        public string Pin;
+        /// <summary>The curve of the keys made in this context (PP_DHOID), when set.</summary>
+        public string DhOid;
     }
     private sealed class HashState { public int AlgId; public IDigest Digest; public byte[] Value; public Provider Provider; }
     private sealed class KeyState
@@ -60,6 +65,11 @@ internal static unsafe partial class Exports
         public string Container;
         public int Mode = 4;
         public IBufferedCipher Cipher;
+        /// <summary>A key made with CRYPT_PREGEN: its curve (KP_DHOID) is set before its private value (KP_X).</summary>
+        public bool Pregen;
+        public string CurveOid;
+        /// <summary>The context a user key was taken from (its container password).</summary>
+        public Provider Owner;
     }
     private sealed class Store { public string Dir; public List<nint> Contexts = new(); }
 
@@ -286,6 +296,12 @@ internal static unsafe partial class Exports
                     data = Encoding.ASCII.GetBytes(TokenName + "\0" + TokenName + "\0" + "standin_" + TokenSerial + "\0");
                     if (a2 != 0 && *(int*)a3 >= data.Length) provider.Next++;
                     break;
+                case 106:
+                case 107:
+                    // The parameter set (curve) of the container's keys.
+                    if (provider.Key?.Public is not ECPublicKeyParameters { Parameters: ECNamedDomainParameters curve }) return Fail(NteNoKey);
+                    data = Encoding.ASCII.GetBytes(curve.Name.Id + "\0");
+                    break;
                 case 158:
                     // Licence validation: the stand-in has no licence and makes none.
                     return Fail(NteFail);
@@ -296,9 +312,17 @@ internal static unsafe partial class Exports
             return Output(data, a2, (int*)a3);
         });
 
+    /// <summary>(hProv, param, pbData, flags): the container password (PP_*_PIN) and the curve of new keys (PP_DHOID).</summary>
     [UnmanagedCallersOnly]
     private static nint CryptSetProvParam(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
-        Get<Provider>(a0) != null ? 1 : Fail(NteBadUid);
+        Run(() =>
+        {
+            var provider = Get<Provider>(a0);
+            if (provider == null) return Fail(NteBadUid);
+            if ((int)a1 is 32 or 33) provider.Pin = Ansi(a2);
+            if ((int)a1 == 107) provider.DhOid = Ansi(a2);
+            return 1;
+        });
 
     // ---- hashes ----------------------------------------------------------------------------------
 
@@ -463,7 +487,7 @@ internal static unsafe partial class Exports
         {
             var provider = Get<Provider>(a0);
             if (provider?.Key == null) return Fail(NteNoKey);
-            *(nint*)a2 = Add(new KeyState { Public = provider.Key.Public, Private = provider.Key.Private, Container = provider.Container });
+            *(nint*)a2 = Add(new KeyState { Public = provider.Key.Public, Private = provider.Key.Private, Container = provider.Container, Owner = provider });
             return 1;
         });
 

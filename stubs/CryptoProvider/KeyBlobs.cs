@@ -19,6 +19,7 @@ internal static unsafe partial class Exports
 {
     private const byte PublicKeyBlob = 6;
     private const byte SimpleBlob = 1;
+    private const byte PrivateKeyBlob = 7;
     private const uint PublicKeyMagic = 0x3147414D;
     /// <summary>Gost28147-89-BlobParameters: SEQUENCE { encryptionParamSet }.</summary>
     private static readonly byte[] ParamSetDer = new DerSequence(new DerObjectIdentifier(ParamSetOid)).GetEncoded();
@@ -75,6 +76,43 @@ internal static unsafe partial class Exports
         return Mac(diversified, sessionKey).AsSpan().SequenceEqual(blob.AsSpan(56, 4)) ? sessionKey : null;
     }
 
+    /// <summary>
+    /// A PRIVATEKEYBLOB: the blob header, UKM, the private value wrapped under the agreed key, its MAC and
+    /// the DER of the key's curve OID.
+    /// </summary>
+    private static byte[] WrapPrivate(byte[] kek, ECPrivateKeyParameters key)
+    {
+        var size = (key.Parameters.N.BitLength + 7) / 8;
+        var value = key.D.ToByteArrayUnsigned();
+        var d = new byte[size];
+        value.CopyTo(d, size - value.Length);
+        var ukm = SecureRandom.GetNextBytes(Random, 8);
+        var diversified = Digest("1.2.643.7.1.1.2.2", kek.Concat(ukm).ToArray());
+        var curve = ((ECNamedDomainParameters)key.Parameters).Name.GetEncoded();
+        var blob = new byte[16 + 8 + size + 4 + curve.Length];
+        blob[0] = PrivateKeyBlob;
+        blob[1] = 0x20;
+        BitConverter.GetBytes(size > 32 ? 0xAA42 : 0xAA46).CopyTo(blob, 4);
+        BitConverter.GetBytes(0x374A51FD).CopyTo(blob, 8);
+        BitConverter.GetBytes(size * 8).CopyTo(blob, 12);
+        ukm.CopyTo(blob, 16);
+        Gost28147(true, diversified, d).CopyTo(blob, 24);
+        Mac(diversified, d).CopyTo(blob, 24 + size);
+        curve.CopyTo(blob, 28 + size);
+        return blob;
+    }
+
+    /// <summary>The private key of a PRIVATEKEYBLOB, or null when the agreed key does not open it.</summary>
+    private static ECPrivateKeyParameters UnwrapPrivate(byte[] kek, byte[] blob)
+    {
+        var size = BitConverter.ToInt32(blob, 12) / 8;
+        var diversified = Digest("1.2.643.7.1.1.2.2", kek.Concat(blob.AsSpan(16, 8).ToArray()).ToArray());
+        var d = Gost28147(false, diversified, blob.AsSpan(24, size).ToArray());
+        if (!Mac(diversified, d).AsSpan().SequenceEqual(blob.AsSpan(24 + size, 4))) return null;
+        var curve = DerObjectIdentifier.GetInstance(blob.AsSpan(28 + size).ToArray());
+        return new ECPrivateKeyParameters("ECGOST3410", new Org.BouncyCastle.Math.BigInteger(1, d), KeyStorage.Parameters(curve.Id));
+    }
+
     /// <summary>(hKey, hExpKey, blobType, flags, pbData, pdwDataLen)</summary>
     [UnmanagedCallersOnly]
     private static nint CryptExportKey(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
@@ -91,6 +129,12 @@ internal static unsafe partial class Exports
                     var exchange = Get<KeyState>(a1);
                     if (key.Secret == null || exchange?.Secret == null) return Fail(NteBadType);
                     return Output(WrapKey(exchange.Secret, key.Secret), a4, (int*)a5);
+                case PrivateKeyBlob:
+                    // The private key leaves its container only wrapped, and only with the container's password.
+                    var agreed = Get<KeyState>(a1);
+                    if (key.Private is not ECPrivateKeyParameters priv || agreed?.Secret == null) return Fail(NteBadType);
+                    if (key.Container != null && !KeyStorage.PasswordOpens(key.Container, key.Owner?.Pin)) return Fail(ScardWWrongChv);
+                    return Output(WrapPrivate(agreed.Secret, priv), a4, (int*)a5);
                 default:
                     return Fail(NteBadType);
             }
@@ -118,6 +162,17 @@ internal static unsafe partial class Exports
                 if (sessionKey == null) return Fail(NteBadKeyset);
                 imported = new KeyState { Secret = sessionKey, Iv = new byte[8] };
             }
+            else if (blob[0] == PrivateKeyBlob)
+            {
+                // The wrapped private key becomes the key of the context's (new) container.
+                var provider = Get<Provider>(a0);
+                if (with?.Secret == null || provider?.Container == null) return Fail(NteNoKey);
+                var priv = UnwrapPrivate(with.Secret, blob);
+                if (priv == null) return Fail(NteBadKeyset);
+                KeyStorage.SaveContainer(provider.Container, priv, provider.Pin);
+                provider.Key = KeyStorage.LoadContainer(provider.Container);
+                imported = new KeyState { Public = provider.Key.Public, Private = priv, Container = provider.Container, Owner = provider };
+            }
             else
             {
                 return Fail(NteBadType);
@@ -136,14 +191,29 @@ internal static unsafe partial class Exports
         Run(() =>
         {
             var key = Get<KeyState>(a0);
+            if (key?.Pregen == true)
+            {
+                // KP_DHOID names the curve; KP_X (no data) then makes the private value on it.
+                if ((int)a1 == 106) key.CurveOid = Ansi(a2);
+                else if ((int)a1 != 14) return Fail(NteBadType);
+                else
+                {
+                    var pair = KeyStorage.CreateEphemeral(key.CurveOid);
+                    (key.Public, key.Private, key.Pregen) = (pair.Public, pair.Private, false);
+                }
+
+                return 1;
+            }
+
             if ((int)a1 == 26 && key?.Container != null)
             {
+                if (!KeyStorage.PasswordOpens(key.Container, key.Owner?.Pin)) return Fail(ScardWWrongChv);
                 // The length of the DER SEQUENCE from its header: short form, or 0x8n and n length bytes.
                 var header = Bytes(a2, 6);
                 var length = header[1] < 0x80 ? 2 + header[1]
                     : 2 + (header[1] & 0x7F) + header.Skip(2).Take(header[1] & 0x7F).Aggregate(0, (n, b) => (n << 8) | b);
-                var dir = Path.Combine(CryptoProviderStandIn.Home, "containers");
-                Directory.CreateDirectory(dir);
+                var dir = KeyStorage.ContainerDirectory(key.Container);
+                foreach (var old in Directory.GetFiles(dir)) File.Delete(old);
                 KeyStorage.AddCertificate(dir, Bytes(a2, length), key.Container);
                 return 1;
             }

@@ -8,6 +8,7 @@ using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using BcAttribute = Org.BouncyCastle.Asn1.Cms.Attribute;
@@ -30,17 +31,25 @@ internal static unsafe partial class Exports
                 return 1;
             }
 
-            if (provider != null && provider.Container == null && (int)a1 != 1 && (int)a1 != 2)
+            if (provider != null && (int)a1 != 1 && (int)a1 != 2)
             {
-                // An ephemeral key pair for key agreement, on the curve set with PP_DHOID.
-                var pair = KeyStorage.CreateEphemeral();
+                // An ephemeral key pair for key agreement, on the curve set with PP_DHOID; with CRYPT_PREGEN
+                // only its curve is taken now and its private value made later (KP_X).
+                if (((int)a2 & 0x40) != 0)
+                {
+                    *(nint*)a3 = Add(new KeyState { Pregen = true, CurveOid = provider.DhOid });
+                    return 1;
+                }
+
+                var pair = KeyStorage.CreateEphemeral(provider.DhOid);
                 *(nint*)a3 = Add(new KeyState { Public = pair.Public, Private = pair.Private });
                 return 1;
             }
 
             if (provider?.Container == null) return Fail(NteBadKeyset);
-            if ((int)a1 != 1 && (int)a1 != 2) return Fail(NteBadAlgId);
             provider.Key = KeyStorage.CreateContainer(provider.Container);
+            if (!string.IsNullOrEmpty(provider.Pin))
+                KeyStorage.SaveContainer(provider.Container, (ECPrivateKeyParameters)provider.Key.Private, provider.Pin);
             *(nint*)a3 = Add(new KeyState { Public = provider.Key.Public, Private = provider.Key.Private });
             return 1;
         });

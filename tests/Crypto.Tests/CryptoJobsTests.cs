@@ -26,7 +26,8 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         public IProxySettings ProxySettings => null;
     }
 
-    public sealed class Library : IDisposable
+    /// <summary>The library built as the agent builds it, with the user's answers to its container name questions.</summary>
+    public sealed class Library : IDisposable, ICrossCryptoContainerNameEnquirer
     {
         private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("crypto-tests");
 
@@ -34,10 +35,18 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         {
             CryptoProviderStandIn.Install(_home.FullName);
             IxdeTroFactory.Initialize();
-            IxdeTro = IxdeTroFactory.Create(new Settings());
+            IxdeTro = IxdeTroFactory.Create(new Settings(), containerNameEnquirer: this);
         }
 
         public IIxdeTro IxdeTro { get; }
+
+        public List<string> AskedNames { get; } = new();
+
+        public string EnquireContainerName(string previousContainerName)
+        {
+            AskedNames.Add(previousContainerName);
+            return previousContainerName;
+        }
 
         public void Dispose()
         {
@@ -47,8 +56,9 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     private readonly IIxdeTro _ixdeTro;
+    private readonly Library _library;
 
-    public CryptoJobsTests(Library library) => _ixdeTro = library.IxdeTro;
+    public CryptoJobsTests(Library library) => (_library, _ixdeTro) = (library, library.IxdeTro);
 
     [Fact]
     public void Hash_GostR3411_2012_256_OfRfc6986Message()
@@ -189,6 +199,55 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         Assert.Contains("CN=Request Test", subject);
         Assert.Contains("C=RU", subject);
         Assert.False(string.IsNullOrEmpty(result.ContainerName));
+    }
+
+    [Fact]
+    public void CreateContainerDublicate_CopiesTheKey_TheCopySignsForTheOriginalCertificate()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+
+        var copy = _ixdeTro.ReenroleManager.CreateContainerDublicate(new CreateContainerDublicateParams
+        {
+            ContainerName = @"\\.\REGISTRY\" + CryptoProviderStandIn.DefaultContainer,
+            LocalProvider = CspType.CryptoPro_GostR3410_2012_256,
+            Password = ""
+        });
+        _ixdeTro.ReenroleManager.InstallCertificate(new InstallCertificateParams
+        {
+            Certificate = certificate, ContainerName = copy, LocalProvider = CspType.CryptoPro_GostR3410_2012_256, Password = ""
+        });
+
+        Assert.Equal(CryptoProviderStandIn.DefaultContainer + "1", copy);
+        using var signature = new MemoryStream();
+        _ixdeTro.Sign.Pkcs7.Sign(new MemoryStream(Encoding.UTF8.GetBytes("signed by the copy")), signature, certificate);
+        signature.Position = 0;
+        var result = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream(Encoding.UTF8.GetBytes("signed by the copy")), signature);
+        Assert.True(Assert.Single(result.Signers).IsValidSign);
+    }
+
+    [Fact]
+    public void BackupKey_CopiesTheKeyUnderTheConfirmedNameAndItsPassword()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+
+        _ixdeTro.ReenroleManager.BackupKey(new BackupKeyParams
+        {
+            ContainerName = @"\\.\REGISTRY\" + CryptoProviderStandIn.DefaultContainer, StorageName = "REGISTRY", BackupCount = 7,
+            SenderPassword = "", ResponderPassword = "backup-pin", LocalProvider = CspType.CryptoPro_GostR3410_2012_256
+        });
+
+        var backup = CryptoProviderStandIn.DefaultContainer + ".007";
+        Assert.Contains(backup, _library.AskedNames);
+        var wrongPin = Assert.IsType<IxdeTro.Interface.Exceptions.IxdeTroException>(Assert.Throws<IxdeTro.Interface.Exceptions.IxdeTroException>(() =>
+            _ixdeTro.ReenroleManager.InstallCertificate(new InstallCertificateParams
+            {
+                Certificate = certificate, ContainerName = backup, LocalProvider = CspType.CryptoPro_GostR3410_2012_256, Password = "wrong"
+            })).InnerException);
+        Assert.Equal(unchecked((int)0x8010006B), wrongPin.CryptoErrorCode);
+        _ixdeTro.ReenroleManager.InstallCertificate(new InstallCertificateParams
+        {
+            Certificate = certificate, ContainerName = backup, LocalProvider = CspType.CryptoPro_GostR3410_2012_256, Password = "backup-pin"
+        });
     }
 
     [Fact]
