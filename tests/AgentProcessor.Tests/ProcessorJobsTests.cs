@@ -427,4 +427,24 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 
         Assert.Equal(window ? [DateTime.Today.AddDays(daysLeft).AddMilliseconds(-1)] : Array.Empty<DateTime>(), host.ExpiryWindows);
     }
+
+    [Fact]
+    public async Task BackupKey_CopiesTheKeyUnderTheBackupPassword()
+    {
+        var certificate = await Call(new { MethodName = "GetCertificateByThumb", selectedThumb = Thumbprint() });
+        var backup = await Call(new
+        {
+            MethodName = "BackupKey", containerNameBase64 = B64(@"\\.\REGISTRY\" + CryptoProviderStandIn.DefaultContainer),
+            localCspType = 80, senderPwd = "", responderPwd = "backup-pin", backupCount = 5, StoreName = "REGISTRY"
+        });
+        Task<JsonElement> Install(string password) => Call(new
+        {
+            MethodName = "InstallCertificate", base64Cert = certificate.GetProperty("certContentInB64").GetString(),
+            containerNameBase64 = B64(CryptoProviderStandIn.DefaultContainer + ".005"), localCspType = 80, password
+        });
+
+        Assert.True(string.IsNullOrEmpty(backup.GetProperty("callbackResult").GetString()), backup.ToString());
+        Assert.False(string.IsNullOrEmpty((await Install("wrong")).GetProperty("callBackResult").GetString()));
+        Assert.True(string.IsNullOrEmpty((await Install("backup-pin")).GetProperty("callBackResult").GetString()));
+    }
 }
