@@ -25,4 +25,10 @@ public static class ServiceConstants
         /// <summary>The survey server's address (a setting of the host).</summary>
         public static string Address = "https://api.updates.example/";
     }
+
+    public static class Feedback
+    {
+        /// <summary>The feedback collector's address (a setting of the host).</summary>
+        public static string Address = "https://callazo.atlassian.net/";
+    }
 }

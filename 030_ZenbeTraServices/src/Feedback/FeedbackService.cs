@@ -25,7 +25,7 @@ namespace ZenbeTra.Services.Feedback
         {
 
             // The file name and size go into the query string as given, without escaping.
-            var url = $"https://callazo.atlassian.net/rest/collectors/1.0/tempattachment/YOUR_COLLECTOR_ID?filename={fileName}&size={size}&atl_token=YOUR_ATTACHMENT_ATL_TOKEN&formToken=null&projectId=12973";
+            var url = $"{ServiceConstants.Feedback.Address}rest/collectors/1.0/tempattachment/YOUR_COLLECTOR_ID?filename={fileName}&size={size}&atl_token=YOUR_ATTACHMENT_ATL_TOKEN&formToken=null&projectId=12973";
 
             // The long timeout allows large images on slow links.
             HttpClient httpClient = new HttpClient
@@ -60,7 +60,7 @@ namespace ZenbeTra.Services.Feedback
 
         public async Task<ResultJira?> UploadAttachment(byte[] payload, string filename, long size)
         {
-            var url = new Uri($"https://callazo.atlassian.net/rest/collectors/1.0/tempattachment/YOUR_COLLECTOR_ID?filename={filename}&size={size}&atl_token=YOUR_ATTACHMENT_ATL_TOKEN&formToken=null&projectId=12973");
+            var url = new Uri($"{ServiceConstants.Feedback.Address}rest/collectors/1.0/tempattachment/YOUR_COLLECTOR_ID?filename={filename}&size={size}&atl_token=YOUR_ATTACHMENT_ATL_TOKEN&formToken=null&projectId=12973");
             try
             {
                 MemoryStream MStream = new MemoryStream(payload);
@@ -160,7 +160,7 @@ namespace ZenbeTra.Services.Feedback
             var content = new FormUrlEncodedContent(payload);
 
             var client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, "https://callazo.atlassian.net/rest/collectors/1.0/template/custom/YOUR_COLLECTOR_ID")
+            var request = new HttpRequestMessage(HttpMethod.Post, $"{ServiceConstants.Feedback.Address}rest/collectors/1.0/template/custom/YOUR_COLLECTOR_ID")
             {
                 Content = content
             };
