@@ -302,7 +302,7 @@ namespace BrisaLio.TPS.PrintServer
 
         /// <summary>
         /// The notifier is unhooked before Stop is queued, so no USB events are queued behind the
-        /// stop request.
+        /// stop request. Returns once the worker has ended, so a following Initialize runs a new one.
         /// </summary>
         public void Stop(Boolean uninitialize)
         {
@@ -316,6 +316,7 @@ namespace BrisaLio.TPS.PrintServer
             request.AddParameter(ParamNames.UninitializeOnStop, uninitialize);
 
             AddToServerQueue(request);
+            printServerThreadWorker.WaitForExit();
         }
 
         public void StopTagPrinter(String printerName)

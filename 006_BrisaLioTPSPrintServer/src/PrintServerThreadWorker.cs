@@ -151,6 +151,18 @@ namespace BrisaLio.TPS.PrintServer
             }
         }
 
+        /// <summary>
+        /// Waits for the worker thread to end (after a queued Stop); not on the worker itself.
+        /// </summary>
+        public void WaitForExit()
+        {
+            Thread worker = thread;
+            if (worker != null && worker != Thread.CurrentThread)
+            {
+                worker.Join();
+            }
+        }
+
         private void _PrintServerThreadProc(ManualResetEvent waitHandle)
         {
             try

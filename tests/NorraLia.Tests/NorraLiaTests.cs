@@ -131,14 +131,29 @@ public class NorraLiaTests
     [InlineData("Factory Reset Printer", "^default\r\n")]
     public void The_printer_menu_sends_its_command_to_the_printer(string menuItem, string expected)
     {
-        var form = new MainForm();
-        var item = form.Menu.Items.GetSubmenu("&Printer").Items.OfType<ButtonMenuItem>()
-            .SelectMany(i => new[] { i }.Concat(i.Items.OfType<ButtonMenuItem>()))
-            .Single(i => i.Text == menuItem);
-
-        item.PerformClick();
+        PrinterMenuItem(menuItem).PerformClick();
 
         AssertPrinterReceived(expected);
+    }
+
+    private static ButtonMenuItem PrinterMenuItem(string text) =>
+        new MainForm().Menu.Items.GetSubmenu("&Printer").Items.OfType<ButtonMenuItem>()
+            .SelectMany(i => new[] { i }.Concat(i.Items.OfType<ButtonMenuItem>()))
+            .Single(i => i.Text == text);
+
+    [Fact]
+    public async Task Restarting_the_print_system_from_the_menu_keeps_labels_printing()
+    {
+        PrinterMenuItem("Restart Print System").PerformClick();
+
+        var account = await SignIn();
+        var item = (await InventoryService.LoadInventory(account, new InventoryService.InventorySearchOptions())).Data.Single(i => i.SKU == "10044");
+        item.Check = true;
+        var window = new PrintLabelWindow(account, new List<InventoryPrintItem> { item });
+        window.ShowModal();
+        Assert.True(Task.Run(() => window.OnPrint(this, EventArgs.Empty)).Wait(NorraLiaFixture.Timeout), "printing hangs after the restart");
+        AssertPrinterReceived("\"$30.00\"");
+        Assert.True(WaitUntil(() => Field<Label>(window, "PrintingStatus").Text == "Sent to printer successfully"));
     }
 
     [Fact]
