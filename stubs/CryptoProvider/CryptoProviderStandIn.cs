@@ -55,6 +55,12 @@ public static unsafe class CryptoProviderStandIn
         }
     }
 
+    /// <summary>
+    /// The user PIN of the stand-in token, asked through the library's PIN callback when the token is
+    /// opened; null (the default, unless TXCRYPTO_STANDIN_TOKEN_PIN names one) asks none.
+    /// </summary>
+    public static string TokenPin { get; set; } = Environment.GetEnvironmentVariable("TXCRYPTO_STANDIN_TOKEN_PIN");
+
     /// <summary>Name of the container that holds the stand-in's default signer key.</summary>
     public const string DefaultContainer = "standin-signer";
 

@@ -228,11 +228,13 @@ internal static unsafe partial class Exports
             if ((flags & 0x8) != 0)
             {
                 if (KeyStorage.ContainerExists(container)) return Fail(NteExists);
+                if (provider.Reader == TokenName && !TokenLogin(a5, a6)) return 0;
                 provider.Container = container;
                 *(nint*)a0 = Add(provider);
                 return 1;
             }
 
+            if (provider.Reader == TokenName && !TokenLogin(a5, a6)) return 0;
             provider.Key = KeyStorage.LoadContainer(container);
             if (provider.Key == null) return Fail(NteBadKeyset);
             provider.Container = container;
@@ -587,9 +589,11 @@ internal static unsafe partial class Exports
         }
     }
 
-    private static nint OpenStore(long flags, string name)
+    private static nint OpenStore(long flags, string name) => OpenStore(KeyStorage.StoreDirectory(flags, name));
+
+    private static nint OpenStore(string dir)
     {
-        var store = new Store { Dir = KeyStorage.StoreDirectory(flags, name) };
+        var store = new Store { Dir = dir };
         foreach (var file in Directory.EnumerateFiles(store.Dir, "*.cer").OrderBy(f => f))
             store.Contexts.Add(CreateContext(File.ReadAllBytes(file)));
         return Add(store);
@@ -883,6 +887,9 @@ internal static unsafe partial class Exports
         E("CryptEncryptMessage", &CryptEncryptMessage),
         E("CertSetCertificateContextProperty", &CertSetCertificateContextProperty),
         E("CertComparePublicKeyInfo", &CertComparePublicKeyInfo),
+        E("OpenSingleTokenStore", &OpenSingleTokenStore),
+        E("TokenInstallCertificate", &TokenInstallCertificate),
+        E("TokenDeleteObjectsExceptForOne", &TokenDeleteObjectsExceptForOne),
     };
 
     private static readonly Dictionary<int, nint> AlgOids = new();

@@ -5,11 +5,13 @@
 // name, value and extension strings that the library passes (ASN1:..., DER:hex, keyUsage lists).
 using System.Runtime.InteropServices;
 using System.Text;
+using NativeLibs.Interfaces.CommonObject;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.X509;
 
 namespace CryptoProvider.StandIn;
 
@@ -106,9 +108,52 @@ internal static unsafe partial class Exports
         {
             if (Marshal.PtrToStructure<TokenInfo>(a1).SlotId != TokenSlot) return Fail(NteBadKeyset);
             TokenCertificates();
+            if (!TokenLogin(a2, a3)) return 0;
             *(nint*)a0 = Add(new Provider { Type = 80, Reader = TokenName });
             return 1;
         });
+
+    private const int ScardWCancelledByUser = unchecked((int)0x8010006E);
+    private const int ScardWChvBlocked = unchecked((int)0x8010006C);
+    private const uint PinTries = 10;
+
+    /// <summary>
+    /// Logs in to the token with the user PIN (CryptoProviderStandIn.TokenPin) asked through the library's
+    /// PIN callback (pCallback, context): a wrong PIN is asked again with the tries left, a refused prompt
+    /// fails with SCARD_W_CANCELLED_BY_USER and the last wrong try with SCARD_W_CHV_BLOCKED.
+    /// </summary>
+    private static bool TokenLogin(nint callback, nint context)
+    {
+        if (CryptoProviderStandIn.TokenPin == null) return true;
+        if (callback == 0) return Refuse(ScardWCancelledByUser);
+        var ask = (delegate* unmanaged[Cdecl]<nint, nint, byte*, int>)callback;
+        var parameters = Marshal.AllocHGlobal(Marshal.SizeOf<CryptoNativeDelegate.PinRequestParams>());
+        var pin = new byte[256];
+        try
+        {
+            for (var left = PinTries; left > 0; left--)
+            {
+                Marshal.StructureToPtr(new CryptoNativeDelegate.PinRequestParams
+                {
+                    nTokenType = CryptoNativeDelegate.TokenType.RuToken, bWrongLastInput = left < PinTries,
+                    nMaxPinLen = 32, nInputTryLeft = left, nMaxTryCount = PinTries
+                }, parameters, false);
+                Array.Clear(pin);
+                int given;
+                fixed (byte* p = pin) given = ask(context, parameters, p);
+                if (given == 0) return Refuse(ScardWCancelledByUser);
+                if (Encoding.ASCII.GetString(pin, 0, Array.IndexOf(pin, (byte)0)) == CryptoProviderStandIn.TokenPin) return true;
+            }
+
+            return Refuse(ScardWChvBlocked);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(parameters);
+        }
+
+        static bool Refuse(int error) => Fail(error) != 0;
+    }
 
     /// <summary>(hProv, keyId, phKey or null): whether the token holds a key with that id (and its handle).</summary>
     [UnmanagedCallersOnly]
@@ -134,6 +179,56 @@ internal static unsafe partial class Exports
             var pair = KeyStorage.CreateContainer(id);
             File.WriteAllText(TokenKeyMark(id), id);
             *(nint*)a3 = Add(new KeyState { Public = pair.Public, Private = pair.Private, Container = id });
+            return 1;
+        });
+
+    /// <summary>(pTokenInfo): a store of the certificates on the token in that slot.</summary>
+    [UnmanagedCallersOnly]
+    private static nint OpenSingleTokenStore(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            if (Marshal.PtrToStructure<TokenInfo>(a0).SlotId != TokenSlot) return Fail(CryptENotFound);
+            TokenCertificates();
+            return OpenStore(Path.Combine(CryptoProviderStandIn.Home, "token"));
+        });
+
+    /// <summary>(hProv, keyId, pCertContext): writes the certificate onto the token with the id of its key.</summary>
+    [UnmanagedCallersOnly]
+    private static nint TokenInstallCertificate(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var id = Ansi(a1);
+            var context = Context(a2);
+            if (Get<Provider>(a0)?.Reader != TokenName || context == null) return Fail(NteBadUid);
+            var pair = IsTokenKey(id) ? KeyStorage.LoadContainer(id) : null;
+            if (pair == null) return Fail(NteBadKeyset);
+            if (!SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(pair.Public).Equals(context.Certificate.CertificateStructure.SubjectPublicKeyInfo))
+                return Fail(NteBadKeyset);
+            KeyStorage.AddCertificate(Path.Combine(CryptoProviderStandIn.Home, "token"), context.Raw, id);
+            return 1;
+        });
+
+    /// <summary>(hProv, keyId): removes every key and certificate on the token but those with that id.</summary>
+    [UnmanagedCallersOnly]
+    private static nint TokenDeleteObjectsExceptForOne(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var id = Ansi(a1);
+            if (Get<Provider>(a0)?.Reader != TokenName) return Fail(NteBadUid);
+            if (!IsTokenKey(id)) return Fail(NteBadKeyset);
+            var dir = Path.Combine(CryptoProviderStandIn.Home, "token");
+            foreach (var link in Directory.GetFiles(dir, "*.container").Where(f => File.ReadAllText(f).Trim() != id))
+            {
+                File.Delete(Path.ChangeExtension(link, ".cer"));
+                File.Delete(link);
+            }
+
+            foreach (var other in KeyStorage.Containers().Where(c => c != id && IsTokenKey(c)))
+            {
+                KeyStorage.DeleteContainer(other);
+                File.Delete(TokenKeyMark(other));
+            }
+
             return 1;
         });
 

@@ -26,16 +26,20 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         public IProxySettings ProxySettings => null;
     }
 
-    /// <summary>The library built as the agent builds it, with the user's answers to its container name questions.</summary>
-    public sealed class Library : IDisposable, ICrossCryptoContainerNameEnquirer
+    /// <summary>
+    /// The library built as the agent builds it, with the user's answers to its container name questions and
+    /// token PIN prompts (the token's PIN unless answers are queued).
+    /// </summary>
+    public sealed class Library : IDisposable, ICrossCryptoContainerNameEnquirer, ICrossCryptoTokenLogon
     {
         private readonly DirectoryInfo _home = Directory.CreateTempSubdirectory("crypto-tests");
 
         public Library()
         {
             CryptoProviderStandIn.Install(_home.FullName);
+            CryptoProviderStandIn.TokenPin = "12345678";
             IxdeTroFactory.Initialize();
-            IxdeTro = IxdeTroFactory.Create(new Settings(), containerNameEnquirer: this);
+            IxdeTro = IxdeTroFactory.Create(new Settings(), this, this);
         }
 
         public IIxdeTro IxdeTro { get; }
@@ -47,6 +51,15 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
             AskedNames.Add(previousContainerName);
             return previousContainerName;
         }
+
+        public Queue<RequestResult> PinAnswers { get; } = new();
+        public List<RequestParams> PinRequests { get; } = new();
+
+        public Func<RequestParams, RequestResult> OnPinCodeRequest => request =>
+        {
+            PinRequests.Add(request);
+            return PinAnswers.Count > 0 ? PinAnswers.Dequeue() : new RequestResult { InputSuccess = true, PinCode = "12345678" };
+        };
 
         public void Dispose()
         {
@@ -251,6 +264,46 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void InstallCertificate_OnTheToken_LeavesTheIssuedCertificateThereAlone()
+    {
+        var token = _ixdeTro.ReenroleManager.GetStoragesInfo(CspType.Undefined).First(s => s.TokenInfo != null).TokenInfo;
+        var request = _ixdeTro.ReenroleManager.CreateCertificateRequest(new TokenCertRequestParams
+        {
+            DN = "2.5.4.3=Token Holder,2.5.4.4=Petrov,1.2.643.100.4=7701234567", TokenInfo = token,
+            LocalProvider = CspType.CryptoPro_GostR3410_2012_256, EKU = "1.3.6.1.5.5.7.3.2", AltNames = new List<KeyValuePair<string, string>>()
+        });
+        var issued = _ixdeTro.CreateCertByPublicKeyBase64(Convert.ToBase64String(Issue(request.BdRequest)));
+
+        _ixdeTro.ReenroleManager.InstallCertificate(new InstallCertificateParams
+        {
+            Certificate = issued, ContainerName = request.ContainerName, TokenInfo = token, RemoveOtherFromToken = true,
+            LocalProvider = CspType.CryptoPro_GostR3410_2012_256
+        });
+
+        Assert.Equal(issued.Thumbprint, _ixdeTro.ReenroleManager.FindExistingCertificateInToken(token).Thumbprint);
+    }
+
+    [Fact]
+    public void CertificateRequest_OnTheTokenReader_AWrongPinAskedAgainAndRefused_IsCancelledByTheUser()
+    {
+        _library.PinRequests.Clear();
+        _library.PinAnswers.Enqueue(new RequestResult { InputSuccess = true, PinCode = "0000" });
+        _library.PinAnswers.Enqueue(new RequestResult { InputSuccess = false });
+
+        var error = Assert.Throws<IxdeTro.Interface.Exceptions.IxdeTroException>(() => _ixdeTro.ReenroleManager.CreateCertificateRequest(
+            new CertRequestParams
+            {
+                DN = "2.5.4.3=Pin Test,2.5.4.4=Sidorov", StorageName = "Stand-in token", LocalProvider = CspType.CryptoPro_GostR3410_2012_256,
+                EKU = "1.3.6.1.5.5.7.3.2", Password = ""
+            }));
+
+        var cancelled = Assert.IsType<IxdeTro.Interface.Exceptions.IxdeTroException>(error.InnerException);
+        Assert.Equal(IxdeTro.Interface.Exceptions.ErrorCodes.UserCanceledWorkException, cancelled.ErrorCode);
+        Assert.Equal(new[] { false, true }, _library.PinRequests.Select(r => r.WrongLastInput));
+        Assert.Equal(new uint[] { 10, 9 }, _library.PinRequests.Select(r => r.InputTryLeft));
+    }
+
+    [Fact]
     public void SignXml_ThenVerify()
     {
         var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
@@ -336,6 +389,23 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         Assert.Equal(1, parsed.X509CrlEntries[certificate.SerialNumber].ReasonCode);
         Assert.Equal("CN=Revoked", parsed.IssuerName);
         Assert.Equal("Base CRL", parsed.Type);
+    }
+
+    /// <summary>A certificate for the key of a PKCS#10 request, issued by a CA of the test's own.</summary>
+    private static byte[] Issue(byte[] request)
+    {
+        var csr = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(request);
+        var ca = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator("ECGOST3410");
+        ca.Init(new ECKeyGenerationParameters(Org.BouncyCastle.Asn1.Rosstandart.RosstandartObjectIdentifiers.id_tc26_gost_3410_12_256_paramSetA, new SecureRandom()));
+        var issuer = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+        issuer.SetSerialNumber(BigInteger.ValueOf(7));
+        issuer.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=Test CA"));
+        issuer.SetSubjectDN(csr.GetCertificationRequestInfo().Subject);
+        issuer.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+        issuer.SetNotAfter(DateTime.UtcNow.AddYears(1));
+        issuer.SetPublicKey(csr.GetPublicKey());
+        return issuer.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory(
+            "GOST3411-2012-256WITHECGOST3410-2012-256", ca.GenerateKeyPair().Private)).GetEncoded();
     }
 
     /// <summary>GOST R 34.10-2012 check of a provider signature (s||r, reversed) with the certificate's key.</summary>
