@@ -40,6 +40,7 @@ namespace AgentProcessor.Tests;
 /// Requests of the agent's clients, picked by method name and answered as the processor does, over
 /// the crypto provider stand-in.
 /// </summary>
+[Collection("Crypto provider")]
 public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 {
     public sealed class Version : IAgentVersionInfo
