@@ -33,5 +33,11 @@ namespace ZenbeTra.Localization
         }
 
         public string this[string key] => key != null && _strings.TryGetValue(key, out var value) ? value : key;
+
+        // Keys that code names with nameof (a binding's source is the key's name).
+        public string MenuStartAudio => this[nameof(MenuStartAudio)];
+        public string MenuStopAudio => this[nameof(MenuStopAudio)];
+        public string MenuAudioBidirectional => this[nameof(MenuAudioBidirectional)];
+        public string MenuAudioBidirectionalStop => this[nameof(MenuAudioBidirectionalStop)];
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Reactive;
 using Avalonia.Controls;
-using Avalonia.Controls.Primitives;
 using Dahua.NetSDK;
 using ReactiveUI;
 using Splat;
@@ -28,7 +27,8 @@ using ZenbeTra.Services.User;
 namespace ZenbeTraViewer;
 
 /// <summary>
-/// A 2×2 grid of tiles (live "Door", playback of "Yard"), the PTZ pad sending to the device service,
+/// A 2×2 video grid (live "Door", playback of "Yard"; a tile's toolbar, menu and drag under PTZ go to
+/// <see cref="GridHandler"/>), the PTZ pad sending to the device service,
 /// the playback timeline seeking the played recording, and buttons opening the three prompts.
 /// The camera is the SDK stand-in on 127.0.0.1 (user admin, password secret).
 /// </summary>
@@ -41,6 +41,7 @@ public class ViewerWindow : Window
     public ZenbeTra.Models.Device Device { get; }
     public PTZControl Ptz { get; } = new() { IsExpanded = true };
     public TimelineSlider Timeline { get; } = new() { Minimum = 0, Maximum = 3600, StartTime = RecordStart };
+    public VideoGrid Grid { get; }
     public List<VideoGridItem> Tiles { get; } = new();
     public Task Started { get; }
 
@@ -58,13 +59,16 @@ public class ViewerWindow : Window
         var settings = new FileGlobalSettingsService(new CryptographyService());
         var storage = new SQLiteStorageService(new InformationService(), settings);
         var account = new CallazoAccountService(new HttpClient { BaseAddress = new Uri("http://127.0.0.1:9/") });
-        var users = new UserService(storage, new MessageService(), new InformationService(), account, settings);
-        var toasts = new ToastService(new MessageService());
+        var messages = new MessageService();
+        var users = new UserService(storage, messages, new InformationService(), account, settings);
+        var toasts = new ToastService(messages);
         var components = new ComponentService(toasts);
-        Devices = new DeviceService(components, analytics, new TunnelingService(), toasts, users, new MessageService());
+        Devices = new DeviceService(components, analytics, new TunnelingService(), toasts, users, messages);
         Locator.CurrentMutable.RegisterConstant<IAnalyticsService>(analytics);
         Locator.CurrentMutable.RegisterConstant<IUserService>(users);
         Locator.CurrentMutable.RegisterConstant<IDeviceService>(Devices);
+        Locator.CurrentMutable.RegisterConstant<IMessageService>(messages);
+        Locator.CurrentMutable.RegisterConstant<IGlobalSettingsService>(settings);
 
         Device = new ZenbeTra.Models.Device
         {
@@ -74,14 +78,13 @@ public class ViewerWindow : Window
         Device.Channels = new ObservableCollection<Channel>(new[] { "Door", "Yard" }
             .Select((name, i) => new Channel { Id = i + 1, Name = name, Index = i, Device = Device }));
 
-        var grid = new UniformGrid { Rows = 2, Columns = 2 };
-        for (var i = 0; i < 4; i++)
-        {
-            var tile = new VideoGridItem(i, i == 1 ? ViewType.Record : ViewType.Live);
+        // The pad is always shown, so a tile under PTZ control turns a drag into PTZ moves.
+        Grid = new VideoGrid { ShowPTZ = true };
+        Grid.SetLayout(VideoLayout.Grid2X2, ViewType.Live);
+        Grid.Handler = new GridHandler(Devices, Grid);
+        Tiles.AddRange(Grid.Items.Children.OfType<VideoGridItem>());
+        foreach (var tile in Tiles)
             components.RegisterComponent(tile);
-            Tiles.Add(tile);
-            grid.Children.Add(tile);
-        }
 
         // PTZ on the live channel; the pad's speed index is the step sent to the device.
         Ptz.StartPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(command =>
@@ -124,7 +127,7 @@ public class ViewerWindow : Window
         DockPanel.SetDock(Timeline, Dock.Bottom);
         layout.Children.Add(side);
         layout.Children.Add(Timeline);
-        layout.Children.Add(grid);
+        layout.Children.Add(Grid);
         Content = layout;
 
         NavigationViewStack.Current.Add(this);

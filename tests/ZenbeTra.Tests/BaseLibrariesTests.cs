@@ -22,6 +22,13 @@ namespace ZenbeTra.Tests;
 
 public class TestApp : Application
 {
+    public override void RegisterServices()
+    {
+        // A desktop host's lifetime: the video grid's overlay looks up the main window through it.
+        ApplicationLifetime ??= new Avalonia.Controls.ApplicationLifetimes.ClassicDesktopStyleApplicationLifetime();
+        base.RegisterServices();
+    }
+
     public override void Initialize()
     {
         Styles.Add(new Avalonia.Themes.Fluent.FluentTheme());

@@ -241,15 +241,16 @@ namespace ZenbeTra.Models.Enums
         Reset
     }
 
+    /// <summary>A square layout's value is its row (and column) count, as the video grid reads it.</summary>
     public enum VideoLayout
     {
-        Grid1X1,
-        Grid2X2,
-        Grid3X3,
-        Grid4X4,
-        Grid6X6,
+        Grid1X1 = 1,
+        Grid2X2 = 2,
+        Grid3X3 = 3,
+        Grid4X4 = 4,
+        Grid6X6 = 6,
         Grid8X2,
-        Grid8X8
+        Grid8X8 = 8
     }
 
     public enum ToastState

@@ -41,4 +41,7 @@ public class AnalyticsService : IAnalyticsService
     public void SendTimeRelayOrP2pInfo(string userType, string language, VideoUsageTelemetry telemetry)
         => Log.Info("Analytics: user {0} ({1}, {2}) video relay {3} sessions {4:F1} min, P2P {5} sessions {6:F1} min",
             telemetry.UserId, userType, language, telemetry.RelaySessions, telemetry.RelayMinutes, telemetry.P2PSessions, telemetry.P2PMinutes);
+
+    public void SendActionInfo(Models.Views view, Models.Interaction interaction, string userGuid)
+        => Log.Info("Analytics: user {0} used {1} in view {2}", userGuid, interaction, view);
 }

@@ -29,4 +29,7 @@ public interface IAnalyticsService
 
     /// <summary>Video watched through the relay or P2P (DeviceService's session report).</summary>
     void SendTimeRelayOrP2pInfo(string userType, string language, VideoUsageTelemetry telemetry);
+
+    /// <summary>The user (their analytics id) used a control of a view, e.g. the tile's stream button.</summary>
+    void SendActionInfo(Models.Views view, Models.Interaction interaction, string userGuid);
 }

@@ -300,7 +300,7 @@ namespace ZenbeTra.Controls
                 {
                     "FontButton"
                 },
-                Content = new TextBlock { Text = "3", Classes = { "FontButton" }, [!TextBlock.FontSizeProperty] = _parent[!GridOverlay.GridButtonFontSizeProperty], Margin = new Thickness(-4, 0, 0, 0) },
+                Content = new TextBlock { Text = "3", Classes = { "FontButton" }, [!TextBlock.FontSizeProperty] = new Binding(nameof(GridOverlay.GridButtonFontSize)) { Source = _parent }, Margin = new Thickness(-4, 0, 0, 0) },
                 Margin = new Thickness(8, 0, 0, 0),
                 HorizontalContentAlignment = HorizontalAlignment.Center,
                 VerticalContentAlignment = VerticalAlignment.Center,

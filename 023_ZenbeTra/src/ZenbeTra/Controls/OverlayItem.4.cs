@@ -15,13 +15,10 @@ using ZenbeTra.Core.Misc;
 using ZenbeTra.Logging;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
-using ZenbeTra.Models.Events;
 using ZenbeTra.Services.Component;
 using ZenbeTra.Services.Device;
 using ZenbeTra.Services.Message;
-using ZenbeTra.Services.Resource;
 using System.Runtime.InteropServices;
-using ZenbeTra.Themes;
 using System.Threading.Tasks;
 
 namespace ZenbeTra.Controls
@@ -135,7 +132,8 @@ namespace ZenbeTra.Controls
             switchToFisheyeBtn.SetValue(Grid.ColumnProperty, ++column);
 
             // Because of the inverse converter, the panel shows only while no audio is playing.
-            var noiseReductionAudioGrid = new Panel { Background = Brushes.Transparent }.Bind(IsVisibleProperty, new Binding
+            var noiseReductionAudioGrid = new Panel { Background = Brushes.Transparent };
+            noiseReductionAudioGrid.Bind(IsVisibleProperty, new Binding
             {
                 Path = $"{nameof(_component.CurrentVisualization)}.{nameof(_component.CurrentVisualization.IsPlayingAudio)}",
                 Converter = InverseBoolConverter,
@@ -162,21 +160,20 @@ namespace ZenbeTra.Controls
                 // Noise reduction is shown whenever the visualization is active. It is enabled
                 // only while audio plays, and its checked state is one-way, so the tap handler,
                 // not the binding, changes the value.
-                noiseReductionBtn
-                .Bind(Visual.IsVisibleProperty, new Binding
+                noiseReductionBtn.Bind(Visual.IsVisibleProperty, new Binding
                 {
                     Path = $"{nameof(_component.CurrentVisualization)}.{nameof(_component.CurrentVisualization.Active)}",
                     Source = _component
-                })
-                .Bind(ToggleButton.IsCheckedProperty, new Binding
+                });
+                noiseReductionBtn.Bind(ToggleButton.IsCheckedProperty, new Binding
                 {
                     Path = $"{nameof(_component.CurrentVisualization)}.{nameof(_component.CurrentVisualization.IsNoiseReduction)}",
                     Source = _component,
                     Mode = BindingMode.OneWay,
                     FallbackValue = false,
                     TargetNullValue = false
-                })
-                .Bind(InputElement.IsEnabledProperty, new Binding
+                });
+                noiseReductionBtn.Bind(InputElement.IsEnabledProperty, new Binding
                 {
                     Path = $"{nameof(_component.CurrentVisualization)}.{nameof(_component.CurrentVisualization.IsPlayingAudio)}",
                     Source = _component,
@@ -205,8 +202,8 @@ namespace ZenbeTra.Controls
                 BorderThickness = Thickness.Parse("0"),
                 Margin = RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? new Thickness(0, 0, 0, 0) : new Thickness(-1, 0, 0, 0),
                 BorderBrush = Brushes.Transparent,
-            }.AddClasses("FontButton")
-            .Bind(Visual.IsVisibleProperty, new Binding
+            }.AddClasses("FontButton");
+            snapshot.Bind(Visual.IsVisibleProperty, new Binding
             {
                 Path = $"{nameof(_component.CurrentVisualization)}.{nameof(_component.CurrentVisualization.Active)}",
                 Source = _component
@@ -230,8 +227,8 @@ namespace ZenbeTra.Controls
                 BorderThickness = Thickness.Parse("0"),
                 Margin = RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? new Thickness(-3, 0, 0, 0) : new Thickness(-4, 0, 0, 0),
                 BorderBrush = Brushes.Transparent,
-            }.AddClasses("FontButton")
-            .Bind(Visual.IsVisibleProperty, new Binding
+            }.AddClasses("FontButton");
+            closeBtn.Bind(Visual.IsVisibleProperty, new Binding
             {
                 Path = $"{nameof(_component.CurrentVisualization)}.{nameof(_component.CurrentVisualization.Active)}",
                 Source = _component

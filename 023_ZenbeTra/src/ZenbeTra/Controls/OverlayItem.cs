@@ -3,7 +3,6 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Media;
-using ZenbeTra.Controls.Widgets;
 using ZenbeTra.Core;
 using ZenbeTra.Localization;
 using ZenbeTra.Models.Enums;

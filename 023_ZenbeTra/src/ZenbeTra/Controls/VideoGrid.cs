@@ -10,8 +10,9 @@ using ZenbeTra.Services.Device;
 namespace ZenbeTra.Controls;
 
 /// <summary>
-/// The video grid: its tiles (<see cref="Items"/>, one <see cref="VideoGridItem"/> a cell) under a
-/// <see cref="GridOverlay"/> that turns pointer and menu input on a tile into calls here. Calls of
+/// The video grid: its tiles (its own children, one <see cref="VideoGridItem"/> a cell, also seen as
+/// <see cref="Items"/>) under a <see cref="GridOverlay"/> that turns pointer and menu input on a
+/// tile into calls here; a tile's overlay reads <see cref="ShowPTZ"/> from the tile's parent. Calls of
 /// <see cref="IGridHandler"/> go on to the host's <see cref="Handler"/>; the playback-only ones
 /// (speed, direction, loop, IVS, …) are raised as <see cref="PlaybackRequested"/>.
 /// </summary>
@@ -26,7 +27,17 @@ public class VideoGrid : Grid
         set => SetValue(SelectedIndexProperty, value);
     }
 
-    public Grid Items { get; } = new();
+    public static readonly StyledProperty<bool> ShowPTZProperty = VideoGridItem.ShowPTZProperty.AddOwner<VideoGrid>();
+
+    /// <summary>The host shows the PTZ pad (the tiles inherit it).</summary>
+    public bool ShowPTZ
+    {
+        get => GetValue(ShowPTZProperty);
+        set => SetValue(ShowPTZProperty, value);
+    }
+
+    /// <summary>The grid holding the tiles: this grid (the tiles come first, the overlay last).</summary>
+    public Grid Items => this;
 
     public GridOverlay Overlay { get; }
 
@@ -37,7 +48,6 @@ public class VideoGrid : Grid
 
     public VideoGrid()
     {
-        Children.Add(Items);
         Overlay = new GridOverlay();
         Overlay.SetGrid(this);
         Children.Add(Overlay);
@@ -47,15 +57,17 @@ public class VideoGrid : Grid
     public void SetLayout(VideoLayout layout, ViewType type)
     {
         var size = (int)layout;
-        Items.Children.Clear();
-        Items.Split(size);
+        Children.RemoveAll(Children.OfType<VideoGridItem>().ToList());
+        this.Split(size);
         for (var i = 0; i < size * size; i++)
         {
             var tile = new VideoGridItem(i, type);
             SetRow(tile, i / size);
             SetColumn(tile, i % size);
-            Items.Children.Add(tile);
+            Children.Insert(i, tile);
         }
+        SetRowSpan(Overlay, size);
+        SetColumnSpan(Overlay, size);
         Overlay.UpdateSize(layout);
     }
 

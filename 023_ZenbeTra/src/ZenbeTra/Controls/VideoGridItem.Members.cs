@@ -1,3 +1,4 @@
+using Avalonia;
 using ZenbeTra.Models;
 using ZenbeTra.Services.Component;
 
@@ -6,6 +7,19 @@ namespace ZenbeTra.Controls;
 // The IVideoGridItem members DeviceService calls that the tile did not hold yet.
 public partial class VideoGridItem
 {
+    /// <summary>
+    /// The PTZ pad is shown (set on the video grid, inherited by its tiles): a tile under PTZ
+    /// control then turns a drag into PTZ moves instead of dragging the tile.
+    /// </summary>
+    public static readonly StyledProperty<bool> ShowPTZProperty =
+        AvaloniaProperty.Register<VideoGridItem, bool>(nameof(ShowPTZ), inherits: true);
+
+    public bool ShowPTZ
+    {
+        get => GetValue(ShowPTZProperty);
+        set => SetValue(ShowPTZProperty, value);
+    }
+
     /// <summary>Handle of the two-way talk opened from this tile.</summary>
     public nint BidirectionalHandle { get; set; }
 
