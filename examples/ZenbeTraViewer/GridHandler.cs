@@ -39,7 +39,12 @@ public class GridHandler(DeviceService devices, VideoGrid grid) : IGridHandler
     public void OnCloseAllChannels() { foreach (var tile in grid.Items.Children.OfType<VideoGridItem>()) devices.StopChannel(tile.CurrentConnection.SDKPort); }
     public void OnItemSelected(int index) => Log(nameof(OnItemSelected), index);
     public void OnItemDeselected(int index) => Log(nameof(OnItemDeselected), index);
-    public void OnPTZSelected(int index, bool activated, int sdkport) => Log($"PTZ {(activated ? "on" : "off")}", index);
+    // PTZ turned on from a tile: the grid shows PTZ, so a drag over that tile moves the camera.
+    public void OnPTZSelected(int index, bool activated, int sdkport)
+    {
+        grid.ShowPTZ = activated;
+        Log($"PTZ {(activated ? "on" : "off")}", index);
+    }
     public void OnMoveFisheye(int SdkPort, EptzCommandParameter eptz) => Log(nameof(OnMoveFisheye), -1);
     public void OnBidirectionalAudio(int index, int sdkport) => Log(nameof(OnBidirectionalAudio), index);
     public void OnBidirectionalStop(int index, int sdkport) => Log(nameof(OnBidirectionalStop), index);

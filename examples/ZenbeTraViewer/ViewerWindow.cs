@@ -53,6 +53,7 @@ public class ViewerWindow : Window
         Width = 1000;
         Height = 700;
         Camera.Recordings.Add((1, RecordStart, RecordStart.AddHours(1)));
+        Camera.PtzChannels.Add(0);
 
         // Services as a host builds them (README, ZenbeTra).
         var analytics = new AnalyticsService();
@@ -78,8 +79,7 @@ public class ViewerWindow : Window
         Device.Channels = new ObservableCollection<Channel>(new[] { "Door", "Yard" }
             .Select((name, i) => new Channel { Id = i + 1, Name = name, Index = i, Device = Device }));
 
-        // The pad is always shown, so a tile under PTZ control turns a drag into PTZ moves.
-        Grid = new VideoGrid { ShowPTZ = true };
+        Grid = new VideoGrid();
         Grid.SetLayout(VideoLayout.Grid2X2, ViewType.Live);
         Grid.Handler = new GridHandler(Devices, Grid);
         Tiles.AddRange(Grid.Items.Children.OfType<VideoGridItem>());

@@ -51,6 +51,13 @@ public class PointerCanvas : Control
 
     public IBrush Background { get; set; } = Brushes.Transparent;
 
+    public PointerCanvas()
+    {
+        // Disabled (no digital zoom), the canvas lying over the tile lets the pointer through:
+        // hit, it would take the pointer from the tile while the tile holds it.
+        Bind(IsHitTestVisibleProperty, this.GetObservable(IsEnabledProperty));
+    }
+
     private static void Execute(ICommand command, object[] args)
     {
         if (command?.CanExecute(args) == true)
