@@ -29,6 +29,11 @@ namespace Manager.Model.Enums
         MultiLine,
         List,
         Value,
+        Image,
+        // The names the custom field form gives the same styles.
+        SingleLineText = Free,
+        ParagraphText = MultiLine,
+        DropdownList = List,
     }
 
     public enum CustomFieldSize
@@ -63,6 +68,7 @@ namespace Manager.Model.Enums
         CashReceipt,
         CashPayment,
         JournalEntry,
+        InterAccountTransfer,
     }
 
     public enum ChartOfAccountsCategory
@@ -72,5 +78,21 @@ namespace Manager.Model.Enums
         Equity,
         Income,
         Expenses,
+    }
+
+    /// <summary>The unit of a recurring transaction's interval.</summary>
+    public enum Period
+    {
+        Day,
+        Week,
+        Month,
+        Year,
+    }
+
+    /// <summary>When a recurring transaction stops: never, or after a date.</summary>
+    public enum ExpirationType
+    {
+        Never,
+        Date,
     }
 }
