@@ -49,6 +49,8 @@ public class MasterAgentTests
     {
         await using var master = await MasterAgentServer.StartAsync(TcpPortHelper.GetRandomPortNumber());
         TerminalDefaultPorts.DefaultHttpPort = master.Port;
+        // The master counts as present while either default port listens: keep the https one free.
+        TerminalDefaultPorts.DefaultHttpsPort = TcpPortHelper.GetRandomPortNumber();
         Entrypoints.MasterAgentMainAddress = $"http://127.0.0.1:{master.Port}";
         Entrypoints.UseProxy = false;
 
