@@ -40,6 +40,8 @@ namespace Manager.Model
         public string Code;
         public string BillingAddress;
         public string Email;
+        public string Telephone;
+        public string BusinessIdentifier;
         public decimal? CreditLimit;
         public Guid? Currency;
         /// <summary>The trade control account the customer's balance is kept in (the default one when not set).</summary>
@@ -105,6 +107,8 @@ namespace Manager.Model
         public string Code;
         public bool ControlAccount;
         public ControlAccountType ControlAccountType;
+        public Guid? Group;
+        public int? Position;
 
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 
@@ -173,6 +177,9 @@ namespace Manager.Model
         public Guid? To;
         public string BillingAddress;
         public string Description;
+        public string PurchaseOrderNumber;
+        /// <summary>A short summary the invoice is listed under.</summary>
+        public string InvoiceSummary;
         public Guid? Currency;
         public TransactionLine[] Lines;
         public string Notes;
@@ -180,6 +187,8 @@ namespace Manager.Model
         [References(typeof(SalesInvoiceFooter))]
         public Guid? Footer;
         public Dictionary<Guid, string> CustomFields;
+
+        public DateTime? GetDueDate() => DueDate;
 
         public override string ToString() => "#" + Reference;
     }
@@ -282,7 +291,7 @@ namespace Manager.Model
     {
         public DateTime Date;
         [References(typeof(BankAccount))]
-        public Guid BankAccount;
+        public Guid? BankAccount;
     }
 
     /// <summary>The closing balance a bank statement shows for an account at a date.</summary>
@@ -301,6 +310,7 @@ namespace Manager.Model
         public int? Position;
         public string DefaultValue;
         public bool DisplayOnList;
+        public bool DisplayOnView;
         public CustomFieldStyle FieldType;
         public CustomFieldSize FieldSize;
         public string DropdownValues;
@@ -338,6 +348,18 @@ namespace Manager.Model
         public string Country;
     }
 
+    /// <summary>The heading a new sales quote is written under (key Serialization.SalesQuoteDefaultHeading).</summary>
+    public sealed class SalesQuoteDefaultHeading : Object
+    {
+        public string Value;
+    }
+
+    /// <summary>The notes a new sales quote starts with (key Serialization.SalesQuoteDefaultNotes).</summary>
+    public sealed class SalesQuoteDefaultNotes : Object
+    {
+        public string Value;
+    }
+
     /// <summary>The base currency of the business (key Serialization.BaseCurrency); none means amounts carry no currency.</summary>
     public sealed class BaseCurrency : Object
     {
@@ -354,6 +376,8 @@ namespace Manager.Model
         public static readonly Guid CashOnHand = Query.GeneralLedger.GeneralLedger.CashOnHand;
         public static readonly Guid RetainedEarnings = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
         public static readonly Guid Suspense = Query.GeneralLedger.GeneralLedger.Suspense;
+        public static readonly Guid AccountsReceivable = Query.GeneralLedger.GeneralLedger.AccountsReceivable;
+        public static readonly Guid AccountsPayable = Query.GeneralLedger.GeneralLedger.AccountsPayable;
         /// <summary>The account starting balances are posted against: the ledger posts them to retained earnings.</summary>
         public static readonly Guid StartingBalanceEquity = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
     }
@@ -372,5 +396,25 @@ namespace Manager.Model
         public Period[] Periods;
         public string Footer;
         public bool AccountCodes;
+    }
+}
+
+namespace Manager.Model
+{
+    /// <summary>Money moved from one bank or cash account of the business to another.</summary>
+    public sealed class InterAccountTransfer : Object
+    {
+        public DateTime Date;
+        public string Reference;
+        public string Description;
+        [Required]
+        public Guid? PaidFrom;
+        [Required]
+        public Guid? ReceivedIn;
+        public decimal Amount;
+        public BankClearStatus PaidFromClearStatus;
+        public DateTime? PaidFromClearDate;
+        public BankClearStatus ReceivedInClearStatus;
+        public DateTime? ReceivedInClearDate;
     }
 }

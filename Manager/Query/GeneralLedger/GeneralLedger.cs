@@ -6,6 +6,8 @@ using Manager.Model.Enums;
 
 namespace Manager.Query.GeneralLedger
 {
+    using TransactionType = Manager.Model.Enums.TransactionType;
+
     /// <summary>One posting: a debit (positive) or credit (negative) to an account, and to a sub-account
     /// (the bank account, the customer) where the account is a control account.</summary>
     public sealed class GeneralLedgerTransaction
@@ -99,6 +101,15 @@ namespace Manager.Query.GeneralLedger
                     yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount };
                 }
             }
+            // A journal entry: each line debits or credits its account (a customer, supplier or special account as its sub-account).
+            foreach (var j in all.OfType<JournalEntry>())
+                foreach (var line in j.Lines ?? new JournalEntry.Line[0])
+                    yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m) };
+            // A transfer: money out of one bank or cash account into another.
+            var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
+            foreach (var t in all.OfType<InterAccountTransfer>())
+                foreach (var (account, amount) in new[] { (t.PaidFrom, -t.Amount), (t.ReceivedIn, t.Amount) })
+                    yield return new GeneralLedgerTransaction { Source = t.Key, TransactionType = TransactionType.InterAccountTransfer, Date = t.Date, Account = account != null && cashAccounts.Contains(account.Value) ? CashOnHand : CashAtBank, Subaccount = account, Description = t.Description, Amount = amount };
         }
 
         /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>
