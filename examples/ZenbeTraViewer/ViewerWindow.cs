@@ -70,6 +70,7 @@ public class ViewerWindow : Window
         Locator.CurrentMutable.RegisterConstant<IDeviceService>(Devices);
         Locator.CurrentMutable.RegisterConstant<IMessageService>(messages);
         Locator.CurrentMutable.RegisterConstant<IGlobalSettingsService>(settings);
+        Locator.CurrentMutable.RegisterConstant<IComponentService>(components);
 
         Device = new ZenbeTra.Models.Device
         {
@@ -142,6 +143,8 @@ public class ViewerWindow : Window
         Console.WriteLine($"login to {Device.Address}:{Device.ServicePort}: {login.IsSuccess}");
         if (!login.IsSuccess) return;
         Console.WriteLine($"live Door: {await Devices.PlayChannel(Device.Channels[0], Tiles[0], StreamType.Main)}");
+        // The recording the playback tile shows (the timeline's track reads it).
+        Tiles[1].CurrentRecord = new VideoRecord { Channel = Device.Channels[1], StartTime = RecordStart, EndTime = RecordStart.AddHours(1), CurrentTime = RecordStart };
         Console.WriteLine($"playback Yard: {await Devices.PlayChannelInterval(Device.Channels[1], Tiles[1], RecordStart, RecordStart.AddHours(1), null)}");
     }
 
