@@ -193,4 +193,70 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         await admin.PostAsync("/payslip-earnings-item-form?FileID=" + file, Form(("Name", "Overtime"), ("Account", account)));
         Assert.Equal(account, new ObjectStore().Get(file).OfType<Manager.Model.PayslipEarningsItem>().Single().Account.ToString());
     }
+
+    [Fact]
+    public async Task Exchange_rates_saved_are_listed_by_date_and_the_starting_rate_holds_before_them()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Rates shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Rates shop").Key;
+        var q = "?FileID=" + file;
+        var key = Manager.Serialization.BaseCurrency.ToString();
+        await admin.PostAsync("/base-currency-form" + q + "&Key=" + key, Form(("Key", key), ("Currency", Manager.Model.Master.Currencies.All.Single(x => x.Code == "EUR").Key.ToString())));
+        var usd = await (await admin.PostAsync("/foreign-currency-form" + q, Form(("Code", "USD"), ("Name", "US dollar"), ("StartingExchangeRate", "1.05")))).Content.ReadAsStringAsync();
+        await admin.PostAsync("/start-date-form" + q + "&Key=" + Manager.Serialization.StartDate, Form(("Key", Manager.Serialization.StartDate.ToString()), ("Date", "2026-01-01")));
+        Assert.Contains("1 EUR =", await admin.GetStringAsync("/exchange-rate-form" + q));
+        await admin.PostAsync("/exchange-rate-form" + q, Form(("Date", "2026-03-01"), ("Rates", "1"), ("Rates[0].Currency", usd), ("Rates[0].Rate", "1.10")));
+
+        var list = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/exchange-rates" + q), "<[^>]+>", " ");
+        Assert.Matches(@"3/1/2026\s+1\.10", list);
+        Assert.Matches(@"1/1/2026\s+1\.05", list);
+    }
+
+    [Fact]
+    public async Task A_recurring_journal_entry_is_listed_with_its_interval_and_flagged_when_due_after_its_end()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Recurring shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Recurring shop").Key;
+        await admin.PostAsync("/recurring-journal-entry-form" + q, Form(("Narration", "Depreciation"), ("NextIssueDate", "2026-06-01"), ("Interval", "2"), ("PeriodType", "Week"), ("ExpirationType", "Date"), ("UntilDate", "2026-05-01")));
+
+        var list = await admin.GetStringAsync("/recurring-journal-entries" + q);
+        Assert.Contains("Every 2 Week", list);
+        Assert.Matches("color: #dc2626\">6/1/2026", list);
+    }
+
+    [Fact]
+    public async Task The_default_quote_notes_saved_start_a_new_sales_quote()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Quote defaults shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Quote defaults shop").Key;
+        var (notes, heading) = (Manager.Serialization.SalesQuoteDefaultNotes.ToString(), Manager.Serialization.SalesQuoteDefaultHeading.ToString());
+        Assert.Contains("placeholder=\"Quote\"", await admin.GetStringAsync("/sales-quote-default-heading-form?FileID=" + file + "&Key=" + heading));
+        await admin.PostAsync("/sales-quote-default-heading-form?FileID=" + file + "&Key=" + heading, Form(("Key", heading), ("Value", "Proposal")));
+        await admin.PostAsync("/sales-quote-default-notes-form?FileID=" + file + "&Key=" + notes, Form(("Key", notes), ("Value", "Valid for 30 days")));
+
+        Assert.Equal("Proposal", new ObjectStore().Get(file).OfType<Manager.Model.SalesQuoteDefaultHeading>().Single().Value);
+        Assert.Contains("Valid for 30 days", await admin.GetStringAsync("/sales-quote-form?FileID=" + file));
+    }
+
+    [Fact]
+    public async Task A_custom_field_saved_shows_on_the_customer_statement_and_line_fields_get_no_style()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Custom field shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Custom field shop").Key;
+        var q = "?FileID=" + file;
+        var type = Manager.Serialization.Customer.ToString();
+        Assert.Contains("Show Custom Field as Column", await admin.GetStringAsync("/custom-field-form" + q + "&Type=" + type));
+        Assert.DoesNotContain("Show Custom Field as Column", await admin.GetStringAsync("/custom-field-form" + q + "&Type=" + Manager.Serialization.GetGuidByType(typeof(Manager.Model.JournalEntry.Line))));
+        var field = await (await admin.PostAsync("/custom-field-form" + q, Form(("Name", "VAT number"), ("Type", type), ("DisplayOnView", "true"), ("FieldType", "DropdownList")))).Content.ReadAsStringAsync();
+        Assert.Equal(Manager.Model.Enums.CustomFieldStyle.List, new ObjectStore().Get(file).OfType<Manager.Model.CustomField>().Single().FieldType);
+        Assert.Contains("VAT number", await admin.GetStringAsync("/custom-fields" + q + "&Type=" + type));
+
+        var customer = new Manager.Model.Customer { Key = Guid.NewGuid(), Name = "Eta", CustomFields = new() { [Guid.Parse(field)] = "DE123" } };
+        new ObjectStore().Put(file, customer);
+        Assert.Matches("VAT number.*DE123", await admin.GetStringAsync("/customer-statement" + q + "&Key=" + customer.Key + "&To=2026-03-31"));
+    }
 }

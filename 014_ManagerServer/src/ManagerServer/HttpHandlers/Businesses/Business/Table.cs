@@ -65,6 +65,21 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public object Value;
             /// <summary>A link the cell's text leads to.</summary>
             public HttpFramework.HttpHandler HttpHandler;
+            /// <summary>A value that needs attention shows red.</summary>
+            public bool IsFlagged;
+        }
+
+        /// <summary>An amount shown in its currency (none: no symbol).</summary>
+        public sealed class CurrencyAmount
+        {
+            public readonly decimal Value;
+            public readonly Guid? Currency;
+
+            public CurrencyAmount(decimal value, Guid? currency)
+            {
+                Value = value;
+                Currency = currency;
+            }
         }
 
         public sealed class Row
@@ -144,7 +159,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         for (var i = 0; i < columns.Length; i++)
                         {
                             var cell = r.Cells != null && i < r.Cells.Length ? r.Cells[i] : null;
-                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "")))
+                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "") + (cell?.IsFlagged == true ? "; color: #dc2626" : "")))
                             {
                                 if (cell?.HttpHandler != null)
                                     using (A(cell.HttpHandler.ToUrl()))
@@ -182,6 +197,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     return "";
                 case decimal m:
                     return m.ToNumberString();
+                case CurrencyAmount a:
+                    return WebUtility.HtmlEncode(a.Value.ToCurrencyString(a.Currency));
                 case DateTime d:
                     return d.ToLocalShortDisplayString();
                 case SpanLabel l:
