@@ -448,4 +448,32 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.False(string.IsNullOrEmpty((await Install("wrong")).GetProperty("callBackResult").GetString()));
         Assert.True(string.IsNullOrEmpty((await Install("backup-pin")).GetProperty("callBackResult").GetString()));
     }
+
+    [Fact]
+    public async Task SignXml_ThenVerifySignatureXml_TellsAGoodSignatureFromATamperedDocument()
+    {
+        var signed = await Call(new { MethodName = "SignXml", contentB64 = B64("<Document><Data>payment</Data></Document>"), cert_thumb = Thumbprint() });
+        var document = Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString()));
+
+        var good = await Call(new { MethodName = "VerifySignatureXml", contentB64 = B64(document) });
+        var bad = await Call(new { MethodName = "VerifySignatureXml", contentB64 = B64(document.Replace("payment", "payment!")) });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.Equal(Thumbprint(), good.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
+        Assert.Equal("Хэши не совпадают", bad.GetProperty("error").GetString());
+    }
+
+    [Fact]
+    public async Task SignSoap_ThenVerifySignatureSoap_SignsTheBodyForTheActor()
+    {
+        const string envelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Header/><s:Body wsu:Id=\"body\" " +
+            "xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\"><Data>x</Data></s:Body></s:Envelope>";
+        var signers = JsonSerializer.Serialize(new { xml_signers = new[] { new { thumb = Thumbprint(), actor = "urn:actor", id = "body" } } });
+
+        var signed = await Call(new { MethodName = "SignSoap", contentB64 = B64(envelope), xml_signers = signers });
+        var check = await Call(new { MethodName = "VerifySignatureSoap", contentB64 = signed.GetProperty("sign_content").GetString() });
+
+        Assert.Contains("actor=\"urn:actor\"", Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString())));
+        Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
+    }
 }
