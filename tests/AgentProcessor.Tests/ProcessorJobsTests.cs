@@ -476,4 +476,20 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.Contains("actor=\"urn:actor\"", Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString())));
         Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
     }
+
+    [Fact]
+    public async Task EncryptSoap_ThenDecryptSoapOrDecryptSoapMy_GiveTheEnvelopeBack()
+    {
+        const string envelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Header/><s:Body><Data>secret</Data></s:Body></s:Envelope>";
+        var thumb = new[] { Thumbprint() };
+        var encrypted = (await Call(new { MethodName = "EncryptSoap", content = B64(envelope), publicKeysArrayThumb = thumb, publicKeysArrayThumbSender = thumb }))
+            .GetProperty("enc_content").GetString();
+
+        var decrypted = await Call(new { MethodName = "DecryptSoap", content = encrypted, publicKeysArrayThumb = thumb });
+        var decryptedMy = await Call(new { MethodName = "DecryptSoapMy", content = encrypted });
+
+        Assert.DoesNotContain("secret", Encoding.UTF8.GetString(Convert.FromBase64String(encrypted)));
+        Assert.Equal(B64(envelope), decrypted.GetProperty("dec_content").GetString());
+        Assert.Equal(B64(envelope), decryptedMy.GetProperty("dec_content").GetString());
+    }
 }
