@@ -492,4 +492,41 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.Equal(B64(envelope), decrypted.GetProperty("dec_content").GetString());
         Assert.Equal(B64(envelope), decryptedMy.GetProperty("dec_content").GetString());
     }
+
+    [Fact]
+    public async Task MrCheckSignWithCert_TellsAGoodSignatureFromATamperedContent()
+    {
+        var thumb = new[] { Thumbprint() };
+        var signature = (await Call(new { MethodName = "MrSign", content = B64("act"), cert_thumb = thumb[0], sign_format = "Ds" }))
+            .GetProperty("sign_content").GetString();
+
+        var good = await Call(new { MethodName = "MrCheckSignWithCert", content = B64("act"), sgn_content = signature, publicKeysArrayThumb = thumb });
+        var bad = await Call(new { MethodName = "MrCheckSignWithCert", content = B64("act!"), sgn_content = signature, publicKeysArrayThumb = thumb });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.False(bad.GetProperty("isSignOK").GetBoolean());
+    }
+
+    [Fact]
+    public async Task MrSignAttach_ThenMrUnpackSignedFileAndMrGetCertsInfoFromSign_GiveTheContentAndTheSigner()
+    {
+        var signed = (await Call(new { MethodName = "MrSignAttach", content = B64("contract"), cert_thumb = Thumbprint() }))
+            .GetProperty("sign_content").GetString();
+
+        var unpacked = await Call(new { MethodName = "MrUnpackSignedFile", sgn_data = signed });
+        var signers = await Call(new { MethodName = "MrGetCertsInfoFromSign", signDataB64 = signed });
+
+        Assert.Equal(B64("contract"), unpacked.GetProperty("unpack_data").GetString());
+        Assert.Equal(Thumbprint(), signers.GetProperty("certificates")[0].GetProperty("thumb").GetString());
+    }
+
+    [Fact]
+    public async Task MrEncrypt_ThenGetRecipientInfo_NamesTheRecipient()
+    {
+        var encrypted = await Call(new { MethodName = "MrEncrypt", content = B64("secret"), publicKeysArrayThumb = new[] { Thumbprint() } });
+
+        var info = await Call(new { MethodName = "GetRecipientInfo", base64encryptedContent = encrypted.GetProperty("enc_content").GetString() });
+
+        Assert.Equal("Stand-in signer", info.GetProperty("recipients")[0].GetProperty("issuer").GetString());
+    }
 }
