@@ -129,6 +129,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             Provider.Dispose();
             IxdeTroFactoryWrapper.DeInitialize();
+            NLog.LogManager.Configuration = null;
             Directory.Delete(_home, true);
         }
     }
