@@ -530,4 +530,21 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 
         Assert.Equal("Stand-in signer", info.GetProperty("recipients")[0].GetProperty("issuer").GetString());
     }
+
+    /// <summary>The certificate goes to the personal store, whatever store the request names.</summary>
+    [Fact]
+    public async Task AddCertToStore_PutsTheCertificateIntoThePersonalStore_ANonCertificateIsRefused()
+    {
+        using var key = System.Security.Cryptography.ECDsa.Create();
+        using var certificate = new CertificateRequest("CN=Added partner", key, System.Security.Cryptography.HashAlgorithmName.SHA256)
+            .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+
+        var added = await Call(new { MethodName = "AddCertToStore", content = Convert.ToBase64String(certificate.RawData), StoreName = "AddressBook" });
+        var refused = await Call(new { MethodName = "AddCertToStore", content = B64("not a certificate") });
+        var store = await Call(new { MethodName = "GetCertificatesFromStore" });
+
+        Assert.True(added.GetProperty("result").GetBoolean());
+        Assert.False(refused.GetProperty("result").GetBoolean());
+        Assert.Contains(store.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == certificate.Thumbprint);
+    }
 }
