@@ -129,6 +129,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             Provider.Dispose();
             IxdeTroFactoryWrapper.DeInitialize();
+            NLog.LogManager.Configuration = null;
             Directory.Delete(_home, true);
         }
     }
@@ -447,5 +448,103 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.True(string.IsNullOrEmpty(backup.GetProperty("callbackResult").GetString()), backup.ToString());
         Assert.False(string.IsNullOrEmpty((await Install("wrong")).GetProperty("callBackResult").GetString()));
         Assert.True(string.IsNullOrEmpty((await Install("backup-pin")).GetProperty("callBackResult").GetString()));
+    }
+
+    [Fact]
+    public async Task SignXml_ThenVerifySignatureXml_TellsAGoodSignatureFromATamperedDocument()
+    {
+        var signed = await Call(new { MethodName = "SignXml", contentB64 = B64("<Document><Data>payment</Data></Document>"), cert_thumb = Thumbprint() });
+        var document = Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString()));
+
+        var good = await Call(new { MethodName = "VerifySignatureXml", contentB64 = B64(document) });
+        var bad = await Call(new { MethodName = "VerifySignatureXml", contentB64 = B64(document.Replace("payment", "payment!")) });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.Equal(Thumbprint(), good.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
+        Assert.Equal("Хэши не совпадают", bad.GetProperty("error").GetString());
+    }
+
+    [Fact]
+    public async Task SignSoap_ThenVerifySignatureSoap_SignsTheBodyForTheActor()
+    {
+        const string envelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Header/><s:Body wsu:Id=\"body\" " +
+            "xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\"><Data>x</Data></s:Body></s:Envelope>";
+        var signers = JsonSerializer.Serialize(new { xml_signers = new[] { new { thumb = Thumbprint(), actor = "urn:actor", id = "body" } } });
+
+        var signed = await Call(new { MethodName = "SignSoap", contentB64 = B64(envelope), xml_signers = signers });
+        var check = await Call(new { MethodName = "VerifySignatureSoap", contentB64 = signed.GetProperty("sign_content").GetString() });
+
+        Assert.Contains("actor=\"urn:actor\"", Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString())));
+        Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
+    }
+
+    [Fact]
+    public async Task EncryptSoap_ThenDecryptSoapOrDecryptSoapMy_GiveTheEnvelopeBack()
+    {
+        const string envelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Header/><s:Body><Data>secret</Data></s:Body></s:Envelope>";
+        var thumb = new[] { Thumbprint() };
+        var encrypted = (await Call(new { MethodName = "EncryptSoap", content = B64(envelope), publicKeysArrayThumb = thumb, publicKeysArrayThumbSender = thumb }))
+            .GetProperty("enc_content").GetString();
+
+        var decrypted = await Call(new { MethodName = "DecryptSoap", content = encrypted, publicKeysArrayThumb = thumb });
+        var decryptedMy = await Call(new { MethodName = "DecryptSoapMy", content = encrypted });
+
+        Assert.DoesNotContain("secret", Encoding.UTF8.GetString(Convert.FromBase64String(encrypted)));
+        Assert.Equal(B64(envelope), decrypted.GetProperty("dec_content").GetString());
+        Assert.Equal(B64(envelope), decryptedMy.GetProperty("dec_content").GetString());
+    }
+
+    [Fact]
+    public async Task MrCheckSignWithCert_TellsAGoodSignatureFromATamperedContent()
+    {
+        var thumb = new[] { Thumbprint() };
+        var signature = (await Call(new { MethodName = "MrSign", content = B64("act"), cert_thumb = thumb[0], sign_format = "Ds" }))
+            .GetProperty("sign_content").GetString();
+
+        var good = await Call(new { MethodName = "MrCheckSignWithCert", content = B64("act"), sgn_content = signature, publicKeysArrayThumb = thumb });
+        var bad = await Call(new { MethodName = "MrCheckSignWithCert", content = B64("act!"), sgn_content = signature, publicKeysArrayThumb = thumb });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.False(bad.GetProperty("isSignOK").GetBoolean());
+    }
+
+    [Fact]
+    public async Task MrSignAttach_ThenMrUnpackSignedFileAndMrGetCertsInfoFromSign_GiveTheContentAndTheSigner()
+    {
+        var signed = (await Call(new { MethodName = "MrSignAttach", content = B64("contract"), cert_thumb = Thumbprint() }))
+            .GetProperty("sign_content").GetString();
+
+        var unpacked = await Call(new { MethodName = "MrUnpackSignedFile", sgn_data = signed });
+        var signers = await Call(new { MethodName = "MrGetCertsInfoFromSign", signDataB64 = signed });
+
+        Assert.Equal(B64("contract"), unpacked.GetProperty("unpack_data").GetString());
+        Assert.Equal(Thumbprint(), signers.GetProperty("certificates")[0].GetProperty("thumb").GetString());
+    }
+
+    [Fact]
+    public async Task MrEncrypt_ThenGetRecipientInfo_NamesTheRecipient()
+    {
+        var encrypted = await Call(new { MethodName = "MrEncrypt", content = B64("secret"), publicKeysArrayThumb = new[] { Thumbprint() } });
+
+        var info = await Call(new { MethodName = "GetRecipientInfo", base64encryptedContent = encrypted.GetProperty("enc_content").GetString() });
+
+        Assert.Equal("Stand-in signer", info.GetProperty("recipients")[0].GetProperty("issuer").GetString());
+    }
+
+    /// <summary>The certificate goes to the personal store, whatever store the request names.</summary>
+    [Fact]
+    public async Task AddCertToStore_PutsTheCertificateIntoThePersonalStore_ANonCertificateIsRefused()
+    {
+        using var key = System.Security.Cryptography.ECDsa.Create();
+        using var certificate = new CertificateRequest("CN=Added partner", key, System.Security.Cryptography.HashAlgorithmName.SHA256)
+            .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+
+        var added = await Call(new { MethodName = "AddCertToStore", content = Convert.ToBase64String(certificate.RawData), StoreName = "AddressBook" });
+        var refused = await Call(new { MethodName = "AddCertToStore", content = B64("not a certificate") });
+        var store = await Call(new { MethodName = "GetCertificatesFromStore" });
+
+        Assert.True(added.GetProperty("result").GetBoolean());
+        Assert.False(refused.GetProperty("result").GetBoolean());
+        Assert.Contains(store.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == certificate.Thumbprint);
     }
 }
