@@ -10,6 +10,7 @@ using Helpers.Business;
 using Helpers.Interfaces.Business;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using NLog.Extensions.Logging;
 using Processor;
 using Processor.Interfaces;
 using Processor.Interfaces.Exceptions;
@@ -26,6 +27,7 @@ using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.ContainerNameRequest;
 using TA.Ui.Interfaces.Models;
 using Telbenix.SystemData;
+using Telbenix.SystemData.Abstractions.CryptoAdapter;
 using Transport.Interfaces;
 using Transport.Interfaces.Details;
 using Transport.Interfaces.DTO;
@@ -38,6 +40,7 @@ namespace AgentProcessor.Tests;
 /// Requests of the agent's clients, picked by method name and answered as the processor does, over
 /// the crypto provider stand-in.
 /// </summary>
+[Collection("Crypto provider")]
 public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 {
     public sealed class Version : IAgentVersionInfo
@@ -54,7 +57,12 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         public void QueueNotification(NotificationInfo notificationInfo) { }
         public Task ShowMasterAgentUnavailableErrorWindow() => Task.CompletedTask;
         public Task ShowCpLicenseExpiredWindow() => Task.CompletedTask;
-        public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate) => Task.CompletedTask;
+        public List<DateTime> ExpiryWindows { get; } = new();
+        public Task ShowCpLicenseWillExpireSoonWindow(DateTime expirationDate)
+        {
+            ExpiryWindows.Add(expirationDate);
+            return Task.CompletedTask;
+        }
         public Task ShowWindowWrapper(Func<Task> showWindowFunc) => showWindowFunc();
         public string ReceiveContainerName(string previousContainerName) => previousContainerName;
         public bool ValidateTokenDriver(CryptoProviderType cryptoProvider = CryptoProviderType.CryptoPro) => true;
@@ -78,18 +86,28 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             CryptoProviderStandIn.Install(_home);
             IxdeTroFactoryWrapper.Initialize();
-            NLog.LogManager.Configuration ??= new NLog.Config.LoggingConfiguration();
+            // The agent's log as its NLog.config writes it: one file, from Info up.
+            var log = new NLog.Config.LoggingConfiguration();
+            log.AddRule(NLog.LogLevel.Info, NLog.LogLevel.Fatal, new NLog.Targets.FileTarget("file") { FileName = LogFile });
+            NLog.LogManager.Configuration = log;
+            Provider = Build(Host = new Host());
+        }
+
+        public string LogFile => Path.Combine(_home, "Log", "agent.log");
+
+        /// <summary>The processor's container as the agent's host builds it, with these settings added.</summary>
+        public ServiceProvider Build(Host host, params (string Key, string Value)[] settings)
+        {
             var services = new ServiceCollection();
-            var host = Host = new Host();
             TA.IxdeTro.Integration.IxdeTroIntegrationInfrastructure.Deploy(services);
             ProcessorInfrastructure.Deploy(services);
             services.AddTxSystemData()
-                .AddLogging()
+                .AddLogging(b => b.AddNLog())
                 .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
                 {
                     ["CrossCryptoSettings:TspServerAddress"] = "http://127.0.0.1:19304/",
                     ["CrossCryptoSettings:DisableCheckPrivateKeyDateValidity"] = "true"
-                }).Build())
+                }).AddInMemoryCollection(settings.Select(s => KeyValuePair.Create(s.Key, (string?)s.Value))).Build())
                 .AddSingleton<IInitialProxy>(host)
                 .AddSingleton<IAgentVersionInfo, Version>()
                 .AddSingleton<IUiOperation>(host)
@@ -101,7 +119,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
                 .AddSingleton<IHostApplicationLifetime, Microsoft.Extensions.Hosting.Internal.ApplicationLifetime>()
                 .AddSingleton<ITokenDriverService>(host)
                 .AddSingleton<IStatisticsCollector>(host);
-            Provider = services.BuildServiceProvider();
+            return services.BuildServiceProvider();
         }
 
         public ServiceProvider Provider { get; }
@@ -111,6 +129,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             Provider.Dispose();
             IxdeTroFactoryWrapper.DeInitialize();
+            NLog.LogManager.Configuration = null;
             Directory.Delete(_home, true);
         }
     }
@@ -120,11 +139,11 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     public ProcessorJobsTests(Agent agent) => _agent = agent;
 
     /// <summary>A client's request through the processor, as the agent's endpoints pass it on.</summary>
-    private async Task<JsonElement> Call(object request)
+    private async Task<JsonElement> Call(object request, string traceId = "trace-1", IServiceProvider provider = null)
     {
-        using var scope = _agent.Provider.CreateScope();
+        using var scope = (provider ?? _agent.Provider).CreateScope();
         var processor = scope.ServiceProvider.GetRequiredService<IProcessor>();
-        var answer = await processor.Process(new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(request)), "trace-1",
+        var answer = await processor.Process(new MemoryStream(JsonSerializer.SerializeToUtf8Bytes(request)), traceId,
             CancellationToken.None);
         answer.Position = 0;
         return JsonDocument.Parse(answer).RootElement.Clone();
@@ -360,5 +379,172 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         {
             config["DelayService:IsActive"] = "false";
         }
+    }
+
+    [Fact]
+    public async Task AProcessedRequestAndItsAnswer_LandInTheAgentLog()
+    {
+        await Call(new { MethodName = "GetVersion" }, "trace-log");
+        NLog.LogManager.Flush();
+
+        var log = File.ReadAllText(_agent.LogFile);
+        Assert.Contains("Идентификатор запроса: [trace-log]. Запрос пришедший по websocket: '{\"MethodName\":\"GetVersion\"}'", log);
+        Assert.Contains("Идентификатор запроса: [trace-log]. Ответ отправленный по websocket: '{\"version\":\"3.1.4\"", log);
+    }
+
+    /// <summary>A request too big for a log line is archived beside the log; a failed one even without extended logging.</summary>
+    [Fact]
+    public async Task AFailedRequestTooBigForTheLogLine_IsArchivedUnderRequestTrace()
+    {
+        using var provider = _agent.Build(new Host());
+        ((Telbenix.Optimization.Config)provider.GetRequiredService<Telbenix.Optimization.Abstractions.IConfig>()).MaxFileSizeInMemory = 1024;
+        var request = new { MethodName = "MrSign", content = B64(new string('a', 2048)), cert_thumb = "00", sign_format = "Ds" };
+
+        var answer = await Call(request, "trace-big", provider);
+
+        Assert.True(answer.TryGetProperty("error", out _), answer.ToString());
+        var archive = Assert.Single(Directory.GetFiles(Path.Combine(Path.GetDirectoryName(_agent.LogFile)!, "RequestTrace", "trace-big"),
+            "request.zip", SearchOption.AllDirectories));
+        using var zip = System.IO.Compression.ZipFile.OpenRead(archive);
+        Assert.Equal(JsonSerializer.Serialize(request), new StreamReader(zip.GetEntry("request.json")!.Open()).ReadToEnd());
+    }
+
+    /// <summary>
+    /// After a signature with a key that has no licence of its own, the provider's licence (the cpconfig stand-in,
+    /// error level 6) expiring within Processor:CpLicenseExpirationThreshold (30 days) raises the window.
+    /// </summary>
+    [Theory]
+    [InlineData(10, true)]
+    [InlineData(40, false)]
+    public async Task CryptoProLicenceExpiringWithinTheThreshold_RaisesTheWindow(int daysLeft, bool window)
+    {
+        var state = Directory.CreateTempSubdirectory("cpconfig").FullName;
+        Environment.SetEnvironmentVariable("CPCONFIG_STANDIN_HOME", state);
+        File.WriteAllText(Path.Combine(state, "license-expires"), DateTime.Today.AddDays(daysLeft).ToString("yyyy-MM-dd"));
+        var host = new Host();
+        using var provider = _agent.Build(host, ("SystemData:CryptoProDir", Path.Combine(AppContext.BaseDirectory, "CpConfig")));
+        provider.GetRequiredService<ICryptoProInfoAdapter>().SetCurrentLicenseErrorLevel(6);
+
+        await Call(new { MethodName = "MrSign", content = B64("contract"), cert_thumb = Thumbprint(), sign_format = "Ds" }, provider: provider);
+
+        Assert.Equal(window ? [DateTime.Today.AddDays(daysLeft).AddMilliseconds(-1)] : Array.Empty<DateTime>(), host.ExpiryWindows);
+    }
+
+    [Fact]
+    public async Task BackupKey_CopiesTheKeyUnderTheBackupPassword()
+    {
+        var certificate = await Call(new { MethodName = "GetCertificateByThumb", selectedThumb = Thumbprint() });
+        var backup = await Call(new
+        {
+            MethodName = "BackupKey", containerNameBase64 = B64(@"\\.\REGISTRY\" + CryptoProviderStandIn.DefaultContainer),
+            localCspType = 80, senderPwd = "", responderPwd = "backup-pin", backupCount = 5, StoreName = "REGISTRY"
+        });
+        Task<JsonElement> Install(string password) => Call(new
+        {
+            MethodName = "InstallCertificate", base64Cert = certificate.GetProperty("certContentInB64").GetString(),
+            containerNameBase64 = B64(CryptoProviderStandIn.DefaultContainer + ".005"), localCspType = 80, password
+        });
+
+        Assert.True(string.IsNullOrEmpty(backup.GetProperty("callbackResult").GetString()), backup.ToString());
+        Assert.False(string.IsNullOrEmpty((await Install("wrong")).GetProperty("callBackResult").GetString()));
+        Assert.True(string.IsNullOrEmpty((await Install("backup-pin")).GetProperty("callBackResult").GetString()));
+    }
+
+    [Fact]
+    public async Task SignXml_ThenVerifySignatureXml_TellsAGoodSignatureFromATamperedDocument()
+    {
+        var signed = await Call(new { MethodName = "SignXml", contentB64 = B64("<Document><Data>payment</Data></Document>"), cert_thumb = Thumbprint() });
+        var document = Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString()));
+
+        var good = await Call(new { MethodName = "VerifySignatureXml", contentB64 = B64(document) });
+        var bad = await Call(new { MethodName = "VerifySignatureXml", contentB64 = B64(document.Replace("payment", "payment!")) });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.Equal(Thumbprint(), good.GetProperty("sgnsInfo")[0].GetProperty("sgnCertThumb").GetString());
+        Assert.Equal("Хэши не совпадают", bad.GetProperty("error").GetString());
+    }
+
+    [Fact]
+    public async Task SignSoap_ThenVerifySignatureSoap_SignsTheBodyForTheActor()
+    {
+        const string envelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Header/><s:Body wsu:Id=\"body\" " +
+            "xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\"><Data>x</Data></s:Body></s:Envelope>";
+        var signers = JsonSerializer.Serialize(new { xml_signers = new[] { new { thumb = Thumbprint(), actor = "urn:actor", id = "body" } } });
+
+        var signed = await Call(new { MethodName = "SignSoap", contentB64 = B64(envelope), xml_signers = signers });
+        var check = await Call(new { MethodName = "VerifySignatureSoap", contentB64 = signed.GetProperty("sign_content").GetString() });
+
+        Assert.Contains("actor=\"urn:actor\"", Encoding.UTF8.GetString(Convert.FromBase64String(signed.GetProperty("sign_content").GetString())));
+        Assert.True(check.GetProperty("isSignOK").GetBoolean(), check.ToString());
+    }
+
+    [Fact]
+    public async Task EncryptSoap_ThenDecryptSoapOrDecryptSoapMy_GiveTheEnvelopeBack()
+    {
+        const string envelope = "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Header/><s:Body><Data>secret</Data></s:Body></s:Envelope>";
+        var thumb = new[] { Thumbprint() };
+        var encrypted = (await Call(new { MethodName = "EncryptSoap", content = B64(envelope), publicKeysArrayThumb = thumb, publicKeysArrayThumbSender = thumb }))
+            .GetProperty("enc_content").GetString();
+
+        var decrypted = await Call(new { MethodName = "DecryptSoap", content = encrypted, publicKeysArrayThumb = thumb });
+        var decryptedMy = await Call(new { MethodName = "DecryptSoapMy", content = encrypted });
+
+        Assert.DoesNotContain("secret", Encoding.UTF8.GetString(Convert.FromBase64String(encrypted)));
+        Assert.Equal(B64(envelope), decrypted.GetProperty("dec_content").GetString());
+        Assert.Equal(B64(envelope), decryptedMy.GetProperty("dec_content").GetString());
+    }
+
+    [Fact]
+    public async Task MrCheckSignWithCert_TellsAGoodSignatureFromATamperedContent()
+    {
+        var thumb = new[] { Thumbprint() };
+        var signature = (await Call(new { MethodName = "MrSign", content = B64("act"), cert_thumb = thumb[0], sign_format = "Ds" }))
+            .GetProperty("sign_content").GetString();
+
+        var good = await Call(new { MethodName = "MrCheckSignWithCert", content = B64("act"), sgn_content = signature, publicKeysArrayThumb = thumb });
+        var bad = await Call(new { MethodName = "MrCheckSignWithCert", content = B64("act!"), sgn_content = signature, publicKeysArrayThumb = thumb });
+
+        Assert.True(good.GetProperty("isSignOK").GetBoolean(), good.ToString());
+        Assert.False(bad.GetProperty("isSignOK").GetBoolean());
+    }
+
+    [Fact]
+    public async Task MrSignAttach_ThenMrUnpackSignedFileAndMrGetCertsInfoFromSign_GiveTheContentAndTheSigner()
+    {
+        var signed = (await Call(new { MethodName = "MrSignAttach", content = B64("contract"), cert_thumb = Thumbprint() }))
+            .GetProperty("sign_content").GetString();
+
+        var unpacked = await Call(new { MethodName = "MrUnpackSignedFile", sgn_data = signed });
+        var signers = await Call(new { MethodName = "MrGetCertsInfoFromSign", signDataB64 = signed });
+
+        Assert.Equal(B64("contract"), unpacked.GetProperty("unpack_data").GetString());
+        Assert.Equal(Thumbprint(), signers.GetProperty("certificates")[0].GetProperty("thumb").GetString());
+    }
+
+    [Fact]
+    public async Task MrEncrypt_ThenGetRecipientInfo_NamesTheRecipient()
+    {
+        var encrypted = await Call(new { MethodName = "MrEncrypt", content = B64("secret"), publicKeysArrayThumb = new[] { Thumbprint() } });
+
+        var info = await Call(new { MethodName = "GetRecipientInfo", base64encryptedContent = encrypted.GetProperty("enc_content").GetString() });
+
+        Assert.Equal("Stand-in signer", info.GetProperty("recipients")[0].GetProperty("issuer").GetString());
+    }
+
+    /// <summary>The certificate goes to the personal store, whatever store the request names.</summary>
+    [Fact]
+    public async Task AddCertToStore_PutsTheCertificateIntoThePersonalStore_ANonCertificateIsRefused()
+    {
+        using var key = System.Security.Cryptography.ECDsa.Create();
+        using var certificate = new CertificateRequest("CN=Added partner", key, System.Security.Cryptography.HashAlgorithmName.SHA256)
+            .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+
+        var added = await Call(new { MethodName = "AddCertToStore", content = Convert.ToBase64String(certificate.RawData), StoreName = "AddressBook" });
+        var refused = await Call(new { MethodName = "AddCertToStore", content = B64("not a certificate") });
+        var store = await Call(new { MethodName = "GetCertificatesFromStore" });
+
+        Assert.True(added.GetProperty("result").GetBoolean());
+        Assert.False(refused.GetProperty("result").GetBoolean());
+        Assert.Contains(store.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == certificate.Thumbprint);
     }
 }

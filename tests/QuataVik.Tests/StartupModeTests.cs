@@ -277,6 +277,151 @@ public sealed class StartupModeTests
         Assert.Contains("MUDr. Podpis", signature.SigningCertificate.SubjectDN.ToString());
     }
 
+    [Fact]
+    public async Task An_epodani_link_signs_the_submission_with_the_named_certificate_and_returns_the_signature()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. ePodani", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var request = Guid.NewGuid();
+        var nempri = Encoding.UTF8.GetBytes("<NEMPRI><Pojistenec>8501011234</Pojistenec></NEMPRI>");
+        (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
+                   $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:epodani " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        store.Remove(doctor);
+
+        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
+        Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
+        // A detached CMS signature of the submission's bytes by the doctor's certificate.
+        var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(nempri), true);
+        cms.Decode(Convert.FromBase64String((string)submission["Signed"]!));
+        cms.CheckSignature(true);
+        Assert.Equal(doctor.Thumbprint, cms.SignerInfos[0].Certificate!.Thumbprint);
+    }
+
+    [Fact]
+    public async Task A_legacy_prescription_link_signs_the_prescription_document_with_the_named_certificate()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var rsa = RSA.Create(2048);
+        using var doctor = new CertificateRequest("CN=MUDr. Recept", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(doctor);
+        var request = Guid.NewGuid();
+        var prescription = "<Predpis><Lek>Ibalgin 400</Lek></Predpis>";
+        (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(prescription)) }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
+                   $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:prescription " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        store.Remove(doctor);
+
+        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
+        Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
+        var signed = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        signed.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String((string)submission["Signed"]!)));
+        Assert.Equal("Ibalgin 400", signed.DocumentElement!["Lek"]!.InnerText);
+        var signature = new System.Security.Cryptography.Xml.SignedXml(signed);
+        signature.LoadXml((System.Xml.XmlElement)signed.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#")[0]!);
+        Assert.True(signature.CheckSignature(doctor, true));
+    }
+
+    [Fact]
+    public async Task A_pos_link_prints_the_receipt_on_the_fiscal_device_and_reports_it_done()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-fiskal-").FullName, "journal.txt");
+        var deviceScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/FiskalPro/fiskal_device.py");
+        using var device = LoopbackServer.Start(port => $"\"{deviceScript}\" {port} \"{journal}\"");
+        var request = Guid.NewGuid();
+        // The back end's script for the receipt: open, one item, close; each must be acknowledged.
+        string[] receipt = ["FTOPEN", "FTITEM;Ibalgin 400;1;89.00;1", "FTCLOSE;89.00"];
+        (await http.PostAsync("/standin/pos", Json(new
+        {
+            IdRequest = request,
+            Commands = receipt.Select((command, i) => new { Command = command, CheckOk = true, ShouldLog = true, Timeout = 5000, IsLast = i == receipt.Length - 1 }),
+        }))).EnsureSuccessStatusCode();
+        var port = new Uri(device.Url).Port;
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SALE\" profile=\"pos\" id=\"{request}\" terminal=\"FiskalPro\" " +
+                   $"ip=\"127.0.0.1\" port=\"{port}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:pos " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+        var updates = await TerminalUpdatesAsync(http, request, "EXT_COMPLETED_OK");
+        Assert.Equal(["EXT_INIT", "EXT_TERMINAL_SEND", "EXT_COMPLETED_OK"], updates.Select(update => (string?)update!["StatusCode"]));
+        Assert.Equal(receipt, File.ReadAllLines(journal));
+    }
+
+    [Fact]
+    public async Task A_payment_link_has_the_card_terminal_take_the_amount_and_reports_the_approval()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-payment-").FullName, "journal.txt");
+        var terminalScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PaymentTerminal/payment_terminal.py");
+        using var terminal = LoopbackServer.Start(port => $"\"{terminalScript}\" {port} \"{journal}\"");
+        var request = Guid.NewGuid();
+        (await http.PostAsync("/standin/pos", Json(new { IdRequest = request }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SALE\" profile=\"card\" id=\"{request}\" connectionID=\"{Guid.NewGuid()}\" " +
+                   $"terminal=\"IngenicoAt\" ip=\"127.0.0.1\" port=\"{new Uri(terminal.Url).Port}\" amount=\"89.00\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync("torterex:payment " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+        var completed = (await TerminalUpdatesAsync(http, request, "EXT_COMPLETED_OK")).Last()!;
+        Assert.Equal("000", (string?)completed["ResponseCode"]);
+        Assert.Equal("000001", (string?)completed["TransactionId"]);
+        Assert.Equal("T00 B8900", File.ReadAllLines(journal)[0]);
+    }
+
+    [Fact]
+    public async Task An_rvg_link_hands_the_patient_to_the_imaging_software_web_service()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-rvg-").FullName, "journal.txt");
+        var serviceScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/RvgWebService/rvg_webservice.py");
+        using var imaging = LoopbackServer.Start(port => $"\"{serviceScript}\" {port} \"{journal}\"");
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"RVG_WEB\" profile=\"patient\" " +
+                   $"webserviceData=\"{imaging.Url}/import?patient=8501011234&amp;name=Novak\" log=\"0\"";
+
+        await HandToDaemonAsync("torterex:rvg " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+        for (var attempt = 0; attempt < 20 && !File.Exists(journal); attempt++)
+        {
+            await Task.Delay(250);
+        }
+
+        Assert.Equal("/import patient=8501011234&name=Novak", File.ReadAllLines(journal).Single());
+    }
+
+    /// <summary>The status updates the agent sent for a terminal request, once one has the final status (or after 30 s).</summary>
+    private static async Task<JsonArray> TerminalUpdatesAsync(HttpClient http, Guid request, string finalStatus)
+    {
+        var updates = new JsonArray();
+        for (var attempt = 0; attempt < 60 && !updates.Any(update => (string?)update!["StatusCode"] == finalStatus); attempt++)
+        {
+            await Task.Delay(500);
+            updates = JsonNode.Parse(await http.GetStringAsync($"/standin/pos/{request}"))!["Updates"]!.AsArray();
+        }
+
+        return updates;
+    }
+
     /// <summary>
     /// The running daemon gets the link a second start hands over (a link run alone ends the program
     /// once answered, and with it the test's UI thread). Flags given are set on first.
@@ -323,6 +468,27 @@ public sealed class StartupModeTests
 
     private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
 
+    /// <summary>Only a build that Velopack installed reads the update feed; this one reports so and applies nothing.</summary>
+    [Fact]
+    public async Task The_update_check_of_a_build_not_installed_by_Velopack_reports_no_update_it_could_apply()
+    {
+        await StartAsync("--daemon");
+        var (status, noUpdate) = await HeadlessApp.RunAsync(async () =>
+        {
+            var services = ((App)Application.Current!).Services;
+            services.GetRequiredService<IAppConfig>().Set("Local:Update:CustomFeedUrl", "http://127.0.0.1:19699/api/propojka/update/prod/");
+            var updater = services.GetRequiredService<IUpdaterService>();
+            var noUpdate = false;
+            await updater.CheckAndApplyAsync([], onNoUpdateAsync: () => Task.FromResult(noUpdate = true));
+            return (await updater.CheckAvailabilityAsync(), noUpdate);
+        });
+
+        Assert.True(noUpdate);
+        Assert.False(status.IsInstalled);
+        Assert.False(status.CanApply);
+        Assert.Contains("not installed", status.ErrorMessage);
+    }
+
     [Fact]
     public async Task The_daemon_tool_windows_open()
     {
@@ -331,7 +497,8 @@ public sealed class StartupModeTests
         var shown = await HeadlessApp.RunAsync(() =>
         {
             var factory = ((App)Application.Current!).Services.GetRequiredService<IViewFactory>();
-            Window[] windows = [factory.Create<WatchersWindow>(), factory.Create<PairingRulesWindow>(), factory.Create<S3SetupWizardWindow>(), factory.Create<ExternalDataProfileWindow>()];
+            Window[] windows = [factory.Create<WatchersWindow>(), factory.Create<PairingRulesWindow>(), factory.Create<S3SetupWizardWindow>(), factory.Create<ExternalDataProfileWindow>(), new AlertWindow()];
+            Assert.IsType<S3SetupWizardViewModel>(windows[2].DataContext);
             foreach (var window in windows)
             {
                 window.Show();
@@ -346,7 +513,7 @@ public sealed class StartupModeTests
             return Task.FromResult(visible);
         });
 
-        Assert.Equal(4, shown);
+        Assert.Equal(5, shown);
     }
 
     [Fact]
