@@ -30,6 +30,7 @@ namespace Manager.Model
         public string Code;
         public Guid? Currency;
         public decimal StartingBalance;
+        public bool Inactive;
 
         public override string ToString() => Name;
     }

@@ -218,7 +218,7 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task Tracking_code_currency_and_invoice_summary_autocompletes_answer_the_matching_entries()
+    public async Task Autocompletes_of_tracking_codes_currencies_summaries_and_transfer_accounts_answer_the_matching_active_entries()
     {
         var (admin, file) = await Business("Lookup shop");
         await Create(admin, "/tracking-code-form", file, ("Name", "North branch"));
@@ -232,5 +232,10 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.DoesNotContain("South branch", codes);
         Assert.Matches("\"value\":\\s*\"EUR\"", await admin.GetStringAsync("/currency-autocomplete?FileID=" + file + "&Term=euro&Page=1"));
         Assert.Equal("[ \"Roof repair\" ]", await admin.GetStringAsync("/sales-invoice-summary-autocomplete?FileID=" + file + "&query=roof"));
+        await Create(admin, "/cash-account-form", file, ("Name", "Till"));
+        await Create(admin, "/cash-account-form", file, ("Name", "Old till"), ("Inactive", "true"));
+        var accounts = await admin.GetStringAsync("/inter-account-transfer-account-autocomplete?FileID=" + file + "&Term=till&Page=1");
+        Assert.Matches("\"text\":\\s*\"Till\",\\s*\"type\":\\s*\"cash\"", accounts);
+        Assert.DoesNotContain("Old till", accounts);
     }
 }

@@ -20,10 +20,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
         {
             this.Response.ContentType = "text/json";
 
-            var baseCurrency = BaseCurrency.GetBaseCurrency(this.Objects, this.FileID.Value);
+            var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(this.Objects, this.FileID.Value);
             // Throws KeyNotFoundException if an account's currency key is not in the master
             // currency list.
-            var currencies = Master.Currencies.All.ToDictionary(x => x.Key, x => x.Code);
+            var currencies = Manager.Model.Master.Currencies.All.ToDictionary(x => x.Key, x => x.Code);
 
             var results = this.GetCashAccountsAfterUserPermissions()
                 .Where(x => !x.Inactive)

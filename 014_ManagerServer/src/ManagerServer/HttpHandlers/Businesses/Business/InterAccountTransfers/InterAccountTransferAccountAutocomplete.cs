@@ -17,8 +17,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InterAccountTransfers
 		public override void Get()
 		{
 			Response.ContentType = "text/json";
-			var baseCurrency = BaseCurrency.GetBaseCurrency(Objects, FileID!.Value);
-			var currencies = Currencies.All
+			var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID!.Value);
+			var currencies = Manager.Model.Master.Currencies.All
 				.ToDictionary(x => x.Key, x => x.Code);
 			var bankAccounts = this.GetBankAccountsAfterUserPermissions()
 				.Where(x => !x.Inactive)
