@@ -1,0 +1,52 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+using ZenbeTra.Controls.Lists;
+using ZenbeTra.Core.Input;
+using ZenbeTra.Models;
+
+namespace ZenbeTra.Tests;
+
+public class ListMediaPlayerFilesControlTests
+{
+    public class FilesViewModel { public Command<object> RemoveFile { get; set; } }
+
+    [AvaloniaFact]
+    public void ListsTheFilesGivenAndClickingSelectsOneOrSendsItToRemoveFile()
+    {
+        var files = new List<object>
+        {
+            new FileInformation { Name = "door.dav", FullName = "/tmp/door.dav", IsValid = true, Duration = 75, Length = 2048 },
+            new FileInformation { Name = "yard.dav", FullName = "/tmp/yard.dav", IsValid = true, Duration = 30, Length = 1024 },
+        };
+        var removed = new List<object>();
+        var control = new ListMediaPlayerFilesControl { IsExpanded = true, ItemsSource = files, DataContext = new FilesViewModel { RemoveFile = new Command<object>(removed.Add) } };
+        var window = new Window { Width = 400, Height = 400, Content = control };
+        window.Styles.Add(new StyleInclude(new Uri("avares://ZenbeTra.Tests")) { Source = new Uri("avares://ZenbeTra.Controls/src/ZenbeTra/Controls/Lists/ListMediaPlayerFilesControl.xaml") });
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+
+        var texts = control.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text).ToList();
+        Assert.Contains("door.dav", texts);
+        Assert.Contains("yard.dav", texts);
+        Assert.Contains("00:01:15", control.GetVisualDescendants().OfType<Label>().Where(l => l.IsEffectivelyVisible).Select(l => l.Content));
+
+        void Click(Visual v)
+        {
+            var at = v.TranslatePoint(new Point(v.Bounds.Width / 2, v.Bounds.Height / 2), window)!.Value;
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseUp(at, MouseButton.Left);
+            Dispatcher.UIThread.RunJobs();
+        }
+        Click(control.GetVisualDescendants().OfType<TextBlock>().First(t => t.Text == "yard.dav"));
+        Assert.Equal(1, control.SelectedIndex);
+        Click(control.GetVisualDescendants().OfType<Button>().First(b => b.Name == "Remove"));
+        Assert.Equal(new[] { files[0] }, removed);
+        window.Close();
+    }
+}
