@@ -3,12 +3,18 @@ using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.Input.Raw;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
+using System.Reflection;
+using ZenbeTra.Controls;
+using ZenbeTra.Controls.Drawing;
+using ZenbeTra.Controls.Interfaces;
 using ZenbeTra.Controls.Lists;
 using ZenbeTra.Core.Input;
 using ZenbeTra.Models;
+using ZenbeTraViewer;
 
 namespace ZenbeTra.Tests;
 
@@ -47,6 +53,40 @@ public class ListMediaPlayerFilesControlTests
         Assert.Equal(1, control.SelectedIndex);
         Click(control.GetVisualDescendants().OfType<Button>().First(b => b.Name == "Remove"));
         Assert.Equal(new[] { files[0] }, removed);
+        window.Close();
+    }
+}
+
+public class VideoGridDropTests : AppDataTest
+{
+    // Records the grid handler's calls (its 32 members) with their arguments.
+    public class RecordingHandler : DispatchProxy
+    {
+        public List<object[]> Calls { get; } = new();
+        protected override object? Invoke(MethodInfo? method, object?[]? args) { Calls.Add(args!.Prepend(method!.Name).ToArray()); return null; }
+    }
+
+    [AvaloniaFact]
+    public async Task DroppingATileOnAnotherGivesTheHandlerTheTargetIndexAndTheDraggedTile()
+    {
+        var window = new ViewerWindow();
+        window.Show();
+        await window.Started;
+        Dispatcher.UIThread.RunJobs();
+        var handler = DispatchProxy.Create<IGridHandler, RecordingHandler>();
+        window.Grid.Handler = handler;
+
+        // What a tile's DragPanel drags: its own tile under DragPanel.DataFormat.
+        var data = new DataObject();
+        data.Set(DragPanel.DataFormat, window.Tiles[0]);
+        var tile = window.Tiles[3];
+        var at = tile.TranslatePoint(new Point(tile.Bounds.Width / 2, tile.Bounds.Height / 2), window)!.Value;
+        window.DragDrop(at, RawDragEventType.DragEnter, data, DragDropEffects.Move, RawInputModifiers.None);
+        window.DragDrop(at, RawDragEventType.Drop, data, DragDropEffects.Move, RawInputModifiers.None);
+        Dispatcher.UIThread.RunJobs();
+
+        var dropped = Assert.Single(((RecordingHandler)(object)handler).Calls, c => (string)c[0] == nameof(IGridHandler.OnItemDropped));
+        Assert.Equal(new object[] { nameof(IGridHandler.OnItemDropped), 3, window.Tiles[0] }, dropped);
         window.Close();
     }
 }
