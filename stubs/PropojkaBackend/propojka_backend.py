@@ -27,7 +27,7 @@ The PropojkaRequest queue is held in memory:
   POST /standin/submissions          {"IdRequest", "IdOwner", "DataBase64"}  an e-Podani (CSSZ) submission or an
        e-prescription to sign
   GET  /standin/submissions/<guid>    the submission with the status and signed data the agent sent
-  POST /api/CSSZePodaniSign|PrescriptionSign/ReadData|UpdateRequest|SaveSettings  the e-Podani and prescription links' calls
+  POST /api/CSSZePodaniSign|PrescriptionSign|EpoukazSign/ReadData|UpdateRequest|SaveSettings  the e-Podani, prescription and e-poukaz links' calls
   POST /standin/pos                  {"IdRequest", "Commands": [CommandHolder, ...]}  a fiscal (POS) request and its
        device command script
   GET  /standin/pos/<guid>            the request with the status updates the agent sent
@@ -133,7 +133,7 @@ def sealed(profile, id_device):
                           for name in ("AccessKey", "SecretKey") if profile.get(name)}}
 
 
-SUBMISSION_ROUTES = tuple("/%s/%s" % (c, a) for c in ("CSSZePodaniSign", "PrescriptionSign") for a in ("ReadData", "UpdateRequest", "SaveSettings"))
+SUBMISSION_ROUTES = tuple("/%s/%s" % (c, a) for c in ("CSSZePodaniSign", "PrescriptionSign", "EpoukazSign") for a in ("ReadData", "UpdateRequest", "SaveSettings"))
 SIGN_ROUTES = ("/DocumentSign/GetRequests", "/DocumentSign/PDFBytes", "/DocumentSign/DocInfo", "/DocumentSign/SetRequestState",
                "/DocumentSign/SaveSettings", "/Gallery/Upload", "/Gallery/FileSystemTag")
 
@@ -325,18 +325,18 @@ class Handler(BaseHTTPRequestHandler):
         return self._send(200, True)  # DocumentSign/SaveSettings: the signer's settings are not kept
 
     def _submission(self, path, body):
-        """The e-Podani and prescription links' calls: the submission's data to sign, then its status
+        """The e-Podani, prescription and e-poukaz links' calls: the submission's data to sign, then its status
         and the signature (e-Podani) or signed document (prescription)."""
         if path.endswith("/SaveSettings"):
             return self._send(200, True)  # the signer's settings are not kept
-        key = str(field(body, "idCSSZePodaniRequest") or field(body, "IdPrescriptionRequest") or field(body, "idRequest")).lower()
+        key = str(field(body, "idCSSZePodaniRequest") or field(body, "IdPrescriptionRequest") or field(body, "IdEpoukazRequest") or field(body, "idRequest")).lower()
         submission = SUBMISSIONS.get(key)
         if submission is None:
             return self._send(404, {"ExceptionMessage": "unknown request"})
         if path == "/CSSZePodaniSign/ReadData":
             return self._send(200, {"idRequest": key, "idOwner": submission["IdOwner"], "created": submission["Created"],
                                     "nempriBase64": submission["DataBase64"]})
-        if path == "/PrescriptionSign/ReadData":
+        if path in ("/PrescriptionSign/ReadData", "/EpoukazSign/ReadData"):
             return self._send(200, {"IdRequest": key, "IdOwner": submission["IdOwner"], "IdMedicalPrescription": str(uuid.uuid4()),
                                     "Created": submission["Created"], "SourceXml": submission["DataBase64"]})
         submission.update(StatusCode=field(body, "statusCode"), Signed=field(body, "signatureBase64") or field(body, "OutputXml"))

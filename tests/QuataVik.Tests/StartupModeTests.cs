@@ -307,8 +307,10 @@ public sealed class StartupModeTests
         Assert.Equal(doctor.Thumbprint, cms.SignerInfos[0].Certificate!.Thumbprint);
     }
 
-    [Fact]
-    public async Task A_legacy_prescription_link_signs_the_prescription_document_with_the_named_certificate()
+    [Theory]
+    [InlineData("prescription")]
+    [InlineData("epoukaz")]
+    public async Task A_legacy_prescription_link_signs_the_prescription_document_with_the_named_certificate(string command)
     {
         var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
         using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
@@ -325,7 +327,7 @@ public sealed class StartupModeTests
         var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
                    $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
 
-        await HandToDaemonAsync("torterex:prescription " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        await HandToDaemonAsync($"torterex:{command} " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
         store.Remove(doctor);
 
         var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;

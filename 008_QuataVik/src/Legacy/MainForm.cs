@@ -2957,9 +2957,12 @@ public class MainForm : Window, ILegacyCommandHost, ILegacyEpoukazRuntimeHost, I
         }
     }
 
-    internal Task SettingsEpoukaz()
+    internal async Task SettingsEpoukaz()
     {
-        return Task.CompletedTask;
+        if (!await this.IoFunc!.ProcessXmlFile(_xmlSet, XmlFile.Epoukaz))
+        {
+            await ExitCurrentModeAsync(true);
+        }
     }
 
     internal async Task SettingsPayment()
