@@ -148,6 +148,35 @@ public sealed class StartupModeTests
         Assert.Contains("Nebyly nalezeny žádné tokenové/smart-card", lines);
     }
 
+    [Fact]
+    public async Task A_test_link_loads_the_settings_files_and_runs_no_certificate_diagnostics()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+
+        await HandToDaemonAsync(Link("test", Guid.NewGuid(), backEnd.Url));
+
+        var viewModel = await HeadlessApp.RunAsync(() => Task.FromResult((MainViewModel)((Window)HeadlessApp.Lifetime.MainWindow!).DataContext!));
+        var lines = string.Join(" ", viewModel.Log.Items.Select(item => item.DisplayLeft));
+        Assert.Contains("Log xml cssz epodani parse", lines);
+        Assert.DoesNotContain("smart-card", lines);
+        Assert.NotEqual("Check success", viewModel.TopMessage);
+    }
+
+    [Fact]
+    public async Task An_init_link_shows_the_main_window_with_the_welcome()
+    {
+        var app = await HandToDaemonAsync("torterex:init");
+
+        var (visible, viewModel) = await HeadlessApp.RunAsync(() =>
+        {
+            var window = app.Services.GetRequiredService<IMainWindowFactory>().TryGet().Window;
+            return Task.FromResult((window.IsVisible, (MainViewModel)window.DataContext!));
+        });
+        Assert.True(visible);
+        Assert.Equal(QuataVik.Properties.Resources.WELCOME_MESSAGE, viewModel.TopMessage);
+    }
+
     [Theory]
     [InlineData("ereceptnew", "<ZalozeniPredpisu><Lek>Ibalgin 400</Lek></ZalozeniPredpisu>")]
     [InlineData("epoukaz", "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><cuep:ZalozeniPoukazu xmlns:cuep=\"http://www.sukl.cz/erp/cuep\"><cuep:Pomucka>berle</cuep:Pomucka></cuep:ZalozeniPoukazu></soap:Body></soap:Envelope>")]
