@@ -28,6 +28,14 @@ namespace HttpFramework.Html
         }
 
         internal HttpHandler Handler => handler;
+
+        // The element-level writers (t.Tr(), r.Td(), d.InputText(…)): the same tags, written by the page.
+        public Element Tr(string style = null) => handler.Tr(style: style);
+
+        public Element Td(string style = null) => handler.Td(style: style);
+
+        public void InputText(string className = null, string style = null, bool? readOnly = null, string value = null, string placeHolder = null, string dataBind = null) =>
+            handler.InputText(className: className, style: style, @readonly: readOnly, value: value, placeHolder: placeHolder, dataBind: dataBind);
     }
 
     /// <summary>A select some pages hold to write its options (select.Option(value: …, text: …)).</summary>

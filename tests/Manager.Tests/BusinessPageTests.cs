@@ -238,4 +238,25 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("\"text\":\\s*\"Till\",\\s*\"type\":\\s*\"cash\"", accounts);
         Assert.DoesNotContain("Old till", accounts);
     }
+
+    [Fact]
+    public async Task The_bank_accounts_list_shows_each_account_s_cleared_pending_and_actual_balance_from_the_ledger()
+    {
+        var (admin, file) = await Business("Bank list shop");
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "1000"));
+        await Create(admin, "/bank-account-form", file, ("Name", "Savings"), ("StartingBalance", "250"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "100"));
+        await Create(admin, "/payment-form", file, ("Date", "2026-03-12"), ("BankAccount", bank), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "30"));
+
+        var page = await admin.GetStringAsync("/bank-accounts?FileID=" + file);
+        var text = Regex.Replace(page, "<[^>]+>", " ");
+        Assert.Matches(@"Main bank\s+2\s+1,100\.00\s+-30\.00\s+1,070\.00", text);
+        Assert.Matches(@"Savings\s+250\.00\s+250\.00", text);
+        // The totals row adds up the accounts: 2 uncategorized lines, 1,350.00 cleared, -30.00 pending, 1,320.00 actual.
+        Assert.Matches(@"Never\s+2\s+1,350\.00\s+0\.00\s+-30\.00\s+1,320\.00", text);
+        // The statement balance leads to the account's cleared transactions only.
+        var cleared = await admin.GetStringAsync(Regex.Match(page, "href=\"(/bank-account-transactions[^\"]+ClearedOnly[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&"));
+        Assert.Contains("100.00", cleared);
+        Assert.DoesNotContain("-30.00", cleared);
+    }
 }

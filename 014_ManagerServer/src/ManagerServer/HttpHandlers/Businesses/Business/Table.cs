@@ -178,7 +178,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         for (var i = 0; i < columns.Length; i++)
                             using (Td(style: "padding: 6px; text-align: " + Align(columns[i])))
                                 if (columns[i].Sum)
-                                    Write(Text(columns[i].Type == typeof(int) ? (object)rows.Sum(x => x.Cells[i].Value is int n ? n : 0) : rows.Sum(x => x.Cells[i].Value is decimal m ? m : 0m)));
+                                    Write(Text(columns[i].Type == typeof(int) ? (object)rows.Sum(x => x.Cells[i].Value is int n ? n : 0) : rows.Sum(x => x.Cells[i].Value is decimal m ? m : x.Cells[i].Value is CurrencyAmount a ? a.Value : 0m)));
                     }
             }
             using (Div(style: "margin-top: 10px"))

@@ -9,8 +9,6 @@ using System.Linq;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconciliation
 {
-	// The bank accounts list (BankAccounts/BankAccounts.cs) is not built yet: the summary lists the accounts.
-	using BankAccounts = ManagerServer.HttpHandlers.Businesses.Business.Summary.Summary;
 
 	internal sealed class BankReconciliationStatementList : Table
 	{
