@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.DataAnnotations;
 
 namespace Manager.Model
@@ -55,6 +56,7 @@ namespace Manager.Model
         public Line[] Lines;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+        public override string ToString() => string.Join(" ", new[] { Date.ToString("yyyy-MM-dd"), Reference, Payee, Description }.Where(x => !string.IsNullOrWhiteSpace(x)));
     }
 
     /// <summary>A file attached to an object, kept encrypted (AES) in the cloud store under Account/File until

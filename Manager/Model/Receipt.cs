@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Manager.Model.Enums;
 
 namespace Manager.Model
@@ -29,5 +30,7 @@ namespace Manager.Model
         public Line[] Lines;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+
+        public override string ToString() => string.Join(" ", new[] { Date.ToString("yyyy-MM-dd"), Reference, Payer, Description }.Where(x => !string.IsNullOrWhiteSpace(x)));
     }
 }

@@ -259,4 +259,20 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Contains("100.00", cleared);
         Assert.DoesNotContain("-30.00", cleared);
     }
+
+    [Fact]
+    public async Task Receipt_and_payment_batch_operations_list_them_and_delete_the_ticked_ones()
+    {
+        var (admin, file) = await Business("Batch shop");
+        var (kept, gone, paid) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.Receipt { Key = kept, Date = new DateTime(2026, 3, 1), Payer = "Kept payer" });
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.Receipt { Key = gone, Date = new DateTime(2026, 3, 2), Payer = "Gone payer" });
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.Payment { Key = paid, Date = new DateTime(2026, 3, 3), Payee = "Some payee" });
+        Assert.Contains("2026-03-02 Gone payer", await admin.GetStringAsync("/receipt-batch-operations?FileID=" + file));
+        Assert.Contains("2026-03-03 Some payee", await admin.GetStringAsync("/payment-batch-operations?FileID=" + file));
+
+        Assert.Equal("1", await (await admin.PostAsync("/receipt-batch-operations?FileID=" + file, Form(("Keys", gone.ToString())))).Content.ReadAsStringAsync());
+        Assert.Equal(new[] { kept }, new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Receipt>().Select(x => x.Key));
+        Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Payment>());
+    }
 }
