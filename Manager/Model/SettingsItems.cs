@@ -25,8 +25,17 @@ namespace Manager.Model
     public sealed class CapitalAccount : Object
     {
         public string Name;
+        public decimal OpeningBalance;
+        public Enums.OpeningBalanceType OpeningBalanceType;
 
         public override string ToString() => Name;
+    }
+
+    /// <summary>The opening balance of a built-in account (retained earnings, …): its key is the account's.</summary>
+    public sealed class ControlAccount : Object
+    {
+        public decimal OpeningBalance;
+        public Enums.OpeningBalanceType OpeningBalanceType;
     }
 
     /// <summary>A sub-account every member's capital account has (drawings, …).</summary>

@@ -169,6 +169,27 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Opening_balances_of_a_member_and_of_retained_earnings_show_on_the_starting_balances()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Opening shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Opening shop").Key;
+        var start = Manager.Serialization.StartDate.ToString();
+        await admin.PostAsync("/start-date-form" + q + "&Key=" + start, Form(("Key", start), ("Date", "2026-01-01")));
+        var member = await (await admin.PostAsync("/member-form" + q, Form(("Name", "Partner B")))).Content.ReadAsStringAsync();
+        Assert.Contains("select2value: OpeningBalanceType", await admin.GetStringAsync("/capital-account-opening-balance-form" + q + "&Key=" + member));
+        await admin.PostAsync("/capital-account-opening-balance-form" + q + "&Key=" + member, Form(("Key", member), ("Name", "Partner B"), ("OpeningBalance", "500"), ("OpeningBalanceType", "Credit")));
+        var retained = Manager.Model.ChartOfAccounts.RetainedEarnings.ToString();
+        await admin.PostAsync("/retained-earnings-opening-balance-form" + q + "&Key=" + retained, Form(("Key", retained), ("OpeningBalance", "300"), ("OpeningBalanceType", "Debit")));
+
+        var text = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/starting-balances" + q), "<[^>]+>", " ");
+        Assert.Matches(@"Capital accounts\s+-?\s+500\.00", text);
+        Assert.Matches(@"Retained earnings\s+300\.00", text);
+        Assert.Matches(@"Suspense\s+200\.00", text);
+        Assert.Contains("Partner B", await admin.GetStringAsync("/capital-accounts" + q));
+    }
+
+    [Fact]
     public async Task The_sales_quote_tax_inclusive_default_is_the_sales_invoice_one()
     {
         var admin = await server.Administrator();

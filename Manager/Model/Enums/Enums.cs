@@ -91,6 +91,13 @@ namespace Manager.Model.Enums
         Year,
     }
 
+    /// <summary>The side an opening balance, entered unsigned, stands on.</summary>
+    public enum OpeningBalanceType
+    {
+        Debit,
+        Credit,
+    }
+
     /// <summary>When a recurring transaction stops: never, or after a date.</summary>
     public enum ExpirationType
     {

@@ -49,6 +49,7 @@ namespace Manager.Query.GeneralLedger
         public static readonly Guid AccountsPayable = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
         public static readonly Guid Suspense = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f05");
         public static readonly Guid RetainedEarnings = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f06");
+        public static readonly Guid CapitalAccounts = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f07");
 
         public static IEnumerable<GeneralLedgerTransaction> GetTransactions(IEnumerable<Model.Object> objects)
         {
@@ -63,6 +64,14 @@ namespace Manager.Query.GeneralLedger
                 yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = CashOnHand, Subaccount = a.Key, Amount = a.StartingBalance };
                 yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = RetainedEarnings, Amount = -a.StartingBalance };
             }
+            // An opening balance entered on a built-in account or a member's capital account; the other
+            // side waits in suspense until the other starting balances meet it.
+            foreach (var a in all.OfType<ControlAccount>().Where(x => x.OpeningBalance != 0))
+                foreach (var t in OpeningBalance(a.Key, a.Key, null, a.OpeningBalance, a.OpeningBalanceType))
+                    yield return t;
+            foreach (var a in all.OfType<CapitalAccount>().Where(x => x.OpeningBalance != 0))
+                foreach (var t in OpeningBalance(a.Key, CapitalAccounts, a.Key, a.OpeningBalance, a.OpeningBalanceType))
+                    yield return t;
             // A sales invoice: the customer owes the total; each line is income of its account.
             foreach (var i in all.OfType<SalesInvoice>())
             {
@@ -129,6 +138,16 @@ namespace Manager.Query.GeneralLedger
         public static decimal LineTotal(TransactionLine line) => (line.Qty ?? 1m) * line.Amount - (line.DiscountAmount ?? 0m);
 
         /// <summary>The balance of each account (debits positive) as at the date (all when null).</summary>
+        static GeneralLedgerTransaction[] OpeningBalance(Guid source, Guid account, Guid? subaccount, decimal amount, OpeningBalanceType type)
+        {
+            var signed = type == OpeningBalanceType.Debit ? amount : -amount;
+            return new[]
+            {
+                new GeneralLedgerTransaction { Source = source, TransactionType = TransactionType.StartingBalance, Account = account, Subaccount = subaccount, Amount = signed },
+                new GeneralLedgerTransaction { Source = source, TransactionType = TransactionType.StartingBalance, Account = Suspense, Amount = -signed },
+            };
+        }
+
         public static Dictionary<Guid, decimal> GetBalances(IEnumerable<Model.Object> objects, DateTime? asAt = null) =>
             GetTransactions(objects).Where(x => asAt == null || x.Date <= asAt.Value).GroupBy(x => x.Account).ToDictionary(x => x.Key, x => x.Sum(y => y.Amount));
 
@@ -162,6 +181,7 @@ namespace Manager.Query.GeneralLedger
                 new GeneralLedgerAccount { Key = AccountsReceivable, Name = "Accounts receivable", Category = ChartOfAccountsCategory.Assets },
                 new GeneralLedgerAccount { Key = AccountsPayable, Name = "Accounts payable", Category = ChartOfAccountsCategory.Liabilities },
                 new GeneralLedgerAccount { Key = RetainedEarnings, Name = "Retained earnings", Category = ChartOfAccountsCategory.Equity },
+                new GeneralLedgerAccount { Key = CapitalAccounts, Name = "Capital accounts", Category = ChartOfAccountsCategory.Equity },
                 new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
             };
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets }));

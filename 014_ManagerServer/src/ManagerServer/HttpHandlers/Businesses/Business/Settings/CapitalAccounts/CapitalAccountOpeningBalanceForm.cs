@@ -1,5 +1,5 @@
 using System;
-using Manager.Extensions;
+using Enums = Manager.Model.Enums;
 using Manager.Model;
 using ManagerServer.Extensions;
 
@@ -27,7 +27,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CapitalAccount
                     // comes from OpeningBalanceType in the selector beside it.
                     InputText(classes: "form-control input-sm", style: "width: 100px; margin-bottom: 0px; text-align: right; display: inline", attributes: "value: OpeningBalance");
                     Write(" ");
-                    using (Select(attributes: "select2value: OpeningBalanceType"))
+                    using (Select(dataBind: "select2value: OpeningBalanceType"))
                     {
                         Option(value: Enums.OpeningBalanceType.Debit.ToString(), text: Globalization.Strings.Debit);
                         Option(value: Enums.OpeningBalanceType.Credit.ToString(), text: Globalization.Strings.Credit);
