@@ -383,6 +383,7 @@ namespace Manager.Model
         public static readonly Guid CashAtBank = Query.GeneralLedger.GeneralLedger.CashAtBank;
         public static readonly Guid CashOnHand = Query.GeneralLedger.GeneralLedger.CashOnHand;
         public static readonly Guid RetainedEarnings = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
+        public static readonly Guid TaxLiability = Query.GeneralLedger.GeneralLedger.TaxPayable;
         public static readonly Guid Suspense = Query.GeneralLedger.GeneralLedger.Suspense;
         public static readonly Guid AccountsReceivable = Query.GeneralLedger.GeneralLedger.AccountsReceivable;
         public static readonly Guid AccountsPayable = Query.GeneralLedger.GeneralLedger.AccountsPayable;

@@ -50,6 +50,7 @@ namespace Manager.Query.GeneralLedger
         public static readonly Guid Suspense = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f05");
         public static readonly Guid RetainedEarnings = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f06");
         public static readonly Guid CapitalAccounts = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f07");
+        public static readonly Guid TaxPayable = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f08");
 
         public static IEnumerable<GeneralLedgerTransaction> GetTransactions(IEnumerable<Model.Object> objects)
         {
@@ -182,6 +183,7 @@ namespace Manager.Query.GeneralLedger
                 new GeneralLedgerAccount { Key = AccountsPayable, Name = "Accounts payable", Category = ChartOfAccountsCategory.Liabilities },
                 new GeneralLedgerAccount { Key = RetainedEarnings, Name = "Retained earnings", Category = ChartOfAccountsCategory.Equity },
                 new GeneralLedgerAccount { Key = CapitalAccounts, Name = "Capital accounts", Category = ChartOfAccountsCategory.Equity },
+                new GeneralLedgerAccount { Key = TaxPayable, Name = "Tax payable", Category = ChartOfAccountsCategory.Liabilities },
                 new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
             };
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets }));

@@ -1,4 +1,4 @@
-using Manager.Extensions;
+using Enums = Manager.Model.Enums;
 using Manager.Model;
 using ManagerServer.Extensions;
 
@@ -24,7 +24,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
                     // which side it counts on.
                     InputText(classes: "form-control input-sm", style: "width: 100px; margin-bottom: 0px; text-align: right; display: inline", attributes: "value: OpeningBalance");
                     Write(" ");
-                    using (Select(attributes: "select2value: OpeningBalanceType"))
+                    using (Select(dataBind: "select2value: OpeningBalanceType"))
                     {
                         Option(value: Enums.OpeningBalanceType.Debit.ToString(), text: Globalization.Strings.Debit);
                         Option(value: Enums.OpeningBalanceType.Credit.ToString(), text: Globalization.Strings.Credit);
