@@ -67,6 +67,29 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
+    /// <summary>An employee's payslip: its earnings, deduction and employer contribution lines, each naming its payslip item.</summary>
+    public sealed class Payslip : Object
+    {
+        public Earned[] Earnings;
+        public Deduction[] Deductions;
+        public Contribution[] Contributions;
+
+        public sealed class Earned
+        {
+            public Guid? Item;
+        }
+
+        public sealed class Deduction
+        {
+            public Guid? Item;
+        }
+
+        public sealed class Contribution
+        {
+            public Guid? Item;
+        }
+    }
+
     /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>
     public sealed class PayslipEarningsItem : Object
     {

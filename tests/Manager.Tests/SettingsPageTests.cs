@@ -219,6 +219,26 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Find_and_merge_keeps_one_payslip_item_of_a_name_and_points_the_payslips_at_it()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Merge payroll shop")));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Merge payroll shop").Key;
+        var q = "?FileID=" + file;
+        var items = new List<Guid>();
+        foreach (var name in new[] { "Bonus", "Bonus", "Overtime" })
+            items.Add(Guid.Parse(await (await admin.PostAsync("/payslip-earnings-item-form" + q, Form(("Name", name)))).Content.ReadAsStringAsync()));
+        var payslip = new Manager.Model.Payslip { Key = Guid.NewGuid(), Earnings = [new() { Item = items[1] }, new() { Item = items[2] }] };
+        new ObjectStore().Put(file, payslip);
+
+        var merged = await admin.GetAsync("/payslip-items-find-and-merge" + q);
+        Assert.Equal("/payslip-items" + q, merged.Headers.Location?.ToString());
+        var kept = new ObjectStore().Get(file).OfType<Manager.Model.PayslipEarningsItem>().Where(x => x.Name == "Bonus").Select(x => x.Key).Single();
+        Assert.Equal(new Guid?[] { kept, items[2] }, new ObjectStore().Get(file).OfType<Manager.Model.Payslip>().Single().Earnings.Select(x => x.Item));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(await admin.GetStringAsync("/payslip-items" + q), "Bonus"));
+    }
+
+    [Fact]
     public async Task Exchange_rates_saved_are_listed_by_date_and_the_starting_rate_holds_before_them()
     {
         var admin = await server.Administrator();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
 using HttpRequest = HttpFramework.HttpRequest;
-using Object = Manager.Model.Object;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.PayslipItems
 {
