@@ -80,6 +80,34 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
+    /// <summary>The business's printing settings: whether printed documents carry the business logo.</summary>
+    public sealed class Settings : Object
+    {
+        public bool BusinessLogo;
+    }
+
+    /// <summary>The layout of printed documents for window-faced envelopes.</summary>
+    public sealed class WindowFacedEnvelope : Object
+    {
+    }
+
+    /// <summary>Inventory items (the bill of materials) made into a finished item.</summary>
+    public sealed class ManufacturingOrder : Object
+    {
+        public DateTime Date;
+        public string Description;
+        /// <summary>The finished item and how many are made (none: 1).</summary>
+        public Guid? OutputInventoryItem;
+        public long? Qty;
+        public Item[] InputItems;
+
+        public sealed class Item
+        {
+            public long? Qty;
+            public Guid? InventoryItem;
+        }
+    }
+
     public sealed class InventoryItem : Object
     {
         public string Code;

@@ -181,6 +181,25 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task A_manufacturing_order_lists_and_prints_its_finished_item_and_bill_of_materials_and_none_is_made_before_the_lock_date()
+    {
+        var (admin, file) = await Business("Workshop");
+        var widget = await Create(admin, "/inventory-item-form", file, ("Name", "Widget"));
+        var bolt = await Create(admin, "/inventory-item-form", file, ("Name", "Bolt"));
+        var found = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/inventory-on-hand-item-autocomplete?FileID=" + file + "&Page=1&Term=bol")).RootElement;
+        Assert.Equal(new[] { bolt }, found.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("key").GetString()));
+        var order = await Create(admin, "/manufacturing-order-form", file, ("Date", "2026-07-01"), ("Description", "Batch 7"), ("OutputInventoryItem", widget), ("Qty", "2"), ("InputItems[0].Qty", "8"), ("InputItems[0].InventoryItem", bolt));
+
+        Assert.Contains("Batch 7", await admin.GetStringAsync("/manufacturing-orders?FileID=" + file));
+        var view = await admin.GetStringAsync("/manufacturing-order-view?FileID=" + file + "&Key=" + order);
+        Assert.Contains("2&nbsp;&times;&nbsp;Widget", view);
+        Assert.Matches(">8</td><td[^>]*>Bolt<", view);
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.LockDate { Key = Manager.Serialization.LockDate, Date = new DateTime(2026, 7, 1) });
+        var refused = await admin.PostAsync("/manufacturing-order-form?FileID=" + file, Form(("Date", "2026-07-01"), ("Description", "Late")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+    }
+
+    [Fact]
     public async Task Quotes_and_orders_are_listed_without_touching_the_ledger()
     {
         var (admin, file) = await Business("Quoting shop");

@@ -76,7 +76,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders
 				using (Div(class_: "controls"))
 				{
 					using (Div(style_: "float: left")) InputText(class_: "regular form-control input-sm", style_: "width: 80px; text-align: center; margin-bottom: 0px; line-height: 14px", value: "1", bind: "value: Qty");
-					using (Div(style_: "float: left; margin-left: 2px")) InputHidden(bind: "select2data: OutputInventoryItem", attributes: new Tuple<string, string>[]
+					using (Div(style_: "float: left; margin-left: 2px")) InputHidden(bind: "select2data: OutputInventoryItem", attribs: new Tuple<string, string>[]
 					{
 						new Tuple<string, string>("placeholder", ManagerServer.Globalization.Strings.InventoryItem),
 						new Tuple<string, string>("width", "300px"),
@@ -106,7 +106,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders
 						// nothing to reorder.
 						using (Td(class_: "sortableHandle", style_: "cursor: move")) Img(src: "resources/webalys/_16px/interface-30.png", style_: "margin-right: 4px", bind: "style: { opacity: ($root.InputItems().length > 1) ? '0.25' : '0' }");
 						using (Td(style_: "vertical-align: top")) InputText(class_: "regular form-control input-sm", style_: "width: 80px; text-align: center; margin-bottom: 0px; line-height: 14px", value: "1", bind: "value: Qty");
-						using (var td = Td(style_: "vertical-align: top")) InputHidden(bind: "select2data: InventoryItem", attributes: new Tuple<string, string>[] 
+						using (var td = Td(style_: "vertical-align: top")) InputHidden(bind: "select2data: InventoryItem", attribs: new Tuple<string, string>[] 
 						{
 							new Tuple<string, string>("placeholder", ManagerServer.Globalization.Strings.InventoryItem),
 							new Tuple<string, string>("width", "300px"),

@@ -5,6 +5,7 @@ using System.Net;
 
 using Manager;
 using Manager.Model;
+using Serialization = Manager.Serialization;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.Logo;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders

@@ -31,8 +31,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders
 		protected override Column[] GetColumns()
 		{
 			return new[] { 
-				new Column { Name = ManagerServer.Globalization.Strings.Date, Size = 1 },
-				new Column { Name = ManagerServer.Globalization.Strings.Description, ColumnAlign = TextAlign.Left, TextAlign = TextAlign.Left },
+				new Column { Name = ManagerServer.Globalization.Strings.Date },
+				new Column { Name = ManagerServer.Globalization.Strings.Description },
 			};
 		}
 
@@ -51,8 +51,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders
 					Edit = new ManufacturingOrderForm { FileID = FileID, Key = manufacturingOrder.Key, Referrer = referrer },
 					View = new ManufacturingOrderView { FileID = FileID, Key = manufacturingOrder.Key },
 					Cells = new[] {
-						new Cell { Text = manufacturingOrder.Date.ToLocalShortDisplayString(), TextColor = manufacturingOrder.Date > Manager.DateTimeWithTimeZone.Today ? "red" : null },
-						new Cell { Text = manufacturingOrder.Description },
+						new Cell { Value = manufacturingOrder.Date, IsFlagged = manufacturingOrder.Date > Manager.DateTimeWithTimeZone.Today },
+						new Cell { Value = manufacturingOrder.Description },
 					},
 				};
 			}
