@@ -169,7 +169,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task Opening_balances_of_a_member_retained_earnings_and_tax_payable_show_on_the_starting_balances()
+    public async Task Opening_balances_of_a_bank_account_a_member_retained_earnings_and_tax_payable_show_on_the_starting_balances()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Opening shop")));
@@ -181,12 +181,16 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         await admin.PostAsync("/capital-account-opening-balance-form" + q + "&Key=" + member, Form(("Key", member), ("Name", "Partner B"), ("OpeningBalance", "500"), ("OpeningBalanceType", "Credit")));
         var retained = Manager.Model.ChartOfAccounts.RetainedEarnings.ToString();
         await admin.PostAsync("/retained-earnings-opening-balance-form" + q + "&Key=" + retained, Form(("Key", retained), ("OpeningBalance", "300"), ("OpeningBalanceType", "Debit")));
+        var bank = await (await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Main bank")))).Content.ReadAsStringAsync();
+        Assert.Contains("value: StartingBalance", await admin.GetStringAsync("/bank-account-opening-balance-form" + q + "&Key=" + bank));
+        await admin.PostAsync("/bank-account-opening-balance-form" + q + "&Key=" + bank, Form(("Key", bank), ("Name", "Main bank"), ("StartingBalance", "100")));
         var tax = Manager.Model.ChartOfAccounts.TaxLiability.ToString();
         await admin.PostAsync("/tax-payable-opening-balance-form" + q + "&Key=" + tax, Form(("Key", tax), ("OpeningBalance", "40"), ("OpeningBalanceType", "Credit")));
 
         var text = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/starting-balances" + q), "<[^>]+>", " ");
         Assert.Matches(@"Capital accounts\s+-?\s+500\.00", text);
-        Assert.Matches(@"Retained earnings\s+300\.00", text);
+        Assert.Matches(@"Cash at bank\s+100\.00", text);
+        Assert.Matches(@"Retained earnings\s+200\.00", text);
         Assert.Matches(@"Tax payable\s+-?\s+40\.00", text);
         Assert.Matches(@"Suspense\s+240\.00", text);
         Assert.Contains("Partner B", await admin.GetStringAsync("/capital-accounts" + q));

@@ -1,9 +1,6 @@
 using System;
-using Manager.Extensions;
 using Manager.Model;
 using ManagerServer.Extensions;
-using ManagerServer.HttpHandlers.Businesses.Business.Settings.BankAccountGroups;
-using ManagerServer.HttpHandlers.Businesses.Business.Settings.BankAccountTypes;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {

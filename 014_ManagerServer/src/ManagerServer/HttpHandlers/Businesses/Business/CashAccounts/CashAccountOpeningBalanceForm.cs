@@ -1,5 +1,4 @@
 using System;
-using Manager.Extensions;
 using Manager.Model;
 using ManagerServer.Extensions;
 
