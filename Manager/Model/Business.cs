@@ -141,6 +141,9 @@ namespace Manager.Model
         public ControlAccountType ControlAccountType;
         public Guid? Group;
         public int? Position;
+        /// <summary>The starting balance, unsigned; its type says whether it is a debit or a credit.</summary>
+        public decimal OpeningBalance;
+        public OpeningBalanceType OpeningBalanceType;
 
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 

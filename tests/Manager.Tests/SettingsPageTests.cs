@@ -169,7 +169,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task Opening_balances_of_a_bank_account_a_member_retained_earnings_and_tax_payable_show_on_the_starting_balances()
+    public async Task Opening_balances_of_a_bank_account_a_member_retained_earnings_tax_payable_and_a_ledger_account_show_on_the_starting_balances()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Opening shop")));
@@ -186,13 +186,18 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         await admin.PostAsync("/bank-account-opening-balance-form" + q + "&Key=" + bank, Form(("Key", bank), ("Name", "Main bank"), ("StartingBalance", "100")));
         var tax = Manager.Model.ChartOfAccounts.TaxLiability.ToString();
         await admin.PostAsync("/tax-payable-opening-balance-form" + q + "&Key=" + tax, Form(("Key", tax), ("OpeningBalance", "40"), ("OpeningBalanceType", "Credit")));
+        var loans = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(q[8..]), new Manager.Model.BalanceSheetAccount { Key = loans, Name = "Loans" });
+        Assert.Contains("data-bind=\"value: OpeningBalance\"", await admin.GetStringAsync("/general-ledger-account-opening-balance-form" + q + "&Key=" + loans));
+        await admin.PostAsync("/general-ledger-account-opening-balance-form" + q + "&Key=" + loans, Form(("Key", loans.ToString()), ("Name", "Loans"), ("OpeningBalance", "60"), ("OpeningBalanceType", "Credit")));
 
         var text = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/starting-balances" + q), "<[^>]+>", " ");
         Assert.Matches(@"Capital accounts\s+-?\s+500\.00", text);
         Assert.Matches(@"Cash at bank\s+100\.00", text);
         Assert.Matches(@"Retained earnings\s+200\.00", text);
         Assert.Matches(@"Tax payable\s+-?\s+40\.00", text);
-        Assert.Matches(@"Suspense\s+240\.00", text);
+        Assert.Matches(@"Loans\s+-?\s+60\.00", text);
+        Assert.Matches(@"Suspense\s+300\.00", text);
         Assert.Contains("Partner B", await admin.GetStringAsync("/capital-accounts" + q));
     }
 

@@ -70,6 +70,9 @@ namespace Manager.Query.GeneralLedger
             foreach (var a in all.OfType<ControlAccount>().Where(x => x.OpeningBalance != 0))
                 foreach (var t in OpeningBalance(a.Key, a.Key, null, a.OpeningBalance, a.OpeningBalanceType))
                     yield return t;
+            foreach (var a in all.OfType<BalanceSheetAccount>().Where(x => x.OpeningBalance != 0))
+                foreach (var t in OpeningBalance(a.Key, a.Key, null, a.OpeningBalance, a.OpeningBalanceType))
+                    yield return t;
             foreach (var a in all.OfType<CapitalAccount>().Where(x => x.OpeningBalance != 0))
                 foreach (var t in OpeningBalance(a.Key, CapitalAccounts, a.Key, a.OpeningBalance, a.OpeningBalanceType))
                     yield return t;

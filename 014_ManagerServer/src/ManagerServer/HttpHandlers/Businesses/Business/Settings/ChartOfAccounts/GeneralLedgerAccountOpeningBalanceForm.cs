@@ -2,6 +2,7 @@ using HttpFramework;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Globalization;
+using GeneralLedgerAccount = Manager.Model.BalanceSheetAccount;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccounts
 {
@@ -29,7 +30,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
                 {
                     // The option values are the enum names, so renaming Debit or Credit in
                     // OpeningBalanceType changes what the select2 binding posts.
-                    using (Select(null, null, null, "select2value: OpeningBalanceType"))
+                    using (Select(dataBind: "select2value: OpeningBalanceType"))
                     {
                         Option(null, null, null, OpeningBalanceType.Debit.ToString(), null, Strings.Debit);
                         Option(null, null, null, OpeningBalanceType.Credit.ToString(), null, Strings.Credit);
@@ -37,7 +38,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
                     Write(" ");
                     // The amount carries no sign; the side chosen above says whether it is a debit
                     // or a credit.
-                    InputText(null, "form-control input-sm", null, "width: 100px; margin-bottom: 0px; text-align: right; display: inline", null, null, false, null, "value: OpeningBalance");
+                    InputText(null, "form-control input-sm", style: "width: 100px; margin-bottom: 0px; text-align: right; display: inline", dataBind: "value: OpeningBalance");
                 }
             }
         }
