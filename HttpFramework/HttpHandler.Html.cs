@@ -414,11 +414,15 @@ namespace HttpFramework
             Input("text", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles) is string st && width != null ? "width: " + width + "px; " + st : width != null ? "width: " + width + "px" : Pick(style, style_, Style, styles), value, disabled, placeholder, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), autofocus, tabIndex, attribs, ("maxlength", maxlength), ("readonly", @readonly), ("required", required));
         }
 
-        /// <summary>The billing pages' order: id, class, data-bind, style, name, value, autofocus, placeholder, maxlength, title, disabled, attributes.</summary>
-        public void InputText(string id, string @class, string dataBind, string style, string name, string value = null, bool autofocus = false, string placeholder = null, string maxlength = null, string title = null, bool disabled = false, Tuple<string, string>[] attributes = null)
+        /// <summary>The billing pages' order: id, class, data-bind, style, name, value, autofocus, placeholder, maxlength, title, disabled, attributes.
+        /// All twelve are given, or the first five (as the billing pages give them): with defaults it won over the
+        /// first order's positional calls, writing their data-bind (ninth) as the maxlength.</summary>
+        public void InputText(string id, string @class, string dataBind, string style, string name, string value, bool autofocus, string placeholder, string maxlength, string title, bool disabled, Tuple<string, string>[] attributes)
         {
             Input("text", id, @class, name, style, value, disabled, placeholder, dataBind, autofocus, null, attributes, ("maxlength", maxlength), ("title", title));
         }
+
+        public void InputText(string id, string @class, string dataBind, string style, string name) => InputText(id, @class, dataBind, style, name, null, false, null, null, null, false, null);
 
         /// <summary>The newer pages' short form: id, name, value, autofocus.</summary>
         public void InputText(string id, string name, string value, bool autofocus)

@@ -38,7 +38,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
                     Write(" ");
                     // The amount carries no sign; the side chosen above says whether it is a debit
                     // or a credit.
-                    InputText(null, "form-control input-sm", style: "width: 100px; margin-bottom: 0px; text-align: right; display: inline", dataBind: "value: OpeningBalance");
+                    InputText(null, "form-control input-sm", null, "width: 100px; margin-bottom: 0px; text-align: right; display: inline", null, null, false, null, "value: OpeningBalance");
                 }
             }
         }
