@@ -430,6 +430,14 @@ namespace Manager.Model
         public string Description;
     }
 
+    /// <summary>A stored payslip deductions summary: each employee's deductions by item over a period.</summary>
+    public sealed class PayslipDeductionsSummary : Object
+    {
+        public DateTime From;
+        public DateTime? To;
+        public string Description;
+    }
+
     /// <summary>A stored cash summary report: cash in and out by account over one or more periods.</summary>
     public sealed class CashSummary : Object
     {

@@ -70,6 +70,8 @@ namespace Manager.Model
     /// <summary>An employee's payslip: its earnings, deduction and employer contribution lines, each naming its payslip item.</summary>
     public sealed class Payslip : Object
     {
+        public DateTime Date;
+        public Guid? Employee;
         public Earned[] Earnings;
         public Deduction[] Deductions;
         public Contribution[] Contributions;
@@ -82,12 +84,19 @@ namespace Manager.Model
         public sealed class Deduction
         {
             public Guid? Item;
+            public decimal Amount;
         }
 
         public sealed class Contribution
         {
             public Guid? Item;
         }
+    }
+
+    /// <summary>Someone the business pays by payslip.</summary>
+    public sealed class Employee : Object
+    {
+        public string Name;
     }
 
     /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>
