@@ -420,6 +420,7 @@ namespace Manager.Model
         public static readonly Guid AccountsPayable = Query.GeneralLedger.GeneralLedger.AccountsPayable;
         /// <summary>The account starting balances are posted against: the ledger posts them to retained earnings.</summary>
         public static readonly Guid StartingBalanceEquity = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
+        public static readonly Guid CapitalAccounts = Query.GeneralLedger.GeneralLedger.CapitalAccounts;
     }
 
     /// <summary>A stored tracking exception report: the profit and loss postings of a period with no tracking code.</summary>
@@ -428,6 +429,16 @@ namespace Manager.Model
         public DateTime? From;
         public DateTime? To;
         public string Description;
+    }
+
+    /// <summary>A stored statement of changes in capital accounts: each member's capital account movements over a period.</summary>
+    public sealed class StatementOfChangesInCapitalAccounts : Object
+    {
+        public DateTime From;
+        public DateTime? To;
+        public string Title;
+        public string Description;
+        public string Footer;
     }
 
     /// <summary>A stored payslip deductions summary: each employee's deductions by item over a period.</summary>

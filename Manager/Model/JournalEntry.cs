@@ -21,6 +21,9 @@ namespace Manager.Model
             public decimal? Debit;
             public decimal? Credit;
             public Guid? TrackingCode;
+            /// <summary>On a capital accounts line: the member and the member's sub-account (drawings, …).</summary>
+            public Guid? Member;
+            public Guid? MemberAccount;
         }
 
         public DateTime Date;

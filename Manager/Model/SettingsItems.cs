@@ -34,6 +34,7 @@ namespace Manager.Model
     /// <summary>The opening balance of a built-in account (retained earnings, …): its key is the account's.</summary>
     public sealed class ControlAccount : Object
     {
+        public Enums.ChartOfAccountsCategory? Category;
         public decimal OpeningBalance;
         public Enums.OpeningBalanceType OpeningBalanceType;
     }

@@ -31,6 +31,9 @@ namespace Manager.Query
         public Guid? TrackingCode;
         public bool IsCashTransaction;
         public bool IsOpeningBalance;
+        /// <summary>On a capital accounts posting: the member and the member's sub-account.</summary>
+        public Guid? Member;
+        public Guid? MemberAccount;
     }
 
     /// <summary>The ledger's accounts, each with the postings made to it.</summary>
@@ -62,6 +65,8 @@ namespace Manager.Query
                 TrackingCode = x.TrackingCode,
                 IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,
                 IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
+                Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,
+                MemberAccount = x.MemberAccount,
             }).Where(x => basis == AccountingBasis.Accrual || x.IsCashTransaction || x.IsOpeningBalance).ToLookup(x => x.Account);
             return GeneralLedger.GeneralLedger.GetAccounts(all).Where(x => transactions.Contains(x.Key)).Select(x => new Account
             {

@@ -30,6 +30,8 @@ namespace Manager.Query
         JournalEntry,
         ManualJournal,
         InterAccountTransfer,
+        CapitalAccount,
+        ExpenseClaim,
     }
 
     /// <summary>Every posting of the ledger with the finest account it is made to: a customer, supplier,

@@ -174,4 +174,27 @@ public sealed class ReportPageTests(ServerFixture server)
         Assert.Matches(@"Ann\s+20\.00\s+150\.00\s+170\.00", text);
         Assert.Matches(@"Bob\s+15\.00\s+-\s+15\.00", text);
     }
+    [Fact]
+    public async Task The_statement_of_changes_in_capital_accounts_shows_each_members_opening_movements_by_sub_account_and_closing()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Partners shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Partners shop").Key;
+        var member = await (await admin.PostAsync("/member-form" + q, Form(("Name", "Partner A")))).Content.ReadAsStringAsync();
+        var drawings = await (await admin.PostAsync("/member-sub-account-form" + q, Form(("Name", "Drawings")))).Content.ReadAsStringAsync();
+        await admin.PostAsync("/capital-account-opening-balance-form" + q + "&Key=" + member, Form(("Key", member), ("Name", "Partner A"), ("OpeningBalance", "500"), ("OpeningBalanceType", "Credit")));
+        async Task Journal(string date, string debit, string credit, string amount) => await admin.PostAsync("/journal-entry-form" + q, Form(("Date", date), ("Narration", "Capital"),
+            ("Lines[0].Account", debit), ("Lines[0].Member", member), ("Lines[0].MemberAccount", drawings), ("Lines[0].Debit", amount),
+            ("Lines[1].Account", credit), ("Lines[1].Member", member), ("Lines[1].MemberAccount", drawings), ("Lines[1].Credit", amount)));
+        var (capital, suspense) = (Manager.Model.ChartOfAccounts.CapitalAccounts.ToString(), Manager.Model.ChartOfAccounts.Suspense.ToString());
+        await Journal("2026-02-01", suspense, capital, "80");
+        await Journal("2026-03-10", capital, suspense, "120");
+        var report = await (await admin.PostAsync("/statement-of-changes-in-capital-accounts-form" + q, Form(("From", "2026-03-01"), ("To", "2026-03-31"), ("Title", "Q1")))).Content.ReadAsStringAsync();
+        Assert.Contains("/statement-of-changes-in-capital-accounts-view?", await admin.GetStringAsync("/statement-of-changes-in-capital-accounts-list" + q));
+
+        var page = await admin.GetStringAsync("/statement-of-changes-in-capital-accounts-view" + q + "&Key=" + report);
+        Assert.Matches(@"Partner A\s+580\.00\s+\(120\.00\)\s+460\.00", Regex.Replace(page, "<[^>]+>", " "));
+        var drill = Regex.Match(page, "href=\"(/statement-of-changes-in-capital-account-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
+        Assert.Matches(@"3/10/2026\s+Capital\s+120\.00\s+120\.00\s*$", Regex.Replace(await admin.GetStringAsync(drill), "<[^>]+>", " ").TrimEnd());
+    }
 }

@@ -80,6 +80,8 @@ namespace Manager.Model.Enums
         Equity,
         Income,
         Expenses,
+        CapitalAccounts,
+        Sales,
     }
 
     /// <summary>The unit of a recurring transaction's interval.</summary>

@@ -17,6 +17,7 @@ namespace Manager.Query.GeneralLedger
         public DateTime Date;
         public Guid Account;
         public Guid? Subaccount;
+        public Guid? MemberAccount;
         public string Description;
         public decimal Amount;
         /// <summary>The tracking code of the line the posting comes from (none for the bank or control account side).</summary>
@@ -131,7 +132,7 @@ namespace Manager.Query.GeneralLedger
             // A journal entry: each line debits or credits its account (a customer, supplier or special account as its sub-account).
             foreach (var j in all.OfType<JournalEntry>())
                 foreach (var line in j.Lines ?? new JournalEntry.Line[0])
-                    yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m), TrackingCode = line.TrackingCode };
+                    yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount ?? line.Member, MemberAccount = line.MemberAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m), TrackingCode = line.TrackingCode };
             // A transfer: money out of one bank or cash account into another.
             foreach (var t in all.OfType<InterAccountTransfer>())
                 foreach (var (account, amount) in new[] { (t.PaidFrom, -t.Amount), (t.ReceivedIn, t.Amount) })

@@ -63,7 +63,7 @@ namespace ManagerServer.HttpHandlers
         }
 
         /// <summary>An empty text area in the long positional form the older settings forms write it.</summary>
-        internal void Textarea(string id, string @class, string style, string name, string placeholder, string title, string maxlength, string dataBind, string rows, bool? required, bool disabled, Tuple<string, string>[] attributes) {
+        internal void Textarea(string id, string @class, string style, string name, string placeholder, string title, string maxlength, string dataBind, string rows, bool? required, bool disabled = false, Tuple<string, string>[] attributes = null) {
             using (Textarea(id: id, @class: @class, name: name, style: style, placeholder: placeholder, dataBind: dataBind, required: required)) {
             }
         }

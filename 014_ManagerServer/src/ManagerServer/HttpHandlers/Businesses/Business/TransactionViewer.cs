@@ -11,6 +11,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     /// </summary>
     public abstract class TransactionViewer : HtmlResource
     {
+        /// <summary>Set by the capital accounts statement's links (amounts shown as the report shows them).</summary>
+        public bool Parentheses;
+
         protected virtual string GetTitle() => Strings.Transactions;
 
         protected abstract Manager.Query.Transaction[] GetTransactions();
