@@ -15,8 +15,7 @@ public sealed class AgentSetupTests
     [Fact]
     public async Task AgentSetup_completes_its_request_and_asks_for_a_daemon_restart()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var requestId = Guid.NewGuid();
         (await http.PostAsync("/standin/requests", new StringContent(

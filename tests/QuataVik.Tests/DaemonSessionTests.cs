@@ -14,8 +14,7 @@ public sealed class DaemonSessionTests
     [Fact]
     public async Task A_restarted_daemon_with_a_stored_session_loads_its_settings_and_profiles()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var folder = Directory.CreateTempSubdirectory("quatavik-daemon-").FullName;
         (await http.PostAsync("/standin/profiles", Json(new[]

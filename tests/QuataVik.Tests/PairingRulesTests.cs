@@ -13,8 +13,7 @@ public sealed class PairingRulesTests
     [Fact]
     public async Task The_rule_tester_dry_runs_the_profile_policy_over_its_folder()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         (await http.PostAsync("/standin/clients", new StringContent(JsonSerializer.Serialize(new[]
         {

@@ -14,8 +14,7 @@ public sealed class S3SetupSignInTests
     [Fact]
     public async Task The_wizard_signs_in_with_the_account_and_stores_both_session_slots()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         (await http.PostAsync("/standin/users", new StringContent("""[{"Email": "lekar@klinika.test", "Password": "tajne heslo"}]"""))).EnsureSuccessStatusCode();
         var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
@@ -52,8 +51,7 @@ public sealed class S3SetupSignInTests
         using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
             new AmazonS3Config { ServiceURL = s3.Url, ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
         await client.PutBucketAsync("clinic");
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         (await http.PostAsync("/standin/users", new StringContent("""[{"Email": "lekar@klinika.test", "Password": "heslo"}]"""))).EnsureSuccessStatusCode();
         // The device's profile: its folder, bucket and S3 keys (the back end encrypts them to the device's certificate).

@@ -56,8 +56,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_polled_probefile_link_is_answered_to_the_back_end()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var file = Path.Combine(Directory.CreateTempSubdirectory("quatavik-probe-").FullName, "scan_8501011234.txt");
         File.WriteAllText(file, "probe me");
@@ -81,8 +80,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_polled_rundryrun_link_pairs_the_profile_folder_on_the_back_end()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var folder = Directory.CreateTempSubdirectory("quatavik-dryrun-").FullName;
         File.WriteAllText(Path.Combine(folder, "8501011234_novak.txt"), "known");
@@ -110,8 +108,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_getcurrentconfiguration_link_handed_to_the_daemon_answers_the_snapshot()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var requestId = Guid.NewGuid();
         (await http.PostAsync("/standin/requests", Json(new { IdPropojkaRequest = requestId, CommandData = new { } }))).EnsureSuccessStatusCode();
@@ -128,18 +125,12 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_check_link_loads_the_settings_files_and_shows_the_result_with_the_certificate_diagnostics()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         // A certificate with its key in the user's store, from no token provider: not counted.
-        using var rsa = RSA.Create(2048);
-        using var certificate = new CertificateRequest("CN=not a token", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
-        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(certificate);
+        using var certificate = AddToUserStore("CN=not a token", 1);
 
         await HandToDaemonAsync(Link("check", Guid.NewGuid(), backEnd.Url), "Local:Ui:AutoAcknowledgeCheckResult");
-        store.Remove(certificate);
+        RemoveFromUserStore(certificate);
 
         var viewModel = await HeadlessApp.RunAsync(() => Task.FromResult((MainViewModel)((Window)HeadlessApp.Lifetime.MainWindow!).DataContext!));
         Assert.Equal("Check success", viewModel.TopMessage);
@@ -151,8 +142,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_test_link_loads_the_settings_files_and_runs_no_certificate_diagnostics()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
 
         await HandToDaemonAsync(Link("test", Guid.NewGuid(), backEnd.Url));
 
@@ -182,15 +172,9 @@ public sealed class StartupModeTests
     [InlineData("epoukaz", "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><cuep:ZalozeniPoukazu xmlns:cuep=\"http://www.sukl.cz/erp/cuep\"><cuep:Pomucka>berle</cuep:Pomucka></cuep:ZalozeniPoukazu></soap:Body></soap:Envelope>")]
     public async Task An_e_prescription_link_signs_its_envelope_with_the_named_certificate(string command, string envelope)
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
-        using var rsa = RSA.Create(2048);
-        using var doctor = new CertificateRequest("CN=MUDr. Test", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
-        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(doctor);
+        using var doctor = AddToUserStore("CN=MUDr. Test", 30);
         var requestId = Guid.NewGuid();
         (await http.PostAsync("/standin/requests", Json(new
         {
@@ -205,7 +189,7 @@ public sealed class StartupModeTests
         }))).EnsureSuccessStatusCode();
 
         await HandToDaemonAsync(Link(command, requestId, backEnd.Url));
-        store.Remove(doctor);
+        RemoveFromUserStore(doctor);
 
         var completion = (await CompletedAsync(http, requestId))["Completion"]!;
         Assert.Equal("https://erecept.example/ZalozeniPredpisu", (string?)completion["EpToCall"]);
@@ -223,18 +207,12 @@ public sealed class StartupModeTests
     [Fact]
     public async Task An_e_prescription_sent_through_the_hub_is_signed_by_the_running_daemon()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         await using var hub = Stubs.PropojkaHub.DaemonHubStandIn.Build("http://127.0.0.1:0");
         await hub.StartAsync();
         using var hubHttp = new HttpClient { BaseAddress = new Uri(hub.Urls.First()) };
-        using var rsa = RSA.Create(2048);
-        using var doctor = new CertificateRequest("CN=MUDr. Hub", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
-        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(doctor);
+        using var doctor = AddToUserStore("CN=MUDr. Hub", 30);
         var requestId = Guid.NewGuid();
         (await http.PostAsync("/standin/requests", Json(new
         {
@@ -260,7 +238,7 @@ public sealed class StartupModeTests
 
         var completion = (await CompletedAsync(http, requestId))["Completion"]!;
         await realtime.StopAsync(CancellationToken.None);
-        store.Remove(doctor);
+        RemoveFromUserStore(doctor);
         Assert.Equal("https://erecept.example/Zalozeni", (string?)completion["EpToCall"]);
         Assert.Contains("SignatureValue", Encoding.UTF8.GetString(Convert.FromBase64String((string)completion["SignedEnvelopeBase64"]!)));
     }
@@ -268,15 +246,9 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_sign_link_signs_the_batch_PDFs_with_the_named_certificate_and_uploads_them()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
-        using var rsa = RSA.Create(2048);
-        using var doctor = new CertificateRequest("CN=MUDr. Podpis", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
-        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(doctor);
+        using var doctor = AddToUserStore("CN=MUDr. Podpis", 30);
         using var pdf = new MemoryStream();
         var report = new iTextSharp.text.Document();
         iTextSharp.text.pdf.PdfWriter.GetInstance(report, pdf);
@@ -294,7 +266,7 @@ public sealed class StartupModeTests
                    $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\" lockReport=\"0\"";
 
         await HandToDaemonAsync("torterex:sign " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
-        store.Remove(doctor);
+        RemoveFromUserStore(doctor);
 
         var signed = JsonNode.Parse(await http.GetStringAsync($"/standin/sign-batches/{batch}"))!;
         Assert.Equal("SUCCESS", (string?)signed["Requests"]![0]!["State"]);
@@ -309,15 +281,9 @@ public sealed class StartupModeTests
     [Fact]
     public async Task An_epodani_link_signs_the_submission_with_the_named_certificate_and_returns_the_signature()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
-        using var rsa = RSA.Create(2048);
-        using var doctor = new CertificateRequest("CN=MUDr. ePodani", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
-        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(doctor);
+        using var doctor = AddToUserStore("CN=MUDr. ePodani", 30);
         var request = Guid.NewGuid();
         var nempri = Encoding.UTF8.GetBytes("<NEMPRI><Pojistenec>8501011234</Pojistenec></NEMPRI>");
         (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
@@ -325,7 +291,7 @@ public sealed class StartupModeTests
                    $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
 
         await HandToDaemonAsync("torterex:epodani " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
-        store.Remove(doctor);
+        RemoveFromUserStore(doctor);
 
         var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
         Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
@@ -341,15 +307,9 @@ public sealed class StartupModeTests
     [InlineData("epoukaz")]
     public async Task A_legacy_prescription_link_signs_the_prescription_document_with_the_named_certificate(string command)
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
-        using var rsa = RSA.Create(2048);
-        using var doctor = new CertificateRequest("CN=MUDr. Recept", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
-            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(30));
-        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(doctor);
+        using var doctor = AddToUserStore("CN=MUDr. Recept", 30);
         var request = Guid.NewGuid();
         var prescription = "<Predpis><Lek>Ibalgin 400</Lek></Predpis>";
         (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(prescription)) }))).EnsureSuccessStatusCode();
@@ -357,7 +317,7 @@ public sealed class StartupModeTests
                    $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
 
         await HandToDaemonAsync($"torterex:{command} " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
-        store.Remove(doctor);
+        RemoveFromUserStore(doctor);
 
         var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
         Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
@@ -372,8 +332,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_pos_link_prints_the_receipt_on_the_fiscal_device_and_reports_it_done()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-fiskal-").FullName, "journal.txt");
         var deviceScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/FiskalPro/fiskal_device.py");
@@ -400,8 +359,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task A_payment_link_has_the_card_terminal_take_the_amount_and_reports_the_approval()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-payment-").FullName, "journal.txt");
         var terminalScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PaymentTerminal/payment_terminal.py");
@@ -422,8 +380,7 @@ public sealed class StartupModeTests
     [Fact]
     public async Task An_rvg_link_hands_the_patient_to_the_imaging_software_web_service()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-rvg-").FullName, "journal.txt");
         var serviceScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/RvgWebService/rvg_webservice.py");
         using var imaging = LoopbackServer.Start(port => $"\"{serviceScript}\" {port} \"{journal}\"");
@@ -495,6 +452,25 @@ public sealed class StartupModeTests
         }
 
         return request!;
+    }
+
+    /// <summary>A self-signed certificate with its key, put in the user's personal store.</summary>
+    private static X509Certificate2 AddToUserStore(string subject, int validDays)
+    {
+        using var rsa = RSA.Create(2048);
+        var certificate = new CertificateRequest(subject, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(validDays));
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(certificate);
+        return certificate;
+    }
+
+    private static void RemoveFromUserStore(X509Certificate2 certificate)
+    {
+        using var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Remove(certificate);
     }
 
     private static StringContent Json(object body) => new(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");

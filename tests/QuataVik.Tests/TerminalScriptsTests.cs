@@ -12,8 +12,7 @@ public sealed class TerminalScriptsTests
     [Fact]
     public async Task The_scripts_download_and_an_archive_leaving_its_folder_is_refused()
     {
-        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
-        using var backEnd = LoopbackServer.Start(port => $"\"{standIn}\" {port}");
+        using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
         services.GetRequiredService<ISessionStateService>().Login(Guid.NewGuid(), backEnd.Url + "/", "bearer", "refresh", SessionSlot.Ephemeral, false);

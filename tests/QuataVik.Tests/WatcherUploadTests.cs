@@ -123,6 +123,13 @@ internal sealed class LoopbackServer : IDisposable
 
     public string Url { get; }
 
+    /// <summary>The vendor back end's stand-in (stubs/PropojkaBackend).</summary>
+    public static LoopbackServer StartBackEnd()
+    {
+        var standIn = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PropojkaBackend/propojka_backend.py");
+        return Start(port => $"\"{standIn}\" {port}");
+    }
+
     public static LoopbackServer Start(Func<int, string> arguments)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
