@@ -4,36 +4,29 @@
 // Calls other than auth/refresh need "Authorization: Bearer <access token>"; a refused token or
 // refresh token gives 401.
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using LoopbackHttp;
 
 namespace CallazoAccount.Server;
 
 public sealed class AccountServer : IDisposable
 {
-    private readonly HttpListener _listener = new();
+    private readonly LoopbackListener _listener;
     private readonly Dictionary<string, List<JsonObject>> _items = new() { ["devices"] = new(), ["bookmarks"] = new() };
     private readonly object _lock = new();
     private int _nextId = 1;
 
     public string AccessToken { get; private set; }
     public string RefreshToken { get; private set; }
-    public Uri BaseAddress { get; }
+    public Uri BaseAddress => _listener.BaseAddress;
 
     public AccountServer(string accessToken, string refreshToken)
     {
         AccessToken = accessToken;
         RefreshToken = refreshToken;
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-        _listener.Prefixes.Add(BaseAddress.ToString());
-        _listener.Start();
-        _ = Task.Run(Serve);
+        _listener = new LoopbackListener(Serve);
     }
 
     /// <summary>The account's items ("devices" or "bookmarks") as the server holds them.</summary>
@@ -43,23 +36,16 @@ public sealed class AccountServer : IDisposable
             return _items[kind].Select(i => (JsonObject)i.DeepClone()).ToList();
     }
 
-    public void Dispose() => _listener.Close();
+    public void Dispose() => _listener.Dispose();
 
-    private async Task Serve()
+    private async Task Serve(HttpListenerContext context)
     {
-        while (_listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = await _listener.GetContextAsync(); }
-            catch (Exception) { return; }
-
-            var (status, body) = Handle(context.Request);
-            var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            await context.Response.OutputStream.WriteAsync(bytes);
-            context.Response.Close();
-        }
+        var (status, body) = Handle(context.Request);
+        var bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
+        context.Response.StatusCode = status;
+        context.Response.ContentType = "application/json";
+        await context.Response.OutputStream.WriteAsync(bytes);
+        context.Response.Close();
     }
 
     private (int, string) Handle(HttpListenerRequest request)

@@ -3,9 +3,9 @@
 // storages, records (paged, filtered by period and storage), videos/{key} and thumbnails/{key}.
 using System.Globalization;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json.Nodes;
+using LoopbackHttp;
 
 namespace RecordingService.Server;
 
@@ -13,22 +13,15 @@ public sealed class RecordingServer : IDisposable
 {
     private sealed record Recording(string Subscription, string Serial, int Id, string StorageKey, DateTime StartedAt, byte[] Video, byte[] Thumbnail);
 
-    private readonly HttpListener _listener = new();
+    private readonly LoopbackListener _listener;
     private readonly List<Recording> _recordings = new();
     private readonly object _lock = new();
 
-    public Uri BaseAddress { get; }
+    public Uri BaseAddress => _listener.BaseAddress;
 
     public RecordingServer()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        BaseAddress = new Uri($"http://127.0.0.1:{port}/");
-        _listener.Prefixes.Add(BaseAddress.ToString());
-        _listener.Start();
-        _ = Task.Run(Serve);
+        _listener = new LoopbackListener(Serve);
     }
 
     public void AddRecording(string subscription, string serial, string storageKey, DateTime startedAt, byte[] video, byte[] thumbnail)
@@ -37,22 +30,15 @@ public sealed class RecordingServer : IDisposable
             _recordings.Add(new Recording(subscription, serial, _recordings.Count + 1, storageKey, startedAt, video, thumbnail));
     }
 
-    public void Dispose() => _listener.Close();
+    public void Dispose() => _listener.Dispose();
 
-    private async Task Serve()
+    private async Task Serve(HttpListenerContext context)
     {
-        while (_listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = await _listener.GetContextAsync(); }
-            catch (Exception) { return; }
-
-            var (status, body, type) = Handle(context.Request);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = type;
-            await context.Response.OutputStream.WriteAsync(body);
-            context.Response.Close();
-        }
+        var (status, body, type) = Handle(context.Request);
+        context.Response.StatusCode = status;
+        context.Response.ContentType = type;
+        await context.Response.OutputStream.WriteAsync(body);
+        context.Response.Close();
     }
 
     private (int, byte[], string) Handle(HttpListenerRequest request)
