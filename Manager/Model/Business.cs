@@ -449,6 +449,14 @@ namespace Manager.Model
         public string Description;
     }
 
+    /// <summary>A stored payslip contributions summary: each employee's employer contributions by item over a period.</summary>
+    public sealed class PayslipContributionsSummary : Object
+    {
+        public DateTime From;
+        public DateTime? To;
+        public string Description;
+    }
+
     /// <summary>A stored cash summary report: cash in and out by account over one or more periods.</summary>
     public sealed class CashSummary : Object
     {

@@ -91,6 +91,7 @@ namespace Manager.Model
         public sealed class Contribution
         {
             public Guid? Item;
+            public decimal Amount;
         }
     }
 

@@ -155,24 +155,29 @@ public sealed class ReportPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task The_payslip_deductions_summary_sums_each_employees_deductions_by_item_in_the_period()
+    public async Task The_payslip_deductions_and_contributions_summaries_sum_each_employees_lines_by_item_in_the_period()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Deductions shop")));
         var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Deductions shop").Key;
         var q = "?FileID=" + file;
-        var (ann, bob, tax, pension) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
-        Manager.Model.Payslip Slip(Guid employee, string date, params (Guid, decimal)[] lines) => new() { Key = Guid.NewGuid(), Employee = employee, Date = DateTime.Parse(date),
-            Deductions = lines.Select(x => new Manager.Model.Payslip.Deduction { Item = x.Item1, Amount = x.Item2 }).ToArray() };
+        var (ann, bob, tax, pension, match) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        Manager.Model.Payslip Slip(Guid employee, string date, decimal matched, params (Guid, decimal)[] lines) => new() { Key = Guid.NewGuid(), Employee = employee, Date = DateTime.Parse(date),
+            Deductions = lines.Select(x => new Manager.Model.Payslip.Deduction { Item = x.Item1, Amount = x.Item2 }).ToArray(), Contributions = [new() { Item = match, Amount = matched }] };
         new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.Employee { Key = ann, Name = "Ann" }, new Manager.Model.Employee { Key = bob, Name = "Bob" },
-            new Manager.Model.PayslipDeductionItem { Key = tax, Name = "Tax" }, new Manager.Model.PayslipDeductionItem { Key = pension, Name = "Pension" },
-            Slip(ann, "2026-03-05", (tax, 100), (pension, 20)), Slip(ann, "2026-03-20", (tax, 50)), Slip(bob, "2026-03-10", (pension, 15)), Slip(bob, "2026-04-01", (tax, 999)) });
-        var report = await (await admin.PostAsync("/payslip-deductions-summary-form" + q, Form(("From", "2026-03-01"), ("To", "2026-03-31"), ("Description", "March")))).Content.ReadAsStringAsync();
-        Assert.Contains("/payslip-deductions-summary-view?", await admin.GetStringAsync("/payslip-deductions-summary-list" + q));
+            new Manager.Model.PayslipDeductionItem { Key = tax, Name = "Tax" }, new Manager.Model.PayslipDeductionItem { Key = pension, Name = "Pension" }, new Manager.Model.PayslipContributionItem { Key = match, Name = "Match" },
+            Slip(ann, "2026-03-05", 40, (tax, 100), (pension, 20)), Slip(ann, "2026-03-20", 5, (tax, 50)), Slip(bob, "2026-03-10", 10, (pension, 15)), Slip(bob, "2026-04-01", 999, (tax, 999)) });
+        async Task<string> Report(string kind)
+        {
+            var report = await (await admin.PostAsync($"/payslip-{kind}-summary-form" + q, Form(("From", "2026-03-01"), ("To", "2026-03-31")))).Content.ReadAsStringAsync();
+            Assert.Contains($"/payslip-{kind}-summary-view?", await admin.GetStringAsync($"/payslip-{kind}-summary-list" + q));
+            return Regex.Replace(await admin.GetStringAsync($"/payslip-{kind}-summary-view" + q + "&Key=" + report), "<[^>]+>", " ");
+        }
+        var (deductions, contributions) = (await Report("deductions"), await Report("contributions"));
 
-        var text = Regex.Replace(await admin.GetStringAsync("/payslip-deductions-summary-view" + q + "&Key=" + report), "<[^>]+>", " ");
-        Assert.Matches(@"Ann\s+20\.00\s+150\.00\s+170\.00", text);
-        Assert.Matches(@"Bob\s+15\.00\s+-\s+15\.00", text);
+        Assert.Matches(@"Ann\s+20\.00\s+150\.00\s+170\.00", deductions);
+        Assert.Matches(@"Bob\s+15\.00\s+-\s+15\.00", deductions);
+        Assert.Matches(@"Ann\s+45\.00\s+45\.00.*Bob\s+10\.00\s+10\.00", contributions);
     }
     [Fact]
     public async Task The_statement_of_changes_in_capital_accounts_shows_each_members_opening_movements_by_sub_account_and_closing()

@@ -6,17 +6,12 @@ using System.Collections.Generic;
 using HttpFramework;
 using HttpFramework.Html;
 
-using Apitron.PDF.Kit.FixedLayout.Resources;
-
 using Manager;
 using ManagerServer.Globalization;
 using Manager.Model;
-using Manager.Model.DigitalEnvelope;
 using Manager.Model.Enums;
 using Manager.Query;
 using ManagerServer.Extensions;
-
-using PdfColors = Apitron.PDF.Kit.Styles.Appearance.Colors;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipContributionsSummary
 {
