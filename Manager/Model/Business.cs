@@ -457,6 +457,11 @@ namespace Manager.Model
         public string Description;
     }
 
+    /// <summary>A stored custom report (only its batch operations page is in the tree).</summary>
+    public sealed class CustomReport : Object
+    {
+    }
+
     /// <summary>A stored cash summary report: cash in and out by account over one or more periods.</summary>
     public sealed class CashSummary : Object
     {

@@ -35,7 +35,7 @@ public sealed class ReportPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task Starting_balances_show_as_at_the_start_date_with_debits_and_credits_that_agree()
+    public async Task Starting_balances_show_as_at_the_start_date_with_debits_and_credits_that_agree_and_equity_openings_as_credits()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Start shop")));
@@ -53,6 +53,8 @@ public sealed class ReportPageTests(ServerFixture server)
         Assert.Matches(@"Retained earnings\s+-?\s+1,200\.00", text);
         var drill = Regex.Match(page, "href=\"(/starting-balance-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
         Assert.Contains("1,000.00", await admin.GetStringAsync(drill));
+        var equity = await admin.GetStringAsync("/statement-of-changes-in-equity-opening-balance-transactions" + q + "&Date=2026-02-01&Account=" + Manager.Model.ChartOfAccounts.RetainedEarnings);
+        Assert.Matches(@"\s200\.00.*\s1,200\.00\s*$", Regex.Replace(equity, "<[^>]+>", " ").TrimEnd());
     }
 
     [Fact]

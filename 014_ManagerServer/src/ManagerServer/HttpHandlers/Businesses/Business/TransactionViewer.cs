@@ -18,10 +18,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected abstract Manager.Query.Transaction[] GetTransactions();
 
+        /// <summary>Amounts shown multiplied by minus one (credits as positive figures).</summary>
+        protected virtual bool MultipleByOne() => false;
+
         public override void Get()
         {
             var transactions = GetTransactions() ?? new Manager.Query.Transaction[0];
             var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value);
+            var sign = MultipleByOne() ? -1 : 1;
             using (new Template(this, GetTitle()))
             using (Table(@class: "bg-white border border-neutral-300", style: "border-collapse: collapse; min-width: 600px"))
             {
@@ -36,12 +40,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     {
                         using (Td(style: "padding: 6px")) Write(t.Date.ToLocalShortDisplayString());
                         using (Td(style: "padding: 6px")) Write(WebUtility.HtmlEncode(t.Description ?? ""));
-                        using (Td(style: "padding: 6px; text-align: right")) Write(t.BaseAmount.ToCurrencyString(baseCurrency));
+                        using (Td(style: "padding: 6px; text-align: right")) Write((sign * t.BaseAmount).ToCurrencyString(baseCurrency));
                     }
                 using (Tr(style: "font-weight: bold"))
                 {
                     using (Td(colspan: 2)) Write("");
-                    using (Td(style: "padding: 6px; text-align: right")) Write(transactions.Sum(x => x.BaseAmount).ToCurrencyString(baseCurrency));
+                    using (Td(style: "padding: 6px; text-align: right")) Write((sign * transactions.Sum(x => x.BaseAmount)).ToCurrencyString(baseCurrency));
                 }
             }
         }
