@@ -457,6 +457,14 @@ namespace Manager.Model
         public string Description;
     }
 
+    /// <summary>A stored inventory quantity movement report: each item's quantities moved over a period.</summary>
+    public sealed class InventoryQuantityMovement : Object
+    {
+        public DateTime From;
+        public DateTime To;
+        public string Description;
+    }
+
     /// <summary>A stored custom report (only its batch operations page is in the tree).</summary>
     public sealed class CustomReport : Object
     {

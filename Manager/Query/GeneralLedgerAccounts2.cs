@@ -29,6 +29,8 @@ namespace Manager.Query
         public string Description;
         public decimal BaseAmount;
         public Guid? TrackingCode;
+        /// <summary>On an inventory posting: the quantity of the item moved.</summary>
+        public decimal? Qty;
         public bool IsCashTransaction;
         public bool IsOpeningBalance;
         /// <summary>On a capital accounts posting: the member and the member's sub-account.</summary>

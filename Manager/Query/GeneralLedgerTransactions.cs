@@ -32,6 +32,20 @@ namespace Manager.Query
         InterAccountTransfer,
         CapitalAccount,
         ExpenseClaim,
+        // Inventory quantity postings (the inventory quantity movement report's columns).
+        OpeningBalance,
+        PurchaseCredit,
+        PurchaseCreditTax,
+        AmendmentForPurchase,
+        Assembly,
+        ProductionOrder,
+        Sales,
+        SalesCredit,
+        AmendmentForSale,
+        Adjustment,
+        AccrualAdjustment,
+        InventoryWriteOff,
+        AdjustmentInventory,
     }
 
     /// <summary>Every posting of the ledger with the finest account it is made to: a customer, supplier,
@@ -62,7 +76,8 @@ namespace Manager.Query
                     {
                         Source = x.Source,
                         TransactionType = x.TransactionType,
-                        Type = x.TransactionType == Model.Enums.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
+                        Type = x.Qty != null ? x.TransactionType switch { Model.Enums.TransactionType.SalesInvoice => TransactionType.Sales, Model.Enums.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, _ => TransactionType.ProductionOrder }
+                            : x.TransactionType == Model.Enums.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
                             : Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null,
                         Date = x.Date,
                         Account = x.Subaccount ?? x.Account,
@@ -70,6 +85,7 @@ namespace Manager.Query
                         BaseAmount = x.Amount,
                         AccountAmount = x.Amount,
                         TrackingCode = x.TrackingCode,
+                        Qty = x.Qty,
                         Invoice = invoice,
                         Reference = reference,
                         IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment,

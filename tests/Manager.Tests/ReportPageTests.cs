@@ -204,4 +204,25 @@ public sealed class ReportPageTests(ServerFixture server)
         var drill = Regex.Match(page, "href=\"(/statement-of-changes-in-capital-account-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
         Assert.Matches(@"3/10/2026\s+Capital\s+120\.00\s+120\.00\s*$", Regex.Replace(await admin.GetStringAsync(drill), "<[^>]+>", " ").TrimEnd());
     }
+
+    [Fact]
+    public async Task The_inventory_quantity_movement_nets_each_items_purchases_production_and_sales_in_the_period()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Stock shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Stock shop").Key;
+        async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q, Form(fields))).Content.ReadAsStringAsync();
+        var (widget, bolt) = (await Post("/inventory-item-form", ("Name", "Widget")), await Post("/inventory-item-form", ("Name", "Bolt")));
+        var (supplier, customer) = (await Post("/supplier-form", ("Name", "Bolt Co")), await Post("/customer-form", ("Name", "Buyer")));
+        foreach (var (date, qty) in new[] { ("2026-02-20", "10"), ("2026-03-02", "30") })
+            await Post("/purchase-invoice-form", ("IssueDate", date), ("From", supplier), ("Lines[0].Item", bolt), ("Lines[0].Qty", qty), ("Lines[0].Amount", "1"));
+        await Post("/manufacturing-order-form", ("Date", "2026-03-10"), ("Description", "Batch"), ("OutputInventoryItem", widget), ("Qty", "2"), ("InputItems[0].Qty", "8"), ("InputItems[0].InventoryItem", bolt));
+        await Post("/sales-invoice-form", ("IssueDate", "2026-03-20"), ("To", customer), ("Lines[0].Item", widget), ("Lines[0].Qty", "1"), ("Lines[0].Amount", "50"));
+        var report = await Post("/inventory-quantity-movement-form", ("From", "2026-03-01"), ("To", "2026-03-31"));
+        Assert.Contains("/inventory-quantity-movement-view?", await admin.GetStringAsync("/inventory-quantity-movement-list" + q));
+
+        var text = Regex.Replace(await admin.GetStringAsync("/inventory-quantity-movement-view" + q + "&Key=" + report), "<[^>]+>", " ");
+        Assert.Matches(@"Bolt\s+10\.00\s+30\.00\s+-8\.00\s+-\s+-\s+32\.00", text);
+        Assert.Matches(@"Widget\s+-\s+-\s+2\.00\s+-1\.00\s+-\s+1\.00", text);
+    }
 }

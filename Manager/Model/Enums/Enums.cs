@@ -71,6 +71,7 @@ namespace Manager.Model.Enums
         CashPayment,
         JournalEntry,
         InterAccountTransfer,
+        ManufacturingOrder,
     }
 
     public enum ChartOfAccountsCategory

@@ -22,6 +22,8 @@ namespace Manager.Query.GeneralLedger
         public decimal Amount;
         /// <summary>The tracking code of the line the posting comes from (none for the bank or control account side).</summary>
         public Guid? TrackingCode;
+        /// <summary>On an inventory posting: the quantity of the item (its sub-account) moved in (out when negative).</summary>
+        public decimal? Qty;
     }
 
     /// <summary>An account as the summary lists it, with its balance.</summary>
@@ -52,6 +54,7 @@ namespace Manager.Query.GeneralLedger
         public static readonly Guid RetainedEarnings = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f06");
         public static readonly Guid CapitalAccounts = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f07");
         public static readonly Guid TaxPayable = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f08");
+        public static readonly Guid InventoryOnHand = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f09");
 
         public static IEnumerable<GeneralLedgerTransaction> GetTransactions(IEnumerable<Model.Object> objects)
         {
@@ -133,6 +136,14 @@ namespace Manager.Query.GeneralLedger
             foreach (var j in all.OfType<JournalEntry>())
                 foreach (var line in j.Lines ?? new JournalEntry.Line[0])
                     yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount ?? line.Member, MemberAccount = line.MemberAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m), TrackingCode = line.TrackingCode };
+            // Inventory quantities: an invoice line naming an item moves its quantity out (sold) or in (bought), a
+            // manufacturing order makes the finished item of its inputs. Only quantities: no costing is computed.
+            IEnumerable<(Guid Source, TransactionType Type, DateTime Date, Guid? Item, decimal? Qty)> quantities = all.OfType<SalesInvoice>().SelectMany(i => (i.Lines ?? new TransactionLine[0]).Select(x => (i.Key, TransactionType.SalesInvoice, i.IssueDate, x.Item, -x.Qty)))
+                .Concat(all.OfType<PurchaseInvoice>().SelectMany(i => (i.Lines ?? new TransactionLine[0]).Select(x => (i.Key, TransactionType.PurchaseInvoice, i.IssueDate, x.Item, x.Qty))))
+                .Concat(all.OfType<ManufacturingOrder>().SelectMany(m => (m.InputItems ?? new ManufacturingOrder.Item[0]).Select(x => (m.Key, TransactionType.ManufacturingOrder, m.Date, x.InventoryItem, (decimal?)-(x.Qty ?? 1)))
+                    .Append((m.Key, TransactionType.ManufacturingOrder, m.Date, m.OutputInventoryItem, m.Qty ?? 1))));
+            foreach (var q in quantities.Where(x => x.Item != null && x.Qty != null))
+                yield return new GeneralLedgerTransaction { Source = q.Source, TransactionType = q.Type, Date = q.Date, Account = InventoryOnHand, Subaccount = q.Item, Qty = q.Qty };
             // A transfer: money out of one bank or cash account into another.
             foreach (var t in all.OfType<InterAccountTransfer>())
                 foreach (var (account, amount) in new[] { (t.PaidFrom, -t.Amount), (t.ReceivedIn, t.Amount) })

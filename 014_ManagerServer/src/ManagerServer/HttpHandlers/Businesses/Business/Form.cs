@@ -208,4 +208,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             }
         }
     }
+
+    /// <summary>Inline styles the report forms give their inputs.</summary>
+    internal static class FormStyle
+    {
+        internal static string WidthString(int pixels) => "width: " + pixels + "px";
+    }
 }

@@ -5,7 +5,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryQuanti
     using Manager;
     using ManagerServer.Globalization;
     using Manager.Model;
-    using ManagerServer.HttpHandlers.Businesses.Business.Objects;
     using ManagerServer.Extensions;
     using System;
     using System.Linq;

@@ -2,6 +2,7 @@ using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;
+using TransactionType = Manager.Query.TransactionType;
 using ManagerServer.Extensions;
 using System;
 using System.Linq;
