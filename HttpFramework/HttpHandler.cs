@@ -17,6 +17,14 @@ namespace HttpFramework
     public abstract partial class HttpHandler
     {
         static readonly ConcurrentDictionary<Guid, string> referrers = new ConcurrentDictionary<Guid, string>();
+
+        /// <summary>Copies the public fields (but the key) one object shares by name and type with another: a template and its transaction.</summary>
+        protected static void Copy(object source, object target)
+        {
+            foreach (var field in source.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name != "Key"))
+                if (target.GetType().GetField(field.Name) is FieldInfo to && to.FieldType.IsAssignableFrom(field.FieldType))
+                    to.SetValue(target, field.GetValue(source));
+        }
         static readonly ObjectStore defaultObjects = new ObjectStore();
 
         readonly StringBuilder output = new StringBuilder();

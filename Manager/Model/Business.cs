@@ -72,6 +72,7 @@ namespace Manager.Model
         public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
+        public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 
         /// <summary>The control account of this supplier among the business's payables control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
@@ -263,6 +264,21 @@ namespace Manager.Model
         public Dictionary<Guid, string> CustomFields;
 
         public override string ToString() => "#" + Reference;
+    }
+
+    /// <summary>A purchase invoice issued on a schedule: the invoice's fields and when the next one is due.</summary>
+    public sealed class RecurringPurchaseInvoice : Object
+    {
+        public DateTime? NextIssueDate;
+        public int? Interval;
+        public Enums.Period PeriodType;
+        public Enums.ExpirationType ExpirationType;
+        public DateTime? UntilDate;
+        [References(typeof(Supplier))]
+        public Guid? Supplier;
+        public string Reference;
+        public string Description;
+        public TransactionLine[] Lines;
     }
 
     public sealed class PurchaseInvoice : Object

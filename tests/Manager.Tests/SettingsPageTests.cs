@@ -267,7 +267,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task A_recurring_journal_entry_is_listed_with_its_interval_and_flagged_when_due_after_its_end()
+    public async Task Recurring_journal_entries_and_purchase_invoices_are_listed_with_their_interval_and_a_journal_entry_flagged_when_due_after_its_end()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Recurring shop")));
@@ -277,6 +277,11 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         var list = await admin.GetStringAsync("/recurring-journal-entries" + q);
         Assert.Contains("Every 2 Week", list);
         Assert.Matches("color: #dc2626\">6/1/2026", list);
+
+        var supplier = await (await admin.PostAsync("/supplier-form" + q, Form(("Name", "Landlord"), ("Code", "L1")))).Content.ReadAsStringAsync();
+        await admin.PostAsync("/recurring-purchase-invoice-form" + q, Form(("Supplier", supplier), ("NextIssueDate", "2026-07-01"), ("Interval", "1"), ("PeriodType", "Month"),
+            ("Lines[0].Qty", "2"), ("Lines[0].Amount", "100"), ("Lines[1].Amount", "50")));
+        Assert.Matches(@"L1 - Landlord\s+7/1/2026\s+Every 1 Month\s+250\.00", System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/recurring-purchase-invoices" + q), "<[^>]+>", " "));
     }
 
     [Fact]

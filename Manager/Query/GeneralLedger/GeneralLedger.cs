@@ -24,6 +24,11 @@ namespace Manager.Query.GeneralLedger
         public Guid? TrackingCode;
         /// <summary>On an inventory posting: the quantity of the item (its sub-account) moved in (out when negative).</summary>
         public decimal? Qty;
+        /// <summary>The posting that balances a transaction's lines (an invoice's receivable or payable).</summary>
+        public bool IsBalancing;
+        /// <summary>The amount in the transaction's currency (none: the base currency); postings are made in it.</summary>
+        public decimal TransactionAmount => Amount;
+        public Guid? TransactionCurrency;
     }
 
     /// <summary>An account as the summary lists it, with its balance.</summary>
@@ -93,7 +98,7 @@ namespace Manager.Query.GeneralLedger
             foreach (var i in all.OfType<PurchaseInvoice>())
             {
                 var lines = i.Lines ?? new TransactionLine[0];
-                yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = AccountsPayable, Subaccount = i.From, Description = i.Description, Amount = -lines.Sum(LineTotal) };
+                yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = AccountsPayable, Subaccount = i.From, Description = i.Description, Amount = -lines.Sum(LineTotal), IsBalancing = true, TransactionCurrency = i.Currency };
                 foreach (var line in lines)
                     yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = LineTotal(line), TrackingCode = line.TrackingCode };
             }
@@ -149,6 +154,10 @@ namespace Manager.Query.GeneralLedger
                 foreach (var (account, amount) in new[] { (t.PaidFrom, -t.Amount), (t.ReceivedIn, t.Amount) })
                     yield return new GeneralLedgerTransaction { Source = t.Key, TransactionType = TransactionType.InterAccountTransfer, Date = t.Date, Account = account != null && cashAccounts.Contains(account.Value) ? CashOnHand : CashAtBank, Subaccount = account, Description = t.Description, Amount = amount };
         }
+
+        /// <summary>The postings of one purchase invoice (the other objects hold nothing its postings need).</summary>
+        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects) =>
+            GetTransactions(new Model.Object[] { invoice });
 
         /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>
         public static decimal LineTotal(TransactionLine line) => (line.Qty ?? 1m) * line.Amount - (line.DiscountAmount ?? 0m);

@@ -10,7 +10,7 @@ using Manager.Query.GeneralLedger;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPurchaseInvoices {
    internal sealed class RecurringPurchaseInvoices : Table {
 
-      internal override string GetTitle() {
+      protected override string GetTitle() {
          return Strings.RecurringPurchaseInvoices;
       }
 
@@ -91,7 +91,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPurch
             GeneralLedgerTransaction balanced = purchaseInvoice.GetGeneralLedgerTransactions(ApplicationData.Get(FileID)).SingleOrDefault(x => x.IsBalancing);
             // The balancing side is negated to show the invoice total as positive, e.g. -250 shows
             // as 250.
-            rows[i].Cells[5].Value = new CurrencyAmount((balanced?.TransactionAmount ?? 0) * -1, balanced?.TransactionCurrency, false);
+            rows[i].Cells[5].Value = new CurrencyAmount((balanced?.TransactionAmount ?? 0) * -1, balanced?.TransactionCurrency);
          }
          return rows;
       }
