@@ -23,6 +23,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             get;
         }
 
+        internal override string GetTitle() => Text;
+
         /// <summary>
         /// Get whether this form is for updating only.
         /// </summary>
