@@ -200,6 +200,7 @@ namespace Manager
         public Model.Object SingleOrDefault(Guid key) => objects.SingleOrDefault(x => x.Key == key);
 
         public T SingleOrDefault<T>(Guid key) where T : Model.Object => objects.OfType<T>().SingleOrDefault(x => x.Key == key);
+        public T SingleOrDefault<T>(Guid? key) where T : Model.Object => key == null ? null : SingleOrDefault<T>(key.Value);
 
         public IEnumerator<Model.Object> GetEnumerator() => ((IEnumerable<Model.Object>)objects).GetEnumerator();
 

@@ -95,6 +95,15 @@ namespace Manager.Model
         }
     }
 
+    /// <summary>An extension of the business (its list greys an inactive one).</summary>
+    public sealed class Extension : Object
+    {
+        public string Name;
+        public bool Inactive;
+
+        public override string ToString() => Name;
+    }
+
     /// <summary>Someone the business pays by payslip.</summary>
     public sealed class Employee : Object
     {

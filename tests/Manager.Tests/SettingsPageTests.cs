@@ -317,4 +317,18 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         new ObjectStore().Put(file, customer);
         Assert.Matches("VAT number.*DE123", await admin.GetStringAsync("/customer-statement" + q + "&Key=" + customer.Key + "&To=2026-03-31"));
     }
+
+    [Fact]
+    public async Task An_extension_saved_is_listed_and_its_view_shows_its_name_and_leads_to_its_form()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Extensions shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Extensions shop").Key;
+        var key = await (await admin.PostAsync("/extension-form" + q, Form(("Name", "Stock ticker"), ("Inactive", "true")))).Content.ReadAsStringAsync();
+
+        var list = await admin.GetStringAsync("/extensions" + q);
+        var view = await admin.GetStringAsync(System.Text.RegularExpressions.Regex.Match(list, "href=\"(/extension-view[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&"));
+        Assert.Matches(">Stock ticker<", view);
+        Assert.Contains("/extension-form" + q + "&amp;Key=" + key, view);
+    }
 }

@@ -57,6 +57,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
             if (!(GetStoredObject() is T o))
                 return;
+            if (GetEditHandler() is Form edit)
+                using (Div(style: "margin-bottom: 12px"))
+                using (A(edit.ToUrl(), style: "font-weight: bold"))
+                    Write(ManagerServer.Globalization.Strings.Edit);
+            InnerGet3(o, Objects.GetBusinessName(BusinessKey));
+        }
+
+        /// <summary>The form the view's edit link leads to (none: no link).</summary>
+        protected virtual Form GetEditHandler() => null;
+
+        /// <summary>The object's sheet: by default its public fields, one row each.</summary>
+        protected virtual void InnerGet3(object o, string name)
+        {
             using (Table())
                 foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name != nameof(Manager.Model.Object.Key) && !x.FieldType.IsArray && !typeof(System.Collections.IDictionary).IsAssignableFrom(x.FieldType)))
                     using (Tr())

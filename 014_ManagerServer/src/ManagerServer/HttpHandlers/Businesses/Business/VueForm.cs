@@ -37,6 +37,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             }
         }
 
+        protected bool IsAdministrator() => HttpHandlerExtensions.IsAdministrator(this);
+
         /// <summary>A field name as words: BillingAddress → Billing address.</summary>
         internal static string Words(string name) =>
             string.Concat(name.Select((c, i) => i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]) ? " " + char.ToLowerInvariant(c) : c.ToString()));

@@ -12,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Extensions
 
 		protected override Form GetEditHandler() => new ExtensionForm
 		{
-			FileID = FileID,
+			FileID = BusinessKey,
 			Key = Key
 		}
 		;

@@ -6,7 +6,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Extensions
 	[NamespaceEntry]
 	sealed class Extensions : Table
 	{
-		internal override string GetTitle() => Globalization.Strings.Extensions;
+		protected override string GetTitle() => Globalization.Strings.Extensions;
 
 		/// <summary>
 		/// The new-extension form carries no Key, so it creates a record instead of editing one.
@@ -63,7 +63,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Extensions
 
 				row.View	= new ExtensionView
 				{
-					FileID		= FileID,
+					FileID		= System.Text.Encoding.UTF8.GetBytes(FileID.Value.ToString("N")),
 					Key			= extension.Key
 				};
 
