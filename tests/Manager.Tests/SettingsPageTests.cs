@@ -319,7 +319,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task An_extension_saved_is_listed_and_its_view_shows_its_name_and_leads_to_its_form()
+    public async Task An_extension_saved_by_an_administrator_is_listed_and_its_view_shows_its_name_and_leads_to_its_form_and_a_restricted_user_makes_none()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Extensions shop")));
@@ -330,5 +330,12 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         var view = await admin.GetStringAsync(System.Text.RegularExpressions.Regex.Match(list, "href=\"(/extension-view[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&"));
         Assert.Matches(">Stock ticker<", view);
         Assert.Contains("/extension-form" + q + "&amp;Key=" + key, view);
+
+        // Only an administrator may make one: a restricted user's post stores nothing.
+        await admin.PostAsync("/users", Form(("Name", "Ext Clerk"), ("Username", "extclerk"), ("Password", "pw"), ("Type", "Restricted"), ("Businesses", q[8..])));
+        var clerk = server.Client();
+        await clerk.PostAsync("/login", Form(("Username", "extclerk"), ("Password", "pw")));
+        await clerk.PostAsync("/extension-form" + q, Form(("Name", "Sneaky")));
+        Assert.Equal(new[] { "Stock ticker" }, new ObjectStore().Get(Guid.Parse(q[8..])).OfType<Manager.Model.Extension>().Select(x => x.Name));
     }
 }
