@@ -71,6 +71,9 @@ namespace HttpFramework
     {
         protected static string Pick(params string[] values) => values.FirstOrDefault(x => x != null);
 
+        /// <summary>The settings a select2 field reads (placeholder, width, autocomplete, an option's currency), written as data- attributes.</summary>
+        static Tuple<string, string>[] Data(Tuple<string, string>[] attributes) => attributes?.Select(x => x == null ? null : Tuple.Create("data-" + x.Item1, x.Item2)).ToArray();
+
         static string Attributes(string id, string @class, string style, string title, string dataBind, Tuple<string, string>[] attributes, (string, object)[] more)
         {
             var sb = new StringBuilder();
@@ -348,8 +351,8 @@ namespace HttpFramework
             return Open("caption", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes);
         }
 
-        /// <summary>Positions 1-5 are the older pages' order (id, class, style, title, data-bind); the newer pages pass nine, with the class 7th and the style 8th.</summary>
-        public Element Div(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string role = null, string class7 = null, string style8 = null, string dir = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, Tuple<string, string>[] attributes = null)
+        /// <summary>Positions 1-5 are the older pages' order (id, class, style, data-bind, title); the newer pages pass nine, with the class 7th and the style 8th.</summary>
+        public Element Div(string id = null, string @class = null, string style = null, string dataBind = null, string title = null, string role = null, string class7 = null, string style8 = null, string dir = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, Tuple<string, string>[] attributes = null)
         {
             return Open("div", id, Pick(@class, class7, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style8, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes);
         }
@@ -437,7 +440,7 @@ namespace HttpFramework
 
         public void InputHidden(string id = null, string name = null, string value = null, string style = null, string dataBind = null, Tuple<string, string>[] attribs = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string Name = null, string Value = null)
         {
-            Input("hidden", id, Pick(cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name ?? Name, Pick(style, style_, Style, styles), value ?? Value, null, null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, null, attribs);
+            Input("hidden", id, Pick(cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name ?? Name, Pick(style, style_, Style, styles), value ?? Value, null, null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, null, Data(attribs));
         }
 
         /// <summary>A submit button; positions: id, class, style, name, title, value.</summary>
@@ -473,14 +476,14 @@ namespace HttpFramework
 
         public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null)
         {
-            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("name", name), ("multiple", multiple), ("disabled", disabled));
+            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes), ("name", name), ("multiple", multiple), ("disabled", disabled));
         }
 
         /// <summary>The older pages' positional form: id, class, style, data-bind, title, name, multiple, attributes
         /// (the settings pages pass their select2 binding fourth).</summary>
         public Element Select(string id, string @class, string style, string dataBind, string title, string name, bool multiple, Tuple<string, string>[] attributes = null)
         {
-            return Open("select", id, @class, style, title, dataBind, attributes, ("name", name), ("multiple", multiple ? (bool?)true : null));
+            return Open("select", id, @class, style, title, dataBind, Data(attributes), ("name", name), ("multiple", multiple ? (bool?)true : null));
         }
 
         /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>

@@ -24,7 +24,8 @@ namespace HttpFramework
             var o = new T();
             // Arrays of objects come as Name[i].Member (Name alone may carry their count).
             var nested = form.Keys.Where(x => x.IndexOf('[') > 0 && x.IndexOf("].", StringComparison.Ordinal) > 0).GroupBy(x => x.Substring(0, x.IndexOf('['))).ToArray();
-            foreach (var key in form.Keys.Where(x => x.IndexOf('[') < 0 && !nested.Any(y => y.Key == x)))
+            // Name alone, the count of an array of objects with no line posted, leaves the array unset.
+            foreach (var key in form.Keys.Where(x => x.IndexOf('[') < 0 && !nested.Any(y => y.Key == x) && !(typeof(T).GetField(x)?.FieldType.GetElementType() is { IsClass: true } e && e != typeof(string))))
                 SetMember(o, key, form[key]);
             foreach (var group in nested)
             {

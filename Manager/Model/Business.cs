@@ -126,6 +126,9 @@ namespace Manager.Model
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
 
+        /// <summary>The account a sale of this item posts its income to.</summary>
+        public Guid GetIncomeAccount() => ChartOfAccounts.InventorySales;
+
         /// <summary>The control account of this item among the business's inventory control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
             ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
@@ -139,7 +142,7 @@ namespace Manager.Model
         public string Name;
         public string Code;
         public bool ControlAccount;
-        public ControlAccountType ControlAccountType;
+        public ControlAccountType? ControlAccountType;
         public Guid? Group;
         public int? Position;
         /// <summary>The starting balance, unsigned; its type says whether it is a debit or a credit.</summary>
@@ -437,6 +440,63 @@ namespace Manager.Model
         /// <summary>The account starting balances are posted against: the ledger posts them to retained earnings.</summary>
         public static readonly Guid StartingBalanceEquity = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
         public static readonly Guid CapitalAccounts = Query.GeneralLedger.GeneralLedger.CapitalAccounts;
+        public static readonly Guid InventoryOnHand = Query.GeneralLedger.GeneralLedger.InventoryOnHand;
+        // The other built-in accounts the form view model names (labels and helper keys of its references).
+        public static readonly Guid InventorySales = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0a");
+        public static readonly Guid BillableExpensesAssetAccount = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0b");
+        public static readonly Guid BillableTimeInvoiced = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0c");
+        public static readonly Guid PayrollLiabilities = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0d");
+        public static readonly Guid WithholdingTax = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0e");
+        public static readonly Guid SpecialAccounts = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0f");
+        public static readonly Guid EmployeeClearingAccount = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f10");
+        public static readonly Guid FixedAssets = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f11");
+        public static readonly Guid IntangibleAssets = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f12");
+        public static readonly Guid ExpenseClaims = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f13");
+    }
+
+    /// <summary>Built-in items a line can name without a stored object.</summary>
+    public static class InBuiltInventoryItems
+    {
+        public static readonly Guid FreightIn = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f14");
+    }
+
+    /// <summary>An item sold or bought that keeps no quantity; its lines post to its sale or purchase account.</summary>
+    public sealed class NonInventoryItem : Object
+    {
+        public string Code;
+        public string Name;
+        public bool IsSaleItem;
+        public bool IsPurchaseItem;
+        public Guid? SaleAccount;
+        public Guid? PurchaseAccount;
+
+        public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
+    }
+
+    /// <summary>Inventory items sold together as one.</summary>
+    public sealed class InventoryKit : Object
+    {
+        public string Code;
+        public string Name;
+
+        public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
+    }
+
+    public sealed class FixedAsset : Object
+    {
+        public string Name;
+        public Guid? ControlAccount;
+    }
+
+    public sealed class IntangibleAsset : Object
+    {
+        public string Name;
+        public Guid? ControlAccount;
+    }
+
+    public sealed class InventoryLocation : Object
+    {
+        public string Name;
     }
 
     /// <summary>A stored tracking exception report: the profit and loss postings of a period with no tracking code.</summary>

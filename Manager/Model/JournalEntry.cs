@@ -90,6 +90,7 @@ namespace Manager.Model
         public string Name;
         public string Code;
         public Guid? ControlAccount;
+        public Guid? Currency;
         public bool Inactive;
 
         public override string ToString() => Name;

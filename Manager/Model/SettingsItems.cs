@@ -108,6 +108,7 @@ namespace Manager.Model
     public sealed class Employee : Object
     {
         public string Name;
+        public Guid? Currency;
     }
 
     /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>

@@ -156,12 +156,17 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Named shop")));
         var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Named shop").Key;
-        Assert.Contains("value: Name", await admin.GetStringAsync("/tracking-code-form" + q));
-        await admin.PostAsync("/tracking-code-form" + q, Form(("Name", "Project X")));
+        // The knockout form: the stored code loads into the view model; its hidden fields post it back by name.
+        var key = await (await admin.PostAsync("/tracking-code-form" + q, Form(("Name", "Project")))).Content.ReadAsStringAsync();
+        var page = await admin.GetStringAsync("/tracking-code-form" + q + "&Key=" + key);
+        Assert.Contains("viewModel.Name(\"Project\");", page);
+        Assert.Contains("attr: { name: &#39;Name&#39; }, value: Name", page);
+        await admin.PostAsync("/tracking-code-form" + q + "&Key=" + key, Form(("Name", "Project X"), ("Key", key)));
         await admin.PostAsync("/expense-claims-payer-form" + q, Form(("Name", "Dana")));
         await admin.PostAsync("/member-form" + q, Form(("Name", "Partner A")));
         await admin.PostAsync("/member-sub-account-form" + q, Form(("Name", "Drawings")));
         Assert.Contains("Project X", await admin.GetStringAsync("/tracking-codes" + q));
+        Assert.Equal(1, new ObjectStore().Get(Guid.Parse(q.Substring(8))).OfType<Manager.Model.TrackingCode>().Count());
         Assert.Contains("Dana", await admin.GetStringAsync("/expense-claims-payers" + q));
         var members = await admin.GetStringAsync("/capital-accounts" + q);
         Assert.Contains("Partner A", members);

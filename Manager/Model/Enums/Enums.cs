@@ -21,6 +21,13 @@ namespace Manager.Model.Enums
         Inventory,
         CashAtBank,
         CashOnHand,
+        FixedAssets,
+        IntangibleAssets,
+        SpecialAccount,
+        // The names the view model writer gives the same kinds (customers, suppliers, inventory).
+        TradeDebtor = Trade,
+        TradeCreditor = Payables,
+        InventoryOnHand = Inventory,
     }
 
     public enum CustomFieldStyle

@@ -5,8 +5,9 @@ using System.Reflection;
 using Manager.Query;
 using Manager.Model;
 using ManagerServer.Globalization;
+using Manager;
 using Manager.Model.Master;
-using ManagerServer.Data;
+using BaseCurrency = Manager.Query.BaseCurrency;
 
 namespace ManagerServer.Extensions
 {

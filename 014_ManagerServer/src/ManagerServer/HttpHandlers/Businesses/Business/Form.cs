@@ -72,6 +72,71 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         }
 
         /// <summary>
+        /// Shows the form: the knockout view model with the object's data (stored under Key, or new), the
+        /// form's fields bound to it, and the hidden fields that post its values by name.
+        /// </summary>
+        public sealed override void Get()
+        {
+            var o = Key == null ? new T() : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value) ?? new T { Key = Key.Value };
+            PreGet(o);
+            using (new Template(this, Text))
+            {
+                foreach (var script in new[] { "jquery/jquery-1-8-2-min.js", "jquery/jquery-ui-1-9-2-custom-min.js", "knockoutjs/knockout.js", "knockoutjs/knockout-sortable.js", "knockoutjs/knockout-dictionary.js", "select2/select2.js", "datepicker/bootstrap-datepicker.js" })
+                    Script("resources/" + script);
+                LinkStylesheet("resources/select2/select2.css");
+                LinkStylesheet("resources/datepicker/bootstrap-datepicker3.css");
+                using (Script())
+                {
+                    this.WriteKnockoutViewModelWithData(o);
+                    // The bindings the fields use: a reference as { id, text } through select2, a date as 'y-m-d' through the date picker.
+                    Write(@"
+ko.bindingHandlers.select2data = {
+    init: function(element, valueAccessor) {
+        var options = { width: $(element).attr('data-width'), allowClear: true, placeholder: $(element).attr('data-placeholder') || ' ' };
+        if ($(element).is('input') && $(element).attr('data-autocomplete'))
+            options.ajax = { url: $(element).attr('data-autocomplete'), dataType: 'json', data: function (term, page) { return { Term: term, Page: page, FilterBy: $(element).attr('data-autocomplete-filterby') }; }, results: function(data, page) { return data; } };
+        $(element).select2(options);
+        ko.utils.registerEventHandler(element, 'change', function () {
+            var data = $(element).select2('data');
+            if (data != null) {
+                data = jQuery.extend(true, {}, data);
+                if ($(element).is('select')) data.currency = $(element).find('option:selected').attr('data-currency');
+                delete data.element; delete data.disabled; delete data.locked;
+            }
+            valueAccessor()(data);
+        });
+    },
+    update: function(element, valueAccessor) {
+        var data = ko.utils.unwrapObservable(valueAccessor());
+        if ($(element).is('input')) $(element).select2('data', data);
+        else $(element).select2('val', data == null ? '' : data.id);
+    }
+};
+ko.bindingHandlers.datePicker = {
+    init: function(element, valueAccessor) {
+        var value = valueAccessor();
+        $(element).datepicker({ todayBtn: 'linked', todayHighlight: true, autoclose: true, format: 'yyyy-mm-dd' });
+        var parts = (ko.utils.unwrapObservable(value) || '').split('-');
+        if (parts.length == 3) $(element).datepicker('update', new Date(parseInt(parts[0]), parseInt(parts[1]) - 1, parseInt(parts[2])));
+        $(element).datepicker().on('changeDate', function(e) { value(e.date.getFullYear() + '-' + (e.date.getMonth() + 1) + '-' + e.date.getDate()); });
+        $(element).datepicker().on('clearDate', function(e) { value(null); });
+    }
+};");
+                }
+                using (PostForm(ToUrl()))
+                {
+                    InnerGet();
+                    DisplayHiddenFields(typeof(T), "");
+                    DisplayTempFieldIfApplicable();
+                    using (Div(style: "margin-top: 20px"))
+                        InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: Key == null && !IsUpdateOnly ? ManagerServer.Globalization.Strings.Create : ManagerServer.Globalization.Strings.Update);
+                }
+                using (Script())
+                    Write("ko.applyBindings(viewModel);");
+            }
+        }
+
+        /// <summary>
         /// Overrideable method to modify the object as appropriate before it is posted to the server from the form.
         /// </summary>
         protected virtual void BeforeCreateOrUpdate(T o)
@@ -154,7 +219,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 }
                 else if (field.FieldType == typeof(DateTime) || field.FieldType == typeof(DateTime?))
                 {
-                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: (" + field.Name + ".Year()+'-'+" + field.Name + ".Month()+'-'+" + field.Name + ".Day())");
+                    InputHidden(null, null, null, null, "attr: { name: '" + prefix + field.Name + "' }, value: " + field.Name);
                 }
                 else if (field.FieldType == typeof(int) || field.FieldType == typeof(int?))
                 {
