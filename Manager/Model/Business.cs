@@ -15,8 +15,11 @@ namespace Manager.Model
         public string Name;
         public string Code;
         public Guid? Currency;
+        public bool HasStartingBalance;
         public decimal StartingBalance;
         public decimal? CreditLimit;
+        /// <summary>The control account the bank account is kept in (the default Cash at Bank when not set).</summary>
+        public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
 

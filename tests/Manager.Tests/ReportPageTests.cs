@@ -42,7 +42,11 @@ public sealed class ReportPageTests(ServerFixture server)
         var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Start shop").Key;
         var key = Manager.Serialization.StartDate.ToString();
         await admin.PostAsync("/start-date-form" + q + "&Key=" + key, Form(("Key", key), ("Date", "2026-01-01")));
-        await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Main bank"), ("StartingBalance", "1000")));
+        // The bank account form offers the starting balance as at the start date; its hidden fields post it by name.
+        var form = await admin.GetStringAsync("/bank-account-form" + q);
+        Assert.Contains("Starting balance as at 1/1/2026", form);
+        Assert.Contains("attr: { name: &#39;StartingBalance&#39; }, value: StartingBalance", form);
+        await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Main bank"), ("HasStartingBalance", "true"), ("StartingBalance", "1000")));
         await admin.PostAsync("/cash-account-form" + q, Form(("Name", "Till"), ("StartingBalance", "200")));
 
         var page = await admin.GetStringAsync("/starting-balances" + q);

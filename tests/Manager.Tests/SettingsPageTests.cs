@@ -166,7 +166,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         await admin.PostAsync("/member-form" + q, Form(("Name", "Partner A")));
         await admin.PostAsync("/member-sub-account-form" + q, Form(("Name", "Drawings")));
         Assert.Contains("Project X", await admin.GetStringAsync("/tracking-codes" + q));
-        Assert.Equal(1, new ObjectStore().Get(Guid.Parse(q.Substring(8))).OfType<Manager.Model.TrackingCode>().Count());
+        Assert.Single(new ObjectStore().Get(Guid.Parse(q.Substring(8))).OfType<Manager.Model.TrackingCode>());
         Assert.Contains("Dana", await admin.GetStringAsync("/expense-claims-payers" + q));
         var members = await admin.GetStringAsync("/capital-accounts" + q);
         Assert.Contains("Partner A", members);

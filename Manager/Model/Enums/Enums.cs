@@ -24,6 +24,7 @@ namespace Manager.Model.Enums
         FixedAssets,
         IntangibleAssets,
         SpecialAccount,
+        User,
         // The names the view model writer gives the same kinds (customers, suppliers, inventory).
         TradeDebtor = Trade,
         TradeCreditor = Payables,

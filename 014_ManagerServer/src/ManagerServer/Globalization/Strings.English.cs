@@ -26,6 +26,11 @@ namespace ManagerServer.Globalization
         internal static string Billable_time => "Billable time";
         internal static string CalculatedRealizedGain => "Calculated Realized Gain";
         internal static string CapitalAccount => "Capital Account";
+        internal static string CashAtBank => "Cash at Bank";
+        internal static string ControlAccount => "Control Account";
+        internal static string CreditLimit => "Credit Limit";
+        internal static string Currency => "Currency";
+        internal static string Inactive => "Inactive";
         internal static string CapitalSubaccounts => "Capital Subaccounts";
         internal static string CashAccountSummary => "Cash Account Summary";
         internal static string CashFlowStatementGroups => "Cash Flow Statement Groups";
@@ -175,7 +180,9 @@ namespace ManagerServer.Globalization
         internal static string SpecialAccount => "Special Account";
         internal static string StartDateDescription => "Transactions before the start date are locked.";
         internal static string StartingBalance => "Starting Balance";
-        internal static string StartingBalanceAsAt => "Starting balance as at";
+        internal static string StartingBalanceAsAt => "Starting balance as at {0}";
+        internal static string StartingBalanceBankAccountDescription => "The balance of the bank account as at the start date.";
+        internal static string StartingBalanceNoStartDate => "Set the start date first to enter a starting balance.";
         internal static string StartingBalances => "Starting Balances";
         internal static string StatementBalance => "Statement Balance";
         internal static string SupplierStatement => "Supplier Statement";

@@ -94,6 +94,12 @@ namespace ManagerServer.HttpHandlers
                 Option();
             }
 
+            /// <summary>An option with its settings (an option's currency code) as data- attributes.</summary>
+            public void Option(string id, string @class, string style, string value, bool? selected, string display, string data, string text, params Tuple<string, string>[] attributes) {
+                using (Open("option", id, @class, style, null, null, attributes.Select(x => Tuple.Create("data-" + x.Item1, x.Item2)).ToArray(), ("value", value), ("selected", selected)))
+                    Write(display ?? text ?? value);
+            }
+
             public void Dispose() {
                 Write("</select>");
             }

@@ -1,6 +1,5 @@
 using HttpFramework;
 using HttpFramework.Html;
-using HtmlResource;
 using Manager.Model;
 using ManagerServer.Extensions;
 using System;
@@ -36,19 +35,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 			using (var r = t.Tr())
 			{
 				using (var d = r.Td(style: "vertical-align: top; padding-right: 5px"))
-				using (Div("form-group"))
+				using (Div(@class: "form-group"))
 				{
 					using (Label()) Write(_.Name);
 					InputText(className: "form-control input-sm", style: "width: 300px", dataBind: "value: Name");
 				}
 				using (var d = r.Td(style: "vertical-align: top; padding-right: 5px"))
-				using (Div("form-group"))
+				using (Div(@class: "form-group"))
 				{
 					using (Label()) Write(_.Code);
 					InputText(className: "form-control input-sm", style: "width: 100px", placeHolder: _.Optional, dataBind: "value: Code");
 				}
 				using (var d = r.Td(style: "vertical-align: top"))
-				using (Div("form-group"))
+				using (Div(@class: "form-group"))
 				{
 					using (Label()) Write(_.CreditLimit);
 					InputText(className: "form-control input-sm", style: "width: 100px", placeHolder: _.Optional, dataBind: "value: CreditLimit");
@@ -60,11 +59,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 			// currency.
 			if ((tmpCurrency = this.GetBaseCurrency()) != null)
 			{
-				using (Div("form-group"))
+				using (Div(@class: "form-group"))
 				{
 					using (Label()) Write(_.Currency);
 
-					using (Div("controls"))
+					using (Div(@class: "controls"))
 					using (var select = Select2("Currency", null, "width: 300px", null, tmpCurrency.Code + " - " + tmpCurrency.Name))
 					{
 						foreach (var item in Manager.Model.Master.Currencies.All)
@@ -94,11 +93,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 
 			if (assets.Any())
 			{
-				using (Div("form-group"))
+				using (Div(@class: "form-group"))
 				{
 					using (Label()) Write(_.ControlAccount);
 
-					using (Div("controls"))
+					using (Div(@class: "controls"))
 					using (var select = Select2("ControlAccount", null, "width: 300px", null, _.CashAtBank))
 					{
 						foreach (
@@ -114,14 +113,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 			// place of the amount field.
 			var startDate = Manager.Query.StartDate.GetStartDate(Objects, FileID.Value);
 
-			using (Div("checkbox"))
+			using (Div(@class: "checkbox"))
 			using (Label())
 			{
 				InputCheckbox(style: "margin-top: 3px", dataBind: "checked: HasStartingBalance");
 				if (startDate.HasValue) Write(string.Format(_.StartingBalanceAsAt, startDate.Value.ToLocalShortDisplayString()));
 				else Write(_.StartingBalance);
 			}
-			using (Div("form-group", null, "visible: HasStartingBalance"))
+			using (Div(@class: "form-group", dataBind: "visible: HasStartingBalance"))
 			{
 				if (!startDate.HasValue)
 				{
@@ -137,27 +136,27 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 							readOnly: true, value: startDate.Value.ToLocalShortDisplayString());
 
 						using (var d = r.Td())
-						using (Div("input-group", "margin-bottom: 0px"))
+						using (Div(@class: "input-group", style: "margin-bottom: 0px"))
 						{
 							d.InputText(className: "form-control input-sm", style: "width: 100px; text-align: right", placeHolder: "0", dataBind: "value: StartingBalance");
 							// The addon shows the selected currency's code, falling back to the
 							// base code when Currency() is null; with no base currency there is no
 							// addon at all.
 							if (tmpCurrency != null)
-								using (Span("input-group-addon input-sm", null, null, "text: (Currency() != null ? Currency().currency : '" + tmpCurrency.Code + "')"))
+								using (Span(@class: "input-group-addon input-sm", dataBind: "text: (Currency() != null ? Currency().currency : '" + tmpCurrency.Code + "')"))
 								{
 								}
 						}
 					}
 
-					using (P("help-block", "width: 350px")) Write(_.StartingBalanceBankAccountDescription);
+					using (P(@class: "help-block", style: "width: 350px")) Write(_.StartingBalanceBankAccountDescription);
 				}
 			}
 
 			// The inactive flag is shown only when editing an existing account, never on creation.
 			if (Key.HasValue)
 			{
-				using (Div("checkbox"))
+				using (Div(@class: "checkbox"))
 				using (Label())
 				{
 					InputCheckbox(value: "true", dataBind: "checked: Inactive");

@@ -9,9 +9,8 @@ using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankTransactions;
 // Until ConvertIntoCashAccount.cs and UncategorizedBankTransactions.cs build (cash receipts and payments,
 // bank rules, tax codes, employees): the convert button comes back to this list, the uncategorized count
-// leads to the account's transactions, and the built BankAndCashAccounts form edits an account.
+// leads to the account's transactions.
 using ConvertIntoCashAccount = ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankAccounts;
-using BankAccountForm = ManagerServer.HttpHandlers.Businesses.Business.BankAndCashAccounts.BankAccountForm;
 using UncategorizedBankTransactions = ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankTransactions.BankAccountTransactions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
