@@ -88,13 +88,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 using (Script())
                 {
                     this.WriteKnockoutViewModelWithData(o);
-                    // The bindings the fields use: a reference as { id, text } through select2, a date as 'y-m-d' through the date picker.
+                    // The bindings the fields use: a reference as { id, text } through select2 (the autocompletes answer { more, items: [{ key, text }] }), a date as 'y-m-d' through the date picker.
                     Write(@"
 ko.bindingHandlers.select2data = {
     init: function(element, valueAccessor) {
         var options = { width: $(element).attr('data-width'), allowClear: true, placeholder: $(element).attr('data-placeholder') || ' ' };
         if ($(element).is('input') && $(element).attr('data-autocomplete'))
-            options.ajax = { url: $(element).attr('data-autocomplete'), dataType: 'json', data: function (term, page) { return { Term: term, Page: page, FilterBy: $(element).attr('data-autocomplete-filterby') }; }, results: function(data, page) { return data; } };
+            options.ajax = { url: $(element).attr('data-autocomplete'), dataType: 'json', data: function (term, page) { return { Term: term, Page: page, FilterBy: $(element).attr('data-autocomplete-filterby') }; }, results: function(data, page) { return { more: data.more, results: $.map(data.items, function(x) { return $.extend({ id: x.key }, x); }) }; } };
         $(element).select2(options);
         ko.utils.registerEventHandler(element, 'change', function () {
             var data = $(element).select2('data');
