@@ -123,7 +123,7 @@ ko.bindingHandlers.datePicker = {
     }
 };");
                 }
-                using (PostForm(ToUrl()))
+                using (PostForm(ToUrl(), id: "objectForm"))
                 {
                     InnerGet();
                     DisplayHiddenFields(typeof(T), "");
@@ -131,8 +131,10 @@ ko.bindingHandlers.datePicker = {
                     using (Div(style: "margin-top: 20px"))
                         InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: Key == null && !IsUpdateOnly ? ManagerServer.Globalization.Strings.Create : ManagerServer.Globalization.Strings.Update);
                 }
+                // Posted in the background as the fields' names and values; then back to the referrer (or the business's start page), with the new key if asked.
+                var back = (Referrer == null ? null : HttpFramework.HttpHandler.UrlFromGuid(Referrer.Value)) is string url && url != "" ? url : new Start { FileID = FileID }.ToUrl();
                 using (Script())
-                    Write("ko.applyBindings(viewModel);");
+                    Write("ko.applyBindings(viewModel); $('#objectForm').submit(function() { $.post(this.action, $(this).serialize(), function(key) { location.href = " + Manager.StringExtensions.EncodeJsString(back) + (AppendKeyToReferrer ? " + '&Key=' + key" : "") + "; }).fail(function(x) { alert(x.responseText); }); return false; });");
             }
         }
 
