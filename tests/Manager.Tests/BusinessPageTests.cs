@@ -120,9 +120,13 @@ public sealed class BusinessPageTests(ServerFixture server)
     {
         var (admin, file) = await Business("Import shop");
         Assert.Contains("/import-customers", await admin.GetStringAsync("/customers?FileID=" + file));
+        // The pasted text's field is closed: the advice and the backup link follow it on the page.
+        Assert.Matches("(?s)name=\"Content\"></textarea>.*strongly recommended.*/backup", await admin.GetStringAsync("/import-customers?FileID=" + file));
         var content = "C7\tDelta GmbH\t12.5\nC8\t\"Epsilon, Inc\"\t\n";
         var preview = await admin.PostAsync("/import-customers?FileID=" + file, Form(("Content", content)));
-        Assert.Contains("Columns[2].FieldName", await preview.Content.ReadAsStringAsync());
+        // The preview posts the pasted text back in its hidden field, closed before the column choices.
+        var kept = Regex.Match(await preview.Content.ReadAsStringAsync(), "(?s)name=\"Content\">([^<]*)</textarea>.*Columns\\[2\\].FieldName");
+        Assert.Equal(content, WebUtility.HtmlDecode(kept.Groups[1].Value));
 
         var imported = await admin.PostAsync("/import-customers?FileID=" + file, Form(("Content", content), ("Import", "true"), ("Columns", "3"),
             ("Columns[0].FieldName", "Code"), ("Columns[1].FieldName", "Name"), ("Columns[2].FieldName", "")));
