@@ -207,6 +207,10 @@ namespace Manager.Model
         public decimal? DiscountAmount;
         [References(typeof(TrackingCode))]
         public Guid? TrackingCode;
+        /// <summary>The invoice a cash receipt's or payment's line settles.</summary>
+        public Guid? Invoice;
+        /// <summary>The key a line posted to billable expenses is kept under until it is billed.</summary>
+        public Guid? Disbursement;
 
         public TransactionLine Clone() => (TransactionLine)MemberwiseClone();
     }
@@ -345,6 +349,32 @@ namespace Manager.Model
         public DateTime? BankClearDate;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+    }
+
+    /// <summary>Money received into (paid out of) a cash account, suspense when none; each line to its account, or the
+    /// receivable (payable) of the customer (supplier) it names.</summary>
+    public abstract class CashTransaction : Object
+    {
+        public DateTime Date;
+        public string Reference;
+        [References(typeof(CashAccount))]
+        public Guid? CashAccount;
+        public string Description;
+        public TransactionLine[] Lines;
+        [References(typeof(InventoryLocation))]
+        public Guid? InventoryLocation;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
+    }
+
+    public sealed class CashReceipt : CashTransaction
+    {
+        public string Payer;
+    }
+
+    public sealed class CashPayment : CashTransaction
+    {
+        public string Payee;
     }
 
     /// <summary>A bank statement the books were reconciled to: the account and the statement's date.</summary>

@@ -66,7 +66,7 @@ namespace Manager.Model
     /// fetched into the business's own file (IsLocal).</summary>
     public sealed class Attachment : Object
     {
-        public Guid Object;
+        public Guid? Object;
         public string Name;
         public Guid Account;
         public Guid File;

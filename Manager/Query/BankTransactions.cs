@@ -6,6 +6,23 @@ using Manager.Model.Enums;
 
 namespace Manager.Query
 {
+    /// <summary>A movement of a bank or cash account as its transactions list shows it.</summary>
+    public class AccountTransactionItem<TType> where TType : struct, Enum
+    {
+        public Guid Transaction;
+        public TType Type;
+        public DateTime Date;
+        public string Reference;
+        public string Description;
+        public string Contact;
+        public Guid? Account;
+        public string AccountName;
+        public Guid? Currency;
+        /// <summary>Money in positive, money out negative.</summary>
+        public decimal Amount;
+        public Dictionary<Guid, string> CustomFields;
+    }
+
     /// <summary>Every movement of the business's bank accounts: starting balances, receipts, payments
     /// and both sides of inter-account transfers, with their clearing status.</summary>
     public static class BankTransactions
@@ -18,22 +35,10 @@ namespace Manager.Query
             InterAccountTransfer,
         }
 
-        public sealed class Item
+        public sealed class Item : AccountTransactionItem<ItemType>
         {
-            public Guid Transaction;
-            public ItemType Type;
-            public DateTime Date;
-            public string Reference;
-            public string Description;
-            public string Contact;
-            public Guid? Account;
-            public string AccountName;
-            public Guid? Currency;
-            /// <summary>Money in positive, money out negative.</summary>
-            public decimal Amount;
             public BankClearStatus Status;
             public DateTime? ClearDate;
-            public Dictionary<Guid, string> CustomFields;
         }
 
         public static Item[] GetBankTransactions(ObjectStore objects, Guid fileId)

@@ -298,4 +298,34 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(new[] { kept }, new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Receipt>().Select(x => x.Key));
         Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Payment>());
     }
+
+    [Fact]
+    public async Task A_cash_receipt_and_a_cash_payment_move_the_cash_account_on_the_summary()
+    {
+        var (admin, file) = await Business("Cash shop");
+        var till = await Create(admin, "/cash-account-form", file, ("Name", "Till"), ("StartingBalance", "100"));
+        var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().PutMany(Guid.Parse(file), new Manager.Model.Object[] { new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" } });
+        // The form's lines grid: a row a line, the account picker listing the business's accounts.
+        Assert.Matches("(?s)foreach: Lines.*select2data: Account.*>Sales</option>.*click: AddLines", await admin.GetStringAsync("/cash-receipt-form?FileID=" + file));
+
+        // 2 x 25 + 10 received, 35 paid: the till holds 100 + 60 - 35.
+        await Create(admin, "/cash-receipt-form", file, ("Date", "2026-04-02"), ("CashAccount", till), ("Payer", "Walk-in"),
+            ("Lines[0].Description", "Cash sale"), ("Lines[0].Account", sales.ToString()), ("Lines[0].Qty", "2"), ("Lines[0].Amount", "25"), ("Lines[1].Account", sales.ToString()), ("Lines[1].Qty", ""), ("Lines[1].Amount", "10"));
+        await Create(admin, "/cash-payment-form", file, ("Date", "2026-04-03"), ("CashAccount", till), ("Payee", "Landlord"), ("Lines[0].Account", rent.ToString()), ("Lines[0].Amount", "35"));
+        var list = await admin.GetStringAsync("/cash-transactions?FileID=" + file);
+        Assert.Contains("Walk-in", list);
+        Assert.Contains("-35.00", list);
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Cash on hand</td><td[^>]*>125.00", summary);
+        Assert.Matches("Till</td><td[^>]*>125.00", summary);
+        Assert.Matches("Sales</td><td[^>]*>60.00", summary);
+        Assert.Matches("Rent</td><td[^>]*>35.00", summary);
+
+        // The knockout form requires no field (an empty cash account posts to suspense); what it refuses is a date on or before the lock date.
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.LockDate { Key = Manager.Serialization.LockDate, Date = new DateTime(2026, 5, 1) });
+        var refused = await admin.PostAsync("/cash-payment-form?FileID=" + file, Form(("Date", "2026-05-01"), ("CashAccount", till), ("Lines[0].Amount", "5")));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Matches("Till</td><td[^>]*>125.00", await admin.GetStringAsync("/summary?FileID=" + file));
+    }
 }

@@ -126,6 +126,20 @@ namespace Manager.Query.GeneralLedger
                 }
             }
             var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
+            // A cash receipt (payment): money into (out of) a cash account, suspense when none; each line's total to its
+            // account, or to the receivable (payable) of the customer (supplier) it names.
+            var customers = all.OfType<Customer>().Select(x => x.Key).ToHashSet();
+            var suppliers = all.OfType<Supplier>().Select(x => x.Key).ToHashSet();
+            foreach (var c in all.OfType<CashTransaction>())
+            {
+                var (type, sign, lines) = (c is CashReceipt ? TransactionType.CashReceipt : TransactionType.CashPayment, c is CashReceipt ? 1m : -1m, c.Lines ?? new TransactionLine[0]);
+                yield return new GeneralLedgerTransaction { Source = c.Key, TransactionType = type, Date = c.Date, Account = c.CashAccount != null ? CashOnHand : Suspense, Subaccount = c.CashAccount, Description = c.Description, Amount = sign * lines.Sum(LineTotal) };
+                foreach (var line in lines)
+                {
+                    var contact = line.Account != null && (customers.Contains(line.Account.Value) || suppliers.Contains(line.Account.Value));
+                    yield return new GeneralLedgerTransaction { Source = c.Key, TransactionType = type, Date = c.Date, Account = !contact ? line.Account ?? Suspense : customers.Contains(line.Account.Value) ? AccountsReceivable : AccountsPayable, Subaccount = contact ? line.Account : null, Description = line.Description ?? c.Description, Amount = -sign * LineTotal(line), TrackingCode = line.TrackingCode };
+                }
+            }
             // A receipt or payment in the newer form: money into (out of) a bank or cash account; each line to its
             // account, the receivable or payable of the customer or supplier it names, or a special account.
             foreach (var (o, date, account, lines, sign) in all.OfType<Receipt>().Select(r => ((Model.Object)r, r.Date, r.ReceivedIn, (r.Lines ?? new Receipt.Line[0]).Select(x => (x.Account, x.AccountsReceivableCustomer, x.AccountsPayableSupplier, x.SpecialAccount, x.Description, x.Amount)).ToArray(), 1m))

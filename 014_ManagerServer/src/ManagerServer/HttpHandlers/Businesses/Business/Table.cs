@@ -89,6 +89,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public HttpFramework.HttpHandler View;
             /// <summary>An inactive object's row shows greyed.</summary>
             public bool Inactive;
+            /// <summary>The row's object has attachments (marked beside its links).</summary>
+            public bool Attachments;
         }
 
         private protected sealed override string GetListTitle() => GetTitle();
@@ -100,6 +102,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         protected abstract IEnumerable<Row> GetRows();
 
         protected virtual TitleButton[] GetPrimaryButtons() => new TitleButton[0];
+
+        /// <summary>The label the primary buttons stand under as a group (none by default).</summary>
+        protected virtual string GetGroupButtonText() => null;
 
         /// <summary>The batch page the list links below itself (none by default); it gets the list's business.</summary>
         protected virtual BatchOperations GetBatchOperations() => null;
@@ -125,6 +130,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             {
                 using (Span(@class: "text-2xl font-bold", style: "margin-right: 20px"))
                     Write(WebUtility.HtmlEncode(GetTitle()));
+                if (GetGroupButtonText() is string group)
+                    using (Span(style: "margin-right: 10px; color: #666"))
+                        Write(WebUtility.HtmlEncode(group) + ":");
                 foreach (var b in GetPrimaryButtons())
                     using (PrimaryLink(b.HttpHandler.ToUrl()))
                         Write(WebUtility.HtmlEncode(b.Name));
@@ -155,6 +163,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                                 if (r.View != null)
                                     using (A(r.View.ToUrl()))
                                         Write(Strings.View);
+                                if (r.Attachments)
+                                    Write(" &#128206;");
                             }
                         for (var i = 0; i < columns.Length; i++)
                         {

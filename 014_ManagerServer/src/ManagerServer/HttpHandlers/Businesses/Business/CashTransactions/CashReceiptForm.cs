@@ -18,7 +18,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
     /// receipt, never an existing one.
     /// </summary>
     class CashReceiptForm
-        : CashTransactions.Form<CashReceipt>
+        : Form<CashReceipt>
     {
         protected override string Text => Strings.Receipt;
 

@@ -13,12 +13,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
     /// Read-only page for one cash receipt, with edit and clone actions.
     /// </summary>
     class CashReceiptView
-        : CashTransactions.View
+        : View
     {
         protected override string Header => Strings.Receipt;
 
         protected override Form GetEditHandler() =>
-            new CashTransactions.CashReceiptForm
+            new CashReceiptForm
             {
                 FileID = this.FileID,
                 Key = this.Key,
@@ -30,7 +30,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
         /// receipt's key is appended to the referrer so a view page is opened afterwards.
         /// </summary>
         protected override Form GetCloneHandler() =>
-            new CashTransactions.CashReceiptForm
+            new CashReceiptForm
             {
                 FileID = this.FileID,
                 Clone = this.Key,

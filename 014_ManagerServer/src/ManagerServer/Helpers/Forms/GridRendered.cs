@@ -1,0 +1,115 @@
+namespace ManagerServer.Helpers.Forms
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using Manager.Model;
+    using ManagerServer.Globalization;
+    using ManagerServer.HttpHandlers;
+    using ManagerServer.HttpHandlers.Special;
+
+    /// <summary>
+    /// The lines grid of a knockout form: a table over the view model's lines array (foreach), one
+    /// input a column the flags turn on, each bound to the line's field of the same name, with a
+    /// link removing a line and a button adding one. The account picker lists the business's
+    /// accounts and the built-in accounts the flags name. Flags for accounts or columns the model's
+    /// lines and ledger do not hold (debits and credits, fixed and intangible assets, payroll,
+    /// expense claims, billable expenses and time, withholding tax, freight in, custom fields) are
+    /// accepted and show nothing.
+    /// </summary>
+    internal sealed class GridRendered
+    {
+        readonly HtmlResource h;
+
+        public GridRendered(HtmlResource htmlResource)
+        {
+            h = htmlResource;
+        }
+
+        public void Render(string propertyName, Guid? fileId, bool debitsCreditsColumn, bool unitPriceColumn, bool salesInvoiceItemColumn, bool taxLiabilityAccount, bool accountsReceivableAccount, bool accountsPayableAccount, bool retainedEarningsAccount, bool expenseCategoryFirst, bool amountColumn, bool purchaseInvoiceItemsColumn, bool discountColumn, bool inventoryOnHandAccount, bool notExposed1, bool accountColumn, bool qtyColumn, bool fixedAssets, bool capitalAccounts, bool workInProgressIncome, bool notExposed2, bool gainLossOnDisposal, bool employeeClearingAccount, bool payrollLiabilities, bool expenseClaims, bool billableExpenses, bool billableExpensesWithoutSubaccount, string currencyExpression, bool intangibleAssets, bool withholdingTax, bool freightIn, bool trackingCodes, Guid? customFields)
+        {
+            // The columns in order: header and the cell writing the line's input.
+            var columns = new List<(string Header, Action Cell)>();
+            if (salesInvoiceItemColumn || purchaseInvoiceItemsColumn)
+                columns.Add((Strings.Item, () => Picker("Item", Strings.Item, new InventoryItemAutocomplete { FileID = fileId }.ToUrl())));
+            var description = (Strings.Description, (Action)(() => h.InputText(@class: "form-control input-sm", style: "width: 250px", dataBind: "value: Description")));
+            if (!expenseCategoryFirst)
+                columns.Add(description);
+            if (accountColumn)
+                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (accountsReceivableAccount, ChartOfAccounts.AccountsReceivable, Strings.Accounts_receivable), (accountsPayableAccount, ChartOfAccounts.AccountsPayable, Strings.Accounts_payable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand), (capitalAccounts, ChartOfAccounts.CapitalAccounts, Strings.CapitalAccounts) })));
+            if (expenseCategoryFirst)
+                columns.Add(description);
+            if (qtyColumn)
+                columns.Add((Strings.Qty, () => Number("Qty", 60)));
+            if (unitPriceColumn || amountColumn)
+                columns.Add((qtyColumn && unitPriceColumn ? Strings.Unit_price : Strings.Amount, () => Number("Amount", 100)));
+            if (discountColumn)
+                columns.Add((Strings.Discount, () => Number("DiscountAmount", 80)));
+            // The line's total: quantity (1 when none) times the amount, less the discount.
+            const string lineTotal = "((parseFloat(Qty()) || (Qty() === 0 ? 0 : 1)) * (parseFloat(Amount()) || 0) - (parseFloat(DiscountAmount()) || 0))";
+            if (amountColumn && (qtyColumn || discountColumn))
+                columns.Add((Strings.Total, () => { using (h.Span(dataBind: "text: " + lineTotal + ".toFixed(2)")) { } }));
+            if (trackingCodes)
+                columns.Add((Strings.TrackingCode, () => Picker("TrackingCode", Strings.TrackingCode, new TrackingCodesAutocomplete { FileID = fileId }.ToUrl())));
+
+            using (h.Table(@class: "table", style: "width: auto; margin-bottom: 5px"))
+            {
+                using (h.THead())
+                using (h.Tr())
+                {
+                    foreach (var column in columns)
+                        using (h.Th(style: "text-align: left"))
+                            h.Write(column.Header);
+                    using (h.Th()) { }
+                }
+                using (h.TBody(dataBind: "foreach: " + propertyName))
+                using (h.Tr())
+                {
+                    foreach (var column in columns)
+                        using (h.Td(style: "vertical-align: top"))
+                            column.Cell();
+                    // The last line is not removed: the form keeps one to fill in.
+                    using (h.Td(style: "vertical-align: top"))
+                    using (h.A("#", @class: "close", style: "float: none", dataBind: "click: $root.Remove" + propertyName + ", visible: $root." + propertyName + "().length > 1"))
+                        h.Write("&times;");
+                }
+                if (amountColumn)
+                    using (h.TFoot())
+                    using (h.Tr(style: "font-weight: bold"))
+                    {
+                        using (h.Td(colspan: columns.Count - 1, style: "text-align: right"))
+                            h.Write(Strings.Total);
+                        var currency = currencyExpression == null ? "''" : "(function() { try { return " + currencyExpression + " || ''; } catch (e) { return ''; } })()";
+                        using (h.Td(dataBind: "text: " + currency + " + ' ' + " + propertyName + "().reduce(function(sum, line) { return sum + (function(Qty, Amount, DiscountAmount) { return " + lineTotal + "; })(line.Qty, line.Amount, line.DiscountAmount); }, 0).toFixed(2)")) { }
+                        using (h.Td()) { }
+                    }
+            }
+            using (h.Div(style: "margin-bottom: 15px"))
+            using (h.Button(@class: "btn btn-default btn-xs", dataBind: "click: Add" + propertyName))
+                h.Write("New line");
+        }
+
+        void Number(string field, int width) =>
+            h.InputText(@class: "form-control input-sm", style: "width: " + width + "px; text-align: right", dataBind: "value: " + field);
+
+        /// <summary>A reference chosen through an autocomplete (select2 over the JSON it answers).</summary>
+        void Picker(string field, string placeholder, string autocomplete) =>
+            h.InputHidden(dataBind: "select2data: " + field, attribs: new[] { Tuple.Create("placeholder", placeholder), Tuple.Create("width", "200px"), Tuple.Create("autocomplete", autocomplete) });
+
+        /// <summary>The account: the business's balance sheet accounts (but control accounts) and profit and loss accounts, and the built-in accounts turned on.</summary>
+        void AccountPicker(Guid fileId, (bool On, Guid Key, string Name)[] builtIn)
+        {
+            var objects = h.Objects.Get(fileId);
+            var accounts = builtIn.Where(x => x.On).Select(x => (x.Key, x.Name))
+                .Concat(objects.OfType<BalanceSheetAccount>().Where(x => !x.ControlAccount).Select(x => (x.Key, x.Name)))
+                .Concat(objects.OfType<ProfitAndLossStatementAccount>().Select(x => (x.Key, x.Name)))
+                .OrderBy(x => x.Name);
+            using (HttpFramework.Html.Select select = h.Select(@class: "form-control input-sm", dataBind: "select2data: Account", attributes: new[] { Tuple.Create("placeholder", Strings.Suspense), Tuple.Create("width", "200px") }))
+            {
+                select.Option();
+                foreach (var (key, name) in accounts)
+                    select.Option(key.ToString(), System.Net.WebUtility.HtmlEncode(name));
+            }
+        }
+    }
+}
