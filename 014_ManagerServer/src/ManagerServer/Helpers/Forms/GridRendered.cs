@@ -46,9 +46,11 @@ namespace ManagerServer.Helpers.Forms
             if (discountColumn)
                 columns.Add((Strings.Discount, () => Number("DiscountAmount", 80)));
             // The line's total: quantity (1 when none) times the amount, less the discount.
-            const string lineTotal = "((parseFloat(Qty()) || (Qty() === 0 ? 0 : 1)) * (parseFloat(Amount()) || 0) - (parseFloat(DiscountAmount()) || 0))";
+            const string lineTotal = "((Qty() == null || Qty() === '' ? 1 : parseFloat(Qty()) || 0) * (parseFloat(Amount()) || 0) - (parseFloat(DiscountAmount()) || 0))";
             if (amountColumn && (qtyColumn || discountColumn))
                 columns.Add((Strings.Total, () => { using (h.Span(dataBind: "text: " + lineTotal + ".toFixed(2)")) { } }));
+            // The lines' total stands under the last amount column.
+            var totalAt = columns.Count - 1;
             if (trackingCodes)
                 columns.Add((Strings.TrackingCode, () => Picker("TrackingCode", Strings.TrackingCode, new TrackingCodesAutocomplete { FileID = fileId }.ToUrl())));
 
@@ -77,11 +79,11 @@ namespace ManagerServer.Helpers.Forms
                     using (h.TFoot())
                     using (h.Tr(style: "font-weight: bold"))
                     {
-                        using (h.Td(colspan: columns.Count - 1, style: "text-align: right"))
+                        using (h.Td(colspan: totalAt, style: "text-align: right"))
                             h.Write(Strings.Total);
                         var currency = currencyExpression == null ? "''" : "(function() { try { return " + currencyExpression + " || ''; } catch (e) { return ''; } })()";
                         using (h.Td(dataBind: "text: " + currency + " + ' ' + " + propertyName + "().reduce(function(sum, line) { return sum + (function(Qty, Amount, DiscountAmount) { return " + lineTotal + "; })(line.Qty, line.Amount, line.DiscountAmount); }, 0).toFixed(2)")) { }
-                        using (h.Td()) { }
+                        using (h.Td(colspan: columns.Count - totalAt)) { }
                     }
             }
             using (h.Div(style: "margin-bottom: 15px"))
@@ -104,7 +106,7 @@ namespace ManagerServer.Helpers.Forms
                 .Concat(objects.OfType<BalanceSheetAccount>().Where(x => !x.ControlAccount).Select(x => (x.Key, x.Name)))
                 .Concat(objects.OfType<ProfitAndLossStatementAccount>().Select(x => (x.Key, x.Name)))
                 .OrderBy(x => x.Name);
-            using (HttpFramework.Html.Select select = h.Select(@class: "form-control input-sm", dataBind: "select2data: Account", attributes: new[] { Tuple.Create("placeholder", Strings.Suspense), Tuple.Create("width", "200px") }))
+            using (HttpFramework.Html.Select select = h.Select(dataBind: "select2data: Account", attributes: new[] { Tuple.Create("placeholder", Strings.Suspense), Tuple.Create("width", "200px") }))
             {
                 select.Option();
                 foreach (var (key, name) in accounts)
