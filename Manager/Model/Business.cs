@@ -207,9 +207,11 @@ namespace Manager.Model
         public decimal? DiscountAmount;
         [References(typeof(TrackingCode))]
         public Guid? TrackingCode;
-        /// <summary>The invoice a cash receipt's or payment's line settles.</summary>
+        /// <summary>The invoice a cash receipt's or payment's line settles (set by their forms; the model-built forms show no column).</summary>
+        [ScaffoldColumn(false)]
         public Guid? Invoice;
         /// <summary>The key a line posted to billable expenses is kept under until it is billed.</summary>
+        [ScaffoldColumn(false)]
         public Guid? Disbursement;
 
         public TransactionLine Clone() => (TransactionLine)MemberwiseClone();

@@ -308,6 +308,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         new ObjectStore().PutMany(Guid.Parse(file), new Manager.Model.Object[] { new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" } });
         // The lines grid: a row a line, the account picker listing the business's accounts; the notes may stay empty.
         Assert.Matches("(?s)foreach: Lines.*select2data: Account.*>Sales</option>.*click: AddLines.*value: Notes\"></textarea>", await admin.GetStringAsync("/cash-receipt-form?FileID=" + file));
+        // The lines' invoice and disbursement keys the cash forms set get no column on the model-built forms.
+        Assert.DoesNotContain("].Disbursement", await admin.GetStringAsync("/receipt-form?FileID=" + file));
 
         // 2 x 25 + 10 received, 35 paid: the till holds 100 + 60 - 35.
         await Create(admin, "/cash-receipt-form", file, ("Date", "2026-04-02"), ("CashAccount", till), ("Payer", "Walk-in"),

@@ -178,7 +178,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         void Lines(string name, Type type, Array lines)
         {
-            var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
+            // A line field the model keeps off the page (set by the knockout forms) gets no column.
+            var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.GetCustomAttribute<ScaffoldColumnAttribute>()?.Scaffold != false).ToArray();
             var count = Math.Max(3, (lines?.Length ?? 0) + 1);
             using (Table(@class: "border-collapse"))
             {
