@@ -498,10 +498,12 @@ namespace HttpFramework
             return Open("optgroup", id, @class, style, null, null, null, ("label", label));
         }
 
-        public Element Textarea(string id = null, string @class = null, string name = null, string style = null, int? rows = null, string placeholder = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, bool? @readonly = null, bool? required = null, bool? spellCheck = null, bool? resizable = null)
+        /// <summary>A whole text area holding value (the pages write it as one statement).</summary>
+        public void Textarea(string id = null, string @class = null, string name = null, string style = null, int? rows = null, string placeholder = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, bool? @readonly = null, bool? required = null, bool? spellCheck = null, bool? resizable = null, string value = null)
         {
             // resizable: a text area is resizable unless its style says otherwise.
-            return Open("textarea", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, ("name", name), ("rows", rows), ("placeholder", placeholder), ("readonly", @readonly), ("required", required), ("spellcheck", spellCheck == null ? null : spellCheck.Value ? "true" : "false"));
+            using (Open("textarea", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, ("name", name), ("rows", rows), ("placeholder", placeholder), ("readonly", @readonly), ("required", required), ("spellcheck", spellCheck == null ? null : spellCheck.Value ? "true" : "false")))
+                Write(WebUtility.HtmlEncode(value ?? ""));
         }
 
     }

@@ -62,11 +62,10 @@ namespace ManagerServer.HttpHandlers
             InputText(id: id, @class: @class, name: name, style: style, value: value, disabled: disabled, placeholder: placeholder, dataBind: dataBind, maxlength: maxlength, autofocus: autofocus, required: required, attribs: attributes);
         }
 
-        /// <summary>An empty text area in the long positional form the older settings forms write it (the tenth, as the recurring
-        /// sales invoice form names it, is htmlEncode: the notes and footers it writes are not required).</summary>
-        internal void Textarea(string id, string @class, string style, string name, string placeholder, string title, string maxlength, string dataBind, string rows, bool? htmlEncode, bool disabled = false, Tuple<string, string>[] attributes = null) {
-            using (Textarea(id: id, @class: @class, name: name, style: style, placeholder: placeholder, dataBind: dataBind)) {
-            }
+        /// <summary>A text area in the positional form the older pages write it: id, class, style, name, then (the import
+        /// page's preview) its value; the tenth, as the recurring sales invoice form names it, is htmlEncode.</summary>
+        internal void Textarea(string id, string @class, string style, string name, string placeholder = null, string value = null, string maxlength = null, string dataBind = null, string rows = null, bool? htmlEncode = null, bool disabled = false, Tuple<string, string>[] attributes = null) {
+            base.Textarea(id: id, @class: @class, name: name, style: style, placeholder: placeholder, dataBind: dataBind, value: value);
         }
 
         internal void InputDate(string dataBindValue = null, string placeholder = null) {

@@ -64,7 +64,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 						{
 							using (this.Label())
 								this.Write("Copy data from a spreadsheet and paste it into the text field below");
-							using (this.Textarea(null, "form-control input-sm", style: "width: 100%; height: 200px", name: "Content")) { }
+							this.Textarea(null, "form-control input-sm", "width: 100%; height: 200px", "Content");
 
 							using (this.P(className: "help-block", style: "margin-bottom: 5px"))
 								this.Write("It is strongly recommended you backup this accounting file before importing in case the import will not import your data correctly and you will require to revert the import.");
@@ -185,7 +185,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 				using (new Template(this, "Import"))
 				using (this.Form(ToUrl(), null, "POST"))
 				{
-					this.Textarea(null, null, style: "display: none", name: "Content").Write(System.Net.WebUtility.HtmlEncode(formData.Content ?? ""));
+					this.Textarea(null, null, "display: none", "Content", null, formData.Content);
 					this.InputHidden(null, "Columns", columns.ToString());
 					this.InputHidden(null, "Import", true.ToString());
 

@@ -230,8 +230,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             }
             else if (field.Name.EndsWith("Address") || field.Name == "Notes")
             {
-                using (Textarea(id: name, name: name, style: style + "; width: 300px"))
-                    Write(WebUtility.HtmlEncode(value as string ?? ""));
+                Textarea(id: name, name: name, style: style + "; width: 300px", value: value as string);
             }
             else
                 InputText(id: name, name: name, style: style, value: value is IFormattable f ? f.ToString(null, System.Globalization.CultureInfo.InvariantCulture) : value?.ToString());

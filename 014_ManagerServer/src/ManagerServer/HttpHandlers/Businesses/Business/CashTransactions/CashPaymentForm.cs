@@ -148,7 +148,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 			{
 				using (Label())
 					Write(ManagerServer.Globalization.Strings.Notes);
-				using (Textarea(class_: "form-control input-sm", style: "width: 400px; height: 100px", resizable: true, bindTo: "value: Notes")) { }
+				Textarea(class_: "form-control input-sm", style: "width: 400px; height: 100px", resizable: true, bindTo: "value: Notes");
 			}
 		}
 

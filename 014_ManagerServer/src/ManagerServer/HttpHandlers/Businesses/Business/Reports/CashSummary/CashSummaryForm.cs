@@ -127,7 +127,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
                     Write(ManagerServer.Globalization.Strings.Footer);
 
                 // The footer is shown read-only, so it cannot be edited from this form.
-                using (Textarea(@class: "form-control input-sm", style: "width: 500px; height: 100px", data_bind: "value: Footer", @readonly: true)) { }
+                Textarea(@class: "form-control input-sm", style: "width: 500px; height: 100px", data_bind: "value: Footer", @readonly: true);
             }
 
             // The account codes option is offered only when account codes are in use for this

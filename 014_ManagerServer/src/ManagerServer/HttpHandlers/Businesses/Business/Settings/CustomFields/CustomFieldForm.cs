@@ -121,7 +121,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomFields
                     {
                         // Marked required even though hidden for other field types, so browser
                         // validation on a hidden field depends on how the framework submits.
-                        using (this.Textarea(required: true, @class: "form-control input-sm", style: "height: 100px; width: 250px", placeholder: Strings.OneOptionPerLine, bind: "value: DropdownValues")) { }
+                        this.Textarea(required: true, @class: "form-control input-sm", style: "height: 100px; width: 250px", placeholder: Strings.OneOptionPerLine, bind: "value: DropdownValues");
                     }
                 }
 
@@ -172,7 +172,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomFields
                     }
                     using (this.Div(@class: "controls", bind: "visible: (FieldType() == '" + CustomFieldStyle.ParagraphText.ToString() + "')"))
                     {
-                        using (this.Textarea(@class: "form-control input-sm", style: "height: 100px", bind: "value: DefaultValue, css: 'makeMultiText'+FieldSize()")) { }
+                        this.Textarea(@class: "form-control input-sm", style: "height: 100px", bind: "value: DefaultValue, css: 'makeMultiText'+FieldSize()");
                     }
                 }
             }
