@@ -31,6 +31,8 @@ namespace Manager
         public static readonly Guid Supplier = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f05");
         public static readonly Guid SalesInvoice = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f04");
         public static readonly Guid CashTransaction = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f06");
+        public static readonly Guid InventoryItem = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f07");
+        public static readonly Guid NonInventoryItem = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f08");
     
 
         /// <summary>The key custom fields and the audit trail file a type under: the field of this class named

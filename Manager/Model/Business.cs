@@ -205,6 +205,11 @@ namespace Manager.Model
         public decimal Amount;
         public Guid? TaxCode;
         public decimal? DiscountAmount;
+        /// <summary>A discount in percent (no form sets it yet, so the model-built forms show no column).</summary>
+        [ScaffoldColumn(false)]
+        public decimal? Discount;
+        [ScaffoldColumn(false)]
+        public Dictionary<Guid, string> CustomFields;
         [References(typeof(TrackingCode))]
         public Guid? TrackingCode;
         /// <summary>The invoice a cash receipt's or payment's line settles (set by their forms; the model-built forms show no column).</summary>
@@ -504,6 +509,8 @@ namespace Manager.Model
         public bool IsPurchaseItem;
         public Guid? SaleAccount;
         public Guid? PurchaseAccount;
+        public string UnitName;
+        public Dictionary<Guid, string> CustomFields;
 
         public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }
@@ -513,6 +520,7 @@ namespace Manager.Model
     {
         public string Code;
         public string Name;
+        public string UnitName;
 
         public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }

@@ -330,4 +330,18 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         Assert.Matches("Till</td><td[^>]*>125.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
+
+    [Fact]
+    public async Task A_cash_receipt_shows_its_lines_and_total_on_its_view()
+    {
+        var (admin, file) = await Business("Cash view shop");
+        var sales = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" });
+        var key = await Create(admin, "/cash-receipt-form", file, ("Date", "2026-04-02"), ("Payer", "Walk-in"),
+            ("Lines[0].Description", "Cash sale"), ("Lines[0].Account", sales.ToString()), ("Lines[0].Qty", "2"), ("Lines[0].Amount", "25"), ("Lines[1].Account", sales.ToString()), ("Lines[1].Amount", "10"));
+        Assert.Contains("/cash-receipt-view?FileID=" + file + "&amp;Key=" + key, await admin.GetStringAsync("/cash-transactions?FileID=" + file));
+        // 2 x 25 and 10 (no quantity: the amount is the line's), 60 in all.
+        var view = await admin.GetStringAsync("/cash-receipt-view?FileID=" + file + "&Key=" + key);
+        Assert.Matches("(?s)Walk-in.*>Cash sale</td><td[^>]*>2.00</td><td[^>]*>25.00</td><td[^>]*>50.00</td>.*>Sales</td><td[^>]*></td><td[^>]*>10.00</td><td[^>]*>10.00</td>.*>Total</td><td[^>]*>60.00</td>", view);
+    }
 }

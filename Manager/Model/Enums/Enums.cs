@@ -11,6 +11,14 @@ namespace Manager.Model.Enums
         None,
         RoundDown,
         RoundToNearest,
+        RoundOff = RoundToNearest,
+    }
+
+    /// <summary>A tax code's rate: one fixed rate, or several components each with its own rate.</summary>
+    public enum TaxRateType
+    {
+        Fixed,
+        Multiple,
     }
 
     public enum ControlAccountType

@@ -42,5 +42,8 @@ namespace Manager.Model.Master
         public static Currency Get(Guid key) => All.SingleOrDefault(x => x.Key == key);
 
         public static Currency Get(Guid? key) => key == null ? null : Get(key.Value);
+
+        /// <summary>The decimal places amounts in the currency are rounded to (2 for a currency the list does not hold).</summary>
+        public static int GetDecimalDigits(Guid? key) => Get(key)?.DecimalPlaces ?? 2;
     }
 }

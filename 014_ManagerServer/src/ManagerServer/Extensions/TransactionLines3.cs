@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ManagerServer.HttpHandlers.Businesses.Business.View.ViewData;
+using static ManagerServer.HttpHandlers.Businesses.Business.ViewData;
 
 namespace ManagerServer.Extensions {
     internal sealed class TransactionLines3 {
@@ -18,9 +18,9 @@ namespace ManagerServer.Extensions {
         private decimal? WithholdingTaxAmount;
         private bool Rounding;
         private Guid FileID;
-        private Manager.ApplicationData Objects;
+        private Manager.ObjectStore Objects;
         private Guid? CustomFields;
-        public TransactionLines3(Manager.ApplicationData objects, Guid fileId, Manager.Model.TransactionLine[] lines = null, decimal? amountDue = null, DateTime? dueDate = null, bool amountsIncludeTax = false, bool purchaseInvoice = false, string description = null, Guid? currency = null, bool rounding = false, Manager.Model.Enums.RoundingMethod roundingMethod = Manager.Model.Enums.RoundingMethod.None, decimal lateFeeCharges = 0, decimal? taxDeductionAtSource = null, decimal? withholdingTaxAmount = null, bool deliveryNoteOrGoodsReceipt = false, Guid? customFields = null) {
+        public TransactionLines3(Manager.ObjectStore objects, Guid fileId, Manager.Model.TransactionLine[] lines = null, decimal? amountDue = null, DateTime? dueDate = null, bool amountsIncludeTax = false, bool purchaseInvoice = false, string description = null, Guid? currency = null, bool rounding = false, Manager.Model.Enums.RoundingMethod roundingMethod = Manager.Model.Enums.RoundingMethod.None, decimal lateFeeCharges = 0, decimal? taxDeductionAtSource = null, decimal? withholdingTaxAmount = null, bool deliveryNoteOrGoodsReceipt = false, Guid? customFields = null) {
             FileID = fileId;
             Objects = objects;
             Lines = lines;

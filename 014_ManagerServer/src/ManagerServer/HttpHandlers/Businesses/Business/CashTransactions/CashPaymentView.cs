@@ -1,4 +1,5 @@
 using Manager;
+using Serialization = Manager.Serialization;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Extensions;

@@ -5,9 +5,6 @@ using ManagerServer.HttpHandlers.Businesses.Business.Settings.InventoryLocations
 using System;
 using System.Collections.Generic;
 using System.Linq;
-// The views wait for TransactionLines3 (tax codes): until then a row's view and the new transaction's return open its form.
-using CashReceiptView = ManagerServer.HttpHandlers.Businesses.Business.CashTransactions.CashReceiptForm;
-using CashPaymentView = ManagerServer.HttpHandlers.Businesses.Business.CashTransactions.CashPaymentForm;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 {
