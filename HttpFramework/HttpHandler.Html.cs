@@ -57,6 +57,8 @@ namespace HttpFramework.Html
     public sealed class Tr : IDisposable { readonly Element e; Tr(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Tr(Element e) => new Tr(e); }
     public sealed class Td : IDisposable { readonly Element e; Td(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Td(Element e) => new Td(e); }
     public sealed class Form : IDisposable { readonly Element e; Form(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Form(Element e) => new Form(e); }
+    public sealed class Label : IDisposable { readonly Element e; Label(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Label(Element e) => new Label(e); }
+    public sealed class Span : IDisposable { readonly Element e; Span(Element e) { this.e = e; } public void Dispose() => e.Dispose(); public static implicit operator Span(Element e) => new Span(e); }
 }
 
 namespace HttpFramework
@@ -113,6 +115,9 @@ namespace HttpFramework
 
         void Input(string type, string id, string @class, string name, string style, string value, bool? disabled, string placeholder, string dataBind, bool? autofocus, int? tabIndex, Tuple<string, string>[] attributes, params (string, object)[] more)
         {
+            // The settings pages pass the knockout binding as the name (`name: "textInput: Name"`): it is the data-bind.
+            if (dataBind == null && name != null && name.Contains(": "))
+                (dataBind, name) = (name, null);
             Void("input", id, @class, style, null, dataBind, attributes, new (string, object)[] { ("type", type), ("name", name), ("value", value), ("disabled", disabled), ("placeholder", placeholder), ("autofocus", autofocus), ("tabindex", tabIndex) }.Concat(more).ToArray());
         }
 
@@ -352,6 +357,9 @@ namespace HttpFramework
         }
 
         /// <summary>Positions 1-5 are the older pages' order (id, class, style, data-bind, title); the newer pages pass nine, with the class 7th and the style 8th.</summary>
+        /// <summary>Every page that gives a div one argument gives its class (`Div("form-group")`), not its id.</summary>
+        public Element Div(string @class) => Div(null, @class);
+
         public Element Div(string id = null, string @class = null, string style = null, string dataBind = null, string title = null, string role = null, string class7 = null, string style8 = null, string dir = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, Tuple<string, string>[] attributes = null)
         {
             return Open("div", id, Pick(@class, class7, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style8, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes);
@@ -468,20 +476,28 @@ namespace HttpFramework
             Input("radio", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, disabled, null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, null, null, ("checked", checked_ ?? @checked));
         }
 
+        /// <summary>The settings pages' positional form: id, class, style, name, value, title, checked, data-bind, then unused ones.</summary>
+        public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind, string p9 = null, string p10 = null)
+        {
+            Input("checkbox", id, @class, name, style, value, null, null, dataBind, null, null, title == null ? null : new[] { Tuple.Create("title", title) }, ("checked", @checked));
+        }
+
         /// <summary>The older pages' positional form: id, class, style, name, value, data-bind, checked.</summary>
         public void InputRadio(string id, string @class, string style, string name, string value, string dataBind, bool @checked)
         {
             Input("radio", id, @class, name, style, value, null, null, dataBind, null, null, null, ("checked", @checked ? (bool?)true : null));
         }
 
-        public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null)
+        public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null, Tuple<string, string>[] placeholders = null)
         {
-            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes), ("name", name), ("multiple", multiple), ("disabled", disabled));
+            if (dataBind == null && name != null && name.Contains(": "))
+                (dataBind, name) = (name, null);
+            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes ?? placeholders), ("name", name), ("multiple", multiple), ("disabled", disabled));
         }
 
         /// <summary>The older pages' positional form: id, class, style, data-bind, title, name, multiple, attributes
         /// (the settings pages pass their select2 binding fourth).</summary>
-        public Element Select(string id, string @class, string style, string dataBind, string title, string name, bool multiple, Tuple<string, string>[] attributes = null)
+        public Element Select(string id, string @class, string style, string dataBind, string title, string name, bool multiple, params Tuple<string, string>[] attributes)
         {
             return Open("select", id, @class, style, title, dataBind, Data(attributes), ("name", name), ("multiple", multiple ? (bool?)true : null));
         }

@@ -167,10 +167,16 @@ namespace Manager.Model
     }
 
     /// <summary>A control account of the balance sheet the user added (its sub-accounts are the objects posted to it).</summary>
+    /// <summary>A built-in balance sheet account's own name, code, group, tax code and starting balance (its key is the built-in account's).</summary>
     public sealed class BalanceSheetControlAccount : Object
     {
         public string Name;
         public string Code;
+        public Guid? Group;
+        public Guid? TaxCode;
+        public bool HasStartingBalance;
+        public StartingBalanceType StartingBalanceType;
+        public decimal StartingBalance;
 
         public override string ToString() => Name;
     }
@@ -179,6 +185,8 @@ namespace Manager.Model
     {
         public string Name;
         public string Code;
+        public Guid? Group;
+        public Guid? TaxCode;
 
         public override string ToString() => Name;
     }

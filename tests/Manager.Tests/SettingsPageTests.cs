@@ -150,6 +150,14 @@ public sealed class CurrencyAndEmailTemplatePageTests(ServerFixture server)
 [Collection("server")]
 public sealed class NamedSettingsPageTests(ServerFixture server)
 {
+    async Task<(HttpClient admin, Guid file, string q)> Business(string name)
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", name)));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == name).Key;
+        return (admin, file, "?FileID=" + file);
+    }
+
     [Fact]
     public async Task Tracking_codes_payers_and_members_saved_from_their_forms_show_in_their_lists()
     {
@@ -342,5 +350,25 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         await clerk.PostAsync("/login", Form(("Username", "extclerk"), ("Password", "pw")));
         await clerk.PostAsync("/extension-form" + q, Form(("Name", "Sneaky")));
         Assert.Equal(new[] { "Stock ticker" }, new ObjectStore().Get(Guid.Parse(q[8..])).OfType<Manager.Model.Extension>().Select(x => x.Name));
+    }
+
+    [Fact]
+    public async Task A_built_in_account_goes_by_the_name_and_starting_balance_of_its_control_account_form_and_tax_codes_are_offered_by_rate()
+    {
+        var (admin, file, q) = await Business("Chart shop");
+        var start = Manager.Serialization.StartDate.ToString();
+        await admin.PostAsync("/start-date-form" + q + "&Key=" + start, Form(("Key", start), ("Date", "2026-01-01")));
+        var retained = Manager.Model.ChartOfAccounts.RetainedEarnings.ToString();
+        Assert.Matches("(?s)textInput: Name.*select2data: Group.*checked: HasStartingBalance.*Starting balance as at 1/1/2026.*value: StartingBalance\"", await admin.GetStringAsync("/balance-sheet-control-account-form" + q + "&Key=" + retained));
+        var saved = await admin.PostAsync("/balance-sheet-control-account-form" + q + "&Key=" + retained, Form(("Key", retained), ("Name", "Owners equity"), ("HasStartingBalance", "true"), ("StartingBalanceType", "Credit"), ("StartingBalance", "250")));
+        Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
+        // 250 credit on the renamed account, its other side in suspense.
+        var text = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/starting-balances" + q), "<[^>]+>", " ");
+        Assert.Matches(@"Suspense\s+250\.00.*Owners equity\s+250\.00", text);
+        Assert.Matches("Owners equity</td><td[^>]*>250.00", await admin.GetStringAsync("/summary" + q));
+
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "GST 10%", Rate = 10 }, new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "VAT 20%", Rate = 20 } });
+        var form = await admin.GetStringAsync("/profit-and-loss-statement-control-account-form" + q + "&Key=" + Manager.Model.ChartOfAccounts.InventorySales);
+        Assert.Matches("(?s)class=\"form-group\".*select2data: TaxCode\" data-placeholder=\"No tax\"><option></option><option[^>]*>VAT 20%</option><option[^>]*>GST 10%</option>", form);
     }
 }

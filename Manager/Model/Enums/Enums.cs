@@ -117,6 +117,12 @@ namespace Manager.Model.Enums
         Credit,
     }
 
+    public enum StartingBalanceType
+    {
+        Debit,
+        Credit,
+    }
+
     /// <summary>When a recurring transaction stops: never, or after a date.</summary>
     public enum ExpirationType
     {

@@ -79,6 +79,9 @@ namespace Manager.Query.GeneralLedger
             foreach (var a in all.OfType<ControlAccount>().Where(x => x.OpeningBalance != 0))
                 foreach (var t in OpeningBalance(a.Key, a.Key, null, a.OpeningBalance, a.OpeningBalanceType))
                     yield return t;
+            foreach (var a in all.OfType<BalanceSheetControlAccount>().Where(x => x.HasStartingBalance && x.StartingBalance != 0))
+                foreach (var t in OpeningBalance(a.Key, a.Key, null, a.StartingBalance, a.StartingBalanceType == StartingBalanceType.Debit ? OpeningBalanceType.Debit : OpeningBalanceType.Credit))
+                    yield return t;
             foreach (var a in all.OfType<BalanceSheetAccount>().Where(x => x.OpeningBalance != 0))
                 foreach (var t in OpeningBalance(a.Key, a.Key, null, a.OpeningBalance, a.OpeningBalanceType))
                     yield return t;
@@ -227,8 +230,14 @@ namespace Manager.Query.GeneralLedger
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets }));
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));
+            // A built-in account renamed on its control account form goes by its new name.
+            var names = all.OfType<BalanceSheetControlAccount>().Where(x => !string.IsNullOrWhiteSpace(x.Name)).ToDictionary(x => x.Key, x => x.Name);
             foreach (var a in accounts)
+            {
                 a.Balance = balances.TryGetValue(a.Key, out var b) ? b : 0m;
+                if (names.TryGetValue(a.Key, out var name))
+                    a.Name = name;
+            }
             return accounts.ToArray();
         }
     }

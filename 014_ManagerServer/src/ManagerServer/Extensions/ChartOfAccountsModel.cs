@@ -26,6 +26,8 @@ namespace ManagerServer.Extensions
             public Guid Key;
             public string Name;
             public Group Parent;
+            /// <summary>A line that sums the groups above it and holds no accounts (the built model has none).</summary>
+            public bool IsSubtotal;
             public List<Group> Groups = new List<Group>();
             public List<Account> Accounts = new List<Account>();
 

@@ -54,7 +54,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 		/// </summary>
 		protected override void InnerGet()
 		{
-			using (Table table = base.Table(null, null, null, null, null))
+			using (HttpFramework.Html.Table table = base.Table(null, null, null, null, null))
 			{
 				using (Tr tr = base.Tr(null, null, null, null, new string[0]))
 				{
@@ -153,7 +153,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 			{
 				return;
 			}
-			DateTime? startDate = StartDate.GetStartDate(base.Objects, this.FileID.Value);
+			DateTime? startDate = Manager.Query.StartDate.GetStartDate(base.Objects, this.FileID.Value);
 			using (Div div = base.Div(null, "form-group", null, null, null))
 			{
 				using (Div div2 = base.Div(null, "checkbox", null, null, null))
@@ -184,7 +184,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 							return;
 						}
 					}
-					using (Table table2 = base.Table(null, null, null, null, null))
+					using (HttpFramework.Html.Table table2 = base.Table(null, null, null, null, null))
 					{
 						using (Tr tr = base.Tr(null, null, null, null, new string[0]))
 						{
