@@ -19,6 +19,8 @@ namespace Manager
         public static readonly Guid BusinessDetails = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f68");
         public static readonly Guid SalesQuoteDefaultHeading = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6a");
         public static readonly Guid SalesQuoteDefaultNotes = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6b");
+        public static readonly Guid SalesInvoiceAmountsTaxInclusiveDefault = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6f");
+        public static readonly Guid SalesInvoiceDefaultNotes = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6e");
         public static readonly Guid Settings = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6c");
         public static readonly Guid WindowFacedEnvelope = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6d");
         /// <summary>The key of the email template customer statements are sent with.</summary>

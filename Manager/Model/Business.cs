@@ -250,6 +250,11 @@ namespace Manager.Model
         [References(typeof(SalesInvoiceFooter))]
         public Guid? Footer;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>Copied into a recurring sales invoice made from this one (no sales invoice page sets them yet).</summary>
+        [ScaffoldColumn(false)]
+        public bool AmountsIncludeTax;
+        [ScaffoldColumn(false)]
+        public Enums.RoundingMethod RoundingMethod;
 
         public DateTime? GetDueDate() => DueDate;
 
@@ -304,6 +309,29 @@ namespace Manager.Model
         public string Reference;
         public string Description;
         public TransactionLine[] Lines;
+    }
+
+    /// <summary>A sales invoice template issued every PeriodNumber periods from NextInvoice on.</summary>
+    public sealed class RecurringSalesInvoice : Object
+    {
+        public DateTime? NextInvoice;
+        public int? PeriodNumber;
+        public Enums.Period PeriodType;
+        public int? DueDateDays;
+        public Enums.LatePaymentFees LatePaymentFees;
+        public decimal? LatePaymentFeesPercentage;
+        [References(typeof(Customer))]
+        public Guid? To;
+        public string BillingAddress;
+        public string InvoiceSummary;
+        public TransactionLine[] Lines;
+        public bool Discount;
+        public Enums.DiscountType DiscountType;
+        public bool AmountsIncludeTax;
+        public bool Rounding;
+        public Enums.RoundingMethod RoundingMethod;
+        public string Notes;
+        public Dictionary<Guid, string> CustomFields;
     }
 
     public sealed class PurchaseInvoice : Object
@@ -462,6 +490,12 @@ namespace Manager.Model
 
     /// <summary>The notes a new sales quote starts with (key Serialization.SalesQuoteDefaultNotes).</summary>
     public sealed class SalesQuoteDefaultNotes : Object
+    {
+        public string Value;
+    }
+
+    /// <summary>The notes a new sales invoice starts with (key Serialization.SalesInvoiceDefaultNotes).</summary>
+    public sealed class SalesInvoiceDefaultNotes : Object
     {
         public string Value;
     }

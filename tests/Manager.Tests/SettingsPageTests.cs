@@ -298,6 +298,23 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task A_recurring_sales_invoice_is_listed_every_so_many_weeks_and_starts_with_the_default_notes()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Recurring sales shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Recurring sales shop").Key;
+        var customer = await (await admin.PostAsync("/customer-form" + q, Form(("Name", "Acme")))).Content.ReadAsStringAsync();
+        var key = await (await admin.PostAsync("/recurring-sales-invoice-form" + q, Form(("NextInvoice", "2026-08-01"), ("PeriodNumber", "2"), ("PeriodType", "Week"),
+            ("To", customer), ("InvoiceSummary", "Hosting"), ("Lines[0].Qty", "3"), ("Lines[0].Amount", "40")))).Content.ReadAsStringAsync();
+        Assert.Matches(@"Acme\s+Hosting\s+8/1/2026\s+Every 2 Weeks", System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/recurring-sales-invoices" + q), "<[^>]+>", " "));
+        Assert.Contains("Lines()[0].Amount(\"40.00\")", await admin.GetStringAsync("/recurring-sales-invoice-form" + q + "&Key=" + key));
+
+        var notes = Manager.Serialization.SalesInvoiceDefaultNotes.ToString();
+        await admin.PostAsync("/sales-invoice-default-notes-form" + q + "&Key=" + notes, Form(("Key", notes), ("Value", "Thank you")));
+        Assert.Contains("viewModel.Notes(\"Thank you\")", await admin.GetStringAsync("/recurring-sales-invoice-form" + q));
+    }
+
+    [Fact]
     public async Task The_default_quote_notes_saved_start_a_new_sales_quote()
     {
         var admin = await server.Administrator();

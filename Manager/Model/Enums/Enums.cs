@@ -6,6 +6,18 @@ namespace Manager.Model.Enums
         Pending,
     }
 
+    public enum LatePaymentFees
+    {
+        DoNotCharge,
+        ChargeMonthly,
+    }
+
+    public enum DiscountType
+    {
+        Percentage,
+        ExactAmount,
+    }
+
     public enum RoundingMethod
     {
         None,
@@ -106,6 +118,8 @@ namespace Manager.Model.Enums
     {
         Day,
         Week,
+        // The name the recurring sales invoice list reads.
+        Weeks = Week,
         Month,
         Year,
     }

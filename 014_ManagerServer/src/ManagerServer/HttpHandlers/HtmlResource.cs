@@ -72,13 +72,13 @@ namespace ManagerServer.HttpHandlers
             InputText(@class: "form-control input-sm", width: 100, style: "margin-bottom: 0px; text-align: center", autofocus: false, placeholder: placeholder, dataBind: $"datePicker: {dataBindValue}");
         }
 
-        internal void Select2WithAutocomplete(string value = null, string filterBy = null, string style = null, string autocomplete = null, string placeholder = null) {
+        internal void Select2WithAutocomplete(string value = null, string filterBy = null, string style = null, string url = null, string placeholder = null) {
             string dataBind = $"select2data: {value}";
             if (!string.IsNullOrWhiteSpace(filterBy)) {
                 dataBind += $", attr: {{ 'data-autocomplete-filterby': {filterBy} }}";
             }
             using (Div()) {
-                InputHidden(style: style, dataBind: dataBind, attribs: new[] { Tuple.Create("autocomplete", autocomplete), Tuple.Create("placeholder", placeholder) });
+                InputHidden(style: style, dataBind: dataBind, attribs: new[] { Tuple.Create("autocomplete", url), Tuple.Create("placeholder", placeholder) });
             }
         }
 

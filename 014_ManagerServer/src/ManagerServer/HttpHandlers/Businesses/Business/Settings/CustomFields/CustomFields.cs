@@ -11,6 +11,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomFields
     {
         public Guid Type;
 
+        /// <summary>The type the custom fields of sales invoice lines are kept under (the model's lines are TransactionLine).</summary>
+        internal static readonly Guid SalesInvoiceLine = Manager.Serialization.GetGuidByType(typeof(TransactionLine));
+
         /// <summary>Whether the type is of the lines inside a transaction (a nested class of the model, or
         /// TransactionLine): their custom fields have no list column, style, size or default.</summary>
         internal static bool IsInnerCustomField(Guid type) =>

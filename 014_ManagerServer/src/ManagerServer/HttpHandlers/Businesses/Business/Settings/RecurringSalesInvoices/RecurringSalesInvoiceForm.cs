@@ -1,4 +1,3 @@
-using Manager.Client;
 using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
@@ -10,6 +9,7 @@ using ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomFields;
 using ManagerServer.Helpers.Forms;
 using System;
 using System.Linq;
+using SalesInvoiceContactAutocomplete = ManagerServer.HttpHandlers.Special.CustomerAutocomplete;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSalesInvoices
 {
