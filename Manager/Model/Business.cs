@@ -123,6 +123,7 @@ namespace Manager.Model
         public decimal? SalePrice;
         /// <summary>The tax code a sales line of this item starts with.</summary>
         public Guid? TaxCode;
+        public Guid? TrackingCode;
         /// <summary>The inventory control account the item is kept in (the default one when not set).</summary>
         [References(typeof(BalanceSheetAccount))]
         public Guid? ControlAccount;
@@ -131,6 +132,9 @@ namespace Manager.Model
 
         /// <summary>The account a sale of this item posts its income to.</summary>
         public Guid GetIncomeAccount() => ChartOfAccounts.InventorySales;
+
+        /// <summary>The account a purchase of this item posts to (the ledger keeps items on hand there).</summary>
+        public Guid GetAssetAccount() => ChartOfAccounts.InventoryOnHand;
 
         /// <summary>The control account of this item among the business's inventory control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
@@ -547,10 +551,17 @@ namespace Manager.Model
     {
         public string Code;
         public string Name;
+        public string Description;
         public bool IsSaleItem;
         public bool IsPurchaseItem;
         public Guid? SaleAccount;
         public Guid? PurchaseAccount;
+        public decimal? SalePrice;
+        public decimal? PurchasePrice;
+        public Guid? SaleTaxCode;
+        public Guid? PurchaseTaxCode;
+        public Guid? TrackingCode;
+        public bool Inactive;
         public string UnitName;
         public Dictionary<Guid, string> CustomFields;
 
@@ -562,7 +573,11 @@ namespace Manager.Model
     {
         public string Code;
         public string Name;
+        public string Description;
         public string UnitName;
+        public decimal? SalePrice;
+        public Guid? TaxCode;
+        public bool Inactive;
 
         public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }
@@ -571,12 +586,24 @@ namespace Manager.Model
     {
         public string Name;
         public Guid? ControlAccount;
+
+        /// <summary>The control account of this asset among the business's fixed asset control accounts, or null for the default.</summary>
+        public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
+            ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
+
+        public override string ToString() => Name;
     }
 
     public sealed class IntangibleAsset : Object
     {
         public string Name;
         public Guid? ControlAccount;
+
+        /// <summary>The control account of this asset among the business's intangible asset control accounts, or null for the default.</summary>
+        public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
+            ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
+
+        public override string ToString() => Name;
     }
 
     public sealed class InventoryLocation : Object

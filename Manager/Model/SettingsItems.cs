@@ -109,6 +109,7 @@ namespace Manager.Model
     {
         public string Name;
         public Guid? Currency;
+        public bool Inactive;
     }
 
     /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>

@@ -50,6 +50,14 @@ namespace Manager.Query
             public Transaction[] Transactions;
         }
 
+        /// <summary>The ledger's accounts (key and name), with the inventory accounts items post to.</summary>
+        public static GeneralLedgerAccount[] GetAccounts(ObjectStore objects, Guid fileId) =>
+            GeneralLedger.GeneralLedger.GetAccounts(objects.Get(fileId)).Concat(new[]
+            {
+                new GeneralLedgerAccount { Key = ChartOfAccounts.InventoryOnHand, Name = "Inventory on hand" },
+                new GeneralLedgerAccount { Key = ChartOfAccounts.InventorySales, Name = "Inventory sales" },
+            }).ToArray();
+
         /// <summary>The accounts with postings. On the cash basis the postings of invoices (not cash) are left out.</summary>
         public static Account[] GetAccountsWithTransactions(ObjectStore objects, Guid fileId, AccountingBasis basis)
         {

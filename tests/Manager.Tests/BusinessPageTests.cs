@@ -344,4 +344,47 @@ public sealed class BusinessPageTests(ServerFixture server)
         var view = await admin.GetStringAsync("/cash-receipt-view?FileID=" + file + "&Key=" + key);
         Assert.Matches("(?s)Walk-in.*>Cash sale</td><td[^>]*>2.00</td><td[^>]*>25.00</td><td[^>]*>50.00</td>.*>Sales</td><td[^>]*></td><td[^>]*>10.00</td><td[^>]*>10.00</td>.*>Total</td><td[^>]*>60.00</td>", view);
     }
+
+    [Fact]
+    public async Task Special_autocompletes_answer_the_stored_items_assets_employees_suppliers_and_invoices_they_filter()
+    {
+        var (admin, file) = await Business("Special lookup shop");
+        var store = new ObjectStore();
+        var id = Guid.Parse(file);
+        Guid wax = Guid.NewGuid(), tools = Guid.NewGuid(), vans = Guid.NewGuid();
+        store.Put(id, new Manager.Model.ProfitAndLossStatementAccount { Key = wax, Name = "Cleaning" });
+        await Create(admin, "/inventory-item-form", file, ("Name", "Widget"));
+        store.PutMany(id, new Manager.Model.Object[]
+        {
+            new Manager.Model.NonInventoryItem { Key = Guid.NewGuid(), Name = "Wax", IsPurchaseItem = true, PurchaseAccount = wax },
+            new Manager.Model.NonInventoryItem { Key = Guid.NewGuid(), Name = "Wash", IsSaleItem = true },
+            new Manager.Model.NonInventoryItem { Key = Guid.NewGuid(), Name = "Wool", IsPurchaseItem = true, IsSaleItem = true, Inactive = true },
+            new Manager.Model.InventoryKit { Key = Guid.NewGuid(), Name = "Wheel kit" },
+            new Manager.Model.BalanceSheetAccount { Key = tools, Name = "Tools", ControlAccount = true, ControlAccountType = Manager.Model.Enums.ControlAccountType.FixedAssets },
+            new Manager.Model.BalanceSheetAccount { Key = vans, Name = "Vans", ControlAccount = true, ControlAccountType = Manager.Model.Enums.ControlAccountType.FixedAssets },
+            new Manager.Model.FixedAsset { Key = Guid.NewGuid(), Name = "Drill", ControlAccount = tools },
+            new Manager.Model.FixedAsset { Key = Guid.NewGuid(), Name = "Van", ControlAccount = vans },
+            new Manager.Model.Employee { Key = Guid.NewGuid(), Name = "Ada" },
+            new Manager.Model.Employee { Key = Guid.NewGuid(), Name = "Bob", Inactive = true },
+        });
+        async Task<System.Text.Json.JsonElement> Json(string page, string query) =>
+            System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync(page + "?FileID=" + file + "&Page=1&" + query)).RootElement;
+        static string[] Texts(System.Text.Json.JsonElement e, string list, string text) => e.GetProperty(list).EnumerateArray().Select(x => x.GetProperty(text).GetString()).ToArray();
+
+        // Purchases offer active inventory items and purchase items; sales active inventory items, kits and sale items.
+        var purchase = await Json("/purchase-invoice-item-autocomplete", "Term=w");
+        Assert.Equal(new[] { "Wax", "Widget" }, Texts(purchase, "items", "text"));
+        Assert.Equal(new[] { "Cleaning", "Inventory on hand" }, Texts(purchase, "items", "account"));
+        Assert.Equal(new[] { "Wash", "Wheel kit", "Widget" }, Texts(await Json("/sales-invoice-item-autocomplete", "Term=w"), "core", "Name"));
+        Assert.Equal(new[] { "Drill" }, Texts(await Json("/fixed-asset-autocomplete", "FilterBy=" + tools), "results", "text"));
+        Assert.Equal(new[] { "Ada" }, Texts(await Json("/employee-clearing-account-autocomplete", ""), "results", "text"));
+
+        var zeta = await Create(admin, "/supplier-form", file, ("Name", "Zeta"));
+        var eta = await Create(admin, "/supplier-form", file, ("Name", "Eta"));
+        await Create(admin, "/supplier-form", file, ("Name", "Zed (gone)"), ("Inactive", "true"));
+        await Create(admin, "/purchase-invoice-form", file, ("IssueDate", "2026-02-01"), ("Reference", "P-1"), ("From", zeta), ("Lines[0].Amount", "5"));
+        await Create(admin, "/purchase-invoice-form", file, ("IssueDate", "2026-02-02"), ("Reference", "P-2"), ("From", eta), ("Lines[0].Amount", "5"));
+        Assert.Equal(new[] { "Zeta" }, Texts(await Json("/supplier-advance-payment-autocomplete", "Term=z"), "results", "text"));
+        Assert.Equal(new[] { "Invoice #P-1" }, Texts(await Json("/purchase-invoices-for-debit-note-autocomplete", "FilterBy=" + zeta), "core", "Name"));
+    }
 }

@@ -49,6 +49,7 @@ namespace Manager.Model.Enums
         TradeDebtor = Trade,
         TradeCreditor = Payables,
         InventoryOnHand = Inventory,
+        FixedAsset = FixedAssets,
     }
 
     public enum CustomFieldStyle

@@ -30,7 +30,10 @@ namespace ManagerServer.Helpers.Forms
         {
             // The columns in order: header and the cell writing the line's input.
             var columns = new List<(string Header, Action Cell)>();
-            if (salesInvoiceItemColumn || purchaseInvoiceItemsColumn)
+            // Purchases pick from the purchase items; sales from the inventory items (the sales item autocomplete answers another shape).
+            if (purchaseInvoiceItemsColumn)
+                columns.Add((Strings.Item, () => Picker("Item", Strings.Item, new PurchaseInvoiceItemAutocomplete { FileID = fileId }.ToUrl())));
+            else if (salesInvoiceItemColumn)
                 columns.Add((Strings.Item, () => Picker("Item", Strings.Item, new InventoryItemAutocomplete { FileID = fileId }.ToUrl())));
             var description = (Strings.Description, (Action)(() => h.InputText(@class: "form-control input-sm", style: "width: 250px", dataBind: "value: Description")));
             if (!expenseCategoryFirst)

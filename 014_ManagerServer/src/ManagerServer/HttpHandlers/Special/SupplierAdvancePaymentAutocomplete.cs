@@ -1,3 +1,4 @@
+using Manager;
 using Manager.Model;
 using ManagerServer.Extensions;
 using System;
