@@ -653,6 +653,15 @@ namespace Manager.Model
         public string Description;
     }
 
+    /// <summary>A stored inventory price list report: the inventory items and their prices, only those whose custom field holds the filter when filtering by one.</summary>
+    public sealed class InventoryPriceList : Object
+    {
+        public string Name;
+        public bool FilterByCustomField;
+        public Guid? CustomField;
+        public string Filter;
+    }
+
     /// <summary>A stored custom report (only its batch operations page is in the tree).</summary>
     public sealed class CustomReport : Object
     {

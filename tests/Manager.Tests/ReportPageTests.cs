@@ -229,4 +229,19 @@ public sealed class ReportPageTests(ServerFixture server)
         Assert.Matches(@"Bolt\s+10\.00\s+30\.00\s+-8\.00\s+-\s+-\s+32\.00", text);
         Assert.Matches(@"Widget\s+-\s+-\s+2\.00\s+-1\.00\s+-\s+1\.00", text);
     }
+
+    [Fact]
+    public async Task The_inventory_price_list_saved_shows_each_items_purchase_and_sale_price()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Price shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Price shop").Key;
+        await admin.PostAsync("/inventory-item-form" + q, Form(("Name", "Widget"), ("PurchasePrice", "4.5"), ("SalePrice", "12")));
+        await admin.PostAsync("/inventory-item-form" + q, Form(("Name", "Bolt"), ("SalePrice", "0.25")));
+        var report = await (await admin.PostAsync("/inventory-price-list-form" + q, Form(("Name", "Spring prices")))).Content.ReadAsStringAsync();
+        Assert.Contains("Spring prices", await admin.GetStringAsync("/inventory-price-list" + q));
+
+        var text = Regex.Replace(await admin.GetStringAsync("/inventory-price-list-view" + q + "&Key=" + report), "<[^>]+>", " ");
+        Assert.Matches(@"Purchase Cost\s+Sale Price\s+(&nbsp;)?\s+Bolt\s+0\.25\s+Widget\s+4\.50\s+12\.00", text);
+    }
 }
