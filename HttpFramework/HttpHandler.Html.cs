@@ -476,6 +476,9 @@ namespace HttpFramework
             Input("radio", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, disabled, null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, null, null, ("checked", checked_ ?? @checked));
         }
 
+        /// <summary>A checkbox bound to the view model's field named by checked_ (the summary's customize form).</summary>
+        public void InputCheckbox(string checked_) => InputCheckbox(dataBind: "checked: " + checked_);
+
         /// <summary>The settings pages' positional form: id, class, style, name, value, title, checked, data-bind, then unused ones.</summary>
         public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind, string p9 = null, string p10 = null)
         {
@@ -488,11 +491,11 @@ namespace HttpFramework
             Input("radio", id, @class, name, style, value, null, null, dataBind, null, null, null, ("checked", @checked ? (bool?)true : null));
         }
 
-        public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null, Tuple<string, string>[] placeholders = null)
+        public Element Select(string id = null, string @class = null, string style = null, string name = null, bool? multiple = null, bool? disabled = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null, Tuple<string, string>[] placeholders = null, string data_disabled = null)
         {
             if (dataBind == null && name != null && name.Contains(": "))
                 (dataBind, name) = (name, null);
-            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes ?? placeholders), ("name", name), ("multiple", multiple), ("disabled", disabled));
+            return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes ?? placeholders), ("name", name), ("multiple", multiple), ("disabled", disabled), ("data-disabled", data_disabled));
         }
 
         /// <summary>The older pages' positional form: id, class, style, data-bind, title, name, multiple, attributes
@@ -503,9 +506,9 @@ namespace HttpFramework
         }
 
         /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>
-        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null)
+        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null, string data_selected = null, string data_hasqtip = null, string data_qtip = null)
         {
-            using (Open("option", id, @class, style, title, null, null, ("value", value), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick)))
+            using (Open("option", id, @class, style, title, null, null, ("value", value), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick), ("data-selected", data_selected), ("data-hasqtip", data_hasqtip), ("data-qtip", data_qtip)))
                 Write(display ?? text ?? innerHtml ?? content ?? (innerText == null ? null : System.Net.WebUtility.HtmlEncode(innerText)) ?? value ?? "");
         }
 

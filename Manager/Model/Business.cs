@@ -477,6 +477,18 @@ namespace Manager.Model
         public DateTime? Date;
     }
 
+    /// <summary>How the summary shows the books (key Serialization.SummaryStartDate): accounting basis, account
+    /// codes, and when Enabled the period from StartDate until today or EndDate.</summary>
+    public sealed class SummaryStartDate : Object
+    {
+        public Enums.AccountingBasis AccountingBasis;
+        public bool AccountCodes;
+        public bool Enabled;
+        public DateTime? StartDate;
+        public Enums.DateType EndDateType;
+        public DateTime? EndDate;
+    }
+
     /// <summary>The name, identifier and address the business prints and sends emails under (key Serialization.BusinessDetails).</summary>
     public sealed class BusinessDetails : Object
     {

@@ -29,6 +29,12 @@ namespace Manager.Query
         public string Description;
         public decimal BaseAmount;
         public Guid? TrackingCode;
+        /// <summary>The type of the object the posting comes from (the page that edits it goes by it).</summary>
+        public Type SourceType;
+        /// <summary>The customer, supplier, payer or payee the transaction names.</summary>
+        public string Contact;
+        /// <summary>The tax code of the posting's line (the ledger posts no tax yet: none).</summary>
+        public Guid? Tax;
         /// <summary>On an inventory posting: the quantity of the item moved.</summary>
         public decimal? Qty;
         public bool IsCashTransaction;
@@ -36,6 +42,12 @@ namespace Manager.Query
         /// <summary>On a capital accounts posting: the member and the member's sub-account.</summary>
         public Guid? Member;
         public Guid? MemberAccount;
+    }
+
+    /// <summary>The ledger's accounts by key and name (GeneralLedgerAccounts2's).</summary>
+    public static class GeneralLedgerAccounts
+    {
+        public static GeneralLedgerAccount[] GetAllGeneralLedgerAccounts(ObjectStore objects, Guid fileId) => GeneralLedgerAccounts2.GetAccounts(objects, fileId);
     }
 
     /// <summary>The ledger's accounts, each with the postings made to it.</summary>
@@ -47,6 +59,7 @@ namespace Manager.Query
             public string Name;
             public string Code;
             public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+            public ControlAccountType? ControlAccountType;
             public Transaction[] Transactions;
         }
 
@@ -54,21 +67,36 @@ namespace Manager.Query
         public static GeneralLedgerAccount[] GetAccounts(ObjectStore objects, Guid fileId) =>
             GeneralLedger.GeneralLedger.GetAccounts(objects.Get(fileId)).Concat(new[]
             {
-                new GeneralLedgerAccount { Key = ChartOfAccounts.InventoryOnHand, Name = "Inventory on hand" },
+                new GeneralLedgerAccount { Key = ChartOfAccounts.InventoryOnHand, Name = "Inventory on hand", ControlAccountType = ControlAccountType.Inventory },
                 new GeneralLedgerAccount { Key = ChartOfAccounts.InventorySales, Name = "Inventory sales" },
             }).ToArray();
 
-        /// <summary>The accounts with postings. On the cash basis the postings of invoices (not cash) are left out.</summary>
+        /// <summary>The accounts with postings, each posting under the finest account it is made to (a control account's
+        /// sub-account: the bank account, the customer). On the cash basis the postings of invoices (not cash) are left out.</summary>
         public static Account[] GetAccountsWithTransactions(ObjectStore objects, Guid fileId, AccountingBasis basis)
         {
             var all = objects.Get(fileId).ToArray();
             var codes = all.OfType<BalanceSheetAccount>().Select(x => (x.Key, x.Code)).Concat(all.OfType<ProfitAndLossStatementAccount>().Select(x => (x.Key, x.Code))).ToDictionary(x => x.Key, x => x.Code);
-            var transactions = GeneralLedger.GeneralLedger.GetTransactions(all).Select(x => new Transaction
+            var sources = all.ToDictionary(x => x.Key);
+            string Name(Guid? key) => key != null && sources.TryGetValue(key.Value, out var o) ? o.ToString() : null;
+            (string, string) Describe(Guid source) => sources.TryGetValue(source, out var o) ? o switch
+            {
+                SalesInvoice i => (i.Reference, Name(i.To)),
+                PurchaseInvoice i => (i.Reference, Name(i.From)),
+                BankReceipt r => (r.Reference, r.Payer ?? Name(r.Customer)),
+                BankPayment p => (p.Reference, p.Payee ?? Name(p.Supplier)),
+                CashReceipt r => (r.Reference, r.Payer),
+                CashPayment p => (p.Reference, p.Payee),
+                JournalEntry j => (j.Reference, null),
+                InterAccountTransfer t => (t.Reference, null),
+                _ => (null, null),
+            } : (null, null);
+            var transactions = GeneralLedger.GeneralLedger.GetTransactions(all).Select(x => (x.Account, Transaction: new Transaction
             {
                 Source = x.Source,
                 TransactionType = x.TransactionType,
                 Date = x.Date,
-                Account = x.Account,
+                Account = x.Subaccount ?? x.Account,
                 Subaccount = x.Subaccount,
                 Description = x.Description,
                 BaseAmount = x.Amount,
@@ -77,12 +105,18 @@ namespace Manager.Query
                 IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
                 Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,
                 MemberAccount = x.MemberAccount,
-            }).Where(x => basis == AccountingBasis.Accrual || x.IsCashTransaction || x.IsOpeningBalance).ToLookup(x => x.Account);
+            })).Where(x => basis == AccountingBasis.Accrual || x.Transaction.IsCashTransaction || x.Transaction.IsOpeningBalance).ToLookup(x => x.Account, x => x.Transaction);
+            foreach (var t in transactions.SelectMany(x => x))
+            {
+                (t.Reference, t.Contact) = Describe(t.Source);
+                t.SourceType = sources.TryGetValue(t.Source, out var o) ? o.GetType() : null;
+            }
             return GeneralLedger.GeneralLedger.GetAccounts(all).Where(x => transactions.Contains(x.Key)).Select(x => new Account
             {
                 Key = x.Key,
                 Name = x.Name,
                 Code = codes.TryGetValue(x.Key, out var code) ? code : null,
+                ControlAccountType = x.ControlAccountType,
                 Transactions = transactions[x.Key].ToArray(),
             }).ToArray();
         }

@@ -32,6 +32,7 @@ namespace Manager.Query
         InterAccountTransfer,
         CapitalAccount,
         ExpenseClaim,
+        FixedAsset,
         // Inventory quantity postings (the inventory quantity movement report's columns).
         OpeningBalance,
         PurchaseCredit,

@@ -63,10 +63,10 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Contains("90.00", await admin.GetStringAsync("/customers?FileID=" + file));
 
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
-        Assert.Matches("Cash at bank</td><td[^>]*>1,060.00", summary);
-        Assert.Matches("Main bank</td><td[^>]*>1,060.00", summary);
-        Assert.Matches("Accounts receivable</td><td[^>]*>90.00", summary);
-        Assert.Matches("Sales</td><td[^>]*>150.00", summary);
+        Assert.Matches("Cash at bank</td><td[^>]*><a[^>]*>1,060.00", summary);
+        Assert.Matches("Main bank</td><td[^>]*><a[^>]*>1,060.00", summary);
+        Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>90.00", summary);
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>150.00", summary);
 
         // The receipt without a bank account is refused and leaves the balances as they were.
         var refused = await admin.PostAsync("/receipt-form?FileID=" + file, Form(("Date", "2026-03-06"), ("Lines[0].Amount", "5")));
@@ -154,9 +154,9 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Contains("80.00", await admin.GetStringAsync("/suppliers?FileID=" + file));
         Assert.Contains("80.00", await admin.GetStringAsync("/purchase-invoices?FileID=" + file));
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
-        Assert.Matches("Cash at bank</td><td[^>]*>180.00", summary);
-        Assert.Matches("Accounts payable</td><td[^>]*>80.00", summary);
-        Assert.Matches("Rent</td><td[^>]*>200.00", summary);
+        Assert.Matches("Cash at bank</td><td[^>]*><a[^>]*>180.00", summary);
+        Assert.Matches("Accounts payable</td><td[^>]*><a[^>]*>80.00", summary);
+        Assert.Matches("Rent</td><td[^>]*><a[^>]*>200.00", summary);
         Assert.Matches("Retained earnings \\(current\\)</td><td[^>]*>-200.00", summary);
     }
 
@@ -236,8 +236,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches(@"Fee charged</td><td[^>]*>70\.00", await admin.GetStringAsync("/journal-entries?FileID=" + file));
         Assert.Contains("70.00", await admin.GetStringAsync("/customers?FileID=" + file));
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
-        Assert.Matches("Accounts receivable</td><td[^>]*>70.00", summary);
-        Assert.Matches("Sales</td><td[^>]*>70.00", summary);
+        Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>70.00", summary);
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>70.00", summary);
     }
 
     [Fact]
@@ -319,16 +319,16 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Contains("Walk-in", list);
         Assert.Contains("-35.00", list);
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
-        Assert.Matches("Cash on hand</td><td[^>]*>125.00", summary);
-        Assert.Matches("Till</td><td[^>]*>125.00", summary);
-        Assert.Matches("Sales</td><td[^>]*>60.00", summary);
-        Assert.Matches("Rent</td><td[^>]*>35.00", summary);
+        Assert.Matches("Cash on hand</td><td[^>]*><a[^>]*>125.00", summary);
+        Assert.Matches("Till</td><td[^>]*><a[^>]*>125.00", summary);
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>60.00", summary);
+        Assert.Matches("Rent</td><td[^>]*><a[^>]*>35.00", summary);
 
         // The knockout form requires no field (an empty cash account posts to suspense); what it refuses is a date on or before the lock date.
         new ObjectStore().Put(Guid.Parse(file), new Manager.Model.LockDate { Key = Manager.Serialization.LockDate, Date = new DateTime(2026, 5, 1) });
         var refused = await admin.PostAsync("/cash-payment-form?FileID=" + file, Form(("Date", "2026-05-01"), ("CashAccount", till), ("Lines[0].Amount", "5")));
         Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
-        Assert.Matches("Till</td><td[^>]*>125.00", await admin.GetStringAsync("/summary?FileID=" + file));
+        Assert.Matches("Till</td><td[^>]*><a[^>]*>125.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
 
     [Fact]
@@ -386,5 +386,33 @@ public sealed class BusinessPageTests(ServerFixture server)
         await Create(admin, "/purchase-invoice-form", file, ("IssueDate", "2026-02-02"), ("Reference", "P-2"), ("From", eta), ("Lines[0].Amount", "5"));
         Assert.Equal(new[] { "Zeta" }, Texts(await Json("/supplier-advance-payment-autocomplete", "Term=z"), "results", "text"));
         Assert.Equal(new[] { "Invoice #P-1" }, Texts(await Json("/purchase-invoices-for-debit-note-autocomplete", "FilterBy=" + zeta), "core", "Name"));
+    }
+
+    [Fact]
+    public async Task The_summary_leads_to_an_account_s_postings_with_a_running_balance_and_shows_the_customized_period_and_basis()
+    {
+        var (admin, file) = await Business("Summary shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Gamma Co"));
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "1000"));
+        var sales = Guid.NewGuid();
+        new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" });
+        await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-03-01"), ("To", customer), ("Lines[0].Amount", "150"), ("Lines[0].Account", sales.ToString()));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("Lines[0].Amount", "60"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-04-10"), ("BankAccount", bank), ("Payer", "Walk-in"), ("Lines[0].Account", sales.ToString()), ("Lines[0].Amount", "40"));
+
+        // Cash at bank lists its bank accounts; the bank account its postings, newest first, each with the balance after it.
+        static string Link(string page, string text) => WebUtility.HtmlDecode(Regex.Match(page, "href=\"([^\"]+)\">" + text).Groups[1].Value);
+        var bankAccounts = await admin.GetStringAsync(Link(await admin.GetStringAsync("/summary?FileID=" + file), "1,100.00"));
+        var postings = Regex.Replace(await admin.GetStringAsync(Link(bankAccounts, "1,100.00")), "<[^>]+>", " ");
+        Assert.Matches(@"(?s)Walk-in\s+40\.00\s+1,100\.00.*Gamma Co\s+60\.00\s+1,060\.00.*Starting Balance\s+1,000\.00\s+1,000\.00", postings);
+
+        // March only: the bank as at its end, the sales of the month; then every posting on the cash basis: the invoice's sale left out.
+        var key = Manager.Serialization.SummaryStartDate.ToString();
+        await Create(admin, "/summary-start-date-form", file + "&Key=" + key, ("Key", key), ("Enabled", "true"), ("StartDate", "2026-03-01"), ("EndDateType", "Custom"), ("EndDate", "2026-03-31"));
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Cash at bank</td><td[^>]*><a[^>]*>1,060.00", summary);
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>150.00", summary);
+        await Create(admin, "/summary-start-date-form", file + "&Key=" + key, ("Key", key), ("AccountingBasis", "Cash"));
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>40.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
 }

@@ -80,8 +80,8 @@ public sealed class RepairPageTests(ServerFixture server)
         Assert.Equal((Manager.Model.ChartOfAccounts.AccountsReceivable, customer), (line.Account.Value, line.AccountsReceivableCustomer.Value));
         // The receipt now settles the customer's balance in the books: it moved from the customer's key to receivables.
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
-        Assert.Matches("Main bank</td><td[^>]*>5.00", summary);
-        Assert.Matches("Accounts receivable</td><td[^>]*>0.00", summary);
+        Assert.Matches("Main bank</td><td[^>]*><a[^>]*>5.00", summary);
+        Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>0.00", summary);
 
         await admin.PostAsync("/create-special-accounts" + fileId, Form(("Key", loans.ToString())));
         var objects = new ObjectStore().Get(file).ToArray();

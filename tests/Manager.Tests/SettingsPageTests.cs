@@ -19,7 +19,7 @@ public sealed class SettingsPageTests(ServerFixture server)
         var key = Manager.Serialization.BaseCurrency.ToString();
         var saved = await admin.PostAsync("/base-currency-form?FileID=" + file + "&Key=" + key, Form(("Key", key), ("Currency", euro)));
         Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
-        Assert.Matches("Main bank</td><td[^>]*>€250.00", await admin.GetStringAsync("/summary?FileID=" + file));
+        Assert.Matches("Main bank</td><td[^>]*><a[^>]*>€250.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
 
     [Fact]
@@ -382,7 +382,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         // 250 credit on the renamed account, its other side in suspense.
         var text = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/starting-balances" + q), "<[^>]+>", " ");
         Assert.Matches(@"Suspense\s+250\.00.*Owners equity\s+250\.00", text);
-        Assert.Matches("Owners equity</td><td[^>]*>250.00", await admin.GetStringAsync("/summary" + q));
+        Assert.Matches("Owners equity</td><td[^>]*><a[^>]*>250.00", await admin.GetStringAsync("/summary" + q));
 
         new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "GST 10%", Rate = 10 }, new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "VAT 20%", Rate = 20 } });
         var form = await admin.GetStringAsync("/profit-and-loss-statement-control-account-form" + q + "&Key=" + Manager.Model.ChartOfAccounts.InventorySales);

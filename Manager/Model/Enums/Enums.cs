@@ -80,6 +80,13 @@ namespace Manager.Model.Enums
         Supplier,
     }
 
+    /// <summary>Where a period ends: today, or a date chosen.</summary>
+    public enum DateType
+    {
+        Today,
+        Custom,
+    }
+
     public enum AccountingBasis
     {
         Accrual,

@@ -45,6 +45,8 @@ namespace Manager.Query.GeneralLedger
         public string Name { get; set; }
         public ChartOfAccountsCategory Category { get; set; }
         public decimal Balance;
+        /// <summary>The kind of a control account, whose postings name sub-accounts (bank accounts, customers, …); none otherwise.</summary>
+        public ControlAccountType? ControlAccountType;
     }
 
     /// <summary>The ledger of one business: every posting its transactions make, in double entry.</summary>
@@ -218,16 +220,16 @@ namespace Manager.Query.GeneralLedger
             var balances = GetBalances(all);
             var accounts = new List<GeneralLedgerAccount>
             {
-                new GeneralLedgerAccount { Key = CashAtBank, Name = "Cash at bank", Category = ChartOfAccountsCategory.Assets },
-                new GeneralLedgerAccount { Key = CashOnHand, Name = "Cash on hand", Category = ChartOfAccountsCategory.Assets },
-                new GeneralLedgerAccount { Key = AccountsReceivable, Name = "Accounts receivable", Category = ChartOfAccountsCategory.Assets },
-                new GeneralLedgerAccount { Key = AccountsPayable, Name = "Accounts payable", Category = ChartOfAccountsCategory.Liabilities },
+                new GeneralLedgerAccount { Key = CashAtBank, Name = "Cash at bank", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.CashAtBank },
+                new GeneralLedgerAccount { Key = CashOnHand, Name = "Cash on hand", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.CashOnHand },
+                new GeneralLedgerAccount { Key = AccountsReceivable, Name = "Accounts receivable", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.Trade },
+                new GeneralLedgerAccount { Key = AccountsPayable, Name = "Accounts payable", Category = ChartOfAccountsCategory.Liabilities, ControlAccountType = Model.Enums.ControlAccountType.Payables },
                 new GeneralLedgerAccount { Key = RetainedEarnings, Name = "Retained earnings", Category = ChartOfAccountsCategory.Equity },
                 new GeneralLedgerAccount { Key = CapitalAccounts, Name = "Capital accounts", Category = ChartOfAccountsCategory.Equity },
                 new GeneralLedgerAccount { Key = TaxPayable, Name = "Tax payable", Category = ChartOfAccountsCategory.Liabilities },
                 new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
             };
-            accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets }));
+            accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets, ControlAccountType = x.ControlAccount ? x.ControlAccountType : null }));
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));
             // A built-in account renamed on its control account form goes by its new name.

@@ -93,6 +93,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public bool Attachments;
         }
 
+        /// <summary>The search term the rows are kept by, and the name of the column they are sorted by (none: as the list gives them).</summary>
+        public string Term;
+        public string SortBy;
+
         private protected sealed override string GetListTitle() => GetTitle();
 
         protected new abstract string GetTitle();
@@ -138,7 +142,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         Write(WebUtility.HtmlEncode(b.Name));
             }
             var columns = GetColumns();
-            var rows = GetRows().ToArray();
+            var rows = GetRows().Where(r => !Searchable() || string.IsNullOrWhiteSpace(Term) || r.Cells.Any(c => c?.Value != null && Normalization.Search(Text(c.Value), Term))).ToArray();
+            var sortBy = Array.FindIndex(columns, c => c.Name == SortBy);
+            if (sortBy >= 0)
+                rows = rows.OrderBy(r => r.Cells[sortBy]?.Value is CurrencyAmount a ? a.Value : r.Cells[sortBy]?.Value).ToArray();
             var links = rows.Any(x => x.Edit != null || x.View != null);
             using (Table(@class: "bg-white border border-neutral-300", style: "border-collapse: collapse; min-width: 600px"))
             {

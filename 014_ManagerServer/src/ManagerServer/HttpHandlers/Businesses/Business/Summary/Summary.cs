@@ -23,9 +23,20 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
             var objects = Objects.Get(FileID.Value);
             var accounts = GeneralLedger.GetAccounts(objects);
             var currency = objects.OfType<BaseCurrency>().SingleOrDefault()?.Currency;
-            var subaccounts = new[] { GeneralLedger.CashAtBank, GeneralLedger.CashOnHand, GeneralLedger.AccountsReceivable, GeneralLedger.AccountsPayable }
-                .ToDictionary(x => x, x => GeneralLedger.GetSubaccountBalances(objects, x));
+            // As customized (SummaryStartDateForm): the basis, and with a period the balance sheet as at its end and
+            // the profit and loss over it; else every posting.
+            var settings = objects.OfType<SummaryStartDate>().SingleOrDefault(x => x.Key == Manager.Serialization.SummaryStartDate) ?? new SummaryStartDate();
+            var from = settings.Enabled ? settings.StartDate : null;
+            var to = !settings.Enabled ? DateTime.MaxValue.Date : settings.EndDateType == DateType.Custom && settings.EndDate != null ? settings.EndDate.Value : Manager.DateTimeWithTimeZone.Today;
+            var ledger = Manager.Query.GeneralLedgerAccounts2.GetAccountsWithTransactions(Objects, FileID.Value, settings.AccountingBasis).ToDictionary(x => x.Key);
+            Manager.Query.Transaction[] Postings(GeneralLedgerAccount a) => ledger.TryGetValue(a.Key, out var l) ? l.Transactions.Where(t => t.Date <= to && (from == null || t.Date >= from || a.Category < ChartOfAccountsCategory.Income)).ToArray() : new Manager.Query.Transaction[0];
+            foreach (var a in accounts)
+                a.Balance = Postings(a).Sum(x => x.BaseAmount);
+            var subaccounts = accounts.Where(x => new[] { GeneralLedger.CashAtBank, GeneralLedger.CashOnHand, GeneralLedger.AccountsReceivable, GeneralLedger.AccountsPayable }.Contains(x.Key))
+                .ToDictionary(x => x.Key, x => Postings(x).Where(t => t.Account != x.Key).GroupBy(t => t.Account).ToDictionary(g => g.Key, g => g.Sum(t => t.BaseAmount)));
             var names = objects.ToDictionary(x => x.Key, x => x.ToString());
+            SummaryTransactions2 Link(GeneralLedgerAccount a, decimal sign, Guid? sub = null) => new SummaryTransactions2 { FileID = FileID, Account = a.Key, Subaccount = sub, Name = sub != null && names.TryGetValue(sub.Value, out var n) ? n : null,
+                AccountingBasis = settings.AccountingBasis, From = a.Category < ChartOfAccountsCategory.Income ? null : from, To = to, Contra = sign < 0 };
 
             using (Div(@class: "text-2xl font-bold mb-4"))
                 Write(Strings.Summary);
@@ -45,8 +56,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                         using (Tr())
                         {
                             using (Td(style: "padding: 4px 8px"))
-                                Write(WebUtility.HtmlEncode(account.Name));
+                                Write(WebUtility.HtmlEncode(settings.AccountCodes && ledger.TryGetValue(account.Key, out var l) ? l.NameWithCode : account.Name));
                             using (Td(style: "padding: 4px 8px; text-align: right"))
+                            using (account.Key == Guid.Empty ? null : A(Link(account, sign).ToUrl()))
                                 Write((sign * account.Balance).ToCurrencyString(currency));
                         }
                         if (subaccounts.TryGetValue(account.Key, out var balances))
@@ -56,6 +68,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                                     using (Td(style: "padding: 2px 8px 2px 30px; color: #666"))
                                         Write(WebUtility.HtmlEncode(names.TryGetValue(sub.Key, out var n) ? n : ""));
                                     using (Td(style: "padding: 2px 8px; text-align: right; color: #666"))
+                                    using (A(Link(account, sign, sub.Key).ToUrl()))
                                         Write((sign * sub.Value).ToCurrencyString(currency));
                                 }
                     }

@@ -1,5 +1,4 @@
 using HttpFramework.Html;
-using HttpFramework.Http;
 using Manager;
 using ManagerServer.Globalization;
 using Manager.Model;
@@ -10,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using System.Linq;
+using Model = Manager.Model;
+using Query = Manager.Query;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
 {

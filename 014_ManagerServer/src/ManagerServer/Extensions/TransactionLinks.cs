@@ -1,0 +1,68 @@
+using System;
+using HttpFramework;
+using Manager.Query;
+using ManagerServer.Globalization;
+using ManagerServer.HttpHandlers.Businesses.Business.CashTransactions;
+using ManagerServer.HttpHandlers.Businesses.Business.InterAccountTransfers;
+using ManagerServer.HttpHandlers.Businesses.Business.JournalEntries;
+using ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders;
+using ManagerServer.HttpHandlers.Businesses.Business.Payments;
+using ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices;
+using ManagerServer.HttpHandlers.Businesses.Business.Receipts;
+using ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices;
+using Model = Manager.Model;
+using Type = Manager.Model.Enums.TransactionType;
+
+namespace ManagerServer.Extensions
+{
+    /// <summary>What a list of postings shows of the transaction each comes from: its kind, and the pages that edit and view
+    /// the object it is (none for a starting balance, or the newer Receipt and Payment, which no page edits).</summary>
+    internal static class TransactionLinks
+    {
+        internal static string GetTypeDisplayName(this Transaction transaction) => transaction.TransactionType switch
+        {
+            Type.BankReceipt or Type.CashReceipt => Strings.Receipt,
+            Type.BankPayment or Type.CashPayment => Strings.Payment,
+            var type => Strings.GetPropertyValue(type.ToString()),
+        };
+
+        internal static HttpHandler GetUrl(this Transaction transaction, Guid fileId, Guid referrer)
+        {
+            HttpHandler form = transaction.SourceType?.Name switch
+            {
+                nameof(Model.SalesInvoice) => new SalesInvoiceForm(),
+                nameof(Model.PurchaseInvoice) => new PurchaseInvoiceForm(),
+                nameof(Model.BankReceipt) => new ReceiptForm(),
+                nameof(Model.BankPayment) => new PaymentForm(),
+                nameof(Model.CashReceipt) => new CashReceiptForm(),
+                nameof(Model.CashPayment) => new CashPaymentForm(),
+                nameof(Model.JournalEntry) => new JournalEntryForm(),
+                nameof(Model.InterAccountTransfer) => new InterAccountTransferForm(),
+                nameof(Model.ManufacturingOrder) => new ManufacturingOrderForm(),
+                _ => null,
+            };
+            return form == null ? null : With(form, fileId, transaction.Source, referrer);
+        }
+
+        internal static HttpHandler GetViewUrl(this Transaction transaction, Guid fileId)
+        {
+            HttpHandler view = transaction.SourceType?.Name switch
+            {
+                nameof(Model.SalesInvoice) => new SalesInvoiceView(),
+                nameof(Model.CashReceipt) => new CashReceiptView(),
+                nameof(Model.CashPayment) => new CashPaymentView(),
+                nameof(Model.ManufacturingOrder) => new ManufacturingOrderView(),
+                _ => null,
+            };
+            return view == null ? null : With(view, fileId, transaction.Source, null);
+        }
+
+        static HttpHandler With(HttpHandler handler, Guid fileId, Guid key, Guid? referrer)
+        {
+            handler.FileID = fileId;
+            handler.Key = key;
+            handler.Referrer = referrer;
+            return handler;
+        }
+    }
+}
