@@ -54,6 +54,9 @@ namespace Manager.Model
         public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>The customer's advance payment as at the start date (a credit to the customer; its own form).</summary>
+        [ScaffoldColumn(false)]
+        public decimal StartingBalance;
 
         /// <summary>The control account of this customer among the business's trade control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
@@ -76,6 +79,9 @@ namespace Manager.Model
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+        /// <summary>The advance payment made to the supplier as at the start date (a debit to the supplier; its own form).</summary>
+        [ScaffoldColumn(false)]
+        public decimal StartingBalance;
 
         /// <summary>The control account of this supplier among the business's payables control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
@@ -112,6 +118,7 @@ namespace Manager.Model
         }
     }
 
+    [ComputedObservable(Name = "FormattedOpeningBalanceTotal", Function = "return ((parseFloat(self.OpeningBalanceQty()) || 0) * (parseFloat(self.OpeningBalanceUnitPrice()) || 0)).toFixed(2);")]
     public sealed class InventoryItem : Object
     {
         public string Code;
@@ -129,6 +136,11 @@ namespace Manager.Model
         public Guid? ControlAccount;
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>The quantity on hand as at the start date and its unit cost (their own form).</summary>
+        [ScaffoldColumn(false)]
+        public decimal OpeningBalanceQty;
+        [ScaffoldColumn(false)]
+        public decimal OpeningBalanceUnitPrice;
 
         /// <summary>The account a sale of this item posts its income to.</summary>
         public Guid GetIncomeAccount() => ChartOfAccounts.InventorySales;
@@ -351,6 +363,9 @@ namespace Manager.Model
         public TransactionLine[] Lines;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>What was owed on the invoice as at the start date (a credit to the supplier; its own form).</summary>
+        [ScaffoldColumn(false)]
+        public decimal ConversionBalance;
 
         public DateTime? GetDueDate() => DueDate;
 
@@ -550,6 +565,7 @@ namespace Manager.Model
         public static readonly Guid FixedAssets = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f11");
         public static readonly Guid IntangibleAssets = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f12");
         public static readonly Guid ExpenseClaims = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f13");
+        public static readonly Guid FixedAssetsAccumulatedDepreciation = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f15");
     }
 
     /// <summary>Built-in items a line can name without a stored object.</summary>
@@ -598,6 +614,9 @@ namespace Manager.Model
     {
         public string Name;
         public Guid? ControlAccount;
+        /// <summary>The asset's cost and the depreciation accumulated on it as at the start date (their own forms).</summary>
+        public decimal OpeningBalanceForCost;
+        public decimal OpeningBalanceForAccumulatedDepreciation;
 
         /// <summary>The control account of this asset among the business's fixed asset control accounts, or null for the default.</summary>
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>

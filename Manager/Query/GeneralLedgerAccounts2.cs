@@ -69,7 +69,7 @@ namespace Manager.Query
             {
                 new GeneralLedgerAccount { Key = ChartOfAccounts.InventoryOnHand, Name = "Inventory on hand", ControlAccountType = ControlAccountType.Inventory },
                 new GeneralLedgerAccount { Key = ChartOfAccounts.InventorySales, Name = "Inventory sales" },
-            }).ToArray();
+            }).DistinctBy(x => x.Key).ToArray();
 
         /// <summary>The accounts with postings, each posting under the finest account it is made to (a control account's
         /// sub-account: the bank account, the customer). On the cash basis the postings of invoices (not cash) are left out.</summary>

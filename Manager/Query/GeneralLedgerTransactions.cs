@@ -77,7 +77,7 @@ namespace Manager.Query
                     {
                         Source = x.Source,
                         TransactionType = x.TransactionType,
-                        Type = x.Qty != null ? x.TransactionType switch { Model.Enums.TransactionType.SalesInvoice => TransactionType.Sales, Model.Enums.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, _ => TransactionType.ProductionOrder }
+                        Type = x.Qty != null ? x.TransactionType switch { Model.Enums.TransactionType.SalesInvoice => TransactionType.Sales, Model.Enums.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, Model.Enums.TransactionType.StartingBalance => TransactionType.OpeningBalance, _ => TransactionType.ProductionOrder }
                             : x.TransactionType == Model.Enums.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
                             : Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null,
                         Date = x.Date,

@@ -388,4 +388,37 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         var form = await admin.GetStringAsync("/profit-and-loss-statement-control-account-form" + q + "&Key=" + Manager.Model.ChartOfAccounts.InventorySales);
         Assert.Matches("(?s)class=\"form-group\".*select2data: TaxCode\" data-placeholder=\"No tax\"><option></option><option[^>]*>VAT 20%</option><option[^>]*>GST 10%</option>", form);
     }
+
+    [Fact]
+    public async Task Opening_balances_of_advance_payments_a_purchase_invoice_an_item_and_a_fixed_asset_show_on_the_starting_balances()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Advance shop")));
+        var q = "?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Advance shop").Key;
+        async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q + (fields.Length > 0 && fields[0].Item1 == "Key" ? "&Key=" + fields[0].Item2 : ""), Form(fields))).Content.ReadAsStringAsync();
+        var customer = await Post("/customer-form", ("Name", "Gamma"));
+        var supplier = await Post("/supplier-form", ("Name", "Delta"));
+        var invoice = await Post("/purchase-invoice-form", ("IssueDate", "2025-12-20"), ("Reference", "P-0"), ("From", supplier));
+        var item = await Post("/inventory-item-form", ("Name", "Widget"), ("PurchasePrice", "4"));
+        var van = Guid.NewGuid().ToString();
+        new ObjectStore().Put(Guid.Parse(q[8..]), new Manager.Model.FixedAsset { Key = Guid.Parse(van), Name = "Van" });
+
+        // The item's form starts at its purchase price and totals quantity times price as it is typed.
+        Assert.Contains("FormattedOpeningBalanceTotal = ko.computed", await admin.GetStringAsync("/inventory-item-opening-balance-form" + q + "&Key=" + item));
+        await Post("/customer-advance-payment-opening-balance-form", ("Key", customer), ("Name", "Gamma"), ("StartingBalance", "30"));
+        await Post("/supplier-advance-payment-opening-balance-form", ("Key", supplier), ("Name", "Delta"), ("StartingBalance", "20"));
+        await Post("/purchase-invoice-opening-balance-form", ("Key", invoice), ("IssueDate", "2025-12-20"), ("From", supplier), ("ConversionBalance", "70"));
+        await Post("/inventory-item-opening-balance-form", ("Key", item), ("Name", "Widget"), ("OpeningBalanceQty", "5"), ("OpeningBalanceUnitPrice", "4"));
+        await Post("/fixed-asset-opening-balance-form", ("Key", van), ("Name", "Van"), ("OpeningBalanceForCost", "900"));
+        await Post("/fixed-asset-accumulated-depreciation-opening-balance-form", ("Key", van), ("Name", "Van"), ("OpeningBalanceForCost", "900"), ("OpeningBalanceForAccumulatedDepreciation", "300"));
+
+        var text = System.Text.RegularExpressions.Regex.Replace(await admin.GetStringAsync("/starting-balances" + q), "<[^>]+>", " ");
+        Assert.Matches(@"Accounts receivable\s+30\.00", text);
+        Assert.Matches(@"Inventory on hand\s+20\.00", text);
+        Assert.Matches(@"Fixed assets, at cost\s+900\.00", text);
+        Assert.Matches(@"Fixed assets, accumulated depreciation\s+300\.00", text);
+        Assert.Matches(@"Accounts payable\s+50\.00", text);
+        Assert.Matches(@"Suspense\s+540\.00", text);
+        Assert.DoesNotContain("Starting balance", await admin.GetStringAsync("/customer-form" + q + "&Key=" + customer));
+    }
 }

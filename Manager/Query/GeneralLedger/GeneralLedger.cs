@@ -90,6 +90,21 @@ namespace Manager.Query.GeneralLedger
             foreach (var a in all.OfType<CapitalAccount>().Where(x => x.OpeningBalance != 0))
                 foreach (var t in OpeningBalance(a.Key, CapitalAccounts, a.Key, a.OpeningBalance, a.OpeningBalanceType))
                     yield return t;
+            // Advance payments of customers (credits) and to suppliers (debits), what was owed on a purchase invoice, the
+            // items on hand at their cost and the fixed assets' cost and accumulated depreciation, as at the start date.
+            var openings = all.OfType<Customer>().Select(x => (x.Key, AccountsReceivable, x.Key, x.StartingBalance, OpeningBalanceType.Credit, (decimal?)null))
+                .Concat(all.OfType<Supplier>().Select(x => (x.Key, AccountsPayable, x.Key, x.StartingBalance, OpeningBalanceType.Debit, (decimal?)null)))
+                .Concat(all.OfType<PurchaseInvoice>().Where(x => x.From != null).Select(x => (x.Key, AccountsPayable, x.From.Value, x.ConversionBalance, OpeningBalanceType.Credit, (decimal?)null)))
+                .Concat(all.OfType<InventoryItem>().Select(x => (x.Key, InventoryOnHand, x.Key, x.OpeningBalanceQty * x.OpeningBalanceUnitPrice, OpeningBalanceType.Debit, (decimal?)x.OpeningBalanceQty)))
+                .Concat(all.OfType<FixedAsset>().Select(x => (x.Key, ChartOfAccounts.FixedAssets, x.Key, x.OpeningBalanceForCost, OpeningBalanceType.Debit, (decimal?)null)))
+                .Concat(all.OfType<FixedAsset>().Select(x => (x.Key, ChartOfAccounts.FixedAssetsAccumulatedDepreciation, x.Key, x.OpeningBalanceForAccumulatedDepreciation, OpeningBalanceType.Credit, (decimal?)null)));
+            foreach (var (source, account, subaccount, amount, type, qty) in openings)
+                if (amount != 0 || (qty ?? 0) != 0)
+                    foreach (var t in OpeningBalance(source, account, subaccount, amount, type))
+                    {
+                        t.Qty = t.Account == account ? qty : null;
+                        yield return t;
+                    }
             // A sales invoice: the customer owes the total; each line is income of its account.
             foreach (var i in all.OfType<SalesInvoice>())
             {
@@ -229,6 +244,14 @@ namespace Manager.Query.GeneralLedger
                 new GeneralLedgerAccount { Key = TaxPayable, Name = "Tax payable", Category = ChartOfAccountsCategory.Liabilities },
                 new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
             };
+            if (all.OfType<InventoryItem>().Any())
+                accounts.Add(new GeneralLedgerAccount { Key = InventoryOnHand, Name = "Inventory on hand", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.Inventory });
+            if (all.OfType<FixedAsset>().Any())
+                accounts.AddRange(new[]
+                {
+                    new GeneralLedgerAccount { Key = ChartOfAccounts.FixedAssets, Name = "Fixed assets, at cost", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.FixedAssets },
+                    new GeneralLedgerAccount { Key = ChartOfAccounts.FixedAssetsAccumulatedDepreciation, Name = "Fixed assets, accumulated depreciation", Category = ChartOfAccountsCategory.Assets },
+                });
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets, ControlAccountType = x.ControlAccount ? x.ControlAccountType : null }));
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));

@@ -161,7 +161,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     {
         protected override void InnerGet(T o)
         {
-            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name != nameof(Manager.Model.Object.Key) && !typeof(IDictionary).IsAssignableFrom(x.FieldType)))
+            // A field the model keeps off the page (an opening balance, on its own form) gets no input.
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name != nameof(Manager.Model.Object.Key) && !typeof(IDictionary).IsAssignableFrom(x.FieldType) && x.GetCustomAttribute<ScaffoldColumnAttribute>()?.Scaffold != false))
             {
                 using (Div(style: "margin-bottom: 12px"))
                 {

@@ -1,5 +1,4 @@
 using HttpFramework;
-using Manager.Extensions;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Globalization;
