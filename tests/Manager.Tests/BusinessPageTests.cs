@@ -415,4 +415,42 @@ public sealed class BusinessPageTests(ServerFixture server)
         await Create(admin, "/summary-start-date-form", file + "&Key=" + key, ("Key", key), ("AccountingBasis", "Cash"));
         Assert.Matches("Sales</td><td[^>]*><a[^>]*>40.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
+
+    [Fact]
+    public async Task The_purchase_invoice_and_debit_note_contact_autocompletes_answer_the_matching_suppliers()
+    {
+        var (admin, file) = await Business("Contact shop");
+        var key = Manager.Serialization.BaseCurrency.ToString();
+        await Create(admin, "/base-currency-form", file + "&Key=" + key, ("Key", key), ("Currency", Manager.Model.Master.Currencies.All.Single(x => x.Code == "EUR").Key.ToString()));
+        await Create(admin, "/supplier-form", file, ("Name", "Delta"), ("Code", "D1"));
+        await Create(admin, "/supplier-form", file, ("Name", "Delphi"), ("Inactive", "true"));
+        await Create(admin, "/supplier-form", file, ("Name", "Epsilon"));
+
+        // Active suppliers only, with the base currency's code; the debit note's lists every supplier.
+        var purchase = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/purchase-invoice-contact-autocomplete?FileID=" + file + "&Page=1&Term=del")).RootElement;
+        Assert.Equal("D1 - Delta", Assert.Single(purchase.GetProperty("results").EnumerateArray()).GetProperty("text").GetString());
+        Assert.Equal("EUR", purchase.GetProperty("results")[0].GetProperty("currency").GetString());
+        var debit = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/debit-note-contact-autocomplete?FileID=" + file + "&Page=1&Term=del")).RootElement;
+        Assert.Equal(new[] { "Delphi", "D1 - Delta" }, debit.GetProperty("results").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
+    }
+
+    [Fact]
+    public async Task The_bank_transactions_batch_delete_lists_an_account_s_receipts_and_payments_and_deletes_only_its_ticked_ones()
+    {
+        var (admin, file) = await Business("Bank batch shop");
+        var (main, other) = (await Create(admin, "/bank-account-form", file, ("Name", "Main")), await Create(admin, "/bank-account-form", file, ("Name", "Other")));
+        var receipt = await Create(admin, "/receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", main), ("Payer", "Walk-in"), ("Lines[0].Amount", "40"));
+        var payment = await Create(admin, "/payment-form", file, ("Date", "2026-03-06"), ("BankAccount", main), ("Payee", "Landlord"), ("Lines[0].Amount", "25"));
+        var elsewhere = await Create(admin, "/receipt-form", file, ("Date", "2026-03-07"), ("BankAccount", other), ("Payer", "Elsewhere"), ("Lines[0].Amount", "5"));
+        var page = "/bank-transactions-batch-delete?FileID=" + file + "&BankAccount=" + main;
+        Assert.Matches("(?s)Landlord.*-25.00.*Walk-in.*40.00", await admin.GetStringAsync(page));
+        Assert.DoesNotContain("Elsewhere", await admin.GetStringAsync(page));
+
+        // A key of another account's receipt is ignored.
+        var response = await admin.PostAsync(page, Form(("Keys", Guid.Parse(payment).ToString("N")), ("Keys", Guid.Parse(elsewhere).ToString("N"))));
+        Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+        var objects = new ObjectStore().Get(Guid.Parse(file));
+        Assert.Empty(objects.OfType<Manager.Model.BankPayment>());
+        Assert.Equal(new[] { receipt, elsewhere }.Order(), objects.OfType<Manager.Model.BankReceipt>().Select(x => x.Key.ToString()).Order());
+    }
 }

@@ -7,6 +7,7 @@ using Manager.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Serialization = HttpFramework.Serialization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {
@@ -73,7 +74,7 @@ $('#checkAll').click(function(){ $('input.bulk').not(this).prop('checked', this.
                     // rows.
                     var hiddenRows = total - source.Count;
 
-                    HiddenRows(Term, hiddenRows, new BankTransactionsBatchDelete { BankAccount = BankAccount }.ToUrl());
+                    HiddenRows(Term, hiddenRows, new BankTransactionsBatchDelete { FileID = FileID, BankAccount = BankAccount }.ToUrl());
 
                     if (rows.Length == 0)
                         using (var div = Div(Style: "text-align: center; padding: 50px", Class: "well"))
@@ -103,8 +104,8 @@ $('#checkAll').click(function(){ $('input.bulk').not(this).prop('checked', this.
 
                                 using (var td = Td(Style: "width: 1px"))
                                 {
-                                    if (item.Type == typeof(BankPayment)) using (var a = A(new Business.BankTransactions.BankPaymentForm { Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
-                                    if (item.Type == typeof(BankReceipt)) using (var a = A(new Business.BankTransactions.BankReceiptForm { Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
+                                    if (item.Type == typeof(BankPayment)) using (var a = A(new Business.Payments.PaymentForm { FileID = FileID, Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
+                                    if (item.Type == typeof(BankReceipt)) using (var a = A(new Business.Receipts.ReceiptForm { FileID = FileID, Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
                                 }
 
                                 using (var td = Td(Style: "text-align: center; width: 1px; white-space: nowrap; color: #666")) Write(item.Date.ToLocalShortDisplayString());

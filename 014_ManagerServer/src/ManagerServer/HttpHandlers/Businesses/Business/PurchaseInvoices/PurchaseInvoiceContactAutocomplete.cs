@@ -16,11 +16,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 		{
 			Response.ContentType = "text/json";
 
-			Guid? baseCurrency = BaseCurrency.GetBaseCurrency(
+			Guid? baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(
 				Objects: Objects,
 				File: FileID.Value);
 
-			var currencyCodes = Currencies.All.ToDictionary(
+			var currencyCodes = Manager.Model.Master.Currencies.All.ToDictionary(
 				keySelector: x => x.Key,
 				elementSelector: x => x.Code);
 
