@@ -101,6 +101,7 @@ namespace Manager.Query
                 Description = x.Description,
                 BaseAmount = x.Amount,
                 TrackingCode = x.TrackingCode,
+                Qty = x.Qty,
                 IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,
                 IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
                 Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,

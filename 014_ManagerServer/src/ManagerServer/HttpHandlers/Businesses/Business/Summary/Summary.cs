@@ -29,14 +29,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
             var from = settings.Enabled ? settings.StartDate : null;
             var to = !settings.Enabled ? DateTime.MaxValue.Date : settings.EndDateType == DateType.Custom && settings.EndDate != null ? settings.EndDate.Value : Manager.DateTimeWithTimeZone.Today;
             var ledger = Manager.Query.GeneralLedgerAccounts2.GetAccountsWithTransactions(Objects, FileID.Value, settings.AccountingBasis).ToDictionary(x => x.Key);
-            Manager.Query.Transaction[] Postings(GeneralLedgerAccount a) => ledger.TryGetValue(a.Key, out var l) ? l.Transactions.Where(t => t.Date <= to && (from == null || t.Date >= from || a.Category < ChartOfAccountsCategory.Income)).ToArray() : new Manager.Query.Transaction[0];
+            bool ProfitAndLoss(GeneralLedgerAccount a) => a.Category is ChartOfAccountsCategory.Income or ChartOfAccountsCategory.Expenses;
+            Manager.Query.Transaction[] Postings(GeneralLedgerAccount a) => ledger.TryGetValue(a.Key, out var l) ? l.Transactions.Where(t => t.Date <= to && (from == null || t.Date >= from || !ProfitAndLoss(a))).ToArray() : new Manager.Query.Transaction[0];
             foreach (var a in accounts)
                 a.Balance = Postings(a).Sum(x => x.BaseAmount);
             var subaccounts = accounts.Where(x => new[] { GeneralLedger.CashAtBank, GeneralLedger.CashOnHand, GeneralLedger.AccountsReceivable, GeneralLedger.AccountsPayable }.Contains(x.Key))
                 .ToDictionary(x => x.Key, x => Postings(x).Where(t => t.Account != x.Key).GroupBy(t => t.Account).ToDictionary(g => g.Key, g => g.Sum(t => t.BaseAmount)));
             var names = objects.ToDictionary(x => x.Key, x => x.ToString());
             SummaryTransactions2 Link(GeneralLedgerAccount a, decimal sign, Guid? sub = null) => new SummaryTransactions2 { FileID = FileID, Account = a.Key, Subaccount = sub, Name = sub != null && names.TryGetValue(sub.Value, out var n) ? n : null,
-                AccountingBasis = settings.AccountingBasis, From = a.Category < ChartOfAccountsCategory.Income ? null : from, To = to, Contra = sign < 0 };
+                AccountingBasis = settings.AccountingBasis, From = ProfitAndLoss(a) ? from : null, To = to, Contra = sign < 0 };
 
             using (Div(@class: "text-2xl font-bold mb-4"))
                 Write(Strings.Summary);
