@@ -106,7 +106,7 @@ namespace Manager.Query
                 IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
                 Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,
                 MemberAccount = x.MemberAccount,
-            })).Where(x => basis == AccountingBasis.Accrual || x.Transaction.IsCashTransaction || x.Transaction.IsOpeningBalance).ToLookup(x => x.Account, x => x.Transaction);
+            })).Where(x => basis == AccountingBasis.Accrual || x.Transaction.TransactionType is not (Model.Enums.TransactionType.SalesInvoice or Model.Enums.TransactionType.PurchaseInvoice)).ToLookup(x => x.Account, x => x.Transaction);
             foreach (var t in transactions.SelectMany(x => x))
             {
                 (t.Reference, t.Contact) = Describe(t.Source);

@@ -412,8 +412,11 @@ public sealed class BusinessPageTests(ServerFixture server)
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
         Assert.Matches("Cash at bank</td><td[^>]*><a[^>]*>1,060.00", summary);
         Assert.Matches("Sales</td><td[^>]*><a[^>]*>150.00", summary);
+        // A journal entry is not an invoice: it counts on both bases.
+        await Create(admin, "/journal-entry-form", file, ("Date", "2026-04-20"), ("Narration", "Sale in kind"),
+            ("Lines[0].Account", Manager.Model.ChartOfAccounts.AccountsReceivable.ToString()), ("Lines[0].AccountsReceivableCustomer", customer), ("Lines[0].Debit", "5"), ("Lines[1].Account", sales.ToString()), ("Lines[1].Credit", "5"));
         await Create(admin, "/summary-start-date-form", file + "&Key=" + key, ("Key", key), ("AccountingBasis", "Cash"));
-        Assert.Matches("Sales</td><td[^>]*><a[^>]*>40.00", await admin.GetStringAsync("/summary?FileID=" + file));
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>45.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
 
     [Fact]
