@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.DataAnnotations;
 using Manager.Model.Attributes;
 using Manager.Model.Enums;
@@ -732,5 +733,6 @@ namespace Manager.Model
         public DateTime? PaidFromClearDate;
         public BankClearStatus ReceivedInClearStatus;
         public DateTime? ReceivedInClearDate;
+        public override string ToString() => string.Join(" ", new[] { Date.ToString("yyyy-MM-dd"), Reference, Description, Amount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) }.Where(x => !string.IsNullOrWhiteSpace(x)));
     }
 }

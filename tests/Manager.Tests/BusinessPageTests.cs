@@ -93,7 +93,7 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task A_bank_reconciliation_sets_the_statement_against_the_cleared_balance()
+    public async Task A_bank_reconciliation_sets_the_statement_against_the_cleared_balance_until_the_account_s_balances_are_cleared()
     {
         var (admin, file) = await Business("Reconciled shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "500"));
@@ -113,6 +113,12 @@ public sealed class BusinessPageTests(ServerFixture server)
         page = await admin.GetStringAsync("/bank-reconciliation-transactions?FileID=" + file + "&BankReconciliationStatement=" + statement);
         Assert.Contains(">Not Reconciled<", page);
         Assert.Contains("40.00", page);
+
+        // Clearing takes this account's closing balances only.
+        var other = await Create(admin, "/bank-account-form", file, ("Name", "Other bank"));
+        await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", other), ("Date", "2026-03-31"), ("ClosingBalance", "1"));
+        Assert.Equal("Done", await admin.GetStringAsync("/clear-bank-reconciliation-balances?FileID=" + file + "&BankAccount=" + bank));
+        Assert.Equal(other, new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.AccountReconciliationBalance>().Single().Account.ToString());
     }
 
     [Fact]
@@ -297,6 +303,20 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal("1", await (await admin.PostAsync("/receipt-batch-operations?FileID=" + file, Form(("Keys", gone.ToString())))).Content.ReadAsStringAsync());
         Assert.Equal(new[] { kept }, new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Receipt>().Select(x => x.Key));
         Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.Payment>());
+    }
+
+    [Fact]
+    public async Task Transfers_are_listed_on_their_batch_page_and_the_ticked_ones_deleted_from_the_ledger()
+    {
+        var (admin, file) = await Business("Transfer batch shop");
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"));
+        var cash = await Create(admin, "/cash-account-form", file, ("Name", "Till"));
+        var gone = await Create(admin, "/inter-account-transfer-form", file, ("Date", "2026-03-15"), ("PaidFrom", bank), ("ReceivedIn", cash), ("Amount", "200"), ("Description", "Float"));
+        await Create(admin, "/inter-account-transfer-form", file, ("Date", "2026-03-16"), ("PaidFrom", cash), ("ReceivedIn", bank), ("Amount", "50"));
+        Assert.Contains("2026-03-15 Float 200.00", await admin.GetStringAsync("/inter-account-transfer-batch-operations?FileID=" + file));
+
+        Assert.Equal("1", await (await admin.PostAsync("/inter-account-transfer-batch-operations?FileID=" + file, Form(("Keys", gone)))).Content.ReadAsStringAsync());
+        Assert.Matches("Main bank</td><td[^>]*><a[^>]*>50.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
 
     [Fact]

@@ -215,7 +215,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task The_sales_quote_tax_inclusive_default_is_the_sales_invoice_one()
+    public async Task The_sales_quote_tax_inclusive_default_is_the_sales_invoice_one_and_the_debit_note_one_the_purchase_order_one()
     {
         var admin = await server.Administrator();
         await admin.PostAsync("/create-new-business", Form(("Name", "Tax default shop")));
@@ -224,6 +224,9 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         Assert.Contains("checked: Value", await admin.GetStringAsync("/credit-note-amounts-tax-inclusive-default-form?FileID=" + file));
         await admin.PostAsync("/sales-quote-amounts-tax-inclusive-default-form?FileID=" + file + "&Key=" + key, Form(("Key", key), ("Value", "true")));
         Assert.True(new ObjectStore().Get(file).OfType<Manager.Model.SalesInvoiceAmountsTaxInclusiveDefault>().Single().Value);
+        Assert.Contains("checked: Value", await admin.GetStringAsync("/debit-notes-amounts-tax-inclusive-default-form?FileID=" + file));
+        await admin.PostAsync("/debit-notes-amounts-tax-inclusive-default-form?FileID=" + file + "&Key=" + key, Form(("Key", key), ("Value", "true")));
+        Assert.True(new ObjectStore().Get(file).OfType<Manager.Model.PurchaseOrderAmountsTaxInclusiveDefault>().Single().Value);
     }
 
     [Fact]

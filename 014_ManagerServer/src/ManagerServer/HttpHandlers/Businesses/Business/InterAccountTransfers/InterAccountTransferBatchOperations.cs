@@ -1,12 +1,7 @@
 using Manager;
-using Manager.Reports.Custom;
-using Manager.Reports.Custom.Transactions;
 using Manager.Model;
-using Manager.Reports.Custom.UI;
 using ManagerServer.Extensions;
 using DotLiquid;
-using ManagerServer.HttpHandlers.Businesses.Business.DepositAccounts.DepositAccounts;
-using Manager.Reports.Ledgers;
 using ManagerServer.Globalization;
 using ProtoBuf;
 
