@@ -35,6 +35,10 @@ namespace Manager.Model
         public Guid? Currency;
         public decimal StartingBalance;
         public bool Inactive;
+        /// <summary>The flag of the bank account this one was converted from (the form shows none).</summary>
+        [ScaffoldColumn(false)]
+        public bool HasStartingBalance;
+        public Dictionary<Guid, string> CustomFields;
 
         public override string ToString() => Name;
     }
@@ -392,6 +396,9 @@ namespace Manager.Model
         public DateTime? BankClearDate;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>The inventory location the transaction keeps when its account is converted into a cash account (the form shows none).</summary>
+        [ScaffoldColumn(false), References(typeof(InventoryLocation))]
+        public Guid? InventoryLocation;
     }
 
     public sealed class BankPayment : Object
@@ -412,6 +419,9 @@ namespace Manager.Model
         public DateTime? BankClearDate;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>The inventory location the transaction keeps when its account is converted into a cash account (the form shows none).</summary>
+        [ScaffoldColumn(false), References(typeof(InventoryLocation))]
+        public Guid? InventoryLocation;
     }
 
     /// <summary>Money received into (paid out of) a cash account, suspense when none; each line to its account, or the

@@ -320,6 +320,23 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task A_bank_account_converted_into_a_cash_account_keeps_its_balance_and_its_receipts_and_payments_become_cash_ones()
+    {
+        var (admin, file) = await Business("Convert shop");
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Old bank"), ("StartingBalance", "100"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Some payer"), ("Lines[0].Amount", "30"));
+        await Create(admin, "/payment-form", file, ("Date", "2026-03-11"), ("BankAccount", bank), ("Payee", "Some payee"), ("Lines[0].Amount", "5"));
+        Assert.Contains("/convert-into-cash-account?", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
+        Assert.Contains("name=\"BankAccount\"", await admin.GetStringAsync("/convert-into-cash-account?FileID=" + file));
+
+        var converted = await admin.PostAsync("/convert-into-cash-account?FileID=" + file, Form(("BankAccount", bank)));
+        var list = await admin.GetStringAsync(converted.Headers.Location!.ToString());
+        Assert.Matches("Old bank</td><td[^>]*>125.00", list);
+        Assert.DoesNotContain("Old bank", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
+        Assert.Contains("Some payee", await admin.GetStringAsync("/cash-transactions?FileID=" + file));
+    }
+
+    [Fact]
     public async Task A_cash_receipt_and_a_cash_payment_move_the_cash_account_on_the_summary()
     {
         var (admin, file) = await Business("Cash shop");

@@ -7,10 +7,8 @@ using Manager.Model.Enums;
 using Manager.Query;
 using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankTransactions;
-// Until ConvertIntoCashAccount.cs and UncategorizedBankTransactions.cs build (cash receipts and payments,
-// bank rules, tax codes, employees): the convert button comes back to this list, the uncategorized count
+// Until UncategorizedBankTransactions.cs builds (bank rules, tax codes, employees): the uncategorized count
 // leads to the account's transactions.
-using ConvertIntoCashAccount = ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankAccounts;
 using UncategorizedBankTransactions = ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankTransactions.BankAccountTransactions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts

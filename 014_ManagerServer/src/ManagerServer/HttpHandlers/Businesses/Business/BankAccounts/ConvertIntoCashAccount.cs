@@ -7,6 +7,8 @@ using Manager.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+// Manager holds a Serialization of its own (the settings objects' keys); the form is parsed by HttpFramework's.
+using Serialization = HttpFramework.Serialization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {
