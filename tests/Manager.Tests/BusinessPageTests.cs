@@ -320,12 +320,15 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task A_bank_account_converted_into_a_cash_account_keeps_its_balance_and_its_receipts_and_payments_become_cash_ones()
+    public async Task A_bank_account_converted_into_a_cash_account_keeps_its_balance_and_its_receipts_and_payments_become_cash_ones_settling_the_same_customer()
     {
         var (admin, file) = await Business("Convert shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Old bank"), ("StartingBalance", "100"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Some payer"), ("Lines[0].Amount", "30"));
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Paying customer"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Customer", customer), ("Lines[0].Amount", "30"));
         await Create(admin, "/payment-form", file, ("Date", "2026-03-11"), ("BankAccount", bank), ("Payee", "Some payee"), ("Lines[0].Amount", "5"));
+        var receivables = new Regex("Accounts receivable</td><td[^>]*><a[^>]*>([^<]*)");
+        var owed = receivables.Match(await admin.GetStringAsync("/summary?FileID=" + file)).Groups[1].Value;
         Assert.Contains("/convert-into-cash-account?", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
         Assert.Contains("name=\"BankAccount\"", await admin.GetStringAsync("/convert-into-cash-account?FileID=" + file));
 
@@ -334,6 +337,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Old bank</td><td[^>]*>125.00", list);
         Assert.DoesNotContain("Old bank", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
         Assert.Contains("Some payee", await admin.GetStringAsync("/cash-transactions?FileID=" + file));
+        // The receipt still settles the customer's balance.
+        Assert.Equal(owed, receivables.Match(await admin.GetStringAsync("/summary?FileID=" + file)).Groups[1].Value);
     }
 
     [Fact]

@@ -140,6 +140,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
                 });
             }
 
+            // The bank receipts and payments here name the customer or supplier they settle on themselves, cash ones on their
+            // lines: a line with no account takes it, so the amount stays off the customer's or supplier's balance.
+            var contacts = Objects.Get(FileID.Value).Select(x => (x.Key, Contact: (x as BankReceipt)?.Customer ?? (x as BankPayment)?.Supplier)).Where(x => x.Contact != null).ToDictionary(x => x.Key, x => x.Contact);
+            foreach (var t in puts.OfType<CashTransaction>().Where(x => contacts.ContainsKey(x.Key)))
+                foreach (var line in (t.Lines ?? new TransactionLine[0]).Where(x => x.Account == null))
+                    line.Account = contacts[t.Key];
+
             // The account and all its transactions go in one PutMany call, so they are written
             // together rather than one object at a time.
             Objects.PutMany(FileID.Value, puts.ToArray());
