@@ -7,7 +7,7 @@ using ManagerServer.HttpHandlers.Businesses.Business.BankAndCashAccounts;
 namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
 {
     /// <summary>
-    /// The cash accounts a user may see, each with its balance (starting balance, receipts less payments); the page
+    /// The cash accounts a user may see, each with its balance in the ledger (as the summary's cash on hand); the page
     /// converting a bank account into a cash account goes here. Written in the form of the bank accounts list.
     /// </summary>
     public sealed class CashAccounts : Table
@@ -26,12 +26,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
 
         protected override IEnumerable<Row> GetRows()
         {
-            var transactions = Manager.Query.CashTransactions.GetCashTransactions(Objects, FileID.Value);
+            var balances = Manager.Query.GeneralLedger.GeneralLedger.GetSubaccountBalances(Objects.Get(FileID.Value), Manager.Query.GeneralLedger.GeneralLedger.CashOnHand);
             return this.GetCashAccountsAfterUserPermissions().OrderBy(x => x.ToString()).Select(x => new Row
             {
                 Edit = new CashAccountForm { FileID = FileID, Key = x.Key, Referrer = ToReferrer() },
                 Inactive = x.Inactive,
-                Cells = new[] { new Cell { Value = x.Code }, new Cell { Value = x.Name }, new Cell { Value = x.StartingBalance + transactions.Where(y => y.Account == x.Key).Sum(y => y.Amount) } },
+                Cells = new[] { new Cell { Value = x.Code }, new Cell { Value = x.Name }, new Cell { Value = balances.GetValueOrDefault(x.Key) } },
             }).ToArray();
         }
     }
