@@ -50,13 +50,19 @@ public sealed class PageTests(ServerFixture server)
         Assert.Contains("/create-new-business", await admin.GetStringAsync("/add-business"));
         var created = await admin.PostAsync("/create-new-business", Form(("Name", "Acme & Sons")));
         Assert.Equal("/businesses", created.Headers.Location?.ToString());
-        Assert.Contains("Acme &amp; Sons", await admin.GetStringAsync("/businesses"));
+        var listed = await admin.GetStringAsync("/businesses");
+        Assert.Contains("Acme &amp; Sons", listed);
 
         // The newer business pages name the business by its file name: its frame shows the name.
         var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Acme & Sons").Key.ToString("N");
         var history = await admin.GetStringAsync("/history2?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file)));
         Assert.Contains("Acme &amp; Sons", history);
         Assert.Contains("nothing to fix", history);
+        // The list leads into the business: its start page opens on its summary.
+        var start = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(listed, "href=\"([^\"]+)\">Acme").Groups[1].Value);
+        var opened = await admin.GetAsync(start);
+        Assert.StartsWith("/summary?", opened.Headers.Location?.ToString());
+        Assert.Contains("Retained earnings", await admin.GetStringAsync(opened.Headers.Location));
 
         Assert.Equal("OK", await admin.GetStringAsync("/reset"));
         admin = await server.Administrator();

@@ -6,7 +6,7 @@ using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses
 {
-    /// <summary>The businesses the signed-in user may open (all of them for an administrator), and the way to add one.</summary>
+    /// <summary>The businesses the signed-in user may open (all of them for an administrator), each leading to its start page, and the way to add one.</summary>
     internal sealed class Businesses : Template
     {
         internal override string GetTitle() => Strings.Businesses;
@@ -41,6 +41,7 @@ namespace ManagerServer.HttpHandlers.Businesses
                     {
                         using (Tr())
                         using (Td())
+                        using (A(new Business.Start { FileID = business.Key }.ToUrl()))
                             Write(System.Net.WebUtility.HtmlEncode(business.Name));
                     }
                 }
