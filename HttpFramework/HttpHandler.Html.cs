@@ -404,9 +404,9 @@ namespace HttpFramework
         }
 
         /// <summary>A form; positions: action, id, method, enctype, target, name, class, role, style, onsubmit.</summary>
-        public Element Form(string action = null, string id = null, string method = null, string enctype = null, string target = null, string name = null, string @class = null, string role = null, string style = null, string onsubmit = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null, string Method = null)
+        public Element Form(string action = null, string id = null, string method = null, string enctype = null, string target = null, string name = null, string @class = null, string role = null, string style = null, string onsubmit = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null, string Method = null, string mode = null, string validate = null, string accept = null)
         {
-            return Open("form", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("action", action), ("method", method ?? Method ?? "POST"), ("enctype", enctype), ("target", target), ("name", name), ("role", role), ("onsubmit", onsubmit));
+            return Open("form", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("action", action), ("method", method ?? Method ?? mode ?? "POST"), ("enctype", enctype), ("target", target), ("name", name), ("role", role), ("onsubmit", onsubmit), ("validate", validate), ("accept", accept));
         }
 
         public Element PostForm(string action = null, string id = null, string enctype = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string style = null, string @class = null, string dataBind = null)
@@ -480,7 +480,7 @@ namespace HttpFramework
         public void InputCheckbox(string checked_) => InputCheckbox(dataBind: "checked: " + checked_);
 
         /// <summary>The settings pages' positional form: id, class, style, name, value, title, checked, data-bind, then unused ones.</summary>
-        public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind, string p9 = null, string p10 = null)
+        public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind = null, string p9 = null, string p10 = null)
         {
             Input("checkbox", id, @class, name, style, value, null, null, dataBind, null, null, title == null ? null : new[] { Tuple.Create("title", title) }, ("checked", @checked));
         }
@@ -506,9 +506,10 @@ namespace HttpFramework
         }
 
         /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>
-        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null, string data_selected = null, string data_hasqtip = null, string data_qtip = null)
+        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null, string data_selected = null, string data_hasqtip = null, string data_qtip = null, string @this = null, string name = null)
         {
-            using (Open("option", id, @class, style, title, null, null, ("value", value), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick), ("data-selected", data_selected), ("data-hasqtip", data_hasqtip), ("data-qtip", data_qtip)))
+            // @this: the value, as the disbursement form names it.
+            using (Open("option", id, @class, style, title, null, null, ("value", value ?? @this), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick), ("data-selected", data_selected), ("data-hasqtip", data_hasqtip), ("data-qtip", data_qtip), ("name", name)))
                 Write(display ?? text ?? innerHtml ?? content ?? (innerText == null ? null : System.Net.WebUtility.HtmlEncode(innerText)) ?? value ?? "");
         }
 

@@ -247,8 +247,31 @@ namespace Manager.Model
         /// <summary>The key a line posted to billable expenses is kept under until it is billed.</summary>
         [ScaffoldColumn(false)]
         public Guid? Disbursement;
+        /// <summary>On a line posted to disbursements recoverable: the customer the cost is recharged to.</summary>
+        [References(typeof(Customer))]
+        public Guid? Customer;
+        /// <summary>Whether the disbursement is invoiced (on which sales invoice) or written off (when); set on its own form.</summary>
+        [ScaffoldColumn(false)]
+        public DisbursementStatus DisbursementStatus;
+        [ScaffoldColumn(false)]
+        public Guid? DisbursementSalesInvoice;
+        [ScaffoldColumn(false)]
+        public DateTime? DisbursementWriteOffDate;
 
         public TransactionLine Clone() => (TransactionLine)MemberwiseClone();
+
+        /// <summary>Keys each line posted to disbursements recoverable as a disbursement (the forms post no key): a line in
+        /// the place of a stored one recharged to the same customer keeps its key, status, invoice and write-off date.</summary>
+        public static void KeyDisbursements(TransactionLine[] lines, TransactionLine[] stored)
+        {
+            for (var i = 0; i < (lines?.Length ?? 0); i++)
+                if (lines[i].Account == ChartOfAccounts.DisbursementsRecoverable && lines[i].Disbursement == null)
+                {
+                    var s = stored != null && i < stored.Length && stored[i].Disbursement != null && stored[i].Account == lines[i].Account && stored[i].Customer == lines[i].Customer ? stored[i] : null;
+                    (lines[i].Disbursement, lines[i].DisbursementStatus, lines[i].DisbursementSalesInvoice, lines[i].DisbursementWriteOffDate) =
+                        s != null ? (s.Disbursement, s.DisbursementStatus, s.DisbursementSalesInvoice, s.DisbursementWriteOffDate) : (Guid.NewGuid(), DisbursementStatus.Uninvoiced, null, null);
+                }
+        }
     }
 
     public sealed class SalesInvoice : Object
@@ -262,6 +285,9 @@ namespace Manager.Model
         public string BillingAddress;
         public string Description;
         public string PurchaseOrderNumber;
+        /// <summary>The quote the invoice was made from (set by the invoices made from billable time and disbursements).</summary>
+        [ScaffoldColumn(false)]
+        public string SalesQuoteNumber;
         /// <summary>A short summary the invoice is listed under.</summary>
         public string InvoiceSummary;
         public Guid? Currency;
@@ -480,6 +506,17 @@ namespace Manager.Model
         public string DropdownValues;
     }
 
+    /// <summary>Costs a payer (an expense claims payer) paid for the business, to be repaid: each line to its account.</summary>
+    public sealed class ExpenseClaim : Object
+    {
+        public DateTime Date;
+        public string Reference;
+        [Required, References(typeof(ExpenseClaimsPayer))]
+        public Guid? Payer;
+        public string Description;
+        public TransactionLine[] Lines;
+    }
+
     /// <summary>Time spent for a customer, billable on a later sales invoice.</summary>
     public sealed class BillableTimeEntry : Object
     {
@@ -489,6 +526,12 @@ namespace Manager.Model
         public string Description;
         public int? Hours;
         public int? Minutes;
+        public decimal? HourlyRate;
+        public BillableTimeStatus Status;
+        [References(typeof(SalesInvoice))]
+        public Guid? SalesInvoice;
+
+        public decimal GetAmount() => ((Hours ?? 0) + (Minutes ?? 0) / 60m) * (HourlyRate ?? 0);
     }
 
     /// <summary>No transaction dated on or before Date can be created (key Serialization.LockDate).</summary>
@@ -577,6 +620,13 @@ namespace Manager.Model
         public static readonly Guid IntangibleAssets = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f12");
         public static readonly Guid ExpenseClaims = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f13");
         public static readonly Guid FixedAssetsAccumulatedDepreciation = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f15");
+        /// <summary>Costs paid for customers, recoverable from them (the billable expenses account the cash forms key disbursements on).</summary>
+        public static readonly Guid DisbursementsRecoverable = BillableExpensesAssetAccount;
+        /// <summary>A sales invoice's line recharging disbursements.</summary>
+        public static readonly Guid DisbursementsIncome = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f16");
+        /// <summary>Disbursements written off, or recharged for less than they cost.</summary>
+        public static readonly Guid UnrecoverableDisbursements = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f17");
+        public static readonly Guid WorkInProgressIncome = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f18");
     }
 
     /// <summary>Built-in items a line can name without a stored object.</summary>

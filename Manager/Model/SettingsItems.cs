@@ -37,6 +37,8 @@ namespace Manager.Model
         public Enums.ChartOfAccountsCategory? Category;
         public decimal OpeningBalance;
         public Enums.OpeningBalanceType OpeningBalanceType;
+        /// <summary>The tax code the lines a sales invoice makes of billable time and disbursements take.</summary>
+        public Guid? TaxCode;
     }
 
     /// <summary>A sub-account every member's capital account has (drawings, …).</summary>

@@ -42,6 +42,10 @@ namespace Manager.Query
         /// <summary>On a capital accounts posting: the member and the member's sub-account.</summary>
         public Guid? Member;
         public Guid? MemberAccount;
+        /// <summary>On a disbursement's posting to disbursements recoverable: its key, status and the customer it is recharged to.</summary>
+        public Guid? Disbursement;
+        public DisbursementStatus DisbursementStatus;
+        public Guid? Customer;
     }
 
     /// <summary>The ledger's accounts by key and name (GeneralLedgerAccounts2's).</summary>
@@ -88,6 +92,7 @@ namespace Manager.Query
                 CashReceipt r => (r.Reference, r.Payer),
                 CashPayment p => (p.Reference, p.Payee),
                 JournalEntry j => (j.Reference, null),
+                ExpenseClaim c => (c.Reference, Name(c.Payer)),
                 InterAccountTransfer t => (t.Reference, null),
                 _ => (null, null),
             } : (null, null);
@@ -100,12 +105,16 @@ namespace Manager.Query
                 Subaccount = x.Subaccount,
                 Description = x.Description,
                 BaseAmount = x.Amount,
+                AccountAmount = x.Amount,
                 TrackingCode = x.TrackingCode,
                 Qty = x.Qty,
                 IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,
                 IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
                 Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,
                 MemberAccount = x.MemberAccount,
+                Disbursement = x.Disbursement,
+                DisbursementStatus = x.DisbursementStatus,
+                Customer = x.Customer,
             })).Where(x => basis == AccountingBasis.Accrual || x.Transaction.TransactionType is not (Model.Enums.TransactionType.SalesInvoice or Model.Enums.TransactionType.PurchaseInvoice)).ToLookup(x => x.Account, x => x.Transaction);
             foreach (var t in transactions.SelectMany(x => x))
             {

@@ -498,4 +498,40 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Empty(objects.OfType<Manager.Model.BankPayment>());
         Assert.Equal(new[] { receipt, elsewhere }.Order(), objects.OfType<Manager.Model.BankReceipt>().Select(x => x.Key.ToString()).Order());
     }
+
+    [Fact]
+    public async Task A_disbursement_is_listed_uninvoiced_written_off_on_its_form_or_invoiced_to_its_customer_and_the_ledger_follows()
+    {
+        var (admin, file) = await Business("Recharging shop");
+        var customer = await Create(admin, "/customer-form", file, ("Name", "Acme"));
+        var supplier = await Create(admin, "/supplier-form", file, ("Name", "Courier Co"));
+        var recoverable = Manager.Model.ChartOfAccounts.DisbursementsRecoverable.ToString();
+        // The purchase invoice's lines are costs recharged to the customer, on the disbursements recoverable account.
+        Assert.Contains("<option value=\"" + recoverable + "\"", await admin.GetStringAsync("/purchase-invoice-form?FileID=" + file));
+        await Create(admin, "/purchase-invoice-form", file, ("IssueDate", "2026-03-01"), ("From", supplier),
+            ("Lines[0].Description", "Courier"), ("Lines[0].Amount", "40"), ("Lines[0].Account", recoverable), ("Lines[0].Customer", customer),
+            ("Lines[1].Description", "Taxi"), ("Lines[1].Amount", "15"), ("Lines[1].Account", recoverable), ("Lines[1].Customer", customer));
+        var list = await admin.GetStringAsync("/disbursements?FileID=" + file);
+        Assert.Matches("(?s)Acme.*Courier.*40.00.*Uninvoiced", list);
+        Assert.Matches("Disbursements recoverable</td><td[^>]*><a[^>]*>55.00", await admin.GetStringAsync("/summary?FileID=" + file));
+
+        // The taxi is written off on its form.
+        var taxi = WebUtility.HtmlDecode(Regex.Match(list, "href=\"(/disbursement-form[^\"]*)\"[^<]*(<[^<]*){0,12}Taxi").Groups[1].Value);
+        Assert.Equal(HttpStatusCode.Redirect, (await admin.PostAsync(taxi, Form(("DisbursementStatus", "WrittenOff"), ("DisbursementWriteOffDate", "2026-03-05")))).StatusCode);
+        Assert.Matches("(?s)Taxi.*Written-off", await admin.GetStringAsync("/disbursements?FileID=" + file));
+
+        // A new sales invoice for the customer offers the uninvoiced courier only; ticked, it is invoiced.
+        var next = (await admin.PostAsync("/select-customer-for-sales-invoice-form?FileID=" + file, Form(("Customer", customer)))).Headers.Location!.ToString();
+        var form = await admin.GetStringAsync(next);
+        Assert.DoesNotContain("Taxi", form);
+        var item = Regex.Match(form, "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
+        Assert.Equal(next, (await admin.PostAsync(next, Form())).Headers.Location!.ToString());
+        var view = (await admin.PostAsync(next, Form(("Items", item)))).Headers.Location!.ToString();
+        Assert.Contains("Courier", await admin.GetStringAsync(view));
+        Assert.Matches("(?s)Courier.*Invoiced", await admin.GetStringAsync("/disbursements?FileID=" + file));
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>40.00", summary);
+        Assert.Matches("Unrecoverable disbursements</td><td[^>]*><a[^>]*>15.00", summary);
+        Assert.DoesNotContain("Disbursements recoverable", summary);
+    }
 }

@@ -108,6 +108,7 @@ namespace Manager.Model.Enums
         JournalEntry,
         InterAccountTransfer,
         ManufacturingOrder,
+        ExpenseClaim,
     }
 
     public enum ChartOfAccountsCategory
@@ -150,5 +151,19 @@ namespace Manager.Model.Enums
     {
         Never,
         Date,
+    }
+
+    /// <summary>Where a disbursement recoverable from a customer stands: not yet invoiced, written off, or invoiced.</summary>
+    public enum DisbursementStatus
+    {
+        Uninvoiced,
+        WrittenOff,
+        Invoiced,
+    }
+
+    public enum BillableTimeStatus
+    {
+        Uninvoiced,
+        Invoiced,
     }
 }

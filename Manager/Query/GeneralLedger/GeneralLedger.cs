@@ -29,6 +29,10 @@ namespace Manager.Query.GeneralLedger
         /// <summary>The amount in the transaction's currency (none: the base currency); postings are made in it.</summary>
         public decimal TransactionAmount => Amount;
         public Guid? TransactionCurrency;
+        /// <summary>On a disbursement's posting to disbursements recoverable: its key, status and the customer it is recharged to.</summary>
+        public Guid? Disbursement;
+        public DisbursementStatus DisbursementStatus;
+        public Guid? Customer;
     }
 
     /// <summary>An account as the summary lists it, with its balance.</summary>
@@ -120,7 +124,7 @@ namespace Manager.Query.GeneralLedger
                 var lines = i.Lines ?? new TransactionLine[0];
                 yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = AccountsPayable, Subaccount = i.From, Description = i.Description, Amount = -lines.Sum(LineTotal), IsBalancing = true, TransactionCurrency = i.Currency };
                 foreach (var line in lines)
-                    yield return new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = LineTotal(line), TrackingCode = line.TrackingCode };
+                    yield return Recharged(new GeneralLedgerTransaction { Source = i.Key, TransactionType = TransactionType.PurchaseInvoice, Date = i.IssueDate, Account = line.Account ?? Suspense, Description = line.Description ?? i.Description, Amount = LineTotal(line), TrackingCode = line.TrackingCode }, line);
             }
             // A receipt: money into the bank; lines credit their accounts, or the customer paying.
             foreach (var r in all.OfType<BankReceipt>())
@@ -131,7 +135,7 @@ namespace Manager.Query.GeneralLedger
                 foreach (var line in lines)
                 {
                     var customer = r.Customer != null && line.Account == null;
-                    yield return new GeneralLedgerTransaction { Source = r.Key, TransactionType = TransactionType.BankReceipt, Date = r.Date, Account = customer ? AccountsReceivable : line.Account ?? Suspense, Subaccount = customer ? r.Customer : null, Description = line.Description ?? r.Description, Amount = -line.Amount, TrackingCode = line.TrackingCode };
+                    yield return Recharged(new GeneralLedgerTransaction { Source = r.Key, TransactionType = TransactionType.BankReceipt, Date = r.Date, Account = customer ? AccountsReceivable : line.Account ?? Suspense, Subaccount = customer ? r.Customer : null, Description = line.Description ?? r.Description, Amount = -line.Amount, TrackingCode = line.TrackingCode }, line);
                 }
             }
             foreach (var p in all.OfType<BankPayment>())
@@ -142,7 +146,7 @@ namespace Manager.Query.GeneralLedger
                 foreach (var line in lines)
                 {
                     var supplier = p.Supplier != null && line.Account == null;
-                    yield return new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount, TrackingCode = line.TrackingCode };
+                    yield return Recharged(new GeneralLedgerTransaction { Source = p.Key, TransactionType = TransactionType.BankPayment, Date = p.Date, Account = supplier ? AccountsPayable : line.Account ?? Suspense, Subaccount = supplier ? p.Supplier : null, Description = line.Description ?? p.Description, Amount = line.Amount, TrackingCode = line.TrackingCode }, line);
                 }
             }
             var cashAccounts = all.OfType<CashAccount>().Select(x => x.Key).ToHashSet();
@@ -175,6 +179,41 @@ namespace Manager.Query.GeneralLedger
             foreach (var j in all.OfType<JournalEntry>())
                 foreach (var line in j.Lines ?? new JournalEntry.Line[0])
                     yield return new GeneralLedgerTransaction { Source = j.Key, TransactionType = TransactionType.JournalEntry, Date = j.Date, Account = line.Account ?? Suspense, Subaccount = line.AccountsReceivableCustomer ?? line.AccountsPayableSupplier ?? line.SpecialAccount ?? line.Member, MemberAccount = line.MemberAccount, Description = line.Description ?? j.Narration, Amount = (line.Debit ?? 0m) - (line.Credit ?? 0m), TrackingCode = line.TrackingCode };
+            // An expense claim: the business owes the payer the total; each line is an expense of its account.
+            foreach (var c in all.OfType<ExpenseClaim>())
+            {
+                var lines = c.Lines ?? new TransactionLine[0];
+                yield return new GeneralLedgerTransaction { Source = c.Key, TransactionType = TransactionType.ExpenseClaim, Date = c.Date, Account = ChartOfAccounts.ExpenseClaims, Subaccount = c.Payer, Description = c.Description, Amount = -lines.Sum(LineTotal), IsBalancing = true };
+                foreach (var line in lines)
+                    yield return Recharged(new GeneralLedgerTransaction { Source = c.Key, TransactionType = TransactionType.ExpenseClaim, Date = c.Date, Account = line.Account ?? Suspense, Description = line.Description ?? c.Description, Amount = LineTotal(line), TrackingCode = line.TrackingCode }, line);
+            }
+            // A disbursement written off leaves disbursements recoverable for unrecoverable disbursements at the write-off
+            // date (its own date when later). Invoiced ones are recovered by the disbursements income lines of the sales
+            // invoice named (up to what they cost; what the invoice recharges short of that is unrecoverable).
+            var disbursements = all.OfType<PurchaseInvoice>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.PurchaseInvoice, x.IssueDate, l, LineTotal(l))))
+                .Concat(all.OfType<BankPayment>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.BankPayment, x.Date, l, l.Amount))))
+                .Concat(all.OfType<BankReceipt>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.BankReceipt, x.Date, l, -l.Amount))))
+                .Concat(all.OfType<ExpenseClaim>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.ExpenseClaim, x.Date, l, LineTotal(l)))))
+                .Where(x => x.l.Account == ChartOfAccounts.DisbursementsRecoverable && x.l.Disbursement != null).ToArray();
+            foreach (var (source, type, date, line, amount) in disbursements.Where(x => x.l.DisbursementStatus == DisbursementStatus.WrittenOff && x.l.DisbursementWriteOffDate != null))
+            {
+                var on = line.DisbursementWriteOffDate.Value > date ? line.DisbursementWriteOffDate.Value : date;
+                yield return new GeneralLedgerTransaction { Source = source, TransactionType = type, Date = on, Account = ChartOfAccounts.DisbursementsRecoverable, Subaccount = line.Customer, Description = line.Description, Amount = -amount };
+                yield return new GeneralLedgerTransaction { Source = source, TransactionType = type, Date = on, Account = ChartOfAccounts.UnrecoverableDisbursements, Description = line.Description, Amount = amount };
+            }
+            var invoices = all.OfType<SalesInvoice>().ToDictionary(x => x.Key);
+            foreach (var g in disbursements.Where(x => x.l.DisbursementStatus == DisbursementStatus.Invoiced && x.l.DisbursementSalesInvoice != null && invoices.ContainsKey(x.l.DisbursementSalesInvoice.Value)).GroupBy(x => x.l.DisbursementSalesInvoice.Value))
+            {
+                var (invoice, cost) = (invoices[g.Key], g.Sum(x => x.Item5));
+                var recharged = (invoice.Lines ?? new TransactionLine[0]).Where(x => x.Account == ChartOfAccounts.DisbursementsIncome).ToArray();
+                if (recharged.Length == 0)
+                    continue;
+                var income = recharged.Sum(LineTotal);
+                yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.DisbursementsRecoverable, Subaccount = invoice.To, Description = invoice.Description, Amount = -cost };
+                yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.DisbursementsIncome, Description = invoice.Description, Amount = Math.Min(cost, income) };
+                if (income < cost)
+                    yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.UnrecoverableDisbursements, Description = invoice.Description, Amount = cost - income };
+            }
             // Inventory quantities: an invoice line naming an item moves its quantity out (sold) or in (bought), a
             // manufacturing order makes the finished item of its inputs. Only quantities: no costing is computed.
             IEnumerable<(Guid Source, TransactionType Type, DateTime Date, Guid? Item, decimal? Qty)> quantities = all.OfType<SalesInvoice>().SelectMany(i => (i.Lines ?? new TransactionLine[0]).Select(x => (i.Key, TransactionType.SalesInvoice, i.IssueDate, x.Item, -x.Qty)))
@@ -192,6 +231,14 @@ namespace Manager.Query.GeneralLedger
         /// <summary>The postings of one purchase invoice (the other objects hold nothing its postings need).</summary>
         public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects) =>
             GetTransactions(new Model.Object[] { invoice });
+
+        /// <summary>A line's posting to disbursements recoverable is kept under the customer the cost is recharged to.</summary>
+        static GeneralLedgerTransaction Recharged(GeneralLedgerTransaction t, TransactionLine line)
+        {
+            if (line.Account == ChartOfAccounts.DisbursementsRecoverable)
+                (t.Subaccount, t.Customer, t.Disbursement, t.DisbursementStatus) = (line.Customer, line.Customer, line.Disbursement, line.DisbursementStatus);
+            return t;
+        }
 
         /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>
         public static decimal LineTotal(TransactionLine line) => (line.Qty ?? 1m) * line.Amount - (line.DiscountAmount ?? 0m);
@@ -252,6 +299,11 @@ namespace Manager.Query.GeneralLedger
                     new GeneralLedgerAccount { Key = ChartOfAccounts.FixedAssets, Name = "Fixed assets, at cost", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.FixedAssets },
                     new GeneralLedgerAccount { Key = ChartOfAccounts.FixedAssetsAccumulatedDepreciation, Name = "Fixed assets, accumulated depreciation", Category = ChartOfAccountsCategory.Assets },
                 });
+            if (balances.ContainsKey(ChartOfAccounts.ExpenseClaims))
+                accounts.Add(new GeneralLedgerAccount { Key = ChartOfAccounts.ExpenseClaims, Name = "Expense claims", Category = ChartOfAccountsCategory.Liabilities });
+            foreach (var (key, name, category) in new[] { (ChartOfAccounts.DisbursementsRecoverable, "Disbursements recoverable", ChartOfAccountsCategory.Assets), (ChartOfAccounts.DisbursementsIncome, "Disbursements income", ChartOfAccountsCategory.Income), (ChartOfAccounts.UnrecoverableDisbursements, "Unrecoverable disbursements", ChartOfAccountsCategory.Expenses) })
+                if (balances.ContainsKey(key))
+                    accounts.Add(new GeneralLedgerAccount { Key = key, Name = name, Category = category });
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets, ControlAccountType = x.ControlAccount ? x.ControlAccountType : null }));
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));

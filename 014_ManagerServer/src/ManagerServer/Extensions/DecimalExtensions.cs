@@ -14,6 +14,11 @@ namespace ManagerServer.Extensions
 
         internal static string ToNumberString(this decimal? value) => value?.ToNumberString();
 
+        /// <summary>An amount as a number, or with the currency's symbol.</summary>
+        internal static string ToLocalString(this decimal value) => value.ToNumberString();
+
+        internal static string ToLocalString(this decimal value, Guid? currency) => value.ToCurrencyString(currency);
+
         /// <summary>No date: no text.</summary>
         internal static string ToLocalShortDisplayString(this DateTime? value) => value?.ToLocalShortDisplayString();
 

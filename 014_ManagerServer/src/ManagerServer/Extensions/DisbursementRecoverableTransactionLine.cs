@@ -6,6 +6,9 @@ namespace ManagerServer.Extensions
     using System.Linq;
 
     using Manager.Model;
+    // The receipts and payments whose lines are TransactionLines: the bank ones the built receipt and payment forms enter.
+    using Payment = Manager.Model.BankPayment;
+    using Receipt = Manager.Model.BankReceipt;
 
     #endregion //Using Directives
 
@@ -22,8 +25,13 @@ namespace ManagerServer.Extensions
         {
             // SingleOrDefault throws if more than one object in the file shares this key; an
             // unknown key yields null.
-            var transaction = httpHandler.Objects.Get(httpHandler.FileID.Value).SingleOrDefault(x => x.Key == transactionId);
+            return httpHandler.Objects.Get(httpHandler.FileID.Value).SingleOrDefault(x => x.Key == transactionId).GetDisbursementRecoverableTransactionLine(disbursementId);
+        }
 
+        /// <summary>The disbursement's line of this transaction (each read of the store gives new copies: a caller changing
+        /// the line stores the transaction it took the line from).</summary>
+        public static TransactionLine GetDisbursementRecoverableTransactionLine(this Manager.Model.Object transaction, Guid disbursementId)
+        {
             if (transaction == null)
             {
                 return null;
@@ -31,8 +39,8 @@ namespace ManagerServer.Extensions
 
             TransactionLine[] lines = null;
 
-            // Only purchase invoices, payments, receipts, journal entries and expense claims are
-            // searched; any other object type returns null below.
+            // Only purchase invoices, payments, receipts and expense claims are searched (a journal
+            // entry's lines are debits and credits, not TransactionLines); any other object type returns null below.
             if (transaction is PurchaseInvoice)
             {
                 lines = ((PurchaseInvoice)transaction).Lines;
@@ -46,11 +54,6 @@ namespace ManagerServer.Extensions
             if (transaction is Receipt)
             {
                 lines = ((Receipt)transaction).Lines;
-            }
-
-            if (transaction is JournalEntry)
-            {
-                lines = ((JournalEntry)transaction).Lines;
             }
 
             if (transaction is ExpenseClaim)

@@ -82,6 +82,13 @@ namespace ManagerServer.HttpHandlers
             }
         }
 
+        /// <summary>A select2 lookup over url for the field named value, posted under that name; name is its placeholder.</summary>
+        internal void InputItemAutocomplete(string value, string filterBy = null, string style = null, string url = null, string name = null) {
+            using (Div()) {
+                InputHidden(name: value, style: style, dataBind: $"select2data: {value}", attribs: new[] { Tuple.Create("autocomplete", url), Tuple.Create("placeholder", name) });
+            }
+        }
+
         internal Select2Component Select2(string value = null, string filterBy = null, string style = null, string autocomplete = null, string placeholder = null) {
             return new Select2Component(Response, value, style, placeholder);
         }

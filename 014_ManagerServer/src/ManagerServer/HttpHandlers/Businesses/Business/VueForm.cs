@@ -211,6 +211,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     Option(value: "", text: "");
                     foreach (var x in Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x)).OrderBy(x => x.ToString()))
                         Option(value: x.Key.ToString(), selected: value is Guid g && g == x.Key, innerText: x.ToString());
+                    // A line may post a cost recharged to its customer to disbursements recoverable, or recharge it on a sales invoice.
+                    if (field.DeclaringType == typeof(Manager.Model.TransactionLine) && field.Name == nameof(Manager.Model.TransactionLine.Account))
+                        foreach (var (key, text) in new[] { (Manager.Model.ChartOfAccounts.DisbursementsRecoverable, "Disbursements recoverable"), (Manager.Model.ChartOfAccounts.DisbursementsIncome, "Disbursements income") })
+                            Option(value: key.ToString(), selected: value is Guid g && g == key, innerText: text);
                 }
             }
             else if (type.IsEnum)

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using HttpFramework;
-using Manager.Extensions;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Extensions;
@@ -105,7 +104,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
         protected override void Post(TransactionLine form)
         {
             // Get the existing DisbursementRecoverable, if any.
-            TransactionLine line = this.GetDisbursementRecoverableTransactionLine(Transaction, Disbursement);
+            var transaction = Objects.Get(FileID.Value).SingleOrDefault(x => x.Key == Transaction);
+            TransactionLine line = transaction.GetDisbursementRecoverableTransactionLine(Disbursement);
             // When no matching line is found nothing is saved, but the redirect still happens.
             if (line != null)
             {
@@ -115,7 +115,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
                 line.DisbursementWriteOffDate = form.DisbursementWriteOffDate;
 
                 // Overwrite the transaction on the server.
-                var transaction = Objects.Get(FileID.Value).Single(x => x.Key == Transaction);
                 Objects.Put(FileID.Value, transaction);
             }
 

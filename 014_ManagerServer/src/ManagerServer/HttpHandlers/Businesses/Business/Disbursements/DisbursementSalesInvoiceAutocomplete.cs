@@ -1,4 +1,5 @@
 using HttpFramework;
+using Manager;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Extensions;

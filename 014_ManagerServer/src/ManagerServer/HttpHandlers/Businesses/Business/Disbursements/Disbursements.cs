@@ -4,12 +4,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
     using Manager.Query;
     using System;
     using System.Linq;
+    // The list's receipt and payment forms (of a BankAccounts namespace the tree lacks) are the built ones.
+    using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
+    using PaymentForm = ManagerServer.HttpHandlers.Businesses.Business.Payments.PaymentForm;
 
     /// <summary>
     /// Table page listing every disbursement in the file, newest first, with the amount linked to
     /// the document that recorded the cost.
     /// </summary>
-    sealed class Disbursements : ManagerServer.HttpHandlers.Table2
+    sealed class Disbursements : Table
     {
         protected override string GetTitle()
         {
@@ -73,7 +76,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
                             new Cell{ Value = x.Date },
                             new Cell{ Value = x.CustomerName },
                             new Cell{ Value = x.Description },
-                            new Cell{ Value = new CurrencyAmount(x.Amount, x.Currency), HttpHandler = x.TransactionType == Manager.Query.Disbursements.TransactionType.PurchaseInvoice ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices.PurchaseInvoiceForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.Receipt ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.ReceiptForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.Payment ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.PaymentForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.ExpenseClaim ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.ExpenseClaims.ExpenseClaimForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.JournalEntry ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.JournalEntries.JournalEntryForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : null },
+                            new Cell{ Value = new CurrencyAmount(x.Amount, x.Currency), HttpHandler = x.TransactionType == Manager.Query.Disbursements.TransactionType.PurchaseInvoice ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices.PurchaseInvoiceForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.Receipt ? (HttpHandler)new ReceiptForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.Payment ? (HttpHandler)new PaymentForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.ExpenseClaim ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.ExpenseClaims.ExpenseClaimForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : x.TransactionType == Manager.Query.Disbursements.TransactionType.JournalEntry ? (HttpHandler)new ManagerServer.HttpHandlers.Businesses.Business.JournalEntries.JournalEntryForm { Key = x.TransactionKey, FileID = this.FileID, Referrer = referrer } : null },
                             new Cell{ Value = x.Status == Manager.Query.Disbursements.ItemStatus.Uninvoiced ? new SpanLabel { Text = "Uninvoiced", Style = SpanLabelStyle.Danger } : x.Status == Manager.Query.Disbursements.ItemStatus.WrittenOff ? new SpanLabel { Text = "Written-off", Style = SpanLabelStyle.Default } : x.Status == Manager.Query.Disbursements.ItemStatus.Invoiced ? new SpanLabel { Text = "Invoiced", Style = SpanLabelStyle.Success } : new SpanLabel{ Text = "Uninvoiced", Style = SpanLabelStyle.Danger } },
                         },
                     })

@@ -9,5 +9,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Payments
     internal sealed class PaymentForm : NakedVueForm<BankPayment>
     {
         public Guid? BankAccount;
+
+        protected override void BeforeCreateOrUpdate(BankPayment o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<BankPayment>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
     }
 }

@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
     /// </summary>
     internal sealed class PurchaseInvoiceForm : NakedVueForm<PurchaseInvoice>
     {
+        protected override void BeforeCreateOrUpdate(PurchaseInvoice o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<PurchaseInvoice>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
     }
 }

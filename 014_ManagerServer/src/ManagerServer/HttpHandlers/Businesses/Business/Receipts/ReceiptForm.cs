@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Receipts
     /// </summary>
     internal sealed class ReceiptForm : NakedVueForm<BankReceipt>
     {
+        protected override void BeforeCreateOrUpdate(BankReceipt o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<BankReceipt>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
     }
 }

@@ -305,7 +305,8 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 			{
 				if (item.Disbursement != null)
 				{
-					var line = this.GetDisbursementRecoverableTransactionLine(item.Key, item.Disbursement.Value);
+					var transaction = this.Objects.Get(FileID.Value).SingleOrDefault(x => x.Key == item.Key);
+					var line = transaction.GetDisbursementRecoverableTransactionLine(item.Disbursement.Value);
 					var disbursement = disbursements.FirstOrDefault(x => x.TransactionKey == item.Key && x.LineKey == item.Disbursement.Value);
 
 				    // An item whose line or disbursement can no longer be found is skipped quietly
@@ -315,9 +316,9 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 				        line.DisbursementStatus = DisbursementStatus.Invoiced;
 				        line.DisbursementSalesInvoice = key;
 
-				        // The line is changed in place, so the whole parent transaction is fetched
-				        // by key and written back to store the new status.
-				        this.Objects.Put(FileID.Value, this.Objects.Get(FileID.Value).Single(x => x.Key == item.Key));
+				        // The line is changed in place, so the whole parent transaction is written
+				        // back to store the new status.
+				        this.Objects.Put(FileID.Value, transaction);
 
 				        items.Add(new TransactionLine
 				        {
@@ -378,7 +379,7 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 			
 			Response.RedirectLocation = new SalesInvoiceView
 			{
-				FileID = FileID,
+				FileID = System.Text.Encoding.UTF8.GetBytes(FileID.Value.ToString("N")),
 				Key = form2.Key
 			}.ToUrl();
 		}

@@ -6,6 +6,7 @@ using Manager.Model;
 using Manager.Model.Enums;
  using ManagerServer.Extensions;
 using HttpFramework.Html;
+using SalesInvoiceContactAutocomplete = ManagerServer.HttpHandlers.Special.CustomerAutocomplete;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices.Generators
 {
