@@ -534,4 +534,20 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Unrecoverable disbursements</td><td[^>]*><a[^>]*>15.00", summary);
         Assert.DoesNotContain("Disbursements recoverable", summary);
     }
+
+    [Fact]
+    public async Task Disbursements_recharged_for_less_than_they_cost_leave_the_shortfall_unrecoverable()
+    {
+        var (admin, file) = await Business("Undercharging shop");
+        var (customer, invoice) = (Guid.NewGuid(), Guid.NewGuid());
+        var recoverable = new Manager.Model.TransactionLine { Account = Manager.Model.ChartOfAccounts.DisbursementsRecoverable, Customer = customer, Amount = 100, Disbursement = Guid.NewGuid(), DisbursementStatus = Manager.Model.Enums.DisbursementStatus.Invoiced, DisbursementSalesInvoice = invoice };
+        new ObjectStore().PutMany(Guid.Parse(file), new Manager.Model.Object[] { new Manager.Model.Customer { Key = customer, Name = "Acme" },
+            new Manager.Model.PurchaseInvoice { Key = Guid.NewGuid(), IssueDate = new DateTime(2026, 3, 1), Lines = new[] { recoverable } },
+            new Manager.Model.SalesInvoice { Key = invoice, IssueDate = new DateTime(2026, 3, 2), To = customer, Lines = new[] { new Manager.Model.TransactionLine { Account = Manager.Model.ChartOfAccounts.DisbursementsIncome, Amount = 80 } } } });
+        var summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>80.00", summary);
+        Assert.Matches("Unrecoverable disbursements</td><td[^>]*><a[^>]*>20.00", summary);
+        Assert.DoesNotContain("Disbursements recoverable", summary);
+        Assert.DoesNotContain("Disbursements income", summary);
+    }
 }
