@@ -115,6 +115,17 @@ public sealed class ReportPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task The_customer_statements_form_starts_its_view_model_on_unpaid_invoices_until_today_and_posts_it_by_name()
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", "Statement form shop")));
+        var page = await admin.GetStringAsync("/customer-statements-form?FileID=" + new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == "Statement form shop").Key);
+        Assert.Contains("viewModel.StatementType(\"UnpaidInvoices\");", page);
+        Assert.Matches(@"viewModel\.To\(""\d{4}-\d\d-\d\d""\);", page);
+        Assert.Contains("attr: { name: &#39;To&#39; }, value: To", page);
+    }
+
+    [Fact]
     public async Task A_supplier_statement_shows_what_is_owed_on_each_invoice_and_the_postings_in_a_period()
     {
         var admin = await server.Administrator();

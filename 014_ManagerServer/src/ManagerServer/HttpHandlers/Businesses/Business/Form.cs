@@ -79,63 +79,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
             var o = Key == null ? new T() : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value) ?? new T { Key = Key.Value };
             PreGet(o);
-            using (new Template(this, Text))
-            {
-                foreach (var script in new[] { "jquery/jquery-1-8-2-min.js", "jquery/jquery-ui-1-9-2-custom-min.js", "knockoutjs/knockout.js", "knockoutjs/knockout-sortable.js", "knockoutjs/knockout-dictionary.js", "select2/select2.js", "datepicker/bootstrap-datepicker.js" })
-                    Script("resources/" + script);
-                LinkStylesheet("resources/select2/select2.css");
-                LinkStylesheet("resources/datepicker/bootstrap-datepicker3.css");
-                using (Script())
-                {
-                    this.WriteKnockoutViewModelWithData(o);
-                    // The bindings the fields use: a reference as { id, text } through select2 (the autocompletes answer { more, items: [{ key, text }] }), a date as 'y-m-d' through the date picker.
-                    Write(@"
-ko.bindingHandlers.select2data = {
-    init: function(element, valueAccessor) {
-        var options = { width: $(element).attr('data-width'), allowClear: true, placeholder: $(element).attr('data-placeholder') || ' ' };
-        if ($(element).is('input') && $(element).attr('data-autocomplete'))
-            options.ajax = { url: $(element).attr('data-autocomplete'), dataType: 'json', data: function (term, page) { return { Term: term, Page: page, FilterBy: $(element).attr('data-autocomplete-filterby') }; }, results: function(data, page) { return { more: data.more, results: $.map(data.items, function(x) { return $.extend({ id: x.key }, x); }) }; } };
-        $(element).select2(options);
-        ko.utils.registerEventHandler(element, 'change', function () {
-            var data = $(element).select2('data');
-            if (data != null) {
-                data = jQuery.extend(true, {}, data);
-                if ($(element).is('select')) data.currency = $(element).find('option:selected').attr('data-currency');
-                delete data.element; delete data.disabled; delete data.locked;
-            }
-            valueAccessor()(data);
-        });
-    },
-    update: function(element, valueAccessor) {
-        var data = ko.utils.unwrapObservable(valueAccessor());
-        if ($(element).is('input')) $(element).select2('data', data);
-        else $(element).select2('val', data == null ? '' : data.id);
-    }
-};
-ko.bindingHandlers.datePicker = {
-    init: function(element, valueAccessor) {
-        var value = valueAccessor();
-        $(element).datepicker({ todayBtn: 'linked', todayHighlight: true, autoclose: true, format: 'yyyy-mm-dd' });
-        var parts = (ko.utils.unwrapObservable(value) || '').split('-');
-        if (parts.length == 3) $(element).datepicker('update', new Date(parseInt(parts[0]), parseInt(parts[1]) - 1, parseInt(parts[2])));
-        $(element).datepicker().on('changeDate', function(e) { value(e.date.getFullYear() + '-' + (e.date.getMonth() + 1) + '-' + e.date.getDate()); });
-        $(element).datepicker().on('clearDate', function(e) { value(null); });
-    }
-};");
-                }
-                using (PostForm(ToUrl(), id: "objectForm"))
-                {
-                    InnerGet();
-                    DisplayHiddenFields(typeof(T), "");
-                    DisplayTempFieldIfApplicable();
-                    using (Div(style: "margin-top: 20px"))
-                        InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: Key == null && !IsUpdateOnly ? ManagerServer.Globalization.Strings.Create : ManagerServer.Globalization.Strings.Update);
-                }
-                // Posted in the background as the fields' names and values; then back to the referrer (or the business's start page), with the new key if asked.
-                var back = (Referrer == null ? null : HttpFramework.HttpHandler.UrlFromGuid(Referrer.Value)) is string url && url != "" ? url : new Start { FileID = FileID }.ToUrl();
-                using (Script())
-                    Write("ko.applyBindings(viewModel); $('#objectForm').submit(function() { $.post(this.action, $(this).serialize(), function(key) { location.href = " + Manager.StringExtensions.EncodeJsString(back) + (AppendKeyToReferrer ? " + '&Key=' + key" : "") + "; }).fail(function(x) { alert(x.responseText); }); return false; });");
-            }
+            // Posted in the background as the fields' names and values; then back to the referrer (or the business's start page), with the new key if asked.
+            var back = (Referrer == null ? null : HttpFramework.HttpHandler.UrlFromGuid(Referrer.Value)) is string url && url != "" ? url : new Start { FileID = FileID }.ToUrl();
+            WriteKnockoutForm(o, Key == null && !IsUpdateOnly ? ManagerServer.Globalization.Strings.Create : ManagerServer.Globalization.Strings.Update,
+                "$('#objectForm').submit(function() { $.post(this.action, $(this).serialize(), function(key) { location.href = " + Manager.StringExtensions.EncodeJsString(back) + (AppendKeyToReferrer ? " + '&Key=' + key" : "") + "; }).fail(function(x) { alert(x.responseText); }); return false; });");
         }
 
         /// <summary>
@@ -197,6 +144,81 @@ ko.bindingHandlers.datePicker = {
 
             // Return the GUID for the object so the client can redirect itself if needed.
             Write(o.Key.ToString());
+        }
+    }
+
+    partial class Form
+    {
+        /// <summary>
+        /// Shows a knockout form: the view model with o's data, the page's fields (InnerGet) bound to it, the hidden
+        /// fields that post its values by name, and submit; then is the script run once the bindings are applied.
+        /// </summary>
+        protected void WriteKnockoutForm(object o, string submit, string then = "")
+        {
+            using (new Template(this, GetTitle()))
+            {
+                foreach (var script in new[] { "jquery/jquery-1-8-2-min.js", "jquery/jquery-ui-1-9-2-custom-min.js", "knockoutjs/knockout.js", "knockoutjs/knockout-sortable.js", "knockoutjs/knockout-dictionary.js", "select2/select2.js", "datepicker/bootstrap-datepicker.js" })
+                    Script("resources/" + script);
+                LinkStylesheet("resources/select2/select2.css");
+                LinkStylesheet("resources/datepicker/bootstrap-datepicker3.css");
+                using (Script())
+                {
+                    this.WriteKnockoutViewModelWithData(o);
+                    // The bindings the fields use: a reference as { id, text } through select2 (the autocompletes answer { more, items: [{ key, text }] }, or select2's own { more, results }), a date as 'y-m-d' through the date picker, an option's value through select2.
+                    Write(@"
+ko.bindingHandlers.select2data = {
+    init: function(element, valueAccessor) {
+        var options = { width: $(element).attr('data-width'), allowClear: true, placeholder: $(element).attr('data-placeholder') || ' ' };
+        if ($(element).is('input') && $(element).attr('data-autocomplete'))
+            options.ajax = { url: $(element).attr('data-autocomplete'), dataType: 'json', data: function (term, page) { return { Term: term, Page: page, FilterBy: $(element).attr('data-autocomplete-filterby') }; }, results: function(data, page) { return data.results ? data : { more: data.more, results: $.map(data.items, function(x) { return $.extend({ id: x.key }, x); }) }; } };
+        $(element).select2(options);
+        ko.utils.registerEventHandler(element, 'change', function () {
+            var data = $(element).select2('data');
+            if (data != null) {
+                data = jQuery.extend(true, {}, data);
+                if ($(element).is('select')) data.currency = $(element).find('option:selected').attr('data-currency');
+                delete data.element; delete data.disabled; delete data.locked;
+            }
+            valueAccessor()(data);
+        });
+    },
+    update: function(element, valueAccessor) {
+        var data = ko.utils.unwrapObservable(valueAccessor());
+        if ($(element).is('input')) $(element).select2('data', data);
+        else $(element).select2('val', data == null ? '' : data.id);
+    }
+};
+ko.bindingHandlers.datePicker = {
+    init: function(element, valueAccessor) {
+        var value = valueAccessor();
+        $(element).datepicker({ todayBtn: 'linked', todayHighlight: true, autoclose: true, format: 'yyyy-mm-dd' });
+        var parts = (ko.utils.unwrapObservable(value) || '').split('-');
+        if (parts.length == 3) $(element).datepicker('update', new Date(parseInt(parts[0]), parseInt(parts[1]) - 1, parseInt(parts[2])));
+        $(element).datepicker().on('changeDate', function(e) { value(e.date.getFullYear() + '-' + (e.date.getMonth() + 1) + '-' + e.date.getDate()); });
+        $(element).datepicker().on('clearDate', function(e) { value(null); });
+    }
+};
+ko.bindingHandlers.select2value = {
+    init: function(element, valueAccessor) {
+        $(element).select2({ width: $(element).attr('data-width') });
+        ko.utils.registerEventHandler(element, 'change', function () { valueAccessor()($(element).val()); });
+    },
+    update: function(element, valueAccessor) {
+        $(element).select2('val', ko.utils.unwrapObservable(valueAccessor()));
+    }
+};");
+                }
+                using (PostForm(ToUrl(), id: "objectForm"))
+                {
+                    InnerGet();
+                    DisplayHiddenFields(o.GetType(), "");
+                    DisplayTempFieldIfApplicable();
+                    using (Div(style: "margin-top: 20px"))
+                        InputSubmit(@class: "inline-block rounded px-4 py-2 font-bold text-white bg-blue-600", value: submit);
+                }
+                using (Script())
+                    Write("ko.applyBindings(viewModel); " + then);
+            }
         }
 
         /// <summary>

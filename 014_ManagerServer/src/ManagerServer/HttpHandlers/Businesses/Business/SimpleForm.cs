@@ -17,6 +17,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected abstract void Post(T form);
 
+        /// <summary>Shows the knockout form with the values a new form starts with, posted as a plain form: Post(T) answers (its redirect).</summary>
+        public sealed override void Get()
+        {
+            var o = new T();
+            PreGet(o);
+            WriteKnockoutForm(o, Key == null ? ManagerServer.Globalization.Strings.Create : ManagerServer.Globalization.Strings.Update);
+        }
+
         public sealed override void Post() => Post(HttpFramework.Serialization.Parse<T>(Request.Form));
     }
 }

@@ -14,7 +14,7 @@ using Microsoft.Extensions.Primitives;
 namespace ManagerServer.HttpHandlers.Businesses.Business
 {
     /// <summary>Base of every page that creates or edits an object of a business.</summary>
-    public abstract class Form : HtmlResource
+    public abstract partial class Form : HtmlResource
     {
         /// <summary>After saving a new object, its key is added to the referrer (the page goes to the new object).</summary>
         public bool AppendKeyToReferrer;
