@@ -533,6 +533,9 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>40.00", summary);
         Assert.Matches("Unrecoverable disbursements</td><td[^>]*><a[^>]*>15.00", summary);
         Assert.DoesNotContain("Disbursements recoverable", summary);
+        // The customer's statement holds what is owed (the invoice), not the costs recharged to it.
+        var moves = await admin.PostAsync("/customer-statements-form?FileID=" + file, Form(("StatementType", "Transactions"), ("From", "2026-01-01"), ("To", "2026-12-31")));
+        Assert.Matches(@"Acme</td>.*>1<.*40\.00", await admin.GetStringAsync(moves.Headers.Location!.ToString()));
     }
 
     [Fact]

@@ -198,7 +198,7 @@ namespace Manager.Query.GeneralLedger
             foreach (var (source, type, date, line, amount) in disbursements.Where(x => x.l.DisbursementStatus == DisbursementStatus.WrittenOff && x.l.DisbursementWriteOffDate != null))
             {
                 var on = line.DisbursementWriteOffDate.Value > date ? line.DisbursementWriteOffDate.Value : date;
-                yield return new GeneralLedgerTransaction { Source = source, TransactionType = type, Date = on, Account = ChartOfAccounts.DisbursementsRecoverable, Subaccount = line.Customer, Description = line.Description, Amount = -amount };
+                yield return new GeneralLedgerTransaction { Source = source, TransactionType = type, Date = on, Account = ChartOfAccounts.DisbursementsRecoverable, Description = line.Description, Amount = -amount };
                 yield return new GeneralLedgerTransaction { Source = source, TransactionType = type, Date = on, Account = ChartOfAccounts.UnrecoverableDisbursements, Description = line.Description, Amount = amount };
             }
             var invoices = all.OfType<SalesInvoice>().ToDictionary(x => x.Key);
@@ -209,7 +209,7 @@ namespace Manager.Query.GeneralLedger
                 if (recharged.Length == 0)
                     continue;
                 var income = recharged.Sum(LineTotal);
-                yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.DisbursementsRecoverable, Subaccount = invoice.To, Description = invoice.Description, Amount = -cost };
+                yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.DisbursementsRecoverable, Description = invoice.Description, Amount = -cost };
                 yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.DisbursementsIncome, Description = invoice.Description, Amount = Math.Min(cost, income) };
                 if (income < cost)
                     yield return new GeneralLedgerTransaction { Source = invoice.Key, TransactionType = TransactionType.SalesInvoice, Date = invoice.IssueDate, Account = ChartOfAccounts.UnrecoverableDisbursements, Description = invoice.Description, Amount = cost - income };
@@ -232,11 +232,12 @@ namespace Manager.Query.GeneralLedger
         public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects) =>
             GetTransactions(new Model.Object[] { invoice });
 
-        /// <summary>A line's posting to disbursements recoverable is kept under the customer the cost is recharged to.</summary>
+        /// <summary>A line's posting to disbursements recoverable names the customer the cost is recharged to (not as a sub-account: the
+        /// customer's own account, which statements read, holds only what is owed).</summary>
         static GeneralLedgerTransaction Recharged(GeneralLedgerTransaction t, TransactionLine line)
         {
             if (line.Account == ChartOfAccounts.DisbursementsRecoverable)
-                (t.Subaccount, t.Customer, t.Disbursement, t.DisbursementStatus) = (line.Customer, line.Customer, line.Disbursement, line.DisbursementStatus);
+                (t.Customer, t.Disbursement, t.DisbursementStatus) = (line.Customer, line.Disbursement, line.DisbursementStatus);
             return t;
         }
 
