@@ -18,7 +18,17 @@ namespace HttpFramework.Html
             this.tag = tag;
         }
 
-        public void Dispose() => handler.Write("</" + tag + ">");
+        string close = "";
+
+        public void Dispose() => handler.Write(close + "</" + tag + ">");
+
+        /// <summary>Shows the element's content only while the knockout condition holds (written after its opening tag): a virtual `ko if` around it.</summary>
+        public Element DataCondition(string condition)
+        {
+            handler.Write("<!-- ko if: " + condition + " -->");
+            close = "<!-- /ko -->";
+            return this;
+        }
 
         /// <summary>Writes the element's content (markup, like the page's Write) and closes it: Label().Write("Name").</summary>
         public void Write(string content)
@@ -72,6 +82,9 @@ namespace HttpFramework
     public abstract partial class HttpHandler
     {
         protected static string Pick(params string[] values) => values.FirstOrDefault(x => x != null);
+
+        /// <summary>The style of a field kept on one line (the supplier statements form's select).</summary>
+        protected const string WrapNoWrap = "white-space: nowrap";
 
         /// <summary>The settings a select2 field reads (placeholder, width, autocomplete, an option's currency), written as data- attributes.</summary>
         static Tuple<string, string>[] Data(Tuple<string, string>[] attributes) => attributes?.Select(x => x == null ? null : Tuple.Create("data-" + x.Item1, x.Item2)).ToArray();
@@ -495,6 +508,9 @@ namespace HttpFramework
         {
             if (dataBind == null && name != null && name.Contains(": "))
                 (dataBind, name) = (name, null);
+            // The supplier statements form passes its binding second, where the class stands.
+            if (dataBind == null && @class != null && @class.Contains(": "))
+                (dataBind, @class) = (@class, null);
             return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes ?? placeholders), ("name", name), ("multiple", multiple), ("disabled", disabled), ("data-disabled", data_disabled));
         }
 
@@ -512,6 +528,9 @@ namespace HttpFramework
             using (Open("option", id, @class, style, title, null, null, ("value", value ?? @this), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick), ("data-selected", data_selected), ("data-hasqtip", data_hasqtip), ("data-qtip", data_qtip), ("name", name)))
                 Write(display ?? text ?? innerHtml ?? content ?? (innerText == null ? null : System.Net.WebUtility.HtmlEncode(innerText)) ?? value ?? "");
         }
+
+        /// <summary>The supplier statements form's short form: value, text.</summary>
+        public void Option(string value, string text) => Option(null, null, null, value, null, text);
 
         public Element OptGroup(string label = null, string id = null, string @class = null, string style = null)
         {

@@ -139,6 +139,9 @@ public sealed class ReportPageTests(ServerFixture server)
         await Post("/payment-form", ("Date", "2026-02-20"), ("Reference", "C1"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", first), ("Lines[0].Amount", "120"));
 
         Assert.Matches(@"Theta</td>.*>2<.*110\.00", await admin.GetStringAsync("/supplier-statements-unpaid-invoices" + q + "&To=2026-03-31"));
+        var moves = await admin.PostAsync("/supplier-statements-form" + q, Form(("StatementType", "Transactions"), ("From", "2026-02-15"), ("To", "2026-03-31")));
+        Assert.Matches(@"/supplier-statements-transactions\?From=2026-02-15&To=2026-03-31&.*Theta</td>.*>2<.*110\.00", moves.Headers.Location + await admin.GetStringAsync(moves.Headers.Location!.ToString()));
+        Assert.Matches(@"viewModel\.StatementType\(""UnpaidInvoices""\);[\s\S]*<!-- ko if: StatementType\(\) == 'Transactions' --><label>From", await admin.GetStringAsync("/supplier-statements-form" + q));
         var text = Regex.Replace(await admin.GetStringAsync("/supplier-statement" + q + "&Supplier=" + supplier + "&To=2026-03-31"), "<[^>]+>", " ");
         Assert.Matches(@"1 Mill Lane.*Invoice P1\s+200\.00\s+49 days\s+80\.00.*31-60 days overdue\s+80\.00.*Total\s+110\.00", text);
         text = Regex.Replace(await admin.GetStringAsync("/supplier-statement" + q + "&Supplier=" + supplier + "&From=2026-02-15&To=2026-03-31"), "<[^>]+>", " ");
