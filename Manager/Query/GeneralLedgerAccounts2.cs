@@ -105,7 +105,7 @@ namespace Manager.Query
                 Subaccount = x.Subaccount,
                 Description = x.Description,
                 BaseAmount = x.Amount,
-                AccountAmount = x.Amount,
+                AccountAmount = x.AccountAmount,
                 TrackingCode = x.TrackingCode,
                 Qty = x.Qty,
                 IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,

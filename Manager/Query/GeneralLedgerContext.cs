@@ -17,9 +17,11 @@ namespace Manager.Query
         ForeignCurrency[] currencies;
         ExchangeRates[] rates;
 
-        public static GeneralLedgerContext GetGeneralLedgerContext(ObjectStore objects, Guid fileId)
+        public static GeneralLedgerContext GetGeneralLedgerContext(ObjectStore objects, Guid fileId) => GetGeneralLedgerContext(objects.Get(fileId));
+
+        public static GeneralLedgerContext GetGeneralLedgerContext(System.Collections.Generic.IEnumerable<Model.Object> objects)
         {
-            var all = objects.Get(fileId).ToArray();
+            var all = objects.ToArray();
             return new GeneralLedgerContext { currencies = all.OfType<ForeignCurrency>().ToArray(), rates = all.OfType<ExchangeRates>().OrderByDescending(x => x.Date).ToArray() };
         }
 

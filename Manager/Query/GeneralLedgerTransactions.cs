@@ -84,7 +84,7 @@ namespace Manager.Query
                         Account = x.Subaccount ?? x.Account,
                         Description = x.Description,
                         BaseAmount = x.Amount,
-                        AccountAmount = x.Amount,
+                        AccountAmount = x.AccountAmount,
                         TrackingCode = x.TrackingCode,
                         Qty = x.Qty,
                         Invoice = invoice,

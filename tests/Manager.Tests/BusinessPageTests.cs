@@ -93,6 +93,23 @@ public sealed class BusinessPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task A_receipt_into_a_foreign_currency_bank_account_shows_in_base_currency_on_the_summary_and_in_its_own_on_the_bank_accounts_list()
+    {
+        var (admin, file) = await Business("Euro shop");
+        var key = Manager.Serialization.BaseCurrency.ToString();
+        string Code(string code) => Manager.Model.Master.Currencies.All.Single(x => x.Code == code).Key.ToString();
+        await admin.PostAsync("/base-currency-form?FileID=" + file + "&Key=" + key, Form(("Key", key), ("Currency", Code("USD"))));
+        var eur = await Create(admin, "/foreign-currency-form", file, ("Code", "EUR"), ("Name", "Euro"), ("StartingExchangeRate", "0.8"));
+        await Create(admin, "/exchange-rate-form", file, ("Date", "2026-03-01"), ("Rates", "1"), ("Rates[0].Currency", eur), ("Rates[0].Rate", "0.5"));
+        // The starting balance (10 EUR) at the starting rate, the receipt (100 EUR) at the rate of its date: 12.50 + 200.
+        var bank = await Create(admin, "/bank-account-form", file, ("Name", "Euro bank"), ("Currency", Code("EUR")), ("StartingBalance", "10"));
+        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Client"), ("Lines[0].Amount", "100"));
+
+        Assert.Matches(@"Cash at bank</td><td[^>]*><a[^>]*>\$212\.50<", await admin.GetStringAsync("/summary?FileID=" + file));
+        Assert.Matches(@"ClearedOnly=true[^>]*>€110\.00<", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
+    }
+
+    [Fact]
     public async Task A_bank_reconciliation_sets_the_statement_against_the_cleared_balance_until_the_account_s_balances_are_cleared()
     {
         var (admin, file) = await Business("Reconciled shop");

@@ -27,8 +27,10 @@ namespace Manager.Query.GeneralLedger
         /// <summary>The posting that balances a transaction's lines (an invoice's receivable or payable).</summary>
         public bool IsBalancing;
         /// <summary>The amount in the transaction's currency (none: the base currency); postings are made in it.</summary>
-        public decimal TransactionAmount => Amount;
+        public decimal TransactionAmount { get; internal set; }
         public Guid? TransactionCurrency;
+        /// <summary>The amount in the currency of the posting's account (a bank or cash account's own); Amount is in the base currency.</summary>
+        public decimal AccountAmount;
         /// <summary>On a disbursement's posting to disbursements recoverable: its key, status and the customer it is recharged to.</summary>
         public Guid? Disbursement;
         public DisbursementStatus DisbursementStatus;
@@ -67,9 +69,36 @@ namespace Manager.Query.GeneralLedger
         public static readonly Guid TaxPayable = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f08");
         public static readonly Guid InventoryOnHand = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f09");
 
+        /// <summary>A transaction moving a bank or cash account in a foreign currency (a world currency the business keeps as a
+        /// foreign currency, by its code) is made in that currency: each posting's Amount is converted to the base currency at the
+        /// rate in force on its date (GeneralLedgerContext), the account's own amount kept as AccountAmount. A transfer between
+        /// accounts in different currencies holds one amount: it stays as entered.</summary>
         public static IEnumerable<GeneralLedgerTransaction> GetTransactions(IEnumerable<Model.Object> objects)
         {
             var all = objects.ToArray();
+            var (context, foreign) = (GeneralLedgerContext.GetGeneralLedgerContext(all), all.OfType<ForeignCurrency>().ToArray());
+            Guid? Foreign(Guid? currency) => currency == null ? null : foreign.FirstOrDefault(x => x.Key == currency || x.Code != null && x.Code == Model.Master.Currencies.All.FirstOrDefault(c => c.Key == currency)?.Code)?.Key;
+            var currencies = all.OfType<BankAccount>().Select(x => (x.Key, x.Currency)).Concat(all.OfType<CashAccount>().Select(x => (x.Key, x.Currency))).DistinctBy(x => x.Key).ToDictionary(x => x.Key, x => Foreign(x.Currency));
+            foreach (var transaction in Postings(all).GroupBy(x => x.Source))
+            {
+                var currency = transaction.Where(x => x.Subaccount != null && currencies.ContainsKey(x.Subaccount.Value)).Select(x => currencies[x.Subaccount.Value]).Distinct().ToArray();
+                foreach (var t in transaction)
+                {
+                    (t.TransactionAmount, t.AccountAmount) = (t.Amount, t.Amount);
+                    var rate = currency.Length == 1 && currency[0] != null ? context.GetExchangeRate(currency[0].Value, t.Date) ?? 0m : 0m;
+                    if (rate > 0)
+                    {
+                        (t.TransactionCurrency, t.Amount) = (currency[0], t.Amount / rate);
+                        if (t.Subaccount == null || currencies.GetValueOrDefault(t.Subaccount.Value) != currency[0])
+                            t.AccountAmount = t.Amount;
+                    }
+                    yield return t;
+                }
+            }
+        }
+
+        static IEnumerable<GeneralLedgerTransaction> Postings(Model.Object[] all)
+        {
             foreach (var a in all.OfType<BankAccount>().Where(x => x.StartingBalance != 0))
             {
                 yield return new GeneralLedgerTransaction { Source = a.Key, TransactionType = TransactionType.StartingBalance, Account = CashAtBank, Subaccount = a.Key, Amount = a.StartingBalance };
@@ -258,9 +287,9 @@ namespace Manager.Query.GeneralLedger
         public static Dictionary<Guid, decimal> GetBalances(IEnumerable<Model.Object> objects, DateTime? asAt = null) =>
             GetTransactions(objects).Where(x => asAt == null || x.Date <= asAt.Value).GroupBy(x => x.Account).ToDictionary(x => x.Key, x => x.Sum(y => y.Amount));
 
-        /// <summary>The balance of each sub-account (bank account, customer, supplier) of one account.</summary>
+        /// <summary>The balance of each sub-account (bank account, customer, supplier) of one account, in its own currency.</summary>
         public static Dictionary<Guid, decimal> GetSubaccountBalances(IEnumerable<Model.Object> objects, Guid account, DateTime? asAt = null) =>
-            GetTransactions(objects).Where(x => x.Account == account && x.Subaccount != null && (asAt == null || x.Date <= asAt.Value)).GroupBy(x => x.Subaccount.Value).ToDictionary(x => x.Key, x => x.Sum(y => y.Amount));
+            GetTransactions(objects).Where(x => x.Account == account && x.Subaccount != null && (asAt == null || x.Date <= asAt.Value)).GroupBy(x => x.Subaccount.Value).ToDictionary(x => x.Key, x => x.Sum(y => y.AccountAmount));
 
         /// <summary>What the customer still owes on one invoice: its total less the receipts naming it.</summary>
         public static decimal GetBalanceDue(IEnumerable<Model.Object> objects, SalesInvoice invoice)

@@ -194,7 +194,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                                 Write("");
                         for (var i = 0; i < columns.Length; i++)
                             using (Td(style: "padding: 6px; text-align: " + Align(columns[i])))
-                                if (columns[i].Sum)
+                                if (columns[i].Sum && rows.Select(x => x.Cells[i].Value).OfType<CurrencyAmount>().Select(x => x.Currency).Distinct().Count() > 1)
+                                    // Amounts in several currencies (accounts in their own) are totalled a currency each.
+                                    Write(string.Join(" ", rows.Select(x => x.Cells[i].Value).OfType<CurrencyAmount>().GroupBy(x => x.Currency).Select(g => Text(new CurrencyAmount(g.Sum(x => x.Value), g.Key)))));
+                                else if (columns[i].Sum)
                                     Write(Text(columns[i].Type == typeof(int) ? (object)rows.Sum(x => x.Cells[i].Value is int n ? n : 0) : rows.Sum(x => x.Cells[i].Value is decimal m ? m : x.Cells[i].Value is CurrencyAmount a ? a.Value : 0m)));
                     }
             }
