@@ -196,14 +196,19 @@ public class ScreenTests
     {
         var (window, navigation) = Host();
         var interop = new MockQuaronexManagerInterop();
+        interop.PairS3Bucket("data", "team.s3c");
+        interop.ImportCredentialFile("prod.s3c", out _, out _);
+        interop.ImportCredentialFile("other.gsc", out _, out _);
         var mounts = new MountsViewModel(navigation, new MockQuaronexMountService(), interop);
         var dialogs = navigation.DialogNavigationManager;
         dialogs.Register(NewMountSelectProvidersViewModel.Key, () => new NewMountSelectProvidersView());
         dialogs.Register(MountsViewModel.PairBucketsNavKey, () => new NewMountPairBucketsView());
         mounts.CreateNewMountCommand.Execute(null);
+        // Imported credentials with no pairing are offered as providers with no bucket.
         var providers = Assert.IsType<NewMountSelectProvidersViewModel>(((Control)window.FindControl<ContentControl>("DialogFrame")!.Content!).DataContext);
-        providers.ProviderListViewModel.Providers.Add(new ProviderItemViewModel(new ProviderBucketPairs("prod", "s3", [])));
-        providers.ProviderListViewModel.Providers[0].IsSelected = true;
+        Assert.Equal([("other", "gs", 0), ("prod", "s3", 0), ("team", "s3", 1)],
+            providers.ProviderListViewModel.Providers.Select(p => (p.Pairs.ProviderName, p.Pairs.Type, p.Pairs.Buckets.Count)));
+        providers.ProviderListViewModel.ToggleProviderCommand.Execute(providers.ProviderListViewModel.Providers[1]);
         providers.NextCommand.Execute(null);
 
         // The provider lists no bucket: the pair step names one, paired through the back end.
@@ -214,7 +219,7 @@ public class ScreenTests
         pair.FilterBucket = "photos";
         await pair.PairBucketCommand.ExecuteAsync(null);
         Assert.True(pair.ContinueCommand.CanExecute(null));
-        Assert.Equal(("s3://photos", "prod.s3c"), (interop.CredentialsListing.Pairings.Single().BucketName, interop.CredentialsListing.Pairings.Single().CredentialFile));
+        Assert.Equal(("s3://photos", "prod.s3c"), (interop.CredentialsListing.Pairings.Last().BucketName, interop.CredentialsListing.Pairings.Last().CredentialFile));
 
         // The scope step, given buckets the licence lets mount, over the view model directly.
         var payload = new NewMountPayLoad { SelectedProviderPairs = [new ProviderBucketPairs("prod", "s3",

@@ -277,7 +277,8 @@ public class QuaronexManagerInterop : ObservableObject, IQuaronexManagerInterop
 
     /// <summary>
     /// The paired buckets inside the cloud root ("" for all), per provider (the credential file
-    /// name without its extension), each marked with whether the licence lets it mount.
+    /// name without its extension), each marked with whether the licence lets it mount. A provider
+    /// with imported credentials of the cloud root's type and no pairing is listed with none.
     /// </summary>
     public static List<ProviderBucketPairs> GenerateBucketsFilterForCloudRoot(License license, CredentialsListing? credentials,
         string cloudRootProtocolStyle, HashSet<string>? allowedProviders)
@@ -294,7 +295,15 @@ public class QuaronexManagerInterop : ObservableObject, IQuaronexManagerInterop
             }
             buckets.Add(BucketLicenseInfo(license, pairing.BucketName));
         }
-        return DictToProviderBucketList(byProvider, true);
+        var providers = DictToProviderBucketList(byProvider, true);
+        foreach (var credential in credentials?.Credentials ?? [])
+        {
+            var provider = Path.GetFileNameWithoutExtension(credential.FilePath);
+            if (allowedProviders != null && !allowedProviders.Contains(provider)) continue;
+            if (credentials!.Pairings.Any(p => p.CredentialFile == credential.FileName) || !CloudPathUtil.PathsConflict(cloudRootProtocolStyle, credential.Type + "://")) continue;
+            providers.Add(new ProviderBucketPairs(provider, credential.Type, []));
+        }
+        return providers.OrderBy(p => p.ProviderName, StringComparer.Ordinal).ToList();
     }
 
     private static BucketInfo BucketLicenseInfo(License license, string bucketUri)
