@@ -14,8 +14,10 @@ public sealed class AppFixture
     public const string GroupId = "group-1";
     public readonly DeviceState Grid = new() { Name = "Grid", Mac = "02:00:00:00:00:01", GroupUid = GroupId, GroupOffset = 0 };
     public readonly DeviceState Cone = new() { Name = "Cone", Mac = "02:00:00:00:00:02", GroupUid = GroupId, GroupOffset = 150 };
+    /// <summary>A saved device that is not started with the others.</summary>
+    public readonly DeviceState Late = new() { Name = "Late", Mac = "02:00:00:00:00:03" };
     public readonly HttpClient Client;
-    public readonly string GridUrl;
+    public readonly string GridUrl, LateUrl;
 
     public AppFixture()
     {
@@ -31,14 +33,17 @@ public sealed class AppFixture
             cone.Add(new JsonObject { ["x"] = (1 - i / 59.0) * Math.Cos(i * 0.7), ["y"] = i / 59.0, ["z"] = (1 - i / 59.0) * Math.Sin(i * 0.7) });
         Cone.Layout = new JsonObject { ["source"] = "3d", ["coordinates"] = cone };
 
-        int gridPort = FreePort(), conePort = FreePort(), appPort = FreePort();
+        Late.Layout = new JsonObject { ["source"] = "2d", ["coordinates"] = new JsonArray(new JsonObject { ["x"] = 0.0, ["y"] = 0.0, ["z"] = 0.0 }) };
+
+        int gridPort = FreePort(), conePort = FreePort(), latePort = FreePort(), appPort = FreePort();
         GridUrl = $"http://127.0.0.1:{gridPort}";
+        LateUrl = $"http://127.0.0.1:{latePort}";
         DeviceStandIn.Build(Grid, GridUrl).StartAsync().Wait();
         DeviceStandIn.Build(Cone, $"http://127.0.0.1:{conePort}").StartAsync().Wait();
 
         string data = Directory.CreateTempSubdirectory("landerix").FullName;
         File.WriteAllText(Path.Combine(data, "stringsettings.json"),
-            $"[{{\"MacAddress\":\"{Grid.Mac}\",\"IPAddress\":\"127.0.0.1:{gridPort}\"}},{{\"MacAddress\":\"{Cone.Mac}\",\"IPAddress\":\"127.0.0.1:{conePort}\"}}]");
+            $"[{{\"MacAddress\":\"{Grid.Mac}\",\"IPAddress\":\"127.0.0.1:{gridPort}\"}},{{\"MacAddress\":\"{Cone.Mac}\",\"IPAddress\":\"127.0.0.1:{conePort}\"}},{{\"MacAddress\":\"{Late.Mac}\",\"IPAddress\":\"127.0.0.1:{latePort}\"}}]");
         string root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "Apps.slnx"))) root = Path.GetDirectoryName(root);
         string[] args = { "--urls", $"http://127.0.0.1:{appPort}", "--applicationName", "LandeRix",

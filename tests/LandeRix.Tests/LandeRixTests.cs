@@ -4,6 +4,7 @@ using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
+using FenlanorDevice;
 
 namespace LandeRix.Tests;
 
@@ -144,6 +145,15 @@ public class LandeRixTests
         Assert.Equal(new byte[] { 8, 8, 8, 255, 255, 255, 255, 0, 0 }, _app.Cone.LastFrame[..9]);
         Assert.True((bool)(await Post("/API/StopLiveOutput", ("rootId", AppFixture.GroupId)))["success"]);
         Assert.Equal("movie", _app.Cone.Mode);
+    }
+
+    [Fact]
+    public async Task Saved_device_started_later_is_reached_at_its_saved_address_on_the_next_object_list()
+    {
+        Assert.DoesNotContain("Late", await _app.Client.GetStringAsync("/API/GetRootObjects"));
+        await DeviceStandIn.Build(_app.Late, _app.LateUrl).StartAsync();
+        var objects = JsonNode.Parse(await _app.Client.GetStringAsync("/API/GetRootObjects")).AsArray();
+        Assert.Equal(new[] { "Grid group", "Late" }, objects.Select(o => (string)o["name"]).Order());
     }
 
     [Fact]

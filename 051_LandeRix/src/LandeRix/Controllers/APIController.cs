@@ -29,10 +29,13 @@ public class APIController : Controller
 
     public async Task<IActionResult> GetRootObjects()
     {
-        // Renews the logins whose token expired or was refused; the objects are read once.
+        // Renews the logins whose token expired or was refused and logs in the saved devices that
+        // came online; the objects are read again only when a device is not in them yet.
         await FenlanorDevice.LoginFoundSavedDevices();
         var main = FenlanorObject.GetMainObject();
-        if (main?.objects == null || main.objects.Length == 0) main = await FenlanorObject.LoadFromDevices();
+        var listed = main?.objects?.SelectMany(o => o.devices).Select(d => d.device.mac).ToHashSet() ?? new HashSet<string>();
+        if (main?.objects == null || main.objects.Length == 0 || FenlanorDevice.GetFoundSavedDevices().Any(s => s.Gestalt != null && !listed.Contains(s.Gestalt.MacAddress)))
+            main = await FenlanorObject.LoadFromDevices();
         return Json(main.objects.Select(o => new { id = o.uuid, o.name }));
     }
 

@@ -127,9 +127,8 @@ public class FenlanorDevice
                     // Didn't find it in _foundSavedDevices... could be that the IP address of it was changed
 
                     FenlanorString newDevice = new FenlanorString();
-                    // Unlike the startup path, there is no fallback to the stored IP, so a MAC
-                    // missing from the lease table is passed through as null.
-                    bool foundAndLoggedIn = await newDevice.Login(HelperClasses.GestaltHelper.GetIPByMacAddress(savedString.MacAddress));
+                    // As at startup, a MAC missing from the lease table falls back to the stored IP.
+                    bool foundAndLoggedIn = await newDevice.Login(HelperClasses.GestaltHelper.GetIPByMacAddress(savedString.MacAddress) ?? savedString.IPAddress);
                     if (foundAndLoggedIn)
                     {
                         // Need to save this in list
