@@ -17,6 +17,7 @@ namespace Manager
         public static readonly Guid License = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f66");
         public static readonly Guid StartDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f67");
         public static readonly Guid SummaryStartDate = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f70");
+        public static readonly Guid AutomaticCreditAllocations = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f71");
         public static readonly Guid BusinessDetails = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f68");
         public static readonly Guid SalesQuoteDefaultHeading = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6a");
         public static readonly Guid SalesQuoteDefaultNotes = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6b");

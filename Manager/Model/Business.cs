@@ -10,7 +10,7 @@ namespace Manager.Model
     // The objects of one business: accounts, contacts and transactions. The ledger
     // (Manager.Query.GeneralLedger) is computed from them.
 
-    public sealed class BankAccount : Object
+    public sealed partial class BankAccount : Object
     {
         [Required]
         public string Name;
@@ -27,7 +27,7 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
-    public sealed class CashAccount : Object
+    public sealed partial class CashAccount : Object
     {
         [Required]
         public string Name;
@@ -43,7 +43,7 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
-    public sealed class Customer : Object
+    public sealed partial class Customer : Object
     {
         [Required]
         public string Name;
@@ -70,7 +70,7 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
-    public sealed class Supplier : Object
+    public sealed partial class Supplier : Object
     {
         [Required]
         public string Name;
@@ -124,7 +124,7 @@ namespace Manager.Model
     }
 
     [ComputedObservable(Name = "FormattedOpeningBalanceTotal", Function = "return ((parseFloat(self.OpeningBalanceQty()) || 0) * (parseFloat(self.OpeningBalanceUnitPrice()) || 0)).toFixed(2);")]
-    public sealed class InventoryItem : Object
+    public sealed partial class InventoryItem : Object
     {
         public string Code;
         [Required]
@@ -161,7 +161,7 @@ namespace Manager.Model
     }
 
     /// <summary>An account of the chart of accounts (balance sheet side).</summary>
-    public sealed class BalanceSheetAccount : Object
+    public sealed partial class BalanceSheetAccount : Object
     {
         public string Name;
         public string Code;
@@ -189,7 +189,7 @@ namespace Manager.Model
 
     /// <summary>A control account of the balance sheet the user added (its sub-accounts are the objects posted to it).</summary>
     /// <summary>A built-in balance sheet account's own name, code, group, tax code and starting balance (its key is the built-in account's).</summary>
-    public sealed class BalanceSheetControlAccount : Object
+    public sealed partial class BalanceSheetControlAccount : Object
     {
         public string Name;
         public string Code;
@@ -257,6 +257,9 @@ namespace Manager.Model
         public Guid? DisbursementSalesInvoice;
         [ScaffoldColumn(false)]
         public DateTime? DisbursementWriteOffDate;
+        /// <summary>The invoice an overpaying line settled before the overpayment repair unlinked it (SalesInvoices).</summary>
+        [ScaffoldColumn(false)]
+        public Guid? Obsolete_Invoice;
 
         public TransactionLine Clone() => (TransactionLine)MemberwiseClone();
 
@@ -274,7 +277,7 @@ namespace Manager.Model
         }
     }
 
-    public sealed class SalesInvoice : Object
+    public sealed partial class SalesInvoice : Object
     {
         public DateTime IssueDate;
         public DateTime? DueDate;
@@ -381,7 +384,7 @@ namespace Manager.Model
         public Dictionary<Guid, string> CustomFields;
     }
 
-    public sealed class PurchaseInvoice : Object
+    public sealed partial class PurchaseInvoice : Object
     {
         public DateTime IssueDate;
         public DateTime? DueDate;
@@ -403,7 +406,7 @@ namespace Manager.Model
         public override string ToString() => "#" + Reference;
     }
 
-    public sealed class BankReceipt : Object
+    public sealed partial class BankReceipt : Object
     {
         public DateTime Date;
         public string Reference;
@@ -427,7 +430,7 @@ namespace Manager.Model
         public Guid? InventoryLocation;
     }
 
-    public sealed class BankPayment : Object
+    public sealed partial class BankPayment : Object
     {
         public DateTime Date;
         public string Reference;
@@ -452,7 +455,7 @@ namespace Manager.Model
 
     /// <summary>Money received into (paid out of) a cash account, suspense when none; each line to its account, or the
     /// receivable (payable) of the customer (supplier) it names.</summary>
-    public abstract class CashTransaction : Object
+    public abstract partial class CashTransaction : Object
     {
         public DateTime Date;
         public string Reference;
@@ -507,7 +510,7 @@ namespace Manager.Model
     }
 
     /// <summary>Costs a payer (an expense claims payer) paid for the business, to be repaid: each line to its account.</summary>
-    public sealed class ExpenseClaim : Object
+    public sealed partial class ExpenseClaim : Object
     {
         public DateTime Date;
         public string Reference;
@@ -627,6 +630,24 @@ namespace Manager.Model
         /// <summary>Disbursements written off, or recharged for less than they cost.</summary>
         public static readonly Guid UnrecoverableDisbursements = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f17");
         public static readonly Guid WorkInProgressIncome = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f18");
+        // The other built-in accounts the general ledger posts to.
+        /// <summary>Customers' advance payments and overpayments, until allocated to their invoices (under receivables).</summary>
+        public static readonly Guid CustomerCredits = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f19");
+        /// <summary>Advance payments and overpayments to suppliers, until allocated to their invoices (under payables).</summary>
+        public static readonly Guid SupplierCredits = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f1a");
+        public static readonly Guid AccumulatedDepreciation = FixedAssetsAccumulatedDepreciation;
+        public static readonly Guid Depreciation = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f1b");
+        public static readonly Guid CurrencyGainLoss = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f1c");
+        public static readonly Guid WagesAndSalaries = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f1d");
+        public static readonly Guid WorkInProgress = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f1e");
+        public static readonly Guid WorkInProgressMovement = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f1f");
+        /// <summary>A sales line of an inventory item (its income); its cost moves from inventory on hand to PurchasesInventory.</summary>
+        public static readonly Guid SalesInventory = InventorySales;
+        /// <summary>The cost of the inventory items sold.</summary>
+        public static readonly Guid PurchasesInventory = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f20");
+        public static readonly Guid GainLossOnDisposal = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f21");
+        public static readonly Guid IntangibleAssetsAccumulatedAmortization = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f22");
+        public static readonly Guid Amortization = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f23");
     }
 
     /// <summary>Built-in items a line can name without a stored object.</summary>
@@ -671,10 +692,13 @@ namespace Manager.Model
         public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }
 
-    public sealed class FixedAsset : Object
+    public sealed partial class FixedAsset : Object
     {
         public string Name;
         public Guid? ControlAccount;
+        /// <summary>Disposed of on DisposalDate: its cost and depreciation then leave the books for gain or loss on disposal.</summary>
+        public bool IsDisposed;
+        public DateTime? DisposalDate;
         /// <summary>The asset's cost and the depreciation accumulated on it as at the start date (their own forms).</summary>
         public decimal OpeningBalanceForCost;
         public decimal OpeningBalanceForAccumulatedDepreciation;
@@ -779,7 +803,7 @@ namespace Manager.Model
 namespace Manager.Model
 {
     /// <summary>Money moved from one bank or cash account of the business to another.</summary>
-    public sealed class InterAccountTransfer : Object
+    public sealed partial class InterAccountTransfer : Object
     {
         public DateTime Date;
         public string Reference;

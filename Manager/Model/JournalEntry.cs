@@ -8,7 +8,7 @@ namespace Manager.Model
     /// <summary>A journal entry: lines debiting and crediting accounts directly. A line to the
     /// receivables or payables account names the customer or supplier; a line to a special accounts
     /// control account names the special account.</summary>
-    public sealed class JournalEntry : Object
+    public sealed partial class JournalEntry : Object
     {
         public sealed class Line
         {
@@ -24,6 +24,9 @@ namespace Manager.Model
             /// <summary>On a capital accounts line: the member and the member's sub-account (drawings, …).</summary>
             public Guid? Member;
             public Guid? MemberAccount;
+            /// <summary>The invoice a receivables or payables line settles, and the one the overpayment repair unlinked.</summary>
+            public Guid? Invoice;
+            public Guid? Obsolete_Invoice;
         }
 
         public DateTime Date;
@@ -38,7 +41,7 @@ namespace Manager.Model
 
     /// <summary>A payment in its newer form: paid from a bank or cash account to a supplier (or other
     /// payee), each line to an account or to the payable of a supplier.</summary>
-    public sealed class Payment : Object
+    public sealed partial class Payment : Object
     {
         public sealed class Line
         {

@@ -7,7 +7,7 @@ namespace Manager.Model
 {
     /// <summary>A receipt in its newer form: paid by a customer (or other payer), each line to an account
     /// or to the receivable of a customer.</summary>
-    public sealed class Receipt : Object
+    public sealed partial class Receipt : Object
     {
         public sealed class Line
         {

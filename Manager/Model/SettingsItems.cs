@@ -22,7 +22,7 @@ namespace Manager.Model
     }
 
     /// <summary>A member's capital account.</summary>
-    public sealed class CapitalAccount : Object
+    public sealed partial class CapitalAccount : Object
     {
         public string Name;
         public decimal OpeningBalance;
@@ -32,7 +32,7 @@ namespace Manager.Model
     }
 
     /// <summary>The opening balance of a built-in account (retained earnings, …): its key is the account's.</summary>
-    public sealed class ControlAccount : Object
+    public sealed partial class ControlAccount : Object
     {
         public Enums.ChartOfAccountsCategory? Category;
         public decimal OpeningBalance;
@@ -71,7 +71,7 @@ namespace Manager.Model
     }
 
     /// <summary>An employee's payslip: its earnings, deduction and employer contribution lines, each naming its payslip item.</summary>
-    public sealed class Payslip : Object
+    public sealed partial class Payslip : Object
     {
         public DateTime Date;
         public Guid? Employee;
@@ -82,6 +82,7 @@ namespace Manager.Model
         public sealed class Earned
         {
             public Guid? Item;
+            public decimal Amount;
         }
 
         public sealed class Deduction

@@ -43,5 +43,13 @@ namespace Manager.Model
                 Amount = Math.Round(amountIncludesTax ? amount / (100 + rate) * x.Rate : amount / 100 * x.Rate, decimals, MidpointRounding.AwayFromZero),
             }).ToArray();
         }
+
+        /// <summary>The rate of the tax payable on a line (the ledger splits it off): the whole rate.</summary>
+        public decimal GetPayableRateRate() => GetTaxRate();
+
+        /// <summary>The tax payable included in a line's amount (the ledger's lines hold amounts with tax), a component
+        /// each: its name and amount.</summary>
+        public IEnumerable<(string, decimal)> CalculatePayableTaxAmounts(decimal amount, int decimals) =>
+            CalculateTaxAmounts(amount, decimals, true).Select(x => (x.Code, x.Amount));
     }
 }

@@ -6,14 +6,23 @@ using Manager.Query.GeneralLedger;
 
 namespace Manager.Query
 {
+    /// <summary>What a report's drill-down (TransactionViewer) shows of a posting, the queries' (Transaction) or the
+    /// general ledger's (Manager.Extensions.Transaction): its date, description and base amount.</summary>
+    public abstract class Posting
+    {
+        public DateTime Date;
+        public string Description;
+        public decimal BaseAmount;
+    }
+
     /// <summary>One posting as the reports read it: its amount in the base currency, and whether it moved
     /// cash (a receipt or payment) or opened the books (a starting balance).</summary>
-    public sealed class Transaction
+    public sealed class Transaction : Posting
     {
         public Guid Source;
         /// <summary>The transaction the posting belongs to (its Source).</summary>
         public Guid? Key => Source;
-        public Model.Enums.TransactionType TransactionType;
+        public Extensions.TransactionType TransactionType;
         /// <summary>The kind of posting as the statements name it.</summary>
         public TransactionType? Type;
         /// <summary>The sales or purchase invoice the posting is of or settles.</summary>
@@ -23,11 +32,8 @@ namespace Manager.Query
         public decimal AccountAmount;
         /// <summary>A posting moving money within one account (none are made yet).</summary>
         public bool IntraAccountTransaction;
-        public DateTime Date;
         public Guid Account;
         public Guid? Subaccount;
-        public string Description;
-        public decimal BaseAmount;
         public Guid? TrackingCode;
         /// <summary>The type of the object the posting comes from (the page that edits it goes by it).</summary>
         public Type SourceType;
@@ -46,6 +52,32 @@ namespace Manager.Query
         public Guid? Disbursement;
         public DisbursementStatus DisbursementStatus;
         public Guid? Customer;
+
+        /// <summary>A posting under the finest account it is made to (its sub-account, where it names one).</summary>
+        internal static Transaction From(GeneralLedger.GeneralLedgerTransaction x) => new Transaction
+        {
+            Source = x.Source,
+            TransactionType = x.TransactionType,
+            Date = x.Date,
+            Account = x.Subaccount ?? x.Account,
+            Subaccount = x.Subaccount,
+            Description = x.Description,
+            BaseAmount = x.Amount,
+            AccountAmount = x.AccountAmount,
+            TrackingCode = x.TrackingCode,
+            Tax = x.Tax,
+            Qty = x.Qty,
+            Invoice = x.Invoice,
+            Reference = x.Reference,
+            Contact = x.Contact,
+            IsCashTransaction = x.IsCashTransaction,
+            IsOpeningBalance = x.IsOpeningBalance,
+            Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,
+            MemberAccount = x.MemberAccount,
+            Disbursement = x.Disbursement,
+            DisbursementStatus = x.DisbursementStatus,
+            Customer = x.Customer,
+        };
     }
 
     /// <summary>The ledger's accounts by key and name (GeneralLedgerAccounts2's).</summary>
@@ -69,14 +101,15 @@ namespace Manager.Query
 
         /// <summary>The ledger's accounts (key and name), with the inventory accounts items post to.</summary>
         public static GeneralLedgerAccount[] GetAccounts(ObjectStore objects, Guid fileId) =>
-            GeneralLedger.GeneralLedger.GetAccounts(objects.Get(fileId)).Concat(new[]
+            GeneralLedger.GeneralLedger.GetAccounts(objects, fileId).Concat(new[]
             {
                 new GeneralLedgerAccount { Key = ChartOfAccounts.InventoryOnHand, Name = "Inventory on hand", ControlAccountType = ControlAccountType.Inventory },
                 new GeneralLedgerAccount { Key = ChartOfAccounts.InventorySales, Name = "Inventory sales" },
             }).DistinctBy(x => x.Key).ToArray();
 
         /// <summary>The accounts with postings, each posting under the finest account it is made to (a control account's
-        /// sub-account: the bank account, the customer). On the cash basis the postings of invoices (not cash) are left out.</summary>
+        /// sub-account: the bank account, the customer), on the basis asked for (the general ledger's cash basis: the
+        /// invoices' postings left out, what is received or paid on them spread over their lines' accounts).</summary>
         public static Account[] GetAccountsWithTransactions(ObjectStore objects, Guid fileId, AccountingBasis basis)
         {
             var all = objects.Get(fileId).ToArray();
@@ -96,32 +129,14 @@ namespace Manager.Query
                 InterAccountTransfer t => (t.Reference, null),
                 _ => (null, null),
             } : (null, null);
-            var transactions = GeneralLedger.GeneralLedger.GetTransactions(all).Select(x => (x.Account, Transaction: new Transaction
-            {
-                Source = x.Source,
-                TransactionType = x.TransactionType,
-                Date = x.Date,
-                Account = x.Subaccount ?? x.Account,
-                Subaccount = x.Subaccount,
-                Description = x.Description,
-                BaseAmount = x.Amount,
-                AccountAmount = x.AccountAmount,
-                TrackingCode = x.TrackingCode,
-                Qty = x.Qty,
-                IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment or Model.Enums.TransactionType.CashReceipt or Model.Enums.TransactionType.CashPayment,
-                IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
-                Member = x.Account == GeneralLedger.GeneralLedger.CapitalAccounts ? x.Subaccount : null,
-                MemberAccount = x.MemberAccount,
-                Disbursement = x.Disbursement,
-                DisbursementStatus = x.DisbursementStatus,
-                Customer = x.Customer,
-            })).Where(x => basis == AccountingBasis.Accrual || x.Transaction.TransactionType is not (Model.Enums.TransactionType.SalesInvoice or Model.Enums.TransactionType.PurchaseInvoice)).ToLookup(x => x.Account, x => x.Transaction);
+            var transactions = GeneralLedger.GeneralLedger.GetTransactions(objects, fileId, basis).Select(x => (x.Account, Transaction: Transaction.From(x))).ToLookup(x => x.Account, x => x.Transaction);
             foreach (var t in transactions.SelectMany(x => x))
             {
-                (t.Reference, t.Contact) = Describe(t.Source);
+                var (reference, contact) = Describe(t.Source);
+                (t.Reference, t.Contact) = (t.Reference ?? reference, t.Contact ?? contact);
                 t.SourceType = sources.TryGetValue(t.Source, out var o) ? o.GetType() : null;
             }
-            return GeneralLedger.GeneralLedger.GetAccounts(all).Where(x => transactions.Contains(x.Key)).Select(x => new Account
+            return GeneralLedger.GeneralLedger.GetAccounts(objects, fileId).Where(x => transactions.Contains(x.Key)).Select(x => new Account
             {
                 Key = x.Key,
                 Name = x.Name,

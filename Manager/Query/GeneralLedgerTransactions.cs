@@ -10,6 +10,10 @@ namespace Manager.Query
     public enum TransactionType
     {
         StartingBalance,
+        /// <summary>A credit note's posting (the one settling the customer's invoice or account).</summary>
+        SalesCreditNote,
+        DebitNote,
+        WithholdingTaxReceipt,
         CustomerStartingBalance,
         SalesInvoice,
         CreditNote,
@@ -54,45 +58,23 @@ namespace Manager.Query
     /// is of or settles, and the transaction's reference.</summary>
     public static class GeneralLedgerTransactions
     {
+        /// <summary>On the cash basis the customers' and suppliers' accounts (what is owed on each invoice) are as on the
+        /// accrual basis and the other accounts follow the general ledger's cash basis; Paid is the accrual basis.</summary>
         public static Transaction[] GetAllGeneralLedgerTransactions(ObjectStore objects, Guid fileId, AccountingBasis basis = AccountingBasis.Accrual)
         {
-            var all = objects.Get(fileId).ToArray();
-            var sources = all.ToDictionary(x => x.Key);
-            return GeneralLedger.GeneralLedger.GetTransactions(all)
-                .Where(x => basis != AccountingBasis.Cash || (x.TransactionType != Model.Enums.TransactionType.SalesInvoice && x.TransactionType != Model.Enums.TransactionType.PurchaseInvoice))
-                .Select(x =>
-                {
-                    sources.TryGetValue(x.Source, out var source);
-                    var (invoice, reference) = source switch
-                    {
-                        SalesInvoice i => ((Guid?)i.Key, i.Reference),
-                        PurchaseInvoice i => (i.Key, i.Reference),
-                        BankReceipt r => (r.SalesInvoice, r.Reference),
-                        BankPayment p => (p.PurchaseInvoice, p.Reference),
-                        JournalEntry j => (null, j.Reference),
-                        InterAccountTransfer t => (null, t.Reference),
-                        _ => (null, null),
-                    };
-                    return new Transaction
-                    {
-                        Source = x.Source,
-                        TransactionType = x.TransactionType,
-                        Type = x.Qty != null ? x.TransactionType switch { Model.Enums.TransactionType.SalesInvoice => TransactionType.Sales, Model.Enums.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, Model.Enums.TransactionType.StartingBalance => TransactionType.OpeningBalance, _ => TransactionType.ProductionOrder }
-                            : x.TransactionType == Model.Enums.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
-                            : Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null,
-                        Date = x.Date,
-                        Account = x.Subaccount ?? x.Account,
-                        Description = x.Description,
-                        BaseAmount = x.Amount,
-                        AccountAmount = x.AccountAmount,
-                        TrackingCode = x.TrackingCode,
-                        Qty = x.Qty,
-                        Invoice = invoice,
-                        Reference = reference,
-                        IsCashTransaction = x.TransactionType is Model.Enums.TransactionType.BankReceipt or Model.Enums.TransactionType.BankPayment,
-                        IsOpeningBalance = x.TransactionType == Model.Enums.TransactionType.StartingBalance,
-                    };
-                }).ToArray();
+            bool Contacts(GeneralLedger.GeneralLedgerTransaction x) => x.Account == GeneralLedger.GeneralLedger.AccountsReceivable || x.Account == GeneralLedger.GeneralLedger.AccountsPayable;
+            var accrual = GeneralLedger.GeneralLedger.GetTransactions(objects, fileId).ToArray();
+            var postings = basis != AccountingBasis.Cash ? accrual
+                : GeneralLedger.GeneralLedger.GetTransactions(objects, fileId, AccountingBasis.Cash).Where(x => !Contacts(x)).Concat(accrual.Where(Contacts));
+            return postings.Select(x =>
+            {
+                var t = Transaction.From(x);
+                t.Type = x.Qty != null ? x.TransactionType switch { Extensions.TransactionType.SalesInvoice => TransactionType.Sales, Extensions.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, Extensions.TransactionType.StartingBalance => TransactionType.OpeningBalance, Extensions.TransactionType.InventoryWriteOff => TransactionType.InventoryWriteOff, _ => TransactionType.ProductionOrder }
+                    : x.TransactionType == Extensions.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
+                    : x.TransactionType == Extensions.TransactionType.CreditNote ? TransactionType.SalesCreditNote
+                    : Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null;
+                return t;
+            }).ToArray();
         }
     }
 }

@@ -241,7 +241,7 @@ public sealed class BusinessPageTests(ServerFixture server)
         var orders = await admin.GetStringAsync("/purchase-orders?FileID=" + file);
         Assert.Contains("PO-1", orders);
         Assert.DoesNotContain("PO-2", orders);
-        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore().Get(Guid.Parse(file))), x => x.Amount != 0);
+        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore(), Guid.Parse(file)), x => x.Amount != 0);
     }
 
     [Fact]
@@ -465,7 +465,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         var postings = Regex.Replace(await admin.GetStringAsync(Link(bankAccounts, "1,100.00")), "<[^>]+>", " ");
         Assert.Matches(@"(?s)Walk-in\s+40\.00\s+1,100\.00.*Gamma Co\s+60\.00\s+1,060\.00.*Starting Balance\s+1,000\.00\s+1,000\.00", postings);
 
-        // March only: the bank as at its end, the sales of the month; then every posting on the cash basis: the invoice's sale left out.
+        // March only: the bank as at its end, the sales of the month; then every posting on the cash basis: the invoice's sale
+        // counts as far as it is paid (the customer's 60, allocated to it), beside the walk-in 40.
         var key = Manager.Serialization.SummaryStartDate.ToString();
         await Create(admin, "/summary-start-date-form", file + "&Key=" + key, ("Key", key), ("Enabled", "true"), ("StartDate", "2026-03-01"), ("EndDateType", "Custom"), ("EndDate", "2026-03-31"));
         var summary = await admin.GetStringAsync("/summary?FileID=" + file);
@@ -475,7 +476,7 @@ public sealed class BusinessPageTests(ServerFixture server)
         await Create(admin, "/journal-entry-form", file, ("Date", "2026-04-20"), ("Narration", "Sale in kind"),
             ("Lines[0].Account", Manager.Model.ChartOfAccounts.AccountsReceivable.ToString()), ("Lines[0].AccountsReceivableCustomer", customer), ("Lines[0].Debit", "5"), ("Lines[1].Account", sales.ToString()), ("Lines[1].Credit", "5"));
         await Create(admin, "/summary-start-date-form", file + "&Key=" + key, ("Key", key), ("AccountingBasis", "Cash"));
-        Assert.Matches("Sales</td><td[^>]*><a[^>]*>45.00", await admin.GetStringAsync("/summary?FileID=" + file));
+        Assert.Matches("Sales</td><td[^>]*><a[^>]*>105.00", await admin.GetStringAsync("/summary?FileID=" + file));
     }
 
     [Fact]

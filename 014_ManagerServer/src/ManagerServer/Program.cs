@@ -39,6 +39,9 @@ namespace ManagerServer
             builder.WebHost.UseSentry(o => { o.Dsn = settings["SentryDsn"] ?? ""; o.AddExceptionFilter(new SentryExceptionFilter()); });
             builder.WebHost.UseUrls("http://127.0.0.1:" + (settings["Port"] ?? "8080"));
 
+            // The queries (Manager.Query: the summary, reports, lists) read the general ledger this server computes.
+            Manager.Query.GeneralLedger.GeneralLedger.Ledger = (objects, fileId, basis) => Extensions.Transactions.GetTransactions(new LedgerReader(fileId), basis);
+
             var app = builder.Build();
             var application = new HttpApplication(typeof(Program).Assembly) { Edition = edition };
             LanguageInfo.UpdateStrings(Manager.Query.Language.GetLanguage(application.Objects).Name);
@@ -57,6 +60,12 @@ namespace ManagerServer
                 return application.ProcessRequest(context);
             });
             return app;
+        }
+
+        /// <summary>The business whose ledger is read (no path answers it: it takes its business on construction).</summary>
+        sealed class LedgerReader : HttpFramework.HttpHandler
+        {
+            internal LedgerReader(Guid fileId) => FileID = fileId;
         }
     }
 }

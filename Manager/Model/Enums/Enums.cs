@@ -95,22 +95,6 @@ namespace Manager.Model.Enums
         Paid,
     }
 
-    /// <summary>What a ledger entry came from.</summary>
-    public enum TransactionType
-    {
-        StartingBalance,
-        SalesInvoice,
-        PurchaseInvoice,
-        BankReceipt,
-        BankPayment,
-        CashReceipt,
-        CashPayment,
-        JournalEntry,
-        InterAccountTransfer,
-        ManufacturingOrder,
-        ExpenseClaim,
-    }
-
     public enum ChartOfAccountsCategory
     {
         Assets,
@@ -159,6 +143,8 @@ namespace Manager.Model.Enums
         Uninvoiced,
         WrittenOff,
         Invoiced,
+        // The name the general ledger reads a written-off disbursement under (with its write-off date).
+        AuthorisedToInvoice = WrittenOff,
     }
 
     public enum BillableTimeStatus

@@ -47,7 +47,7 @@ namespace ManagerServer.Extensions
             var postings = transactions
                 ? GeneralLedgerAccounts2.GetAccountsWithTransactions(httpHandler.Objects, fileId, basis).ToDictionary(x => x.Key, x => x.Transactions)
                 : new Dictionary<Guid, Transaction[]>();
-            var accounts = GeneralLedger.GetAccounts(httpHandler.Objects.Get(fileId));
+            var accounts = GeneralLedger.GetAccounts(httpHandler.Objects, fileId);
             Group[] Groups(params ChartOfAccountsCategory[] categories) => categories.Select(c => new Group
             {
                 Key = Guid.Empty,

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Manager.Model.Enums;
+using Manager.Extensions;
 
 namespace ManagerServer.Extensions
 {
@@ -10,7 +10,7 @@ namespace ManagerServer.Extensions
         /// earliest transaction, else today.</summary>
         internal static DateTime GetMinTransactionDate(this HttpHandler httpHandler) =>
             httpHandler.GetOpeningBalancesDate()
-            ?? Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(httpHandler.Objects.Get(httpHandler.FileID.Value))
+            ?? Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(httpHandler.Objects, httpHandler.FileID.Value)
                 .Where(x => x.TransactionType != TransactionType.StartingBalance).Select(x => (DateTime?)x.Date).Min()
             ?? Manager.DateTimeWithTimeZone.Today;
     }

@@ -11,7 +11,7 @@ using ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ManagerServer.HttpHandlers.Businesses.Business.Receipts;
 using ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices;
 using Model = Manager.Model;
-using Type = Manager.Model.Enums.TransactionType;
+using Type = Manager.Extensions.TransactionType;
 
 namespace ManagerServer.Extensions
 {

@@ -3,6 +3,8 @@ using Manager.Model;
 using ManagerServer.Extensions;
 using ManagerServer.Globalization;
 using System;
+using Enums = Manager.Model.Enums;
+using Master = Manager.Model.Master;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -348,9 +350,7 @@ namespace ManagerServer.Extensions
                         else
                         {
                             transaction.Account = ChartOfAccounts.SupplierCredits;
-                            // The contact is stored in Customer here, while supplier credit is
-                            // keyed by Supplier at 306 and 967.
-                            transaction.Customer = purchaseInvoice.From;
+                            transaction.Supplier = purchaseInvoice.From;
                             purchaseAllocationsAccount[purchaseInvoice.Key] = purchaseAllocationsAccount[purchaseInvoice.Key] + transaction.AccountAmount;
                         }
                     }

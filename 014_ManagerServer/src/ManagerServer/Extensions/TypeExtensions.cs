@@ -22,6 +22,10 @@ using ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPayslips;
 using ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices;
 using ManagerServer.HttpHandlers.Businesses.Business.Customers;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts;
+using Form = ManagerServer.HttpHandlers.Businesses.Business.Form;
+using CashAccountForm = ManagerServer.HttpHandlers.Businesses.Business.BankAndCashAccounts.CashAccountForm;
+using BankReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
+using BankPaymentForm = ManagerServer.HttpHandlers.Businesses.Business.Payments.PaymentForm;
 
 namespace ManagerServer.Extensions
 {

@@ -16,14 +16,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected virtual string GetTitle() => Strings.Transactions;
 
-        protected abstract Manager.Query.Transaction[] GetTransactions();
+        protected abstract Manager.Query.Posting[] GetTransactions();
 
         /// <summary>Amounts shown multiplied by minus one (credits as positive figures).</summary>
         protected virtual bool MultipleByOne() => false;
 
         public override void Get()
         {
-            var transactions = GetTransactions() ?? new Manager.Query.Transaction[0];
+            var transactions = GetTransactions() ?? new Manager.Query.Posting[0];
             var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value);
             var sign = MultipleByOne() ? -1 : 1;
             using (new Template(this, GetTitle()))

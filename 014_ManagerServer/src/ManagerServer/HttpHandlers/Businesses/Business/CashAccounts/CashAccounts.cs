@@ -26,7 +26,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
 
         protected override IEnumerable<Row> GetRows()
         {
-            var balances = Manager.Query.GeneralLedger.GeneralLedger.GetSubaccountBalances(Objects.Get(FileID.Value), Manager.Query.GeneralLedger.GeneralLedger.CashOnHand);
+            var balances = Manager.Query.GeneralLedger.GeneralLedger.GetSubaccountBalances(Objects, FileID.Value, Manager.Query.GeneralLedger.GeneralLedger.CashOnHand);
             return this.GetCashAccountsAfterUserPermissions().OrderBy(x => x.ToString()).Select(x => new Row
             {
                 Edit = new CashAccountForm { FileID = FileID, Key = x.Key, Referrer = ToReferrer() },

@@ -31,7 +31,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var balances = GeneralLedger.GetSubaccountBalances(objects, GeneralLedger.AccountsReceivable);
+            var balances = GeneralLedger.GetSubaccountBalances(Objects, FileID.Value, GeneralLedger.AccountsReceivable);
             var referrer = ToReferrer();
             return objects.OfType<Customer>().OrderBy(x => x.Name).Select(x => new Row
             {

@@ -30,6 +30,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
             var objects = Objects.Get(FileID.Value);
             var suppliers = objects.OfType<Supplier>().ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
+            var due = GeneralLedger.GetBalancesDue(Objects, FileID.Value);
             return objects.OfType<PurchaseInvoice>().OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new PurchaseInvoiceForm { FileID = FileID, Key = x.Key, Referrer = referrer },
@@ -40,7 +41,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
                     new Cell { Value = x.Reference },
                     new Cell { Value = x.From != null && suppliers.TryGetValue(x.From.Value, out var name) ? name : null },
                     new Cell { Value = (x.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal) },
-                    new Cell { Value = GeneralLedger.GetBalanceDue(objects, x) },
+                    new Cell { Value = due.GetValueOrDefault(x.Key) },
                 },
             }).ToArray();
         }

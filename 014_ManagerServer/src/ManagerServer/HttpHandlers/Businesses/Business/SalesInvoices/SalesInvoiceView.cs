@@ -42,7 +42,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
                 o.table.rows.Add(row);
             }
             var total = (invoice.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal);
-            var due = GeneralLedger.GetBalanceDue(objects, invoice);
+            var due = GeneralLedger.GetBalancesDue(Objects, BusinessKey).GetValueOrDefault(invoice.Key);
             o.table.totals.Add(new ViewData.Total { label = Strings.Total, text = total.ToCurrencyString(currency, CurrencySymbol.Short), number = total });
             o.table.totals.Add(new ViewData.Total { label = Strings.BalanceDue, text = due.ToCurrencyString(currency, CurrencySymbol.Short), number = due, emphasis = true });
             if (!string.IsNullOrWhiteSpace(invoice.Notes))

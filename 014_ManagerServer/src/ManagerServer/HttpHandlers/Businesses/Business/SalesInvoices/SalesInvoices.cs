@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
+using ManagerServer.Extensions;
 using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
@@ -30,6 +31,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
             var objects = Objects.Get(FileID.Value);
             var customers = objects.OfType<Customer>().ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
+            // The total and what is still due of each, as the general ledger posts them.
+            var ledger = this.GetSalesInvoices(null).ToDictionary(x => x.Key);
             return objects.OfType<SalesInvoice>().OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new SalesInvoiceForm { FileID = FileID, Key = x.Key, Referrer = referrer },
@@ -39,8 +42,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
                     new Cell { Value = x.IssueDate },
                     new Cell { Value = x.Reference },
                     new Cell { Value = x.To != null && customers.TryGetValue(x.To.Value, out var name) ? name : null },
-                    new Cell { Value = (x.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal) },
-                    new Cell { Value = GeneralLedger.GetBalanceDue(objects, x) },
+                    new Cell { Value = ledger.TryGetValue(x.Key, out var i) ? i.TotalAmount : 0m },
+                    new Cell { Value = i?.BalanceDue ?? 0m },
                 },
             }).ToArray();
         }

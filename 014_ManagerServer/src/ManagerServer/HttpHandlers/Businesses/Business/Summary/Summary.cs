@@ -21,7 +21,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
         protected override void InnerGet()
         {
             var objects = Objects.Get(FileID.Value);
-            var accounts = GeneralLedger.GetAccounts(objects);
+            var accounts = GeneralLedger.GetAccounts(Objects, FileID.Value);
             var currency = objects.OfType<BaseCurrency>().SingleOrDefault()?.Currency;
             // As customized (SummaryStartDateForm): the basis, and with a period the balance sheet as at its end and
             // the profit and loss over it; else every posting.

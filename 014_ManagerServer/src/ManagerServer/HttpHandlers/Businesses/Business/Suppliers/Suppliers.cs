@@ -31,7 +31,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Suppliers
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var balances = GeneralLedger.GetSubaccountBalances(objects, GeneralLedger.AccountsPayable);
+            var balances = GeneralLedger.GetSubaccountBalances(Objects, FileID.Value, GeneralLedger.AccountsPayable);
             var referrer = ToReferrer();
             return objects.OfType<Supplier>().OrderBy(x => x.Name).Select(x => new Row
             {

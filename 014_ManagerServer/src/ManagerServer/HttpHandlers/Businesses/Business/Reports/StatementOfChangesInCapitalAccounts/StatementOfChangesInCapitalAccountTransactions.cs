@@ -1,7 +1,6 @@
 using Manager;
+using Manager.Extensions;
 using Manager.Model;
-using Transaction = Manager.Query.Transaction;
-using TransactionType = Manager.Query.TransactionType;
 using Manager.Model.Enums;
 using System;
 using System.CodeDom.Compiler;

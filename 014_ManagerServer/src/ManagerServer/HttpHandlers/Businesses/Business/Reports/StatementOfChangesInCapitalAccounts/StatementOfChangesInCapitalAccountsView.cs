@@ -1,10 +1,10 @@
 using HttpFramework;
 using HttpFramework.Html;
+using Manager.Extensions;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Model.Master;
 using DateTimeWithTimeZone = Manager.DateTimeWithTimeZone;
-using TransactionType = Manager.Query.TransactionType;
 using ManagerServer.Extensions;
 using ManagerServer.Globalization;
 using System;

@@ -1,0 +1,11 @@
+using Manager.Model;
+
+namespace ManagerServer.HttpHandlers.Businesses.Business.BillableTime
+{
+    /// <summary>
+    /// The form built from the model for time spent for a customer, billable on a later sales invoice.
+    /// </summary>
+    internal sealed class BillableTimeEntryForm : NakedVueForm<BillableTimeEntry>
+    {
+    }
+}
