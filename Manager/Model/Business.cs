@@ -393,6 +393,7 @@ namespace Manager.Model
         [Required, References(typeof(Supplier))]
         public Guid? From;
         public string Description;
+        public string PurchaseOrderNumber;
         public Guid? Currency;
         public TransactionLine[] Lines;
         public string Notes;

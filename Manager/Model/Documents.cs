@@ -155,4 +155,10 @@ namespace Manager.Model.Obsolete.Obsolete34
     {
         public bool Fixed;
     }
+
+    /// <summary>The same for purchase invoices (PurchaseInvoices).</summary>
+    public sealed class PurchaseInvoiceOverpaymentFix : Object
+    {
+        public bool Fixed;
+    }
 }

@@ -20,6 +20,7 @@ namespace Manager.Query
         LateFee,
         /// <summary>A purchase invoice's own posting: what the business owes on it.</summary>
         PurchaseInvoicePayment,
+        PurchaseInvoice = PurchaseInvoicePayment,
         PurchaseCreditNote,
         PurchaseOpeningBalance,
         AccountsPayableOpeningBalance,

@@ -3,6 +3,7 @@ using System.Linq;
 using Manager.Model;
 using ManagerServer.Extensions;
 using Query = Manager.Query;
+using Enums = Manager.Model.Enums;
 
 namespace ManagerServer.Extensions
 {

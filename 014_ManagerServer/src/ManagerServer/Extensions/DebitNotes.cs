@@ -4,6 +4,7 @@ using System.Linq;
 using Manager.Model;
 using Manager;
 using Query = Manager.Query;
+using Enums = Manager.Model.Enums;
 
 namespace ManagerServer.Extensions
 {

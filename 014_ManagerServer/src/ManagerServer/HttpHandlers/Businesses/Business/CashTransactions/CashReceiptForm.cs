@@ -89,7 +89,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
                         // longer than 10 characters are left as they are and sort as plain text.
                         o.Lines = this.GetSalesInvoices(customer.Key)
                             .Where(x => x.BalanceDue > 0)
-                            .OrderBy(x => x.Reference.PadLeft(10, '0'))
+                            .OrderBy(x => (x.Reference ?? "").PadLeft(10, '0'))
                             .Select(x => new TransactionLine
                             {
                                 Account = customer.Key,

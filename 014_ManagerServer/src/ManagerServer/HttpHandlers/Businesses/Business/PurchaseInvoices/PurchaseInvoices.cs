@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
+using ManagerServer.Extensions;
 using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
@@ -30,7 +31,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
             var objects = Objects.Get(FileID.Value);
             var suppliers = objects.OfType<Supplier>().ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
-            var due = GeneralLedger.GetBalancesDue(Objects, FileID.Value);
+            // The total and what is still owed on each, as the general ledger posts them.
+            var ledger = this.GetPurchaseInvoices(null).ToDictionary(x => x.Key);
             return objects.OfType<PurchaseInvoice>().OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new PurchaseInvoiceForm { FileID = FileID, Key = x.Key, Referrer = referrer },
@@ -40,8 +42,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
                     new Cell { Value = x.IssueDate },
                     new Cell { Value = x.Reference },
                     new Cell { Value = x.From != null && suppliers.TryGetValue(x.From.Value, out var name) ? name : null },
-                    new Cell { Value = (x.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal) },
-                    new Cell { Value = due.GetValueOrDefault(x.Key) },
+                    new Cell { Value = ledger.TryGetValue(x.Key, out var i) ? i.TotalAmount : 0m },
+                    new Cell { Value = i?.BalanceDue ?? 0m },
                 },
             }).ToArray();
         }
