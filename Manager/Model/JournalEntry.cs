@@ -24,8 +24,11 @@ namespace Manager.Model
             /// <summary>On a capital accounts line: the member and the member's sub-account (drawings, …).</summary>
             public Guid? Member;
             public Guid? MemberAccount;
-            /// <summary>The invoice a receivables or payables line settles, and the one the overpayment repair unlinked.</summary>
+            /// <summary>The invoice a receivables or payables line settles, and the one the overpayment repair unlinked (no form
+            /// sets them: the model-built form shows no column).</summary>
+            [ScaffoldColumn(false)]
             public Guid? Invoice;
+            [ScaffoldColumn(false)]
             public Guid? Obsolete_Invoice;
         }
 
