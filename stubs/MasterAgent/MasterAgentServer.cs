@@ -3,9 +3,12 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 
@@ -42,11 +45,19 @@ public sealed class MasterAgentServer : IAsyncDisposable
     public ConcurrentDictionary<int, Session> Sessions { get; } = new();
     public ConcurrentQueue<string> Requests { get; } = new();
 
-    public static async Task<MasterAgentServer> StartAsync(int port)
+    /// <summary>
+    /// Serves HTTP on the port and, when httpsPort is given, HTTPS there too (a self-signed localhost
+    /// certificate): the agent's default master address when it has not registered.
+    /// </summary>
+    public static async Task<MasterAgentServer> StartAsync(int port, int httpsPort = 0)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
-        builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
+        builder.WebHost.UseKestrel(o =>
+        {
+            o.Listen(IPAddress.Loopback, port);
+            if (httpsPort > 0) o.Listen(IPAddress.Loopback, httpsPort, l => l.UseHttps(LocalhostCertificate()));
+        });
         var app = builder.Build();
         var server = new MasterAgentServer(app, port);
         server.Map(app);
@@ -114,6 +125,17 @@ public sealed class MasterAgentServer : IAsyncDisposable
     private static string Table(string title, IEnumerable<string> rows) =>
         new StringBuilder($"<html><body><h1>{title}</h1><table>").AppendJoin("", rows).Append("</table></body></html>").ToString();
 
+    private static X509Certificate2 LocalhostCertificate()
+    {
+        using var rsa = RSA.Create(2048);
+        var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var san = new SubjectAlternativeNameBuilder();
+        san.AddDnsName("localhost");
+        request.CertificateExtensions.Add(san.Build());
+        using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+        return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+    }
+
     private static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -122,6 +144,9 @@ public sealed class MasterAgentServer : IAsyncDisposable
         listener.Stop();
         return port;
     }
+
+    /// <summary>Ends when the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+    public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
 
     public async ValueTask DisposeAsync()
     {

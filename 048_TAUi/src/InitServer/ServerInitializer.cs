@@ -10,7 +10,9 @@ using Avalonia.Threading;
 using BelsaNia.Interfaces;
 using Helpers.Business;
 using Helpers.Interfaces.Business;
+using MasterAgentIntegration;
 using MasterAgentIntegration.Di;
+using MasterAgentIntegration.Interface;
 using MasterAgentIntegration.Interface.Models;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -148,6 +150,11 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         app.Services.AfterStartAction()();
 
         GetRequiredService(app.Services);
+
+        // The local master (terminal) agent: registration (on Windows only; elsewhere it answers at
+        // once that there is none), then the notice that the agent is up, after which it is pinged.
+        await TryRegisterAgent.InitAgentOnMaster();
+        await app.Services.GetRequiredService<IMasterAgentOperation>().AgentInitialized();
     }
 
     /// <summary>
