@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Processor.Interfaces;
+using TA.Services.Interfaces.Http;
 using Transport.Interfaces;
 using Transport.Interfaces.Enums;
 using Transport.Interfaces.WebSocketHandling;
@@ -23,6 +24,10 @@ public static class ProcessorEndpoints
     /// </summary>
     public static async Task ProcessHttp(HttpContext context)
     {
+        if (!IsClientSessionValid(context))
+        {
+            return;
+        }
         context.Request.EnableBuffering();
         var processor = context.RequestServices.GetRequiredService<IProcessor>();
         await using Stream answer = await processor.Process(context.Request.Body, context.TraceIdentifier, context.RequestAborted);
@@ -42,6 +47,10 @@ public static class ProcessorEndpoints
     /// </summary>
     public static async Task ProcessWebSocket(HttpContext context)
     {
+        if (!IsClientSessionValid(context))
+        {
+            return;
+        }
         using WebSocket socket = await context.WebSockets.AcceptWebSocketAsync();
         var handler = new SocketHandler(socket, context.RequestAborted);
         using IServiceScope scope = context.RequestServices.CreateScope();
@@ -66,6 +75,20 @@ public static class ProcessorEndpoints
         {
             await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
         }
+    }
+
+    /// <summary>
+    /// A client of another user's session (041's ClientSessionCheckService, Windows only) is answered
+    /// 403 and its request is not processed.
+    /// </summary>
+    private static bool IsClientSessionValid(HttpContext context)
+    {
+        if (context.RequestServices.GetRequiredService<IClientSessionCheckService>().CheckClientSession(context.Connection))
+        {
+            return true;
+        }
+        context.Response.StatusCode = StatusCodes.Status403Forbidden;
+        return false;
     }
 
     private sealed class SocketHandler(WebSocket socket, CancellationToken cancellationToken) : IWebSocketHandler
