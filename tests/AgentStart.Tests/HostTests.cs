@@ -1,8 +1,15 @@
+using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
+using MasterAgentIntegration.Interface;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Stubs.MasterAgent;
+using TA.Constants.Ports;
+using TA.Services.Interfaces.Http;
 using TA.Ui.Interfaces;
 using TA.Ui.Interfaces.Icon;
 using Transport.Interfaces;
@@ -14,7 +21,8 @@ public class HostTests
     internal sealed class Icon : INotifyIcon
     {
         public IServiceProvider Provider;
-        public void AppendModeInfo(bool isTerminal, string masterVersion) { }
+        public List<(bool IsTerminal, string Version)> Modes { get; } = new();
+        public void AppendModeInfo(bool isTerminal, string masterVersion) => Modes.Add((isTerminal, masterVersion));
         public void TurnOnTrayIcon() { }
         public void TurnOffTrayIcon() { }
         public void Remove() { }
@@ -95,6 +103,60 @@ public class HostTests
             Assert.True((await Send(new { MethodName = "HashData", hashObjectKey = key, data = content })).GetProperty("result").GetBoolean());
             Assert.Equal(hash.GetProperty("hash_content").GetString(),
                 (await Send(new { MethodName = "GetHash", hashObjectKey = key })).GetProperty("hash").GetString());
+        }
+        finally
+        {
+            await server.Server!.StopAsync();
+        }
+    }
+
+    private sealed class OtherSession : IClientSessionCheckService
+    {
+        public bool CheckClientSession(ConnectionInfo connection) => false;
+    }
+
+    [Fact]
+    public async Task A_client_of_another_session_is_refused_over_http_and_web_socket()
+    {
+        var server = new TA.Ui.Platform.Unix.ServiceAgentInitialization(new Icon());
+        server.InitializeServices += services => services.AddSingleton<IClientSessionCheckService, OtherSession>();
+
+        await server.TryStartServerAgent();
+        try
+        {
+            using var client = new HttpClient();
+            HttpResponseMessage response = await client.PostAsJsonAsync($"http://127.0.0.1:{server.Ports!.ActualHttpPort}/", new { MethodName = "GetVersion" });
+            Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
+            Assert.Equal(0, response.Content.Headers.ContentLength);
+
+            using var socket = new ClientWebSocket();
+            await Assert.ThrowsAsync<WebSocketException>(() => socket.ConnectAsync(new Uri($"ws://127.0.0.1:{server.Ports.ActualHttpPort}/"), CancellationToken.None));
+        }
+        finally
+        {
+            await server.Server!.StopAsync();
+        }
+    }
+
+    /// <summary>
+    /// The master's default address is HTTPS on its default port; on Linux the agent does not register
+    /// (only Windows does), but it tells the master it is up, and its pings then reach it.
+    /// </summary>
+    [Fact]
+    public async Task Started_agent_tells_the_master_it_is_up_and_then_pings_it()
+    {
+        int sessionId = Process.GetCurrentProcess().SessionId;
+        await using var master = await MasterAgentServer.StartAsync(Helpers.SystemInfo.TcpPortHelper.GetRandomPortNumber(), TerminalDefaultPorts.DefaultHttpsPort);
+        var icon = new Icon();
+        var server = new TA.Ui.Platform.Unix.ServiceAgentInitialization(icon);
+
+        await server.TryStartServerAgent();
+        try
+        {
+            Assert.Contains($"POST /initialized/{sessionId}", master.Requests);
+            await server.Server!.Services.GetRequiredService<IMasterAgentOperation>().PingMaster();
+            Assert.Equal(server.Ports!.ActualHttpPort, master.Sessions[sessionId].HttpPort);
+            Assert.Equal((true, master.Version), icon.Modes.Last());
         }
         finally
         {

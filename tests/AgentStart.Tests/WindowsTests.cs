@@ -35,6 +35,23 @@ public class WindowsTests
         Assert.False(window.IsVisible);
     }
 
+    /// <summary>The updater's and auto-sign's notifications come without button settings.</summary>
+    [AvaloniaFact]
+    public void Notification_without_button_settings_shows_without_a_button()
+    {
+        var viewModel = new TA.Ui.Window.Notifications.ViewModel.Notification(new NotificationInfo
+        {
+            Text = new NotificationText { StartText = "Не удалось обновить агент: ", BoldText = "ошибка сети" },
+            StatusIcon = StatusIcon.Error
+        });
+        var window = new TA.Ui.Window.Notifications.View.Notification(false) { DataContext = viewModel };
+        window.Show();
+
+        Assert.True(window.IsVisible);
+        Assert.False(viewModel.SuccessButtonVisible);
+        Assert.Equal("/Assets/icons/BaseMessageWindow/CrossError.svg", viewModel.StatusIconPath);
+    }
+
     [AvaloniaFact]
     public void Pin_prompt_closes_only_with_a_password_and_cancel_returns_an_empty_one()
     {

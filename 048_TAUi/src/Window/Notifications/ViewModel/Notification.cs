@@ -35,21 +35,23 @@ public class Notification : BaseCustomWindow
         NotificationStartText = notificationInfo.Text.StartText;
         NotificationBoldText = notificationInfo.Text.BoldText;
         NotificationEndText = notificationInfo.Text.AfterBoldText;
-        SuccessButtonPressed = notificationInfo.ButtonSettings.OnSuccessButtonClickCommand;
+        // A notification given without button settings (the updater's, auto-sign's) shows no button.
+        NotificationButtonSettings buttonSettings = notificationInfo.ButtonSettings ?? new NotificationButtonSettings { SuccessButtonVisible = false };
+        SuccessButtonPressed = buttonSettings.OnSuccessButtonClickCommand;
         SuccessButtonClick = ReactiveCommand.Create(SuccessButtonClickCommand);
         // The icon shows only when the button itself is visible and an icon other than None was
         // chosen.
-        SuccessButtonIconVisible = notificationInfo.ButtonSettings.SuccessButtonVisible
-                                   && notificationInfo.ButtonSettings.NotificationButtonIcon != NotificationButtonIcon.None;
-        SuccessButtonVisible = notificationInfo.ButtonSettings.SuccessButtonVisible;
+        SuccessButtonIconVisible = buttonSettings.SuccessButtonVisible
+                                   && buttonSettings.NotificationButtonIcon != NotificationButtonIcon.None;
+        SuccessButtonVisible = buttonSettings.SuccessButtonVisible;
         // The bitmap is loaded only when it will be shown, so SuccessButtonIcon stays null
         // otherwise.
         if(SuccessButtonIconVisible)
         {
-            SuccessButtonIcon = ImageHelper.LoadFromResource(IconEnumConverter.ConvertButtonEnumToPath(notificationInfo.ButtonSettings.NotificationButtonIcon));
+            SuccessButtonIcon = ImageHelper.LoadFromResource(IconEnumConverter.ConvertButtonEnumToPath(buttonSettings.NotificationButtonIcon));
         }
 
-        SuccessButtonText = notificationInfo.ButtonSettings.SuccessButtonText;
+        SuccessButtonText = buttonSettings.SuccessButtonText;
         StatusIconPath = IconEnumConverter.ConvertStatusIconEnumToPath(notificationInfo.StatusIcon);
     }
 
