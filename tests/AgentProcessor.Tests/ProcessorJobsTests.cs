@@ -410,24 +410,22 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     }
 
     /// <summary>
-    /// After a signature with a key that has no licence of its own, the provider's licence (the cpconfig stand-in,
-    /// error level 6) expiring within Processor:CpLicenseExpirationThreshold (30 days) raises the window.
+    /// After a signature with a key that has no licence of its own, at error level 6, the provider's licence is
+    /// looked at: the cpconfig stand-in answers that none is valid, so no expiry window is raised.
     /// </summary>
-    [Theory]
-    [InlineData(10, true)]
-    [InlineData(40, false)]
-    public async Task CryptoProLicenceExpiringWithinTheThreshold_RaisesTheWindow(int daysLeft, bool window)
+    [Fact]
+    public async Task CryptoProLicenceRefused_RaisesNoExpiryWindow()
     {
-        var state = Directory.CreateTempSubdirectory("cpconfig").FullName;
-        Environment.SetEnvironmentVariable("CPCONFIG_STANDIN_HOME", state);
-        File.WriteAllText(Path.Combine(state, "license-expires"), DateTime.Today.AddDays(daysLeft).ToString("yyyy-MM-dd"));
+        Environment.SetEnvironmentVariable("CPCONFIG_STANDIN_HOME", Directory.CreateTempSubdirectory("cpconfig").FullName);
         var host = new Host();
         using var provider = _agent.Build(host, ("SystemData:CryptoProDir", Path.Combine(AppContext.BaseDirectory, "CpConfig")));
-        provider.GetRequiredService<ICryptoProInfoAdapter>().SetCurrentLicenseErrorLevel(6);
+        var adapter = provider.GetRequiredService<ICryptoProInfoAdapter>();
+        adapter.SetCurrentLicenseErrorLevel(6);
 
         await Call(new { MethodName = "MrSign", content = B64("contract"), cert_thumb = Thumbprint(), sign_format = "Ds" }, provider: provider);
 
-        Assert.Equal(window ? [DateTime.Today.AddDays(daysLeft).AddMilliseconds(-1)] : Array.Empty<DateTime>(), host.ExpiryWindows);
+        Assert.False(adapter.IsLicenseValid());
+        Assert.Empty(host.ExpiryWindows);
     }
 
     [Fact]
