@@ -1,6 +1,6 @@
 // Stand-in for the native crypto provider: key generation in a new container and the DER encoders of
-// the CryptoAPI structures a certificate request is built from (names, extensions, attributes,
-// PKCS#10 request signed with the container's key).
+// the CryptoAPI structures a certificate request is built from (names, extensions, key usage, enhanced
+// key usage, S/MIME capabilities, attributes, PKCS#10 request signed with the container's key).
 using System.Runtime.InteropServices;
 using System.Text;
 using NativeLibs.Interfaces.CommonObject.CommonStructure;
@@ -152,8 +152,10 @@ internal static unsafe partial class Exports
                 5 => EncodeExtensions(info).GetEncoded(Asn1Encodable.Der),
                 6 => NameValue(*(int*)info, Blob(info + IntPtr.Size)).ToAsn1Object().GetEncoded(Asn1Encodable.Der),
                 7 => EncodeName(info).GetEncoded(Asn1Encodable.Der),
+                14 => EncodeKeyUsage(Marshal.PtrToStructure<CRYPT_BIT_BLOB>(info)),
                 22 => EncodeAttribute(Marshal.PtrToStructure<CRYPT_ATTRIBUTE>(info)),
                 27 => new DerInteger(*(int*)info).GetEncoded(Asn1Encodable.Der),
+                42 => EncodeSmimeCapabilities(Marshal.PtrToStructure<CRYPT_SMIME_CAPABILITIES>(info)),
                 64 => EncodeTemplate(info),
                 _ => null
             };
@@ -161,6 +163,8 @@ internal static unsafe partial class Exports
 
         switch (Ansi(structType))
         {
+            case "2.5.29.37":
+                return EncodeEnhancedKeyUsage(Marshal.PtrToStructure<CERT_ENHKEY_USAGE>(info));
             case "1.2.840.113549.1.9.5":
                 return new Org.BouncyCastle.Asn1.Cms.Time(DateTime.FromFileTimeUtc(*(long*)info)).GetEncoded(Asn1Encodable.Der);
             case "1.3.6.1.4.1.311.13.2.2":
@@ -194,6 +198,39 @@ internal static unsafe partial class Exports
         }
 
         return new DerSequence(new DerObjectIdentifier(Ansi(attribute.pszObjId)), new DerSet(values)).GetEncoded(Asn1Encodable.Der);
+    }
+
+    /// <summary>X509_KEY_USAGE from its CRYPT_BIT_BLOB (first byte digitalSignature.., second decipherOnly).</summary>
+    private static byte[] EncodeKeyUsage(CRYPT_BIT_BLOB bits)
+    {
+        var bytes = Bytes(bits.pbData, bits.cbData);
+        var usage = 0;
+        for (var i = 0; i < Math.Min(bytes.Length, 2); i++) usage |= bytes[i] << (8 * i);
+        return new KeyUsage(usage).GetEncoded(Asn1Encodable.Der);
+    }
+
+    /// <summary>szOID_ENHANCED_KEY_USAGE from CERT_ENHKEY_USAGE: its OIDs in a sequence.</summary>
+    private static byte[] EncodeEnhancedKeyUsage(CERT_ENHKEY_USAGE usage)
+    {
+        var oids = new Asn1EncodableVector();
+        for (var i = 0; i < usage.cUsageIdentifier; i++)
+            oids.Add(new DerObjectIdentifier(OidAt(*(nint*)(usage.rgpszUsageIdentifier + i * IntPtr.Size))));
+        return new DerSequence(oids).GetEncoded(Asn1Encodable.Der);
+    }
+
+    /// <summary>PKCS_SMIME_CAPABILITIES from CRYPT_SMIME_CAPABILITIES: each capability's OID and its parameters, if any.</summary>
+    private static byte[] EncodeSmimeCapabilities(CRYPT_SMIME_CAPABILITIES capabilities)
+    {
+        var items = new Asn1EncodableVector();
+        for (var i = 0; i < capabilities.cCapability; i++)
+        {
+            var capability = Marshal.PtrToStructure<CRYPT_SMIME_CAPABILITY>(capabilities.rgCapability + i * Marshal.SizeOf<CRYPT_SMIME_CAPABILITY>());
+            var item = new Asn1EncodableVector(new DerObjectIdentifier(capability.pszObjId));
+            if (capability.Parameters.cbData > 0) item.Add(Asn1Object.FromByteArray(Bytes(capability.Parameters.pbData, capability.Parameters.cbData)));
+            items.Add(new DerSequence(item));
+        }
+
+        return new DerSequence(items).GetEncoded(Asn1Encodable.Der);
     }
 
     /// <summary>X509_CERTIFICATE_TEMPLATE from CERT_TEMPLATE_EXT.</summary>

@@ -215,6 +215,25 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void CertificateRequest_WithSeveralEkus_CarriesKeyUsageAndAllOfThem()
+    {
+        var result = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams
+        {
+            DN = "2.5.4.3=Request Test", LocalProvider = CspType.CryptoPro_GostR3410_2012_256,
+            EKU = "1.3.6.1.5.5.7.3.2,1.3.6.1.5.5.7.3.4", Password = ""
+        });
+
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(result.BdRequest);
+        var extensions = request.GetRequestedExtensions();
+        Assert.True(request.Verify());
+        Assert.Equal(Org.BouncyCastle.Asn1.X509.KeyUsage.DigitalSignature | Org.BouncyCastle.Asn1.X509.KeyUsage.NonRepudiation
+            | Org.BouncyCastle.Asn1.X509.KeyUsage.KeyEncipherment | Org.BouncyCastle.Asn1.X509.KeyUsage.DataEncipherment,
+            Org.BouncyCastle.Asn1.X509.KeyUsage.FromExtensions(extensions).IntValue);
+        Assert.Equal(new[] { "1.3.6.1.5.5.7.3.2", "1.3.6.1.5.5.7.3.4" },
+            Org.BouncyCastle.Asn1.X509.ExtendedKeyUsage.FromExtensions(extensions).GetAllUsages().Select(u => u.Id));
+    }
+
+    [Fact]
     public void CreateContainerDublicate_CopiesTheKey_TheCopySignsForTheOriginalCertificate()
     {
         var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
