@@ -132,18 +132,7 @@ public class AgentJobsTests
         Directory.CreateDirectory(Path.Combine(home, "3.2.5"));
         Directory.CreateDirectory(Path.Combine(home, "not-a-version"));
 
-        var provider = new ServiceCollection()
-            .AddLogging()
-            .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-            {
-                ["TaBackgroundService:UseDelay"] = "false"
-            }).Build())
-            .AddSingleton<ICommonInfo>(agent)
-            .AddSingleton<IFolderInfo>(agent)
-            .AddSingleton<IVersionsAssistant, VersionsAssistant>()
-            .AddOldVersionsCleanerBackgroundService()
-            .BuildServiceProvider();
-        var service = provider.GetServices<IHostedService>().Single();
+        var service = CleanerServices(agent).GetServices<IHostedService>().Single();
         await service.StartAsync(CancellationToken.None);
         for (int i = 0; i < 100 && Directory.Exists(Path.Combine(home, "3.2.4.9")); i++) await Task.Delay(100);
         await service.StopAsync(CancellationToken.None);
@@ -157,6 +146,34 @@ public class AgentJobsTests
             Assert.Contains(zip.Entries, e => e.Name == "a.log");
         Assert.True(File.Exists(Path.Combine(home, "OldTALogs", "3.2.4.9", OldVersionsCleaner.LogsNotFoundFileName)));
     }
+
+    [Fact]
+    public void Old_versions_cleaner_runs_at_the_version_the_agent_ships_with()
+    {
+        // 048_TAUi/version.json, copied here as shipped/version.json.
+        string shipped = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "shipped", "version.json")))
+            .RootElement.GetProperty("Version").GetString()!;
+        var agent = new FakeCommonInfo(shipped);
+        string older = Path.Combine(agent.HomeFolder, (AgentVersion.Parse(shipped) - 3).ToString());
+        Directory.CreateDirectory(older);
+
+        CleanerServices(agent).GetRequiredService<BackgroundAgentTask.Interfaces.OldVersionsCleanerBackground.IOldVersionsCleaner>().Clean();
+
+        Assert.False(Directory.Exists(older));
+        Assert.True(Directory.Exists(agent.ExecutableFolder));
+    }
+
+    private static ServiceProvider CleanerServices(FakeCommonInfo agent) => new ServiceCollection()
+        .AddLogging()
+        .AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["TaBackgroundService:UseDelay"] = "false"
+        }).Build())
+        .AddSingleton<ICommonInfo>(agent)
+        .AddSingleton<IFolderInfo>(agent)
+        .AddSingleton<IVersionsAssistant, VersionsAssistant>()
+        .AddOldVersionsCleanerBackgroundService()
+        .BuildServiceProvider();
 
     [Fact]
     public void Extended_logging_switch_rewrites_NLog_config_and_log_folder_is_the_file_target_folder()
