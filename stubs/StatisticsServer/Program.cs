@@ -5,4 +5,4 @@ using Stubs.StatisticsServer;
 int port = args.Length > 0 ? int.Parse(args[0]) : 18031;
 await using var host = await StatisticsServerHost.StartAsync(port);
 Console.WriteLine($"Statistics server stand-in on {host.Address}");
-await Task.Delay(Timeout.Infinite);
+await host.WaitForShutdownAsync();

@@ -48,6 +48,9 @@ public sealed class StatisticsServerHost : IAsyncDisposable
         return host;
     }
 
+    /// <summary>Ends when the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+    public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
+
     public async ValueTask DisposeAsync()
     {
         await _app.StopAsync();

@@ -7,4 +7,4 @@ string version = args.Length > 1 ? args[1] : "1.0.0.0";
 string dir = args.Length > 2 ? args[2] : Directory.GetCurrentDirectory();
 await using var host = await UpdateServerHost.StartAsync(port, version, dir);
 Console.WriteLine($"Update server stand-in on {host.Address} serving {version} from {dir}");
-await Task.Delay(Timeout.Infinite);
+await host.WaitForShutdownAsync();

@@ -46,6 +46,9 @@ public sealed class UpdateServerHost : IAsyncDisposable
         return host;
     }
 
+    /// <summary>Ends when the process is asked to stop (Ctrl+C, SIGTERM).</summary>
+    public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
+
     public async ValueTask DisposeAsync()
     {
         await _app.StopAsync();
