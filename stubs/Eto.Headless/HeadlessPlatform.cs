@@ -1,7 +1,8 @@
 // Stands in for an Eto.Forms platform (Gtk/Wpf/Mac are not served here): a headless platform. One
 // generic proxy serves every handler interface: it keeps the values set on it and gives them back,
 // draws nothing, and raises the events a real window raises (load, shown, closing, closed) when a
-// window is shown or closed. Application.Run processes invoked actions until Quit.
+// window is shown or closed; a container passes loading on to its controls, so a control added to a
+// loaded container is loaded. Application.Run processes invoked actions until Quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -42,6 +43,8 @@ namespace Eto.Headless
             // Controls start enabled and visible, as on every platform.
             handler._values["Enabled"] = true;
             handler._values["Visible"] = true;
+            // A container loads its children, so a control added to a loaded container is loaded.
+            handler._values["RecurseToChildren"] = true;
             return proxy;
         }
 
@@ -68,6 +71,9 @@ namespace Eto.Headless
                 }
                 return null;
             }
+            // A container's visual tree is its controls, so loading passes on to them.
+            if (name == "get_VisualControls" && Widget is Eto.Forms.Container container)
+                return container.Controls;
             if (name.StartsWith("get_", StringComparison.Ordinal) && args.Length == 0)
                 return _values.TryGetValue(name.Substring(4), out object value) ? value : Default(method.ReturnType);
 
@@ -144,16 +150,15 @@ namespace Eto.Headless
             }
         }
 
-        /// <summary>A window shown: its controls load (pre-load, load, load complete) and are shown.</summary>
+        /// <summary>A window shown: it loads (pre-load, load, load complete; passed on to its controls), then its controls are shown.</summary>
         private void Shown()
         {
             if (!(Widget is Window window))
                 return;
-            var controls = new List<Control> { window };
-            controls.AddRange(window.Children);
-            foreach (string step in new[] { "OnPreLoad", "OnLoad", "OnLoadComplete", "OnShown" })
-                foreach (Control control in controls.Where(c => step != "OnPreLoad" || !c.Loaded))
-                    Raise(control, step, EventArgs.Empty);
+            foreach (string step in new[] { "OnPreLoad", "OnLoad", "OnLoadComplete" }.Where(step => step != "OnPreLoad" || !window.Loaded))
+                Raise(window, step, EventArgs.Empty);
+            foreach (Control control in new Control[] { window }.Concat(window.Children))
+                Raise(control, "OnShown", EventArgs.Empty);
         }
 
         private void Closed()

@@ -15,6 +15,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace Stubs.NorraLiaService
@@ -172,6 +173,9 @@ namespace Stubs.NorraLiaService
             }
             return zip.ToArray();
         }
+
+        /// <summary>Ends when the host stops (SIGTERM, SIGINT).</summary>
+        public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
 
         public async ValueTask DisposeAsync() => await _app.DisposeAsync();
     }

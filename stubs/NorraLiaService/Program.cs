@@ -7,4 +7,4 @@ string configuration = args.Length > 1 ? args[1] : Path.Combine("006_BrisaLioTPS
 string printer = args.Length > 2 ? args[2] : "127.0.0.1:9100";
 await using var service = new NorraLiaService(port, Path.GetFullPath(configuration), printer);
 Console.WriteLine($"NorraLia service stand-in on {service.BaseUrl} (consignor C100 at Main Street, password 'secret')");
-await Task.Delay(Timeout.Infinite);
+await service.WaitForShutdownAsync();

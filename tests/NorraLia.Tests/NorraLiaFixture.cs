@@ -1,6 +1,5 @@
 using System.Reflection;
 using Eto.Forms;
-using NorraLia.Components;
 using NorraLia.Service;
 using Stubs.NorraLiaService;
 using Stubs.TcpPrinter;
@@ -10,7 +9,7 @@ namespace NorraLia.Tests;
 /// <summary>
 /// The program's world for the tests: its data folder in a temporary directory, the web service
 /// and printer stand-ins on loopback, the headless Eto application, and the start-up the program
-/// runs (the initialize window downloads the configuration and starts the print service).
+/// runs (its main form's initialize window downloads the configuration and starts the print service).
 /// </summary>
 public sealed class NorraLiaFixture : IDisposable
 {
@@ -25,18 +24,20 @@ public sealed class NorraLiaFixture : IDisposable
         Environment.SetEnvironmentVariable("NORRALIA_SERVICE_URL", Service.BaseUrl);
         Application = new Application(new Eto.Headless.HeadlessPlatform());
 
-        var window = new InitializeWindow();
-        var closed = new ManualResetEventSlim();
-        window.Closed += (s, e) => closed.Set();
-        window.ShowModal();
-        StartupClosed = closed.Wait(Timeout);
+        // As Application.Run does: the main form is shown, and its load opens the initialize window.
+        var started = new ManualResetEventSlim();
+        PrintService.Instance.PrintServer.InitializeResult += (s, e) => { StartupSucceeded = e.Result == BrisaLio.TPS.Cross.PrintServerResult.Success; started.Set(); };
+        Form = new MainForm();
+        Form.Show();
+        started.Wait(Timeout);
     }
 
     public string Home { get; }
     public TcpPrinter Printer { get; }
     public NorraLiaService Service { get; }
     public Application Application { get; }
-    public bool StartupClosed { get; }
+    public MainForm Form { get; }
+    public bool StartupSucceeded { get; private set; }
 
     public static T Field<T>(object owner, string name) =>
         (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.GetValue(owner)!;

@@ -35,7 +35,7 @@ public class NorraLiaTests
     [Fact]
     public void Startup_downloads_the_print_configuration_and_starts_the_print_server()
     {
-        Assert.True(_fixture.StartupClosed);
+        Assert.True(_fixture.StartupSucceeded);
         Assert.True(File.Exists(Path.Combine(ConfigurationService.configSaveParentFolder, "Configuration", "TPS.config")));
         Assert.Contains("CAPrinter", PrintService.Instance.PrintServer.TagPrinterNames);
         Assert.NotNull(PrintService.Instance.ConfiguredPrinter);
@@ -45,41 +45,71 @@ public class NorraLiaTests
     public async Task Signing_in_through_the_main_form_saves_the_account_and_opens_its_inventory()
     {
         var form = new MainForm();
-        var accounts = Field<ConsignorAccountPanel>(form, "ConsignorAccountPanel");
-        var content = Field<Panel>(form, "ContentPanel");
-        accounts.Select(accounts.Items.Single(i => i.CreateNewConsignor));
-        var add = Assert.IsType<AddConsignorPanel>(content.Content);
-
-        add.StoreText.Text = "Main Street";
-        add.ConsignorIdText.Text = "C100";
-        add.PasswordText.Text = "wrong";
-        await add.SignInAsync();
+        var add = Assert.IsType<AddConsignorPanel>(await SignInThroughMainForm(form, "wrong"));
         Assert.Equal("Error: Wrong consignor id or password", add.ErrorText.Text);
 
-        add.PasswordText.Text = "secret";
-        await add.SignInAsync();
-        var consignor = Assert.IsType<ConsignorPanel>(content.Content);
+        var consignor = Assert.IsType<ConsignorPanel>(await SignInThroughMainForm(form, "secret"));
         Assert.Equal("C100", consignor.ConsignorAccount.AssignedId);
         Assert.Equal("Main Street", consignor.LocationName.Text);
         Assert.Contains("\"C100\"", File.ReadAllText(Path.Combine(_fixture.Home, "account-store.json")));
     }
 
+    /// <summary>Signs C100 in through the form's "Add consignor" entry; gives what the form then shows.</summary>
+    private static async Task<Control> SignInThroughMainForm(MainForm form, string password)
+    {
+        var accounts = Field<ConsignorAccountPanel>(form, "ConsignorAccountPanel");
+        var content = Field<Panel>(form, "ContentPanel");
+        accounts.Select(accounts.Items.Single(i => i.CreateNewConsignor));
+        var add = Assert.IsType<AddConsignorPanel>(content.Content);
+        add.StoreText.Text = "Main Street";
+        add.ConsignorIdText.Text = "C100";
+        add.PasswordText.Text = password;
+        await add.SignInAsync();
+        return content.Content;
+    }
+
+    private async Task<ConsignorPanel> OpenInventoryInMainForm() => Assert.IsType<ConsignorPanel>(await SignInThroughMainForm(_fixture.Form, "secret"));
+
+    private static string[] Skus(ConsignorPanel panel) =>
+        (Field<ConsignorInventoryPanel>(panel, "ConsignorInventoryPanel").ConsignorPanelGrid.DataStore as IEnumerable<InventoryPrintItem>)?.Select(i => i.SKU).Order().ToArray() ?? new string[0];
+
+    /// <summary>Waits until a search has shown its result (the Refresh button is enabled again once it ends) and the list matches.</summary>
+    private static void AssertLists(ConsignorPanel panel, Func<string[], bool> skus) =>
+        Assert.True(WaitUntil(() => Field<ConsignorInventoryPanel>(panel, "ConsignorInventoryPanel").ConsignorPanelGrid.DataStore != null
+            && Field<Button>(panel, "Refresh").Enabled && skus(Skus(panel))), string.Join(",", Skus(panel)));
+
     [Fact]
     public async Task The_inventory_list_follows_the_filter_and_the_created_since_date()
     {
-        var account = await SignIn();
-        var panel = new ConsignorPanel(account);
-        new Form { Content = panel }.Show();
-        var grid = Field<ConsignorInventoryPanel>(panel, "ConsignorInventoryPanel").ConsignorPanelGrid;
-        string[] Skus() => (grid.DataStore as IEnumerable<InventoryPrintItem>)?.Select(i => i.SKU).OrderBy(s => s).ToArray() ?? new string[0];
-
-        Assert.True(WaitUntil(() => Skus().SequenceEqual(new[] { "10042", "10043" })), string.Join(",", Skus()));
+        var panel = await OpenInventoryInMainForm();
+        var unprinted = _fixture.Service.Items.Where(i => !i.LabelPrinted).Select(i => i.SKU).Order().ToArray();
+        AssertLists(panel, skus => skus.SequenceEqual(unprinted));
 
         panel.Filter.SelectedIndex = 0;
-        Assert.True(WaitUntil(() => Skus().Length == 3), string.Join(",", Skus()));
+        AssertLists(panel, skus => skus.Length == 3);
 
         panel.CreatedSince.Value = new DateTime(2026, 11, 1);
-        Assert.True(WaitUntil(() => Skus().SequenceEqual(new[] { "10042", "10043" })), string.Join(",", Skus()));
+        AssertLists(panel, skus => skus.SequenceEqual(new[] { "10042", "10043" }));
+    }
+
+    [Fact]
+    public async Task Refresh_lists_the_inventory_again_without_the_items_printed_since()
+    {
+        var item = new Stubs.NorraLiaService.Item { ConsignorId = 42, SKU = "10050", ItemName = "Red mittens", Price = 6m, Date = new DateTime(2026, 12, 5) };
+        _fixture.Service.Items.Add(item);
+        try
+        {
+            var panel = await OpenInventoryInMainForm();
+            AssertLists(panel, skus => skus.Contains("10050"));
+
+            item.LabelPrinted = true;
+            Field<Button>(panel, "Refresh").PerformClick();
+            AssertLists(panel, skus => !skus.Contains("10050"));
+        }
+        finally
+        {
+            _fixture.Service.Items.Remove(item);
+        }
     }
 
     [Fact]
