@@ -8,7 +8,7 @@ namespace ZenbeTraViewer;
 
 /// <summary>
 /// The host's side of the video grid: PTZ, snapshot, audio, pause and closing go to the device
-/// service for the tile's channel or play port, and so does a seek; the other requests are only written to the console.
+/// service for the tile's channel or play port (a snapshot also asks the device for its picture), and so does a seek; the other requests are only written to the console.
 /// </summary>
 public class GridHandler(DeviceService devices, VideoGrid grid) : IGridHandler
 {
@@ -30,8 +30,14 @@ public class GridHandler(DeviceService devices, VideoGrid grid) : IGridHandler
         Console.WriteLine($"grid: PTZ {command} tile {index}");
     }
 
-    public void OnSnapshot(int index, int sdkport) =>
+    // The shown frame into a file, and the device's own picture of the tile's channel.
+    public void OnSnapshot(int index, int sdkport)
+    {
         Console.WriteLine($"grid: snapshot tile {index}: {devices.SnapPicture(sdkport, Path.Combine(Path.GetTempPath(), $"zenbetra-{sdkport}.bmp"))}");
+        var channel = grid.Overlay.GetItemForIndex(index)?.CurrentConnection.Channel;
+        if (channel != null)
+            devices.SnapPicture(channel, image => Console.WriteLine($"grid: device picture of {channel.Name}: {image.Width}x{image.Height}"));
+    }
     public void OnStartAudio(int index, int sdkport) => devices.StartAudio(sdkport);
     public void OnStopAudio(int index, int sdkport) => devices.StopAudio(sdkport);
     public void OnPause(int index, int sdkport) => devices.PauseChannel(sdkport);

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Reactive;
 using Avalonia.Controls;
+using Avalonia.Threading;
 using Dahua.NetSDK;
 using ReactiveUI;
 using Splat;
@@ -46,6 +47,8 @@ public class ViewerWindow : Window
     public Task Started { get; }
 
     private readonly TextBlock _answer = new() { Text = "-" };
+    private bool _held;
+    private readonly DispatcherTimer _follow = new() { Interval = TimeSpan.FromMilliseconds(500) };
 
     public ViewerWindow()
     {
@@ -100,13 +103,24 @@ public class ViewerWindow : Window
             Devices.StopCommand(Device.Channels[0], command);
             return Unit.Default;
         });
-        // Letting go of the timeline's thumb seeks the playback tile to the chosen time.
-        Timeline.ThumbDragCompletedCommand = ReactiveCommand.CreateFromTask<object>(async _ =>
+        // Letting go of the timeline's thumb, or of a press on its track, seeks the playback tile to the chosen time;
+        // while it is held, the timeline does not follow the played time.
+        var seek = ReactiveCommand.CreateFromTask<object>(async _ =>
         {
             var time = RecordStart.AddSeconds(Timeline.Value);
             await Devices.SetPlaybackTime(Tiles[1].CurrentConnection.SDKPort, time);
+            _held = false;
             Console.WriteLine($"playback at {time:HH:mm:ss}");
         });
+        var hold = ReactiveCommand.Create<object>(_ => { _held = true; });
+        Timeline.ThumbDragCompletedCommand = Timeline.DecreaseButtonReleasedCommand = Timeline.IncreaseButtonReleasedCommand = seek;
+        Timeline.DecreaseButtonPressedCommand = Timeline.IncreaseButtonPressedCommand = hold;
+        // Once the playback plays, the timeline follows its played time.
+        _follow.Tick += (_, _) =>
+        {
+            if (!_held && !Timeline.IsThumbDragging && Devices.GetPlayedTimeDateTime(Tiles[1].CurrentConnection.SDKPort) is { } played)
+                Timeline.Value = (played - RecordStart).TotalSeconds;
+        };
 
         var dialogs = new DialogService();
         var buttons = new StackPanel { Orientation = Avalonia.Layout.Orientation.Horizontal, Spacing = 8 };
@@ -133,7 +147,7 @@ public class ViewerWindow : Window
 
         NavigationViewStack.Current.Add(this);
         Started = StartAsync();
-        Closed += (_, _) => { NavigationViewStack.Current.Remove(this); Camera.Dispose(); };
+        Closed += (_, _) => { _follow.Stop(); NavigationViewStack.Current.Remove(this); Camera.Dispose(); };
     }
 
     /// <summary>Logs in to the camera, plays "Door" live in the first tile and "Yard"'s recording in the second.</summary>
@@ -146,6 +160,7 @@ public class ViewerWindow : Window
         // The recording the playback tile shows (the timeline's track reads it).
         Tiles[1].CurrentRecord = new VideoRecord { Channel = Device.Channels[1], StartTime = RecordStart, EndTime = RecordStart.AddHours(1), CurrentTime = RecordStart };
         Console.WriteLine($"playback Yard: {await Devices.PlayChannelInterval(Device.Channels[1], Tiles[1], RecordStart, RecordStart.AddHours(1), null)}");
+        _follow.Start();
     }
 
     private static Button Prompt(string text, Func<Task> open)

@@ -1,5 +1,5 @@
 // Stand-in for Dahua.PlaySDK (the vendor's P/Invoke wrapper over its native decoder/renderer): ports
-// that take the stream, play, pause and keep a played time, write the shown frame as a picture file
+// that take the stream, play, pause and keep a played time (running while they play), write the shown frame as a picture file
 // and record the fisheye (dewarp) settings and commands they are given. Nothing is decoded or drawn.
 using System.Collections.Concurrent;
 
@@ -53,7 +53,14 @@ public static partial class PlaySDKNative
         public bool Playing;
         public bool Paused;
         public long Bytes;
-        public uint PlayedMs;
+        private uint _playedMs;
+        private long _since;
+        /// <summary>The played time: it runs on while the port plays and is not paused.</summary>
+        public uint PlayedMs
+        {
+            get => _playedMs + (Playing && !Paused ? (uint)(Environment.TickCount64 - _since) : 0);
+            set { _playedMs = value; _since = Environment.TickCount64; }
+        }
         public bool Fisheye;
         public FISHEYE_OPTPARAM FisheyeParams;
         public List<FISHEYE_EPTZPARAM> Eptz = new();
@@ -95,6 +102,7 @@ public static partial class PlaySDKNative
     {
         var port = Get(nPort);
         if (port == null) return false;
+        port.PlayedMs = port.PlayedMs;
         port.Open = port.Playing = false;
         return true;
     }
@@ -103,6 +111,7 @@ public static partial class PlaySDKNative
     {
         var port = Get(nPort);
         if (port == null) return false;
+        port.PlayedMs = port.PlayedMs;
         port.Playing = true;
         port.Paused = false;
         return true;
@@ -112,6 +121,7 @@ public static partial class PlaySDKNative
     {
         var port = Get(nPort, false);
         if (port == null) return false;
+        port.PlayedMs = port.PlayedMs;
         port.Playing = false;
         return true;
     }
@@ -120,6 +130,7 @@ public static partial class PlaySDKNative
     {
         var port = Get(nPort);
         if (port == null || !port.Playing) return false;
+        port.PlayedMs = port.PlayedMs;
         port.Paused = nPause != 0;
         return true;
     }

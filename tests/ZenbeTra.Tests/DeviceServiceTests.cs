@@ -95,6 +95,10 @@ public class DeviceServiceTests : AppDataTest
         var picture = Path.Combine(Folder, "snap.bmp");
         Assert.True(service.SnapPicture(port, picture));
         Assert.Equal((byte)'B', File.ReadAllBytes(picture)[0]);
+        // The device's picture (a BMP) reaches the callback decoded.
+        var size = (Width: 0f, Height: 0f);
+        Assert.True(service.SnapPicture(device.Channels[1], image => size = (image.Width, image.Height)));
+        Assert.Equal((64f, 48f), size);
 
         service.SendCommand(device.Channels[1], PTZCommand.Up, 0, 4);
         service.StopCommand(device.Channels[1], PTZCommand.Up);

@@ -48,8 +48,36 @@ public class TimelineSliderTests
 
         Assert.Equal(new[] { "start True", "done False" }, calls);
         Assert.InRange(slider.Value, 250, 350);
+        // The thumb stays where it was let go (the track follows the slider's value).
+        Assert.InRange(Centre(thumb, slider), 0.4, 0.6);
         var tip = slider.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Name == "Part_TooltipText");
         Assert.Equal(Start.AddSeconds(slider.Value).ToString("HH:mm:ss"), tip.Text);
+        window.Close();
+    }
+
+    private static double Centre(Thumb thumb, TimelineSlider slider) =>
+        thumb.TranslatePoint(new Point(thumb.Bounds.Width / 2, 0), slider)!.Value.X / slider.Bounds.Width;
+
+    [AvaloniaFact]
+    public void ThePlayedTimeAndAPressOnTheTrackMoveTheThumbAndTheReleaseSeeks()
+    {
+        var (window, slider) = Show();
+        var seeks = new List<double>();
+        slider.IncreaseButtonReleasedCommand = ReactiveCommand.Create<object, Unit>(_ => { seeks.Add(slider.Value); return Unit.Default; });
+        var thumb = slider.GetVisualDescendants().OfType<Thumb>().Single();
+
+        slider.Value = 150;
+        Dispatcher.UIThread.RunJobs();
+        Assert.InRange(Centre(thumb, slider), 0.2, 0.3);
+
+        var at = new Point(slider.Bounds.Width * 3 / 4, thumb.TranslatePoint(new Point(0, thumb.Bounds.Height / 2), window)!.Value.Y);
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.InRange(slider.Value, 420, 480);
+        Assert.InRange(Centre(thumb, slider), 0.7, 0.8);
+        Assert.Equal(new[] { slider.Value }, seeks);
         window.Close();
     }
 

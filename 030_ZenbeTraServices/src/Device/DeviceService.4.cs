@@ -181,7 +181,7 @@ public partial class DeviceService : IDeviceService
         // only during the callback.
         Marshal.Copy(pBuf, numArray, 0, byteCount);
         using var ms = new MemoryStream(numArray);
-        IImage? image = PlatformImage.FromStream(ms);
+        IImage? image = new SnapshotImage(ms);
         _snapshotCallbacks[CmdSerial].Item2(image);
         _snapshotCallbacks.Remove(CmdSerial);
     }
