@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml.Styling;
+using Avalonia.ReactiveUI;
 using Avalonia.Themes.Fluent;
 
 namespace ZenbeTraViewer;
@@ -9,7 +10,7 @@ public static class Program
 {
     [STAThread]
     public static void Main(string[] args) =>
-        AppBuilder.Configure<ViewerApp>().UsePlatformDetect().StartWithClassicDesktopLifetime(args);
+        AppBuilder.Configure<ViewerApp>().UsePlatformDetect().UseReactiveUI().StartWithClassicDesktopLifetime(args);
 }
 
 /// <summary>The host's part: the theme, the libraries' resources and styles, one window.</summary>
@@ -21,7 +22,8 @@ public class ViewerApp : Application
         var baseUri = new Uri("avares://ZenbeTraViewer");
         foreach (var resources in new[] { "avares://ZenbeTra.Controls/src/Themes/Theme.axaml", "avares://ZenbeTra.Dialogs/src/Themes/Dialogs.axaml" })
             Resources.MergedDictionaries.Add(new ResourceInclude(baseUri) { Source = new Uri(resources) });
-        foreach (var styles in new[] { "Themes/Styles.axaml", "Control/PTZControl.axaml", "CompiledAvaloniaXaml/TimelineSlider.axaml", "ZenbeTra/Controls/TimeSelectors/CustomTimePicker.axaml" })
+        foreach (var styles in new[] { "Themes/Styles.axaml", "Control/PTZControl.axaml", "CompiledAvaloniaXaml/TimelineSlider.axaml", "ZenbeTra/Controls/TimeSelectors/CustomTimePicker.axaml",
+                     "ZenbeTra/Controls/IVSControl.axaml", "ZenbeTra/Controls/ExportRecording/ExportRecordingControl.axaml", "ZenbeTra/ZenbeTra.Controls/ExportRecording/ExportPartRecordingSlider.axaml" })
             Styles.Add(new StyleInclude(baseUri) { Source = new Uri("avares://ZenbeTra.Controls/src/" + styles) });
     }
 

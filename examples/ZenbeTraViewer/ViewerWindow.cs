@@ -1,11 +1,15 @@
 using System.Collections.ObjectModel;
 using System.Reactive;
+using System.Reactive.Linq;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Data;
 using Avalonia.Threading;
 using Dahua.NetSDK;
 using ReactiveUI;
 using Splat;
 using ZenbeTra.Controls;
+using ZenbeTra.Controls.ExportRecording;
 using ZenbeTra.Controls.Timeline;
 using ZenbeTra.CustomWindow;
 using ZenbeTra.Models;
@@ -29,8 +33,9 @@ namespace ZenbeTraViewer;
 
 /// <summary>
 /// A 2×2 video grid (live "Door", playback of "Yard"; a tile's toolbar, menu and drag under PTZ go to
-/// <see cref="GridHandler"/>), the PTZ pad sending to the device service,
-/// the playback timeline seeking the played recording, and buttons opening the three prompts.
+/// <see cref="GridHandler"/>), the PTZ pad sending to the device service, the IVS panel of the live tile,
+/// the playback timeline seeking the played recording with the export range slider over that recording,
+/// and buttons opening the three prompts.
 /// The camera is the SDK stand-in on 127.0.0.1 (user admin, password secret).
 /// </summary>
 public class ViewerWindow : Window
@@ -42,11 +47,14 @@ public class ViewerWindow : Window
     public ZenbeTra.Models.Device Device { get; }
     public PTZControl Ptz { get; } = new() { IsExpanded = true };
     public TimelineSlider Timeline { get; } = new() { Minimum = 0, Maximum = 3600, StartTime = RecordStart };
+    public IVSControl Ivs { get; } = new() { IsExpanded = true };
+    public ExportRecordingControl Export { get; } = new() { StartTime = RecordStart, Minimum = 0, Maximum = 3600, Zoom = 0, LowerSelectedValue = 600, UpperSelectedValue = 1200 };
     public VideoGrid Grid { get; }
     public List<VideoGridItem> Tiles { get; } = new();
     public Task Started { get; }
 
     private readonly TextBlock _answer = new() { Text = "-" };
+    private readonly TextBlock _period = new() { Margin = new Thickness(8, 0) };
     private bool _held;
     private readonly DispatcherTimer _follow = new() { Interval = TimeSpan.FromMilliseconds(500) };
 
@@ -54,7 +62,7 @@ public class ViewerWindow : Window
     {
         Title = "ZenbeTra viewer";
         Width = 1000;
-        Height = 700;
+        Height = 820;
         Camera.Recordings.Add((1, RecordStart, RecordStart.AddHours(1)));
         Camera.PtzChannels.Add(0);
 
@@ -122,6 +130,21 @@ public class ViewerWindow : Window
                 Timeline.Value = (played - RecordStart).TotalSeconds;
         };
 
+        // The IVS panel shows and sets the live tile's IVS layers; a change goes to the device service.
+        foreach (var (property, path) in new[] { (IVSControl.IsIVSAlarmEventEnableProperty, "IsIVSAlarmEventEnable"),
+                     (IVSControl.IsIVSMotionDetectionEnableProperty, "IsIVSMotionDetectionEnable"), (IVSControl.IsIVSRuleEnableProperty, "IsIVSRuleEnable") })
+            Ivs.Bind(property, new Binding($"CurrentVisualization.{path}") { Source = Tiles[0], Mode = BindingMode.TwoWay });
+        Ivs.IVSChangedCommand = ReactiveCommand.Create(() =>
+        {
+            Devices.SetIVS(Tiles[0]);
+            Console.WriteLine($"IVS of Door: alarms {Ivs.IsIVSAlarmEventEnable}, motion {Ivs.IsIVSMotionDetectionEnable}, rules {Ivs.IsIVSRuleEnable}");
+        });
+
+        // The export range over the played recording; its period is shown beside it.
+        Export.Component = Tiles[1];
+        Export.GetObservable(ExportRecordingControl.StartTimeToStringProperty).CombineLatest(Export.GetObservable(ExportRecordingControl.EndTimeToStringProperty))
+            .Subscribe(period => _period.Text = $"Export {period.First} – {period.Second}");
+
         var dialogs = new DialogService();
         var buttons = new StackPanel { Orientation = Avalonia.Layout.Orientation.Horizontal, Spacing = 8 };
         buttons.Children.Add(Prompt("Text…", async () => Show(await dialogs.PromptText(WindowLevel.Normal, MessageType.Info, "Name", "Name of the view"))));
@@ -135,13 +158,18 @@ public class ViewerWindow : Window
 
         var side = new DockPanel { Width = 260 };
         DockPanel.SetDock(buttons, Dock.Bottom);
+        DockPanel.SetDock(Ivs, Dock.Bottom);
         side.Children.Add(buttons);
+        side.Children.Add(Ivs);
         side.Children.Add(Ptz);
+        var export = new StackPanel { Children = { _period, Export } };
         var layout = new DockPanel();
         DockPanel.SetDock(side, Dock.Right);
         DockPanel.SetDock(Timeline, Dock.Bottom);
+        DockPanel.SetDock(export, Dock.Bottom);
         layout.Children.Add(side);
         layout.Children.Add(Timeline);
+        layout.Children.Add(export);
         layout.Children.Add(Grid);
         Content = layout;
 

@@ -23,7 +23,7 @@ public class ListMediaPlayerFilesControlTests
     public class FilesViewModel { public Command<object> RemoveFile { get; set; } }
 
     [AvaloniaFact]
-    public void ListsTheFilesGivenAndClickingSelectsOneOrSendsItToRemoveFile()
+    public void ListsTheFilesGivenAndClickingSelectsOneDoubleTappingOpensItOrSendsItToRemoveFile()
     {
         var files = new List<object>
         {
@@ -49,8 +49,14 @@ public class ListMediaPlayerFilesControlTests
             window.MouseUp(at, MouseButton.Left);
             Dispatcher.UIThread.RunJobs();
         }
+        var opened = new List<object>();
+        control.DoubleTappedCommand = new Command<object>(opened.Add);
         Click(control.GetVisualDescendants().OfType<TextBlock>().First(t => t.Text == "yard.dav"));
         Assert.Equal(1, control.SelectedIndex);
+        Assert.Empty(opened);
+        // A second click at once is a double tap: the selected file is opened.
+        Click(control.GetVisualDescendants().OfType<TextBlock>().First(t => t.Text == "yard.dav"));
+        Assert.Equal(new[] { files[1] }, opened);
         Click(control.GetVisualDescendants().OfType<Button>().First(b => b.Name == "Remove"));
         Assert.Equal(new[] { files[0] }, removed);
         window.Close();

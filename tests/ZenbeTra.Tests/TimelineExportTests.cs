@@ -142,6 +142,36 @@ public class ExportRecordingControlTests
     }
 
     [AvaloniaFact]
+    public void APressOnTheTrackMovesTheNearerEndAndADragOfTheRangeMovesBoth()
+    {
+        var window = new Window { Width = 800, Height = 200 };
+        window.Styles.Add(new Avalonia.Themes.Fluent.FluentTheme());
+        foreach (var styles in new[] { "ZenbeTra/Controls/ExportRecording/ExportRecordingControl.axaml", "ZenbeTra/ZenbeTra.Controls/ExportRecording/ExportPartRecordingSlider.axaml" })
+            window.Styles.Add(new StyleInclude(new Uri("avares://ZenbeTra.Tests")) { Source = new Uri("avares://ZenbeTra.Controls/src/" + styles) });
+        var export = new ExportRecordingControl { StartTime = Start, Minimum = 0, Maximum = 3600, Zoom = 0, LowerSelectedValue = 600, UpperSelectedValue = 1200 };
+        window.Content = export;
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+
+        // The track is 600 wide for the hour: 6 s a pixel; the range (10 to 20 minutes) covers 100 to 200.
+        var track = export.GetVisualDescendants().OfType<RepeatButton>().Single(b => b.Name == "PART_BackgroundButton");
+        var range = export.GetVisualDescendants().OfType<RepeatButton>().Single(b => b.Name == "PART_ForegroundButton");
+        Assert.Equal((100d, 100d), (range.TranslatePoint(default, track)!.Value.X, range.Bounds.Width));
+        Point At(double x) => track.TranslatePoint(new Point(x, track.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(At(450), MouseButton.Left);
+        window.MouseUp(At(450), MouseButton.Left);
+        Assert.Equal("01/01/2026 10:45:00", export.EndTimeToString);
+
+        window.MouseDown(At(150), MouseButton.Left);
+        window.MouseMove(At(200), RawInputModifiers.LeftMouseButton);
+        window.MouseUp(At(200), MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(("01/01/2026 10:15:00", "01/01/2026 10:50:00"), (export.StartTimeToString, export.EndTimeToString));
+        Assert.Equal((150d, 350d), (range.TranslatePoint(default, track)!.Value.X, range.Bounds.Width));
+        window.Close();
+    }
+
+    [AvaloniaFact]
     public void ZoomLevelsSetTheSliderWidth()
     {
         var export = Range();

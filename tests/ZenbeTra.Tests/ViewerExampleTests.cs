@@ -15,15 +15,22 @@ namespace ZenbeTra.Tests;
 
 public class ViewerExampleTests : AppDataTest
 {
-    [AvaloniaFact]
-    public async Task PtzPadReachesTheCameraThroughTheDeviceService()
+    /// <summary>The example's window with the libraries' styles it shows, started.</summary>
+    private static async Task<ViewerWindow> Open(params string[] styles)
     {
         var window = new ViewerWindow();
-        foreach (var styles in new[] { "Themes/Styles.axaml", "Control/PTZControl.axaml", "CompiledAvaloniaXaml/TimelineSlider.axaml" })
-            window.Styles.Add(new StyleInclude(new Uri("avares://ZenbeTra.Tests")) { Source = new Uri("avares://ZenbeTra.Controls/src/" + styles) });
+        foreach (var style in styles.Prepend("Themes/Styles.axaml").Prepend("Control/PTZControl.axaml"))
+            window.Styles.Add(new StyleInclude(new Uri("avares://ZenbeTra.Tests")) { Source = new Uri("avares://ZenbeTra.Controls/src/" + style) });
         window.Show();
         await window.Started;
         Dispatcher.UIThread.RunJobs();
+        return window;
+    }
+
+    [AvaloniaFact]
+    public async Task PtzPadReachesTheCameraThroughTheDeviceService()
+    {
+        var window = await Open("CompiledAvaloniaXaml/TimelineSlider.axaml");
 
         var leftButton = window.Ptz.GetVisualDescendants().OfType<CustomButton>().Single(b => b.Name == "Left");
         var at = leftButton.TranslatePoint(new Point(leftButton.Bounds.Width / 2, leftButton.Bounds.Height / 2), window)!.Value;
@@ -35,6 +42,27 @@ public class ViewerExampleTests : AppDataTest
 
         var port = window.Tiles[1].CurrentConnection.SDKPort;
         Assert.True(PlaySDKNative.Ports[port].Playing);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task TheIvsPanelTurnsTheLiveTilesMotionLayerOnInThePlayer()
+    {
+        var window = await Open("ZenbeTra/Controls/IVSControl.axaml");
+
+        var motion = window.Ivs.GetVisualDescendants().OfType<ZenbeTra.Controls.ToggleButtons.CustomToggleButton>().ElementAt(1);
+        var at = motion.TranslatePoint(new Point(motion.Bounds.Width / 2, motion.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Assert.True(window.Tiles[0].CurrentVisualization.IsIVSMotionDetectionEnable);
+        var player = PlaySDKNative.Ports[window.Tiles[0].CurrentConnection.SDKPort];
+        for (var i = 0; i < 50 && !player.Ivs.GetValueOrDefault(1); i++)
+        {
+            await Task.Delay(50);
+            Dispatcher.UIThread.RunJobs();
+        }
+        Assert.True(player.Ivs[1]);
+        Assert.False(player.Ivs[2]);
         window.Close();
     }
 }

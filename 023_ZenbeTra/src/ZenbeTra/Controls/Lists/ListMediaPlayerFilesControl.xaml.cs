@@ -13,6 +13,7 @@ using ZenbeTra.Logging;
 
 using System.Collections.Generic;
 using System.Reactive;
+using System.Windows.Input;
 
 namespace ZenbeTra.Controls.Lists
 {
@@ -94,6 +95,38 @@ namespace ZenbeTra.Controls.Lists
         {
             get { return GetValue(ExpanderCommandProperty); }
             set { SetValue(ExpanderCommandProperty, value); }
+        }
+
+        /// <summary>
+        /// Runs with the selected file when the list is double tapped (it opens the file).
+        /// </summary>
+        public static readonly StyledProperty<ICommand> DoubleTappedCommandProperty =
+            AvaloniaProperty.Register<ListMediaPlayerFilesControl, ICommand>(
+                nameof(DoubleTappedCommand));
+
+        public ICommand DoubleTappedCommand
+        {
+            get { return GetValue(DoubleTappedCommandProperty); }
+            set { SetValue(DoubleTappedCommandProperty, value); }
+        }
+
+        private ListBox _listBox;
+
+        protected override void OnApplyTemplate(TemplateAppliedEventArgs e)
+        {
+            if (_listBox is not null)
+                _listBox.DoubleTapped -= ListBoxDoubleTapped;
+            _listBox = e.NameScope.Find<ListBox>("Part_ListBox");
+            if (_listBox is not null)
+                _listBox.DoubleTapped += ListBoxDoubleTapped;
+            base.OnApplyTemplate(e);
+        }
+
+        private void ListBoxDoubleTapped(object sender, TappedEventArgs e)
+        {
+            // A double tap on empty space, or with no file selected, opens nothing.
+            if (_listBox.SelectedItem != null)
+                DoubleTappedCommand?.Execute(_listBox.SelectedItem);
         }
 
         protected override void OnPointerReleased(PointerReleasedEventArgs e)
