@@ -1,10 +1,15 @@
 using System.Collections.ObjectModel;
 using System.Reactive;
+using System.Reactive.Linq;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Threading;
 using Dahua.NetSDK;
 using ReactiveUI;
 using Splat;
 using ZenbeTra.Controls;
+using ZenbeTra.Controls.ExportRecording;
 using ZenbeTra.Controls.Timeline;
 using ZenbeTra.CustomWindow;
 using ZenbeTra.Models;
@@ -28,8 +33,9 @@ namespace ZenbeTraViewer;
 
 /// <summary>
 /// A 2×2 video grid (live "Door", playback of "Yard"; a tile's toolbar, menu and drag under PTZ go to
-/// <see cref="GridHandler"/>), the PTZ pad sending to the device service,
-/// the playback timeline seeking the played recording, and buttons opening the three prompts.
+/// <see cref="GridHandler"/>), the PTZ pad sending to the device service, the IVS panel of the live tile,
+/// the playback timeline seeking the played recording with the export range slider over that recording,
+/// and buttons opening the three prompts.
 /// The camera is the SDK stand-in on 127.0.0.1 (user admin, password secret).
 /// </summary>
 public class ViewerWindow : Window
@@ -41,17 +47,22 @@ public class ViewerWindow : Window
     public ZenbeTra.Models.Device Device { get; }
     public PTZControl Ptz { get; } = new() { IsExpanded = true };
     public TimelineSlider Timeline { get; } = new() { Minimum = 0, Maximum = 3600, StartTime = RecordStart };
+    public IVSControl Ivs { get; } = new() { IsExpanded = true };
+    public ExportRecordingControl Export { get; } = new() { StartTime = RecordStart, Minimum = 0, Maximum = 3600, Zoom = 0, LowerSelectedValue = 600, UpperSelectedValue = 1200 };
     public VideoGrid Grid { get; }
     public List<VideoGridItem> Tiles { get; } = new();
     public Task Started { get; }
 
     private readonly TextBlock _answer = new() { Text = "-" };
+    private readonly TextBlock _period = new() { Margin = new Thickness(8, 0) };
+    private bool _held;
+    private readonly DispatcherTimer _follow = new() { Interval = TimeSpan.FromMilliseconds(500) };
 
     public ViewerWindow()
     {
         Title = "ZenbeTra viewer";
         Width = 1000;
-        Height = 700;
+        Height = 820;
         Camera.Recordings.Add((1, RecordStart, RecordStart.AddHours(1)));
         Camera.PtzChannels.Add(0);
 
@@ -100,13 +111,39 @@ public class ViewerWindow : Window
             Devices.StopCommand(Device.Channels[0], command);
             return Unit.Default;
         });
-        // Letting go of the timeline's thumb seeks the playback tile to the chosen time.
-        Timeline.ThumbDragCompletedCommand = ReactiveCommand.CreateFromTask<object>(async _ =>
+        // Letting go of the timeline's thumb, or of a press on its track, seeks the playback tile to the chosen time;
+        // while it is held, the timeline does not follow the played time.
+        var seek = ReactiveCommand.CreateFromTask<object>(async _ =>
         {
             var time = RecordStart.AddSeconds(Timeline.Value);
             await Devices.SetPlaybackTime(Tiles[1].CurrentConnection.SDKPort, time);
+            _held = false;
             Console.WriteLine($"playback at {time:HH:mm:ss}");
         });
+        var hold = ReactiveCommand.Create<object>(_ => { _held = true; });
+        Timeline.ThumbDragCompletedCommand = Timeline.DecreaseButtonReleasedCommand = Timeline.IncreaseButtonReleasedCommand = seek;
+        Timeline.DecreaseButtonPressedCommand = Timeline.IncreaseButtonPressedCommand = hold;
+        // Once the playback plays, the timeline follows its played time.
+        _follow.Tick += (_, _) =>
+        {
+            if (!_held && !Timeline.IsThumbDragging && Devices.GetPlayedTimeDateTime(Tiles[1].CurrentConnection.SDKPort) is { } played)
+                Timeline.Value = (played - RecordStart).TotalSeconds;
+        };
+
+        // The IVS panel shows and sets the live tile's IVS layers; a change goes to the device service.
+        foreach (var (property, path) in new[] { (IVSControl.IsIVSAlarmEventEnableProperty, "IsIVSAlarmEventEnable"),
+                     (IVSControl.IsIVSMotionDetectionEnableProperty, "IsIVSMotionDetectionEnable"), (IVSControl.IsIVSRuleEnableProperty, "IsIVSRuleEnable") })
+            Ivs.Bind(property, new Binding($"CurrentVisualization.{path}") { Source = Tiles[0], Mode = BindingMode.TwoWay });
+        Ivs.IVSChangedCommand = ReactiveCommand.Create(() =>
+        {
+            Devices.SetIVS(Tiles[0]);
+            Console.WriteLine($"IVS of Door: alarms {Ivs.IsIVSAlarmEventEnable}, motion {Ivs.IsIVSMotionDetectionEnable}, rules {Ivs.IsIVSRuleEnable}");
+        });
+
+        // The export range over the played recording; its period is shown beside it.
+        Export.Component = Tiles[1];
+        Export.GetObservable(ExportRecordingControl.StartTimeToStringProperty).CombineLatest(Export.GetObservable(ExportRecordingControl.EndTimeToStringProperty))
+            .Subscribe(period => _period.Text = $"Export {period.First} – {period.Second}");
 
         var dialogs = new DialogService();
         var buttons = new StackPanel { Orientation = Avalonia.Layout.Orientation.Horizontal, Spacing = 8 };
@@ -121,19 +158,24 @@ public class ViewerWindow : Window
 
         var side = new DockPanel { Width = 260 };
         DockPanel.SetDock(buttons, Dock.Bottom);
+        DockPanel.SetDock(Ivs, Dock.Bottom);
         side.Children.Add(buttons);
+        side.Children.Add(Ivs);
         side.Children.Add(Ptz);
+        var export = new StackPanel { Children = { _period, Export } };
         var layout = new DockPanel();
         DockPanel.SetDock(side, Dock.Right);
         DockPanel.SetDock(Timeline, Dock.Bottom);
+        DockPanel.SetDock(export, Dock.Bottom);
         layout.Children.Add(side);
         layout.Children.Add(Timeline);
+        layout.Children.Add(export);
         layout.Children.Add(Grid);
         Content = layout;
 
         NavigationViewStack.Current.Add(this);
         Started = StartAsync();
-        Closed += (_, _) => { NavigationViewStack.Current.Remove(this); Camera.Dispose(); };
+        Closed += (_, _) => { _follow.Stop(); NavigationViewStack.Current.Remove(this); Camera.Dispose(); };
     }
 
     /// <summary>Logs in to the camera, plays "Door" live in the first tile and "Yard"'s recording in the second.</summary>
@@ -146,6 +188,7 @@ public class ViewerWindow : Window
         // The recording the playback tile shows (the timeline's track reads it).
         Tiles[1].CurrentRecord = new VideoRecord { Channel = Device.Channels[1], StartTime = RecordStart, EndTime = RecordStart.AddHours(1), CurrentTime = RecordStart };
         Console.WriteLine($"playback Yard: {await Devices.PlayChannelInterval(Device.Channels[1], Tiles[1], RecordStart, RecordStart.AddHours(1), null)}");
+        _follow.Start();
     }
 
     private static Button Prompt(string text, Func<Task> open)

@@ -48,8 +48,36 @@ public class TimelineSliderTests
 
         Assert.Equal(new[] { "start True", "done False" }, calls);
         Assert.InRange(slider.Value, 250, 350);
+        // The thumb stays where it was let go (the track follows the slider's value).
+        Assert.InRange(Centre(thumb, slider), 0.4, 0.6);
         var tip = slider.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Name == "Part_TooltipText");
         Assert.Equal(Start.AddSeconds(slider.Value).ToString("HH:mm:ss"), tip.Text);
+        window.Close();
+    }
+
+    private static double Centre(Thumb thumb, TimelineSlider slider) =>
+        thumb.TranslatePoint(new Point(thumb.Bounds.Width / 2, 0), slider)!.Value.X / slider.Bounds.Width;
+
+    [AvaloniaFact]
+    public void ThePlayedTimeAndAPressOnTheTrackMoveTheThumbAndTheReleaseSeeks()
+    {
+        var (window, slider) = Show();
+        var seeks = new List<double>();
+        slider.IncreaseButtonReleasedCommand = ReactiveCommand.Create<object, Unit>(_ => { seeks.Add(slider.Value); return Unit.Default; });
+        var thumb = slider.GetVisualDescendants().OfType<Thumb>().Single();
+
+        slider.Value = 150;
+        Dispatcher.UIThread.RunJobs();
+        Assert.InRange(Centre(thumb, slider), 0.2, 0.3);
+
+        var at = new Point(slider.Bounds.Width * 3 / 4, thumb.TranslatePoint(new Point(0, thumb.Bounds.Height / 2), window)!.Value.Y);
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.InRange(slider.Value, 420, 480);
+        Assert.InRange(Centre(thumb, slider), 0.7, 0.8);
+        Assert.Equal(new[] { slider.Value }, seeks);
         window.Close();
     }
 
@@ -111,6 +139,36 @@ public class ExportRecordingControlTests
 
         Assert.False(export.IsValidationEndTimeToString);
         Assert.Equal(90, export.UpperSelectedValue);
+    }
+
+    [AvaloniaFact]
+    public void APressOnTheTrackMovesTheNearerEndAndADragOfTheRangeMovesBoth()
+    {
+        var window = new Window { Width = 800, Height = 200 };
+        window.Styles.Add(new Avalonia.Themes.Fluent.FluentTheme());
+        foreach (var styles in new[] { "ZenbeTra/Controls/ExportRecording/ExportRecordingControl.axaml", "ZenbeTra/ZenbeTra.Controls/ExportRecording/ExportPartRecordingSlider.axaml" })
+            window.Styles.Add(new StyleInclude(new Uri("avares://ZenbeTra.Tests")) { Source = new Uri("avares://ZenbeTra.Controls/src/" + styles) });
+        var export = new ExportRecordingControl { StartTime = Start, Minimum = 0, Maximum = 3600, Zoom = 0, LowerSelectedValue = 600, UpperSelectedValue = 1200 };
+        window.Content = export;
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+
+        // The track is 600 wide for the hour: 6 s a pixel; the range (10 to 20 minutes) covers 100 to 200.
+        var track = export.GetVisualDescendants().OfType<RepeatButton>().Single(b => b.Name == "PART_BackgroundButton");
+        var range = export.GetVisualDescendants().OfType<RepeatButton>().Single(b => b.Name == "PART_ForegroundButton");
+        Assert.Equal((100d, 100d), (range.TranslatePoint(default, track)!.Value.X, range.Bounds.Width));
+        Point At(double x) => track.TranslatePoint(new Point(x, track.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(At(450), MouseButton.Left);
+        window.MouseUp(At(450), MouseButton.Left);
+        Assert.Equal("01/01/2026 10:45:00", export.EndTimeToString);
+
+        window.MouseDown(At(150), MouseButton.Left);
+        window.MouseMove(At(200), RawInputModifiers.LeftMouseButton);
+        window.MouseUp(At(200), MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(("01/01/2026 10:15:00", "01/01/2026 10:50:00"), (export.StartTimeToString, export.EndTimeToString));
+        Assert.Equal((150d, 350d), (range.TranslatePoint(default, track)!.Value.X, range.Bounds.Width));
+        window.Close();
     }
 
     [AvaloniaFact]
