@@ -37,6 +37,9 @@ namespace Manager
         public static readonly Guid CashTransaction = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f06");
         public static readonly Guid InventoryItem = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f07");
         public static readonly Guid NonInventoryItem = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f08");
+        // The kinds of tax code the active tax codes tell apart (a business's own, the UK VAT flat rate scheme's).
+        public static readonly Guid TaxCode = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f09");
+        public static readonly Guid CountryUnitedKingdomVatFlatRateTaxCode = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0a");
     
 
         /// <summary>The key custom fields and the audit trail file a type under: the field of this class named

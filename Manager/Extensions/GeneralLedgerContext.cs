@@ -6,14 +6,14 @@ using Manager.Model;
 namespace Manager.Extensions
 {
     /// <summary>What the general ledger reads besides the postings: the business's accounts, contacts, invoices, items
-    /// and assets by key, its tax codes, start date, base currency, and the currencies its bank and cash accounts are
+    /// and assets by key, its own tax codes (the server's ledger gives the active ones, ManagerServer.Extensions.TaxCodes), start date, base currency, and the currencies its bank and cash accounts are
     /// kept in (a world currency the business keeps as a foreign currency), with the rates in force at a date.</summary>
-    public sealed class GeneralLedgerContext
+    public class GeneralLedgerContext
     {
         readonly Query.GeneralLedgerContext rates;
         readonly Dictionary<Guid, Model.Object> objects;
 
-        public Dictionary<Guid, TaxCode> TaxCodes;
+        readonly Dictionary<Guid, TaxCode> taxCodes;
         public Dictionary<Guid, BankAccount> BankAccounts;
         public Dictionary<Guid, CashAccount> CashAccounts;
         public Dictionary<Guid, ExpenseClaimsPayer> ExpenseClaimsPayers;
@@ -43,7 +43,7 @@ namespace Manager.Extensions
             Dictionary<Guid, T> ByKey<T>() where T : Model.Object => all.OfType<T>().GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
             rates = Query.GeneralLedgerContext.GetGeneralLedgerContext(all);
             objects = all.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
-            TaxCodes = ByKey<TaxCode>();
+            taxCodes = ByKey<TaxCode>();
             BankAccounts = ByKey<BankAccount>();
             CashAccounts = ByKey<CashAccount>();
             ExpenseClaimsPayers = ByKey<ExpenseClaimsPayer>();
@@ -87,8 +87,8 @@ namespace Manager.Extensions
         }
 
         /// <summary>A line's amount with the tax of its tax code added, unless its amounts include tax.</summary>
-        public decimal GetGrossAmount(TransactionLine line, decimal amount, bool amountsIncludeTax) =>
-            !amountsIncludeTax && line.TaxCode != null && TaxCodes.TryGetValue(line.TaxCode.Value, out var taxCode)
+        public virtual decimal GetGrossAmount(TransactionLine line, decimal amount, bool amountsIncludeTax) =>
+            !amountsIncludeTax && line.TaxCode != null && taxCodes.TryGetValue(line.TaxCode.Value, out var taxCode)
                 ? amount + taxCode.CalculateTaxAmounts(amount, NumberDecimalDigits, false).Sum(x => x.Amount) : amount;
 
         decimal? Rate(Guid? currency, DateTime date) =>
@@ -118,8 +118,12 @@ namespace Manager.Extensions
             return transaction;
         }
 
-        /// <summary>Sets the posting's base amount: its transaction amount at the rate of its date (none: as it is).</summary>
-        public void PopulateBaseAmount(Transaction transaction) =>
+        /// <summary>Sets the posting's base amount and that of the tax split off it: its transaction amounts at the rate of
+        /// its date (none: as they are).</summary>
+        public void PopulateBaseAmount(Transaction transaction)
+        {
             transaction.BaseAmount = ToBase(transaction.TransactionAmount, transaction.TransactionCurrency, transaction.Date);
+            transaction.BaseTaxAmount = (transaction.TransactionTaxAmounts ?? new decimal[0]).Sum(x => ToBase(x, transaction.TransactionCurrency, transaction.Date));
+        }
     }
 }

@@ -76,6 +76,8 @@ namespace Manager.Extensions
         public bool IsTaxTransaction;
         /// <summary>The tax split off the line, a component each.</summary>
         public decimal[] TransactionTaxAmounts;
+        /// <summary>That tax in the base currency (GeneralLedgerContext.PopulateBaseAmount).</summary>
+        public decimal BaseTaxAmount;
 
         public bool IsCashTransaction;
         public bool IsOpeningBalance;

@@ -260,6 +260,14 @@ namespace Manager.Model
         /// <summary>The invoice an overpaying line settled before the overpayment repair unlinked it (SalesInvoices).</summary>
         [ScaffoldColumn(false)]
         public Guid? Obsolete_Invoice;
+        /// <summary>The inventory item, supplier and fixed asset the invoices' and debit notes' lines as transactions
+        /// (ManagerServer.Extensions.*InvoiceExtensions) carry; no form sets them.</summary>
+        [ScaffoldColumn(false)]
+        public Guid? InventoryItem;
+        [ScaffoldColumn(false)]
+        public Guid? Supplier;
+        [ScaffoldColumn(false)]
+        public Guid? FixedAsset;
 
         public TransactionLine Clone() => (TransactionLine)MemberwiseClone();
 
@@ -396,6 +404,7 @@ namespace Manager.Model
         public string PurchaseOrderNumber;
         public Guid? Currency;
         public TransactionLine[] Lines;
+        public bool AmountsIncludeTax;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
         /// <summary>What was owed on the invoice as at the start date (a credit to the supplier; its own form).</summary>
@@ -631,6 +640,8 @@ namespace Manager.Model
         /// <summary>Disbursements written off, or recharged for less than they cost.</summary>
         public static readonly Guid UnrecoverableDisbursements = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f17");
         public static readonly Guid WorkInProgressIncome = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f18");
+        /// <summary>What a sales invoice's rounding of its total adds or takes off (SalesInvoiceExtensions).</summary>
+        public static readonly Guid RoundingExpense = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f24");
         // The other built-in accounts the general ledger posts to.
         /// <summary>Customers' advance payments and overpayments, until allocated to their invoices (under receivables).</summary>
         public static readonly Guid CustomerCredits = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f19");

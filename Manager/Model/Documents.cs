@@ -59,6 +59,7 @@ namespace Manager.Model
         public Guid? PurchaseInvoice;
         public string Description;
         public TransactionLine[] Lines;
+        public bool AmountsIncludeTax;
 
         public override string ToString() => "#" + Reference;
     }

@@ -187,7 +187,7 @@ namespace Manager.Model
     {
         public Transaction[] GetTransactions(GeneralLedgerContext c)
         {
-            var lines = Postings.Lines(Lines).Select(x => Postings.Line(c, this, TransactionType.PurchaseInvoice, IssueDate, x, c.GetGrossAmount(x, Postings.Total(x), false), Description, Reference, c.BaseCurrency, false, 1)).ToArray();
+            var lines = Postings.Lines(Lines).Select(x => Postings.Line(c, this, TransactionType.PurchaseInvoice, IssueDate, x, c.GetGrossAmount(x, Postings.Total(x), AmountsIncludeTax), Description, Reference, c.BaseCurrency, false, 1)).ToArray();
             var payable = Postings.Post(this, TransactionType.PurchaseInvoice, IssueDate, ChartOfAccounts.AccountsPayable, 0, Description, Reference, c.BaseCurrency);
             (payable.PurchaseInvoice, payable.Supplier) = (Key, From);
             return Postings.Balanced(lines, payable)
@@ -199,7 +199,7 @@ namespace Manager.Model
     {
         public Transaction[] GetTransactions(GeneralLedgerContext c)
         {
-            var lines = Postings.Lines(Lines).Select(x => Postings.Line(c, this, TransactionType.DebitNote, IssueDate, x, -c.GetGrossAmount(x, Postings.Total(x), false), Description, Reference, c.BaseCurrency, false, -1)).ToArray();
+            var lines = Postings.Lines(Lines).Select(x => Postings.Line(c, this, TransactionType.DebitNote, IssueDate, x, -c.GetGrossAmount(x, Postings.Total(x), AmountsIncludeTax), Description, Reference, c.BaseCurrency, false, -1)).ToArray();
             return Postings.Balanced(lines, Postings.Payable(c, Postings.Post(this, TransactionType.DebitNote, IssueDate, ChartOfAccounts.Suspense, 0, Description, Reference, c.BaseCurrency), Supplier, PurchaseInvoice));
         }
     }

@@ -5,12 +5,12 @@ using Manager.Model.Enums;
 
 namespace Manager.Model
 {
-    /// <summary>A tax code lines name: one fixed rate in percent, or several components (each a name and a rate).</summary>
+    /// <summary>A tax code of the business's own (ManagerServer.Extensions.TaxCodes reads it as its components): its rates in
+    /// percent, one component for a fixed rate, several (each a name and a rate) otherwise.</summary>
     public sealed class TaxCode : Object
     {
         public string Name;
         public TaxRateType TaxRateType;
-        public decimal Rate;
         public Component[] Components;
 
         public sealed class Component
@@ -19,17 +19,16 @@ namespace Manager.Model
             public decimal Rate;
         }
 
-        /// <summary>The tax on an amount under one name: the code's name (fixed rate) or the component's.</summary>
+        /// <summary>The tax on an amount under one name: the component's (the code's where it has none).</summary>
         public sealed class TaxAmount
         {
             public string Code;
             public decimal Amount;
         }
 
-        IEnumerable<Component> GetComponents() =>
-            TaxRateType == TaxRateType.Multiple ? Components ?? new Component[0] : new[] { new Component { Name = Name, Rate = Rate } };
+        IEnumerable<Component> GetComponents() => (Components ?? new Component[0]).Where(x => x != null);
 
-        /// <summary>The whole rate in percent: the fixed rate or the sum of the components'.</summary>
+        /// <summary>The whole rate in percent: the sum of the components'.</summary>
         public decimal GetTaxRate() => GetComponents().Sum(x => x.Rate);
 
         /// <summary>The tax on an amount for each component with a rate, rounded to the decimals: added to the amount,
@@ -39,17 +38,44 @@ namespace Manager.Model
             var rate = GetTaxRate();
             return GetComponents().Where(x => x.Rate != 0).Select(x => new TaxAmount
             {
-                Code = x.Name,
+                Code = x.Name ?? Name,
                 Amount = Math.Round(amountIncludesTax ? amount / (100 + rate) * x.Rate : amount / 100 * x.Rate, decimals, MidpointRounding.AwayFromZero),
             }).ToArray();
         }
 
-        /// <summary>The rate of the tax payable on a line (the ledger splits it off): the whole rate.</summary>
-        public decimal GetPayableRateRate() => GetTaxRate();
+        public override string ToString() => Name;
+    }
 
-        /// <summary>The tax payable included in a line's amount (the ledger's lines hold amounts with tax), a component
-        /// each: its name and amount.</summary>
-        public IEnumerable<(string, decimal)> CalculatePayableTaxAmounts(decimal amount, int decimals) =>
-            CalculateTaxAmounts(amount, decimals, true).Select(x => (x.Code, x.Amount));
+    /// <summary>An in-built tax code the business uses: its key is the master code's (TaxCodes.MasterTaxCodes).</summary>
+    public sealed class InBuiltTaxCode : Object
+    {
+    }
+
+    /// <summary>The in-built tax codes a business can take into use, and the tax reports over them name.</summary>
+    public static class TaxCodes
+    {
+        public sealed class MasterTaxCode
+        {
+            public Guid Key;
+            public string Code;
+            public decimal Rate;
+        }
+
+        public static readonly MasterTaxCode VatStandardRate = new MasterTaxCode { Key = new Guid("3f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01"), Code = "VAT 20%", Rate = 20 };
+        public static readonly MasterTaxCode VatReducedRate = new MasterTaxCode { Key = new Guid("3f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02"), Code = "VAT 5%", Rate = 5 };
+        public static readonly MasterTaxCode VatZeroRate = new MasterTaxCode { Key = new Guid("3f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f03"), Code = "VAT 0%", Rate = 0 };
+
+        public static readonly MasterTaxCode[] MasterTaxCodes = { VatStandardRate, VatReducedRate, VatZeroRate };
+    }
+
+    /// <summary>A tax code of the UK VAT flat rate scheme: VAT is charged at VatRate, and the tax payable is FlatRate
+    /// percent of the amount with VAT.</summary>
+    public sealed class CountryUnitedKingdomVatFlatRateTaxCode : Object
+    {
+        public string Name;
+        public decimal VatRate;
+        public decimal FlatRate;
+
+        public override string ToString() => Name;
     }
 }

@@ -39,8 +39,11 @@ namespace Manager.Query
         public Type SourceType;
         /// <summary>The customer, supplier, payer or payee the transaction names.</summary>
         public string Contact;
-        /// <summary>The tax code of the posting's line (the ledger posts no tax yet: none).</summary>
+        /// <summary>The tax code of the posting's line (none on the tax payable split off it).</summary>
         public Guid? Tax;
+        /// <summary>The tax split off the line, in the base currency.</summary>
+        public decimal BaseTaxAmount;
+        public bool IsTaxTransaction;
         /// <summary>On an inventory posting: the quantity of the item moved.</summary>
         public decimal? Qty;
         public bool IsCashTransaction;
@@ -66,6 +69,8 @@ namespace Manager.Query
             AccountAmount = x.AccountAmount,
             TrackingCode = x.TrackingCode,
             Tax = x.Tax,
+            BaseTaxAmount = x.BaseTaxAmount,
+            IsTaxTransaction = x.IsTaxTransaction,
             Qty = x.Qty,
             Invoice = x.Invoice,
             Reference = x.Reference,
@@ -135,6 +140,7 @@ namespace Manager.Query
                 var (reference, contact) = Describe(t.Source);
                 (t.Reference, t.Contact) = (t.Reference ?? reference, t.Contact ?? contact);
                 t.SourceType = sources.TryGetValue(t.Source, out var o) ? o.GetType() : null;
+                t.Type ??= Enum.TryParse<TransactionType>(t.TransactionType.ToString(), out var type) ? type : null;
             }
             return GeneralLedger.GeneralLedger.GetAccounts(objects, fileId).Where(x => transactions.Contains(x.Key)).Select(x => new Account
             {

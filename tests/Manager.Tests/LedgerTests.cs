@@ -58,7 +58,7 @@ public sealed class LedgerTests(ServerFixture server)
     {
         var (post, text, file) = await Business("Taxed stock shop");
         var gst = Guid.NewGuid();
-        new ObjectStore().Put(file, new Manager.Model.TaxCode { Key = gst, Name = "GST", Rate = 10 });
+        new ObjectStore().Put(file, new Manager.Model.TaxCode { Key = gst, Name = "GST", Components = [new() { Rate = 10 }] });
         var sales = Account(file, "Sales").ToString();
         var customer = await post("/customer-form", [("Name", "Lambda")]);
         var supplier = await post("/supplier-form", [("Name", "Mu")]);

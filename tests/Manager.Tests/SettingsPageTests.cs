@@ -387,7 +387,7 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         Assert.Matches(@"Suspense\s+250\.00.*Owners equity\s+250\.00", text);
         Assert.Matches("Owners equity</td><td[^>]*><a[^>]*>250.00", await admin.GetStringAsync("/summary" + q));
 
-        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "GST 10%", Rate = 10 }, new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "VAT 20%", Rate = 20 } });
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "GST 10%", Components = [new() { Rate = 10 }] }, new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "VAT 20%", Components = [new() { Rate = 20 }] } });
         var form = await admin.GetStringAsync("/profit-and-loss-statement-control-account-form" + q + "&Key=" + Manager.Model.ChartOfAccounts.InventorySales);
         Assert.Matches("(?s)class=\"form-group\".*select2data: TaxCode\" data-placeholder=\"No tax\"><option></option><option[^>]*>VAT 20%</option><option[^>]*>GST 10%</option>", form);
     }

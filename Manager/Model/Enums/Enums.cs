@@ -24,6 +24,9 @@ namespace Manager.Model.Enums
         RoundDown,
         RoundToNearest,
         RoundOff = RoundToNearest,
+        // The names the invoice lines as transactions give the same methods.
+        Imperial = RoundDown,
+        Automatic = RoundToNearest,
     }
 
     /// <summary>A tax code's rate: one fixed rate, or several components each with its own rate.</summary>

@@ -39,6 +39,9 @@ namespace Manager.Query.GeneralLedger
         public string Contact;
         /// <summary>The tax code of the line (none on the tax split off it).</summary>
         public Guid? Tax;
+        /// <summary>The tax split off the line, in the base currency; a tax payable posting is that tax.</summary>
+        public decimal BaseTaxAmount;
+        public bool IsTaxTransaction;
         /// <summary>The sales or purchase invoice a receivables or payables posting is of or settles.</summary>
         public Guid? Invoice;
         public bool IsCashTransaction;
@@ -58,6 +61,7 @@ namespace Manager.Query.GeneralLedger
         public Guid Key { get; set; }
         public string Name { get; set; }
         public ChartOfAccountsCategory Category { get; set; }
+        public bool IsProfitAndLossAccount => Category == ChartOfAccountsCategory.Income || Category == ChartOfAccountsCategory.Expenses;
         public decimal Balance;
         /// <summary>The kind of a control account, whose postings name sub-accounts (bank accounts, customers, …); none otherwise.</summary>
         public ControlAccountType? ControlAccountType;
@@ -119,6 +123,8 @@ namespace Manager.Query.GeneralLedger
                 TransactionCurrency = t.TransactionCurrency,
                 TrackingCode = t.TrackingCode,
                 Tax = t.IsTaxTransaction ? null : t.Tax,
+                BaseTaxAmount = t.BaseTaxAmount,
+                IsTaxTransaction = t.IsTaxTransaction,
                 Qty = account == InventoryOnHand ? t.Qty : null,
                 Invoice = t.SalesInvoice ?? t.PurchaseInvoice,
                 IsCashTransaction = t.IsCashTransaction,

@@ -58,7 +58,7 @@ namespace ManagerServer.Extensions
         {
             var accounts = GetAccountsWithTransactions(httpHandler.Objects, httpHandler.FileID.Value, accountingBasis);
 
-            var d = TaxCodes.GetTaxCodes(httpHandler.Objects, httpHandler.FileID.Value).ToDictionary(x => x.Key);
+            var d = httpHandler.GetActiveTaxCodes().ToDictionary(x => x.Key);
 
             var l = new List<Item>();
             foreach (var account in accounts)
@@ -84,7 +84,7 @@ namespace ManagerServer.Extensions
                         // unknown.
                         var taxCode = d[group.Key.Value];
                         taxCodeName = taxCode.Name;
-                        taxCodeRate = taxCode.GetTaxRate();
+                        taxCodeRate = taxCode.GetEffectiveRate();
                     }
 
                     var item = new Item()

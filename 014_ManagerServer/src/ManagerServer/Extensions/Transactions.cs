@@ -17,7 +17,7 @@ namespace ManagerServer.Extensions
         /// component. The original transaction is kept as the first element and has its amount
         /// reduced by every component, so the returned lines still sum to the amount that came in.
         /// </summary>
-        static Transaction[] CalculateTaxes(GeneralLedgerContext context, Transaction transaction)
+        static Transaction[] CalculateTaxes(LedgerContext context, Transaction transaction)
         {
             // Untaxed lines pass through unchanged as a single-element array.
             if (!transaction.Tax.HasValue) return new Transaction[] { transaction };
@@ -245,7 +245,7 @@ namespace ManagerServer.Extensions
             var toc = new List<Transaction>();
             
             var records = httpHandler.Objects.Get(httpHandler.FileID.Value);
-            var context = new GeneralLedgerContext(records);
+            var context = new LedgerContext(records, httpHandler.GetActiveTaxCodes());
             // Automatic credit allocation is on unless a stored setting explicitly disables it.
             var automaticCreditAllocation = (records.OfType<AutomaticCreditAllocations>().SingleOrDefault(x => x.Key == Manager.Serialization.AutomaticCreditAllocations)
                  ?? new AutomaticCreditAllocations()).Enabled ?? true;

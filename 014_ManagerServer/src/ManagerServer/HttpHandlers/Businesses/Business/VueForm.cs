@@ -209,8 +209,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 using (Select(id: name, name: name, style: style))
                 {
                     Option(value: "", text: "");
-                    foreach (var x in Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x)).OrderBy(x => x.ToString()))
-                        Option(value: x.Key.ToString(), selected: value is Guid g && g == x.Key, innerText: x.ToString());
+                    // A tax code is one of the business's active ones (its own, the in-built ones it uses, UK VAT flat rate).
+                    var options = references.Type == typeof(Manager.Model.TaxCode) ? this.GetActiveTaxCodes().Select(x => (x.Key, Text: x.Name))
+                        : Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x)).Select(x => (x.Key, Text: x.ToString()));
+                    foreach (var x in options.OrderBy(x => x.Text))
+                        Option(value: x.Key.ToString(), selected: value is Guid g && g == x.Key, innerText: x.Text);
                     // A line may post a cost recharged to its customer to disbursements recoverable, or recharge it on a sales invoice.
                     if (field.DeclaringType == typeof(Manager.Model.TransactionLine) && field.Name == nameof(Manager.Model.TransactionLine.Account))
                         foreach (var (key, text) in new[] { (Manager.Model.ChartOfAccounts.DisbursementsRecoverable, "Disbursements recoverable"), (Manager.Model.ChartOfAccounts.DisbursementsIncome, "Disbursements income") })

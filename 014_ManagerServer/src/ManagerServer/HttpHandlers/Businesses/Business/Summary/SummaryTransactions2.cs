@@ -114,7 +114,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
 
             var rows = new List<Row>();
 
-            var taxes = TaxCodes.GetTaxCodes(Objects, FileID.Value).ToDictionary(x => x.Key, x => x.Name);
+            var taxes = this.GetActiveTaxCodes().ToDictionary(x => x.Key, x => x.Name);
             var items = Objects.Get(FileID.Value).OfType<Model.InventoryItem>().ToDictionary(x => x.Key);
 
             var account = GeneralLedgerAccounts2.GetAccountsWithTransactions(Objects, FileID.Value, AccountingBasis).SingleOrDefault(x => x.Key == Account);

@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework;
 using Manager;
-using Manager.Bootstrap;
 using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;
-using Manager.Query.GeneralLedgerAccounts2;
-using ManagerExtensions;
+using static Manager.Query.GeneralLedgerAccounts2;
 using ManagerServer.Extensions;
 
 #endregion

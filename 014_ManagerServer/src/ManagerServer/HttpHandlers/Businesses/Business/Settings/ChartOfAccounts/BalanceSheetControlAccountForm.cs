@@ -122,7 +122,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 				Manager.Model.ChartOfAccounts.InventorySales,
 				Manager.Model.ChartOfAccounts.BillableTimeInvoiced,
 				Manager.Model.ChartOfAccounts.BillableExpensesAssetAccount
-			}.Contains(this.Key.Value) && TaxCodes.HasTaxCodes(base.Objects, this.FileID.Value))
+			}.Contains(this.Key.Value) && Manager.Query.TaxCodes.HasTaxCodes(base.Objects, this.FileID.Value))
 			{
 				using (Div div = base.Div(null, "form-group", null, null, null))
 				{
@@ -136,7 +136,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 						{
 							base.Option(null, null, null, null, null, null, null, null, null);
 							// Codes are ordered by rate, highest first.
-							foreach (TaxCode taxCode in from x in TaxCodes.GetTaxCodes(base.Objects, this.FileID.Value)
+							foreach (TaxCode taxCode in from x in Manager.Query.TaxCodes.GetTaxCodes(base.Objects, this.FileID.Value)
 							orderby x.GetTaxRate() descending
 							select x)
 							{
