@@ -232,6 +232,7 @@ namespace Manager.Model
         public string Description;
         public decimal? Qty;
         public decimal Amount;
+        [References(typeof(TaxCode))]
         public Guid? TaxCode;
         public decimal? DiscountAmount;
         /// <summary>A discount in percent (no form sets it yet, so the model-built forms show no column).</summary>

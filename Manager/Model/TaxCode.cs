@@ -49,6 +49,7 @@ namespace Manager.Model
     /// <summary>An in-built tax code the business uses: its key is the master code's (TaxCodes.MasterTaxCodes).</summary>
     public sealed class InBuiltTaxCode : Object
     {
+        public override string ToString() => TaxCodes.MasterTaxCodes.FirstOrDefault(x => x.Key == Key)?.Code;
     }
 
     /// <summary>The in-built tax codes a business can take into use, and the tax reports over them name.</summary>
