@@ -41,8 +41,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
                 row.cells.Add(new ViewData.Cell { text = GeneralLedger.LineTotal(line).ToCurrencyString(currency, CurrencySymbol.None), number = true });
                 o.table.rows.Add(row);
             }
-            var total = (invoice.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal);
+            // The total as the ledger posts it: the lines' with the tax of their tax codes.
+            var lines = (invoice.Lines ?? new TransactionLine[0]).Sum(GeneralLedger.LineTotal);
+            var total = GeneralLedger.GetTransactions(Objects, BusinessKey).Where(x => x.Source == invoice.Key && x.IsBalancing).Sum(x => x.AccountAmount);
             var due = GeneralLedger.GetBalancesDue(Objects, BusinessKey).GetValueOrDefault(invoice.Key);
+            if (total != lines)
+                o.table.totals.Add(new ViewData.Total { label = Strings.TaxAmount, text = (total - lines).ToCurrencyString(currency, CurrencySymbol.Short), number = total - lines });
             o.table.totals.Add(new ViewData.Total { label = Strings.Total, text = total.ToCurrencyString(currency, CurrencySymbol.Short), number = total });
             o.table.totals.Add(new ViewData.Total { label = Strings.BalanceDue, text = due.ToCurrencyString(currency, CurrencySymbol.Short), number = due, emphasis = true });
             if (!string.IsNullOrWhiteSpace(invoice.Notes))
