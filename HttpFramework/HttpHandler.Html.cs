@@ -46,6 +46,28 @@ namespace HttpFramework.Html
 
         public void InputText(string className = null, string style = null, bool? readOnly = null, string value = null, string placeHolder = null, string dataBind = null) =>
             handler.InputText(className: className, style: style, @readonly: readOnly, value: value, placeHolder: placeHolder, dataBind: dataBind);
+
+        /// <summary>An option of the optgroup (group.Option(value: …, label: …)): label is its text.</summary>
+        public void Option(string value = null, string label = null) => handler.Option(value: value, innerText: label ?? "");
+    }
+
+    /// <summary>A tag's attributes, chained as the newer pages write them: Div(H.Class("panel").Style("margin: 0")).</summary>
+    public static class H
+    {
+        public static Attributes Class(string value) => new Attributes().Class(value);
+
+        public static Attributes Style(string value) => new Attributes().Style(value);
+
+        public sealed class Attributes
+        {
+            internal string ClassName, StyleText, ValueText;
+
+            public Attributes Class(string value) { ClassName = value; return this; }
+
+            public Attributes Style(string value) { StyleText = value; return this; }
+
+            public Attributes Value(string value) { ValueText = value; return this; }
+        }
     }
 
     /// <summary>A select some pages hold to write its options (select.Option(value: …, text: …)).</summary>
@@ -57,6 +79,9 @@ namespace HttpFramework.Html
         public static implicit operator Select(Element e) => new Select(e);
         public void Option(string value = null, string text = null, bool? selected = null) => e.Handler.Option(value: value, text: text ?? "", selected: selected);
     }
+
+    /// <summary>The method a form is sent by.</summary>
+    public enum Method { Get, Post }
 
     /// <summary>A tag already closed when it was written.</summary>
     public sealed class Closed : IDisposable { public static readonly Closed Instance = new Closed(); public void Dispose() { } }
@@ -448,6 +473,9 @@ namespace HttpFramework
 
         public void InputText(string id, string @class, string dataBind, string style, string name) => InputText(id, @class, dataBind, style, name, null, false, null, null, null, false, null);
 
+        /// <summary>The same, to the placeholder (the uncategorized receipts' search box).</summary>
+        public void InputText(string id, string @class, string dataBind, string style, string name, string value, bool autofocus, string placeholder) => InputText(id, @class, dataBind, style, name, value, autofocus, placeholder, null, null, false, null);
+
         /// <summary>The newer pages' short form: id, name, value, autofocus.</summary>
         public void InputText(string id, string name, string value, bool autofocus)
         {
@@ -490,13 +518,17 @@ namespace HttpFramework
         }
 
         /// <summary>A checkbox bound to the view model's field named by checked_ (the summary's customize form).</summary>
-        public void InputCheckbox(string checked_) => InputCheckbox(dataBind: "checked: " + checked_);
+        /// <summary>Positionally (InputCheckbox("checkAll")) the pages that check every row by script give its id: it is written as both.</summary>
+        public void InputCheckbox(string checked_) => InputCheckbox(id: checked_, dataBind: "checked: " + checked_);
 
         /// <summary>The settings pages' positional form: id, class, style, name, value, title, checked, data-bind, then unused ones.</summary>
-        public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind = null, string p9 = null, string p10 = null)
+        public void InputCheckbox(string id, string @class, string style, string name, string value, string title = null, bool? @checked = null, string dataBind = null, string p9 = null, string p10 = null)
         {
             Input("checkbox", id, @class, name, style, value, null, null, dataBind, null, null, title == null ? null : new[] { Tuple.Create("title", title) }, ("checked", @checked));
         }
+
+        /// <summary>The same, all eight given (the uncategorized receipts' check-all box gives them as nulls).</summary>
+        public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind) => InputCheckbox(id, @class, style, name, value, title, @checked, dataBind, null, null);
 
         /// <summary>The older pages' positional form: id, class, style, name, value, data-bind, checked.</summary>
         public void InputRadio(string id, string @class, string style, string name, string value, string dataBind, bool @checked)
@@ -516,16 +548,16 @@ namespace HttpFramework
 
         /// <summary>The older pages' positional form: id, class, style, data-bind, title, name, multiple, attributes
         /// (the settings pages pass their select2 binding fourth).</summary>
-        public Element Select(string id, string @class, string style, string dataBind, string title, string name, bool multiple, params Tuple<string, string>[] attributes)
+        public Element Select(string id, string @class, string style, string dataBind, string title, string name, bool multiple = false, params Tuple<string, string>[] attributes)
         {
             return Open("select", id, @class, style, title, dataBind, Data(attributes), ("name", name), ("multiple", multiple ? (bool?)true : null));
         }
 
         /// <summary>An option; its text is display (or text, else the value), written as markup like Write.</summary>
-        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null, string data_selected = null, string data_hasqtip = null, string data_qtip = null, string @this = null, string name = null)
+        public void Option(string id = null, string @class = null, string style = null, string value = null, bool? selected = null, string display = null, string data = null, string text = null, bool? disabled = null, string innerText = null, string innerHtml = null, string content = null, string title = null, string onclick = null, string data_selected = null, string data_hasqtip = null, string data_qtip = null, string @this = null, string name = null, string key = null)
         {
-            // @this: the value, as the disbursement form names it.
-            using (Open("option", id, @class, style, title, null, null, ("value", value ?? @this), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick), ("data-selected", data_selected), ("data-hasqtip", data_hasqtip), ("data-qtip", data_qtip), ("name", name)))
+            // @this and key: the value, as the disbursement form and the invoice payment pages name it.
+            using (Open("option", id, @class, style, title, null, null, ("value", value ?? @this ?? key), ("selected", selected), ("disabled", disabled), ("data", data), ("onclick", onclick), ("data-selected", data_selected), ("data-hasqtip", data_hasqtip), ("data-qtip", data_qtip), ("name", name)))
                 Write(display ?? text ?? innerHtml ?? content ?? (innerText == null ? null : System.Net.WebUtility.HtmlEncode(innerText)) ?? value ?? "");
         }
 
@@ -536,6 +568,35 @@ namespace HttpFramework
         {
             return Open("optgroup", id, @class, style, null, null, null, ("label", label));
         }
+
+        /// <summary>The older pages' positional form: id, class, style, title, label.</summary>
+        public Element OptGroup(string id, string @class, string style, string title, string label) => Open("optgroup", id, @class, style, title, null, null, ("label", label));
+
+        // The tags the newer pages write with H's attributes.
+        Element Open(string tag, H.Attributes a, params (string, object)[] more) => Open(tag, null, a?.ClassName, a?.StyleText, null, null, null, more);
+
+        public Element Div(H.Attributes attributes) => Open("div", attributes);
+
+        public Element Span(H.Attributes attributes) => Open("span", attributes);
+
+        public Element Ol(H.Attributes attributes) => Open("ol", attributes);
+
+        public Element Li(H.Attributes attributes) => Open("li", attributes);
+
+        public Element Table(H.Attributes attributes) => Open("table", attributes);
+
+        public Element Th(H.Attributes attributes) => Open("th", attributes);
+
+        public Element Td(H.Attributes attributes) => Open("td", attributes);
+
+        public Element A(string href, H.Attributes attributes) => Open("a", attributes, ("href", href));
+
+        public void InputCheckbox(H.Attributes attributes, string name = null, string value = null) => Input("checkbox", null, attributes?.ClassName, name, attributes?.StyleText, value ?? attributes?.ValueText, null, null, null, null, null, null);
+
+        public void InputSubmit(H.Attributes attributes) => Input("submit", null, attributes?.ClassName, null, attributes?.StyleText, attributes?.ValueText, null, null, null, null, null, null);
+
+        /// <summary>A form sent by the method given (the newer pages name it by the Method enum).</summary>
+        public Element Form(string action, Method method) => Form(action, method: method.ToString().ToUpperInvariant());
 
         /// <summary>A whole text area holding value (the pages write it as one statement).</summary>
         public void Textarea(string id = null, string @class = null, string name = null, string style = null, int? rows = null, string placeholder = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, bool? @readonly = null, bool? required = null, bool? spellCheck = null, bool? resizable = null, string value = null)

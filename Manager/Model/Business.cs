@@ -24,6 +24,8 @@ namespace Manager.Model
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
 
+        public string GetCodeAndName() => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+
         public override string ToString() => Name;
     }
 
@@ -39,6 +41,10 @@ namespace Manager.Model
         [ScaffoldColumn(false)]
         public bool HasStartingBalance;
         public Dictionary<Guid, string> CustomFields;
+
+        public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+
+        public string GetCodeAndName() => NameWithCode;
 
         public override string ToString() => Name;
     }
@@ -242,6 +248,9 @@ namespace Manager.Model
         public Dictionary<Guid, string> CustomFields;
         [References(typeof(TrackingCode))]
         public Guid? TrackingCode;
+        /// <summary>On a line whose account is a member (capital accounts): the member's sub-account (the bank rules set it).</summary>
+        [ScaffoldColumn(false)]
+        public Guid? MemberAccount;
         /// <summary>The invoice a cash receipt's or payment's line settles (set by their forms; the model-built forms show no column).</summary>
         [ScaffoldColumn(false)]
         public Guid? Invoice;
@@ -421,7 +430,8 @@ namespace Manager.Model
     {
         public DateTime Date;
         public string Reference;
-        [Required, References(typeof(BankAccount))]
+        /// <summary>None: suspense (the bank transactions list shows it so).</summary>
+        [References(typeof(BankAccount))]
         public Guid? BankAccount;
         public string Payer;
         /// <summary>The customer paying, where the receipt settles a customer's balance.</summary>
@@ -439,13 +449,18 @@ namespace Manager.Model
         /// <summary>The inventory location the transaction keeps when its account is converted into a cash account (the form shows none).</summary>
         [ScaffoldColumn(false), References(typeof(InventoryLocation))]
         public Guid? InventoryLocation;
+
+        /// <summary>The account debited: the bank account, as the uncategorized receipts name it.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public Guid? DebitAccount { get => BankAccount; set => BankAccount = value; }
     }
 
     public sealed partial class BankPayment : Object
     {
         public DateTime Date;
         public string Reference;
-        [Required, References(typeof(BankAccount))]
+        /// <summary>None: suspense (the bank transactions list shows it so).</summary>
+        [References(typeof(BankAccount))]
         public Guid? BankAccount;
         public string Payee;
         [References(typeof(Supplier))]
@@ -462,6 +477,10 @@ namespace Manager.Model
         /// <summary>The inventory location the transaction keeps when its account is converted into a cash account (the form shows none).</summary>
         [ScaffoldColumn(false), References(typeof(InventoryLocation))]
         public Guid? InventoryLocation;
+
+        /// <summary>The account credited: the bank account, as the uncategorized payments name it.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public Guid? CreditAccount { get => BankAccount; set => BankAccount = value; }
     }
 
     /// <summary>Money received into (paid out of) a cash account, suspense when none; each line to its account, or the

@@ -53,7 +53,7 @@ public sealed class BusinessPageTests(ServerFixture server)
             ("Lines[0].Description", "Widgets"), ("Lines[0].Qty", "3"), ("Lines[0].Amount", "50"), ("Lines[0].Account", income.ToString()),
             ("Lines[1].Description", ""), ("Lines[1].Amount", ""));
         Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.SalesInvoice>().Single().Lines);
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", invoice),
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", invoice),
             ("Payer", "Beta Co"), ("Lines[0].Amount", "60"));
 
         var invoices = await admin.GetStringAsync("/sales-invoices?FileID=" + file);
@@ -68,10 +68,11 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Matches("Accounts receivable</td><td[^>]*><a[^>]*>90.00", summary);
         Assert.Matches("Sales</td><td[^>]*><a[^>]*>150.00", summary);
 
-        // The receipt without a bank account is refused and leaves the balances as they were.
-        var refused = await admin.PostAsync("/receipt-form?FileID=" + file, Form(("Date", "2026-03-06"), ("Lines[0].Amount", "5")));
-        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
-        Assert.Single(new ObjectStore().Get(Guid.Parse(file)).OfType<Manager.Model.BankReceipt>());
+        // A receipt without a bank account stands in suspense and leaves the bank's balance as it was.
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-06"), ("Lines[0].Account", income.ToString()), ("Lines[0].Amount", "5"));
+        summary = await admin.GetStringAsync("/summary?FileID=" + file);
+        Assert.Matches("Main bank</td><td[^>]*><a[^>]*>1,060.00", summary);
+        Assert.Matches("Suspense</td><td[^>]*><a[^>]*>5.00", summary);
     }
 
     [Fact]
@@ -103,7 +104,7 @@ public sealed class BusinessPageTests(ServerFixture server)
         await Create(admin, "/exchange-rate-form", file, ("Date", "2026-03-01"), ("Rates", "1"), ("Rates[0].Currency", eur), ("Rates[0].Rate", "0.5"));
         // The starting balance (10 EUR) at the starting rate, the receipt (100 EUR) at the rate of its date: 12.50 + 200.
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Euro bank"), ("Currency", Code("EUR")), ("StartingBalance", "10"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Client"), ("Lines[0].Amount", "100"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Client"), ("Lines[0].Amount", "100"));
 
         Assert.Matches(@"Cash at bank</td><td[^>]*><a[^>]*>\$212\.50<", await admin.GetStringAsync("/summary?FileID=" + file));
         Assert.Matches(@"ClearedOnly=true[^>]*>€110\.00<", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
@@ -114,8 +115,8 @@ public sealed class BusinessPageTests(ServerFixture server)
     {
         var (admin, file) = await Business("Reconciled shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "500"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Cleared payer"), ("Lines[0].Amount", "100"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-20"), ("BankAccount", bank), ("Payer", "Pending payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Payer", "Cleared payer"), ("Lines[0].Amount", "100"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-20"), ("BankAccount", bank), ("Payer", "Pending payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
         Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/bank-reconciliation-statement-form?FileID=" + file + "&BankAccount=" + bank)).StatusCode);
         var statement = await Create(admin, "/bank-reconciliation-statement-form", file, ("Date", "2026-03-31"), ("BankAccount", bank));
         var balance = await Create(admin, "/bank-reconciliation-closing-balance-form", file, ("Account", bank), ("Date", "2026-03-31"), ("ClosingBalance", "600"));
@@ -171,8 +172,8 @@ public sealed class BusinessPageTests(ServerFixture server)
             ("Lines[0].Description", "February"), ("Lines[0].Amount", "200"), ("Lines[0].Account", rent.ToString()));
 
         // A new payment starts in the bank account the link names.
-        Assert.Matches("<option value=\"" + bank + "\" selected", await admin.GetStringAsync("/payment-form?FileID=" + file + "&BankAccount=" + bank));
-        await Create(admin, "/payment-form", file, ("Date", "2026-02-10"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", invoice), ("Lines[0].Amount", "120"));
+        Assert.Contains("viewModel.BankAccount({ id: \"" + bank + "\"", await admin.GetStringAsync("/bank-payment-form?FileID=" + file + "&BankAccount=" + bank));
+        await Create(admin, "/bank-payment-form", file, ("Date", "2026-02-10"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", invoice), ("Lines[0].Amount", "120"));
 
         Assert.Contains("80.00", await admin.GetStringAsync("/suppliers?FileID=" + file));
         Assert.Contains("80.00", await admin.GetStringAsync("/purchase-invoices?FileID=" + file));
@@ -291,8 +292,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         var (admin, file) = await Business("Bank list shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Main bank"), ("StartingBalance", "1000"));
         await Create(admin, "/bank-account-form", file, ("Name", "Savings"), ("StartingBalance", "250"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "100"));
-        await Create(admin, "/payment-form", file, ("Date", "2026-03-12"), ("BankAccount", bank), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "30"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "100"));
+        await Create(admin, "/bank-payment-form", file, ("Date", "2026-03-12"), ("BankAccount", bank), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "30"));
 
         var page = await admin.GetStringAsync("/bank-accounts?FileID=" + file);
         var text = Regex.Replace(page, "<[^>]+>", " ");
@@ -342,8 +343,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         var (admin, file) = await Business("Convert shop");
         var bank = await Create(admin, "/bank-account-form", file, ("Name", "Old bank"), ("StartingBalance", "100"));
         var customer = await Create(admin, "/customer-form", file, ("Name", "Paying customer"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Customer", customer), ("Lines[0].Amount", "30"));
-        await Create(admin, "/payment-form", file, ("Date", "2026-03-11"), ("BankAccount", bank), ("Payee", "Some payee"), ("Lines[0].Amount", "5"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-10"), ("BankAccount", bank), ("Customer", customer), ("Lines[0].Amount", "30"));
+        await Create(admin, "/bank-payment-form", file, ("Date", "2026-03-11"), ("BankAccount", bank), ("Payee", "Some payee"), ("Lines[0].Amount", "5"));
         var receivables = new Regex("Accounts receivable</td><td[^>]*><a[^>]*>([^<]*)");
         var owed = receivables.Match(await admin.GetStringAsync("/summary?FileID=" + file)).Groups[1].Value;
         Assert.Contains("/convert-into-cash-account?", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
@@ -368,7 +369,7 @@ public sealed class BusinessPageTests(ServerFixture server)
         // The lines grid: a row a line, the account picker listing the business's accounts; the notes may stay empty.
         Assert.Matches("(?s)foreach: Lines.*select2data: Account.*>Sales</option>.*click: AddLines.*value: Notes\"></textarea>", await admin.GetStringAsync("/cash-receipt-form?FileID=" + file));
         // The lines' invoice and disbursement keys the cash forms set get no column on the model-built forms.
-        Assert.DoesNotContain("].Disbursement", await admin.GetStringAsync("/receipt-form?FileID=" + file));
+        Assert.DoesNotContain("].Disbursement", await admin.GetStringAsync("/purchase-invoice-form?FileID=" + file));
 
         // 2 x 25 + 10 received, 35 paid: the till holds 100 + 60 - 35.
         await Create(admin, "/cash-receipt-form", file, ("Date", "2026-04-02"), ("CashAccount", till), ("Payer", "Walk-in"),
@@ -456,8 +457,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         var sales = Guid.NewGuid();
         new ObjectStore().Put(Guid.Parse(file), new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" });
         await Create(admin, "/sales-invoice-form", file, ("IssueDate", "2026-03-01"), ("To", customer), ("Lines[0].Amount", "150"), ("Lines[0].Account", sales.ToString()));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("Lines[0].Amount", "60"));
-        await Create(admin, "/receipt-form", file, ("Date", "2026-04-10"), ("BankAccount", bank), ("Payer", "Walk-in"), ("Lines[0].Account", sales.ToString()), ("Lines[0].Amount", "40"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("Lines[0].Amount", "60"));
+        await Create(admin, "/bank-receipt-form", file, ("Date", "2026-04-10"), ("BankAccount", bank), ("Payer", "Walk-in"), ("Lines[0].Account", sales.ToString()), ("Lines[0].Amount", "40"));
 
         // Cash at bank lists its bank accounts; the bank account its postings, newest first, each with the balance after it.
         static string Link(string page, string text) => WebUtility.HtmlDecode(Regex.Match(page, "href=\"([^\"]+)\">" + text).Groups[1].Value);
@@ -502,9 +503,9 @@ public sealed class BusinessPageTests(ServerFixture server)
     {
         var (admin, file) = await Business("Bank batch shop");
         var (main, other) = (await Create(admin, "/bank-account-form", file, ("Name", "Main")), await Create(admin, "/bank-account-form", file, ("Name", "Other")));
-        var receipt = await Create(admin, "/receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", main), ("Payer", "Walk-in"), ("Lines[0].Amount", "40"));
-        var payment = await Create(admin, "/payment-form", file, ("Date", "2026-03-06"), ("BankAccount", main), ("Payee", "Landlord"), ("Lines[0].Amount", "25"));
-        var elsewhere = await Create(admin, "/receipt-form", file, ("Date", "2026-03-07"), ("BankAccount", other), ("Payer", "Elsewhere"), ("Lines[0].Amount", "5"));
+        var receipt = await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-05"), ("BankAccount", main), ("Payer", "Walk-in"), ("Lines[0].Amount", "40"));
+        var payment = await Create(admin, "/bank-payment-form", file, ("Date", "2026-03-06"), ("BankAccount", main), ("Payee", "Landlord"), ("Lines[0].Amount", "25"));
+        var elsewhere = await Create(admin, "/bank-receipt-form", file, ("Date", "2026-03-07"), ("BankAccount", other), ("Payer", "Elsewhere"), ("Lines[0].Amount", "5"));
         var page = "/bank-transactions-batch-delete?FileID=" + file + "&BankAccount=" + main;
         Assert.Matches("(?s)Landlord.*-25.00.*Walk-in.*40.00", await admin.GetStringAsync(page));
         Assert.DoesNotContain("Elsewhere", await admin.GetStringAsync(page));

@@ -38,8 +38,8 @@ public sealed class LedgerTests(ServerFixture server)
         var customer = await post("/customer-form", [("Name", "Kappa")]);
         var bank = await post("/bank-account-form", [("Name", "Main bank"), ("StartingBalance", "1000")]);
         var invoice = await post("/sales-invoice-form", [("IssueDate", "2026-03-01"), ("Reference", "S-1"), ("To", customer), ("Lines[0].Qty", "2"), ("Lines[0].Amount", "100"), ("Lines[0].Account", sales)]);
-        await post("/receipt-form", [("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", invoice), ("Lines[0].Amount", "120")]);
-        await post("/payment-form", [("Date", "2026-03-10"), ("BankAccount", bank), ("Payee", "Landlord"), ("Lines[0].Account", rent), ("Lines[0].Amount", "300")]);
+        await post("/bank-receipt-form", [("Date", "2026-03-05"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", invoice), ("Lines[0].Amount", "120")]);
+        await post("/bank-payment-form", [("Date", "2026-03-10"), ("BankAccount", bank), ("Payee", "Landlord"), ("Lines[0].Account", rent), ("Lines[0].Amount", "300")]);
         // The customer paid 50 of the rent: a credit to its account, which goes to its open invoice.
         await post("/journal-entry-form", [("Date", "2026-03-15"), ("Narration", "Rent paid by Kappa"), ("Lines[0].Account", rent), ("Lines[0].Debit", "50"),
             ("Lines[1].Account", Manager.Model.ChartOfAccounts.AccountsReceivable.ToString()), ("Lines[1].AccountsReceivableCustomer", customer), ("Lines[1].Credit", "50")]);
@@ -86,7 +86,7 @@ public sealed class LedgerTests(ServerFixture server)
         var customer = await post("/customer-form", [("Name", "Nu")]);
         var bank = await post("/bank-account-form", [("Name", "Main bank")]);
         var first = await post("/sales-invoice-form", [("IssueDate", "2026-05-01"), ("Reference", "A"), ("To", customer), ("Lines[0].Account", sales), ("Lines[0].Amount", "100")]);
-        await post("/receipt-form", [("Date", "2026-05-02"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", first), ("Lines[0].Amount", "130")]);
+        await post("/bank-receipt-form", [("Date", "2026-05-02"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", first), ("Lines[0].Amount", "130")]);
         await post("/sales-invoice-form", [("IssueDate", "2026-05-03"), ("Reference", "B"), ("To", customer), ("Lines[0].Account", sales), ("Lines[0].Amount", "50")]);
         var third = await post("/sales-invoice-form", [("IssueDate", "2026-05-04"), ("Reference", "C"), ("To", customer), ("Lines[0].Account", sales), ("Lines[0].Amount", "40")]);
         await post("/credit-note-form", [("IssueDate", "2026-05-05"), ("Reference", "CN-1"), ("To", customer), ("SalesInvoice", third), ("Lines[0].Account", sales), ("Lines[0].Amount", "15")]);
@@ -175,7 +175,7 @@ public sealed class LedgerTests(ServerFixture server)
         var bank = await post("/bank-account-form", [("Name", "Main bank")]);
         var widget = await post("/inventory-item-form", [("Name", "Widget")]);
         var may = await post("/sales-invoice-form", [("IssueDate", "2026-05-10"), ("To", customer), ("Lines[0].Item", widget), ("Lines[0].Amount", "200"), ("Lines[0].TaxCode", Vat20)]);
-        await post("/receipt-form", [("Date", "2026-05-20"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", may), ("Lines[0].Amount", "120")]);
+        await post("/bank-receipt-form", [("Date", "2026-05-20"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", may), ("Lines[0].Amount", "120")]);
         var june = await post("/sales-invoice-form", [("IssueDate", "2026-06-10"), ("To", customer), ("Lines[0].Item", widget), ("Lines[0].Amount", "100"), ("Lines[0].TaxCode", Vat20)]);
         await post("/credit-note-form", [("IssueDate", "2026-06-15"), ("To", customer), ("SalesInvoice", june), ("Lines[0].Item", widget), ("Lines[0].Amount", "50"), ("Lines[0].TaxCode", Vat20)]);
 

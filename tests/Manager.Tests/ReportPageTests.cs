@@ -17,9 +17,9 @@ public sealed class ReportPageTests(ServerFixture server)
         var bank = await (await admin.PostAsync("/bank-account-form" + q, Form(("Name", "Main bank"), ("StartingBalance", "1000")))).Content.ReadAsStringAsync();
         var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
         new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" } });
-        await admin.PostAsync("/receipt-form" + q, Form(("Date", "2026-03-05"), ("BankAccount", bank), ("Lines[0].Amount", "60"), ("Lines[0].Account", sales.ToString())));
-        await admin.PostAsync("/receipt-form" + q, Form(("Date", "2026-02-10"), ("BankAccount", bank), ("Lines[0].Amount", "5"), ("Lines[0].Account", sales.ToString())));
-        await admin.PostAsync("/payment-form" + q, Form(("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "25"), ("Lines[0].Account", rent.ToString())));
+        await admin.PostAsync("/bank-receipt-form" + q, Form(("Date", "2026-03-05"), ("BankAccount", bank), ("Lines[0].Amount", "60"), ("Lines[0].Account", sales.ToString())));
+        await admin.PostAsync("/bank-receipt-form" + q, Form(("Date", "2026-02-10"), ("BankAccount", bank), ("Lines[0].Amount", "5"), ("Lines[0].Account", sales.ToString())));
+        await admin.PostAsync("/bank-payment-form" + q, Form(("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "25"), ("Lines[0].Account", rent.ToString())));
 
         var report = await (await admin.PostAsync("/cash-summary-form" + q, Form(("Title", "Q1 cash"), ("Footer", "Checked"),
             ("Periods[0].From", "2026-03-01"), ("Periods[0].To", "2026-03-31"), ("Periods[1].From", "2026-02-01"), ("Periods[1].To", "2026-02-28")))).Content.ReadAsStringAsync();
@@ -70,9 +70,9 @@ public sealed class ReportPageTests(ServerFixture server)
         async Task<string> Post(string page, params (string, string)[] fields) => await (await admin.PostAsync(page + q, Form(fields))).Content.ReadAsStringAsync();
         var bank = await Post("/bank-account-form", ("Name", "Main bank"), ("StartingBalance", "1000"));
         var savings = await Post("/bank-account-form", ("Name", "Savings"));
-        await Post("/receipt-form", ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "100"));
-        await Post("/receipt-form", ("Date", "2026-03-20"), ("BankAccount", bank), ("Description", "Late payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
-        await Post("/payment-form", ("Date", "2026-03-25"), ("BankAccount", bank), ("Description", "Slow payee"), ("BankClearDate", "2026-04-02"), ("Lines[0].Amount", "30"));
+        await Post("/bank-receipt-form", ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Amount", "100"));
+        await Post("/bank-receipt-form", ("Date", "2026-03-20"), ("BankAccount", bank), ("Description", "Late payer"), ("BankClearStatus", "Pending"), ("Lines[0].Amount", "40"));
+        await Post("/bank-payment-form", ("Date", "2026-03-25"), ("BankAccount", bank), ("Description", "Slow payee"), ("BankClearDate", "2026-04-02"), ("Lines[0].Amount", "30"));
         await Post("/inter-account-transfer-form", ("Date", "2026-03-15"), ("PaidFrom", bank), ("ReceivedIn", savings), ("Amount", "200"));
         var statement = await Post("/bank-reconciliation-statement-form", ("Date", "2026-03-31"), ("BankAccount", bank));
         var view = "/bank-reconciliation-statement-view" + q + "&Key=" + statement;
@@ -100,7 +100,7 @@ public sealed class ReportPageTests(ServerFixture server)
         var bank = await Post("/bank-account-form", ("Name", "Main bank"));
         var first = await Post("/sales-invoice-form", ("IssueDate", "2026-01-10"), ("DueDate", "2026-01-20"), ("Reference", "1"), ("To", customer), ("Lines[0].Amount", "100"));
         await Post("/sales-invoice-form", ("IssueDate", "2026-03-20"), ("Reference", "2"), ("To", customer), ("Lines[0].Amount", "50"));
-        await Post("/receipt-form", ("Date", "2026-02-15"), ("Reference", "R1"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", first), ("Lines[0].Amount", "40"));
+        await Post("/bank-receipt-form", ("Date", "2026-02-15"), ("Reference", "R1"), ("BankAccount", bank), ("Customer", customer), ("SalesInvoice", first), ("Lines[0].Amount", "40"));
 
         var unpaid = await admin.PostAsync("/customer-statements-form" + q, Form(("StatementType", "UnpaidInvoices"), ("To", "2026-03-31")));
         var list = await admin.GetStringAsync(unpaid.Headers.Location!.ToString());
@@ -136,7 +136,7 @@ public sealed class ReportPageTests(ServerFixture server)
         var bank = await Post("/bank-account-form", ("Name", "Main bank"));
         var first = await Post("/purchase-invoice-form", ("IssueDate", "2026-02-01"), ("DueDate", "2026-02-10"), ("Reference", "P1"), ("From", supplier), ("Lines[0].Amount", "200"));
         await Post("/purchase-invoice-form", ("IssueDate", "2026-03-25"), ("Reference", "P2"), ("From", supplier), ("Lines[0].Amount", "30"));
-        await Post("/payment-form", ("Date", "2026-02-20"), ("Reference", "C1"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", first), ("Lines[0].Amount", "120"));
+        await Post("/bank-payment-form", ("Date", "2026-02-20"), ("Reference", "C1"), ("BankAccount", bank), ("Supplier", supplier), ("PurchaseInvoice", first), ("Lines[0].Amount", "120"));
 
         Assert.Matches(@"Theta</td>.*>2<.*110\.00", await admin.GetStringAsync("/supplier-statements-unpaid-invoices" + q + "&To=2026-03-31"));
         var moves = await admin.PostAsync("/supplier-statements-form" + q, Form(("StatementType", "Transactions"), ("From", "2026-02-15"), ("To", "2026-03-31")));
@@ -160,10 +160,10 @@ public sealed class ReportPageTests(ServerFixture server)
         new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" } });
         var shop = await Post("/tracking-code-form", ("Name", "Shop A"));
         var bank = await Post("/bank-account-form", ("Name", "Main bank"));
-        await Post("/receipt-form", ("Date", "2026-02-01"), ("BankAccount", bank), ("Lines[0].Amount", "100"), ("Lines[0].Account", sales.ToString()), ("Lines[0].TrackingCode", shop));
-        await Post("/receipt-form", ("Date", "2026-02-02"), ("BankAccount", bank), ("Lines[0].Amount", "30"), ("Lines[0].Account", sales.ToString()));
-        await Post("/payment-form", ("Date", "2026-03-03"), ("BankAccount", bank), ("Lines[0].Amount", "20"), ("Lines[0].Account", rent.ToString()));
-        await Post("/payment-form", ("Date", "2026-04-03"), ("BankAccount", bank), ("Lines[0].Amount", "5"), ("Lines[0].Account", rent.ToString()));
+        await Post("/bank-receipt-form", ("Date", "2026-02-01"), ("BankAccount", bank), ("Lines[0].Amount", "100"), ("Lines[0].Account", sales.ToString()), ("Lines[0].TrackingCode", shop));
+        await Post("/bank-receipt-form", ("Date", "2026-02-02"), ("BankAccount", bank), ("Lines[0].Amount", "30"), ("Lines[0].Account", sales.ToString()));
+        await Post("/bank-payment-form", ("Date", "2026-03-03"), ("BankAccount", bank), ("Lines[0].Amount", "20"), ("Lines[0].Account", rent.ToString()));
+        await Post("/bank-payment-form", ("Date", "2026-04-03"), ("BankAccount", bank), ("Lines[0].Amount", "5"), ("Lines[0].Account", rent.ToString()));
         var report = await Post("/tracking-exception-report-form", ("From", "2026-01-01"), ("To", "2026-03-31"));
         Assert.Contains("/tracking-exception-report-view?", await admin.GetStringAsync("/tracking-exception-report-list" + q));
 

@@ -4,6 +4,8 @@ namespace Manager.Model.Enums
     {
         Cleared,
         Pending,
+        // The name the conversion of a cash account into a bank account gives its transactions' status.
+        NotCleared = Pending,
     }
 
     public enum LatePaymentFees

@@ -63,13 +63,63 @@ namespace Manager.Query.GeneralLedger
         public ChartOfAccountsCategory Category { get; set; }
         public bool IsProfitAndLossAccount => Category == ChartOfAccountsCategory.Income || Category == ChartOfAccountsCategory.Expenses;
         public decimal Balance;
+        public bool IsCashOnHand => Key == GeneralLedger.CashOnHand;
         /// <summary>The kind of a control account, whose postings name sub-accounts (bank accounts, customers, …); none otherwise.</summary>
         public ControlAccountType? ControlAccountType;
     }
 
-    /// <summary>The ledger of one business: every posting its transactions make, in double entry.</summary>
-    public static class GeneralLedger
+    /// <summary>The ledger of one business: every posting its transactions make, in double entry. An instance lists the
+    /// postings of one business as an account's transactions show them (Entry).</summary>
+    public sealed class GeneralLedger : IEnumerable<GeneralLedger.Entry>
     {
+        /// <summary>A posting with its account, its cash account (on cash on hand), the object it comes from and the
+        /// postings that object makes to the other accounts.</summary>
+        public sealed class Entry
+        {
+            public sealed class ContraTransaction
+            {
+                /// <summary>The account's name.</summary>
+                public string Account;
+                public bool IsTaxTransaction;
+            }
+
+            public DateTime Date;
+            public string Description;
+            public string Contact;
+            public decimal AccountAmount;
+            public GeneralLedgerAccount GeneralLedgerAccount;
+            public CashAccount CashAccount;
+            public Model.Object Transaction;
+            public ContraTransaction[] ContraTransactions;
+        }
+
+        readonly Entry[] entries;
+
+        public GeneralLedger(Guid? fileId)
+        {
+            var objects = new ObjectStore();
+            var all = objects.Get(fileId ?? Guid.Empty).GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
+            var accounts = GetAccounts(objects, fileId ?? Guid.Empty).ToDictionary(x => x.Key);
+            var postings = GetTransactions(objects, fileId ?? Guid.Empty).ToArray();
+            var bySource = postings.ToLookup(x => x.Source);
+            GeneralLedgerAccount Account(Guid key) => accounts.TryGetValue(key, out var a) ? a : new GeneralLedgerAccount { Key = key };
+            entries = postings.Select(x => new Entry
+            {
+                Date = x.Date,
+                Description = x.Description,
+                Contact = x.Contact,
+                AccountAmount = x.AccountAmount,
+                GeneralLedgerAccount = Account(x.Account),
+                CashAccount = x.Account == CashOnHand && x.Subaccount != null && all.TryGetValue(x.Subaccount.Value, out var c) ? c as CashAccount : null,
+                Transaction = all.TryGetValue(x.Source, out var o) ? o : null,
+                ContraTransactions = bySource[x.Source].Where(y => y.Account != x.Account).Select(y => new Entry.ContraTransaction { Account = Account(y.Account).Name, IsTaxTransaction = y.IsTaxTransaction }).ToArray(),
+            }).ToArray();
+        }
+
+        public IEnumerator<Entry> GetEnumerator() => ((IEnumerable<Entry>)entries).GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
         // The built-in accounts the transactions post to.
         public static readonly Guid CashAtBank = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");
         public static readonly Guid CashOnHand = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f02");
@@ -92,7 +142,7 @@ namespace Manager.Query.GeneralLedger
         public static IEnumerable<GeneralLedgerTransaction> GetTransactions(ObjectStore objects, Guid fileId, AccountingBasis basis = AccountingBasis.Accrual) =>
             Ledger(objects, fileId, basis == AccountingBasis.Cash ? AccountingBasis.Cash : AccountingBasis.Accrual).Select(Project);
 
-        static GeneralLedgerTransaction Project(Extensions.Transaction t)
+        internal static GeneralLedgerTransaction Project(Extensions.Transaction t)
         {
             var a = t.Account;
             var (account, subaccount) =
@@ -134,19 +184,6 @@ namespace Manager.Query.GeneralLedger
                 Customer = t.Customer,
                 IsBalancing = t.Key != null && (t.SalesInvoice == t.Key || t.PurchaseInvoice == t.Key || t.Type == TransactionType.ExpenseClaim && a == ChartOfAccounts.ExpenseClaims),
             };
-        }
-
-        /// <summary>The postings one purchase invoice makes, as entered (a template's, not stored; before the ledger splits
-        /// tax off), over the business's objects.</summary>
-        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects)
-        {
-            var context = new Extensions.GeneralLedgerContext(objects);
-            return ((Extensions.ITransaction)invoice).GetTransactions(context).Select(x =>
-            {
-                context.PopulateAccountAmount(x);
-                context.PopulateBaseAmount(x);
-                return Project(x);
-            });
         }
 
         /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>
@@ -219,6 +256,22 @@ namespace Manager.Query.GeneralLedger
                     a.Name = name;
             }
             return accounts.ToArray();
+        }
+    }
+
+    public static class GeneralLedgerExtensions
+    {
+        /// <summary>The postings one purchase invoice makes, as entered (a template's, not stored; before the ledger splits
+        /// tax off), over the business's objects.</summary>
+        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects)
+        {
+            var context = new Extensions.GeneralLedgerContext(objects);
+            return ((Extensions.ITransaction)invoice).GetTransactions(context).Select(x =>
+            {
+                context.PopulateAccountAmount(x);
+                context.PopulateBaseAmount(x);
+                return GeneralLedger.Project(x);
+            });
         }
     }
 }

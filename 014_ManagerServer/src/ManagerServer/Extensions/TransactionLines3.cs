@@ -41,6 +41,11 @@ namespace ManagerServer.Extensions {
             // decimal-digit lookups depend on this being set.
             Currency = currency ?? baseCurrency;
         }
+        /// <summary>The form the bank receipt view names its options in: the lines in the currency shown (the others are
+        /// accepted; the table has no place for them).</summary>
+        public TransactionLines3(Manager.ObjectStore objects, Guid fileID, Manager.Model.TransactionLine[] lines, int? taxCodeUnitDecimals, string unitPricePrecisionExpression, bool showDividers, bool displayTaxAmountPerRow, string currencyExpression, Guid? showCurrencyColumn, Manager.Model.Enums.RoundingMethod roundingMethod, decimal roundingAmount, string totalStyles, decimal? foreignExchangeChargeTotal, int? unitTaxPrecision, bool renderLocationColumn, Guid? employee)
+            : this(objects, fileID, lines, currency: showCurrencyColumn, roundingMethod: roundingMethod) {
+        }
         public sealed class TaxComponent {
             public decimal TaxAmount;
             public decimal TaxExclusiveAmount;

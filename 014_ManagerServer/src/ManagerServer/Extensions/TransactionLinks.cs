@@ -6,9 +6,8 @@ using ManagerServer.HttpHandlers.Businesses.Business.CashTransactions;
 using ManagerServer.HttpHandlers.Businesses.Business.InterAccountTransfers;
 using ManagerServer.HttpHandlers.Businesses.Business.JournalEntries;
 using ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders;
-using ManagerServer.HttpHandlers.Businesses.Business.Payments;
+using ManagerServer.HttpHandlers.Businesses.Business.BankTransactions;
 using ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices;
-using ManagerServer.HttpHandlers.Businesses.Business.Receipts;
 using ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices;
 using Model = Manager.Model;
 using Type = Manager.Extensions.TransactionType;
@@ -26,14 +25,32 @@ namespace ManagerServer.Extensions
             var type => Strings.GetPropertyValue(type.ToString()),
         };
 
-        internal static HttpHandler GetUrl(this Transaction transaction, Guid fileId, Guid referrer)
+        /// <summary>What an object is called as a transaction (an account's list names its kind).</summary>
+        extension(Model.Object o)
         {
-            HttpHandler form = transaction.SourceType?.Name switch
+            internal string TransactionName => o switch
+            {
+                Model.BankReceipt or Model.CashReceipt or Model.Receipt => Strings.Receipt,
+                Model.BankPayment or Model.CashPayment or Model.Payment => Strings.Payment,
+                _ => Strings.GetPropertyValue(o.GetType().Name),
+            };
+
+            internal string GetName() => o.TransactionName;
+        }
+
+        internal static HttpHandler GetUrl(this Transaction transaction, Guid fileId, Guid referrer) => Edit(transaction.SourceType?.Name, fileId, transaction.Source, referrer);
+
+        internal static HttpHandler GetViewUrl(this Transaction transaction, Guid fileId) => View(transaction.SourceType?.Name, fileId, transaction.Source);
+
+        /// <summary>The page that edits the object of a type (by its name) under a key, none when no page does.</summary>
+        internal static HttpHandler Edit(string type, Guid? fileId, Guid key, Guid? referrer)
+        {
+            HttpHandler form = type switch
             {
                 nameof(Model.SalesInvoice) => new SalesInvoiceForm(),
                 nameof(Model.PurchaseInvoice) => new PurchaseInvoiceForm(),
-                nameof(Model.BankReceipt) => new ReceiptForm(),
-                nameof(Model.BankPayment) => new PaymentForm(),
+                nameof(Model.BankReceipt) => new BankReceiptForm(),
+                nameof(Model.BankPayment) => new BankPaymentForm(),
                 nameof(Model.CashReceipt) => new CashReceiptForm(),
                 nameof(Model.CashPayment) => new CashPaymentForm(),
                 nameof(Model.JournalEntry) => new JournalEntryForm(),
@@ -41,23 +58,25 @@ namespace ManagerServer.Extensions
                 nameof(Model.ManufacturingOrder) => new ManufacturingOrderForm(),
                 _ => null,
             };
-            return form == null ? null : With(form, fileId, transaction.Source, referrer);
+            return form == null ? null : With(form, fileId, key, referrer);
         }
 
-        internal static HttpHandler GetViewUrl(this Transaction transaction, Guid fileId)
+        internal static HttpHandler View(string type, Guid? fileId, Guid key)
         {
-            HttpHandler view = transaction.SourceType?.Name switch
+            HttpHandler view = type switch
             {
                 nameof(Model.SalesInvoice) => new SalesInvoiceView(),
+                nameof(Model.BankReceipt) => new BankReceiptView(),
+                nameof(Model.BankPayment) => new BankPaymentView(),
                 nameof(Model.CashReceipt) => new CashReceiptView(),
                 nameof(Model.CashPayment) => new CashPaymentView(),
                 nameof(Model.ManufacturingOrder) => new ManufacturingOrderView(),
                 _ => null,
             };
-            return view == null ? null : With(view, fileId, transaction.Source, null);
+            return view == null ? null : With(view, fileId, key, null);
         }
 
-        static HttpHandler With(HttpHandler handler, Guid fileId, Guid key, Guid? referrer)
+        static HttpHandler With(HttpHandler handler, Guid? fileId, Guid key, Guid? referrer)
         {
             handler.FileID = fileId;
             handler.Key = key;

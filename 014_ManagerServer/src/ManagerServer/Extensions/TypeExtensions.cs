@@ -24,8 +24,8 @@ using ManagerServer.HttpHandlers.Businesses.Business.Customers;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts;
 using Form = ManagerServer.HttpHandlers.Businesses.Business.Form;
 using CashAccountForm = ManagerServer.HttpHandlers.Businesses.Business.BankAndCashAccounts.CashAccountForm;
-using BankReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
-using BankPaymentForm = ManagerServer.HttpHandlers.Businesses.Business.Payments.PaymentForm;
+using BankReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankReceiptForm;
+using BankPaymentForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankPaymentForm;
 
 namespace ManagerServer.Extensions
 {

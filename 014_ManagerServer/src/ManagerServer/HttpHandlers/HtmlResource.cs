@@ -72,7 +72,8 @@ namespace ManagerServer.HttpHandlers
             InputText(@class: "form-control input-sm", width: 100, style: "margin-bottom: 0px; text-align: center", autofocus: false, placeholder: placeholder, dataBind: $"datePicker: {dataBindValue}");
         }
 
-        internal void Select2WithAutocomplete(string value = null, string filterBy = null, string style = null, string url = null, string placeholder = null) {
+        internal void Select2WithAutocomplete(string value = null, string filterBy = null, string style = null, string url = null, string placeholder = null, string styles = null) {
+            style ??= styles;
             string dataBind = $"select2data: {value}";
             if (!string.IsNullOrWhiteSpace(filterBy)) {
                 dataBind += $", attr: {{ 'data-autocomplete-filterby': {filterBy} }}";
@@ -112,8 +113,15 @@ namespace ManagerServer.HttpHandlers
             }
         }
 
-        internal void InputStringAutocomplete(string dataBindValue = null, string @class = null, string style = null, string placeholder = null, string autocomplete = null) {
-            InputText(@class: (@class + " form-control input-sm").Trim(), style: style, placeholder: placeholder, dataBind: $"value: {dataBindValue}, typeahead: '{autocomplete}'");
+        internal void InputStringAutocomplete(string dataBindValue = null, string @class = null, string style = null, string placeholder = null, string autocomplete = null, string styles = null, string url = null) {
+            autocomplete ??= url;
+            InputText(@class: (@class + " form-control input-sm").Trim(), style: style ?? styles, placeholder: placeholder, dataBind: $"value: {dataBindValue}, typeahead: '{autocomplete}'");
+        }
+
+        /// <summary>The lines grid in the form the bank payment form names its options: the amount, account and quantity
+        /// columns, the lines' currency (the others are accepted; the grid has no column for them).</summary>
+        internal void DisplayLines(string propertyName, Guid? fileId, bool hiddenColumns = false, bool disbursement = false, bool numbers = false, bool description = false, bool locations = false, bool quantity = false, bool unit = false, bool positiveUnits = false, bool allocation = false, bool amounts = false, bool amountSort = false, bool requireRate = false, bool invoices = false, bool contacts = false, bool reveneues = false, bool accounts = false, bool enableAccountCreation = false, bool displayAmountInAccountCurrency = false, bool lastColumnPadding = false, string currencyCalculation = null) {
+            Helpers.Forms.HtmlResourceExtension.DisplayLines(this, propertyName, fileId, amountColumn: amounts, accountColumn: accounts, qtyColumn: quantity, billableExpenses: disbursement, currencyExpression: currencyCalculation);
         }
 
         internal void HiddenRows(string term, int hidden, string undoUrl) {

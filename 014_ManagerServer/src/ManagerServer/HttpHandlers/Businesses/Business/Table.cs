@@ -58,6 +58,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public bool Sum;
             public bool IsBold;
             public bool IsUnsortable;
+            /// <summary>The column's total stands above the list (an account's balance).</summary>
+            public bool Banner;
+            /// <summary>A column beside it holds the running balance: its amounts summed from the oldest row (the last) up.</summary>
+            public bool Balance;
         }
 
         public sealed class Cell
@@ -137,12 +141,27 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 if (GetGroupButtonText() is string group)
                     using (Span(style: "margin-right: 10px; color: #666"))
                         Write(WebUtility.HtmlEncode(group) + ":");
-                foreach (var b in GetPrimaryButtons())
+                // A button without a page parts the others.
+                foreach (var b in GetPrimaryButtons().Where(x => x.HttpHandler != null))
                     using (PrimaryLink(b.HttpHandler.ToUrl()))
                         Write(WebUtility.HtmlEncode(b.Name));
             }
             var columns = GetColumns();
-            var rows = GetRows().Where(r => !Searchable() || string.IsNullOrWhiteSpace(Term) || r.Cells.Any(c => c?.Value != null && Normalization.Search(Text(c.Value), Term))).ToArray();
+            var all = GetRows().ToArray();
+            var balances = new Dictionary<Row, decimal>[columns.Length];
+            for (var i = 0; i < columns.Length; i++)
+            {
+                if (!columns[i].Balance && !columns[i].Banner)
+                    continue;
+                balances[i] = new Dictionary<Row, decimal>();
+                var sum = 0m;
+                foreach (var r in all.Reverse())
+                    balances[i][r] = sum += Amount(r.Cells[i]?.Value);
+                if (columns[i].Banner)
+                    using (Div(style: "margin-bottom: 10px; font-weight: bold"))
+                        Write(WebUtility.HtmlEncode(columns[i].Name) + ": " + Text(sum));
+            }
+            var rows = all.Where(r => !Searchable() || string.IsNullOrWhiteSpace(Term) || r.Cells.Any(c => c?.Value != null && Normalization.Search(Text(c.Value), Term))).ToArray();
             var sortBy = Array.FindIndex(columns, c => c.Name == SortBy);
             if (sortBy >= 0)
                 rows = rows.OrderBy(r => r.Cells[sortBy]?.Value is CurrencyAmount a ? a.Value : r.Cells[sortBy]?.Value).ToArray();
@@ -155,8 +174,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         using (Th())
                             Write("");
                     foreach (var c in columns)
+                    {
                         using (Th(style: "padding: 6px; text-align: " + Align(c)))
                             Write(WebUtility.HtmlEncode(c.Name));
+                        if (c.Balance)
+                            using (Th(style: "padding: 6px; text-align: right"))
+                                Write(Strings.Balance);
+                    }
                 }
                 foreach (var r in rows)
                     using (Tr(style: r.Inactive ? "color: #999" : null))
@@ -184,6 +208,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                                 else
                                     Write(Text(cell?.Value));
                             }
+                            if (columns[i].Balance)
+                                using (Td(style: "padding: 6px; text-align: right"))
+                                    Write(Text(balances[i][r]));
                         }
                     }
                 if (columns.Any(x => x.Sum))
@@ -193,7 +220,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                             using (Td())
                                 Write("");
                         for (var i = 0; i < columns.Length; i++)
-                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i])))
+                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]), colspan: columns[i].Balance ? 2 : null))
                                 if (columns[i].Sum && rows.Select(x => x.Cells[i].Value).OfType<CurrencyAmount>().Select(x => x.Currency).Distinct().Count() > 1)
                                     // Amounts in several currencies (accounts in their own) are totalled a currency each.
                                     Write(string.Join(" ", rows.Select(x => x.Cells[i].Value).OfType<CurrencyAmount>().GroupBy(x => x.Currency).Select(g => Text(new CurrencyAmount(g.Sum(x => x.Value), g.Key)))));
@@ -206,6 +233,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     using (DefaultLink(b.HttpHandler.ToUrl()))
                         Write(WebUtility.HtmlEncode(b.Name));
         }
+
+        static decimal Amount(object value) => value is decimal m ? m : value is CurrencyAmount a ? a.Value : 0m;
 
         static string Align(Column c) => c.Type == typeof(decimal) || c.Type == typeof(int) ? "right" : "left";
 

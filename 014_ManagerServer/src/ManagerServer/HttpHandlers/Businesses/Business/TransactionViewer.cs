@@ -18,6 +18,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected abstract Manager.Query.Posting[] GetTransactions();
 
+        /// <summary>The page that edits (views) the transaction a posting comes from, none when no page does.</summary>
+        public static HttpFramework.HttpHandler GetEditHandler(System.Guid? fileId, Manager.Model.Object transaction) => transaction == null ? null : TransactionLinks.Edit(transaction.GetType().Name, fileId, transaction.Key, null);
+
+        public static HttpFramework.HttpHandler GetViewHandler(System.Guid? fileId, Manager.Model.Object transaction) => transaction == null ? null : TransactionLinks.View(transaction.GetType().Name, fileId, transaction.Key);
+
         /// <summary>Amounts shown multiplied by minus one (credits as positive figures).</summary>
         protected virtual bool MultipleByOne() => false;
 

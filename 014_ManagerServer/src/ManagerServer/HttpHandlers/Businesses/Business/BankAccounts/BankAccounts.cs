@@ -7,9 +7,6 @@ using Manager.Model.Enums;
 using Manager.Query;
 using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankTransactions;
-// Until UncategorizedBankTransactions.cs builds (bank rules, tax codes, employees): the uncategorized count
-// leads to the account's transactions.
-using UncategorizedBankTransactions = ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankTransactions.BankAccountTransactions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {

@@ -104,8 +104,8 @@ $('#checkAll').click(function(){ $('input.bulk').not(this).prop('checked', this.
 
                                 using (var td = Td(Style: "width: 1px"))
                                 {
-                                    if (item.Type == typeof(BankPayment)) using (var a = A(new Business.Payments.PaymentForm { FileID = FileID, Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
-                                    if (item.Type == typeof(BankReceipt)) using (var a = A(new Business.Receipts.ReceiptForm { FileID = FileID, Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
+                                    if (item.Type == typeof(BankPayment)) using (var a = A(new Business.BankTransactions.BankPaymentForm { FileID = FileID, Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
+                                    if (item.Type == typeof(BankReceipt)) using (var a = A(new Business.BankTransactions.BankReceiptForm { FileID = FileID, Key = item.Key, Referrer = ToReferrer() }.ToUrl(), Class: "btn btn-default btn-xs")) Write(Strings.Edit);
                                 }
 
                                 using (var td = Td(Style: "text-align: center; width: 1px; white-space: nowrap; color: #666")) Write(item.Date.ToLocalShortDisplayString());

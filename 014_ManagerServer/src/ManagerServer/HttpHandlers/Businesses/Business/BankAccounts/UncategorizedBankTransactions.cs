@@ -10,6 +10,10 @@ using Manager;
 using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules;
 using ManagerServer.HttpHandlers.Businesses.Business.BankTransactions;
+// The business's tax codes and base currency as the query reads them; the form data parsed by the framework.
+using TaxCodes = Manager.Query.TaxCodes;
+using BaseCurrency = Manager.Query.BaseCurrency;
+using Serialization = HttpFramework.Serialization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {

@@ -6,6 +6,11 @@ using ManagerServer.Globalization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+// The payments out of a bank account are the bank payments; the bank payment form edits them.
+using Payment = Manager.Model.BankPayment;
+using PaymentForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankPaymentForm;
+using TaxCodes = ManagerServer.Extensions.TaxCodes;
+using Serialization = HttpFramework.Serialization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {

@@ -7,6 +7,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+// The receipts into a bank account are the bank receipts; the bank receipt form edits them.
+using Receipt = Manager.Model.BankReceipt;
+using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankReceiptForm;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 {

@@ -42,7 +42,7 @@ internal sealed class CashAccountTransactions : Table
         ];
     }
 
-    internal override string GetTitle()
+    protected override string GetTitle()
     {
         // Null-conditional because the file may not be loaded; a missing account yields an empty
         // title instead of an error.
@@ -125,7 +125,7 @@ internal sealed class CashAccountTransactions : Table
 
             var account = string.Empty;
 
-            if (transaction.Transaction is Receipt || transaction.Transaction is Payment)
+            if (transaction.Transaction is Receipt || transaction.Transaction is Payment || transaction.Transaction is CashTransaction || transaction.Transaction is BankReceipt || transaction.Transaction is BankPayment)
             {
                 // Tax lines are left out so only the real counter accounts show; Distinct
                 // collapses several lines posted to the same account into one name.

@@ -10,6 +10,7 @@ using Manager;
 using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query;
+using Serialization = HttpFramework.Serialization;
 
 /// <summary>
 /// Swaps an account between the bank and cash kinds while keeping its Key, so existing transactions
@@ -47,7 +48,7 @@ internal sealed class ConvertCashBankAccount : BusinessTemplate
 
                         using (this.Div(class_: "controls"))
                         {
-                            using (this.Select("Account", class_: "form-control", style: "width: auto"))
+                            using (this.Select(name: "Account", class_: "form-control", style: "width: auto"))
                             {
                                 // Empty first option, so nothing is converted unless the user
                                 // picks an account.

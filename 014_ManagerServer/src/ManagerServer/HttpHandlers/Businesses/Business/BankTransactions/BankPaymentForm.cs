@@ -3,13 +3,11 @@ using System.Linq;
 using HttpFramework;
 using Manager;
 using ManagerServer.Globalization;
-using Manager.Menus;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts;
 using ManagerServer.Helpers.Forms;
-using ManagerServer.Menus;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
 {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Manager;
-using Manager.Enumerations;
 using ManagerServer.Globalization;
-using Manager.Menus;
 using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Extensions;

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using Manager;
 using HttpFramework;
 using ManagerServer.Extensions;
+using Enums = Manager.Model.Enums;
+using Serialization = Manager.Serialization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
 {

@@ -1,5 +1,7 @@
 using Manager;
 using Manager.Model;
+// The bank reconciliations are the model's bank reconciliation statements.
+using BankReconciliation = Manager.Model.BankReconciliationStatement;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
 {

@@ -168,7 +168,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
             // code deletes nothing and relies on the writes replacing them.
             this.Objects.PutMany(this.FileID.Value, objsToPut.ToArray());
 
-            this.Response.Redirect(new BankAccounts.BankAccounts { FileID = this.FileID }.ToUrl());
+            this.Response.Redirect(new ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankAccounts { FileID = this.FileID }.ToUrl());
         }
     }
 }

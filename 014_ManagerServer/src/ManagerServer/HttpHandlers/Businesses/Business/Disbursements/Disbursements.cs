@@ -5,8 +5,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
     using System;
     using System.Linq;
     // The list's receipt and payment forms (of a BankAccounts namespace the tree lacks) are the built ones.
-    using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
-    using PaymentForm = ManagerServer.HttpHandlers.Businesses.Business.Payments.PaymentForm;
+    using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankReceiptForm;
+    using PaymentForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankPaymentForm;
 
     /// <summary>
     /// Table page listing every disbursement in the file, newest first, with the amount linked to

@@ -1,15 +1,21 @@
-using System;
 using Manager.Model;
+using ManagerServer.HttpHandlers.Businesses.Business.BankTransactions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Payments
 {
     /// <summary>
-    /// The Vue form base class supplies all behaviour for payments; BankAccount presets a new one.
+    /// The payment form the older pages name: the bank payment form, given the account the money is paid from as
+    /// CreditAccount and the invoice it settles as PurchaseInvoice (the line is the invoice's supplier's).
     /// </summary>
-    internal sealed class PaymentForm : NakedVueForm<BankPayment>
+    internal sealed class PaymentForm : BankPaymentForm
     {
-        public Guid? BankAccount;
+        public Guid? CreditAccount, PurchaseInvoice;
 
-        protected override void BeforeCreateOrUpdate(BankPayment o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<BankPayment>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
+        protected override void PreGet(BankPayment o)
+        {
+            (BankAccount, Invoice) = (BankAccount ?? CreditAccount, Invoice ?? PurchaseInvoice);
+            Account ??= Objects.Get(FileID.Value).OfType<PurchaseInvoice>().SingleOrDefault(x => x.Key == Invoice)?.From;
+            base.PreGet(o);
+        }
     }
 }

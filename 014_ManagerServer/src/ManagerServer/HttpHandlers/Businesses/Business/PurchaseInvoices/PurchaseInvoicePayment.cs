@@ -5,6 +5,7 @@ using ManagerServer.Extensions;
 using System;
 using System.CodeDom.Compiler;
 using System.Linq;
+using Serialization = HttpFramework.Serialization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 {
@@ -119,7 +120,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 			{
 				// Fields taken from this page's own query values are forwarded unchanged; only
 				// CreditAccount comes from the posted form.
-				Response.RedirectLocation = new Businesses.Business.BankAccounts.PaymentForm
+				Response.RedirectLocation = new Business.Payments.PaymentForm
 				{
 					Amount = Amount,
 					FileID = FileID,

@@ -1,12 +1,22 @@
 using Manager.Model;
+using ManagerServer.HttpHandlers.Businesses.Business.BankTransactions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Receipts
 {
     /// <summary>
-    /// The Vue form base class supplies all behaviour for receipts.
+    /// The receipt form the older pages name: the bank receipt form, given the account the money is received in as
+    /// DebitAccount and the invoice it settles as SalesInvoice (the line is the invoice's customer's, as the bank receipt
+    /// form's lines from a customer's invoices are).
     /// </summary>
-    internal sealed class ReceiptForm : NakedVueForm<BankReceipt>
+    internal sealed class ReceiptForm : BankReceiptForm
     {
-        protected override void BeforeCreateOrUpdate(BankReceipt o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<BankReceipt>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
+        public Guid? DebitAccount, SalesInvoice;
+
+        protected override void PreGet(BankReceipt o)
+        {
+            (BankAccount, Invoice) = (BankAccount ?? DebitAccount, Invoice ?? SalesInvoice);
+            Account ??= Objects.Get(FileID.Value).OfType<SalesInvoice>().SingleOrDefault(x => x.Key == Invoice)?.To;
+            base.PreGet(o);
+        }
     }
 }

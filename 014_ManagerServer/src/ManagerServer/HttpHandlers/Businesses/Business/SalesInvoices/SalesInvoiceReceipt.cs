@@ -3,12 +3,10 @@ using System.Linq;
 using Manager;
 using Manager.Extensions;
 using Manager.Model;
-using Manager.Prelude;
-using Manager.Rules;
-using Manager.Web;
 using HttpFramework.Html;
 using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.BankAccounts;
+using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 {

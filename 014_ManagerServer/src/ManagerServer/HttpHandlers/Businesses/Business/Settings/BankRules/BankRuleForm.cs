@@ -7,5 +7,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules
     /// </summary>
     internal sealed class BankRuleForm : NakedVueForm<BankRule>
     {
+        /// <summary>A new rule from an uncategorized transaction takes its bank account and description.</summary>
+        public Guid? BankAccount;
+        public string Description;
     }
 }
