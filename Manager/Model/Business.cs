@@ -515,6 +515,8 @@ namespace Manager.Model
         public DateTime Date;
         [References(typeof(BankAccount))]
         public Guid? BankAccount;
+
+        public override string ToString() => Date.ToString("yyyy-MM-dd");
     }
 
     /// <summary>The closing balance a bank statement shows for an account at a date.</summary>

@@ -244,6 +244,9 @@ namespace Manager.Model
             var lines = Postings.Lines(Lines).Select(x => Postings.Flag(Postings.Line(c, this, type, Date, x, sign * c.GetGrossAmount(x, Postings.Total(x), false), Description, Reference, currency, sign < 0, sign))).ToArray();
             var cash = Postings.Flag(Postings.Post(this, type, Date, ChartOfAccounts.CashOnHand, 0, Description, Reference, currency));
             cash.CashAccount = CashAccount;
+            // A cash account converted into a bank account (under its key) keeps its transactions, now the bank account's.
+            if (CashAccount != null && c.BankAccounts.ContainsKey(CashAccount.Value))
+                (cash.Account, cash.CashAccount, cash.BankAccount) = (ChartOfAccounts.CashAtBank, null, CashAccount);
             return Postings.Balanced(lines, cash);
         }
     }

@@ -33,6 +33,8 @@ namespace Manager.Query
             BankReceipt,
             BankPayment,
             InterAccountTransfer,
+            CashReceipt,
+            CashPayment,
         }
 
         public sealed class Item : AccountTransactionItem<ItemType>
@@ -68,6 +70,15 @@ namespace Manager.Query
             {
                 var item = Make(p.Key, ItemType.BankPayment, p.BankAccount, -(p.Lines ?? new TransactionLine[0]).Sum(x => x.Amount));
                 (item.Date, item.Reference, item.Description, item.Contact, item.Status, item.ClearDate, item.CustomFields) = (p.Date, p.Reference, p.Description, Contact(p.Supplier, p.Payee), p.BankClearStatus, p.BankClearDate, p.CustomFields);
+                items.Add(item);
+            }
+            // A cash account converted into a bank account (under its key) keeps its cash receipts and payments: cleared on
+            // their dates, as they carry no clearing status.
+            foreach (var t in all.OfType<CashTransaction>().Where(x => x.CashAccount != null && accounts.ContainsKey(x.CashAccount.Value)))
+            {
+                var sign = t is CashReceipt ? 1 : -1;
+                var item = Make(t.Key, sign > 0 ? ItemType.CashReceipt : ItemType.CashPayment, t.CashAccount, sign * (t.Lines ?? new TransactionLine[0]).Where(x => x != null).Sum(GeneralLedger.GeneralLedger.LineTotal));
+                (item.Date, item.Reference, item.Description, item.Contact, item.Status, item.ClearDate, item.CustomFields) = (t.Date, t.Reference, t.Description, (t as CashReceipt)?.Payer ?? (t as CashPayment)?.Payee, BankClearStatus.Cleared, t.Date, t.CustomFields);
                 items.Add(item);
             }
             foreach (var t in all.OfType<InterAccountTransfer>())

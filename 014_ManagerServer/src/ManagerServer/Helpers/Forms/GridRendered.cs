@@ -28,6 +28,9 @@ namespace ManagerServer.Helpers.Forms
 
         public void Render(string propertyName, Guid? fileId, bool debitsCreditsColumn, bool unitPriceColumn, bool salesInvoiceItemColumn, bool taxLiabilityAccount, bool accountsReceivableAccount, bool accountsPayableAccount, bool retainedEarningsAccount, bool expenseCategoryFirst, bool amountColumn, bool purchaseInvoiceItemsColumn, bool discountColumn, bool inventoryOnHandAccount, bool notExposed1, bool accountColumn, bool qtyColumn, bool fixedAssets, bool capitalAccounts, bool workInProgressIncome, bool notExposed2, bool gainLossOnDisposal, bool employeeClearingAccount, bool payrollLiabilities, bool expenseClaims, bool billableExpenses, bool billableExpensesWithoutSubaccount, string currencyExpression, bool intangibleAssets, bool withholdingTax, bool freightIn, bool trackingCodes, Guid? customFields)
         {
+            // A call that turns on no column (the bank receipt form's) gets what a receipt's line needs: its account and amount.
+            if (!(accountColumn || amountColumn || unitPriceColumn || qtyColumn || salesInvoiceItemColumn || purchaseInvoiceItemsColumn))
+                accountColumn = amountColumn = true;
             // The columns in order: header and the cell writing the line's input.
             var columns = new List<(string Header, Action Cell)>();
             // Purchases pick from the purchase items; sales from the inventory items (the sales item autocomplete answers another shape).

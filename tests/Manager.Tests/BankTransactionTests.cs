@@ -1,0 +1,190 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using static Manager.Tests.ServerFixture;
+
+namespace Manager.Tests;
+
+/// <summary>The first commit's bank transaction pages: the list and its forms, the uncategorized transactions and the
+/// bank rules, the conversions between cash and bank accounts, an invoice's receipt and payment.</summary>
+[Collection("server")]
+public sealed class BankTransactionTests(ServerFixture server)
+{
+    sealed record Shop(HttpClient Admin, Guid File, string Bank, Guid Sales, Guid Rent)
+    {
+        public string Q => "FileID=" + File;
+
+        public async Task<string> Post(string page, params (string, string)[] fields)
+        {
+            var response = await Admin.PostAsync(page + (page.Contains('?') ? "&" : "?") + Q, Form(fields));
+            Assert.True(response.StatusCode is HttpStatusCode.OK or HttpStatusCode.Redirect, page + ": " + response.StatusCode);
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        /// <summary>The page's text, its tags taken out and its spaces run together.</summary>
+        public async Task<string> Text(string page) => Regex.Replace(Regex.Replace(await Admin.GetStringAsync(page + (page.Contains('?') ? "&" : "?") + Q), "<[^>]+>", " "), @"\s+", " ");
+    }
+
+    async Task<Shop> Business(string name)
+    {
+        var admin = await server.Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", name)));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == name).Key;
+        var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().PutMany(file, [new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" }]);
+        var bank = await (await admin.PostAsync("/bank-account-form?FileID=" + file, Form(("Name", "Main bank"), ("StartingBalance", "1000")))).Content.ReadAsStringAsync();
+        return new Shop(admin, file, bank, sales, rent);
+    }
+
+    [Fact]
+    public async Task A_receipt_and_a_payment_entered_through_the_bank_forms_show_on_the_list_the_bank_account_and_the_summary()
+    {
+        var shop = await Business("Bank forms shop");
+        var list = await shop.Admin.GetStringAsync("/bank-transactions?" + shop.Q);
+        // The list's buttons lead to the forms; each posts its fields as its hidden inputs name them.
+        foreach (var (button, fields) in new[]
+        {
+            ("Receive money", new[] { ("Date", "2026-03-05"), ("Reference", "R1"), ("BankAccount", shop.Bank), ("Payer", "Walk-in"), ("Lines", "1"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "100.00"), ("BankClearStatus", "Cleared"), ("Key", "") }),
+            ("Spend money", new[] { ("Date", "2026-03-06"), ("Reference", "P1"), ("BankAccount", shop.Bank), ("Payee", "Landlord"), ("Lines", "1"), ("Lines[0].Account", shop.Rent.ToString()), ("Lines[0].Amount", "30.00"), ("BankClearStatus", "Pending"), ("Key", "") }),
+        })
+        {
+            var url = WebUtility.HtmlDecode(Regex.Match(list, "href=\"([^\"]+)\">" + button + "<").Groups[1].Value);
+            var form = await shop.Admin.GetStringAsync(url);
+            Assert.Matches("(?s)>Account<.*>Amount<.*foreach: Lines.*name: &#39;Lines\\[", form);
+            var action = WebUtility.HtmlDecode(Regex.Match(form, "id=\"objectForm\" action=\"([^\"]+)\"").Groups[1].Value);
+            var key = await (await shop.Admin.PostAsync(action, Form(fields))).Content.ReadAsStringAsync();
+            Assert.True(Guid.TryParse(key, out _));
+        }
+
+        var transactions = await shop.Text("/bank-transactions");
+        Assert.Matches("3/6/2026 P1 Landlord Main bank -30.00 Pending .*3/5/2026 R1 Walk-in Main bank 100.00 Cleared", transactions);
+        Assert.Contains("Main bank 1,100.00 -30.00 1,070.00", await shop.Text("/bank-accounts"));
+        var summary = await shop.Text("/summary");
+        Assert.Contains("Cash at bank 1,070.00", summary);
+        Assert.Contains("Sales 100.00", summary);
+        Assert.Contains("Rent 30.00", summary);
+    }
+
+    [Fact]
+    public async Task An_imported_statement_stands_in_suspense_until_a_bank_rule_or_a_recode_gives_its_lines_accounts()
+    {
+        var shop = await Business("Statement shop");
+        var member = await shop.Post("/member-form", ("Name", "Owner"));
+        // The header and a line without an amount are left out.
+        await shop.Post("/import-bank-statement-form", ("BankAccount", shop.Bank), ("Content", "Date,Description,Amount\n2026-04-01,Coffee shop card,-12.50\n2026-04-02,Interest credit,3.20\n2026-04-03,Owner drawings,-50\n2026-04-04,Torn line,\n"));
+        Assert.Contains("Suspense 59.30", await shop.Text("/summary"));
+        Assert.Matches(@"uncategorized-bank-transactions\?BankAccount=" + shop.Bank + "[^>]*>3<", await shop.Admin.GetStringAsync("/bank-accounts?" + shop.Q));
+
+        // A rule codes what its text matches on its bank account: an account, or a member's capital account.
+        await shop.Post("/bank-rule-form", ("BankAccount", shop.Bank), ("Description", "coffee"), ("GeneralLedgerAccount", shop.Rent.ToString()));
+        await shop.Post("/bank-rule-form", ("Description", "drawings"), ("GeneralLedgerAccount", Manager.Model.ChartOfAccounts.CapitalAccounts.ToString()), ("CapitalAccount", member));
+        var page = await shop.Admin.GetStringAsync("/uncategorized-bank-transactions?BankAccount=" + shop.Bank + "&" + shop.Q);
+        Assert.Contains("Description=Interest%20credit", page);
+        var items = Regex.Matches(page, "name=\"(Items\\[\\d\\]\\.\\w+)\" value=\"([^\"]+)\"").Select(x => (x.Groups[1].Value, x.Groups[2].Value)).ToArray();
+        Assert.Equal(6, items.Length);
+        await shop.Post("/uncategorized-bank-transactions?BankAccount=" + shop.Bank, [.. items, ("Items", "2")]);
+
+        var summary = await shop.Text("/summary");
+        Assert.Contains("Suspense -3.20", summary);
+        Assert.Contains("Rent 12.50", summary);
+        Assert.Matches("Capital accounts -?50.00", summary);
+
+        // Find and recode: the lines holding the term, coded to the account chosen.
+        var found = await shop.Admin.GetStringAsync("/find-and-recode-bank-transactions?Term=interest&" + shop.Q);
+        var line = Assert.Single(Regex.Matches(found, "name=\"Lines\" value=\"([^\"]+)\"")).Groups[1].Value;
+        await shop.Post("/find-and-recode-bank-transactions?Term=interest", ("Lines", line), ("Account", shop.Sales.ToString()));
+        summary = await shop.Text("/summary");
+        Assert.DoesNotContain("Suspense", summary);
+        Assert.Contains("Sales 3.20", summary);
+        Assert.Contains("Main bank 940.70", summary);
+    }
+
+    [Fact]
+    public async Task Uncategorized_receipts_and_payments_are_those_of_the_account_with_no_line_coded_and_a_bulk_update_codes_them()
+    {
+        var shop = await Business("Older names shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Kappa"));
+        var other = await shop.Post("/bank-account-form", ("Name", "Other bank"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-05-01"), ("BankAccount", shop.Bank), ("Payer", "Unknown"), ("Lines[0].Amount", "40"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-05-02"), ("BankAccount", shop.Bank), ("Payer", "Kappa"), ("Lines[0].Account", customer), ("Lines[0].Amount", "15"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-05-03"), ("BankAccount", other), ("Payer", "Elsewhere"), ("Lines[0].Amount", "5"));
+        await shop.Post("/bank-payment-form", ("Date", "2026-05-04"), ("BankAccount", shop.Bank), ("Payee", "Landlord"), ("Lines[0].Amount", "25"));
+
+        var receipts = await shop.Admin.GetStringAsync("/uncategorized-receipts?DebitAccountID=" + shop.Bank + "&" + shop.Q);
+        var key = Assert.Single(Regex.Matches(receipts, "name=\"Keys\" value=\"([^\"]+)\"")).Groups[1].Value;
+        Assert.Contains("Unknown", receipts);
+        Assert.DoesNotContain("Elsewhere", receipts);
+        await shop.Post("/uncategorized-receipts?DebitAccountID=" + shop.Bank, ("Keys", key), ("CreditAccountID", shop.Sales.ToString()), ("Payer", "Market"));
+        var payments = await shop.Admin.GetStringAsync("/uncategorized-payments?CreditAccountID=" + shop.Bank + "&" + shop.Q);
+        key = Assert.Single(Regex.Matches(payments, "name=\"Keys\" value=\"([^\"]+)\"")).Groups[1].Value;
+        await shop.Post("/uncategorized-payments?CreditAccountID=" + shop.Bank, ("Keys", key), ("DebitAccountID", shop.Rent.ToString()));
+
+        Assert.Contains(">Empty<", await shop.Admin.GetStringAsync("/uncategorized-receipts?DebitAccountID=" + shop.Bank + "&" + shop.Q));
+        Assert.Contains("Market", await shop.Text("/bank-transactions"));
+        var summary = await shop.Text("/summary");
+        Assert.Contains("Sales 40.00", summary);
+        Assert.Contains("Rent 25.00", summary);
+        Assert.Contains("Suspense -5.00", summary);
+    }
+
+    [Fact]
+    public async Task An_invoice_s_receipt_and_payment_go_through_the_bank_forms_with_the_invoice_s_contact_and_settle_it()
+    {
+        var shop = await Business("Invoice payments shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Beta Co"));
+        var supplier = await shop.Post("/supplier-form", ("Name", "Zeta Supplies"));
+        var sale = await shop.Post("/sales-invoice-form", ("IssueDate", "2026-03-01"), ("Reference", "S-1"), ("To", customer), ("Lines[0].Amount", "150"), ("Lines[0].Account", shop.Sales.ToString()));
+        var purchase = await shop.Post("/purchase-invoice-form", ("IssueDate", "2026-03-02"), ("Reference", "P-1"), ("From", supplier), ("Lines[0].Amount", "200"), ("Lines[0].Account", shop.Rent.ToString()));
+
+        foreach (var (page, account, invoice, amount) in new[] { ("/sales-invoice-receipt?SalesInvoice=" + sale + "&Amount=150&Customer=Beta", "DebitAccount", sale, "60"), ("/purchase-invoice-payment?PurchaseInvoice=" + purchase + "&Amount=200&Supplier=Zeta", "CreditAccount", purchase, "120") })
+        {
+            Assert.Contains("value=\"" + shop.Bank + "\">Main bank", await shop.Admin.GetStringAsync(page + "&" + shop.Q));
+            // No account chosen: the page again.
+            Assert.Equal(HttpStatusCode.OK, (await shop.Admin.PostAsync(page + "&" + shop.Q, Form((account, "")))).StatusCode);
+            var next = (await shop.Admin.PostAsync(page + "&" + shop.Q, Form((account, shop.Bank)))).Headers.Location!.ToString();
+            var form = await shop.Admin.GetStringAsync(next);
+            var contact = invoice == sale ? customer : supplier;
+            Assert.Contains("viewModel.BankAccount({ id: \"" + shop.Bank + "\"", form);
+            Assert.Contains("viewModel.Lines()[0].Account({ id: \"" + contact + "\"", form);
+            Assert.Contains("viewModel.Lines()[0].Invoice({ id: \"" + invoice + "\"", form);
+            var action = WebUtility.HtmlDecode(Regex.Match(form, "id=\"objectForm\" action=\"([^\"]+)\"").Groups[1].Value);
+            await shop.Admin.PostAsync(action, Form(("Date", "2026-03-10"), ("BankAccount", shop.Bank), ("Lines", "1"), ("Lines[0].Account", contact), ("Lines[0].Invoice", invoice), ("Lines[0].Amount", amount), ("BankClearStatus", "Cleared")));
+        }
+
+        Assert.Matches("S-1 Beta Co 150.00 90.00", await shop.Text("/sales-invoices"));
+        Assert.Matches("P-1 Zeta Supplies 200.00 80.00", await shop.Text("/purchase-invoices"));
+        var summary = await shop.Text("/summary");
+        Assert.Contains("Cash at bank 940.00", summary);
+        Assert.Contains("Accounts receivable 90.00", summary);
+        Assert.Contains("Accounts payable 80.00", summary);
+    }
+
+    [Fact]
+    public async Task Converting_between_cash_and_bank_accounts_keeps_each_account_s_transactions_and_balance()
+    {
+        var shop = await Business("Converting shop");
+        var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "50"));
+        await shop.Post("/cash-receipt-form", ("Date", "2026-03-20"), ("CashAccount", till), ("Payer", "Walk-in"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "25"));
+        // The cash account's new receipt is the bank receipt form's, into the cash account.
+        var list = await shop.Admin.GetStringAsync("/cash-account-transactions?CashAccount=" + till + "&" + shop.Q);
+        Assert.Contains("href=\"/receipt-form?BankAccount=" + till, list);
+        await shop.Post("/receipt-form?BankAccount=" + till, ("Date", "2026-03-21"), ("BankAccount", till), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "10"));
+        Assert.Matches("Receipt Sales 10.00 85.00 .*Receipt Sales 25.00 75.00 .*50.00 50.00", await shop.Text("/cash-account-transactions?CashAccount=" + till));
+
+        // The newer conversion keeps the account's key; its transactions, cash or bank, follow it into the bank accounts.
+        var bytes = "FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(shop.File.ToString("N")));
+        var converted = await shop.Admin.PostAsync("/convert-cash-bank-account?" + bytes, Form(("Account", till)));
+        Assert.StartsWith("/bank-and-cash-accounts?", converted.Headers.Location!.ToString());
+        Assert.Contains("Bank Accounts Main bank 1,000.00 Till 85.00 Cash Accounts", Regex.Replace(Regex.Replace(await shop.Admin.GetStringAsync(converted.Headers.Location!.ToString()), "<[^>]+>", " "), @"\s+", " "));
+        var summary = await shop.Text("/summary");
+        Assert.Contains("Cash at bank 1,085.00", summary);
+        Assert.DoesNotContain("Suspense", summary);
+        Assert.Contains("Till 85.00 Never", await shop.Text("/bank-accounts"));
+
+        // Back into a cash account, then the older conversion: the cash receipts become pending bank receipts.
+        await shop.Admin.PostAsync("/convert-cash-bank-account?" + bytes, Form(("Account", till)));
+        Assert.Contains("Cash on hand 85.00", await shop.Text("/summary"));
+        await shop.Admin.PostAsync("/convert-into-bank-account?" + shop.Q, Form(("CashAccount", till)));
+        Assert.Contains("Till 60.00 25.00 85.00", await shop.Text("/bank-accounts"));
+        Assert.Contains("Cash at bank 1,085.00", await shop.Text("/summary"));
+    }
+}
