@@ -517,8 +517,8 @@ namespace HttpFramework
             Input("radio", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), name, Pick(style, style_, Style, styles), value, disabled, null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), null, null, null, ("checked", checked_ ?? @checked));
         }
 
-        /// <summary>A checkbox bound to the view model's field named by checked_ (the summary's customize form).</summary>
-        /// <summary>Positionally (InputCheckbox("checkAll")) the pages that check every row by script give its id: it is written as both.</summary>
+        /// <summary>A checkbox bound to the view model's field named by checked_ (the summary's customize form); the pages that
+        /// give it positionally (InputCheckbox("checkAll")) check every row by script through its id, so it is written as both.</summary>
         public void InputCheckbox(string checked_) => InputCheckbox(id: checked_, dataBind: "checked: " + checked_);
 
         /// <summary>The settings pages' positional form: id, class, style, name, value, title, checked, data-bind, then unused ones.</summary>
