@@ -40,14 +40,22 @@ internal sealed class LegacySessionRuntimeState : ILegacySessionRuntimeState
 
     public bool InitStarted => InitState != LegacyInitState.NotStarted;
 
-    /// <summary>True for the first caller only; init then counts as in progress.</summary>
+    /// <summary>
+    /// True for the first caller only, or again once init failed (a new command retries it); init
+    /// then counts as in progress.
+    /// </summary>
     public bool TryBeginInit()
     {
         lock (_gate)
         {
-            if (_initState != LegacyInitState.NotStarted)
+            if (_initState is not (LegacyInitState.NotStarted or LegacyInitState.Failed))
             {
                 return false;
+            }
+
+            if (_initCompletion.Task.IsCompleted)
+            {
+                _initCompletion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             }
 
             _initState = LegacyInitState.InProgress;

@@ -1,12 +1,13 @@
 using QuataVik.Services.Abstractions;
 using QuataVik.Services.Logging;
+using QuataVik.Services.Startup;
 using QuataVik.Services.UI;
 
 namespace QuataVik.Services.Runtime;
 
 /// <summary>
 /// End of a legacy run: looks for an update first (unless a manual command suppressed it), then a
-/// daemon hides its window and keeps running, while any other run writes its exit diagnostics and
+/// daemon hides a command's window (not its own, opened from the tray) and keeps running, while any other run writes its exit diagnostics and
 /// closes every window with the run's exit code.
 /// </summary>
 internal sealed class LegacyShutdownOrchestrator : ILegacyShutdownOrchestrator
@@ -39,7 +40,14 @@ internal sealed class LegacyShutdownOrchestrator : ILegacyShutdownOrchestrator
 
         if (isDaemon)
         {
-            _scheduler.PostToUi(() => host.Window.Hide());
+            // The daemon's own window, opened from the tray, had no command to finish: it stays.
+            _scheduler.PostToUi(() =>
+            {
+                if (host.Window is not IMainWindowShell { CurrentMode: AppWindowMode.Daemon })
+                {
+                    host.Window.Hide();
+                }
+            });
             return;
         }
 

@@ -210,6 +210,14 @@ internal sealed class DaemonHostService : IDaemonHostService
 
         _tray.IsVisible = true;
 
+        // Avalonia 12 shows a tray icon once it is among the application's tray icons.
+        if (Application.Current is { } app)
+        {
+            var icons = TrayIcon.GetIcons(app) ?? new TrayIcons();
+            icons.Add(_tray);
+            TrayIcon.SetIcons(app, icons);
+        }
+
         desktop.Exit += (_, _) =>
         {
             // Остановить все периодические задачи (CancellationTokenSources, ITimers) ДО остального.
