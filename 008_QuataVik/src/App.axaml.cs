@@ -90,7 +90,7 @@ public partial class App : Application
                 continue;
             }
 
-            // Flags and numbers are stored typed, the way the app sets them itself.
+            // Flags, numbers and ids are stored typed, the way the app sets them itself.
             if (bool.TryParse(value, out var flag))
             {
                 appConfig.Set(key, flag);
@@ -98,6 +98,10 @@ public partial class App : Application
             else if (long.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var number))
             {
                 appConfig.Set(key, number);
+            }
+            else if (Guid.TryParse(value, out var id))
+            {
+                appConfig.Set(key, id);
             }
             else
             {
