@@ -4,8 +4,10 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using QuataVik.Infrastructure.Windows;
 using QuataVik.Services;
 using QuataVik.Services.Abstractions;
+using QuataVik.Services.Logging;
 using QuataVik.Services.Startup;
 
 namespace QuataVik;
@@ -37,7 +39,22 @@ public partial class App : Application
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             desktop.Exit += (_, _) => _lifetimeCts.Cancel();
+            // One instance runs: a second start hands its arguments (a link) to it and ends.
+            var instance = SingleInstanceWindows.InitializeCore(
+                desktop.Args ?? [],
+                Services.GetRequiredService<IAppLifecycleCoordinator>(),
+                FastLog.Wrap(NLog.LogManager.GetCurrentClassLogger()),
+                _lifetimeCts.Token,
+                () => Services.GetRequiredService<IAppSettings>().GetLocal().RunAsDaemon);
+            if (instance == SingleInstanceOutcome.ForwardedToPrimary)
+            {
+                Avalonia.Threading.Dispatcher.UIThread.Post(() => desktop.Shutdown());
+                return;
+            }
+
             StartupTask = StartAsync(desktop.Args ?? [], _lifetimeCts.Token);
+            // Links a second start parked while this instance did not answer run once it started.
+            StartupTask.ContinueWith(_ => SingleInstanceWindows.DrainPendingInvocations(), TaskContinuationOptions.OnlyOnRanToCompletion);
             StartupTask.ContinueWith(
                 task => NLog.LogManager.GetCurrentClassLogger().Error(task.Exception, "Startup failed."),
                 TaskContinuationOptions.OnlyOnFaulted);

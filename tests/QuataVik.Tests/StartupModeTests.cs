@@ -106,14 +106,20 @@ public sealed class StartupModeTests
     }
 
     [Fact]
-    public async Task A_getcurrentconfiguration_link_handed_to_the_daemon_answers_the_snapshot()
+    public async Task A_getcurrentconfiguration_link_of_a_second_start_is_answered_by_the_running_daemon()
     {
         using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var requestId = Guid.NewGuid();
         (await http.PostAsync("/standin/requests", Json(new { IdPropojkaRequest = requestId, CommandData = new { } }))).EnsureSuccessStatusCode();
+        await StartAsync("--daemon");
+        var daemon = await HeadlessApp.RunAsync(() => Task.FromResult(((App)Application.Current!).Services));
 
-        await HandToDaemonAsync(Link("getcurrentconfiguration", requestId, backEnd.Url));
+        // A second start meets the daemon's instance channel, hands its link over and ends.
+        var outcome = QuataVik.Infrastructure.Windows.SingleInstanceWindows.InitializeCore(
+            [Link("getcurrentconfiguration", requestId, backEnd.Url)], daemon.GetRequiredService<IAppLifecycleCoordinator>(),
+            QuataVik.Services.Logging.FastLog.Wrap(NLog.LogManager.GetCurrentClassLogger()), CancellationToken.None);
+        Assert.Equal(QuataVik.Infrastructure.Windows.SingleInstanceOutcome.ForwardedToPrimary, outcome);
 
         var request = await CompletedAsync(http, requestId);
         Assert.Equal("CompleteGetCurrentConfiguration", (string?)request["CompletedAt"]);

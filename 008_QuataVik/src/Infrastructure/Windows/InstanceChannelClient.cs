@@ -13,10 +13,17 @@ namespace QuataVik.Infrastructure.Windows
         private readonly string _pipeName;
         private readonly int _timeoutMs;
 
-        public InstanceChannelClient(string pipeName, int timeoutMs = 3000)
+        public InstanceChannelClient(string pipeName, int connectTimeoutMs = 3000)
         {
             _pipeName = pipeName;
-            _timeoutMs = timeoutMs;
+            _timeoutMs = connectTimeoutMs;
+        }
+
+        /// <summary>What a probe found of the instance that owns the pipe.</summary>
+        public static class ProbeResult
+        {
+            /// <summary>The owner answered the ping.</summary>
+            public const InstanceProbe PrimaryAlive = InstanceProbe.Reached;
         }
 
         /// <summary>Distinguishes a process that is not reachable on our pipe name, replies, or is wedged.</summary>

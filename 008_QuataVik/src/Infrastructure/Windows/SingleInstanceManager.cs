@@ -44,6 +44,9 @@ public enum InstanceProbe
 
     /// <summary>Pipe did not exist or the attempt failed with a non-busy error.</summary>
     Unreachable,
+
+    /// <summary>An instance is there but gave no answer in time.</summary>
+    Unresponsive,
 }
 
 public enum SingleInstanceOutcome

@@ -248,7 +248,7 @@ internal static async Task HandleForwardedArgsAsync(
         }
 
         logger.Info("Found torterex URI in forwarded args: {Uri}", uri[..Math.Min(uri.Length, 10)]);
-        await appLifecycleCoordinator.RunProtocolActivationAsync(uri, ActivationSource.ForwardedArgs, persistNextSessionStart: false, loadWebUi: false, token).ConfigureAwait(false);
+        await appLifecycleCoordinator.RunProtocolActivationAsync(uri, ActivationSource.ForwardedArgs, markLegacy: false, isMacOs: false, token).ConfigureAwait(false);
     }
 
     private static Task DispatchForwardedArgsOnUiThreadAsync(
@@ -289,6 +289,8 @@ internal static async Task HandleForwardedArgsAsync(
             lifetime.ShutdownMode = Avalonia.Controls.ShutdownMode.OnExplicitShutdown;
 
             await HandleForwardedArgsAsync(forwardedArgs, logger, appLifecycleCoordinator, token).ConfigureAwait(false);
+            // Handled: it is not replayed from the durable queue at the next start.
+            PendingInvocations.RemoveMatching(forwardedArgs);
         }
         catch (Exception ex)
         {
