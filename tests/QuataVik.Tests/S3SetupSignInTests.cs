@@ -1,10 +1,16 @@
 using Amazon.Runtime;
 using Amazon.S3;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Input;
+using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using QuataVik.Services;
 using QuataVik.Services.Abstractions;
 using QuataVik.Services.Setup;
 using QuataVik.ViewModels;
+using QuataVik.Views;
 
 namespace QuataVik.Tests;
 
@@ -45,7 +51,7 @@ public sealed class S3SetupSignInTests
     }
 
     [Fact]
-    public async Task The_wizard_runs_its_steps_up_to_the_daemon_against_the_back_end_and_the_bucket()
+    public async Task The_wizard_window_signs_in_and_runs_its_steps_up_to_the_daemon_against_the_back_end_and_the_bucket()
     {
         using var s3 = LoopbackServer.Start(port => $"-m moto.server -H 127.0.0.1 -p {port}");
         using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
@@ -66,13 +72,30 @@ public sealed class S3SetupSignInTests
         // The session slots the sign-in stores are read back from the registry (held in memory).
         var services = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(new MemoryRegistry()).BuildServiceProvider();
         services.GetRequiredService<IAppConfig>().Set("ApiCore:Url", backEnd.Url + "/");
+        // The session a link brought, which the device step reads the device's profiles with.
+        var user = Guid.NewGuid();
+        services.GetRequiredService<ISessionStateService>().Login(user, backEnd.Url + "/", Bearer(user, backEnd.Url + "/"), "refresh", SessionSlot.Ephemeral, false);
         var wizard = services.GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
-        wizard.Email = "lekar@klinika.test";
-        wizard.Password = "heslo";
         wizard.ExtractFilePath = true;
-        await wizard.SignInAsync();
 
-        await wizard.RunAutomaticAsync();
+        // The operator's clicks and typing in the wizard's window.
+        await HeadlessApp.RunAsync(async () =>
+        {
+            var window = new S3SetupWizardWindow { DataContext = wizard };
+            window.Show();
+            await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.Device), wizard);
+            await ClickAsync(window, StepPart<TextBox>(window, PropojkaSetupStepId.SignIn, 0), wizard);
+            window.KeyTextInput("lekar@klinika.test");
+            await ClickAsync(window, StepPart<TextBox>(window, PropojkaSetupStepId.SignIn, 1), wizard);
+            window.KeyTextInput("heslo");
+            await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.SignIn), wizard);
+            Assert.True(wizard.Steps[1].IsDone, wizard.Steps[1].Detail);
+            // The device's profiles again, now with the storage session the sign-in brought.
+            await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.Device), wizard);
+            await ClickAsync(window, window.GetVisualDescendants().OfType<Button>().Single(button => Equals(button.Content, "Automatic")), wizard);
+            window.Close();
+            return true;
+        });
 
         // Device, sign-in, data folder, storage, pairing policy and extraction are done; the daemon is not running.
         Assert.StartsWith("Automatic stopped at step 7", wizard.AutomaticSummary);
@@ -80,5 +103,32 @@ public sealed class S3SetupSignInTests
         http.DefaultRequestHeaders.Add("idTorterexUser", Guid.NewGuid().ToString());
         var saved = System.Text.Json.Nodes.JsonNode.Parse(await http.GetStringAsync($"/api/Devices/GetPropojkaDeviceProfile?idEquipment={profile}"))!;
         Assert.NotNull(saved["Pairing"]);
+    }
+
+    /// <summary>The step's row's control of that type (the n-th of them).</summary>
+    private static T StepPart<T>(Window window, PropojkaSetupStepId step, int index = 0) where T : Control
+        => window.GetVisualDescendants().OfType<T>().Where(part => part.DataContext is PropojkaSetupStep row && row.Id == step && part.IsEffectivelyVisible).ElementAt(index);
+
+    /// <summary>A left click in the middle of the control, then what it started runs out.</summary>
+    private static async Task ClickAsync(Window window, Control control, S3SetupWizardViewModel wizard)
+    {
+        var point = control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(point, MouseButton.Left);
+        window.MouseUp(point, MouseButton.Left);
+        for (var attempt = 0; attempt < 100 && (wizard.IsRunning || wizard.IsAutomaticRunning); attempt++)
+        {
+            await Task.Delay(100);
+        }
+    }
+
+    private static string Bearer(Guid user, string audience)
+    {
+        static string B64(string text) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        return B64("{\"alg\":\"none\"}") + "." + B64(System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, object>
+        {
+            ["UserId"] = user.ToString(),
+            ["aud"] = audience,
+            ["exp"] = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeSeconds(),
+        })) + ".sig";
     }
 }

@@ -724,8 +724,9 @@ public sealed class S3SetupWizardViewModel : ViewModelBase
         ClearStepError(PropojkaSetupStepId.SignIn);
 
         // S3 rides the daemon slot, so one successful sign-in fills both. Slots are read here
-        // only; SignInAsync is the sole writer.
-        var hasDaemonToken = HasToken("BearerToken") || _sessionState.IsAuthenticated;
+        // only; SignInAsync is the sole writer. A link's session in memory is not the daemon's
+        // slot, which the step reads from the registry too.
+        var hasDaemonToken = HasToken("BearerToken");
         var hasS3Token = HasToken("S3_BearerToken");
 
         if (hasDaemonToken && hasS3Token)

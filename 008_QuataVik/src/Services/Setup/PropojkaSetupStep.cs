@@ -34,5 +34,11 @@ namespace QuataVik.Services.Setup
         /// True only for the step that shows the extraction inline editor.
         /// </summary>
         public bool IsExtraction => InlineInput == PropojkaSetupInlineInput.Extraction;
+
+        /// <summary>
+        /// Why the step cannot run yet: its guidance, which the wizard also shows when such a step
+        /// is asked to run. Null when it can run.
+        /// </summary>
+        public string? BlockedReason => IsRunnable ? null : FailureGuidance;
     }
 }
