@@ -34,6 +34,15 @@ public sealed class PairingCommandTests
         Assert.Equal(3, (int)previewJson["filesScanned"]!);
         Assert.Equal("*.txt", (string?)previewJson["selection"]!["fileMask"]);
         Assert.Equal(3, (int)previewJson["detectedTypes"]![0]!["count"]!);
+        // The birth numbers in the file names are proposed as the patient's personal id.
+        var rule = previewJson["rules"]!.AsArray().Single()!;
+        Assert.Equal("filename-personal-id", (string?)rule["ruleId"]);
+        Assert.Equal(3, (int)rule["filesWithValue"]!);
+        Assert.Equal("High", (string?)rule["confidence"]);
+        // The pairing editor takes the proposal in as a valid policy.
+        var proposal = await services.GetRequiredService<IPairingAutoDetectService>().DetectAsync(new PairingAutoDetectRequest(folder));
+        var imported = PairingPolicyJson.Import(proposal.ProposedDataTypeJson);
+        Assert.True(imported.IsSuccess, string.Join(" ", imported.Errors));
 
         // The envelope sent back carries the file's metadata, with no local path in it.
         Assert.True(probe.Success, probe.Message);

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using QuataVik.Services.Abstractions;
 
 namespace QuataVik.Services;
@@ -5,16 +6,21 @@ namespace QuataVik.Services;
 /// <summary>
 /// Looks at a data folder for the pairing editor: samples its files (leaving out the app's own
 /// folders), tells which file types are there by extension and leading bytes, and proposes a file
-/// selection for them. It proposes no pairing rules; the editor and the dry run build those.
+/// selection for them, and the pairing rules the metadata of the sampled files supports
+/// (<see cref="PairingRuleInferrer"/>, ranked by <see cref="PairingRuleScorer"/>), as a version 2
+/// policy.
 /// </summary>
-internal sealed class PairingAutoDetectService : IPairingAutoDetectService
+internal sealed class PairingAutoDetectService(IMetadataSourceExtractor extractor) : IPairingAutoDetectService
 {
     private const int SignatureBytes = 4;
 
-    public Task<PairingAutoDetectResult> DetectAsync(PairingAutoDetectRequest request, CancellationToken cancellationToken = default)
-        => Task.Run(() => Detect(request, cancellationToken), cancellationToken);
+    /// <summary>How many of a rule's values the proposal shows.</summary>
+    private const int SampleValueCount = 5;
 
-    private static PairingAutoDetectResult Detect(PairingAutoDetectRequest request, CancellationToken token)
+    public Task<PairingAutoDetectResult> DetectAsync(PairingAutoDetectRequest request, CancellationToken cancellationToken = default)
+        => Task.Run(() => DetectCoreAsync(request, cancellationToken), cancellationToken);
+
+    private async Task<PairingAutoDetectResult> DetectCoreAsync(PairingAutoDetectRequest request, CancellationToken token)
     {
         var warnings = new List<string>();
         if (string.IsNullOrWhiteSpace(request.FolderPath) || !Directory.Exists(request.FolderPath))
@@ -53,7 +59,46 @@ internal sealed class PairingAutoDetectService : IPairingAutoDetectService
             warnings.Add("The folder holds no files to sample.");
         }
 
-        return new PairingAutoDetectResult(sample.Count, detected, selection, "{}", [], [], warnings);
+        var ranking = PairingRuleScorer.Rank(await PairingRuleInferrer.InferAsync(extractor, sample, token).ConfigureAwait(false), scan.MaxRules);
+        var targets = extractor.IdentityFields.ToDictionary(field => field.SignalKey, field => field.TargetKind, StringComparer.Ordinal);
+        // The file-name probe has no base rule; it reads a personal id.
+        var rules = ranking.Chosen.Select(entry => new ExternalDataPairingRuleSettings
+        {
+            RuleId = entry.Candidate.BaseRuleId.Length > 0 ? entry.Candidate.BaseRuleId : PairingRuleInferrer.FileNameProbeRuleId,
+            Priority = entry.Priority,
+            Selector = entry.Candidate.Selector.ToObject<ExternalDataPairingV2SelectorSettings>(),
+            When = [],
+            Target = new ExternalDataPairingV2TargetSettings
+            {
+                Kind = targets.TryGetValue(entry.Candidate.BaseRuleId, out var kind) ? kind : PairingIdentityField.PersonalIdTarget,
+            },
+        }).ToList();
+        var proposed = ranking.Chosen.Select((entry, index) => new ProposedPairingRule(
+            rules[index].RuleId!,
+            entry.Priority,
+            JsonConvert.SerializeObject(rules[index]),
+            entry.Candidate.Reason,
+            entry.Candidate.FilesWithValue,
+            entry.Candidate.FilesScanned,
+            entry.Confidence,
+            entry.Candidate.Values.Take(SampleValueCount).ToList())).ToList();
+        var unused = ranking.Rejected
+            .Where(rejection => rejection.Candidate.FilesWithValue > 0)
+            .Select(rejection => new UnusedSignal(rejection.Candidate.BaseRuleId.Length > 0 ? rejection.Candidate.BaseRuleId : PairingRuleInferrer.FileNameProbeRuleId, rejection.Reason, rejection.Candidate.FilesWithValue))
+            .ToList();
+        var policyJson = rules.Count == 0
+            ? "{}"
+            : PairingPolicyJson.Export(PairingFileSelectionSettings.Empty with { FileMask = selection.FileMask }, new ExternalDataPairingSettings
+            {
+                Version = 2,
+                TargetAllowlist = rules.Select(rule => rule.Target!.Kind).Distinct(StringComparer.Ordinal)
+                    .Select(kind => new ExternalDataPairingV2TargetSettings { Kind = kind }).ToList(),
+                Normalization = new ExternalDataPairingV2NormalizationSettings { Mode = "trimOnlyExact" },
+                Resolution = new ExternalDataPairingV2ResolutionSettings { Mode = "priorityTiers" },
+                Rules = rules,
+            });
+
+        return new PairingAutoDetectResult(sample.Count, detected, selection, policyJson, proposed, unused, warnings);
     }
 
     private static PairingAutoDetectResult Empty(List<string> warnings)

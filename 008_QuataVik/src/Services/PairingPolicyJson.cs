@@ -635,8 +635,13 @@ internal static class PairingPolicyJson
                 };
 
             case "filename" or "folder" or "path":
-                RejectForeignSelectorMembers(selectorObject, kind, [], ownerLabel, errors);
-                return new ExternalDataPairingV2SelectorSettings { Kind = kind };
+                // The capture block Export writes (BuildExtract) is read back; the validator checks it.
+                RejectForeignSelectorMembers(selectorObject, kind, ["extract"], ownerLabel, errors);
+                return new ExternalDataPairingV2SelectorSettings
+                {
+                    Kind = kind,
+                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                };
 
             case "sidecar":
                 RejectForeignSelectorMembers(selectorObject, kind, ["extension", "parser", "jsonPointer"], ownerLabel, errors);
