@@ -7,8 +7,8 @@ namespace QuataVik.Services;
 /// Looks at a data folder for the pairing editor: samples its files (leaving out the app's own
 /// folders), tells which file types are there by extension and leading bytes, and proposes a file
 /// selection for them, and the pairing rules the metadata of the sampled files supports
-/// (<see cref="PairingRuleInferrer"/>, ranked by <see cref="PairingRuleScorer"/>), as a version 2
-/// policy.
+/// (<see cref="PairingRuleInferrer"/>, ranked by <see cref="PairingRuleScorer"/>), as a policy of
+/// the version its rules need.
 /// </summary>
 internal sealed class PairingAutoDetectService(IMetadataSourceExtractor extractor) : IPairingAutoDetectService
 {
@@ -90,7 +90,7 @@ internal sealed class PairingAutoDetectService(IMetadataSourceExtractor extracto
             ? "{}"
             : PairingPolicyJson.Export(PairingFileSelectionSettings.Empty with { FileMask = selection.FileMask }, new ExternalDataPairingSettings
             {
-                Version = 2,
+                Version = PairingPolicyCatalog.ResolvePolicyVersion(rules),
                 TargetAllowlist = rules.Select(rule => rule.Target!.Kind).Distinct(StringComparer.Ordinal)
                     .Select(kind => new ExternalDataPairingV2TargetSettings { Kind = kind }).ToList(),
                 Normalization = new ExternalDataPairingV2NormalizationSettings { Mode = "trimOnlyExact" },

@@ -14,8 +14,12 @@ internal static class PairingRuleInferrer
     /// <summary>The rule id of the inferred file-name probe, which no extractor declares.</summary>
     internal const string FileNameProbeRuleId = "filename-personal-id";
 
-    /// <summary>A birth number in a file name: ten digits that are not part of a longer number.</summary>
-    internal const string FileNameBirthNumberPattern = "(?<![0-9])(?<personalId>[0-9]{10})(?![0-9])";
+    /// <summary>
+    /// A birth number in a file name: ten digits that are not part of a longer number. The whole
+    /// match is the value, so the rule needs no typed capture group (a version 2 policy, which the
+    /// dry run sends).
+    /// </summary>
+    internal const string FileNameBirthNumberPattern = "(?<![0-9])[0-9]{10}(?![0-9])";
 
     internal static async Task<IReadOnlyList<PairingSignalCandidate>> InferAsync(
         IMetadataSourceExtractor extractor,
@@ -29,9 +33,9 @@ internal static class PairingRuleInferrer
         {
             token.ThrowIfCancellationRequested();
             var named = System.Text.RegularExpressions.Regex.Match(Path.GetFileName(file), FileNameBirthNumberPattern);
-            if (named.Success && BirthNumberShape.Looks(named.Groups["personalId"].Value))
+            if (named.Success && BirthNumberShape.Looks(named.Value))
             {
-                fileNameValues.Add(named.Groups["personalId"].Value);
+                fileNameValues.Add(named.Value);
             }
 
             var result = await extractor.TryExtractAsync(file, token).ConfigureAwait(false);
@@ -64,12 +68,7 @@ internal static class PairingRuleInferrer
                 new Newtonsoft.Json.Linq.JObject
                 {
                     ["kind"] = "filename",
-                    ["extract"] = new Newtonsoft.Json.Linq.JObject
-                    {
-                        ["pattern"] = FileNameBirthNumberPattern,
-                        ["groups"] = new Newtonsoft.Json.Linq.JArray(new Newtonsoft.Json.Linq.JObject { ["name"] = "personalId", ["type"] = PairingPolicyCatalog.StringValueType }),
-                        ["value"] = "personalId",
-                    },
+                    ["extract"] = new Newtonsoft.Json.Linq.JObject { ["pattern"] = FileNameBirthNumberPattern },
                 },
                 "The file names carry a birth number, so the patient can be matched from the file's name.",
                 fileNameValues.Count,
