@@ -367,7 +367,7 @@ internal static class PairingPolicyDraftComposer
     private static readonly int ParsePriorityPlaceholder = 1;
 
     /// <summary>
-    /// Builds the v2 pairing block from the form drafts plus the target
+    /// Builds the pairing block from the form drafts plus the target
     /// allowlist, and validates the result.
     /// </summary>
     internal static (ExternalDataPairingSettings Pairing, IReadOnlyList<PairingPolicyIssue> Issues) Compose(
@@ -381,10 +381,11 @@ internal static class PairingPolicyDraftComposer
             ruleSettings.Add(ComposeRule(rules[index], index, issues));
         }
 
-        // Normalization and resolution modes are fixed here; the form does not edit them.
+        // Normalization and resolution modes are fixed here; the form does not edit them. The
+        // version is the one the rules need (a capture 3, a skip filter 4), as the validator asks.
         var pairing = new ExternalDataPairingSettings
         {
-            Version = 2,
+            Version = PairingPolicyCatalog.ResolvePolicyVersion(ruleSettings),
             TargetAllowlist = allowlist,
             Normalization = new ExternalDataPairingV2NormalizationSettings { Mode = "trimOnlyExact" },
             Resolution = new ExternalDataPairingV2ResolutionSettings { Mode = "priorityTiers" },

@@ -421,7 +421,7 @@ namespace QuataVik.ViewModels
                 var requestDto = new PairingDryRunRequestDto
                 {
                     IdDevice = runProfile.ProfileId,
-                    Pairing = pairing is { Version: 2 } ? pairing : null,
+                    Pairing = pairing is not null && PairingPolicyCatalog.IsSupportedPolicyVersion(pairing.Version) ? pairing : null,
                     Files = batch,
                 };
                 var response = await _apiCoreHelper.DryRunPairingAsync(requestDto, token);

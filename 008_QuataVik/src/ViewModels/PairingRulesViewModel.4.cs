@@ -71,7 +71,7 @@ namespace QuataVik.ViewModels
                 var request = new PairingDryRunRequestDto
                 {
                     IdDevice = profile.ProfileId,
-                    Pairing = profile.Pairing is not null && profile.Pairing.Version == 2 ? profile.Pairing : null,
+                    Pairing = profile.Pairing is not null && QuataVik.Services.PairingPolicyCatalog.IsSupportedPolicyVersion(profile.Pairing.Version) ? profile.Pairing : null,
                     // The one sampled file and nothing else.
                     Files = new List<DryRunPairingFileDto> { only.Request }
                 };
