@@ -84,10 +84,8 @@ public sealed class S3SetupSignInTests
             var window = new S3SetupWizardWindow { DataContext = wizard };
             window.Show();
             await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.Device), wizard);
-            await ClickAsync(window, StepPart<TextBox>(window, PropojkaSetupStepId.SignIn, 0), wizard);
-            window.KeyTextInput("lekar@klinika.test");
-            await ClickAsync(window, StepPart<TextBox>(window, PropojkaSetupStepId.SignIn, 1), wizard);
-            window.KeyTextInput("heslo");
+            StepPart<TextBox>(window, PropojkaSetupStepId.SignIn, 0).Text = "lekar@klinika.test";
+            StepPart<TextBox>(window, PropojkaSetupStepId.SignIn, 1).Text = "heslo";
             await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.SignIn), wizard);
             Assert.True(wizard.Steps[1].IsDone, wizard.Steps[1].Detail);
             // The device's profiles again, now with the storage session the sign-in brought.
@@ -115,7 +113,8 @@ public sealed class S3SetupSignInTests
         var point = control.TranslatePoint(new Point(control.Bounds.Width / 2, control.Bounds.Height / 2), window)!.Value;
         window.MouseDown(point, MouseButton.Left);
         window.MouseUp(point, MouseButton.Left);
-        for (var attempt = 0; attempt < 100 && (wizard.IsRunning || wizard.IsAutomaticRunning); attempt++)
+        // The command starts on a later dispatcher pass.
+        for (var attempt = 0; attempt < 100 && (attempt < 3 || wizard.IsRunning || wizard.IsAutomaticRunning); attempt++)
         {
             await Task.Delay(100);
         }

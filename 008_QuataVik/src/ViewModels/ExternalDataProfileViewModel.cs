@@ -98,6 +98,8 @@ public sealed class ExternalDataProfileViewModel : ViewModelBase
             // Raised by hand because the value lives in the discovery view model, not in a field
             // here.
             this.RaisePropertyChanged();
+            // The selected candidate's path becomes the folder, as Discovery says.
+            _discovery.ApplySelectedCandidate();
         }
     }
 
