@@ -4,6 +4,10 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Threading;
 
+// Each test gets its own settings store (see OwnDataRoot), so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: QuataVik.Tests.OwnDataRoot]
+
 namespace QuataVik.Tests;
 
 /// <summary>
@@ -67,4 +71,15 @@ public sealed class ByNameOrderer : Xunit.Sdk.ITestCaseOrderer
     public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases)
         where TTestCase : Xunit.Abstractions.ITestCase
         => testCases.OrderBy(testCase => testCase.TestMethod.Method.Name, StringComparer.Ordinal);
+}
+
+/// <summary>
+/// Points the user's local data folder (where the app keeps its settings off Windows) at a new
+/// empty folder before each test, so no setting carries over from another test or run.
+/// </summary>
+[AttributeUsage(AttributeTargets.Assembly)]
+public sealed class OwnDataRootAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+{
+    public override void Before(System.Reflection.MethodInfo methodUnderTest)
+        => Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("quatavik-data-").FullName);
 }

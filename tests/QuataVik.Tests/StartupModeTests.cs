@@ -290,17 +290,25 @@ public sealed class StartupModeTests
         using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         using var doctor = AddToUserStore("CN=MUDr. ePodani", 30);
-        var request = Guid.NewGuid();
         var nempri = Encoding.UTF8.GetBytes("<NEMPRI><Pojistenec>8501011234</Pojistenec></NEMPRI>");
-        (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
-        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
-                   $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+        JsonNode submission = null!;
+        var states = new List<string?>();
+        // The named certificate signs again on the next link: using it asks for no prompt later.
+        for (var link = 0; link < 2; link++)
+        {
+            var request = Guid.NewGuid();
+            (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(nempri) }))).EnsureSuccessStatusCode();
+            var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
+                       $"thumbprint=\"{doctor.Thumbprint}\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
 
-        await HandToDaemonAsync("torterex:epodani " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+            await HandToDaemonAsync("torterex:epodani " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+
+            submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
+            states.Add((string?)submission["StatusCode"]);
+        }
+
         RemoveFromUserStore(doctor);
-
-        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
-        Assert.Equal("EXT_SIGNED", (string?)submission["StatusCode"]);
+        Assert.Equal(["EXT_SIGNED", "EXT_SIGNED"], states);
         // A detached CMS signature of the submission's bytes by the doctor's certificate.
         var cms = new System.Security.Cryptography.Pkcs.SignedCms(new System.Security.Cryptography.Pkcs.ContentInfo(nempri), true);
         cms.Decode(Convert.FromBase64String((string)submission["Signed"]!));

@@ -10,7 +10,7 @@ namespace QuataVik.Infrastructure.Windows
     /// <summary>
     /// Registry emulation layer - maps registry operations to platform-specific storage:
     /// - Windows: Actual Windows Registry (HKEY_CURRENT_USER)
-    /// - macOS: JSON file in the application settings folder
+    /// - macOS and Linux: JSON file in the application settings folder
     /// </summary>
     public static class RegistryHelper
     {
@@ -35,7 +35,7 @@ namespace QuataVik.Infrastructure.Windows
                     return null;
                 }
             }
-            else if (OperatingSystem.IsMacOS())
+            else if (OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
             {
                 try
                 {
@@ -71,7 +71,7 @@ namespace QuataVik.Infrastructure.Windows
                     // Silent failure on write (sandboxed environment, etc.)
                 }
             }
-            else if (OperatingSystem.IsMacOS())
+            else if (OperatingSystem.IsMacOS() || OperatingSystem.IsLinux())
             {
                 try
                 {

@@ -14,9 +14,11 @@ internal readonly record struct CertificateSelectionResult(
 {
     /// <summary>
     /// Only this factory carries a certificate. Every other outcome has a null Certificate and
-    /// RememberSelection false, so read Certificate only after matching Selected.
+    /// RememberSelection false, so read Certificate only after matching Selected. A certificate
+    /// taken without the picker (the named or the only one) counts as remembered, so it turns no
+    /// prompting on for later signing.
     /// </summary>
-    public static CertificateSelectionResult Selected(X509Certificate2 certificate, bool rememberSelection = false)
+    public static CertificateSelectionResult Selected(X509Certificate2 certificate, bool rememberSelection = true)
         => new(CertificateSelectionOutcome.Selected, certificate, rememberSelection);
 
     public static CertificateSelectionResult Cancelled()
