@@ -570,6 +570,14 @@ public sealed class StartupModeTests
 
             var shown = Assert.IsType<MainWindow>(lifetime.MainWindow);
             Assert.Equal(AppWindowMode.Daemon, shown.CurrentMode);
+
+            // The user closes it, and the tray opens it again.
+            shown.Close();
+            Assert.False(shown.IsVisible);
+            app.Services.GetRequiredService<IWindowPresenter>()
+                .PresentMainWindow(lifetime, AppWindowMode.Daemon, true, false, "tray:open");
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Assert.True(shown.IsVisible);
             return true;
         });
     }

@@ -57,6 +57,21 @@ public class MainWindow : MainForm, IMainWindowShell
         }
     }
 
+    /// <summary>
+    /// Under the daemon closing the window hides it, and the tray's "open window" shows it again (a
+    /// closed window cannot be shown again). The quit shuts the program down, which still closes it.
+    /// </summary>
+    protected override void OnClosing(WindowClosingEventArgs e)
+    {
+        if (e.CloseReason == WindowCloseReason.WindowClosing && App.Current?.IsDaemon == true)
+        {
+            e.Cancel = true;
+            Hide();
+        }
+
+        base.OnClosing(e);
+    }
+
     /// <summary>Shows the test functions in the daemon host (the diagnostics command).</summary>
     internal void OpenDiagnosticsView() => _modeController.TryOpenDiagnosticsView();
 }
