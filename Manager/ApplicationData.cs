@@ -202,6 +202,13 @@ namespace Manager
         public T SingleOrDefault<T>(Guid key) where T : Model.Object => objects.OfType<T>().SingleOrDefault(x => x.Key == key);
         public T SingleOrDefault<T>(Guid? key) where T : Model.Object => key == null ? null : SingleOrDefault<T>(key.Value);
 
+        /// <summary>The one object of a kind kept under its type's key (a setting, a form's defaults): the stored one, else a new one.</summary>
+        public T Single<T>() where T : Model.Object, new()
+        {
+            var key = Serialization.GetGuidByType(typeof(T));
+            return SingleOrDefault<T>(key) ?? new T { Key = key };
+        }
+
         public IEnumerator<Model.Object> GetEnumerator() => ((IEnumerable<Model.Object>)objects).GetEnumerator();
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => objects.GetEnumerator();

@@ -30,6 +30,7 @@ namespace Manager.Extensions
         ManufacturingOrder,
         InventoryWriteOff,
         FixedAssetDisposal,
+        /// <summary>A billable time entry's posting to work in progress, named as the sales invoice billing it writes it off.</summary>
         WriteOffSalesInvoice,
         WorkInProgressAdjustment,
         ChargeableDisbursementsAdjustment,
@@ -40,6 +41,8 @@ namespace Manager.Extensions
         AutoCustomerCreditAllocation,
         AutoSupplierCreditAllocation,
         AutoCurrencyAdjustment,
+        InvestmentRevaluation,
+        InventoryRevaluation,
     }
 
     /// <summary>A stored object that posts to the general ledger: its postings, each a debit (positive) or credit
@@ -94,6 +97,12 @@ namespace Manager.Extensions
         /// <summary>The non-inventory item of the line.</summary>
         public Guid? Item;
         public decimal? Qty;
+        /// <summary>A line selling the inventory item (its sale, which the ledger costs), not buying it.</summary>
+        public bool IsSale;
+        /// <summary>The investment of a line bought or sold (its units in Qty).</summary>
+        public Guid? Investment;
+        /// <summary>The line of the transaction the posting is made for.</summary>
+        public Model.TransactionLine TransactionLine;
         public Guid? FixedAsset;
         public Guid? Employee;
         public Guid? SpecialAccount;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Manager.Model
 {
@@ -65,6 +66,10 @@ namespace Manager.Model
         public Guid[] CashAccounts2;
         public bool Reports;
         public bool Settings;
+
+        /// <summary>The bank and cash accounts a user with custom permissions is kept to; none: no such restriction.</summary>
+        public Guid[] GetBankCashAccounts() => AccessType != AccessType.ReadWriteCustom ? new Guid[0]
+            : (BankAccounts2 ?? new Guid[0]).Concat(CashAccounts2 ?? new Guid[0]).ToArray();
     }
 
     /// <summary>The language preference: Key is Serialization.Language, Value the language name.</summary>

@@ -167,10 +167,11 @@ namespace Manager.Model
     }
 
     /// <summary>An account of the chart of accounts (balance sheet side).</summary>
-    public sealed partial class BalanceSheetAccount : Object
+    public sealed partial class BalanceSheetAccount : Object, Query.GeneralLedger.IGeneralLedgerAccount
     {
         public string Name;
         public string Code;
+        public bool Inactive;
         public bool ControlAccount;
         public ControlAccountType? ControlAccountType;
         public Guid? Group;
@@ -180,6 +181,11 @@ namespace Manager.Model
         public OpeningBalanceType OpeningBalanceType;
 
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+
+        Guid Query.GeneralLedger.IGeneralLedgerAccount.Key => Key;
+        string Query.GeneralLedger.IGeneralLedgerAccount.Name => Name;
+        ChartOfAccountsCategory Query.GeneralLedger.IGeneralLedgerAccount.Category => ChartOfAccountsCategory.Assets;
+        string Query.GeneralLedger.IGeneralLedgerAccount.GetCodeAndName() => NameWithCode;
 
         public override string ToString() => Name;
     }
@@ -219,12 +225,18 @@ namespace Manager.Model
     }
 
     /// <summary>An account of the chart of accounts (profit and loss side).</summary>
-    public sealed class ProfitAndLossStatementAccount : Object
+    public sealed class ProfitAndLossStatementAccount : Object, Query.GeneralLedger.IGeneralLedgerAccount
     {
         public string Name;
         public string Code;
+        public bool Inactive;
 
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+
+        Guid Query.GeneralLedger.IGeneralLedgerAccount.Key => Key;
+        string Query.GeneralLedger.IGeneralLedgerAccount.Name => Name;
+        ChartOfAccountsCategory Query.GeneralLedger.IGeneralLedgerAccount.Category => ChartOfAccountsCategory.Income;
+        string Query.GeneralLedger.IGeneralLedgerAccount.GetCodeAndName() => NameWithCode;
 
         public override string ToString() => Name;
     }
@@ -360,6 +372,8 @@ namespace Manager.Model
         public TransactionLine[] Lines;
         public string Notes;
         public Dictionary<Guid, string> CustomFields;
+
+        public string GetCodeAndName() => ToString();
 
         public override string ToString() => "#" + Reference;
     }
@@ -553,7 +567,7 @@ namespace Manager.Model
     }
 
     /// <summary>Time spent for a customer, billable on a later sales invoice.</summary>
-    public sealed class BillableTimeEntry : Object
+    public sealed partial class BillableTimeEntry : Object
     {
         public DateTime Date;
         [References(typeof(Customer))]
@@ -624,6 +638,9 @@ namespace Manager.Model
     public sealed class BaseCurrency : Object
     {
         public Guid? Currency;
+
+        /// <summary>An amount rounded to the base currency's decimals (2 without a base currency).</summary>
+        public decimal Round(decimal amount) => Math.Round(amount, (Currency == null ? null : Master.Currencies.All.FirstOrDefault(x => x.Key == Currency))?.DecimalPlaces ?? 2, MidpointRounding.AwayFromZero);
     }
 }
 
@@ -682,6 +699,12 @@ namespace Manager.Model
         public static readonly Guid GainLossOnDisposal = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f21");
         public static readonly Guid IntangibleAssetsAccumulatedAmortization = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f22");
         public static readonly Guid Amortization = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f23");
+        /// <summary>The investments held (its sub-accounts are the investments, with the units of each).</summary>
+        public static readonly Guid Investments = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f25");
+        /// <summary>What an investment sold fetched above (below) its average cost.</summary>
+        public static readonly Guid GainsOnInvestments = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f26");
+        /// <summary>Time spent for customers and not yet invoiced: the work in progress account, under its customers.</summary>
+        public static readonly Guid BillableTimeUnbilled = WorkInProgress;
     }
 
     /// <summary>Built-in items a line can name without a stored object.</summary>

@@ -56,9 +56,11 @@ namespace Manager.Model
         internal static Transaction Line(GeneralLedgerContext c, Object o, TransactionType type, DateTime date, TransactionLine line, decimal amount, string description, string reference, Guid? currency, bool sale, int qtySign)
         {
             var t = Post(o, type, date, line.Account ?? ChartOfAccounts.Suspense, amount, line.Description ?? description, reference, currency);
-            (t.Tax, t.TrackingCode) = (line.TaxCode, line.TrackingCode);
+            (t.Tax, t.TrackingCode, t.TransactionLine) = (line.TaxCode, line.TrackingCode, line);
             if (line.Item != null && c.InventoryItems.TryGetValue(line.Item.Value, out var item))
-                (t.Account, t.InventoryItem, t.Qty) = (sale ? item.GetIncomeAccount() : item.GetAssetAccount(), item.Key, qtySign * Math.Abs(line.Qty ?? 1));
+                (t.Account, t.InventoryItem, t.Qty, t.IsSale) = (sale ? item.GetIncomeAccount() : item.GetAssetAccount(), item.Key, qtySign * Math.Abs(line.Qty ?? 1), sale);
+            else if (line.Account != null && c.Get<Investment>(line.Account) != null)
+                (t.Account, t.Investment, t.Qty) = (ChartOfAccounts.Investments, line.Account, qtySign * Math.Abs(line.Qty ?? 0));
             else if (line.Account != null && c.Customers.ContainsKey(line.Account.Value))
                 Receivable(c, t, line.Account, line.Invoice);
             else if (line.Account != null && c.Suppliers.ContainsKey(line.Account.Value))
@@ -366,6 +368,46 @@ namespace Manager.Model
             var owed = Post(ChartOfAccounts.EmployeeClearingAccount, 0);
             owed.Employee = Employee;
             return Postings.Balanced(lines, owed);
+        }
+    }
+}
+
+namespace Manager.Model
+{
+    partial class InvestmentRevaluation : ITransaction
+    {
+        /// <summary>Each line's gain moves from the investment (its units stay) to gains on investments.</summary>
+        public Transaction[] GetTransactions(GeneralLedgerContext c) => (Lines ?? new Line[0]).Where(x => x != null && x.Investment != null).SelectMany(x => new[]
+        {
+            Postings.Post(this, TransactionType.InvestmentRevaluation, Date, ChartOfAccounts.Investments, x.RealizedGain, Description, null, c.BaseCurrency),
+            Postings.Post(this, TransactionType.InvestmentRevaluation, Date, ChartOfAccounts.GainsOnInvestments, -x.RealizedGain, Description, null, c.BaseCurrency),
+        }.Select(t => { (t.Investment, t.Qty) = (x.Investment, 0); return t; })).ToArray();
+    }
+
+    partial class InventoryRevaluation : ITransaction
+    {
+        /// <summary>Each line's amount changes the value of the item on hand (no quantity), against the cost of inventory.</summary>
+        public Transaction[] GetTransactions(GeneralLedgerContext c) => (Lines ?? new Line[0]).Where(x => x != null && x.InventoryItem != null).SelectMany(x => new[]
+        {
+            Postings.Post(this, TransactionType.InventoryRevaluation, Date, ChartOfAccounts.InventoryOnHand, x.Amount, Description, null, c.BaseCurrency),
+            Postings.Post(this, TransactionType.InventoryRevaluation, Date, ChartOfAccounts.PurchasesInventory, -x.Amount, Description, null, c.BaseCurrency),
+        }.Select(t => { (t.InventoryItem, t.Qty) = (x.InventoryItem, 0); return t; })).ToArray();
+    }
+
+    partial class BillableTimeEntry : ITransaction
+    {
+        /// <summary>Time billable to a customer is work in progress (unbilled billable time) under the customer until a sales
+        /// invoice bills it: the ledger clears it against the invoice's work in progress income it names, writing off (on)
+        /// the difference.</summary>
+        public Transaction[] GetTransactions(GeneralLedgerContext c)
+        {
+            var amount = c.Round(GetAmount());
+            if (amount == 0 || Customer == null)
+                return new Transaction[0];
+            var unbilled = Postings.Post(this, TransactionType.WriteOffSalesInvoice, Date, ChartOfAccounts.BillableTimeUnbilled, amount, Description, null, c.BaseCurrency);
+            var movement = Postings.Post(this, TransactionType.WriteOffSalesInvoice, Date, ChartOfAccounts.WorkInProgressMovement, -amount, Description, null, c.BaseCurrency);
+            (unbilled.Customer, unbilled.SalesInvoice, movement.Customer) = (Customer, SalesInvoice, Customer);
+            return new[] { unbilled, movement };
         }
     }
 }

@@ -55,6 +55,10 @@ namespace Manager.Query
         public Guid? Disbursement;
         public DisbursementStatus DisbursementStatus;
         public Guid? Customer;
+        /// <summary>The inventory location (a customer's or supplier's, where goods are held by them) the transaction names.</summary>
+        public Guid? InventoryLocation;
+        /// <summary>On a posting to unbilled billable time (work in progress): the customer the time is billable to.</summary>
+        public Guid? BillableTimeCustomer;
 
         /// <summary>A posting under the finest account it is made to (its sub-account, where it names one).</summary>
         internal static Transaction From(GeneralLedger.GeneralLedgerTransaction x) => new Transaction
@@ -65,7 +69,7 @@ namespace Manager.Query
             Account = x.Subaccount ?? x.Account,
             Subaccount = x.Subaccount,
             Description = x.Description,
-            BaseAmount = x.Amount,
+            BaseAmount = x.BaseAmount,
             AccountAmount = x.AccountAmount,
             TrackingCode = x.TrackingCode,
             Tax = x.Tax,
@@ -82,6 +86,7 @@ namespace Manager.Query
             Disbursement = x.Disbursement,
             DisbursementStatus = x.DisbursementStatus,
             Customer = x.Customer,
+            BillableTimeCustomer = x.Account == ChartOfAccounts.BillableTimeUnbilled ? x.Customer : null,
         };
     }
 

@@ -52,6 +52,9 @@ namespace Manager.Query
         AccrualAdjustment,
         InventoryWriteOff,
         AdjustmentInventory,
+        // The billable time report's columns: time entered (added to unbilled billable time), time billed on sales invoices.
+        SaleInvoice,
+        BatchInvoice,
     }
 
     /// <summary>Every posting of the ledger with the finest account it is made to: a customer, supplier,
@@ -60,9 +63,12 @@ namespace Manager.Query
     public static class GeneralLedgerTransactions
     {
         /// <summary>On the cash basis the customers' and suppliers' accounts (what is owed on each invoice) are as on the
-        /// accrual basis and the other accounts follow the general ledger's cash basis; Paid is the accrual basis.</summary>
+        /// accrual basis and the other accounts follow the general ledger's cash basis; Paid and Modified are the accrual basis.</summary>
         public static Transaction[] GetAllGeneralLedgerTransactions(ObjectStore objects, Guid fileId, AccountingBasis basis = AccountingBasis.Accrual)
         {
+            // The inventory location of a transaction (the cash and bank transactions name one).
+            var locations = objects.Get(fileId).Select(x => (x.Key, Location: x switch { CashTransaction c => c.InventoryLocation, BankReceipt r => r.InventoryLocation, BankPayment p => p.InventoryLocation, _ => null }))
+                .Where(x => x.Location != null).GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First().Location);
             bool Contacts(GeneralLedger.GeneralLedgerTransaction x) => x.Account == GeneralLedger.GeneralLedger.AccountsReceivable || x.Account == GeneralLedger.GeneralLedger.AccountsPayable;
             var accrual = GeneralLedger.GeneralLedger.GetTransactions(objects, fileId).ToArray();
             var postings = basis != AccountingBasis.Cash ? accrual
@@ -70,7 +76,9 @@ namespace Manager.Query
             return postings.Select(x =>
             {
                 var t = Transaction.From(x);
-                t.Type = x.Qty != null ? x.TransactionType switch { Extensions.TransactionType.SalesInvoice => TransactionType.Sales, Extensions.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, Extensions.TransactionType.StartingBalance => TransactionType.OpeningBalance, Extensions.TransactionType.InventoryWriteOff => TransactionType.InventoryWriteOff, _ => TransactionType.ProductionOrder }
+                t.InventoryLocation = locations.GetValueOrDefault(x.Source);
+                t.Type = x.Account == ChartOfAccounts.BillableTimeUnbilled ? x.TransactionType switch { Extensions.TransactionType.WriteOffSalesInvoice => TransactionType.SaleInvoice, Extensions.TransactionType.SalesInvoice => TransactionType.BatchInvoice, _ => TransactionType.Adjustment }
+                    : x.Qty != null && x.Account == GeneralLedger.GeneralLedger.InventoryOnHand ? x.TransactionType switch { Extensions.TransactionType.SalesInvoice => TransactionType.Sales, Extensions.TransactionType.PurchaseInvoice => TransactionType.PurchaseCredit, Extensions.TransactionType.StartingBalance => TransactionType.OpeningBalance, Extensions.TransactionType.InventoryWriteOff => TransactionType.InventoryWriteOff, _ => TransactionType.ProductionOrder }
                     : x.TransactionType == Extensions.TransactionType.PurchaseInvoice ? TransactionType.PurchaseInvoicePayment
                     : x.TransactionType == Extensions.TransactionType.CreditNote ? TransactionType.SalesCreditNote
                     : Enum.TryParse<TransactionType>(x.TransactionType.ToString(), out var type) ? type : null;

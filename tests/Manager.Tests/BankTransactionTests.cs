@@ -9,36 +9,10 @@ namespace Manager.Tests;
 [Collection("server")]
 public sealed class BankTransactionTests(ServerFixture server)
 {
-    sealed record Shop(HttpClient Admin, Guid File, string Bank, Guid Sales, Guid Rent)
-    {
-        public string Q => "FileID=" + File;
-
-        public async Task<string> Post(string page, params (string, string)[] fields)
-        {
-            var response = await Admin.PostAsync(page + (page.Contains('?') ? "&" : "?") + Q, Form(fields));
-            Assert.True(response.StatusCode is HttpStatusCode.OK or HttpStatusCode.Redirect, page + ": " + response.StatusCode);
-            return await response.Content.ReadAsStringAsync();
-        }
-
-        /// <summary>The page's text, its tags taken out and its spaces run together.</summary>
-        public async Task<string> Text(string page) => Regex.Replace(Regex.Replace(await Admin.GetStringAsync(page + (page.Contains('?') ? "&" : "?") + Q), "<[^>]+>", " "), @"\s+", " ");
-    }
-
-    async Task<Shop> Business(string name)
-    {
-        var admin = await server.Administrator();
-        await admin.PostAsync("/create-new-business", Form(("Name", name)));
-        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == name).Key;
-        var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
-        new ObjectStore().PutMany(file, [new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" }]);
-        var bank = await (await admin.PostAsync("/bank-account-form?FileID=" + file, Form(("Name", "Main bank"), ("StartingBalance", "1000")))).Content.ReadAsStringAsync();
-        return new Shop(admin, file, bank, sales, rent);
-    }
-
     [Fact]
     public async Task A_receipt_and_a_payment_entered_through_the_bank_forms_show_on_the_list_the_bank_account_and_the_summary()
     {
-        var shop = await Business("Bank forms shop");
+        var shop = await server.Business("Bank forms shop");
         var list = await shop.Admin.GetStringAsync("/bank-transactions?" + shop.Q);
         // The list's buttons lead to the forms; each posts its fields as its hidden inputs name them.
         foreach (var (button, fields) in new[]
@@ -67,7 +41,7 @@ public sealed class BankTransactionTests(ServerFixture server)
     [Fact]
     public async Task An_imported_statement_stands_in_suspense_until_a_bank_rule_or_a_recode_gives_its_lines_accounts()
     {
-        var shop = await Business("Statement shop");
+        var shop = await server.Business("Statement shop");
         var member = await shop.Post("/member-form", ("Name", "Owner"));
         // The header and a line without an amount are left out.
         await shop.Post("/import-bank-statement-form", ("BankAccount", shop.Bank), ("Content", "Date,Description,Amount\n2026-04-01,Coffee shop card,-12.50\n2026-04-02,Interest credit,3.20\n2026-04-03,Owner drawings,-50\n2026-04-04,Torn line,\n"));
@@ -101,7 +75,7 @@ public sealed class BankTransactionTests(ServerFixture server)
     [Fact]
     public async Task Uncategorized_receipts_and_payments_are_those_of_the_account_with_no_line_coded_and_a_bulk_update_codes_them()
     {
-        var shop = await Business("Older names shop");
+        var shop = await server.Business("Older names shop");
         var customer = await shop.Post("/customer-form", ("Name", "Kappa"));
         var other = await shop.Post("/bank-account-form", ("Name", "Other bank"));
         await shop.Post("/bank-receipt-form", ("Date", "2026-05-01"), ("BankAccount", shop.Bank), ("Payer", "Unknown"), ("Lines[0].Amount", "40"));
@@ -129,7 +103,7 @@ public sealed class BankTransactionTests(ServerFixture server)
     [Fact]
     public async Task An_invoice_s_receipt_and_payment_go_through_the_bank_forms_with_the_invoice_s_contact_and_settle_it()
     {
-        var shop = await Business("Invoice payments shop");
+        var shop = await server.Business("Invoice payments shop");
         var customer = await shop.Post("/customer-form", ("Name", "Beta Co"));
         var supplier = await shop.Post("/supplier-form", ("Name", "Zeta Supplies"));
         var sale = await shop.Post("/sales-invoice-form", ("IssueDate", "2026-03-01"), ("Reference", "S-1"), ("To", customer), ("Lines[0].Amount", "150"), ("Lines[0].Account", shop.Sales.ToString()));
@@ -161,7 +135,7 @@ public sealed class BankTransactionTests(ServerFixture server)
     [Fact]
     public async Task Converting_between_cash_and_bank_accounts_keeps_each_account_s_transactions_and_balance()
     {
-        var shop = await Business("Converting shop");
+        var shop = await server.Business("Converting shop");
         var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "50"));
         await shop.Post("/cash-receipt-form", ("Date", "2026-03-20"), ("CashAccount", till), ("Payer", "Walk-in"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "25"));
         // The cash account's new receipt is the bank receipt form's, into the cash account.

@@ -242,7 +242,7 @@ public sealed class BusinessPageTests(ServerFixture server)
         var orders = await admin.GetStringAsync("/purchase-orders?FileID=" + file);
         Assert.Contains("PO-1", orders);
         Assert.DoesNotContain("PO-2", orders);
-        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore(), Guid.Parse(file)), x => x.Amount != 0);
+        Assert.DoesNotContain(Manager.Query.GeneralLedger.GeneralLedger.GetTransactions(new ObjectStore(), Guid.Parse(file)), x => x.BaseAmount != 0);
     }
 
     [Fact]

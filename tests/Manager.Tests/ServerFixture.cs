@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 
 namespace Manager.Tests;
@@ -43,6 +44,45 @@ public sealed class ServerFixture : IAsyncLifetime
 
     public static FormUrlEncodedContent Form(params (string, string)[] values) =>
         new FormUrlEncodedContent(values.Select(x => new KeyValuePair<string, string>(x.Item1, x.Item2)));
+
+    /// <summary>A new business with a bank account (1,000 to start) and a sales and a rent account, its administrator signed in.</summary>
+    public async Task<Shop> Business(string name)
+    {
+        var admin = await Administrator();
+        await admin.PostAsync("/create-new-business", Form(("Name", name)));
+        var file = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Name == name).Key;
+        var (sales, rent) = (Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().PutMany(file, [new Manager.Model.ProfitAndLossStatementAccount { Key = sales, Name = "Sales" }, new Manager.Model.ProfitAndLossStatementAccount { Key = rent, Name = "Rent" }]);
+        var bank = await (await admin.PostAsync("/bank-account-form?FileID=" + file, Form(("Name", "Main bank"), ("StartingBalance", "1000")))).Content.ReadAsStringAsync();
+        return new Shop(admin, file, bank, sales, rent);
+    }
+}
+
+/// <summary>A business the tests enter transactions in through its pages.</summary>
+public sealed record Shop(HttpClient Admin, Guid File, string Bank, Guid Sales, Guid Rent)
+{
+    public string Q => "FileID=" + File;
+
+    public string Url(string page) => page + (page.Contains('?') ? "&" : "?") + Q;
+
+    public async Task<string> Post(string page, params (string, string)[] fields)
+    {
+        var response = await Admin.PostAsync(Url(page), ServerFixture.Form(fields));
+        Assert.True(response.StatusCode is HttpStatusCode.OK or HttpStatusCode.Redirect, page + ": " + response.StatusCode);
+        return await response.Content.ReadAsStringAsync();
+    }
+
+    public async Task<string> Page(string page) => await Admin.GetStringAsync(Url(page));
+
+    /// <summary>The page's text, its tags taken out and its spaces run together.</summary>
+    public async Task<string> Text(string page) => Regex.Replace(Regex.Replace(await Page(page), "<[^>]+>", " "), @"\s+", " ");
+
+    /// <summary>A page's text, its tags taken out, its entities decoded and its spaces run together.</summary>
+    public static string Strip(string html) => Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]+>", " ")), @"\s+", " ");
+
+    /// <summary>The links of a page to another, in order.</summary>
+    public static string[] Links(string html, string page) =>
+        Regex.Matches(html, "href=\"(" + page + "[^\"]*)\"").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
 }
 
 [CollectionDefinition("server")]

@@ -98,6 +98,8 @@ namespace Manager.Model.Enums
         Cash,
         /// <summary>Invoices with what has been paid on them (as accrual, for the statements).</summary>
         Paid,
+        /// <summary>The quantities of inventory as the accrual basis moves them.</summary>
+        Modified,
     }
 
     public enum ChartOfAccountsCategory
@@ -156,5 +158,16 @@ namespace Manager.Model.Enums
     {
         Uninvoiced,
         Invoiced,
+    }
+}
+
+namespace Manager.Model
+{
+    /// <summary>How the cash flow statement shows the movements of an account.</summary>
+    public enum CashFlowStatementAccountCategory
+    {
+        Operating,
+        Investing,
+        Financing,
     }
 }

@@ -9,27 +9,25 @@ namespace Manager.Query.GeneralLedger
     using TransactionType = Manager.Extensions.TransactionType;
 
     /// <summary>One posting: a debit (positive) or credit (negative) to an account, and to a sub-account
-    /// (the bank account, the customer) where the account is a control account.</summary>
-    public sealed class GeneralLedgerTransaction
+    /// (the bank account, the customer) where the account is a control account; BaseAmount is in the base currency.
+    /// The postings a GeneralLedger lists also name the objects they come from and are made to.</summary>
+    public sealed class GeneralLedgerTransaction : Posting
     {
         public Guid Source;
         public TransactionType TransactionType;
-        public DateTime Date;
         public Guid Account;
         public Guid? Subaccount;
         public Guid? MemberAccount;
-        public string Description;
-        public decimal Amount;
         /// <summary>The tracking code of the line the posting comes from (none for the bank or control account side).</summary>
         public Guid? TrackingCode;
-        /// <summary>On an inventory posting: the quantity of the item (its sub-account) moved in (out when negative).</summary>
+        /// <summary>On an inventory or investment posting: the quantity of the item moved in (out when negative).</summary>
         public decimal? Qty;
         /// <summary>The posting that balances a transaction's lines (an invoice's receivable or payable, a claim's amount owed).</summary>
         public bool IsBalancing;
         /// <summary>The amount in the transaction's currency (none: the base currency); postings are made in it.</summary>
         public decimal TransactionAmount;
         public Guid? TransactionCurrency;
-        /// <summary>The amount in the currency of the posting's account (a bank or cash account's own); Amount is in the base currency.</summary>
+        /// <summary>The amount in the currency of the posting's account (a bank or cash account's own).</summary>
         public decimal AccountAmount;
         /// <summary>On a disbursement's posting to disbursements recoverable: its key, status and the customer it is recharged to.</summary>
         public Guid? Disbursement;
@@ -46,14 +44,110 @@ namespace Manager.Query.GeneralLedger
         public Guid? Invoice;
         public bool IsCashTransaction;
         public bool IsOpeningBalance;
+
+        // What the posting names, by key.
+        public Guid? BankAccount;
+        public Guid? SpecialAccount;
+        public Guid? FixedAsset;
+        public Guid? Employee;
+        public Guid? SalesInvoice;
+        public Guid? PurchaseInvoice;
+        public Guid? ExpenseClaimPayer;
+        public Guid? NonInventoryItem;
+        public Guid? InventoryLocation;
+        public string TaxComponent;
+        /// <summary>The inventory item a line names (on its sale too, which is no posting to inventory on hand).</summary>
+        internal Guid? Item;
+        /// <summary>A sale of an inventory item (a line of a sales invoice or receipt), not a purchase.</summary>
+        public bool IsSale;
+        /// <summary>The cost of inventory sold the ledger moves off inventory on hand for a sale.</summary>
+        public bool IsCostOfGoodsSold;
+        public bool IsBillableExpense => Account == ChartOfAccounts.DisbursementsRecoverable;
+        public Guid? TaxCode => Tax;
+        public Guid? CapitalAccount => Account == GeneralLedger.CapitalAccounts ? Subaccount : null;
+        public Guid? CapitalSubaccount => MemberAccount;
+
+        // What the posting names, as the business's objects (a GeneralLedger's postings).
+        public IGeneralLedgerAccount GeneralLedgerAccount;
+        /// <summary>The object the posting comes from.</summary>
+        public Model.Object Transaction;
+        public CashAccount CashAccount;
+        public InventoryItem InventoryItem;
+        public Supplier Supplier;
+        public Investment Investment;
+        public TransactionLine TransactionLine;
+        /// <summary>The purchase order a quantity on order comes from, the goods receipt a quantity received comes from.</summary>
+        public PurchaseOrder PurchaseOrderAsTransaction;
+        public GoodsReceipt GoodsReceipt;
+        public GeneralLedger.Entry.ContraTransaction[] ContraTransactions;
+
+        public bool IsAutomaticCostOfGoodsSalesTransaction => IsCostOfGoodsSold;
+        /// <summary>A posting of money received or paid: the cash flow statement's operating section shows it as cash, not as
+        /// an adjustment to profit.</summary>
+        public bool IsCashFlowStatementIndirectMethodTransaction => IsCashTransaction;
+
+        // Kept on the copies the inventory revaluation worksheet makes; the ledger names none of these.
+        public Guid? Division;
+        public Guid? IntangibleAsset;
+        public Guid? PayslipEarningsItem;
+        public Guid? PayslipDeductionItem;
+        public Guid? PayslipContributionItem;
+        public Guid? InventoryKit;
+        public Guid? SalesOrder;
+        public Guid? PurchaseOrder;
+        public Guid? Project;
+        public Guid? ReportingCategory;
+        public Guid? ReportingCategoryReversed;
+        public Guid? AccrualBasisTransaction;
+        public Guid? AccountCurrency;
+        public Model.Object ForeignExchangeRevaluationCurrency;
+        public bool IsReversedTaxTransaction;
+        public bool CashBasisAdjustment;
+        public decimal? CostOfGoodsSoldQty;
+        public DateTime OriginalDate;
+
+        public GeneralLedgerTransaction()
+        {
+        }
+
+        /// <summary>A posting of the amounts given, naming what another names (a part of it).</summary>
+        public GeneralLedgerTransaction(Database database, DateTime date, decimal baseAmount, Model.BaseCurrency baseCurrency, IGeneralLedgerAccount generalLedgerAccount, Model.Object transaction,
+            Guid? bankAccount, Guid? specialAccount, Guid? capitalAccount, Guid? taxCode, Guid? division, Guid? intangibleAsset, Guid? fixedAsset, InventoryItem inventoryItem, Guid? inventoryLocation,
+            Guid? customer, Supplier supplier, Guid? employee, Guid? salesInvoice, Guid? purchaseInvoice, Guid? expenseClaimPayer, Guid? payslipEarningsItem, Guid? payslipDeductionItem,
+            Guid? payslipContributionItem, Guid? inventoryKit, decimal? qty, bool isBalancing, decimal transactionAmount, decimal accountAmount, Guid? accountCurrency, TransactionLine transactionLine,
+            Guid? capitalSubaccount, bool isTaxTransaction, bool isReversedTaxTransaction, bool isCostOfGoodsSold, decimal? costOfGoodsSoldQty, Guid? nonInventoryItem,
+            Model.Object foreignExchangeRevaluationCurrency, GeneralLedger.Entry.ContraTransaction[] contraTransactions, bool isBillableExpense, string taxComponent, Guid? accrualBasisTransaction,
+            Guid? salesOrder, Guid? purchaseOrder, bool cashBasisAdjustment, DateTime originalDate, Guid? project, Guid? reportingCategory, Guid? reportingCategoryReversed)
+        {
+            (Date, BaseAmount, GeneralLedgerAccount, Account, Transaction, Source) = (date, baseAmount, generalLedgerAccount, generalLedgerAccount?.Key ?? Guid.Empty, transaction, transaction?.Key ?? Guid.Empty);
+            (BankAccount, SpecialAccount, Tax, Division, IntangibleAsset, FixedAsset, InventoryItem, InventoryLocation) = (bankAccount, specialAccount, taxCode, division, intangibleAsset, fixedAsset, inventoryItem, inventoryLocation);
+            (Customer, Supplier, Employee, SalesInvoice, PurchaseInvoice, ExpenseClaimPayer) = (customer, supplier, employee, salesInvoice, purchaseInvoice, expenseClaimPayer);
+            (PayslipEarningsItem, PayslipDeductionItem, PayslipContributionItem, InventoryKit, Qty, IsBalancing) = (payslipEarningsItem, payslipDeductionItem, payslipContributionItem, inventoryKit, qty, isBalancing);
+            (TransactionAmount, AccountAmount, AccountCurrency, TransactionLine, MemberAccount) = (transactionAmount, accountAmount, accountCurrency, transactionLine, capitalSubaccount);
+            (IsTaxTransaction, IsReversedTaxTransaction, IsCostOfGoodsSold, CostOfGoodsSoldQty, NonInventoryItem) = (isTaxTransaction, isReversedTaxTransaction, isCostOfGoodsSold, costOfGoodsSoldQty, nonInventoryItem);
+            (ForeignExchangeRevaluationCurrency, ContraTransactions, TaxComponent, AccrualBasisTransaction) = (foreignExchangeRevaluationCurrency, contraTransactions, taxComponent, accrualBasisTransaction);
+            (SalesOrder, PurchaseOrder, CashBasisAdjustment, OriginalDate, Project, ReportingCategory, ReportingCategoryReversed) = (salesOrder, purchaseOrder, cashBasisAdjustment, originalDate, project, reportingCategory, reportingCategoryReversed);
+            Subaccount = bankAccount ?? inventoryItem?.Key ?? customer ?? supplier?.Key ?? fixedAsset ?? employee ?? expenseClaimPayer ?? capitalAccount ?? specialAccount;
+            TransactionCurrency = baseCurrency?.Currency;
+        }
     }
 
-    /// <summary>An account as the summary lists it, with its balance.</summary>
+    /// <summary>An account as the summary lists it, with its balance: a built-in account, or the business's own.</summary>
     public interface IGeneralLedgerAccount
     {
         Guid Key { get; }
         string Name { get; }
         ChartOfAccountsCategory Category { get; }
+        bool IsCashOnHand => Key == GeneralLedger.CashOnHand;
+        bool IsInventoryOnHand => Key == GeneralLedger.InventoryOnHand;
+        bool IsControlAccountForInvestments => Key == ChartOfAccounts.Investments;
+        bool IsProfitAndLossAccount => Category == ChartOfAccountsCategory.Income || Category == ChartOfAccountsCategory.Expenses;
+        /// <summary>Investments and assets are investing, the members' capital financing, the others operating.</summary>
+        CashFlowStatementAccountCategory CashFlowStatementCategory =>
+            Key == ChartOfAccounts.Investments || Key == ChartOfAccounts.FixedAssets || Key == ChartOfAccounts.AccumulatedDepreciation || Key == ChartOfAccounts.IntangibleAssets ? CashFlowStatementAccountCategory.Investing
+            : Key == GeneralLedger.CapitalAccounts ? CashFlowStatementAccountCategory.Financing : CashFlowStatementAccountCategory.Operating;
+        string GetName() => Name;
+        string GetCodeAndName() => Name;
     }
 
     public sealed class GeneralLedgerAccount : IGeneralLedgerAccount
@@ -68,13 +162,13 @@ namespace Manager.Query.GeneralLedger
         public ControlAccountType? ControlAccountType;
     }
 
-    /// <summary>The ledger of one business: every posting its transactions make, in double entry. An instance lists the
-    /// postings of one business as an account's transactions show them (Entry).</summary>
-    public sealed class GeneralLedger : IEnumerable<GeneralLedger.Entry>
+    /// <summary>The ledger of one business: every posting its transactions make, in double entry, each naming the account
+    /// (the business's own account object where it is one), the object it comes from, the objects it is made to and the
+    /// postings that object makes to the other accounts.</summary>
+    public sealed class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
     {
-        /// <summary>A posting with its account, its cash account (on cash on hand), the object it comes from and the
-        /// postings that object makes to the other accounts.</summary>
-        public sealed class Entry
+        /// <summary>What the cash accounts' lists show of a transaction's other postings.</summary>
+        public static class Entry
         {
             public sealed class ContraTransaction
             {
@@ -82,41 +176,147 @@ namespace Manager.Query.GeneralLedger
                 public string Account;
                 public bool IsTaxTransaction;
             }
-
-            public DateTime Date;
-            public string Description;
-            public string Contact;
-            public decimal AccountAmount;
-            public GeneralLedgerAccount GeneralLedgerAccount;
-            public CashAccount CashAccount;
-            public Model.Object Transaction;
-            public ContraTransaction[] ContraTransactions;
         }
 
-        readonly Entry[] entries;
+        readonly GeneralLedgerTransaction[] entries;
+        readonly Guid fileId;
+        readonly Model.Object[] objects;
 
         public GeneralLedger(Guid? fileId)
         {
-            var objects = new ObjectStore();
-            var all = objects.Get(fileId ?? Guid.Empty).GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
-            var accounts = GetAccounts(objects, fileId ?? Guid.Empty).ToDictionary(x => x.Key);
-            var postings = GetTransactions(objects, fileId ?? Guid.Empty).ToArray();
+            var store = new ObjectStore();
+            this.fileId = fileId ?? Guid.Empty;
+            objects = store.Get(this.fileId).ToArray();
+            var all = Objects(objects);
+            var accounts = GetAccounts(store, this.fileId).ToDictionary(x => x.Key);
+            var postings = GetTransactions(store, this.fileId).ToArray();
             var bySource = postings.ToLookup(x => x.Source);
-            GeneralLedgerAccount Account(Guid key) => accounts.TryGetValue(key, out var a) ? a : new GeneralLedgerAccount { Key = key };
-            entries = postings.Select(x => new Entry
+            foreach (var x in postings)
             {
-                Date = x.Date,
-                Description = x.Description,
-                Contact = x.Contact,
-                AccountAmount = x.AccountAmount,
-                GeneralLedgerAccount = Account(x.Account),
-                CashAccount = x.Account == CashOnHand && x.Subaccount != null && all.TryGetValue(x.Subaccount.Value, out var c) ? c as CashAccount : null,
-                Transaction = all.TryGetValue(x.Source, out var o) ? o : null,
-                ContraTransactions = bySource[x.Source].Where(y => y.Account != x.Account).Select(y => new Entry.ContraTransaction { Account = Account(y.Account).Name, IsTaxTransaction = y.IsTaxTransaction }).ToArray(),
-            }).ToArray();
+                Name(x, all, accounts);
+                // Every posting of a cash transaction is of its cash account.
+                x.CashAccount ??= bySource[x.Source].Where(y => y.Account == CashOnHand).Select(y => y.Subaccount).Distinct().SingleOrDefault() is Guid cash ? all.GetValueOrDefault(cash) as CashAccount : null;
+                x.ContraTransactions = bySource[x.Source].Where(y => y.Account != x.Account).Select(y => new Entry.ContraTransaction { Account = Account(y.Account, all, accounts).Name, IsTaxTransaction = y.IsTaxTransaction }).ToArray();
+                // The cost the ledger moves off inventory on hand for an item the same transaction sells.
+                x.IsCostOfGoodsSold = x.InventoryItem != null && (x.Account == InventoryOnHand || x.Account == ChartOfAccounts.PurchasesInventory) && !x.IsSale
+                    && bySource[x.Source].Any(y => y.IsSale && y.InventoryItem?.Key == x.InventoryItem.Key);
+            }
+            entries = postings;
         }
 
-        public IEnumerator<Entry> GetEnumerator() => ((IEnumerable<Entry>)entries).GetEnumerator();
+        GeneralLedger(GeneralLedger ledger, IEnumerable<GeneralLedgerTransaction> entries) => (fileId, objects, this.entries) = (ledger.fileId, ledger.objects, entries.ToArray());
+
+        static Dictionary<Guid, Model.Object> Objects(IEnumerable<Model.Object> objects) => objects.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
+
+        /// <summary>The account of a key: the business's own account object, else the built-in one.</summary>
+        static IGeneralLedgerAccount Account(Guid key, Dictionary<Guid, Model.Object> all, Dictionary<Guid, GeneralLedgerAccount> accounts) =>
+            all.TryGetValue(key, out var o) && o is IGeneralLedgerAccount own ? own : accounts.TryGetValue(key, out var a) ? a : new GeneralLedgerAccount { Key = key };
+
+        /// <summary>Names on a posting the objects its keys are of.</summary>
+        internal static GeneralLedgerTransaction Name(GeneralLedgerTransaction x, Dictionary<Guid, Model.Object> all, Dictionary<Guid, GeneralLedgerAccount> accounts)
+        {
+            T Get<T>(Guid? key) where T : Model.Object => key != null && all.TryGetValue(key.Value, out var o) ? o as T : null;
+            x.GeneralLedgerAccount = Account(x.Account, all, accounts);
+            x.Transaction ??= Get<Model.Object>(x.Source);
+            x.CashAccount = x.Account == CashOnHand ? Get<CashAccount>(x.Subaccount) : null;
+            x.InventoryItem ??= Get<InventoryItem>(x.Item);
+            x.Investment ??= x.Account == ChartOfAccounts.Investments ? Get<Investment>(x.Subaccount) : null;
+            // A purchase's postings are all of its supplier.
+            x.Supplier ??= x.Transaction switch
+            {
+                PurchaseInvoice i => Get<Supplier>(i.From),
+                DebitNote d => Get<Supplier>(d.Supplier),
+                BankPayment p => Get<Supplier>(p.Supplier),
+                PurchaseOrder o => Get<Supplier>(o.Supplier),
+                GoodsReceipt r => Get<Supplier>(r.Supplier),
+                _ => x.Account == AccountsPayable ? Get<Supplier>(x.Subaccount) : null,
+            };
+            x.InventoryLocation ??= x.Transaction switch
+            {
+                CashTransaction c => c.InventoryLocation,
+                BankReceipt r => r.InventoryLocation,
+                BankPayment p => p.InventoryLocation,
+                _ => null,
+            };
+            x.OriginalDate = x.Date;
+            return x;
+        }
+
+        public IEnumerator<GeneralLedgerTransaction> GetEnumerator() => ((IEnumerable<GeneralLedgerTransaction>)entries).GetEnumerator();
+
+        // The postings the reports derive from the ledger's. The ledger (ManagerServer.Extensions.Transactions) already costs
+        // the inventory sold and disposes of the fixed assets disposed of (the intangible assets hold no disposal): its
+        // postings are these.
+
+        public GeneralLedger CalculateInventoryCostOfGoodsSold() => this;
+
+        public GeneralLedger DisposeFixedAssets() => this;
+
+        public GeneralLedger DisposeIntangibleAssets() => this;
+
+        /// <summary>The ledger as if each sale of an investment were booked at the average cost of its units: what it
+        /// fetched above (below) that cost moves from the investment to gains on investments, on the sale's date. The gains
+        /// booked by hand (investment revaluations), which this stands in for, are left out.</summary>
+        public GeneralLedger CalculateCapitalGainsOnInvestments()
+        {
+            var gains = new List<GeneralLedgerTransaction>();
+            var all = Objects(objects);
+            var accounts = GetAccounts(new ObjectStore(), fileId).ToDictionary(x => x.Key);
+            var baseCurrency = new Database(objects).Single<Model.BaseCurrency>();
+            foreach (var investment in entries.Where(x => x.Account == ChartOfAccounts.Investments && x.Investment != null && !(x.Transaction is InvestmentRevaluation)).GroupBy(x => x.Investment))
+            {
+                decimal cost = 0, units = 0;
+                // Within a date, units bought come before units sold.
+                foreach (var t in investment.OrderBy(x => x.Date).ThenBy(x => x.Qty.GetValueOrDefault() < 0))
+                {
+                    var qty = t.Qty.GetValueOrDefault();
+                    if (qty < 0 && units > 0)
+                    {
+                        var sold = baseCurrency.Round(cost / units * -qty);
+                        var gain = -(t.BaseAmount + sold);
+                        cost -= sold;
+                        if (gain != 0)
+                            foreach (var (account, amount) in new[] { (ChartOfAccounts.Investments, gain), (ChartOfAccounts.GainsOnInvestments, -gain) })
+                                gains.Add(Name(new GeneralLedgerTransaction { Source = t.Source, TransactionType = t.TransactionType, Date = t.Date, Description = t.Description, Account = account,
+                                    Subaccount = account == ChartOfAccounts.Investments ? investment.Key.Key : null, Qty = account == ChartOfAccounts.Investments ? 0 : null,
+                                    BaseAmount = amount, TransactionAmount = amount, AccountAmount = amount, TransactionCurrency = baseCurrency.Currency, Investment = investment.Key }, all, accounts));
+                    }
+                    else
+                        cost += t.BaseAmount;
+                    units += qty;
+                }
+            }
+            return new GeneralLedger(this, entries.Where(x => !(x.Transaction is InvestmentRevaluation)).Concat(gains));
+        }
+
+        /// <summary>The ledger with the bank and cash accounts kept in a foreign currency revalued at the rates in force: their
+        /// balance as at the day before the period at that day's rate, and its change to the balance as at the period's end at
+        /// the end's rate, against foreign exchange gain (loss).</summary>
+        public GeneralLedger RevaluateForeignExchangeAccounts(DateTime from, DateTime to)
+        {
+            var context = new Extensions.GeneralLedgerContext(objects);
+            var rates = Query.GeneralLedgerContext.GetGeneralLedgerContext(objects);
+            var all = Objects(objects);
+            var accounts = GetAccounts(new ObjectStore(), fileId).ToDictionary(x => x.Key);
+            var revaluations = new List<GeneralLedgerTransaction>();
+            foreach (var (key, currency) in context.ForeignCurrencyAccounts)
+            {
+                var account = context.CashAccounts.ContainsKey(key) ? CashOnHand : CashAtBank;
+                decimal Revaluation(DateTime date)
+                {
+                    var postings = entries.Where(x => x.Account == account && x.Subaccount == key && x.Date <= date).ToArray();
+                    return rates.GetExchangeRate(currency, date) is decimal rate && rate > 0 ? context.Round(postings.Sum(x => x.AccountAmount) / rate) - postings.Sum(x => x.BaseAmount) : 0;
+                }
+                var opening = Revaluation(from.AddDays(-1));
+                foreach (var (date, amount) in new[] { (from.AddDays(-1), opening), (to, Revaluation(to) - opening) })
+                    if (amount != 0)
+                        foreach (var (ledgerAccount, value) in new[] { (account, amount), (ChartOfAccounts.CurrencyGainLoss, -amount) })
+                            revaluations.Add(Name(new GeneralLedgerTransaction { Date = date, Description = "Foreign exchange revaluation", Account = ledgerAccount, Subaccount = ledgerAccount == account ? key : null,
+                                BankAccount = ledgerAccount == CashAtBank ? key : null, BaseAmount = value, TransactionCurrency = context.BaseCurrency, TransactionAmount = value,
+                                ForeignExchangeRevaluationCurrency = all.GetValueOrDefault(currency) }, all, accounts));
+            }
+            return new GeneralLedger(this, entries.Concat(revaluations));
+        }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
@@ -155,6 +355,7 @@ namespace Manager.Query.GeneralLedger
                 a == CapitalAccounts ? (a, t.Member) :
                 a == ChartOfAccounts.FixedAssets || a == ChartOfAccounts.AccumulatedDepreciation ? (a, t.FixedAsset) :
                 a == ChartOfAccounts.EmployeeClearingAccount ? (a, t.Employee) :
+                a == ChartOfAccounts.Investments ? (a, t.Investment) :
                 (a, t.SpecialAccount);
             return new GeneralLedgerTransaction
             {
@@ -167,7 +368,7 @@ namespace Manager.Query.GeneralLedger
                 Description = t.Description,
                 Reference = t.Reference,
                 Contact = t.Contact,
-                Amount = t.BaseAmount,
+                BaseAmount = t.BaseAmount,
                 AccountAmount = t.AccountAmount,
                 TransactionAmount = t.TransactionAmount,
                 TransactionCurrency = t.TransactionCurrency,
@@ -175,13 +376,25 @@ namespace Manager.Query.GeneralLedger
                 Tax = t.IsTaxTransaction ? null : t.Tax,
                 BaseTaxAmount = t.BaseTaxAmount,
                 IsTaxTransaction = t.IsTaxTransaction,
-                Qty = account == InventoryOnHand ? t.Qty : null,
+                Qty = account == InventoryOnHand || account == ChartOfAccounts.Investments ? t.Qty : null,
                 Invoice = t.SalesInvoice ?? t.PurchaseInvoice,
                 IsCashTransaction = t.IsCashTransaction,
                 IsOpeningBalance = t.IsOpeningBalance,
                 Disbursement = t.Disbursement,
                 DisbursementStatus = t.DisbursementStatus,
                 Customer = t.Customer,
+                BankAccount = t.BankAccount,
+                SpecialAccount = t.SpecialAccount,
+                FixedAsset = t.FixedAsset,
+                Employee = t.Employee,
+                SalesInvoice = t.SalesInvoice,
+                PurchaseInvoice = t.PurchaseInvoice,
+                ExpenseClaimPayer = t.ExpenseClaimPayer,
+                NonInventoryItem = t.Item,
+                TaxComponent = t.TaxComponent,
+                Item = t.InventoryItem,
+                IsSale = t.IsSale,
+                TransactionLine = t.TransactionLine,
                 IsBalancing = t.Key != null && (t.SalesInvoice == t.Key || t.PurchaseInvoice == t.Key || t.Type == TransactionType.ExpenseClaim && a == ChartOfAccounts.ExpenseClaims),
             };
         }
@@ -191,7 +404,7 @@ namespace Manager.Query.GeneralLedger
 
         /// <summary>The balance of each account (debits positive) as at the date (all when null).</summary>
         public static Dictionary<Guid, decimal> GetBalances(ObjectStore objects, Guid fileId, DateTime? asAt = null) =>
-            GetTransactions(objects, fileId).Where(x => asAt == null || x.Date <= asAt.Value).GroupBy(x => x.Account).ToDictionary(x => x.Key, x => x.Sum(y => y.Amount));
+            GetTransactions(objects, fileId).Where(x => asAt == null || x.Date <= asAt.Value).GroupBy(x => x.Account).ToDictionary(x => x.Key, x => x.Sum(y => y.BaseAmount));
 
         /// <summary>The balance of each sub-account (bank account, customer, supplier) of one account, in its own currency.</summary>
         public static Dictionary<Guid, decimal> GetSubaccountBalances(ObjectStore objects, Guid fileId, Guid account, DateTime? asAt = null) =>
@@ -240,7 +453,8 @@ namespace Manager.Query.GeneralLedger
                 (ChartOfAccounts.WithholdingTax, "Withholding tax receivable", ChartOfAccountsCategory.Assets), (ChartOfAccounts.WagesAndSalaries, "Wages and salaries", ChartOfAccountsCategory.Expenses),
                 (ChartOfAccounts.PayrollLiabilities, "Payroll liabilities", ChartOfAccountsCategory.Liabilities), (ChartOfAccounts.EmployeeClearingAccount, "Employee clearing account", ChartOfAccountsCategory.Liabilities),
                 (ChartOfAccounts.WorkInProgress, "Work in progress", ChartOfAccountsCategory.Assets), (ChartOfAccounts.WorkInProgressMovement, "Work in progress movement", ChartOfAccountsCategory.Income),
-                (ChartOfAccounts.WorkInProgressIncome, "Work in progress income", ChartOfAccountsCategory.Income),
+                (ChartOfAccounts.WorkInProgressIncome, "Work in progress income", ChartOfAccountsCategory.Income), (ChartOfAccounts.Investments, "Investments", ChartOfAccountsCategory.Assets),
+                (ChartOfAccounts.GainsOnInvestments, "Gain (loss) on investments", ChartOfAccountsCategory.Income),
             })
                 if (balances.ContainsKey(key))
                     accounts.Add(new GeneralLedgerAccount { Key = key, Name = name, Category = category });
@@ -261,6 +475,28 @@ namespace Manager.Query.GeneralLedger
 
     public static class GeneralLedgerExtensions
     {
+        /// <summary>The quantities a purchase order has on order from its supplier: a posting for each line of an inventory
+        /// item (no amount: nothing is owed until invoiced).</summary>
+        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseOrder order, Database database) =>
+            Quantities(order, order.Date, order.Supplier, database, (order.Lines ?? new TransactionLine[0]).Where(x => x != null).Select(x => (x.Item, x.Description, x.Qty ?? 1)), 1);
+
+        /// <summary>The quantities a goods receipt receives: a posting for each line of an inventory item, taken off what is
+        /// on order (negative).</summary>
+        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this GoodsReceipt receipt, Database database) =>
+            Quantities(receipt, receipt.Date, receipt.Supplier, database, (receipt.Lines ?? new GoodsReceipt.Line[0]).Where(x => x != null).Select(x => (x.Item, x.Description, x.Qty ?? 1)), -1);
+
+        static IEnumerable<GeneralLedgerTransaction> Quantities(Model.Object o, DateTime date, Guid? supplier, Database database, IEnumerable<(Guid? Item, string Description, decimal Qty)> lines, int sign)
+        {
+            var items = database.OfType<InventoryItem>().ToDictionary(x => x.Key);
+            var s = database.SingleOrDefault<Supplier>(supplier);
+            var order = o as PurchaseOrder ?? database.SingleOrDefault<PurchaseOrder>((o as GoodsReceipt)?.PurchaseOrder);
+            return lines.Where(x => x.Item != null && items.ContainsKey(x.Item.Value)).Select(x => new GeneralLedgerTransaction
+            {
+                Source = o.Key, Transaction = o, Date = date, Description = x.Description, InventoryItem = items[x.Item.Value], Item = x.Item, Qty = sign * x.Qty, Supplier = s,
+                PurchaseOrderAsTransaction = order, PurchaseOrder = order?.Key, GoodsReceipt = o as GoodsReceipt,
+            });
+        }
+
         /// <summary>The postings one purchase invoice makes, as entered (a template's, not stored; before the ledger splits
         /// tax off), over the business's objects.</summary>
         public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects)

@@ -23,7 +23,10 @@ namespace ManagerServer.Extensions
             return (currentUser.Type == UserType.Administrator);
         }
 
-        internal static UserPermissions GetCurrentUserPermissions(this HttpHandler httpHandler)
+        internal static UserPermissions GetCurrentUserPermissions(this HttpHandler httpHandler) => httpHandler.GetCurrentUserPermissions(httpHandler.FileID);
+
+        /// <summary>What the current user may do in a business.</summary>
+        internal static UserPermissions GetCurrentUserPermissions(this HttpHandler httpHandler, Guid? fileId)
         {
             var application = ((HttpApplication)httpHandler.Application);
             var edition = application.Edition;
@@ -45,9 +48,9 @@ namespace ManagerServer.Extensions
                 return new UserPermissions { AccessType = AccessType.Write };
             }
 
-            if (currentUser.Businesses != null && currentUser.Businesses.Contains(httpHandler.FileID.Value))
+            if (currentUser.Businesses != null && fileId != null && currentUser.Businesses.Contains(fileId.Value))
             {
-                var userPermissions = application.Objects.Get(Guid.Empty).OfType<UserPermissions>().SingleOrDefault(x => x.User == currentUser.Key && x.Business == httpHandler.FileID.Value);
+                var userPermissions = application.Objects.Get(Guid.Empty).OfType<UserPermissions>().SingleOrDefault(x => x.User == currentUser.Key && x.Business == fileId.Value);
 
                 if (userPermissions == null)
                 {

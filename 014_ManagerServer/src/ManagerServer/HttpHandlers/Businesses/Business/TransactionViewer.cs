@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using ManagerServer.Extensions;
@@ -16,7 +17,17 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected virtual string GetTitle() => Strings.Transactions;
 
-        protected abstract Manager.Query.Posting[] GetTransactions();
+        /// <summary>The postings shown: the queries' or the ledger's, or a general ledger's (which show their account's
+        /// own amounts, unless ShowBaseAmount or ShowTransactionAmount asks for the others).</summary>
+        protected abstract IEnumerable<Manager.Query.Posting> GetTransactions();
+
+        protected virtual bool ShowBaseAmount() => false;
+
+        protected virtual bool ShowTransactionAmount() => false;
+
+        decimal Amount(Manager.Query.Posting posting) => posting is Manager.Query.GeneralLedger.GeneralLedgerTransaction t
+            ? ShowTransactionAmount() ? t.TransactionAmount : ShowBaseAmount() ? t.BaseAmount : t.AccountAmount
+            : posting.BaseAmount;
 
         /// <summary>The page that edits (views) the transaction a posting comes from, none when no page does.</summary>
         public static HttpFramework.HttpHandler GetEditHandler(System.Guid? fileId, Manager.Model.Object transaction) => transaction == null ? null : TransactionLinks.Edit(transaction.GetType().Name, fileId, transaction.Key, null);
@@ -28,7 +39,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         public override void Get()
         {
-            var transactions = GetTransactions() ?? new Manager.Query.Posting[0];
+            var transactions = (GetTransactions() ?? new Manager.Query.Posting[0]).ToArray();
             var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value);
             var sign = MultipleByOne() ? -1 : 1;
             using (new Template(this, GetTitle()))
@@ -43,14 +54,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 foreach (var t in transactions)
                     using (Tr())
                     {
-                        using (Td(style: "padding: 6px")) Write(t.Date.ToLocalShortDisplayString());
+                        using (Td(style: "padding: 6px"))
+                            // A general ledger's posting links the transaction it comes from.
+                            if ((t as Manager.Query.GeneralLedger.GeneralLedgerTransaction)?.Transaction is Manager.Model.Object o && (GetViewHandler(FileID, o) ?? GetEditHandler(FileID, o)) is HttpFramework.HttpHandler link)
+                                using (A(link.ToUrl())) Write(t.Date.ToLocalShortDisplayString());
+                            else
+                                Write(t.Date.ToLocalShortDisplayString());
                         using (Td(style: "padding: 6px")) Write(WebUtility.HtmlEncode(t.Description ?? ""));
-                        using (Td(style: "padding: 6px; text-align: right")) Write((sign * t.BaseAmount).ToCurrencyString(baseCurrency));
+                        using (Td(style: "padding: 6px; text-align: right")) Write((sign * Amount(t)).ToCurrencyString(baseCurrency));
                     }
                 using (Tr(style: "font-weight: bold"))
                 {
                     using (Td(colspan: 2)) Write("");
-                    using (Td(style: "padding: 6px; text-align: right")) Write((sign * transactions.Sum(x => x.BaseAmount)).ToCurrencyString(baseCurrency));
+                    using (Td(style: "padding: 6px; text-align: right")) Write((sign * transactions.Sum(Amount)).ToCurrencyString(baseCurrency));
                 }
             }
         }

@@ -1,11 +1,8 @@
 using Manager;
-using Manager.Enums;
 using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Obsolete;
-using Manager.OnlineFormsEFiling;
 using ManagerServer.Extensions;
-using ManagerServer.Extensions.Include;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
 {
     sealed class CashAccountSummaryList : Table
     {
-        internal override string GetTitle() { return Strings.CashAccountSummary; }
+        protected override string GetTitle() { return Strings.CashAccountSummary; }
         protected override Column[] GetColumns()
         {
             return new Column[]

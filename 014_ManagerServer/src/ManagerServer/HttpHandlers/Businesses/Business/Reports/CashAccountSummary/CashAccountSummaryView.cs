@@ -1,4 +1,3 @@
-using Manager.DialogSystem;
 using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
@@ -11,9 +10,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
     {
         public override string Name => Strings.CashAccountSummary;
 
-        public override BusinessTemplate ParentHandler => new CashAccountSummaryList() { FileID = this.FileID };
+        public override HttpFramework.HttpHandler ParentHandler => new CashAccountSummaryList() { FileID = this.FileID };
 
-        public override BusinessTemplate EditHandler => new CashAccountSummaryForm() { FileID = this.FileID, Key = this.Key };
+        public override HttpFramework.HttpHandler EditHandler => new CashAccountSummaryForm() { FileID = this.FileID, Key = this.Key };
 
         public override ViewModel GetViewModel(Manager.Model.CashAccountSummary report)
         {
@@ -39,7 +38,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
             // Cash-on-hand lines are excluded so that each group is a counter account of receipts
             // and payments against this cash account.
             var grouping = new GeneralLedger(this.FileID)
-                .Where(x => !x.GeneralLedgerAccount.IsCashOnHand && (x.Transaction is Receipt || x.Transaction is Payment) && x.CashAccount == cashAccount)
+                .Where(x => !x.GeneralLedgerAccount.IsCashOnHand && (x.Transaction is Receipt || x.Transaction is Payment || x.Transaction is CashTransaction) && x.CashAccount?.Key == cashAccount.Key)
                 .GroupBy(x => x.GeneralLedgerAccount);
 
             // Pass 0 builds inflows and pass 1 builds outflows, using the same account ordering.
@@ -112,7 +111,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
             // The transfers row appears only when this account has inter-account transfers at some
             // date, even if every period shows zero.
             var transfers = new GeneralLedger(this.FileID)
-                .Where(x => x.GeneralLedgerAccount.IsCashOnHand && x.Transaction is InterAccountTransfer && x.CashAccount == cashAccount)
+                .Where(x => x.GeneralLedgerAccount.IsCashOnHand && x.Transaction is InterAccountTransfer && x.CashAccount?.Key == cashAccount.Key)
                 .ToArray();
             if (transfers.Any())
             {
