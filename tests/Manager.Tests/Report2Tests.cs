@@ -28,4 +28,33 @@ public sealed class Report2Tests(ServerFixture server)
         Assert.Contains("3/5/2026 150.00 150.00", Shop.Strip(await shop.Admin.GetStringAsync(drill[0])));
         Assert.Contains("3/10/2026 80.00 80.00", Shop.Strip(await shop.Admin.GetStringAsync(drill[1])));
     }
+
+    [Fact]
+    public async Task The_investment_worksheet_books_the_gain_on_units_sold_at_their_average_cost_and_the_summary_values_what_is_left()
+    {
+        var shop = await server.Business("Investment shop");
+        var acme = await shop.Post("/investment-form", ("Name", "Acme shares"), ("Code", "ACM"));
+        await shop.Post("/bank-payment-form", ("Date", "2026-01-10"), ("BankAccount", shop.Bank), ("Lines[0].Account", acme), ("Lines[0].Qty", "10"), ("Lines[0].Amount", "1000"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-02-10"), ("BankAccount", shop.Bank), ("Lines[0].Account", acme), ("Lines[0].Qty", "4"), ("Lines[0].Amount", "500"));
+
+        // 4 of 10 units costing 1,000 cost 400 and fetched 500: a gain of 100 that no revaluation has booked yet.
+        var worksheet = await shop.Post("/investment-revaluation-worksheet-form", ("Date", "2026-03-31"));
+        var list = await shop.Page("/investment-revaluation-worksheet-list");
+        var view = Shop.Links(list, "/investment-revaluation-worksheet-view").Single();
+        Assert.Contains("ACM - Acme shares 100.00 - 100.00", Shop.Strip(await shop.Admin.GetStringAsync(view)));
+        var button = Shop.Links(await shop.Admin.GetStringAsync(view), "/investment-revaluation-form").Single();
+        Assert.Matches("name=\"Lines\\[0\\].RealizedGain\" value=\"100", await shop.Admin.GetStringAsync(button));
+        var saved = await shop.Admin.PostAsync(button, Form(("Date", "2026-03-31"), ("Lines[0].Investment", acme), ("Lines[0].RealizedGain", "100")));
+        Assert.Equal(view, saved.Headers.Location?.ToString());
+
+        var booked = await shop.Admin.GetStringAsync(view);
+        Assert.Contains("ACM - Acme shares 100.00 100.00 -", Shop.Strip(booked));
+        Assert.Empty(Shop.Links(booked, "/investment-revaluation-form"));
+        Assert.Contains("3/31/2026 100.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(booked, "/investment-revaluation-worksheet-accounted-realized-gains-transactions").Single())));
+
+        // 6 units left at 100 each; at 120 they are worth 720.
+        var summary = await shop.Post("/investment-summary-form", ("Date", "2026-03-31"), ("MarketPrices[0].Investment", acme), ("MarketPrices[0].MarketPrice", "120"));
+        Assert.Contains("/investment-summary-view?", await shop.Page("/investment-summary-list"));
+        Assert.Contains("ACM - Acme shares 6.00 100.00 600.00 120.00 720.00 120.00 600.00 720.00 120.00", Shop.Strip(await shop.Page("/investment-summary-view?Key=" + summary)));
+    }
 }

@@ -225,7 +225,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                                     // Amounts in several currencies (accounts in their own) are totalled a currency each.
                                     Write(string.Join(" ", rows.Select(x => x.Cells[i].Value).OfType<CurrencyAmount>().GroupBy(x => x.Currency).Select(g => Text(new CurrencyAmount(g.Sum(x => x.Value), g.Key)))));
                                 else if (columns[i].Sum)
-                                    Write(Text(columns[i].Type == typeof(int) ? (object)rows.Sum(x => x.Cells[i].Value is int n ? n : 0) : rows.Sum(x => x.Cells[i].Value is decimal m ? m : x.Cells[i].Value is CurrencyAmount a ? a.Value : 0m)));
+                                    // A count column sums as a count unless it holds quantities (decimals).
+                                    Write(Text(columns[i].Type == typeof(int) && !rows.Any(x => x.Cells[i].Value is decimal) ? (object)rows.Sum(x => x.Cells[i].Value is int n ? n : 0) : rows.Sum(x => x.Cells[i].Value is decimal m ? m : x.Cells[i].Value is CurrencyAmount a ? a.Value : 0m)));
                     }
             }
             using (Div(style: "margin-top: 10px"))

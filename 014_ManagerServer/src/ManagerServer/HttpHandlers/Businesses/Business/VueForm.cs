@@ -51,6 +51,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     /// </summary>
     public abstract class VueForm<T> : Form where T : Manager.Model.Object, new()
     {
+        /// <summary>A new object as another page made it (a report's button, a batch operation), as protobuf.</summary>
+        public byte[] Data;
+
         protected virtual string Text => Words(typeof(T).Name);
 
         internal override string GetTitle() => Text;
@@ -74,7 +77,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             if (o != null)
                 return o;
             // A new object takes the values the page's own fields were given (e.g. the bank account it is for).
-            o = new T { Key = Key ?? Guid.Empty };
+            o = Data == null ? new T() : ProtoBuf.Serializer.Deserialize<T>(new System.IO.MemoryStream(Data));
+            o.Key = Key ?? Guid.Empty;
             foreach (var field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
                 var target = typeof(T).GetField(field.Name);

@@ -1,6 +1,7 @@
 using FastMember;
 using Manager.Model;
 using ProtoBuf;
+using Model = Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRevaluationWorksheet;
 

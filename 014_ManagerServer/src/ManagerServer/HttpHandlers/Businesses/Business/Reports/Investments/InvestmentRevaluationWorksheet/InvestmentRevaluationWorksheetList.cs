@@ -3,6 +3,7 @@ using NakedObjects;
 using ManagerServer.Globalization;
 using Manager.Model;
 using ProtoBuf;
+using Model = Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRevaluationWorksheet;
 

@@ -7,6 +7,7 @@ using Manager.Query.GeneralLedger;
 using ManagerServer.Extensions;
 using ManagerServer.HttpHandlers.Businesses.Business.InvestmentRevaluations;
 using ProtoBuf;
+using Model = Manager.Model;
 using Serializer = ProtoBuf.Serializer;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRevaluationWorksheet;
@@ -20,13 +21,13 @@ internal sealed class InvestmentRevaluationWorksheetView : Report2<Model.Investm
 {
     public override string Name => Strings.InvestmentRevaluationWorksheet;
 
-    public override BusinessTemplate ParentHandler =>
-        new Businesses.Business.Reports.Investments.InvestmentRevaluationWorksheet.InvestmentRevaluationWorksheetList
+    public override HttpFramework.HttpHandler ParentHandler =>
+        new InvestmentRevaluationWorksheetList
         {
             FileID = FileID
         };
 
-    public override BusinessTemplate EditHandler => new InvestmentRevaluationWorksheetForm
+    public override HttpFramework.HttpHandler EditHandler => new InvestmentRevaluationWorksheetForm
     {
         FileID = FileID, Key = Key
     };
@@ -123,7 +124,7 @@ internal sealed class InvestmentRevaluationWorksheetView : Report2<Model.Investm
             // brings the user back to this worksheet.
             using var buffer = new MemoryStream();
             Serializer.Serialize(buffer, investmentRevaluation);
-            viewModel.CustomButton = new FormButton { Name = Strings.NewInvestmentRevaluation, HttpHandler = new InvestmentRevaluationForm { FileID = FileID, Referrer = ToUrl() }, Data = buffer.ToArray() };
+            viewModel.CustomButton = new FormButton { Name = Strings.NewInvestmentRevaluation, HttpHandler = new InvestmentRevaluationForm { FileID = FileID, Referrer = ToReferrer() }, Data = buffer.ToArray() };
         }
         return viewModel;
     }

@@ -5,6 +5,7 @@ using Manager.Model;
 using Manager.Query.GeneralLedger;
 using ManagerServer.Extensions;
 using ProtoBuf;
+using Model = Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 
@@ -15,7 +16,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.Investments.Inv
 [ProtoContract]
 internal sealed class InvestmentSummaryList : Table
 {
-    internal override string GetTitle() => Strings.InvestmentSummary;
+    protected override string GetTitle() => Strings.InvestmentSummary;
 
     protected override Column[] GetColumns() =>
     [

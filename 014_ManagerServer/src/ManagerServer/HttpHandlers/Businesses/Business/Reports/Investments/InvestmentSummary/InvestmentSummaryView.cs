@@ -5,6 +5,7 @@ using Manager.Model;
 using Manager.Query.GeneralLedger;
 using ManagerServer.Extensions;
 using ProtoBuf;
+using Model = Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 
@@ -13,9 +14,9 @@ internal sealed class InvestmentSummaryView : Report2<Model.InvestmentSummary>
 {
     public override string Name => Strings.InvestmentSummary;
 
-    public override BusinessTemplate ParentHandler => new InvestmentSummaryList { FileID = FileID };
+    public override HttpFramework.HttpHandler ParentHandler => new InvestmentSummaryList { FileID = FileID };
 
-    public override BusinessTemplate EditHandler => new InvestmentSummaryForm { FileID = FileID, Key = Key };
+    public override HttpFramework.HttpHandler EditHandler => new InvestmentSummaryForm { FileID = FileID, Key = Key };
 
     public override ViewModel GetViewModel(Model.InvestmentSummary report)
     {
