@@ -154,6 +154,8 @@ namespace Manager.Model
         public decimal OpeningBalanceUnitPrice;
 
         /// <summary>The account a sale of this item posts its income to.</summary>
+        public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+
         public Guid GetIncomeAccount() => ChartOfAccounts.InventorySales;
 
         /// <summary>The account a purchase of this item posts to (the ledger keeps items on hand there).</summary>

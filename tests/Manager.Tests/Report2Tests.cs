@@ -57,4 +57,36 @@ public sealed class Report2Tests(ServerFixture server)
         Assert.Contains("/investment-summary-view?", await shop.Page("/investment-summary-list"));
         Assert.Contains("ACM - Acme shares 6.00 100.00 600.00 120.00 720.00 120.00 600.00 720.00 120.00", Shop.Strip(await shop.Page("/investment-summary-view?Key=" + summary)));
     }
+
+    [Fact]
+    public async Task The_inventory_worksheet_revalues_what_is_on_hand_at_its_latest_costs_and_the_quantity_and_value_reports_follow_the_item()
+    {
+        var shop = await server.Business("Inventory shop");
+        var widget = await shop.Post("/inventory-item-form", ("Name", "Widget"), ("Code", "W1"));
+        var shelf = Guid.NewGuid();
+        new ObjectStore().Put(shop.File, new Manager.Model.InventoryLocation { Key = shelf, Name = "Shelf" });
+        var till = await shop.Post("/cash-account-form", ("Name", "Till"));
+        await shop.Post("/bank-payment-form", ("Date", "2026-01-05"), ("BankAccount", shop.Bank), ("Lines[0].Item", widget), ("Lines[0].Qty", "10"), ("Lines[0].Amount", "100"));
+        await shop.Post("/cash-payment-form", ("Date", "2026-01-20"), ("CashAccount", till), ("InventoryLocation", shelf.ToString()), ("Lines[0].Item", widget), ("Lines[0].Qty", "10"), ("Lines[0].Amount", "20"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-02-01"), ("BankAccount", shop.Bank), ("Lines[0].Item", widget), ("Lines[0].Qty", "10"), ("Lines[0].Amount", "300"));
+
+        // 10 left at the average of 15 (150); at the latest cost, the 10 at 20 bought last, they are worth 200.
+        var worksheet = await shop.Post("/inventory-revaluation-worksheet-form", ("Date", "2026-03-31"));
+        var view = Shop.Links(await shop.Page("/inventory-revaluation-worksheet-list"), "/inventory-revaluation-worksheet-view").Single();
+        var page = await shop.Admin.GetStringAsync(view);
+        Assert.Contains("W1 - Widget 150.00 200.00 50.00", Shop.Strip(page));
+        Assert.Contains("1/5/2026 100.00 1/20/2026 200.00 2/1/2026 -150.00 150.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(page, "/inventory-revaluation-worksheet-current-balance-transactions").Single())));
+        Assert.Contains("1/20/2026 200.00 200.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(page, "/inventory-revaluation-worksheet-amount-transactions").Single())));
+        var button = Shop.Links(page, "/inventory-revaluation-form").Single();
+        await shop.Admin.PostAsync(button, Form(("Date", "2026-03-31"), ("Lines[0].InventoryItem", widget), ("Lines[0].Amount", "50")));
+        Assert.Contains("W1 - Widget 200.00 200.00 - 200.00 200.00 - Nothing is required.", Shop.Strip(await shop.Admin.GetStringAsync(view)));
+
+        // The 10 bought into the till stand on its shelf; the rest, in and out through the bank, at no location.
+        var locations = await shop.Page("/inventory-quantity-by-location");
+        Assert.Contains("Shelf Unspecified Total Widget 10.00 - 10.00", Shop.Strip(locations));
+        Assert.Contains("1/20/2026 10.00 10.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(locations, "/inventory-quantity-by-location-transactions")[0])));
+
+        var movement = await shop.Post("/inventory-value-movement-form", ("From", "2026-01-15"), ("To", "2026-03-31"));
+        Assert.Contains("W1 - Widget 100.00 200.00 -150.00 50.00 200.00", Shop.Strip(await shop.Page("/inventory-value-movement-view?Key=" + movement)));
+    }
 }

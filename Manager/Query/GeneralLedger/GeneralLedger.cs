@@ -56,7 +56,8 @@ namespace Manager.Query.GeneralLedger
         public Guid? NonInventoryItem;
         public Guid? InventoryLocation;
         public string TaxComponent;
-        /// <summary>The inventory item a line names (on its sale too, which is no posting to inventory on hand).</summary>
+        /// <summary>The inventory item a line names (on its sale too, which is no posting to inventory on hand, whose item
+        /// InventoryItem names).</summary>
         internal Guid? Item;
         /// <summary>A sale of an inventory item (a line of a sales invoice or receipt), not a purchase.</summary>
         public bool IsSale;
@@ -198,8 +199,8 @@ namespace Manager.Query.GeneralLedger
                 x.CashAccount ??= bySource[x.Source].Where(y => y.Account == CashOnHand).Select(y => y.Subaccount).Distinct().SingleOrDefault() is Guid cash ? all.GetValueOrDefault(cash) as CashAccount : null;
                 x.ContraTransactions = bySource[x.Source].Where(y => y.Account != x.Account).Select(y => new Entry.ContraTransaction { Account = Account(y.Account, all, accounts).Name, IsTaxTransaction = y.IsTaxTransaction }).ToArray();
                 // The cost the ledger moves off inventory on hand for an item the same transaction sells.
-                x.IsCostOfGoodsSold = x.InventoryItem != null && (x.Account == InventoryOnHand || x.Account == ChartOfAccounts.PurchasesInventory) && !x.IsSale
-                    && bySource[x.Source].Any(y => y.IsSale && y.InventoryItem?.Key == x.InventoryItem.Key);
+                x.IsCostOfGoodsSold = x.Item != null && (x.Account == InventoryOnHand || x.Account == ChartOfAccounts.PurchasesInventory) && !x.IsSale
+                    && bySource[x.Source].Any(y => y.IsSale && y.Item == x.Item);
             }
             entries = postings;
         }
@@ -219,7 +220,7 @@ namespace Manager.Query.GeneralLedger
             x.GeneralLedgerAccount = Account(x.Account, all, accounts);
             x.Transaction ??= Get<Model.Object>(x.Source);
             x.CashAccount = x.Account == CashOnHand ? Get<CashAccount>(x.Subaccount) : null;
-            x.InventoryItem ??= Get<InventoryItem>(x.Item);
+            x.InventoryItem ??= x.Account == InventoryOnHand ? Get<InventoryItem>(x.Subaccount) : null;
             x.Investment ??= x.Account == ChartOfAccounts.Investments ? Get<Investment>(x.Subaccount) : null;
             // A purchase's postings are all of its supplier.
             x.Supplier ??= x.Transaction switch

@@ -7,7 +7,6 @@ using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;
-using Manager.Query.ReportParameterSets;
 using ManagerServer.Extensions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryQuantityByLocation

@@ -55,7 +55,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryValueM
             }
         }
     }
-    sealed class InventoryValueMovementList : HttpFramework.HtmlResource
+    sealed class InventoryValueMovementList : HtmlResource
     {
         public override void Get()
         {

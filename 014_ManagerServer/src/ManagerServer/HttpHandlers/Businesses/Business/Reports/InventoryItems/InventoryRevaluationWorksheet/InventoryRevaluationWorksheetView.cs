@@ -17,15 +17,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryItems.
 	{
 		public override string Name => "Inventory Revaluation Worksheet";
 
-		public override BusinessTemplate ParentHandler => new InventoryRevaluationWorksheetList() { FileID = this.FileID };
+		public override HttpFramework.HttpHandler ParentHandler => new InventoryRevaluationWorksheetList() { FileID = this.FileID };
 
-		public override BusinessTemplate? EditHandler => new InventoryRevaluationWorksheetForm() { FileID = this.FileID, Key = this.Key };
+		public override HttpFramework.HttpHandler EditHandler => new InventoryRevaluationWorksheetForm() { FileID = this.FileID, Key = this.Key };
 
 		public override ViewModel GetViewModel (Manager.Model.InventoryRevaluationWorksheet report)
 		{
 			var lines = new List<Manager.Model.InventoryRevaluation.Line> ();
 
-			var referrer = this.ToUrl ();
+			var referrer = this.ToReferrer ();
 
 			var viewModel = new ViewModel {
 
@@ -147,7 +147,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryItems.
 
 							FileID = this.FileID,
 
-							Referrer = this.ToUrl ()
+							Referrer = this.ToReferrer ()
 						},
 
 						Data = stream.ToArray ()
