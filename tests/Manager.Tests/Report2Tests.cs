@@ -89,4 +89,27 @@ public sealed class Report2Tests(ServerFixture server)
         var movement = await shop.Post("/inventory-value-movement-form", ("From", "2026-01-15"), ("To", "2026-03-31"));
         Assert.Contains("W1 - Widget 100.00 200.00 -150.00 50.00 200.00", Shop.Strip(await shop.Page("/inventory-value-movement-view?Key=" + movement)));
     }
+
+    [Fact]
+    public async Task The_billable_time_report_shows_time_added_to_unbilled_billable_time_and_billed_by_sales_invoices()
+    {
+        var shop = await server.Business("Billable time shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
+        // A new sales invoice is dated today: the time is entered before it.
+        var today = Manager.DateTimeWithTimeZone.Today;
+        string Day(int days) => today.AddDays(days).ToString("yyyy-MM-dd");
+        await shop.Post("/billable-time-entry-form", ("Date", Day(-20)), ("Customer", customer), ("Description", "Design"), ("Hours", "2"), ("HourlyRate", "50"));
+        await shop.Post("/billable-time-entry-form", ("Date", Day(-5)), ("Customer", customer), ("Description", "Build"), ("Hours", "1"), ("Minutes", "30"), ("HourlyRate", "40"));
+        await shop.Post("/work-in-progress-report-form", ("From", Day(-10)), ("To", Day(1)));
+        var view = Shop.Links(await shop.Page("/work-in-progress-report-list"), "/work-in-progress-report-view").Single();
+        Assert.Contains("Acme 100.00 60.00 - - 160.00", Shop.Strip(await shop.Admin.GetStringAsync(view)));
+
+        // The design time billed on a sales invoice leaves unbilled billable time.
+        var next = (await shop.Admin.PostAsync(shop.Url("/select-customer-for-sales-invoice-form"), Form(("Customer", customer)))).Headers.Location!.ToString();
+        var design = Regex.Match(await shop.Admin.GetStringAsync(next), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
+        await shop.Admin.PostAsync(next, Form(("Items", design)));
+        Assert.Contains("Acme 100.00 60.00 (100.00) - 60.00", Shop.Strip(await shop.Admin.GetStringAsync(view)));
+        Assert.Contains("Sales Invoice Sales Invoice #1 -100.00 Edit " + today.AddDays(-5).ToString("M/d/yyyy") + " Billable time Build 60.00 Edit " + today.AddDays(-20).ToString("M/d/yyyy") + " Billable time Design 100.00",
+            Shop.Strip(await shop.Page("/work-in-progress-transactions?CustomerID=" + customer)));
+    }
 }

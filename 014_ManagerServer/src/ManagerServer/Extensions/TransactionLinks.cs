@@ -40,6 +40,19 @@ namespace ManagerServer.Extensions
 
         internal static HttpHandler GetUrl(this Transaction transaction, Guid fileId, Guid referrer) => Edit(transaction.SourceType?.Name, fileId, transaction.Source, referrer);
 
+        /// <summary>The ledger's posting by the kind of the object it comes from (a billable time entry's, a sales invoice's
+        /// clearing of it).</summary>
+        internal static string GetTypeDisplayName(this Manager.Extensions.Transaction transaction) =>
+            transaction.Type switch
+            {
+                Type.WriteOffSalesInvoice => Strings.Billable_time,
+                Type.WorkInProgressAdjustment => Strings.WriteOff,
+                var type => new Transaction { TransactionType = type }.GetTypeDisplayName(),
+            };
+
+        internal static HttpHandler GetUrl(this Manager.Extensions.Transaction transaction, Guid fileId, Guid referrer) =>
+            Edit(transaction.Type switch { Type.WriteOffSalesInvoice => nameof(Model.BillableTimeEntry), Type.WorkInProgressAdjustment => nameof(Model.SalesInvoice), var type => type.ToString() }, fileId, transaction.Key ?? Guid.Empty, referrer);
+
         internal static HttpHandler GetViewUrl(this Transaction transaction, Guid fileId) => View(transaction.SourceType?.Name, fileId, transaction.Source);
 
         /// <summary>The page that edits the object of a type (by its name) under a key, none when no page does.</summary>
@@ -56,6 +69,7 @@ namespace ManagerServer.Extensions
                 nameof(Model.JournalEntry) => new JournalEntryForm(),
                 nameof(Model.InterAccountTransfer) => new InterAccountTransferForm(),
                 nameof(Model.ManufacturingOrder) => new ManufacturingOrderForm(),
+                nameof(Model.BillableTimeEntry) => new HttpHandlers.Businesses.Business.BillableTime.BillableTimeEntryForm(),
                 _ => null,
             };
             return form == null ? null : With(form, fileId, key, referrer);

@@ -62,11 +62,25 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             public bool Banner;
             /// <summary>A column beside it holds the running balance: its amounts summed from the oldest row (the last) up.</summary>
             public bool Balance;
+            /// <summary>The column's width in pixels (1: as narrow as its values).</summary>
+            public int? Size;
+            /// <summary>Where the heading (ColumnAlign) and the values (TextAlign) stand, where not by the column's type.</summary>
+            public TextAlign? ColumnAlign;
+            public TextAlign? TextAlign;
+        }
+
+        public enum TextAlign
+        {
+            Left,
+            Center,
+            Right,
         }
 
         public sealed class Cell
         {
             public object Value;
+            /// <summary>The cell's text as written, where it has no value.</summary>
+            public string Text;
             /// <summary>A link the cell's text leads to.</summary>
             public HttpFramework.HttpHandler HttpHandler;
             /// <summary>A value that needs attention shows red.</summary>
@@ -175,7 +189,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                             Write("");
                     foreach (var c in columns)
                     {
-                        using (Th(style: "padding: 6px; text-align: " + Align(c)))
+                        using (Th(style: "padding: 6px; text-align: " + (c.ColumnAlign?.ToString().ToLowerInvariant() ?? Align(c)) + Width(c)))
                             Write(WebUtility.HtmlEncode(c.Name));
                         if (c.Balance)
                             using (Th(style: "padding: 6px; text-align: right"))
@@ -200,13 +214,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         for (var i = 0; i < columns.Length; i++)
                         {
                             var cell = r.Cells != null && i < r.Cells.Length ? r.Cells[i] : null;
-                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "") + (cell?.IsFlagged == true ? "; color: #dc2626" : "")))
+                            using (Td(style: "padding: 6px; text-align: " + Align(columns[i]) + Width(columns[i]) + (columns[i].IsBold ? "; font-weight: bold" : "") + (cell?.IsFlagged == true ? "; color: #dc2626" : "")))
                             {
+                                var text = cell?.Value == null && cell?.Text != null ? WebUtility.HtmlEncode(cell.Text) : Text(cell?.Value);
                                 if (cell?.HttpHandler != null)
                                     using (A(cell.HttpHandler.ToUrl()))
-                                        Write(Text(cell.Value));
+                                        Write(text);
                                 else
-                                    Write(Text(cell?.Value));
+                                    Write(text);
                             }
                             if (columns[i].Balance)
                                 using (Td(style: "padding: 6px; text-align: right"))
@@ -237,7 +252,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         static decimal Amount(object value) => value is decimal m ? m : value is CurrencyAmount a ? a.Value : 0m;
 
-        static string Align(Column c) => c.Type == typeof(decimal) || c.Type == typeof(int) ? "right" : "left";
+        static string Align(Column c) => c.TextAlign?.ToString().ToLowerInvariant() ?? (c.Type == typeof(decimal) || c.Type == typeof(int) ? "right" : "left");
+
+        static string Width(Column c) => c.Size == null ? "" : "; width: " + c.Size + "px" + (c.Size == 1 ? "; white-space: nowrap" : "");
 
         static string Text(object value)
         {
