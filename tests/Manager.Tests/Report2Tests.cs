@@ -112,4 +112,32 @@ public sealed class Report2Tests(ServerFixture server)
         Assert.Contains("Sales Invoice Sales Invoice #1 -100.00 Edit " + today.AddDays(-5).ToString("M/d/yyyy") + " Billable time Build 60.00 Edit " + today.AddDays(-20).ToString("M/d/yyyy") + " Billable time Design 100.00",
             Shop.Strip(await shop.Page("/work-in-progress-transactions?CustomerID=" + customer)));
     }
+
+    [Fact]
+    public async Task What_a_purchase_order_has_to_receive_goes_to_a_goods_receipt_and_what_it_receives_leaves_the_rest_on_order()
+    {
+        var shop = await server.Business("Goods receipt shop");
+        var widget = await shop.Post("/inventory-item-form", ("Name", "Widget"));
+        var bolt = await shop.Post("/inventory-item-form", ("Name", "Bolt"));
+        var supplier = await shop.Post("/supplier-form", ("Name", "Parts Co"));
+        var order = await shop.Post("/purchase-order-form", ("Date", "2026-03-01"), ("Reference", "PO1"), ("Supplier", supplier),
+            ("Lines[0].Item", widget), ("Lines[0].Qty", "10"), ("Lines[0].Amount", "5"), ("Lines[1].Item", bolt), ("Lines[1].Qty", "2"), ("Lines[1].Amount", "1"));
+        var page = "/purchase-order-qty-to-receive?PurchaseOrder=" + order;
+        Assert.Contains("Widget 10.00 Bolt 2.00", Shop.Strip(await shop.Page(page)));
+
+        // The widgets ticked make a goods receipt for all ten on the order; four come in.
+        var widgets = Regex.Matches(await shop.Page(page), "name=\"Items\" value=\"([^\"]+)\"")[0].Groups[1].Value;
+        var receipt = (await shop.Admin.PostAsync(shop.Url(page), Form(("Items", widgets)))).Headers.Location!.ToString();
+        var form = await shop.Admin.GetStringAsync(receipt);
+        Assert.Matches("(?s)name=\"PurchaseOrder\">.*value=\"" + order + "\" selected>#PO1.*value=\"" + widget + "\" selected>Widget.*name=\"Lines\\[0\\].Qty\" value=\"10", form);
+        Assert.DoesNotContain("Lines[1].Qty\" value", form);
+        await shop.Admin.PostAsync(receipt, Form(("Date", "2026-03-15"), ("Supplier", supplier), ("PurchaseOrder", order), ("Lines[0].Item", widget), ("Lines[0].Qty", "4")));
+        Assert.Contains("Widget 6.00 Bolt 2.00", Shop.Strip(await shop.Page(page)));
+
+        var supplierPage = await shop.Page("/supplier-qty-to-receive2?Supplier=" + supplier);
+        Assert.Contains("3/1/2026 PO1 Parts Co 12.00 4.00 8.00", Shop.Strip(supplierPage));
+        Assert.Contains("Reference PO1 Supplier Parts Co", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(supplierPage, "/purchase-order-view").Single())));
+        var drill = Shop.Links(await shop.Page(page), "/purchase-order-qty-to-receive-transactions")[0];
+        Assert.Contains("3/15/2026 Goods Receipt -4.00 6.00 Edit 3/1/2026 Purchase Order 10.00 10.00 6.00", Shop.Strip(await shop.Admin.GetStringAsync(drill)));
+    }
 }

@@ -476,6 +476,28 @@ namespace Manager.Query.GeneralLedger
 
     public static class GeneralLedgerExtensions
     {
+        /// <summary>The postings one purchase invoice makes, as entered (a template's, not stored; before the ledger splits
+        /// tax off), over the business's objects.</summary>
+        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects)
+        {
+            var context = new Extensions.GeneralLedgerContext(objects);
+            return ((Extensions.ITransaction)invoice).GetTransactions(context).Select(x =>
+            {
+                context.PopulateAccountAmount(x);
+                context.PopulateBaseAmount(x);
+                return GeneralLedger.Project(x);
+            });
+        }
+    }
+}
+
+namespace Manager.Model
+{
+    using Query.GeneralLedger;
+
+    /// <summary>The quantities purchase orders and goods receipts move (no amounts: nothing is owed until invoiced).</summary>
+    public static class QuantityPostings
+    {
         /// <summary>The quantities a purchase order has on order from its supplier: a posting for each line of an inventory
         /// item (no amount: nothing is owed until invoiced).</summary>
         public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseOrder order, Database database) =>
@@ -498,17 +520,5 @@ namespace Manager.Query.GeneralLedger
             });
         }
 
-        /// <summary>The postings one purchase invoice makes, as entered (a template's, not stored; before the ledger splits
-        /// tax off), over the business's objects.</summary>
-        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects)
-        {
-            var context = new Extensions.GeneralLedgerContext(objects);
-            return ((Extensions.ITransaction)invoice).GetTransactions(context).Select(x =>
-            {
-                context.PopulateAccountAmount(x);
-                context.PopulateBaseAmount(x);
-                return GeneralLedger.Project(x);
-            });
-        }
     }
 }

@@ -36,7 +36,15 @@ namespace ManagerServer.Extensions
             };
 
             internal string GetName() => o.TransactionName;
+
+            internal string GetTransactionName() => o.TransactionName;
+
+            /// <summary>The transaction's description, none when it has none.</summary>
+            internal string GetDescriptionOrNull() => o.GetType().GetField("Description")?.GetValue(o) is string d && !string.IsNullOrWhiteSpace(d) ? d : null;
         }
+
+        /// <summary>A line's own description (of the transaction given), none when it has none.</summary>
+        internal static string GetDescriptionOrNull(this Model.TransactionLine line, Model.Object transaction) => string.IsNullOrWhiteSpace(line.Description) ? null : line.Description;
 
         internal static HttpHandler GetUrl(this Transaction transaction, Guid fileId, Guid referrer) => Edit(transaction.SourceType?.Name, fileId, transaction.Source, referrer);
 

@@ -20,7 +20,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryItems
         [ProtoMember(2)]
         public Guid Supplier;
 
-        internal override string GetTitle()
+        protected override string GetTitle()
         {
             // Yields null when the file or the supplier cannot be found.
             return ApplicationData.Get(FileID)?.SingleOrDefault<Supplier>(Supplier)?.NameWithCode;

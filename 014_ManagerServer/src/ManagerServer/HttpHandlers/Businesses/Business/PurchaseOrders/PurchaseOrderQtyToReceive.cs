@@ -14,7 +14,7 @@ internal sealed class PurchaseOrderQtyToReceive : NakedTable34<Tuple<InventoryIt
     [ProtoMember(1)]
     public Guid PurchaseOrder;
 
-    internal override string GetTitle() => $"{App.Translate(Strings.PurchaseOrder)} {ApplicationData.Get(FileID)?.SingleOrDefault<Manager.Model.PurchaseOrder>(PurchaseOrder)?.GetCodeAndName()} — {App.Translate(Strings.QtyToReceive)}";
+    internal override string GetTitle() => $"{Strings.PurchaseOrder} {ApplicationData.Get(FileID)?.SingleOrDefault<Manager.Model.PurchaseOrder>(PurchaseOrder)?.GetCodeAndName()} — {Strings.QtyToReceive}";
 
     protected override void InnerGet3()
     {
@@ -65,10 +65,10 @@ internal sealed class PurchaseOrderQtyToReceive : NakedTable34<Tuple<InventoryIt
 
     [NakedTable18.Default]
     [NakedTable18.Guid("85243525-6029-4dad-ae06-4f919eb94c6f")]
-    public Tuple<decimal, BusinessTemplate>[] GetQtyToReceive(Tuple<InventoryItem, decimal>[] rows)
+    public Tuple<decimal, HttpFramework.HttpHandler>[] GetQtyToReceive(Tuple<InventoryItem, decimal>[] rows)
     {
-        var referrer = ToUrl();
-        return rows.Select(x => new Tuple<decimal, BusinessTemplate>(x.Item2, new PurchaseOrderQtyToReceiveTransactions
+        var referrer = ToReferrer();
+        return rows.Select(x => new Tuple<decimal, HttpFramework.HttpHandler>(x.Item2, new PurchaseOrderQtyToReceiveTransactions
         {
             FileID = FileID,
             InventoryItem = x.Item1.Key,
@@ -77,7 +77,7 @@ internal sealed class PurchaseOrderQtyToReceive : NakedTable34<Tuple<InventoryIt
         })).ToArray();
     }
 
-    protected override BusinessTemplate OnBatchOperation(byte[]?[] items)
+    protected override HttpFramework.HttpHandler OnBatchOperation(byte[]?[] items)
     {
         // The stored goods receipt is deep-cloned so that filling in the new receipt leaves the
         // stored one unchanged. Single throws unless exactly one exists.
@@ -102,7 +102,7 @@ internal sealed class PurchaseOrderQtyToReceive : NakedTable34<Tuple<InventoryIt
         {
             FileID = FileID,
             Data = stream2.ToArray(),
-            Referrer = ToUrl(),
+            Referrer = ToReferrer(),
         };
     }
 }

@@ -61,10 +61,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Suppliers
 			base.InnerGet3();
 		}
 
-		public BusinessTemplate[] GetEdit(Tuple<PurchaseOrder, decimal, decimal>[] rows)
+		public HttpFramework.HttpHandler[] GetEdit(Tuple<PurchaseOrder, decimal, decimal>[] rows)
 		{
-			var referrer = this.ToUrl();
-			BusinessTemplate[] edit = rows.Select(x => new PurchaseOrderForm
+			var referrer = this.ToReferrer();
+			HttpFramework.HttpHandler[] edit = rows.Select(x => new PurchaseOrderForm
 			{
 				FileID = this.FileID,
 				Key = x.Item1.Key,
@@ -72,10 +72,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Suppliers
 			}).ToArray();
 			return edit;
 		}
-		public BusinessTemplate[] GetView(Tuple<PurchaseOrder, decimal, decimal>[] rows)
+		public HttpFramework.HttpHandler[] GetView(Tuple<PurchaseOrder, decimal, decimal>[] rows)
 		{
-			var referrer = this.ToUrl();
-			BusinessTemplate[] edit = rows.Select(x => new PurchaseOrderView
+			var referrer = this.ToReferrer();
+			HttpFramework.HttpHandler[] edit = rows.Select(x => new PurchaseOrderView
 			{
 				FileID = this.FileID,
 				Key = x.Item1.Key,
@@ -102,12 +102,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Suppliers
 		=> rows.Select(x => x.Item3).ToArray();
 		
 		[NakedTable18.Bold]
-		public System.Tuple<decimal, BusinessTemplate>[] GetQtyToReceive(Tuple<PurchaseOrder, decimal, decimal>[] rows)
+		public System.Tuple<decimal, HttpFramework.HttpHandler>[] GetQtyToReceive(Tuple<PurchaseOrder, decimal, decimal>[] rows)
 		{
-			var referrer = this.ToUrl();
+			var referrer = this.ToReferrer();
 			// To receive = ordered − received, e.g. 10 − 4 = 6. It goes negative when more was
 			// received than ordered.
-			var result = rows.Select(x => new Tuple<decimal, BusinessTemplate>(x.Item2 - x.Item3, new PurchaseOrderQtyToReceive
+			var result = rows.Select(x => new Tuple<decimal, HttpFramework.HttpHandler>(x.Item2 - x.Item3, new PurchaseOrderQtyToReceive
 				                                                                   {
 					                                                                   FileID = this.FileID,
 					                                                                   PurchaseOrder = x.Item1.Key,
