@@ -140,4 +140,48 @@ public sealed class Report2Tests(ServerFixture server)
         var drill = Shop.Links(await shop.Page(page), "/purchase-order-qty-to-receive-transactions")[0];
         Assert.Contains("3/15/2026 Goods Receipt -4.00 6.00 Edit 3/1/2026 Purchase Order 10.00 10.00 6.00", Shop.Strip(await shop.Admin.GetStringAsync(drill)));
     }
+
+    // The rules the reports rest on.
+
+    [Fact]
+    public async Task Time_billed_for_less_than_it_was_entered_at_is_written_off_and_a_foreign_currency_account_is_revalued_over_the_period()
+    {
+        var shop = await server.Business("Write-off shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
+        var today = Manager.DateTimeWithTimeZone.Today;
+        var entry = await shop.Post("/billable-time-entry-form", ("Date", today.AddDays(-3).ToString("yyyy-MM-dd")), ("Customer", customer), ("Description", "Design"), ("Hours", "2"), ("HourlyRate", "50"));
+        var next = (await shop.Admin.PostAsync(shop.Url("/select-customer-for-sales-invoice-form"), Form(("Customer", customer)))).Headers.Location!.ToString();
+        await shop.Admin.PostAsync(next, Form(("Items", Regex.Match(await shop.Admin.GetStringAsync(next), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value)));
+        // Three hours had been worked: the invoice bills 100 of the 150, the other 50 are written off.
+        await shop.Post("/billable-time-entry-form?Key=" + entry, ("Hours", "3"));
+        await shop.Post("/work-in-progress-report-form", ("From", today.AddDays(-10).ToString("yyyy-MM-dd")), ("To", today.ToString("yyyy-MM-dd")));
+        Assert.Contains("Acme - 150.00 (100.00) (50.00) -", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(await shop.Page("/work-in-progress-report-list"), "/work-in-progress-report-view").Single())));
+
+        // 110 EUR held (212.50 in dollars) are worth 220.00 at the end of March (0.5) and 275.00 at the end of April (0.4).
+        var key = Manager.Serialization.BaseCurrency.ToString();
+        string Code(string code) => Manager.Model.Master.Currencies.All.Single(x => x.Code == code).Key.ToString();
+        await shop.Post("/base-currency-form?Key=" + key, ("Key", key), ("Currency", Code("USD")));
+        var eur = await shop.Post("/foreign-currency-form", ("Code", "EUR"), ("Name", "Euro"), ("StartingExchangeRate", "0.8"));
+        await shop.Post("/exchange-rate-form", ("Date", "2026-03-01"), ("Rates", "1"), ("Rates[0].Currency", eur), ("Rates[0].Rate", "0.5"));
+        await shop.Post("/exchange-rate-form", ("Date", "2026-04-01"), ("Rates", "1"), ("Rates[0].Currency", eur), ("Rates[0].Rate", "0.4"));
+        var bank = await shop.Post("/bank-account-form", ("Name", "Euro bank"), ("Currency", Code("EUR")), ("StartingBalance", "10"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-03-10"), ("BankAccount", bank), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "100"));
+        Assert.Contains("4/30/2026 Foreign exchange revaluation $55.00 $55.00",
+            Shop.Strip(await shop.Page("/cash-flow-statement-adjustment-transactions?From=2026-04-01&To=2026-04-30&Account=" + Manager.Model.ChartOfAccounts.CashAtBank)));
+    }
+
+    [Fact]
+    public async Task The_inventory_worksheet_takes_the_part_of_the_oldest_cost_still_on_hand()
+    {
+        var shop = await server.Business("Part cost shop");
+        var widget = await shop.Post("/inventory-item-form", ("Name", "Widget"));
+        await shop.Post("/bank-payment-form", ("Date", "2026-01-05"), ("BankAccount", shop.Bank), ("Lines[0].Item", widget), ("Lines[0].Qty", "10"), ("Lines[0].Amount", "100"));
+        await shop.Post("/bank-payment-form", ("Date", "2026-01-20"), ("BankAccount", shop.Bank), ("Lines[0].Item", widget), ("Lines[0].Qty", "4"), ("Lines[0].Amount", "80"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-02-01"), ("BankAccount", shop.Bank), ("Lines[0].Item", widget), ("Lines[0].Qty", "8"), ("Lines[0].Amount", "300"));
+        // 6 on hand: the 4 bought last (80) and 2 of the 10 before them (20); at the average they stand at 180 / 14 * 6.
+        await shop.Post("/inventory-revaluation-worksheet-form", ("Date", "2026-03-31"));
+        var page = await shop.Admin.GetStringAsync(Shop.Links(await shop.Page("/inventory-revaluation-worksheet-list"), "/inventory-revaluation-worksheet-view").Single());
+        Assert.Contains("Widget 77.14 100.00 22.86", Shop.Strip(page));
+        Assert.Contains("1/20/2026 80.00 1/5/2026 20.00 100.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(page, "/inventory-revaluation-worksheet-amount-transactions").Single())));
+    }
 }
