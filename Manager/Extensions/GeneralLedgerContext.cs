@@ -105,13 +105,15 @@ namespace Manager.Extensions
             return reference != null && ForeignCurrencyAccounts.TryGetValue(reference.Value, out var currency) ? currency : BaseCurrency;
         }
 
-        /// <summary>Sets the posting's amount in its account's currency: the transaction's amount where the two currencies
-        /// are one (or either is not known), else converted through the base currency at the rates of its date.</summary>
+        /// <summary>Sets the posting's amount in its account's currency (the one the posting names, else its sub-ledger's): the
+        /// transaction's amount where the two currencies are one (or either is not known), none for a currency revaluation
+        /// (it changes base amounts only), else converted through the base currency at the rates of its date.</summary>
         public Transaction PopulateAccountAmount(Transaction transaction)
         {
-            transaction.AccountCurrency = GetAccountCurrency(transaction);
+            transaction.AccountCurrency ??= GetAccountCurrency(transaction);
             transaction.AccountAmount = transaction.AccountCurrency == transaction.TransactionCurrency || transaction.TransactionCurrency == null || transaction.AccountCurrency == null
                 ? transaction.TransactionAmount
+                : transaction.Type == TransactionType.CurrencyRevaluation ? 0
                 : Rate(transaction.AccountCurrency, transaction.Date) is decimal rate
                     ? Round(ToBase(transaction.TransactionAmount, transaction.TransactionCurrency, transaction.Date) * rate)
                     : ToBase(transaction.TransactionAmount, transaction.TransactionCurrency, transaction.Date);

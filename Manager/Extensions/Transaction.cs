@@ -43,6 +43,7 @@ namespace Manager.Extensions
         AutoCurrencyAdjustment,
         InvestmentRevaluation,
         InventoryRevaluation,
+        CurrencyRevaluation,
     }
 
     /// <summary>A stored object that posts to the general ledger: its postings, each a debit (positive) or credit
@@ -70,6 +71,8 @@ namespace Manager.Extensions
         /// <summary>The amount in the currency of the account's sub-ledger (a foreign currency bank account's own).</summary>
         public decimal AccountAmount;
         public Guid? AccountCurrency;
+        /// <summary>The foreign currency whose realized gain (loss) the posting books (a currency revaluation's).</summary>
+        public Guid? ForeignExchangeRevaluationCurrency;
         /// <summary>The base amount was set to the account amount (the account is kept in the base currency).</summary>
         public bool CurrencyConversion;
 

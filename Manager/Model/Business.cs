@@ -10,7 +10,18 @@ namespace Manager.Model
     // The objects of one business: accounts, contacts and transactions. The ledger
     // (Manager.Query.GeneralLedger) is computed from them.
 
-    public sealed partial class BankAccount : Object
+    /// <summary>An object of a business known by its name (and code): what a posting's sub-account is.</summary>
+    public abstract class NamedObject : Object
+    {
+        public virtual string GetCodeAndName() => ToString();
+    }
+
+    /// <summary>A bank or a cash account.</summary>
+    public abstract class BankOrCashAccount : NamedObject
+    {
+    }
+
+    public sealed partial class BankAccount : BankOrCashAccount
     {
         [Required]
         public string Name;
@@ -24,12 +35,12 @@ namespace Manager.Model
         public bool Inactive;
         public Dictionary<Guid, string> CustomFields;
 
-        public string GetCodeAndName() => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
+        public override string GetCodeAndName() => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 
         public override string ToString() => Name;
     }
 
-    public sealed partial class CashAccount : Object
+    public sealed partial class CashAccount : BankOrCashAccount
     {
         [Required]
         public string Name;
@@ -44,12 +55,12 @@ namespace Manager.Model
 
         public string NameWithCode => string.IsNullOrWhiteSpace(Code) ? Name : Code + " - " + Name;
 
-        public string GetCodeAndName() => NameWithCode;
+        public override string GetCodeAndName() => NameWithCode;
 
         public override string ToString() => Name;
     }
 
-    public sealed partial class Customer : Object
+    public sealed partial class Customer : NamedObject
     {
         [Required]
         public string Name;
@@ -76,7 +87,7 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
-    public sealed partial class Supplier : Object
+    public sealed partial class Supplier : NamedObject
     {
         [Required]
         public string Name;
@@ -169,7 +180,7 @@ namespace Manager.Model
     }
 
     /// <summary>An account of the chart of accounts (balance sheet side).</summary>
-    public sealed partial class BalanceSheetAccount : Object, Query.GeneralLedger.IGeneralLedgerAccount
+    public sealed partial class BalanceSheetAccount : Object, Query.GeneralLedger.IBalanceSheetAccount
     {
         public string Name;
         public string Code;
@@ -637,9 +648,11 @@ namespace Manager.Model
     }
 
     /// <summary>The base currency of the business (key Serialization.BaseCurrency); none means amounts carry no currency.</summary>
-    public sealed class BaseCurrency : Object
+    public sealed class BaseCurrency : NamedObject
     {
         public Guid? Currency;
+
+        public override string GetCodeAndName() => Master.Currencies.Get(Currency)?.ToString();
 
         /// <summary>An amount rounded to the base currency's decimals (2 without a base currency).</summary>
         public decimal Round(decimal amount) => Math.Round(amount, (Currency == null ? null : Master.Currencies.All.FirstOrDefault(x => x.Key == Currency))?.DecimalPlaces ?? 2, MidpointRounding.AwayFromZero);

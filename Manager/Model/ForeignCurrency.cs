@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 namespace Manager.Model
 {
     /// <summary>A currency other than the base currency that the business deals in.</summary>
-    public sealed class ForeignCurrency : Object
+    public sealed class ForeignCurrency : NamedObject
     {
         public string Code;
         [Required]
@@ -15,5 +15,14 @@ namespace Manager.Model
         public bool Inactive;
 
         public override string ToString() => string.IsNullOrEmpty(Code) ? Name : Code + " - " + Name;
+
+        // A currency is one by its key: the general ledger and a page read the business apart, each into objects of its own.
+        public static bool operator ==(ForeignCurrency a, Object b) => a is null ? b is null : b is ForeignCurrency c && c.Key == a.Key;
+
+        public static bool operator !=(ForeignCurrency a, Object b) => !(a == b);
+
+        public override bool Equals(object o) => o is ForeignCurrency c && c.Key == Key;
+
+        public override int GetHashCode() => Key.GetHashCode();
     }
 }

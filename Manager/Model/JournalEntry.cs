@@ -91,7 +91,7 @@ namespace Manager.Model
     }
 
     /// <summary>A sub-account of a special accounts control account.</summary>
-    public sealed class SpecialAccount : Object
+    public sealed class SpecialAccount : NamedObject
     {
         public string Name;
         public string Code;

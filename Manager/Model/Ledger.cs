@@ -394,6 +394,35 @@ namespace Manager.Model
         }.Select(t => { (t.InventoryItem, t.Qty) = (x.InventoryItem, 0); return t; })).ToArray();
     }
 
+    partial class CurrencyRevaluation : ITransaction
+    {
+        /// <summary>Each line's gain (loss) is added to the base amount of its account, under its sub-account (none to the
+        /// amount in the account's own currency), against foreign exchange gain (loss). The lines carry the whole gain, so a
+        /// realized gain moves within foreign exchange gain (loss), into the part of it in its currency, which marks it booked.</summary>
+        public Transaction[] GetTransactions(GeneralLedgerContext c)
+        {
+            Transaction Post(Guid account, decimal amount) => Postings.Post(this, TransactionType.CurrencyRevaluation, Date, account, amount, null, null, c.BaseCurrency);
+            Transaction Realized(RealizedGain x)
+            {
+                var t = Post(ChartOfAccounts.CurrencyGainLoss, x.RealizedGainLoss);
+                (t.AccountCurrency, t.ForeignExchangeRevaluationCurrency) = (x.Currency, x.Currency);
+                return t;
+            }
+            Transaction Line(Line x)
+            {
+                var t = Post(x.Account, x.GainLoss);
+                (t.Customer, t.Supplier, t.Employee, t.SpecialAccount) = (x.Customer, x.Supplier, x.Employee, x.SpecialAccount);
+                if (x.BankOrCashAccount != null && c.CashAccounts.ContainsKey(x.BankOrCashAccount.Value))
+                    t.CashAccount = x.BankOrCashAccount;
+                else
+                    t.BankAccount = x.BankOrCashAccount;
+                return t;
+            }
+            return (Lines ?? new Line[0]).Where(x => x != null).SelectMany(x => new[] { Line(x), Post(ChartOfAccounts.CurrencyGainLoss, -x.GainLoss) })
+                .Concat((RealizedGains ?? new RealizedGain[0]).Where(x => x != null).SelectMany(x => new[] { Realized(x), Post(ChartOfAccounts.CurrencyGainLoss, -x.RealizedGainLoss) })).ToArray();
+        }
+    }
+
     partial class BillableTimeEntry : ITransaction
     {
         /// <summary>Time billable to a customer is work in progress (unbilled billable time) under the customer until a sales

@@ -115,6 +115,49 @@ namespace Manager.Model
         public string Description;
     }
 
+    /// <summary>A stored foreign currency revaluation worksheet: the gains and losses on the balances kept in foreign currencies
+    /// as at a date, at the rates in force then.</summary>
+    public sealed class ForeignCurrencyRevaluationWorksheet : Object
+    {
+        public DateTime Date;
+    }
+
+    /// <summary>Gains (losses) on balances kept in foreign currencies, booked against foreign exchange gain (loss): each line's
+    /// to its account (the bank or cash account, customer, supplier, employee, special account under it), each realized
+    /// gain's to its currency.</summary>
+    [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
+    public sealed partial class CurrencyRevaluation : Object
+    {
+        [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
+        public sealed class Line
+        {
+            public Guid Account;
+            [References(typeof(BankOrCashAccount))]
+            public Guid? BankOrCashAccount;
+            [References(typeof(Customer))]
+            public Guid? Customer;
+            [References(typeof(Supplier))]
+            public Guid? Supplier;
+            [References(typeof(Employee))]
+            public Guid? Employee;
+            [References(typeof(SpecialAccount))]
+            public Guid? SpecialAccount;
+            public decimal GainLoss;
+        }
+
+        [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
+        public sealed class RealizedGain
+        {
+            [References(typeof(ForeignCurrency))]
+            public Guid Currency;
+            public decimal RealizedGainLoss;
+        }
+
+        public DateTime Date;
+        public Line[] Lines;
+        public RealizedGain[] RealizedGains;
+    }
+
     /// <summary>Goods received from a supplier, on a purchase order: what is received leaves the quantity still to receive.</summary>
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public sealed class GoodsReceipt : Object

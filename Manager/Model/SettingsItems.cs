@@ -108,7 +108,7 @@ namespace Manager.Model
     }
 
     /// <summary>Someone the business pays by payslip.</summary>
-    public sealed class Employee : Object
+    public sealed class Employee : NamedObject
     {
         public string Name;
         public Guid? Currency;

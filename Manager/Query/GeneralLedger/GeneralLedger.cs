@@ -17,6 +17,7 @@ namespace Manager.Query.GeneralLedger
         public TransactionType TransactionType;
         public Guid Account;
         public Guid? Subaccount;
+        public Guid? SubAccount => Subaccount;
         public Guid? MemberAccount;
         /// <summary>The tracking code of the line the posting comes from (none for the bank or control account side).</summary>
         public Guid? TrackingCode;
@@ -29,6 +30,11 @@ namespace Manager.Query.GeneralLedger
         public Guid? TransactionCurrency;
         /// <summary>The amount in the currency of the posting's account (a bank or cash account's own).</summary>
         public decimal AccountAmount;
+        /// <summary>That currency: a ForeignCurrency of the business, else the BaseCurrency (a GeneralLedger's postings).</summary>
+        public NamedObject AccountCurrency;
+        internal Guid? AccountCurrencyKey, ForeignExchangeRevaluationCurrencyKey;
+        /// <summary>The currency whose realized gain (loss) the posting books (a revaluation's).</summary>
+        public ForeignCurrency ForeignExchangeRevaluationCurrency;
         /// <summary>On a disbursement's posting to disbursements recoverable: its key, status and the customer it is recharged to.</summary>
         public Guid? Disbursement;
         public DisbursementStatus DisbursementStatus;
@@ -70,6 +76,9 @@ namespace Manager.Query.GeneralLedger
 
         // What the posting names, as the business's objects (a GeneralLedger's postings).
         public IGeneralLedgerAccount GeneralLedgerAccount;
+        /// <summary>The balance sheet account the posting is in: its account, retained earnings for a profit and loss account's.</summary>
+        public IBalanceSheetAccount BalanceSheetAccount => GeneralLedgerAccount is IBalanceSheetAccount account && !GeneralLedgerAccount.IsProfitAndLossAccount ? account
+            : new GeneralLedgerAccount { Key = GeneralLedger.RetainedEarnings, Name = "Retained earnings", Category = ChartOfAccountsCategory.Equity };
         /// <summary>The object the posting comes from.</summary>
         public Model.Object Transaction;
         public CashAccount CashAccount;
@@ -100,8 +109,6 @@ namespace Manager.Query.GeneralLedger
         public Guid? ReportingCategory;
         public Guid? ReportingCategoryReversed;
         public Guid? AccrualBasisTransaction;
-        public Guid? AccountCurrency;
-        public Model.Object ForeignExchangeRevaluationCurrency;
         public bool IsReversedTaxTransaction;
         public bool CashBasisAdjustment;
         public decimal? CostOfGoodsSoldQty;
@@ -115,9 +122,9 @@ namespace Manager.Query.GeneralLedger
         public GeneralLedgerTransaction(Database database, DateTime date, decimal baseAmount, Model.BaseCurrency baseCurrency, IGeneralLedgerAccount generalLedgerAccount, Model.Object transaction,
             Guid? bankAccount, Guid? specialAccount, Guid? capitalAccount, Guid? taxCode, Guid? division, Guid? intangibleAsset, Guid? fixedAsset, InventoryItem inventoryItem, Guid? inventoryLocation,
             Guid? customer, Supplier supplier, Guid? employee, Guid? salesInvoice, Guid? purchaseInvoice, Guid? expenseClaimPayer, Guid? payslipEarningsItem, Guid? payslipDeductionItem,
-            Guid? payslipContributionItem, Guid? inventoryKit, decimal? qty, bool isBalancing, decimal transactionAmount, decimal accountAmount, Guid? accountCurrency, TransactionLine transactionLine,
+            Guid? payslipContributionItem, Guid? inventoryKit, decimal? qty, bool isBalancing, decimal transactionAmount, decimal accountAmount, NamedObject accountCurrency, TransactionLine transactionLine,
             Guid? capitalSubaccount, bool isTaxTransaction, bool isReversedTaxTransaction, bool isCostOfGoodsSold, decimal? costOfGoodsSoldQty, Guid? nonInventoryItem,
-            Model.Object foreignExchangeRevaluationCurrency, GeneralLedger.Entry.ContraTransaction[] contraTransactions, bool isBillableExpense, string taxComponent, Guid? accrualBasisTransaction,
+            ForeignCurrency foreignExchangeRevaluationCurrency, GeneralLedger.Entry.ContraTransaction[] contraTransactions, bool isBillableExpense, string taxComponent, Guid? accrualBasisTransaction,
             Guid? salesOrder, Guid? purchaseOrder, bool cashBasisAdjustment, DateTime originalDate, Guid? project, Guid? reportingCategory, Guid? reportingCategoryReversed)
         {
             (Date, BaseAmount, GeneralLedgerAccount, Account, Transaction, Source) = (date, baseAmount, generalLedgerAccount, generalLedgerAccount?.Key ?? Guid.Empty, transaction, transaction?.Key ?? Guid.Empty);
@@ -151,7 +158,13 @@ namespace Manager.Query.GeneralLedger
         string GetCodeAndName() => Name;
     }
 
-    public sealed class GeneralLedgerAccount : IGeneralLedgerAccount
+    /// <summary>An account of the balance sheet; a bank's or cash account's postings may be kept in a foreign currency.</summary>
+    public interface IBalanceSheetAccount : IGeneralLedgerAccount
+    {
+        bool CanHaveCurrencyAmount => Key == GeneralLedger.CashAtBank || Key == GeneralLedger.CashOnHand;
+    }
+
+    public sealed class GeneralLedgerAccount : IBalanceSheetAccount
     {
         public Guid Key { get; set; }
         public string Name { get; set; }
@@ -207,7 +220,7 @@ namespace Manager.Query.GeneralLedger
 
         GeneralLedger(GeneralLedger ledger, IEnumerable<GeneralLedgerTransaction> entries) => (fileId, objects, this.entries) = (ledger.fileId, ledger.objects, entries.ToArray());
 
-        static Dictionary<Guid, Model.Object> Objects(IEnumerable<Model.Object> objects) => objects.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
+        internal static Dictionary<Guid, Model.Object> Objects(IEnumerable<Model.Object> objects) => objects.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
 
         /// <summary>The account of a key: the business's own account object, else the built-in one.</summary>
         static IGeneralLedgerAccount Account(Guid key, Dictionary<Guid, Model.Object> all, Dictionary<Guid, GeneralLedgerAccount> accounts) =>
@@ -239,6 +252,8 @@ namespace Manager.Query.GeneralLedger
                 BankPayment p => p.InventoryLocation,
                 _ => null,
             };
+            x.AccountCurrency ??= Get<ForeignCurrency>(x.AccountCurrencyKey) ?? (NamedObject)Get<Model.BaseCurrency>(Serialization.BaseCurrency) ?? new Model.BaseCurrency { Key = Serialization.BaseCurrency };
+            x.ForeignExchangeRevaluationCurrency ??= Get<ForeignCurrency>(x.ForeignExchangeRevaluationCurrencyKey);
             x.OriginalDate = x.Date;
             return x;
         }
@@ -314,7 +329,7 @@ namespace Manager.Query.GeneralLedger
                         foreach (var (ledgerAccount, value) in new[] { (account, amount), (ChartOfAccounts.CurrencyGainLoss, -amount) })
                             revaluations.Add(Name(new GeneralLedgerTransaction { Date = date, Description = "Foreign exchange revaluation", Account = ledgerAccount, Subaccount = ledgerAccount == account ? key : null,
                                 BankAccount = ledgerAccount == CashAtBank ? key : null, BaseAmount = value, TransactionCurrency = context.BaseCurrency, TransactionAmount = value,
-                                ForeignExchangeRevaluationCurrency = all.GetValueOrDefault(currency) }, all, accounts));
+                                ForeignExchangeRevaluationCurrency = all.GetValueOrDefault(currency) as ForeignCurrency }, all, accounts));
             }
             return new GeneralLedger(this, entries.Concat(revaluations));
         }
@@ -371,6 +386,8 @@ namespace Manager.Query.GeneralLedger
                 Contact = t.Contact,
                 BaseAmount = t.BaseAmount,
                 AccountAmount = t.AccountAmount,
+                AccountCurrencyKey = t.AccountCurrency,
+                ForeignExchangeRevaluationCurrencyKey = t.ForeignExchangeRevaluationCurrency,
                 TransactionAmount = t.TransactionAmount,
                 TransactionCurrency = t.TransactionCurrency,
                 TrackingCode = t.TrackingCode,
@@ -486,6 +503,20 @@ namespace Manager.Query.GeneralLedger
                 context.PopulateAccountAmount(x);
                 context.PopulateBaseAmount(x);
                 return GeneralLedger.Project(x);
+            });
+        }
+
+        /// <summary>The postings one currency revaluation makes, over the business's objects (each naming the currency whose
+        /// realized gain it books).</summary>
+        public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this CurrencyRevaluation revaluation, Database database)
+        {
+            var context = new Extensions.GeneralLedgerContext(database);
+            var all = GeneralLedger.Objects(database);
+            return ((Extensions.ITransaction)revaluation).GetTransactions(context).Select(x =>
+            {
+                context.PopulateAccountAmount(x);
+                context.PopulateBaseAmount(x);
+                return GeneralLedger.Name(GeneralLedger.Project(x), all, new Dictionary<Guid, GeneralLedgerAccount>());
             });
         }
     }

@@ -78,6 +78,7 @@ namespace ManagerServer.Extensions
                 nameof(Model.InterAccountTransfer) => new InterAccountTransferForm(),
                 nameof(Model.ManufacturingOrder) => new ManufacturingOrderForm(),
                 nameof(Model.BillableTimeEntry) => new HttpHandlers.Businesses.Business.BillableTime.BillableTimeEntryForm(),
+                nameof(Model.CurrencyRevaluation) => new HttpHandlers.Businesses.Business.CurrencyRevaluations.CurrencyRevaluationForm(),
                 _ => null,
             };
             return form == null ? null : With(form, fileId, key, referrer);

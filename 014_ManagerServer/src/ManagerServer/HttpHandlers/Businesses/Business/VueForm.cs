@@ -22,6 +22,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         /// <summary>The page with the form's fields (InnerGet) inside a form posting back to it.</summary>
         internal virtual string GetTitle() => GetType().Name;
 
+        /// <summary>The form posts files (multipart).</summary>
+        internal virtual bool Multipart => false;
+
         protected virtual void InnerGet()
         {
         }
@@ -29,7 +32,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         public override void Get()
         {
             using (new Template(this, GetTitle()))
-            using (PostForm(ToUrl()))
+            using (PostForm(ToUrl(), enctype: Multipart ? HttpFramework.Enctype.MultipartFormData : null))
             {
                 InnerGet();
                 using (Div(style: "margin-top: 20px"))
@@ -163,6 +166,26 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     /// <summary>A form built from its model: one labelled input for each public field of T.</summary>
     public abstract class NakedVueForm<T> : VueForm<T> where T : Manager.Model.Object, new()
     {
+        /// <summary>The form takes an image with the object (a scan of its document), kept as the object's attachment.</summary>
+        protected virtual bool CanHaveImage() => false;
+
+        internal override bool Multipart => CanHaveImage();
+
+        protected override void BeforeCreateOrUpdate(T o)
+        {
+            var image = CanHaveImage() ? Request.Form.Files["Image"] : null;
+            if (image == null || image.Length == 0)
+                return;
+            var attachment = new Manager.Model.Attachment { Key = Guid.NewGuid(), Object = o.Key, Name = image.FileName, IsLocal = true };
+            using (var content = new System.IO.MemoryStream())
+            using (var connection = Objects.SQLiteConnection(FileID.Value))
+            {
+                image.CopyTo(content);
+                connection.InsertOrReplace(new Manager.ApplicationData.Blob { Key = attachment.Key, Content = content.ToArray() });
+            }
+            Objects.Put(FileID.Value, attachment, this.GetCurrentUser()?.Username);
+        }
+
         protected override void InnerGet(T o)
         {
             // A field the model keeps off the page (an opening balance, on its own form) gets no input.
@@ -179,6 +202,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                         Input(field, field.Name, field.GetValue(o));
                 }
             }
+            if (CanHaveImage())
+                using (Div(style: "margin-bottom: 12px"))
+                {
+                    using (Label(@for: "Image", style: "display: block; font-weight: bold"))
+                        Write(Words("Image"));
+                    Write("<input type=\"file\" id=\"Image\" name=\"Image\" accept=\"image/*\" />");
+                }
         }
 
         void Lines(string name, Type type, Array lines)

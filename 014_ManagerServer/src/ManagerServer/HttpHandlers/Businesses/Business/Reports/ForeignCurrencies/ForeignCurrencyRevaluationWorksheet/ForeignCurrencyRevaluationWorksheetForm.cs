@@ -4,6 +4,7 @@ using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Query.GeneralLedger;
 using ProtoBuf;
+using Model = Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrencies.ForeignCurrencyRevaluationWorksheet;
 

@@ -26,12 +26,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
             get { return "Foreign Currency Revaluation Worksheet"; }
         }
 
-        public override global::ManagerServer.HttpHandlers.Businesses.Business.BusinessTemplate ParentHandler
+        public override HttpFramework.HttpHandler ParentHandler
         {
             get { return new ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrencies.ForeignCurrencyRevaluationWorksheet.ForeignCurrencyRevaluationWorksheetList() { FileID = this.FileID }; }
         }
 
-        public override BusinessTemplate EditHandler
+        public override HttpFramework.HttpHandler EditHandler
         {
             get { return new Reports.ForeignCurrencies.ForeignCurrencyRevaluationWorksheet.ForeignCurrencyRevaluationWorksheetForm() { FileID = this.FileID, Key = this.Key }; }
         }
@@ -60,7 +60,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
             // overwrite this.
             var exchangeRates = database.OfType<Manager.Model.ForeignCurrency>().ToDictionary(x => x.Key, x => new Tuple<decimal, bool>((x.StartingExchangeRate > 0) ? x.StartingExchangeRate : 1, true));
 
-            var relevantExchangeRates = from x in database.OfType<ExchangeRate>()
+            var relevantExchangeRates = from x in database.GetExchangeRates()
                                         where x.Date <= report.Date && x.Currency.HasValue && x.ExchangeRateValue > 0
                                         group x by x.Currency.Value;
 
@@ -237,12 +237,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
                 }
 
                 var row = new Report2.SimpleRow() { Name = e.Key.GetCodeAndName() };
-                row.Cells.Add(new Report2.Cell() { Value = currencyBalance, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyTransactions() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToUrl() } });
+                row.Cells.Add(new Report2.Cell() { Value = currencyBalance, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyTransactions() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToReferrer() } });
                 // Empty cell keeps the gain/loss in the fifth column; no single exchange rate
                 // applies to a currency total.
                 row.Cells.Add(new Report2.Cell());
-                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceInBaseCurrency, HttpHandler = new ForeignCurrencyRevaluationWorksheetRealizedGains() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToUrl() } });
-                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceIncludingCurrencyRevaluations, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyBaseAmountTransactions() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToUrl() } });
+                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceInBaseCurrency, HttpHandler = new ForeignCurrencyRevaluationWorksheetRealizedGains() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToReferrer() } });
+                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceIncludingCurrencyRevaluations, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyBaseAmountTransactions() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToReferrer() } });
                 row.Cells.Add(new Report2.Cell() { Value = realizedGainLoss });
 
                 realizedGainsLossesParentRow.Rows.Add(row);
@@ -263,7 +263,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
                     transaction.Lines = unrealizedGainsLosses.ToArray();
                     transaction.RealizedGains = realizedGains.ToArray();
                     Serializer.Serialize(stream, transaction);
-                    model.CustomButton = new Report2.FormButton() { Name = Strings.NewCurrencyRevaluation, HttpHandler = new CurrencyRevaluationForm() { FileID = this.FileID, Referrer = this.ToUrl() }, Data = stream.ToArray() };
+                    model.CustomButton = new Report2.FormButton() { Name = Strings.NewCurrencyRevaluation, HttpHandler = new CurrencyRevaluationForm() { FileID = this.FileID, Referrer = this.ToReferrer() }, Data = stream.ToArray() };
                 }
             }
 
