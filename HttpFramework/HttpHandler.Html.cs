@@ -521,6 +521,9 @@ namespace HttpFramework
         /// give it positionally (InputCheckbox("checkAll")) check every row by script through its id, so it is written as both.</summary>
         public void InputCheckbox(string checked_) => InputCheckbox(id: checked_, dataBind: "checked: " + checked_);
 
+        /// <summary>A checkbox whose value is a flag (the pending early payment discounts' and late payment fees' rows).</summary>
+        public void InputCheckbox(bool value, bool? @checked = null) => InputCheckbox(value: value.ToString(), @checked: @checked);
+
         /// <summary>The settings pages' positional form: id, class, style, name, value, title, checked, data-bind, then unused ones.</summary>
         public void InputCheckbox(string id, string @class, string style, string name, string value, string title = null, bool? @checked = null, string dataBind = null, string p9 = null, string p10 = null)
         {

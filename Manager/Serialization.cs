@@ -39,6 +39,8 @@ namespace Manager
         public static readonly Guid NonInventoryItem = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f08");
         // The kinds of tax code the active tax codes tell apart (a business's own, the UK VAT flat rate scheme's).
         public static readonly Guid TaxCode = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f09");
+        /// <summary>The built-in retained earnings account, by its type (the starting balances repair).</summary>
+        public static readonly Guid BalanceSheetRetainedEarningsAccount = Query.GeneralLedger.GeneralLedger.RetainedEarnings;
         public static readonly Guid CountryUnitedKingdomVatFlatRateTaxCode = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f0a");
     
 

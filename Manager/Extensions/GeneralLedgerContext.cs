@@ -14,6 +14,8 @@ namespace Manager.Extensions
         readonly Dictionary<Guid, Model.Object> objects;
 
         readonly Dictionary<Guid, TaxCode> taxCodes;
+        /// <summary>The rates single transactions are converted at into the currency of an account they post to.</summary>
+        readonly Dictionary<(Guid Transaction, Guid Account), decimal> transactionRates;
         public Dictionary<Guid, BankAccount> BankAccounts;
         public Dictionary<Guid, CashAccount> CashAccounts;
         public Dictionary<Guid, ExpenseClaimsPayer> ExpenseClaimsPayers;
@@ -44,6 +46,7 @@ namespace Manager.Extensions
             rates = Query.GeneralLedgerContext.GetGeneralLedgerContext(all);
             objects = all.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
             taxCodes = ByKey<TaxCode>();
+            transactionRates = all.OfType<TransactionExchangeRate>().GroupBy(x => (x.Transaction, x.Account)).ToDictionary(x => x.Key, x => x.Last().ExchangeRate);
             BankAccounts = ByKey<BankAccount>();
             CashAccounts = ByKey<CashAccount>();
             ExpenseClaimsPayers = ByKey<ExpenseClaimsPayer>();
@@ -107,13 +110,15 @@ namespace Manager.Extensions
 
         /// <summary>Sets the posting's amount in its account's currency (the one the posting names, else its sub-ledger's): the
         /// transaction's amount where the two currencies are one (or either is not known), none for a currency revaluation
-        /// (it changes base amounts only), else converted through the base currency at the rates of its date.</summary>
+        /// (it changes base amounts only), at the rate the transaction sets for the account where it sets one, else converted
+        /// through the base currency at the rates of its date.</summary>
         public Transaction PopulateAccountAmount(Transaction transaction)
         {
             transaction.AccountCurrency ??= GetAccountCurrency(transaction);
             transaction.AccountAmount = transaction.AccountCurrency == transaction.TransactionCurrency || transaction.TransactionCurrency == null || transaction.AccountCurrency == null
                 ? transaction.TransactionAmount
                 : transaction.Type == TransactionType.CurrencyRevaluation ? 0
+                : transaction.Key is Guid key && transactionRates.TryGetValue((key, transaction.Account), out var own) ? Round(transaction.TransactionAmount * own)
                 : Rate(transaction.AccountCurrency, transaction.Date) is decimal rate
                     ? Round(ToBase(transaction.TransactionAmount, transaction.TransactionCurrency, transaction.Date) * rate)
                     : ToBase(transaction.TransactionAmount, transaction.TransactionCurrency, transaction.Date);

@@ -44,6 +44,8 @@ namespace Manager.Extensions
         InvestmentRevaluation,
         InventoryRevaluation,
         CurrencyRevaluation,
+        /// <summary>A late payment fee charged on a sales invoice.</summary>
+        LateFee,
     }
 
     /// <summary>A stored object that posts to the general ledger: its postings, each a debit (positive) or credit

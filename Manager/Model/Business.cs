@@ -123,8 +123,9 @@ namespace Manager.Model
     {
     }
 
-    /// <summary>Inventory items (the bill of materials) made into a finished item.</summary>
-    public sealed class ManufacturingOrder : Object
+    /// <summary>Inventory items (the bill of materials) made into a finished item: the manufacturing order its pages make,
+    /// which the batch page names a production order.</summary>
+    public class ProductionOrder : Object
     {
         public DateTime Date;
         public string Description;
@@ -138,6 +139,12 @@ namespace Manager.Model
             public long? Qty;
             public Guid? InventoryItem;
         }
+
+        public override string ToString() => string.Join(" ", new[] { Date.ToString("yyyy-MM-dd"), Description }.Where(x => !string.IsNullOrWhiteSpace(x)));
+    }
+
+    public sealed class ManufacturingOrder : ProductionOrder
+    {
     }
 
     [ComputedObservable(Name = "FormattedOpeningBalanceTotal", Function = "return ((parseFloat(self.OpeningBalanceQty()) || 0) * (parseFloat(self.OpeningBalanceUnitPrice()) || 0)).toFixed(2);")]
@@ -176,10 +183,17 @@ namespace Manager.Model
         public Guid? GetControlAccount(ISet<Guid> controlAccounts) =>
             ControlAccount != null && controlAccounts.Contains(ControlAccount.Value) ? ControlAccount : null;
 
+        public string GetName() => Name;
+
         public override string ToString() => (string.IsNullOrWhiteSpace(Code) ? "" : Code + " - ") + Name;
     }
 
     /// <summary>An account of the chart of accounts (balance sheet side).</summary>
+    /// <summary>The built-in retained earnings account as a type (its key, Serialization.BalanceSheetRetainedEarningsAccount, is the account's).</summary>
+    public sealed class BalanceSheetRetainedEarningsAccount : Object
+    {
+    }
+
     public sealed partial class BalanceSheetAccount : Object, Query.GeneralLedger.IBalanceSheetAccount
     {
         public string Name;
@@ -271,6 +285,14 @@ namespace Manager.Model
         public decimal? Discount;
         [ScaffoldColumn(false)]
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>The discount in percent, the unit price of a sales and of a purchase line, under the names the newer
+        /// pages give them.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal DiscountPercentage { get => Discount ?? 0; set => Discount = value; }
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal SalesUnitPrice { get => Amount; set => Amount = value; }
+        [Newtonsoft.Json.JsonIgnore]
+        public decimal PurchaseUnitPrice { get => Amount; set => Amount = value; }
         [References(typeof(TrackingCode))]
         public Guid? TrackingCode;
         /// <summary>On a line whose account is a member (capital accounts): the member's sub-account (the bank rules set it).</summary>
@@ -348,6 +370,15 @@ namespace Manager.Model
         public bool AmountsIncludeTax;
         [ScaffoldColumn(false)]
         public Enums.RoundingMethod RoundingMethod;
+        /// <summary>Paid but for EarlyPaymentDiscountPercentage of its total within EarlyPaymentDiscountDays of its issue
+        /// date, the rest is a discount the pending early payment discounts page credits.</summary>
+        public bool EarlyPaymentDiscount;
+        public int? EarlyPaymentDiscountDays;
+        public decimal? EarlyPaymentDiscountPercentage;
+        /// <summary>Charged monthly, LatePaymentFeesPercentage of what is still due for each month it is overdue (the
+        /// pending late payment fees page charges them).</summary>
+        public Enums.LatePaymentFees LatePaymentFees;
+        public decimal? LatePaymentFeesPercentage;
 
         public DateTime? GetDueDate() => DueDate;
 
@@ -447,6 +478,9 @@ namespace Manager.Model
         /// <summary>What was owed on the invoice as at the start date (a credit to the supplier; its own form).</summary>
         [ScaffoldColumn(false)]
         public decimal ConversionBalance;
+        /// <summary>The invoice's lines take discounts (set by the repair page where a line has one).</summary>
+        [ScaffoldColumn(false)]
+        public bool Discount;
 
         public DateTime? GetDueDate() => DueDate;
 
@@ -648,14 +682,23 @@ namespace Manager.Model
     }
 
     /// <summary>The base currency of the business (key Serialization.BaseCurrency); none means amounts carry no currency.</summary>
-    public sealed class BaseCurrency : NamedObject
+    public sealed class BaseCurrency : Currency
     {
         public Guid? Currency;
 
         public override string GetCodeAndName() => Master.Currencies.Get(Currency)?.ToString();
 
-        /// <summary>An amount rounded to the base currency's decimals (2 without a base currency).</summary>
-        public decimal Round(decimal amount) => Math.Round(amount, (Currency == null ? null : Master.Currencies.All.FirstOrDefault(x => x.Key == Currency))?.DecimalPlaces ?? 2, MidpointRounding.AwayFromZero);
+        /// <summary>The base currency's decimals (2 without a base currency).</summary>
+        public override int GetDecimalPlaces() => (Currency == null ? null : Master.Currencies.All.FirstOrDefault(x => x.Key == Currency))?.DecimalPlaces ?? 2;
+    }
+
+    /// <summary>The base or a foreign currency of the business.</summary>
+    public abstract class Currency : NamedObject
+    {
+        public abstract int GetDecimalPlaces();
+
+        /// <summary>An amount rounded to the currency's decimals.</summary>
+        public decimal Round(decimal amount) => Math.Round(amount, GetDecimalPlaces(), MidpointRounding.AwayFromZero);
     }
 }
 
@@ -718,6 +761,8 @@ namespace Manager.Model
         public static readonly Guid Investments = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f25");
         /// <summary>What an investment sold fetched above (below) its average cost.</summary>
         public static readonly Guid GainsOnInvestments = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f26");
+        /// <summary>What late payment fees charge customers (income).</summary>
+        public static readonly Guid LatePaymentFees = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f27");
         /// <summary>Time spent for customers and not yet invoiced: the work in progress account, under its customers.</summary>
         public static readonly Guid BillableTimeUnbilled = WorkInProgress;
     }
@@ -726,6 +771,17 @@ namespace Manager.Model
     public static class InBuiltInventoryItems
     {
         public static readonly Guid FreightIn = new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f14");
+    }
+
+    /// <summary>An item sales invoices are made of, at its unit price (imported a line each).</summary>
+    public sealed class SalesInvoiceItem : Object
+    {
+        [Required]
+        public string Name;
+        public decimal? UnitPrice;
+        public string Description;
+
+        public override string ToString() => Name;
     }
 
     /// <summary>An item sold or bought that keeps no quantity; its lines post to its sale or purchase account.</summary>

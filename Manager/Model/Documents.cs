@@ -44,6 +44,12 @@ namespace Manager.Model
         public string Description;
         public TransactionLine[] Lines;
         public Dictionary<Guid, string> CustomFields;
+        /// <summary>The lines' amounts include their tax, and what the credit note is for (set by the pending early payment
+        /// discounts page).</summary>
+        [ScaffoldColumn(false)]
+        public bool AmountsIncludeTax;
+        [ScaffoldColumn(false)]
+        public Enums.CreditNoteType Type;
 
         public override string ToString() => "#" + Reference;
     }
@@ -110,17 +116,38 @@ namespace Manager.Model
         public decimal Amount;
     }
 
-    /// <summary>A payslip issued to an employee every Interval periods from NextPayslip on.</summary>
+    /// <summary>A payslip issued to an employee every PeriodNumber periods from NextPayslip on.</summary>
     public sealed class RecurringPayslip : Object
     {
         public DateTime? NextPayslip;
-        public int? Interval;
+        public int? PeriodNumber;
         public Enums.Period PeriodType;
         [References(typeof(Employee))]
         public Guid? Employee;
         public Payslip.Earned[] Earnings;
         public Payslip.Deduction[] Deductions;
         public Payslip.Contribution[] Contributions;
+    }
+
+    /// <summary>A fee charged to a customer for paying a sales invoice late: it adds to what is due on the invoice.</summary>
+    public sealed partial class LatePaymentFee : Object
+    {
+        public DateTime Date;
+        [References(typeof(Customer))]
+        public Guid? Customer;
+        [References(typeof(SalesInvoice))]
+        public Guid? SalesInvoice;
+        public decimal Amount;
+    }
+
+    /// <summary>Inventory items moved from one location to another.</summary>
+    public sealed class InventoryTransfer : Object
+    {
+        public DateTime Date;
+        public string Description;
+        public Guid? FromLocation;
+        public Guid? ToLocation;
+        public InventoryWriteOff.Item[] Items;
     }
 
     /// <summary>An older bank rule: an imported bank transaction of the account (any when none) whose description holds
@@ -161,5 +188,37 @@ namespace Manager.Model.Obsolete.Obsolete34
     public sealed class PurchaseInvoiceOverpaymentFix : Object
     {
         public bool Fixed;
+    }
+}
+
+namespace Manager.Model.Obsolete.Obsolete72
+{
+    /// <summary>The start date as older versions kept it, with whether the starting balances were converted from the
+    /// accrual to the cash basis (FixStartingBalances).</summary>
+    public sealed class StartDate : Object
+    {
+        public DateTime? Date;
+        public bool StartingBalancesFixed;
+    }
+
+    /// <summary>A transaction dated before the start date that older versions set aside, kept whole in the field of its
+    /// kind (UndeleteTransactionsBeforeStartDate restores it).</summary>
+    public sealed class Obsolete : Object
+    {
+        public IntangibleAssetAmortization AmortizationEntry;
+        public BillableTimeEntry BillableTime;
+        public CreditNote CreditNote;
+        public DebitNote DebitNote;
+        public FixedAssetDepreciation DepreciationEntry;
+        public ExpenseClaim ExpenseClaim;
+        public InterAccountTransfer InterAccountTransfer;
+        public InventoryTransfer InventoryTransfer;
+        public InventoryWriteOff InventoryWriteOff;
+        public JournalEntry JournalEntry;
+        public LatePaymentFee LatePaymentFee;
+        public Payment Payment;
+        public Payslip Payslip;
+        public Receipt Receipt;
+        public WithholdingTaxReceipt WithholdingTaxReceipt;
     }
 }

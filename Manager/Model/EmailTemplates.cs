@@ -1,5 +1,12 @@
 namespace Manager.Model
 {
+    /// <summary>An email sent: the key of its tracking beacon (Attachment) and when it was first seen opened.</summary>
+    public sealed class Email : Object
+    {
+        public string Attachment;
+        public System.DateTime? Viewed;
+    }
+
     /// <summary>The subject and body of the email sent with one kind of document (the newer
     /// templates: one type each, edited by its own form).</summary>
     public abstract class EmailTemplateFor : Object

@@ -18,6 +18,15 @@ namespace Manager.Model
         public ExchangeRate[] Rates;
     }
 
+    /// <summary>The rate one transaction's amounts are converted at into the currency of one account it posts to: one unit of
+    /// the transaction's currency is ExchangeRate of the account's (the transaction exchange rate form sets it).</summary>
+    public sealed class TransactionExchangeRate : Object
+    {
+        public Guid Transaction;
+        public Guid Account;
+        public decimal ExchangeRate;
+    }
+
     /// <summary>One rate of a dated set (ExchangeRates, where the exchange rate pages keep them) as the worksheets read it:
     /// units of the currency to one of the base currency, so a balance is divided by it (inverse).</summary>
     public sealed class ExchangeRate

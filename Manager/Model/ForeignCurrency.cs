@@ -1,9 +1,10 @@
 using System.ComponentModel.DataAnnotations;
+using System.Linq;
 
 namespace Manager.Model
 {
     /// <summary>A currency other than the base currency that the business deals in.</summary>
-    public sealed class ForeignCurrency : NamedObject
+    public sealed class ForeignCurrency : Currency
     {
         public string Code;
         [Required]
@@ -15,6 +16,8 @@ namespace Manager.Model
         public bool Inactive;
 
         public override string ToString() => string.IsNullOrEmpty(Code) ? Name : Code + " - " + Name;
+
+        public override int GetDecimalPlaces() => DecimalPlaces ?? Master.Currencies.All.FirstOrDefault(x => x.Code == Code)?.DecimalPlaces ?? 2;
 
         // A currency is one by its key: the general ledger and a page read the business apart, each into objects of its own.
         public static bool operator ==(ForeignCurrency a, Object b) => a is null ? b is null : b is ForeignCurrency c && c.Key == a.Key;

@@ -24,6 +24,9 @@ namespace Manager.Model
             /// <summary>On a capital accounts line: the member and the member's sub-account (drawings, …).</summary>
             public Guid? Member;
             public Guid? MemberAccount;
+            /// <summary>On an inventory on hand line: the item (the starting balances repair sets it; the model-built form shows no column).</summary>
+            [ScaffoldColumn(false)]
+            public Guid? InventoryItem;
             /// <summary>The invoice a receivables or payables line settles, and the one the overpayment repair unlinked (no form
             /// sets them: the model-built form shows no column).</summary>
             [ScaffoldColumn(false)]
@@ -100,6 +103,10 @@ namespace Manager.Model
         public bool Inactive;
 
         public override string ToString() => Name;
+
+        /// <summary>The control account the special account is kept under: its own where it is one of these, else the
+        /// special accounts one.</summary>
+        public Guid GetControlAccount(ISet<Guid> controlAccounts) => ControlAccount is Guid c && controlAccounts.Contains(c) ? c : ChartOfAccounts.SpecialAccounts;
     }
 
     /// <summary>A journal entry issued again every Interval periods from NextIssueDate (none: stopped),

@@ -181,11 +181,24 @@ namespace Manager.Model
         }
     }
 
+    partial class LatePaymentFee : ITransaction
+    {
+        /// <summary>What is due on the invoice (the customer's credits without one) against late payment fees, under the
+        /// invoice's reference.</summary>
+        public Transaction[] GetTransactions(GeneralLedgerContext c)
+        {
+            var reference = SalesInvoice != null && c.SalesInvoices.TryGetValue(SalesInvoice.Value, out var invoice) ? invoice.Reference : null;
+            var due = Postings.Post(this, TransactionType.LateFee, Date, ChartOfAccounts.Suspense, Amount, null, reference, c.BaseCurrency);
+            due.Customer = Customer;
+            return new[] { Postings.Receivable(c, due, Customer, SalesInvoice), Postings.Post(this, TransactionType.LateFee, Date, ChartOfAccounts.LatePaymentFees, -Amount, null, reference, c.BaseCurrency) };
+        }
+    }
+
     partial class CreditNote : ITransaction
     {
         public Transaction[] GetTransactions(GeneralLedgerContext c)
         {
-            var lines = Postings.Lines(Lines).Select(x => Postings.Line(c, this, TransactionType.CreditNote, IssueDate, x, c.GetGrossAmount(x, Postings.Total(x), false), Description, Reference, c.BaseCurrency, true, 1)).ToArray();
+            var lines = Postings.Lines(Lines).Select(x => Postings.Line(c, this, TransactionType.CreditNote, IssueDate, x, c.GetGrossAmount(x, Postings.Total(x), AmountsIncludeTax), Description, Reference, c.BaseCurrency, true, 1)).ToArray();
             return Postings.Balanced(lines, Postings.Receivable(c, Postings.Post(this, TransactionType.CreditNote, IssueDate, ChartOfAccounts.Suspense, 0, Description, Reference, c.BaseCurrency), To, SalesInvoice));
         }
     }
@@ -291,7 +304,7 @@ namespace Manager.Model
         public Transaction[] GetTransactions(GeneralLedgerContext c) => (Lines ?? new Line[0]).Where(x => x != null).Select(x =>
         {
             var t = Postings.Post(this, TransactionType.JournalEntry, Date, x.Account ?? ChartOfAccounts.Suspense, (x.Debit ?? 0m) - (x.Credit ?? 0m), x.Description ?? Narration, Reference, c.BaseCurrency);
-            (t.SpecialAccount, t.Member, t.MemberAccount, t.TrackingCode) = (x.SpecialAccount, x.Member, x.MemberAccount, x.TrackingCode);
+            (t.SpecialAccount, t.Member, t.MemberAccount, t.TrackingCode, t.InventoryItem) = (x.SpecialAccount, x.Member, x.MemberAccount, x.TrackingCode, x.InventoryItem);
             return x.AccountsReceivableCustomer != null ? Postings.Receivable(c, t, x.AccountsReceivableCustomer, x.Invoice)
                 : x.AccountsPayableSupplier != null ? Postings.Payable(c, t, x.AccountsPayableSupplier, x.Invoice) : t;
         }).ToArray();

@@ -24,6 +24,19 @@ namespace Manager.Model
         public bool ExcludeZeroBalances;
     }
 
+    /// <summary>A stored trial balance: the accounts' balances over periods.</summary>
+    public sealed class TrialBalance : Object
+    {
+        public sealed class Period
+        {
+            public DateTime From;
+            public DateTime To;
+        }
+
+        public string Description;
+        public Period[] Periods;
+    }
+
     /// <summary>An investment held (shares, units of a fund): bought and sold on the lines of payments and receipts naming
     /// it, with the units in their quantity.</summary>
     public sealed class Investment : Object

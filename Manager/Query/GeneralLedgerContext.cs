@@ -9,6 +9,18 @@ namespace Manager.Query
         /// <summary>The foreign currencies of the business not marked inactive.</summary>
         public static ForeignCurrency[] GetActiveForeignCurrencies(ObjectStore objects, Guid fileId) =>
             objects.Get(fileId).OfType<ForeignCurrency>().Where(x => !x.Inactive).ToArray();
+
+        /// <summary>The currencies amounts of a business (named by its file) are shown in.</summary>
+        public static CurrencyProvider GetCurrencyProvider(byte[] fileId) => new CurrencyProvider { foreign = ApplicationData.Get(fileId).OfType<ForeignCurrency>().ToArray() };
+
+        public sealed class CurrencyProvider
+        {
+            internal ForeignCurrency[] foreign;
+
+            /// <summary>The currency of a key: the world list's, else the business's own foreign currency.</summary>
+            public Model.Master.Currencies.Currency Get(Guid? key) => Model.Master.Currencies.Get(key) ?? foreign.Where(x => x.Key == key)
+                .Select(x => new Model.Master.Currencies.Currency { Key = x.Key, Code = x.Code, Name = x.Name, Symbol = x.Symbol, DecimalPlaces = x.GetDecimalPlaces() }).FirstOrDefault();
+        }
     }
 
     /// <summary>What the ledger needs besides the transactions: the exchange rates in force at a date.</summary>

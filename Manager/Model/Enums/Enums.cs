@@ -14,6 +14,12 @@ namespace Manager.Model.Enums
         ChargeMonthly,
     }
 
+    /// <summary>What a credit note is for (the pending early payment discounts page makes others).</summary>
+    public enum CreditNoteType
+    {
+        OtherCreditNoteType,
+    }
+
     public enum DiscountType
     {
         Percentage,
@@ -50,6 +56,7 @@ namespace Manager.Model.Enums
         IntangibleAssets,
         SpecialAccount,
         User,
+        CostOfSales,
         // The names the view model writer gives the same kinds (customers, suppliers, inventory).
         TradeDebtor = Trade,
         TradeCreditor = Payables,

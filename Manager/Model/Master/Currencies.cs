@@ -6,15 +6,21 @@ namespace Manager.Model.Master
     public static class Currencies
     {
         /// <summary>A currency of the world list (ISO 4217), keyed by a fixed Guid made from its code.</summary>
-        public sealed class Currency
+        public class InBuiltCurrency
         {
             public Guid Key;
             public string Code;
             public string Name;
             public string Symbol;
             public int DecimalPlaces = 2;
+            /// <summary>Its rate against the others before the business enters any (the list holds no market rates: 1).</summary>
+            public decimal ExchangeRate = 1;
 
             public override string ToString() => Code + " - " + Name;
+        }
+
+        public sealed class Currency : InBuiltCurrency
+        {
         }
 
         static Currency Make(string code, string name, string symbol, int decimals = 2)
@@ -38,6 +44,9 @@ namespace Manager.Model.Master
             Make("USD", "United States dollar", "$"),
             Make("ZAR", "South African rand", "R"),
         };
+
+        /// <summary>The world list as the transaction exchange rate form reads it.</summary>
+        public static InBuiltCurrency[] Values => All;
 
         public static Currency Get(Guid key) => All.SingleOrDefault(x => x.Key == key);
 

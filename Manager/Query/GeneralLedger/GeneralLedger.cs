@@ -90,6 +90,11 @@ namespace Manager.Query.GeneralLedger
         public PurchaseOrder PurchaseOrderAsTransaction;
         public GoodsReceipt GoodsReceipt;
         public GeneralLedger.Entry.ContraTransaction[] ContraTransactions;
+        /// <summary>The object the posting comes from where it is a receipt (bank, cash or newer), a payment, a sales or a purchase invoice.</summary>
+        public Model.Object Receipt => Transaction is BankReceipt or CashReceipt or Model.Receipt ? Transaction : null;
+        public Model.Object Payment => Transaction is BankPayment or CashPayment or Model.Payment ? Transaction : null;
+        public SalesInvoice SalesInvoiceAsTransaction => Transaction as SalesInvoice;
+        public PurchaseInvoice PurchaseInvoiceAsTransaction => Transaction as PurchaseInvoice;
 
         public bool IsAutomaticCostOfGoodsSalesTransaction => IsCostOfGoodsSold;
         /// <summary>A posting of money received or paid: the cash flow statement's operating section shows it as cash, not as
@@ -147,6 +152,9 @@ namespace Manager.Query.GeneralLedger
         string Name { get; }
         ChartOfAccountsCategory Category { get; }
         bool IsCashOnHand => Key == GeneralLedger.CashOnHand;
+        bool IsCashAtBank => Key == GeneralLedger.CashAtBank;
+        bool IsAccountsReceivable => Key == GeneralLedger.AccountsReceivable;
+        bool IsAccountsPayable => Key == GeneralLedger.AccountsPayable;
         bool IsInventoryOnHand => Key == GeneralLedger.InventoryOnHand;
         bool IsControlAccountForInvestments => Key == ChartOfAccounts.Investments;
         bool IsProfitAndLossAccount => Category == ChartOfAccountsCategory.Income || Category == ChartOfAccountsCategory.Expenses;
@@ -418,7 +426,7 @@ namespace Manager.Query.GeneralLedger
         }
 
         /// <summary>Quantity times unit amount (the amount alone when no quantity), less the discount.</summary>
-        public static decimal LineTotal(TransactionLine line) => (line.Qty ?? 1m) * line.Amount - (line.DiscountAmount ?? 0m);
+        public static decimal LineTotal(TransactionLine line) => (line.Qty ?? 1m) * line.Amount / 100 * (100 - (line.Discount ?? 0m)) - (line.DiscountAmount ?? 0m);
 
         /// <summary>The balance of each account (debits positive) as at the date (all when null).</summary>
         public static Dictionary<Guid, decimal> GetBalances(ObjectStore objects, Guid fileId, DateTime? asAt = null) =>
@@ -472,7 +480,7 @@ namespace Manager.Query.GeneralLedger
                 (ChartOfAccounts.PayrollLiabilities, "Payroll liabilities", ChartOfAccountsCategory.Liabilities), (ChartOfAccounts.EmployeeClearingAccount, "Employee clearing account", ChartOfAccountsCategory.Liabilities),
                 (ChartOfAccounts.WorkInProgress, "Work in progress", ChartOfAccountsCategory.Assets), (ChartOfAccounts.WorkInProgressMovement, "Work in progress movement", ChartOfAccountsCategory.Income),
                 (ChartOfAccounts.WorkInProgressIncome, "Work in progress income", ChartOfAccountsCategory.Income), (ChartOfAccounts.Investments, "Investments", ChartOfAccountsCategory.Assets),
-                (ChartOfAccounts.GainsOnInvestments, "Gain (loss) on investments", ChartOfAccountsCategory.Income),
+                (ChartOfAccounts.GainsOnInvestments, "Gain (loss) on investments", ChartOfAccountsCategory.Income), (ChartOfAccounts.LatePaymentFees, "Late payment fees", ChartOfAccountsCategory.Income),
             })
                 if (balances.ContainsKey(key))
                     accounts.Add(new GeneralLedgerAccount { Key = key, Name = name, Category = category });

@@ -2,7 +2,6 @@ using Manager;
 using Manager.Attributes;
 using ManagerServer.Globalization;
 using System.Security.Cryptography;
-using AngleSharp.Html;
 using System.Text;
 
 namespace ManagerServer.Attributes;

@@ -14,6 +14,9 @@ namespace ManagerServer.Extensions
 
         internal static string ToNumberString(this decimal? value) => value?.ToNumberString();
 
+        /// <summary>A number with its group separators and as many decimals as it holds (an exchange rate).</summary>
+        internal static string ToLocalString2(this decimal value) => value.ToString("#,##0.############################", Thread.CurrentThread.CurrentCulture);
+
         /// <summary>An amount as a number, or with the currency's symbol.</summary>
         internal static string ToLocalString(this decimal value) => value.ToNumberString();
 

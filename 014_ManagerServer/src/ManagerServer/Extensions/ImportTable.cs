@@ -6,6 +6,7 @@ using HttpFramework;
 using System.Reflection;
 using Manager;
 using Model = Manager.Model;
+using Serialization = Manager.Serialization;
 
 namespace ManagerServer.Extensions
 {

@@ -13,6 +13,9 @@ namespace ManagerServer.Extensions
     /// </summary>
     public static class SalesInvoiceExtensions
     {
+        /// <summary>The business's sales invoices as the sales invoices list has them (SalesInvoices).</summary>
+        internal static SalesInvoices.Item[] GetSalesInvoices(HttpHandler httpHandler) => httpHandler.GetSalesInvoices(null);
+
         /// <summary>
         /// Sales transactions carry the negated amount and quantity, the opposite sign to
         /// purchases. totalAmount keeps the positive sum of nets and taxes for the rounding line.

@@ -10,6 +10,12 @@ namespace ManagerServer.Extensions
     /// </summary>
     public static class SalesInvoiceReference
     {
+        /// <summary>The next credit note reference number: one more than the highest the credit notes' references hold
+        /// (their digits, as for sales invoices), 1 for none.</summary>
+        public static long GetNextCreditNoteReferenceNumber(this HttpHandler httpHandler) =>
+            httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<CreditNote>().Select(x => string.Join("", (x.Reference ?? "").Where(char.IsDigit)))
+                .Select(x => long.TryParse(x, out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+
         /// <summary>
         /// Getthe next available Sales Invoice Reference number.
         /// </summary>

@@ -80,6 +80,13 @@ namespace ManagerServer.Extensions
                 .ThenByDescending(x => (x.Reference ?? "").PadLeft(10, '0'))
                 .ToArray();
 
+            // What each invoice's terms give as at today: the discount still to credit, the next late payment fee.
+            var terms = salesInvoices.GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.First());
+            var fees = objects.OfType<LatePaymentFee>().Where(x => x.SalesInvoice != null).GroupBy(x => x.SalesInvoice.Value).ToDictionary(x => x.Key, x => x.Count());
+            var decimals = Manager.Model.Master.Currencies.GetDecimalDigits(baseCurrency);
+            foreach (var item in items)
+                SetTerms(item, terms[item.Key], transactions.Where(x => x.Invoice == item.Key).ToArray(), fees.GetValueOrDefault(item.Key), Manager.DateTimeWithTimeZone.Today, decimals);
+
             // The repair runs only on the unfiltered list. A list for one customer would show only
             // that customer's overpaid invoices.
             if (customer == null)
@@ -252,6 +259,22 @@ namespace ManagerServer.Extensions
             return items;
         }
 
+        /// <summary>The early payment discount still to credit (the invoice paid but for it within its days) and the next late
+        /// payment fee (a month overdue for each one charged, on what was due then).</summary>
+        static void SetTerms(Item item, SalesInvoice invoice, Transaction[] postings, int feesCharged, DateTime today, int decimals)
+        {
+            decimal BalanceAt(DateTime date) => postings.Where(x => x.Date <= date).Sum(x => x.AccountAmount);
+            decimal Percent(decimal amount, decimal? percentage) => Math.Round(amount * (percentage ?? 0) / 100, decimals, MidpointRounding.AwayFromZero);
+            if (invoice.EarlyPaymentDiscount && item.BalanceDue > 0)
+            {
+                var discount = Percent(item.TotalAmount, invoice.EarlyPaymentDiscountPercentage);
+                if (BalanceAt(invoice.IssueDate.AddDays(invoice.EarlyPaymentDiscountDays ?? 0)) <= discount)
+                    item.EarlyPaymentDiscount = Math.Min(discount, item.BalanceDue);
+            }
+            if (invoice.LatePaymentFees == LatePaymentFees.ChargeMonthly && invoice.DueDate is DateTime due && due.AddMonths(feesCharged + 1) is var date && date <= today && BalanceAt(date) is var balance && balance > 0)
+                (item.LatePaymentFeeDate, item.LatePaymentFeeBalanceDue, item.LatePaymentFeeAmount) = (date, balance, Percent(balance, invoice.LatePaymentFeesPercentage));
+        }
+
         public sealed class Item
         {
             public System.Guid Key;
@@ -277,6 +300,14 @@ namespace ManagerServer.Extensions
             public string PurchaseOrderNumber;
 
             public System.Collections.Generic.Dictionary<System.Guid, string> CustomFields;
+
+            public decimal EarlyPaymentDiscount;
+
+            public System.DateTime? LatePaymentFeeDate;
+
+            public decimal LatePaymentFeeBalanceDue;
+
+            public decimal LatePaymentFeeAmount;
         }
     }
 }

@@ -59,7 +59,12 @@ namespace ManagerServer.Extensions
             };
 
         internal static HttpHandler GetUrl(this Manager.Extensions.Transaction transaction, Guid fileId, Guid referrer) =>
-            Edit(transaction.Type switch { Type.WriteOffSalesInvoice => nameof(Model.BillableTimeEntry), Type.WorkInProgressAdjustment => nameof(Model.SalesInvoice), var type => type.ToString() }, fileId, transaction.Key ?? Guid.Empty, referrer);
+            Edit(TypeName(transaction), fileId, transaction.Key ?? Guid.Empty, referrer);
+
+        internal static HttpHandler GetViewUrl(this Manager.Extensions.Transaction transaction, Guid fileId) => View(TypeName(transaction), fileId, transaction.Key ?? Guid.Empty);
+
+        static string TypeName(Manager.Extensions.Transaction transaction) =>
+            transaction.Type switch { Type.WriteOffSalesInvoice => nameof(Model.BillableTimeEntry), Type.WorkInProgressAdjustment => nameof(Model.SalesInvoice), var type => type.ToString() };
 
         internal static HttpHandler GetViewUrl(this Transaction transaction, Guid fileId) => View(transaction.SourceType?.Name, fileId, transaction.Source);
 

@@ -1,5 +1,4 @@
 using System;
-using Manager.Generate;
 using ManagerServer.Globalization;
 using ManagerServer.Extensions;
 using Model = Manager.Model;

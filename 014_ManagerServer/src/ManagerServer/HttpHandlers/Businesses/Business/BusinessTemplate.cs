@@ -18,6 +18,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         /// <summary>The key of the business these pages name by file name.</summary>
         protected Guid BusinessKey => FileID == null ? Guid.Empty : Guid.ParseExact(Encoding.UTF8.GetString(FileID), "N");
 
+        /// <summary>The business is also the handler's (FileID as other pages name it), for the extensions the pages hand themselves to.</summary>
+        public override System.Threading.Tasks.Task ProcessRequest()
+        {
+            if (FileID != null)
+                base.FileID = BusinessKey;
+            return base.ProcessRequest();
+        }
+
         protected sealed override void InnerGet()
         {
             var name = Objects.GetBusinessName(BusinessKey);

@@ -5,7 +5,6 @@ using Manager.Model;
 using Manager.Model.Enums;
 using ManagerServer.Extensions;
 using ManagerServer.Globalization;
-using ManagerServer.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
 {
@@ -13,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
     /// Shows disbursements recoverable of the given customer.
     /// </summary>
     internal sealed class DisbursementsRecoverable
-        : Table2
+        : Table
     {
         /// <summary>
         /// The key of the customer to view the disbursements recoverable of.

@@ -1,21 +1,9 @@
 using Manager;
 using Manager.Model;
-using Manager.Reports.Custom;
-using Manager.Reports.Custom.UI;
-using Manager.Reports.Custom.SourceDocuments.Components.Cells;
-using Manager.Reports.Custom.Transactions;
 using ManagerServer.Extensions;
 using DotLiquid;
-using Manager.Reports.Spreadsheets;
 using Manager.Query;
-using Manager.Localization;
-using ManagerServer.HttpHandlers.Businesses.Business.Purchases.PurchaseOrders;
 using ManagerServer.Globalization;
-using Manager.Models;
-using Manager.Reports.Manufacturing;
-using Manager.Reports.Payables;
-using Manager.Reports.Purchases;
-using Manager.Reports.Inventories;
 using ProtoBuf;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.ProductionOrders

@@ -4,18 +4,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using AngleSharp.Dom;
 using Manager;
 using ManagerServer.Globalization;
 using Manager.Model;
 using Manager.Model.Enums;
 using Manager.Query;
-using ManagerServer.HttpHandlers.Businesses.Business.Tables;
-using ManagerServer.Retail;
 using Newtonsoft.Json;
 using Sentry;
 using Sentry.AspNetCore;
 using ManagerServer.Extensions;
+using BaseCurrency = Manager.Model.BaseCurrency;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 {
@@ -133,7 +131,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 						if (unitPrice != 0 && line.DiscountPercentage != 0)
 							unitPrice = unitPrice / 100 * (100 - line.DiscountPercentage);
 						if (line.DiscountAmount != 0)
-							unitPrice -= line.DiscountAmount;
+							unitPrice -= line.DiscountAmount ?? 0;
 						// Rounded to the invoice currency before tax, so tax is computed on the
 						// amount shown.
 						unitPrice = currency.Round(unitPrice);
@@ -173,7 +171,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 			}
 
 			// Redirecting after the post keeps a browser refresh from re-submitting the form.
-			Response.Redirect(new SalesInvoices { FileID = FileID }.ToUrl());
+			Response.Redirect(new SalesInvoices { FileID = BusinessKey }.ToUrl());
 			return Task.CompletedTask;
 		}
 	}
@@ -258,7 +256,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 				ApplicationData.Process(FileID, objs.ToArray(), GetUserName(), Strings.BatchCreate + " — " + Strings.LatePaymentFees);
 			}
 
-			Response.Redirect(new SalesInvoices { FileID = FileID }.ToUrl());
+			Response.Redirect(new SalesInvoices { FileID = BusinessKey }.ToUrl());
 			return Task.CompletedTask;
 		}
 	}

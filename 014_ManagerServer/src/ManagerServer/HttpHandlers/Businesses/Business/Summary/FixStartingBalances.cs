@@ -75,7 +75,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
         {
             List<Manager.Model.Object> objects = new List<Manager.Model.Object>();
             var startDate = ApplicationData.Get(FileID).Single<Manager.Model.Obsolete.Obsolete72.StartDate>();
-            var query = new Manager.Query.GeneralLedger.GeneralLedger(FileID);
+            var query = new Manager.Query.GeneralLedger.GeneralLedger(BusinessKey);
             // Only transactions dated before the start date that come from receipts, payments,
             // sales invoices or purchase invoices are counted; every other source is left out of
             // the recalculation.
@@ -174,7 +174,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                 // This is credits minus debits, so the balancing line makes the entry net to zero.
                 // For example, debits of 300 and credits of 100 give -200, which posts as a 200
                 // credit to retained earnings.
-                var sum = lines.Sum(x => x.Credit) - lines.Sum(x => x.Debit);
+                var sum = lines.Sum(x => x.Credit ?? 0) - lines.Sum(x => x.Debit ?? 0);
                 if (sum != 0)
                 {
                     lines.Add(new JournalEntry.Line
