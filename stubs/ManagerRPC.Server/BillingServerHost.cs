@@ -89,7 +89,7 @@ public sealed class BillingServerHost : IAsyncDisposable
     GetEmailTrackingBeaconResponse Beacon(GetEmailTrackingBeaconRequest r) =>
         r.Key != null && beacons.TryGetValue(r.Key, out var ticks)
             ? new GetEmailTrackingBeaconResponse { OK = true, Ticks = ticks }
-            : new GetEmailTrackingBeaconResponse { OK = true, NotFound = true };
+            : new GetEmailTrackingBeaconResponse { NotFound = true };
 
     /// <summary>Completes when the process is asked to stop (Ctrl+C, SIGTERM).</summary>
     public Task WaitForShutdownAsync() => app.WaitForShutdownAsync();

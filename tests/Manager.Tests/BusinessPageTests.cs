@@ -411,7 +411,7 @@ public sealed class BusinessPageTests(ServerFixture server)
         var (admin, file) = await Business("Special lookup shop");
         var store = new ObjectStore();
         var id = Guid.Parse(file);
-        Guid wax = Guid.NewGuid(), tools = Guid.NewGuid(), vans = Guid.NewGuid();
+        Guid wax = Guid.NewGuid(), tools = Guid.NewGuid(), vans = Guid.NewGuid(), costs = Guid.NewGuid();
         store.Put(id, new Manager.Model.ProfitAndLossStatementAccount { Key = wax, Name = "Cleaning" });
         await Create(admin, "/inventory-item-form", file, ("Name", "Widget"));
         store.PutMany(id, new Manager.Model.Object[]
@@ -426,6 +426,9 @@ public sealed class BusinessPageTests(ServerFixture server)
             new Manager.Model.FixedAsset { Key = Guid.NewGuid(), Name = "Van", ControlAccount = vans },
             new Manager.Model.Employee { Key = Guid.NewGuid(), Name = "Ada" },
             new Manager.Model.Employee { Key = Guid.NewGuid(), Name = "Bob", Inactive = true },
+            new Manager.Model.BalanceSheetAccount { Key = costs, Name = "Cost of sales", ControlAccount = true, ControlAccountType = Manager.Model.Enums.ControlAccountType.CostOfSales },
+            new Manager.Model.SpecialAccount { Key = Guid.NewGuid(), Name = "Freight", ControlAccount = costs },
+            new Manager.Model.SpecialAccount { Key = Guid.NewGuid(), Name = "Duty", ControlAccount = tools },
         });
         async Task<System.Text.Json.JsonElement> Json(string page, string query) =>
             System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync(page + "?FileID=" + file + "&Page=1&" + query)).RootElement;
@@ -438,6 +441,9 @@ public sealed class BusinessPageTests(ServerFixture server)
         Assert.Equal(new[] { "Wash", "Wheel kit", "Widget" }, Texts(await Json("/sales-invoice-item-autocomplete", "Term=w"), "core", "Name"));
         Assert.Equal(new[] { "Drill" }, Texts(await Json("/fixed-asset-autocomplete", "FilterBy=" + tools), "results", "text"));
         Assert.Equal(new[] { "Ada" }, Texts(await Json("/employee-clearing-account-autocomplete", ""), "results", "text"));
+        // Special accounts under a cost of sales control account; one under none of them under the special accounts one.
+        Assert.Equal(new[] { "Freight" }, Texts(await Json("/special-account-autocomplete", "FilterBy=" + costs), "results", "text"));
+        Assert.Equal(new[] { "Duty" }, Texts(await Json("/special-account-autocomplete", "FilterBy=" + Manager.Model.ChartOfAccounts.SpecialAccounts), "results", "text"));
 
         var zeta = await Create(admin, "/supplier-form", file, ("Name", "Zeta"));
         var eta = await Create(admin, "/supplier-form", file, ("Name", "Eta"));

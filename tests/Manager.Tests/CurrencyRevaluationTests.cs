@@ -50,6 +50,27 @@ public sealed class CurrencyRevaluationTests(ServerFixture server)
         Assert.Contains("Foreign exchange gain (loss) $83.33", await shop.Text("/summary"));
     }
 
+    [Fact]
+    public async Task A_rate_set_for_one_transaction_values_its_posting_to_the_account_and_the_difference_is_a_currency_gain_or_loss()
+    {
+        var (shop, _, _) = await Euros("Transaction rate shop");
+        var receipt = new ObjectStore().Get(shop.File).OfType<Manager.Model.BankReceipt>().Single().Key;
+        Assert.Contains("Sales $1,250.00", await shop.Text("/summary"));
+        var form = shop.Url($"/transaction-exchange-rate-form?Transaction={receipt}&Account={shop.Sales}&TransactionCurrency={Code("EUR")}&AccountCurrency={Code("USD")}&ExchangeRate=1.25");
+        Assert.Contains("value=\"1.25\"", await shop.Admin.GetStringAsync(form));
+
+        // 1,000 EUR at 1.3 are 1,300 of sales; the bank account keeps their value at the rate of the day, 1,250: 50 lost.
+        await shop.Admin.PostAsync(form, Form(("ExchangeRate", "1.3")));
+        var summary = await shop.Text("/summary");
+        Assert.Contains("Euro bank $1,250.00", summary);
+        Assert.Contains("Sales $1,300.00", summary);
+        Assert.Contains("Foreign exchange gain (loss) -$50.00", summary);
+        Assert.Contains("value=\"1.3\"", await shop.Admin.GetStringAsync(form));
+
+        await shop.Admin.PostAsync(form, Form(("ExchangeRate", "")));
+        Assert.Contains("Sales $1,250.00", await shop.Text("/summary"));
+    }
+
     // The rules the worksheet rests on.
 
     [Fact]

@@ -92,6 +92,61 @@ public sealed class RepairPageTests(ServerFixture server)
         Assert.Equal((control.Key, special.Key), (line.Account.Value, line.SpecialAccount.Value));
     }
 
+    static string FileBytes(Guid file) => "?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(file.ToString("N")));
+
+    [Fact]
+    public async Task Purchase_invoices_with_a_line_discounted_in_percent_get_their_discount_flag_once_and_post_less_the_discount()
+    {
+        var (admin, file) = await Business("Discount flag shop");
+        var supplier = new Manager.Model.Supplier { Key = Guid.NewGuid(), Name = "Omega" };
+        Manager.Model.PurchaseInvoice Invoice(decimal? discount) => new() { Key = Guid.NewGuid(), IssueDate = new DateTime(2026, 1, 5), From = supplier.Key, Lines = new[] { new Manager.Model.TransactionLine { Amount = 100, Discount = discount } } };
+        var discounted = Invoice(10);
+        new ObjectStore().PutMany(file, new Manager.Model.Object[] { supplier, discounted, Invoice(null), Invoice(0) });
+        async Task<string> Post() => await (await admin.PostAsync("/set-discount-checkbox-on-purchase-invoices" + FileBytes(file), Form())).Content.ReadAsStringAsync();
+
+        Assert.Equal("Done - 1", await Post());
+        Assert.Equal(new[] { discounted.Key }, new ObjectStore().Get(file).OfType<Manager.Model.PurchaseInvoice>().Where(x => x.Discount).Select(x => x.Key));
+        Assert.Equal("Done - 0", await Post());
+        Assert.Contains("Accounts payable 290.00 Omega 290.00", Shop.Strip(await admin.GetStringAsync("/summary?FileID=" + file)));
+    }
+
+    [Fact]
+    public async Task Undelete_restores_the_transactions_set_aside_before_the_start_date_in_place_of_their_wrappers()
+    {
+        var (admin, file) = await Business("Undelete shop");
+        var (entry, receipt) = (Guid.NewGuid(), Guid.NewGuid());
+        new ObjectStore().PutMany(file, new Manager.Model.Object[]
+        {
+            new Manager.Model.Obsolete.Obsolete72.Obsolete { Key = entry, JournalEntry = new() { Key = Guid.NewGuid(), Date = new DateTime(2025, 12, 30), Narration = "Set aside" } },
+            new Manager.Model.Obsolete.Obsolete72.Obsolete { Key = receipt, Receipt = new() { Key = Guid.NewGuid(), Date = new DateTime(2025, 12, 31), Payer = "Old payer" } },
+        });
+
+        Assert.Equal("Done - 2", await (await admin.PostAsync("/undelete-transactions-before-start-date" + FileBytes(file), Form())).Content.ReadAsStringAsync());
+        var objects = new ObjectStore().Get(file).ToArray();
+        Assert.Equal("Set aside", objects.OfType<Manager.Model.JournalEntry>().Single(x => x.Key == entry).Narration);
+        Assert.Equal("Old payer", objects.OfType<Manager.Model.Receipt>().Single(x => x.Key == receipt).Payer);
+        Assert.Empty(objects.OfType<Manager.Model.Obsolete.Obsolete72.Obsolete>());
+    }
+
+    [Fact]
+    public async Task Fix_starting_balances_reverses_what_receipts_before_the_start_date_left_on_a_balance_sheet_account_once()
+    {
+        var shop = await server.Business("Starting balances shop");
+        var loans = Guid.NewGuid();
+        new ObjectStore().PutMany(shop.File, new Manager.Model.Object[] { new Manager.Model.BalanceSheetAccount { Key = loans, Name = "Loans" },
+            new Manager.Model.Obsolete.Obsolete72.StartDate { Key = Manager.Serialization.StartDate, Date = new DateTime(2026, 2, 1) } });
+        await shop.Post("/bank-receipt-form", ("Date", "2026-01-10"), ("BankAccount", shop.Bank), ("Lines[0].Account", loans.ToString()), ("Lines[0].Amount", "300"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-02-10"), ("BankAccount", shop.Bank), ("Lines[0].Account", loans.ToString()), ("Lines[0].Amount", "50"));
+        var page = "/fix-starting-balances" + FileBytes(shop.File);
+
+        Assert.Contains("2/1/2026 Loans 300.00 2/1/2026 Retained earnings 300.00 Click", Shop.Strip(await shop.Admin.GetStringAsync(page)));
+        await shop.Admin.PostAsync(page, Form());
+        var lines = new ObjectStore().Get(shop.File).OfType<Manager.Model.JournalEntry>().Single().Lines;
+        Assert.Equal(new (Guid?, decimal?, decimal?)[] { (loans, 300, 0), (Manager.Model.ChartOfAccounts.RetainedEarnings, 0, 300) }, lines.Select(x => (x.Account, x.Debit, x.Credit)));
+        Assert.Contains("Loans -50.00", await shop.Text("/summary"));
+        Assert.Contains("Success.", await shop.Admin.GetStringAsync(page));
+    }
+
     [Fact]
     public async Task Fix_attachments_fetches_each_remote_attachment_from_the_store_and_keeps_it_decrypted()
     {

@@ -259,8 +259,8 @@ namespace ManagerServer.Extensions
             return items;
         }
 
-        /// <summary>The early payment discount still to credit (the invoice paid but for it within its days) and the next late
-        /// payment fee (a month overdue for each one charged, on what was due then).</summary>
+        /// <summary>The early payment discount still to credit (the invoice paid but for it within its days) and, while more than
+        /// that is due, the next late payment fee (a month overdue for each one charged, on what was due then).</summary>
         static void SetTerms(Item item, SalesInvoice invoice, Transaction[] postings, int feesCharged, DateTime today, int decimals)
         {
             decimal BalanceAt(DateTime date) => postings.Where(x => x.Date <= date).Sum(x => x.AccountAmount);
@@ -271,7 +271,7 @@ namespace ManagerServer.Extensions
                 if (BalanceAt(invoice.IssueDate.AddDays(invoice.EarlyPaymentDiscountDays ?? 0)) <= discount)
                     item.EarlyPaymentDiscount = Math.Min(discount, item.BalanceDue);
             }
-            if (invoice.LatePaymentFees == LatePaymentFees.ChargeMonthly && invoice.DueDate is DateTime due && due.AddMonths(feesCharged + 1) is var date && date <= today && BalanceAt(date) is var balance && balance > 0)
+            if (invoice.LatePaymentFees == LatePaymentFees.ChargeMonthly && item.BalanceDue > item.EarlyPaymentDiscount && invoice.DueDate is DateTime due && due.AddMonths(feesCharged + 1) is var date && date <= today && BalanceAt(date) is var balance && balance > 0)
                 (item.LatePaymentFeeDate, item.LatePaymentFeeBalanceDue, item.LatePaymentFeeAmount) = (date, balance, Percent(balance, invoice.LatePaymentFeesPercentage));
         }
 

@@ -1086,7 +1086,8 @@ namespace ManagerServer.Extensions
                             trans.BaseAmount = trans.AccountAmount;
                             trans.CurrencyConversion = true;
                         }
-                    currencyGain += trans.BaseAmount;
+                    // The gain (loss) balances the day: what its lines leave over is booked with the opposite sign.
+                    currencyGain -= trans.BaseAmount;
                     // Balances are tracked per subledger reference, such as an invoice, a contact
                     // or a bank account, since that is the level at which a foreign balance can be
                     // fully settled.
