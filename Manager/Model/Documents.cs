@@ -44,10 +44,8 @@ namespace Manager.Model
         public string Description;
         public TransactionLine[] Lines;
         public Dictionary<Guid, string> CustomFields;
-        /// <summary>The lines' amounts include their tax, and what the credit note is for (set by the pending early payment
-        /// discounts page).</summary>
-        [ScaffoldColumn(false)]
         public bool AmountsIncludeTax;
+        /// <summary>What the credit note is for (set by the pending early payment discounts page).</summary>
         [ScaffoldColumn(false)]
         public Enums.CreditNoteType Type;
 
