@@ -7,6 +7,7 @@ using Avalonia.Threading;
 // Each test gets its own settings store (see OwnDataRoot), so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 [assembly: QuataVik.Tests.OwnDataRoot]
+[assembly: Xunit.TestCollectionOrderer("QuataVik.Tests.ByNameOrderer", "QuataVik.Tests")]
 
 namespace QuataVik.Tests;
 
@@ -63,14 +64,19 @@ internal static class HeadlessApp
 }
 
 /// <summary>
-/// Runs a class's tests in the order of their names: a start without arguments ends the program
-/// (and the UI thread with it), so that test is named to come last.
+/// Runs a class's tests, and the classes, in the order of their names: a start without arguments
+/// ends the program (and the UI thread with it), so that test is named to come last, and its class
+/// runs after every other (xunit would order the classes at random).
 /// </summary>
-public sealed class ByNameOrderer : Xunit.Sdk.ITestCaseOrderer
+public sealed class ByNameOrderer : Xunit.Sdk.ITestCaseOrderer, Xunit.ITestCollectionOrderer
 {
     public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases)
         where TTestCase : Xunit.Abstractions.ITestCase
         => testCases.OrderBy(testCase => testCase.TestMethod.Method.Name, StringComparer.Ordinal);
+
+    public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> testCollections)
+        => testCollections.OrderBy(collection => collection.DisplayName.EndsWith("." + nameof(StartupModeTests), StringComparison.Ordinal))
+            .ThenBy(collection => collection.DisplayName, StringComparer.Ordinal);
 }
 
 /// <summary>
