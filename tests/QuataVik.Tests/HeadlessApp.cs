@@ -27,6 +27,13 @@ internal static class HeadlessApp
 
     private static readonly Task Ready = StartUiThread();
 
+    /// <summary>
+    /// Held while this run's app lives. The app's single-instance mutex is machine-wide, so the app
+    /// of a second test run on the machine would hand its start to the first one's and shut down:
+    /// test runs take turns.
+    /// </summary>
+    private static FileStream? _runTurn;
+
     /// <summary>Runs the work on the app's UI thread.</summary>
     internal static async Task<T> RunAsync<T>(Func<Task<T>> work)
     {
@@ -39,6 +46,18 @@ internal static class HeadlessApp
         var ready = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         var thread = new Thread(() =>
         {
+            while (_runTurn is null)
+            {
+                try
+                {
+                    _runTurn = new FileStream(Path.Combine(Path.GetTempPath(), "quatavik-tests.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                }
+                catch (IOException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+
             try
             {
                 AppBuilder.Configure<App>()
