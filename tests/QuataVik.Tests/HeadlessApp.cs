@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Threading;
+using ReactiveUI.Avalonia;
 
 // Each test gets its own settings store (see OwnDataRoot), so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -13,7 +14,9 @@ namespace QuataVik.Tests;
 
 /// <summary>
 /// The app on Avalonia's headless platform with a desktop lifetime, its UI thread running for the
-/// whole test run.
+/// whole test run. ReactiveUI schedules on that thread as in Program: without it a command told
+/// its buttons that it had finished from the thread pool, late under load, and a click on a
+/// button still disabled was lost.
 /// </summary>
 internal static class HeadlessApp
 {
@@ -63,6 +66,7 @@ internal static class HeadlessApp
                 AppBuilder.Configure<App>()
                     .UseHeadless(new AvaloniaHeadlessPlatformOptions())
                     .WithInterFont()
+                    .UseReactiveUI(_ => { })
                     .SetupWithLifetime(Lifetime);
             }
             catch (Exception ex)
