@@ -75,12 +75,13 @@ public sealed class S3SetupSignInTests
         // The session a link brought, which the device step reads the device's profiles with.
         var user = Guid.NewGuid();
         services.GetRequiredService<ISessionStateService>().Login(user, backEnd.Url + "/", Bearer(user, backEnd.Url + "/"), "refresh", SessionSlot.Ephemeral, false);
-        var wizard = services.GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
-        wizard.ExtractFilePath = true;
 
-        // The operator's clicks and typing in the wizard's window.
-        await HeadlessApp.RunAsync(async () =>
+        // The operator's clicks and typing in the wizard's window. The wizard is made on the UI
+        // thread once the app started, as its commands take ReactiveUI's scheduler when made.
+        var wizard = await HeadlessApp.RunAsync(async () =>
         {
+            var wizard = services.GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
+            wizard.ExtractFilePath = true;
             var window = new S3SetupWizardWindow { DataContext = wizard };
             window.Show();
             await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.Device), wizard);
@@ -92,7 +93,7 @@ public sealed class S3SetupSignInTests
             await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.Device), wizard);
             await ClickAsync(window, window.GetVisualDescendants().OfType<Button>().Single(button => Equals(button.Content, "Automatic")), wizard);
             window.Close();
-            return true;
+            return wizard;
         });
 
         // Device, sign-in, data folder, storage, pairing policy and extraction are done; the daemon is not running.
