@@ -314,9 +314,10 @@ namespace HttpFramework
             return Open("b", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes);
         }
 
-        public Element I(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, Tuple<string, string>[] attributes = null)
+        /// <summary>An icon: the element written whole (the pages write it as a statement).</summary>
+        public void I(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, Tuple<string, string>[] attributes = null)
         {
-            return Open("i", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes);
+            Open("i", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes).Dispose();
         }
 
         public Element U(string id = null, string @class = null, string style = null, string title = null, string dataBind = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, Tuple<string, string>[] attributes = null)
@@ -532,6 +533,12 @@ namespace HttpFramework
 
         /// <summary>The same, all eight given (the uncategorized receipts' check-all box gives them as nulls).</summary>
         public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind) => InputCheckbox(id, @class, style, name, value, title, @checked, dataBind, null, null);
+
+        /// <summary>The customize pages' form: the same eight, then disabled.</summary>
+        public void InputCheckbox(string id, string @class, string style, string name, string value, string title, bool? @checked, string dataBind, bool? disabled)
+        {
+            Input("checkbox", id, @class, name, style, value, disabled, null, dataBind, null, null, title == null ? null : new[] { Tuple.Create("title", title) }, ("checked", @checked));
+        }
 
         /// <summary>The older pages' positional form: id, class, style, name, value, data-bind, checked.</summary>
         public void InputRadio(string id, string @class, string style, string name, string value, string dataBind, bool @checked)

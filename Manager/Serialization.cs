@@ -27,6 +27,13 @@ namespace Manager
         public static readonly Guid WindowFacedEnvelope = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f6d");
         /// <summary>The key of the email template customer statements are sent with.</summary>
         public static readonly Guid EmailTemplateCustomerStatement = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f69");
+        // The keys of the older email templates, one a kind of document (Model.EmailTemplate).
+        public static readonly Guid EmailTemplateSalesQuote = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f72");
+        public static readonly Guid EmailTemplateSalesInvoice = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f73");
+        public static readonly Guid EmailTemplateCreditNote = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f74");
+        public static readonly Guid EmailTemplateDeliveryNote = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f75");
+        public static readonly Guid EmailTemplatePurchaseOrder = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f76");
+        public static readonly Guid EmailTemplatePayslip = new Guid("0f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f77");
 
         // The type keys custom fields are filed under.
         public static readonly Guid BankAccount = new Guid("1f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e5f01");

@@ -53,7 +53,7 @@ namespace Manager.Model
         Read,
     }
 
-    /// <summary>What a user may do in one business; the tab, report and setting rights join with the model issue.</summary>
+    /// <summary>What a user may do in one business (UserPermissionForm).</summary>
     public sealed class UserPermissions : Object
     {
         public Guid User;
@@ -66,6 +66,25 @@ namespace Manager.Model
         public Guid[] CashAccounts2;
         public bool Reports;
         public bool Settings;
+        // The tabs, reports and settings granted (custom access): a field each, named as the entry.
+        public bool Summary, BankAndCashAccounts, Receipts, Payments, InterAccountTransfers, Customers, SalesQuotes;
+        public bool SalesOrders, SalesInvoices, CreditNotes, DeliveryNotes, BillableTime, Suppliers, PurchaseQuotes;
+        public bool PurchaseOrders, PurchaseInvoices, DebitNotes, GoodsReceipts, InventoryItems, InventoryTransfers;
+        public bool InventoryWriteOffs, ProductionOrders, Employees, Payslips, ExpenseClaims, FixedAssets;
+        public bool IntangibleAssets, CapitalAccounts, SpecialAccounts, JournalEntries, BalanceSheet;
+        public bool ProfitAndLossStatement, CashSummary, CashAccountSummary, StatementOfChangesInCapitalAccounts;
+        public bool TrackingExceptionReport, ForeignCurrencyRevaluationWorksheet, CustomTaxReports;
+        public bool CustomerStatements, WorkInProgress, SupplierStatements, PayslipDeductionsSummary;
+        public bool PayslipContributionsSummary, InventoryQuantityMovement, InventoryPriceList;
+        public bool InventoryRevaluationWorksheet, InventoryQuantityByLocation, InventoryValueMovement;
+        public bool InvestmentRevaluationWorksheet, InvestmentSummary, BusinessDetails, EmailSettings;
+        public bool ChartOfAccounts, CustomFields, NonInventoryItems, BusinessLogo, TaxCodes, CapitalSubaccounts;
+        public bool Divisions, ExchangeRates, BaseCurrency, ExpenseClaimPayers, PayslipItems, EmailTemplates;
+        public bool RecurringSalesInvoices, RecurringPurchaseInvoices, LockDate, InventoryKits, RecurringPayslips;
+        public bool Themes, InventoryLocations, FormDefaults, RecurringJournalEntries, ForeignCurrencies;
+        public bool ControlAccounts, DateAndNumberFormat, ReceiptRules, PaymentRules, CustomerPortals;
+        public bool CashFlowStatementGroups, ReportTransformations, Extensions, ReportingCategories, LegacyFeatures;
+        public bool Forecasts, Footers, StartingBalances;
 
         /// <summary>The bank and cash accounts a user with custom permissions is kept to; none: no such restriction.</summary>
         public Guid[] GetBankCashAccounts() => AccessType != AccessType.ReadWriteCustom ? new Guid[0]

@@ -112,10 +112,20 @@ namespace Manager.Model
         public override string ToString() => Name;
     }
 
-    /// <summary>The business's printing settings: whether printed documents carry the business logo.</summary>
+    /// <summary>The settings a business uses (CustomizeSettings: a field an entry of the settings index, each on until
+    /// switched off); printed documents carry the business logo while BusinessLogo is on.</summary>
     public sealed class Settings : Object
     {
-        public bool BusinessLogo;
+        public bool BusinessLogo = true, BusinessDetails = true, EmailSettings = true, ChartOfAccounts = true;
+        public bool CustomFields = true, NonInventoryItems = true, TaxCodes = true, CapitalSubaccounts = true;
+        public bool Divisions = true, ExchangeRates = true, BaseCurrency = true, ExpenseClaimPayers = true;
+        public bool PayslipItems = true, EmailTemplates = true, RecurringSalesInvoices = true;
+        public bool RecurringPurchaseInvoices = true, LockDate = true, InventoryKits = true, RecurringPayslips = true;
+        public bool Themes = true, InventoryLocations = true, FormDefaults = true, RecurringJournalEntries = true;
+        public bool ForeignCurrencies = true, ControlAccounts = true, DateAndNumberFormat = true;
+        public bool UserPermissions = true, ReceiptRules = true, PaymentRules = true, CustomerPortals = true;
+        public bool CashFlowStatementGroups = true, ReportTransformations = true, Extensions = true;
+        public bool ReportingCategories = true, LegacyFeatures = true, Forecasts = true, Footers = true;
     }
 
     /// <summary>The layout of printed documents for window-faced envelopes.</summary>

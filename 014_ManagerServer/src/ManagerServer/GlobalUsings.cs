@@ -6,3 +6,6 @@ global using LanguageInfo = Manager.Globalization.LanguageInfo;
 
 // CreditCardDetails imports Manager.Utilities and uses none of its members.
 namespace Manager.Utilities { }
+
+// UserPermissionForm imports HttpFramework.Extensions and uses none of its members.
+namespace HttpFramework.Extensions { }

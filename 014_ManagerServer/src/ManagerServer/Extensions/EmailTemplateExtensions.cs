@@ -3,6 +3,7 @@ using System.Linq;
 using Model = Manager.Model;
 using Globalization = ManagerServer.Globalization;
 using Manager;
+using Serialization = Manager.Serialization;
 
 namespace ManagerServer.Extensions
 {

@@ -66,6 +66,14 @@ namespace ManagerServer.Extensions
             return new UserPermissions { AccessType = AccessType.None };
         }
 
+        /// <summary>What the current user may see of a business named by the bytes of its file name: what the menus
+        /// (tabs, reports index, settings index) offer them.</summary>
+        internal static BusinessPermissions GetCurrentUserPermissions(this HttpHandler httpHandler, byte[] fileId)
+        {
+            var key = HttpHandlers.Businesses.Business.BusinessTemplate.ToKey(fileId);
+            return new BusinessPermissions(httpHandler, key, httpHandler.GetCurrentUserPermissions(key));
+        }
+
         internal static BankAccount[] GetBankAccountsAfterUserPermissions(this HttpHandler httpHandler)
         {
             var bankAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<BankAccount>().ToArray();
@@ -160,6 +168,52 @@ namespace ManagerServer.Extensions
             {
                 throw new Exception("Restricted");
             }
+        }
+    }
+
+    /// <summary>
+    /// What the current user may see of a business: all of it (FullAccess), or, with custom access, the tabs, reports
+    /// and settings entries granted (by name, each with the actions permitted); reports and settings only with the
+    /// Reports and Settings tabs granted. No access grants nothing.
+    /// </summary>
+    internal sealed class BusinessPermissions
+    {
+        readonly HttpHandler httpHandler;
+        readonly Guid fileId;
+
+        public readonly bool FullAccess;
+        public readonly Dictionary<string, PermittedActions?> Tabs = new Dictionary<string, PermittedActions?>();
+        /// <summary>None while the Reports tab is not granted.</summary>
+        public readonly Dictionary<string, PermittedActions?> Reports;
+        /// <summary>None while the Settings tab is not granted.</summary>
+        public readonly Dictionary<string, PermittedActions?> Settings;
+
+        internal BusinessPermissions(HttpHandler httpHandler, Guid fileId, UserPermissions permissions)
+        {
+            this.httpHandler = httpHandler;
+            this.fileId = fileId;
+            FullAccess = permissions.AccessType == AccessType.Write || permissions.AccessType == AccessType.FullAccess;
+            if (FullAccess || permissions.AccessType == AccessType.None || permissions.AccessType == AccessType.NotPermitted)
+                return;
+            Dictionary<string, PermittedActions?> Granted(IEnumerable<string> names) =>
+                names.Where(x => typeof(UserPermissions).GetField(x)?.GetValue(permissions) is true).ToDictionary(x => x, x => (PermittedActions?)permissions.PermittedActions);
+            Tabs = Granted(TabsExtensions.GetTabs(httpHandler, false, fileId).GetAll().Select(x => x.Name));
+            if (permissions.Reports)
+                Reports = Granted(ManagerServer.Extensions.Reports.GetReports(httpHandler, fileId).GetAll().Select(x => x.Name));
+            if (permissions.Settings)
+                Settings = Granted(SettingsExtensions.GetSettings(httpHandler, false, fileId).GetAll().Select(x => x.Name));
+        }
+
+        /// <summary>Whether the pages of a namespace are offered: with custom access, those of the granted entries' pages
+        /// (and the namespaces they stand under).</summary>
+        public bool CanView(string @namespace)
+        {
+            if (FullAccess)
+                return true;
+            var pages = TabsExtensions.GetTabs(httpHandler, false, fileId).GetAll().Where(x => Tabs.ContainsKey(x.Name)).Select(x => x.HttpHandler)
+                .Concat(ManagerServer.Extensions.Reports.GetReports(httpHandler, fileId).GetAll().Where(x => Reports?.ContainsKey(x.Name) == true).Select(x => x.HttpHandler))
+                .Concat(SettingsExtensions.GetSettings(httpHandler, false, fileId).GetAll().Where(x => Settings?.ContainsKey(x.Name) == true).Select(x => x.HttpHandler));
+            return pages.Any(x => x.GetType().Namespace == @namespace || x.GetType().Namespace.StartsWith(@namespace + "."));
         }
     }
 }

@@ -11,7 +11,7 @@ using ManagerServer.HttpHandlers.Businesses.Business.Settings.EmailSettings;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccounts;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomFields;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.NonInventoryItems;
-using ManagerServer.HttpHandlers.Businesses.Business.Settings.BusinessLogo;
+using ManagerServer.HttpHandlers.Businesses.Business.Settings.Logo;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.TaxCodes;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.CapitalSubaccounts;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.Divisions;
@@ -32,8 +32,8 @@ using ManagerServer.HttpHandlers.Businesses.Business.Settings.ControlAccounts;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.DateAndNumberFormat;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.UserPermissions;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.LockDate;
-using ManagerServer.HttpHandlers.Businesses.Business.Settings.ReceiptRules;
-using ManagerServer.HttpHandlers.Businesses.Business.Settings.PaymentRules;
+using ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules.Receipts;
+using ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules.Payments;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomerPortals;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.CashFlowStatementGroups;
 using ManagerServer.HttpHandlers.Businesses.Business.Settings.ReportTransformations;
@@ -64,8 +64,10 @@ namespace ManagerServer.Extensions
 		/// Visibility first follows the file's tabs, foreign currencies and country. When
 		/// applyUserPermissions is true, the current user's permissions then override it.
 		/// </summary>
-		public static SettingsExtensions.Collection GetSettings(this HttpHandler httpHandler, bool applyUserPermissions, byte[] fileId)
+		public static SettingsExtensions.Collection GetSettings(this HttpHandler httpHandler, bool applyUserPermissions, byte[] file)
 		{
+			// The pages take the business by key.
+			Guid fileId = BusinessTemplate.ToKey(file);
 			Database database = ApplicationData.Get(fileId);
 
 			TabsExtensions.Collection tabs = TabsExtensions.GetTabs(httpHandler, false, fileId);
@@ -94,7 +96,7 @@ namespace ManagerServer.Extensions
 			settings.Divisions = new Item { Name = "Divisions", DisplayName = Strings.Divisions, Icon = "fa-chart-pie", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.Divisions.Divisions { FileID = fileId }, Visible = true };
 			settings.ExchangeRates = new Item { Name = "ExchangeRates", DisplayName = Strings.ExchangeRates, Icon = "fa-money-bill-transfer", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.ExchangeRates.ExchangeRates { FileID = fileId }, Visible = currenciesCount > 0 };
 			settings.BaseCurrency = new Item { Name = "BaseCurrency", DisplayName = Strings.BaseCurrency, Icon = "fa-money-bill-alt", HttpHandler = new BaseCurrencyForm { FileID = fileId, Key = Manager.Model.Object.GetGuidByType(typeof(Manager.Model.BaseCurrency)) }, Visible = true };
-			settings.ExpenseClaimPayers = new Item { Name = "ExpenseClaimPayers", DisplayName = Strings.ExpenseClaimPayers, Icon = "fa-user-tie", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.ExpenseClaimPayers.ExpenseClaimPayers { FileID = fileId }, Visible = tabs.ExpenseClaims.Visible };
+			settings.ExpenseClaimPayers = new Item { Name = "ExpenseClaimPayers", DisplayName = Strings.ExpenseClaimPayers, Icon = "fa-user-tie", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.ExpenseClaimPayers.ExpenseClaimsPayers { FileID = fileId }, Visible = tabs.ExpenseClaims.Visible };
 			settings.PayslipItems = new Item { Name = "PayslipItems", DisplayName = Strings.PayslipItems, Icon = "fa-tasks-alt", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipItems { FileID = fileId }, Visible = tabs.Payslips.Visible };
 			settings.EmailTemplates = new Item { Name = "EmailTemplates", DisplayName = Strings.EmailTemplates, Icon = "fa-stamp", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.EmailTemplates.EmailTemplates { FileID = fileId }, Visible = tabs.SalesInvoices.Visible || tabs.SalesQuotes.Visible || tabs.DeliveryNotes.Visible || tabs.PurchaseInvoices.Visible || tabs.PurchaseOrders.Visible || tabs.Payslips.Visible };
 			settings.RecurringSalesInvoices = new Item { Name = "RecurringSalesInvoices", DisplayName = Strings.RecurringSalesInvoices, Icon = "fa-repeat", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSalesInvoices.RecurringSalesInvoices { FileID = fileId }, Visible = tabs.SalesInvoices.Visible };
@@ -112,8 +114,8 @@ namespace ManagerServer.Extensions
 			// Hidden in the desktop edition whatever the tabs. For users without full access it is
 			// also forced off further down.
 			settings.UserPermissions = new Item { Name = "UserPermissions", DisplayName = Strings.UserPermissions, Icon = "fa-user-lock", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.UserPermissions.UserPermissions { FileID = fileId }, Visible = !Edition.IsDesktop };
-			settings.ReceiptRules = new Item { Name = "ReceiptRules", DisplayName = Strings.ReceiptRules, Icon = "fa-ruler-triangle", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.ReceiptRules.ReceiptRules { FileID = fileId }, Visible = tabs.Receipts.Visible };
-			settings.PaymentRules = new Item { Name = "PaymentRules", DisplayName = Strings.PaymentRules, Icon = "fa-ruler-triangle", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.PaymentRules.PaymentRules { FileID = fileId }, Visible = tabs.Payments.Visible };
+			settings.ReceiptRules = new Item { Name = "ReceiptRules", DisplayName = Strings.ReceiptRules, Icon = "fa-ruler-triangle", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules.Receipts.ReceiptRules { FileID = fileId }, Visible = tabs.Receipts.Visible };
+			settings.PaymentRules = new Item { Name = "PaymentRules", DisplayName = Strings.PaymentRules, Icon = "fa-ruler-triangle", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.BankRules.Payments.PaymentRules { FileID = fileId }, Visible = tabs.Payments.Visible };
 			settings.CustomerPortals = new Item { Name = "CustomerPortals", DisplayName = Strings.CustomerPortals, Icon = "fa-street-view", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomerPortals.CustomerPortals { FileID = fileId }, Visible = tabs.Customers.Visible };
 			settings.CashFlowStatementGroups = new Item { Name = "CashFlowStatementGroups", DisplayName = Strings.CashFlowStatementGroups, Icon = "fa-list", HttpHandler = new ManagerServer.HttpHandlers.Businesses.Business.Settings.CashFlowStatementGroups.CashFlowStatementGroups { FileID = fileId }, Visible = tabs.BankAndCashAccounts.Visible };
 			// This label is a fixed English string rather than one taken from Strings.
@@ -130,7 +132,7 @@ namespace ManagerServer.Extensions
 			if (applyUserPermissions)
 			{
 				httpHandler.GetCurrentUser();
-				var permissions = httpHandler.GetCurrentUserPermissions(fileId);
+				var permissions = httpHandler.GetCurrentUserPermissions(file);
 				// Users with full access keep the visibility computed above, including User
 				// Permissions.
 				if (!permissions.FullAccess)
@@ -162,6 +164,13 @@ namespace ManagerServer.Extensions
 
 			return settings;
 		}
+
+		/// <summary>The settings of the business the page names by key (the older pages).</summary>
+		public static Collection GetSettings(this HttpHandler httpHandler, bool applyUserPermissions) =>
+			GetSettings(httpHandler, applyUserPermissions, httpHandler.FileID ?? Guid.Empty);
+
+		public static Collection GetSettings(this HttpHandler httpHandler, bool applyUserPermissions, Guid fileId) =>
+			GetSettings(httpHandler, applyUserPermissions, System.Text.Encoding.UTF8.GetBytes(fileId.ToString("N")));
 
 		/// <summary>
 		/// One field per settings entry, all assigned by GetSettings.

@@ -38,6 +38,9 @@ namespace ManagerServer.Extensions
         /// True only for Nullable&lt;T&gt; where T is an enum; a plain enum or a non-nullable type
         /// returns false.
         /// </summary>
+        /// <summary>The key the one object of a type (a form's defaults, a setting) is kept under.</summary>
+        public static Guid GetGuidByType(this Type t) => Manager.Serialization.GetGuidByType(t);
+
         public static bool IsNullableEnum(this Type t)
         {
             return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>) && t.GetGenericArguments()[0].IsEnum;

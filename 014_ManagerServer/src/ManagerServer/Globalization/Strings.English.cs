@@ -211,6 +211,26 @@ namespace ManagerServer.Globalization
         internal static string Weeks => "Weeks";
         internal static string WithholdingTax => "Withholding Tax";
 
+        // The menus' names (tabs, reports, settings sections).
+        internal static string LegacyFeatures => "Legacy Features";
+        internal static string Accounting => "Accounting";
+        internal static string BankRules => "Bank Rules";
+        internal static string DebitNotes => "Debit Notes";
+        internal static string ForeignCurrencyRevaluationWorksheet => "Foreign Currency Revaluation Worksheet";
+        internal static string GoodsReceipts => "Goods Receipts";
+        internal static string IntangibleAssets => "Intangible Assets";
+        internal static string InventoryQuantityByLocation => "Inventory Quantity by Location";
+        internal static string InventoryRevaluationWorksheet => "Inventory Revaluation Worksheet";
+        internal static string InventoryTransfers => "Inventory Transfers";
+        internal static string InventoryWriteOffs => "Inventory Write-offs";
+        internal static string Investments => "Investments";
+        internal static string JournalEntries => "Journal Entries";
+        internal static string Logo => "Business Logo";
+        internal static string PurchaseQuotes => "Purchase Quotes";
+        internal static string Receipts => "Receipts";
+        internal static string SpecialAccounts => "Special Accounts";
+        internal static string SupplierStatements => "Supplier Statements";
+
         /// <summary>The language the strings are in now.</summary>
         internal static Manager.Model.Language CurrentLanguage => new Manager.Model.Language { Key = Manager.Serialization.Language, Value = LanguageInfo.Current.Name };
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using HttpFramework;
 using ManagerServer.Extensions;
@@ -73,6 +74,23 @@ namespace ManagerServer.HttpHandlers
                     page.Write("About");
             }
             page.Write("<div class=\"container\" style=\"max-width: 1000px; margin: 0 auto\">");
+            Menu();
+        }
+
+        /// <summary>A page of a business begins with the business's menu: its name and the tabs the user is offered.</summary>
+        void Menu()
+        {
+            var name = page.Application == null || page.FileID == null ? null : page.Objects.GetBusinessName(page.FileID.Value);
+            if (name == null)
+                return;
+            using (page.Div(style: "display: flex; flex-wrap: wrap; gap: 4px 16px; margin-bottom: 20px; padding: 10px; background-color: #fff; border: 1px solid #ddd; font-size: 13px"))
+            {
+                using (page.A(new Businesses.Business.Start { FileID = page.FileID }.ToUrl(), style: "font-weight: bold"))
+                    page.Write(System.Net.WebUtility.HtmlEncode(name));
+                foreach (var tab in page.GetTabs(true).GetAll().Where(x => x.Visible))
+                    using (page.A(tab.HttpHandler.ToUrl()))
+                        page.Write(System.Net.WebUtility.HtmlEncode(tab.DisplayName));
+            }
         }
 
         public void Dispose()

@@ -6,9 +6,9 @@ using Manager.Model;
 using ManagerServer.Extensions;
 using System;
 using System.Linq;
-using Tabs = ManagerServer.Extensions.Tabs;
+using Tabs = ManagerServer.Extensions.TabsExtensions;
 using Reports = ManagerServer.Extensions.Reports;
-using Settings = ManagerServer.Extensions.Settings;
+using Settings = ManagerServer.Extensions.SettingsExtensions;
 
 namespace ManagerServer.HttpHandlers.Users
 {
@@ -19,11 +19,11 @@ namespace ManagerServer.HttpHandlers.Users
 
         public override void Get()
         {
-            // Only root users allowed to access this page:
+            // Only root users allowed to access this page (the administrator the sign-in creates is one):
             var user = this.GetCurrentUser();
             // Only root users may see or change rights. Any other caller, or a caller who is not
             // signed in, goes back to the user list.
-            if (user == null || user.Type != UserType.Root)
+            if (user == null || (user.Type != UserType.Root && user.Type != UserType.Administrator))
             {
                 Response.Redirect(new Users().ToUrl());
 
@@ -43,7 +43,7 @@ namespace ManagerServer.HttpHandlers.Users
                 {
                     // Single throws when the business or user id is unknown. That happens after
                     // the form has begun, so the page output is cut short.
-                    var business = Objects.Get(Guid.Empty).OfType<Business>().Single(x => x.Key == this.BusinessID);
+                    var business = Objects.Get(Guid.Empty).OfType<Manager.Model.Business>().Single(x => x.Key == this.BusinessID);
                     var userEntry = Objects.Get(Guid.Empty).OfType<User>().Single(x => x.Key == this.UserID);
                     var permissions = Objects.Get(Guid.Empty).OfType<UserPermissions>().SingleOrDefault(x => x.User == this.UserID && x.Business == this.BusinessID);
 
@@ -238,7 +238,7 @@ namespace ManagerServer.HttpHandlers.Users
             var user = this.GetCurrentUser();
             // The same root-only check is repeated for POST, because the form can be posted
             // without first loading the page.
-            if (user == null || user.Type != UserType.Root)
+            if (user == null || (user.Type != UserType.Root && user.Type != UserType.Administrator))
             {
                 Response.Redirect(new Users().ToUrl());
 

@@ -16,7 +16,24 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         public new byte[] FileID;
 
         /// <summary>The key of the business these pages name by file name.</summary>
-        protected Guid BusinessKey => FileID == null ? Guid.Empty : Guid.ParseExact(Encoding.UTF8.GetString(FileID), "N");
+        protected Guid BusinessKey => FileID == null ? Guid.Empty : ToKey(FileID);
+
+        /// <summary>The key of a business named by the bytes of its file name.</summary>
+        public static Guid ToKey(byte[] fileId) => Guid.ParseExact(Encoding.UTF8.GetString(fileId), "N");
+
+        /// <summary>A page of a business: these pages take it by file name, the others by key.</summary>
+        public static T Open<T>(Guid fileId) where T : HttpHandler, new()
+        {
+            var page = new T();
+            if (page is BusinessTemplate business)
+                business.FileID = Encoding.UTF8.GetBytes(fileId.ToString("N"));
+            else
+                page.FileID = fileId;
+            return page;
+        }
+
+        /// <summary>What the current user may see of a business (the menus' rule).</summary>
+        private protected BusinessPermissions GetCurrentUserPermissions(byte[] fileId) => HttpHandlerExtensions.GetCurrentUserPermissions(this, fileId);
 
         /// <summary>The business is also the handler's (FileID as other pages name it), for the extensions the pages hand themselves to.</summary>
         public override System.Threading.Tasks.Task ProcessRequest()

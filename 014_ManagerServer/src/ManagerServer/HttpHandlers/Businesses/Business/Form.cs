@@ -11,7 +11,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     /// Shows a form where you can create or edit an object.
     /// </summary>
     abstract class Form<T>
-        : Form
+        : VueForm
         where T : Manager.Model.Object, new()
     {
 

@@ -52,7 +52,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     /// back as fields of the same names. A field marked [Required] in the model must not be empty:
     /// such a post is refused (400) and nothing is stored.
     /// </summary>
-    public abstract class VueForm<T> : Form where T : Manager.Model.Object, new()
+    /// <summary>A form over one object of a model (the settings index keys a single object's form by its type).</summary>
+    public abstract class VueForm : Form
+    {
+    }
+
+    public abstract class VueForm<T> : VueForm where T : Manager.Model.Object, new()
     {
         /// <summary>A new object as another page made it (a report's button, a batch operation), as protobuf.</summary>
         public byte[] Data;
@@ -168,6 +173,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     {
         /// <summary>The form takes an image with the object (a scan of its document), kept as the object's attachment.</summary>
         protected virtual bool CanHaveImage() => false;
+
+        /// <summary>Whether the object the form edits holds nothing the business uses (an obsolete feature's form then needs no showing).</summary>
+        internal virtual bool IsEmpty(TabsExtensions.Item[] tabs) => false;
 
         internal override bool Multipart => CanHaveImage();
 

@@ -31,7 +31,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 
             using (var view = this.Div())
             using (var panel = this.Panel())
-            using (var header = this.Header()) this.Write(Strings.Reports);
+            using (var header = this.Header())
+            {
+                this.Write(Strings.Reports);
+                // Which reports the index offers is chosen on CustomizeReports.
+                if (this.GetCurrentUserPermissions(this.FileID).FullAccess)
+                    using (this.A(new CustomizeReports { FileID = this.BusinessKey, Key = Manager.Model.Object.GetGuidByType(typeof(Manager.Model.Reports)) }.ToUrl(bytes), style: "margin-left: 20px; font-size: 12px"))
+                        this.Write(Strings.Customize);
+            }
 
             var style = $"block p-4 border-t border-x last:border-b last:rounded-b-lg border-neutral-200 hover:bg-neutral-100 hover:no-underline";
             style += $" dark:hover:bg-slate-800 dark:border-slate-700";

@@ -32,7 +32,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
             using (Div("form"))
             using (Ul(null, null, "padding-left: 0px; margin-bottom: 20px"))
             {
-                foreach (var subsystem in ManagerServer.Extensions.Settings.GetSettings(this, false).GetAll().OrderBy(x => x.DisplayName))
+                foreach (var subsystem in ManagerServer.Extensions.SettingsExtensions.GetSettings(this, false).GetAll().OrderBy(x => x.DisplayName))
                 {
                     // Skips an entry only when it has no name and is also hidden.
                     if (string.IsNullOrWhiteSpace(subsystem.Name) && !subsystem.Visible)

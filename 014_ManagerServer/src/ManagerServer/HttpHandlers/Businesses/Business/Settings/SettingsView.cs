@@ -32,6 +32,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
                     {
                         using (Span(style: "font-size: 14px"))
                             Write(Strings.Settings);
+                        // Which settings the index offers is chosen on CustomizeSettings.
+                        if (GetCurrentUserPermissions(FileID).FullAccess)
+                            using (A(new CustomizeSettings { FileID = BusinessKey, Key = Manager.Serialization.Settings }.ToUrl(r), style: "margin-left: 20px; font-size: 12px"))
+                                Write(Strings.Customize);
                     }
                     using (Div(class_: "flex flex-wrap gap-8 p-8"))
                     {
@@ -58,7 +62,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
                         // This is true only when the business has no country set, and it is the
                         // condition that shows reporting categories, report transformations and
                         // extensions.
-                        var taxByCountry = string.IsNullOrWhiteSpace(ApplicationData.Get(FileID).Single<BusinessDetails>().Country);
+                        var taxByCountry = string.IsNullOrWhiteSpace(ApplicationData.Get(FileID).Single<Manager.Model.BusinessDetails>().Country);
+
+                        // A section whose settings the business switched off (CustomizeSettings) stays out.
+                        var chosen = ApplicationData.Get(FileID).Single<Manager.Model.Settings>();
+                        var entries = this.GetSettings(false).GetAll();
+                        bool IsSwitchedOff(string section)
+                        {
+                            var own = entries.Where(x => x.HttpHandler.GetType().Namespace.Split('.')[5] == section).ToArray();
+                            return own.Length > 0 && own.All(x => typeof(Manager.Model.Settings).GetField(x.Name)?.GetValue(chosen) is false);
+                        }
 
                         foreach (var name in namespaces.OrderBy(x => Strings.GetPropertyValue(x)))
                         {
@@ -74,7 +87,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
                                 (name == nameof(PayslipItems) && !tabs.Payslips.Visible) ||
                                 (name == nameof(InventoryKits) && !tabs.InventoryItems.Visible) ||
                                 (name == nameof(InventoryLocations) && !tabs.InventoryItems.Visible) ||
-                                (name == nameof(CashFlowStatementGroups) && !tabs.BankAndCashAccounts.Visible)
+                                (name == nameof(CashFlowStatementGroups) && !tabs.BankAndCashAccounts.Visible) ||
+                                IsSwitchedOff(name)
                                 )
                                 continue;
 
@@ -93,9 +107,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
 
                             if (type != null)
                             {
-                                if (Activator.CreateInstance(type) is BusinessTemplate page)
+                                // The pages take the business by key, a BusinessTemplate by file name.
+                                if (Activator.CreateInstance(type) is HttpHandler page)
                                 {
-                                    page.FileID = FileID;
+                                    page.FileID = BusinessKey;
+                                    if (page is BusinessTemplate business)
+                                        business.FileID = FileID;
                                     if (page is VueForm vueForm)
                                     {
                                         // Vue forms need their model's type key, which is taken

@@ -9,6 +9,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.BaseCurrency
     /// Business-wide base currency. It is update-only, so there is a single record to edit and no
     /// create form.
     /// </summary>
+    [NamespaceEntry]
     sealed class BaseCurrencyForm : Form<Manager.Model.BaseCurrency>
     {
         protected override bool IsUpdateOnly => true;

@@ -10,6 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CapitalAccount
 	/// Settings page listing capital accounts (as members) and sub-accounts side by side, each with
 	/// new and edit links.
 	/// </summary>
+	[NamespaceEntry]
 	internal sealed class CapitalAccounts : HtmlResource
 	{
 		public override void Get()

@@ -7,6 +7,7 @@ using ManagerServer.Globalization;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CustomFields
 {
     /// <summary>The custom fields of one type of object (Type), by position and name.</summary>
+    [NamespaceEntry]
     internal sealed class CustomFields : Table
     {
         public Guid Type;

@@ -5,10 +5,10 @@ using ManagerServer.Globalization;
 using Manager.Model;
 using Serialization = Manager.Serialization;
 using HttpResponseException = HttpFramework.HttpResponseException;
-using Object = Manager.Model.Object;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.EmailTemplates
 {
+	[NamespaceEntry]
 	internal sealed class EmailTemplates : Table
 	{
 		/// <summary>Gets the title.</summary>
@@ -33,8 +33,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.EmailTemplates
 			// The order of the adds below sets the row order in the table, and only templates
 			// whose tab or report is visible get a row.
 			var templates = new List<Guid>();
-			Extensions.Reports.Collection reports = Extensions.Reports.GetReports(this);
-			Extensions.Tabs.Collection tabs = Extensions.Tabs.GetTabs(this, true);
+			ManagerServer.Extensions.Reports.Collection reports = ManagerServer.Extensions.Reports.GetReports(this);
+			ManagerServer.Extensions.TabsExtensions.Collection tabs = ManagerServer.Extensions.TabsExtensions.GetTabs(this, true);
 
 			if (tabs.SalesQuotes.Visible)
 			{

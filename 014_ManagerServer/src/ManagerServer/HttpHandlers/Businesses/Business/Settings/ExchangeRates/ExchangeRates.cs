@@ -14,6 +14,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ExchangeRates
     /// Lists exchange rate records newest first, one column per active foreign currency in code
     /// order, matching the form's row order.
     /// </summary>
+    [NamespaceEntry]
     internal sealed class ExchangeRates : Table
     {
         protected override string GetTitle()

@@ -8,6 +8,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ExpenseClaimPa
     /// <summary>
     /// Lists expense claim payers of the current business, one row each, with an edit link per row.
     /// </summary>
+    [NamespaceEntry]
     sealed class ExpenseClaimsPayers : Table
     {
         protected override string GetTitle()

@@ -5,6 +5,7 @@ using ManagerServer.Globalization;
 using Manager.Model;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ForeignCurrencies {
+   [NamespaceEntry]
    internal sealed class ForeignCurrencies : Table {
 
       protected override string GetTitle() {

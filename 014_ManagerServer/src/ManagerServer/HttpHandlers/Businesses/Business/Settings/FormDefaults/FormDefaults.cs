@@ -1,5 +1,8 @@
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 {
+	// The business pages by their namespace (the Businesses page would stand in its place).
+	using Businesses = ManagerServer.HttpHandlers.Businesses;
+
 	/// <summary>
 	/// Lists one row per kind of form whose defaults can be set. Each row opens that kind's own
 	/// edit form.
@@ -7,7 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 	[NamespaceEntry]
 	sealed class FormDefaults : Table
 	{
-		internal override string GetTitle() => Globalization.Strings.FormDefaults;
+		protected override string GetTitle() => Globalization.Strings.FormDefaults;
 
 		/// <summary>
 		/// There is a single name column, because a row only identifies which form's defaults it
@@ -50,7 +53,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 								Value = Globalization.Strings.BankAccount
 							}
 						],
-						Edit = new Businesses.Business.BankAndCashAccounts.BankAccountForm
+						Edit = new Businesses.Business.BankAccounts.BankAccountForm
 						{
 							FileID = FileID,
 							Key = typeof(BankAccount).GetGuidByType()
@@ -245,7 +248,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 							Value = Globalization.Strings.RecurringSalesInvoice
 						}
 					],
-					Edit = new RecurringTransactions.SalesInvoices.RecurringSalesInvoiceForm
+					Edit = new RecurringSalesInvoices.RecurringSalesInvoiceForm
 					{
 						FileID = FileID,
 						Key = typeof(RecurringSalesInvoice).GetGuidByType()
@@ -377,7 +380,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 							Value = Globalization.Strings.RecurringPurchaseInvoice
 						}
 					],
-					Edit = new RecurringTransactions.PurchaseInvoices.RecurringPurchaseInvoiceForm
+					Edit = new RecurringPurchaseInvoices.RecurringPurchaseInvoiceForm
 					{
 						FileID = FileID,
 						Key = typeof(RecurringPurchaseInvoice).GetGuidByType()
@@ -491,7 +494,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 							Value = Globalization.Strings.ProductionOrder
 						}
 					],
-					Edit = new Businesses.Business.ProductionOrders.ProductionOrderForm
+					Edit = new Businesses.Business.ManufacturingOrders.ManufacturingOrderForm
 					{
 						FileID = FileID,
 						Key = typeof(ProductionOrder).GetGuidByType()
@@ -546,7 +549,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 							Value = Globalization.Strings.RecurringPayslip
 						}
 					],
-					Edit = new RecurringTransactions.Payslips.RecurringPayslipForm
+					Edit = new RecurringPayslips.RecurringPayslipForm
 					{
 						FileID = FileID,
 						Key = typeof(RecurringPayslip).GetGuidByType()
@@ -570,7 +573,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 					Edit = new Businesses.Business.BillableTime.BillableTimeEntryForm
 					{
 						FileID = FileID,
-						Key = typeof(Manager.Model.BillableTime).GetGuidByType()
+						Key = typeof(Manager.Model.BillableTimeEntry).GetGuidByType()
 					}
 				});
 			}
@@ -624,7 +627,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 							Value = Globalization.Strings.CapitalAccount
 						}
 					],
-					Edit = new Businesses.Business.CapitalAccounts.CapitalAccountForm
+					Edit = new Businesses.Business.Settings.CapitalAccounts.MemberForm
 					{
 						FileID = FileID,
 						Key = typeof(CapitalAccount).GetGuidByType()
@@ -680,7 +683,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 							Value = Globalization.Strings.RecurringJournalEntry
 						}
 					],
-					Edit = new RecurringTransactions.JournalEntries.RecurringJournalEntryForm
+					Edit = new RecurringJournalEntries.RecurringJournalEntryForm
 					{
 						FileID = FileID,
 						Key = typeof(RecurringJournalEntry).GetGuidByType()

@@ -10,6 +10,7 @@ using System.Linq;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Logo
 {
+    [NamespaceEntry]
     internal sealed class BusinessLogoForm : HtmlResource
     {
         public override void Get()

@@ -10,6 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.PayslipItems
 	/// form (written in the form of the tracking codes list); items of one name merge through
 	/// <see cref="PayslipItemsFindAndMerge"/>.
 	/// </summary>
+	[NamespaceEntry]
 	internal sealed class PayslipItems : HtmlResource
 	{
 		public override void Get()

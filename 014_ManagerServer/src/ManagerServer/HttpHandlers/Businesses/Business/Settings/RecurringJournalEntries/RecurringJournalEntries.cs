@@ -7,6 +7,7 @@ using Manager.Model;
 using Manager.Model.Enums;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringJournalEntries {
+   [NamespaceEntry]
    internal sealed class RecurringJournalEntries : Table {
 
       protected override string GetTitle() {

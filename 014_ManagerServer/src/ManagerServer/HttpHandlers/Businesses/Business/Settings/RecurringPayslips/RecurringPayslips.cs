@@ -8,6 +8,7 @@ using ManagerServer.Extensions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPayslips
 {
+	[NamespaceEntry]
 	sealed class RecurringPayslips : Table
 	{
 		protected override string GetTitle()

@@ -8,6 +8,7 @@ using Manager.Model.Enums;
 using Manager.Query.GeneralLedger;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPurchaseInvoices {
+   [NamespaceEntry]
    internal sealed class RecurringPurchaseInvoices : Table {
 
       protected override string GetTitle() {

@@ -11,6 +11,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSales
     /// <summary>
     /// Lists recurring sales invoices ordered by next issue date, earliest first.
     /// </summary>
+    [NamespaceEntry]
     internal sealed class RecurringSalesInvoices : Table
     {
         protected override string GetTitle()

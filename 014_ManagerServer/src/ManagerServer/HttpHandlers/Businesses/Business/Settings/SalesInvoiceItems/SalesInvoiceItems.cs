@@ -5,6 +5,7 @@ using ManagerServer.Globalization;
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.SalesInvoiceItems
 {
     /// <summary>The sales invoice items of the business, by name, with the page importing them.</summary>
+    [NamespaceEntry]
     internal sealed class SalesInvoiceItems : Table
     {
         protected override string GetTitle() => Strings.SalesInvoiceItems;

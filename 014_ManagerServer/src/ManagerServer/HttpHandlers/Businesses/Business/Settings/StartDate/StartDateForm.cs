@@ -10,6 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.StartDate
     /// <summary>
     /// Form that edits the single start date of the books.
     /// </summary>
+    [NamespaceEntry]
     internal sealed class StartDateForm : Form<Manager.Model.StartDate>
     {
         /// <summary>

@@ -8,6 +8,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TaxCodes
   /// The tax codes of the business (the settings menu's Tax codes): its active ones with their rates, its own
   /// leading to their form, and the in-built codes it does not use yet, each to be selected.
   /// </summary>
+  [NamespaceEntry]
   internal sealed class TaxCodes : HtmlResource
   {
     public override void Get()

@@ -8,6 +8,7 @@ using ManagerServer.Extensions;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Themes
 {
+	[NamespaceEntry]
 	sealed class Themes : Table
 	{
 		protected override string GetTitle()

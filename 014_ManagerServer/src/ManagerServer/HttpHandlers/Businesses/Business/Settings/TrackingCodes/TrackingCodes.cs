@@ -4,6 +4,7 @@ using System.Linq;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TrackingCodes
 {
+  [NamespaceEntry]
   internal sealed class TrackingCodes : HtmlResource
   {
     public override void Get()
