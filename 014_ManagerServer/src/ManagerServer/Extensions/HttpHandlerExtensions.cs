@@ -195,13 +195,14 @@ namespace ManagerServer.Extensions
             FullAccess = permissions.AccessType == AccessType.Write || permissions.AccessType == AccessType.FullAccess;
             if (FullAccess || permissions.AccessType == AccessType.None || permissions.AccessType == AccessType.NotPermitted)
                 return;
-            Dictionary<string, PermittedActions?> Granted(IEnumerable<string> names) =>
-                names.Where(x => typeof(UserPermissions).GetField(x)?.GetValue(permissions) is true).ToDictionary(x => x, x => (PermittedActions?)permissions.PermittedActions);
-            Tabs = Granted(TabsExtensions.GetTabs(httpHandler, false, fileId).GetAll().Select(x => x.Name));
+            // The entries by name: each is named as its field in its collection.
+            Dictionary<string, PermittedActions?> Granted(Type collection) => collection.GetFields().Select(x => x.Name)
+                .Where(x => typeof(UserPermissions).GetField(x)?.GetValue(permissions) is true).ToDictionary(x => x, x => (PermittedActions?)permissions.PermittedActions);
+            Tabs = Granted(typeof(TabsExtensions.Collection));
             if (permissions.Reports)
-                Reports = Granted(ManagerServer.Extensions.Reports.GetReports(httpHandler, fileId).GetAll().Select(x => x.Name));
+                Reports = Granted(typeof(ManagerServer.Extensions.Reports.Collection));
             if (permissions.Settings)
-                Settings = Granted(SettingsExtensions.GetSettings(httpHandler, false, fileId).GetAll().Select(x => x.Name));
+                Settings = Granted(typeof(SettingsExtensions.Collection));
         }
 
         /// <summary>Whether the pages of a namespace are offered: with custom access, those of the granted entries' pages
@@ -210,10 +211,13 @@ namespace ManagerServer.Extensions
         {
             if (FullAccess)
                 return true;
-            var pages = TabsExtensions.GetTabs(httpHandler, false, fileId).GetAll().Where(x => Tabs.ContainsKey(x.Name)).Select(x => x.HttpHandler)
+            granted ??= TabsExtensions.GetTabs(httpHandler, false, fileId).GetAll().Where(x => Tabs.ContainsKey(x.Name)).Select(x => x.HttpHandler)
                 .Concat(ManagerServer.Extensions.Reports.GetReports(httpHandler, fileId).GetAll().Where(x => Reports?.ContainsKey(x.Name) == true).Select(x => x.HttpHandler))
-                .Concat(SettingsExtensions.GetSettings(httpHandler, false, fileId).GetAll().Where(x => Settings?.ContainsKey(x.Name) == true).Select(x => x.HttpHandler));
-            return pages.Any(x => x.GetType().Namespace == @namespace || x.GetType().Namespace.StartsWith(@namespace + "."));
+                .Concat(SettingsExtensions.GetSettings(httpHandler, false, fileId).GetAll().Where(x => Settings?.ContainsKey(x.Name) == true).Select(x => x.HttpHandler))
+                .Select(x => x.GetType().Namespace).ToArray();
+            return granted.Any(x => x == @namespace || x.StartsWith(@namespace + "."));
         }
+
+        string[] granted;
     }
 }
