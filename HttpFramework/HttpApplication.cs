@@ -19,6 +19,9 @@ namespace HttpFramework
         public bool Overload;
         public readonly ObjectStore Objects = new ObjectStore();
         public readonly Assembly Handlers;
+        /// <summary>Whether a page, its query read, may answer (the program's sign-in and permissions): false when it
+        /// answered itself (a redirect); an HttpException refuses it.</summary>
+        public Func<HttpHandler, bool> Authorize = page => true;
 
         public HttpApplication(Assembly handlers) { Handlers = handlers; }
 
@@ -39,7 +42,7 @@ namespace HttpFramework
             {
                 try
                 {
-                    Serialization.SetMember(handler, pair.Key, pair.Value);
+                    Serialization.SetMember(handler, pair.Key, pair.Value, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (FormatException)
                 {
@@ -49,7 +52,8 @@ namespace HttpFramework
             }
             try
             {
-                await handler.ProcessRequest();
+                if (Authorize(handler))
+                    await handler.ProcessRequest();
                 await handler.Response.FlushOutput();
             }
             catch (HttpException e) when (!context.Response.HasStarted)

@@ -553,6 +553,9 @@ namespace HttpFramework
             // The supplier statements form passes its binding second, where the class stands.
             if (dataBind == null && @class != null && @class.Contains(": "))
                 (dataBind, @class) = (@class, null);
+            // Bound to a field by its name alone (the language form), it posts its value under that name.
+            if (name == null && bind != null && !bind.Contains(':'))
+                (name, bind) = (bind, null);
             return Open("select", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), null, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), Data(attributes ?? placeholders), ("name", name), ("multiple", multiple), ("disabled", disabled), ("data-disabled", data_disabled));
         }
 

@@ -46,8 +46,9 @@ namespace HttpFramework
             return o;
         }
 
-        /// <summary>Sets the public field or property of that name (the most derived one) from text.</summary>
-        public static bool SetMember(object o, string name, StringValues values)
+        /// <summary>Sets the public field or property of that name (the most derived one) from text: numbers in the
+        /// culture given, else in the current one (the format the pages write them in; a page's address writes them invariant).</summary>
+        public static bool SetMember(object o, string name, StringValues values, CultureInfo culture = null)
         {
             for (var type = o.GetType(); type != null; type = type.BaseType)
             {
@@ -55,20 +56,20 @@ namespace HttpFramework
                 var field = type.GetField(name, flags);
                 if (field != null && !field.IsInitOnly)
                 {
-                    field.SetValue(o, Convert(values, field.FieldType));
+                    field.SetValue(o, Convert(values, field.FieldType, culture));
                     return true;
                 }
                 var property = type.GetProperty(name, flags);
                 if (property != null && property.CanWrite && property.GetIndexParameters().Length == 0)
                 {
-                    property.SetValue(o, Convert(values, property.PropertyType));
+                    property.SetValue(o, Convert(values, property.PropertyType, culture));
                     return true;
                 }
             }
             return false;
         }
 
-        public static object Convert(StringValues values, Type type)
+        public static object Convert(StringValues values, Type type, CultureInfo culture = null)
         {
             if (type == typeof(byte[]))
                 return string.IsNullOrEmpty(values.LastOrDefault()) ? null : UrlStringToBytes(values.LastOrDefault());
@@ -78,16 +79,16 @@ namespace HttpFramework
                 var items = values.SelectMany(x => (x ?? "").Split(',')).Where(x => x != "").ToArray();
                 var array = Array.CreateInstance(itemType, items.Length);
                 for (var i = 0; i < items.Length; i++)
-                    array.SetValue(ConvertOne(items[i], itemType), i);
+                    array.SetValue(ConvertOne(items[i], itemType, culture), i);
                 return array;
             }
             // A checked box posts "true" next to its hidden "false": any "true" wins.
             if (type == typeof(bool) || type == typeof(bool?))
                 return values.Count == 0 ? (type == typeof(bool) ? (object)false : null) : values.Any(x => string.Equals(x, "true", StringComparison.OrdinalIgnoreCase) || x == "on");
-            return ConvertOne(values.LastOrDefault(), type);
+            return ConvertOne(values.LastOrDefault(), type, culture);
         }
 
-        static object ConvertOne(string text, Type type)
+        static object ConvertOne(string text, Type type, CultureInfo culture)
         {
             var underlying = Nullable.GetUnderlyingType(type);
             if (string.IsNullOrEmpty(text))
@@ -103,7 +104,7 @@ namespace HttpFramework
                 return DateTime.Parse(text, CultureInfo.InvariantCulture);
             if (type == typeof(bool))
                 return text == "true" || text == "on";
-            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(text, type, culture ?? CultureInfo.CurrentCulture);
         }
     }
 }

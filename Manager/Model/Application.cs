@@ -87,7 +87,7 @@ namespace Manager.Model
         public bool Forecasts, Footers, StartingBalances;
 
         /// <summary>The bank and cash accounts a user with custom permissions is kept to; none: no such restriction.</summary>
-        public Guid[] GetBankCashAccounts() => AccessType != AccessType.ReadWriteCustom ? new Guid[0]
+        public Guid[] GetBankCashAccounts() => AccessType != AccessType.CustomAccess ? new Guid[0]
             : (BankAccounts2 ?? new Guid[0]).Concat(CashAccounts2 ?? new Guid[0]).ToArray();
     }
 

@@ -203,7 +203,8 @@ public sealed class BusinessPageTests(ServerFixture server)
         var stored = new ObjectStore().Get(Guid.Parse(file));
         Assert.Equal(new[] { "Gadget", "Widget" }, stored.OfType<Manager.Model.InventoryItem>().Select(x => x.Name).OrderBy(x => x));
         Assert.Equal(Guid.Parse(kept), stored.OfType<Manager.Model.SalesInvoice>().Single(x => x.Key == Guid.Parse(invoice)).Lines[0].Item);
-        Assert.Matches("Widget</td><td[^>]*></td><td[^>]*>5.00</td><td[^>]*>4.00", await admin.GetStringAsync("/inventory-items?FileID=" + file));
+        // Four sold and none bought: four short on hand, as the ledger holds it.
+        Assert.Matches("Widget</td><td[^>]*></td><td[^>]*>5.00</td><td[^>]*>-4.00", await admin.GetStringAsync("/inventory-items?FileID=" + file));
         var found = System.Text.Json.JsonDocument.Parse(await admin.GetStringAsync("/inventory-item-autocomplete?FileID=" + file + "&Page=1&Term=gad")).RootElement;
         Assert.Equal(new[] { "G1 - Gadget" }, found.GetProperty("items").EnumerateArray().Select(x => x.GetProperty("text").GetString()));
     }

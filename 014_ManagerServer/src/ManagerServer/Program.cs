@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Manager;
+using ManagerServer.Extensions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -43,7 +44,12 @@ namespace ManagerServer
             Manager.Query.GeneralLedger.GeneralLedger.Ledger = (objects, fileId, basis) => Extensions.Transactions.GetTransactions(new LedgerReader(fileId), basis);
 
             var app = builder.Build();
-            var application = new HttpApplication(typeof(Program).Assembly) { Edition = edition };
+            var application = new HttpApplication(typeof(Program).Assembly) { Edition = edition, Authorize = Authorize };
+            // The licence record: a free trial from the first start (until billing marks it paid).
+            var license = application.Objects.Get(Guid.Empty).OfType<Manager.Model.License>().SingleOrDefault(x => x.Key == Manager.Serialization.License);
+            if (license == null)
+                application.Objects.Put(Guid.Empty, license = new Manager.Model.License { Key = Manager.Serialization.License, IsTrial = true, Timestamp = DateTime.UtcNow });
+            application.NoSubscription = license.IsTrial;
             LanguageInfo.UpdateStrings(Manager.Query.Language.GetLanguage(application.Objects).Name);
 
             var resources = Path.Combine(AppContext.BaseDirectory, "resources");
@@ -60,6 +66,33 @@ namespace ManagerServer
                 return application.ProcessRequest(context);
             });
             return app;
+        }
+
+        /// <summary>A page but those the sign-in needs goes to the login page without a session (as Businesses does); a
+        /// business's pages are refused to a user with no access to it and, in the Cloud edition, lead to Expired once
+        /// the free trial (30 days, as CreditCardDetails counts it) has ended with no subscription.</summary>
+        static bool Authorize(HttpFramework.HttpHandler page)
+        {
+            if (page is HttpHandlers.Login or HttpHandlers.Healthy or HttpHandlers.Preferences.Logo or HttpHandlers.ResetPassword)
+                return true;
+            var application = (HttpApplication)page.Application;
+            if (application.Edition != Edition.Enterprise && page.GetCurrentUser() == null)
+            {
+                page.Response.Redirect(new HttpHandlers.Login().ToUrl());
+                return false;
+            }
+            var business = page is HttpHandlers.Businesses.Business.BusinessTemplate named && named.FileID != null ? HttpHandlers.Businesses.Business.BusinessTemplate.ToKey(named.FileID) : page.FileID;
+            if (business == null)
+                return true;
+            if (page.GetCurrentUserPermissions(business).AccessType == Manager.Model.AccessType.None)
+                throw new HttpException(403);
+            var license = application.Objects.Get(Guid.Empty).OfType<Manager.Model.License>().SingleOrDefault(x => x.Key == Manager.Serialization.License);
+            if (application.Edition == Edition.Cloud && application.NoSubscription && (license == null || license.IsTrial && license.Timestamp.AddDays(30) < DateTime.UtcNow))
+            {
+                page.Response.Redirect(new HttpHandlers.Billing.Expired().ToUrl());
+                return false;
+            }
+            return true;
         }
 
         /// <summary>The business whose ledger is read (no path answers it: it takes its business on construction).</summary>

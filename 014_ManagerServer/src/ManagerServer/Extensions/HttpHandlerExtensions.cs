@@ -79,7 +79,7 @@ namespace ManagerServer.Extensions
             var bankAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<BankAccount>().ToArray();
             var userPermissions = httpHandler.GetCurrentUserPermissions();
 
-            if (userPermissions.AccessType == AccessType.ReadWriteCustom)
+            if (userPermissions.AccessType == AccessType.CustomAccess)
             {
                 if (!userPermissions.BankAccounts)
                 {
@@ -100,7 +100,7 @@ namespace ManagerServer.Extensions
             var cashAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<CashAccount>().ToArray();
             var userPermissions = httpHandler.GetCurrentUserPermissions();
 
-            if (userPermissions.AccessType == AccessType.ReadWriteCustom)
+            if (userPermissions.AccessType == AccessType.CustomAccess)
             {
                 if (!userPermissions.CashAccounts)
                 {

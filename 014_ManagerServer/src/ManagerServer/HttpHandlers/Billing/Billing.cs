@@ -29,7 +29,8 @@ namespace ManagerServer.HttpHandlers.Billing
 				foreach (var plan in Plans.GetPlans())
 				{
 					Br();
-					using (A(new StartSubscription { currency = plan.Item1 }.ToUrl(), @class: "btn btn-default"))
+					// The plan page takes the payer's email hex-coded for the checkout; none is kept here, so it is empty (the checkout asks).
+					using (A(new StartSubscription { currency = plan.Item1, email = "" }.ToUrl(), @class: "btn btn-default"))
 						Write(plan.Item2);
 				}
 			}

@@ -7,14 +7,14 @@ using Manager.Model.Enums;
 namespace ManagerServer.HttpHandlers.Special
 {
 	/// <summary>
-	/// Suggests active suppliers under one payables control account, with code-prefixed names and
+	/// Suggests active suppliers (under one payables control account where FilterBy names one), with code-prefixed names and
 	/// currency codes.
 	/// </summary>
 	sealed class SupplierAutocomplete : HtmlResource
 	{
 		public string		Term;
 		public int			Page;
-		public Guid			FilterBy;
+		public Guid?		FilterBy;
 
 		public override void	Get()
 		{
@@ -39,7 +39,7 @@ namespace ManagerServer.HttpHandlers.Special
 			var					query			= Objects
 													.Get(FileID.Value)
 													.OfType<Supplier>()
-													.Where(x => x.GetControlAccount(controlAccounts) == FilterBy && !x.Inactive)
+													.Where(x => (FilterBy == null || x.GetControlAccount(controlAccounts) == FilterBy) && !x.Inactive)
 													.OrderBy(x => x.Name)
 													.Select
 													(

@@ -283,7 +283,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 Textarea(id: name, name: name, style: style + "; width: 300px", value: value as string);
             }
             else
-                InputText(id: name, name: name, style: style, value: value is IFormattable f ? f.ToString(null, System.Globalization.CultureInfo.InvariantCulture) : value?.ToString());
+                InputText(id: name, name: name, style: style, value: value?.ToString()); // numbers in the format the form is read in
         }
     }
 }

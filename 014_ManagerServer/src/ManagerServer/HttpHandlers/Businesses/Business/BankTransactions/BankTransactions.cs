@@ -117,7 +117,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             // The filter applies only when restricted access comes with a non-empty account list;
             // a null or empty list leaves every transaction visible. Suspense rows have no
             // account, so they are dropped under this filter.
-            if (permissions.AccessType == Manager.Model.AccessType.RestrictedAccess &&
+            if (permissions.AccessType == Manager.Model.AccessType.CustomAccess &&
                 permissions.BankAccounts2 != null && permissions.BankAccounts2.Length > 0)
             {
                 transactions = transactions.Where(x =>

@@ -79,7 +79,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
 			// A restricted user with an empty or null account list sees everything; otherwise rows
 			// without an account (suspense) are hidden, since they cannot match any allowed
 			// account.
-			if (userPermissions.AccessType == Manager.Model.AccessType.Restricted && userPermissions.CashAccounts2 != null && userPermissions.CashAccounts2.Length > 0)
+			if (userPermissions.AccessType == Manager.Model.AccessType.CustomAccess && userPermissions.CashAccounts2 != null && userPermissions.CashAccounts2.Length > 0)
 				transactions = transactions.Where(x => x.Account.HasValue && userPermissions.CashAccounts2.Contains(x.Account.Value)).ToArray();
 
 			var rows = new Row[transactions.Length];

@@ -5,7 +5,7 @@ using ManagerServer.Globalization;
 
 namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryItems
 {
-    /// <summary>The inventory items of the business with their prices and the quantity sold.</summary>
+    /// <summary>The inventory items of the business with their prices and the quantity on hand (as the ledger holds it).</summary>
     public sealed class InventoryItems : Table
     {
         protected override string GetTitle() => Strings.InventoryItems;
@@ -33,7 +33,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryItems
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var lines = objects.OfType<SalesInvoice>().SelectMany(x => x.Lines ?? new TransactionLine[0]).Where(x => x.Item != null).ToArray();
+            var onHand = new Manager.Query.GeneralLedger.GeneralLedger(FileID).Where(x => x.GeneralLedgerAccount.IsInventoryOnHand && x.InventoryItem != null).ToLookup(x => x.InventoryItem.Key);
             var referrer = ToReferrer();
             return objects.OfType<InventoryItem>().OrderBy(x => x.Code).ThenBy(x => x.Name).Select(x => new Row
             {
@@ -44,7 +44,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryItems
                     new Cell { Value = x.Name },
                     new Cell { Value = x.PurchasePrice },
                     new Cell { Value = x.SalePrice },
-                    new Cell { Value = lines.Where(y => y.Item == x.Key).Sum(y => y.Qty ?? 1m) },
+                    new Cell { Value = onHand[x.Key].Sum(y => y.Qty ?? 0m) },
                 },
             }).ToArray();
         }
