@@ -113,6 +113,8 @@ namespace Manager.Model
         public string Name;
         public Guid? Currency;
         public bool Inactive;
+
+        public override string ToString() => Name;
     }
 
     /// <summary>An earnings line of a payslip and the expense account it is posted to.</summary>

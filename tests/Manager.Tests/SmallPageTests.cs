@@ -16,6 +16,7 @@ public sealed class SmallPageTests(ServerFixture server)
         var shop = await server.Business("Recurring payslip shop");
         var ada = Guid.NewGuid();
         new ObjectStore().Put(shop.File, new Manager.Model.Employee { Key = ada, Name = "Ada" });
+        Assert.Contains("value=\"" + ada + "\">Ada</option>", await shop.Page("/recurring-payslip-form"));
         await shop.Post("/recurring-payslip-form", ("Employee", ada.ToString()), ("NextPayslip", "2026-07-01"), ("PeriodNumber", "2"), ("PeriodType", "Week"), ("Earnings[0].Amount", "900"));
         Assert.Contains("Ada 7/1/2026 Every 2 Weeks", await shop.Text("/recurring-payslips"));
     }
