@@ -81,6 +81,7 @@ public partial class S3SetupWizardWindow : Window
         if (_wiredModel != null)
         {
             _wiredModel.PropertyChanged -= OnModelPropertyChanged;
+            _wiredModel.PairingSurfaceRequested -= OnPairingSurfaceRequested;
         }
 
         _wiredModel = DataContext as S3SetupWizardViewModel;
@@ -91,6 +92,8 @@ public partial class S3SetupWizardWindow : Window
         if (_wiredModel != null)
         {
             _wiredModel.PropertyChanged += OnModelPropertyChanged;
+            // The proof step asks for the pairing window, which this window opens.
+            _wiredModel.PairingSurfaceRequested += OnPairingSurfaceRequested;
             FocusInlineInputOfCurrentStep();
         }
     }
@@ -190,6 +193,8 @@ public partial class S3SetupWizardWindow : Window
         };
         pairing.Show(this);
     }
+
+    private void OnPairingSurfaceRequested(object? sender, EventArgs e) => OpenPairing_Click(sender, new RoutedEventArgs());
 
     /// <summary>
     /// True once the pairing window holds a row that was sent and came back with a result.
