@@ -53,6 +53,13 @@ public partial class PairingRulesWindow : Window
         LegacyUiControlResolver.Required<Button>(this, nameof(BrowseFolderOverrideButton))
             .Click += async (_, _) => await BrowseFolderOverrideAsync();
         KeyDown += OnPairingRunKeyDown;
+        // Ctrl+Enter is taken before the focused control sees it: a list or a button handles
+        // Enter itself, and the window's KeyDown then never came.
+        AddHandler(KeyDownEvent, (_, e) =>
+        {
+            if (e.KeyModifiers.HasFlag(KeyModifiers.Control))
+                OnPairingRunKeyDown(this, e);
+        }, RoutingStrategies.Tunnel);
         Opened += async (_, _) => await RunOnOpenAsync();
         Closing += (_, _) =>
         {
