@@ -38,20 +38,10 @@ namespace HttpFramework
             handler.Application = this;
             handler.Request = new HttpRequest(context.Request);
             handler.Response = new HttpResponse(context.Response);
-            foreach (var pair in context.Request.Query)
-            {
-                try
-                {
-                    Serialization.SetMember(handler, pair.Key, pair.Value, System.Globalization.CultureInfo.InvariantCulture);
-                }
-                catch (FormatException)
-                {
-                    context.Response.StatusCode = 400;
-                    return;
-                }
-            }
             try
             {
+                foreach (var pair in context.Request.Query)
+                    Serialization.SetMember(handler, pair.Key, pair.Value, System.Globalization.CultureInfo.InvariantCulture);
                 if (Authorize(handler))
                     await handler.ProcessRequest();
                 await handler.Response.FlushOutput();

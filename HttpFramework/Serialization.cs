@@ -69,7 +69,20 @@ namespace HttpFramework
             return false;
         }
 
+        /// <summary>The value of that type the text gives; text that doesn't parse as it answers 400.</summary>
         public static object Convert(StringValues values, Type type, CultureInfo culture = null)
+        {
+            try
+            {
+                return ConvertValues(values, type, culture);
+            }
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException)
+            {
+                throw new HttpResponseException(400, $"\"{values}\" is not a valid {(Nullable.GetUnderlyingType(type) ?? type).Name}.");
+            }
+        }
+
+        static object ConvertValues(StringValues values, Type type, CultureInfo culture)
         {
             if (type == typeof(byte[]))
                 return string.IsNullOrEmpty(values.LastOrDefault()) ? null : UrlStringToBytes(values.LastOrDefault());
