@@ -421,7 +421,7 @@ namespace Manager.Query.GeneralLedger
                 Item = t.InventoryItem,
                 IsSale = t.IsSale,
                 TransactionLine = t.TransactionLine,
-                IsBalancing = t.Key != null && (t.SalesInvoice == t.Key || t.PurchaseInvoice == t.Key || t.Type == TransactionType.ExpenseClaim && a == ChartOfAccounts.ExpenseClaims),
+                IsBalancing = t.Key != null && (account == AccountsReceivable && t.SalesInvoice == t.Key || account == AccountsPayable && t.PurchaseInvoice == t.Key || t.Type == TransactionType.ExpenseClaim && a == ChartOfAccounts.ExpenseClaims),
             };
         }
 
