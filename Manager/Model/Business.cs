@@ -946,9 +946,9 @@ namespace Manager.Model
         public DateTime Date;
         public string Reference;
         public string Description;
-        [Required]
+        [Required, References(typeof(BankOrCashAccount))]
         public Guid? PaidFrom;
-        [Required]
+        [Required, References(typeof(BankOrCashAccount))]
         public Guid? ReceivedIn;
         public decimal Amount;
         public BankClearStatus PaidFromClearStatus;

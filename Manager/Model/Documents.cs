@@ -156,6 +156,7 @@ namespace Manager.Model
         [References(typeof(BankAccount))]
         public Guid? BankAccount;
         public string Description;
+        [References(typeof(Query.GeneralLedger.IGeneralLedgerAccount))]
         public Guid? GeneralLedgerAccount;
         [References(typeof(Customer))]
         public Guid? Customer;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.DataAnnotations;
+using Manager.Model.Attributes;
 
 namespace Manager.Model
 {
@@ -12,17 +13,25 @@ namespace Manager.Model
     {
         public sealed class Line
         {
+            [References(typeof(Query.GeneralLedger.IGeneralLedgerAccount))]
             public Guid? Account;
+            [References(typeof(Customer))]
             public Guid? AccountsReceivableCustomer;
+            [References(typeof(Supplier))]
             public Guid? AccountsPayableSupplier;
+            [References(typeof(SpecialAccount))]
             public Guid? SpecialAccount;
+            [References(typeof(Division))]
             public Guid? Division;
             public string Description;
             public decimal? Debit;
             public decimal? Credit;
+            [References(typeof(TrackingCode))]
             public Guid? TrackingCode;
             /// <summary>On a capital accounts line: the member and the member's sub-account (drawings, …).</summary>
+            [References(typeof(CapitalAccount))]
             public Guid? Member;
+            [References(typeof(CapitalSubaccount))]
             public Guid? MemberAccount;
             /// <summary>On an inventory on hand line: the item (the starting balances repair sets it; the model-built form shows no column).</summary>
             [ScaffoldColumn(false)]

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using Manager.Model.Attributes;
 
 namespace Manager.Model
 {
@@ -74,6 +75,7 @@ namespace Manager.Model
     public sealed partial class Payslip : Object
     {
         public DateTime Date;
+        [References(typeof(Employee))]
         public Guid? Employee;
         public Earned[] Earnings;
         public Deduction[] Deductions;
@@ -81,18 +83,21 @@ namespace Manager.Model
 
         public sealed class Earned
         {
+            [References(typeof(PayslipEarningsItem))]
             public Guid? Item;
             public decimal Amount;
         }
 
         public sealed class Deduction
         {
+            [References(typeof(PayslipDeductionItem))]
             public Guid? Item;
             public decimal Amount;
         }
 
         public sealed class Contribution
         {
+            [References(typeof(PayslipContributionItem))]
             public Guid? Item;
             public decimal Amount;
         }
