@@ -1,0 +1,38 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using static Manager.Tests.ServerFixture;
+
+namespace Manager.Tests;
+
+/// <summary>A form value that doesn't parse, and the total of a sales invoice that bills time.</summary>
+[Collection("server")]
+public sealed class FormValueTests(ServerFixture server)
+{
+    [Fact]
+    public async Task A_non_numeric_amount_on_a_form_answers_400_and_stores_nothing()
+    {
+        var shop = await server.Business("Bad number shop");
+        var cash = await shop.Post("/cash-account-form", ("Name", "Till"));
+        var receipt = await shop.Admin.PostAsync(shop.Url("/cash-receipt-form"), Form(("Date", "2026-12-01"), ("CashAccount", cash), ("Payer", "Bob"), ("Lines[0].Amount", "abc")));
+        Assert.Equal(HttpStatusCode.BadRequest, receipt.StatusCode);
+        var transfer = await shop.Admin.PostAsync(shop.Url("/inter-account-transfer-form"), Form(("Date", "2026-12-01"), ("PaidFrom", shop.Bank), ("ReceivedIn", cash), ("Amount", "abc")));
+        Assert.Equal(HttpStatusCode.BadRequest, transfer.StatusCode);
+        Assert.Contains("\"abc\" is not a valid Decimal.", await transfer.Content.ReadAsStringAsync());
+        var objects = new ObjectStore().Get(shop.File).ToArray();
+        Assert.Empty(objects.OfType<Manager.Model.CashReceipt>());
+        Assert.Empty(objects.OfType<Manager.Model.InterAccountTransfer>());
+    }
+
+    [Fact]
+    public async Task A_sales_invoice_billing_time_totals_the_time_with_no_tax()
+    {
+        var shop = await server.Business("Time billing shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
+        await shop.Post("/billable-time-entry-form", ("Date", "2026-12-03"), ("Customer", customer), ("Description", "Consulting"), ("Hours", "4"), ("HourlyRate", "70"));
+        var item = Regex.Match(await shop.Page("/new-sales-invoice-form?Customer=" + customer), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
+        var created = await shop.Admin.PostAsync(shop.Url("/new-sales-invoice-form?Customer=" + customer), Form(("Items", item)));
+        var view = Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location));
+        Assert.Contains("Total 280.00", view);
+        Assert.DoesNotContain("Tax Amount", view);
+    }
+}
