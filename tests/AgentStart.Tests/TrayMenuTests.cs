@@ -54,7 +54,8 @@ public class TrayMenuTests
         TrayIconMenuElement version = model.Menu[1];
 
         model.AppendModeInfo(true, "2.5.1");
-        Assert.Equal($"{ContextItemsInfo.ToolTipVersionText}{Environment.NewLine}Режим: {Environment.NewLine}Терминальный : 2.5.1", version.Header);
+        // The agent's version, the one GetVersion answers.
+        Assert.Equal($"Версия: {TA.Services.AgentActualVersion.Version}{Environment.NewLine}Режим: {Environment.NewLine}Терминальный : 2.5.1", version.Header);
 
         // An empty master version does not overwrite the known one, and normal mode drops it.
         model.AppendModeInfo(false, "");

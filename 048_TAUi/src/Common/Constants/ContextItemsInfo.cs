@@ -1,4 +1,4 @@
-using System.Reflection;
+using TA.Services;
 
 namespace TA.Ui.Common.Constants;
 
@@ -7,8 +7,7 @@ namespace TA.Ui.Common.Constants;
 /// </summary>
 public static class ContextItemsInfo
 {
-    public static string ToolTipVersionText { get; } =
-        $"Версия: {(Assembly.GetEntryAssembly() ?? typeof(ContextItemsInfo).Assembly).GetName().Version}";
+    public static string ToolTipVersionText { get; } = $"Версия: {AgentActualVersion.Version}";
 
     public const string ContextMenuEnableExtendedLogging = "Включить расширенное логирование";
     public const string ContextMenuDisableExtendedLogging = "Выключить расширенное логирование";

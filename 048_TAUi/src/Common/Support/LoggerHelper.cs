@@ -18,7 +18,7 @@ public static class LoggerHelper
     public static void InitProgram(long startTicks)
     {
         _startTicks = startTicks;
-        Logger.Info($"Запуск {TA.Constants.Global.AgentAppName}. Версия: {typeof(LoggerHelper).Assembly.GetName().Version}. ОС: {Environment.OSVersion}");
+        Logger.Info($"Запуск {TA.Constants.Global.AgentAppName}. Версия: {TA.Services.AgentActualVersion.Version}. ОС: {Environment.OSVersion}");
     }
 
     /// <summary>
