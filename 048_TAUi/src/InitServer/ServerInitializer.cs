@@ -37,7 +37,6 @@ using TA.SW.Services;
 using Updater;
 using TA.IxdeTro.Integration;
 using TA.IxdeTro.Wrapper;
-using TA.Constants.Ports;
 using Helpers.FileSystem;
 using Helpers.Interfaces;
 using TxCollector.Desktop;
@@ -56,9 +55,9 @@ namespace TA.Ui.InitServer;
 
 /// <summary>
 /// Builds and starts the agent's local server: Kestrel on loopback with the HTTP, HTTPS and
-/// WebSocket ports from appsettings.json (section AgentPorts; 0 takes the default ports of
-/// TA.Constants), the modules' services and the UI's services; the built provider is then handed
-/// to the tray icon.
+/// WebSocket ports from appsettings.json (section AgentPorts; 0 takes the port of the master's
+/// registration answer, the default ports of TA.Constants where there is no master), the modules'
+/// services and the UI's services; the built provider is then handed to the tray icon.
 /// </summary>
 public abstract class ServerInitializer : IBootstrapper, IUiInitializer
 {
@@ -110,11 +109,14 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         builder.Logging.ClearProviders();
         builder.Logging.AddNLog();
 
+        // The local master (terminal) agent: registration (on Windows only; elsewhere it answers at
+        // once that there is none, with the default ports) gives each port the setting leaves 0.
+        AgentRegistrationResponse registration = await TryRegisterAgent.InitAgentOnMaster();
         IConfigurationSection portsSection = builder.Configuration.GetSection("AgentPorts");
         Ports = new AgentPortsForUsing(
-            PortOrDefault(portsSection, "WssPort", DefaultPorts.DefaultWssPort),
-            PortOrDefault(portsSection, "HttpsPort", DefaultPorts.DefaultHttpsPort),
-            PortOrDefault(portsSection, "HttpPort", DefaultPorts.DefaultHttpPort));
+            PortOrDefault(portsSection, "WssPort", registration.Ports.ActualWssPort),
+            PortOrDefault(portsSection, "HttpsPort", registration.Ports.ActualHttpsPort),
+            PortOrDefault(portsSection, "HttpPort", registration.Ports.ActualHttpPort));
         LoggerHelper.LogInfo($"Запуск сервера агента. {Ports}");
 
         X509Certificate2 certificate = CreateLoopbackCertificate();
@@ -151,9 +153,7 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
 
         GetRequiredService(app.Services);
 
-        // The local master (terminal) agent: registration (on Windows only; elsewhere it answers at
-        // once that there is none), then the notice that the agent is up, after which it is pinged.
-        await TryRegisterAgent.InitAgentOnMaster();
+        // The notice to the master that the agent is up, after which it is pinged.
         await app.Services.GetRequiredService<IMasterAgentOperation>().AgentInitialized();
     }
 
