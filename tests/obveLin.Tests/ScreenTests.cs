@@ -99,6 +99,9 @@ public class ScreenTests
         int shown = 0, quit = 0;
         var tray = new TrayIconViewModel("Tray", navigation, HeadlessApp.MountService, new MountConfigService(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json")), () => quit++, () => shown++);
         navigation.MainNavigationManager.Register("PreferencesView", () => new ContentControl());
+        // Off macOS the tray's menu is built at once: the Linux tray never asks for it.
+        var menu = TrayIcon.GetIcons(Avalonia.Application.Current!)!.Last().Menu!;
+        Assert.Equal(["-", "Mounts", "data", "-", "Open settings", "Quit"], menu.Items.OfType<NativeMenuItem>().Select(i => i.Header));
 
         tray.OpenSettingsCommand.Execute(null);
         Assert.Equal((1, "PreferencesView"), (shown, navigation.MainNavigationManager.Current));

@@ -63,12 +63,17 @@ public partial class TrayIconViewModel : ViewModelBase
             new NativeMenuItem("Quit") { Command = QuitApplicationCommand }
         ];
 
-        // Off Windows the menu is rebuilt only when the platform signals NeedsUpdate. On Windows
-        // it is built now and rebuilt whenever the mounts collection changes.
-        if (!WindowsHelper.IsOSWindows)
+        // On macOS the menu is rebuilt only when the menu bar signals NeedsUpdate. Elsewhere it is
+        // built now and rebuilt whenever the mounts collection changes: the Linux tray never
+        // raises NeedsUpdate.
+        if (OperatingSystem.IsMacOS())
         {
             nativeMenu.NeedsUpdate += (object? sender, EventArgs args) => { RemakeMenuItems(); };
 
+        }
+        else if (!WindowsHelper.IsOSWindows)
+        {
+            RemakeMenuItems();
         }
         else
         {
@@ -81,7 +86,7 @@ public partial class TrayIconViewModel : ViewModelBase
 
         icon.Menu = nativeMenu;
         TrayIcon.SetIcons(Application.Current!, [icon]);
-        if (WindowsHelper.IsOSWindows)
+        if (!OperatingSystem.IsMacOS())
         {
             quaronexMountService.AddMountsCollectionChangedHandler(RemakeMenuItems);
         }
