@@ -16,6 +16,9 @@ public sealed class AppFixture
     public readonly DeviceState Cone = new() { Name = "Cone", Mac = "02:00:00:00:00:02", GroupUid = GroupId, GroupOffset = 150 };
     /// <summary>A saved device that is not started with the others.</summary>
     public readonly DeviceState Late = new() { Name = "Late", Mac = "02:00:00:00:00:03" };
+    /// <summary>A saved device, started with the others, that a test takes away.</summary>
+    public readonly DeviceState Gone = new() { Name = "Gone", Mac = "02:00:00:00:00:04" };
+    public readonly Microsoft.AspNetCore.Builder.WebApplication GoneDevice;
     public readonly HttpClient Client;
     public readonly string GridUrl, LateUrl;
 
@@ -34,16 +37,19 @@ public sealed class AppFixture
         Cone.Layout = new JsonObject { ["source"] = "3d", ["coordinates"] = cone };
 
         Late.Layout = new JsonObject { ["source"] = "2d", ["coordinates"] = new JsonArray(new JsonObject { ["x"] = 0.0, ["y"] = 0.0, ["z"] = 0.0 }) };
+        Gone.Layout = Late.Layout.DeepClone().AsObject();
 
-        int gridPort = FreePort(), conePort = FreePort(), latePort = FreePort(), appPort = FreePort();
+        int gridPort = FreePort(), conePort = FreePort(), latePort = FreePort(), gonePort = FreePort(), appPort = FreePort();
         GridUrl = $"http://127.0.0.1:{gridPort}";
         LateUrl = $"http://127.0.0.1:{latePort}";
         DeviceStandIn.Build(Grid, GridUrl).StartAsync().Wait();
         DeviceStandIn.Build(Cone, $"http://127.0.0.1:{conePort}").StartAsync().Wait();
+        GoneDevice = DeviceStandIn.Build(Gone, $"http://127.0.0.1:{gonePort}");
+        GoneDevice.StartAsync().Wait();
 
         string data = Directory.CreateTempSubdirectory("landerix").FullName;
         File.WriteAllText(Path.Combine(data, "stringsettings.json"),
-            $"[{{\"MacAddress\":\"{Grid.Mac}\",\"IPAddress\":\"127.0.0.1:{gridPort}\"}},{{\"MacAddress\":\"{Cone.Mac}\",\"IPAddress\":\"127.0.0.1:{conePort}\"}},{{\"MacAddress\":\"{Late.Mac}\",\"IPAddress\":\"127.0.0.1:{latePort}\"}}]");
+            $"[{{\"MacAddress\":\"{Grid.Mac}\",\"IPAddress\":\"127.0.0.1:{gridPort}\"}},{{\"MacAddress\":\"{Cone.Mac}\",\"IPAddress\":\"127.0.0.1:{conePort}\"}},{{\"MacAddress\":\"{Late.Mac}\",\"IPAddress\":\"127.0.0.1:{latePort}\"}},{{\"MacAddress\":\"{Gone.Mac}\",\"IPAddress\":\"127.0.0.1:{gonePort}\"}}]");
         string root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "Apps.slnx"))) root = Path.GetDirectoryName(root);
         string[] args = { "--urls", $"http://127.0.0.1:{appPort}", "--applicationName", "LandeRix",

@@ -148,12 +148,21 @@ public class LandeRixTests
     }
 
     [Fact]
-    public async Task Saved_device_started_later_is_reached_at_its_saved_address_on_the_next_object_list()
+    public async Task Saved_device_started_later_is_reached_at_its_saved_address_on_the_next_object_list_beside_one_gone_away()
     {
         Assert.DoesNotContain("Late", await _app.Client.GetStringAsync("/API/GetRootObjects"));
+        // A layout committed and not uploaded, and a listed device that goes away before the late one comes.
+        var layout = JsonNode.Parse(await _app.Client.GetStringAsync("/API/GetLayout?rootId=" + AppFixture.GroupId));
+        var coords = layout["coords"].AsArray().Select(c => new { x = (double)c["x"], y = (double)c["y"], z = (double)c["z"] }).ToArray();
+        await _app.Client.PostAsJsonAsync("/API/UpdateLayout", new { rootId = AppFixture.GroupId, coords, geometry = "edited" });
+        await _app.GoneDevice.StopAsync();
         await DeviceStandIn.Build(_app.Late, _app.LateUrl).StartAsync();
         var objects = JsonNode.Parse(await _app.Client.GetStringAsync("/API/GetRootObjects")).AsArray();
-        Assert.Equal(new[] { "Grid group", "Late" }, objects.Select(o => (string)o["name"]).Order());
+        Assert.Equal(new[] { "Gone", "Grid group", "Late" }, objects.Select(o => (string)o["name"]).Order());
+        Assert.Equal("edited", (string)JsonNode.Parse(await _app.Client.GetStringAsync("/API/GetLayout?rootId=" + AppFixture.GroupId))["geometry"]);
+        // The device that went away fails its upload; the request itself answers.
+        var upload = await _app.Client.PostAsync("/API/UploadLayout?uuid=" + _app.Gone.Uuid, null);
+        Assert.False((bool)JsonNode.Parse(await upload.Content.ReadAsStringAsync())["success"]);
     }
 
     [Fact]

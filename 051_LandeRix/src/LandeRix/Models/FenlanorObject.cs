@@ -78,6 +78,14 @@ public class FenlanorObject
         foreach (var group in strings.GroupBy(s => string.IsNullOrEmpty(s.Gestalt.Group?.Uid) ? s.Gestalt.Uuid ?? s.Gestalt.MacAddress : s.Gestalt.Group.Uid))
         {
             var members = group.OrderBy(s => s.Gestalt.Group?.Offset ?? 0).ToList();
+            // An object listed before with the same devices is kept as it is, with the layout
+            // committed to it and not yet uploaded; its devices are not read again.
+            var listed = _mainObject?.objects?.FirstOrDefault(o => o.uuid == group.Key && o.devices.Select(d => d.device.mac).SequenceEqual(members.Select(s => s.Gestalt.MacAddress)));
+            if (listed != null)
+            {
+                result.Add(listed);
+                continue;
+            }
             var coords = new List<Coordinate>();
             var devices = new List<ObjectDevice>();
             Layout first = null;

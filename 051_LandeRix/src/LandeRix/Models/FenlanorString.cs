@@ -88,12 +88,21 @@ public class FenlanorString
     }
 
     /// <summary>
-    /// One authenticated call; null when the device refuses it, and a refused token marks the
-    /// string "Invalid Token" so the next login round renews it.
+    /// One authenticated call; null when the device refuses it or can't be reached, and a refused
+    /// token marks the string "Invalid Token" so the next login round renews it.
     /// </summary>
     public async Task<JObject> Call(HttpMethod method, string path, HttpContent content = null)
     {
-        var reply = await httpClient.SendAsync(new HttpRequestMessage(method, Url + path) { Content = content });
+        HttpResponseMessage reply;
+        try
+        {
+            reply = await httpClient.SendAsync(new HttpRequestMessage(method, Url + path) { Content = content });
+        }
+        catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException)
+        {
+            ErrorLog.AddErrorLogEntry(method + " " + path, IPAddress + ": " + ex.Message);
+            return null;
+        }
         if (reply.StatusCode == HttpStatusCode.Unauthorized) LastMode = StringMode.InvalidToken;
         if (!reply.IsSuccessStatusCode)
         {
