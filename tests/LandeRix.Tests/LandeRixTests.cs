@@ -74,6 +74,14 @@ public class LandeRixTests
     }
 
     [Fact]
+    public async Task Test_without_an_object_answers_the_error_the_page_shows()
+    {
+        var test = JsonNode.Parse(await (await _app.Client.PostAsJsonAsync("/ModelExport/Test", new { ExportType = "XLights xmodel 2d" })).Content.ReadAsStringAsync());
+        Assert.False((bool)test["Success"]);
+        Assert.Equal("No root object selected", (string)test["ErrorMessage"]);
+    }
+
+    [Fact]
     public async Task Export_zips_chunks_and_devices()
     {
         var chunks = await _app.Client.PostAsJsonAsync("/ModelExport/Export", Settings("XLights xmodel 2d", split: true));

@@ -27,7 +27,7 @@ public class ModelExportController : Controller
     public string Test([FromBody] ExportSettings settings)
     {
         var ctx = PrepareExport(settings, testModeOnly: true);
-        if (!ctx.Success) return JsonConvert.SerializeObject(new { success = false, message = ctx.ErrorMessage });
+        if (!ctx.Success) return JsonConvert.SerializeObject(ExportResult.CreateError(ctx.ErrorMessage), Formatting.Indented);
         return JsonConvert.SerializeObject(ctx.TestResult, Formatting.Indented);
     }
 
