@@ -65,4 +65,25 @@ public class ViewerExampleTests : AppDataTest
         Assert.False(player.Ivs[2]);
         window.Close();
     }
+
+    private static async Task Until(Func<bool> done)
+    {
+        for (var i = 0; i < 100 && !done(); i++)
+        {
+            await Task.Delay(50);
+            Dispatcher.UIThread.RunJobs();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task TheTimelineFollowsThePlaybackFromTheStartOfItsRecording()
+    {
+        var window = await Open("CompiledAvaloniaXaml/TimelineSlider.axaml");
+
+        var played = window.Devices.GetPlayedTimeDateTime(window.Tiles[1].CurrentConnection.SDKPort);
+        Assert.InRange(played!.Value, ViewerWindow.RecordStart, ViewerWindow.RecordStart.AddSeconds(5));
+        await Until(() => window.Timeline.Value >= 1);
+        Assert.InRange(window.Timeline.Value, 1, 10);
+        window.Close();
+    }
 }

@@ -281,6 +281,7 @@ public partial class DeviceService
             _sdkPorts[handle] = sdkPort;
             _sdkPortsPlayback[handle] = sdkPort;
             _playbackTimes[handle] = (start, end);
+            PlaySDKNative.PLAY_SetPlayedTimeEx(sdkPort, (uint)start.TimeOfDay.TotalMilliseconds);
             await Task.CompletedTask;
             return new PlayResponse { Success = true, Data = new PlayResult { SDKPort = sdkPort, PlayerPort = sdkPort, ConnectionType = (int)ConnectionType.PlayBack } };
         });
