@@ -120,6 +120,10 @@ public class ViewerWindow : Window
             _held = false;
             Console.WriteLine($"playback at {time:HH:mm:ss}");
         });
+        // After a seek the device service hands the tile back to its host: the old stream's played time is no longer
+        // followed, and the tile plays the new stream.
+        Devices.DisconnectChannelAsync += (tile, _) => { ((VideoGridItem)tile).Stop(); return Task.CompletedTask; };
+        Devices.ConnectRecordAsync += (tile, autoPlay) => { if (autoPlay) ((VideoGridItem)tile).Play(); return Task.CompletedTask; };
         var hold = ReactiveCommand.Create<object>(_ => { _held = true; });
         Timeline.ThumbDragCompletedCommand = Timeline.DecreaseButtonReleasedCommand = Timeline.IncreaseButtonReleasedCommand = seek;
         Timeline.DecreaseButtonPressedCommand = Timeline.IncreaseButtonPressedCommand = hold;

@@ -7,7 +7,9 @@ using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Dahua.PlaySDK;
+using ZenbeTra.Controls;
 using ZenbeTra.Controls.Buttons;
+using ZenbeTra.Localization;
 using ZenbeTra.Models.Enums;
 using ZenbeTraViewer;
 
@@ -84,6 +86,23 @@ public class ViewerExampleTests : AppDataTest
         Assert.InRange(played!.Value, ViewerWindow.RecordStart, ViewerWindow.RecordStart.AddSeconds(5));
         await Until(() => window.Timeline.Value >= 1);
         Assert.InRange(window.Timeline.Value, 1, 10);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task AfterASeekThePlaybackTilePlaysAgainAndItsPictureCanBeTaken()
+    {
+        var window = await Open("CompiledAvaloniaXaml/TimelineSlider.axaml");
+        var tile = window.Tiles[1];
+
+        window.Timeline.Value = 1800;
+        window.Timeline.ThumbDragCompletedCommand!.Execute(null);
+        await Until(() => tile.CurrentRecord?.IsPlaying == true);
+        Assert.Equal(ComponentStatus.Updating, tile.CurrentVisualization.Status);
+        var overlay = window.Grid.Overlay.GetVisualDescendants().OfType<OverlayItem>().Single(o => o.Index == 1);
+        Assert.True(overlay.Child!.ContextMenu!.Items.OfType<MenuItem>().Single(m => Equals(m.Header, Localizer.Instance["MenuPicture"])).IsEffectivelyEnabled);
+        Assert.InRange(window.Devices.GetPlayedTimeDateTime(tile.CurrentConnection.SDKPort)!.Value, ViewerWindow.RecordStart.AddSeconds(1800),
+            ViewerWindow.RecordStart.AddSeconds(1810));
         window.Close();
     }
 }
