@@ -7,7 +7,9 @@ using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Dahua.PlaySDK;
+using ZenbeTra.Controls;
 using ZenbeTra.Controls.Buttons;
+using ZenbeTra.Localization;
 using ZenbeTra.Models.Enums;
 using ZenbeTraViewer;
 
@@ -63,6 +65,44 @@ public class ViewerExampleTests : AppDataTest
         }
         Assert.True(player.Ivs[1]);
         Assert.False(player.Ivs[2]);
+        window.Close();
+    }
+
+    private static async Task Until(Func<bool> done)
+    {
+        for (var i = 0; i < 100 && !done(); i++)
+        {
+            await Task.Delay(50);
+            Dispatcher.UIThread.RunJobs();
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task TheTimelineFollowsThePlaybackFromTheStartOfItsRecording()
+    {
+        var window = await Open("CompiledAvaloniaXaml/TimelineSlider.axaml");
+
+        var played = window.Devices.GetPlayedTimeDateTime(window.Tiles[1].CurrentConnection.SDKPort);
+        Assert.InRange(played!.Value, ViewerWindow.RecordStart, ViewerWindow.RecordStart.AddSeconds(5));
+        await Until(() => window.Timeline.Value >= 1);
+        Assert.InRange(window.Timeline.Value, 1, 10);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task AfterASeekThePlaybackTilePlaysAgainAndItsPictureCanBeTaken()
+    {
+        var window = await Open("CompiledAvaloniaXaml/TimelineSlider.axaml");
+        var tile = window.Tiles[1];
+
+        window.Timeline.Value = 1800;
+        window.Timeline.ThumbDragCompletedCommand!.Execute(null);
+        await Until(() => tile.CurrentRecord?.IsPlaying == true);
+        Assert.Equal(ComponentStatus.Updating, tile.CurrentVisualization.Status);
+        var overlay = window.Grid.Overlay.GetVisualDescendants().OfType<OverlayItem>().Single(o => o.Index == 1);
+        Assert.True(overlay.Child!.ContextMenu!.Items.OfType<MenuItem>().Single(m => Equals(m.Header, Localizer.Instance["MenuPicture"])).IsEffectivelyEnabled);
+        Assert.InRange(window.Devices.GetPlayedTimeDateTime(tile.CurrentConnection.SDKPort)!.Value, ViewerWindow.RecordStart.AddSeconds(1800),
+            ViewerWindow.RecordStart.AddSeconds(1810));
         window.Close();
     }
 }
