@@ -81,7 +81,7 @@ namespace ManagerServer.Extensions
 
             if (userPermissions.AccessType == AccessType.CustomAccess)
             {
-                if (!userPermissions.BankAccounts)
+                if (!userPermissions.BankAndCashAccounts)
                 {
                     return new BankAccount[0];
                 }
@@ -102,7 +102,7 @@ namespace ManagerServer.Extensions
 
             if (userPermissions.AccessType == AccessType.CustomAccess)
             {
-                if (!userPermissions.CashAccounts)
+                if (!userPermissions.BankAndCashAccounts)
                 {
                     return new CashAccount[0];
                 }

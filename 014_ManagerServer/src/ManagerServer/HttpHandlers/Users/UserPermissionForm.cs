@@ -142,8 +142,8 @@ namespace ManagerServer.HttpHandlers.Users
                                         }
 
                                         // Bank Accounts:
-                                        if (item.Name == "BankAccounts")
-                                        using (var li = Li(id: "bankAccountsField", style: permissions.BankAccounts ? null : "display: none" ))
+                                        if (item.Name == "BankAndCashAccounts")
+                                        using (var li = Li(id: "bankAccountsField", style: permissions.BankAndCashAccounts ? null : "display: none" ))
                                         using (Div(null, "controls"))
                                         using (Select(null, null, multiple: true, name: "BankAccounts2"))
                                         {
@@ -152,8 +152,8 @@ namespace ManagerServer.HttpHandlers.Users
                                         }
 
                                         // Cash Accounts:
-                                        if (item.Name == "CashAccounts")
-                                        using (var li = Li(id: "cashAccountsField", style: permissions.CashAccounts ? null : "display: none"))
+                                        if (item.Name == "BankAndCashAccounts")
+                                        using (var li = Li(id: "cashAccountsField", style: permissions.BankAndCashAccounts ? null : "display: none"))
                                         using (Div(null, "controls"))
                                         using (Select(null, null, multiple: true, name: "CashAccounts2"))
                                         {
@@ -224,8 +224,7 @@ namespace ManagerServer.HttpHandlers.Users
                     // jQuery change event. That is why this handler has to be attached after
                     // select2 has been applied.
                     Write("$('form select[name=AccessType]').on('change', function(e) { if (e.val == 'CustomAccess') { $('#customAccess').show(); } else { $('#customAccess').hide(); } });");
-                    Write("$('form input[name=BankAccounts]').click(function() { $('#bankAccountsField').toggle(this.checked); });");
-                    Write("$('form input[name=CashAccounts]').click(function() { $('#cashAccountsField').toggle(this.checked); });");
+                    Write("$('form input[name=BankAndCashAccounts]').click(function() { $('#bankAccountsField, #cashAccountsField').toggle(this.checked); });");
                     Write("$('form input[name=Reports]').click(function() { $('#reportsColumn').toggle(this.checked); });");
                     Write("$('form input[name=Settings]').click(function() { $('#settingsColumn').toggle(this.checked); });");
                     Write("});");
