@@ -74,6 +74,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         {
         }
 
+        /// <summary>The date of the transaction the form posts, or null if there is no date to check.</summary>
+        protected virtual DateTime? GetTransactionDate(T o) => null;
+
         /// <summary>Lets a form fill a new object from the page's own fields (e.g. an imported transaction's); source is the object it is made from, if any.</summary>
         protected virtual void OnSource(T form, Manager.Model.Object source)
         {
@@ -130,6 +133,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             {
                 Response.StatusCode = (int)HttpStatusCode.BadRequest;
                 Write(WebUtility.HtmlEncode(string.Join(", ", missing) + " required"));
+                return;
+            }
+
+            // As Form<T>: a new transaction dated on or before the lock date is refused.
+            var lockDate = Objects.Get(FileID.Value).OfType<Manager.Model.LockDate>().SingleOrDefault(x => x.Key == Manager.Serialization.LockDate);
+            if (Key == null && lockDate?.Date != null && GetTransactionDate(o) <= lockDate.Date.Value)
+            {
+                Response.StatusCode = (int)HttpStatusCode.BadRequest;
+                Response.Write("No transaction dated before lock date (" + lockDate.Date.Value.ToLocalShortDisplayString() + ") can be created.");
                 return;
             }
 

@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BillableTime
     /// </summary>
     internal sealed class BillableTimeEntryForm : NakedVueForm<BillableTimeEntry>
     {
+        protected override System.DateTime? GetTransactionDate(BillableTimeEntry o) => o.Date;
     }
 }

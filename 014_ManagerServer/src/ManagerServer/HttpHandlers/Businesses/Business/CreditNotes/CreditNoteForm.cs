@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CreditNotes
     /// </summary>
     internal sealed class CreditNoteForm : NakedVueForm<CreditNote>
     {
+        protected override System.DateTime? GetTransactionDate(CreditNote o) => o.IssueDate;
     }
 }

@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
     /// </summary>
     internal sealed class WithholdingTaxReceiptForm : NakedVueForm<WithholdingTaxReceipt>
     {
+        protected override System.DateTime? GetTransactionDate(WithholdingTaxReceipt o) => o.Date;
     }
 }

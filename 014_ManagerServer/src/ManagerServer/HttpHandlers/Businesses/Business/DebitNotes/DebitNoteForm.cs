@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.DebitNotes
     /// </summary>
     internal sealed class DebitNoteForm : NakedVueForm<DebitNote>
     {
+        protected override System.DateTime? GetTransactionDate(DebitNote o) => o.IssueDate;
     }
 }

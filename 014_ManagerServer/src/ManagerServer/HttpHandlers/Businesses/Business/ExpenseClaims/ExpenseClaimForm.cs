@@ -7,6 +7,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.ExpenseClaims
     /// </summary>
     internal sealed class ExpenseClaimForm : NakedVueForm<ExpenseClaim>
     {
+        protected override System.DateTime? GetTransactionDate(ExpenseClaim o) => o.Date;
         protected override void BeforeCreateOrUpdate(ExpenseClaim o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<ExpenseClaim>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
     }
 }

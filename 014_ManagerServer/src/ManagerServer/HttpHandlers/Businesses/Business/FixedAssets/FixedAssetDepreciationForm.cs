@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.FixedAssets
     /// </summary>
     internal sealed class FixedAssetDepreciationForm : NakedVueForm<FixedAssetDepreciation>
     {
+        protected override System.DateTime? GetTransactionDate(FixedAssetDepreciation o) => o.Date;
     }
 }

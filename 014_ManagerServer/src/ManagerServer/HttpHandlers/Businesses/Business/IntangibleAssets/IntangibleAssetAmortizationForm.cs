@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.IntangibleAssets
     /// </summary>
     internal sealed class IntangibleAssetAmortizationForm : NakedVueForm<IntangibleAssetAmortization>
     {
+        protected override System.DateTime? GetTransactionDate(IntangibleAssetAmortization o) => o.Date;
     }
 }

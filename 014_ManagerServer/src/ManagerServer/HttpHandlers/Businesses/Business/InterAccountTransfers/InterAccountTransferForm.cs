@@ -5,5 +5,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InterAccountTransfers
     /// </summary>
     internal sealed class InterAccountTransferForm : NakedVueForm<Manager.Model.InterAccountTransfer>
     {
+        protected override System.DateTime? GetTransactionDate(Manager.Model.InterAccountTransfer o) => o.Date;
     }
 }

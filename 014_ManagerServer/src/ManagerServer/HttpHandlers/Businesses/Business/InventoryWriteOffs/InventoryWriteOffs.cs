@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryWriteOffs
 
     sealed class InventoryWriteOffForm : NakedVueForm<Manager.Model.InventoryWriteOff>
     {
+        protected override System.DateTime? GetTransactionDate(Manager.Model.InventoryWriteOff o) => o.Date;
     }
 }

@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.JournalEntries
     /// </summary>
     internal sealed class JournalEntryForm : NakedVueForm<JournalEntry>
     {
+        protected override System.DateTime? GetTransactionDate(JournalEntry o) => o.Date;
     }
 }

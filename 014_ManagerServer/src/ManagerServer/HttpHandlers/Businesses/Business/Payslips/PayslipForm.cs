@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Payslips
     /// </summary>
     internal sealed class PayslipForm : NakedVueForm<Payslip>
     {
+        protected override System.DateTime? GetTransactionDate(Payslip o) => o.Date;
     }
 }

@@ -7,6 +7,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
     /// </summary>
     internal sealed class PurchaseInvoiceForm : NakedVueForm<PurchaseInvoice>
     {
+        protected override System.DateTime? GetTransactionDate(PurchaseInvoice o) => o.IssueDate;
         protected override void BeforeCreateOrUpdate(PurchaseInvoice o) => TransactionLine.KeyDisbursements(o.Lines, Objects.Get(FileID.Value).OfType<PurchaseInvoice>().SingleOrDefault(x => x.Key == o.Key)?.Lines);
     }
 }

@@ -7,5 +7,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
     /// </summary>
     internal sealed class SalesInvoiceForm : NakedVueForm<SalesInvoice>
     {
+        protected override System.DateTime? GetTransactionDate(SalesInvoice o) => o.IssueDate;
     }
 }
