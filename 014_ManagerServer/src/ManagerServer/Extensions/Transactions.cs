@@ -300,7 +300,7 @@ namespace ManagerServer.Extensions
             // Each raw line is sanitized before tax is split, so tax is never calculated on a line
             // that will be sent to Suspense for a missing reference. Account amounts are filled in
             // last, after the net amount has been reduced.
-            var transactionsByDate = records.OfType<ITransaction>().SelectMany(x => x.GetTransactions(context) ?? new Transaction[0])
+            var transactionsByDate = records.OfType<ITransaction>().Where(x => !((Manager.Model.Object)x).IsFormDefault()).SelectMany(x => x.GetTransactions(context) ?? new Transaction[0])
                 .Select(x => Sanitize(context, x))
                 .SelectMany(x => CalculateTaxes(context, x))
                 .Select(x => context.PopulateAccountAmount(x))

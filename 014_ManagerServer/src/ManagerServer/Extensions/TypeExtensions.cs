@@ -41,6 +41,9 @@ namespace ManagerServer.Extensions
         /// <summary>The key the one object of a type (a form's defaults, a setting) is kept under.</summary>
         public static Guid GetGuidByType(this Type t) => Manager.Serialization.GetGuidByType(t);
 
+        /// <summary>Whether the object is its type's form defaults (kept under the type's key), which lists leave out.</summary>
+        public static bool IsFormDefault(this Manager.Model.Object o) => o.Key == o.GetType().GetGuidByType();
+
         public static bool IsNullableEnum(this Type t)
         {
             return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>) && t.GetGenericArguments()[0].IsEnum;

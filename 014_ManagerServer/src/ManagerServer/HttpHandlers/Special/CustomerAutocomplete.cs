@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using Manager;
 using Manager.Model;
 using Manager.Query;
@@ -23,7 +24,7 @@ namespace ManagerServer.HttpHandlers.Special
             System.Guid? baseCurrency = Objects.GetBaseCurrency(FileID.Value);
 
             var currencies = Manager.Model.Master.Currencies.All.ToDictionary(x => x.Key, x => x.Code);
-            var customers = Objects.Get(FileID.Value).OfType<Customer>().Where(x => x.Inactive == false).OrderBy(x => x.Name).ToArray();
+            var customers = Objects.Get(FileID.Value).OfType<Customer>().Where(o => !o.IsFormDefault()).Where(x => x.Inactive == false).OrderBy(x => x.Name).ToArray();
             var controlAccounts = new System.Collections.Generic.HashSet<System.Guid>(Objects.Get(FileID.Value).OfType<BalanceSheetAccount>().Where(x => x.ControlAccount == true && x.ControlAccountType == Manager.Model.Enums.ControlAccountType.Trade).Select(x => x.Key));
             // A customer with no trade control account of its own still matches only if
             // GetControlAccount resolves it to FilterBy.

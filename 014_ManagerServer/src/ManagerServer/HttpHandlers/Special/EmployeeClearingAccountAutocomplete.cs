@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Linq;
 using Manager.Model;
 
@@ -25,7 +26,7 @@ namespace ManagerServer.HttpHandlers.Special
 
 			var				query			= Objects
 												.Get(FileID.Value)
-												.OfType<Employee>()
+												.OfType<Employee>().Where(o => !o.IsFormDefault())
 												.Where(x => !x.Inactive)
 												.OrderBy(x => x.Name)
 												.ToArray();

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -32,7 +33,7 @@ namespace ManagerServer.HttpHandlers.Special
 
 			var				query			= Objects
 												.Get(FileID.Value)
-												.OfType<FixedAsset>()
+												.OfType<FixedAsset>().Where(o => !o.IsFormDefault())
 												.ToArray();
 
 			// A null FilterBy returns assets under every control account.

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using Manager.Model;
 using Manager.Model.Enums;
 using System;
@@ -24,7 +25,7 @@ namespace ManagerServer.HttpHandlers.Special
 				where (x.ControlAccount ? x.ControlAccountType == ControlAccountType.IntangibleAssets : false)
 				select x.Key);
 			IntangibleAsset[] array = (
-				from x in this.Objects.Get(FileID.Value).OfType<IntangibleAsset>()
+				from x in this.Objects.Get(FileID.Value).OfType<IntangibleAsset>().Where(o => !o.IsFormDefault())
 				orderby x.ToString()
 				select x).ToArray<IntangibleAsset>();
 			if (this.FilterBy.HasValue)

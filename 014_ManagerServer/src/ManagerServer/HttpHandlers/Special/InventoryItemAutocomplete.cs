@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using Manager;
 using Manager.Model;
 using Manager.Query;
@@ -21,7 +22,7 @@ namespace ManagerServer.HttpHandlers.Special
             // those to match anything.
             var controlAccounts = new System.Collections.Generic.HashSet<System.Guid>(Objects.Get(FileID.Value).OfType<BalanceSheetAccount>().Where(x => x.ControlAccount == true && x.ControlAccountType == Manager.Model.Enums.ControlAccountType.Inventory).Select(x => x.Key));
 
-     var items = Objects.Get(FileID.Value).OfType<InventoryItem>().Where(x => x.Inactive == false).OrderBy(x => x.Name).ToArray();
+     var items = Objects.Get(FileID.Value).OfType<InventoryItem>().Where(o => !o.IsFormDefault()).Where(x => x.Inactive == false).OrderBy(x => x.Name).ToArray();
             if (FilterBy != null)
                 items = items.Where(x => x.GetControlAccount(controlAccounts) == FilterBy.Value).ToArray();
 

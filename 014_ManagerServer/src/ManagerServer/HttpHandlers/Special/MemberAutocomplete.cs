@@ -22,7 +22,7 @@ namespace ManagerServer.HttpHandlers.Special
 			// Projecting to Key and Name first keeps only what the search and output need.
 			var				query			= Objects
 												.Get(FileID.Value)
-												.OfType<CapitalAccount>()
+												.OfType<CapitalAccount>().Where(o => !o.IsFormDefault())
 												.Select
 												(
 													x => new

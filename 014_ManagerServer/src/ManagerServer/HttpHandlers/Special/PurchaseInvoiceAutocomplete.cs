@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using Manager;
 using Manager.Model;
 using Manager.Query;
@@ -23,11 +24,11 @@ namespace ManagerServer.HttpHandlers.Special
             System.Guid? baseCurrency = Objects.GetBaseCurrency(FileID.Value);
             var currencies = Manager.Model.Master.Currencies.All.ToDictionary(x => x.Key, x => x.Code);
 
-            var suppliers = Objects.Get(FileID.Value).OfType<Supplier>().ToDictionary(x => x.Key);
+            var suppliers = Objects.Get(FileID.Value).OfType<Supplier>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key);
 
             // Invoices from a party that is not a supplier are dropped, so a stale From key never
             // reaches the currency lookup below.
-            var query = Objects.Get(FileID.Value).OfType<PurchaseInvoice>().Where(x => x.From != null && suppliers.ContainsKey(x.From.Value) && x.From.Value == FilterBy).Select(x => new
+            var query = Objects.Get(FileID.Value).OfType<PurchaseInvoice>().Where(o => !o.IsFormDefault()).Where(x => x.From != null && suppliers.ContainsKey(x.From.Value) && x.From.Value == FilterBy).Select(x => new
             {
                 key = x.Key,
                 customer = x.From.Value,

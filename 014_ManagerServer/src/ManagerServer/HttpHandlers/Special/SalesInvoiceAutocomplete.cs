@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using Manager;
 using Manager.Model;
 using Manager.Query;
@@ -19,10 +20,10 @@ namespace ManagerServer.HttpHandlers.Special
             System.Guid? baseCurrency = Objects.GetBaseCurrency(FileID.Value);
             var currencies = Manager.Model.Master.Currencies.All.ToDictionary(x => x.Key, x => x.Code);
 
-            var customers = Objects.Get(FileID.Value).OfType<Customer>().ToDictionary(x => x.Key);
+            var customers = Objects.Get(FileID.Value).OfType<Customer>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key);
             // Invoices addressed to a party that is not a customer are excluded, so the customers
             // lookup in the output cannot miss.
-            var query = Objects.Get(FileID.Value).OfType<SalesInvoice>().Where(x => x.To != null && customers.ContainsKey(x.To.Value)).Select(x => new
+            var query = Objects.Get(FileID.Value).OfType<SalesInvoice>().Where(o => !o.IsFormDefault()).Where(x => x.To != null && customers.ContainsKey(x.To.Value)).Select(x => new
             {
                 key = x.Key,
                 customer = x.To.Value,

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -43,7 +44,7 @@ namespace ManagerServer.HttpHandlers.Special
 			// only accounts whose resolved control account is also the empty Guid.
 			var												query				= Objects
 																													.Get(FileID.Value)
-																													.OfType<SpecialAccount>()
+																													.OfType<SpecialAccount>().Where(o => !o.IsFormDefault())
 																													.Where(x => x.GetControlAccount(controlAccounts) == FilterBy)
 																													.OrderBy(x => x.Name)
 																													.Select

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -38,7 +39,7 @@ namespace ManagerServer.HttpHandlers.Special
 													);
 			var					query			= Objects
 													.Get(FileID.Value)
-													.OfType<Supplier>()
+													.OfType<Supplier>().Where(o => !o.IsFormDefault())
 													.Where(x => (FilterBy == null || x.GetControlAccount(controlAccounts) == FilterBy) && !x.Inactive)
 													.OrderBy(x => x.Name)
 													.Select

@@ -77,7 +77,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         /// </summary>
         public sealed override void Get()
         {
-            var o = Key == null ? new T() : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value) ?? new T { Key = Key.Value };
+            var o = Key == null ? NewObject<T>() : Objects.Get(FileID.Value).OfType<T>().SingleOrDefault(x => x.Key == Key.Value) ?? new T { Key = Key.Value };
             PreGet(o);
             // Posted in the background as the fields' names and values; then back to the referrer (or the business's start page), with the new key if asked.
             var back = (Referrer == null ? null : HttpFramework.HttpHandler.UrlFromGuid(Referrer.Value)) is string url && url != "" ? url : new Start { FileID = FileID }.ToUrl();

@@ -51,7 +51,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             value is Guid g && field.GetCustomAttribute<Manager.Model.Attributes.ReferencesAttribute>() != null ? Objects.Get(FileID.Value).SingleOrDefault(g)?.ToString() : value;
 
         protected override IEnumerable<Row> GetRows() =>
-            Objects.Get(FileID.Value).OfType<T>().OrderBy(x => x.ToString()).Select(o => new Row
+            Objects.Get(FileID.Value).OfType<T>().Where(x => !x.IsFormDefault()).OrderBy(x => x.ToString()).Select(o => new Row
             {
                 Edit = NewForm(o.Key),
                 Cells = Fields.Select(f => new Cell { Value = Value(f, f.GetValue(o)) }).ToArray()

@@ -42,6 +42,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
         protected bool IsAdministrator() => HttpHandlerExtensions.IsAdministrator(this);
 
+        /// <summary>A new object: a copy of its type's form defaults (FormDefaults keeps them under the type's key) with no key yet, else a blank one.</summary>
+        protected T NewObject<T>() where T : Manager.Model.Object, new()
+        {
+            var o = Objects.Get(FileID.Value).SingleOrDefault<T>(typeof(T).GetGuidByType()) ?? new T();
+            o.Key = Guid.Empty;
+            return o;
+        }
+
         /// <summary>A field name as words: BillingAddress → Billing address.</summary>
         internal static string Words(string name) =>
             string.Concat(name.Select((c, i) => i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]) ? " " + char.ToLowerInvariant(c) : c.ToString()));
@@ -88,7 +96,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             if (o != null)
                 return o;
             // A new object takes the values the page's own fields were given (e.g. the bank account it is for).
-            o = Data == null ? new T() : ProtoBuf.Serializer.Deserialize<T>(new System.IO.MemoryStream(Data));
+            o = Data == null ? NewObject<T>() : ProtoBuf.Serializer.Deserialize<T>(new System.IO.MemoryStream(Data));
             o.Key = Key ?? Guid.Empty;
             foreach (var field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {
@@ -265,7 +273,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     Option(value: "", text: "");
                     // A tax code is one of the business's active ones (its own, the in-built ones it uses, UK VAT flat rate).
                     var options = references.Type == typeof(Manager.Model.TaxCode) ? this.GetActiveTaxCodes().Select(x => (x.Key, Text: x.Name))
-                        : Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x)).Select(x => (x.Key, Text: x.ToString()));
+                        : Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x) && !x.IsFormDefault()).Select(x => (x.Key, Text: x.ToString()));
                     foreach (var x in options.OrderBy(x => x.Text))
                         Option(value: x.Key.ToString(), selected: value is Guid g && g == x.Key, innerText: x.Text);
                     // A line may post a cost recharged to its customer to disbursements recoverable, or recharge it on a sales invoice.

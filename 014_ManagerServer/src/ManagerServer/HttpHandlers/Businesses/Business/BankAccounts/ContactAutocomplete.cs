@@ -20,8 +20,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 			contacts.AddRange(Objects.Get(FileID.Value).OfType<CashReceipt>().Where(x => !string.IsNullOrWhiteSpace(x.Payer)).Select(x => x.Payer));
 			// Inactive customers and suppliers are left out; names from payments and receipts are
 			// always included.
-			contacts.AddRange(Objects.Get(FileID.Value).OfType<Customer>().Where(x => !x.Inactive).Where(x => !string.IsNullOrWhiteSpace(x.Name)).Select(x => x.Name));
-			contacts.AddRange(Objects.Get(FileID.Value).OfType<Supplier>().Where(x => !x.Inactive).Where(x => !string.IsNullOrWhiteSpace(x.Name)).Select(x => x.Name));
+			contacts.AddRange(Objects.Get(FileID.Value).OfType<Customer>().Where(o => !o.IsFormDefault()).Where(x => !x.Inactive).Where(x => !string.IsNullOrWhiteSpace(x.Name)).Select(x => x.Name));
+			contacts.AddRange(Objects.Get(FileID.Value).OfType<Supplier>().Where(o => !o.IsFormDefault()).Where(x => !x.Inactive).Where(x => !string.IsNullOrWhiteSpace(x.Name)).Select(x => x.Name));
 			// Distinct is case-sensitive, so names differing only in case both remain. Sorting
 			// happens before filtering, so the ten kept are the first matches alphabetically.
 			contacts = contacts.Distinct().OrderBy(x => x).ToList();

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 namespace ManagerServer.HttpHandlers.Businesses.Business.BankAndCashAccounts;
 
 using System.Linq;
@@ -20,8 +21,8 @@ internal sealed class BankAndCashAccounts : BusinessTemplate
         var objects = Objects.Get(BusinessKey);
         foreach (var (title, list, accounts, control) in new (string, HttpHandler, Manager.Model.Object[], System.Guid)[]
         {
-            (Strings.BankAccounts, new BankAccounts.BankAccounts { FileID = BusinessKey }, objects.OfType<BankAccount>().OrderBy(x => x.Name).ToArray(), GeneralLedger.CashAtBank),
-            (Strings.CashAccounts, new CashAccounts.CashAccounts { FileID = BusinessKey }, objects.OfType<CashAccount>().OrderBy(x => x.Name).ToArray(), GeneralLedger.CashOnHand),
+            (Strings.BankAccounts, new BankAccounts.BankAccounts { FileID = BusinessKey }, objects.OfType<BankAccount>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Name).ToArray(), GeneralLedger.CashAtBank),
+            (Strings.CashAccounts, new CashAccounts.CashAccounts { FileID = BusinessKey }, objects.OfType<CashAccount>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Name).ToArray(), GeneralLedger.CashOnHand),
         })
         {
             var balances = GeneralLedger.GetSubaccountBalances(Objects, BusinessKey, control);

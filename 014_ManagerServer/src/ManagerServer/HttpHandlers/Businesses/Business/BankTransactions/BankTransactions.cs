@@ -106,6 +106,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             var transactions = Manager.Query.BankTransactions.GetBankTransactions(Objects, FileID.Value)
                 .Where(x => x.Type == Manager.Query.BankTransactions.ItemType.BankPayment ||
                     x.Type == Manager.Query.BankTransactions.ItemType.BankReceipt)
+                .Where(x => x.Transaction != typeof(Manager.Model.BankPayment).GetGuidByType() && x.Transaction != typeof(Manager.Model.BankReceipt).GetGuidByType())
                 .OrderByDescending(x => x.Status == Manager.Model.Enums.BankClearStatus.Pending)
                 .ThenByDescending(x => x.Date)
                 .ThenByDescending(x => x.Reference)

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
@@ -33,7 +34,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Customers
             var objects = Objects.Get(FileID.Value);
             var balances = GeneralLedger.GetSubaccountBalances(Objects, FileID.Value, GeneralLedger.AccountsReceivable);
             var referrer = ToReferrer();
-            return objects.OfType<Customer>().OrderBy(x => x.Name).Select(x => new Row
+            return objects.OfType<Customer>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Name).Select(x => new Row
             {
                 Edit = new CustomerForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 View = new CustomerView { FileID = System.Text.Encoding.UTF8.GetBytes(FileID.Value.ToString("N")), Key = x.Key },

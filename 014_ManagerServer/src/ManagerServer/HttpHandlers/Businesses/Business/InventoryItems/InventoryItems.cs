@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
@@ -35,7 +36,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.InventoryItems
             var objects = Objects.Get(FileID.Value);
             var onHand = new Manager.Query.GeneralLedger.GeneralLedger(FileID).Where(x => x.GeneralLedgerAccount.IsInventoryOnHand && x.InventoryItem != null).ToLookup(x => x.InventoryItem.Key);
             var referrer = ToReferrer();
-            return objects.OfType<InventoryItem>().OrderBy(x => x.Code).ThenBy(x => x.Name).Select(x => new Row
+            return objects.OfType<InventoryItem>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Code).ThenBy(x => x.Name).Select(x => new Row
             {
                 Edit = new InventoryItemForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 Cells = new[]

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
@@ -26,7 +27,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.JournalEntries
         protected override IEnumerable<Row> GetRows()
         {
             var referrer = ToReferrer();
-            return Objects.Get(FileID.Value).OfType<JournalEntry>().OrderByDescending(x => x.Date).Select(x => new Row
+            return Objects.Get(FileID.Value).OfType<JournalEntry>().Where(o => !o.IsFormDefault()).OrderByDescending(x => x.Date).Select(x => new Row
             {
                 Edit = new JournalEntryForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 Cells = new[]

@@ -41,7 +41,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.ManufacturingOrders
 			var referrer = ToReferrer();
 
 			// Descending date order puts future-dated orders at the top.
-			var manufacturingOrders = Objects.Get(FileID.Value).OfType<ManufacturingOrder>().OrderByDescending(x => x.Date).ToArray();
+			var manufacturingOrders = Objects.Get(FileID.Value).OfType<ManufacturingOrder>().Where(o => !o.IsFormDefault()).OrderByDescending(x => x.Date).ToArray();
 			var rows = new Row[manufacturingOrders.Length];
 			for (var i = 0; i < rows.Length; i++)
 			{

@@ -29,11 +29,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var suppliers = objects.OfType<Supplier>().ToDictionary(x => x.Key, x => x.Name);
+            var suppliers = objects.OfType<Supplier>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
             // The total and what is still owed on each, as the general ledger posts them.
             var ledger = this.GetPurchaseInvoices(null).ToDictionary(x => x.Key);
-            return objects.OfType<PurchaseInvoice>().OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
+            return objects.OfType<PurchaseInvoice>().Where(o => !o.IsFormDefault()).OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new PurchaseInvoiceForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
@@ -28,9 +29,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseOrders
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var suppliers = objects.OfType<Supplier>().ToDictionary(x => x.Key, x => x.Name);
+            var suppliers = objects.OfType<Supplier>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
-            return objects.OfType<PurchaseOrder>().OrderByDescending(x => x.Date).ThenByDescending(x => x.Reference).Select(x => new Row
+            return objects.OfType<PurchaseOrder>().Where(o => !o.IsFormDefault()).OrderByDescending(x => x.Date).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new PurchaseOrderForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 Cells = new[]

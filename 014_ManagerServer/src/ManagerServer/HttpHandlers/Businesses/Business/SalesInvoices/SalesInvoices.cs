@@ -29,11 +29,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var customers = objects.OfType<Customer>().ToDictionary(x => x.Key, x => x.Name);
+            var customers = objects.OfType<Customer>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
             // The total and what is still due of each, as the general ledger posts them.
             var ledger = this.GetSalesInvoices(null).ToDictionary(x => x.Key);
-            return objects.OfType<SalesInvoice>().OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
+            return objects.OfType<SalesInvoice>().Where(o => !o.IsFormDefault()).OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new SalesInvoiceForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 View = new SalesInvoiceView { FileID = System.Text.Encoding.UTF8.GetBytes(FileID.Value.ToString("N")), Key = x.Key },

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
@@ -28,9 +29,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesQuotes
         protected override IEnumerable<Row> GetRows()
         {
             var objects = Objects.Get(FileID.Value);
-            var customers = objects.OfType<Customer>().ToDictionary(x => x.Key, x => x.Name);
+            var customers = objects.OfType<Customer>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key, x => x.Name);
             var referrer = ToReferrer();
-            return objects.OfType<SalesQuote>().OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
+            return objects.OfType<SalesQuote>().Where(o => !o.IsFormDefault()).OrderByDescending(x => x.IssueDate).ThenByDescending(x => x.Reference).Select(x => new Row
             {
                 Edit = new SalesQuoteForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 Cells = new[]

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using Manager.Model;
@@ -33,7 +34,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Suppliers
             var objects = Objects.Get(FileID.Value);
             var balances = GeneralLedger.GetSubaccountBalances(Objects, FileID.Value, GeneralLedger.AccountsPayable);
             var referrer = ToReferrer();
-            return objects.OfType<Supplier>().OrderBy(x => x.Name).Select(x => new Row
+            return objects.OfType<Supplier>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Name).Select(x => new Row
             {
                 Edit = new SupplierForm { FileID = FileID, Key = x.Key, Referrer = referrer },
                 View = new SupplierView { FileID = System.Text.Encoding.UTF8.GetBytes(FileID.Value.ToString("N")), Key = x.Key },

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using HttpFramework;
 using ManagerServer.Globalization;
 using System.Linq;
@@ -28,7 +29,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.CapitalAccount
 						using(Td(style: "width: 50%; vertical-align: top; padding: 0px; padding-right: 10px"))
 						{
 							var CapitalAccounts = Objects.Get(FileID.Value)
-								.OfType<CapitalAccount>()
+								.OfType<CapitalAccount>().Where(o => !o.IsFormDefault())
 								.OrderBy(x => x.Name)
 								.ToArray();
 							using(Div(cssClass:"panel panel-default"))

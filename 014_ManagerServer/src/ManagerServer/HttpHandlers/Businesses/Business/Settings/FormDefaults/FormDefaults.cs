@@ -97,7 +97,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 					Edit = new Businesses.Business.Receipts.ReceiptForm
 					{
 						FileID = FileID,
-						Key = typeof(Receipt).GetGuidByType()
+						Key = typeof(BankReceipt).GetGuidByType()
 					}
 				});
 			}
@@ -116,7 +116,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 					Edit = new Businesses.Business.Payments.PaymentForm
 					{
 						FileID = FileID,
-						Key = typeof(Payment).GetGuidByType()
+						Key = typeof(BankPayment).GetGuidByType()
 					}
 				});
 			}
@@ -497,7 +497,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.FormDefaults
 					Edit = new Businesses.Business.ManufacturingOrders.ManufacturingOrderForm
 					{
 						FileID = FileID,
-						Key = typeof(ProductionOrder).GetGuidByType()
+						Key = typeof(Manager.Model.ManufacturingOrder).GetGuidByType()
 					}
 				});
 			}

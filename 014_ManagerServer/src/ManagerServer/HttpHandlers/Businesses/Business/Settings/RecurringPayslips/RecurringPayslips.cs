@@ -33,10 +33,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPaysl
 
 		protected override IEnumerable<Row> GetRows()
 		{
-			var employees = Objects.Get(FileID.Value).OfType<Manager.Model.Employee>().ToDictionary(x => x.Key);
+			var employees = Objects.Get(FileID.Value).OfType<Manager.Model.Employee>().Where(o => !o.IsFormDefault()).ToDictionary(x => x.Key);
 			// Payslips are listed soonest-due first; the employee lookup above is keyed by Key so
 			// each row resolves its name without a rescan.
-			var items = Objects.Get(FileID.Value).OfType<Manager.Model.RecurringPayslip>().OrderBy(x => x.NextPayslip).ToArray();
+			var items = Objects.Get(FileID.Value).OfType<Manager.Model.RecurringPayslip>().Where(o => !o.IsFormDefault()).OrderBy(x => x.NextPayslip).ToArray();
 
 			var rows = new Row[items.Length];
 			for (int i = 0; i < rows.Length; i++)

@@ -1,3 +1,4 @@
+using ManagerServer.Extensions;
 using HttpFramework;
 using ManagerServer.Globalization;
 using Manager.Model;
@@ -40,9 +41,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSales
 
         protected override IEnumerable<Row> GetRows()
         {
-            var customersByKey = this.Objects.Get(this.FileID.Value).OfType<Customer>()
+            var customersByKey = this.Objects.Get(this.FileID.Value).OfType<Customer>().Where(o => !o.IsFormDefault())
                 .ToDictionary(x => x.Key);
-            var items = this.Objects.Get(this.FileID.Value).OfType<RecurringSalesInvoice>()
+            var items = this.Objects.Get(this.FileID.Value).OfType<RecurringSalesInvoice>().Where(o => !o.IsFormDefault())
                 .OrderBy(x => x.NextInvoice).ToArray();
             var rows = new Row[items.Length];
             for (var i = 0; i < rows.Length; i++)
