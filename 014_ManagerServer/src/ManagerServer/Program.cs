@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.FileProviders;
+using B = ManagerServer.HttpHandlers.Businesses.Business;
 
 namespace ManagerServer
 {
@@ -84,8 +85,26 @@ namespace ManagerServer
             var business = page is HttpHandlers.Businesses.Business.BusinessTemplate named && named.FileID != null ? HttpHandlers.Businesses.Business.BusinessTemplate.ToKey(named.FileID) : page.FileID;
             if (business == null)
                 return true;
-            if (page.GetCurrentUserPermissions(business).AccessType == Manager.Model.AccessType.None)
+            var permissions = page.GetCurrentUserPermissions(business);
+            if (permissions.AccessType == Manager.Model.AccessType.None)
                 throw new HttpException(403);
+            // With limited access, a form's POST (a new object without Key, else an update) or a batch operation's (a
+            // delete) on the pages of a tab goes no further than the actions permitted on that tab (none where not granted).
+            if (page.Request.Method == "POST" && page is B.Form or B.BatchOperations && permissions.AccessType == Manager.Model.AccessType.CustomAccess)
+            {
+                var tabs = TabsExtensions.GetTabs(page, false, business.Value).GetAll().Select(x => (x.Name, Namespace: x.HttpHandler.GetType().Namespace))
+                    .Where(x => page.GetType().Namespace == x.Namespace || page.GetType().Namespace.StartsWith(x.Namespace + ".")).OrderByDescending(x => x.Namespace.Length).ToArray();
+                var granted = new BusinessPermissions(page, business.Value, permissions).Tabs;
+                var actions = tabs.Where(x => x.Namespace == tabs[0].Namespace && granted.ContainsKey(x.Name)).Select(x => granted[x.Name]).Min();
+                var (needed, action) = page is B.BatchOperations ? (Manager.Model.PermittedActions.View_Create_Update_Delete, "delete")
+                    : page.Key == null ? (Manager.Model.PermittedActions.View_Create, "create") : (Manager.Model.PermittedActions.View_Create_Update, "update");
+                if (tabs.Length > 0 && !(actions <= needed))
+                {
+                    page.Response.StatusCode = 400;
+                    page.Response.Write("You don't have a permission to " + action + " this object.");
+                    return false;
+                }
+            }
             var license = application.Objects.Get(Guid.Empty).OfType<Manager.Model.License>().SingleOrDefault(x => x.Key == Manager.Serialization.License);
             if (application.Edition == Edition.Cloud && application.NoSubscription && (license == null || license.IsTrial && license.Timestamp.AddDays(30) < DateTime.UtcNow))
             {
