@@ -29,6 +29,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             ? ShowTransactionAmount() ? t.TransactionAmount : ShowBaseAmount() ? t.BaseAmount : t.AccountAmount
             : posting.BaseAmount;
 
+        /// <summary>The currency of the amount shown: a transaction's or an account's own amount in its foreign currency
+        /// (the business's), a base amount in the base currency.</summary>
+        Manager.Model.Master.Currencies.Currency Currency(Manager.Query.Posting posting, System.Collections.Generic.Dictionary<System.Guid, Manager.Model.ForeignCurrency> foreignCurrencies, Manager.Model.Master.Currencies.Currency baseCurrency)
+        {
+            var t = posting as Manager.Query.GeneralLedger.GeneralLedgerTransaction;
+            var foreign = t == null ? null : ShowTransactionAmount() ? foreignCurrencies.GetValueOrDefault(t.TransactionCurrency ?? default)
+                : ShowBaseAmount() ? null : t.AccountCurrency as Manager.Model.ForeignCurrency;
+            return foreign == null ? baseCurrency : new Manager.Model.Master.Currencies.Currency { Code = foreign.Code, Name = foreign.Name, Symbol = foreign.Symbol ?? foreign.Code + " ", DecimalPlaces = foreign.DecimalPlaces ?? 2 };
+        }
+
         /// <summary>The page that edits (views) the transaction a posting comes from, none when no page does.</summary>
         public static HttpFramework.HttpHandler GetEditHandler(System.Guid? fileId, Manager.Model.Object transaction) => transaction == null ? null : TransactionLinks.Edit(transaction.GetType().Name, fileId, transaction.Key, null);
 
@@ -40,7 +50,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         public override void Get()
         {
             var transactions = (GetTransactions() ?? new Manager.Query.Posting[0]).ToArray();
-            var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value);
+            var baseCurrency = Manager.Model.Master.Currencies.Get(Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value));
+            var foreignCurrencies = Objects.Get(FileID.Value).OfType<Manager.Model.ForeignCurrency>().ToDictionary(x => x.Key);
+            var currencies = transactions.Select(x => Currency(x, foreignCurrencies, baseCurrency)).ToArray();
             var sign = MultipleByOne() ? -1 : 1;
             using (new Template(this, GetTitle()))
             using (Table(@class: "bg-white border border-neutral-300", style: "border-collapse: collapse; min-width: 600px"))
@@ -51,7 +63,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                     using (Th(style: "padding: 6px; text-align: left")) Write(Strings.Description);
                     using (Th(style: "padding: 6px; text-align: right")) Write(Strings.Amount);
                 }
-                foreach (var t in transactions)
+                foreach (var (t, currency) in transactions.Zip(currencies))
                     using (Tr())
                     {
                         using (Td(style: "padding: 6px"))
@@ -61,12 +73,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                             else
                                 Write(t.Date.ToLocalShortDisplayString());
                         using (Td(style: "padding: 6px")) Write(WebUtility.HtmlEncode(t.Description ?? ""));
-                        using (Td(style: "padding: 6px; text-align: right")) Write((sign * Amount(t)).ToCurrencyString(baseCurrency));
+                        using (Td(style: "padding: 6px; text-align: right")) Write((sign * Amount(t)).ToCurrencyString(currency));
                     }
                 using (Tr(style: "font-weight: bold"))
                 {
                     using (Td(colspan: 2)) Write("");
-                    using (Td(style: "padding: 6px; text-align: right")) Write((sign * transactions.Sum(Amount)).ToCurrencyString(baseCurrency));
+                    using (Td(style: "padding: 6px; text-align: right")) Write((sign * transactions.Sum(Amount)).ToCurrencyString(currencies.Select(x => x?.Code).Distinct().Count() == 1 ? currencies[0] : baseCurrency));
                 }
             }
         }
