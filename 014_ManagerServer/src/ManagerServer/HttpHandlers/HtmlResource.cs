@@ -119,9 +119,10 @@ namespace ManagerServer.HttpHandlers
         }
 
         /// <summary>The lines grid in the form the bank payment form names its options: the amount, account and quantity
-        /// columns, the lines' currency (the others are accepted; the grid has no column for them).</summary>
+        /// columns, the contacts (customers and suppliers, with the invoice a line settles), the lines' currency (the others
+        /// are accepted; the grid has no column for them).</summary>
         internal void DisplayLines(string propertyName, Guid? fileId, bool hiddenColumns = false, bool disbursement = false, bool numbers = false, bool description = false, bool locations = false, bool quantity = false, bool unit = false, bool positiveUnits = false, bool allocation = false, bool amounts = false, bool amountSort = false, bool requireRate = false, bool invoices = false, bool contacts = false, bool reveneues = false, bool accounts = false, bool enableAccountCreation = false, bool displayAmountInAccountCurrency = false, bool lastColumnPadding = false, string currencyCalculation = null) {
-            Helpers.Forms.HtmlResourceExtension.DisplayLines(this, propertyName, fileId, amountColumn: amounts, accountColumn: accounts, qtyColumn: quantity, billableExpenses: disbursement, currencyExpression: currencyCalculation);
+            Helpers.Forms.HtmlResourceExtension.DisplayLines(this, propertyName, fileId, amountColumn: amounts, accountColumn: accounts, qtyColumn: quantity, accountsReceivableAccount: contacts, accountsPayableAccount: contacts, billableExpenses: disbursement, currencyExpression: currencyCalculation);
         }
 
         internal void HiddenRows(string term, int hidden, string undoUrl) {

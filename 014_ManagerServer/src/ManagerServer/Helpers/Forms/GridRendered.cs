@@ -28,9 +28,19 @@ namespace ManagerServer.Helpers.Forms
 
         public void Render(string propertyName, Guid? fileId, bool debitsCreditsColumn, bool unitPriceColumn, bool salesInvoiceItemColumn, bool taxLiabilityAccount, bool accountsReceivableAccount, bool accountsPayableAccount, bool retainedEarningsAccount, bool expenseCategoryFirst, bool amountColumn, bool purchaseInvoiceItemsColumn, bool discountColumn, bool inventoryOnHandAccount, bool notExposed1, bool accountColumn, bool qtyColumn, bool fixedAssets, bool capitalAccounts, bool workInProgressIncome, bool notExposed2, bool gainLossOnDisposal, bool employeeClearingAccount, bool payrollLiabilities, bool expenseClaims, bool billableExpenses, bool billableExpensesWithoutSubaccount, string currencyExpression, bool intangibleAssets, bool withholdingTax, bool freightIn, bool trackingCodes, Guid? customFields)
         {
-            // A call that turns on no column (the bank receipt form's) gets what a receipt's line needs: its account and amount.
+            // A call that turns on no column (the bank receipt form's) gets what a receipt's line needs: its account (a customer's
+            // too, with the invoice it settles) and amount.
             if (!(accountColumn || amountColumn || unitPriceColumn || qtyColumn || salesInvoiceItemColumn || purchaseInvoiceItemsColumn))
-                accountColumn = amountColumn = true;
+                accountColumn = amountColumn = accountsReceivableAccount = true;
+            // The contacts and sub-accounts a line may post to (their keys as its account), by the flags asking for them; the
+            // investments where the quantity (their units) shows.
+            var objects = h.Objects.Get(fileId.Value);
+            Manager.Model.Object[] Active<T>(bool on, Func<T, bool> inactive) where T : Manager.Model.Object =>
+                on ? objects.OfType<T>().Where(x => !inactive(x) && !x.IsFormDefault()).ToArray() : new Manager.Model.Object[0];
+            var customers = Active<Customer>(accountsReceivableAccount, x => x.Inactive);
+            var suppliers = Active<Supplier>(accountsPayableAccount, x => x.Inactive);
+            var subaccounts = new[] { (Strings.Accounts_receivable, customers), (Strings.Accounts_payable, suppliers), (Strings.EmployeeClearingAccount, Active<Employee>(employeeClearingAccount, x => x.Inactive)),
+                (Strings.CapitalAccounts, Active<CapitalAccount>(capitalAccounts, x => false)), (Strings.Investments, Active<Investment>(qtyColumn, x => false)) };
             // The columns in order: header and the cell writing the line's input.
             var columns = new List<(string Header, Action Cell)>();
             // Purchases pick from the purchase items; sales from the inventory items (the sales item autocomplete answers another shape).
@@ -42,7 +52,15 @@ namespace ManagerServer.Helpers.Forms
             if (!expenseCategoryFirst)
                 columns.Add(description);
             if (accountColumn)
-                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (accountsReceivableAccount, ChartOfAccounts.AccountsReceivable, Strings.Accounts_receivable), (accountsPayableAccount, ChartOfAccounts.AccountsPayable, Strings.Accounts_payable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand), (capitalAccounts, ChartOfAccounts.CapitalAccounts, Strings.CapitalAccounts) })));
+                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (accountsReceivableAccount, ChartOfAccounts.AccountsReceivable, Strings.Accounts_receivable), (accountsPayableAccount, ChartOfAccounts.AccountsPayable, Strings.Accounts_payable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand), (capitalAccounts, ChartOfAccounts.CapitalAccounts, Strings.CapitalAccounts) }, subaccounts)));
+            // The invoice a customer's (a supplier's) line settles, among the line's contact's invoices.
+            if (accountColumn && customers.Length + suppliers.Length > 0)
+                columns.Add((Strings.Invoice, () =>
+                {
+                    foreach (var (contacts, autocomplete) in new[] { (customers, new SalesInvoiceAutocomplete { FileID = fileId }.ToUrl()), (suppliers, new PurchaseInvoiceAutocomplete { FileID = fileId }.ToUrl()) }.Where(x => x.Item1.Length > 0))
+                        using (h.Span(dataBind: "visible: Account() != null && [" + string.Join(",", contacts.Select(x => "'" + x.Key + "'")) + "].indexOf(Account().id) >= 0"))
+                            h.Select2WithAutocomplete("Invoice", "Account() == null ? '' : Account().id", "width: 200px", autocomplete, Strings.Invoice);
+                }));
             if (expenseCategoryFirst)
                 columns.Add(description);
             if (qtyColumn)
@@ -104,11 +122,13 @@ namespace ManagerServer.Helpers.Forms
         void Picker(string field, string placeholder, string autocomplete) =>
             h.InputHidden(dataBind: "select2data: " + field, attribs: new[] { Tuple.Create("placeholder", placeholder), Tuple.Create("width", "200px"), Tuple.Create("autocomplete", autocomplete) });
 
-        /// <summary>The account: the business's balance sheet accounts (but control accounts) and profit and loss accounts, and the built-in accounts turned on.</summary>
-        void AccountPicker(Guid fileId, (bool On, Guid Key, string Name)[] builtIn)
+        /// <summary>The account: the business's balance sheet accounts (but control accounts) and profit and loss accounts, the
+        /// built-in accounts turned on, and the sub-accounts offered (each named after its control account).</summary>
+        void AccountPicker(Guid fileId, (bool On, Guid Key, string Name)[] builtIn, (string Group, Manager.Model.Object[] Items)[] subaccounts)
         {
             var objects = h.Objects.Get(fileId);
             var accounts = builtIn.Where(x => x.On).Select(x => (x.Key, x.Name))
+                .Concat(subaccounts.SelectMany(g => g.Items.Select(x => (x.Key, Name: g.Group + " — " + x))))
                 .Concat(objects.OfType<BalanceSheetAccount>().Where(x => !x.ControlAccount).Select(x => (x.Key, x.Name)))
                 .Concat(objects.OfType<ProfitAndLossStatementAccount>().Select(x => (x.Key, x.Name)))
                 .OrderBy(x => x.Name);
