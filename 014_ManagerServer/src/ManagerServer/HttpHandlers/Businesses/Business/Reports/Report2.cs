@@ -108,7 +108,50 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
                 return;
             }
             using (new Template(this, Name))
+            {
+                Parameters();
                 GetHtml(model);
+            }
+        }
+
+        /// <summary>What a report taking its parameters from the address shows above the sheet to choose them.</summary>
+        protected virtual void Parameters()
+        {
+        }
+
+        /// <summary>The chart of accounts' categories asked for, each a group of its accounts with the balances the ledger
+        /// holds, as the summary reads them (the postings up to `to`, a profit and loss account's from `from`), times sign,
+        /// each figure leading to its postings; Equity with the retained earnings of the profit and loss accounts.</summary>
+        protected List<GroupRow> Categories(DateTime? from, DateTime to, params (Manager.Model.Enums.ChartOfAccountsCategory Category, decimal Sign, bool Less)[] categories)
+        {
+            var accounts = Manager.Query.GeneralLedger.GeneralLedger.GetAccounts(Objects, FileID.Value);
+            var ledger = Manager.Query.GeneralLedgerAccounts2.GetAccountsWithTransactions(Objects, FileID.Value, Manager.Model.Enums.AccountingBasis.Accrual).ToDictionary(x => x.Key);
+            decimal Balance(Manager.Query.GeneralLedger.GeneralLedgerAccount a) => ledger.TryGetValue(a.Key, out var l)
+                ? l.Transactions.Where(t => t.Date <= to && (from == null || !a.IsProfitAndLossAccount || t.Date >= from)).Sum(t => t.BaseAmount) : 0;
+            return categories.Select(c =>
+            {
+                var rows = accounts.Where(a => a.Category == c.Category).Select(a => (Row)new SimpleRow
+                {
+                    Name = a.Name,
+                    ExcludeIfZero = true,
+                    Cells = { new Cell { Value = c.Sign * Balance(a), HttpHandler = new Summary.SummaryTransactions2 { FileID = FileID, Account = a.Key, From = a.IsProfitAndLossAccount ? from : null, To = to, Contra = c.Sign < 0 } } },
+                }).ToList();
+                if (c.Category == Manager.Model.Enums.ChartOfAccountsCategory.Equity)
+                    rows.Add(new SimpleRow { Name = "Retained earnings (current)", ExcludeIfZero = true, Cells = { new Cell { Value = c.Sign * accounts.Where(a => a.IsProfitAndLossAccount).Sum(Balance) } } });
+                return new GroupRow { Name = c.Category.ToString(), IsLess = c.Less, Rows = rows };
+            }).ToList();
+        }
+
+        /// <summary>The dates a report is for, chosen on the page itself (the address carries them).</summary>
+        protected void DateInputs(params (string Name, string Label, DateTime Value)[] dates)
+        {
+            using (Form(ToUrl(), method: "GET", style: "margin-bottom: 10px"))
+            {
+                InputHidden(name: "FileID", value: FileID.ToString());
+                foreach (var (name, label, value) in dates)
+                    Write(WebUtility.HtmlEncode(label) + " <input type=\"date\" name=\"" + name + "\" value=\"" + value.ToString("yyyy-MM-dd") + "\" /> ");
+                InputSubmit(@class: "btn btn-sm btn-default", value: ManagerServer.Globalization.Strings.View);
+            }
         }
 
         public void GetHtml() => GetHtml(GetViewModel());
