@@ -51,6 +51,15 @@ public sealed class CurrencyRevaluationTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task A_foreign_accounts_postings_show_in_its_currency_and_their_base_amounts_in_the_base_currency()
+    {
+        var (shop, _, _) = await Euros("Euro drill-down shop");
+        var links = Shop.Links(await shop.Admin.GetStringAsync(await Worksheet(shop, "2026-03-31")), "/foreign-currency-revaluation-worksheet-account-transactions");
+        Assert.Contains("1/15/2026 EUR 1,000.00 EUR 1,000.00", Shop.Strip(await shop.Admin.GetStringAsync(links[0])));
+        Assert.Contains("1/15/2026 $1,250.00 $1,250.00", Shop.Strip(await shop.Admin.GetStringAsync(links[1])));
+    }
+
+    [Fact]
     public async Task A_rate_set_for_one_transaction_values_its_posting_to_the_account_and_the_difference_is_a_currency_gain_or_loss()
     {
         var (shop, _, _) = await Euros("Transaction rate shop");
