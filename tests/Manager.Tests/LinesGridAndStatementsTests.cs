@@ -16,7 +16,7 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         var customer = await shop.Post("/customer-form", ("Name", "Acme"));
         await shop.Post("/billable-time-entry-form", ("Date", "2026-12-03"), ("Customer", customer), ("Description", "Consulting"), ("Hours", "4"), ("HourlyRate", "70"));
         var item = Regex.Match(await shop.Page("/new-sales-invoice-form?Customer=" + customer), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
-        await shop.Post("/new-sales-invoice-form?Customer=" + customer, ("Items", item));
+        var created = await shop.Admin.PostAsync(shop.Url("/new-sales-invoice-form?Customer=" + customer), Form(("Items", item)));
         var invoice = new ObjectStore().Get(shop.File).OfType<Manager.Model.SalesInvoice>().Single().Key.ToString();
 
         // The receipt form's lines offer the customer, and the invoice column the customer's invoices.
@@ -26,6 +26,7 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         Assert.Contains(invoice, await shop.Admin.GetStringAsync(invoices + "&FilterBy=" + customer));
         await shop.Post("/bank-receipt-form", ("Date", "2026-12-10"), ("BankAccount", shop.Bank), ("Lines[0].Account", customer), ("Lines[0].Invoice", invoice), ("Lines[0].Amount", "200"));
 
+        Assert.Contains("Total 280.00", Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location)));
         // 1,000 to start and 200 received; 4 hours at 70 billed (280), 80 still due.
         Assert.Contains("Assets Cash at bank 1,200.00 Accounts receivable 80.00 Total assets 1,280.00 Net assets 1,280.00 Equity Retained earnings 1,000.00 Retained earnings (current) 280.00 Total equity 1,280.00",
             Shop.Strip(await shop.Page("/balance-sheet-list?Date=2026-12-31")));
