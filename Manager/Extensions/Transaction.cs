@@ -109,6 +109,7 @@ namespace Manager.Extensions
         /// <summary>The line of the transaction the posting is made for.</summary>
         public Model.TransactionLine TransactionLine;
         public Guid? FixedAsset;
+        public Guid? IntangibleAsset;
         public Guid? Employee;
         public Guid? SpecialAccount;
         public Guid? Member;

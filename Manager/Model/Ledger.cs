@@ -51,8 +51,8 @@ namespace Manager.Model
         /// <summary>A line's posting (amount with its tax): an inventory item's to its sales (sale) or stock with the
         /// quantity moved (qtySign: out negative), a customer's or supplier's (the line's account is one) to the invoice it
         /// settles or their credits, an employee's to the employee clearing account, a member's to the member's capital
-        /// sub-account, else to the line's account (suspense when none). A line to disbursements
-        /// recoverable carries the disbursement.</summary>
+        /// sub-account, a fixed (intangible) asset's to its cost naming it, else to the line's account (suspense when none).
+        /// A line to disbursements recoverable carries the disbursement.</summary>
         internal static Transaction Line(GeneralLedgerContext c, Object o, TransactionType type, DateTime date, TransactionLine line, decimal amount, string description, string reference, Guid? currency, bool sale, int qtySign)
         {
             var t = Post(o, type, date, line.Account ?? ChartOfAccounts.Suspense, amount, line.Description ?? description, reference, currency);
@@ -69,6 +69,10 @@ namespace Manager.Model
                 (t.Account, t.Employee) = (ChartOfAccounts.EmployeeClearingAccount, line.Account);
             else if (line.Account != null && c.CapitalAccounts.ContainsKey(line.Account.Value))
                 (t.Account, t.Member, t.MemberAccount) = (ChartOfAccounts.CapitalAccounts, line.Account, line.MemberAccount ?? line.Account);
+            else if (line.Account != null && c.FixedAssets.ContainsKey(line.Account.Value))
+                (t.Account, t.FixedAsset) = (ChartOfAccounts.FixedAssets, line.Account);
+            else if (line.Account != null && c.Get<IntangibleAsset>(line.Account) != null)
+                (t.Account, t.IntangibleAsset) = (ChartOfAccounts.IntangibleAssets, line.Account);
             else
                 t.Item = line.Item;
             if (t.Account == ChartOfAccounts.DisbursementsRecoverable)

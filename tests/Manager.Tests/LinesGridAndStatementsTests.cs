@@ -4,8 +4,8 @@ using static Manager.Tests.ServerFixture;
 
 namespace Manager.Tests;
 
-/// <summary>A receipt against an invoice entered through the bank receipt form's lines grid, and the balance sheet and the
-/// profit and loss statement that show it.</summary>
+/// <summary>A receipt against an invoice entered through the bank receipt form's lines grid, a fixed asset bought through the
+/// cash payment form's, and the balance sheet and the profit and loss statement that show them.</summary>
 [Collection("server")]
 public sealed class LinesGridAndStatementsTests(ServerFixture server)
 {
@@ -26,9 +26,17 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         Assert.Contains(invoice, await shop.Admin.GetStringAsync(invoices + "&FilterBy=" + customer));
         await shop.Post("/bank-receipt-form", ("Date", "2026-12-10"), ("BankAccount", shop.Bank), ("Lines[0].Account", customer), ("Lines[0].Invoice", invoice), ("Lines[0].Amount", "200"));
 
+        // A van bought from the till: the cash payment form's lines offer the fixed asset, and its posting names it.
+        var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "500"));
+        var van = await shop.Post("/fixed-asset-form", ("Name", "Van"));
+        Assert.Contains("<option value=\"" + van + "\">Fixed Assets — Van", await shop.Page("/cash-payment-form"));
+        await shop.Post("/cash-payment-form", ("Date", "2026-12-12"), ("CashAccount", till), ("Payee", "Dealer"), ("Lines[0].Account", van), ("Lines[0].Amount", "300"));
+        Assert.Contains("Name Balance Van 300.00", Shop.Strip(await shop.Page("/summary-transactions2?To=2026-12-31&Account=" + Manager.Model.ChartOfAccounts.FixedAssets)));
+
         Assert.Contains("Total 280.00", Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location)));
-        // 1,000 to start and 200 received; 4 hours at 70 billed (280), 80 still due.
-        Assert.Contains("Assets Cash at bank 1,200.00 Accounts receivable 80.00 Total assets 1,280.00 Net assets 1,280.00 Equity Retained earnings 1,000.00 Retained earnings (current) 280.00 Total equity 1,280.00",
+        // 1,000 in the bank and 500 in the till to start, 200 received; 4 hours at 70 billed (280), 80 still due; 300 of the
+        // till spent on the van.
+        Assert.Contains("Assets Cash at bank 1,200.00 Cash on hand 200.00 Accounts receivable 80.00 Fixed assets, at cost 300.00 Total assets 1,780.00 Net assets 1,780.00 Equity Retained earnings 1,500.00 Retained earnings (current) 280.00 Total equity 1,780.00",
             Shop.Strip(await shop.Page("/balance-sheet-list?Date=2026-12-31")));
         Assert.Contains("Income Work in progress income 280.00 Net profit (loss) 280.00", Shop.Strip(await shop.Page("/profit-and-loss-statement-list?From=2026-01-01&To=2026-12-31")));
     }

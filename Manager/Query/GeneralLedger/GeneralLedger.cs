@@ -101,9 +101,10 @@ namespace Manager.Query.GeneralLedger
         /// an adjustment to profit.</summary>
         public bool IsCashFlowStatementIndirectMethodTransaction => IsCashTransaction;
 
+        /// <summary>On a posting to intangible assets, at cost: the asset.</summary>
+        public Guid? IntangibleAsset;
         // Kept on the copies the inventory revaluation worksheet makes; the ledger names none of these.
         public Guid? Division;
-        public Guid? IntangibleAsset;
         public Guid? PayslipEarningsItem;
         public Guid? PayslipDeductionItem;
         public Guid? PayslipContributionItem;
@@ -378,6 +379,7 @@ namespace Manager.Query.GeneralLedger
                 a == ChartOfAccounts.ExpenseClaims ? (a, t.ExpenseClaimPayer) :
                 a == CapitalAccounts ? (a, t.Member) :
                 a == ChartOfAccounts.FixedAssets || a == ChartOfAccounts.AccumulatedDepreciation ? (a, t.FixedAsset) :
+                a == ChartOfAccounts.IntangibleAssets ? (a, t.IntangibleAsset) :
                 a == ChartOfAccounts.EmployeeClearingAccount ? (a, t.Employee) :
                 a == ChartOfAccounts.Investments ? (a, t.Investment) :
                 (a, t.SpecialAccount);
@@ -412,6 +414,7 @@ namespace Manager.Query.GeneralLedger
                 BankAccount = t.BankAccount,
                 SpecialAccount = t.SpecialAccount,
                 FixedAsset = t.FixedAsset,
+                IntangibleAsset = t.IntangibleAsset,
                 Employee = t.Employee,
                 SalesInvoice = t.SalesInvoice,
                 PurchaseInvoice = t.PurchaseInvoice,
@@ -466,6 +469,8 @@ namespace Manager.Query.GeneralLedger
                     new GeneralLedgerAccount { Key = ChartOfAccounts.FixedAssets, Name = "Fixed assets, at cost", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.FixedAssets },
                     new GeneralLedgerAccount { Key = ChartOfAccounts.FixedAssetsAccumulatedDepreciation, Name = "Fixed assets, accumulated depreciation", Category = ChartOfAccountsCategory.Assets },
                 });
+            if (all.OfType<IntangibleAsset>().Any())
+                accounts.Add(new GeneralLedgerAccount { Key = ChartOfAccounts.IntangibleAssets, Name = "Intangible assets, at cost", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.IntangibleAssets });
             if (balances.ContainsKey(ChartOfAccounts.ExpenseClaims))
                 accounts.Add(new GeneralLedgerAccount { Key = ChartOfAccounts.ExpenseClaims, Name = "Expense claims", Category = ChartOfAccountsCategory.Liabilities });
             // The other built-in accounts, once the ledger posts to them.

@@ -13,9 +13,8 @@ namespace ManagerServer.Helpers.Forms
     /// input a column the flags turn on, each bound to the line's field of the same name, with a
     /// link removing a line and a button adding one. The account picker lists the business's
     /// accounts and the built-in accounts the flags name. Flags for accounts or columns the model's
-    /// lines and ledger do not hold (debits and credits, fixed and intangible assets, payroll,
-    /// expense claims, billable expenses and time, withholding tax, freight in, custom fields) are
-    /// accepted and show nothing.
+    /// lines and ledger do not hold (debits and credits, payroll, expense claims, billable expenses
+    /// and time, withholding tax, freight in, custom fields) are accepted and show nothing.
     /// </summary>
     internal sealed class GridRendered
     {
@@ -32,15 +31,16 @@ namespace ManagerServer.Helpers.Forms
             // too, with the invoice it settles) and amount.
             if (!(accountColumn || amountColumn || unitPriceColumn || qtyColumn || salesInvoiceItemColumn || purchaseInvoiceItemsColumn))
                 accountColumn = amountColumn = accountsReceivableAccount = true;
-            // The contacts and sub-accounts a line may post to (their keys as its account), by the flags asking for them; the
-            // investments where the quantity (their units) shows.
+            // The contacts, sub-accounts and assets a line may post to (their keys as its account), by the flags asking for them;
+            // the investments where the quantity (their units) shows.
             var objects = h.Objects.Get(fileId.Value);
             Manager.Model.Object[] Active<T>(bool on, Func<T, bool> inactive) where T : Manager.Model.Object =>
                 on ? objects.OfType<T>().Where(x => !inactive(x) && !x.IsFormDefault()).ToArray() : new Manager.Model.Object[0];
             var customers = Active<Customer>(accountsReceivableAccount, x => x.Inactive);
             var suppliers = Active<Supplier>(accountsPayableAccount, x => x.Inactive);
             var subaccounts = new[] { (Strings.Accounts_receivable, customers), (Strings.Accounts_payable, suppliers), (Strings.EmployeeClearingAccount, Active<Employee>(employeeClearingAccount, x => x.Inactive)),
-                (Strings.CapitalAccounts, Active<CapitalAccount>(capitalAccounts, x => false)), (Strings.Investments, Active<Investment>(qtyColumn, x => false)) };
+                (Strings.CapitalAccounts, Active<CapitalAccount>(capitalAccounts, x => false)), (Strings.Investments, Active<Investment>(qtyColumn, x => false)),
+                (Strings.FixedAssets, Active<FixedAsset>(fixedAssets, x => x.IsDisposed)), (Strings.IntangibleAssets, Active<IntangibleAsset>(intangibleAssets, x => false)) };
             // The columns in order: header and the cell writing the line's input.
             var columns = new List<(string Header, Action Cell)>();
             // Purchases pick from the purchase items; sales from the inventory items (the sales item autocomplete answers another shape).
@@ -52,7 +52,7 @@ namespace ManagerServer.Helpers.Forms
             if (!expenseCategoryFirst)
                 columns.Add(description);
             if (accountColumn)
-                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (accountsReceivableAccount, ChartOfAccounts.AccountsReceivable, Strings.Accounts_receivable), (accountsPayableAccount, ChartOfAccounts.AccountsPayable, Strings.Accounts_payable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand), (capitalAccounts, ChartOfAccounts.CapitalAccounts, Strings.CapitalAccounts) }, subaccounts)));
+                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand) }, subaccounts)));
             // The invoice a customer's (a supplier's) line settles, among the line's contact's invoices.
             if (accountColumn && customers.Length + suppliers.Length > 0)
                 columns.Add((Strings.Invoice, () =>
@@ -123,7 +123,8 @@ namespace ManagerServer.Helpers.Forms
             h.InputHidden(dataBind: "select2data: " + field, attribs: new[] { Tuple.Create("placeholder", placeholder), Tuple.Create("width", "200px"), Tuple.Create("autocomplete", autocomplete) });
 
         /// <summary>The account: the business's balance sheet accounts (but control accounts) and profit and loss accounts, the
-        /// built-in accounts turned on, and the sub-accounts offered (each named after its control account).</summary>
+        /// built-in accounts turned on, and the sub-accounts offered (each named after its control account; a control account,
+        /// accounts receivable, payable or capital, through them alone: a line posted to it bare stands in suspense).</summary>
         void AccountPicker(Guid fileId, (bool On, Guid Key, string Name)[] builtIn, (string Group, Manager.Model.Object[] Items)[] subaccounts)
         {
             var objects = h.Objects.Get(fileId);
