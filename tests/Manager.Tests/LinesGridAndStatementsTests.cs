@@ -5,7 +5,8 @@ using static Manager.Tests.ServerFixture;
 namespace Manager.Tests;
 
 /// <summary>A receipt against an invoice entered through the bank receipt form's lines grid, a fixed asset bought through the
-/// cash payment form's, and the balance sheet and the profit and loss statement that show them.</summary>
+/// cash payment form's, a journal entry to a built-in account, and the balance sheet and the profit and loss statement that
+/// show them.</summary>
 [Collection("server")]
 public sealed class LinesGridAndStatementsTests(ServerFixture server)
 {
@@ -33,11 +34,17 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         await shop.Post("/cash-payment-form", ("Date", "2026-12-12"), ("CashAccount", till), ("Payee", "Dealer"), ("Lines[0].Account", van), ("Lines[0].Amount", "300"));
         Assert.Contains("Name Balance Van 300.00", Shop.Strip(await shop.Page("/summary-transactions2?To=2026-12-31&Account=" + Manager.Model.ChartOfAccounts.FixedAssets)));
 
+        // A journal entry to Accounts receivable, picked among the ledger's accounts, with its customer.
+        var receivable = Manager.Model.ChartOfAccounts.AccountsReceivable.ToString();
+        Assert.Contains("<option value=\"" + receivable + "\">Accounts receivable", await shop.Page("/journal-entry-form"));
+        await shop.Post("/journal-entry-form", ("Date", "2026-12-14"), ("Narration", "Setup fee"), ("Lines[0].Account", receivable), ("Lines[0].AccountsReceivableCustomer", customer), ("Lines[0].Debit", "20"),
+            ("Lines[1].Account", shop.Sales.ToString()), ("Lines[1].Credit", "20"));
+
         Assert.Contains("Total 280.00", Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location)));
-        // 1,000 in the bank and 500 in the till to start, 200 received; 4 hours at 70 billed (280), 80 still due; 300 of the
-        // till spent on the van.
-        Assert.Contains("Assets Cash at bank 1,200.00 Cash on hand 200.00 Accounts receivable 80.00 Fixed assets, at cost 300.00 Total assets 1,780.00 Net assets 1,780.00 Equity Retained earnings 1,500.00 Retained earnings (current) 280.00 Total equity 1,780.00",
+        // 1,000 in the bank and 500 in the till to start, 200 received; 4 hours at 70 billed (280), 80 still due, and a fee
+        // of 20; 300 of the till spent on the van.
+        Assert.Contains("Assets Cash at bank 1,200.00 Cash on hand 200.00 Accounts receivable 100.00 Fixed assets, at cost 300.00 Total assets 1,800.00 Net assets 1,800.00 Equity Retained earnings 1,500.00 Retained earnings (current) 300.00 Total equity 1,800.00",
             Shop.Strip(await shop.Page("/balance-sheet-list?Date=2026-12-31")));
-        Assert.Contains("Income Work in progress income 280.00 Net profit (loss) 280.00", Shop.Strip(await shop.Page("/profit-and-loss-statement-list?From=2026-01-01&To=2026-12-31")));
+        Assert.Contains("Income Work in progress income 280.00 Sales 20.00 Net profit (loss) 300.00", Shop.Strip(await shop.Page("/profit-and-loss-statement-list?From=2026-01-01&To=2026-12-31")));
     }
 }

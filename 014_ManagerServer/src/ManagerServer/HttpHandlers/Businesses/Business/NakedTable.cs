@@ -46,9 +46,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
         protected override Column[] GetColumns() =>
             Fields.Select(x => new Column { Name = Business.Form.Words(x.Name), Type = Nullable.GetUnderlyingType(x.FieldType) ?? x.FieldType }).ToArray();
 
-        /// <summary>A referenced object shows by its name.</summary>
+        /// <summary>A referenced object shows by its name (a built-in account by the ledger's).</summary>
         object Value(FieldInfo field, object value) =>
-            value is Guid g && field.GetCustomAttribute<Manager.Model.Attributes.ReferencesAttribute>() != null ? Objects.Get(FileID.Value).SingleOrDefault(g)?.ToString() : value;
+            value is Guid g && field.GetCustomAttribute<Manager.Model.Attributes.ReferencesAttribute>() != null ? Objects.Get(FileID.Value).SingleOrDefault(g)?.ToString()
+                ?? Manager.Query.GeneralLedgerAccounts2.GetAccounts(Objects, FileID.Value).SingleOrDefault(x => x.Key == g)?.Name : value;
 
         protected override IEnumerable<Row> GetRows() =>
             Objects.Get(FileID.Value).OfType<T>().Where(x => !x.IsFormDefault()).OrderBy(x => x.ToString()).Select(o => new Row

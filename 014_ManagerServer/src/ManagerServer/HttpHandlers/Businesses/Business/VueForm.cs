@@ -271,8 +271,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 using (Select(id: name, name: name, style: style))
                 {
                     Option(value: "", text: "");
-                    // A tax code is one of the business's active ones (its own, the in-built ones it uses, UK VAT flat rate).
+                    // A tax code is one of the business's active ones (its own, the in-built ones it uses, UK VAT flat rate); an account
+                    // one of the ledger's (the built-in ones too: accounts receivable, cash at bank, …).
                     var options = references.Type == typeof(Manager.Model.TaxCode) ? this.GetActiveTaxCodes().Select(x => (x.Key, Text: x.Name))
+                        : references.Type == typeof(Manager.Query.GeneralLedger.IGeneralLedgerAccount) ? Manager.Query.GeneralLedgerAccounts2.GetAccounts(Objects, FileID.Value).Select(x => (x.Key, Text: x.Name))
                         : Objects.Get(FileID.Value).Where(x => references.Type.IsInstanceOfType(x) && !x.IsFormDefault()).Select(x => (x.Key, Text: x.ToString()));
                     foreach (var x in options.OrderBy(x => x.Text))
                         Option(value: x.Key.ToString(), selected: value is Guid g && g == x.Key, innerText: x.Text);
