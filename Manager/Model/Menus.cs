@@ -71,7 +71,7 @@ namespace Manager.Model
 
     // The objects of the settings lists the index names (report transformation labels, reporting categories, customer
     // portals, cash flow statement groups, forecasts) and of the tabs' plain pages (sales orders, delivery notes,
-    // purchase quotes; the balance sheet's and profit and loss statement's reports): no page reads a member of them.
+    // purchase quotes): no page reads a member of them.
 
     public sealed class ReportTransformationLabel : Object
     {
@@ -113,12 +113,17 @@ namespace Manager.Model
     {
     }
 
+    /// <summary>A balance sheet kept with the date it is at.</summary>
     public sealed class BalanceSheet : Object
     {
+        public DateTime Date;
     }
 
+    /// <summary>A profit and loss statement kept with its period.</summary>
     public sealed class ProfitAndLossStatement : Object
     {
+        public DateTime From;
+        public DateTime To;
     }
 }
 

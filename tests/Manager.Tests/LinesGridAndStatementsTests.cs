@@ -5,8 +5,8 @@ using static Manager.Tests.ServerFixture;
 namespace Manager.Tests;
 
 /// <summary>A receipt against an invoice entered through the bank receipt form's lines grid, a fixed asset bought through the
-/// cash payment form's, a journal entry to a built-in account, and the balance sheet and the profit and loss statement that
-/// show them.</summary>
+/// cash payment form's, a journal entry to a built-in account, and the balance sheet and the profit and loss statement, saved
+/// with their dates, that show them.</summary>
 [Collection("server")]
 public sealed class LinesGridAndStatementsTests(ServerFixture server)
 {
@@ -41,10 +41,13 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
             ("Lines[1].Account", shop.Sales.ToString()), ("Lines[1].Credit", "20"));
 
         Assert.Contains("Total 280.00", Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location)));
-        // 1,000 in the bank and 500 in the till to start, 200 received; 4 hours at 70 billed (280), 80 still due, and a fee
-        // of 20; 300 of the till spent on the van.
-        Assert.Contains("Assets Cash at bank 1,200.00 Cash on hand 200.00 Accounts receivable 100.00 Fixed assets, at cost 300.00 Total assets 1,800.00 Net assets 1,800.00 Equity Retained earnings 1,500.00 Retained earnings (current) 300.00 Total equity 1,800.00",
-            Shop.Strip(await shop.Page("/balance-sheet-list?Date=2026-12-31")));
-        Assert.Contains("Income Work in progress income 280.00 Sales 20.00 Net profit (loss) 300.00", Shop.Strip(await shop.Page("/profit-and-loss-statement-list?From=2026-01-01&To=2026-12-31")));
+        // Each statement saved with its dates, and viewed from its list. 1,000 in the bank and 500 in the till to start, 200
+        // received; 4 hours at 70 billed (280), 80 still due, and a fee of 20; 300 of the till spent on the van.
+        await shop.Post("/balance-sheet-form", ("Date", "2026-12-31"));
+        await shop.Post("/profit-and-loss-statement-form", ("From", "2026-01-01"), ("To", "2026-12-31"));
+        Assert.Contains("As at 12/31/2026 12/31/2026 Assets Cash at bank 1,200.00 Cash on hand 200.00 Accounts receivable 100.00 Fixed assets, at cost 300.00 Total assets 1,800.00 Net assets 1,800.00 Equity Retained earnings 1,500.00 Retained earnings (current) 300.00 Total equity 1,800.00",
+            Shop.Strip(await shop.Page(Shop.Links(await shop.Page("/balance-sheet-list"), "/balance-sheet-view").Single())));
+        Assert.Contains("For the period from 1/1/2026 to 12/31/2026 12/31/2026 Income Work in progress income 280.00 Sales 20.00 Net profit (loss) 300.00",
+            Shop.Strip(await shop.Page(Shop.Links(await shop.Page("/profit-and-loss-statement-list"), "/profit-and-loss-statement-view").Single())));
     }
 }

@@ -108,15 +108,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
                 return;
             }
             using (new Template(this, Name))
-            {
-                Parameters();
                 GetHtml(model);
-            }
-        }
-
-        /// <summary>What a report taking its parameters from the address shows above the sheet to choose them.</summary>
-        protected virtual void Parameters()
-        {
         }
 
         /// <summary>The chart of accounts' categories asked for, each a group of its accounts with the balances the ledger
@@ -140,18 +132,6 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
                     rows.Add(new SimpleRow { Name = "Retained earnings (current)", ExcludeIfZero = true, Cells = { new Cell { Value = c.Sign * accounts.Where(a => a.IsProfitAndLossAccount).Sum(Balance) } } });
                 return new GroupRow { Name = c.Category.ToString(), IsLess = c.Less, Rows = rows };
             }).ToList();
-        }
-
-        /// <summary>The dates a report is for, chosen on the page itself (the address carries them).</summary>
-        protected void DateInputs(params (string Name, string Label, DateTime Value)[] dates)
-        {
-            using (Form(ToUrl(), method: "GET", style: "margin-bottom: 10px"))
-            {
-                InputHidden(name: "FileID", value: FileID.ToString());
-                foreach (var (name, label, value) in dates)
-                    Write(WebUtility.HtmlEncode(label) + " <input type=\"date\" name=\"" + name + "\" value=\"" + value.ToString("yyyy-MM-dd") + "\" /> ");
-                InputSubmit(@class: "btn btn-sm btn-default", value: ManagerServer.Globalization.Strings.View);
-            }
         }
 
         public void GetHtml() => GetHtml(GetViewModel());
