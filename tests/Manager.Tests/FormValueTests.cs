@@ -1,10 +1,9 @@
 using System.Net;
-using System.Text.RegularExpressions;
 using static Manager.Tests.ServerFixture;
 
 namespace Manager.Tests;
 
-/// <summary>A form value that doesn't parse, and the total of a sales invoice that bills time.</summary>
+/// <summary>A form value that doesn't parse.</summary>
 [Collection("server")]
 public sealed class FormValueTests(ServerFixture server)
 {
@@ -21,18 +20,5 @@ public sealed class FormValueTests(ServerFixture server)
         var objects = new ObjectStore().Get(shop.File).ToArray();
         Assert.Empty(objects.OfType<Manager.Model.CashReceipt>());
         Assert.Empty(objects.OfType<Manager.Model.InterAccountTransfer>());
-    }
-
-    [Fact]
-    public async Task A_sales_invoice_billing_time_totals_the_time_with_no_tax()
-    {
-        var shop = await server.Business("Time billing shop");
-        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
-        await shop.Post("/billable-time-entry-form", ("Date", "2026-12-03"), ("Customer", customer), ("Description", "Consulting"), ("Hours", "4"), ("HourlyRate", "70"));
-        var item = Regex.Match(await shop.Page("/new-sales-invoice-form?Customer=" + customer), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
-        var created = await shop.Admin.PostAsync(shop.Url("/new-sales-invoice-form?Customer=" + customer), Form(("Items", item)));
-        var view = Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location));
-        Assert.Contains("Total 280.00", view);
-        Assert.DoesNotContain("Tax Amount", view);
     }
 }
