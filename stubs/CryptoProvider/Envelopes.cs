@@ -69,7 +69,7 @@ internal static unsafe partial class Exports
     /// <summary>KeyTransRecipientInfo for one recipient certificate.</summary>
     private static RecipientInfo Wrap(X509Certificate recipient, byte[] contentKey)
     {
-        var recipientKey = (ECPublicKeyParameters)recipient.GetPublicKey();
+        var recipientKey = (ECPublicKeyParameters)PublicKeyOf(recipient.CertificateStructure.SubjectPublicKeyInfo);
         var generator = new ECKeyPairGenerator("ECGOST3410");
         generator.Init(new ECKeyGenerationParameters(recipientKey.Parameters, Random));
         var ephemeral = generator.GenerateKeyPair();

@@ -478,9 +478,22 @@ internal static unsafe partial class Exports
                 ? new AlgorithmIdentifier(new DerObjectIdentifier(info.Algorithm.pszObjId), Asn1Object.FromByteArray(parameters))
                 : new AlgorithmIdentifier(new DerObjectIdentifier(info.Algorithm.pszObjId));
             var spki = new SubjectPublicKeyInfo(algorithm, Bytes(info.PublicKey.pbData, info.PublicKey.cbData));
-            *(nint*)a3 = Add(new KeyState { Public = PublicKeyFactory.CreateKey(spki) });
+            *(nint*)a3 = Add(new KeyState { Public = PublicKeyOf(spki) });
             return 1;
         });
+
+    /// <summary>
+    /// The key of a SubjectPublicKeyInfo. A GOST R 34.10-2012 key may name its curve alone (a one-element
+    /// parameter sequence, as OpenSSL writes a tc26 key); its digest then follows from the key's size.
+    /// </summary>
+    internal static AsymmetricKeyParameter PublicKeyOf(SubjectPublicKeyInfo spki)
+    {
+        var oid = spki.Algorithm.Algorithm;
+        if (oid.Id.StartsWith("1.2.643.7.1.1.1.") && spki.Algorithm.Parameters is Asn1Sequence { Count: 1 } parameters)
+            spki = new SubjectPublicKeyInfo(new AlgorithmIdentifier(oid, new DerSequence(parameters[0],
+                new DerObjectIdentifier(oid.Id == "1.2.643.7.1.1.1.2" ? "1.2.643.7.1.1.2.3" : "1.2.643.7.1.1.2.2"))), spki.PublicKey.GetBytes());
+        return PublicKeyFactory.CreateKey(spki);
+    }
 
     /// <summary>(hProv, keySpec, phUserKey)</summary>
     [UnmanagedCallersOnly]

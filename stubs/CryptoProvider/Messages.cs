@@ -9,7 +9,6 @@ using SignedData = Org.BouncyCastle.Asn1.Cms.SignedData;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
-using Org.BouncyCastle.Security;
 using BcAttribute = Org.BouncyCastle.Asn1.Cms.Attribute;
 using BcContentInfo = Org.BouncyCastle.Asn1.Cms.ContentInfo;
 using BcSignerInfo = Org.BouncyCastle.Asn1.Cms.SignerInfo;
@@ -422,7 +421,7 @@ internal static unsafe partial class Exports
             var spki = new SubjectPublicKeyInfo(
                 new AlgorithmIdentifier(new DerObjectIdentifier(keyInfo.Algorithm.pszObjId), Asn1Object.FromByteArray(parameters)),
                 Bytes(keyInfo.PublicKey.pbData, keyInfo.PublicKey.cbData));
-            var key = (ECPublicKeyParameters)PublicKeyFactory.CreateKey(spki);
+            var key = (ECPublicKeyParameters)PublicKeyOf(spki);
 
             var hashOid = signer.DigestAlgorithm.Algorithm.Id;
             var attributes = new Org.BouncyCastle.Asn1.Cms.AttributeTable(signer.AuthenticatedAttributes);
