@@ -152,6 +152,7 @@ internal static unsafe partial class Exports
                 5 => EncodeExtensions(info).GetEncoded(Asn1Encodable.Der),
                 6 => NameValue(*(int*)info, Blob(info + IntPtr.Size)).ToAsn1Object().GetEncoded(Asn1Encodable.Der),
                 7 => EncodeName(info).GetEncoded(Asn1Encodable.Der),
+                12 => EncodeAltNames(Marshal.PtrToStructure<CERT_ALT_NAME_INFO>(info)),
                 14 => EncodeKeyUsage(Marshal.PtrToStructure<CRYPT_BIT_BLOB>(info)),
                 22 => EncodeAttribute(Marshal.PtrToStructure<CRYPT_ATTRIBUTE>(info)),
                 27 => new DerInteger(*(int*)info).GetEncoded(Asn1Encodable.Der),
@@ -171,20 +172,44 @@ internal static unsafe partial class Exports
             {
                 // CRYPT_CSP_PROVIDER { dwKeySpec, pwszProviderName, Signature }
                 var provider = Marshal.PtrToStructure<CRYPT_CSP_PROVIDER>(info);
-                var providerName = new StringBuilder();
-                for (var p = (byte*)provider.pwszProviderName; ; p += Wide == Encoding.Unicode ? 2 : 4)
-                {
-                    var c = Wide == Encoding.Unicode ? *(ushort*)p : *(int*)p;
-                    if (c == 0) break;
-                    providerName.Append(char.ConvertFromUtf32(c));
-                }
-
-                return new DerSequence(new DerInteger(provider.dwKeySpec), new DerBmpString(providerName.ToString()),
+                return new DerSequence(new DerInteger(provider.dwKeySpec), new DerBmpString(WideAt(provider.pwszProviderName)),
                     new DerBitString(Bytes(provider.Signature.pbData, provider.Signature.cbData))).GetEncoded(Asn1Encodable.Der);
+            }
+            case "1.3.6.1.4.1.311.13.2.1":
+            {
+                // CRYPT_ENROLLMENT_NAME_VALUE_PAIR { pwszName, pwszValue }
+                var pair = Marshal.PtrToStructure<CRYPT_ENROLLMENT_NAME_VALUE_PAIR>(info);
+                return new DerSequence(new DerBmpString(WideAt(pair.pwszName)), new DerBmpString(WideAt(pair.pwszValue)))
+                    .GetEncoded(Asn1Encodable.Der);
             }
             default:
                 return null;
         }
+    }
+
+    /// <summary>A zero-terminated wide string (wchar_t: UTF-16 on Windows, UTF-32 elsewhere).</summary>
+    private static string WideAt(nint p)
+    {
+        var width = Wide == Encoding.Unicode ? 2 : 4;
+        var length = 0;
+        while (width == 2 ? *(ushort*)(p + length) != 0 : *(int*)(p + length) != 0) length += width;
+        return Wide.GetString((byte*)p, length);
+    }
+
+    /// <summary>
+    /// X509_ALTERNATE_NAME from CERT_ALT_NAME_INFO: its string entries (e-mail, DNS name, URL), each
+    /// CERT_ALT_NAME_* choice being the GeneralName tag plus one.
+    /// </summary>
+    private static byte[] EncodeAltNames(CERT_ALT_NAME_INFO info)
+    {
+        var names = new GeneralName[info.cAltEntry];
+        for (var i = 0; i < names.Length; i++)
+        {
+            var entry = Marshal.PtrToStructure<CERT_ALT_NAME_ENTRY>(info.rgAltEntry + i * Marshal.SizeOf<CERT_ALT_NAME_ENTRY>());
+            names[i] = new GeneralName(entry.dwAltNameChoice - 1, WideAt(entry.Value.pwszDNSName));
+        }
+
+        return new GeneralNames(names).GetEncoded(Asn1Encodable.Der);
     }
 
     /// <summary>PKCS_ATTRIBUTE: the attribute's OID and its values, each given DER-encoded.</summary>
