@@ -202,7 +202,7 @@ internal static unsafe partial class Exports
             if (Get<Provider>(a0)?.Reader != TokenName || context == null) return Fail(NteBadUid);
             var pair = IsTokenKey(id) ? KeyStorage.LoadContainer(id) : null;
             if (pair == null) return Fail(NteBadKeyset);
-            if (!SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(pair.Public).Equals(context.Certificate.CertificateStructure.SubjectPublicKeyInfo))
+            if (!SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(pair.Public).PublicKey.Equals(context.Certificate.CertificateStructure.SubjectPublicKeyInfo.PublicKey))
                 return Fail(NteBadKeyset);
             KeyStorage.AddCertificate(Path.Combine(CryptoProviderStandIn.Home, "token"), context.Raw, id);
             return 1;

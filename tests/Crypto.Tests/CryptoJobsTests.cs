@@ -19,7 +19,7 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     public sealed class Settings : ICrossCryptoSettings
     {
         public string TspServerAddress => "http://127.0.0.1:9/tsp";
-        public StoreLocation? StoreLocationDefault => StoreLocation.CurrentUser;
+        public StoreLocation? StoreLocationDefault { get; set; } = StoreLocation.CurrentUser;
         public int? MaxFileSizeInMemory => 1 << 20;
         public string TempFilePath => Path.GetTempPath();
         public bool? DisableCheckPrivateKeyDateValidity => true;
@@ -39,8 +39,10 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
             CryptoProviderStandIn.Install(_home.FullName);
             CryptoProviderStandIn.TokenPin = "12345678";
             IxdeTroFactory.Initialize();
-            IxdeTro = IxdeTroFactory.Create(new Settings(), this, this);
+            IxdeTro = IxdeTroFactory.Create(Settings, this, this);
         }
+
+        public Settings Settings { get; } = new();
 
         public IIxdeTro IxdeTro { get; }
 
@@ -234,6 +236,55 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void CertificateRequest_WithAltNamesAndMonths_TheIssuedCertificateSignsAndTakesEnvelopes()
+    {
+        var request = _ixdeTro.ReenroleManager.CreateCertificateRequest(new CertRequestParams
+        {
+            DN = "2.5.4.3=Agent Host,2.5.4.4=Хостов", LocalProvider = CspType.CryptoPro_GostR3410_2012_256, EKU = "1.3.6.1.5.5.7.3.2,1.3.6.1.5.5.7.3.1",
+            Password = "", Months = 15, StoreLocation = StoreLocation.LocalMachine,
+            AltNames = new List<KeyValuePair<string, string>> { new("DNS", "agent.example.test") }
+        });
+
+        var csr = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(request.BdRequest);
+        var altNames = Org.BouncyCastle.Asn1.X509.GeneralNames.FromExtensions(csr.GetRequestedExtensions(),
+            Org.BouncyCastle.Asn1.X509.X509Extensions.SubjectAlternativeName);
+        Assert.Equal("agent.example.test", Assert.Single(altNames.GetNames()).Name.ToString());
+        var period = csr.GetCertificationRequestInfo().Attributes.Cast<Org.BouncyCastle.Asn1.Asn1Encodable>()
+            .Select(Org.BouncyCastle.Asn1.Cms.Attribute.GetInstance).Single(a => a.AttrType.Id == "1.3.6.1.4.1.311.13.2.1");
+        Assert.Equal(new[] { "CpRaCertPeriod=15", "CpRaCertPeriodUnits=Months" }, period.AttrValues.Cast<Org.BouncyCastle.Asn1.Asn1Sequence>()
+            .Select(pair => $"{Org.BouncyCastle.Asn1.DerBmpString.GetInstance(pair[0])}={Org.BouncyCastle.Asn1.DerBmpString.GetInstance(pair[1])}"));
+
+        var certificate = _ixdeTro.CreateCertByPublicKeyBase64(Convert.ToBase64String(Issue(request.BdRequest)));
+        _ixdeTro.ReenroleManager.InstallCertificate(new InstallCertificateParams
+        {
+            Certificate = certificate, ContainerName = request.ContainerName, LocalProvider = CspType.CryptoPro_GostR3410_2012_256,
+            Password = "", StoreLocation = StoreLocation.LocalMachine
+        });
+
+        var content = Encoding.UTF8.GetBytes("signed and sealed for the agent host");
+        using var signature = new MemoryStream();
+        _ixdeTro.Sign.Pkcs7.Sign(new MemoryStream(content), signature, certificate);
+        signature.Position = 0;
+        Assert.True(Assert.Single(_ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream(content), signature).Signers).IsValidSign);
+        using var encrypted = new MemoryStream();
+        _ixdeTro.Encrypt.Pkcs7.Encrypt(new MemoryStream(content), encrypted, new[] { certificate },
+            cryptType: CryptType.BerEncoding, algorithm: CryptAlgorithm.GOST_R_3411_2012256);
+        encrypted.Position = 0;
+        using var decrypted = new MemoryStream();
+        _library.Settings.StoreLocationDefault = StoreLocation.LocalMachine;
+        try
+        {
+            _ixdeTro.Decrypt.Pkcs7.Decrypt(encrypted, decrypted, out _);
+        }
+        finally
+        {
+            _library.Settings.StoreLocationDefault = StoreLocation.CurrentUser;
+        }
+
+        Assert.Equal(content, decrypted.ToArray());
+    }
+
+    [Fact]
     public void CreateContainerDublicate_CopiesTheKey_TheCopySignsForTheOriginalCertificate()
     {
         var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
@@ -410,7 +461,10 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         Assert.Equal("Base CRL", parsed.Type);
     }
 
-    /// <summary>A certificate for the key of a PKCS#10 request, issued by a CA of the test's own.</summary>
+    /// <summary>
+    /// A certificate for the key of a PKCS#10 request, issued by a CA of the test's own; the key's parameters
+    /// name its curve alone, as OpenSSL writes a tc26 key.
+    /// </summary>
     private static byte[] Issue(byte[] request)
     {
         var csr = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(request);
@@ -422,7 +476,10 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         issuer.SetSubjectDN(csr.GetCertificationRequestInfo().Subject);
         issuer.SetNotBefore(DateTime.UtcNow.AddDays(-1));
         issuer.SetNotAfter(DateTime.UtcNow.AddYears(1));
-        issuer.SetPublicKey(csr.GetPublicKey());
+        var key = csr.GetCertificationRequestInfo().SubjectPublicKeyInfo;
+        issuer.SetSubjectPublicKeyInfo(new Org.BouncyCastle.Asn1.X509.SubjectPublicKeyInfo(new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(
+            key.Algorithm.Algorithm, new Org.BouncyCastle.Asn1.DerSequence(((Org.BouncyCastle.Asn1.Asn1Sequence)key.Algorithm.Parameters)[0])),
+            key.PublicKey.GetBytes()));
         return issuer.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory(
             "GOST3411-2012-256WITHECGOST3410-2012-256", ca.GenerateKeyPair().Private)).GetEncoded();
     }
