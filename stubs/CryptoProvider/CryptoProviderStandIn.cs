@@ -1,7 +1,8 @@
 // Stand-in for the native crypto provider (the CSP library behind NativeLibs.General.CryptoApi). It keeps
 // its own key containers and certificate stores in a directory, makes its own GOST R 34.10-2012 keys and
 // self-signed certificates, and does the hashing, signing and verifying with BouncyCastle. Licence
-// validation always answers that no valid licence is installed.
+// validation always answers that no valid licence is installed; once its trial has ended, signing and
+// encryption fail with error 1627.
 using System.Runtime.InteropServices;
 using System.Text;
 using Org.BouncyCastle.Asn1.CryptoPro;
@@ -60,6 +61,27 @@ public static unsafe class CryptoProviderStandIn
     /// opened; null (the default, unless TXCRYPTO_STANDIN_TOKEN_PIN names one) asks none.
     /// </summary>
     public static string TokenPin { get; set; } = Environment.GetEnvironmentVariable("TXCRYPTO_STANDIN_TOKEN_PIN");
+
+    /// <summary>Days the provider works on trial, with no licence, from its first use.</summary>
+    public const int TrialDays = 90;
+
+    /// <summary>
+    /// Whether the trial has ended: its first use is the date (yyyy-MM-dd) in first-use in the home directory,
+    /// written when it is first asked. No licence is ever valid here, so after the trial signing and
+    /// encryption fail.
+    /// </summary>
+    internal static bool TrialEnded()
+    {
+        var firstUse = Path.Combine(Home, "first-use");
+        if (!File.Exists(firstUse))
+        {
+            Directory.CreateDirectory(Home);
+            File.WriteAllText(firstUse, DateTime.UtcNow.ToString("yyyy-MM-dd"));
+        }
+
+        var started = DateTime.ParseExact(File.ReadAllText(firstUse).Trim(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+        return DateTime.UtcNow.Date - started > TimeSpan.FromDays(TrialDays);
+    }
 
     /// <summary>Name of the container that holds the stand-in's default signer key.</summary>
     public const string DefaultContainer = "standin-signer";

@@ -19,6 +19,8 @@ namespace CryptoProvider.StandIn;
 
 internal static unsafe partial class Exports
 {
+    /// <summary>The error of signing and encryption once the trial has ended (no licence is valid).</summary>
+    private const int LicenceExpired = 1627;
     private const int NteBadHash = unchecked((int)0x80090002);
     private const int NteBadAlgId = unchecked((int)0x80090008);
     private const int NteBadType = unchecked((int)0x8009000A);
@@ -440,6 +442,7 @@ internal static unsafe partial class Exports
     private static nint CryptSignHash(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             var hash = Get<HashState>(a0);
             if (hash == null) return Fail(NteBadHash);
             if (hash.Provider.Key == null) return Fail(NteNoKey);

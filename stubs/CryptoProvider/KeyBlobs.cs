@@ -287,7 +287,7 @@ internal static unsafe partial class Exports
     /// <summary>(hKey, hHash, final, flags, pbData, pdwDataLen, dwBufLen)</summary>
     [UnmanagedCallersOnly]
     private static nint CryptEncrypt(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
-        Run(() => Crypt(a0, true, a2 != 0, a4, (int*)a5, (int)a6));
+        Run(() => CryptoProviderStandIn.TrialEnded() ? Fail(LicenceExpired) : Crypt(a0, true, a2 != 0, a4, (int*)a5, (int)a6));
 
     /// <summary>(hKey, hHash, final, flags, pbData, pdwDataLen)</summary>
     [UnmanagedCallersOnly]

@@ -72,6 +72,7 @@ internal static unsafe partial class Exports
     private static nint CryptMsgOpenToEncode(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             if ((int)a2 == 3) return OpenEnveloped(a3, a5);
             if (((int)a2 & 0xFF) != 2) return Fail(CryptEInvalidMsgType);
             var info = Marshal.PtrToStructure<CMSG_SIGNED_ENCODE_INFO>(a3);
