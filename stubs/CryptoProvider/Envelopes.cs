@@ -69,7 +69,7 @@ internal static unsafe partial class Exports
     /// <summary>KeyTransRecipientInfo for one recipient certificate.</summary>
     private static RecipientInfo Wrap(X509Certificate recipient, byte[] contentKey)
     {
-        var recipientKey = (ECPublicKeyParameters)recipient.GetPublicKey();
+        var recipientKey = (ECPublicKeyParameters)PublicKeyOf(recipient.CertificateStructure.SubjectPublicKeyInfo);
         var generator = new ECKeyPairGenerator("ECGOST3410");
         generator.Init(new ECKeyGenerationParameters(recipientKey.Parameters, Random));
         var ephemeral = generator.GenerateKeyPair();
@@ -109,6 +109,7 @@ internal static unsafe partial class Exports
     private static nint CryptEncryptMessage(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             var envelope = new Envelope();
             for (var i = 0; i < (int)a1; i++)
             {

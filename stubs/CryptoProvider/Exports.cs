@@ -19,6 +19,8 @@ namespace CryptoProvider.StandIn;
 
 internal static unsafe partial class Exports
 {
+    /// <summary>The error of signing and encryption once the trial has ended (no licence is valid).</summary>
+    private const int LicenceExpired = 1627;
     private const int NteBadHash = unchecked((int)0x80090002);
     private const int NteBadAlgId = unchecked((int)0x80090008);
     private const int NteBadType = unchecked((int)0x8009000A);
@@ -440,6 +442,7 @@ internal static unsafe partial class Exports
     private static nint CryptSignHash(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             var hash = Get<HashState>(a0);
             if (hash == null) return Fail(NteBadHash);
             if (hash.Provider.Key == null) return Fail(NteNoKey);
@@ -478,9 +481,22 @@ internal static unsafe partial class Exports
                 ? new AlgorithmIdentifier(new DerObjectIdentifier(info.Algorithm.pszObjId), Asn1Object.FromByteArray(parameters))
                 : new AlgorithmIdentifier(new DerObjectIdentifier(info.Algorithm.pszObjId));
             var spki = new SubjectPublicKeyInfo(algorithm, Bytes(info.PublicKey.pbData, info.PublicKey.cbData));
-            *(nint*)a3 = Add(new KeyState { Public = PublicKeyFactory.CreateKey(spki) });
+            *(nint*)a3 = Add(new KeyState { Public = PublicKeyOf(spki) });
             return 1;
         });
+
+    /// <summary>
+    /// The key of a SubjectPublicKeyInfo. A GOST R 34.10-2012 key may name its curve alone (a one-element
+    /// parameter sequence, as OpenSSL writes a tc26 key); its digest then follows from the key's size.
+    /// </summary>
+    internal static AsymmetricKeyParameter PublicKeyOf(SubjectPublicKeyInfo spki)
+    {
+        var oid = spki.Algorithm.Algorithm;
+        if (oid.Id.StartsWith("1.2.643.7.1.1.1.") && spki.Algorithm.Parameters is Asn1Sequence { Count: 1 } parameters)
+            spki = new SubjectPublicKeyInfo(new AlgorithmIdentifier(oid, new DerSequence(parameters[0],
+                new DerObjectIdentifier(oid.Id == "1.2.643.7.1.1.1.2" ? "1.2.643.7.1.1.2.3" : "1.2.643.7.1.1.2.2"))), spki.PublicKey.GetBytes());
+        return PublicKeyFactory.CreateKey(spki);
+    }
 
     /// <summary>(hProv, keySpec, phUserKey)</summary>
     [UnmanagedCallersOnly]

@@ -9,7 +9,6 @@ using SignedData = Org.BouncyCastle.Asn1.Cms.SignedData;
 using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
-using Org.BouncyCastle.Security;
 using BcAttribute = Org.BouncyCastle.Asn1.Cms.Attribute;
 using BcContentInfo = Org.BouncyCastle.Asn1.Cms.ContentInfo;
 using BcSignerInfo = Org.BouncyCastle.Asn1.Cms.SignerInfo;
@@ -73,6 +72,7 @@ internal static unsafe partial class Exports
     private static nint CryptMsgOpenToEncode(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             if ((int)a2 == 3) return OpenEnveloped(a3, a5);
             if (((int)a2 & 0xFF) != 2) return Fail(CryptEInvalidMsgType);
             var info = Marshal.PtrToStructure<CMSG_SIGNED_ENCODE_INFO>(a3);
@@ -422,7 +422,7 @@ internal static unsafe partial class Exports
             var spki = new SubjectPublicKeyInfo(
                 new AlgorithmIdentifier(new DerObjectIdentifier(keyInfo.Algorithm.pszObjId), Asn1Object.FromByteArray(parameters)),
                 Bytes(keyInfo.PublicKey.pbData, keyInfo.PublicKey.cbData));
-            var key = (ECPublicKeyParameters)PublicKeyFactory.CreateKey(spki);
+            var key = (ECPublicKeyParameters)PublicKeyOf(spki);
 
             var hashOid = signer.DigestAlgorithm.Algorithm.Id;
             var attributes = new Org.BouncyCastle.Asn1.Cms.AttributeTable(signer.AuthenticatedAttributes);
