@@ -53,10 +53,13 @@ internal sealed class S3SessionRepairService : IS3SessionRepairService
         await repairGate.WaitAsync(cancellationToken);
         try
         {
-            // A usable S3 slot short-circuits unless force is set, and any leftover pending flag
-            // is cleared.
+            // A usable S3 slot short-circuits unless force is set: the stored session is loaded
+            // (a later start has it only stored), the source slot is selected again, and any
+            // leftover pending flag is cleared.
             if (!force && IsS3SlotUsable())
             {
+                sessionStateService.TryLoadFromRegistry(SessionSlot.S3);
+                sessionStateService.TryUseSlot(sourceSlot);
                 ClearRepairPending();
                 return true;
             }
