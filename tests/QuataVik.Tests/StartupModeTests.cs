@@ -106,6 +106,62 @@ public sealed class StartupModeTests
     }
 
     [Fact]
+    public async Task A_later_start_of_one_install_pairs_the_profile_folder_and_its_pairing_window_opens_a_local_profile_with_its_rules()
+    {
+        using var backEnd = LoopbackServer.StartBackEnd();
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var folder = Directory.CreateTempSubdirectory("quatavik-later-").FullName;
+        File.WriteAllText(Path.Combine(folder, "8501011234_novak.txt"), "known");
+        const string rule = """{"ruleId": "rc", "priority": 1, "selector": {"kind": "filename", "extract": {"pattern": "^(?<rc>\\d{10})_", "value": "rc"}}, "target": {"kind": "clientIdentifier", "typeCode": "RC"}}""";
+        (await http.PostAsync("/standin/profiles", new StringContent($$$"""
+            [{"IdExternalDataProfile": "{{{Guid.NewGuid()}}}", "Path": {{{JsonSerializer.Serialize(folder)}}}, "SyncRole": "SOURCE", "Bucket": "clinic", "Pairing": {"version": 2, "rules": [{{{rule}}}]}}]
+            """))).EnsureSuccessStatusCode();
+        (await http.PostAsync("/standin/clients", Json(new[] { new { IdClient = Guid.NewGuid(), Identifiers = new { RC = "8501011234" } } }))).EnsureSuccessStatusCode();
+
+        // The first start stores the S3 session the profiles are read with; the second has only what is stored.
+        for (var start = 1; start <= 2; start++)
+        {
+            var requestId = Guid.NewGuid();
+            (await http.PostAsync("/standin/requests", Json(new { IdPropojkaRequest = requestId, CommandData = new { SampleLimit = 10 } }))).EnsureSuccessStatusCode();
+            await StartAsync(Link("rundryrun", requestId, backEnd.Url));
+            var completion = (await CompletedAsync(http, requestId))["Completion"]!;
+            Assert.True((bool)completion["Success"]!, (string?)completion["Message"]);
+            Assert.Equal(1, (int)completion["Result"]!["summary"]!["paired"]!);
+        }
+
+        // A local profile of the folder with two rules, as the pairing window's New stores it (its editor's export).
+        var localRules = string.Join(", ", new[] { "rc", "rc-2" }.Select((id, index) => $$$"""
+            {"ruleId": "{{{id}}}", "priority": {{{index + 1}}}, "selector": {"kind": "filename", "extract": {"pattern": "^(?<rc>\\d{10})_",
+              "groups": [{"name": "rc", "type": "string"}], "value": "rc"}}, "target": {"kind": "ClientIdentifier", "typeCode": "RC"}}
+            """));
+        var (listed, rules) = await HeadlessApp.RunAsync(async () =>
+        {
+            var services = ((App)Application.Current!).Services;
+            var local = await services.GetRequiredService<ILocalProfileStore>().CreateAsync("scans", folder,
+                $$$"""
+                {"Pairing": {"version": 3, "targetAllowlist": [{"kind": "ClientIdentifier", "typeCode": "RC"}], "normalization": {"mode": "trimOnlyExact"},
+                  "resolution": {"mode": "priorityTiers"}, "rules": [{{{localRules}}}]}}
+                """);
+            var window = services.GetRequiredService<IViewFactory>().Create<PairingRulesWindow>();
+            window.Show();
+            var viewModel = (PairingRulesViewModel)window.DataContext!;
+            for (var attempt = 0; attempt < 50 && viewModel.Profiles.Count < 2; attempt++)
+            {
+                await Task.Delay(100);
+            }
+
+            viewModel.SelectedProfile = viewModel.Profiles.Single(profile => profile.ProfileId == local.IdExternalDataProfile);
+            var shown = (viewModel.Profiles.Count, viewModel.EditorRules.Select(row => row.RuleId).ToArray());
+            window.Close();
+            return shown;
+        });
+
+        // The profile the server holds and the local one, which opens with its rules.
+        Assert.Equal(2, listed);
+        Assert.Equal(["rc", "rc-2"], rules);
+    }
+
+    [Fact]
     public async Task A_getcurrentconfiguration_link_of_a_second_start_is_answered_by_the_running_daemon()
     {
         using var backEnd = LoopbackServer.StartBackEnd();

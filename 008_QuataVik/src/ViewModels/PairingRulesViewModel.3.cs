@@ -154,14 +154,21 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
     internal async Task RefreshLocalProfilesAsync()
     {
         if (_localProfileStore is null) return;
+        // The configured profiles are listed first: loaded later, they would clear the local ones.
+        LoadProfilesIfNeeded();
         foreach (var document in await _localProfileStore.ListAsync().ConfigureAwait(true))
         {
             // A local profile whose id is already listed is skipped, so configured profiles take
             // precedence over local documents.
             if (Profiles.Any(option => option.ProfileId == document.IdExternalDataProfile)) continue;
+            // The document's settings are the editor's export (file selection and policy); one that
+            // does not read back leaves the profile with no policy.
+            var stored = PairingPolicyJson.Import(document.SettingsJson);
+            var selection = stored.Selection;
             var profile = new ExternalDataProfileSettings(Profiles.Count + 1, document.IdExternalDataProfile, document.Path,
-                "", "", "", "", "", "", "", "", "", "", "", "", "", "", null, null, null);
-            Profiles.Add(new PairingProfileOption(document.IdExternalDataProfile, document.Name + " · " + document.IdExternalDataProfile.ToString("D") + " (local)", document.Path, null, null, profile));
+                "", "", "", "", "", "", "", "", selection.FileMask, selection.FileExclude, selection.FolderRegexMask, selection.FolderRegexExclude,
+                selection.FileRegexMask, selection.FileRegexExclude, selection.DateCreatedMin, selection.DateCreatedMax, selection.MaxFileSizeBytes, stored.Pairing);
+            Profiles.Add(new PairingProfileOption(document.IdExternalDataProfile, document.Name + " · " + document.IdExternalDataProfile.ToString("D") + " (local)", document.Path, stored.Pairing, null, profile));
         }
     }
 
