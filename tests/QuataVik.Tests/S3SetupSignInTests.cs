@@ -24,7 +24,8 @@ public sealed class S3SetupSignInTests
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         (await http.PostAsync("/standin/users", new StringContent("""[{"Email": "lekar@klinika.test", "Password": "tajne heslo"}]"""))).EnsureSuccessStatusCode();
         var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
-        services.GetRequiredService<IAppConfig>().Set("ApiCore:Url", backEnd.Url + "/");
+        // The back end's URL as an earlier start kept it (on Linux the prefs file), no setting naming it.
+        services.GetRequiredService<IRegistryStore>().Set(@"Software\Torterex\Propojka", "ApiCoreUrl", backEnd.Url + "/");
         var session = services.GetRequiredService<ISessionStateService>();
         var wizard = services.GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
         try
@@ -67,7 +68,7 @@ public sealed class S3SetupSignInTests
         (await http.PostAsync("/standin/profiles", new StringContent(System.Text.Json.JsonSerializer.Serialize(new[]
         {
             new { IdExternalDataProfile = profile, Name = "Rentgen", Path = folder,
-                  SyncRole = "SOURCE", Bucket = "clinic", AccessKey = "key", SecretKey = "secret", StorageEndpoint = s3.Url },
+                  SyncRole = "SOURCE", Bucket = "Clinic", AccessKey = "key", SecretKey = "secret", StorageEndpoint = s3.Url },
         })))).EnsureSuccessStatusCode();
         // The session slots the sign-in stores are read back from the registry (held in memory).
         var services = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(new MemoryRegistry()).BuildServiceProvider();

@@ -631,14 +631,15 @@ public sealed class S3SetupWizardViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// The first key that holds a value wins, in the order shown. An empty string counts as a value
+    /// The first key that holds a value wins, in the order shown; the last is the URL the app keeps
+    /// with its sessions (the registry, or its prefs file). An empty string counts as a value
     /// and stops the fallback, and callers then treat it as no URL.
     /// </summary>
     private string? ResolveApiCoreUrl() =>
         _appConfig.Get<string>("ApiCore:Url")
         ?? _appConfig.Get<string>("ApiCoreUrl")
         ?? _appConfig.Get<string>("GlobalSettings:ApiCoreUrl")
-        ?? _appConfig.Get<string>("Software/Torterex/Propojka:ApiCoreUrl");
+        ?? _registryStore.Get(RegistryPath, "ApiCoreUrl");
 
     /// <summary>
     /// Any id not listed, including Done, produces the summary.
@@ -801,7 +802,8 @@ public sealed class S3SetupWizardViewModel : ViewModelBase
 
         // The bucket is read in the same order Refresh uses: the profile's bucket first, then the
         // first configured profile's bucket.
-        var bucket = (profile.Bucket ?? _appConfig.Get<string>("ExternalDataProfiles:0:Bucket"))?.Trim();
+        // Bucket names are lowercased, as the watchers and the S3 connection resolver use them.
+        var bucket = (profile.Bucket ?? _appConfig.Get<string>("ExternalDataProfiles:0:Bucket"))?.Trim().ToLowerInvariant();
         if (string.IsNullOrWhiteSpace(bucket))
         {
             SetStepError(PropojkaSetupStepId.Storage, "The profile names no bucket yet.");
