@@ -45,7 +45,13 @@ The PropojkaRequest queue is held in memory:
   GET  /api/Devices/GetPropojkaDeviceProfiles|GetPropojkaDeviceProfile?idDevice=  -> the device's
        external data profiles (those of /standin/profiles), one with the storage endpoint for the single one;
        with ?idEquipment= the profile of that id
-  POST /api/Devices/SavePropojkaDeviceProfile  a profile (by IdExternalDataProfile) saved over the stored one, keys kept
+  POST /api/Devices/SavePropojkaDeviceProfile  a profile (by IdExternalDataProfile) saved over the stored one, keys kept;
+       one not stored (the external data profile window's Create: no IdExternalDataProfile, its new id in IdDevice)
+       is added, owned by the device IdExternalDataDeviceKey names
+  POST /api/Propojka/InsertExternalDataRequest  a file the agent uploaded (profile, object key, metadata envelope):
+       kept, and paired to a client by its profile's pairing policy; a metadata document over the global settings'
+       MaxFileMetadataJsonBytes -> 413 {"codeType": "FILE_METADATA_TOO_LARGE"}, an unknown profile -> 404
+  GET  /standin/external-data         the files inserted so far, with their pairing outcome
 (the agent's calls come under /api/, in any case). Agent calls must carry the user: a bearer token, or on
 loopback the agent's user-id header (401 otherwise). Unknown requests and paths get 404.
 
@@ -77,6 +83,7 @@ COMPANY = str(uuid.uuid4())
 GLOBAL_SETTINGS = {"UpdateEnabled": False, "UpdateUrl": ""}
 DEVICE_SETTINGS = {"IsServiceEnabled": True, "IsSyncActive": True}
 DEVICES = {}
+EXTERNAL_DATA = []
 HERE = os.path.dirname(os.path.abspath(__file__))
 
 
@@ -251,6 +258,8 @@ class Handler(BaseHTTPRequestHandler):
             return self._send(200 if submission else 404, submission or {"message": "unknown submission"})
         if path.startswith("/standin/sign-batches/"):
             return self._send(200, self._batch(path.rsplit("/", 1)[1]))
+        if path == "/standin/external-data":
+            return self._send(200, EXTERNAL_DATA)
         if path.startswith("/standin/requests/"):
             key = path.rsplit("/", 1)[1].lower()
             if key in REQUESTS:
@@ -348,7 +357,8 @@ class Handler(BaseHTTPRequestHandler):
             path = path[len("/api"):]
         # Routes match in any case, as on the ASP.NET Core back end.
         path = next((route for route in ("/Propojka/GetPropojkaRequestAndSetDeviceId", "/Devices/DryRunPropojkaPairing",
-                                          "/Propojka/GetSetCreateDeviceSettings", "/Devices/SavePropojkaDeviceProfile")
+                                          "/Propojka/GetSetCreateDeviceSettings", "/Devices/SavePropojkaDeviceProfile",
+                                          "/Propojka/InsertExternalDataRequest")
                      + SIGN_ROUTES + SUBMISSION_ROUTES + ("/POS/GetRequestData", "/POS/UpdateRequest", "/PaymentTerminal/UpdateRequest") if route.lower() == path.lower()), path)
         body = self._body()
         if path == "/standin/requests":
@@ -423,12 +433,25 @@ class Handler(BaseHTTPRequestHandler):
             data = json.dumps(request["CommandData"]).encode("utf-8")
             return self._send(200, {"commandDataBase64": base64.b64encode(data).decode("ascii")})
         if path == "/Devices/SavePropojkaDeviceProfile":
-            key = str(field(body, "IdExternalDataProfile")).lower()
+            key = str(field(body, "IdExternalDataProfile") or field(body, "IdDevice")).lower()
             stored = next((p for p in PROFILES if str(p.get("IdExternalDataProfile")).lower() == key), None)
             if stored is None:
-                return self._send(404, {"message": "unknown profile"})
-            stored.update({k: v for k, v in body.items() if k not in ("AccessKey", "SecretKey", "IdDevice")})
+                stored = {"IdExternalDataProfile": key, "IdDevice": field(body, "IdExternalDataDeviceKey")}
+                PROFILES.append(stored)
+            stored.update({k: v for k, v in body.items() if k not in ("AccessKey", "SecretKey", "IdDevice", "IdExternalDataProfile")})
             return self._send(200, True)
+        if path == "/Propojka/InsertExternalDataRequest":
+            profile = next((p for p in PROFILES if str(p.get("IdExternalDataProfile")).lower() == str(field(body, "IdExternalDataProfile")).lower()), None)
+            if profile is None:
+                return self._send(404, {"message": "unknown profile"})
+            metadata = field(body, "FileMetadataJson") or ""
+            cap = GLOBAL_SETTINGS.get("MaxFileMetadataJsonBytes")
+            if cap and len(metadata.encode("utf-8")) > cap:
+                return self._send(413, {"codeType": "FILE_METADATA_TOO_LARGE", "message": "the file metadata is over %d bytes" % cap})
+            envelope = json.loads(metadata) if metadata else {}  # the file's metadata envelope, as the agent composed it
+            paired = dry_run({"pairing": profile.get("Pairing"), "files": [{"displayName": field(body, "FileName"), "fileMetadataEnvelope": envelope}]})["results"][0]
+            EXTERNAL_DATA.append({**body, "IdExternalData": str(uuid.uuid4()), "Outcome": paired["outcome"], "IdClient": paired["idClient"]})
+            return self._send(200, EXTERNAL_DATA[-1]["IdExternalData"])
         if path == "/Propojka/GetSetCreateDeviceSettings":
             return self._send(200, self._device(body))
         if path == "/Devices/DryRunPropojkaPairing":
