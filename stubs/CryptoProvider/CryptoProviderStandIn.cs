@@ -66,19 +66,14 @@ public static unsafe class CryptoProviderStandIn
     public const int TrialDays = 90;
 
     /// <summary>
-    /// Whether the trial has ended: its first use is the date (yyyy-MM-dd) in first-use in the home directory,
-    /// written when it is first asked. No licence is ever valid here, so after the trial signing and
-    /// encryption fail.
+    /// Whether the trial has ended: its first use is the date (yyyy-MM-dd) in first-use in the home directory;
+    /// a home without one (the default) is within its trial. No licence is ever valid here, so after the
+    /// trial signing and encryption fail.
     /// </summary>
     internal static bool TrialEnded()
     {
         var firstUse = Path.Combine(Home, "first-use");
-        if (!File.Exists(firstUse))
-        {
-            Directory.CreateDirectory(Home);
-            File.WriteAllText(firstUse, DateTime.UtcNow.ToString("yyyy-MM-dd"));
-        }
-
+        if (!File.Exists(firstUse)) return false;
         var started = DateTime.ParseExact(File.ReadAllText(firstUse).Trim(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
         return DateTime.UtcNow.Date - started > TimeSpan.FromDays(TrialDays);
     }
