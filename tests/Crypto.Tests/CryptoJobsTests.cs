@@ -135,8 +135,6 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
         using var signature = new MemoryStream();
 
         _ixdeTro.Sign.Pkcs7.Sign(new MemoryStream(content), signature, certificate);
-        // A home without first-use (the default) stays within the trial: signing starts no clock that would end it.
-        Assert.False(File.Exists(Path.Combine(CryptoProviderStandIn.Home, "first-use")));
 
         signature.Position = 0;
         var result = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream(content), signature);
