@@ -39,6 +39,9 @@ public sealed class FormRulesTests(ServerFixture server)
         var update = await clerk.PostAsync(shop.Url("/sales-invoice-form?Key=" + key), Form(("Description", "Changed")));
         Assert.Equal(HttpStatusCode.BadRequest, update.StatusCode);
         Assert.Equal("You don't have a permission to update this object.", await update.Content.ReadAsStringAsync());
+        // Nor on a page that stands under no tab (the bank account's form).
+        var bank = await clerk.PostAsync(shop.Url("/bank-account-form?Key=" + shop.Bank), Form(("Key", shop.Bank), ("Name", "Changed")));
+        Assert.Equal(HttpStatusCode.BadRequest, bank.StatusCode);
         // The list shows the invoice and leaves the default out.
         var list = await shop.Page("/sales-invoices");
         Assert.Contains(key.ToString(), list);

@@ -89,16 +89,17 @@ namespace ManagerServer
             if (permissions.AccessType == Manager.Model.AccessType.None)
                 throw new HttpException(403);
             // With limited access, a form's POST (a new object without Key, else an update) or a batch operation's (a
-            // delete) on the pages of a tab goes no further than the actions permitted on that tab (none where not granted).
+            // delete) on the pages of a tab goes no further than the actions permitted on that tab (none where not granted),
+            // on a page of no tab (a bank account's, a cash receipt's) no further than the user's permitted actions.
             if (page.Request.Method == "POST" && page is B.Form or B.BatchOperations && permissions.AccessType == Manager.Model.AccessType.CustomAccess)
             {
                 var tabs = TabsExtensions.GetTabs(page, false, business.Value).GetAll().Select(x => (x.Name, Namespace: x.HttpHandler.GetType().Namespace))
                     .Where(x => page.GetType().Namespace == x.Namespace || page.GetType().Namespace.StartsWith(x.Namespace + ".")).OrderByDescending(x => x.Namespace.Length).ToArray();
                 var granted = new BusinessPermissions(page, business.Value, permissions).Tabs;
-                var actions = tabs.Where(x => x.Namespace == tabs[0].Namespace && granted.ContainsKey(x.Name)).Select(x => granted[x.Name]).Min();
+                var actions = tabs.Length == 0 ? permissions.PermittedActions : tabs.Where(x => x.Namespace == tabs[0].Namespace && granted.ContainsKey(x.Name)).Select(x => granted[x.Name]).Min();
                 var (needed, action) = page is B.BatchOperations ? (Manager.Model.PermittedActions.View_Create_Update_Delete, "delete")
                     : page.Key == null ? (Manager.Model.PermittedActions.View_Create, "create") : (Manager.Model.PermittedActions.View_Create_Update, "update");
-                if (tabs.Length > 0 && !(actions <= needed))
+                if (!(actions <= needed))
                 {
                     page.Response.StatusCode = 400;
                     page.Response.Write("You don't have a permission to " + action + " this object.");
