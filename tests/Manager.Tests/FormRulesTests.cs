@@ -15,6 +15,8 @@ public sealed class FormRulesTests(ServerFixture server)
         await shop.Post("/lock-date-form?Key=" + Manager.Serialization.LockDate, ("Date", "2026-06-30"));
         var defaultKey = Manager.Serialization.GetGuidByType(typeof(Manager.Model.SalesInvoice));
         await shop.Post("/sales-invoice-form?Key=" + defaultKey, ("To", customer), ("Description", "Net 30 days"));
+        var bankDefault = Manager.Serialization.GetGuidByType(typeof(Manager.Model.BankAccount)).ToString();
+        await shop.Post("/bank-account-form?Key=" + bankDefault, ("Key", bankDefault), ("Name", "Bank (default)"));
 
         await shop.Post("/users", ("Name", "clerk"), ("Username", "clerk"), ("Password", "pw"), ("Type", "Restricted"), ("Businesses", shop.File.ToString()));
         var user = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.User>().Single(x => x.Username == "clerk").Key;
@@ -24,7 +26,9 @@ public sealed class FormRulesTests(ServerFixture server)
         await clerk.PostAsync("/login", Form(("Username", "clerk"), ("Password", "pw")));
 
         // The bank accounts the clerk was given are offered (the tab's one name on both sides).
-        Assert.Contains("Main bank", await clerk.GetStringAsync(shop.Url("/bank-account-autocomplete")));
+        var banks = await clerk.GetStringAsync(shop.Url("/bank-account-autocomplete"));
+        Assert.Contains("Main bank", banks);
+        Assert.DoesNotContain("Bank (default)", banks);
         // A new invoice starts from the default; dated before the lock date it is refused.
         Assert.Contains("value=\"Net 30 days\"", await clerk.GetStringAsync(shop.Url("/sales-invoice-form")));
         var locked = await clerk.PostAsync(shop.Url("/sales-invoice-form"), Form(("IssueDate", "2026-03-01"), ("Lines[0].Amount", "100")));

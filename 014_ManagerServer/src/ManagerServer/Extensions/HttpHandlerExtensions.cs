@@ -76,7 +76,7 @@ namespace ManagerServer.Extensions
 
         internal static BankAccount[] GetBankAccountsAfterUserPermissions(this HttpHandler httpHandler)
         {
-            var bankAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<BankAccount>().ToArray();
+            var bankAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<BankAccount>().Where(x => !x.IsFormDefault()).ToArray();
             var userPermissions = httpHandler.GetCurrentUserPermissions();
 
             if (userPermissions.AccessType == AccessType.CustomAccess)
@@ -97,7 +97,7 @@ namespace ManagerServer.Extensions
 
         internal static CashAccount[] GetCashAccountsAfterUserPermissions(this HttpHandler httpHandler)
         {
-            var cashAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<CashAccount>().ToArray();
+            var cashAccounts = httpHandler.Objects.Get(httpHandler.FileID.Value).OfType<CashAccount>().Where(x => !x.IsFormDefault()).ToArray();
             var userPermissions = httpHandler.GetCurrentUserPermissions();
 
             if (userPermissions.AccessType == AccessType.CustomAccess)
