@@ -21,7 +21,8 @@ public sealed class FormRulesTests(ServerFixture server)
         await shop.Post("/users", ("Name", "clerk"), ("Username", "clerk"), ("Password", "pw"), ("Type", "Restricted"), ("Businesses", shop.File.ToString()));
         var user = new ObjectStore().Get(Guid.Empty).OfType<Manager.Model.User>().Single(x => x.Username == "clerk").Key;
         await shop.Admin.PostAsync("/user-permission-form?BusinessID=" + shop.File + "&UserID=" + user, Form(("AccessType", "CustomAccess"), ("PermittedActions", "View_Create"),
-            ("User", user.ToString()), ("Business", shop.File.ToString()), ("SalesInvoices", "true"), ("BankAndCashAccounts", "true")));
+            ("User", user.ToString()), ("Business", shop.File.ToString()), ("SalesInvoices", "true"), ("BankAndCashAccounts", "true"), ("BankAccounts2", shop.Bank)));
+        await shop.Post("/bank-account-form", ("Name", "Other bank"));
         var clerk = server.Client();
         await clerk.PostAsync("/login", Form(("Username", "clerk"), ("Password", "pw")));
 
@@ -29,6 +30,9 @@ public sealed class FormRulesTests(ServerFixture server)
         var banks = await clerk.GetStringAsync(shop.Url("/bank-account-autocomplete"));
         Assert.Contains("Main bank", banks);
         Assert.DoesNotContain("Bank (default)", banks);
+        var tab = await clerk.GetStringAsync("/bank-and-cash-accounts?FileID=" + HttpFramework.Serialization.BytesToUrlString(System.Text.Encoding.UTF8.GetBytes(shop.File.ToString("N"))));
+        Assert.Contains("Main bank", tab);
+        Assert.DoesNotContain("Other bank", tab);
         // A new invoice starts from the default; dated before the lock date it is refused.
         Assert.Contains("value=\"Net 30 days\"", await clerk.GetStringAsync(shop.Url("/sales-invoice-form")));
         var locked = await clerk.PostAsync(shop.Url("/sales-invoice-form"), Form(("IssueDate", "2026-03-01"), ("Lines[0].Amount", "100")));

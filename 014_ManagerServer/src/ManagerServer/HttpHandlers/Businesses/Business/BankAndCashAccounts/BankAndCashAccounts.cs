@@ -9,7 +9,7 @@ using Manager.Model;
 using GeneralLedger = Manager.Query.GeneralLedger.GeneralLedger;
 
 /// <summary>
-/// The business's bank and cash accounts with their balances in the ledger, each kind under the title of its own list
+/// The business's bank and cash accounts (those given to a user with limited access) with their balances in the ledger, each kind under the title of its own list
 /// (converting an account from one kind into the other comes back here).
 /// </summary>
 internal sealed class BankAndCashAccounts : BusinessTemplate
@@ -18,11 +18,10 @@ internal sealed class BankAndCashAccounts : BusinessTemplate
 
     protected override void InnerGet2()
     {
-        var objects = Objects.Get(BusinessKey);
         foreach (var (title, list, accounts, control) in new (string, HttpHandler, Manager.Model.Object[], System.Guid)[]
         {
-            (Strings.BankAccounts, new BankAccounts.BankAccounts { FileID = BusinessKey }, objects.OfType<BankAccount>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Name).ToArray(), GeneralLedger.CashAtBank),
-            (Strings.CashAccounts, new CashAccounts.CashAccounts { FileID = BusinessKey }, objects.OfType<CashAccount>().Where(o => !o.IsFormDefault()).OrderBy(x => x.Name).ToArray(), GeneralLedger.CashOnHand),
+            (Strings.BankAccounts, new BankAccounts.BankAccounts { FileID = BusinessKey }, this.GetBankAccountsAfterUserPermissions().OrderBy(x => x.Name).ToArray(), GeneralLedger.CashAtBank),
+            (Strings.CashAccounts, new CashAccounts.CashAccounts { FileID = BusinessKey }, this.GetCashAccountsAfterUserPermissions().OrderBy(x => x.Name).ToArray(), GeneralLedger.CashOnHand),
         })
         {
             var balances = GeneralLedger.GetSubaccountBalances(Objects, BusinessKey, control);
