@@ -332,7 +332,11 @@ public sealed class BusinessPageTests(ServerFixture server)
         var cash = await Create(admin, "/cash-account-form", file, ("Name", "Till"));
         var gone = await Create(admin, "/inter-account-transfer-form", file, ("Date", "2026-03-15"), ("PaidFrom", bank), ("ReceivedIn", cash), ("Amount", "200"), ("Description", "Float"));
         await Create(admin, "/inter-account-transfer-form", file, ("Date", "2026-03-16"), ("PaidFrom", cash), ("ReceivedIn", bank), ("Amount", "50"));
-        Assert.Contains("2026-03-15 Float 200.00", await admin.GetStringAsync("/inter-account-transfer-batch-operations?FileID=" + file));
+        // The form's defaults (kept under the type's key) are no transfer to delete.
+        await admin.PostAsync("/inter-account-transfer-form?Key=" + Manager.Serialization.GetGuidByType(typeof(Manager.Model.InterAccountTransfer)) + "&FileID=" + file, Form(("PaidFrom", bank), ("ReceivedIn", cash), ("Description", "Default")));
+        var batch = await admin.GetStringAsync("/inter-account-transfer-batch-operations?FileID=" + file);
+        Assert.Contains("2026-03-15 Float 200.00", batch);
+        Assert.DoesNotContain("Default", batch);
 
         Assert.Equal("1", await (await admin.PostAsync("/inter-account-transfer-batch-operations?FileID=" + file, Form(("Keys", gone)))).Content.ReadAsStringAsync());
         Assert.Matches("Main bank</td><td[^>]*><a[^>]*>50.00", await admin.GetStringAsync("/summary?FileID=" + file));

@@ -12,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
     }
 
     /// <summary>
-    /// Every stored T with a box to tick; the ticked ones (posted as Keys) are deleted together.
+    /// Every stored T (but the form's defaults) with a box to tick; the ticked ones (posted as Keys) are deleted together.
     /// </summary>
     public abstract class BatchOperations<T> : BatchOperations where T : Manager.Model.Object
     {
@@ -21,7 +21,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
             using (new Template(this, Strings.BatchDelete))
             using (PostForm(ToUrl()))
             {
-                foreach (var o in Objects.Get(FileID.Value).OfType<T>().OrderBy(x => x.ToString()))
+                foreach (var o in Objects.Get(FileID.Value).OfType<T>().Where(x => !x.IsFormDefault()).OrderBy(x => x.ToString()))
                     using (Div())
                     {
                         InputCheckbox(name: "Keys", value: o.Key.ToString());
