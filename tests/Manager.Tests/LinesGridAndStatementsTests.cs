@@ -31,7 +31,8 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "500"));
         var van = await shop.Post("/fixed-asset-form", ("Name", "Van"));
         Assert.Contains("<option value=\"" + van + "\">Fixed Assets — Van", await shop.Page("/cash-payment-form"));
-        await shop.Post("/cash-payment-form", ("Date", "2026-12-12"), ("CashAccount", till), ("Payee", "Dealer"), ("Lines[0].Account", van), ("Lines[0].Amount", "300"));
+        await shop.Post("/cash-payment-form", ("Date", "2026-12-12"), ("CashAccount", till), ("Payee", "Dealer"), ("Lines[0].Account", van), ("Lines[0].Amount", "300"),
+            ("Lines[1].Account", shop.Rent.ToString()), ("Lines[1].Amount", "50"));
         Assert.Contains("Name Balance Van 300.00", Shop.Strip(await shop.Page("/summary-transactions2?To=2026-12-31&Account=" + Manager.Model.ChartOfAccounts.FixedAssets)));
 
         // A journal entry to Accounts receivable, picked among the ledger's accounts, with its customer.
@@ -42,12 +43,14 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
 
         Assert.Contains("Total 280.00", Shop.Strip(await shop.Admin.GetStringAsync(created.Headers.Location)));
         // Each statement saved with its dates, and viewed from its list. 1,000 in the bank and 500 in the till to start, 200
-        // received; 4 hours at 70 billed (280), 80 still due, and a fee of 20; 300 of the till spent on the van.
+        // received; 4 hours at 70 billed (280), 80 still due, and a fee of 20; 300 of the till spent on the van and 50 on rent.
         await shop.Post("/balance-sheet-form", ("Date", "2026-12-31"));
         await shop.Post("/profit-and-loss-statement-form", ("From", "2026-01-01"), ("To", "2026-12-31"));
-        Assert.Contains("As at 12/31/2026 12/31/2026 Assets Cash at bank 1,200.00 Cash on hand 200.00 Accounts receivable 100.00 Fixed assets, at cost 300.00 Total assets 1,800.00 Net assets 1,800.00 Equity Retained earnings 1,500.00 Retained earnings (current) 300.00 Total equity 1,800.00",
+        Assert.Contains("As at 12/31/2026 12/31/2026 Assets Cash at bank 1,200.00 Cash on hand 150.00 Accounts receivable 100.00 Fixed assets, at cost 300.00 Total assets 1,750.00 Net assets 1,750.00 Equity Retained earnings 1,500.00 Retained earnings (current) 250.00 Total equity 1,750.00",
             Shop.Strip(await shop.Page(Shop.Links(await shop.Page("/balance-sheet-list"), "/balance-sheet-view").Single())));
-        Assert.Contains("For the period from 1/1/2026 to 12/31/2026 12/31/2026 Income Work in progress income 280.00 Sales 20.00 Net profit (loss) 300.00",
-            Shop.Strip(await shop.Page(Shop.Links(await shop.Page("/profit-and-loss-statement-list"), "/profit-and-loss-statement-view").Single())));
+        var statement = await shop.Page(Shop.Links(await shop.Page("/profit-and-loss-statement-list"), "/profit-and-loss-statement-view").Single());
+        Assert.Contains("For the period from 1/1/2026 to 12/31/2026 12/31/2026 Income Work in progress income 280.00 Sales 20.00 Less: Expenses Rent 50.00 Net profit (loss) 250.00", Shop.Strip(statement));
+        // An expense's figure leads to its postings shown as the summary shows them (a cost positive).
+        Assert.DoesNotContain("-50.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(statement, "/summary-transactions2").Single(x => x.Contains(shop.Rent.ToString())))));
     }
 }

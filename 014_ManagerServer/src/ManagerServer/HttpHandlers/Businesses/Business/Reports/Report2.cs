@@ -113,7 +113,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 
         /// <summary>The chart of accounts' categories asked for, each a group of its accounts with the balances the ledger
         /// holds, as the summary reads them (the postings up to `to`, a profit and loss account's from `from`), times sign,
-        /// each figure leading to its postings; Equity with the retained earnings of the profit and loss accounts.</summary>
+        /// each figure leading to its postings signed as the summary shows them (a group taken less shows its figures negated);
+        /// Equity with the retained earnings of the profit and loss accounts.</summary>
         protected List<GroupRow> Categories(DateTime? from, DateTime to, params (Manager.Model.Enums.ChartOfAccountsCategory Category, decimal Sign, bool Less)[] categories)
         {
             var accounts = Manager.Query.GeneralLedger.GeneralLedger.GetAccounts(Objects, FileID.Value);
@@ -126,7 +127,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
                 {
                     Name = a.Name,
                     ExcludeIfZero = true,
-                    Cells = { new Cell { Value = c.Sign * Balance(a), HttpHandler = new Summary.SummaryTransactions2 { FileID = FileID, Account = a.Key, From = a.IsProfitAndLossAccount ? from : null, To = to, Contra = c.Sign < 0 } } },
+                    Cells = { new Cell { Value = c.Sign * Balance(a), HttpHandler = new Summary.SummaryTransactions2 { FileID = FileID, Account = a.Key, From = a.IsProfitAndLossAccount ? from : null, To = to, Contra = c.Sign < 0 != c.Less } } },
                 }).ToList();
                 if (c.Category == Manager.Model.Enums.ChartOfAccountsCategory.Equity)
                     rows.Add(new SimpleRow { Name = "Retained earnings (current)", ExcludeIfZero = true, Cells = { new Cell { Value = c.Sign * accounts.Where(a => a.IsProfitAndLossAccount).Sum(Balance) } } });
