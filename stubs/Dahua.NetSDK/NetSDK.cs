@@ -256,7 +256,14 @@ public static partial class NetSDKNative
 
     public static IntPtr CLIENT_PlayBackByTimeEx(IntPtr lLoginID, int nChannelID, ref NET_TIME lpStartTime, ref NET_TIME lpStopTime,
         IntPtr hWnd, IntPtr cbDownLoadPos, IntPtr dwPosUser, IntPtr fDownLoadDataCallBack, IntPtr dwDataUser)
-        => StartPlay(lLoginID, nChannelID, $"PLAYBACK {nChannelID}", true);
+    {
+        var handle = StartPlay(lLoginID, nChannelID, $"PLAYBACK {nChannelID}", true);
+        PlaybackBegun = handle == IntPtr.Zero ? null : lpStartTime.ToDateTime();
+        return handle;
+    }
+
+    /// <summary>The start of the playback last begun on this thread, until a play port takes it (PlaySDK).</summary>
+    [ThreadStatic] internal static DateTime? PlaybackBegun;
 
     private static IntPtr StartPlay(IntPtr loginId, int channel, string request, bool playback)
     {

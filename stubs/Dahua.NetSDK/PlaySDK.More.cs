@@ -206,12 +206,12 @@ public static partial class PlaySDKNative
         return true;
     }
 
-    /// <summary>Query 1 writes the played time (a NET_TIME from the start of the day) into pBuf.</summary>
+    /// <summary>Query 1 writes the time played to (a NET_TIME: the playback's start plus the played time) into pBuf.</summary>
     public static bool PLAY_QueryInfo(int nPort, int cmdType, IntPtr pBuf, int nBufLen, ref int pRetLen)
     {
         var port = Get(nPort);
         if (port == null || cmdType != 1 || nBufLen < Marshal.SizeOf<NET_TIME>()) return false;
-        var time = new NET_TIME(DateTime.Today.AddMilliseconds(port.PlayedMs));
+        var time = new NET_TIME(port.Start.AddMilliseconds(port.PlayedMs));
         Marshal.StructureToPtr(time, pBuf, false);
         pRetLen = Marshal.SizeOf<NET_TIME>();
         return true;

@@ -61,6 +61,8 @@ public static partial class PlaySDKNative
             get => _playedMs + (Playing && !Paused ? (uint)(Environment.TickCount64 - _since) : 0);
             set { _playedMs = value; _since = Environment.TickCount64; }
         }
+        /// <summary>The start of the playback the port plays (PLAY_QueryInfo answers it plus the played time).</summary>
+        public DateTime Start = DateTime.Today;
         public bool Fisheye;
         public FISHEYE_OPTPARAM FisheyeParams;
         public List<FISHEYE_EPTZPARAM> Eptz = new();
@@ -88,6 +90,16 @@ public static partial class PlaySDKNative
         return false;
     }
 
+    /// <summary>A port played or set a played time on the thread that has just begun a playback plays that
+    /// playback, from its start.</summary>
+    private static void TakePlayback(Port port)
+    {
+        if (Dahua.NetSDK.NetSDKNative.PlaybackBegun is not { } start) return;
+        Dahua.NetSDK.NetSDKNative.PlaybackBegun = null;
+        port.Start = start;
+        port.PlayedMs = 0;
+    }
+
     public static bool PLAY_ReleasePort(int nPort) => Ports.TryRemove(nPort, out _);
 
     public static bool PLAY_OpenStream(int nPort, IntPtr pFileHeadBuf, uint nSize, uint nBufPoolSize)
@@ -112,6 +124,7 @@ public static partial class PlaySDKNative
         var port = Get(nPort);
         if (port == null) return false;
         port.PlayedMs = port.PlayedMs;
+        TakePlayback(port);
         port.Playing = true;
         port.Paused = false;
         return true;
@@ -157,6 +170,7 @@ public static partial class PlaySDKNative
     {
         var port = Get(nPort);
         if (port == null) return false;
+        TakePlayback(port);
         port.PlayedMs = nTime;
         return true;
     }

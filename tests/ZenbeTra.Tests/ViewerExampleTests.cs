@@ -103,6 +103,8 @@ public class ViewerExampleTests : AppDataTest
         Assert.True(overlay.Child!.ContextMenu!.Items.OfType<MenuItem>().Single(m => Equals(m.Header, Localizer.Instance["MenuPicture"])).IsEffectivelyEnabled);
         Assert.InRange(window.Devices.GetPlayedTimeDateTime(tile.CurrentConnection.SDKPort)!.Value, ViewerWindow.RecordStart.AddSeconds(1800),
             ViewerWindow.RecordStart.AddSeconds(1810));
+        // The played time counts from the new playback's start, the seek.
+        Assert.InRange(window.Devices.GetPlayedTime(tile.CurrentConnection.SDKPort), 0u, 10_000u);
         window.Close();
     }
 }

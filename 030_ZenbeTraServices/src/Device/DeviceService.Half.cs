@@ -281,7 +281,6 @@ public partial class DeviceService
             _sdkPorts[handle] = sdkPort;
             _sdkPortsPlayback[handle] = sdkPort;
             _playbackTimes[handle] = (start, end);
-            PlaySDKNative.PLAY_SetPlayedTimeEx(sdkPort, (uint)start.TimeOfDay.TotalMilliseconds);
             await Task.CompletedTask;
             return new PlayResponse { Success = true, Data = new PlayResult { SDKPort = sdkPort, PlayerPort = sdkPort, ConnectionType = (int)ConnectionType.PlayBack } };
         });
@@ -330,7 +329,8 @@ public partial class DeviceService
         _sdkPortsPlayback.TryRemove(oldHandle, out _);
         _sdkPortsPlayback[handle] = sdkport;
         _playbackTimes[handle] = (start.ToDateTime(), end.ToDateTime());
-        PlaySDKNative.PLAY_SetPlayedTimeEx(sdkport, (uint)start.ToDateTime().TimeOfDay.TotalMilliseconds);
+        // The port plays the new playback from its start: its played time is the offset from there.
+        PlaySDKNative.PLAY_SetPlayedTimeEx(sdkport, 0);
         return true;
     });
 
