@@ -25,12 +25,18 @@ public sealed class WatcherUploadTests
             new AmazonS3Config { ServiceURL = s3.Url, ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
         await client.PutBucketAsync("clinic");
 
-        var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
+        // The back end the watcher reports each upload to, which knows the profile.
+        using var backEnd = LoopbackServer.StartBackEnd();
+        var profile = Guid.NewGuid();
+        (await new HttpClient().PostAsync(backEnd.Url + "/standin/profiles", new StringContent($$"""[{"IdExternalDataProfile": "{{profile}}"}]"""))).EnsureSuccessStatusCode();
+
+        var services = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(new MemoryRegistry()).BuildServiceProvider();
+        services.GetRequiredService<ISessionStateService>().Login(Guid.NewGuid(), backEnd.Url + "/", "bearer", "refresh", SessionSlot.S3);
         var config = services.GetRequiredService<IAppConfig>();
         App.LoadLocalSettings(config);
         config.Set("Local:S3Endpoint", s3.Url);
         config.Set("Local:S3:WithSsl", false);
-        config.Set("ExternalDataProfiles:0:IdExternalDataProfile", Guid.NewGuid());
+        config.Set("ExternalDataProfiles:0:IdExternalDataProfile", profile);
         config.Set("ExternalDataProfiles:0:Path", folder);
         config.Set("ExternalDataProfiles:0:SyncRole", "SOURCE");
         config.Set("ExternalDataProfiles:0:SourceRights", "READ_WRITE");
@@ -48,6 +54,14 @@ public sealed class WatcherUploadTests
         Assert.Equal("already there", await WaitForObjectAsync(client, "xray/before.txt", cts.Token));
         File.WriteAllText(Path.Combine(folder, "after.txt"), "new one");
         Assert.Equal("new one", await WaitForObjectAsync(client, "xray/after.txt", cts.Token));
+        // Once the back end took the upload, the file's extraction document is uploaded into the same (lowercased) bucket.
+        MinIOS3.LocalFileSyncMetadata.ExtractionUploadOutcome extraction;
+        while (!MinIOS3.LocalFileSyncMetadata.TryReadExtractionState(Path.Combine(folder, "after.txt"), out extraction) || extraction.State is null)
+        {
+            await Task.Delay(500, cts.Token);
+        }
+
+        Assert.Equal(MinIOS3.LocalFileSyncMetadata.ExtractionStateUploaded, extraction.State);
 
         // What the daemon answers the back end's GetWatcherStatus with.
         var status = await services.GetRequiredService<DaemonCommandProcessor>().ProcessAsync(

@@ -87,8 +87,8 @@ internal sealed class ObjectStorageExtractionDocumentUploader : IExtractionDocum
             throw;
         }
 
-        // A null prefix is sent as empty.
-        await provider.UploadExtractionMetadataAsync(request.Bucket, request.Prefix ?? string.Empty, request.RelativePath, request.Json, token).ConfigureAwait(false);
+        // A null prefix is sent as empty; the bucket name is lowercased, as the watchers use it.
+        await provider.UploadExtractionMetadataAsync(request.Bucket.ToLowerInvariant(), request.Prefix ?? string.Empty, request.RelativePath, request.Json, token).ConfigureAwait(false);
         return ExtractionDocumentUploadOutcome.Ok();
     }
 
