@@ -622,9 +622,7 @@ internal static unsafe partial class Exports
         {
             if ((int)a0 == 1) return OpenMessageStore(a4);
             if ((int)a0 != 10 || a4 == 0) return Fail(NteBadType);
-            var name = new StringBuilder();
-            for (var p = (int*)a4; *p != 0; p++) name.Append(char.ConvertFromUtf32(*p));
-            return OpenStore((uint)a3, name.ToString());
+            return OpenStore((uint)a3, WideAt(a4));
         });
 
     /// <summary>(hProv, name): the current user's store of that name.</summary>
