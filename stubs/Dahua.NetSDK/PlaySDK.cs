@@ -61,7 +61,7 @@ public static partial class PlaySDKNative
             get => _playedMs + (Playing && !Paused ? (uint)(Environment.TickCount64 - _since) : 0);
             set { _playedMs = value; _since = Environment.TickCount64; }
         }
-        /// <summary>The start of the playback the port plays (PLAY_QueryInfo answers it plus the played time).</summary>
+        /// <summary>The time at the played time 0 (PLAY_QueryInfo answers it plus the played time).</summary>
         public DateTime Start = DateTime.Today;
         public bool Fisheye;
         public FISHEYE_OPTPARAM FisheyeParams;
@@ -91,12 +91,12 @@ public static partial class PlaySDKNative
     }
 
     /// <summary>A port played or set a played time on the thread that has just begun a playback plays that
-    /// playback, from its start.</summary>
-    private static void TakePlayback(Port port)
+    /// playback, from its start; a played time set then is where that start lies (the played time's 0 is before it).</summary>
+    private static void TakePlayback(Port port, uint startAt = 0)
     {
         if (Dahua.NetSDK.NetSDKNative.PlaybackBegun is not { } start) return;
         Dahua.NetSDK.NetSDKNative.PlaybackBegun = null;
-        port.Start = start;
+        port.Start = start.AddMilliseconds(-startAt);
         port.PlayedMs = 0;
     }
 
@@ -170,7 +170,7 @@ public static partial class PlaySDKNative
     {
         var port = Get(nPort);
         if (port == null) return false;
-        TakePlayback(port);
+        TakePlayback(port, nTime);
         port.PlayedMs = nTime;
         return true;
     }

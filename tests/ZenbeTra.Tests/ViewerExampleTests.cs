@@ -103,8 +103,25 @@ public class ViewerExampleTests : AppDataTest
         Assert.True(overlay.Child!.ContextMenu!.Items.OfType<MenuItem>().Single(m => Equals(m.Header, Localizer.Instance["MenuPicture"])).IsEffectivelyEnabled);
         Assert.InRange(window.Devices.GetPlayedTimeDateTime(tile.CurrentConnection.SDKPort)!.Value, ViewerWindow.RecordStart.AddSeconds(1800),
             ViewerWindow.RecordStart.AddSeconds(1810));
-        // The played time counts from the new playback's start, the seek.
-        Assert.InRange(window.Devices.GetPlayedTime(tile.CurrentConnection.SDKPort), 0u, 10_000u);
+        // The played time counts from the record's start, as the tile reads it.
+        Assert.InRange(window.Devices.GetPlayedTime(tile.CurrentConnection.SDKPort), 1_800_000u, 1_810_000u);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task AfterASeekTheRecordsTimeIsTheSeekTimePlusWhatHasPlayed()
+    {
+        var window = await Open("CompiledAvaloniaXaml/TimelineSlider.axaml");
+        var tile = window.Tiles[1];
+        var seek = ViewerWindow.RecordStart.AddSeconds(909);
+
+        window.Timeline.Value = 909;
+        window.Timeline.ThumbDragCompletedCommand!.Execute(null);
+        await Until(() => window.Devices.GetPlayedTimeDateTime(tile.CurrentConnection.SDKPort) >= seek && tile.CurrentRecord?.IsPlaying == true);
+        // The time the tile's back 10 s and forward 30 s start from.
+        Assert.InRange(tile.CurrentRecord.CurrentTime, seek, seek.AddSeconds(5));
+        await Until(() => window.Timeline.Value >= 911);
+        Assert.InRange(window.Timeline.Value, 911, 920);
         window.Close();
     }
 }

@@ -329,8 +329,10 @@ public partial class DeviceService
         _sdkPortsPlayback.TryRemove(oldHandle, out _);
         _sdkPortsPlayback[handle] = sdkport;
         _playbackTimes[handle] = (start.ToDateTime(), end.ToDateTime());
-        // The port plays the new playback from its start: its played time is the offset from there.
-        PlaySDKNative.PLAY_SetPlayedTimeEx(sdkport, 0);
+        // The played time is the offset from the record's start, as the seek in DeviceService.8 sets it.
+        var recordStart = start.ToDateTime();
+        ParallelHelper.InvokeAsync(() => recordStart = component.CurrentRecord?.StartTime ?? recordStart).Wait();
+        PlaySDKNative.PLAY_SetPlayedTimeEx(sdkport, (uint)Math.Max(0, (start.ToDateTime() - recordStart).TotalMilliseconds));
         return true;
     });
 
