@@ -45,7 +45,8 @@ namespace Manager.Query
 
         public static Item[] GetBankTransactions(ObjectStore objects, Guid fileId)
         {
-            var all = objects.Get(fileId).ToArray();
+            // A form's defaults (kept under its type's key) are no transaction, as the lists leave them out.
+            var all = objects.Get(fileId).Where(x => x.Key != Serialization.GetGuidByType(x.GetType())).ToArray();
             var accounts = all.OfType<BankAccount>().ToDictionary(x => x.Key);
             var contacts = all.OfType<Customer>().Select(x => (x.Key, x.Name)).Concat(all.OfType<Supplier>().Select(x => (x.Key, x.Name))).ToDictionary(x => x.Key, x => x.Name);
             Item Make(Guid key, ItemType type, Guid? account, decimal amount) => new Item

@@ -147,7 +147,7 @@ namespace ManagerServer.HttpHandlers.Users
                                         using (Div(null, "controls"))
                                         using (Select(null, null, multiple: true, name: "BankAccounts2"))
                                         {
-                                            foreach (var bankAccount in Objects.Get(BusinessID).OfType<BankAccount>().OrderBy(x => x.Name))
+                                            foreach (var bankAccount in Objects.Get(BusinessID).OfType<BankAccount>().Where(x => !x.IsFormDefault()).OrderBy(x => x.Name))
                                                 Option(null, null, null, value: bankAccount.Key.ToString(), display: bankAccount.Name, selected: permissions.BankAccounts2 != null && permissions.BankAccounts2.Contains(bankAccount.Key));
                                         }
 
@@ -157,7 +157,7 @@ namespace ManagerServer.HttpHandlers.Users
                                         using (Div(null, "controls"))
                                         using (Select(null, null, multiple: true, name: "CashAccounts2"))
                                         {
-                                            foreach (var cashAccount in Objects.Get(BusinessID).OfType<CashAccount>().OrderBy(x => x.Name))
+                                            foreach (var cashAccount in Objects.Get(BusinessID).OfType<CashAccount>().Where(x => !x.IsFormDefault()).OrderBy(x => x.Name))
                                                 Option(null, null, null, value: cashAccount.Key.ToString(), display: cashAccount.Name, selected: permissions.CashAccounts2 != null && permissions.CashAccounts2.Contains(cashAccount.Key));
                                         }
                                     }
