@@ -50,8 +50,8 @@ namespace Manager.Model
 
         /// <summary>A line's posting (amount with its tax): an inventory item's to its sales (sale) or stock with the
         /// quantity moved (qtySign: out negative), a customer's or supplier's (the line's account is one) to the invoice it
-        /// settles or their credits, an employee's to the employee clearing account, a member's to the member's capital
-        /// sub-account, a fixed (intangible) asset's to its cost naming it, else to the line's account (suspense when none).
+        /// settles or their credits, an employee's to the employee clearing account, an expense claim payer's to expense
+        /// claims naming the payer, a member's to the member's capital sub-account, a fixed (intangible) asset's to its cost naming it, else to the line's account (suspense when none).
         /// A line to disbursements recoverable carries the disbursement.</summary>
         internal static Transaction Line(GeneralLedgerContext c, Object o, TransactionType type, DateTime date, TransactionLine line, decimal amount, string description, string reference, Guid? currency, bool sale, int qtySign)
         {
@@ -67,6 +67,8 @@ namespace Manager.Model
                 Payable(c, t, line.Account, line.Invoice);
             else if (line.Account != null && c.Employees.ContainsKey(line.Account.Value))
                 (t.Account, t.Employee) = (ChartOfAccounts.EmployeeClearingAccount, line.Account);
+            else if (line.Account != null && c.ExpenseClaimsPayers.ContainsKey(line.Account.Value))
+                (t.Account, t.ExpenseClaimPayer) = (ChartOfAccounts.ExpenseClaims, line.Account);
             else if (line.Account != null && c.CapitalAccounts.ContainsKey(line.Account.Value))
                 (t.Account, t.Member, t.MemberAccount) = (ChartOfAccounts.CapitalAccounts, line.Account, line.MemberAccount ?? line.Account);
             else if (line.Account != null && c.FixedAssets.ContainsKey(line.Account.Value))

@@ -144,6 +144,7 @@ namespace Manager.Model
         [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
         public sealed class Line
         {
+            [References(typeof(Query.GeneralLedger.IGeneralLedgerAccount))]
             public Guid Account;
             [References(typeof(BankOrCashAccount))]
             public Guid? BankOrCashAccount;

@@ -6,7 +6,7 @@ namespace Manager.Tests;
 
 /// <summary>A receipt against an invoice entered through the bank receipt form's lines grid, a fixed asset bought through the
 /// cash payment form's, a journal entry to a built-in account, and the balance sheet and the profit and loss statement, saved
-/// with their dates, that show them.</summary>
+/// with their dates, that show them; an expense claim repaid through the cash payment form's.</summary>
 [Collection("server")]
 public sealed class LinesGridAndStatementsTests(ServerFixture server)
 {
@@ -52,5 +52,31 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         Assert.Contains("For the period from 1/1/2026 to 12/31/2026 12/31/2026 Income Work in progress income 280.00 Sales 20.00 Less: Expenses Rent 50.00 Net profit (loss) 250.00", Shop.Strip(statement));
         // An expense's figure leads to its postings shown as the summary shows them (a cost positive).
         Assert.DoesNotContain("-50.00", Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(statement, "/summary-transactions2").Single(x => x.Contains(shop.Rent.ToString())))));
+    }
+
+    [Fact]
+    public async Task An_expense_claim_repaid_through_the_cash_payment_form_leaves_its_payer_owed_nothing_and_a_saved_receipt_default_moves_no_bank_balance()
+    {
+        var shop = await server.Business("Claims shop");
+        // A receipt's form defaults (kept under its type's key) are no receipt.
+        var defaults = Manager.Serialization.GetGuidByType(typeof(Manager.Model.BankReceipt)).ToString();
+        await shop.Post("/receipt-form?Key=" + defaults, ("Key", defaults), ("BankAccount", shop.Bank), ("Description", "Counter receipt"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "20"));
+        var payer = await shop.Post("/expense-claims-payer-form", ("Name", "Jane"));
+        await shop.Post("/expense-claim-form", ("Date", "2026-05-02"), ("Reference", "EC-1"), ("Payer", payer), ("Lines[0].Account", shop.Rent.ToString()), ("Lines[0].Amount", "60"));
+        Assert.Contains("Expense claims 60.00", Shop.Strip(await shop.Page("/summary")));
+
+        // The cash payment form's lines offer the payer (and the built-in payroll liabilities); the payer is repaid from the till.
+        var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "100"));
+        var form = await shop.Page("/cash-payment-form");
+        Assert.Contains("<option value=\"" + payer + "\">Expense Claims — Jane", form);
+        Assert.Contains("<option value=\"" + Manager.Model.ChartOfAccounts.PayrollLiabilities + "\">Payroll liabilities", form);
+        await shop.Post("/cash-payment-form", ("Date", "2026-05-09"), ("CashAccount", till), ("Payee", "Jane"), ("Lines[0].Account", payer), ("Lines[0].Amount", "60"));
+
+        Assert.Contains("Payment 1 Jane 60.00 0.00 5/2/2026 Expense Claim EC-1 Jane", Shop.Strip(await shop.Page("/summary-transactions2?To=2026-12-31&Account=" + Manager.Model.ChartOfAccounts.ExpenseClaims + "&Subaccount=" + payer)));
+        var summary = Shop.Strip(await shop.Page("/summary"));
+        Assert.DoesNotContain("Expense claims", summary);
+        Assert.Contains("Cash at bank 1,000.00 Main bank 1,000.00 Cash on hand 40.00", summary);
+        Assert.Contains("Main bank 1,000.00", Shop.Strip(await shop.Page("/bank-accounts")));
+        Assert.DoesNotContain("Counter receipt", Shop.Strip(await shop.Page("/bank-account-transactions?BankAccount=" + shop.Bank)));
     }
 }

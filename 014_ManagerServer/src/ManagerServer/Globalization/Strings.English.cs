@@ -53,6 +53,7 @@ namespace ManagerServer.Globalization
         internal static string DebitNote => "Debit Note";
         internal static string DecimalPlaces => "Decimal Places";
         internal static string Difference => "Difference";
+        internal static string DisbursementsRecoverable => "Disbursements recoverable";
         internal static string Divisions => "Divisions";
         internal static string DoNotCharge => "Do Not Charge";
         internal static string DropdownList => "Dropdown List";
@@ -78,6 +79,7 @@ namespace ManagerServer.Globalization
         internal static string FreightIn => "Freight in";
         internal static string FromDate => "From Date";
         internal static string GainLoss => "Gain / Loss";
+        internal static string GainLossOnDisposal => "Gain (loss) on disposal of assets";
         internal static string GoodsReceipt => "Goods Receipt";
         internal static string Heading => "Heading";
         internal static string Image => "Image";
@@ -210,6 +212,7 @@ namespace ManagerServer.Globalization
         internal static string Week => "Week";
         internal static string Weeks => "Weeks";
         internal static string WithholdingTax => "Withholding Tax";
+        internal static string WithholdingTaxReceivable => "Withholding tax receivable";
 
         // The menus' names (tabs, reports, settings sections).
         internal static string LegacyFeatures => "Legacy Features";

@@ -13,8 +13,8 @@ namespace ManagerServer.Helpers.Forms
     /// input a column the flags turn on, each bound to the line's field of the same name, with a
     /// link removing a line and a button adding one. The account picker lists the business's
     /// accounts and the built-in accounts the flags name. Flags for accounts or columns the model's
-    /// lines and ledger do not hold (debits and credits, payroll, expense claims, billable expenses
-    /// and time, withholding tax, freight in, custom fields) are accepted and show nothing.
+    /// lines and ledger do not hold (debits and credits, billable time, freight in, custom fields)
+    /// are accepted and show nothing.
     /// </summary>
     internal sealed class GridRendered
     {
@@ -39,6 +39,7 @@ namespace ManagerServer.Helpers.Forms
             var customers = Active<Customer>(accountsReceivableAccount, x => x.Inactive);
             var suppliers = Active<Supplier>(accountsPayableAccount, x => x.Inactive);
             var subaccounts = new[] { (Strings.Accounts_receivable, customers), (Strings.Accounts_payable, suppliers), (Strings.EmployeeClearingAccount, Active<Employee>(employeeClearingAccount, x => x.Inactive)),
+                (Strings.ExpenseClaims, Active<ExpenseClaimsPayer>(expenseClaims, x => false)),
                 (Strings.CapitalAccounts, Active<CapitalAccount>(capitalAccounts, x => false)), (Strings.Investments, Active<Investment>(qtyColumn, x => false)),
                 (Strings.FixedAssets, Active<FixedAsset>(fixedAssets, x => x.IsDisposed)), (Strings.IntangibleAssets, Active<IntangibleAsset>(intangibleAssets, x => false)) };
             // The columns in order: header and the cell writing the line's input.
@@ -52,7 +53,9 @@ namespace ManagerServer.Helpers.Forms
             if (!expenseCategoryFirst)
                 columns.Add(description);
             if (accountColumn)
-                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand) }, subaccounts)));
+                columns.Add((Strings.Account, () => AccountPicker(fileId.Value, new[] { (taxLiabilityAccount, ChartOfAccounts.TaxLiability, Strings.TaxPayable), (retainedEarningsAccount, ChartOfAccounts.RetainedEarnings, Strings.Retained_earnings), (inventoryOnHandAccount, ChartOfAccounts.InventoryOnHand, Strings.Inventory_on_hand),
+                    (payrollLiabilities, ChartOfAccounts.PayrollLiabilities, Strings.PayrollLiabilities), (withholdingTax, ChartOfAccounts.WithholdingTax, Strings.WithholdingTaxReceivable),
+                    (gainLossOnDisposal, ChartOfAccounts.GainLossOnDisposal, Strings.GainLossOnDisposal), (billableExpenses, ChartOfAccounts.DisbursementsRecoverable, Strings.DisbursementsRecoverable) }, subaccounts)));
             // The invoice a customer's (a supplier's) line settles, among the line's contact's invoices.
             if (accountColumn && customers.Length + suppliers.Length > 0)
                 columns.Add((Strings.Invoice, () =>
@@ -60,6 +63,13 @@ namespace ManagerServer.Helpers.Forms
                     foreach (var (contacts, autocomplete) in new[] { (customers, new SalesInvoiceAutocomplete { FileID = fileId }.ToUrl()), (suppliers, new PurchaseInvoiceAutocomplete { FileID = fileId }.ToUrl()) }.Where(x => x.Item1.Length > 0))
                         using (h.Span(dataBind: "visible: Account() != null && [" + string.Join(",", contacts.Select(x => "'" + x.Key + "'")) + "].indexOf(Account().id) >= 0"))
                             h.Select2WithAutocomplete("Invoice", "Account() == null ? '' : Account().id", "width: 200px", autocomplete, Strings.Invoice);
+                }));
+            // The customer a billable expense (a line to disbursements recoverable) is recharged to.
+            if (accountColumn && billableExpenses)
+                columns.Add((Strings.Customer, () =>
+                {
+                    using (h.Span(dataBind: "visible: Account() != null && Account().id == '" + ChartOfAccounts.DisbursementsRecoverable + "'"))
+                        Picker("Customer", Strings.Customer, new CustomerAutocomplete { FileID = fileId }.ToUrl());
                 }));
             if (expenseCategoryFirst)
                 columns.Add(description);
