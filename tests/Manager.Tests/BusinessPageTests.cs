@@ -357,7 +357,7 @@ public sealed class BusinessPageTests(ServerFixture server)
 
         var converted = await admin.PostAsync("/convert-into-cash-account?FileID=" + file, Form(("BankAccount", bank)));
         var list = await admin.GetStringAsync(converted.Headers.Location!.ToString());
-        Assert.Matches("Old bank</td><td[^>]*>125.00", list);
+        Assert.Matches("Old bank</td><td[^>]*><a href=\"/cash-account-transactions[?]CashAccount=" + bank + "[^>]*>125.00", list);
         Assert.DoesNotContain("Old bank", await admin.GetStringAsync("/bank-accounts?FileID=" + file));
         Assert.Contains("Some payee", await admin.GetStringAsync("/cash-transactions?FileID=" + file));
         // The receipt still settles the customer's balance.

@@ -31,7 +31,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashAccounts
             {
                 Edit = new CashAccountForm { FileID = FileID, Key = x.Key, Referrer = ToReferrer() },
                 Inactive = x.Inactive,
-                Cells = new[] { new Cell { Value = x.Code }, new Cell { Value = x.Name }, new Cell { Value = balances.GetValueOrDefault(x.Key) } },
+                Cells = new[] { new Cell { Value = x.Code }, new Cell { Value = x.Name }, new Cell { Value = balances.GetValueOrDefault(x.Key), HttpHandler = new CashAccountTransactions { FileID = FileID, CashAccount = x.Key } } },
             }).ToArray();
         }
     }
