@@ -43,7 +43,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
                 Write(Strings.Summary);
             using (Table(@class: "bg-white border border-neutral-300", style: "min-width: 500px; border-collapse: collapse"))
             {
-                foreach (var category in Enum.GetValues(typeof(ChartOfAccountsCategory)).Cast<ChartOfAccountsCategory>())
+                foreach (var category in accounts.Select(x => x.Category).Distinct().OrderBy(x => x))
                 {
                     var sign = category == ChartOfAccountsCategory.Assets || category == ChartOfAccountsCategory.Expenses ? 1m : -1m;
                     var inCategory = accounts.Where(x => x.Category == category && (x.Balance != 0 || category == ChartOfAccountsCategory.Assets && subaccounts.ContainsKey(x.Key))).ToArray();
