@@ -62,6 +62,11 @@ public sealed class WatcherUploadTests
         }
 
         Assert.Equal(MinIOS3.LocalFileSyncMetadata.ExtractionStateUploaded, extraction.State);
+        // The daemon's own files (its sync database, the database's journal, the root marker) are no user files: over
+        // a few more periodic passes none of them is posted to the back end.
+        await Task.Delay(TimeSpan.FromSeconds(8), cts.Token);
+        var posted = System.Text.Json.Nodes.JsonNode.Parse(await new HttpClient().GetStringAsync(backEnd.Url + "/standin/external-data"))!.AsArray();
+        Assert.Equal(["after.txt", "before.txt"], posted.Select(file => (string)file!["FileName"]!).Distinct().Order());
 
         // What the daemon answers the back end's GetWatcherStatus with.
         var status = await services.GetRequiredService<DaemonCommandProcessor>().ProcessAsync(

@@ -85,6 +85,11 @@ internal sealed class WatcherFileCompletionProcessor : IWatcherFileCompletionPro
             Log.Debug("Post/Thumbs skipped. Reason=Extraction folder.");
             return;
         }
+        if (PairingFileSampler.IsApplicationArtifact(info.Filename))
+        {
+            Log.Debug("Post/Thumbs skipped. Reason=Application file.");
+            return;
+        }
 
         info.Extension = Path.GetExtension(info.Filename);
         var normalizedKey = (info.ObjectKey ?? string.Empty).Replace('\\', '/');

@@ -24,9 +24,10 @@ internal partial class AwsS3StorageProvider
         bool evaluateAttributeGates)
     {
         var normalizedPath = relativePath.Replace('\\', '/');
-        if (normalizedPath.EndsWith("/syncMetadata.db-wal", StringComparison.OrdinalIgnoreCase) ||
-            normalizedPath.EndsWith("/syncMetadata.db-shm", StringComparison.OrdinalIgnoreCase) ||
-            normalizedPath.EndsWith("/syncMetadata.db-journal", StringComparison.OrdinalIgnoreCase))
+        var rootedPath = "/" + normalizedPath.TrimStart('/');
+        if (rootedPath.EndsWith("/syncMetadata.db-wal", StringComparison.OrdinalIgnoreCase) ||
+            rootedPath.EndsWith("/syncMetadata.db-shm", StringComparison.OrdinalIgnoreCase) ||
+            rootedPath.EndsWith("/syncMetadata.db-journal", StringComparison.OrdinalIgnoreCase))
         {
             return false;
         }
