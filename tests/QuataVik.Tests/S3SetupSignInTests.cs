@@ -71,7 +71,8 @@ public sealed class S3SetupSignInTests
                   SyncRole = "SOURCE", Bucket = "Clinic", AccessKey = "key", SecretKey = "secret", StorageEndpoint = s3.Url },
         })))).EnsureSuccessStatusCode();
         // The session slots the sign-in stores are read back from the registry (held in memory).
-        var services = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(new MemoryRegistry()).BuildServiceProvider();
+        var registry = new MemoryRegistry();
+        var services = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(registry).BuildServiceProvider();
         services.GetRequiredService<IAppConfig>().Set("ApiCore:Url", backEnd.Url + "/");
         // The session a link brought, which the device step reads the device's profiles with.
         var user = Guid.NewGuid();
@@ -83,6 +84,7 @@ public sealed class S3SetupSignInTests
         {
             var wizard = services.GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
             wizard.ExtractFilePath = true;
+            wizard.ExtractionMaxDocumentBytes = "65536";
             var window = new S3SetupWizardWindow { DataContext = wizard };
             window.Show();
             await ClickAsync(window, StepPart<Button>(window, PropojkaSetupStepId.Device), wizard);
@@ -103,6 +105,11 @@ public sealed class S3SetupSignInTests
         http.DefaultRequestHeaders.Add("idTorterexUser", Guid.NewGuid().ToString());
         var saved = System.Text.Json.Nodes.JsonNode.Parse(await http.GetStringAsync($"/api/Devices/GetPropojkaDeviceProfile?idEquipment={profile}"))!;
         Assert.NotNull(saved["Pairing"]);
+        // At the next start the extraction step shows what it saved.
+        var restarted = new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(registry).BuildServiceProvider()
+            .GetRequiredService<IViewModelFactory>().Create<S3SetupWizardViewModel>();
+        Assert.True(restarted.Steps.Single(step => step.Id == PropojkaSetupStepId.Extraction).IsDone);
+        Assert.EndsWith("ceiling 65536 bytes.", restarted.SavedExtractionSummary);
     }
 
     /// <summary>The step's row's control of that type (the n-th of them).</summary>

@@ -26,6 +26,7 @@ namespace QuataVik.ViewModels;
 public sealed class S3SetupWizardViewModel : ViewModelBase
 {
     private const string RegistryPath = @"Software\Torterex\Propojka";
+    private const string ExtractionRegistryValueName = "ExtractionConfiguration";
     /// <summary>
     /// Setting this flag marks the Proof step done. It is written only by ConfirmPairingDryRun and
     /// is read back on every Refresh.
@@ -122,6 +123,12 @@ public sealed class S3SetupWizardViewModel : ViewModelBase
         _watcherManager = services?.WatcherManager;
         _deviceBootstrap = services?.DeviceBootstrap;
         _deviceProfileName = appConfig.Get<string>(DeviceProfileNameKey) ?? string.Empty;
+
+        // The configuration a step saved at an earlier start is read back from the registry.
+        if (!PropojkaSetupExtraction.IsConfigured(appConfig) && registryStore.Get(RegistryPath, ExtractionRegistryValueName) is { Length: > 0 } keptExtraction)
+        {
+            PropojkaSetupExtraction.Save(appConfig, Newtonsoft.Json.JsonConvert.DeserializeObject<PropojkaSetupExtractionSettings>(keptExtraction)!);
+        }
 
         // Loaded before the first Refresh, so the extraction fields hold saved values when the
         // steps are first built. Because this writes the backing fields directly, it raises no
@@ -953,6 +960,7 @@ public sealed class S3SetupWizardViewModel : ViewModelBase
         }
 
         PropojkaSetupExtraction.Save(_appConfig, settings);
+        _registryStore.Set(RegistryPath, ExtractionRegistryValueName, Newtonsoft.Json.JsonConvert.SerializeObject(settings));
         return Task.CompletedTask;
     }
 
