@@ -19,6 +19,10 @@ public sealed class PairingCommandTests
             File.WriteAllText(Path.Combine(folder, $"{birthNumber}_{name}.txt"), "scan of " + name);
         }
 
+        // The extraction document the watcher wrote for one of them is the program's own, no patient file.
+        Directory.CreateDirectory(Path.Combine(folder, "_extraction"));
+        File.WriteAllText(Path.Combine(folder, "_extraction", "8501011234_novak.txt.json"), "{\"file\": {\"relativePath\": \"8501011234_novak.txt\"}}");
+
         var services = new ServiceCollection().AddTorterexServices().BuildServiceProvider();
         var config = services.GetRequiredService<IAppConfig>();
         config.Set("ExternalDataProfiles:0:Path", folder);

@@ -34,7 +34,7 @@ internal static class PairingFileSampler
         }
 
         return string.Equals(Path.GetExtension(path), ".json", StringComparison.OrdinalIgnoreCase)
-            && IsInFolder(path, SidecarFolderName);
+            && (IsInFolder(path, SidecarFolderName) || IsInFolder(path, Storage.Abstractions.ExtractionMetadataObject.FolderName));
     }
 
     private static bool IsInFolder(string path, string folderName)
