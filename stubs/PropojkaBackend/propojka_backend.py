@@ -36,6 +36,8 @@ The PropojkaRequest queue is held in memory:
   POST /standin/users                 [{"Email", "Password"}]  the accounts that may sign in
   POST /api/User/AuthByCredentials    {"Email", "Password"} -> {"BearerToken", "RefreshToken", "BearerExpiration"}
        for a known account (an unsigned token naming the user and this back end), else 401
+  POST /api/JsAuth?idUser=            "<idUser>" with a bearer token (a link's) -> {"Success", "Data": {"BearerToken",
+       "RefreshToken", "BearerExpiration"}}: a token for that user, 401 when the token sent names another user
   POST /standin/global-settings       {...}  the global settings (default: updates off, no metadata cap)
   GET  /api/Propojka/GetGlobalSettings  -> those settings
   POST /standin/device-settings       {...}  the Settings every device gets (default: service on, syncing)
@@ -424,6 +426,13 @@ class Handler(BaseHTTPRequestHandler):
                 return self._send(200, {k: request[k] for k in ("IdRequest", "IdInvoice", "Commands")})
             request["Updates"].append(body)
             return self._send(200, {"Status": True, "Timeout": False})
+        if path.lower() == "/jsauth":
+            user = str(body if isinstance(body, str) else "") or (re.search(r"idUser=([^&]+)", self.path) or [None, ""])[1]
+            if str(self._user() or user).lower() != user.lower():
+                return self._send(401, {"message": "the token is not the user's"})
+            expires = int(time.time()) + 3600
+            return self._send(200, {"Success": True, "Data": {"BearerToken": self._token(user, expires), "RefreshToken": "refresh-" + user,
+                                                              "BearerExpiration": time.strftime("%Y-%m-%dT%H:%M:%SZ", time.gmtime(expires))}})
         key = str(body.get("IdPropojkaRequest", "")).lower()
         request = REQUESTS.get(key)
         if path == "/Propojka/GetPropojkaRequestAndSetDeviceId":
