@@ -5,6 +5,9 @@
 // pending-package-chains lists the chains queued with POST /stub/package-chains (body: optional
 // {"Decrypt": <decryption data>, "Sign": <signing data>}), decryption-data and signing-data give them
 // back, and processing-error, decrypt and sign record what the agent posts (GET /stub/results).
+// "Sign" may be an array of rounds of signing data: sign answers WaitingForAdditionalSign for a package
+// until it has been signed in each round that holds it, and signing-data with its packageId gives that
+// package's part of its next round.
 // Auto-import: POST /connect/token renews an access token for a refresh token (OAuth 2 refresh_token
 // grant; POST /stub/tokens issues a first pair); /api/v1/import/upload takes a file (whole, or in
 // chunks with Index, FileSize and ImportItemId) with a Bearer access token, importDraftAsync imports
@@ -17,6 +20,7 @@ using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
@@ -45,6 +49,8 @@ public sealed class OperatorApiHost : IAsyncDisposable
     public ConcurrentQueue<string> Requests { get; } = new();
     public ConcurrentDictionary<Guid, JsonElement> ChainData { get; } = new();
     public ConcurrentQueue<JsonElement> Posted { get; } = new();
+    /// <summary>The rounds of signing data each package of a chain has been signed in.</summary>
+    public ConcurrentDictionary<(Guid Chain, Guid Package), int> SignedRounds { get; } = new();
     /// <summary>
     /// Envelopes (PKCS#7) content to a certificate (DER); by default with .NET's CMS, which takes RSA
     /// certificates; a GOST certificate needs the crypto provider (the tests set the crypto stand-in's).
@@ -104,8 +110,8 @@ public sealed class OperatorApiHost : IAsyncDisposable
             host.Authorize(request) ?? Results.Json(new { PackageChainIds = host.TakePendingChains() }, Json));
         app.MapGet(BasePerformPath + "/decryption-data", (HttpRequest request, Guid packageChainId) =>
             host.Authorize(request) ?? host.ChainPart(packageChainId, "Decrypt"));
-        app.MapGet(BasePerformPath + "/signing-data", (HttpRequest request, Guid packageChainId) =>
-            host.Authorize(request) ?? host.ChainPart(packageChainId, "Sign"));
+        app.MapGet(BasePerformPath + "/signing-data", (HttpRequest request, Guid packageChainId, Guid? packageId) =>
+            host.Authorize(request) ?? host.SigningData(packageChainId, packageId));
         foreach (var route in new[] { "processing-error", "decrypt", "sign" })
         {
             app.MapPost(BasePerformPath + "/" + route, async (HttpRequest request) =>
@@ -117,15 +123,18 @@ public sealed class OperatorApiHost : IAsyncDisposable
                 using var body = await JsonDocument.ParseAsync(request.Body);
                 var posted = body.RootElement.Clone();
                 host.Posted.Enqueue(posted);
-                // Every package signed is complete: no further signature is asked for.
-                return route != "sign"
-                    ? Results.Ok()
-                    : Results.Json(new
-                    {
-                        PackageChainId = posted.GetProperty("PackageChainId").GetGuid(),
-                        PackageSignResults = posted.GetProperty("SignedPackages").EnumerateArray()
-                            .Select(q => new { PackageId = q.GetProperty("PackageId").GetGuid(), SignStatus = "Signed" })
-                    }, Json);
+                if (route != "sign")
+                {
+                    return Results.Ok();
+                }
+                var chainId = posted.GetProperty("PackageChainId").GetGuid();
+                return Results.Json(new
+                {
+                    PackageChainId = chainId,
+                    PackageSignResults = posted.GetProperty("SignedPackages").EnumerateArray()
+                        .Select(q => q.GetProperty("PackageId").GetGuid())
+                        .Select(id => new { PackageId = id, SignStatus = host.Signed(chainId, id) })
+                }, Json);
             });
         }
         app.MapPost("/stub/package-chains", async (HttpRequest request, Guid id) =>
@@ -213,6 +222,42 @@ public sealed class OperatorApiHost : IAsyncDisposable
         ChainData.TryGetValue(packageChainId, out var data) && data.TryGetProperty(part, out var value)
             ? Results.Json(value, Json)
             : Results.NotFound();
+
+    /// <summary>The rounds of signing data queued for a chain: one, or each of an array.</summary>
+    private JsonElement[] SignRounds(Guid packageChainId) =>
+        !ChainData.TryGetValue(packageChainId, out var data) || !data.TryGetProperty("Sign", out var sign) ? []
+        : sign.ValueKind == JsonValueKind.Array ? sign.EnumerateArray().ToArray() : [sign];
+
+    /// <summary>The rounds that hold a package, with the package's part of each alone.</summary>
+    private List<JsonObject> PackageRounds(Guid packageChainId, Guid packageId) =>
+        SignRounds(packageChainId).Select(round => (JsonObject)JsonNode.Parse(round.GetRawText()))
+            .Select(round =>
+            {
+                var parts = round["PackagesForSign"]!.AsArray().Where(q => q!["PackageId"]!.GetValue<Guid>() == packageId)
+                    .Select(q => q!.DeepClone()).ToArray();
+                round["PackagesForSign"] = new JsonArray(parts);
+                return parts.Length > 0 ? round : null;
+            })
+            .Where(round => round != null).ToList();
+
+    /// <summary>Without a package, the chain's first round; with one, the package's next round.</summary>
+    private IResult SigningData(Guid packageChainId, Guid? packageId)
+    {
+        if (packageId == null)
+        {
+            var rounds = SignRounds(packageChainId);
+            return rounds.Length > 0 ? Results.Json(rounds[0], Json) : Results.NotFound();
+        }
+        var next = PackageRounds(packageChainId, packageId.Value).ElementAtOrDefault(SignedRounds.GetValueOrDefault((packageChainId, packageId.Value)));
+        return next != null ? Results.Json(next, Json) : Results.NotFound();
+    }
+
+    /// <summary>Counts a round signed for a package; it waits for another while a later round holds it.</summary>
+    private string Signed(Guid packageChainId, Guid packageId)
+    {
+        var signed = SignedRounds.AddOrUpdate((packageChainId, packageId), 1, (_, count) => count + 1);
+        return signed < PackageRounds(packageChainId, packageId).Count ? "WaitingForAdditionalSign" : "Signed";
+    }
 
     private List<Guid> TakePendingChains()
     {

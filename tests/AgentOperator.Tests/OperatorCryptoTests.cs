@@ -174,15 +174,28 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
         Assert.Equal(org.OSAbonentId, _api.Sessions[org.AccessToken].AbonentId);
     }
 
+    /// <summary>A package the operator wants signed twice waits for its additional sign, and its next round is signed too.</summary>
     [Fact]
-    public async Task A_package_chain_is_decrypted_signed_and_posted_back()
+    public async Task A_package_chain_is_decrypted_signed_in_each_round_and_posted_back()
     {
         using var tsa = new TspServer.StandIn.TspServerStandIn(TsaAddress);
         using var scope = _provider.CreateScope();
         var org = new OrgData { Id = Guid.NewGuid(), OSAbonentId = Guid.NewGuid() };
         var args = Args(scope, org);
-        var (chain, package, image) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        var (chain, package, image, second) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
         var secret = Convert.ToBase64String(Encrypt("secret"u8.ToArray(), Certificates().Single()));
+        object Round(Guid id, byte[] content) => new
+        {
+            PackageChainId = chain, SessionId = "s1",
+            PackagesForSign = new[]
+            {
+                new
+                {
+                    PackageId = package, Certificates = new[] { new { Thumbprint = org.Cert.Thumb } },
+                    Images = new[] { new { Id = id, SignType = 0, Image = Convert.ToBase64String(content) } }
+                }
+            }
+        };
         _api.ChainData[chain] = JsonSerializer.SerializeToElement(new
         {
             Decrypt = new
@@ -190,31 +203,24 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
                 PackageChainId = chain, SessionId = "s1", CertificateThumbprint = org.Cert.Thumb,
                 PackagesForDecrypt = new[] { new { PackageId = package, Images = new[] { new { Id = image, Image = secret, DecryptType = 0 } } } }
             },
-            Sign = new
-            {
-                PackageChainId = chain, SessionId = "s1",
-                PackagesForSign = new[]
-                {
-                    new
-                    {
-                        PackageId = package, Certificates = new[] { new { Thumbprint = org.Cert.Thumb } },
-                        Images = new[] { new { Id = image, SignType = 0, Image = Convert.ToBase64String("contract"u8.ToArray()) } }
-                    }
-                }
-            }
+            Sign = new[] { Round(image, "contract"u8.ToArray()), Round(second, "addendum"u8.ToArray()) }
         });
         _api.PendingPackageChains.Enqueue(chain);
 
         await scope.ServiceProvider.GetRequiredService<IPerformCommands>().LaunchPerformCommands(args);
 
         var posted = _api.Posted.ToList();
-        Assert.True(posted.Count == 2, string.Join("\n", posted));
+        Assert.True(posted.Count == 3, string.Join("\n", posted));
         var decrypted = posted[0].GetProperty("DecryptedPackages")[0].GetProperty("DecryptedImages")[0];
         Assert.Equal(image, decrypted.GetProperty("ImageId").GetGuid());
         Assert.Equal("secret"u8.ToArray(), Convert.FromBase64String(decrypted.GetProperty("Image").GetString()));
-        var signature = posted[1].GetProperty("SignedPackages")[0].GetProperty("SignedImages")[0].GetProperty("Signature").GetString();
-        var check = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream("contract"u8.ToArray()), new MemoryStream(Convert.FromBase64String(signature)));
-        Assert.True(Assert.Single(check.Signers).IsValidSign);
+        foreach (var (round, content) in new[] { (posted[1], "contract"u8.ToArray()), (posted[2], "addendum"u8.ToArray()) })
+        {
+            var signature = round.GetProperty("SignedPackages")[0].GetProperty("SignedImages")[0].GetProperty("Signature").GetString();
+            var check = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream(content), new MemoryStream(Convert.FromBase64String(signature)));
+            Assert.True(Assert.Single(check.Signers).IsValidSign);
+        }
+        Assert.Equal(second, posted[2].GetProperty("SignedPackages")[0].GetProperty("SignedImages")[0].GetProperty("ImageId").GetGuid());
         Assert.Equal(new[] { org.Id }, _stats.Successes);
     }
 }
