@@ -828,6 +828,56 @@ internal static unsafe partial class Exports
             return 1;
         });
 
+    /// <summary>
+    /// (pCertContext, flags, pUsage, pcbUsage): the extended key usages of the certificate's extension as a
+    /// CERT_ENHKEY_USAGE, its array of pointers and their ANSI OIDs in the caller's buffer; none when it has none.
+    /// </summary>
+    [UnmanagedCallersOnly]
+    private static nint CertGetEnhancedKeyUsage(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            var context = Context(a0);
+            if (context == null) return Fail(NteBadUid);
+            var oids = (context.Certificate.GetExtendedKeyUsage() ?? []).Select(q => Encoding.ASCII.GetBytes(q.Id + "\0")).ToArray();
+            var header = Marshal.SizeOf<CERT_ENHKEY_USAGE>();
+            var data = new byte[header + oids.Length * IntPtr.Size + oids.Sum(q => q.Length)];
+            if (a2 != 0 && *(int*)a3 >= data.Length)
+            {
+                BitConverter.GetBytes(oids.Length).CopyTo(data, 0);
+                BitConverter.GetBytes((long)(a2 + header)).CopyTo(data, IntPtr.Size);
+                var offset = header + oids.Length * IntPtr.Size;
+                for (var i = 0; i < oids.Length; offset += oids[i].Length, i++)
+                {
+                    BitConverter.GetBytes((long)(a2 + offset)).CopyTo(data, header + i * IntPtr.Size);
+                    oids[i].CopyTo(data, offset);
+                }
+            }
+
+            return Output(data, a2, (int*)a3);
+        });
+
+    /// <summary>
+    /// (encoding, structType, pbEncoded, cbEncoded, flags, pvStructInfo, pcbStructInfo): the private key usage
+    /// period ({E36FC6F5-…}) as CPCERT_PRIVATEKEY_USAGE_PERIOD, pointers to the FILETIMEs that follow it.
+    /// </summary>
+    [UnmanagedCallersOnly]
+    private static nint CryptDecodeObject(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
+        Run(() =>
+        {
+            if (a1 <= 0xFFFF || Ansi(a1) != "{E36FC6F5-4880-4CB7-BA51-1FCD92CA1453}") return Fail(NteBadType);
+            var period = PrivateKeyUsagePeriod.GetInstance(Asn1Object.FromByteArray(Bytes(a2, (int)a3)));
+            var times = new[] { period.NotBefore, period.NotAfter };
+            var data = new byte[2 * IntPtr.Size + 2 * 8];
+            for (var i = 0; i < 2; i++)
+            {
+                if (times[i] == null) continue;
+                if (a5 != 0) BitConverter.GetBytes((long)(a5 + 2 * IntPtr.Size + i * 8)).CopyTo(data, i * IntPtr.Size);
+                BitConverter.GetBytes(times[i].ToDateTime().ToFileTimeUtc()).CopyTo(data, 2 * IntPtr.Size + i * 8);
+            }
+
+            return Output(data, a5, (int*)a6);
+        });
+
     // ---- registration ----------------------------------------------------------------------------
 
     private static (string, nint) E(string name,
@@ -869,6 +919,8 @@ internal static unsafe partial class Exports
         E("CertGetNameString", &CertGetNameString),
         E("CertNameToStr", &CertNameToStr),
         E("CertGetIntendedKeyUsage", &CertGetIntendedKeyUsage),
+        E("CertGetEnhancedKeyUsage", &CertGetEnhancedKeyUsage),
+        E("CryptDecodeObject", &CryptDecodeObject),
         E("CryptMsgOpenToEncode", &CryptMsgOpenToEncode),
         E("CryptMsgOpenToDecode", &CryptMsgOpenToDecode),
         E("CryptMsgUpdate", &CryptMsgUpdate),

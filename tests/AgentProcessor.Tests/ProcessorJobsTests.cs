@@ -529,13 +529,15 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.Equal("Stand-in signer", info.GetProperty("recipients")[0].GetProperty("issuer").GetString());
     }
 
-    /// <summary>The certificate goes to the personal store, whatever store the request names.</summary>
+    /// <summary>The certificate goes to the personal store, whatever store the request names, and is listed with its usages.</summary>
     [Fact]
     public async Task AddCertToStore_PutsTheCertificateIntoThePersonalStore_ANonCertificateIsRefused()
     {
         using var key = System.Security.Cryptography.ECDsa.Create();
-        using var certificate = new CertificateRequest("CN=Added partner", key, System.Security.Cryptography.HashAlgorithmName.SHA256)
-            .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+        var partner = new CertificateRequest("CN=Added partner", key, System.Security.Cryptography.HashAlgorithmName.SHA256);
+        partner.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(
+            new System.Security.Cryptography.OidCollection { new("1.3.6.1.5.5.7.3.2"), new("1.3.6.1.5.5.7.3.4") }, false));
+        using var certificate = partner.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
 
         var added = await Call(new { MethodName = "AddCertToStore", content = Convert.ToBase64String(certificate.RawData), StoreName = "AddressBook" });
         var refused = await Call(new { MethodName = "AddCertToStore", content = B64("not a certificate") });
@@ -543,6 +545,7 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
 
         Assert.True(added.GetProperty("result").GetBoolean());
         Assert.False(refused.GetProperty("result").GetBoolean());
-        Assert.Contains(store.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == certificate.Thumbprint);
+        var listed = Assert.Single(store.GetProperty("certificates").EnumerateArray(), c => c.GetProperty("thumb").GetString() == certificate.Thumbprint);
+        Assert.Equal("1.3.6.1.5.5.7.3.2; 1.3.6.1.5.5.7.3.4; ", listed.GetProperty("eku").GetString());
     }
 }
