@@ -43,10 +43,11 @@ namespace Manager.Query
         {
             var all = objects.Get(fileId).ToArray();
             var customers = all.OfType<Customer>().ToDictionary(x => x.Key);
-            // The receipts' and payments' lines are of the bank receipts and payments the receipt and payment forms enter.
+            // The receipts' and payments' lines are of the bank receipts and payments the receipt and payment forms enter, and of the cash ones.
             var lines = all.OfType<PurchaseInvoice>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.PurchaseInvoice, x.IssueDate, x.Description, x.Currency, l, GeneralLedger.GeneralLedger.LineTotal(l))))
                 .Concat(all.OfType<BankReceipt>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.Receipt, x.Date, x.Description, (Guid?)null, l, -l.Amount))))
                 .Concat(all.OfType<BankPayment>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.Payment, x.Date, x.Description, (Guid?)null, l, l.Amount))))
+                .Concat(all.OfType<CashTransaction>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, x is CashReceipt ? TransactionType.Receipt : TransactionType.Payment, x.Date, x.Description, (Guid?)null, l, (x is CashReceipt ? -1 : 1) * GeneralLedger.GeneralLedger.LineTotal(l)))))
                 .Concat(all.OfType<ExpenseClaim>().SelectMany(x => (x.Lines ?? new TransactionLine[0]).Select(l => (x.Key, TransactionType.ExpenseClaim, x.Date, x.Description, (Guid?)null, l, GeneralLedger.GeneralLedger.LineTotal(l)))));
             return lines.Where(x => x.l.Account == ChartOfAccounts.DisbursementsRecoverable && x.l.Disbursement != null).Select(x => new Item
             {

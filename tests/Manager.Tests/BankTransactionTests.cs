@@ -138,10 +138,10 @@ public sealed class BankTransactionTests(ServerFixture server)
         var shop = await server.Business("Converting shop");
         var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "50"));
         await shop.Post("/cash-receipt-form", ("Date", "2026-03-20"), ("CashAccount", till), ("Payer", "Walk-in"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "25"));
-        // The cash account's new receipt is the bank receipt form's, into the cash account.
+        // The cash account's new receipt is the cash receipt form's, into the cash account.
         var list = await shop.Admin.GetStringAsync("/cash-account-transactions?CashAccount=" + till + "&" + shop.Q);
-        Assert.Contains("href=\"/receipt-form?BankAccount=" + till, list);
-        await shop.Post("/receipt-form?BankAccount=" + till, ("Date", "2026-03-21"), ("BankAccount", till), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "10"));
+        Assert.Contains("href=\"/cash-receipt-form?CashAccount=" + till, list);
+        await shop.Post("/cash-receipt-form?CashAccount=" + till, ("Date", "2026-03-21"), ("CashAccount", till), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "10"));
         Assert.Matches("Receipt Sales 10.00 85.00 .*Receipt Sales 25.00 75.00 .*50.00 50.00", await shop.Text("/cash-account-transactions?CashAccount=" + till));
 
         // The newer conversion keeps the account's key; its transactions, cash or bank, follow it into the bank accounts.
@@ -158,7 +158,28 @@ public sealed class BankTransactionTests(ServerFixture server)
         await shop.Admin.PostAsync("/convert-cash-bank-account?" + bytes, Form(("Account", till)));
         Assert.Contains("Cash on hand 85.00", await shop.Text("/summary"));
         await shop.Admin.PostAsync("/convert-into-bank-account?" + shop.Q, Form(("CashAccount", till)));
-        Assert.Contains("Till 60.00 25.00 85.00", await shop.Text("/bank-accounts"));
+        Assert.Contains("Till 50.00 35.00 85.00", await shop.Text("/bank-accounts"));
         Assert.Contains("Cash at bank 1,085.00", await shop.Text("/summary"));
+    }
+
+    [Fact]
+    public async Task A_cash_account_lists_its_transfers_by_the_other_account_and_a_billable_expense_paid_in_cash_is_invoiced()
+    {
+        var shop = await server.Business("Two tills shop");
+        var (a, b) = (await shop.Post("/cash-account-form", ("Name", "Till A"), ("StartingBalance", "400")), await shop.Post("/cash-account-form", ("Name", "Till B")));
+        await shop.Post("/inter-account-transfer-form", ("Date", "2026-04-01"), ("PaidFrom", a), ("ReceivedIn", b), ("Amount", "30"), ("Description", "Float"));
+        await shop.Post("/inter-account-transfer-form", ("Date", "2026-04-02"), ("PaidFrom", a), ("ReceivedIn", shop.Bank), ("Amount", "100"), ("Description", "Banking"));
+        Assert.Contains("Inter Account Transfer Main bank Banking -100.00 270.00 Edit 4/1/2026 Inter Account Transfer Till B Float -30.00 370.00", await shop.Text("/cash-account-transactions?CashAccount=" + a));
+        Assert.Contains("Inter Account Transfer Till A Float 30.00 30.00", await shop.Text("/cash-account-transactions?CashAccount=" + b));
+
+        // A courier paid from the till for a customer, on disbursements recoverable, is invoiced to it.
+        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
+        await shop.Post("/cash-payment-form", ("Date", "2026-04-05"), ("CashAccount", a), ("Lines[0].Account", Manager.Model.ChartOfAccounts.DisbursementsRecoverable.ToString()),
+            ("Lines[0].Customer", customer), ("Lines[0].Description", "Courier"), ("Lines[0].Amount", "25"));
+        Assert.Contains("Acme Courier 25.00 Uninvoiced", await shop.Text("/disbursements"));
+        var item = Regex.Match(await shop.Page("/new-sales-invoice-form?Customer=" + customer), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
+        await shop.Post("/new-sales-invoice-form?Customer=" + customer, ("Items", item));
+        Assert.Contains("Acme Courier 25.00 Invoiced", await shop.Text("/disbursements"));
+        Assert.Contains("Accounts receivable 25.00", await shop.Text("/summary"));
     }
 }

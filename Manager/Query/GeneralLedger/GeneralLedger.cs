@@ -219,7 +219,9 @@ namespace Manager.Query.GeneralLedger
                 Name(x, all, accounts);
                 // Every posting of a cash transaction is of its cash account.
                 x.CashAccount ??= bySource[x.Source].Where(y => y.Account == CashOnHand).Select(y => y.Subaccount).Distinct().SingleOrDefault() is Guid cash ? all.GetValueOrDefault(cash) as CashAccount : null;
-                x.ContraTransactions = bySource[x.Source].Where(y => y.Account != x.Account).Select(y => new Entry.ContraTransaction { Account = Account(y.Account, all, accounts).Name, IsTaxTransaction = y.IsTaxTransaction }).ToArray();
+                // A posting to another bank or cash account (a transfer's other side, to Cash on hand too) goes by that account's name.
+                x.ContraTransactions = bySource[x.Source].Where(y => y.Account != x.Account || y.Subaccount != x.Subaccount).Select(y => new Entry.ContraTransaction
+                    { Account = (all.GetValueOrDefault(y.Subaccount ?? Guid.Empty) as BankOrCashAccount)?.ToString() ?? Account(y.Account, all, accounts).Name, IsTaxTransaction = y.IsTaxTransaction }).ToArray();
                 // The cost the ledger moves off inventory on hand for an item the same transaction sells.
                 x.IsCostOfGoodsSold = x.Item != null && (x.Account == InventoryOnHand || x.Account == ChartOfAccounts.PurchasesInventory) && !x.IsSale
                     && bySource[x.Source].Any(y => y.IsSale && y.Item == x.Item);

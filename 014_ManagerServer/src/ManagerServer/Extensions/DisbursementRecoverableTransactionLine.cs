@@ -39,7 +39,7 @@ namespace ManagerServer.Extensions
 
             TransactionLine[] lines = null;
 
-            // Only purchase invoices, payments, receipts and expense claims are searched (a journal
+            // Only purchase invoices, payments, receipts (bank and cash) and expense claims are searched (a journal
             // entry's lines are debits and credits, not TransactionLines); any other object type returns null below.
             if (transaction is PurchaseInvoice)
             {
@@ -54,6 +54,11 @@ namespace ManagerServer.Extensions
             if (transaction is Receipt)
             {
                 lines = ((Receipt)transaction).Lines;
+            }
+
+            if (transaction is CashTransaction)
+            {
+                lines = ((CashTransaction)transaction).Lines;
             }
 
             if (transaction is ExpenseClaim)

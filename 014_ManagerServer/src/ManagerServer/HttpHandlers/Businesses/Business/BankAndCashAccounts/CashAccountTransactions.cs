@@ -6,8 +6,7 @@ using System.Linq;
 using Manager;
 using ManagerServer.Globalization;
 using Manager.Model;
-using ManagerServer.HttpHandlers.Businesses.Business.Payments;
-using ManagerServer.HttpHandlers.Businesses.Business.Receipts;
+using ManagerServer.HttpHandlers.Businesses.Business.CashTransactions;
 
 /// <summary>
 /// Lists the ledger lines of one cash account, newest first, with a running balance in the amount
@@ -24,19 +23,19 @@ internal sealed class CashAccountTransactions : Table
             new TitleButton
             {
                 Name = Strings.NewReceipt,
-                HttpHandler = new ReceiptForm
+                HttpHandler = new CashReceiptForm
                 {
                     FileID = this.FileID,
-                    BankAccount = this.CashAccount
+                    CashAccount = this.CashAccount
                 }
             },
             new TitleButton
             {
                 Name = Strings.NewPayment,
-                HttpHandler = new PaymentForm
+                HttpHandler = new CashPaymentForm
                 {
                     FileID = this.FileID,
-                    BankAccount = this.CashAccount
+                    CashAccount = this.CashAccount
                 }
             }
         ];
