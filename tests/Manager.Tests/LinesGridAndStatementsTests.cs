@@ -79,4 +79,35 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
         Assert.Contains("Main bank 1,000.00", Shop.Strip(await shop.Page("/bank-accounts")));
         Assert.DoesNotContain("Counter receipt", Shop.Strip(await shop.Page("/bank-account-transactions?BankAccount=" + shop.Bank)));
     }
+
+    [Fact]
+    public async Task The_expense_claims_drill_down_lists_what_each_payer_is_owed_and_a_payer_s_page_only_the_payer_s_postings()
+    {
+        var shop = await server.Business("Payers shop");
+        var till = await shop.Post("/cash-account-form", ("Name", "Till"), ("StartingBalance", "200"));
+        foreach (var (name, claimed, repaid) in new[] { ("Jane", "60", "45"), ("John", "50", "30") })
+        {
+            var payer = await shop.Post("/expense-claims-payer-form", ("Name", name));
+            await shop.Post("/expense-claim-form", ("Date", "2026-05-02"), ("Payer", payer), ("Lines[0].Account", shop.Rent.ToString()), ("Lines[0].Amount", claimed));
+            await shop.Post("/cash-payment-form", ("Date", "2026-05-09"), ("CashAccount", till), ("Payee", name), ("Lines[0].Account", payer), ("Lines[0].Amount", repaid));
+        }
+        var claims = await shop.Page(Shop.Links(await shop.Page("/summary"), "/summary-transactions2").Single(x => x.Contains(Manager.Model.ChartOfAccounts.ExpenseClaims.ToString())));
+        Assert.Contains("Name Balance Jane 15.00 John 20.00 35.00", Shop.Strip(claims));
+        var jane = Shop.Strip(await shop.Admin.GetStringAsync(Shop.Links(claims, "/summary-transactions2").First(x => x.Contains("Name=Jane"))));
+        Assert.Contains("Payment 1 Jane 45.00 15.00", jane);
+        Assert.DoesNotContain("John", jane);
+    }
+
+    [Fact]
+    public async Task A_balance_sheet_account_given_the_liabilities_group_shows_as_a_liability()
+    {
+        var shop = await server.Business("Loan shop");
+        var liabilities = Regex.Match(await shop.Page("/balance-sheet-account-form"), "<option value=\"([^\"]+)\">Liabilities<").Groups[1].Value;
+        var loan = await shop.Post("/balance-sheet-account-form", ("Name", "Bank loan"), ("Group", liabilities));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-07-01"), ("BankAccount", shop.Bank), ("Lines[0].Account", loan), ("Lines[0].Amount", "100"));
+        Assert.Contains("Liabilities Bank loan 100.00 Total liabilities 100.00", await shop.Text("/summary"));
+        await shop.Post("/balance-sheet-form", ("Date", "2026-12-31"));
+        Assert.Contains("Total assets 1,100.00 Less: Liabilities Bank loan 100.00 Net assets 1,000.00",
+            Shop.Strip(await shop.Page(Shop.Links(await shop.Page("/balance-sheet-list"), "/balance-sheet-view").Single())));
+    }
 }

@@ -447,6 +447,9 @@ namespace Manager.Query.GeneralLedger
             GetTransactions(objects, fileId).Where(x => x.Invoice != null && (x.Account == AccountsReceivable || x.Account == AccountsPayable))
                 .GroupBy(x => x.Invoice.Value).ToDictionary(x => x.Key, x => x.Sum(y => y.Account == AccountsPayable ? -y.AccountAmount : y.AccountAmount));
 
+        /// <summary>The key of the chart of accounts' group of a category (a balance sheet account's Group names it).</summary>
+        public static Guid Group(ChartOfAccountsCategory category) => new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e6f" + ((int)category).ToString("x2"));
+
         /// <summary>The accounts with their balances, grouped as the summary shows them.</summary>
         public static GeneralLedgerAccount[] GetAccounts(ObjectStore objects, Guid fileId)
         {
@@ -459,7 +462,7 @@ namespace Manager.Query.GeneralLedger
                 new GeneralLedgerAccount { Key = AccountsReceivable, Name = "Accounts receivable", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.Trade },
                 new GeneralLedgerAccount { Key = AccountsPayable, Name = "Accounts payable", Category = ChartOfAccountsCategory.Liabilities, ControlAccountType = Model.Enums.ControlAccountType.Payables },
                 new GeneralLedgerAccount { Key = RetainedEarnings, Name = "Retained earnings", Category = ChartOfAccountsCategory.Equity },
-                new GeneralLedgerAccount { Key = CapitalAccounts, Name = "Capital accounts", Category = ChartOfAccountsCategory.Equity },
+                new GeneralLedgerAccount { Key = CapitalAccounts, Name = "Capital accounts", Category = ChartOfAccountsCategory.Equity, ControlAccountType = Model.Enums.ControlAccountType.NonTrade },
                 new GeneralLedgerAccount { Key = TaxPayable, Name = "Tax payable", Category = ChartOfAccountsCategory.Liabilities },
                 new GeneralLedgerAccount { Key = Suspense, Name = "Suspense", Category = ChartOfAccountsCategory.Assets },
             };
@@ -474,8 +477,9 @@ namespace Manager.Query.GeneralLedger
             if (all.OfType<IntangibleAsset>().Any())
                 accounts.Add(new GeneralLedgerAccount { Key = ChartOfAccounts.IntangibleAssets, Name = "Intangible assets, at cost", Category = ChartOfAccountsCategory.Assets, ControlAccountType = Model.Enums.ControlAccountType.IntangibleAssets });
             if (balances.ContainsKey(ChartOfAccounts.ExpenseClaims))
-                accounts.Add(new GeneralLedgerAccount { Key = ChartOfAccounts.ExpenseClaims, Name = "Expense claims", Category = ChartOfAccountsCategory.Liabilities });
-            // The other built-in accounts, once the ledger posts to them.
+                accounts.Add(new GeneralLedgerAccount { Key = ChartOfAccounts.ExpenseClaims, Name = "Expense claims", Category = ChartOfAccountsCategory.Liabilities, ControlAccountType = Model.Enums.ControlAccountType.NonTrade });
+            // The other built-in accounts, once the ledger posts to them (the employee clearing account, as the members' and payers', of
+            // the employees its postings name).
             foreach (var (key, name, category) in new[]
             {
                 (ChartOfAccounts.DisbursementsRecoverable, "Disbursements recoverable", ChartOfAccountsCategory.Assets), (ChartOfAccounts.DisbursementsIncome, "Disbursements income", ChartOfAccountsCategory.Income),
@@ -490,17 +494,20 @@ namespace Manager.Query.GeneralLedger
                 (ChartOfAccounts.GainsOnInvestments, "Gain (loss) on investments", ChartOfAccountsCategory.Income), (ChartOfAccounts.LatePaymentFees, "Late payment fees", ChartOfAccountsCategory.Income),
             })
                 if (balances.ContainsKey(key))
-                    accounts.Add(new GeneralLedgerAccount { Key = key, Name = name, Category = category });
-            accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = ChartOfAccountsCategory.Assets, ControlAccountType = x.ControlAccount ? x.ControlAccountType : null }));
+                    accounts.Add(new GeneralLedgerAccount { Key = key, Name = name, Category = category, ControlAccountType = key == ChartOfAccounts.EmployeeClearingAccount ? Model.Enums.ControlAccountType.NonTrade : null });
+            // A balance sheet account is of its group's category (an asset without one).
+            ChartOfAccountsCategory Category(Guid? group, ChartOfAccountsCategory category) => new[] { ChartOfAccountsCategory.Assets, ChartOfAccountsCategory.Liabilities, ChartOfAccountsCategory.Equity }
+                .Where(x => Group(x) == group).DefaultIfEmpty(category).First();
+            accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = Category(x.Group, ChartOfAccountsCategory.Assets), ControlAccountType = x.ControlAccount ? x.ControlAccountType : null }));
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));
-            // A built-in account renamed on its control account form goes by its new name.
-            var names = all.OfType<BalanceSheetControlAccount>().Where(x => !string.IsNullOrWhiteSpace(x.Name)).ToDictionary(x => x.Key, x => x.Name);
+            // A built-in account renamed on its control account form goes by its new name, under the group given there.
+            var controls = all.OfType<BalanceSheetControlAccount>().ToDictionary(x => x.Key);
             foreach (var a in accounts)
             {
                 a.Balance = balances.TryGetValue(a.Key, out var b) ? b : 0m;
-                if (names.TryGetValue(a.Key, out var name))
-                    a.Name = name;
+                if (controls.TryGetValue(a.Key, out var control))
+                    (a.Name, a.Category) = (string.IsNullOrWhiteSpace(control.Name) ? a.Name : control.Name, Category(control.Group, a.Category));
             }
             return accounts.ToArray();
         }

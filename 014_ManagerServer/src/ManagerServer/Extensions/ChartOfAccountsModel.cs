@@ -50,7 +50,7 @@ namespace ManagerServer.Extensions
             var accounts = GeneralLedger.GetAccounts(httpHandler.Objects, fileId);
             Group[] Groups(params ChartOfAccountsCategory[] categories) => categories.Select(c => new Group
             {
-                Key = Guid.Empty,
+                Key = GeneralLedger.Group(c),
                 Name = c.ToString(),
                 Accounts = accounts.Where(x => x.Category == c).Select(x => new Account { Key = x.Key, Name = x.Name, Transactions = postings.TryGetValue(x.Key, out var t) ? t : new Transaction[0] }).ToList(),
             }).ToArray();

@@ -38,9 +38,10 @@ namespace ManagerServer.Helpers.Forms
                 on ? objects.OfType<T>().Where(x => !inactive(x) && !x.IsFormDefault()).ToArray() : new Manager.Model.Object[0];
             var customers = Active<Customer>(accountsReceivableAccount, x => x.Inactive);
             var suppliers = Active<Supplier>(accountsPayableAccount, x => x.Inactive);
+            var members = Active<CapitalAccount>(capitalAccounts, x => false);
             var subaccounts = new[] { (Strings.Accounts_receivable, customers), (Strings.Accounts_payable, suppliers), (Strings.EmployeeClearingAccount, Active<Employee>(employeeClearingAccount, x => x.Inactive)),
                 (Strings.ExpenseClaims, Active<ExpenseClaimsPayer>(expenseClaims, x => false)),
-                (Strings.CapitalAccounts, Active<CapitalAccount>(capitalAccounts, x => false)), (Strings.Investments, Active<Investment>(qtyColumn, x => false)),
+                (Strings.CapitalAccounts, members), (Strings.Investments, Active<Investment>(qtyColumn, x => false)),
                 (Strings.FixedAssets, Active<FixedAsset>(fixedAssets, x => x.IsDisposed)), (Strings.IntangibleAssets, Active<IntangibleAsset>(intangibleAssets, x => false)) };
             // The columns in order: header and the cell writing the line's input.
             var columns = new List<(string Header, Action Cell)>();
@@ -70,6 +71,14 @@ namespace ManagerServer.Helpers.Forms
                 {
                     using (h.Span(dataBind: "visible: Account() != null && Account().id == '" + ChartOfAccounts.DisbursementsRecoverable + "'"))
                         Picker("Customer", Strings.Customer, new CustomerAutocomplete { FileID = fileId }.ToUrl());
+                }));
+            // The capital sub-account a member's line posts under (the statement of changes in capital accounts shows a member's
+            // movements by it).
+            if (accountColumn && members.Length > 0)
+                columns.Add((Strings.SubAccount, () =>
+                {
+                    using (h.Span(dataBind: "visible: Account() != null && [" + string.Join(",", members.Select(x => "'" + x.Key + "'")) + "].indexOf(Account().id) >= 0"))
+                        Picker("MemberAccount", Strings.SubAccount, new MemberAccountAutocomplete { FileID = fileId }.ToUrl());
                 }));
             if (expenseCategoryFirst)
                 columns.Add(description);

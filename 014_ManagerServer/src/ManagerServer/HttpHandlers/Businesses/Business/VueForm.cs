@@ -284,6 +284,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                             Option(value: key.ToString(), selected: value is Guid g && g == key, innerText: text);
                 }
             }
+            else if (field.DeclaringType == typeof(Manager.Model.BalanceSheetAccount) && field.Name == nameof(Manager.Model.BalanceSheetAccount.Group))
+            {
+                // The balance sheet's groups, as the balance sheet control account form offers them.
+                using (Select(id: name, name: name, style: style))
+                {
+                    Option(value: "", text: "");
+                    foreach (var g in ChartOfAccountsModel.GetModel(this).BalanceSheet.SelectMany(x => new[] { x }.Concat(x.GetAllGroups())))
+                        Option(value: g.Key.ToString(), selected: value is Guid k && k == g.Key, innerText: g.GetNameWithPath());
+                }
+            }
             else if (type.IsEnum)
             {
                 using (Select(id: name, name: name, style: style))
