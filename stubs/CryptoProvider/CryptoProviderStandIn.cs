@@ -67,13 +67,13 @@ public static unsafe class CryptoProviderStandIn
 
     /// <summary>
     /// Whether the trial has ended: its first use is the date (yyyy-MM-dd) in first-use in the home directory;
-    /// a home without one (the default) is within its trial. No licence is ever valid here, so after the
+    /// a home without one gets today's there. No licence is ever valid here, so after the
     /// trial signing and encryption fail.
     /// </summary>
     internal static bool TrialEnded()
     {
         var firstUse = Path.Combine(Home, "first-use");
-        if (!File.Exists(firstUse)) return false;
+        if (!File.Exists(firstUse)) File.WriteAllText(firstUse, DateTime.UtcNow.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
         var started = DateTime.ParseExact(File.ReadAllText(firstUse).Trim(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
         return DateTime.UtcNow.Date - started > TimeSpan.FromDays(TrialDays);
     }
