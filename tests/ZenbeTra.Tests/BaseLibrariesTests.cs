@@ -17,6 +17,8 @@ using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Navigation;
 
 [assembly: AvaloniaTestApplication(typeof(ZenbeTra.Tests.TestApp))]
+// Headless tests share one UI dispatcher; a plain test touching it while a headless one sets it up leaves it unable to run frames.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ZenbeTra.Tests;
 
