@@ -177,6 +177,9 @@ public sealed class BankTransactionTests(ServerFixture server)
         await shop.Post("/cash-payment-form", ("Date", "2026-04-05"), ("CashAccount", a), ("Lines[0].Account", Manager.Model.ChartOfAccounts.DisbursementsRecoverable.ToString()),
             ("Lines[0].Customer", customer), ("Lines[0].Description", "Courier"), ("Lines[0].Amount", "25"));
         Assert.Contains("Acme Courier 25.00 Uninvoiced", await shop.Text("/disbursements"));
+        // Its amount links to the payment form, which opens the cash payment in the cash payment form.
+        var edit = System.Net.WebUtility.HtmlDecode(Regex.Match(await shop.Page("/disbursements"), "href=\"(/payment-form[^\"]*)\"").Groups[1].Value);
+        Assert.StartsWith("/cash-payment-form", (await shop.Admin.GetAsync(edit)).Headers.Location?.OriginalString);
         var item = Regex.Match(await shop.Page("/new-sales-invoice-form?Customer=" + customer), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
         await shop.Post("/new-sales-invoice-form?Customer=" + customer, ("Items", item));
         Assert.Contains("Acme Courier 25.00 Invoiced", await shop.Text("/disbursements"));

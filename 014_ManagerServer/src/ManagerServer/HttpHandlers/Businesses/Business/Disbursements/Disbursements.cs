@@ -4,9 +4,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
     using Manager.Query;
     using System;
     using System.Linq;
-    // The list's receipt and payment forms (of a BankAccounts namespace the tree lacks) are the built ones.
-    using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankReceiptForm;
-    using PaymentForm = ManagerServer.HttpHandlers.Businesses.Business.BankTransactions.BankPaymentForm;
+    // The list's receipt and payment forms are those the older pages name, which open a cash one in its own form.
+    using ReceiptForm = ManagerServer.HttpHandlers.Businesses.Business.Receipts.ReceiptForm;
+    using PaymentForm = ManagerServer.HttpHandlers.Businesses.Business.Payments.PaymentForm;
 
     /// <summary>
     /// Table page listing every disbursement in the file, newest first, with the amount linked to

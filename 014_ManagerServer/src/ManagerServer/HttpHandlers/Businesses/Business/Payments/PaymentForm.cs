@@ -13,6 +13,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Payments
 
         protected override void PreGet(BankPayment o)
         {
+            // A cash payment (the disbursements list names this form for each one) opens in its own form.
+            if (Key != null && Objects.Get(FileID.Value).OfType<CashPayment>().Any(x => x.Key == Key))
+                Response.RedirectLocation = new CashTransactions.CashPaymentForm { FileID = FileID, Key = Key, Referrer = Referrer }.ToUrl();
             (BankAccount, Invoice) = (BankAccount ?? CreditAccount, Invoice ?? PurchaseInvoice);
             Account ??= Objects.Get(FileID.Value).OfType<PurchaseInvoice>().SingleOrDefault(x => x.Key == Invoice)?.From;
             base.PreGet(o);

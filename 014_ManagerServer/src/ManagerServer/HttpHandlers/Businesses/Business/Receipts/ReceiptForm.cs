@@ -14,6 +14,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Receipts
 
         protected override void PreGet(BankReceipt o)
         {
+            // A cash receipt (the disbursements list names this form for each one) opens in its own form.
+            if (Key != null && Objects.Get(FileID.Value).OfType<CashReceipt>().Any(x => x.Key == Key))
+                Response.RedirectLocation = new CashTransactions.CashReceiptForm { FileID = FileID, Key = Key, Referrer = Referrer }.ToUrl();
             (BankAccount, Invoice) = (BankAccount ?? DebitAccount, Invoice ?? SalesInvoice);
             Account ??= Objects.Get(FileID.Value).OfType<SalesInvoice>().SingleOrDefault(x => x.Key == Invoice)?.To;
             base.PreGet(o);
