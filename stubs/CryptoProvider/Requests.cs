@@ -284,6 +284,7 @@ internal static unsafe partial class Exports
     private static nint CryptSignAndEncodeCertificate(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             var provider = Get<Provider>(a0);
             if (provider?.Key == null) return Fail(NteNoKey);
             if ((int)a3 != 4) return Fail(NteBadType);

@@ -241,6 +241,7 @@ internal static unsafe partial class Exports
     private static nint TokenCreateCSR(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (CryptoProviderStandIn.TrialEnded()) return Fail(LicenceExpired);
             var key = Get<KeyState>(a0);
             if (key?.Private == null) return Fail(NteNoKey);
             string At(nint array, int i) => Marshal.PtrToStringUTF8(((nint*)array)[i]);
