@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using static Manager.Tests.ServerFixture;
 
 namespace Manager.Tests;
@@ -78,6 +79,18 @@ public sealed class CurrencyRevaluationTests(ServerFixture server)
 
         await shop.Admin.PostAsync(form, Form(("ExchangeRate", "")));
         Assert.Contains("Sales $1,250.00", await shop.Text("/summary"));
+    }
+
+    [Fact]
+    public async Task An_exchange_rate_reopened_on_its_form_keeps_its_decimals_and_saved_unchanged_values_the_euros_as_before()
+    {
+        var (shop, eur, _) = await Euros("Rate decimals shop");
+        var key = await shop.Post("/exchange-rate-form", ("Date", "2026-03-15"), ("Rates", "1"), ("Rates[0].Currency", eur), ("Rates[0].Rate", "0.625"));
+        var rate = Regex.Match(await shop.Page("/exchange-rate-form?Key=" + key), @"viewModel\.Rates\(\)\[0\]\.Rate\(""([^""]*)""\)").Groups[1].Value;
+        Assert.Equal("0.625", rate);
+        // Saved as the form holds it: 1,000 EUR at 0.625 are worth 1,600.00 (at 0.63, 1,587.30).
+        await shop.Post("/exchange-rate-form?Key=" + key, ("Key", key), ("Date", "2026-03-15"), ("Rates", "1"), ("Rates[0].Currency", eur), ("Rates[0].Rate", rate));
+        Assert.Contains("Euro bank $1,000.00 $0.63 $1,600.00 $1,250.00 $350.00", Shop.Strip(await shop.Admin.GetStringAsync(await Worksheet(shop, "2026-03-31"))));
     }
 
     // The rules the worksheet rests on.

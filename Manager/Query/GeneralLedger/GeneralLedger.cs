@@ -495,14 +495,16 @@ namespace Manager.Query.GeneralLedger
             })
                 if (balances.ContainsKey(key))
                     accounts.Add(new GeneralLedgerAccount { Key = key, Name = name, Category = category, ControlAccountType = key == ChartOfAccounts.EmployeeClearingAccount ? Model.Enums.ControlAccountType.NonTrade : null });
-            // A balance sheet account is of its group's category (an asset without one).
-            ChartOfAccountsCategory Category(Guid? group, ChartOfAccountsCategory category) => new[] { ChartOfAccountsCategory.Assets, ChartOfAccountsCategory.Liabilities, ChartOfAccountsCategory.Equity }
+            // A balance sheet account is of its group's category (an asset without one); a built-in account of its control
+            // account's group (income or expenses too).
+            ChartOfAccountsCategory Category(Guid? group, ChartOfAccountsCategory category) => new[] { ChartOfAccountsCategory.Assets, ChartOfAccountsCategory.Liabilities, ChartOfAccountsCategory.Equity, ChartOfAccountsCategory.Income, ChartOfAccountsCategory.Expenses }
                 .Where(x => Group(x) == group).DefaultIfEmpty(category).First();
             accounts.AddRange(all.OfType<BalanceSheetAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = Category(x.Group, ChartOfAccountsCategory.Assets), ControlAccountType = x.ControlAccount ? x.ControlAccountType : null }));
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));
             // A built-in account renamed on its control account form goes by its new name, under the group given there.
-            var controls = all.OfType<BalanceSheetControlAccount>().ToDictionary(x => x.Key);
+            var controls = all.OfType<BalanceSheetControlAccount>().Select(x => (x.Key, x.Name, x.Group))
+                .Concat(all.OfType<ProfitAndLossStatementControlAccount>().Select(x => (x.Key, x.Name, x.Group))).ToDictionary(x => x.Key);
             foreach (var a in accounts)
             {
                 a.Balance = balances.TryGetValue(a.Key, out var b) ? b : 0m;

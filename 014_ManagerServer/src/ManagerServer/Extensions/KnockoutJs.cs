@@ -163,6 +163,12 @@ namespace ManagerServer.Extensions
                 dict.Add(currency.Key, currency.Code + " - " + currency.Name);
                 currencies.Add(currency.Key, currency.Code);
             }
+            // The business's own foreign currencies (an exchange rate's), under their own keys.
+            foreach (ForeignCurrency currency in allQuery.OfType<ForeignCurrency>())
+            {
+                dict.Add(currency.Key, currency.ToString());
+                currencies.Add(currency.Key, currency.Code);
+            }
             // Item loops run after the account loops so that the sale and purchase accounts they
             // look up in dict already have labels. An account missing from dict falls back to the
             // Suspense label.
@@ -377,8 +383,10 @@ namespace ManagerServer.Extensions
                 else if (field.FieldType == typeof(Decimal) || field.FieldType == typeof(Decimal?))
                 {
                     Decimal? dec = (field.GetValue(o) as Decimal?) ?? null;
+                    // With all the decimals it holds, two at least (a form saved unchanged keeps it), and no group separators,
+                    // which the lines' totals (parseFloat) would stop at.
                     if (dec.HasValue)
-                        str += prefix + "." + field.Name + "(\"" + dec.Value.ToNumberString() + "\");";
+                        str += prefix + "." + field.Name + "(\"" + dec.Value.ToString("0.00##########################") + "\");";
                 }
                 else if (field.FieldType == typeof(bool) || field.FieldType == typeof(bool?))
                 {

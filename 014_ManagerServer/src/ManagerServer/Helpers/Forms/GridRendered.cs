@@ -39,10 +39,11 @@ namespace ManagerServer.Helpers.Forms
             var customers = Active<Customer>(accountsReceivableAccount, x => x.Inactive);
             var suppliers = Active<Supplier>(accountsPayableAccount, x => x.Inactive);
             var members = Active<CapitalAccount>(capitalAccounts, x => false);
-            var subaccounts = new[] { (Strings.Accounts_receivable, customers), (Strings.Accounts_payable, suppliers), (Strings.EmployeeClearingAccount, Active<Employee>(employeeClearingAccount, x => x.Inactive)),
-                (Strings.ExpenseClaims, Active<ExpenseClaimsPayer>(expenseClaims, x => false)),
-                (Strings.CapitalAccounts, members), (Strings.Investments, Active<Investment>(qtyColumn, x => false)),
-                (Strings.FixedAssets, Active<FixedAsset>(fixedAssets, x => x.IsDisposed)), (Strings.IntangibleAssets, Active<IntangibleAsset>(intangibleAssets, x => false)) };
+            var subaccounts = new[] { (ChartOfAccounts.AccountsReceivable, Strings.Accounts_receivable, customers), (ChartOfAccounts.AccountsPayable, Strings.Accounts_payable, suppliers),
+                (ChartOfAccounts.EmployeeClearingAccount, Strings.EmployeeClearingAccount, Active<Employee>(employeeClearingAccount, x => x.Inactive)),
+                (ChartOfAccounts.ExpenseClaims, Strings.ExpenseClaims, Active<ExpenseClaimsPayer>(expenseClaims, x => false)),
+                (ChartOfAccounts.CapitalAccounts, Strings.CapitalAccounts, members), (ChartOfAccounts.Investments, Strings.Investments, Active<Investment>(qtyColumn, x => false)),
+                (ChartOfAccounts.FixedAssets, Strings.FixedAssets, Active<FixedAsset>(fixedAssets, x => x.IsDisposed)), (ChartOfAccounts.IntangibleAssets, Strings.IntangibleAssets, Active<IntangibleAsset>(intangibleAssets, x => false)) };
             // The columns in order: header and the cell writing the line's input.
             var columns = new List<(string Header, Action Cell)>();
             // Purchases pick from the purchase items; sales from the inventory items (the sales item autocomplete answers another shape).
@@ -144,11 +145,15 @@ namespace ManagerServer.Helpers.Forms
         /// <summary>The account: the business's balance sheet accounts (but control accounts) and profit and loss accounts, the
         /// built-in accounts turned on, and the sub-accounts offered (each named after its control account; a control account,
         /// accounts receivable, payable or capital, through them alone: a line posted to it bare stands in suspense).</summary>
-        void AccountPicker(Guid fileId, (bool On, Guid Key, string Name)[] builtIn, (string Group, Manager.Model.Object[] Items)[] subaccounts)
+        void AccountPicker(Guid fileId, (bool On, Guid Key, string Name)[] builtIn, (Guid Key, string Group, Manager.Model.Object[] Items)[] subaccounts)
         {
             var objects = h.Objects.Get(fileId);
-            var accounts = builtIn.Where(x => x.On).Select(x => (x.Key, x.Name))
-                .Concat(subaccounts.SelectMany(g => g.Items.Select(x => (x.Key, Name: g.Group + " — " + x))))
+            // A built-in account renamed on its control account form goes by its new name.
+            var names = objects.OfType<BalanceSheetControlAccount>().Select(x => (x.Key, x.Name)).Concat(objects.OfType<ProfitAndLossStatementControlAccount>().Select(x => (x.Key, x.Name)))
+                .Where(x => !string.IsNullOrWhiteSpace(x.Name)).ToDictionary(x => x.Key, x => x.Name);
+            string Renamed(Guid key, string name) => names.GetValueOrDefault(key, name);
+            var accounts = builtIn.Where(x => x.On).Select(x => (x.Key, Name: Renamed(x.Key, x.Name)))
+                .Concat(subaccounts.SelectMany(g => g.Items.Select(x => (x.Key, Name: Renamed(g.Key, g.Group) + " — " + x))))
                 .Concat(objects.OfType<BalanceSheetAccount>().Where(x => !x.ControlAccount).Select(x => (x.Key, x.Name)))
                 .Concat(objects.OfType<ProfitAndLossStatementAccount>().Select(x => (x.Key, x.Name)))
                 .OrderBy(x => x.Name);
