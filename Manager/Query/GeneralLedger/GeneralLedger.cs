@@ -450,6 +450,11 @@ namespace Manager.Query.GeneralLedger
         /// <summary>The key of the chart of accounts' group of a category (a balance sheet account's Group names it).</summary>
         public static Guid Group(ChartOfAccountsCategory category) => new Guid("2f6a5a3e-4b1c-4d4e-9a7e-1c2b3d4e6f" + ((int)category).ToString("x2"));
 
+        /// <summary>The built-in accounts' names (null where none is given) and groups from their control account forms, by key.</summary>
+        public static Dictionary<Guid, (string Name, Guid? Group)> ControlAccounts(IEnumerable<Model.Object> all) =>
+            all.OfType<BalanceSheetControlAccount>().Select(x => (x.Key, x.Name, x.Group)).Concat(all.OfType<ProfitAndLossStatementControlAccount>().Select(x => (x.Key, x.Name, x.Group)))
+                .ToDictionary(x => x.Key, x => (string.IsNullOrWhiteSpace(x.Name) ? null : x.Name, x.Group));
+
         /// <summary>The accounts with their balances, grouped as the summary shows them.</summary>
         public static GeneralLedgerAccount[] GetAccounts(ObjectStore objects, Guid fileId)
         {
@@ -503,13 +508,12 @@ namespace Manager.Query.GeneralLedger
             // A profit and loss account is income while its balance is a credit, an expense while a debit.
             accounts.AddRange(all.OfType<ProfitAndLossStatementAccount>().Select(x => new GeneralLedgerAccount { Key = x.Key, Name = x.Name, Category = balances.TryGetValue(x.Key, out var b) && b > 0 ? ChartOfAccountsCategory.Expenses : ChartOfAccountsCategory.Income }));
             // A built-in account renamed on its control account form goes by its new name, under the group given there.
-            var controls = all.OfType<BalanceSheetControlAccount>().Select(x => (x.Key, x.Name, x.Group))
-                .Concat(all.OfType<ProfitAndLossStatementControlAccount>().Select(x => (x.Key, x.Name, x.Group))).ToDictionary(x => x.Key);
+            var controls = ControlAccounts(all);
             foreach (var a in accounts)
             {
                 a.Balance = balances.TryGetValue(a.Key, out var b) ? b : 0m;
                 if (controls.TryGetValue(a.Key, out var control))
-                    (a.Name, a.Category) = (string.IsNullOrWhiteSpace(control.Name) ? a.Name : control.Name, Category(control.Group, a.Category));
+                    (a.Name, a.Category) = (control.Name ?? a.Name, Category(control.Group, a.Category));
             }
             return accounts.ToArray();
         }

@@ -149,9 +149,8 @@ namespace ManagerServer.Helpers.Forms
         {
             var objects = h.Objects.Get(fileId);
             // A built-in account renamed on its control account form goes by its new name.
-            var names = objects.OfType<BalanceSheetControlAccount>().Select(x => (x.Key, x.Name)).Concat(objects.OfType<ProfitAndLossStatementControlAccount>().Select(x => (x.Key, x.Name)))
-                .Where(x => !string.IsNullOrWhiteSpace(x.Name)).ToDictionary(x => x.Key, x => x.Name);
-            string Renamed(Guid key, string name) => names.GetValueOrDefault(key, name);
+            var controls = Manager.Query.GeneralLedger.GeneralLedger.ControlAccounts(objects);
+            string Renamed(Guid key, string name) => controls.TryGetValue(key, out var c) ? c.Name ?? name : name;
             var accounts = builtIn.Where(x => x.On).Select(x => (x.Key, Name: Renamed(x.Key, x.Name)))
                 .Concat(subaccounts.SelectMany(g => g.Items.Select(x => (x.Key, Name: Renamed(g.Key, g.Group) + " — " + x))))
                 .Concat(objects.OfType<BalanceSheetAccount>().Where(x => !x.ControlAccount).Select(x => (x.Key, x.Name)))
