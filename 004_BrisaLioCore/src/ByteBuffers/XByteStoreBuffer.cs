@@ -279,7 +279,7 @@ namespace BrisaLio.Core.ByteBuffers
 
             while (RemainingCapacity < minimumToExpand)
             {
-                var expandedCapacity = Capacity + (int)(Capacity * (_expansionPercentage / 100f));
+                var expandedCapacity = Capacity + Math.Max(1, (int)(Capacity * (_expansionPercentage / 100f)));
                 _byteStore.Expand(expandedCapacity);
             }
         }
@@ -873,7 +873,9 @@ namespace BrisaLio.Core.ByteBuffers
             _ThrowIfDataExtendsPastTail(offset, XByteStoreBufferHelpers.StringHeaderSize);
 
             var maxStringLength = PeekInt32(offset);
-            var stringBytes = Encoding.Unicode.GetString(PeekRawBytes(offset + XByteStoreBufferHelpers.StringHeaderSize,
+            var stringBytes = maxStringLength == 0
+                                  ? string.Empty
+                                  : Encoding.Unicode.GetString(PeekRawBytes(offset + XByteStoreBufferHelpers.StringHeaderSize,
                                                                       maxStringLength * sizeof(char),
                                                                       safePeek));
             return stringBytes;
@@ -1137,7 +1139,7 @@ namespace BrisaLio.Core.ByteBuffers
             _ThrowIfDataExtendsPastTail(offset, XByteStoreBufferHelpers.CalculateArraySize(1, maxArrayLength));
 
             _PokeArrayLength(offset, maxArrayLength);
-            PokeRawBytes(offset + XByteStoreBufferHelpers.ArrayHeaderSize, valueArray.Length, valueArray);
+            PokeRawBytes(offset + XByteStoreBufferHelpers.ArrayHeaderSize, Math.Min(valueArray.Length, maxArrayLength), valueArray);
         }
 
         public void PokeByteArrayElement(int offset, int arrayIndex, byte value)
@@ -1370,7 +1372,7 @@ namespace BrisaLio.Core.ByteBuffers
             _ThrowIfDataExtendsPastTail(offset, XByteStoreBufferHelpers.CalculateArraySize(4, maxArrayLength));
 
             _PokeArrayLength(offset, maxArrayLength);
-            for (var i = 0; i < valueArray.Length; i++)
+            for (var i = 0; i < Math.Min(valueArray.Length, maxArrayLength); i++)
             {
                 PokeInt32(XByteStoreBufferHelpers.CalculateArrayElementOffset(offset, i, 4), valueArray[i]);
             }
@@ -1448,7 +1450,7 @@ namespace BrisaLio.Core.ByteBuffers
             _ThrowIfDataExtendsPastTail(offset, XByteStoreBufferHelpers.CalculateArraySize(maxObjectDataLength, maxArrayLength));
 
             _PokeArrayLength(offset, maxArrayLength);
-            offset += XByteStoreBufferHelpers.ArrayHeaderSize;
+            _PokeObjectArrayMaxDataLength(offset, maxObjectDataLength);
 
             for (var i = 0; i < valueArray.Length; i++)
             {
@@ -1581,8 +1583,11 @@ namespace BrisaLio.Core.ByteBuffers
             var stringBytes = Encoding.Unicode.GetBytes(value);
 
             PokeInt32(offset, storedStringLength);
-            PokeRawBytes(offset + XByteStoreBufferHelpers.StringHeaderSize, storedStringLength * sizeof(char),
-                         stringBytes);
+            if (storedStringLength > 0)
+            {
+                PokeRawBytes(offset + XByteStoreBufferHelpers.StringHeaderSize, storedStringLength * sizeof(char),
+                             stringBytes);
+            }
         }
 
         public void PokeStringArray(int offset, string[] valueArray, int maxStringLength)
@@ -2097,8 +2102,9 @@ namespace BrisaLio.Core.ByteBuffers
 
         public void WriteString(string value, int maxLength, bool truncate)
         {
-            var offset = _PrepareBufferForWrite(XByteStoreBufferHelpers.CalculateStringSize(value.Length));
-            PokeString(offset, value, maxLength, truncate);
+            var length = Math.Min(value.Length, maxLength);
+            var offset = _PrepareBufferForWrite(XByteStoreBufferHelpers.CalculateStringSize(length));
+            PokeString(offset, value, length, truncate);
         }
 
         public void WriteUInt16(ushort value)
