@@ -643,10 +643,19 @@ namespace BrisaLio.Core.Configuration
         public static System.Collections.Generic.Dictionary<string, T> GetSection<T>(string configurationName, string sectionName) where T: XConfigurationItem
         {
             // This builds a new Dictionary, so later changes to the section are not reflected in
-            // it. An item that is not a T throws InvalidCastException, and a null section throws
-            // ArgumentNullException from ToDictionary.
-            return GetSection(configurationName, sectionName)
-                .ToDictionary(item => item.Key, item => (T)item.Value);
+            // it. An item that is not a T throws InvalidCastException, and a null section gives
+            // null.
+            XConfigurationItemSection itemSection = GetSection(configurationName, sectionName);
+            if(itemSection == null) {
+                return null;
+            }
+            XConfigurationReaderWriterLock.EnterReadLock();
+            try {
+                return itemSection.ToDictionary(item => item.Key, item => (T)item.Value);
+            }
+            finally {
+                XConfigurationReaderWriterLock.ExitReadLock();
+            }
         }
 
         /// <summary>
@@ -697,7 +706,13 @@ namespace BrisaLio.Core.Configuration
             if(TryGetSection(configurationName,sectionName,out typedSection)) {
                 // The cast to T is unchecked. A found section holding an item of another type
                 // throws InvalidCastException instead of returning false.
-                section = typedSection.ToDictionary(item => item.Key, item => (T)item.Value);
+                XConfigurationReaderWriterLock.EnterReadLock();
+                try {
+                    section = typedSection.ToDictionary(item => item.Key, item => (T)item.Value);
+                }
+                finally {
+                    XConfigurationReaderWriterLock.ExitReadLock();
+                }
             }
             return (section != null);
         }
@@ -779,18 +794,23 @@ namespace BrisaLio.Core.Configuration
             }
             // The key is the item's Name, so adding an item whose name is already present fails
             // rather than replacing it.
-            if(section.ContainsKey(configurationItem.Name)) {
-                return false;
+            XConfigurationReaderWriterLock.EnterWriteLock();
+            try {
+                if(section.ContainsKey(configurationItem.Name)) {
+                    return false;
+                }
+                
+                // The check above and this add both run under the write lock.
+                section.Add(configurationItem.Name,(XConfigurationItem)configurationItem);
+                return true;
             }
-            
-            // This changes the shared section without taking the write lock. The check above and
-            // this add are therefore not atomic with respect to other threads.
-            section.Add(configurationItem.Name,(XConfigurationItem)configurationItem);
-            return true;
+            finally {
+                XConfigurationReaderWriterLock.ExitWriteLock();
+            }
         }
 
         /// <summary>
-        /// Does nothing if the section or the item is missing. Like TryAddConfigurationItem, it
+        /// Does nothing if the section or the item is missing. Unlike TryAddConfigurationItem, it
         /// changes the section without the write lock.
         /// </summary>
         public static void RemoveConfigurationItem(string configurationName, string sectionName, string itemName) { 
