@@ -17,7 +17,7 @@ namespace BrisaLio.Core.Configuration
     {
         /// <summary>
         /// Keyed by the list's runtime type or one of its base types; a failed lookup is cached
-        /// too, as a wrapper built from a null method.
+        /// too, as a null entry.
         /// </summary>
         private static ConcurrentDictionary<Type, FastMethodInfo> typeAddReflexiveCache =
             new ConcurrentDictionary<Type, FastMethodInfo>();
@@ -190,11 +190,12 @@ namespace BrisaLio.Core.Configuration
                     {
                         {
                             XConfigurationItemSection itemClassConfigurationSection;
-                            specialSections.TryGetSection(XConfiguration.ConfigurationItemClassesSectionName,
+                            var itemClassSectionFound = specialSections.TryGetSection(XConfiguration.ConfigurationItemClassesSectionName,
                                 out itemClassConfigurationSection);
                             // Class lookup is by exact, case-sensitive name match; the first match
                             // wins.
-                            var configurationItem = itemClassConfigurationSection.Values.FirstOrDefault(classItem => classItem.Name == classNameValue)
+                            var configurationItem = !itemClassSectionFound || itemClassConfigurationSection == null ? null
+                                : itemClassConfigurationSection.Values.FirstOrDefault(classItem => classItem.Name == classNameValue)
                                 as XConfigurationItemClassConfigurationItem;
                             if (configurationItem == null)
                             {
@@ -296,8 +297,9 @@ namespace BrisaLio.Core.Configuration
                 {
                     if (!typeAddReflexiveCache.TryGetValue(listType, out methodInfo))
                     {
-                        methodInfo = new FastMethodInfo(listType.GetMethod("AddReflective",
-                            BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod));
+                        var addMethod = listType.GetMethod("AddReflective",
+                            BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod);
+                        methodInfo = addMethod == null ? null : new FastMethodInfo(addMethod);
                         typeAddReflexiveCache.TryAdd(listType, methodInfo);
                     }
                 }
