@@ -73,7 +73,10 @@ namespace BrisaLio.Core.Configuration
                 XConfiguration.CustomSectionsSectionName;
             XmlNode customSectionsNode = xmlDocument.SelectSingleNode(customSectionsXPath);
             if (customSectionsNode == null)
+            {
+                sectionParsers[XConfiguration.ConfigurationItemSectionParserName] = new XConfigurationItemSectionParser();
                 return;
+            }
 
             XmlNode element = customSectionsNode.FirstChild;
             while (element != null)
@@ -770,9 +773,9 @@ namespace BrisaLio.Core.Configuration
         }
 
         /// <summary>
-        /// The seven special sections run at the same time and each one adds to
-        /// configurationSet.Sections and SpecialSections. Sections that depend on aliases or
-        /// directive tokens are not given any ordering relative to those sections here.
+        /// The seven special sections run one at a time, in the order listed, and each one adds
+        /// to configurationSet.Sections and SpecialSections. The directive tokens section runs
+        /// first, so the other sections see the updated tokens.
         /// </summary>
         private static void _ParseSpecialSections(
             XConfigurationSet configurationSet, XmlNode rootNode, XConfigurationDirectiveTokens configurationDirectiveTokens, IXConfigurationEncryptionProvider encryptionProvider, IDictionary<String, IXConfigurationSectionParser> sectionParsers, ref XConfigurationException exception)
@@ -783,6 +786,10 @@ namespace BrisaLio.Core.Configuration
             configurationSet.SpecialSections = new XSpecialConfigurationSections();
 
             Parallel.Invoke(
+                new ParallelOptions()
+                {
+                    MaxDegreeOfParallelism = 1
+                },
                 () => exceptions.Add(_ParseConfigurationDirectiveTokens(configurationSet, rootNode, configurationDirectiveTokens, encryptionProvider, sectionParsers)),
                 () => exceptions.Add(_ParseLanguageStringsSection(configurationSet, rootNode, configurationDirectiveTokens, encryptionProvider, sectionParsers)),
                 () => exceptions.Add(_ParseAliasesSection(configurationSet, rootNode, configurationDirectiveTokens, encryptionProvider, sectionParsers)),
@@ -832,7 +839,7 @@ namespace BrisaLio.Core.Configuration
 
             configurationItemSection = _ParseConfigurationDirectivesSection(configurationItemSectionParser, configurationDirectiveTokensNode, configurationDirectiveTokens, encryptionProvider, ref exception);
             // Tokens read from the configuration overwrite the token object that is shared with
-            // the other special-section tasks running in parallel.
+            // the other special-section tasks, which run after this one.
             foreach (XConfigurationDirectiveTokensConfigurationItem item in configurationItemSection.Values)
                 configurationDirectiveTokens.UpdateToken(item.Name, item.Token);
 
