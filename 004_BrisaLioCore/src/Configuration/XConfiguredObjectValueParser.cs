@@ -9,14 +9,13 @@ namespace BrisaLio.Core.Configuration {
 
         /// <summary>
         /// Integral types accept surrounding whitespace and a leading or trailing sign, and read
-        /// digits as hexadecimal, so "10" parses as sixteen, not ten.
+        /// digits as decimal, so "10" parses as ten.
         /// </summary>
         private const System.Globalization.NumberStyles AnyNumberStyleFormatFlags =
             System.Globalization.NumberStyles.AllowLeadingWhite |
             System.Globalization.NumberStyles.AllowTrailingWhite |
             System.Globalization.NumberStyles.AllowLeadingSign |
-            System.Globalization.NumberStyles.AllowTrailingSign |
-            System.Globalization.NumberStyles.AllowHexSpecifier;
+            System.Globalization.NumberStyles.AllowTrailingSign;
 
         public override bool ParseValue(out object parsedPropertyValue, XConfigurationPropertyDescriptor configurationPropertyDescriptor, XConfigurationDirectiveTokens configurationDirectiveTokens, XSpecialConfigurationSections specialSections, IXConfigurationEncryptionProvider encryptionProvider, System.Collections.Generic.IDictionary<Type, XConfigurationPropertyValueParser> propertyValueParsers, ref XConfigurationException exception) {
             parsedPropertyValue = null;
