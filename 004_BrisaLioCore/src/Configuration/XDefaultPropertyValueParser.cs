@@ -70,6 +70,10 @@ namespace BrisaLio.Core.Configuration {
 
             // get the type specfication
             if (propertyType.IsGenericType) {
+                if (String.IsNullOrEmpty(unparsedValue) && null != Nullable.GetUnderlyingType(propertyType)) {
+                    parsedPropertyValue = null;
+                    return true;
+                }
                 propertyType = propertyType.GenericTypeArguments[0];
             }
 
@@ -80,9 +84,11 @@ namespace BrisaLio.Core.Configuration {
                         case TypeCode.Int32:
                             int Int32ParseValue;
 
-                            // The TryParse result is ignored, so a bad Int32 or UInt16 value
-                            // returns true with the out value left at zero.
-                            XConvert.TryParseInt32(unparsedValue, configurationPropertyDescriptor.ConfigurationPropertyAttribute.Radix, out Int32ParseValue);
+                            // A failed TryParse for Int32 or UInt16 is raised as a format error
+                            // and reported by the catches below.
+                            if (!XConvert.TryParseInt32(unparsedValue, configurationPropertyDescriptor.ConfigurationPropertyAttribute.Radix, out Int32ParseValue)) {
+                                throw new FormatException(String.Format("'{0}' is not a valid Int32 value in radix {1}", unparsedValue, configurationPropertyDescriptor.ConfigurationPropertyAttribute.Radix));
+                            }
                             parsedPropertyValue = Int32ParseValue;
                             return true;
                         case TypeCode.Byte:
@@ -94,7 +100,9 @@ namespace BrisaLio.Core.Configuration {
                         case TypeCode.UInt16:
                             UInt16 UInt16ParseValue;
 
-                            XConvert.TryParseUInt16(unparsedValue, configurationPropertyDescriptor.ConfigurationPropertyAttribute.Radix, out UInt16ParseValue);
+                            if (!XConvert.TryParseUInt16(unparsedValue, configurationPropertyDescriptor.ConfigurationPropertyAttribute.Radix, out UInt16ParseValue)) {
+                                throw new FormatException(String.Format("'{0}' is not a valid UInt16 value in radix {1}", unparsedValue, configurationPropertyDescriptor.ConfigurationPropertyAttribute.Radix));
+                            }
                             parsedPropertyValue = UInt16ParseValue;
                             return true;
                         case TypeCode.UInt32:
