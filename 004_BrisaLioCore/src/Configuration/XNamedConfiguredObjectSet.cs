@@ -150,7 +150,7 @@ namespace BrisaLio.Core.Configuration {
             foreach (string nameValuePairString in objectValueArray) {
                 // No RemoveEmptyEntries here, so an empty value stays at index 1; an item without
                 // a pair delimiter throws IndexOutOfRangeException.
-                string[] nameValueArray = nameValuePairString.Split(new string[] { this._namedConfiguredObjectSetPairDelimiter }, StringSplitOptions.None);
+                string[] nameValueArray = nameValuePairString.Split(new string[] { this._namedConfiguredObjectSetPairDelimiter }, 2, StringSplitOptions.None);
                 string memberValueName = nameValueArray[0].Trim();
                 // Leading or trailing whitespace may be significant to directives, so the value is
                 // kept as written.
