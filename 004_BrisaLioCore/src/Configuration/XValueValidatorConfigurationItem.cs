@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using BrisaLio.Core.Strings;
@@ -244,9 +245,10 @@ namespace BrisaLio.Core.Configuration
 					break;
 			}
 
-			// Runs for every method, including Custom. For Custom this builds the custom validator
-			// from CustomValueValidatorClassType.
-			if (!IsDataTypeAllowed(ValueDataType))
+			// Runs for every method, including Custom when a validator or class type is known. For
+			// Custom this builds the custom validator from CustomValueValidatorClassType.
+			if ((_validationMethod != XValueValidationMethod.Custom || _customValidator != null || _customValidatorClassType != null) &&
+				!IsDataTypeAllowed(ValueDataType))
 			{
 				XConfiguration.AppendConfigurationError(
 					ref exception,
@@ -662,19 +664,19 @@ namespace BrisaLio.Core.Configuration
 							break;
 
 						case XValueDataType.Decimal:
-							_decimalRangeMin = Convert.ToDecimal(_rangeMinimum);
+							_decimalRangeMin = Convert.ToDecimal(_rangeMinimum, CultureInfo.InvariantCulture);
 							successRangeMin = true;
 							break;
 
 						case XValueDataType.Single:
 							// Single values are stored in the double fields after a Single
 							// conversion, so the bounds carry float precision.
-							_doubleRangeMin = Convert.ToSingle(_rangeMinimum);
+							_doubleRangeMin = Convert.ToSingle(_rangeMinimum, CultureInfo.InvariantCulture);
 							successRangeMin = true;
 							break;
 
 						case XValueDataType.Double:
-							_doubleRangeMin = Convert.ToDouble(_rangeMinimum);
+							_doubleRangeMin = Convert.ToDouble(_rangeMinimum, CultureInfo.InvariantCulture);
 							successRangeMin = true;
 							break;
 
@@ -723,9 +725,8 @@ namespace BrisaLio.Core.Configuration
 					{
 						case XValueDataType.String:
 							_int64RangeMax = Convert.ToInt32(_rangeMaximum);
-							// The max check compares against the min field. When the min was not
-							// parsed in this call, that field still holds its default of 0 or a
-							// value from an earlier call.
+							// The max check compares against the min field. The result counts only
+							// when the min is also checked in this call.
 							successRangeMax = (_int64RangeMin <= _int64RangeMax);
 							break;
 
@@ -765,23 +766,28 @@ namespace BrisaLio.Core.Configuration
 							break;
 
 						case XValueDataType.Decimal:
-							_decimalRangeMax = Convert.ToDecimal(_rangeMaximum);
+							_decimalRangeMax = Convert.ToDecimal(_rangeMaximum, CultureInfo.InvariantCulture);
 							successRangeMax = (_decimalRangeMin <= _decimalRangeMax);
 							break;
 
 						case XValueDataType.Single:
-							_doubleRangeMax = Convert.ToSingle(_rangeMaximum);
+							_doubleRangeMax = Convert.ToSingle(_rangeMaximum, CultureInfo.InvariantCulture);
 							successRangeMax = (_doubleRangeMin <= _doubleRangeMax);
 							break;
 
 						case XValueDataType.Double:
-							_doubleRangeMax = Convert.ToDouble(_rangeMaximum);
+							_doubleRangeMax = Convert.ToDouble(_rangeMaximum, CultureInfo.InvariantCulture);
 							successRangeMax = (_doubleRangeMin <= _doubleRangeMax);
 							break;
 					}
 
+					if (!checkRangeMin)
+					{
+						successRangeMax = true;
+					}
+
 					// An error is reported only when both bounds are checked. For a less-than
-					// method, a maximum below zero fails without adding a message.
+					// method, the maximum is not compared with the minimum.
 					if (checkRangeMin && !successRangeMax)
 					{
 						XConfiguration.AppendConfigurationError(
