@@ -66,9 +66,13 @@ namespace BrisaLio.Core.Configuration
 				XConfigurationItemSection valueValidatorsSection;
 				XConfigurationItem.TryGetConfigurationSection(sections, XConfiguration.ValueValidatorsSectionName, out valueValidatorsSection);
 				XValueValidatorConfigurationItem valueValidatorCI;
-				// This lookup does not check its result, so an unresolved name leaves
-				// valueValidatorCI null when the loop reads it.
+				// An unresolved name leaves valueValidatorCI null; it is skipped here.
 				XConfigurationItem.TryGetConfigurationItem(valueValidatorsSection, valueValidatorName, out valueValidatorCI);
+				if (valueValidatorCI == null)
+				{
+					success = false;
+					continue;
+				}
 
 				if (l_dataType == XValueDataType.Undefined)
 				{
