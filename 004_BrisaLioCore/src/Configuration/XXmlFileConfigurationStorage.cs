@@ -133,10 +133,13 @@ namespace BrisaLio.Core.Configuration
 									);
 							var fragmentSections = fragmentXmlDoc.SelectNodes(xPath);
 
+							lock (xmlDoc)
 							foreach (XmlNode fragmentSection in fragmentSections)
 							{
 								foreach (XmlNode fragmentNode in fragmentSection.ChildNodes)
 								{
+									if (fragmentNode.NodeType != XmlNodeType.Element)
+										continue;
 									// Only element names and attributes are copied. Child content
 									// and text of each fragment node are dropped.
 									XmlElement node = xmlDoc.CreateElement(fragmentNode.Name);
@@ -146,9 +149,9 @@ namespace BrisaLio.Core.Configuration
 											node.SetAttribute(attr.Name, attr.Value);
 
 									// Files of one section run at the same time and append to the
-									// same node. XmlDocument is not thread-safe, so each append is
-									// locked on that section node.
-									lock (sectionNode)
+									// same node. XmlDocument is not thread-safe, so all changes to
+									// it are locked on the document.
+									lock (xmlDoc)
 									{
 										sectionNode.AppendChild(node);
 									}
