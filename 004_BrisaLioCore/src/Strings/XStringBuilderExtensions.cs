@@ -310,12 +310,12 @@ namespace BrisaLio.Core.Strings {
         public static StringBuilder SetField(this StringBuilder stb, string delimiter, int fieldNumber, string fieldText) {
             if (fieldText == null)
                 fieldText = string.Empty;
-            var fieldCount = stb.GetFieldCount(delimiter);
+            var fieldCount = stb.GetFieldCount(delimiter, true);
             if (fieldNumber >= fieldCount) {
                 // Each pass adds one empty field, and AppendField with true then writes the last
                 // delimiter and the text. For example, with "a" and fieldNumber 2 the result is
                 // "a,,x".
-                for (; fieldNumber > fieldCount + 1; fieldCount++) {
+                for (; fieldNumber > fieldCount; fieldCount++) {
                     stb.Append(delimiter);
                 }
                 stb.AppendField(delimiter, fieldText, true);
