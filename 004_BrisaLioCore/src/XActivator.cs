@@ -60,7 +60,14 @@ namespace BrisaLio.Core
 
 		public static bool TryGetTypeFromName(string qualifiedTypeName, bool recurseSubFolders, bool ignoreCase, out Type type)
 		{
-			type = GetTypeFromName(qualifiedTypeName, recurseSubFolders, ignoreCase);
+			try
+			{
+				type = GetTypeFromName(qualifiedTypeName, recurseSubFolders, ignoreCase);
+			}
+			catch
+			{
+				type = null;
+			}
 			return type != null;
 		}
 
@@ -100,13 +107,21 @@ namespace BrisaLio.Core
 			// entry assembly and used to build a file name.
 			var friendlyAssemblyName = qualifiedAssemblyName.LeftOfFirst(",").Trim();
 			// The entry assembly is used directly because Assembly.Load would not match it by a
-			// shortened name. GetEntryAssembly can be null when the code is hosted, and this line
-			// would then throw.
-			var assyName = friendlyAssemblyName == entryAssy.FullName.LeftOfFirst(',').Trim()
-				? entryAssy
-				: Assembly.Load(new AssemblyName(qualifiedAssemblyName));
+			// shortened name. GetEntryAssembly can be null when the code is hosted, and then the
+			// name is loaded directly.
+			Assembly assyName = null;
+			try
+			{
+				assyName = entryAssy != null && friendlyAssemblyName == entryAssy.FullName.LeftOfFirst(',').Trim()
+					? entryAssy
+					: Assembly.Load(new AssemblyName(qualifiedAssemblyName));
+			}
+			catch
+			{
+				// ignored
+			}
 
-			type = FindTypeInAssembly(fullTypeName, assyName, ignoreCase);
+			type = assyName == null ? null : FindTypeInAssembly(fullTypeName, assyName, ignoreCase);
 			if (type != null)
 				return type;
 
