@@ -48,7 +48,7 @@ namespace BrisaLio.Core {
 
 			Type argType = typeof( T );
 
-			if( argType.IsClass || ( argType.IsGenericType && argType.GetGenericTypeDefinition() == typeof( Nullable<> ) ) ) {
+			if( argType.IsClass || argType.IsInterface || ( argType.IsGenericType && argType.GetGenericTypeDefinition() == typeof( Nullable<> ) ) ) {
 				ThrowIfNull( arg, argName );
 			}
 
@@ -299,7 +299,7 @@ namespace BrisaLio.Core {
 			ThrowIfNull(arg, argName);
 
 			if( throwIfContentsNull == true ) {
-				if( typeof(T).IsClass == true ) {
+				if( typeof(T).IsClass == true || typeof(T).IsInterface == true || Nullable.GetUnderlyingType( typeof(T) ) != null ) {
 					foreach( T element in arg ) {
 						if( element == null ) {
 							throw new ArgumentException( "An item inside the enumerable is null.", argName );
