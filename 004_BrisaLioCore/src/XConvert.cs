@@ -52,16 +52,21 @@ namespace BrisaLio.Core
 
             StringBuilder result = new StringBuilder();
 
+            bool negative = value < 0;
             // A do/while rather than a while, so that zero still writes one digit and returns "0".
             do
             {
                 // Each pass takes the lowest digit and prepends it, so 255 in base 16 gives "F"
-                // then "FF". A negative value makes value % radix negative, and a negative index
-                // into Digits throws.
-                result.Insert(0, Digits[(int) (value % radix)]);
+                // then "FF". A negative value makes value % radix negative, so the digit is
+                // indexed by its magnitude.
+                result.Insert(0, Digits[(int) Math.Abs(value % radix)]);
                 value /= radix;
             }
-            while (value > 0);
+            while (value != 0);
+            if (negative)
+            {
+                result.Insert(0, '-');
+            }
             return result.ToString();
         }
 
