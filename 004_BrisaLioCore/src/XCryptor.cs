@@ -31,7 +31,7 @@ namespace BrisaLio.Core {
 		/// <param name="toEncrypt">The string to encrypt.</param>
 		/// <returns>Encrypted string.</returns>
 		public static string EncryptToString( string toEncrypt ) {
-			return( EncryptToString(toEncrypt, Algorithm.Des) );
+			return( EncryptToString(toEncrypt, Algorithm.TripleDes) );
 		}//method
 
 		/// <summary>Encrypts a string using a specified algorithm.</summary>
