@@ -18,7 +18,7 @@ namespace BrisaLio.Core {
     public static string ToText<TEnum>( this TEnum enumValue, string configurationName ) where TEnum : struct, IConvertible {
 
       if( Attribute.IsDefined(typeof(TEnum), typeof(FlagsAttribute), false) == true ) {
-				ulong enumFlagValues = enumValue.ToUInt64( CultureInfo.InvariantCulture );
+				ulong enumFlagValues = _ToFlagBits( enumValue );
         if( enumFlagValues == 0 ) {
           return( XLanguage.Fetch(configurationName, _GetFullEnumValueName(typeof(TEnum), enumValue.ToString()), enumValue.ToString()) );
         } else {
@@ -77,9 +77,19 @@ namespace BrisaLio.Core {
       return( string.Format("{0}.{1}", type.FullName, valueText) );
     }//method
 
+    private static ulong _ToFlagBits<TEnum>( TEnum value ) where TEnum : struct, IConvertible {
+      switch( value.GetTypeCode() ) {
+        case TypeCode.SByte: return unchecked( (byte)value.ToSByte(CultureInfo.InvariantCulture) );
+        case TypeCode.Int16: return unchecked( (ushort)value.ToInt16(CultureInfo.InvariantCulture) );
+        case TypeCode.Int32: return unchecked( (uint)value.ToInt32(CultureInfo.InvariantCulture) );
+        case TypeCode.Int64: return unchecked( (ulong)value.ToInt64(CultureInfo.InvariantCulture) );
+        default: return value.ToUInt64(CultureInfo.InvariantCulture);
+      }//switch
+    }//method
+
 		public static bool FlagSet<TEnum>(this TEnum enumFlags, TEnum enumFlag) where TEnum : struct, IConvertible {
-			ulong flags = enumFlags.ToUInt64(CultureInfo.InvariantCulture);
-			ulong flag = enumFlag.ToUInt64(CultureInfo.InvariantCulture);
+			ulong flags = _ToFlagBits(enumFlags);
+			ulong flag = _ToFlagBits(enumFlag);
 			return (flags & flag) == flag;
 		}
 
