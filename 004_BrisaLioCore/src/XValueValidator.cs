@@ -36,8 +36,8 @@ namespace BrisaLio.Core
 
             foreach (var name in validatorNames)
             {
-                // A validator name that is not found is skipped rather than counted as a failure.
-                // Under Or, a set whose validators are all missing therefore returns false, while
+                // Under Or, a validator name that is not found is skipped; under And, it counts as a
+                // failure. Under Or, a set whose validators are all missing therefore returns false, while
                 // an error message is still set.
                 if (_GetValueValidator(
                     configurationName, 
@@ -64,6 +64,11 @@ namespace BrisaLio.Core
                         andResult = false;
                         break;
                     }
+                }
+                else if (setOperator == XValidatorSetOperator.And)
+                {
+                    andResult = false;
+                    break;
                 }
             }
 
