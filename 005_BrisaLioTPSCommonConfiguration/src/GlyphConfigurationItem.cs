@@ -277,9 +277,9 @@ namespace BrisaLio.TPS.Common.Configuration
         public byte[] GlyphDataZPL()
         {
             var payload = new MemoryStream();
-            // This reads DataLines, which Process sets to null, so it only works before the glyph
-            // is processed.
-            foreach (var line in this.DataLines)
+            // This reads DataLines, which Process sets to null; after processing, the lines are
+            // rebuilt from the processed rows.
+            foreach (var line in (IEnumerable<string>)this.DataLines ?? Data.Select(row => Convert.ToBase64String(row)))
             {
                 payload.Append(line);
             }
