@@ -173,6 +173,7 @@ namespace BrisaLio.TPS.Common.Configuration
         case StatusType.DuplicateName:
         case StatusType.NameNotFound:
         case StatusType.AutoSenseFailure:
+        case StatusType.ExcessiveMediaFeeding:
           internalStatus.Level = StatusLevel.Error;
           break;
       }
