@@ -97,6 +97,7 @@ namespace BrisaLio.TPS.PrintServer.Connections
         /// </summary>
         private bool _OpenUsbDevice(ref PrintServerErrors errors)
         {
+            usbWait.Reset();
             // Upper-cased because both finders compare identifiers case-insensitively.
             string identifier = _parameters.UseLocation ? _parameters.Location.ToUpper() : _parameters.Serial.ToUpper();
             _usbDevice = UsbConnection.FindUsbDevice(_parameters.UseLocation, Vid, Pid, identifier);
@@ -299,6 +300,7 @@ namespace BrisaLio.TPS.PrintServer.Connections
                                 if (_AttemptReconnect(ref error))
                                 {
                                     reader = _usbDevice.OpenEndpointReader(readId);
+                                    ec = ErrorCode.None;
                                     continue;
                                 }
 
@@ -351,6 +353,7 @@ namespace BrisaLio.TPS.PrintServer.Connections
                                     if (_AttemptReconnect(ref error))
                                     {
                                         reader = _usbDevice.OpenEndpointReader(readId);
+                                        ec = ErrorCode.None;
                                         continue;
                                     }
 
@@ -538,12 +541,15 @@ namespace BrisaLio.TPS.PrintServer.Connections
                             {
                                 case ErrorCode.IoTimedOut:
                                     Console.Write("P");
-                                    // retryCount is reset on success and never incremented, so
-                                    // this branch does not run.
+                                    // retryCount counts consecutive timeouts and is reset on
+                                    // success; too many reset the device and end the write.
+                                    retryCount++;
                                     if (retryCount > 10)
                                     {
                                         var libDevice2 = (LibUsbDevice)_usbDevice;
                                         libDevice2.ResetDevice();
+                                        error = "Printer not ready";
+                                        return Result.TimeOut;
                                     }
 
                                     // Offset does not advance, so after the pause the same packet
