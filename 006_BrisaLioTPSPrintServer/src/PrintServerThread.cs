@@ -524,12 +524,12 @@ namespace BrisaLio.TPS.PrintServer
         #region UsbDeviceNotifier
 
         /// <summary>
-        /// Does nothing if a notifier already exists. In an interactive session the notifier is
+        /// Does nothing if a notifier is already enabled. In an interactive session the notifier is
         /// opened on the system events thread; otherwise it is opened on the calling thread.
         /// </summary>
         private void _HookUsbDeviceNotifier()
         {
-            if (_usbDeviceNotifier != null
+            if (_usbDeviceNotifier != null && _usbDeviceNotifier.Enabled
                 )
             {
                 return; // already hooked
