@@ -2349,8 +2349,8 @@ namespace BrisaLio.TPS.PrintServer
             }
 
             // When nothing matches, the list becomes every printer of this model, whatever its
-            // connection type, and false is returned. The caller ignores the return value and
-            // pings this list as well.
+            // connection type, and false is returned. The caller pings this list as well but does
+            // not count it as a match.
             printers = Config
                     .GetPrinterConfigurationItems(type)
                     .Where(p => p.ModelName == modelName).ToList();
@@ -2387,7 +2387,7 @@ namespace BrisaLio.TPS.PrintServer
                         PrinterType.Tag : PrinterType.Receipt;
 
             List<PrinterConfigurationItem> printers;
-            _FindConfiguredUsbPrintersByModelMatchingLocationOrSerial(
+            bool matched = _FindConfiguredUsbPrintersByModelMatchingLocationOrSerial(
                 out printers,
                 type,
                 modelName: (model as PrinterModelConfigurationItem).Name,
@@ -2422,7 +2422,7 @@ namespace BrisaLio.TPS.PrintServer
                 // issued.
                 pinged = true;
             }
-            return pinged;
+            return pinged && matched;
         }
 
         private void _PingAllMatchingPrinters(
