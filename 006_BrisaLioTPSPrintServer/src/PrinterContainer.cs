@@ -48,6 +48,7 @@ namespace BrisaLio.TPS.PrintServer
     private Queue<PrintResult> _printQueueReaderResult = new Queue<PrintResult>();
     private object _sync = new object();
     private object _readSync = new object();
+    private object _statusSync = new object();
     private bool _disposed;
     private PrinterStatus _status = PrinterStatus.Offline;
     private InternalPrinterStatus _internalPrinterStatus = new InternalPrinterStatus();
@@ -315,7 +316,11 @@ namespace BrisaLio.TPS.PrintServer
                 // Only a successful status write leads to reading the reply. Other results leave
                 // the status set by the writer.
                 InternalPrinterStatus = _HandlePrinterStatusRead();
-                PrinterStatus = PrinterStatus.Ready;
+                lock (_statusSync)
+                {
+                  if (PrinterStatus.Bussy != PrinterStatus)
+                    PrinterStatus = PrinterStatus.Ready;
+                }
                 return true;
               }
             case PrintResult.Failure:
@@ -356,13 +361,15 @@ namespace BrisaLio.TPS.PrintServer
       {
         InternalPingResultEventArgs pingResult = _HandleInternalPing(printJob);
         _HandlePrinterContainerStatusFromResult(pingResult.InternalPingResult.Result);
-        // _HandleInternalPing runs a second time here, so the printer is pinged twice and
-        // listeners get the second outcome, not the one used for the status.
-        XEvents.Raise(OnPingResult, this, _HandleInternalPing(printJob));
+        // Listeners get the same outcome that was used for the status.
+        XEvents.Raise(OnPingResult, this, pingResult);
         return true;
       }
 
-      PrinterStatus = PrinterStatus.Bussy;
+      lock (_statusSync)
+      {
+        PrinterStatus = PrinterStatus.Bussy;
+      }
 
       PrintServerResultEventArgs r = _HandlePrintJob(printJob);
       _HandlePrinterContainerStatusFromResult(r.Result);
