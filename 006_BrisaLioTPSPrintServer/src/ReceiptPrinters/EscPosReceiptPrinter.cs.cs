@@ -542,7 +542,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
 
                         // A failed condition returns true, which silently drops this command and
                         // every later command on the same line, while the receipt carries on.
-                        // Formatted text returns false instead, and that stops the whole receipt.
+                        // Formatted text behaves the same way.
                         return true;
                     }
 
@@ -629,9 +629,9 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                     if (!_PreprocessField(fieldValues, formattedTextPrintCommand))
                     {
 
-                        // A failed condition here returns false with a null error, and that ends
-                        // the whole receipt build.
-                        return false;
+                        // A failed condition here skips the rest of the line, and the receipt
+                        // carries on.
+                        return true;
                     }
                     _ApplyLineCommandValue(receiptConfigurationItem, formattedTextPrintCommand, printCommandSet, ref workingLine);
                     break;
@@ -700,7 +700,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                         code128BarCodeItem.SetPrintValue((string)code128BarCodeValue);
                     }
 
-                    _AppendLineCommand(printCommandSet, _BuildBarcodeCommand(code128BarCodeItem), receiptConfigurationItem, true, true);
+                    _AppendLineCommand(printCommandSet, _BuildCode128BarcodeCommand(code128BarCodeItem).Select(c => (byte)c).ToArray(), receiptConfigurationItem, true, true);
                     break;
 
 
@@ -798,6 +798,13 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                     throw new NotSupportedException(string.Format("Print Command Type '{0}' is not yet supported", printCommandType.ToString()));
                 }
             }  //  for: x:  commandCount
+
+            if (workingLine != null)
+            {
+
+                _AppendLineCommand(printCommandSet, Encoding.ASCII.GetBytes(new string(workingLine).TrimEnd()), receiptConfigurationItem, true);
+                workingLine = null;
+            }
 
             error = null;
             return true;
