@@ -175,7 +175,10 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
             }
 
             object valueObj;
-            fieldValues.TryGetValue(datePrintCommand.ValueName, out valueObj);
+            if (!fieldValues.TryGetValue(datePrintCommand.ValueName, out valueObj))
+            {
+                return false;
+            }
             var value = (DateTime) valueObj;
             datePrintCommand.SetPrintValue(value.ToLocalTime().ToString(datePrintCommand.FormatString));
             return true;
@@ -375,7 +378,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                         var formattedTextPrintCommand = (FormattedTextFieldReceiptPrintCommandConfigurationItem)printCommand;
                         if (!_PreprocessField(fieldValues, formattedTextPrintCommand))
                         {
-                            return false;
+                            return true;
                         }
                         _ApplyLineCommandValue(receiptConfigurationItem, formattedTextPrintCommand, printCommandSet, ref workingLine);
                         break;
