@@ -743,7 +743,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                                                x,
                                                y,
                                                printCommand.Rotation.ActualRotation(baseRotation).EplValue(),
-                                               "1",
+                                               "3",
                                                (narrow) ? printCommand.BarWidthMultiplier : printCommand.SmallBarWidth,
                                                (narrow) ? 2 * printCommand.BarWidthMultiplier : printCommand.LargeBarWidth,
                                                tagUnits.ToDots(printCommand.Height),
