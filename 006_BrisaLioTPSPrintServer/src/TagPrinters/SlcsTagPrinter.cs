@@ -441,7 +441,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                     useMultiplierAsBarWidth ? 2 * printCommand.BarWidthMultiplier : printCommand.LargeBarWidth,
                     tagUnitsMethods.ToDots(printCommand.Height),
                     printCommand.Rotation.ActualRotation(rotation).EplValue(), 
-                    printCommand.PrintValue
+                    Regex.Replace(printCommand.PrintValue ?? string.Empty, eplEscapePattern, m => this.eplEscape[m.Value])
                     );
 
             _AppendCommand(tagTemplate, cmd);
