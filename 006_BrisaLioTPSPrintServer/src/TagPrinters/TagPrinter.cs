@@ -146,6 +146,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
         /// <returns>The result.</returns>
         public PrintResult Initialize(ref PrintServerErrors errors)
         {
+            interTagReset.Reset();
             try
             {
                 // Any failure while creating or initialising the connection disposes what was
@@ -312,7 +313,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 
             // Travel time is tag length in inches divided by the model's MaxPrintSpeed.
             double unthrottledTagTravelTime = pdTagInches / _tagPrinterModelConfigurationItem.MaxPrintSpeed;
-            int unthrottledTagTravelTimeForAThousandTagsMs = (int)Math.Ceiling(unthrottledTagTravelTime * pdTagInches * 1000d);
+            int unthrottledTagTravelTimeForAThousandTagsMs = (int)Math.Ceiling(unthrottledTagTravelTime * 1000d);
 
             foreach (TagPrintCommand tagPrintCommand in tagPrintCommands)
             {
@@ -486,7 +487,11 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             // Build the header
             MemoryStream headerStream = new MemoryStream();
             {
-                BuildHeader(tagTweakConfigurationItem, tagConfigurationItem, tagMediaConfigurationItem, 0, headerStream, out error);
+                if (!BuildHeader(tagTweakConfigurationItem, tagConfigurationItem, tagMediaConfigurationItem, 0, headerStream, out error))
+                {
+                    printCommands = null;
+                    return PrintResult.Failure;
+                }
             }
 
             // Build multiple bodies using multi-tag offset.  This may be converted into multiple TagPrintCommands.
@@ -502,7 +507,11 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                 MemoryStream bodiesStream = new MemoryStream();
                 while (printJob.HasTagData && requestedTagDataCount > 0)
                 {
-                    BuildBody(tagConfigurationItem, tagMediaConfigurationItem, multiTagOffset, printJob.GetTagData(), bodiesStream, xTweakDots, yTweakDots, out error);
+                    if (!BuildBody(tagConfigurationItem, tagMediaConfigurationItem, multiTagOffset, printJob.GetTagData(), bodiesStream, xTweakDots, yTweakDots, out error))
+                    {
+                        printCommands = null;
+                        return PrintResult.Failure;
+                    }
                     multiTagOffset += tagMediaConfigurationItem.MultiTagOffset;
                     requestedTagDataCount--;
                 }
@@ -533,7 +542,11 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                 }
 
                 MemoryStream footerStream = new MemoryStream();
-                BuildFooter(tagConfigurationItem, tagMediaConfigurationItem, footerStream, quantity, out error);
+                if (!BuildFooter(tagConfigurationItem, tagMediaConfigurationItem, footerStream, quantity, out error))
+                {
+                    printCommands = null;
+                    return PrintResult.Failure;
+                }
 
                 MemoryStream tagPrintCommandStream = new MemoryStream()
                     .Append(bodyByteArrays[startIndex].ToArray())
