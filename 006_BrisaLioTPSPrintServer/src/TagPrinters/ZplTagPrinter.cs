@@ -206,11 +206,11 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 
         protected override bool BuildFooter(TagConfigurationItem tagConfigurationItem, TagMediaConfigurationItem mediaConfigurationItem, System.IO.MemoryStream tagTemplate, int copies, out string error)
         {
-            // reset the head density back to the default
-            _AppendCommand(tagTemplate, true, $"^MD-{_CalculateDensityDelta(mediaConfigurationItem)}");
-
             // reset the tag form 
             _AppendCommand(tagTemplate, true, $"^XZ");
+
+            // reset the head density back to the default
+            _AppendCommand(tagTemplate, true, $"^XA^MD-{_CalculateDensityDelta(mediaConfigurationItem)}^XZ");
 
             // no errors, return true
             error = null;
