@@ -89,9 +89,10 @@ public partial class MountsConfigurationV7 : ObservableValidator, IVersionedConf
 
 	public void UpgradeFromPreviousVersion(MountsConfigurationV6 previousConfig)
 	{
-		// MaxUploadPartSizeMB, LogFileCount and LogFileSize are not copied and keep their V7
-		// defaults of 50, 10 and 20.
+		// LogFileCount and LogFileSize are not copied and keep their V7
+		// defaults of 10 and 20.
 		LogLevelString = previousConfig.LogLevelString;
+		MaxUploadPartSizeMB = previousConfig.MaxUploadPartSizeMB;
 		CacheOptions = previousConfig.CacheOptions;
 		// Appends to the existing collection, so calling this more than once duplicates mounts.
 		Mounts.AddRange(previousConfig.Mounts);
