@@ -212,9 +212,14 @@ public abstract class ExecutableInvokable : IExecutableInvokable
             StreamWriter stdInWriter = exeProcess.StandardInput;
             if (processStdin.Length > 0)
             {
-                // Stdin is left open after the write, so a tool that reads until end of input may
-                // not finish.
+                // Stdin is closed after the write when waiting, so a tool that reads until end of
+                // input can finish.
                 stdInWriter.WriteLine(processStdin);
+            }
+
+            if (waitForExit)
+            {
+                stdInWriter.Close();
             }
         }
 
