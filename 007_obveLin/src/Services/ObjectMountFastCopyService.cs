@@ -250,7 +250,8 @@ public class ObjectMountFastCopyService
                     {
                         obveLin.Util.Logger.Log($"Enumerating directory: sourcePath='{sourcePath}'", LogLevel.Debug, "GUI");
 
-                        await enumerateDirectoryAsync(sourcePath, files, dirs, sourcePath, updateCounters, cancellationToken);
+                        var parentRoot = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(sourcePath)) ?? sourcePath;
+                        await enumerateDirectoryAsync(sourcePath, files, dirs, parentRoot, updateCounters, cancellationToken);
                     }
                 }
                 else
@@ -276,7 +277,8 @@ public class ObjectMountFastCopyService
                         else if (Directory.Exists(sourcePath))
                         {
                             obveLin.Util.Logger.Log($"Enumerating directory: sourcePath='{sourcePath}'", LogLevel.Debug, "GUI");
-                            await enumerateDirectoryAsync(sourcePath, files, dirs, sourcePath, updateCounters, cancellationToken);
+                            var parentRoot = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(sourcePath)) ?? sourcePath;
+                            await enumerateDirectoryAsync(sourcePath, files, dirs, parentRoot, updateCounters, cancellationToken);
                         }
                     }
                 }
@@ -661,6 +663,7 @@ public class ObjectMountFastCopyService
         var mainWindow = (Avalonia.Application.Current!.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
         var progressDialog = await Dispatcher.UIThread.InvokeAsync(() => new OperationProgressDialog());
         progress.ProgressDialog = progressDialog;
+        progressDialog.Closed += (_, _) => progress.CancellationTokenSource.Cancel();
 
         _ = Task.Run(async () =>
         {
@@ -756,6 +759,20 @@ public class ObjectMountFastCopyService
                 }
 
                 await Task.WhenAll(workers);
+                if (operationType == FileOperationType.Move)
+                {
+                    foreach (var dir in dirs)
+                    {
+                        try
+                        {
+                            unlinkEmptyDirectory(dir.SourcePath);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Log($"Could not remove source directory '{dir.SourcePath}': {ex.Message}", LogLevel.Warning, "GUI");
+                        }
+                    }
+                }
                 await Dispatcher.UIThread.InvokeAsync(() => { progressDialog.Close(); });
                 await showOperationResults(operationType, progress);
             }
