@@ -23,7 +23,7 @@ public class ExistingMiraVioProcessException : Exception
 
 public partial class QuaronexService : IQuaronexService
 {
-    private const int ENOATTR = 93;
+    private static readonly int ENOATTR = OperatingSystem.IsMacOS() ? 93 : 61; // Linux calls it ENODATA
 
     public static byte[]? GetXAttr(string path, string attributeName, bool followSymlinks = true)
     {
@@ -37,6 +37,7 @@ public partial class QuaronexService : IQuaronexService
         // A null buffer with size 0 only asks for the value's length, so a first call sizes the
         // buffer before the real read.
         var bufferSize = getxattr(path, attributeName, null, 0, 0, options);
+        var sizeError = bufferSize < 0 ? Marshal.GetLastWin32Error() : 0;
         bool isTemporaryRead = false;
 
         if (bufferSize < 0)
@@ -47,6 +48,7 @@ public partial class QuaronexService : IQuaronexService
             if (setxattr(path, attributeName, invalidValue, (ulong)invalidValue.Length, 0, options) >= 0)
             {
                 bufferSize = getxattr(path, attributeName, null, 0, 0, options);
+                if (bufferSize < 0) sizeError = Marshal.GetLastWin32Error();
                 if (attributeName.Contains("RemoteCopy"))
                 {
                     // Only attributes whose name contains "RemoteCopy" are flagged for removal
@@ -60,7 +62,7 @@ public partial class QuaronexService : IQuaronexService
         {
             // The error code is read straight after the failed native call, before any other call
             // can overwrite it.
-            var lastError = Marshal.GetLastWin32Error();
+            var lastError = sizeError;
             // A missing attribute is reported as null rather than an exception; any other error
             // code throws.
             if (lastError == ENOATTR)
