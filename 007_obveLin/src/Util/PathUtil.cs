@@ -69,7 +69,7 @@ public static class PathUtil
             }
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
-                Process.Start("xdg-open", path);
+                Process.Start(new ProcessStartInfo("xdg-open") { ArgumentList = { path } });
             }
             else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
             {
@@ -112,7 +112,9 @@ public static class PathUtil
     /// <summary>
     /// Wraps PathCompare so hashed collections can use the same per-OS rule.
     /// </summary>
-    public static EqualityComparer<string> PathComparer => EqualityComparer<string>.Create(PathCompare);
+    public static EqualityComparer<string> PathComparer => EqualityComparer<string>.Create(PathCompare,
+        s => (RuntimeInformation.IsOSPlatform(OSPlatform.OSX) || RuntimeInformation.IsOSPlatform(OSPlatform.Windows)
+            ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal).GetHashCode(s));
 
     // copies the files in 'sourceDir' to 'destinationDir'.
     // If 'recursive' is false, only copies files, but no directories
