@@ -343,6 +343,7 @@ public static class ProcessHelper
             try
             {
                 p.Kill();
+                p.WaitForExit(TimeSpan.FromSeconds(10));
             }
             catch (Exception ex)
             {
