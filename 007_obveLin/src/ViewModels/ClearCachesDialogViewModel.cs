@@ -423,7 +423,8 @@ public partial class ClearCachesDialogViewModel : ObservableObject
         var nodeMap = new Dictionary<string, PinnedItemNode>(StringComparer.Ordinal);
         var createdPaths = new Dictionary<string, PinnedItemNode>(StringComparer.Ordinal);
 
-        foreach (var entry in entries)
+        // Ordinal order puts a directory pin ahead of the entries inside it, so its node keeps the pinned URI.
+        foreach (var entry in entries.OrderBy(e => e.Uri, StringComparer.Ordinal))
         {
             var uri = entry.Uri;
             string bucket, relPath;
