@@ -39,10 +39,12 @@ public partial class MountsView : UserControl
         var rowBorder = new Border
         {
             BorderThickness = new Thickness(0, 1, 0, 0),
-            BorderBrush = (IBrush?)this.FindResource("TalnelinBorderColor"),
-            Background = new ImmutableSolidColorBrush(0xFFFFFFFF)
+            BorderBrush = (IBrush?)this.FindResource("TalnelinBorderColor")
         };
         rowBorder.Classes.Add("mountRow");
+        var baseStyle = new Style(x => x.OfType<Border>().Class("mountRow"));
+        baseStyle.Setters.Add(new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(0xFFFFFFFF)));
+        rowBorder.Styles.Add(baseStyle);
         // The style is scoped to this border and matches only while the pointer is over it, so the
         // gray hover background applies per row without a shared stylesheet entry.
         var hoverStyle = new Style(x => x.OfType<Border>().Class("mountRow").Class(":pointerover"));
