@@ -93,10 +93,15 @@ namespace QuataVik.Helpers
             // re-enumerable.
             var json = JsonConvert.SerializeObject(profiles);
             int idx = 0;
+            foreach (var k in _data.Keys)
+            {
+                if (k.StartsWith("ExternalDataProfiles:", StringComparison.OrdinalIgnoreCase))
+                    _data.TryRemove(k, out _);
+            }
             foreach (var p in profiles)
             {
                 // Each profile gets its own index, e.g. "ExternalDataProfiles:2:Bucket"; entries
-                // left over from a longer earlier list are not removed.
+                // from an earlier list are removed before the new ones are stored.
                 var prefix = $"ExternalDataProfiles:{idx++}";
                 Set($"{prefix}:Bucket", p.Bucket ?? string.Empty);
                 Set($"{prefix}:BucketPath", p.BucketPath ?? string.Empty);
