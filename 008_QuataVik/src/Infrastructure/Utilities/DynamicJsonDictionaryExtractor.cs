@@ -19,25 +19,25 @@ public static class DynamicJsonDictionaryExtractor
         {
             // Skips properties whose getter is missing or not public, so write-only or non-public
             // getters never appear in the output.
-            if (property.GetGetMethod()?.IsPublic != true)
+            if (property.GetGetMethod()?.IsPublic != true || property.GetIndexParameters().Length > 0)
             {
                 continue;
             }
 
             if (property.PropertyType.IsArray)
             {
-                if (property.PropertyType.GetElementType()!.IsPrimitive || property.PropertyType.GetElementType() == typeof(string))
+                if (property.PropertyType.GetElementType()!.IsValueType || property.PropertyType.GetElementType() == typeof(string))
                 {
                     result.Add(property.Name, property.GetValue(obj)!);
                 }
                 else
                 {
                     // The cast to object[] succeeds only for arrays of reference types; a null
-                    // array value fails here.
+                    // array value is stored as null.
                     var childs = (object[])property.GetValue(obj)!;
                     // The Select is lazy, so each child is serialized only when the sequence is
                     // enumerated, not when Serialize returns.
-                    result.Add(property.Name, childs.Select(Serialize));
+                    result.Add(property.Name, childs?.Select(Serialize)!);
                 }
             }
             else if (property.PropertyType.IsClass && property.PropertyType != typeof(string))
