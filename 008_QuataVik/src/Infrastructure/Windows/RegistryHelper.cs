@@ -136,9 +136,9 @@ namespace QuataVik.Infrastructure.Windows
 
         private static string GetLegacyMacPrefsPath()
         {
-            // This is the Documents folder, not the home folder, so the path under it is
-            // Documents/Library/Preferences.
-            string home = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            // This is the home folder, so the path under it is
+            // Library/Preferences.
+            string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             if (string.IsNullOrWhiteSpace(home))
             {
                 return null;
