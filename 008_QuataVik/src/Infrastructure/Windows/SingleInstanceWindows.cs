@@ -188,10 +188,14 @@ public static class SingleInstanceWindows
 
                     case "ARGS":
                         var argList = payload.Split('\0', StringSplitOptions.RemoveEmptyEntries);
-                        // Queue before acknowledging, so the arguments survive even if dispatch fails.
+                        // Queued before acknowledging, then drained with any invocation parked earlier,
+                        // so the start-up drain does not dispatch them a second time.
                         PendingInvocations.Enqueue(argList);
                         await writer.WriteLineAsync("ACK").ConfigureAwait(false);
-                        await DispatchArgsAsync(argList).ConfigureAwait(false);
+                        foreach (var batch in PendingInvocations.Drain())
+                        {
+                            await DispatchArgsAsync(batch).ConfigureAwait(false);
+                        }
                         break;
 
                     default:
