@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
 using QuataVik.Infrastructure.Networking;
 using QuataVik.Services.Logging;
 namespace QuataVik.Infrastructure.Windows;
@@ -37,12 +38,27 @@ public static class VcRedistBootstrapper
             logger.Info("VC++ 2014 Redistributable not detected for architecture {Arch}, installing...", arch);
 
             var downloadUrl = $"https://aka.ms/vc14/vc_redist.{arch}.exe";
-            var tempExe = Path.Combine(Path.GetTempPath(), $"vc_redist.{arch}.exe");
+            var tempDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var tempExe = Path.Combine(tempDir, $"vc_redist.{arch}.exe");
 
-            await using (var fs = File.Create(tempExe))
+            using var sha = SHA256.Create();
+            byte[] expectedHash;
+            await using (var fs = new FileStream(tempExe, FileMode.CreateNew, FileAccess.Write, FileShare.None))
             {
                 await using var stream = await SharedHttpClients.Default.GetStreamAsync(downloadUrl);
-                await stream.CopyToAsync(fs);
+                using var ms = new MemoryStream();
+                await stream.CopyToAsync(ms);
+                expectedHash = sha.ComputeHash(ms.ToArray());
+                ms.Position = 0;
+                await ms.CopyToAsync(fs);
+            }
+
+            // Keep the installer locked against writes and deletion until it has finished running,
+            // and make sure its content is exactly what was downloaded.
+            await using var exeLock = new FileStream(tempExe, FileMode.Open, FileAccess.Read, FileShare.Read);
+            if (!sha.ComputeHash(exeLock).AsSpan().SequenceEqual(expectedHash))
+            {
+                throw new InvalidOperationException("Downloaded vc_redist installer was modified before it could be started.");
             }
 
             var psi = new ProcessStartInfo
