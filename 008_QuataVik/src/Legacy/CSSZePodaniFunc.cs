@@ -148,10 +148,10 @@ namespace QuataVik.Legacy
 						await mainForm.UpdateCsszRequestAsync(csszepodaniProcInfo, updateRequest);
 					}
 
-					// Returns true whenever a certificate was found; the outcome of download,
-					// signing and upload goes only to the dialog.
+					// The outcome of download, signing and upload goes to the dialog and to the
+					// caller.
 					mainForm.Dlg.SetComplete(bSuccess);
-					return true;
+					return bSuccess;
 				}
 				else
 				{
