@@ -1412,6 +1412,11 @@ namespace QuataVik.Legacy
                     return false;
                 }
 
+                if (!profileMatched)
+                {
+                    return FailParse();
+                }
+
                 if (devType == "RVG_SIDEXIS")
                 {
                     if (!UpdateRvgSidexisComputerName(ref devProcInfoLocal))
@@ -1566,9 +1571,10 @@ namespace QuataVik.Legacy
 
         private bool ApplySignProcessParameter(SignProcessInfo signProcInfo, string xmlAttr, string resolvedValue)
         {
-            if (TryApplyCommonCertProcessParameter(signProcInfo, xmlAttr, resolvedValue, out var handled) && handled)
+            var applied = TryApplyCommonCertProcessParameter(signProcInfo, xmlAttr, resolvedValue, out var handled);
+            if (!applied || handled)
             {
-                return true;
+                return applied;
             }
 
             switch (xmlAttr)
