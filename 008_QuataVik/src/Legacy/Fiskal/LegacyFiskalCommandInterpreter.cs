@@ -125,7 +125,7 @@ internal sealed class LegacyFiskalCommandInterpreter(FastLog logger)
             {
                 // Each failing rule is handled in place. A warning is only recorded. A rule on a
                 // command with fail branches just clears this flag. Otherwise the job is closed at
-                // once, but later rules in the loop still run.
+                // once and no later rule in the loop runs.
                 bool isComplexCheckOK = true;
 
                 foreach (CommandRule rule in cmd.ComplexRules)
@@ -249,6 +249,11 @@ internal sealed class LegacyFiskalCommandInterpreter(FastLog logger)
 
                             break;
                         }
+                    }
+
+                    if (context.IsFinalized())
+                    {
+                        return;
                     }
                 }
 
