@@ -312,9 +312,9 @@ namespace QuataVik.Legacy
             {
                 string dataStr = string.Empty;
 
-                // This CSSZ overload routes through Api.Prescription while the other CSSZ calls
-                // use Api.CSSZePodani; the route chosen depends on that value.
-                var apiRequest = await ProcessWebAPICssz(Api.Prescription, APICSSZePodani.SaveSettings, signSettings, dataStr, csszepodaniProcInfo);
+                // Like the other CSSZ calls, this overload routes through Api.CSSZePodani; the
+                // route chosen depends on that value.
+                var apiRequest = await ProcessWebAPICssz(Api.CSSZePodani, APICSSZePodani.SaveSettings, signSettings, dataStr, csszepodaniProcInfo);
                 if (!TryEnsureApiSuccess(apiRequest, "SaveSettings failed (CSSZ)."))
                 {
                     return false;
