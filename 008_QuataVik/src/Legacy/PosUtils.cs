@@ -361,9 +361,9 @@ namespace QuataVik.Legacy
         /// <param name="length">Skutečná délka bufferu.</param>
         internal void SetBuffer(byte[] buffer, int length)
         {
-            // Zeroes the previous buffer before replacing it; if the caller passes the same array
-            // again, its contents are wiped before being decoded.
-            if (_buffer != null)
+            // Zeroes the previous buffer before replacing it, unless the caller passes the same
+            // array again.
+            if (_buffer != null && !ReferenceEquals(_buffer, buffer))
             {
                 Array.Clear(_buffer, 0, _length);
             }
@@ -376,9 +376,9 @@ namespace QuataVik.Legacy
             // Empty pieces are dropped and ETX is appended back to each piece, so text left after
             // the last ETX still gets an ETX added here.
             _listString = [.. _string.Split(new[] { (char) 3 }, StringSplitOptions.RemoveEmptyEntries).Select(x => x + (char) 3)];
-            // The byte split reads the whole array, not only length bytes, and drops a trailing
-            // piece without an ETX, so the counts can differ from the text list.
-            _listByte = Split(_buffer, 3);
+            // The byte split reads only length bytes and drops a trailing piece without an ETX,
+            // so the counts can differ from the text list.
+            _listByte = Split(_buffer?.Take(length).ToArray(), 3);
         }
 
         /// <summary>
