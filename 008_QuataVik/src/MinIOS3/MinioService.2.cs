@@ -278,7 +278,8 @@ namespace MinIOS3
 
             private static Regex[] BuildRootIncludeDirectoryRegexes(IEnumerable<string>? includes)
             {
-                if (includes == null)
+                if (includes == null ||
+                    includes.Any(p => !string.IsNullOrWhiteSpace(p) && TryExtractRootIncludeDirectorySegment(p) == null))
                 {
                     return Array.Empty<Regex>();
                 }
