@@ -234,6 +234,17 @@ namespace QuataVik.NewExtLogic
 				{
 					logger.Error(signEx, "Failed to sign XML envelope.");
 					_runtimeHost.WriteLogItemStatus(LogFlag.Error);
+					await CompleteRequestAsync(
+						commandData.CompleteRequestEp,
+						requestId,
+						signedEnvelope: null,
+						endpoint: null,
+						signatureSettings: null,
+						abortCommand: new PropojkaAbortCommand(
+							"EXT_ERROR_SIGN",
+							"Failed to sign XML envelope."
+						)
+					);
 					return false;
 				}
 
