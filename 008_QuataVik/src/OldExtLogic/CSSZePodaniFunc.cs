@@ -91,9 +91,18 @@ internal class CSSZePodaniFunc
                     mainForm.WriteLogItemStatus(LogFlag.Success);
 
                     mainForm.WriteLogItem(LogFlag.CSSZePodaniSignature, 1, 1);
-                    // Sign rethrows its exceptions, so a signing exception reaches the outer catch
-                    // without sending an EXT_ERROR_SIGN status.
-                    if (Sign(sCertificate, csszepodaniRequestItem.nempriBase64, ref signedXML))
+                    // Sign rethrows its exceptions; a signing exception is treated as a failed
+                    // signature so the EXT_ERROR_SIGN status is sent.
+                    bool bSigned;
+                    try
+                    {
+                        bSigned = Sign(sCertificate, csszepodaniRequestItem.nempriBase64, ref signedXML);
+                    }
+                    catch (Exception)
+                    {
+                        bSigned = false;
+                    }
+                    if (bSigned)
                     {
                         mainForm.IoFunc.WriteLogFile("SignXMLFile", signedXML.Length.ToString());
                         mainForm.WriteLogItemStatus(LogFlag.Success);
