@@ -397,7 +397,7 @@ namespace QuataVik.OldExtLogic
             await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(DelayedChoice);
             // Continuations run asynchronously, so TrySetResult called from a UI event handler
             // does not resume this method inline inside that handler on the UI thread.
-            var tcs = new TaskCompletionSource<LoadedCertificate>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var tcs = new TaskCompletionSource<LoadedCertificate?>(TaskCreationOptions.RunContinuationsAsynchronously);
             IDisposable? sub = null;
             // The handlers are attached on the UI thread after the list has been filled. The
             // disposable stored in sub is released in the later UI call, once a choice has been
@@ -412,7 +412,7 @@ namespace QuataVik.OldExtLogic
                 {
                     // Only a usable LoadedCertificate completes the wait. Double-tapping or
                     // pressing Enter on any other entry does nothing, and the await below keeps
-                    // waiting; there is no timeout or cancel path here.
+                    // waiting; closing the window is the only cancel path.
                     if (listBox.SelectedItem is not LoadedCertificate loaded)
                         return;
 
@@ -434,13 +434,22 @@ namespace QuataVik.OldExtLogic
                     }
                 };
 
+                void ClosingHandler(object? sender, System.ComponentModel.CancelEventArgs e)
+                {
+                    // Closing the window ends the wait with no choice; the window is hidden below.
+                    e.Cancel = true;
+                    tcs.TrySetResult(null);
+                }
+
                 listBox.DoubleTapped += doubleTappedHandler;
                 listBox.KeyDown += keyDownHandler;
+                mainForm.Closing += ClosingHandler;
 
                 sub = System.Reactive.Disposables.Disposable.Create(() =>
                 {
                     listBox.DoubleTapped -= doubleTappedHandler;
                     listBox.KeyDown -= keyDownHandler;
+                    mainForm.Closing -= ClosingHandler;
                 });
             });
             var userSelectedCert = await tcs.Task;
@@ -455,6 +464,10 @@ namespace QuataVik.OldExtLogic
                     : Properties.Resources.LOADING_MESSAGE;
                 sub?.Dispose();
             });
+            if (userSelectedCert == null)
+            {
+                return new X509Certificate2Collection();
+            }
             // The result is re-fetched from the store by thumbprint instead of returning the
             // object shown in the list. The caller uses the first element of this collection.
             return cStore.Certificates.Find(X509FindType.FindByThumbprint, userSelectedCert.Certificate.Thumbprint, false);
