@@ -188,6 +188,7 @@ namespace QuataVik.OldExtLogic
                     bSuccess = false;
 
                     // Post Electronic Prescription ERROR item to Internet
+                    await _mainForm.NetFunc.ReadData(epoukazProcInfo, epoukazRequestItem);
                     epoukazUpdateReq.IdRequest = epoukazRequestItem.IdRequest;
                     epoukazUpdateReq.StatusCode = "EXT_ERROR_CERT";
                     await _mainForm.NetFunc.UpdateRequest(epoukazProcInfo, epoukazUpdateReq);
