@@ -213,7 +213,11 @@ internal class IoFunc
             {
                 if (pDevInfo.CheckFlag(ExeFlag.FileUpdateIni))
                 {
-                    UpdateIniFile(ref pDevInfo, pDevInfo.FileData);
+                    if (!UpdateIniFile(ref pDevInfo, pDevInfo.FileData))
+                    {
+                        logger.Error("WriteDataFile: UpdateIniFile returned false.");
+                        return false;
+                    }
                 }
                 else
                 {
