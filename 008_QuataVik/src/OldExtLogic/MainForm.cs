@@ -111,7 +111,7 @@ public class MainForm : Window {
                 }
                 else {
                     try {
-                        logger.Info("Init - uriSchemeArgs: " + string.Join(", ", uriSchemeArgs));
+                        logger.Info("Init - uriSchemeArgs count: " + uriSchemeArgs.Count);
                     }
                     catch ( Exception error ) {
                         logger.Fatal(error);
@@ -470,6 +470,7 @@ public class MainForm : Window {
                     break;
                 }
                 case ModeFlag.ProcessFiskalPro: {
+                    await SettingsFiskalPro();
                     await ProcessFiskalPro();
                     break;
                 }
@@ -1686,9 +1687,11 @@ public class MainForm : Window {
     private async Task<bool> ProcessSign ( SignProcessInfo signProcInfo ) {
         try {
             if (param.AppLog) {
-                WindowState = Avalonia.Controls.WindowState.Normal;
-                IsVisible = true;
-                ShowInTaskbar = true;
+                Dispatcher.UIThread.Invoke(() => {
+                    WindowState = Avalonia.Controls.WindowState.Normal;
+                    IsVisible = true;
+                    ShowInTaskbar = true;
+                });
             }
             switch (signProcInfo.Status) {
                 case SignProfileType.None: {
@@ -1774,9 +1777,11 @@ public class MainForm : Window {
     private async Task<bool> ProcessPayment ( PaymentProcessInfo paymentProcInfo ) {
         try {
             if (param.AppLog) {
-                WindowState = Avalonia.Controls.WindowState.Normal;
-                IsVisible = true;
-                ShowInTaskbar = true;
+                Dispatcher.UIThread.Invoke(() => {
+                    WindowState = Avalonia.Controls.WindowState.Normal;
+                    IsVisible = true;
+                    ShowInTaskbar = true;
+                });
             }
             UpdatePaymentTerminalRequest request = new UpdatePaymentTerminalRequest();
             UpdatePaymentTerminalResponse response = new UpdatePaymentTerminalResponse();
@@ -1820,9 +1825,11 @@ public class MainForm : Window {
     private async Task<bool> ProcessCSSZePodani ( CSSZePodaniProcessInfo csszepodaniProcInfo ) {
         try {
             if (param.AppLog) {
-                WindowState = Avalonia.Controls.WindowState.Normal;
-                IsVisible = true;
-                ShowInTaskbar = true;
+                Dispatcher.UIThread.Invoke(() => {
+                    WindowState = Avalonia.Controls.WindowState.Normal;
+                    IsVisible = true;
+                    ShowInTaskbar = true;
+                });
             }
             UpdateCSSZePodaniRequest request = new UpdateCSSZePodaniRequest();
             request.idRequest = csszepodaniProcInfo.Id;
