@@ -895,7 +895,6 @@ namespace QuataVik.OldExtLogic
                 switch (xApi)
                 {
                     case Api.None:
-                    case Api.Epoukaz:
                     default:
                         logger.Error("GetApiInfo called with Api.None");
                         return false;
@@ -910,6 +909,7 @@ namespace QuataVik.OldExtLogic
                     case Api.Gallery:
                     case Api.Signature:
                     case Api.Prescription:
+                    case Api.Epoukaz:
                     case Api.PaymentTerminal:
                     case Api.Pos:
                     case Api.CSSZePodani:
@@ -973,7 +973,7 @@ namespace QuataVik.OldExtLogic
             {
                 var dataStr = string.Empty;
 
-                var (success, responseStr) = await ProcessWebAPICssz(Api.Prescription, APICSSZePodani.SaveSettings, signSettings, dataStr, csszepodaniProcInfo);
+                var (success, responseStr) = await ProcessWebAPICssz(Api.CSSZePodani, APICSSZePodani.SaveSettings, signSettings, dataStr, csszepodaniProcInfo);
                 if (!success)
                 {
                     _mainForm.Dlg.SetInfoDlgText(GetNetworkExceptionMessage(responseStr));
@@ -1515,7 +1515,7 @@ namespace QuataVik.OldExtLogic
                 var result = System.Convert.ToBoolean(dataStr);
                 if (!result)
                     logger.Error("Prescription UpdateRequest returned false.");
-                return true;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1544,7 +1544,7 @@ namespace QuataVik.OldExtLogic
                 var result = System.Convert.ToBoolean(dataStr);
                 if (!result)
                     logger.Error("Epoukaz UpdateRequest returned false.");
-                return true;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1623,7 +1623,7 @@ namespace QuataVik.OldExtLogic
                 var result = System.Convert.ToBoolean(dataStr);
                 if (!result)
                     logger.Error("CSSZ UpdateRequest returned false.");
-                return true;
+                return result;
             }
             catch (Exception ex)
             {
