@@ -162,6 +162,7 @@ internal class PaymentFunc
         {
             logger.Fatal(ex);
             logger.Error("[RECV][ERR] Receive: " + ex);
+            _paymentProcess = false;
             ReceiveDone.Set();
         }
     }
@@ -186,6 +187,7 @@ internal class PaymentFunc
             else
             {
                 logger.Info("[RECV] Peer closed or no data.");
+                _paymentProcess = false;
             }
 
             ReceiveDone.Set();
@@ -194,6 +196,7 @@ internal class PaymentFunc
         {
             logger.Fatal(ex);
             logger.Error("[RECV][ERR] ReceiveCallback: " + ex);
+            _paymentProcess = false;
             ReceiveDone.Set();
         }
     }
@@ -248,6 +251,8 @@ internal class PaymentFunc
         catch (Exception ex)
         {
             logger.Error("[SEND][ERR] SendCallback: " + ex);
+            _paymentProcess = false;
+            SendDone.Set();
         }
     }
 
@@ -344,11 +349,15 @@ internal class PaymentFunc
                     }
                     else
                     {
-                        Send(_sSock, dataPacket);
-                        // Waits without a timeout for SendCallback. That callback does not set the
-                        // event when EndSend throws.
-                        SendDone.WaitOne();
-                        _mainForm.WriteLogItemStatus(LogFlag.Success);
+                        if (!Send(_sSock, dataPacket))
+                            _paymentProcess = false;
+                        else
+                        {
+                            // Waits without a timeout for SendCallback. That callback also sets the
+                            // event when EndSend throws.
+                            SendDone.WaitOne();
+                            _mainForm.WriteLogItemStatus(_paymentProcess ? LogFlag.Success : LogFlag.Error);
+                        }
                     }
                 }
 
@@ -360,7 +369,14 @@ internal class PaymentFunc
                     ReceiveDone.Reset();
                     Receive(_sSock);
 
-                    if (ReceiveDone.WaitOne(60000, true))
+                    bool received = ReceiveDone.WaitOne(60000, true);
+                    if (!received)
+                    {
+                        logger.Warn("[RECV] WaitOne timeout. Waiting on pending receive.");
+                        received = ReceiveDone.WaitOne(3000, true);
+                    }
+
+                    if (received)
                     {
                         int chunks = ResponseData.GetLength();
                         logger.Info($"[RECV] Aggregated chunks={chunks}");
@@ -475,10 +491,8 @@ internal class PaymentFunc
                     }
                     else
                     {
-                        logger.Warn("[RECV] WaitOne timeout. Probing sync receive.");
-                        ProbeSyncReceive();
-                        // After a 60-second silence, one blocking read with a 3-second timeout is
-                        // tried. The session ends if that read also yields nothing.
+                        // After a 60-second silence, the pending receive is given 3 more seconds.
+                        // The session ends if that wait also yields nothing.
                         if (!ReceiveDone.WaitOne(10))
                             _paymentProcess = false;
                     }
