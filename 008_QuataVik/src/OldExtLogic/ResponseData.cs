@@ -25,7 +25,7 @@ internal class ResponseData
     {
         // The buffer is held by reference, so this zeroes the first bytes of the caller's previous
         // array.
-        if (_buffer is not null)
+        if (_buffer is not null && !ReferenceEquals(_buffer, buffer))
             Array.Clear(_buffer, 0, _length);
 
         _buffer = buffer;
@@ -37,7 +37,7 @@ internal class ResponseData
         // Empty segments are dropped, and byte 3 is appended to every remaining segment, even a
         // final one that had none.
         _listString = _string.Split((char)3, StringSplitOptions.RemoveEmptyEntries).Select(x => x + (char)3).ToList();
-        _listByte = Split(_buffer, 3);
+        _listByte = Split(_buffer?.Take(length).ToArray(), 3);
     }
 
     internal byte[] GetBuffer()
