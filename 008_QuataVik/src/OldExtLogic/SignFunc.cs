@@ -407,6 +407,7 @@ internal class SignFunc
     {
         try
         {
+            _latestSignedFile = null;
             foreach (var signaturePlacement in signProcInfo.SignaturesPlacement)
             {
                 var inputStream = new MemoryStream(fileDataSource);
