@@ -1198,7 +1198,7 @@ internal sealed class ApiCoreHelper : IApiCoreHelper
         try
         {
             // Reset the storage cap state before loading the ApiCore response.
-            _appConfig.Set("Internal:GlobalSettings:MaxFileMetadataJsonBytes:Present", true);
+            _appConfig.Set("Internal:GlobalSettings:MaxFileMetadataJsonBytes:Present", false);
             _appConfig.Set("Internal:GlobalSettings:MaxFileMetadataJsonBytes:Raw", string.Empty);
             // If the call fails or returns nothing, the cap stays in this reset state and does not
             // keep a value from an earlier load.
