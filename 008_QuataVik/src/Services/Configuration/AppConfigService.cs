@@ -190,10 +190,14 @@ public sealed class AppConfigService : IAppConfig
 
             Set($"{prefix}:Bucket", profile.Bucket ?? string.Empty);
             Set($"{prefix}:BucketPath", profile.BucketPath ?? string.Empty);
-            // A missing id leaves any id previously stored at this index in place.
+            // A missing id removes any id previously stored at this index.
             if (profile.IdExternalDataProfile.HasValue)
             {
                 Set($"{prefix}:IdExternalDataProfile", profile.IdExternalDataProfile.Value);
+            }
+            else
+            {
+                Set($"{prefix}:IdExternalDataProfile", null);
             }
 
             Set($"{prefix}:Path", profile.Path ?? string.Empty);
