@@ -81,6 +81,18 @@ internal sealed class ProfileFolderResolver : IProfileFolderResolver
                 return new FolderResolution(path, null);
             }
 
+            // The dashboard now points at a different folder than the one
+            // fingerprinted, so stamp the new folder instead of following the old root.
+            if (!string.Equals(SyncRootIdentity.PathWithinMount(path), unstampedIdentity.PathWithin,
+                    StringComparison.OrdinalIgnoreCase))
+            {
+                var newRootId = SyncRootIdentity.ReadOrCreateRootId(path);
+                WriteIdentity(profileId, string.IsNullOrWhiteSpace(newRootId)
+                    ? null
+                    : new SyncRootIdentityRecord(newRootId, SyncRootIdentity.PathWithinMount(path)));
+                return new FolderResolution(path, null);
+            }
+
             var movedUnstamped = SyncRootIdentity.FindMovedRoot(
                 unstampedIdentity.RootId,
                 unstampedIdentity.PathWithin,
@@ -93,6 +105,7 @@ internal sealed class ProfileFolderResolver : IProfileFolderResolver
 
                 // Following a move turns the configured path into an override, so later calls take
                 // the override branch instead.
+                MinIOS3.LocalFileSyncMetadata.RelocateRoot(path, movedUnstamped);
                 SetOverride(profileId, movedUnstamped);
                 return new FolderResolution(movedUnstamped, null);
             }
