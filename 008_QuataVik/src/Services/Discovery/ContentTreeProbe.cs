@@ -173,6 +173,8 @@ internal sealed class ContentTreeProbe : IContentTreeProbe
         // confidence.
         if (extraction is null) return;
 
+        var countedSources = new HashSet<string>(StringComparer.Ordinal);
+        var filePatientBearing = false;
         foreach (var (key, value) in extraction.IdentifierCandidates)
         {
             // Blank values are skipped so they never count as a hit for any source.
@@ -185,10 +187,15 @@ internal sealed class ContentTreeProbe : IContentTreeProbe
             // The combined source aggregates the other sources; counting it would
             // hide which source actually supplied the value.
             if (IsChainSource(sourceName)) continue;
+            // Each source counts at most once per file.
+            if (!countedSources.Add(sourceName)) continue;
+            filePatientBearing |= !IsNameDerived(sourceName);
             // Name-derived sources restate the path a file came from, so they count as
             // sources but never as patient-bearing.
             bucket.AddSource(sourceName, carriesPatient: !IsNameDerived(sourceName), nameDerived: IsNameDerived(sourceName));
         }
+
+        if (filePatientBearing) bucket.AddPatientFile();
     }
 
     /// <summary>
@@ -240,6 +247,10 @@ internal sealed class ContentTreeProbe : IContentTreeProbe
 
         private int FilesExamined { get; set; }
 
+        private int patientFiles;
+
+        public void AddPatientFile() => patientFiles++;
+
         public void AddExtension(string extension)
         {
             // The per-folder file count is kept here, so AddExtension must be called exactly once
@@ -281,7 +292,7 @@ internal sealed class ContentTreeProbe : IContentTreeProbe
                 FilesExamined,
                 new Dictionary<string, int>(extensions),
                 new Dictionary<string, int>(sources),
-                patientHits.Values.Sum(),
+                patientFiles,
                 typed ? dominant.Key : null,
                 typed && FilesExamined > 0 ? (double)dominant.Value / FilesExamined : 0)
             {
