@@ -50,7 +50,8 @@ internal static partial class StoreShapeClassifier
         var idShapedFiles = fileNames.Count(name =>
             ImageIdShape().IsMatch(Path.GetFileNameWithoutExtension(name)));
         // Source names compare case-insensitively, so "DICOM" counts as "dicom".
-        var allDicom = extractorSources.Contains("dicom", StringComparer.OrdinalIgnoreCase);
+        var allDicom = extractorSources.Count > 0
+            && extractorSources.All(source => string.Equals(source, "dicom", StringComparison.OrdinalIgnoreCase));
 
         if (keyedRun && allDicom)
         {
