@@ -38,7 +38,7 @@ internal sealed class JpegCommentMetadataSourceExtractor : IMetadataSourceExtrac
     /// or hyphen, a comma, then a capitalised word of at least two letters.
     /// </summary>
     private static readonly Regex PersonName = new(
-        @"\p{Lu}[\p{L}]{1,}(?:[\s\-]\p{Lu}?[\p{L}]*)?\s*,\s*\p{Lu}[\p{L}]+",
+        @"\p{Lu}[\p{L}]{1,}(?:[\t \-]\p{Lu}?[\p{L}]*)?[\t ]*,[\t ]*\p{Lu}[\p{L}]+",
         RegexOptions.CultureInvariant);
     /// <summary>
     /// The lookarounds reject runs inside longer digit strings, so a 12-digit number yields no 9-
