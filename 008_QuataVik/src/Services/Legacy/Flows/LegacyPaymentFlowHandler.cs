@@ -29,9 +29,12 @@ internal sealed class LegacyPaymentFlowHandler : QuataVik.Services.Abstractions.
             return QuataVik.Services.Runtime.OperationResult.Fail(updateResult.Code, updateResult.Message ?? "Payment request update failed.");
         }
 
-        // The start result is ignored, so the flow reports success once the EXT_INIT update
-        // succeeds.
-        await startPaymentAsync(processInfo);
+        // The flow reports success only once the EXT_INIT update and the payment start
+        // both succeed.
+        if (!await startPaymentAsync(processInfo))
+        {
+            return QuataVik.Services.Runtime.OperationResult.Fail("PAYMENT_FLOW_FAILED", "Payment start failed.");
+        }
         return QuataVik.Services.Runtime.OperationResult.Ok("PAYMENT_FLOW_OK");
     }
 }
