@@ -82,7 +82,9 @@ internal static class DeviceLogLevelConfigurator
             configuration.LoggingRules.Add(overrideRule.LoggingRule);
         }
 
-        configuration.LoggingRules.Add(CreateRule("*", globalLevel, writeTargets, configuration, final: true));
+        // The global rule comes last, so it stops nothing and matches only its own levels, which
+        // keeps lower levels disabled for loggers no override names.
+        configuration.LoggingRules.Add(CreateRule("*", globalLevel, writeTargets, configuration, final: false));
     }
 
     private static IReadOnlyDictionary<string, string> ParseOverrides(string overridesJsonRaw, Action<string>? warn)
@@ -189,8 +191,18 @@ internal static class DeviceLogLevelConfigurator
             rule.Targets.Add(target);
         }
 
-        // Levels below minLevel do not match this rule, so Final does not stop them, and later
-        // rules, including the global one, can still write them.
+        if (final)
+        {
+            // Every level matches, so Final stops later rules. Levels below minLevel are dropped
+            // here, so the global rule cannot write events from matching loggers.
+            rule.EnableLoggingForLevels(LogLevel.Trace, LogLevel.Fatal);
+            rule.Filters.Add(new WhenMethodFilter(logEvent =>
+                logEvent.Level < minLevel ? FilterResult.IgnoreFinal : FilterResult.Log));
+            return rule;
+        }
+
+        // Levels below minLevel do not match this rule, and later rules, including the global
+        // one, can still write them.
         rule.EnableLoggingForLevels(minLevel, LogLevel.Fatal);
         return rule;
     }
