@@ -73,6 +73,7 @@ internal sealed class RvgMetadataSnapshotStore
                 {
                     DataSource = temporary,
                     Mode = SqliteOpenMode.ReadWriteCreate,
+                    Pooling = false,
                 }.ToString()))
             {
                 await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
