@@ -33,14 +33,13 @@ internal static class MetadataTextEncoding
     }
 
     private static Encoding? _cachedEncoding;
-    private static int _cachedCodePage;
 
     public static Encoding Resolve(int codePage)
     {
         var cached = _cachedEncoding;
         // Caches only the most recently resolved code page, so switching between two pages
         // rebuilds the encoding each time.
-        if (cached is not null && _cachedCodePage == codePage)
+        if (cached is not null && cached.CodePage == codePage)
             return cached;
 
         try
@@ -48,7 +47,6 @@ internal static class MetadataTextEncoding
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             var created = Encoding.GetEncoding(codePage);
             _cachedEncoding = created;
-            _cachedCodePage = codePage;
             return created;
         }
         catch (Exception)
