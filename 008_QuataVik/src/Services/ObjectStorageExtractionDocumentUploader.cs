@@ -66,10 +66,10 @@ internal sealed class ObjectStorageExtractionDocumentUploader : IExtractionDocum
 
         // With no resolver the kind falls back to the enum's zero value.
         var providerKind = (StorageProviderKind)(_providerSelectionResolver?.ResolveWatchProviderKind() ?? 0);
-        // Invariant culture keeps the key stable across locales. The secret key is not part of it,
-        // so a later request with the same access key reuses the cached connection.
+        // Invariant culture keeps the key stable across locales. The secret key is part of it,
+        // so a changed secret for the same access key opens a new connection.
         var key = string.Create(System.Globalization.CultureInfo.InvariantCulture,
-            $"{providerKind}|{request.AccessKey}");
+            $"{providerKind}|{request.AccessKey}|{request.SecretKey}");
         var connectionTask = _connections.GetOrAdd(
             key,
             _ => new Lazy<Task<IObjectStorageProvider>>(() => ConnectAsync(providerKind, request.AccessKey, request.SecretKey), LazyThreadSafetyMode.ExecutionAndPublication));
