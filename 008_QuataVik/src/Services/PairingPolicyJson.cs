@@ -154,7 +154,7 @@ internal static class PairingPolicyJson
             root["MaxFileSizeBytes"] = maxBytes;
         }
 
-        root[PairingKey] = BuildPairing(pairing);
+        root[PairingKey] = BuildPairing(pairing ?? new ExternalDataPairingSettings());
         return root;
     }
 
