@@ -31,13 +31,13 @@ internal static class RuleScopeTree
                 continue;
             }
 
-            if (!grouped.TryGetValue(scopePath, out var sightings))
+            if (!grouped.TryGetValue(signalKey, out var sightings))
             {
                 sightings = new List<(string path, int filesWithValue, int filesScanned)>();
-                grouped[scopePath] = sightings;
+                grouped[signalKey] = sightings;
             }
 
-            sightings.Add((NormalizePath(signalKey), filesWithValue, filesScanned));
+            sightings.Add((NormalizePath(scopePath), filesWithValue, filesScanned));
         }
 
         return grouped.OrderBy(entry => entry.Key, StringComparer.Ordinal)
