@@ -50,8 +50,7 @@ internal sealed class S3WatchRuntime : IS3WatchRuntime
             // later.
             var cts = _watchCts;
             _watchTask = Task.Run(
-                () => RunWatchLoopAsync(request, cts),
-                cts.Token);
+                () => RunWatchLoopAsync(request, cts));
         }
 
         return Task.CompletedTask;
