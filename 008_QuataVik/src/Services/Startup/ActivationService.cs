@@ -155,7 +155,7 @@ internal sealed class ActivationService : IActivationService
 
         // Converts the monotonic Stopwatch timestamp to TimeSpan ticks, so wall-clock changes do
         // not affect the window.
-        var now = Stopwatch.GetTimestamp() * TimeSpan.TicksPerSecond / Stopwatch.Frequency;
+        var now = (long)(Stopwatch.GetTimestamp() * ((double)TimeSpan.TicksPerSecond / Stopwatch.Frequency));
         lock (_protocolGate)
         {
             // Links are trimmed and compared case-insensitively. The time updates even on a skip,
