@@ -48,6 +48,7 @@ internal sealed class AppLifecycleCoordinator : IAppLifecycleCoordinator
     private readonly TaskCompletionSource _startupAdmission = new(TaskCreationOptions.RunContinuationsAsynchronously);
     private AppLifecycleState _state = AppLifecycleState.Booting;
     private Task _intentProcessorTask = Task.CompletedTask;
+    private bool _intentProcessorRunning;
     private Task _recoveryTask = Task.CompletedTask;
     private CancellationTokenSource? _recoveryCts;
     private string[] _lastStartupArgs = [];
@@ -568,14 +569,15 @@ internal sealed class AppLifecycleCoordinator : IAppLifecycleCoordinator
 
     /// <summary>
     /// This is only called under _intentGate. A new processor starts only after the previous one
-    /// has completed; _processorGate additionally keeps at most one processor running intents at a
-    /// time.
+    /// has completed or has found the queue empty; _processorGate additionally keeps at most one
+    /// processor running intents at a time.
     /// </summary>
     private void EnsureIntentProcessorStarted()
     {
-        if (!_intentProcessorTask.IsCompleted)
+        if (!_intentProcessorTask.IsCompleted && _intentProcessorRunning)
             return;
 
+        _intentProcessorRunning = true;
         _intentProcessorTask = Task.Run(ProcessPendingIntentsAsync);
     }
 
@@ -593,6 +595,8 @@ internal sealed class AppLifecycleCoordinator : IAppLifecycleCoordinator
                 lock (_intentGate)
                 {
                     intent = DequeueNextIntent();
+                    if (intent is null)
+                        _intentProcessorRunning = false;
                 }
 
                 if (intent is null)
