@@ -167,7 +167,17 @@ internal sealed class DaemonHostService : IDaemonHostService
         openWindowItem.Click += (_, _) => PresentDaemonWindow(context, showWindow: true);
         
         var reloadItem = new NativeMenuItem(Resources.TRAY_RELOAD_SETTINGS);
-        reloadItem.Click += async (_, _) => await AttemptInitAndRecreateWatchersAsync(context, CancellationToken.None, forceWatcherReinit: true);
+        reloadItem.Click += async (_, _) =>
+        {
+            try
+            {
+                await AttemptInitAndRecreateWatchersAsync(context, CancellationToken.None, forceWatcherReinit: true);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Tray reload failed");
+            }
+        };
 
         var exitItem = new NativeMenuItem(Resources.TRAY_QUIT);
         exitItem.Click += async (_, _) => await ShowQuitOverlayAsync(context);
