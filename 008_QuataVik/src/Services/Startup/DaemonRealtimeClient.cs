@@ -147,9 +147,10 @@ internal sealed class DaemonRealtimeClient : IDaemonRealtimeClient
             .WithAutomaticReconnect()
             .Build();
 
-        connection.On<DaemonCommandEnvelopeDto>(ExecuteCommandMethod, async command =>
+        connection.On<DaemonCommandEnvelopeDto>(ExecuteCommandMethod, command =>
         {
-            await HandleIncomingCommandAsync(connection, command);
+            _ = HandleIncomingCommandAsync(connection, command);
+            return Task.CompletedTask;
         });
 
         // A cancel for an unknown or already completed MessageId only logs.
