@@ -378,13 +378,19 @@ internal partial class AwsS3StorageProvider : IObjectStorageProvider, IBackfillP
         });
 
         var expectedFiles = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        var localRootFull = Path.TrimEndingDirectorySeparator(Path.GetFullPath(localDir)) + Path.DirectorySeparatorChar;
         var filesDone = 0;
         var bytesDone = 0L;
         foreach (var candidate in processedFiles)
         {
             ct.ThrowIfCancellationRequested();
             expectedFiles.Add(candidate.RelativePath);
-            var destinationPath = Path.Combine(localDir, candidate.RelativePath.Replace('/', Path.DirectorySeparatorChar));
+            var destinationPath = Path.GetFullPath(Path.Combine(localDir, candidate.RelativePath.Replace('/', Path.DirectorySeparatorChar)));
+            if (!destinationPath.StartsWith(localRootFull, StringComparison.OrdinalIgnoreCase))
+            {
+                Log.Warn("AWS mirror: Skipping object whose path resolves outside the local directory. Key={Key}", candidate.Key);
+                continue;
+            }
             var directory = Path.GetDirectoryName(destinationPath);
             if (!string.IsNullOrWhiteSpace(directory))
             {
