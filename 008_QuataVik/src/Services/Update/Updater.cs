@@ -480,7 +480,12 @@ public sealed class Updater
         if (!IsPrimaryFeedUrlForLane(feedUrl, normalizedLane))
             return false;
 
-        fallbackFeedUrl = BuildLegacyLaneFallbackFeedUrl(normalizedLane);
+        var candidateFeedUrl = BuildLegacyLaneFallbackFeedUrl(normalizedLane);
+        if (!Uri.TryCreate(candidateFeedUrl, UriKind.Absolute, out var candidateUri) ||
+            !string.Equals(candidateUri.Scheme, Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase))
+            return false;
+
+        fallbackFeedUrl = candidateFeedUrl;
         return true;
     }
 
