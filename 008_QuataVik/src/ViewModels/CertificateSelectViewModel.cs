@@ -27,12 +27,13 @@ public class CertificateSelectViewModel : ViewModelBase
                     .ThenBy(certificate => certificate.DisplayName)
                     .ToList();
                 // Clearing and re-adding raises CollectionChanged, which sets the flag again, so
-                // every later read sorts once more.
+                // it is reset once the items are back in order.
                 _items.Clear();
                 foreach (var certificate in sorted)
                 {
                     _items.Add(certificate);
                 }
+                _itemsNeedSorting = false;
             }
 
             return _items;
