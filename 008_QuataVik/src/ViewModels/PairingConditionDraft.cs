@@ -19,6 +19,11 @@ namespace QuataVik.ViewModels
 
         private PairingRegexPreviewResult _regexPreview = PairingRegexPreview.Build(string.Empty, "PATIENT-000123");
 
+        public PairingConditionDraft()
+        {
+            _selector.PropertyChanged += OnSelectorPropertyChanged;
+        }
+
         public PairingSelectorDraft Selector
         {
             get => _selector;
