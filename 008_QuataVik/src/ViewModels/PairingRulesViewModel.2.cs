@@ -292,11 +292,19 @@ namespace QuataVik.ViewModels
                     return;
                 }
 
+                // Error text left after a response means a later batch did not answer.
+                var partial = !string.IsNullOrEmpty(ErrorText);
                 var ruleHits = BuildRuleHits(response);
                 LogDryRun(runProfile, composition, response, usesEditorPolicy);
                 RenderFiles(runProfile, response, composition, preflight: false);
                 PopulateRules(runProfile, composition.Envelopes, ruleHits);
                 ResultSummary = BuildResultSummary(response.Summary);
+                if (partial)
+                {
+                    StatusText = "Dry run failed.";
+                    return;
+                }
+
                 StatusText = usesEditorPolicy
                     ? "Dry run complete against the editor policy (not saved)."
                     : "Dry run complete.";
