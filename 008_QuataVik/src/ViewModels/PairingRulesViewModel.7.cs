@@ -61,9 +61,13 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
             return null;
         }
 
-        // The success flag and the last value are ignored, so the run goes ahead with whatever
-        // settings this produces.
-        TryBuildScanSettings(out var scanSettings, out var scanMaxFiles, out _);
+        // Settings that fail to parse or validate stop the run and report why.
+        if (!TryBuildScanSettings(out var scanSettings, out var scanMaxFiles, out var scanError))
+        {
+            ErrorText = scanError;
+            StatusText = "Dry run blocked; fix the scan settings.";
+            return null;
+        }
         var runProfile = usedPolicy ? profile with { Pairing = _composedPolicy } : profile;
         var pairingSettings = runProfile.Pairing;
         var selectorRegistry = MetadataSourceBounds.ActiveSelectorRegistry.Create(pairingSettings);
