@@ -335,6 +335,7 @@ public class S3BrowserViewModel : ViewModelBase
                 node.Children.Clear();
                 foreach (var childNode in newChildren)
                 {
+                    childNode.Parent = node;
                     node.Children.Add(childNode);
                 }
             });
@@ -1054,7 +1055,7 @@ public class S3BrowserViewModel : ViewModelBase
 
     private S3NodeViewModel CreateCompareFolderNode(string name, string fullPath, string nodePrefix)
     {
-        return new S3NodeViewModel(true, name, fullPath, nodePrefix, OnExpandLoadAsync, false)
+        return new S3NodeViewModel(true, name, fullPath, fullPath, OnExpandLoadAsync, false)
         {
             DisableLazyLoad = true
         };
