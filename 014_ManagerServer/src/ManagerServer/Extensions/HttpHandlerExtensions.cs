@@ -20,7 +20,7 @@ namespace ManagerServer.Extensions
             }
 
             var currentUser = GetCurrentUser(httpHandler);
-            return (currentUser.Type == UserType.Administrator);
+            return (currentUser != null && currentUser.Type == UserType.Administrator);
         }
 
         internal static UserPermissions GetCurrentUserPermissions(this HttpHandler httpHandler) => httpHandler.GetCurrentUserPermissions(httpHandler.FileID);
