@@ -109,7 +109,7 @@ namespace ManagerServer.Extensions
 					{
 						// "and" comes after hundreds or before the last group's tens and units,
 						// e.g. "One Thousand and Five".
-						if (hundreds > 0 || i == 0)
+						if (hundreds > 0 || (i == 0 && levelindex > 0))
 							result.Append("and ");
 						if (tensDigit == 0)
 							result.Append(ones[lastdigit]);
