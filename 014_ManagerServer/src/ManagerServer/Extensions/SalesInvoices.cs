@@ -113,7 +113,7 @@ namespace ManagerServer.Extensions
 
                                     if (bankReceipt != null)
                                     {
-                                        foreach (var line in bankReceipt.Lines)
+                                        foreach (var line in bankReceipt.Lines.Where(x => x.Invoice == e.Key))
                                         {
                                             // The old link is kept in Obsolete_Invoice before
                                             // clearing Invoice, so the transaction stops counting
