@@ -195,7 +195,6 @@ namespace ManagerServer.Extensions {
                 }
                 if (!string.IsNullOrWhiteSpace(code)) {
                     hasCode = true;
-                    break;
                 }
             }
             // Distinct keeps first-seen order, so column order follows the order in which fields
