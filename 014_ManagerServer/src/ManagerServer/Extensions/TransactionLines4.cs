@@ -240,10 +240,10 @@ namespace ManagerServer.Extensions
             // Columns are scanned from last to first so that removing column i does not shift the
             // indexes still to be checked. A column is dropped only when every row's text is blank
             // once non-breaking spaces count as spaces. Cells built without text (the empty tax
-            // cell) have a null text, so every row must supply text at each index.
+            // cell) have a null text, which counts as blank.
             foreach (int i in Enumerable.Range(0, document.columns.Count).Reverse())
             {
-                if (document.rows.All(x => String.IsNullOrWhiteSpace(x.cells[i].text.Replace("&nbsp;", " "))))
+                if (document.rows.All(x => String.IsNullOrWhiteSpace(x.cells[i].text?.Replace("&nbsp;", " "))))
                 {
                     document.columns.RemoveAt(i);
                     foreach (Row row in document.rows)
