@@ -819,6 +819,7 @@ namespace ManagerServer.Extensions
                                     Employee = itemTransaction.Employee,
                                     IsTaxTransaction = itemTransaction.IsTaxTransaction,
                                     Date = invoiceTransaction.Date,
+                                    IsOpeningBalance = invoiceTransaction.IsOpeningBalance,
                                     Description = invoiceTransaction.Description,
                                     Reference = invoiceTransaction.Reference,
                                     TrackingCode = itemTransaction.TrackingCode,
