@@ -373,7 +373,7 @@ namespace ManagerServer.Globalization {
                 switch (LanguageInfo.Current.Name)
                 {
                     case "da":
-                        return "Egenkapital";
+                        return "Anlægsaktiver, akkumulerede afskrivninger";
                     case "de":
                         return "Anlagevermögen, kumulierten Abschreibungen";
                     case "dv":
