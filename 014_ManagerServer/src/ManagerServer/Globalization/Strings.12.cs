@@ -392,7 +392,7 @@ namespace ManagerServer.Globalization
 					case "sr": return "Račun";
 					case "sv": return "Faktura";
 					case "ta": return "பொருள் விவரப்பட்டியல்";
-					case "th": return "ใบเสนอราคา";
+					case "th": return "ใบแจ้งหนี้";
 					case "tr": return "Fatura";
 					case "uk": return "Рахунок-фактура";
 					case "vi": return "Hóa Đơn";
@@ -411,7 +411,7 @@ namespace ManagerServer.Globalization
 				switch (LanguageInfo.Current.Name)
 				{
 					case "ar": return "تاريخ الفاتورة";
-					case "da": return "Forfaldsdato";
+					case "da": return "Fakturadato";
 					case "de": return "Rechnungsdatum";
 					case "dv": return "އިންވޮއިސް ޑޭޓް";
 					case "el": return "Ημερομηνία Τιμολογίου";
