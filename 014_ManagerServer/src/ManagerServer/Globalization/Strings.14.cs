@@ -741,7 +741,7 @@ namespace ManagerServer.Globalization {
           case "pl": return "Zysk/Strata netto";
           case "pt": return "Lucro (Perda) Líquido(a)";
           case "ro": return "Profit (pierdere) net (ă)";
-          case "ru": return "Совокупные убытки";
+          case "ru": return "Совокупная прибыль (убытки)";
           case "sk": return "Čistý zisk (strata)";
           case "sl": return "Neto dobiček (izguba)";
           case "sr": return "Neto profit (gubitak)";
