@@ -20,7 +20,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 	{
 		protected override void InnerGet3()
 		{
-			Rows=ApplicationData.Get(FileID).OfType<T>().Where(x=>x.CanBeIssued()).ToArray();
+			var formDefaultKey=Model.Object.GetGuidByType(typeof(T));
+			Rows=ApplicationData.Get(FileID).OfType<T>().Where(x=>x.Key!=formDefaultKey && x.CanBeIssued()).ToArray();
 			Columns=GetColumns();
 
 			this.BatchOperation=new BatchOperationConfiguration() {Button=Strings.BatchCreate};
