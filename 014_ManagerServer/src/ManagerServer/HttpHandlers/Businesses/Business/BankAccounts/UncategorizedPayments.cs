@@ -251,7 +251,7 @@ $('#checkAll').click(function(){ $('input[name=Keys]').not(this).prop('checked',
 
                                 // Paging counts the rows left after the search, so the page links
                                 // cover only the matching payments.
-                                Pagination(Skip.Value, Take.Value, payments.Length, new UncategorizedPayments { FileID = FileID, CreditAccountID = CreditAccountID }.ToUrl(), true);
+                                Pagination(Skip.Value, Take.Value, payments.Length, new UncategorizedPayments { FileID = FileID, CreditAccountID = CreditAccountID, Term = Term }.ToUrl(), true);
                             }
                         }
                     }
