@@ -87,7 +87,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
                                                 .OrderBy(x => x.Value)
                                                 .Where(x => customersWithDisbursements.Contains(x.Key)))
                                             {
-                                                this.Option(name : null, @class : null, style : null, value : x.Key.ToString(), disabled : null, innerHtml : x.Value, onclick : null, title : null, data : null);
+                                                this.Option(name : null, @class : null, style : null, value : x.Key.ToString(), disabled : null, innerHtml : System.Net.WebUtility.HtmlEncode(x.Value), onclick : null, title : null, data : null);
                                             }
                                         }
 
