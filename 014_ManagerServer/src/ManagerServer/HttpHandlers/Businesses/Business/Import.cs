@@ -90,6 +90,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
 		public override void Post()
 		{
+			var user = this.GetCurrentUser();
+			if (user != null && user.Type == Manager.Model.UserType.Restricted)
+			{
+				using (new Template(this, Strings.Import))
+					this.Write("This section is available to administrators only.");
+				return;
+			}
+
 			var formData = HttpFramework.Serialization.Parse<FormData>(this.Request.Form);
 			var content = formData.Content;
 
@@ -144,10 +152,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 									if (fieldInfo.FieldType == typeof(decimal) || fieldInfo.FieldType == typeof(decimal?))
 									{
 										var valueString = String.Join("", (from x in cell
-																		   where Char.IsDigit(x) || x == '.' || x == ','
+																		   where Char.IsDigit(x) || x == '.' || x == ',' || x == '-'
 																		   select x));
 										decimal valueNumeric;
-										if (Decimal.TryParse(valueString, NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, currentCulture, out valueNumeric))
+										if (Decimal.TryParse(valueString, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, currentCulture, out valueNumeric))
 										{
 											value = valueNumeric;
 										}
