@@ -43,6 +43,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
             // Journal entry lines are only checked against customers, never suppliers.
             foreach (var x in ApplicationData.Get(FileID).OfType<JournalEntry>().ToArray())
             {
+                if (x.Lines == null) continue;
                 foreach (var y in x.Lines)
                 {
                     if (y.Account.HasValue)
@@ -70,6 +71,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 
             foreach (var x in ApplicationData.Get(FileID).OfType<Receipt>().ToArray())
             {
+                if (x.Lines == null) continue;
                 foreach (var y in x.Lines)
                 {
                     if (y.Account.HasValue)
@@ -114,6 +116,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 
                 foreach (var x in ApplicationData.Get(FileID).OfType<Payment>().ToArray())
                 {
+                    if (x.Lines == null) continue;
                     foreach (var y in x.Lines)
                     {
                         if (y.Account.HasValue)
