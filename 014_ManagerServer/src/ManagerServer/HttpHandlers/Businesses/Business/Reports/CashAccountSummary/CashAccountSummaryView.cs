@@ -29,7 +29,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
             viewModel.Subtitle2 = cashAccount.NameWithCode;
 
             // There is one column per period, headed by its end date; the first column is bold.
-            for (int i = 0; i < report.Periods.Length; i++)
+            for (int i = 0; i < (report.Periods?.Length ?? 0); i++)
             {
                 string header = report.Periods[i].ToDate.ToLocalShortDisplayString();
                 viewModel.Columns.Add(new Column() { Name = header, NumberStyle = NumberStyle.CurrencyParentheses, IsBold = i == 0 });
@@ -63,7 +63,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
                             excludeIfZero = balanceSheetAccount.Inactive;
                     }
                     var row = new SimpleRow() { Name = report.AccountCodes ? account.Key.GetCodeAndName() : account.Key.GetName(), ExcludeIfZero = excludeIfZero };
-                    for (int i = 0; i < report.Periods.Length; i++)
+                    for (int i = 0; i < (report.Periods?.Length ?? 0); i++)
                     {
                         GeneralLedgerTransaction[] balance = account.Where(x => x.Date >= report.Periods[i].FromDate && x.Date <= report.Periods[i].ToDate).ToArray();
                         decimal amount = 0;
@@ -99,7 +99,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
 
             // Opening cash is the cash-on-hand balance strictly before each period's start date.
             var cashAtEnd = new SimpleRow() { Name = Strings.CashAtTheBeginningOfThePeriod };
-            for (int i = 0; i < report.Periods.Length; i++)
+            for (int i = 0; i < (report.Periods?.Length ?? 0); i++)
             {
                 decimal amount = new GeneralLedger(this.FileID)
                     .Where(x => x.GeneralLedgerAccount.IsCashOnHand && x.CashAccount.Key == report.CashAccount.Value && x.Date < report.Periods[i].FromDate)
@@ -116,7 +116,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
             if (transfers.Any())
             {
                 var interAccountTransfers = new SimpleRow() { Name = Strings.InterAccountTransfers };
-                for (int i = 0; i < report.Periods.Length; i++)
+                for (int i = 0; i < (report.Periods?.Length ?? 0); i++)
                 {
                     decimal amount = transfers
                         .Where(x => x.Date >= report.Periods[i].FromDate && x.Date <= report.Periods[i].ToDate)
