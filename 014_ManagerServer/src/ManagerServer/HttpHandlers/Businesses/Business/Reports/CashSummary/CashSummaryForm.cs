@@ -126,8 +126,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
                 using (Label())
                     Write(ManagerServer.Globalization.Strings.Footer);
 
-                // The footer is shown read-only, so it cannot be edited from this form.
-                Textarea(@class: "form-control input-sm", style: "width: 500px; height: 100px", data_bind: "value: Footer", @readonly: true);
+                // The footer is shown editable, so it can be set from this form.
+                Textarea(@class: "form-control input-sm", style: "width: 500px; height: 100px", data_bind: "value: Footer", @readonly: false);
             }
 
             // The account codes option is offered only when account codes are in use for this
