@@ -143,7 +143,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomTaxReport
 								}
 
 								using (Td())
-									Write(item.Description);
+									Write(System.Net.WebUtility.HtmlEncode(item.Description));
 							}
 						}
 					}
