@@ -86,7 +86,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 		{
 			if (form.StatementType == StatementType.UnpaidInvoices)
 			{
-				// To.Value throws if the date was cleared; unpaid invoices need only an end date.
+				// Unpaid invoices need only an end date; without one the form is shown again.
+				if (!form.To.HasValue)
+				{
+					Get();
+					return;
+				}
 				Response.Redirect(new CustomerStatementsUnpaidInvoices()
 				{
 					FileID = FileID,
@@ -96,9 +101,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
 
 			if (form.StatementType == StatementType.Transactions)
 			{
-				// A transaction statement needs a start date; without one the form is shown again
-				// with no redirect.
-				if (!form.From.HasValue)
+				// A transaction statement needs a start and an end date; without both the form is
+				// shown again with no redirect.
+				if (!form.From.HasValue || !form.To.HasValue)
 				{
 					Get();
 					return;
