@@ -59,9 +59,9 @@ internal sealed class InvestmentRevaluationWorksheetView : Report2<Model.Investm
         {
             var row = new SimpleRow { Name = group.Key.GetCodeAndName(), ExcludeIfZero = true };
             decimal balance = 0, averageBalance = 0, calculatedRealizedGain = 0, accountedRealizedGain = 0;
-            // Within a date, entries whose quantity is -1 or above sort before those below -1, so
+            // Within a date, entries whose quantity is zero or above sort before those below zero, so
             // buys on the same day raise the average before sales use it.
-            foreach (var transaction in group.OrderBy(x => x.Date).ThenBy(x => x.Qty.GetValueOrDefault() < -1))
+            foreach (var transaction in group.OrderBy(x => x.Date).ThenBy(x => x.Qty.GetValueOrDefault() < 0))
             {
                 // Booked revaluations count only as accounted gain and leave cost and quantity
                 // unchanged.
