@@ -85,6 +85,7 @@ namespace Manager.Model
         }
 
         public DateTime Date;
+        public string Description;
         public Line[] MarketPrices;
         public string Footer;
     }

@@ -53,7 +53,7 @@ internal sealed class InvestmentSummaryList : Table
                     View = new InvestmentSummaryView { FileID = FileID, Key = report.Key },
                     Cells =
                     [
-                        new Cell { Value = report.Date }, new Cell()
+                        new Cell { Value = report.Date }, new Cell { Value = report.Description }
                     ]
                 });
         }
