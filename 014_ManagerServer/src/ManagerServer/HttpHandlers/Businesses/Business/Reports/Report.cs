@@ -608,7 +608,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
                             // groups. For example, rows of 100 and 50 in a "Less:" group give a
                             // total of -150. HideGroupTotal leaves the cell blank but keeps the
                             // bordered cell.
-                            decimal total = group.Rows.Sum(x => x.Cells[i].Value == null ? 0 : x.Cells[i].Value.Value);
+                            decimal total = group.Rows.Where(x => x.Cells.Count > 0).Sum(x => x.Cells[i].Value == null ? 0 : x.Cells[i].Value.Value);
                             
                             if (group.IsLess)
                               total = total * -1;
