@@ -45,10 +45,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
 			}
 
 			// Credit-normal categories are flipped so a credit balance shows positive; e.g. a
-			// stored BaseAmount of -500 in capital accounts displays as 500. Sales keeps sign 1.
+			// stored BaseAmount of -500 in capital accounts displays as 500.
 			var sign = 1;
 			if (category == ChartOfAccountsCategory.CapitalAccounts) sign = -1;
 			if (category == ChartOfAccountsCategory.Liabilities) sign = -1;
+			if (category == ChartOfAccountsCategory.Sales) sign = -1;
 
 			// Lazy query: it is re-enumerated by every Where below, once per member and per
 			// sub-account, rather than materialised.
@@ -92,17 +93,15 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
 			{
 				var total = 0M;
 
-				// Opening balance is everything posted before From, plus expense claims inside the
-				// period, so claims never appear as a movement column and only ever move the
-				// opening figure.
+				// Opening balance is everything posted before From; expense claims inside the
+				// period appear in their own movement column.
 				var openingBalance = transactions.Where(x => x.Date < report.From && x.Member == member.Key).Sum(x => x.BaseAmount) * sign;
-				openingBalance += transactions.Where(x => x.Type == TransactionType.ExpenseClaim && x.Date >= report.From && x.Member == member.Key).Sum(x => x.BaseAmount) * sign;
 
 				total += openingBalance;
 
-				// A member with zero opening balance still gets a row if it has any non-claim
+				// A member with zero opening balance still gets a row if it has any
 				// posting in the period, even if those net to zero.
-				var data = transactions.Where(x => x.Type != TransactionType.ExpenseClaim && x.Date >= report.From && x.Member == member.Key).Any();
+				var data = transactions.Where(x => x.Date >= report.From && x.Member == member.Key).Any();
 
 				if (openingBalance != 0 || data)
 				{
@@ -112,9 +111,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
 
 					foreach (var memberAccount in capitalSubaccounts)
 					{
-						// Expense claims are excluded here because they were already counted in
-						// the opening balance; including them would count them twice.
-						var amount = transactions.Where(x => x.Type != TransactionType.ExpenseClaim && x.Date >= report.From && x.Member == member.Key && x.MemberAccount == memberAccount.Key).Sum(x => x.BaseAmount) * sign;
+						// Expense claims in the period are counted here under their own column.
+						var amount = transactions.Where(x => x.Date >= report.From && x.Member == member.Key && x.MemberAccount == memberAccount.Key).Sum(x => x.BaseAmount) * sign;
 
 						total += amount;
 
