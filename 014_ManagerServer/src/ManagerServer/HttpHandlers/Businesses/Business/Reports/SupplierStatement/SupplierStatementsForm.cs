@@ -70,12 +70,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.SupplierStateme
 		{
 			if (form.StatementType == StatementType.UnpaidInvoices)
 			{
-				Response.Redirect(new SupplierStatementsUnpaidInvoices() { FileID = FileID, To = form.To.Value }.ToUrl());
+				if (!form.To.HasValue) Get();
+				else Response.Redirect(new SupplierStatementsUnpaidInvoices() { FileID = FileID, To = form.To.Value }.ToUrl());
 			}
 			if (form.StatementType == StatementType.Transactions)
 			{
 				// Without a from date the form is shown again instead of redirecting.
-				if (!form.From.HasValue) Get();
+				if (!form.From.HasValue || !form.To.HasValue) Get();
 				else Response.Redirect(new SupplierStatementsTransactions()
 				{
 					FileID = FileID,
