@@ -309,9 +309,9 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 					var line = transaction.GetDisbursementRecoverableTransactionLine(item.Disbursement.Value);
 					var disbursement = disbursements.FirstOrDefault(x => x.TransactionKey == item.Key && x.LineKey == item.Disbursement.Value);
 
-				    // An item whose line or disbursement can no longer be found is skipped quietly
-				    // and adds no invoice line.
-				    if (line != null && disbursement != null)
+				    // An item whose line or disbursement can no longer be found, or that is invoiced already, is
+				    // skipped quietly and adds no invoice line.
+				    if (line != null && disbursement != null && line.DisbursementStatus != DisbursementStatus.Invoiced)
 				    {
 				        line.DisbursementStatus = DisbursementStatus.Invoiced;
 				        line.DisbursementSalesInvoice = key;
@@ -335,7 +335,7 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 					// entries with the same key would throw.
 					var entry = Objects.Get(FileID.Value).OfType<BillableTimeEntry>().SingleOrDefault(x => x.Key == item.Key);
 
-					if (entry != null)
+					if (entry != null && entry.Status != BillableTimeStatus.Invoiced)
 					{
 						entry.Status = BillableTimeStatus.Invoiced;
 						entry.SalesInvoice = key;
