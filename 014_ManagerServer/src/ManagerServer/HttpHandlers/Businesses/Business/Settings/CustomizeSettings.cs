@@ -34,8 +34,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
             {
                 foreach (var subsystem in ManagerServer.Extensions.SettingsExtensions.GetSettings(this, false).GetAll().OrderBy(x => x.DisplayName))
                 {
-                    // Skips an entry only when it has no name and is also hidden.
-                    if (string.IsNullOrWhiteSpace(subsystem.Name) && !subsystem.Visible)
+                    // Skips an entry when it has no name or is hidden.
+                    if (string.IsNullOrWhiteSpace(subsystem.Name) || !subsystem.Visible)
                         continue;
                     string checkedBind = "css: { checkboxActive: " + subsystem.Name + " }";
                     // ChartOfAccounts and UserPermissions get no binding, so they render as
