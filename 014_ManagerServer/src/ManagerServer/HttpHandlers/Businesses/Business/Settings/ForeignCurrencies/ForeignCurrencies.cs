@@ -24,16 +24,18 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ForeignCurrenc
       }
 
       protected override BatchOperations GetBatchOperations() {
-         // Unlike the buttons and row edits, no FileID is set here.
-         return new ForeignCurrencyBatchOperations();
+         // Like the buttons and row edits, the FileID is set here.
+         return new ForeignCurrencyBatchOperations {
+            FileID = FileID
+         };
       }
 
       protected override Column[] GetColumns() {
          return new List<Column>() {
             new Column("code") { Name = Strings.Code, Type = typeof(int), IsOptional = true },
             new Column("name") { Name = Strings.Name },
-            new Column("symbol") { Name = Strings.Symbol, IsOptional = true, Type = typeof(bool) },
-            new Column("decimalPlaces") { Name = Strings.DecimalPlaces, IsOptional = true, Type = typeof(bool) }
+            new Column("symbol") { Name = Strings.Symbol, IsOptional = true, Type = typeof(string) },
+            new Column("decimalPlaces") { Name = Strings.DecimalPlaces, IsOptional = true, Type = typeof(int) }
          }.ToArray();
       }
 
