@@ -788,7 +788,7 @@ ko.bindingHandlers.datePicker = {
 			else
 			{
 				o.Key = this.Key.Value;
-				originalItem = this.Objects.Get(this.FileID.Value).SingleOrDefault(x => x.Key == this.Key.Value) as T;
+				originalItem = this.Objects.Get(this.FileID ?? Guid.Empty).SingleOrDefault(x => x.Key == this.Key.Value) as T;
 			}
 			this.BeforeCreateOrUpdate(o);
 			this.Objects.Put(this.FileID ?? Guid.Empty, (Manager.Model.Object)o);
