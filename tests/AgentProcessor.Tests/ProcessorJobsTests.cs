@@ -384,10 +384,22 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     [Fact]
     public async Task AProcessedRequestAndItsAnswer_LandInTheAgentLog()
     {
-        await Call(new { MethodName = "GetVersion" }, "trace-log");
+        // A frequent web client method's body stays out of the Info log; extended logging shows it.
+        await Call(new { MethodName = "GetVersion" }, "trace-info");
+        var logging = _agent.Provider.GetRequiredService<IAgentLogProvider>();
+        logging.SwitchGlobalLogLevel();
+        try
+        {
+            await Call(new { MethodName = "GetVersion" }, "trace-log");
+        }
+        finally
+        {
+            logging.SwitchGlobalLogLevel();
+        }
         NLog.LogManager.Flush();
 
         var log = File.ReadAllText(_agent.LogFile);
+        Assert.DoesNotContain("Идентификатор запроса: [trace-info]. Запрос пришедший", log);
         Assert.Contains("Идентификатор запроса: [trace-log]. Запрос пришедший по websocket: '{\"MethodName\":\"GetVersion\"}'", log);
         Assert.Contains("Идентификатор запроса: [trace-log]. Ответ отправленный по websocket: '{\"version\":\"3.1.4\"", log);
     }

@@ -128,7 +128,7 @@ public class RequestLogProvider(
     /// <param name="request">Запрос</param>
     public void LogRequest(string methodName, string requestId, Stream request)
     {
-        // Request bodies use the default Trace level unless the method is in the list above.
+        // Request bodies use the default Trace level.
         LogInternal(methodName, requestId, request, true);
     }
 
@@ -213,8 +213,10 @@ public class RequestLogProvider(
         // size.
         using var streamReader = new StreamReader(data, Encoding.UTF8, true, -1, true);
         var text = isRequest ? "Запрос пришедший" : "Ответ отправленный";
-        // Frequent web client methods are raised to Information, whatever the preferred level.
-        var logLevel = _mvsMethods.Contains(methodName.ToLower()) ? LogLevel.Information : preferredLogLevel;
+        // Frequent web client methods are never logged at Information; otherwise the preferred level is used.
+        var logLevel = _mvsMethods.Contains(methodName.ToLower()) && preferredLogLevel == LogLevel.Information
+            ? LogLevel.Trace
+            : preferredLogLevel;
 
         _logger.Log(logLevel,
             $"Идентификатор запроса: [{requestId}]. " +
