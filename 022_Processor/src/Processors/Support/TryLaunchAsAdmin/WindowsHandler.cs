@@ -87,7 +87,7 @@ namespace Processor.Processors.Support.TryLaunchAsAdmin
             try
             {
                 StartElevatedProcess();
-                return await FastResult("Elevation successful");
+                return await FastResult("Elevation successful", true);
             }
             catch (Win32Exception ex)
             {
