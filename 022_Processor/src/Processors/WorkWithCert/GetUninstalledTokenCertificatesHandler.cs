@@ -119,15 +119,14 @@ internal class GetUninstalledTokenCertificatesHandler : ProcessHandlerBase<Input
         }
         catch (Exception e)
         {
-            // Any failure is logged and swallowed, so the caller gets whatever was collected
-            // before the error, possibly an empty list, and no error signal. Cancellation is
-            // swallowed here too.
+            // Any failure, cancellation included, is logged and passed on to the caller.
             _logger.LogError(e, $"Ошибка при попытке обработки сертификатов!");
+            throw;
         }
         finally
         {
             //очистим ресурсы
-            storedCerts.DisposeListOf();
+            storedCerts?.DisposeListOf();
             // Only the certificate objects of the token entries are disposed; the list itself is
             // built just for the disposal call.
             if (tokenCerts != null)
