@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Avalonia;
@@ -355,14 +356,14 @@ namespace ZenbeTra.Controls.ExportRecording
 
             if (_backButtom != null)
             {
-                // The last argument is false, so presses already marked handled, such as those a
-                // Button takes for its own click, never reach this handler.
-                _backButtomPressedDispose = _backButtom.AddDisposableHandler(InputElement.PointerPressedEvent, new System.EventHandler<PointerPressedEventArgs>(BackButtomPressed), RoutingStrategies.Bubble, false);
+                // The last argument is true, so presses already marked handled, such as those a
+                // Button takes for its own click, still reach this handler.
+                _backButtomPressedDispose = _backButtom.AddDisposableHandler(InputElement.PointerPressedEvent, new System.EventHandler<PointerPressedEventArgs>(BackButtomPressed), RoutingStrategies.Bubble, true);
             }
 
             if (_nextButtom != null)
             {
-                _nextButtomPressedDispose = _nextButtom.AddDisposableHandler(InputElement.PointerPressedEvent, new System.EventHandler<PointerPressedEventArgs>(NextButtomPressed), RoutingStrategies.Bubble, false);
+                _nextButtomPressedDispose = _nextButtom.AddDisposableHandler(InputElement.PointerPressedEvent, new System.EventHandler<PointerPressedEventArgs>(NextButtomPressed), RoutingStrategies.Bubble, true);
             }
         }
 
@@ -428,9 +429,9 @@ namespace ZenbeTra.Controls.ExportRecording
             }
 
             // Text is accepted only when it is non-empty, matches the day/month/year pattern and
-            // also parses with the current culture; any failure leaves UpperSelectedValue
+            // also parses in day/month/year order; any failure leaves UpperSelectedValue
             // unchanged and only flags the field invalid.
-            if (!string.IsNullOrEmpty(EndTimeToString) && _pattern.IsMatch(EndTimeToString) && DateTime.TryParse(EndTimeToString, out DateTime current))
+            if (!string.IsNullOrEmpty(EndTimeToString) && _pattern.IsMatch(EndTimeToString) && DateTime.TryParseExact(EndTimeToString, "d/M/yyyy H:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime current))
             {
                 // Seconds from StartTime; an end earlier than StartTime gives a negative value,
                 // and only the upper bound is checked here.
@@ -465,7 +466,7 @@ namespace ZenbeTra.Controls.ExportRecording
                 return;
             }
 
-            if (!string.IsNullOrEmpty(StartTimeToString) && _pattern.IsMatch(StartTimeToString) && DateTime.TryParse(StartTimeToString, out DateTime current))
+            if (!string.IsNullOrEmpty(StartTimeToString) && _pattern.IsMatch(StartTimeToString) && DateTime.TryParseExact(StartTimeToString, "d/M/yyyy H:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime current))
             {
                 var lower = (current - StartTime).TotalSeconds;
 
@@ -535,8 +536,8 @@ namespace ZenbeTra.Controls.ExportRecording
 
         /// <summary>
         /// Day 1-31, month 1-12 with an optional leading zero, four-digit year, then time. The hour
-        /// alternative allows 0-19 and 20-23 only through its optional-digit forms. Matching here
-        /// does not make DateTime.TryParse use the same day/month order.
+        /// alternative allows 0-19 and 20-23 only through its optional-digit forms. The text is
+        /// then parsed in the same day/month order.
         /// </summary>
         private Regex _pattern = new Regex(@"^([1-9]|([012][0-9])|(3[01]))/([0]{0,1}[1-9]|1[012])/\d{4}\s([0-1]?[0-9]|2?[0-3]):([0-5][0-9]):([0-5][0-9])$");
 
