@@ -75,7 +75,8 @@ namespace ZenbeTra.Controls.ExportRecording
 		/// </summary>
 		static ExportRecordingTickBarControl()
 		{
-			Visual.AffectsRender<TickBar>(FillProperty, IsDirectionReversedProperty, ReservedSpaceProperty, MaximumProperty, MinimumProperty, OrientationProperty, PlacementProperty, TickFrequencyProperty, TicksProperty, StartTimeProperty, EndTimeProperty);
+			// Ticks is left out: Render rebuilds it, and a redraw asked for during Render throws.
+			Visual.AffectsRender<ExportRecordingTickBarControl>(FillProperty, IsDirectionReversedProperty, ReservedSpaceProperty, MaximumProperty, MinimumProperty, OrientationProperty, PlacementProperty, TickFrequencyProperty, StartTimeProperty, EndTimeProperty);
 			// The handler runs on EndTime changes, not StartTime changes, even though its name
 			// says otherwise.
 			EndTimeProperty.Changed.AddClassHandler<ExportRecordingTickBarControl>((x, e) => x.OnStartTimeChanged(e));
