@@ -607,7 +607,7 @@ public class GridOverlay : Panel, IGridHandler, IMessageReceiver
             {
                 panel = new OverlayItem(component.Index, this, component, component.ViewType);
                 _items[component] = panel;
-                _content.Children.Add(panel);
+                _content.Children.Insert(0, panel);
             }
 
             _panels.Add(panel);
