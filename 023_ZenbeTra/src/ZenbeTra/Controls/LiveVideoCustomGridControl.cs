@@ -217,9 +217,8 @@ namespace ZenbeTra.Controls
         /// <param name="newValue">The new value to set.</param>
         public void SetPropertyIfExists(object obj, string propertyName, object newValue)
         {
-            Type type = obj.GetType();
-            // GetType never returns null, so only an empty property name returns early; a null obj
-            // throws at the GetType call.
+            Type type = obj?.GetType();
+            // A null obj gives a null type and returns early, as does an empty property name.
             if (type is null || string.IsNullOrEmpty(propertyName))
                 return;
 
