@@ -40,7 +40,11 @@ public class MediaPlayerBorderControl : Border
             _lastDragPoint = position;
 
             // A fresh Vector is assigned on each move; if two moves give the same delta, the value
-            // does not change and listeners see no change.
+            // is briefly reset to zero so listeners still see a change for each move.
+            if (Vector.X == delta && delta != 0)
+            {
+                Vector = default;
+            }
             Vector = new Vector(delta, 0);
         }
     }
