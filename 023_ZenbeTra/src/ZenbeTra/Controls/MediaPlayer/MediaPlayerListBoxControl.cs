@@ -24,11 +24,11 @@ public class MediaPlayerListBoxControl : ListBox
     private readonly IComponentService _componentService;
     
     /// <summary>
-    /// Registered under the name "Sliders" with MediaPlayerTimelineControl as owner, so bindings
+    /// Registered under the name "FilesInformation" with MediaPlayerListBoxControl as owner, so bindings
     /// and styles refer to it by that name.
     /// </summary>
     public static readonly StyledProperty<List<FileInformation>?> FilesInformationProperty = 
-        AvaloniaProperty.Register<MediaPlayerTimelineControl, List<FileInformation>?>(name: "Sliders");
+        AvaloniaProperty.Register<MediaPlayerListBoxControl, List<FileInformation>?>(name: nameof(FilesInformation));
     
     public static readonly StyledProperty<ICommand?> ThumbDragCompletedCommandProperty =
         AvaloniaProperty.Register<MediaPlayerListBoxControl, ICommand?>(name: nameof(ThumbDragCompletedCommand));
