@@ -63,7 +63,8 @@ public class MediaPlayerTickBarControl : Control
         AvaloniaProperty.Register<TickBar, Rect>(nameof(ReservedSpace));
     static MediaPlayerTickBarControl()
     {
-        AffectsRender<TickBar>(
+        // Ticks is left out: Render rebuilds it, and a redraw asked for during Render throws.
+        AffectsRender<MediaPlayerTickBarControl>(
             FillProperty,
             IsDirectionReversedProperty,
             ReservedSpaceProperty,
@@ -72,7 +73,6 @@ public class MediaPlayerTickBarControl : Control
             OrientationProperty,
             PlacementProperty,
             TickFrequencyProperty,
-            TicksProperty,
             StartTimeProperty,
             EndTimeProperty);
 
