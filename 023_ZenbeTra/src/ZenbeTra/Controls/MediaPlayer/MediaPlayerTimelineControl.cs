@@ -186,17 +186,17 @@ public class MediaPlayerTimelineControl : TemplatedControl
             return;
         }
         
-        // Zoom 0 returns before the service is updated, so the shared zoom keeps its previous
-        // nonzero value when zooming back to 0.
+        // Zoom 0 also updates the service before returning, so the shared zoom returns to 0
+        // when zooming back to 0.
         if (Zoom == 0)
         {
             WidthScrollViewer = _panelReservedArea.Bounds.Width;
+            MediaPlayerTimelineControlService.Instance.SetZoom(Zoom);
             return;
         }
-        // Past zoom 0 the scroll area is the panel width times (Zoom + 1) * 0.8, so a 500 px panel
-        // at Zoom 2 gives 1200 px; the bounds handler uses 1.05 instead, so a later panel resize
-        // at Zoom 2 gives 1575 px.
-        WidthScrollViewer = _panelReservedArea.Bounds.Width * ((Zoom + 1) * 0.8f);
+        // Past zoom 0 the scroll area is the panel width times (Zoom + 1) * 1.05, the same factor
+        // as the bounds handler, so a 500 px panel at Zoom 2 gives 1575 px before and after a resize.
+        WidthScrollViewer = _panelReservedArea.Bounds.Width * ((Zoom + 1) * 1.05f);
         
         // Shares the zoom with the slider through the singleton; reached only for nonzero zoom
         // with the template applied.
