@@ -1101,7 +1101,7 @@ namespace ZenbeTra.Controls
                     {
                         new Binding
                         {
-                            Path = "CurrentVisualization.Active",
+                            Path = "CurrentRecord.Speed",
                             Source = _component,
                             Converter = new HideAudioMenuItemSpeedConverter(),
                             ConverterParameter = new[] { 3, 4 }
