@@ -179,9 +179,9 @@ namespace ZenbeTra.Controls
 
             var currentVisualization = _component.CurrentVisualization;
 
-            // The parent is only notified with Off when digital zoom is not active; a tap while
-            // zoom is active does nothing beyond closing the menu.
-            if (currentVisualization.IsDigitalZoom == false)
+            // The parent is only notified with Off when digital zoom is active; a tap while
+            // zoom is not active does nothing beyond closing the menu.
+            if (currentVisualization.IsDigitalZoom == true)
             {
                 _parent.OnDigitalZoom(Index, DigitalZoomEventType.Off, 0, 0, SdkComponent);
             }
