@@ -182,9 +182,9 @@ namespace ZenbeTra.Controls
             var Cv = e.Sender as PTZControl;
             if (e.NewValue.HasValue && Cv != null)
             {
-                // Setting StartPtzCommand always replaces StopPtzCommand, so a StopPtzCommand
-                // bound before StartPtzCommand is overwritten. Set StartPtzCommand first if a
-                // separate stop command is wanted.
+                // Setting StartPtzCommand replaces StopPtzCommand with a wrapper that passes
+                // non-Reset releases on to the StopPtzCommand that was set before it.
+                var previousStop = Cv.StopPtzCommand;
                 Cv.StopPtzCommand= ReactiveCommand.Create<PTZCommand,Unit>((o) =>
                 {
                     // A release while the panel is disabled is ignored, so a reset cannot be
@@ -193,9 +193,12 @@ namespace ZenbeTra.Controls
                     {
                         return System.Reactive.Unit.Default;
                     }
-                    // Only a Reset release has an effect here. Every other direction's release
-                    // returns without doing anything, because no buttons in the template pass
-                    // Reset.
+                    // A Reset release is handled here. Every other direction's release is passed
+                    // to the previous stop command, if there is one.
+                    if (o != PTZCommand.Reset)
+                    {
+                        previousStop?.Execute(o).Subscribe();
+                    }
                     if(o== PTZCommand.Reset)
                     {
                         Cv.IsEnabled = false;
