@@ -8,8 +8,8 @@ using System.Windows.Input;
 namespace ZenbeTra.Controls.RadioButtons
 {
     /// <summary>
-    /// Radio button that runs a command on pointer press and then stays disabled for Delay
-    /// milliseconds, so repeated clicks are ignored.
+    /// Radio button that runs a command on pointer press and then, from the release, stays
+    /// disabled for Delay milliseconds, so repeated clicks are ignored.
     /// </summary>
     public class CustomRadioButton : RadioButton
     {
@@ -48,9 +48,19 @@ namespace ZenbeTra.Controls.RadioButtons
 
         protected override System.Type StyleKeyOverride => typeof(RadioButton);
 
-        protected override async void OnPointerPressed(PointerPressedEventArgs e)
+        protected override void OnPointerPressed(PointerPressedEventArgs e)
         {
+            base.OnPointerPressed(e);
             PointerPressedCommand?.Execute(PointerPressedCommandParameter);
+        }
+
+        /// <summary>
+        /// The lock starts at the release, once the button has checked itself; disabled while
+        /// pressed, it would never see the release that checks it.
+        /// </summary>
+        protected override async void OnPointerReleased(PointerReleasedEventArgs e)
+        {
+            base.OnPointerReleased(e);
 
             if (Delay != 0)
             {
