@@ -220,16 +220,16 @@ namespace ZenbeTra.Controls.Sliders
 
             if (_decreaseButton != null)
             {
-                // Handlers use the bubble route only. If a button marks the pointer event handled,
-                // these commands may not run.
-                _decreaseButtonReleasedDispose = _decreaseButton.AddDisposableHandler(InputElement.PointerReleasedEvent, OnDecreaseButtonReleased, RoutingStrategies.Bubble);
-                _decreaseButtonPressedDispose  = _decreaseButton.AddDisposableHandler(InputElement.PointerPressedEvent, OnDecreaseButtonPressed, RoutingStrategies.Bubble);
+                // Handlers use the bubble route only. They also receive pointer events that a button
+                // has already marked handled.
+                _decreaseButtonReleasedDispose = _decreaseButton.AddDisposableHandler(InputElement.PointerReleasedEvent, OnDecreaseButtonReleased, RoutingStrategies.Bubble, true);
+                _decreaseButtonPressedDispose  = _decreaseButton.AddDisposableHandler(InputElement.PointerPressedEvent, OnDecreaseButtonPressed, RoutingStrategies.Bubble, true);
             }
 
             if (_increaseButton != null)
             {
-                _increaseButtonReleasedDispose = _increaseButton.AddDisposableHandler(InputElement.PointerReleasedEvent, OnIncreaseButtonReleased, RoutingStrategies.Bubble);
-                _increaseButtonPressedDispose  = _increaseButton.AddDisposableHandler(InputElement.PointerPressedEvent, OnIncreaseButtonPressed, RoutingStrategies.Bubble);
+                _increaseButtonReleasedDispose = _increaseButton.AddDisposableHandler(InputElement.PointerReleasedEvent, OnIncreaseButtonReleased, RoutingStrategies.Bubble, true);
+                _increaseButtonPressedDispose  = _increaseButton.AddDisposableHandler(InputElement.PointerPressedEvent, OnIncreaseButtonPressed, RoutingStrategies.Bubble, true);
             }
 
             base.OnApplyTemplate(e);
