@@ -646,7 +646,7 @@ public class CustomTimePicker : TemplatedControl
                 var newSelectedValue = SelectedValue + 1 * 3600;
                 // Clamps the upper end to MaxValue. With MaxValue 5000 and SelectedValue 2000, one
                 // hour up gives 5000, not 5600.
-                SelectedValue = newSelectedValue > MaxValue ? MaxValue : SelectedValue + 1 * 3600;
+                SelectedValue = MaxValue != 0 && newSelectedValue > MaxValue ? MaxValue : SelectedValue + 1 * 3600;
             }
             else
             {
@@ -702,7 +702,7 @@ public class CustomTimePicker : TemplatedControl
             if (isIncrement)
             {
                 var newSelectedValue = SelectedValue + 1 * 60;
-                SelectedValue = newSelectedValue > MaxValue ? MaxValue : SelectedValue + 1 * 60;
+                SelectedValue = MaxValue != 0 && newSelectedValue > MaxValue ? MaxValue : SelectedValue + 1 * 60;
             }
             else
             {
@@ -752,7 +752,7 @@ public class CustomTimePicker : TemplatedControl
             if (isIncrement)
             {
                 var newSelectedValue = SelectedValue + 1;
-                SelectedValue = newSelectedValue > MaxValue ? MaxValue : SelectedValue + 1;
+                SelectedValue = MaxValue != 0 && newSelectedValue > MaxValue ? MaxValue : SelectedValue + 1;
             }
             else
             {
