@@ -24,12 +24,12 @@ public class CustomToggleButton : ToggleButton
     protected override Type StyleKeyOverride => typeof(ToggleButton);
 
     /// <summary>
-    /// While Delay is non-zero, the button disables itself for Delay ms after each press to block
+    /// While Delay is non-zero, the button disables itself for Delay ms after each release to block
     /// repeat clicks. Its previous IsEnabled value is restored afterwards.
     /// </summary>
-    protected override async void OnPointerPressed(PointerPressedEventArgs e)
+    protected override async void OnPointerReleased(PointerReleasedEventArgs e)
     {
-        base.OnPointerPressed(e);
+        base.OnPointerReleased(e);
 
         // A Delay of zero keeps the plain toggle behaviour.
         if (Delay == 0) return;
