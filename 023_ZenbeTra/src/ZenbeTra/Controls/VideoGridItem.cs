@@ -392,6 +392,8 @@ public partial class VideoGridItem : DockPanel, IVideoGridItem
             // subscription.
             _currentVisualizationStatusDisposable?.Dispose();
             _currentVisualizationStatusDisposable = this.WhenAnyValue(vm => vm.CurrentVisualization.Status)
+                .Where(status => status == ComponentStatus.Streaming)
+                .Take(1)
                 .Subscribe(status =>
                 {
                     if (status == ComponentStatus.Streaming)
