@@ -1,3 +1,4 @@
+using Avalonia.Data;
 using Avalonia.Data.Converters;
 using ZenbeTra.Models.Enums;
 using System;
@@ -24,7 +25,7 @@ namespace ZenbeTra.Converters
         }
 
         /// <summary>
-        /// Unchecking a button, or a wrong parameter, writes back MANYTOONE rather than leaving the
+        /// A wrong parameter writes back MANYTOONE; unchecking a button leaves the
         /// position as it was.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -37,6 +38,7 @@ namespace ZenbeTra.Converters
                     {
                         return buttonValue;
                     }
+                    return BindingOperations.DoNothing;
                 }
             }
             return FisheyePosition.MANYTOONE;
