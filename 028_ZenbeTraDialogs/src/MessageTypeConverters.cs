@@ -93,8 +93,8 @@ public class MessageTypeToVisibilityConverter : IValueConverter
 public class MessageTypeToFontIconsConverter : IValueConverter
 {
     /// <summary>
-    /// Every call returns this one Label instance with only its Name changed. A result still held
-    /// from an earlier call therefore shows the name set by the latest call.
+    /// Every call returns a new Label with its Name set, so a result still held from an earlier
+    /// call keeps the name set by that call.
     /// </summary>
     public readonly Label text = new Label();
     
@@ -102,6 +102,7 @@ public class MessageTypeToFontIconsConverter : IValueConverter
     {
         if (value is MessageType type)
         {
+            Label text = new Label();
             if (type == MessageType.None)
             {
                 // None still returns the Label, named "None", rather than null.
@@ -293,7 +294,7 @@ public class MessageTypeToFontIconsConverter : IValueConverter
 internal class MessageTypeToFontIconsBigConverter : IValueConverter
 {
     /// <summary>
-    /// As in the small converter, all calls share this one TextBlock.
+    /// All calls share this one TextBlock.
     /// </summary>
     public readonly TextBlock text = new TextBlock();
 
