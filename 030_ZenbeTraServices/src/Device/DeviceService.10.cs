@@ -59,14 +59,27 @@ public partial class DeviceService : IDeviceService
 
             if (Constants.Features.IsFisheye)
             {
-                // Post queues the read rather than waiting for it, so the connect call below can
-                // still see the default Ground, NORMAL and inactive values.
-                ParallelHelper.Post(() =>
+                // The read is awaited, so the connect call below sees the configured position,
+                // visualization and state.
+                await ParallelHelper.InvokeAsync(() =>
                 {
                     position = component.CurrentVisualization!.Fisheye == null ? FisheyePosition.Ground : component.CurrentVisualization!.Fisheye!.Position;
                     visualization = component.CurrentVisualization!.Fisheye == null ? FisheyeVisualization.NORMAL : component.CurrentVisualization!.Fisheye!.Visualization;
                     isFishEyeActive = component.CurrentVisualization!.Fisheye != null && component.CurrentVisualization!.Fisheye!.IsActive;
                 });
+            }
+
+            // On reconnect the old port is released and forgotten before a new one is requested,
+            // so fisheye and component state are not carried over to the new port.
+            if (isReconect)
+            {
+                ReleasePort(sdkPort);
+                if (Constants.Features.IsFisheye)
+                {
+                    StopFisheye(sdkPort, true);
+                }
+                _componentForPort.TryRemove(sdkPort, out _);
+                GetFreePort(out sdkPort);
             }
 
             var connectionResult = isRecording? ConnectPlayBackMode(position, visualization, loginId, channel, currentTime, endTime, sdkPort, stream, component) : ConnectRealPlayMode(position, visualization, channel, loginId, stream, sdkPort, component);
@@ -82,19 +95,6 @@ public partial class DeviceService : IDeviceService
             {
                  return new ChannelResult {ChannelId = channel!.Id, GridIndex = component.Index, Erro = NetSDKNative.LastErrorCode, IsSuccess = false,
                         Message = ErrorTranslationService.GetTranslation("CouldNotPlayChannel")};
-            }
-
-            // On reconnect the old port is released and forgotten before a new one is requested,
-            // so fisheye and component state are not carried over to the new port.
-            if (isReconect)
-            {
-                ReleasePort(sdkPort);
-                if (Constants.Features.IsFisheye)
-                {
-                    StopFisheye(sdkPort, true);
-                }
-                _componentForPort.TryRemove(sdkPort, out _);
-                GetFreePort(out sdkPort);
             }
 
             // dont go on if we did not get a free port, we want to prevent playing a stream on active port 0
@@ -208,9 +208,11 @@ public partial class DeviceService : IDeviceService
 
             _streamTypes[sdkPort] = stream;
 
-            // This dereferences visualizationSplit without a null check, so a null split throws
-            // here and goes to the outer catch.
-            await ParallelHelper.InvokeAsyncOnMac(() => CloseUnrelatedSdkPorts(visualizationSplit!.Value, sdkPort));
+            // Unrelated ports are closed only when the visualization has a split set.
+            if (visualizationSplit is not null)
+            {
+                await ParallelHelper.InvokeAsyncOnMac(() => CloseUnrelatedSdkPorts(visualizationSplit!.Value, sdkPort));
+            }
 
             // This check runs only after the port has been registered, so on a zero handle the map
             // entries stay and only the component is disconnected.
