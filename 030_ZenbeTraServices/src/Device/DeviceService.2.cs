@@ -461,6 +461,7 @@ public partial class DeviceService : IDeviceService
 		try
 		{
 			var components = _componentService.GetAllComponents();
+			var previousConnections = components.Select(c => (Component: c, Connection: c.CurrentConnection)).ToList();
 
 			await InvokeAsync(async () =>
 			{
@@ -482,22 +483,29 @@ public partial class DeviceService : IDeviceService
 			var isContinue = false;
 
 			// Components are processed in SDK port order.
-			foreach (var component in components.OrderBy(c => c.CurrentConnection.SDKPort))
+			foreach (var (component, connection) in previousConnections.OrderBy(p => p.Connection?.SDKPort))
 			{
+				isContinue = false;
+
 				// don't attempt to reassign to an already active component
 				await InvokeAsync(async () =>
 				{
-					if (component.CurrentConnection.IsConnected == true)
+					if (component.CurrentConnection?.IsConnected == true)
 					{
 						isContinue = true;
 						return;
 					}
 				});
 
-				if (isContinue)
+				// Only this device's channels are connected here, with its new login.
+				if (isContinue || connection?.Channel?.Device?.Serial != device.Serial)
 				{
 					continue;
 				}
+
+				channel = connection.Channel;
+				sdkPort = connection.SDKPort;
+				loginId = device.LoginId;
 
 				Log.Info($"Connecting to channel {component.CurrentConnection?.Channel?.Name}, index {component.CurrentConnection?.Channel?.Index} on device {device.Name}");
 
@@ -717,6 +725,8 @@ public partial class DeviceService : IDeviceService
 		// The whole setup runs on the UI thread and is waited on synchronously. This means the
 		// Task returned below is already completed, and it is true even when playback was
 		// cancelled or failed.
+		try
+		{
 		InvokeAsync(async () =>
 		{
 			FileInformation result;
@@ -888,8 +898,8 @@ public partial class DeviceService : IDeviceService
 							Width = 250
 						};
 
-						// ShowDialog is not awaited, so DialogResult is read straight away.
-						window.ShowDialog(Base_UI.ParentWindow);
+						// ShowDialog is awaited, so DialogResult is read after the user chooses.
+						await window.ShowDialog(Base_UI.ParentWindow);
 
 						if (window.DialogResult.Result == "Cancel")
 						{
@@ -952,6 +962,12 @@ public partial class DeviceService : IDeviceService
 				return;
 			}
 		}).Wait();
+		}
+		catch
+		{
+			_componentSemaphore.Release();
+			throw;
+		}
 
 		return Task.FromResult(true);
 	}
