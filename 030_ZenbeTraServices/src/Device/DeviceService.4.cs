@@ -65,10 +65,10 @@ public partial class DeviceService : IDeviceService
     {
         device.ConnectionStatus = ConnectionStatus.Reconnecting;
         device.IsDeviceOnline = false;
-        // ConnectionType is set to Stopped before it is copied, so LastConnectionType always
-        // becomes Stopped here.
-        device.ConnectionType = Connection.Stopped;
+        // The current ConnectionType is copied to LastConnectionType before it is set to
+        // Stopped.
         device.LastConnectionType = device.ConnectionType;
+        device.ConnectionType = Connection.Stopped;
         IEnumerable<Channel> enumerable = _connectedChannels.Where((c => c.Device == device));
         try
         {
@@ -477,7 +477,7 @@ public partial class DeviceService : IDeviceService
         else
         {
             if (_componentForPort == null || !_componentForPort.ContainsKey(sdkport)) return;
-            sdkport = _componentForPort.Where((c => c.Key == sdkport)).Select((c => c.Value.CurrentConnection.SDKPort)).FirstOrDefault();
+            num = _componentForPort.Where((c => c.Key == sdkport)).Select((c => c.Value.CurrentConnection.SDKPort)).FirstOrDefault();
             _componentForPort.TryRemove(sdkport, out IVideoGridItem? _);
         }
     }
