@@ -341,6 +341,7 @@ public partial class DeviceService : IDeviceService
             // to it, so StopConvertFile and IsConvertingFile can find it.
             if (!GetFreePort(out _sdkPortConvertFile))
             {
+                _isConverting = false;
                 return 0;
             }
             _sdkPortsConvertFile[sdkport] = _sdkPortConvertFile;
@@ -460,8 +461,10 @@ public partial class DeviceService : IDeviceService
             _sdkPortsConvertFile.Remove(sdkport);
             await ParallelHelper.InvokeAsyncOnMac(() =>
             {
+                PLAY_StopDataRecord(_sdkPortConvertFile);
                 PLAY_Stop(_sdkPortConvertFile);
                 PLAY_CloseStream(_sdkPortConvertFile);
+                ReleasePort(_sdkPortConvertFile);
             });
             _isConverting = false;
         
@@ -537,11 +540,11 @@ public partial class DeviceService : IDeviceService
             string novo = path.Replace("[replace]", DateTime.Now.ToString("yyyyMMddHHmmss"));
 
             var settings = await _userService.GetSettings();
-            // The separator is "/" on macOS and "\" everywhere else, Linux included.
+            // The separator is the one of the current platform.
             string origem = settings.VideosPath +
-                         (RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? "/" : "\\") + old;
+                         Path.DirectorySeparatorChar + old;
             string novonome = settings.VideosPath +
-                         (RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? "/" : "\\") + novo;
+                         Path.DirectorySeparatorChar + novo;
 
             FileInfo arquivoVideo = new FileInfo(origem);
 
@@ -549,7 +552,10 @@ public partial class DeviceService : IDeviceService
             try
             {
                 arquivoVideo.MoveTo(novonome);
-                File.Delete(origem);
+                if (origem != novonome)
+                {
+                    File.Delete(origem);
+                }
             }
             catch (Exception exception)
             {
@@ -663,6 +669,8 @@ public partial class DeviceService : IDeviceService
                     {
                         NET_DEVICE_NET_INFO_EX2 device =
                             Marshal.PtrToStructure<NET_DEVICE_NET_INFO_EX2>(pDevNetInfo);
+                        lock (networkDevices)
+                        {
                         if (networkDevices.Count(d => d.Serial == device.stuDevInfo.szSerialNo) > 0)
                         {
                             return;
@@ -686,6 +694,7 @@ public partial class DeviceService : IDeviceService
                         };
                         onDeviceFound(networkDevice);
                         networkDevices.Add(networkDevice);
+                        }
                     });
                     NET_IN_STARTSERACH_DEVICE inParam = new NET_IN_STARTSERACH_DEVICE()
                     {
@@ -708,6 +717,7 @@ public partial class DeviceService : IDeviceService
                     Thread.Sleep(60000);
 
                     NetSDKNative.CLIENT_StopSearchDevices(lSearchHandle);
+                    GC.KeepAlive(cbSearchDevices);
 
                 });
                 return networkDevices.Count > 0;
@@ -866,6 +876,10 @@ public partial class DeviceService : IDeviceService
 
                 DevConfig currentDevConfig = default(DevConfig);
                 bool result=GetDevConfig(componente.CurrentConnection.Channel.Device.LoginId,componente.CurrentConnection.Channel.Index,ref currentDevConfig);
+                if (!result)
+                {
+                    return false;
+                }
                 
                 // The new resolution is what the tile is showing now, taken from the latest stats.
                 Resolution572 newResolutionConfig = new Resolution572()
@@ -1056,7 +1070,7 @@ public partial class DeviceService : IDeviceService
                     subconfig.resolution[0] = newResolutionConfig;
                     subconfig.length = 1;
                     guirenmainconfig(ref mainconfig, currentDevConfig);
-                    guirensubconfig(ref subconfig, currentDevConfig);
+                    guirensubconfig(ref sub2config, currentDevConfig);
                     guirensubconfig(ref sub3config, currentDevConfig);
                     guirensubconfig(ref ExtraconfigOne, currentDevConfig);  
                     guirensubconfig(ref ExtraconfigTwo, currentDevConfig);  
@@ -1226,14 +1240,14 @@ public partial class DeviceService : IDeviceService
                     componente.CurrentData.Height = lHeight;
                 }
 
-                // Both ports are stopped, then released, then closed. The return values are not
+                // Both ports are stopped, then closed, then released. The return values are not
                 // checked.
                 var ret1 = PLAY_Stop(componente.CurrentConnection.PlayerPort);
                 var ret2 = PLAY_Stop(componente.CurrentConnection.SDKPort);
-                var ret3 = PLAY_ReleasePort(componente.CurrentConnection.PlayerPort);
-                var ret4 = PLAY_ReleasePort(componente.CurrentConnection.SDKPort);
                 var aq = PLAY_CloseStream(componente.CurrentConnection.PlayerPort);
                 var aw = PLAY_CloseStream(componente.CurrentConnection.SDKPort);
+                var ret3 = PLAY_ReleasePort(componente.CurrentConnection.PlayerPort);
+                var ret4 = PLAY_ReleasePort(componente.CurrentConnection.SDKPort);
 
 
                 // Same ratio rules as OnTimerElapsed. For example, 1280 / 720 gives about 1.777,
