@@ -151,11 +151,13 @@ public partial class DeviceService : IDeviceService
 			Message = "Channel is null"
 		};
 
+		var lockTaken = false;
 		try
 		{
 			// Connections are serialized. A caller that waits more than 30 seconds gets error -2
 			// instead of blocking forever.
-			if (!await _SemaphoreSlimTryConnectChannel.WaitAsync(30 * 1000))
+			lockTaken = await _SemaphoreSlimTryConnectChannel.WaitAsync(30 * 1000);
+			if (!lockTaken)
 				return new ChannelResult
 				{
 					ChannelId = -1,
@@ -242,7 +244,7 @@ public partial class DeviceService : IDeviceService
 			// The lock is released only when it is held. Every early return, including the
 			// null-channel exit before the wait, passes through here, so this check keeps a path
 			// that never acquired the lock from releasing it.
-			if (_SemaphoreSlimTryConnectChannel.CurrentCount < 1) _SemaphoreSlimTryConnectChannel.Release();
+			if (lockTaken) _SemaphoreSlimTryConnectChannel.Release();
 		}
 	}
 
