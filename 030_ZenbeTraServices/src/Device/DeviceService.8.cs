@@ -329,6 +329,8 @@ namespace ZenbeTra.Services.Device
                 StopFisheye(component.CurrentConnection.SDKPort, option);
             }
 
+            PausePlayback(sdkport);
+
             ParallelHelper.Post(() =>
             {
                 // A view that was only Connected becomes NotAvailableAfterPaused instead of
@@ -598,6 +600,8 @@ namespace ZenbeTra.Services.Device
             {
                 return Result<Boolean>.Failure(playError, playError);
             }
+
+            NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
 
             var component = _componentService.CurrentComponent;
 
