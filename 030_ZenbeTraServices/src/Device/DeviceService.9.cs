@@ -28,22 +28,21 @@ public partial class DeviceService : IDeviceService
         {
             DeviceResult device2 = await LoginDevice(device, false);
             loginId = device2 != null ? device2.LoginId : IntPtr.Zero;
-            // A null login result also reaches this branch, and the Log.Error call below then
-            // dereferences it.
+            // A null login result also reaches this branch and is reported as a failure.
             if (loginId == IntPtr.Zero)
             {
                 Log.Error(
-                    device2.Message,
+                    device2?.Message,
                     "Error obtaining device info: {0}",
-                    (object)device2.Erro
+                    (object)device2?.Erro
                 );
 
                 return new DeviceInfoResult
                 {
                     Device = null,
-                    Erro = device2.Erro,
-                    Message = device2.Message,
-                    IsSuccess = device2.IsSuccess,
+                    Erro = device2?.Erro ?? default,
+                    Message = device2?.Message,
+                    IsSuccess = device2?.IsSuccess ?? false,
                     LoginId = IntPtr.Zero
                 };
             }
@@ -236,9 +235,10 @@ public partial class DeviceService : IDeviceService
         }
         else
         {
-            // The stored struct replaces the one just built, so the position and view assigned
-            // above are not applied on this path.
+            // The stored struct is reused, with the requested position and view applied to it.
             _connectedFisheye.TryGetValue(sdkPort, out fisheyeParam);
+            fisheyeParam.mainMountMode = position;
+            fisheyeParam.mainCalibrateMode = visualization;
         }
 
         // Both tune calls run on the UI thread at Render priority and are awaited in order.
