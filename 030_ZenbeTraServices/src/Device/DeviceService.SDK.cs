@@ -245,6 +245,7 @@ namespace ZenbeTra.Services.Device
             {
                 // From here on, errors come from PlaySDK, not NetSDK.
                 result.ErrorCode = PlaySDKNative.PLAY_GetLastErrorEx();
+                NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
                 return result;
             }
             var playStarted = false;
@@ -264,6 +265,8 @@ namespace ZenbeTra.Services.Device
             if (!playStarted)
             {
                 result.ErrorCode = PlaySDKNative.PLAY_GetLastErrorEx();
+                NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
+                PlaySDKNative.PLAY_CloseStream(sdkPort);
                 return result;
             }
 
