@@ -114,7 +114,6 @@ namespace ZenbeTra.Services.SoftwareUpdate
                 if (Cronos.LocalVersion.CompareTo(cronos.RemoteVersion) == 0)
                 {
                     Directory.Delete(downloadFolder, true);
-                    return true;
                 }
 
                 if (cronos.Version == Cronos.Version && File.Exists(downloadFile))
@@ -128,6 +127,11 @@ namespace ZenbeTra.Services.SoftwareUpdate
             if (File.Exists(infoPath))
             {
                 File.Delete(infoPath);
+            }
+
+            if (Directory.Exists(downloadFolder))
+            {
+                Directory.Delete(downloadFolder, true);
             }
 
             if(!Directory.Exists(downloadFolder))
