@@ -323,6 +323,7 @@ namespace ZenbeTra.Services.User
             
             // The cache is rebuilt from the current user's stored devices before merging, so only
             // devices the user already owns can be updated.
+            await EnsureDevicesLoaded();
             _devices.Clear();
             _devices.AddRange(GetCurrentUser().Devices);
             
@@ -665,6 +666,7 @@ namespace ZenbeTra.Services.User
             // This ensures the local user exists with settings and credentials, but it does not
             // make that user current.
             await GetLocalUser();
+            await EnsureDevicesLoaded();
 
             foreach (var device in devices)
             {
@@ -716,7 +718,7 @@ namespace ZenbeTra.Services.User
                     localDevice.ServicePort = device.ServicePort;
                     localDevice.HttpPort = device.HttpPort;
                     localDevice.Serial = device.Serial;
-                    localDevice.User = device.User;
+                    localDevice.UserName = device.UserName;
                     localDevice.Password = device.Password;
                     localDevice.Compatibility = device.Compatibility;
                     localDevice.AutoConnect = device.AutoConnect;
@@ -857,7 +859,7 @@ namespace ZenbeTra.Services.User
             // An offline user is taken over as is. Connected devices are not disconnected, there
             // is no logout, and cached data is not dropped or synchronized. Only the timer is
             // started on the 10-minute retry cycle so renewal is attempted soon.
-            if (user != null && user.Credentials.CurrentAccess == AccessType.Offline)
+            if (user != null && user.Credentials?.CurrentAccess == AccessType.Offline)
             {
                 _currentUser = user;
                 // In the offline branch LastRefresh is stamped with the current time, so the
@@ -1132,56 +1134,63 @@ namespace ZenbeTra.Services.User
         /// </summary>
         private async void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            var response = await _callazoAccountService.RefreshLogin(_currentUser.Credentials.RefreshToken);
-
-            // The analytics service is fetched lazily here, and only when renewal answers 400 or
-            // 401.
-            if (_analyticsService == null && (response.StatusCode == 401 || response.StatusCode == 400))
-                _analyticsService = DependencyManager.GetService<IAnalyticsService>();
-
-            if (_analyticsService != null && (response.StatusCode == 401 || response.StatusCode == 400))
+            try
             {
-                var time = _globalSettingsService.GetString(GlobalSettingsEnum.LastLoginValid.ToString());
+                var response = await _callazoAccountService.RefreshLogin(_currentUser.Credentials.RefreshToken);
 
-                // The time-validation report is sent only when a last-valid-login time was stored.
-                // DateTime.Parse reads it with the current culture.
-                if (!string.IsNullOrEmpty(time))
+                // The analytics service is fetched lazily here, and only when renewal answers 400 or
+                // 401.
+                if (_analyticsService == null && (response.StatusCode == 401 || response.StatusCode == 400))
+                    _analyticsService = DependencyManager.GetService<IAnalyticsService>();
+
+                if (_analyticsService != null && (response.StatusCode == 401 || response.StatusCode == 400))
                 {
-                    var loginTime = DateTime.Parse(time);
-                    var user = GetCurrentUser();
+                    var time = _globalSettingsService.GetString(GlobalSettingsEnum.LastLoginValid.ToString());
 
-                    if (user != null)
+                    // The time-validation report is sent only when a last-valid-login time was stored.
+                    // DateTime.Parse reads it with the current culture.
+                    if (!string.IsNullOrEmpty(time))
                     {
-                        _analyticsService.SendTimeValidationToken(user?.Type.ToString(), user?.Settings?.Language.ToString(), loginTime, DateTime.Now);
-                    }
+                        var loginTime = DateTime.Parse(time);
+                        var user = GetCurrentUser();
 
+                        if (user != null)
+                        {
+                            _analyticsService.SendTimeValidationToken(user?.Type.ToString(), user?.Settings?.Language.ToString(), loginTime, DateTime.Now);
+                        }
+
+                    }
+                }
+
+
+                if (response.Success)
+                {
+                    _currentUser.Credentials.AccessToken = response.AccessToken;
+                    _currentUser.Credentials.SessionToken = response.SessionToken;
+                    _currentUser.Credentials.RefreshToken = response.RefreshToken;
+                    _currentUser.Credentials.LastRefresh = DateTime.Now;
+                    // A successful renewal moves the timer back from the 10-minute retry to the 4-hour
+                    // cycle. Assigning Interval on a running System.Timers.Timer restarts its
+                    // countdown.
+                    _timer.Interval = RenewalTime;
+                    _currentUser.Credentials.CurrentAccess = AccessType.Cloud;
+                    await UpdateCredentials(_currentUser.Credentials);
+                    _messageService.Send("UserStatusChanged", _currentUser.Credentials.CurrentAccess);
+                }
+                else
+                {
+                    // On a failed renewal the account stays usable offline for up to 24 hours after
+                    // the last good refresh, then becomes expired. For example, 20 hours since
+                    // LastRefresh gives Offline and 25 hours gives Expired. Either way the next
+                    // attempt is in 10 minutes.
+                    _currentUser.Credentials.CurrentAccess = (DateTime.Now - _currentUser.Credentials.LastRefresh).TotalMilliseconds < MaxOfflineTime ? AccessType.Offline : AccessType.Expired;
+                    _timer.Interval = RetryTime;
+                    _messageService.Send("UserStatusChanged", _currentUser.Credentials.CurrentAccess);
                 }
             }
-
-
-            if (response.Success)
+            catch (Exception ex)
             {
-                _currentUser.Credentials.AccessToken = response.AccessToken;
-                _currentUser.Credentials.SessionToken = response.SessionToken;
-                _currentUser.Credentials.RefreshToken = response.RefreshToken;
-                _currentUser.Credentials.LastRefresh = DateTime.Now;
-                // A successful renewal moves the timer back from the 10-minute retry to the 4-hour
-                // cycle. Assigning Interval on a running System.Timers.Timer restarts its
-                // countdown.
-                _timer.Interval = RenewalTime;
-                _currentUser.Credentials.CurrentAccess = AccessType.Cloud;
-                await UpdateCredentials(_currentUser.Credentials);
-                _messageService.Send("UserStatusChanged", _currentUser.Credentials.CurrentAccess);
-            }
-            else
-            {
-                // On a failed renewal the account stays usable offline for up to 24 hours after
-                // the last good refresh, then becomes expired. For example, 20 hours since
-                // LastRefresh gives Offline and 25 hours gives Expired. Either way the next
-                // attempt is in 10 minutes.
-                _currentUser.Credentials.CurrentAccess = (DateTime.Now - _currentUser.Credentials.LastRefresh).TotalMilliseconds < MaxOfflineTime ? AccessType.Offline : AccessType.Expired;
-                _timer.Interval = RetryTime;
-                _messageService.Send("UserStatusChanged", _currentUser.Credentials.CurrentAccess);
+                Log.Error(ex, "Exception when renewing Callazo Account login.");
             }
         }
 
