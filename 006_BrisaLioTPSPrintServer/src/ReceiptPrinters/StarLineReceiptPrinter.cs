@@ -512,6 +512,11 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                 }
             }
 
+            if (workingLine != null)
+            {
+                _AppendLineCommand(printCommandSet, Encoding.ASCII.GetBytes(new string(workingLine).TrimEnd()), receiptConfigurationItem, true);
+            }
+
             error = null;
             return true;
         }
