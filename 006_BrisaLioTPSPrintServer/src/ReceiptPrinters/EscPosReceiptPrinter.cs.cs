@@ -281,10 +281,11 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
             }
 
             object date;
-            // The TryGetValue result is ignored. If the value is missing, date stays null and the
-            // cast below throws, so date fields need their value present, or a condition that
-            // guards them.
-            fieldValues.TryGetValue(datePrintCommand.ValueName, out date);
+            if (!fieldValues.TryGetValue(datePrintCommand.ValueName, out date))
+            {
+
+                return false;
+            }
             DateTime localDateTime = (DateTime)date;
             // The value is converted to local time before formatting. A DateTime of kind Local is
             // not shifted, Unspecified is treated as UTC, and a UTC value is shifted.
