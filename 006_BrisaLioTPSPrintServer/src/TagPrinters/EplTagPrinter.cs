@@ -748,7 +748,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                                                (narrow) ? 2 * printCommand.BarWidthMultiplier : printCommand.LargeBarWidth,
                                                tagUnits.ToDots(printCommand.Height),
                                                "N",
-                                               printCommand.PrintValue
+                                               Regex.Replace(printCommand.PrintValue ?? string.Empty, eplEscapePattern, m => eplEscape[m.Value])
                                               );
             // Add Command to tagTemplate
             _AppendCommand(tagTemplate, commandBuilder);
