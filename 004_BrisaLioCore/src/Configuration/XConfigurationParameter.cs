@@ -306,9 +306,8 @@ namespace BrisaLio.Core.Configuration
             foreach(var p in parameters) {
                  // A segment with no pair delimiter yields a single element, and reading
                  // parameterPair[1] then throws IndexOutOfRangeException. Any further pair
-                 // delimiters split the value, and only the text before the second delimiter is
-                 // kept.
-                 string[] parameterPair = p.Split(new string[] {_parameterPairDelimiter},StringSplitOptions.None);
+                 // delimiters stay in the value.
+                 string[] parameterPair = p.Split(new string[] {_parameterPairDelimiter},2,StringSplitOptions.None);
 
                  // Only the name is trimmed. Spaces around the value are kept as part of it.
                  string paramName = parameterPair[0].Trim();
