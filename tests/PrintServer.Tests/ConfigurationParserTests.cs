@@ -20,10 +20,10 @@ public class ConfigurationParserTests : IDisposable
     <xItem Name=""Tag 2x1"" Units=""inches"" Width=""2"" Length=""1"" Gap=""0.125"" GapOffset=""0"" LeadingOffset=""0"" />
   </xSection>";
 
-    private bool Load(string sections, out XConfigurationException exception)
+    private bool Load(string sections, out XConfigurationException exception, string customSections = "<xCustomSections />")
     {
         string path = Path.Combine(_folder, "Test.config");
-        File.WriteAllText(path, $"<xConfiguration><xConfigurationVersion>1</xConfigurationVersion><xCustomSections />{sections}</xConfiguration>");
+        File.WriteAllText(path, $"<xConfiguration><xConfigurationVersion>1</xConfigurationVersion>{customSections}{sections}</xConfiguration>");
         var setup = new XConfigurationSetup(_name, typeof(XXmlFileConfigurationStorage), new XXmlConfigurationFileSettings(path), false);
         return XConfiguration.TryLoadConfiguration(setup, out exception);
     }
@@ -59,6 +59,14 @@ public class ConfigurationParserTests : IDisposable
         Assert.Equal(0.5m, sku.Y);
         Assert.Equal(2, sku.FontWidthMultiplier);
         Assert.Equal(1, sku.FontHeightMultiplier);
+    }
+
+    [Fact]
+    public void Load_reads_a_configuration_without_a_custom_sections_element()
+    {
+        Assert.True(Load(Media, out var exception, ""), string.Join("\n", exception?.Errors ?? (IEnumerable<string>)new string[0]));
+
+        Assert.Equal(2m, XConfiguration.GetConfigurationItem<TagMediaConfigurationItem>(_name, "TagMedia", "Tag 2x1").Width);
     }
 
     [Theory]

@@ -17,7 +17,9 @@ public sealed class PrintServerFixture : IDisposable
         Folder = Directory.CreateTempSubdirectory("tps").FullName;
         CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Configuration"), Path.Combine(Folder, "Configuration"));
         string config = Path.Combine(Folder, "Configuration", "TPS.config");
-        File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"Port:=\d+", "Port:=" + Printer.Port));
+        File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"Port:=\d+", "Port:=" + Printer.Port)
+            .Replace("<xItem Name=\"Sale\"", "<xItem Name=\"Note\" WidthInColumns=\"42\" DecimalPointColumn=\"38\" PrintCommands=\"Name:=Note|ClassName:=ReceiptTextField|ValueName:=Note\" />\n    <xItem Name=\"Sale\"")
+            .Replace("<xItem Name=\"Price Tag\"", "<xItem Name=\"Barcode Tag\" Dpi=\"Dpi203\" Units=\"inches\" OriginCorner=\"TopLeft\" TagMediaName=\"Tag 2x1\" PrintCommands=\"Name:=Sku|ClassName:=TagCode39Field|X:=0.1|Y:=0.1|Height:=0.5|ValueName:=SKU\" />\n    <xItem Name=\"Price Tag\""));
         Server = new Server();
         var initialized = new ManualResetEventSlim();
         Server.InitializeResult += (s, e) => { InitializeResult = e.Result; InitializeErrors = e.PrintServerErrors; initialized.Set(); };

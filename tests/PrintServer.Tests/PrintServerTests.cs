@@ -85,6 +85,39 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
     }
 
     [Fact]
+    public void PrintTag_sends_a_Code_39_field_as_a_Code_39_barcode()
+    {
+        var job = new TagPrintJob("Tag Printer", "Barcode Tag");
+        var data = new TagData(1);
+        data.AddFieldValue("SKU", "C39-7");
+        job.AddTagData(data);
+        var result = WaitForResult(h => _fixture.Server.PrintTagResult += h, h => _fixture.Server.PrintTagResult -= h, () =>
+        {
+            Assert.True(_fixture.Server.PrintTag(job, out int id, out string error), error);
+            return id;
+        });
+        Assert.NotNull(result);
+        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        AssertReceived("\"C39-7\"");
+        Assert.Matches(@"\nB\d+,\d+,\d,3,\d+,\d+,\d+,N,""C39-7""", _fixture.Printer.ReceivedText);
+    }
+
+    [Fact]
+    public void PrintReceipt_prints_a_last_line_that_has_no_line_feed()
+    {
+        var job = new ReceiptPrintJob("Receipt Printer", "Note", 1);
+        job.AddFieldValue("Note", "Thank you, come again");
+        var result = WaitForResult(h => _fixture.Server.PrintReceiptResult += h, h => _fixture.Server.PrintReceiptResult -= h, () =>
+        {
+            Assert.True(_fixture.Server.PrintReceipt(job, out int id, out string error), error);
+            return id;
+        });
+        Assert.NotNull(result);
+        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        AssertReceived("Thank you, come again");
+    }
+
+    [Fact]
     public void PingTagPrinter_reaches_the_printer()
     {
         int before = _fixture.Printer.ReceivedBytes.Length;
