@@ -84,6 +84,12 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         AssertReceived("12.50");
     }
 
+    private void AssertPrinted(PrintServerResultEventArgs result)
+    {
+        Assert.NotNull(result);
+        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+    }
+
     [Fact]
     public void PrintTag_sends_a_Code_39_field_as_a_Code_39_barcode()
     {
@@ -91,13 +97,8 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         var data = new TagData(1);
         data.AddFieldValue("SKU", "C39-7");
         job.AddTagData(data);
-        var result = WaitForResult(h => _fixture.Server.PrintTagResult += h, h => _fixture.Server.PrintTagResult -= h, () =>
-        {
-            Assert.True(_fixture.Server.PrintTag(job, out int id, out string error), error);
-            return id;
-        });
-        Assert.NotNull(result);
-        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        AssertPrinted(WaitForResult(h => _fixture.Server.PrintTagResult += h, h => _fixture.Server.PrintTagResult -= h,
+            () => _fixture.Server.PrintTag(job, out int id, out string error) ? id : throw new Xunit.Sdk.XunitException(error)));
         AssertReceived("\"C39-7\"");
         Assert.Matches(@"\nB\d+,\d+,\d,3,\d+,\d+,\d+,N,""C39-7""", _fixture.Printer.ReceivedText);
     }
@@ -107,13 +108,8 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
     {
         var job = new ReceiptPrintJob("Receipt Printer", "Note", 1);
         job.AddFieldValue("Note", "Thank you, come again");
-        var result = WaitForResult(h => _fixture.Server.PrintReceiptResult += h, h => _fixture.Server.PrintReceiptResult -= h, () =>
-        {
-            Assert.True(_fixture.Server.PrintReceipt(job, out int id, out string error), error);
-            return id;
-        });
-        Assert.NotNull(result);
-        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        AssertPrinted(WaitForResult(h => _fixture.Server.PrintReceiptResult += h, h => _fixture.Server.PrintReceiptResult -= h,
+            () => _fixture.Server.PrintReceipt(job, out int id, out string error) ? id : throw new Xunit.Sdk.XunitException(error)));
         AssertReceived("Thank you, come again");
     }
 
