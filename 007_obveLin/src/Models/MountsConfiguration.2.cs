@@ -62,12 +62,12 @@ public partial class MountsConfigurationV8 : ObservableValidator, IVersionedConf
     [JsonPropertyName("use_smb_on_mac")][ObservableProperty] private bool _useSmbOnMac;
 
     /// <summary>
-    /// MaxUploadPartSizeMB, EnableThumbnails and UseSmbOnMac are not copied and keep their V8
-    /// defaults after an upgrade.
+    /// EnableThumbnails and UseSmbOnMac are not copied and keep their V8 defaults after an upgrade.
     /// </summary>
     public void UpgradeFromPreviousVersion(MountsConfigurationV7 previousConfig) 
     {
         LogLevelString = previousConfig.LogLevelString;
+        MaxUploadPartSizeMB = previousConfig.MaxUploadPartSizeMB;
         // CacheOptions and CustomEnvVars are assigned by reference, so the upgraded config shares
         // these objects with the previous one.
         CacheOptions = previousConfig.CacheOptions;

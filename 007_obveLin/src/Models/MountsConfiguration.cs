@@ -134,6 +134,7 @@ public partial class MountsConfiguration : ObservableValidator, IVersionedConfig
     public void UpgradeFromPreviousVersion(MountsConfigurationV8 previousConfig)
     {
         LogLevelString = previousConfig.LogLevelString;
+        MaxUploadPartSizeMB = previousConfig.MaxUploadPartSizeMB;
         // CacheOptions and CustomEnvVars are assigned by reference, so both configs share the same
         // objects afterwards.
         CacheOptions = previousConfig.CacheOptions;
