@@ -31,6 +31,19 @@ public class ConfigTests
         Assert.Contains("\"version\": 9", File.ReadAllText(file));
     }
 
+    [Fact]
+    public void VersionSixFileKeepsItsUploadPartSizeThroughTheUpgrade()
+    {
+        using var home = new ObveLinHome();
+        var file = Path.Combine(home.Root, "config.json");
+        File.WriteAllText(file, """{"version": 6, "MaxUploadPartSizeMB": 100}""");
+
+        var config = new MountConfigService(file).MountsConfig;
+
+        Assert.Equal(100, config.MaxUploadPartSizeMB);
+        Assert.Contains("\"MaxUploadPartSizeMB\": 100", File.ReadAllText(file));
+    }
+
     [Theory]
     [InlineData("""{"version": 12}""", "invalid version")]
     [InlineData("""{"version": 9, "unknown_setting": 1}""", "corrupted")]
