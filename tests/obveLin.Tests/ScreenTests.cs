@@ -347,6 +347,24 @@ public class CacheDialogTests
         Assert.Empty(Directory.GetFileSystemEntries(metadata));
         Assert.True(File.Exists(Path.Combine(cache, "pinned.tsv")));
     }
+
+    [AvaloniaFact]
+    public async Task UnpinningAFolderListedAfterAFileInsideItRemovesTheFolderPin()
+    {
+        using var home = new ObveLinHome();
+        var cache = Path.Combine(home.Root, "disk-cache");
+        Directory.CreateDirectory(cache);
+        File.WriteAllText(Path.Combine(cache, "pinned.tsv"), "file\ts3://data/docs/a.txt\t1536\tcomplete\ndir\ts3://data/docs/\t2048\tcomplete\n");
+        var vm = new ClearCachesDialogViewModel(Path.Combine(home.Root, "metadata"), cache, diskCacheEnabled: true);
+        new ClearCachesDialog { DataContext = vm }.Show();
+
+        await vm.ShowPinnedSelectionCommand.ExecuteAsync(null);
+        Assert.Single(Assert.Single(vm.PinnedTreeRoots).Children).IsChecked = true;
+        await vm.UnpinSelectedCommand.ExecuteAsync(null);
+
+        Assert.False(vm.HasError, vm.StatusMessage);
+        Assert.Equal("file\ts3://data/docs/a.txt\t1536\tcomplete\n", File.ReadAllText(Path.Combine(cache, "pinned.tsv")));
+    }
 }
 
 public class CredentialsScreenTests
