@@ -90,6 +90,29 @@ public class ScreenTests
     }
 
     [AvaloniaFact]
+    public async Task OpenMountHandsTheFileManagerAFolderWithASpaceAsOneArgument()
+    {
+        using var home = new ObveLinHome();
+        var args = Path.Combine(home.Root, "args");
+        var opener = Path.Combine(home.Root, "xdg-open");
+        File.WriteAllText(opener, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > '{args}.part' && mv '{args}.part' '{args}'\n");
+        File.SetUnixFileMode(opener, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", home.Root + Path.PathSeparator + path);
+        try
+        {
+            var mounts = new MountsViewModel(Host().Navigation, new MockQuaronexMountService(), new MockQuaronexManagerInterop());
+            mounts.OpenMountCommand.Execute(new QuaronexMount { MountName = "a", MountPath = "/tmp/my mounts/a" });
+            for (var i = 0; i < 100 && !File.Exists(args); i++) await Task.Delay(50);
+            Assert.Equal("/tmp/my mounts/a\n", File.ReadAllText(args));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+    }
+
+    [AvaloniaFact]
     public async Task TrayMenuOpensSettingsQuitsAndTogglesEachMount()
     {
         HeadlessApp.MountService.MountsConfig.Mounts.Clear();
