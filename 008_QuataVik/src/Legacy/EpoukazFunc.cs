@@ -166,11 +166,9 @@ namespace QuataVik.Legacy
                         await _mainForm.UpdateEpoukazRequestAsync(epoukazProcInfo, epoukazUpdateReq);
                     }
 
-                    // The dialog receives the real outcome through bSuccess. The method still
-                    // returns true whenever a certificate was obtained, even if reading, signing
-                    // or uploading failed.
+                    // The dialog and the caller receive the real outcome through bSuccess.
                     _mainForm.Dlg.SetComplete(bSuccess);
-                    return true;
+                    return bSuccess;
                 }
                 _mainForm.IoFunc.WriteLogFile("Certificate", "0");
                 _mainForm.WriteLogItemStatus(LogFlag.Error);

@@ -57,8 +57,8 @@ namespace QuataVik.Legacy
         }
 
         /// <summary>
-        /// Returns true once a certificate was found, even if a later step failed; that outcome
-        /// goes to Dlg.SetComplete instead. Returns false when no certificate was found, decoding
+        /// Returns true once reading, signing and upload succeeded; that outcome also goes to
+        /// Dlg.SetComplete. Returns false when any of them or the certificate failed, decoding
         /// or encoding failed, or an exception was thrown.
         /// </summary>
         internal async Task<bool> ProcessPrescription(PrescriptionProcessInfo prescriptionProcInfo)
@@ -207,7 +207,7 @@ namespace QuataVik.Legacy
                     }
 
                     LegacyMainForm.Dlg.SetComplete(bSuccess);
-                    return true;
+                    return bSuccess;
                 }
                 else
                 {
