@@ -57,7 +57,7 @@ internal sealed class LegacySignRequestExecutor
 			(cert, procInfo, contractOwnerId) => _signPersistenceGateway.SaveSignatureSettingsAsync(cert, procInfo, contractOwnerId));
 	}
 
-	// Legacy-fixed: contract profile resolves owner/admin before signing and passes the previous output to the contract signer.
+	// Legacy-fixed: contract profile resolves owner/admin before signing; each contract is signed from its own downloaded PDF.
 	internal async Task<RequestState> ProcessContractItem(
 		X509Certificate2 certificate,
 		SignProcessInfo signProcInfo,
@@ -82,13 +82,11 @@ internal sealed class LegacySignRequestExecutor
 			saveSignatureSettings,
 			async (sourceData, _) =>
 			{
-				// At this point LastOutputData still holds the previous request's output from this
-				// shared pipeline (null on the first request), because the pipeline stores the new
-				// output only after this delegate returns. The signature date is not used on this
-				// path.
+				// The previous request's output is not passed on, so a later contract of the batch
+				// is signed from its own document. The signature date is not used on this path.
 				var (status, outputData) = await _pdfContractSignCoordinator.SignContractAsync(
 					sourceData,
-					_signRequestPipeline.LastOutputData,
+					null,
 					certificate,
 					signProcInfo);
 				return (status, outputData);

@@ -67,8 +67,7 @@ internal sealed class LegacySignRequestPipeline
 			_ports.WriteLogItem(LogFlag.SignSignature, paramData);
 
 			var (signature, outputData) = await signAsync(LastSourceData, signRequestItem.SignatureDate);
-			// Stored before the status is checked, so even a failed signature's output becomes the
-			// "previous output" seen by the next contract request.
+			// Stored before the status is checked, so even a failed signature's output is kept.
 			LastOutputData = outputData;
 			var context = new LegacySignRequestCompletionContext
 			{
