@@ -686,8 +686,12 @@ namespace QuataVik.Legacy
                     }
                 };
 
+                // Closing the window ends the wait with no choice, which the caller reads as Cancelled.
+                EventHandler<WindowClosingEventArgs>? closingHandler = (sender, e) => tcs.TrySetResult(null);
+
                 listBox.DoubleTapped += doubleTappedHandler;
                 listBox.KeyDown += keyDownHandler;
+                _mainForm.Closing += closingHandler;
 
                 // The handlers are removed after the choice is made, so later taps on the list
                 // cannot complete a task that has already finished.
@@ -695,11 +699,12 @@ namespace QuataVik.Legacy
                 {
                     listBox.DoubleTapped -= doubleTappedHandler;
                     listBox.KeyDown -= keyDownHandler;
+                    _mainForm.Closing -= closingHandler;
                 });
             });
 
-            // There is no cancel path. This waits until a usable certificate is picked from the
-            // list.
+            // This waits until a usable certificate is picked from the list or the window is
+            // closed.
             selectedCert = await tcs.Task;
 
             await Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
