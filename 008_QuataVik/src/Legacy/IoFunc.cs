@@ -307,7 +307,11 @@ internal partial class IoFunc
             // written to each target path.
             if (pDevInfo.CheckFlag(Define.DeviceFlagUpdateIni))
             {
-                UpdateIniFile(ref pDevInfo, pDevInfo.FileData);
+                if (!UpdateIniFile(ref pDevInfo, pDevInfo.FileData))
+                {
+                    logger.Error("WriteDataFile: UpdateIniFile returned false.");
+                    return false;
+                }
             }
             else
             {
