@@ -47,6 +47,50 @@ public sealed class DaemonSessionTests
         Assert.False(await Services(registry).GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None));
     }
 
+    [Fact]
+    public async Task A_profile_without_an_id_reloaded_in_place_of_one_with_an_id_keeps_no_id()
+    {
+        using var backEnd = LoopbackServer.StartBackEnd();
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        var folder = Directory.CreateTempSubdirectory("quatavik-daemon-").FullName;
+        (await http.PostAsync("/standin/profiles", Json(new[]
+        {
+            new { IdExternalDataProfile = Guid.NewGuid(), Path = folder, SyncRole = "SOURCE", Bucket = "clinic" },
+        }))).EnsureSuccessStatusCode();
+        var registry = new MemoryRegistry();
+        var user = Guid.NewGuid();
+        Services(registry).GetRequiredService<ISessionStateService>().Login(user, backEnd.Url + "/", Bearer(user, backEnd.Url + "/"), "refresh", SessionSlot.Daemon);
+        var daemon = Services(registry);
+        Assert.True(await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None));
+
+        // The dashboard now lists another profile, not yet saved with an id, in the first place.
+        (await http.PostAsync("/standin/profiles", Json(new[] { new { Path = folder, SyncRole = "SOURCE", Bucket = "xray" } }))).EnsureSuccessStatusCode();
+        await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None);
+
+        var config = daemon.GetRequiredService<IAppConfig>();
+        Assert.Equal("xray", config.Get<string>("ExternalDataProfiles:0:Bucket"));
+        Assert.Null(config.Get<Guid?>("ExternalDataProfiles:0:IdExternalDataProfile"));
+    }
+
+    [Fact]
+    public async Task A_daemon_whose_back_end_does_not_answer_keeps_the_default_metadata_limit()
+    {
+        string url;
+        using (var gone = LoopbackServer.StartBackEnd())
+        {
+            url = gone.Url + "/";
+        }
+
+        var registry = new MemoryRegistry();
+        var user = Guid.NewGuid();
+        Services(registry).GetRequiredService<ISessionStateService>().Login(user, url, Bearer(user, url), "refresh", SessionSlot.Daemon);
+        var daemon = Services(registry);
+        Assert.False(await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None));
+
+        // No global settings came, so the watchers' metadata posts keep the default limit.
+        Assert.Equal(131072, daemon.GetRequiredService<IAppSettings>().GetGlobalSettings().MaxFileMetadataJsonBytes);
+    }
+
     private static ServiceProvider Services(MemoryRegistry registry)
         => new ServiceCollection().AddTorterexServices().AddSingleton<IRegistryStore>(registry).BuildServiceProvider();
 
