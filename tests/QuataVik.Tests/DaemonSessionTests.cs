@@ -53,23 +53,14 @@ public sealed class DaemonSessionTests
         using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var folder = Directory.CreateTempSubdirectory("quatavik-daemon-").FullName;
-        (await http.PostAsync("/standin/profiles", Json(new[]
+        var daemon = SignedInDaemon(backEnd.Url + "/");
+        // The dashboard lists a saved profile, then in its place another one not yet saved with an id.
+        foreach (var id in new Guid?[] { Guid.NewGuid(), null })
         {
-            new { IdExternalDataProfile = Guid.NewGuid(), Path = folder, SyncRole = "SOURCE", Bucket = "clinic" },
-        }))).EnsureSuccessStatusCode();
-        var registry = new MemoryRegistry();
-        var user = Guid.NewGuid();
-        Services(registry).GetRequiredService<ISessionStateService>().Login(user, backEnd.Url + "/", Bearer(user, backEnd.Url + "/"), "refresh", SessionSlot.Daemon);
-        var daemon = Services(registry);
-        Assert.True(await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None));
-
-        // The dashboard now lists another profile, not yet saved with an id, in the first place.
-        (await http.PostAsync("/standin/profiles", Json(new[] { new { Path = folder, SyncRole = "SOURCE", Bucket = "xray" } }))).EnsureSuccessStatusCode();
-        await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None);
-
-        var config = daemon.GetRequiredService<IAppConfig>();
-        Assert.Equal("xray", config.Get<string>("ExternalDataProfiles:0:Bucket"));
-        Assert.Null(config.Get<Guid?>("ExternalDataProfiles:0:IdExternalDataProfile"));
+            (await http.PostAsync("/standin/profiles", Json(new[] { new { IdExternalDataProfile = id, Path = folder, SyncRole = "SOURCE", Bucket = "clinic" } }))).EnsureSuccessStatusCode();
+            Assert.True(await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None));
+            Assert.Equal(id, daemon.GetRequiredService<IAppConfig>().Get<Guid?>("ExternalDataProfiles:0:IdExternalDataProfile"));
+        }
     }
 
     [Fact]
@@ -81,14 +72,20 @@ public sealed class DaemonSessionTests
             url = gone.Url + "/";
         }
 
-        var registry = new MemoryRegistry();
-        var user = Guid.NewGuid();
-        Services(registry).GetRequiredService<ISessionStateService>().Login(user, url, Bearer(user, url), "refresh", SessionSlot.Daemon);
-        var daemon = Services(registry);
+        var daemon = SignedInDaemon(url);
         Assert.False(await daemon.GetRequiredService<IDaemonInitializer>().RunAsync(CancellationToken.None));
 
         // No global settings came, so the watchers' metadata posts keep the default limit.
         Assert.Equal(131072, daemon.GetRequiredService<IAppSettings>().GetGlobalSettings().MaxFileMetadataJsonBytes);
+    }
+
+    /// <summary>A restarted daemon whose first run's sign-in stored the session for the back end.</summary>
+    private static ServiceProvider SignedInDaemon(string backEndUrl)
+    {
+        var registry = new MemoryRegistry();
+        var user = Guid.NewGuid();
+        Services(registry).GetRequiredService<ISessionStateService>().Login(user, backEndUrl, Bearer(user, backEndUrl), "refresh", SessionSlot.Daemon);
+        return Services(registry);
     }
 
     private static ServiceProvider Services(MemoryRegistry registry)
