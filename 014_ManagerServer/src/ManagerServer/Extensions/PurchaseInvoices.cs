@@ -116,7 +116,7 @@ namespace ManagerServer.Extensions
 
                                 if (f != null)
                                 {
-                                    foreach (var g in f.Lines)
+                                    foreach (var g in f.Lines.Where(x => x.Invoice == e.Key))
                                     {
                                         // The old link is kept in Obsolete_Invoice before
                                         // clearing, so the link is not lost.
@@ -133,7 +133,7 @@ namespace ManagerServer.Extensions
 
                                 if (f != null)
                                 {
-                                    foreach (var g in f.Lines)
+                                    foreach (var g in f.Lines.Where(x => x.Invoice == e.Key))
                                     {
                                         g.Obsolete_Invoice = g.Invoice;
                                         g.Invoice = null;
@@ -148,7 +148,7 @@ namespace ManagerServer.Extensions
 
                                 if (f != null)
                                 {
-                                    foreach (var g in f.Lines)
+                                    foreach (var g in f.Lines.Where(x => x.Invoice == e.Key))
                                     {
                                         g.Obsolete_Invoice = g.Invoice;
                                         g.Invoice = null;
@@ -163,7 +163,7 @@ namespace ManagerServer.Extensions
 
                                 if (f != null)
                                 {
-                                    foreach (var g in f.Lines)
+                                    foreach (var g in f.Lines.Where(x => x.Invoice == e.Key))
                                     {
                                         g.Obsolete_Invoice = g.Invoice;
                                         g.Invoice = null;
@@ -178,7 +178,7 @@ namespace ManagerServer.Extensions
 
                                 if (f != null)
                                 {
-                                    foreach (var g in f.Lines)
+                                    foreach (var g in f.Lines.Where(x => x.Invoice == e.Key))
                                     {
                                         g.Obsolete_Invoice = g.Invoice;
                                         g.Invoice = null;
@@ -206,7 +206,7 @@ namespace ManagerServer.Extensions
 
                                 if (f != null)
                                 {
-                                    foreach (var g in f.Lines)
+                                    foreach (var g in f.Lines.Where(x => x.Invoice == e.Key))
                                     {
                                         g.Obsolete_Invoice = g.Invoice;
                                         g.Invoice = null;

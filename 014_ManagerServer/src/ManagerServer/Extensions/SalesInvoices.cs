@@ -134,7 +134,7 @@ namespace ManagerServer.Extensions
 
                                     if (bankPayment != null)
                                     {
-                                        foreach (var line in bankPayment.Lines)
+                                        foreach (var line in bankPayment.Lines.Where(x => x.Invoice == e.Key))
                                         {
                                             line.Obsolete_Invoice = line.Invoice;
                                             line.Invoice = null;
@@ -151,7 +151,7 @@ namespace ManagerServer.Extensions
 
                                     if (cashReceipt != null)
                                     {
-                                        foreach (var line in cashReceipt.Lines)
+                                        foreach (var line in cashReceipt.Lines.Where(x => x.Invoice == e.Key))
                                         {
                                             line.Obsolete_Invoice = line.Invoice;
                                             line.Invoice = null;
@@ -168,7 +168,7 @@ namespace ManagerServer.Extensions
 
                                     if (cashPayment != null)
                                     {
-                                        foreach (var line in cashPayment.Lines)
+                                        foreach (var line in cashPayment.Lines.Where(x => x.Invoice == e.Key))
                                         {
                                             line.Obsolete_Invoice = line.Invoice;
                                             line.Invoice = null;
@@ -185,7 +185,7 @@ namespace ManagerServer.Extensions
 
                                     if (expenseClaim != null)
                                     {
-                                        foreach (var line in expenseClaim.Lines)
+                                        foreach (var line in expenseClaim.Lines.Where(x => x.Invoice == e.Key))
                                         {
                                             line.Obsolete_Invoice = line.Invoice;
                                             line.Invoice = null;
@@ -202,7 +202,7 @@ namespace ManagerServer.Extensions
 
                                     if (journalEntry != null)
                                     {
-                                        foreach (var line in journalEntry.Lines)
+                                        foreach (var line in journalEntry.Lines.Where(x => x.Invoice == e.Key))
                                         {
                                             line.Obsolete_Invoice = line.Invoice;
                                             line.Invoice = null;
