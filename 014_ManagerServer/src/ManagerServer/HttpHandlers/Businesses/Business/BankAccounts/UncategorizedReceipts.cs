@@ -200,7 +200,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
                                 using (Td(null, null, "padding-left: 10px; vertical-align: bottom")) InputSubmit(null, "btn btn-success", "font-weight: bold", null, null, Strings.BulkUpdate);
                             }
 
-                            Pagination(Skip.Value, Take.Value, receipts.Length, new UncategorizedReceipts { FileID = FileID, DebitAccountID = DebitAccountID }.ToUrl(), true);
+                            Pagination(Skip.Value, Take.Value, receipts.Length, new UncategorizedReceipts { FileID = FileID, DebitAccountID = DebitAccountID, Term = Term }.ToUrl(), true);
                         }
                     }
                 }
