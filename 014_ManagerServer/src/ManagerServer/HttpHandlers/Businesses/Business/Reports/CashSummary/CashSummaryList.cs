@@ -108,7 +108,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
                                         Write(o.Periods[0].To.ToLocalShortDisplayString());
 
                                     using (Td())
-                                        Write(o.Description);
+                                        Write(System.Net.WebUtility.HtmlEncode(o.Description));
                                 }
                             }
                         }

@@ -94,7 +94,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryQuanti
                                     using (this.Td(style: "text-align: center; width: 100px; white-space: nowrap"))
                                         this.Write(Report.To.ToLocalShortDisplayString());
                                     using (this.Td())
-                                        this.Write(Report.Description);
+                                        this.Write(System.Net.WebUtility.HtmlEncode(Report.Description));
                                 }
                             }
                         }

@@ -140,7 +140,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryValueM
                                         Write(valueMovement.To.ToLocalShortDisplayString());
 
                                     using (Td())
-                                        Write(valueMovement.Description);
+                                        Write(System.Net.WebUtility.HtmlEncode(valueMovement.Description));
                                 }
                             }
                         } // Table

@@ -63,7 +63,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
 							using (Td(null, null, "text-align: center; white-space: nowrap; width: 100px")) Write(model.From.ToLocalShortDisplayString());
 							// An open-ended summary has no end date, so this cell stays blank.
 							using (Td(null, null, "text-align: center; white-space: nowrap; width: 100px")) { if (model.To.HasValue) Write(model.To.Value.ToLocalShortDisplayString()); }
-							using (Td()) Write(model.Description);
+							using (Td()) Write(System.Net.WebUtility.HtmlEncode(model.Description));
 						}
 					}
 				}

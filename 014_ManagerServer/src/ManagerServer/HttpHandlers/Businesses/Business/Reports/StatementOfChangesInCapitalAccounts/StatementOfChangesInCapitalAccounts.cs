@@ -146,7 +146,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
                                         using (Td())
                                             Write(o.Title);
                                         using (Td())
-                                            Write(o.Description);
+                                            Write(System.Net.WebUtility.HtmlEncode(o.Description));
                                     }
                         }
                 }

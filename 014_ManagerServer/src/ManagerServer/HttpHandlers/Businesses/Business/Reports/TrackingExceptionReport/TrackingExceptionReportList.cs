@@ -120,7 +120,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 										Write(item.To.Value.ToLocalShortDisplayString());
 
 								using (Td())
-									Write(item.Description);
+									Write(System.Net.WebUtility.HtmlEncode(item.Description));
 							}
 						}
 					}

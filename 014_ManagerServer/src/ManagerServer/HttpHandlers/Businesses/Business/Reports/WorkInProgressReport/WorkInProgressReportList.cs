@@ -93,7 +93,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 										Write(report.To.ToLocalShortDisplayString());
 
 									using (var td = Td())
-										Write(report.Description);
+										Write(System.Net.WebUtility.HtmlEncode(report.Description));
 								}
 							}
 						}
