@@ -149,6 +149,19 @@ public sealed class ReportPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task The_customer_and_supplier_statements_forms_posted_with_the_end_date_cleared_are_shown_again()
+    {
+        var shop = await server.Business("Cleared date shop");
+        foreach (var form in new[] { "/customer-statements-form", "/supplier-statements-form" })
+            foreach (var fields in new[] { new[] { ("StatementType", "UnpaidInvoices"), ("To", "") }, new[] { ("StatementType", "Transactions"), ("From", "2026-01-01"), ("To", "") } })
+            {
+                var response = await shop.Admin.PostAsync(shop.Url(form), Form(fields));
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains("value: To", await response.Content.ReadAsStringAsync());
+            }
+    }
+
+    [Fact]
     public async Task The_tracking_exception_report_shows_the_profit_and_loss_postings_of_the_period_without_a_tracking_code()
     {
         var admin = await server.Administrator();
@@ -221,6 +234,19 @@ public sealed class ReportPageTests(ServerFixture server)
         Assert.Matches(@"Partner A\s+580\.00\s+\(120\.00\)\s+460\.00", Regex.Replace(page, "<[^>]+>", " "));
         var drill = Regex.Match(page, "href=\"(/statement-of-changes-in-capital-account-transactions[^\"]+)\"").Groups[1].Value.Replace("&amp;", "&");
         Assert.Matches(@"3/10/2026\s+Capital\s+120\.00\s+120\.00\s*$", Regex.Replace(await admin.GetStringAsync(drill), "<[^>]+>", " ").TrimEnd());
+    }
+
+    [Fact]
+    public async Task An_expense_claim_charged_to_a_member_in_the_period_shows_in_its_sub_account_column_and_leaves_the_opening_balance()
+    {
+        var shop = await server.Business("Claiming partners shop");
+        var member = await shop.Post("/member-form", ("Name", "Partner B"));
+        var drawings = await shop.Post("/member-sub-account-form", ("Name", "Drawings"));
+        await shop.Post("/capital-account-opening-balance-form?Key=" + member, ("Key", member), ("Name", "Partner B"), ("OpeningBalance", "500"), ("OpeningBalanceType", "Credit"));
+        var payer = await shop.Post("/expense-claims-payer-form", ("Name", "Jane"));
+        await shop.Post("/expense-claim-form", ("Date", "2026-03-15"), ("Payer", payer), ("Lines[0].Account", member), ("Lines[0].MemberAccount", drawings), ("Lines[0].Amount", "30"));
+        var report = await shop.Post("/statement-of-changes-in-capital-accounts-form", ("From", "2026-03-01"), ("To", "2026-03-31"), ("Title", "Q1"));
+        Assert.Contains("Partner B 500.00 (30.00) 470.00", await shop.Text("/statement-of-changes-in-capital-accounts-view?Key=" + report));
     }
 
     [Fact]
