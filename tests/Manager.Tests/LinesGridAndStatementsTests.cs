@@ -55,6 +55,20 @@ public sealed class LinesGridAndStatementsTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task Time_billed_on_a_new_sales_invoice_posted_twice_is_billed_once()
+    {
+        var shop = await server.Business("Twice billed shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
+        var entry = await shop.Post("/billable-time-entry-form", ("Date", "2026-12-03"), ("Customer", customer), ("Description", "Consulting"), ("Hours", "4"), ("HourlyRate", "70"));
+        var item = Regex.Match(await shop.Page("/new-sales-invoice-form?Customer=" + customer), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value;
+        var first = await shop.Admin.PostAsync(shop.Url("/new-sales-invoice-form?Customer=" + customer), Form(("Items", item)));
+        var second = await shop.Admin.PostAsync(shop.Url("/new-sales-invoice-form?Customer=" + customer), Form(("Items", item)));
+        Assert.Contains("Total 280.00", Shop.Strip(await shop.Admin.GetStringAsync(first.Headers.Location)));
+        Assert.Contains("Total 0.00", Shop.Strip(await shop.Admin.GetStringAsync(second.Headers.Location)));
+        Assert.Equal(first.Headers.Location!.ToString().Split("Key=")[1], new ObjectStore().Get(shop.File).OfType<Manager.Model.BillableTimeEntry>().Single(x => x.Key == Guid.Parse(entry)).SalesInvoice.ToString());
+    }
+
+    [Fact]
     public async Task An_expense_claim_repaid_through_the_cash_payment_form_leaves_its_payer_owed_nothing_and_a_saved_receipt_default_moves_no_bank_balance()
     {
         var shop = await server.Business("Claims shop");
