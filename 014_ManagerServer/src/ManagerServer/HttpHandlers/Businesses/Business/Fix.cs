@@ -17,7 +17,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business {
          // Snapshot with ToArray so the loop does not enumerate the live collection while receipts
          // are being changed.
          foreach(Receipt receipt in ApplicationData.Get(FileID).OfType<Receipt>().ToArray())
-            if(receipt.PaidBy == PayerPayeeType.Customer && receipt.Customer.HasValue) {
+            if(receipt.PaidBy == PayerPayeeType.Customer && receipt.Customer.HasValue && receipt.Lines != null) {
                List<Guid> customers = new();
                foreach(Receipt.Line line in receipt.Lines)
                   if(line.AccountsReceivableCustomer.HasValue)

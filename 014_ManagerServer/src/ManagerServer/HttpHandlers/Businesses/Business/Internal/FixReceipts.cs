@@ -23,7 +23,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 
             foreach (var x in ApplicationData.Get(FileID).OfType<Receipt>().ToArray())
             {
-                if (x.PaidBy == PayerPayeeType.Customer && x.Customer != null)
+                if (x.PaidBy == PayerPayeeType.Customer && x.Customer != null && x.Lines != null)
                 {
                     var customers = new List<System.Guid>();
 
