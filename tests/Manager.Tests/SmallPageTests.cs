@@ -32,6 +32,15 @@ public sealed class SmallPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task A_negative_price_pasted_from_a_spreadsheet_is_imported_with_its_sign()
+    {
+        var shop = await server.Business("Discount import shop");
+        await shop.Admin.PostAsync(shop.Url("/import-sales-invoice-items"), Form(("Content", "Loyalty discount\t-15.00"), ("Import", "true"), ("Columns", "2"),
+            ("Columns[0].FieldName", "Name"), ("Columns[1].FieldName", "UnitPrice")));
+        Assert.Contains("Loyalty discount -15.00", await shop.Text("/sales-invoice-items"));
+    }
+
+    [Fact]
     public async Task The_production_orders_batch_page_lists_the_manufacturing_orders_and_deletes_the_ticked_ones()
     {
         var shop = await server.Business("Factory shop");
