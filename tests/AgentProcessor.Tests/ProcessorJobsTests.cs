@@ -238,6 +238,18 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
     }
 
     [Fact]
+    public async Task GetUninstalledTokenCertificates_WithAStoreThatCannotBeOpened_AnswersTheStoreError()
+    {
+        var store = Directory.CreateDirectory(Path.Combine(CryptoProviderStandIn.Home, "stores", "CurrentUser", "Damaged"));
+        File.WriteAllText(Path.Combine(store.FullName, "damaged.cer"), "not a certificate");
+
+        var answer = await Call(new { MethodName = "GetUninstalledTokenCertificates", StoreName = "Damaged" });
+
+        Assert.False(answer.TryGetProperty("certificates", out _), answer.ToString());
+        Assert.Contains("Не удалось открыть хранилище сертификатов", answer.GetProperty("error").GetString());
+    }
+
+    [Fact]
     public async Task UnknownMethodAndEmptyContent_AreAnsweredAsErrors()
     {
         var unknown = await Call(new { MethodName = "NoSuchMethod" });
