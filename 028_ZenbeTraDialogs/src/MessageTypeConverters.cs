@@ -294,7 +294,7 @@ public class MessageTypeToFontIconsConverter : IValueConverter
 internal class MessageTypeToFontIconsBigConverter : IValueConverter
 {
     /// <summary>
-    /// All calls share this one TextBlock.
+    /// Every call returns a new TextBlock with its Name set, as in the small converter.
     /// </summary>
     public readonly TextBlock text = new TextBlock();
 
@@ -302,6 +302,7 @@ internal class MessageTypeToFontIconsBigConverter : IValueConverter
     {
         if (value is MessageType type)
         {
+            TextBlock text = new TextBlock();
             if (type == MessageType.Error)
             {
                 text.Name = "ErrorIconBig";
