@@ -10,6 +10,8 @@ using Avalonia.VisualTree;
 using ReactiveUI;
 using ZenbeTra.Controls;
 using ZenbeTra.Controls.Buttons;
+using ZenbeTra.Controls.RadioButtons;
+using ZenbeTra.Controls.ToggleButtons;
 using ZenbeTra.Models.Enums;
 
 namespace ZenbeTra.Tests;
@@ -68,6 +70,62 @@ public class PTZControlTests
 
         ptz.PTZButtonIcon = new Uri("avares://ZenbeTra.Controls/Resources/PTZControl/PTZ.png");
         Assert.True(ptz.IsEnabled);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void AStopCommandSetBeforeTheStartCommandStillStopsTheMove()
+    {
+        var (window, ptz) = Show();
+        var stopped = new List<PTZCommand>();
+        ptz.StopPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(c => { stopped.Add(c); return Unit.Default; });
+        ptz.StartPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(_ => Unit.Default);
+        Dispatcher.UIThread.RunJobs();
+
+        var up = ptz.GetVisualDescendants().OfType<CustomButton>().Single(b => b.Name == "Up");
+        var at = CenterOf(window, up);
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(new[] { PTZCommand.Up }, stopped);
+        window.Close();
+    }
+}
+
+public class DelayedButtonTests
+{
+    private static void Click(Window window, Control button)
+    {
+        window.Content = button;
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        var at = button.TranslatePoint(new Point(button.Bounds.Width / 2, button.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(at, MouseButton.Left);
+        window.MouseUp(at, MouseButton.Left);
+        Dispatcher.UIThread.RunJobs();
+    }
+
+    [AvaloniaFact]
+    public void AClickChecksTheRadioButtonAndLocksItForItsDelay()
+    {
+        var window = new Window { Width = 200, Height = 200 };
+        var radio = new CustomRadioButton { Content = "Wall", Width = 100, Height = 40 };
+        Click(window, radio);
+
+        Assert.True(radio.IsChecked);
+        Assert.False(radio.IsEnabled);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void AClickTogglesTheToggleButtonWithADelay()
+    {
+        var window = new Window { Width = 200, Height = 200 };
+        var toggle = new CustomToggleButton { Content = "Motion", Delay = 500, Width = 100, Height = 40 };
+        Click(window, toggle);
+
+        Assert.True(toggle.IsChecked);
         window.Close();
     }
 }
