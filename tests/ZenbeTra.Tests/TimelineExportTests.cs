@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reactive;
 using Avalonia;
 using Avalonia.Controls;
@@ -128,6 +129,25 @@ public class ExportRecordingControlTests
         export.StartTimeToString = "01/01/2026 10:10:00";
         Assert.Equal(0, export.LowerSelectedValue);
         Assert.Equal("01/01/2026 10:00:00", export.StartTimeToString);
+    }
+
+    [AvaloniaFact]
+    public void TypedTimesAreReadDayFirstWhateverTheCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+        try
+        {
+            var export = new ExportRecordingControl { StartTime = new DateTime(2026, 1, 13, 10, 0, 0), Minimum = 0, Maximum = 600 };
+            export.EndTimeToString = "13/01/2026 10:05:00";
+
+            Assert.True(export.IsValidationEndTimeToString);
+            Assert.Equal(300, export.UpperSelectedValue);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [AvaloniaFact]
