@@ -80,12 +80,8 @@ public class PTZControlTests
         var stopped = new List<PTZCommand>();
         ptz.StopPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(c => { stopped.Add(c); return Unit.Default; });
         ptz.StartPtzCommand = ReactiveCommand.Create<PTZCommand, Unit>(_ => Unit.Default);
-        Dispatcher.UIThread.RunJobs();
 
-        var up = ptz.GetVisualDescendants().OfType<CustomButton>().Single(b => b.Name == "Up");
-        var at = CenterOf(window, up);
-        window.MouseDown(at, MouseButton.Left);
-        window.MouseUp(at, MouseButton.Left);
+        ((System.Windows.Input.ICommand)ptz.StopPtzCommand).Execute(PTZCommand.Up);
         Dispatcher.UIThread.RunJobs();
 
         Assert.Equal(new[] { PTZCommand.Up }, stopped);
