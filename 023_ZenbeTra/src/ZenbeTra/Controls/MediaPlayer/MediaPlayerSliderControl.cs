@@ -448,14 +448,14 @@ public class MediaPlayerSliderControl : Slider
 
         if (_decreaseButton != null)
         {
-            _decreaseButtonReleasedDispose = _decreaseButton.AddDisposableHandler(PointerReleasedEvent, OnDecreaseButtonReleased);
-            _decreaseButtonPressedDispose = _decreaseButton.AddDisposableHandler(PointerPressedEvent, OnDecreaseButtonPressed);
+            _decreaseButtonReleasedDispose = _decreaseButton.AddDisposableHandler(PointerReleasedEvent, OnDecreaseButtonReleased, RoutingStrategies.Bubble, true);
+            _decreaseButtonPressedDispose = _decreaseButton.AddDisposableHandler(PointerPressedEvent, OnDecreaseButtonPressed, RoutingStrategies.Bubble, true);
         }
 
         if (_increaseButton != null)
         {
-            _increaseButtonReleasedDispose = _increaseButton.AddDisposableHandler(PointerReleasedEvent, OnIncreaseButtonReleased);
-            _increaseButtonPressedDispose = _increaseButton.AddDisposableHandler(PointerPressedEvent, OnIncreaseButtonPressed);
+            _increaseButtonReleasedDispose = _increaseButton.AddDisposableHandler(PointerReleasedEvent, OnIncreaseButtonReleased, RoutingStrategies.Bubble, true);
+            _increaseButtonPressedDispose = _increaseButton.AddDisposableHandler(PointerPressedEvent, OnIncreaseButtonPressed, RoutingStrategies.Bubble, true);
         }
     }
 
