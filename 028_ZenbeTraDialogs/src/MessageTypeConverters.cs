@@ -96,8 +96,6 @@ public class MessageTypeToFontIconsConverter : IValueConverter
     /// Every call returns a new Label with its Name set, so a result still held from an earlier
     /// call keeps the name set by that call.
     /// </summary>
-    public readonly Label text = new Label();
-    
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         if (value is MessageType type)
@@ -296,8 +294,6 @@ internal class MessageTypeToFontIconsBigConverter : IValueConverter
     /// <summary>
     /// Every call returns a new TextBlock with its Name set, as in the small converter.
     /// </summary>
-    public readonly TextBlock text = new TextBlock();
-
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         if (value is MessageType type)

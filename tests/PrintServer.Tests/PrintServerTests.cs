@@ -37,6 +37,12 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         Assert.Contains(expected, _fixture.Printer.ReceivedText);
     }
 
+    private void AssertPrinted(PrintServerResultEventArgs result)
+    {
+        Assert.NotNull(result);
+        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+    }
+
     [Fact]
     public void Initialize_loads_the_configuration_and_starts_its_printers()
     {
@@ -59,8 +65,7 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
             Assert.True(_fixture.Server.PrintTag(job, out int id, out string error), error);
             return id;
         });
-        Assert.NotNull(result);
-        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        AssertPrinted(result);
         AssertReceived("\"$12.50\"");
         AssertReceived("\"10042\"");
         AssertReceived("\r\nP1");
@@ -77,17 +82,10 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
             Assert.True(_fixture.Server.PrintReceipt(job, out int id, out string error), error);
             return id;
         });
-        Assert.NotNull(result);
-        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
+        AssertPrinted(result);
         AssertReceived("SALE");
         AssertReceived("Blue scarf");
         AssertReceived("12.50");
-    }
-
-    private void AssertPrinted(PrintServerResultEventArgs result)
-    {
-        Assert.NotNull(result);
-        Assert.True(result.Result == PrintServerResult.Success, string.Join("\n", result.PrintServerErrors?.Errors.Select(e => e.Error) ?? new string[0]));
     }
 
     [Fact]

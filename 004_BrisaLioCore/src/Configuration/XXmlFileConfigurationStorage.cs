@@ -133,6 +133,9 @@ namespace BrisaLio.Core.Configuration
 									);
 							var fragmentSections = fragmentXmlDoc.SelectNodes(xPath);
 
+							// Files of one section run at the same time and append to the same node.
+							// XmlDocument is not thread-safe, so all changes to it are locked on the
+							// document.
 							lock (xmlDoc)
 							foreach (XmlNode fragmentSection in fragmentSections)
 							{
@@ -148,13 +151,7 @@ namespace BrisaLio.Core.Configuration
 										foreach (XmlAttribute attr in attrs)
 											node.SetAttribute(attr.Name, attr.Value);
 
-									// Files of one section run at the same time and append to the
-									// same node. XmlDocument is not thread-safe, so all changes to
-									// it are locked on the document.
-									lock (xmlDoc)
-									{
-										sectionNode.AppendChild(node);
-									}
+									sectionNode.AppendChild(node);
 								}
 							}
 						}

@@ -165,15 +165,7 @@ namespace QuataVik.NewExtLogic
 				_activePropojkaRequestCoordinator.Register(new ActivePropojkaRequest(
 					req.IdPropojkaRequest,
 					(abortCommand, cancellationToken) =>
-						CompleteRequestAsync(
-							commandData.CompleteRequestEp,
-							req.IdPropojkaRequest,
-							signedEnvelope: null,
-							endpoint: null,
-							signatureSettings: null,
-							abortCommand: abortCommand,
-							cancellationToken: cancellationToken
-						)
+						AbortRequestAsync(commandData.CompleteRequestEp, req.IdPropojkaRequest, abortCommand, cancellationToken)
 				));
 
 				// --- 2) Tell UI to select certificate ---
@@ -195,14 +187,7 @@ namespace QuataVik.NewExtLogic
 
 					// The abort is reported to the service before returning, so the request is
 					// closed out with a reason code rather than left pending.
-					await CompleteRequestAsync(
-						commandData.CompleteRequestEp,
-						requestId,
-						signedEnvelope: null,
-						endpoint: null,
-						signatureSettings: null,
-						abortCommand: abortCommand
-					);
+					await AbortRequestAsync(commandData.CompleteRequestEp, requestId, abortCommand);
 
 					_runtimeHost.SetComplete(false);
 					return false;
@@ -234,13 +219,10 @@ namespace QuataVik.NewExtLogic
 				{
 					logger.Error(signEx, "Failed to sign XML envelope.");
 					_runtimeHost.WriteLogItemStatus(LogFlag.Error);
-					await CompleteRequestAsync(
+					await AbortRequestAsync(
 						commandData.CompleteRequestEp,
 						requestId,
-						signedEnvelope: null,
-						endpoint: null,
-						signatureSettings: null,
-						abortCommand: new PropojkaAbortCommand(
+						new PropojkaAbortCommand(
 							"EXT_ERROR_SIGN",
 							"Failed to sign XML envelope."
 						)
@@ -427,6 +409,14 @@ namespace QuataVik.NewExtLogic
 				return null;
 			}
 		}
+
+		/// <summary>
+		/// Closes the request out with the abort's reason code and no envelope, endpoint or settings.
+		/// </summary>
+		private Task<bool> AbortRequestAsync(string completeUrl, Guid idRequest, PropojkaAbortCommand abortCommand,
+			CancellationToken cancellationToken = default) =>
+			CompleteRequestAsync(completeUrl, idRequest, signedEnvelope: null, endpoint: null, signatureSettings: null,
+				abortCommand: abortCommand, cancellationToken: cancellationToken);
 
 		private async Task<bool> CompleteRequestAsync(
 			string completeUrl,

@@ -977,7 +977,7 @@ public class S3BrowserViewModel : ViewModelBase
             var existsLocal = localDirNames.Contains(dirName);
             var childFull = BuildChildFullPath(prefix, dirName);
 
-            var vm = CreateCompareFolderNode(dirName, childFull, nodePrefix);
+            var vm = CreateCompareFolderNode(dirName, childFull);
 
             if (existsRemote && existsLocal)
             {
@@ -1053,7 +1053,7 @@ public class S3BrowserViewModel : ViewModelBase
         }
     }
 
-    private S3NodeViewModel CreateCompareFolderNode(string name, string fullPath, string nodePrefix)
+    private S3NodeViewModel CreateCompareFolderNode(string name, string fullPath)
     {
         return new S3NodeViewModel(true, name, fullPath, fullPath, OnExpandLoadAsync, false)
         {

@@ -477,7 +477,6 @@ public partial class DeviceService : IDeviceService
         else
         {
             if (_componentForPort == null || !_componentForPort.ContainsKey(sdkport)) return;
-            num = _componentForPort.Where((c => c.Key == sdkport)).Select((c => c.Value.CurrentConnection.SDKPort)).FirstOrDefault();
             _componentForPort.TryRemove(sdkport, out IVideoGridItem? _);
         }
     }

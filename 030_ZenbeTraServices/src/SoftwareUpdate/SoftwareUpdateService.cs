@@ -124,11 +124,6 @@ namespace ZenbeTra.Services.SoftwareUpdate
 
             using var webClient = new WebClient();
 
-            if (File.Exists(infoPath))
-            {
-                File.Delete(infoPath);
-            }
-
             if (Directory.Exists(downloadFolder))
             {
                 Directory.Delete(downloadFolder, true);

@@ -195,10 +195,6 @@ namespace ZenbeTra.Controls
                     }
                     // A Reset release is handled here. Every other direction's release is passed
                     // to the previous stop command, if there is one.
-                    if (o != PTZCommand.Reset)
-                    {
-                        previousStop?.Execute(o).Subscribe();
-                    }
                     if(o== PTZCommand.Reset)
                     {
                         Cv.IsEnabled = false;
@@ -206,6 +202,10 @@ namespace ZenbeTra.Controls
                         // the control. The panel stays disabled until something assigns a .png
                         // icon.
                         Cv.PTZButtonIcon = new Uri("avares://ZenbeTra.Controls/Resources/PTZControl/Loading.gif");
+                    }
+                    else
+                    {
+                        previousStop?.Execute(o).Subscribe();
                     }
                     return System.Reactive.Unit.Default;
                 },outputScheduler: RxApp.MainThreadScheduler);
