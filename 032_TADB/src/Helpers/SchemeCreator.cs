@@ -182,8 +182,8 @@ public static class SchemeCreator
               .HasColumnName("orgId")
               .IsRequired();
 
-        // With a database default of true, EF treats a false value as unset and omits it on
-        // insert, so a new row saved with IsEnabled false is stored as true.
+        // With a database default of true, EF takes true as the unset value, so a false value is
+        // sent on insert and a new row saved with IsEnabled false is stored as false.
         entity.Property(e => e.IsEnabled)
               .HasColumnName("isEnabled")
               .IsRequired()
@@ -228,7 +228,7 @@ public static class SchemeCreator
               .HasColumnName("certId")
               .IsRequired();
 
-        // Same default caveat as auto import: inserting with IsEnabled false still stores true.
+        // Same default as auto import: inserting with IsEnabled false stores false.
         entity.Property(e => e.IsEnabled)
               .HasColumnName("isEnabled")
               .IsRequired()
