@@ -59,9 +59,10 @@ public class FsFolderWatcherFactory(
                         break;
                     }
 
-                    // Blocks the event thread; cancellation here throws inside the handler, not in
-                    // CreateWatcher, so its catch below does not see it.
-                    Task.Delay(_autoImportConfig.LockFileCheck.TimeBetweenCheck, cancellationToken).Wait(cancellationToken);
+                    // Blocks the event thread; a cancelled token ends the wait and the file is
+                    // skipped without throwing inside the handler.
+                    if (cancellationToken.WaitHandle.WaitOne(_autoImportConfig.LockFileCheck.TimeBetweenCheck))
+                        return;
                     waitCount++;
                 }
 
