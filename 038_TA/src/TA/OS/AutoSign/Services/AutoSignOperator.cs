@@ -49,9 +49,8 @@ namespace TA.OS.AutoSign.Services
                 using (autoImportInfo)
                 {
                     autoImportInfo.CancellationTokenSource.Cancel(true);
-                    // A worker that ends through cancellation makes this await throw; only
-                    // ObjectDisposedException is caught below, so other exceptions skip the
-                    // removal and leave the entry in place.
+                    // A worker that ends through cancellation makes this await throw; such
+                    // exceptions are caught and logged below, so the removal still runs.
                     await autoImportInfo.StartOperationTask;
                 }
             }
@@ -59,6 +58,11 @@ namespace TA.OS.AutoSign.Services
             {
                 _logger.LogWarning(
                     $"Объект обработки автоподписи был удален ранее но остался в описании. Объект работал для организации с id [{orgId}]");
+            }
+            catch (Exception e)
+            {
+                _logger.LogWarning(e,
+                    $"Обработка автоподписи завершилась с исключением для организации с id [{orgId}]");
             }
 
             // Runs after a caught ObjectDisposedException too, so an entry whose objects were
@@ -110,10 +114,18 @@ namespace TA.OS.AutoSign.Services
                     WorkerToken = cancellationTokenNew
                 }
             );
-            // When the id already exists, the new worker is already running but is not stored, and
-            // its scope and token source are never disposed here.
+            // When the id already exists, the new worker is already running but is not stored, so
+            // it is cancelled and its scope and token source are disposed once it finishes.
             if (!addResult)
+            {
                 _logger.LogError($"Не удалось запустить процесс автоподписи для организации [{orgData.Id}]");
+                cts.Cancel();
+                taskStart.ContinueWith(_ =>
+                {
+                    cts.Dispose();
+                    scope.Dispose();
+                }, TaskScheduler.Default);
+            }
         }
     }
 }
