@@ -40,9 +40,8 @@ public class AutoSignWorker : IAutoSignWorker
     //Перечень переменных
     private IPerformCommandsArgs _performArgs;
     /// <summary>
-    /// Counts server-type errors across all runs of this instance and is never reset, so the limit
-    /// is cumulative rather than consecutive. With MaxServerErrorForOneOrg = 3, the third error
-    /// stops signing even if successful runs came in between.
+    /// Counts server-type errors since the last successful run; a successful run resets it, so the
+    /// limit is consecutive. With MaxServerErrorForOneOrg = 3, the third error in a row stops signing.
     /// </summary>
     private int _osServerErrorCount = 0;
 
@@ -145,6 +144,7 @@ public class AutoSignWorker : IAutoSignWorker
             _logger.LogTrace($"Вызываем обработку PerformCommands для организации с id=[{_operateOrgData.Id}]");
             
             await _performCommands.LaunchPerformCommands(_performArgs);
+            _osServerErrorCount = 0;
             
             _logger.LogTrace($"Обработка PerformCommands для организации с id=[{_operateOrgData.Id}] закончена");
         }
