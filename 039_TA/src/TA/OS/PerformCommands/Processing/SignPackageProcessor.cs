@@ -123,10 +123,11 @@ public class SignPackageProcessor : ISignPackageProcessor
         IPerformCommandsArgs performCommandsArgs)
     {
         var result = new List<SignImageOut>();
-        // The same input stream is reused for every certificate; each handler receives it in
-        // whatever position the previous one left it.
+        // The same input stream is reused for every certificate; it is rewound before each one, and
+        // the handlers leave it open for the next.
         foreach (var certInfo in certParams)
         {
+            input?.Seek(0, SeekOrigin.Begin);
             var res = new SignImageOut()
             {
                 SignType = baseDto.SignType,
@@ -244,15 +245,12 @@ public class SignPackageProcessor : ISignPackageProcessor
             Content = input
         };
         ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.MrSignAttach;
-        // Disposing dto may also dispose the shared input stream, which is used again for later
-        // certificates and disposed once more in ProcessPackage.
-        using (dto)
-        {
-            // The result is disposed at the end of this block, so its sign_content stream has to
-            // be fully consumed by HandleStreamContentResponse first.
-            using var mrSignAttachResult = await _agentCommandHandler.ExecuteCommand(MethodNames.MrSignAttach, dto, packageChainId, packageId, !isInputAsDownload);
-            await HandleStreamContentResponse(res, mrSignAttachResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
-        }
+        // dto is not disposed: its stream is the shared input, used again for later certificates
+        // and disposed in ProcessPackage.
+        // The result is disposed at the end of this method, so its sign_content stream has to be
+        // fully consumed by HandleStreamContentResponse first.
+        using var mrSignAttachResult = await _agentCommandHandler.ExecuteCommand(MethodNames.MrSignAttach, dto, packageChainId, packageId, !isInputAsDownload);
+        await HandleStreamContentResponse(res, mrSignAttachResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
     }
 
     private async Task HandleSignHash(Guid packageChainId, Guid packageId, string input, CertificateDTO certInfo, SignImageOut res)
@@ -274,14 +272,11 @@ public class SignPackageProcessor : ISignPackageProcessor
             ContentB64 = input
         };
         ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.SignSoap;
-        using (dto)
-        {
-            // The signers come from the certificate, not the thumbprint, and are sent as a JSON
-            // string.
-            dto.XmlSigners = JsonSerializer.Serialize(ConvertXmlSigners(certInfo.XmlSigners));
-            using var soapSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignSoap, dto, packageChainId, packageId, !isInputAsDownload);
-            await HandleStreamContentResponse(res, soapSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
-        }
+        // The signers come from the certificate, not the thumbprint, and are sent as a JSON
+        // string.
+        dto.XmlSigners = JsonSerializer.Serialize(ConvertXmlSigners(certInfo.XmlSigners));
+        using var soapSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignSoap, dto, packageChainId, packageId, !isInputAsDownload);
+        await HandleStreamContentResponse(res, soapSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
     }
 
     /// <summary>
@@ -317,11 +312,8 @@ public class SignPackageProcessor : ISignPackageProcessor
             ContentB64 = input
         };
         ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.SignXml;
-        using (dto)
-        {
-            using var xmlSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignXml, dto, packageChainId, packageId, !isInputAsDownload);
-            await HandleStreamContentResponse(res, xmlSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
-        }
+        using var xmlSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignXml, dto, packageChainId, packageId, !isInputAsDownload);
+        await HandleStreamContentResponse(res, xmlSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
     }
 
     private async Task HandleSignXades(Guid packageChainId, Guid packageId, Stream input, CertificateDTO certInfo, SignImageOut res, string sessionId, bool isInputAsDownload, IPerformCommandsArgs performCommandsArgs)
@@ -333,11 +325,8 @@ public class SignPackageProcessor : ISignPackageProcessor
             ContentToSign = input
         };
         ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.SignXades;
-        using (dto)
-        {
-            using var xadesSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignXades, dto, packageChainId, packageId, !isInputAsDownload);
-            await HandleStreamContentResponse(res, xadesSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
-        }
+        using var xadesSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignXades, dto, packageChainId, packageId, !isInputAsDownload);
+        await HandleStreamContentResponse(res, xadesSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
     }
 
     /// <summary>
