@@ -294,7 +294,7 @@ public class AutoSignService : IAutoSignService
                 throw new OrgNotFoundException("Организация не найдена", orgId);
             }
 
-            autoSignSettings.IsEnabled = !isEnabled;
+            autoSignSettings.IsEnabled = isEnabled;
 
             // The change is saved before auto-sign is started or stopped, so the running state
             // follows what is stored.
