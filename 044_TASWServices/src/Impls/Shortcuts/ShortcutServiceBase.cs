@@ -59,9 +59,9 @@ namespace TA.SW.Services.Impls.Shortcuts
         private int? GetShortcutVersion(string shortcutFile)
         {
             var iconFullPath = GetIconPath(shortcutFile);
-            // The version is the second dot-separated part of the icon path, e.g. "icon.3.png"
+            // The version is the next-to-last dot-separated part of the icon file name, e.g. "icon.3.png"
             // gives 3. Fewer than three parts, or a part that is not a number, gives null.
-            var iconNameParts = iconFullPath.Split('.');
+            var iconNameParts = Path.GetFileName(iconFullPath).Split('.');
             if (iconNameParts.Length <= 2)
             {
                 return null;
@@ -69,7 +69,7 @@ namespace TA.SW.Services.Impls.Shortcuts
 
             try
             {
-                return Convert.ToInt32(iconNameParts[1]);
+                return Convert.ToInt32(iconNameParts[iconNameParts.Length - 2]);
             }
             catch
             {
