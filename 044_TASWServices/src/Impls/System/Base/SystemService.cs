@@ -134,10 +134,9 @@ namespace TA.SW.Services.Impls.System.Base
                         }
 
                         Logger.LogInformation("Получение сертификатов успешно завершено");
-                        // The projection is lazy: the store is read and filtered when the caller
-                        // enumerates, which may be after the scope has ended and outside this try
-                        // block.
-                        return result.Select(tx => ConvertCertToOutput(tx, certValidator));
+                        // The projection is materialized here, so the store is read and filtered
+                        // while the scope is alive and inside this try block.
+                        return result.Select(tx => ConvertCertToOutput(tx, certValidator)).ToList();
                     });
             }
             catch (Exception e)
