@@ -52,11 +52,12 @@ public class AdditionalCertParams
     /// <param name="nameOfStorage">В каком хранилище будет осуществлен поиск сертификата</param>
     public AdditionalCertParams(string nameOfStorage)
     {
-        // CheckTimeValidity and OnlyGost are not set here, so they keep the bool default of false.
-        // This differs from the parameterless constructor.
+        // OnlyGost is not set here, so it keeps the bool default of false.
+        // This matches the parameterless constructor.
         CheckChain = true;
         CheckCrl = false;
         NameOfStorage = nameOfStorage;
+        CheckTimeValidity = true;
     }
 
     /// <summary>
