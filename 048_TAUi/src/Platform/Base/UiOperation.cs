@@ -25,7 +25,7 @@ public abstract class UiOperation : IUiOperation
     protected readonly Microsoft.Extensions.Logging.ILogger Logger;
     /// <summary>
     /// This queue is filled on the UI thread and drained by the loop started in the constructor. It
-    /// is a plain Queue with no lock.
+    /// is a plain Queue guarded by a lock on itself.
     /// </summary>
     private readonly Queue<TA.Ui.Window.Notifications.View.Notification> _notificationsQueue = new();
     /// <summary>
@@ -155,7 +155,10 @@ public abstract class UiOperation : IUiOperation
                 };
 
             notification.AddCloseEvent();
-            _notificationsQueue.Enqueue(notification);
+            lock (_notificationsQueue)
+            {
+                _notificationsQueue.Enqueue(notification);
+            }
         }
         catch (Exception e)
         {
@@ -169,8 +172,12 @@ public abstract class UiOperation : IUiOperation
         {
             // Checks the queue every 100 ms. An empty queue just loops again.
             await Task.Delay(100);
-            if (!_notificationsQueue.Any()) continue;
-            var notification = _notificationsQueue.Dequeue();
+            TA.Ui.Window.Notifications.View.Notification notification;
+            lock (_notificationsQueue)
+            {
+                if (!_notificationsQueue.Any()) continue;
+                notification = _notificationsQueue.Dequeue();
+            }
 
             Logger.LogInformation("Проверяем текущий поток для показа уведомления");
             if(Dispatcher.UIThread.CheckAccess())
