@@ -1488,6 +1488,8 @@ namespace AspNetCoreGeneratedDocument
                     editorState.selectedIndices.clear();
                     requestRender();
                 }
+            } else if (e.target && (e.target.tagName === 'INPUT' || e.target.tagName === 'TEXTAREA')) {
+                /* Let text fields handle their own typing and arrow keys */
             } else if (e.key === '+' || e.key === '=') {
                 /* Zoom In */
                 e.preventDefault();
@@ -1756,6 +1758,9 @@ namespace AspNetCoreGeneratedDocument
             }
             editorState.targetIndex = 0;
             editorState.selectedIndices.clear();
+            editorState.undoStack = [];
+            editorState.redoStack = [];
+            updateHistoryButtons();
             
             // Trigger device dropdown reload
             var deviceDropDown = $(""#deviceHighlightSelector"").data(""kendoDropDownList"");
@@ -2028,6 +2033,9 @@ namespace AspNetCoreGeneratedDocument
                 var originalIdx = segment[k];
                 if (newPositions[k]) {
                     editorState.coords[originalIdx] = newPositions[k];
+                    if (editorState.originalCoords && editorState.originalCoords[originalIdx]) {
+                        editorState.originalCoords[originalIdx] = JSON.parse(JSON.stringify(newPositions[k]));
+                    }
                 }
             }
         });
