@@ -560,15 +560,14 @@ public class ModelExportController : Controller
             // Reduce multiplier if needed to fit within bounds
             if (testRangeX > maxIndex)
             {
-                // X is checked first and Y second. When both exceed the limit, the Y value
-                // overwrites the X value, so the result fits Y; X may still be wider than
-                // maxIndex.
+                // X is checked first and Y second. When both exceed the limit, the smaller
+                // multiplier is kept, so both X and Y fit within maxIndex.
                 multiplier = maxIndex / normRangeX;
             }
 
             if (testRangeY > maxIndex)
             {
-                multiplier = maxIndex / normRangeY;
+                multiplier = Math.Min(multiplier, maxIndex / normRangeY);
             }
 
             // Apply multiplier to normalized coordinates
@@ -594,9 +593,10 @@ public class ModelExportController : Controller
 
                 if (alreadyExists)
                 {
-                    // A colliding pixel keeps the absolute index i+1+deviceIndex even in manual
-                    // mode. Only non-colliding pixels are re-based to 1 below.
-                    collisions.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = i + 1 + deviceIndex });
+                    // A colliding pixel gets the same index numbering as non-colliding pixels,
+                    // re-based to 1 in manual mode.
+                    int collisionIndex = (settings.MacAddress == "__MANUAL__" || settings.ManualStart.HasValue) ? i + 1 : i + 1 + deviceIndex;
+                    collisions.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = collisionIndex });
                 }
                 else
                 {
