@@ -300,6 +300,8 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
             {
                 // When the name and colon ran past the end of the previous chunk, the characters
                 // that spilled over are skipped here first.
+                var propertyOffset = parseInfo.PropertyOffset;
+                var chunkStr = bufferStr;
                 if (parseInfo.PropertyOffset > 0)
                 {
                     bufferStr = bufferStr[parseInfo.PropertyOffset..];
@@ -312,9 +314,9 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
                     bufferStr.NonEscapedIndexOf('"') < 0 ? bufferStr : bufferStr[..firstQuoteIndex]);
                 if (firstQuoteIndex >= 0)
                 {
-                    parseInfo.PropertyIndexData.Last().End = firstQuoteIndex + iteration * bufferSize + 1; //To exclude final quote
+                    parseInfo.PropertyIndexData.Last().End = firstQuoteIndex + propertyOffset + iteration * bufferSize + 1; //To exclude final quote
                     propertyEnded = true;
-                    WriteToCleanJson(bufferStr, ++firstQuoteIndex, bufferStr.Length, iteration, parseInfo);
+                    WriteToCleanJson(chunkStr, firstQuoteIndex + propertyOffset + 1, chunkStr.Length, iteration, parseInfo);
                 }
             }
             else
@@ -382,7 +384,7 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
                         var offset = firstQuoteIndex + 1; // One quotation mark
                         propertyEnded = await WritePartial(bufferStr, offset, iteration, parseInfo, writer);
                     }
-                    else if (propertyName.EndsWith(quotedStr, StringComparison.InvariantCultureIgnoreCase))
+                    else if (propertyName.Equals(tornPropertyPartial + quotedStr, StringComparison.InvariantCultureIgnoreCase))
                     {
                         propertyStarted = true;
 
@@ -396,11 +398,19 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
                             var lastNonEscapedQuote = parseInfo.CleanJson.LastNonEscapedIndexOf('"');
                             // The first part of the name and its opening quote were already
                             // written to CleanJson and are cut off here.
-                            parseInfo.CleanJson = parseInfo.CleanJson[..(lastNonEscapedQuote - 1)];
+                            parseInfo.CleanJson = parseInfo.CleanJson[..lastNonEscapedQuote];
                         }
 
                         var offset = firstQuoteIndex + 1; // One quotation mark
                         propertyEnded = await WritePartial(bufferStr, offset, iteration, parseInfo, writer);
+                    }
+                    else
+                    {
+                        var lastQuoteIndex = bufferStr.LastNonEscapedIndexOf('"');
+                        tornPropertyPartial = lastQuoteIndex != bufferStr.Length - 1 ? bufferStr[(lastQuoteIndex + 1)..] : string.Empty;
+                        WriteToCleanJson(bufferStr, 0, bufferStr.Length, iteration, parseInfo);
+                        tornPropertyDetected = string.IsNullOrEmpty(tornPropertyPartial) ||
+                                propertyName.StartsWith(tornPropertyPartial, StringComparison.InvariantCultureIgnoreCase);
                     }
                 }
                 else
@@ -445,9 +455,9 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
         var base64PropertyDataQuoteIndex = localBufferData.NonEscapedIndexOf('"');
 
         // If no closing quote is in this chunk, the whole rest is value data and the read
-        // continues into the next chunk. The value 0 also means an empty string, which is handled
-        // the same way.
-        if (base64PropertyDataQuoteIndex <= 0)
+        // continues into the next chunk. The value 0 means an empty string, which ends the value
+        // at once.
+        if (base64PropertyDataQuoteIndex < 0)
         {
             await writer.WriteAsync(localBufferData);
             return false;
