@@ -119,7 +119,7 @@ public class DataCollector : Service.DataCollector
 
         var admin = new UserInSystemInfo
         {
-            IsUserAdmin = uidKit.Output == "0",
+            IsUserAdmin = uidKit.Output.Trim() == "0",
             UserName = _processRunner.RunBashCommand("echo $USER").Output.Trim(),
         };
 
@@ -273,11 +273,12 @@ public class DataCollector : Service.DataCollector
     }
 
     /// <summary>
-    /// df -H uses SI suffixes such as "G", "M" and "k"; any other suffix, such as "T", throws.
+    /// df -H uses SI suffixes such as "T", "G", "M" and "k"; any other suffix throws.
     /// </summary>
     private static ByteSizeLib.ByteSize GetByteSize(string value)
     {
-        if (value.Contains("G")) return ByteSizeLib.ByteSize.FromGigaBytes(double.Parse(value.Replace("G", string.Empty)));
+        if (value.Contains("T")) return ByteSizeLib.ByteSize.FromTeraBytes(double.Parse(value.Replace("T", string.Empty)));
+        else if (value.Contains("G")) return ByteSizeLib.ByteSize.FromGigaBytes(double.Parse(value.Replace("G", string.Empty)));
         else if (value.Contains("M")) return ByteSizeLib.ByteSize.FromMegaBytes(double.Parse(value.Replace("M", string.Empty)));
         else if (value.Contains("k")) return ByteSizeLib.ByteSize.FromKiloBytes(double.Parse(value.Replace("k", string.Empty)));
         else if (value.Contains("B")) return ByteSizeLib.ByteSize.FromBytes(double.Parse(value.Replace("B", string.Empty)));
