@@ -525,7 +525,7 @@ namespace Telbenix.SystemData.Service.Windows
                     Name = rawData.DisplayName,
                     Version = GetVersion(path, rawData.DisplayName),
                     LastOperateDate = rawData.TimeStamp ?? DateTime.Now,
-                    RunCommand = rawData.PathToSignedProductExe,
+                    RunCommand = path,
                     ProductState = rawData.ProductState
                 };
                 ParseRealTimeStatus(antivirusInfo);
