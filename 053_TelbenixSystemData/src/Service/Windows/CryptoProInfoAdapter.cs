@@ -226,7 +226,7 @@ public class CryptoProInfoAdapter : ICryptoProInfoAdapter, ITokenLibHandler
             }
 
             using (RegistryKey subdomainsRegistryKey =
-                   Registry.LocalMachine.OpenSubKey(subKey))
+                   Registry.LocalMachine.OpenSubKey(subKey, true))
             {
                 if (subdomainsRegistryKey == null)
                 {
