@@ -91,9 +91,9 @@ namespace IxdeTro.CryptoProviders.CryptOperations
                         , IntPtr.Zero, out providerHandle, out CryptKeySpec keySpec, out bool fCallerFreeProv, _tokenLogon))
                     throw new PrivateKeyNotFoundException(_cryptoNativeApi.GetLastError).LogException(_logger);
 
-                // The handle is wrapped with ownership false, so disposing it here never releases
-                // the provider.
-                using var hProv = new SafeCryptProvHandle(providerHandle, false);
+                // The handle is owned only when the caller must free the provider, so disposing it
+                // here releases the provider in that case.
+                using var hProv = new SafeCryptProvHandle(providerHandle, fCallerFreeProv);
 
                 #endregion
 
