@@ -266,6 +266,7 @@ internal class StoragesInfoHelper
                 // The buffer is reused for each record, so it is cleared to remove the previous
                 // record's terminators and text.
                 Array.Clear(readersContainer, 0, readersContainer.Length);
+                readersContainerSize = readersContainer.Length;
             }
 
             return serialsInfo;
