@@ -113,10 +113,10 @@ namespace IxdeTro.CryptoProviders.SignOperations
                         cancellationToken.Check(_logger);
 
                         // The whole content is held in memory; for example, a 100 MB stream
-                        // allocates a 100 MB array. A single Read may return fewer bytes, so only
-                        // count bytes are hashed.
+                        // allocates a 100 MB array. Reads repeat until the array is full or the
+                        // stream ends, and count bytes are hashed.
                         byte[] toSign = new byte[contentToSign.Length];
-                        var count = contentToSign.Read(toSign, 0, toSign.Length);
+                        int count = contentToSign.ReadAtLeast(toSign, toSign.Length, throwOnEndOfStream: false);
                         
                         if (!_cryptoNativeApi.CryptHashData(hHash, toSign, count, 0))
                         {
