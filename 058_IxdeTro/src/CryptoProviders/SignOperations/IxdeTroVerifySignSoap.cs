@@ -284,6 +284,40 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
                             throw new TxArgumentException("Хэши не совпадают").LogException(_logger);
                         }
 
+                        foreach (XmlNode otherRef in signedInfoNode.SelectNodes("xmldsig:Reference", nsMgr).Cast<XmlNode>().Skip(1))
+                        {
+                            var otherUri = otherRef.Attributes?["URI"]?.InnerText;
+                            var otherHashNode = otherRef.SelectSingleNode("xmldsig:DigestValue", nsMgr);
+                            if (string.IsNullOrEmpty(otherUri) || otherHashNode == null)
+                            {
+                                throw new TxArgumentException("Не удалось найти хэш данных в документе")
+                                    .LogException(_logger);
+                            }
+
+                            var otherNodes = elRoot.SelectNodes(
+                                $"//*[@*[translate(local-name(), 'ID', 'id') = 'id'] = {ToXPathLiteral(otherUri.Substring(1))}]", nsMgr);
+                            if (otherNodes is { Count: > 1 })
+                            {
+                                throw new TxArgumentException("Найдено несколько элементов с одинаковым идентификатором")
+                                    .LogException(_logger);
+                            }
+
+                            if (otherNodes == null || otherNodes.Count == 0)
+                            {
+                                throw new TxArgumentException("Не удалось найти содержимое в документе")
+                                    .LogException(_logger);
+                            }
+
+                            var otherDoc = new XmlDocument { PreserveWhitespace = true };
+                            otherDoc.LoadXml(otherNodes[0].OuterXml);
+                            byte[] otherHash =
+                                cryptHelper.CalculateBodyHash(otherDoc, XmlDocType.Soap, objCrypPar.HashAlgorithm, cancellationToken);
+                            if (!Convert.ToBase64String(otherHash).Equals(otherHashNode.InnerText))
+                            {
+                                throw new TxArgumentException("Хэши не совпадают").LogException(_logger);
+                            }
+                        }
+
                         //рассчитываем хэш для полученной SignedInfo секции
                         var signedInfoDoc = new XmlDocument { PreserveWhitespace = true };
                         // SignedInfo is imported into an empty document and then canonicalized
@@ -394,9 +428,11 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
         public byte[] signatureBytes;
         public Stream preparedNode;
         public string prefixesForTransform;
+        public List<(string hashValue, Stream preparedNode, string prefixesForTransform)> otherReferences;
 
         public void Deconstruct(out string hashValue, out byte[] certBytes, out byte[] signedInfoCanonicBytes,
-            out byte[] signatureBytes, out Stream preparedNode, out string prefixesForTransform)
+            out byte[] signatureBytes, out Stream preparedNode, out string prefixesForTransform,
+            out List<(string hashValue, Stream preparedNode, string prefixesForTransform)> otherReferences)
         {
             hashValue = this.hashValue;
             certBytes = this.certBytes;
@@ -404,6 +440,7 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
             signatureBytes = this.signatureBytes;
             preparedNode = this.preparedNode;
             prefixesForTransform = this.prefixesForTransform;
+            otherReferences = this.otherReferences;
         }
     }
 
@@ -546,6 +583,40 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
             var fileForSaveHash = tempFileHelper.MakeTempStream();
             var prefixesForTransform =
                 SignatureHelper.PrepareElementForTransform(context, XmlDocType.Soap, fileForSaveHash);
+            var otherReferences = new List<(string hashValue, Stream preparedNode, string prefixesForTransform)>();
+            foreach (var otherRef in signedInfoNode.XPathSelectElements("xmldsig:Reference", nsMgr).Skip(1))
+            {
+                var otherHashNode = otherRef.XPathSelectElement("xmldsig:DigestValue", nsMgr);
+                var otherUri = otherRef.Attribute("URI")?.Value;
+                if (otherHashNode == null || string.IsNullOrEmpty(otherUri))
+                {
+                    throw new TxArgumentException("Не удалось найти хэш данных в документе")
+                        .LogException(_logger);
+                }
+
+                var otherContexts = elRoot
+                    .XPathSelectElements($"//*[@*[translate(local-name(), 'ID', 'id') = 'id'] = {ToXPathLiteral(otherUri.Substring(1))}]", nsMgr)
+                    .Take(2)
+                    .ToList();
+                if (otherContexts.Count > 1)
+                {
+                    throw new TxArgumentException("Найдено несколько элементов с одинаковым идентификатором")
+                        .LogException(_logger);
+                }
+
+                if (otherContexts.Count == 0)
+                {
+                    throw new TxArgumentException("Не удалось найти данные по ссылке из подписи в документе")
+                        .LogException(_logger);
+                }
+
+                var otherStream = tempFileHelper.MakeTempStream();
+                var otherPrefixes =
+                    SignatureHelper.PrepareElementForTransform(otherContexts[0], XmlDocType.Soap, otherStream);
+                otherReferences.Add((HugeXmlHelper.ExtractNodeString(otherHashNode.Value, textNodesStream),
+                    otherStream, otherPrefixes));
+            }
+
             result.Add(new SignatureValues
             {
                 hashValue = hashValue,
@@ -553,7 +624,8 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
                 signedInfoCanonicBytes = bytes,
                 signatureBytes = signedData,
                 prefixesForTransform = prefixesForTransform,
-                preparedNode = fileForSaveHash
+                preparedNode = fileForSaveHash,
+                otherReferences = otherReferences
             });
         }
 
@@ -581,7 +653,7 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
             using var tempFileOwnerHelper = new TempFileOwnerHelper(_crossCryptoSettings.TempFilePath);
 
             var parsedSignatures = ExtractSignatureValues(tempStreamOuter, tempStreamInner, tempFileOwnerHelper, cancellationToken);
-            foreach (var (hashValue, certBytes, signedInfoCanonicBytes, signedData, preparedNode, prefixesForTransform) in
+            foreach (var (hashValue, certBytes, signedInfoCanonicBytes, signedData, preparedNode, prefixesForTransform, otherReferences) in
                      parsedSignatures)
             {
                 SafeCertContextHandle certHandle = _cryptHelper.CreateCertFromByteArray(certBytes);
@@ -619,6 +691,20 @@ internal class IxdeTroVerifySignSoap : IIxdeTroVerifySignSoap
                     if (!Convert.ToBase64String(localHash).Equals(hashValue))
                     {
                         throw new TxArgumentException("Хэши не совпадают").LogException(_logger);
+                    }
+
+                    foreach (var (otherHashValue, otherNode, otherPrefixes) in otherReferences)
+                    {
+                        var otherHash = _xDocXmlSignHelper.CalculateElementHash(
+                            prepared: otherNode,
+                            prefixesForTransform: otherPrefixes,
+                            type: XmlDocType.Soap,
+                            hashAlgorithm: objCrypPar.HashAlgorithm,
+                            tempStreamInner, cancellationToken: cancellationToken);
+                        if (!Convert.ToBase64String(otherHash).Equals(otherHashValue))
+                        {
+                            throw new TxArgumentException("Хэши не совпадают").LogException(_logger);
+                        }
                     }
 
                     cancellationToken.Check(_logger);
