@@ -80,11 +80,12 @@ internal class XDocSoapSigner : IXmlSign
 
         foreach (SoapXmlSigner signer in _signersList)
         {
-            // Signers sharing an Id share one element hash, so each distinct element is
-            // canonicalized and hashed only once.
-            if (_hashForId.ContainsKey(signer.Id) == false)
+            // Signers sharing an Id and a hash algorithm share one element hash, so each distinct
+            // element is canonicalized and hashed only once per algorithm.
+            signer.Certificate.CheckCertificate("сертификат в элементе " + signer.Id + " списка", _logger);
+            string hashKey = signer.Id + "|" + GetHashAlgorithm(signer);
+            if (_hashForId.ContainsKey(hashKey) == false)
             {
-                signer.Certificate.CheckCertificate("сертификат в элементе " + signer.Id + " списка", _logger);
                 cancellationToken.Check(_logger);
 
                 // ВНИМАНИЕ. здесь обрабатываем не сам документ, а его копию! см. ниже ↓↓↓
@@ -104,7 +105,7 @@ internal class XDocSoapSigner : IXmlSign
                     signer.Certificate.InnerHandle.DangerousGetHandle(),
                     textNodesStream: _textNodesStream,
                     cancellationToken: cancellationToken);
-                _hashForId[signer.Id] = hashForId;
+                _hashForId[hashKey] = hashForId;
             }
         }
 
@@ -150,6 +151,16 @@ internal class XDocSoapSigner : IXmlSign
 
     private Dictionary<string, byte[]> _hashForId = new Dictionary<string, byte[]>();
 
+    private static int GetHashAlgorithm(SoapXmlSigner signer)
+    {
+        CERT_CONTEXT cert = CertHelper
+            .CreateCertContextFromPtr(signer.Certificate.InnerHandle.DangerousGetHandle());
+        CERT_INFO certInfo = CertHelper.CreateCertInfoFromPtr(cert.pCertInfo);
+        var initializer = new CryptParamSelector();
+        initializer.InitializeCryptParams(certInfo);
+        return initializer.HashAlgorithm;
+    }
+
 
     /// <summary>
     /// Returns the hash of the canonicalized SignedInfo for one signer; the SignedInfo is kept by
@@ -181,7 +192,7 @@ internal class XDocSoapSigner : IXmlSign
 
             cancellationToken.Check(_logger);
 
-            (XElement signedInfoElem, string referenceId) = _xDocSignHelper.GetSignedInfo(_hashForId[signer.Id],
+            (XElement signedInfoElem, string referenceId) = _xDocSignHelper.GetSignedInfo(_hashForId[signer.Id + "|" + hashAlgorithm],
                 hashAlgorithm,
                 XmlDocType.Soap, signer,
                 isSingle);
