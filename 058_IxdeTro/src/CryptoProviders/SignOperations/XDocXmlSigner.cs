@@ -47,6 +47,8 @@ internal class XDocXmlSigner : IXmlSign
         _logger = logger;
         _xDocSignHelper = xDocSignHelper;
         _signInfoNodes = new XElement[_signers.Count];
+        _propsGuids = new string[_signers.Count];
+        _qualPropsElements = new XElement[_signers.Count];
     }
 
     public void Dispose()
@@ -76,7 +78,7 @@ internal class XDocXmlSigner : IXmlSign
         }
 
         // The root is prepared for transform into its own stream once, and that stream is hashed
-        // only for the first signer.
+        // again whenever a signer's hash algorithm differs from the previous one.
         _rootStream = _tempFilesHelper?.MakeTempStream() ?? new MemoryStream();
         _prefixesForTransform = SignatureHelper.PrepareElementForTransform(xmlContent,
             XmlDocType.Xml, _rootStream);
@@ -102,10 +104,10 @@ internal class XDocXmlSigner : IXmlSign
     private Stream _rootStream;
     private string _prefixesForTransform;
     private byte[] _rootHash;
+    private int _rootHashAlgorithm;
     private XElement[] _signInfoNodes;
-
-    private string _propsGuid;
-    private XElement _qualPropsElement;
+    private string[] _propsGuids;
+    private XElement[] _qualPropsElements;
 
     public byte[] GetHash(int signerIndex = 0, CancellationToken cancellationToken = default)
     {
@@ -127,10 +129,11 @@ internal class XDocXmlSigner : IXmlSign
             int hashAlgorithm = initializer.HashAlgorithm;
 
                     
-            // The root hash is computed once with the first signer's algorithm and reused for
-            // every signer after it.
-            if (_rootHash == null)
+            // The root hash is reused for following signers while their hash algorithm stays
+            // the same.
+            if (_rootHash == null || _rootHashAlgorithm != hashAlgorithm)
             {
+                _rootHashAlgorithm = hashAlgorithm;
                 _rootHash = _xDocSignHelper.CalculateElementHash(
                     _rootStream,
                     _prefixesForTransform,
@@ -147,10 +150,9 @@ internal class XDocXmlSigner : IXmlSign
             (var propsGuid, XElement xQualProps, XElement qualPropsElement) = _xDocSignHelper.CreateXmlQualifyingProperties(signer, certBytes,
                 XmlDocType.Xml, initializer.HashAlgorithm, _xmlDocument, cancellationToken);
                 
-            // These fields hold only the last GetHash call's values, and every SetSignature call
-            // uses them whatever its index.
-            _propsGuid = propsGuid;
-            _qualPropsElement = qualPropsElement;
+            // The values are kept per signer index so that each SetSignature call uses its own.
+            _propsGuids[signerIndex] = propsGuid;
+            _qualPropsElements[signerIndex] = qualPropsElement;
 
             XElement signedInfoElem =
                 _xDocSignHelper.GetSignedInfo(_rootHash, hashAlgorithm, XmlDocType.Xml,
@@ -192,7 +194,7 @@ internal class XDocXmlSigner : IXmlSign
                 _signers[signerIndex].Certificate.InnerHandle.DangerousGetHandle(),
                 _signInfoNodes[signerIndex], null, signature,
                 XmlDocType.Xml,
-                _signers[signerIndex], _qualPropsElement, _propsGuid);
+                _signers[signerIndex], _qualPropsElements[signerIndex], _propsGuids[signerIndex]);
 
             // The signature is appended as the last child of the root element.
             _xmlDocument!.Root!.Add(signatureElement);
