@@ -289,7 +289,7 @@ namespace IxdeTro.Helper
                             continue;
                         }
                         //данные потока закончились - перебираем оставшихся получателей
-                        if (offset < countRecipients)
+                        if (isRecipientInfoReceived && offset < countRecipients)
                         {
                             continue;
                         }
@@ -338,6 +338,10 @@ namespace IxdeTro.Helper
                             _cryptHelper.ProcessAllStreamByCryptMsgUpdate(msgHandle,
                                 encrData, cancellationToken);
                         }
+                    }
+                    catch (CancellationException)
+                    {
+                        throw;
                     }
                     catch (Exception ex)
                     {
