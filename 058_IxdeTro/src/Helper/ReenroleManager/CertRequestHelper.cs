@@ -165,7 +165,7 @@ namespace IxdeTro.Helper.ReenroleManager
                 case CspType.CryptoPro_GostR3410_2001:
                 case CspType.CryptoPro_GostR3410_2001_ProFile:
                 case CspType.VipNet_GostR3410_2001:
-                    return "1.2.643.2.2.21"; //GOST3411
+                    return "1.2.643.2.2.9"; //GOST3411
                 case CspType.CryptoPro_GostR3410_2012_256:
                 case CspType.VipNet_GostR3410_2012_256:
                     return "1.2.643.7.1.1.2.2"; //2012_256
