@@ -110,9 +110,9 @@ namespace IxdeTro.Helper.Static
             StringBuilder ekuSb = new StringBuilder();
             foreach (X509Extension ext in x509Cert2Info.Extensions)
             {
-                // Matches the extension by its friendly name rather than its OID value, so the
-                // result depends on the name the platform reports.
-                if (ext.Oid.FriendlyName == "Enhanced Key Usage")
+                // Matches the extension by its OID value, so the result does not depend on the
+                // name the platform reports.
+                if (ext.Oid.Value == "2.5.29.37")
                 {
                     var ekuExt = (X509EnhancedKeyUsageExtension)ext;
                     foreach (Oid item in ekuExt.EnhancedKeyUsages)
