@@ -180,30 +180,31 @@ namespace IxdeTro.Helper.Static
                                     // Cast to int: a single stored node must be smaller than 2 GB.
                                     int needReadBytes = (int)nodeAttribs[1];
                                     textNodesStream.Position = nodeAttribs[0];
+                                    var decoder = Encoding.UTF8.GetDecoder();
+                                    bool prevCR = false;
 
                                     while ((needReadBytes > 0) && (readedBytes = textNodesStream.Read(textNodeBuf, 0, Math.Min(textNodeBuf.Length, needReadBytes))) != 0)
                                     {
                                         cancellationToken.Check(logger);
 
                                         needReadBytes -= readedBytes;
-                                        var textNodeText = Encoding.UTF8.GetChars(textNodeBuf, 0, readedBytes);
+                                        var textNodeText = new char[decoder.GetCharCount(textNodeBuf, 0, readedBytes)];
+                                        decoder.GetChars(textNodeBuf, 0, readedBytes, textNodeText, 0);
                                         
                                         if (removeCR)
                                         {
                                             var textNodeTextL = new System.Collections.Generic.List<char>(textNodeText.Length);
                                            
-                                            // CR followed by LF is dropped, leaving the LF; a lone
+                                            // A CR LF pair becomes one LF; a lone
                                             // CR becomes LF. For example "a\r\nb\rc" becomes
                                             // "a\nb\nc".
                                             for (int pos = 0; pos < textNodeText.Length; ++pos)
                                             {
                                                 if (textNodeText[pos] == '\r')
-                                                {
-                                                    if (pos == textNodeText.Length - 1 || textNodeText[pos + 1] != '\n')
-                                                        textNodeTextL.Add('\n');
-                                                }
-                                                else
+                                                    textNodeTextL.Add('\n');
+                                                else if (!(prevCR && textNodeText[pos] == '\n'))
                                                     textNodeTextL.Add(textNodeText[pos]);
+                                                prevCR = textNodeText[pos] == '\r';
                                             }
 
                                             textNodeText = textNodeTextL.ToArray();
