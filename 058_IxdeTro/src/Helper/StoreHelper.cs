@@ -69,32 +69,41 @@ namespace IxdeTro.Helper
                 return StoreHandlerFunc(additionalCertParams.StoreLocation, additionalCertParams.NameOfStorage , store =>
                 {
                     var pBeginCert = IntPtr.Zero;
-                    while (true)
+                    try
                     {
-                        cancellationToken.Check(_logger);
-                        // Passing the previous context back makes the native enumerator free it,
-                        // so only the context current at exit needs an explicit free.
-                        pBeginCert = _cryptoNativeApi.CertEnumCertificatesInStore(store.DangerousGetHandle(), pBeginCert);
-                        if (pBeginCert.Equals(IntPtr.Zero))
-                            break;
-                        // The context is duplicated so the wrapper owns its own reference; the
-                        // enumeration pointer stays with the loop.
-                        var cert = _certFactory.Create(_cryptoNativeApi.CertDuplicateCertificateContext(pBeginCert));
-                        _logger.LogTrace($"Получили сертификат {cert.Thumbprint}"); 
-                        if (validator != null && !validator.TryValidate(cert, out string validationError))
+                        while (true)
                         {
+                            cancellationToken.Check(_logger);
+                            // Passing the previous context back makes the native enumerator free it,
+                            // so only the context current at exit needs an explicit free.
+                            pBeginCert = _cryptoNativeApi.CertEnumCertificatesInStore(store.DangerousGetHandle(), pBeginCert);
+                            if (pBeginCert.Equals(IntPtr.Zero))
+                                break;
+                            // The context is duplicated so the wrapper owns its own reference; the
+                            // enumeration pointer stays with the loop.
+                            var cert = _certFactory.Create(_cryptoNativeApi.CertDuplicateCertificateContext(pBeginCert));
+                            _logger.LogTrace($"Получили сертификат {cert.Thumbprint}"); 
+                            if (validator != null && !validator.TryValidate(cert, out string validationError))
+                            {
+                                cert.Dispose();
+                                continue;
+                            }
+                            if (cert.IsEqualToCertFindParam(certFindParam))
+                            {
+                                // Leaving the loop early stops the enumerator from freeing the current
+                                // context, so it is released here while the duplicate in the wrapper
+                                // lives on.
+                                _cryptoNativeApi.CertFreeCertificateContext(pBeginCert);
+                                pBeginCert = IntPtr.Zero;
+                                return cert;
+                            }
                             cert.Dispose();
-                            continue;
                         }
-                        if (cert.IsEqualToCertFindParam(certFindParam))
-                        {
-                            // Leaving the loop early stops the enumerator from freeing the current
-                            // context, so it is released here while the duplicate in the wrapper
-                            // lives on.
+                    }
+                    finally
+                    {
+                        if (!pBeginCert.Equals(IntPtr.Zero))
                             _cryptoNativeApi.CertFreeCertificateContext(pBeginCert);
-                            return cert;
-                        }
-                        cert.Dispose();
                     }
                     // Reached only when enumeration ends with no match; validator rejections and
                     // mismatches both count as not found.
@@ -332,11 +341,17 @@ namespace IxdeTro.Helper
             }
             catch (IxdeTroException e)
             {
+                hMsg.Dispose();
                 // These native error codes are mapped to InvalidMessageTypeException, which is
                 // what triggers the Base64 retry in the public overload.
                 if (e.CryptoErrorCode == -2146889724 || e.CryptoErrorCode == -2146881269 ||
                     e.CryptoErrorCode == -2146893783 || e.CryptoErrorCode == -2146893819)
                     throw new InvalidMessageTypeException(e.CryptoErrorCode);
+                throw;
+            }
+            catch
+            {
+                hMsg.Dispose();
                 throw;
             }
 
