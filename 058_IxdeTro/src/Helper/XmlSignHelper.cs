@@ -129,7 +129,8 @@ internal class XmlSignHelper : IXmlSignHelper
                 // change to signedInfo would invalidate the signature.
                 var signature = SignatureHelper.CalculateSignature(_cryptoNativeApi, hashHandle, canonicalizeBodySig, _logger);
                 
-                var result = CreateSignatureNode(signedInfo, signature, docType, certBody, certInfo, referenceId, qualProps, guidId);
+                var result = CreateSignatureNode(signedInfo, signature, docType, certBody,
+                    docType == XmlDocType.Soap && signer is not null ? signer : certInfo, referenceId, qualProps, guidId);
                 if (docType == XmlDocType.Soap)
                 {
                     // The Security block embeds the certificate as a BinarySecurityToken whose Id
@@ -165,9 +166,9 @@ internal class XmlSignHelper : IXmlSignHelper
         var bodyHash =
             CalculateBodyHash(sigNewFileImportXadesProperty, docType, hashAlgorithm, cancellationToken);
 
-        // GetAlgoMethod is destructured elsewhere as (signMethod, digestMethod); here its first
+        // GetAlgoMethod is destructured elsewhere as (signMethod, digestMethod); here its second
         // item is taken and written as a DigestMethod.
-        var digestMethodValue = SignatureHelper.GetAlgoMethod(hashAlgorithm).sigAlgOid;
+        var digestMethodValue = SignatureHelper.GetAlgoMethod(hashAlgorithm).Item2;
         var xml = new XmlDocument();
         var xadesReferenceNode = xml.CreateElement("Reference");
         xml.AppendChild(xadesReferenceNode);
@@ -208,7 +209,7 @@ internal class XmlSignHelper : IXmlSignHelper
         // ReSharper disable once IdentifierTypo
         const string xadesnamespaces = "http://uri.etsi.org/01903/v1.3.2#";
 
-        var digestMethodValue = SignatureHelper.GetAlgoMethod(hashAlgorithm).sigAlgOid;
+        var digestMethodValue = SignatureHelper.GetAlgoMethod(hashAlgorithm).Item2;
 
         using var ms = new MemoryStream(certBody);
         // The certificate digest covers the full DER encoding of the certificate, hashed with the
