@@ -94,8 +94,8 @@ namespace IxdeTro.Model.CertInfo
         }
 
         /// <summary>
-        /// The hash includes InnFl and PublicKeyBodyInBase64, which Equals ignores, and it takes
-        /// Eku as a raw string. Objects that are equal can therefore produce different hashes.
+        /// The hash covers only fields that Equals compares, and takes Eku by its trimmed length,
+        /// so objects that are equal produce the same hash.
         /// </summary>
         public override int GetHashCode()
         {
@@ -103,7 +103,6 @@ namespace IxdeTro.Model.CertInfo
             hash.Add(Cn);
             hash.Add(O);
             hash.Add(Inn);
-            hash.Add(InnFl);
             hash.Add(SerialNumber);
             hash.Add(NotBefore);
             hash.Add(NotAfter);
@@ -116,7 +115,7 @@ namespace IxdeTro.Model.CertInfo
             hash.Add(RootCn);
             hash.Add(Rns);
             hash.Add(RnsFss);
-            hash.Add(Eku);
+            hash.Add(Eku?.Trim().Length ?? 0);
             hash.Add(SurName);
             hash.Add(GivenName);
             hash.Add(Country);
@@ -128,7 +127,6 @@ namespace IxdeTro.Model.CertInfo
             hash.Add(Ogrn);
             hash.Add(Snils);
             hash.Add(IsFL63Cert);
-            hash.Add(PublicKeyBodyInBase64);
             hash.Add(PublicKeyOid);
             hash.Add(Email);
             hash.Add(CnReal);
