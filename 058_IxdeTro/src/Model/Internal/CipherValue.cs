@@ -124,8 +124,9 @@ public class CipherValue : IXmlSerializable
         // выделяем память для блоков
         byte[] transformBuffer = new byte[fromB64Transform.OutputBlockSize];
         // Each chunk is cut into 4-character base64 groups; a chunk whose length is not a multiple
-        // of 4 puts its leftover in a final block.
+        // of 4 carries its leftover to the next chunk, and the last chunk ends in a final block.
         char[] readBuffer = new char[32768];
+        byte[] carry = Array.Empty<byte>();
 
         // читаем значение из base64строки в писатель потока
         int read = reader.ReadValueChunk(readBuffer, 0, readBuffer.Length);
@@ -137,7 +138,10 @@ public class CipherValue : IXmlSerializable
             _checkCancelAction?.Invoke();
 
             // получаем блок
-            byte[] inputBlock = Encoding.ASCII.GetBytes(readBuffer, 0, read);
+            byte[] chunk = Encoding.ASCII.GetBytes(readBuffer, 0, read);
+            byte[] inputBlock = new byte[carry.Length + chunk.Length];
+            Buffer.BlockCopy(carry, 0, inputBlock, 0, carry.Length);
+            Buffer.BlockCopy(chunk, 0, inputBlock, carry.Length, chunk.Length);
 
             // читаем следующий блок
             read = reader.ReadValueChunk(readBuffer, 0, readBuffer.Length);
@@ -160,8 +164,13 @@ public class CipherValue : IXmlSerializable
                 inputOffset += 4;
             }
 
+            // остаток неполной группы переносим в следующий блок
+            if (read > 0)
+            {
+                carry = inputBlock[inputOffset..];
+            }
             // запишем финальный блок
-            if (inputOffset < inputBlock.Length)
+            else if (inputOffset < inputBlock.Length)
             {
                 byte[] finalBlock = fromB64Transform.TransformFinalBlock(inputBlock, inputOffset, inputBlock.Length - inputOffset);
                 _stream.Write(finalBlock, 0, finalBlock.Length);
