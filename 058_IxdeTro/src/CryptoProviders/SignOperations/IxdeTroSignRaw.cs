@@ -223,9 +223,8 @@ namespace IxdeTro.CryptoProviders.SignOperations
                         cancellationToken.Check(_logger);
 
                         byte[] toSign = new byte[contentToSign.Length];
-                        // The return value of Read is ignored, so a short read leaves trailing
-                        // zero bytes in the hash value.
-                        contentToSign.Read(toSign, 0, toSign.Length);
+                        // Reads repeat until the array is full or the stream ends.
+                        contentToSign.ReadAtLeast(toSign, toSign.Length, throwOnEndOfStream: false);
 
                         // The bytes are set directly as the hash value. A length that does not
                         // match the algorithm makes this call fail.
