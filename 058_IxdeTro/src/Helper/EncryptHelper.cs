@@ -68,17 +68,16 @@ internal class EncryptHelper : IEncryptHelper
                 IntPtr.Zero,
                 out var privateKeyInfo,
                 out _,
-                out _,
+                out var callerFreeProv,
                 _tokenLogon)
          || privateKeyInfo.IsZeroPtr())
         {
             throw LoggerHelper.LogException(new PrivateKeyNotFoundException(_cryptoNativeApi.GetLastError), _logger);
         }
 
-        // The second argument, false, is passed to SafeCryptProvHandle together with the handle
-        // from CryptAcquireCertificatePrivateKey. Disposing here relies on that flag matching who
-        // must free the provider.
-        using var senderCryptoProvHandle = new SafeCryptProvHandle(privateKeyInfo, false);
+        // The wrapper owns the provider only when the caller must free it, so disposing it here
+        // releases the provider in that case.
+        using var senderCryptoProvHandle = new SafeCryptProvHandle(privateKeyInfo, callerFreeProv);
         if (!_cryptoNativeApi.CryptGetUserKey(senderCryptoProvHandle,
                 CryptKeySpec.AT_KEYEXCHANGE,
                 out var senderKeyHandle))

@@ -73,7 +73,7 @@ namespace IxdeTro.CryptoProviders.SignOperations
                         IntPtr.Zero, 
                         out IntPtr hprov, 
                         out _, 
-                        out _,
+                        out bool fCallerFreeProv,
                         _tokenLogon) || hprov.IsZeroPtr())
                 {
                     throw new PrivateKeyNotFoundException(_cryptoNativeApi.GetLastError).LogException(_logger);
@@ -82,9 +82,9 @@ namespace IxdeTro.CryptoProviders.SignOperations
                 // missing key is reported first.
                 CertHelper.CheckSignCertificateExtended(certificate, _crossCryptoSettings, _logger);
 
-                // The second argument is false, and the wrapper disposes the provider when the
-                // block ends.
-                using (SafeCryptProvHandle hProv = new SafeCryptProvHandle(hprov, false))
+                // The wrapper owns the provider only when the caller must free it, and then
+                // releases it when the block ends.
+                using (SafeCryptProvHandle hProv = new SafeCryptProvHandle(hprov, fCallerFreeProv))
                 {
                     CERT_INFO certInfo = CertHelper.CreateCertInfoFromPtr(certContext.pCertInfo);
                     CryptParamSelector cryptParams = new CryptParamSelector();
@@ -194,14 +194,14 @@ namespace IxdeTro.CryptoProviders.SignOperations
                         IntPtr.Zero,
                         out IntPtr hprov,
                         out _,
-                        out _,
+                        out bool fCallerFreeProv,
                         _tokenLogon) || hprov.IsZeroPtr())
                 {
                     throw new PrivateKeyNotFoundException(_cryptoNativeApi.GetLastError).LogException(_logger);
                 }
                 CertHelper.CheckSignCertificateExtended(certificate, _crossCryptoSettings, _logger);
 
-                using (SafeCryptProvHandle hProv = new SafeCryptProvHandle(hprov, false))
+                using (SafeCryptProvHandle hProv = new SafeCryptProvHandle(hprov, fCallerFreeProv))
                 {
                     CERT_INFO certInfo = CertHelper.CreateCertInfoFromPtr(certContext.pCertInfo);
                     CryptParamSelector cryptParams = new CryptParamSelector();
