@@ -414,6 +414,57 @@ public class CryptoJobsTests : IClassFixture<CryptoJobsTests.Library>
     }
 
     [Fact]
+    public void SignXml_OfADocumentAboveTheInMemoryLimit_KeepsItsCyrillicText()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var text = "№" + new string('я', 600_000);
+        var document = Encoding.UTF8.GetBytes($"<?xml version=\"1.0\" encoding=\"utf-8\"?><doc><item>{text}</item></doc>");
+        using var signed = new MemoryStream();
+
+        _ixdeTro.Sign.Xml.Sign(new MemoryStream(document), signed, new IxdeTro.Interface.Data.XmlSigner { Certificate = certificate });
+
+        Assert.Contains($"<item>{text}</item>", Encoding.UTF8.GetString(signed.ToArray()));
+    }
+
+    [Fact]
+    public void VerifySoap_OfASignatureWithTwoReferences_RefusesAChangeBehindTheSecond()
+    {
+        var certificate = _ixdeTro.OpenStore(StoreLocation.CurrentUser).GetAllCertificates().Single();
+        var envelope = Encoding.UTF8.GetBytes(
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><S:Envelope xmlns:S=\"http://schemas.xmlsoap.org/soap/envelope/\" " +
+            "xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\"><S:Header>" +
+            "<wsu:Timestamp wsu:Id=\"ts\"><wsu:Created>2026-12-14T10:00:00Z</wsu:Created></wsu:Timestamp></S:Header>" +
+            "<S:Body wsu:Id=\"body\"><request>42</request></S:Body></S:Envelope>");
+        var ds = new System.Xml.XmlNamespaceManager(new System.Xml.NameTable());
+        ds.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
+        System.Xml.XmlDocument SignedFor(string id)
+        {
+            using var signed = new MemoryStream();
+            _ixdeTro.Sign.Soap.Sign(new MemoryStream(envelope), signed,
+                new[] { new IxdeTro.Interface.Data.SoapXmlSigner { Certificate = certificate, Id = id, Actor = "urn:actor" } });
+            var result = new System.Xml.XmlDocument { PreserveWhitespace = true };
+            result.Load(new MemoryStream(signed.ToArray()));
+            return result;
+        }
+        // The body's signature gets the timestamp's reference too, and is signed again over the two.
+        var document = SignedFor("body");
+        var signedInfo = document.SelectSingleNode("//ds:SignedInfo", ds)!;
+        signedInfo.AppendChild(document.ImportNode(SignedFor("ts").SelectSingleNode("//ds:Reference", ds)!, true));
+        var signedInfoDocument = new System.Xml.XmlDocument { PreserveWhitespace = true };
+        signedInfoDocument.AppendChild(signedInfoDocument.ImportNode(signedInfo, true));
+        var c14n = new System.Security.Cryptography.Xml.XmlDsigC14NTransform();
+        c14n.LoadInput(signedInfoDocument);
+        using var signature = new MemoryStream();
+        _ixdeTro.Sign.Raw.SignData((Stream)c14n.GetOutput(typeof(Stream)), signature, certificate);
+        document.SelectSingleNode("//ds:SignatureValue", ds)!.InnerText = Convert.ToBase64String(signature.ToArray().Reverse().ToArray());
+        Assert.True(Assert.Single(_ixdeTro.VerifySign.Soap.Verify(new MemoryStream(Encoding.UTF8.GetBytes(document.OuterXml))).Signers).IsValidSign);
+
+        var tampered = document.OuterXml.Replace("2026-12-14T10:00:00Z", "2026-12-15T10:00:00Z");
+        Assert.Throws<IxdeTro.Interface.Exceptions.TxArgumentException>(
+            () => _ixdeTro.VerifySign.Soap.Verify(new MemoryStream(Encoding.UTF8.GetBytes(tampered))));
+    }
+
+    [Fact]
     public void CspVersion_NamesTheProvider()
     {
         var version = _ixdeTro.GetCspVersion(CspType.CryptoPro_GostR3410_2012_256);
