@@ -106,14 +106,9 @@ namespace TA.OS.PerformCommands.Processing.CommandOperator.Handler.Specific
                 throw new NotSupportedException($"Из результата обработки команды [{methodName}] получен пустой Task");
             }
             
-            // The input is disposed only after the task completes, and is not disposed if the task
-            // throws.
+            // The input is left open: its stream belongs to the caller, which may pass it to
+            // another command and disposes it itself.
             await task;
-            
-            if (input is IDisposable disposable) 
-            {
-                disposable.Dispose();
-            }
 
             // Reads the value of a Task<T> by reflection because T is only known at runtime.
             var resultPropertyInfo = task.GetType().GetProperty("Result");
