@@ -223,4 +223,45 @@ public sealed class OperatorCryptoTests : IAsyncLifetime
         Assert.Equal(second, posted[2].GetProperty("SignedPackages")[0].GetProperty("SignedImages")[0].GetProperty("ImageId").GetGuid());
         Assert.Equal(new[] { org.Id }, _stats.Successes);
     }
+
+    /// <summary>Every certificate of a package signs the whole image, not only the first.</summary>
+    [Fact]
+    public async Task An_image_is_signed_with_each_certificate_of_its_package()
+    {
+        using var tsa = new TspServer.StandIn.TspServerStandIn(TsaAddress);
+        using var scope = _provider.CreateScope();
+        var org = new OrgData { Id = Guid.NewGuid(), OSAbonentId = Guid.NewGuid() };
+        var args = Args(scope, org);
+        var (chain, package) = (Guid.NewGuid(), Guid.NewGuid());
+        _api.ChainData[chain] = JsonSerializer.SerializeToElement(new
+        {
+            Decrypt = new { PackageChainId = chain, SessionId = "s1", CertificateThumbprint = org.Cert.Thumb, PackagesForDecrypt = Array.Empty<object>() },
+            Sign = new
+            {
+                PackageChainId = chain, SessionId = "s1",
+                PackagesForSign = new[]
+                {
+                    new
+                    {
+                        PackageId = package, Certificates = new[] { new { Thumbprint = org.Cert.Thumb }, new { Thumbprint = org.Cert.Thumb } },
+                        Images = new[] { new { Id = Guid.NewGuid(), SignType = 0, Image = Convert.ToBase64String("contract"u8.ToArray()) } }
+                    }
+                }
+            }
+        });
+        _api.PendingPackageChains.Enqueue(chain);
+
+        await scope.ServiceProvider.GetRequiredService<IPerformCommands>().LaunchPerformCommands(args);
+
+        var posted = _api.Posted.ToList();
+        Assert.True(posted.Count == 2 && posted[1].TryGetProperty("SignedPackages", out _), string.Join("\n", posted));
+        var signed = posted[1].GetProperty("SignedPackages")[0].GetProperty("SignedImages").EnumerateArray().ToList();
+        Assert.Equal(2, signed.Count);
+        foreach (var image in signed)
+        {
+            var check = _ixdeTro.VerifySign.Pkcs7.VerifyDetached(new MemoryStream("contract"u8.ToArray()),
+                new MemoryStream(Convert.FromBase64String(image.GetProperty("Signature").GetString())));
+            Assert.True(Assert.Single(check.Signers).IsValidSign);
+        }
+    }
 }
