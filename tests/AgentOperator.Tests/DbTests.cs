@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using TA.DB;
 using TA.DB.Abstractions.Enums;
 using TA.DB.Abstractions.Models;
@@ -7,7 +8,10 @@ using TA.DB.Abstractions.Models.AutoSign;
 using TA.DB.Abstractions.Services;
 using TA.DB.Contexts;
 using TA.OS.AutoSign;
+using TA.OS.AutoSign.Abstractions.Models.DB;
+using TA.OS.AutoSign.Abstractions.Services;
 using TA.OS.AutoSign.Abstractions.Services.DB;
+using TA.SW.Services.Impls.AutoSign;
 
 namespace AgentOperator.Tests;
 
@@ -139,5 +143,47 @@ public sealed class DbTests : IDisposable
             Assert.Equal(orgs[0].OsAbonentId, org.OSAbonentId);
             Assert.Equal("thumb0", org.Cert.Thumb);
         }
+    }
+
+    /// <summary>Records what auto-sign is asked to do.</summary>
+    private sealed class AutoSignCalls : IAutoSign
+    {
+        public List<string> Calls { get; } = new();
+        public Task Start(CancellationToken cancellationToken) => Task.CompletedTask;
+        public void StartAutoSignForOrg(AutoSignSettings autoSignSettings, string token) => Calls.Add("start");
+        public void StartAutoSignForOrg(AutoSignSettings autoSignSettings) => Calls.Add("start");
+        public void StartAutoSignForOrg(OrgData orgData) => Calls.Add("start");
+        public Task StopAutoSignForOrg(Guid orgId) { Calls.Add("stop"); return Task.CompletedTask; }
+        public Task StopAutoSignIfExist(Guid orgId) { Calls.Add("stop"); return Task.CompletedTask; }
+    }
+
+    [Fact]
+    public async Task Auto_sign_of_an_organisation_is_switched_off_and_on_as_asked()
+    {
+        var org = NewOrg("7700000007");
+        using (var scope = _provider.CreateScope())
+        {
+            var db = scope.ServiceProvider.GetRequiredService<IDbWorker>();
+            db.OrgRepository.Insert(org);
+            var cert = new Cert
+            {
+                Id = Guid.NewGuid(), Thumb = "thumb7", ExpireDate = DateTime.Now.AddYears(1), OwnerGivenName = "I", OwnerSurName = "I",
+                CompanyName = org.ShortName, CompanyInn = org.Inn, Body = "MIIB", SearchString = "c", Status = CertStatus.Normal
+            };
+            db.CertRepository.Insert(cert);
+            db.AutoSignSettingsRepository.Insert(new AutoSignSettings
+                { Id = Guid.NewGuid(), OrgId = org.Id, CertId = cert.Id, IsEnabled = true, DateOfAdd = DateTime.Now });
+            db.Save();
+        }
+        var autoSign = new AutoSignCalls();
+
+        foreach (var enable in new[] { false, true })
+        {
+            using var scope = _provider.CreateScope();
+            var service = new AutoSignService(NullLogger<AutoSignService>.Instance, scope.ServiceProvider.GetRequiredService<IDbWorker>(), null, null, autoSign);
+            Assert.Equal(enable, (await service.ChangeOrgAutoSignState(org.Id, enable)).IsEnabled);
+        }
+
+        Assert.Equal(new[] { "stop", "start" }, autoSign.Calls);
     }
 }
