@@ -8,7 +8,7 @@ namespace TA.SW.Services.Impls.Shortcuts
     /// <summary>
     /// Linux twin of WindowsShortcutService: desktop .desktop entries that open the URL through
     /// "xdg-open " (the nine characters the base class drops after "Exec="), icons downloaded into
-    /// ~/Jalmevo/Icons (a folder without dots, so the base class reads the icon version from the name).
+    /// ~/Jalmevo/Icons, whose file names carry the icon version.
     /// </summary>
     public class LinuxShortcutService : ShortcutServiceBase
     {
