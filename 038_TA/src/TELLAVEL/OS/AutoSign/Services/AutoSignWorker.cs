@@ -83,7 +83,8 @@ public class AutoSignWorker : IAutoSignWorker
                 if (!_cryptoProLicenseChecker.IsLicenseValid())
                 {
                     _logger.LogWarning($"Для организации с id [{_operateOrgData.Id}] останавливаем процесс автоподписи так как истекла лицензия.");
-                    await _autoSignOperator.StopAutoSign(_operateOrgData.Id);
+                    // Not awaited: the stop waits for this worker to end, which it does on break.
+                    Task.Run(() => _autoSignOperator.StopAutoSignIfExist(_operateOrgData.Id));
                     break;
                 }
 
@@ -94,7 +95,7 @@ public class AutoSignWorker : IAutoSignWorker
                     _logger.LogWarning($"Сертификат для организации с id [{_operateOrgData.Id}] истек");
                     _autoSignDbAdapter.SetCertStatus(_operateOrgData.Id, CertStatus.Expired);
                     _autoSignNotificationProvider.HandleNotificationWihCertError(CertStatus.Expired, _operateOrgData);
-                    await _autoSignOperator.StopAutoSign(_operateOrgData.Id);
+                    Task.Run(() => _autoSignOperator.StopAutoSignIfExist(_operateOrgData.Id));
                     break;
                 }
                 
