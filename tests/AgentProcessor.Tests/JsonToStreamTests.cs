@@ -3,6 +3,7 @@ using Telbenix.Optimization;
 using Telbenix.Optimization.JsonToStreamOperations;
 using MrSignInput = Processor.Interfaces.DTO.Sign.MrSign.InputDto;
 using SignFormat = Processor.Interfaces.DTO.Sign.Common.SignFormat;
+using VerifyAttachedInput = Processor.Interfaces.DTO.Sign.CheckSign.VerifySignatureAttachedPkcs7.InputDto;
 
 namespace AgentProcessor.Tests;
 
@@ -50,5 +51,29 @@ public class JsonToStreamTests
 
         Assert.Equal("QUJDREVGR0hJSktM", new StreamReader(back.Content).ReadToEnd());
         Assert.Equal(SignFormat.Cades_Bes, back.SignFormat);
+    }
+
+    [Fact]
+    public async Task StreamPropertyWhoseNameEndsAChunkIsCutOutWhole()
+    {
+        // "contentB64" ends the third chunk of 27 characters; its colon and value follow in the next.
+        var config = new Config { BufferSize = 27, MaxFileSizeInMemory = 8 };
+        var json = "{\"MethodName\":\"VerifySignatureAttachedPkcs7\",\"signContentB64\":\"QUJD\",\"contentB64\":\"RUZHSElK\"}";
+
+        var dto = await Make(config).DeserializeObject<VerifyAttachedInput>(Json(json));
+
+        Assert.Equal("RUZHSElK", new StreamReader(dto.ContentB64).ReadToEnd());
+        Assert.Equal("QUJD", new StreamReader(dto.SignContentB64).ReadToEnd());
+    }
+
+    [Fact]
+    public async Task EmptyStreamPropertyEndsAtItsClosingQuote()
+    {
+        var json = "{\"MethodName\":\"VerifySignatureAttachedPkcs7\",\"contentB64\":\"\",\"signContentB64\":\"QUJD\"}";
+
+        var dto = await Make(new Config { MaxFileSizeInMemory = 8 }).DeserializeObject<VerifyAttachedInput>(Json(json));
+
+        Assert.Equal("", new StreamReader(dto.ContentB64).ReadToEnd());
+        Assert.Equal("QUJD", new StreamReader(dto.SignContentB64).ReadToEnd());
     }
 }
