@@ -15,6 +15,9 @@ using Microsoft.Extensions.Logging.Abstractions;
 using Telbenix.SystemData;
 using Telbenix.SystemData.Abstractions;
 using Telbenix.SystemData.Abstractions.Enums;
+using Telbenix.SystemData.InternalAbstractions;
+using Telbenix.SystemData.InternalAbstractions.Models;
+using Telbenix.SystemData.Service.Internal;
 
 namespace Diagnostics.Tests;
 
@@ -84,5 +87,27 @@ public class SystemDataTests
         Assert.Null(collector.GetSoftwareInfo.CryptoProviders);
         Assert.Null(collector.GetStorages);
         Assert.Null(collector.GetCertificates(StorageType.My, CancellationToken.None));
+    }
+
+    /// <summary>This machine, but df -H tells of a root disk of two terabytes.</summary>
+    private sealed class TerabyteRootDisk(ProcessRunner runner) : IProcessRunner
+    {
+        public ProcessResultInfo RunProcess(ProcessRunArgs args) => args.Arguments == "-c \"df -H\""
+            ? new ProcessResultInfo { IsProcessEndWork = true, ExitCode = 0, Output = "Filesystem      Size  Used Avail Use% Mounted on\n/dev/vda        2T    1T   940G  52% /" }
+            : runner.RunProcess(args);
+    }
+
+    [Fact]
+    public void UnixCollectorReadsATerabyteRootDisk()
+    {
+        var collector = SystemDataHost.Services()
+            .AddSingleton<ProcessRunner>()
+            .AddSingleton<IProcessRunner, TerabyteRootDisk>()
+            .BuildServiceProvider()
+            .GetRequiredService<IDataCollector>();
+
+        var disk = Assert.Single(collector.GetPcInfo.FileStorageInfos);
+        Assert.Equal(2e12, disk.TotalSize.Bytes);
+        Assert.Equal(940e9, disk.AvailableSize.Bytes);
     }
 }
