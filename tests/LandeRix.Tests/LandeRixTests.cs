@@ -74,6 +74,25 @@ public class LandeRixTests
     }
 
     [Fact]
+    public async Task Grid_wider_than_tall_fits_the_target_width()
+    {
+        // Both axes of the grid overrun the 2000 cells of an xLights 2d model; the wider one decides the scale.
+        var test = JsonNode.Parse(await (await _app.Client.PostAsJsonAsync("/ModelExport/Test", Settings("XLights xmodel 2d", _app.Grid.Mac))).Content.ReadAsStringAsync());
+        Assert.InRange((int)test["Width"], 1, 2000);
+    }
+
+    [Fact]
+    public async Task Manual_range_numbers_a_light_sharing_a_cell_like_the_others()
+    {
+        // Grid light 143 and the cone's tip, light 210, sit on one spot in 2d.
+        var reply = await _app.Client.PostAsJsonAsync("/ModelExport/Export",
+            new { RootId = AppFixture.GroupId, ExportType = "Chamsys MagicQ csv", MacAddress = "__MANUAL__", ManualStart = 2, ManualEnd = 210 });
+        string body = (await reply.Content.ReadAsStringAsync()).TrimStart('\uFEFF');
+        var indexes = body.Split(new[] { '\n', ',' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(int.Parse).Where(i => i > 0);
+        Assert.Equal(Enumerable.Range(1, 209), indexes.OrderBy(i => i));
+    }
+
+    [Fact]
     public async Task Test_without_an_object_answers_the_error_the_page_shows()
     {
         var test = JsonNode.Parse(await (await _app.Client.PostAsJsonAsync("/ModelExport/Test", new { ExportType = "XLights xmodel 2d" })).Content.ReadAsStringAsync());
