@@ -406,26 +406,12 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
                     }
                     else
                     {
-                        var lastQuoteIndex = bufferStr.LastNonEscapedIndexOf('"');
-                        tornPropertyPartial = lastQuoteIndex != bufferStr.Length - 1 ? bufferStr[(lastQuoteIndex + 1)..] : string.Empty;
-                        WriteToCleanJson(bufferStr, 0, bufferStr.Length, iteration, parseInfo);
-                        tornPropertyDetected = string.IsNullOrEmpty(tornPropertyPartial) ||
-                                propertyName.StartsWith(tornPropertyPartial, StringComparison.InvariantCultureIgnoreCase);
+                        KeepTornPropertyPartial(bufferStr);
                     }
                 }
                 else
                 {
-                    var lastQuoteIndex = bufferStr.LastNonEscapedIndexOf('"');
-                    // Keeps the text after the last quote of the chunk, because it may be the
-                    // first part of a property name that continues in the next chunk.
-                    tornPropertyPartial = lastQuoteIndex != bufferStr.Length - 1 ? bufferStr[(lastQuoteIndex + 1)..] : string.Empty;
-                    WriteToCleanJson(bufferStr, 0, bufferStr.Length, iteration, parseInfo);
-
-                    if (string.IsNullOrEmpty(tornPropertyPartial) ||
-                                propertyName.StartsWith(tornPropertyPartial, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        tornPropertyDetected = true;
-                    }
+                    KeepTornPropertyPartial(bufferStr);
                 }
             }
 
@@ -437,6 +423,19 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
         jsonStream.Seek(0, SeekOrigin.Begin);
 
         return base64DataStream;
+
+        // A chunk in which the property does not start goes to CleanJson whole.
+        void KeepTornPropertyPartial(string bufferStr)
+        {
+            var lastQuoteIndex = bufferStr.LastNonEscapedIndexOf('"');
+            // Keeps the text after the last quote of the chunk, because it may be the
+            // first part of a property name that continues in the next chunk.
+            tornPropertyPartial = lastQuoteIndex != bufferStr.Length - 1 ? bufferStr[(lastQuoteIndex + 1)..] : string.Empty;
+            WriteToCleanJson(bufferStr, 0, bufferStr.Length, iteration, parseInfo);
+
+            tornPropertyDetected = string.IsNullOrEmpty(tornPropertyPartial) ||
+                        propertyName.StartsWith(tornPropertyPartial, StringComparison.InvariantCultureIgnoreCase);
+        }
     }
 
     private async Task<bool> WritePartial(

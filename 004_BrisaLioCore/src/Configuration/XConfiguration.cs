@@ -646,12 +646,17 @@ namespace BrisaLio.Core.Configuration
             // it. An item that is not a T throws InvalidCastException, and a null section gives
             // null.
             XConfigurationItemSection itemSection = GetSection(configurationName, sectionName);
-            if(itemSection == null) {
-                return null;
-            }
+            return itemSection == null ? null : _ToTypedDictionary<T>(itemSection);
+        }
+
+        /// <summary>
+        /// Copies the section under the read lock, so a writer adding an item meanwhile cannot break the copy.
+        /// </summary>
+        private static System.Collections.Generic.Dictionary<string, T> _ToTypedDictionary<T>(XConfigurationItemSection section) where T : XConfigurationItem
+        {
             XConfigurationReaderWriterLock.EnterReadLock();
             try {
-                return itemSection.ToDictionary(item => item.Key, item => (T)item.Value);
+                return section.ToDictionary(item => item.Key, item => (T)item.Value);
             }
             finally {
                 XConfigurationReaderWriterLock.ExitReadLock();
@@ -706,13 +711,7 @@ namespace BrisaLio.Core.Configuration
             if(TryGetSection(configurationName,sectionName,out typedSection)) {
                 // The cast to T is unchecked. A found section holding an item of another type
                 // throws InvalidCastException instead of returning false.
-                XConfigurationReaderWriterLock.EnterReadLock();
-                try {
-                    section = typedSection.ToDictionary(item => item.Key, item => (T)item.Value);
-                }
-                finally {
-                    XConfigurationReaderWriterLock.ExitReadLock();
-                }
+                section = _ToTypedDictionary<T>(typedSection);
             }
             return (section != null);
         }

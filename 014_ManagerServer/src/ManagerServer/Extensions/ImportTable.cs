@@ -170,7 +170,7 @@ namespace ManagerServer.Extensions
 		{
 			if (string.IsNullOrWhiteSpace(text))
 				return string.Empty;
-			return System.Net.WebUtility.HtmlEncode(text).Replace("\n", "<br />");
+			return HtmlSanitizer.ReplaceNewLineWithBrTag(text);
 		}
 
 		/// <summary>

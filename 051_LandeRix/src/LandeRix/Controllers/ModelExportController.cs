@@ -591,23 +591,22 @@ public class ModelExportController : Controller
                 // This is a linear scan per pixel, so placement is O(N^2) in the pixel count.
                 bool alreadyExists = bulbIndexes0.Any(b => b.X == x && b.Y == y && b.Z == z);
 
+                // For manual mode or a manual start, don't offset indices - pixels are already ordered in device order
+                // Use 1-based indexing within the exported range: pixel (deviceIndex+1) becomes index 1
+                int pixelIndex = i + 1 + deviceIndex;
+                // With ManualStart=101, the first pixel in range (i=0) gets index 1, not 101.
+                if (settings.MacAddress == "__MANUAL__" || settings.ManualStart.HasValue)
+                {
+                    pixelIndex = i + 1; // 1-based: pixel that was originally at (deviceIndex+1) is now index 1
+                }
+
                 if (alreadyExists)
                 {
-                    // A colliding pixel gets the same index numbering as non-colliding pixels,
-                    // re-based to 1 in manual mode.
-                    int collisionIndex = (settings.MacAddress == "__MANUAL__" || settings.ManualStart.HasValue) ? i + 1 : i + 1 + deviceIndex;
-                    collisions.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = collisionIndex });
+                    // A colliding pixel gets the same index numbering as non-colliding pixels.
+                    collisions.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = pixelIndex });
                 }
                 else
                 {
-                    // For manual mode or a manual start, don't offset indices - pixels are already ordered in device order
-                    // Use 1-based indexing within the exported range: pixel (deviceIndex+1) becomes index 1
-                    int pixelIndex = i + 1 + deviceIndex;
-                    // With ManualStart=101, the first pixel in range (i=0) gets index 1, not 101.
-                    if (settings.MacAddress == "__MANUAL__" || settings.ManualStart.HasValue)
-                    {
-                        pixelIndex = i + 1; // 1-based: pixel that was originally at (deviceIndex+1) is now index 1
-                    }
                     bulbIndexes0.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = pixelIndex });
                 }
             }

@@ -179,16 +179,9 @@ internal class XDocSoapSigner : IXmlSign
             SoapXmlSigner signer = _signersList[signerIndex];
             signer.Certificate.CheckCertificate("сертификат в элементе " + signer.Id + " списка", _logger);
 
-            CERT_CONTEXT cert = CertHelper
-                .CreateCertContextFromPtr(signer.Certificate.InnerHandle.DangerousGetHandle());
-            CERT_INFO certInfo = CertHelper.CreateCertInfoFromPtr(cert.pCertInfo);
-
-            var initializer = new CryptParamSelector();
-            initializer.InitializeCryptParams(certInfo);
-
             // The hash algorithm is taken from the signer's certificate, so signers of one
             // document may use different algorithms.
-            int hashAlgorithm = initializer.HashAlgorithm;
+            int hashAlgorithm = GetHashAlgorithm(signer);
 
             cancellationToken.Check(_logger);
 
