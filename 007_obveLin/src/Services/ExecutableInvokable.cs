@@ -201,7 +201,7 @@ public abstract class ExecutableInvokable : IExecutableInvokable
         {
             Log(
                 "Invoking executable at '" + ExecutableFilePath + "' with parameters " +
-                string.Join(" ", ((IEnumerable<InvocationParameter>)startInfo.ArgumentList).ToArray()),
+                string.Join(" ", startInfo.ArgumentList.ToArray()),
                 LogLevel.Debug);
         }
 
@@ -244,7 +244,7 @@ public abstract class ExecutableInvokable : IExecutableInvokable
         {
             int realExitCode = exeProcess.ExitCode;
             Log(
-                $"{ExecutableFilePath} {string.Join(" ", ((IEnumerable<InvocationParameter>)startInfo.ArgumentList).ToArray())} returned with exit code {realExitCode}",
+                $"{ExecutableFilePath} {string.Join(" ", startInfo.ArgumentList.ToArray())} returned with exit code {realExitCode}",
                 LogLevel.Debug);
             if (returnCodeComparator != null && !returnCodeComparator(realExitCode))
             {
