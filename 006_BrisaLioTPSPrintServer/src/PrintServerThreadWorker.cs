@@ -1138,7 +1138,7 @@ namespace BrisaLio.TPS.PrintServer
             {
                 foreach (GlyphConfigurationItem gci in fci.Glyphs)
                 {
-                    gci.Process((int)fci.DotsBetweenCharacters);
+                    gci.Process(fci.DotsBetweenCharacters);
                 }
             }
         }

@@ -217,7 +217,7 @@ namespace BrisaLio.TPS.PrintServer
             // The casts through object only compile the conversion. They throw
             // InvalidCastException if the configured items are not the tag-specific types. Prepare
             // adds any problems to errors rather than throwing for them.
-            printer.Prepare((TagPrinterConfigurationItem)(object)_printerConfigurationItem, (TagPrinterModelConfigurationItem)(object)_printerModelConfigurationItem, ref errors);
+            printer.Prepare((TagPrinterConfigurationItem)_printerConfigurationItem, (TagPrinterModelConfigurationItem)_printerModelConfigurationItem, ref errors);
 
             return printer;
         }

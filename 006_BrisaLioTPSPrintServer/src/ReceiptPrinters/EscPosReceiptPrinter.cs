@@ -24,21 +24,21 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
         private const byte GS = 0x1d;
         private const byte LF = 0x0a;
 
-        private readonly byte[] InitializePrinter = { ESC, ((byte)0x40) };
-        private readonly byte[] ClearPrintModes = { ESC, ((byte)0x21), ((byte)0x00) };
-        private readonly byte[] Cut = { GS, ((byte)0x56), ((byte)0x42), ((byte)0x05) };
-        private readonly byte[] CashDrawer1 = { ESC, ((byte)0x70), ((byte)0x00), ((byte)0x32), ((byte)0xfa) };
-        private readonly byte[] CashDrawer2 = { ESC, ((byte)0x70), ((byte)0x01), ((byte)0x32), ((byte)0xfa) };
-        private readonly byte[] InitBitImageMode = { ESC, ((byte)0x2a) };
-        private readonly byte[] TransmitPrinterStatus = { DLE, ((byte)0x04), ((byte)0x01) };
-        private readonly byte[] TransmitPrinterOffLineStatus = { DLE, ((byte)0x04), ((byte)0x02) };
-        private readonly byte[] TransmitPrinterErrorStatus = { DLE, ((byte)0x04), ((byte)0x03) };
-        private readonly byte[] TransmitPrinterPaperRollSensorStatus = { DLE, ((byte)0x04), ((byte)0x04) };
-        private readonly byte[] AlignLeft = { ESC, ((byte)0x61), ((byte)0x00) };
-        private readonly byte[] AlignCenter = { ESC, ((byte)0x61), ((byte)0x01) };
-        private readonly byte[] AlignRight = { ESC, ((byte)0x61), ((byte)0x02) };
-        private readonly byte[] ZeroLineFeed = { ESC, ((byte)0x33), ((byte)0x00) };
-        private readonly byte[] ResetLineFeed = { ESC, ((byte)0x33), ((byte)53) };
+        private readonly byte[] InitializePrinter = { ESC, 0x40 };
+        private readonly byte[] ClearPrintModes = { ESC, 0x21, 0x00 };
+        private readonly byte[] Cut = { GS, 0x56, 0x42, 0x05 };
+        private readonly byte[] CashDrawer1 = { ESC, 0x70, 0x00, 0x32, 0xfa };
+        private readonly byte[] CashDrawer2 = { ESC, 0x70, 0x01, 0x32, 0xfa };
+        private readonly byte[] InitBitImageMode = { ESC, 0x2a };
+        private readonly byte[] TransmitPrinterStatus = { DLE, 0x04, 0x01 };
+        private readonly byte[] TransmitPrinterOffLineStatus = { DLE, 0x04, 0x02 };
+        private readonly byte[] TransmitPrinterErrorStatus = { DLE, 0x04, 0x03 };
+        private readonly byte[] TransmitPrinterPaperRollSensorStatus = { DLE, 0x04, 0x04 };
+        private readonly byte[] AlignLeft = { ESC, 0x61, 0x00 };
+        private readonly byte[] AlignCenter = { ESC, 0x61, 0x01 };
+        private readonly byte[] AlignRight = { ESC, 0x61, 0x02 };
+        private readonly byte[] ZeroLineFeed = { ESC, 0x33, 0x00 };
+        private readonly byte[] ResetLineFeed = { ESC, 0x33, 53 };
 
 
 
@@ -444,7 +444,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                 for (int yl = 0; yl < 3; yl++)
                 {
 
-                    byte b = (byte)0;
+                    byte b = 0;
 
                     for (int yb = 0; yb < 8; yb++)
                     {
@@ -454,7 +454,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                         if (signature.GetPoint(y, yoffset * 24 + yl * 8 + yb))
                         {
 
-                            b = (byte)(b | (byte)(1 << (7 - (int)yb)));
+                            b = (byte)(b | (byte)(1 << (7 - yb)));
                         }
                     }
 
@@ -872,13 +872,13 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
 
             // Height, width multiplier, text position and font are each cast to a single byte, so
             // values above 255 wrap.
-            byte[] settingsCommand = { GS, ((byte)0x68), ((byte)configurationItem.HeightInDots), GS, ((byte)0x77), ((byte)configurationItem.WidthMultiplier), GS, ((byte)0x48), ((byte)configurationItem.HumanReadableLocation), GS, ((byte)0x66), ((byte)configurationItem.HumanReadableFont) };
+            byte[] settingsCommand = { GS, 0x68, ((byte)configurationItem.HeightInDots), GS, 0x77, ((byte)configurationItem.WidthMultiplier), GS, 0x48, ((byte)configurationItem.HumanReadableLocation), GS, 0x66, ((byte)configurationItem.HumanReadableFont) };
 
             byte[] barCodeValue = Encoding.ASCII.GetBytes(configurationItem.PrintValue);
             // 0x45 is CODE39 and 0x49 is CODE128 in the length-prefixed barcode form. The value
             // length is sent as one byte, so only the low 8 bits of the length are kept.
             byte barCodeType = (configurationItem is Code39BarcodeFieldReceiptPrintCommandConfigurationItem) ? (byte)0x45 : (byte)0x49;
-            byte[] barCodeCommand = { GS, ((byte)0x6b), barCodeType, ((byte)barCodeValue.Length) };
+            byte[] barCodeCommand = { GS, 0x6b, barCodeType, ((byte)barCodeValue.Length) };
 
             MemoryStream stb = new MemoryStream();
 

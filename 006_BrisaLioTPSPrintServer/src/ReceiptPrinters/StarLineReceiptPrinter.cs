@@ -218,7 +218,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
         private readonly byte[] QuitRasterMode = new byte[] {0x1B, 0x2A, 0x72, 0x42};
         private readonly byte[] SelectFontA = new byte[] {0x1B, 0x1E, 0x46, 0x00};
         private readonly byte[] SelectNormalCodePage = new byte[] {0x1B, 0x1D, 0x74, 0x00};
-        private readonly byte[] Cut = new byte[] {0x1B, 0x61, (byte)5, 0x1B, 0x64, 0x00};
+        private readonly byte[] Cut = new byte[] {0x1B, 0x61, 5, 0x1B, 0x64, 0x00};
         private readonly byte[] SetCashDrawer1PulseWidth = new byte[] {0x1B, 0x07, 0x20, 0x20};
         private readonly byte[] SetCashDrawer2PulseWidth = new byte[] {0x1B, 0x1A, 0x20, 0x20};
         private readonly byte[] CashDrawer1 = new byte[] {0x07};

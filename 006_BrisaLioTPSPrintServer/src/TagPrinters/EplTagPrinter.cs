@@ -459,7 +459,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                     // Send Record Command Header
                     var glyph = font.GetGlyph(character);
 
-                    binaryWriter.Append(glyph.GlyphHeaderEPL((int)printerFont.DotsBetweenCharacters));
+                    binaryWriter.Append(glyph.GlyphHeaderEPL(printerFont.DotsBetweenCharacters));
 
                     // Send Glyph Data
                     binaryWriter.Append(glyph.DataRaw);
@@ -476,7 +476,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                     var glyph = font.GetGlyph(character);
 
                     // Send Record Command Header
-                    binaryWriter.Append(glyph.Glyph90HeaderEPL((int)printerFont.DotsBetweenCharacters));
+                    binaryWriter.Append(glyph.Glyph90HeaderEPL(printerFont.DotsBetweenCharacters));
 
                     // Send Glyph Data
                     binaryWriter.Append(_Build90DegreeGlyphData(printerFont, glyph));
