@@ -30,10 +30,10 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
         private readonly byte[] CashDrawer1 = { ESC, 0x70, 0x00, 0x32, 0xfa };
         private readonly byte[] CashDrawer2 = { ESC, 0x70, 0x01, 0x32, 0xfa };
         private readonly byte[] InitBitImageMode = { ESC, 0x2a };
-        private readonly byte[] TransmitPrinterStatus = { DLE, 0x04, 0x01 };
-        private readonly byte[] TransmitPrinterOffLineStatus = { DLE, 0x04, 0x02 };
-        private readonly byte[] TransmitPrinterErrorStatus = { DLE, 0x04, 0x03 };
-        private readonly byte[] TransmitPrinterPaperRollSensorStatus = { DLE, 0x04, 0x04 };
+        private readonly byte[] TransmitPrinterStatus = { DLE, EOT, 0x01 };
+        private readonly byte[] TransmitPrinterOffLineStatus = { DLE, EOT, 0x02 };
+        private readonly byte[] TransmitPrinterErrorStatus = { DLE, EOT, 0x03 };
+        private readonly byte[] TransmitPrinterPaperRollSensorStatus = { DLE, EOT, 0x04 };
         private readonly byte[] AlignLeft = { ESC, 0x61, 0x00 };
         private readonly byte[] AlignCenter = { ESC, 0x61, 0x01 };
         private readonly byte[] AlignRight = { ESC, 0x61, 0x02 };
@@ -498,7 +498,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                 bs.Append(b);
             }
 
-            bs.Append((byte)10);
+            bs.Append(LF);
 
             printCommandSet.Append(bs.ToArray());
         }
@@ -577,7 +577,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
                     {
                         // This writes bare line feeds with no margin, and it does not flush any
                         // pending workingLine.
-                        printCommandSet.Append(((byte)0x0a));
+                        printCommandSet.Append(LF);
                     }
                     break;
 
@@ -1149,7 +1149,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
             if (appendLineFeed)
             {
 
-                printCommandSet.Append(((byte)0x0a));
+                printCommandSet.Append(LF);
             }
         }
 

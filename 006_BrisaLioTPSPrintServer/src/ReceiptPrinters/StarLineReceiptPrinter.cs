@@ -214,26 +214,26 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
             return true;
         }
         
-        private readonly byte[] InitializePrinter = new byte[] {0x1B, 0x40};
-        private readonly byte[] QuitRasterMode = new byte[] {0x1B, 0x2A, 0x72, 0x42};
-        private readonly byte[] SelectFontA = new byte[] {0x1B, 0x1E, 0x46, 0x00};
-        private readonly byte[] SelectNormalCodePage = new byte[] {0x1B, 0x1D, 0x74, 0x00};
-        private readonly byte[] Cut = new byte[] {0x1B, 0x61, 5, 0x1B, 0x64, 0x00};
-        private readonly byte[] SetCashDrawer1PulseWidth = new byte[] {0x1B, 0x07, 0x20, 0x20};
-        private readonly byte[] SetCashDrawer2PulseWidth = new byte[] {0x1B, 0x1A, 0x20, 0x20};
-        private readonly byte[] CashDrawer1 = new byte[] {0x07};
-        private readonly byte[] CashDrawer2 = new byte[] {0x1A};
-        private readonly byte[] InitBitImageMode = new byte[] { 0x1B, 0x58 };
-        private readonly byte[] ZeroLineFeed = new byte[] { 0x1B, 0x33, 0x00 };
-        private readonly byte[] ResetLineFeed = new byte[] { 0x1B, 0x33, 0x35 };
-        private readonly byte[] TransmitPrinterStatus = new byte[] {0x04};
-        private readonly byte[] TransmitPrinterOffLineStatus = new byte[] {0x10, 0x04, 0x02};
-        private readonly byte[] TransmitPrinterErrorStatus = new byte[] {0x10, 0x04, 0x03};
-        private readonly byte[] TransmitPrinterPaperRollSensorStatus = new byte[] {0x10, 0x04, 0x04};
-        private readonly byte[] PrintLogo = new byte[] {0x1b, 0x1c, 0x70, 0x01, 0x00};
-        private readonly byte[] AlignLeft = new byte[] {0x1b, 0x1d, 0x61, 0x00};
-        private readonly byte[] AlignCenter = new byte[] {0x1b, 0x1d, 0x61, 0x01};
-        private readonly byte[] AlignRight = new byte[] {0x1b, 0x1d, 0x61, 0x02};
+        private readonly byte[] InitializePrinter = new byte[] {ESC, 0x40};
+        private readonly byte[] QuitRasterMode = new byte[] {ESC, 0x2A, 0x72, 0x42};
+        private readonly byte[] SelectFontA = new byte[] {ESC, RS, 0x46, 0x00};
+        private readonly byte[] SelectNormalCodePage = new byte[] {ESC, GS, 0x74, 0x00};
+        private readonly byte[] Cut = new byte[] {ESC, 0x61, 5, ESC, 0x64, 0x00};
+        private readonly byte[] SetCashDrawer1PulseWidth = new byte[] {ESC, BEL, 0x20, 0x20};
+        private readonly byte[] SetCashDrawer2PulseWidth = new byte[] {ESC, SUB, 0x20, 0x20};
+        private readonly byte[] CashDrawer1 = new byte[] {BEL};
+        private readonly byte[] CashDrawer2 = new byte[] {SUB};
+        private readonly byte[] InitBitImageMode = new byte[] { ESC, 0x58 };
+        private readonly byte[] ZeroLineFeed = new byte[] { ESC, 0x33, 0x00 };
+        private readonly byte[] ResetLineFeed = new byte[] { ESC, 0x33, 0x35 };
+        private readonly byte[] TransmitPrinterStatus = new byte[] {EOT};
+        private readonly byte[] TransmitPrinterOffLineStatus = new byte[] {DLE, EOT, 0x02};
+        private readonly byte[] TransmitPrinterErrorStatus = new byte[] {DLE, EOT, 0x03};
+        private readonly byte[] TransmitPrinterPaperRollSensorStatus = new byte[] {DLE, EOT, 0x04};
+        private readonly byte[] PrintLogo = new byte[] {ESC, FS, 0x70, 0x01, 0x00};
+        private readonly byte[] AlignLeft = new byte[] {ESC, GS, 0x61, 0x00};
+        private readonly byte[] AlignCenter = new byte[] {ESC, GS, 0x61, 0x01};
+        private readonly byte[] AlignRight = new byte[] {ESC, GS, 0x61, 0x02};
 
         private const byte DLE = 0x10;
         private const byte EOT = 0x04;
@@ -815,7 +815,7 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
 
 		public override byte[] PingCommand
 		{
-			get { return new byte[] {0x18}; } //Cancel
+			get { return new byte[] {CAN}; } //Cancel
 		}
 	}
 }

@@ -15,14 +15,14 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 {
     public class SlcsTagPrinter : TagPrinter 
     {
-        private readonly byte[] DisableErrorReporting = { 0x0D, 0x0A, 0x55, 0x4E };
-        private readonly byte[] DeleteFont = { 0x0D, 0x0A, 0x44, 0x44 };
-        private readonly byte[] StoreFont = { 0x0D, 0x0A, 0x44, 0x54 };
-        private readonly byte[] Status = { 0x5e, 0x63, 0x70, 0x0D, 0x0A };
-        private readonly byte[] SetSpeed2IPS = { 0x0D, 0x0A, 0x53, 0x53, 0x32 };
-        private readonly byte[] SetSpeed3IPS = { 0x0D, 0x0A, 0x53, 0x53, 0x33 };
-        private readonly byte[] SetSpeed4IPS = { 0x0D, 0x0A, 0x53, 0x53, 0x34 };
-        private readonly byte[] SetSpeed5IPS = { 0x0D, 0x0A, 0x53, 0x53, 0x35 };
+        private readonly byte[] DisableErrorReporting = { CR, LF, 0x55, 0x4E };
+        private readonly byte[] DeleteFont = { CR, LF, 0x44, 0x44 };
+        private readonly byte[] StoreFont = { CR, LF, 0x44, 0x54 };
+        private readonly byte[] Status = { 0x5e, 0x63, 0x70, CR, LF };
+        private readonly byte[] SetSpeed2IPS = { CR, LF, 0x53, 0x53, 0x32 };
+        private readonly byte[] SetSpeed3IPS = { CR, LF, 0x53, 0x53, 0x33 };
+        private readonly byte[] SetSpeed4IPS = { CR, LF, 0x53, 0x53, 0x34 };
+        private readonly byte[] SetSpeed5IPS = { CR, LF, 0x53, 0x53, 0x35 };
 
         private string eplEscapePattern = @"'|\\";
         private Dictionary<string, string> eplEscape = new Dictionary<string, string>
@@ -1062,9 +1062,9 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             byte[] printSpeed = Encoding.UTF8.GetBytes(speedChars);
            
             return new MemoryStream().Append(
-				new byte[] { 0x0D, 0x0A, 0x53, 0x53 })
+				new byte[] { CR, LF, 0x53, 0x53 })
 				.Append(printSpeed)
-				.Append(new byte[] { 0x0D, 0x0A }).ToArray();
+				.Append(new byte[] { CR, LF }).ToArray();
         }
 
 		/// <summary>
@@ -1085,9 +1085,9 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 			byte[] newDensity = Encoding.UTF8.GetBytes(densityChars);
 
 			return new MemoryStream().Append(
-				new byte[] { 0x0D, 0x0A, 0x53, 0x44 })
+				new byte[] { CR, LF, 0x53, 0x44 })
 				.Append(newDensity)
-				.Append(new byte[] { 0x0D, 0x0A }).ToArray();
+				.Append(new byte[] { CR, LF }).ToArray();
 		}
 	}
 }
