@@ -208,19 +208,19 @@ namespace BrisaLio.Core.Strings {
         /// because value[0] is read.
         /// </summary>
         public static int IndexOf(this StringBuilder sb, string value, int startIndex) {
-            var num = default(int);
+            var matched = 0;
             var length = value.Length;
             var maxSearchLength = sb.Length - length + 1;
-            // Stopping at Length - value.Length + 1 keeps sb[i + num] inside the builder while a
+            // Stopping at Length - value.Length + 1 keeps sb[i + matched] inside the builder while a
             // match is being compared.
             for (var i = startIndex; i < maxSearchLength; ++i) {
                 if (sb[i] == value[0]) {
-                    num = 1;
-                    while ((num < length) && (sb[i + num] == value[num])) {
-                        num++;
+                    matched = 1;
+                    while ((matched < length) && (sb[i + matched] == value[matched])) {
+                        matched++;
                     }
 
-                    if (num == length) {
+                    if (matched == length) {
                         return i;
                     }
                 }
