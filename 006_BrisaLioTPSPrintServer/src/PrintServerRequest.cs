@@ -48,10 +48,10 @@ namespace BrisaLio.TPS.PrintServer
         {
             // An unknown name throws KeyNotFoundException and a wrong type throws
             // InvalidCastException. The entry is removed only after both succeed.
-            T obj = (T)_parameters[parameterName];
+            T parameter = (T)_parameters[parameterName];
             if (remove)
                 RemoveParameter(parameterName);
-            return obj;
+            return parameter;
         }
 
         public bool ContainsParameter(string parameterName)
@@ -81,10 +81,10 @@ namespace BrisaLio.TPS.PrintServer
         public T GetResult<T>(string resultName, bool remove)
         {
             // Same rules as GetParameter.
-            T obj = (T)_results[resultName];
+            T result = (T)_results[resultName];
             if (remove)
                 RemoveResult(resultName);
-            return obj;
+            return result;
         }
 
         public bool HasResults

@@ -435,11 +435,10 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
         {
 
             // In 24-dot mode each column is 3 bytes of 8 vertical dots, with the top dot in the
-            // most significant bit. The loop variable y steps across the columns even though its
-            // name suggests rows.
+            // most significant bit. The loop variable x steps across the columns.
             byte[] bs = new byte[signature.Width * 3];
 
-            for (int y = 0; y < signature.Width; y++)
+            for (int x = 0; x < signature.Width; x++)
             {
                 for (int yl = 0; yl < 3; yl++)
                 {
@@ -451,14 +450,14 @@ namespace BrisaLio.TPS.PrintServer.ReceiptPrinters
 
                         // The row for this dot is band * 24 + byte * 8 + bit. For example, band 1,
                         // byte 2, bit 3 is row 43.
-                        if (signature.GetPoint(y, yoffset * 24 + yl * 8 + yb))
+                        if (signature.GetPoint(x, yoffset * 24 + yl * 8 + yb))
                         {
 
                             b = (byte)(b | (byte)(1 << (7 - yb)));
                         }
                     }
 
-                    bs[y * 3 + yl] = b;
+                    bs[x * 3 + yl] = b;
                 }
             }
 
