@@ -579,7 +579,7 @@ public class ModelExportController : Controller
                 if (is3d) c.Z *= multiplier;
             }
 
-            var bulbIndexes0 = new List<MappedCoordinate>();
+            var bulbIndexes = new List<MappedCoordinate>();
             var collisions = new List<MappedCoordinate>();
             
             for (int i = 0; i < relativeCoords.Length; i++)
@@ -589,7 +589,7 @@ public class ModelExportController : Controller
                 int z = (int)Math.Round(relativeCoords[i].Z);
 
                 // This is a linear scan per pixel, so placement is O(N^2) in the pixel count.
-                bool alreadyExists = bulbIndexes0.Any(b => b.X == x && b.Y == y && b.Z == z);
+                bool alreadyExists = bulbIndexes.Any(b => b.X == x && b.Y == y && b.Z == z);
 
                 // For manual mode or a manual start, don't offset indices - pixels are already ordered in device order
                 // Use 1-based indexing within the exported range: pixel (deviceIndex+1) becomes index 1
@@ -607,7 +607,7 @@ public class ModelExportController : Controller
                 }
                 else
                 {
-                    bulbIndexes0.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = pixelIndex });
+                    bulbIndexes.Add(new MappedCoordinate { X = x, Y = y, Z = z, Index = pixelIndex });
                 }
             }
 
@@ -615,11 +615,11 @@ public class ModelExportController : Controller
             progressReport?.Invoke("Resolving collisions...");
             
             // Get bounds from existing non-colliding pixels
-            int bboxMaxX = bulbIndexes0.Any() ? bulbIndexes0.Max(x => x.X) : 0;
-            int bboxMaxY = bulbIndexes0.Any() ? bulbIndexes0.Max(x => x.Y) : 0;
-            float centroidX = bulbIndexes0.Any() ? (float)bulbIndexes0.Average(x => x.X) : 0;
-            float centroidY = bulbIndexes0.Any() ? (float)bulbIndexes0.Average(x => x.Y) : 0;
-            float centroidZ = bulbIndexes0.Any() ? (float)bulbIndexes0.Average(x => x.Z) : 0;
+            int bboxMaxX = bulbIndexes.Any() ? bulbIndexes.Max(x => x.X) : 0;
+            int bboxMaxY = bulbIndexes.Any() ? bulbIndexes.Max(x => x.Y) : 0;
+            float centroidX = bulbIndexes.Any() ? (float)bulbIndexes.Average(x => x.X) : 0;
+            float centroidY = bulbIndexes.Any() ? (float)bulbIndexes.Average(x => x.Y) : 0;
+            float centroidZ = bulbIndexes.Any() ? (float)bulbIndexes.Average(x => x.Z) : 0;
             
             // Counter for pixels that could not be placed near their position
             int nextSyntheticIndex = 0;
@@ -652,7 +652,7 @@ public class ModelExportController : Controller
                         int tryZ = col.Z;
                         
                         // Check for exact collision (no collision mode)
-                        bool hasCollision = bulbIndexes0.Any(b => b.X == tryX && b.Y == tryY && b.Z == tryZ);
+                        bool hasCollision = bulbIndexes.Any(b => b.X == tryX && b.Y == tryY && b.Z == tryZ);
                         
                         if (!hasCollision)
                         {
@@ -660,7 +660,7 @@ public class ModelExportController : Controller
                             col.Y = tryY;
                             // Once added, the pixel counts as occupied, so later collisions in
                             // this loop cannot land on the same cell.
-                            bulbIndexes0.Add(col);
+                            bulbIndexes.Add(col);
                             resolved = true;
                             break;
                         }
@@ -690,20 +690,20 @@ public class ModelExportController : Controller
                     
                     // Half-cell steps make sure each integer cell along the ray is visited at
                     // least once. The extra 20 lets the search go past the centroid.
-                    for (float step2 = 0; step2 <= maxDist + 20; step2 += 0.5f)
+                    for (float distance = 0; distance <= maxDist + 20; distance += 0.5f)
                     {
-                        int tryX = (int)Math.Round(startPos.X + dir.X * step2);
-                        int tryY = (int)Math.Round(startPos.Y + dir.Y * step2);
-                        int tryZ = (int)Math.Round(startPos.Z + dir.Z * step2);
+                        int tryX = (int)Math.Round(startPos.X + dir.X * distance);
+                        int tryY = (int)Math.Round(startPos.Y + dir.Y * distance);
+                        int tryZ = (int)Math.Round(startPos.Z + dir.Z * distance);
                         
-                        bool hasCollision = bulbIndexes0.Any(b => b.X == tryX && b.Y == tryY && b.Z == tryZ);
+                        bool hasCollision = bulbIndexes.Any(b => b.X == tryX && b.Y == tryY && b.Z == tryZ);
                         
                         if (!hasCollision)
                         {
                             col.X = tryX;
                             col.Y = tryY;
                             col.Z = tryZ;
-                            bulbIndexes0.Add(col);
+                            bulbIndexes.Add(col);
                             resolved = true;
                             break;
                         }
@@ -718,18 +718,18 @@ public class ModelExportController : Controller
                     // pixel. nextSyntheticIndex counts them, and test mode reports that count.
                     col.X = bboxMaxX + nextSyntheticIndex;
                     col.Y = 0;
-                    bulbIndexes0.Add(col);
+                    bulbIndexes.Add(col);
                 }
             }
 
-            int mappedMinX = bulbIndexes0.Any() ? bulbIndexes0.Min(x => x.X) : 0;
-            int mappedMinY = bulbIndexes0.Any() ? bulbIndexes0.Min(x => x.Y) : 0;
-            int mappedMinZ = bulbIndexes0.Any() ? bulbIndexes0.Min(x => x.Z) : 0;
-            int mappedMaxZ = bulbIndexes0.Any() ? bulbIndexes0.Max(x => x.Z) : 0;
+            int mappedMinX = bulbIndexes.Any() ? bulbIndexes.Min(x => x.X) : 0;
+            int mappedMinY = bulbIndexes.Any() ? bulbIndexes.Min(x => x.Y) : 0;
+            int mappedMinZ = bulbIndexes.Any() ? bulbIndexes.Min(x => x.Z) : 0;
+            int mappedMaxZ = bulbIndexes.Any() ? bulbIndexes.Max(x => x.Z) : 0;
             // Bounds are recomputed because collision placement may have pushed pixels outside the
             // original box.
-            bboxMaxX = bulbIndexes0.Any() ? bulbIndexes0.Max(x => x.X) : 0;
-            bboxMaxY = bulbIndexes0.Any() ? bulbIndexes0.Max(x => x.Y) : 0;
+            bboxMaxX = bulbIndexes.Any() ? bulbIndexes.Max(x => x.X) : 0;
+            bboxMaxY = bulbIndexes.Any() ? bulbIndexes.Max(x => x.Y) : 0;
 
             // 3D Model Flattening for XLights XMODEL3D
             // Flattens the model into the requested number of Z-layers.
@@ -742,15 +742,15 @@ public class ModelExportController : Controller
                     // ZLayers=5, scale=0.08, so relZ 0..50 becomes 0..4 and gives 5 layers. With
                     // ZLayers=1 every pixel goes to mappedMinZ.
                     float scale = (float)(settings.ZLayers - 1) / currentDepth;
-                    foreach (var b in bulbIndexes0)
+                    foreach (var b in bulbIndexes)
                     {
                         int relZ = b.Z - mappedMinZ;
                         b.Z = mappedMinZ + (int)(relZ * scale);
                     }
 
                     // Recalculate bounds after flattening
-                    mappedMinZ = bulbIndexes0.Any() ? bulbIndexes0.Min(x => x.Z) : 0;
-                    mappedMaxZ = bulbIndexes0.Any() ? bulbIndexes0.Max(x => x.Z) : 0;
+                    mappedMinZ = bulbIndexes.Any() ? bulbIndexes.Min(x => x.Z) : 0;
+                    mappedMaxZ = bulbIndexes.Any() ? bulbIndexes.Max(x => x.Z) : 0;
                 }
             }
 
@@ -795,7 +795,7 @@ public class ModelExportController : Controller
 
             // Row-major order, by Y and then X, is the default chunk content. Chunking and the
             // xLights writer re-sort by Index.
-            bulbIndexes0 = bulbIndexes0.OrderBy(i => i.Y).ThenBy(i => i.X).ToList();
+            bulbIndexes = bulbIndexes.OrderBy(i => i.Y).ThenBy(i => i.X).ToList();
 
             bool treatAsSingleLayer = zLayers == 1 && !is3d;
 
@@ -806,7 +806,7 @@ public class ModelExportController : Controller
                 // Prevent infinite loop / divide by zero
                 if (settings.MaxPixelsPerChunk < 100) settings.MaxPixelsPerChunk = 100;
 
-                var sortedByIndex = bulbIndexes0.OrderBy(b => b.Index).ToList();
+                var sortedByIndex = bulbIndexes.OrderBy(b => b.Index).ToList();
                 // Chunks are consecutive runs of the index order. 250 pixels with a maximum of 100
                 // give chunks of 100, 100 and 50. The grid size in the context still covers the
                 // whole model.
@@ -817,14 +817,14 @@ public class ModelExportController : Controller
             }
             else
             {
-                chunks.Add(bulbIndexes0);
+                chunks.Add(bulbIndexes);
             }
 
             return new ExportContext
             {
                 Success = true,
                 Chunks = chunks,
-                BulbIndexes = bulbIndexes0,
+                BulbIndexes = bulbIndexes,
                 XWidth = xWidth,
                 YHeight = yHeight,
                 ZDepth = zDepth,
