@@ -326,8 +326,7 @@ namespace BrisaLio.Core.Configuration
 
             // Duplicate references are removed, so an object that references the same target in
             // both attributes reports a cycle only once for each path.
-            List<String> r = new List<String>(references.Distinct());
-            return r;
+            return new List<String>(references.Distinct());
         }
 
         private static void _ExtractObjectReferencesFromConstructorArguments(String itemName, String constructorArguments, ref List<String> references, ref XConfigurationException exception)
