@@ -153,7 +153,6 @@ public class FenlanorDevice
         public static FenlanorString GetMatchingDeviceByMacAddress(string macAddress){
             // Returns null when no device matches; a null entry in the list is skipped rather than
             // throwing.
-            FenlanorString tstring = _foundSavedDevices.Where(x => x?.Gestalt?.MacAddress == macAddress)?.FirstOrDefault();
-            return tstring;
+            return _foundSavedDevices.Where(x => x?.Gestalt?.MacAddress == macAddress)?.FirstOrDefault();
         }
 }
