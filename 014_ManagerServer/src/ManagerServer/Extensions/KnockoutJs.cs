@@ -302,10 +302,10 @@ namespace ManagerServer.Extensions
             // is null when the account is unset or has no entry in helperKeys.
             if (o is Manager.Model.TransactionLine)
             {
-                Manager.Model.TransactionLine t1 = (Manager.Model.TransactionLine)o;
-                if (t1.Account.HasValue && helperKeys.ContainsKey(t1.Account.Value))
+                Manager.Model.TransactionLine transactionLine = (Manager.Model.TransactionLine)o;
+                if (transactionLine.Account.HasValue && helperKeys.ContainsKey(transactionLine.Account.Value))
                 {
-                    str += prefix + ".Helper({ id: '" + helperKeys[t1.Account.Value].ToString() + "' });";
+                    str += prefix + ".Helper({ id: '" + helperKeys[transactionLine.Account.Value].ToString() + "' });";
                 }
                 else
                 {

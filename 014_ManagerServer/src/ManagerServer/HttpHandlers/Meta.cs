@@ -117,13 +117,13 @@ namespace ManagerServer.HttpHandlers
 
                                 using (Td())
                                 {
-                                    var viewGenericType1 = typeof(View<>).MakeGenericType(x);
-                                    var viewGenericType2 = typeof(NakedView<>).MakeGenericType(x);
-                                    var viewGenericType3 = typeof(Businesses.Business.Reports.Report2<>).MakeGenericType(x);
+                                    var viewType = typeof(View<>).MakeGenericType(x);
+                                    var nakedViewType = typeof(NakedView<>).MakeGenericType(x);
+                                    var report2Type = typeof(Businesses.Business.Reports.Report2<>).MakeGenericType(x);
 
                                     var k = 0;
 
-                                    foreach (var y in views.Where(x => x.IsSubclassOf(viewGenericType1) || x.IsSubclassOf(viewGenericType2) || x.IsSubclassOf(viewGenericType3)))
+                                    foreach (var y in views.Where(x => x.IsSubclassOf(viewType) || x.IsSubclassOf(nakedViewType) || x.IsSubclassOf(report2Type)))
                                     {
                                         k++;
 

@@ -65,13 +65,13 @@ namespace ManagerServer.HttpHandlers.About
 					LanguageInfo language = Language.GetLanguage(this.Objects);
 					if (language.Name != "en-US" && language.Name != "en-GB")
 					{
-						string[] array = (
+						string[] translators = (
 							from x in (from x in Translators.Values
 							where x.Item2 == language.Name
 							select x).Select<System.Tuple<string, string>, string>((System.Tuple<string, string> x) => x.Item1)
 							orderby x
 							select x).ToArray<string>();
-						if (array.Any<string>())
+						if (translators.Any<string>())
 						{
 							this.Hr();
 							using (this.Label(null, null, "font-weight: bold", null, null, null))
@@ -80,7 +80,7 @@ namespace ManagerServer.HttpHandlers.About
 							}
 							using (this.Div(null, null, null, null, null))
 							{
-								this.Write(string.Join(", ", array));
+								this.Write(string.Join(", ", translators));
 							}
 						}
 					}

@@ -22,13 +22,13 @@ namespace ManagerServer.HttpHandlers.Attachments
 		public override void Get()
 		{
 			WebClient webClient = new WebClient();
-			Manager.Model.Attachment[] array = (
+			Manager.Model.Attachment[] attachments = (
 				from x in Objects.Get(FileID.Value).OfType<Manager.Model.Attachment>()
 				where !x.IsLocal
 				select x).ToArray<Manager.Model.Attachment>();
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < attachments.Length; i++)
 			{
-				Manager.Model.Attachment attachment = array[i];
+				Manager.Model.Attachment attachment = attachments[i];
 				string tempFileName = Path.GetTempFileName();
 				Path.GetTempFileName();
 				object[] objArray = new object[] { Url, attachment.Account, "/", attachment.File };
@@ -47,14 +47,14 @@ namespace ManagerServer.HttpHandlers.Attachments
 							using (MemoryStream memoryStream = new MemoryStream())
 							{
 								cryptoStream.CopyTo(memoryStream);
-								byte[] array1 = memoryStream.ToArray();
+								byte[] content = memoryStream.ToArray();
 								try
 								{
 									using (SQLiteConnection sQLiteConnection = Objects.SQLiteConnection(FileID.Value))
 									{
 										ApplicationData.Blob blob = new ApplicationData.Blob();
 										blob.Key = attachment.Key;
-										blob.Content = array1;
+										blob.Content = content;
 										sQLiteConnection.InsertOrReplace(blob);
 									}
 								}

@@ -24,32 +24,32 @@ namespace ManagerServer.HttpHandlers.Special
 				from x in this.Objects.Get(FileID.Value).OfType<BalanceSheetAccount>()
 				where (x.ControlAccount ? x.ControlAccountType == ControlAccountType.IntangibleAssets : false)
 				select x.Key);
-			IntangibleAsset[] array = (
+			IntangibleAsset[] intangibleAssets = (
 				from x in this.Objects.Get(FileID.Value).OfType<IntangibleAsset>().Where(o => !o.IsFormDefault())
 				orderby x.ToString()
 				select x).ToArray<IntangibleAsset>();
 			if (this.FilterBy.HasValue)
 			{
-				array = (
-					from x in array
+				intangibleAssets = (
+					from x in intangibleAssets
 					where x.GetControlAccount(guids) == this.FilterBy.Value
 					select x).ToArray<IntangibleAsset>();
 			}
 			if (!string.IsNullOrWhiteSpace(this.Term))
 			{
-				array = (
-					from x in array
+				intangibleAssets = (
+					from x in intangibleAssets
 					where Normalization.Search(x.ToString(), this.Term)
 					select x).ToArray<IntangibleAsset>();
 			}
-			array = (
-				from x in array.Skip<IntangibleAsset>((this.Page - 1) * 10)
+			intangibleAssets = (
+				from x in intangibleAssets.Skip<IntangibleAsset>((this.Page - 1) * 10)
 				select x).ToArray<IntangibleAsset>();
 			this.WriteJson(new
 			{
-				more = array.Length >= 10,
+				more = intangibleAssets.Length >= 10,
 				results = (
-					from x in array.Take<IntangibleAsset>(10)
+					from x in intangibleAssets.Take<IntangibleAsset>(10)
 					select new { id = x.Key.ToString(), text = x.ToString() }).ToArray()
 			});
 		}

@@ -55,31 +55,31 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 										// chosen.
 										Option();
 										{
-											var value = Objects.Get(FileID.Value).OfType<BankAccount>().OrderBy(x => x.Name).ToArray();
+											var bankAccounts = Objects.Get(FileID.Value).OfType<BankAccount>().OrderBy(x => x.Name).ToArray();
 											// A group is rendered only when the business has at
 											// least one account of that kind, so no empty group
 											// headings appear.
-											if (value.Any())
+											if (bankAccounts.Any())
 											{
 												using (var optgroup = OptGroup(null, null, null, null, Globalization.Strings.Cash_at_bank))
 												{
-													var array = value;
-													foreach (var account2 in array)
+													var array = bankAccounts;
+													foreach (var bankAccount in array)
 													{
-														Option(key: account2.Key.ToString(), text: account2.Name);
+														Option(key: bankAccount.Key.ToString(), text: bankAccount.Name);
 													}
 												}
 											}
 										}
-										var value2 = Objects.Get(FileID.Value).OfType<CashAccount>().OrderBy(x => x.Name).ToArray();
-										if (value2.Any())
+										var cashAccounts = Objects.Get(FileID.Value).OfType<CashAccount>().OrderBy(x => x.Name).ToArray();
+										if (cashAccounts.Any())
 										{
 											using (var optgroup = OptGroup(null, null, null, null, Globalization.Strings.Cash_on_hand))
 											{
-												var array2 = value2;
-												foreach (var account3 in array2)
+												var array2 = cashAccounts;
+												foreach (var cashAccount in array2)
 												{
-													Option(key: account3.Key.ToString(), text: account3.Name);
+													Option(key: cashAccount.Key.ToString(), text: cashAccount.Name);
 												}
 											}
 										}
@@ -109,10 +109,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 
 		public override void Post()
 		{
-			var flag = Serialization.Parse<FormData>(Request.Form);
+			var form = Serialization.Parse<FormData>(Request.Form);
 			// With no account chosen the same page is rendered again instead of redirecting, so
 			// the user has to pick one to continue.
-			if (!flag.CreditAccount.HasValue)
+			if (!form.CreditAccount.HasValue)
 			{
 				Get();
 			}
@@ -125,7 +125,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 					Amount = Amount,
 					FileID = FileID,
 					Payee = Supplier,
-					CreditAccount = flag.CreditAccount,
+					CreditAccount = form.CreditAccount,
 					PurchaseInvoice = PurchaseInvoice,
 					Referrer = Referrer
 				}.ToUrl();

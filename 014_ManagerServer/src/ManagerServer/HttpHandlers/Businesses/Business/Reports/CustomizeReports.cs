@@ -18,7 +18,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 
 		protected override void InnerGet()
 		{
-			var array = Extensions.Reports.GetReports(this).GetAll();
+			var reports = Extensions.Reports.GetReports(this).GetAll();
 			using (Style())
 			{
 				Write("div#form ul { list-style: none; padding-left: 35px }");
@@ -35,23 +35,23 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 					using (var tr = Tr())
 					{
 						// Reports with CanToggle false never get a checkbox.
-						foreach (var grouping in from x in array.Where(x => x.CanToggle)
+						foreach (var grouping in from x in reports.Where(x => x.CanToggle)
 						                         group x by x.Column)
 						{
 							// Padding goes on the inner side: column 1 is padded on the right, any
 							// other column on the left, so the columns keep a gap between them.
 							using (var td = Td(style: "width: 50%; vertical-align: top; padding-" + ((grouping.Key == 1) ? "right" : "left") + ": 10px"))
 							{
-								foreach (var grouping2 in from x in grouping
+								foreach (var category in from x in grouping
 								                          group x by x.Category)
 								{
 									using (Label(style: "text-align: center; color: #ccc; font-size: 12px; font-weight: bold; text-shadow: 1px 1px 0px #fff; padding-bottom: 5px"))
 									{
-										Write(grouping2.Key);
+										Write(category.Key);
 									}
 									using (var ul = Ul(style: "padding-left: 0px; margin-bottom: 20px"))
 									{
-										foreach (var item in grouping2)
+										foreach (var item in category)
 										{
 											// Binding expression keyed on the report name, e.g.
 											// "css: { checkboxActive: BalanceSheet }"; the report

@@ -79,7 +79,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 			{
 				// Read inside the lock so two posts cannot draw the same starting credit note
 				// number; it is incremented once per note created.
-				var num = SalesInvoiceReference.GetNextCreditNoteReferenceNumber(this);
+				var referenceNumber = SalesInvoiceReference.GetNextCreditNoteReferenceNumber(this);
 				var invoices = ApplicationData.Get(FileID).OfType<SalesInvoice>().ToDictionary(x => x.Key);
 				var data = SalesInvoiceExtensions.GetSalesInvoices(this).ToArray();
 				var taxCodes = ApplicationData.Get(FileID).OfType<TaxCode>().ToDictionary(x => x.Key);
@@ -99,7 +99,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 					Copy(invoice, cNote);
 
 					// Update property values.
-					cNote.Reference = num.ToString();
+					cNote.Reference = referenceNumber.ToString();
 					cNote.IssueDate = DateTime.Today;
 					// After the loop every line holds a tax-inclusive total, which matches this
 					// flag.
@@ -166,7 +166,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 					// Save the credit note.
 					ApplicationData.Process(FileID, cNote, GetUserName(), Strings.EarlyPaymentDiscount);
 					
-					num++;
+					referenceNumber++;
 				}
 			}
 

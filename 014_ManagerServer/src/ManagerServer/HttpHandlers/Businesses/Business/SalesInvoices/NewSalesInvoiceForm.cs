@@ -355,7 +355,7 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 
 			// Entries are already written as invoiced before this invoice is saved, so a failure
 			// from here on leaves them marked against an invoice that doesn't exist.
-			var form2 = new Manager.Model.SalesInvoice
+			var salesInvoice = new Manager.Model.SalesInvoice
 			{
 				Key = key,
 				To = Customer,
@@ -368,19 +368,19 @@ $('#checkAll').click(function(){ $('input[name=Items]').not(this).prop('checked'
 
             // When no default is stored, a new default object supplies the value, so tax-inclusive
             // amounts and notes fall back to that type's defaults.
-            form2.AmountsIncludeTax = (Objects.Get(FileID.Value).OfType<SalesInvoiceAmountsTaxInclusiveDefault>().SingleOrDefault(x => x.Key == Manager.Serialization.SalesInvoiceAmountsTaxInclusiveDefault) ?? new SalesInvoiceAmountsTaxInclusiveDefault()).Value;
-            form2.Notes = (Objects.Get(FileID.Value).OfType<SalesInvoiceDefaultNotes>().SingleOrDefault(x => x.Key == Manager.Serialization.SalesInvoiceDefaultNotes) ?? new SalesInvoiceDefaultNotes()).Value;
+            salesInvoice.AmountsIncludeTax = (Objects.Get(FileID.Value).OfType<SalesInvoiceAmountsTaxInclusiveDefault>().SingleOrDefault(x => x.Key == Manager.Serialization.SalesInvoiceAmountsTaxInclusiveDefault) ?? new SalesInvoiceAmountsTaxInclusiveDefault()).Value;
+            salesInvoice.Notes = (Objects.Get(FileID.Value).OfType<SalesInvoiceDefaultNotes>().SingleOrDefault(x => x.Key == Manager.Serialization.SalesInvoiceDefaultNotes) ?? new SalesInvoiceDefaultNotes()).Value;
 
             // The reference is taken before the invoice is stored, so it has to be fetched after
             // every line is settled and just before saving.
-            form2.Reference = this.GetNextSalesInvoiceReferenceNumber().ToString();
+            salesInvoice.Reference = this.GetNextSalesInvoiceReferenceNumber().ToString();
 			
-			Objects.Put(FileID.Value, form2);
+			Objects.Put(FileID.Value, salesInvoice);
 			
 			Response.RedirectLocation = new SalesInvoiceView
 			{
 				FileID = System.Text.Encoding.UTF8.GetBytes(FileID.Value.ToString("N")),
-				Key = form2.Key
+				Key = salesInvoice.Key
 			}.ToUrl();
 		}
 		

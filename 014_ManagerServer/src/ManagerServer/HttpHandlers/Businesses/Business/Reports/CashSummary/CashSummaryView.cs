@@ -154,25 +154,25 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
 
 			// All transactions on cash accounts, shared by the net change, opening, gains and
 			// closing rows.
-			Transaction[] transactions2 = all.Where(x => cashAccounts.Contains(x.Key)).SelectMany(x => x.Transactions).ToArray();
-			Report.Row row2 = new Report.Row()
+			Transaction[] cashTransactions = all.Where(x => cashAccounts.Contains(x.Key)).SelectMany(x => x.Transactions).ToArray();
+			Report.Row netChangeRow = new Report.Row()
 			{
 				Name = Strings.NetIncreaseOrDecreaseInCashHeld,
 				Emphasis = true,
 			};
 			for (int i = 0; i < report.Periods.Length; i++)
 			{
-				decimal amount = transactions2.Where(x => x.IsCashTransaction && !x.IsOpeningBalance)
+				decimal amount = cashTransactions.Where(x => x.IsCashTransaction && !x.IsOpeningBalance)
 					.Where(x => x.Date >= report.Periods[i].From && x.Date <= report.Periods[i].To)
 					.Sum(x => x.BaseAmount);
-				row2.Cells.Add(new Report.Cell()
+				netChangeRow.Cells.Add(new Report.Cell()
 				{
 					Value = amount,
 				});
 			}
-			viewModel.Rows.Add(row2);
+			viewModel.Rows.Add(netChangeRow);
 
-			Report.Row row3 = new Report.Row()
+			Report.Row openingRow = new Report.Row()
 			{
 				Name = Strings.CashAtTheBeginningOfThePeriod,
 			};
@@ -180,33 +180,33 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
 			{
 				// Opening cash counts opening balances plus everything dated before the period
 				// starts.
-				decimal amount = transactions2.Where(x => x.Date < report.Periods[i].From || x.IsOpeningBalance)
+				decimal amount = cashTransactions.Where(x => x.Date < report.Periods[i].From || x.IsOpeningBalance)
 					.Sum(x => x.BaseAmount);
-				row3.Cells.Add(new Report.Cell()
+				openingRow.Cells.Add(new Report.Cell()
 				{
 					Value = amount,
 				});
 			}
-			viewModel.Rows.Add(row3);
+			viewModel.Rows.Add(openingRow);
 
-			Report.Row row4 = new Report.Row()
+			Report.Row gainsRow = new Report.Row()
 			{
 				Name = Strings.CurrencyGainsLosses,
 			};
 			for (int i = 0; i < report.Periods.Length; i++)
 			{
 				// Non-cash entries on cash accounts are shown as currency gains or losses.
-				decimal amount = transactions2.Where(x => !x.IsCashTransaction && !x.IsOpeningBalance)
+				decimal amount = cashTransactions.Where(x => !x.IsCashTransaction && !x.IsOpeningBalance)
 					.Where(x => x.Date >= report.Periods[i].From && x.Date <= report.Periods[i].To)
 					.Sum(x => x.BaseAmount);
-				row4.Cells.Add(new Report.Cell()
+				gainsRow.Cells.Add(new Report.Cell()
 				{
 					Value = amount,
 				});
 			}
-			viewModel.Rows.Add(row4);
+			viewModel.Rows.Add(gainsRow);
 
-			Report.Row row5 = new Report.Row()
+			Report.Row closingRow = new Report.Row()
 			{
 				Name = Strings.CashAtTheEndOfThePeriod,
 				Emphasis = true,
@@ -215,14 +215,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
 			{
 				// Closing cash sums everything up to the period end. Example: opening 1,000, net
 				// change 200, gains -10 gives 1,190.
-				decimal amount = transactions2.Where(x => x.Date <= report.Periods[i].To)
+				decimal amount = cashTransactions.Where(x => x.Date <= report.Periods[i].To)
 					.Sum(x => x.BaseAmount);
-				row5.Cells.Add(new Report.Cell()
+				closingRow.Cells.Add(new Report.Cell()
 				{
 					Value = amount,
 				});
 			}
-			viewModel.Rows.Add(row5);
+			viewModel.Rows.Add(closingRow);
 			viewModel.Footer = report.Footer;
 
 			return viewModel;

@@ -33,29 +33,29 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
     public override Report.ViewModel GetViewModel(Manager.Model.PayslipDeductionsSummary report)
     {
       Report.ViewModel viewModel;
-      var orderBy = default(IOrderedEnumerable<Employee>);
-      var payslipDeductionItemArray = default(PayslipDeductionItem[]);
-      var dictionary = default(Dictionary<Guid, IGrouping<Guid, Payslip>>);
+      var employees = default(IOrderedEnumerable<Employee>);
+      var deductionItems = default(PayslipDeductionItem[]);
+      var payslips = default(Dictionary<Guid, IGrouping<Guid, Payslip>>);
 
       viewModel = new Report.ViewModel();
       // A missing end date means the period runs to today, here and in the payslip filter.
       viewModel.Subtitle = String.Format(Strings.For_the_period_from_XXX_to_XXX, report.From.ToLocalShortDisplayString(), (report.To ?? DateTimeWithTimeZone.Today).ToLocalShortDisplayString());
 
-      orderBy = Objects.Get(FileID.Value).OfType<Employee>().OrderBy(x => x.Name);
+      employees = Objects.Get(FileID.Value).OfType<Employee>().OrderBy(x => x.Name);
 
       // Only payslips whose employee is still present in the file are counted; others are left out
       // of every row.
-      var employeeHash = new HashSet<Guid>(orderBy.Select(x => x.Key));
+      var employeeHash = new HashSet<Guid>(employees.Select(x => x.Key));
 
-      payslipDeductionItemArray = Objects.Get(FileID.Value).OfType<PayslipDeductionItem>().OrderBy(x => x.Name).ToArray();
+      deductionItems = Objects.Get(FileID.Value).OfType<PayslipDeductionItem>().OrderBy(x => x.Name).ToArray();
 
-      foreach (var deduction in payslipDeductionItemArray)
+      foreach (var deduction in deductionItems)
         viewModel.Columns.Add(new Report.Column { Name = deduction.Name, Total = true });
 
       viewModel.Columns.Add(new Report.Column { Name = "Total", Total = true, IsBold = true });
 
       // Both bounds are inclusive: a payslip dated on the start or end date falls in the period.
-      dictionary = Objects.Get(FileID.Value).OfType<Payslip>().Where(x =>
+      payslips = Objects.Get(FileID.Value).OfType<Payslip>().Where(x =>
       {
         if (x.Employee.HasValue)
         {
@@ -70,27 +70,27 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
         return false;
       }).GroupBy(x => x.Employee.Value).ToDictionary(x => x.Key, x => x);
 
-      foreach (var employee in orderBy)
+      foreach (var employee in employees)
       {
         // Employees with no payslip in the period get no row at all, not a row of zeros.
-        if (dictionary.ContainsKey(employee.Key))
+        if (payslips.ContainsKey(employee.Key))
         {
           var item = new Report.Row { Name = employee.Name };
-          var num = 0M;
+          var total = 0M;
 
-          foreach (var deduction in payslipDeductionItemArray)
+          foreach (var deduction in deductionItems)
           {
             // Deduction lines without an item, or with an item no longer in the file, count toward
             // no column and so not toward the total.
-            var value = dictionary[employee.Key].Sum(x => x.Deductions.Where(y => y.Item.HasValue && y.Item.Value == deduction.Key).Sum(y => y.Amount));
+            var value = payslips[employee.Key].Sum(x => x.Deductions.Where(y => y.Item.HasValue && y.Item.Value == deduction.Key).Sum(y => y.Amount));
 
-            num += value;
+            total += value;
 
             item.Cells.Add(new Report.Cell { Value = value });
           }
 
           // The row total is the sum of the item cells, e.g. 120 and 30 give 150.
-          item.Cells.Add(new Report.Cell { Value = num });
+          item.Cells.Add(new Report.Cell { Value = total });
           viewModel.Rows.Add(item);
         }
       }

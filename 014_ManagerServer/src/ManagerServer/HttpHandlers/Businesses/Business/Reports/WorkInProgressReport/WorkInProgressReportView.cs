@@ -65,21 +65,21 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.WorkInProgressR
 			{
 				if (transactions.ContainsKey(customer.Key))
 				{
-					var array = transactions[customer.Key];
+					var customerTransactions = transactions[customer.Key];
 					var row = new Report.Row { Name = customer.Name };
 
 					// Opening covers everything strictly before From, so a transaction dated
 					// exactly From counts in the period instead.
-					var opening = array.Where(x => x.Date < report.From).Sum(x => x.BaseAmount);
-					var invoiceTotal = array.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type == Manager.Query.TransactionType.SaleInvoice).Sum(x => x.BaseAmount);
-					var batchInvoiced = array.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type == Manager.Query.TransactionType.BatchInvoice).Sum(x => x.BaseAmount);
+					var opening = customerTransactions.Where(x => x.Date < report.From).Sum(x => x.BaseAmount);
+					var invoiceTotal = customerTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type == Manager.Query.TransactionType.SaleInvoice).Sum(x => x.BaseAmount);
+					var batchInvoiced = customerTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type == Manager.Query.TransactionType.BatchInvoice).Sum(x => x.BaseAmount);
 					// Anything in the period that is neither a sale invoice nor a batch invoice
 					// counts as an adjustment, so the three period columns always add up to the
 					// movement.
-					var adjustment = array.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type != Manager.Query.TransactionType.SaleInvoice && x.Type != Manager.Query.TransactionType.BatchInvoice).Sum(x => x.BaseAmount);
+					var adjustment = customerTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type != Manager.Query.TransactionType.SaleInvoice && x.Type != Manager.Query.TransactionType.BatchInvoice).Sum(x => x.BaseAmount);
 					// Closing equals opening plus the three period sums, e.g. 100 opening, 50
 					// added, -80 invoiced, -5 adjusted gives 65.
-					var closing = array.Where(x => x.Date <= report.To).Sum(x => x.BaseAmount);
+					var closing = customerTransactions.Where(x => x.Date <= report.To).Sum(x => x.BaseAmount);
 
 					// A customer with only an opening balance and no movement would also have a
 					// nonzero closing, so only customers with every figure at zero are left out.

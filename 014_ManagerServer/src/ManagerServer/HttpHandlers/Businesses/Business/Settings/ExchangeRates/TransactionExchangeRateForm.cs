@@ -32,14 +32,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ExchangeRates
 			{
 				using (Form(null, null, "POST"))
 				{
-					var dictionary = Currencies.Values.ToDictionary((Currencies.InBuiltCurrency x) => x.Key);
+					var currencies = Currencies.Values.ToDictionary((Currencies.InBuiltCurrency x) => x.Key);
 					// The value passed in is only the default. A rate already saved for this
 					// transaction and account takes precedence.
-					var num = ExchangeRate;
+					var exchangeRate = ExchangeRate;
 					var transactionExchangeRate = Objects.Get(FileID.Value).OfType<TransactionExchangeRate>().FirstOrDefault((TransactionExchangeRate x) => x.Transaction == Transaction && x.Account == Account);
 					if (transactionExchangeRate != null)
 					{
-						num = transactionExchangeRate.ExchangeRate;
+						exchangeRate = transactionExchangeRate.ExchangeRate;
 					}
 					using (Div(cls: "panel panel-default"))
 					{
@@ -65,13 +65,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ExchangeRates
 										// Reads as "1 <transaction currency> = rate <account
 										// currency>". Both keys must be built-in currencies or the
 										// dictionary lookup throws.
-										Write("1 " + dictionary[TransactionCurrency].Code + " = ");
+										Write("1 " + currencies[TransactionCurrency].Code + " = ");
 									}
 									var style = "width: 100px; text-align: center";
-									InputText(id: null, cls: "form-control input-sm", tabindex: null, style: style, name: "ExchangeRate", value: num.ToLocalString2(), disabled: false);
+									InputText(id: null, cls: "form-control input-sm", tabindex: null, style: style, name: "ExchangeRate", value: exchangeRate.ToLocalString2(), disabled: false);
 									using (Span(cls: "input-group-addon input-sm"))
 									{
-										Write(dictionary[AccountCurrency].Code);
+										Write(currencies[AccountCurrency].Code);
 									}
 								}
 							}
@@ -103,35 +103,35 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ExchangeRates
 			{
 				// The initial 1 is never kept: TryParse overwrites it, and a failed parse stores
 				// nothing.
-				var num = new decimal(1);
+				var exchangeRate = new decimal(1);
 				// Parsing uses the server's current culture, not necessarily the format
 				// ToLocalString2 produced.
-				if (decimal.TryParse(Request.Form["ExchangeRate"], out num))
+				if (decimal.TryParse(Request.Form["ExchangeRate"], out exchangeRate))
 				{
 					Objects.Put(FileID.Value, new TransactionExchangeRate
 					{
 						Key = Guid.NewGuid(),
 						Transaction = Transaction,
 						Account = Account,
-						ExchangeRate = num
+						ExchangeRate = exchangeRate
 					});
 				}
 			}
-			var text = null as string;
+			var url = null as string;
 			if (Referrer.HasValue)
 			{
-				text = UrlFromGuid(Referrer.Value);
+				url = UrlFromGuid(Referrer.Value);
 			}
 			// Falls back to the business start page when there is no referrer or it resolves to no
 			// URL.
-			if (string.IsNullOrWhiteSpace(text))
+			if (string.IsNullOrWhiteSpace(url))
 			{
-				text = new Start
+				url = new Start
 				{
 					FileID = FileID
 				}.ToUrl();
 			}
-			Response.RedirectLocation = text;
+			Response.RedirectLocation = url;
 		}
 	}
 }

@@ -37,11 +37,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringJourn
       protected override System.Collections.Generic.IEnumerable<Row> GetRows() {
          // Same filter and ordering as the purchase invoice list: the type's own guid key is
          // skipped.
-         RecurringJournalEntry[] array = ApplicationData.Get(FileID).OfType<RecurringJournalEntry>().Where(x => x.Key != Manager.Model.Object.GetGuidByType(typeof(RecurringJournalEntry))).OrderBy(x => x.NextIssueDate).ToArray();
-         bool untilDate = array.Any(x => x.ExpirationType == ExpirationType.Date && x.UntilDate.HasValue);
-         Row[] rows = new Row[array.Length];
+         RecurringJournalEntry[] recurringJournalEntries = ApplicationData.Get(FileID).OfType<RecurringJournalEntry>().Where(x => x.Key != Manager.Model.Object.GetGuidByType(typeof(RecurringJournalEntry))).OrderBy(x => x.NextIssueDate).ToArray();
+         bool untilDate = recurringJournalEntries.Any(x => x.ExpirationType == ExpirationType.Date && x.UntilDate.HasValue);
+         Row[] rows = new Row[recurringJournalEntries.Length];
          for(int i = 0; i < rows.Length; i++) {
-            RecurringJournalEntry recurringJournalEntry = array[i];
+            RecurringJournalEntry recurringJournalEntry = recurringJournalEntries[i];
             rows[i] = new Row();
             // No next issue date marks the row as inactive.
             rows[i].Inactive = !recurringJournalEntry.NextIssueDate.HasValue;

@@ -41,12 +41,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringPurch
          Dictionary<Guid, Supplier> suppliers = ApplicationData.Get(FileID).OfType<Supplier>().ToDictionary(x => x.Key);
          // The object whose key equals the type's own guid is excluded, and rows are ordered by
          // next issue date.
-         RecurringPurchaseInvoice[] array = ApplicationData.Get(FileID).OfType<RecurringPurchaseInvoice>().Where(x => x.Key != Manager.Model.Object.GetGuidByType(typeof(RecurringPurchaseInvoice))).OrderBy(x => x.NextIssueDate).ToArray();
+         RecurringPurchaseInvoice[] recurringPurchaseInvoices = ApplicationData.Get(FileID).OfType<RecurringPurchaseInvoice>().Where(x => x.Key != Manager.Model.Object.GetGuidByType(typeof(RecurringPurchaseInvoice))).OrderBy(x => x.NextIssueDate).ToArray();
          // The termination column gets values only if at least one template ends on a date.
-         bool untilDate = array.Any(x => x.ExpirationType == ExpirationType.Date && x.UntilDate.HasValue);
-         Row[] rows = new Row[array.Length];
+         bool untilDate = recurringPurchaseInvoices.Any(x => x.ExpirationType == ExpirationType.Date && x.UntilDate.HasValue);
+         Row[] rows = new Row[recurringPurchaseInvoices.Length];
          for(int i = 0; i < rows.Length; i++) {
-            RecurringPurchaseInvoice recurringPurchaseInvoice = array[i];
+            RecurringPurchaseInvoice recurringPurchaseInvoice = recurringPurchaseInvoices[i];
             rows[i] = new Row();
             // A template with no next issue date is shown as inactive.
             rows[i].Inactive = !recurringPurchaseInvoice.NextIssueDate.HasValue;
