@@ -421,14 +421,12 @@ namespace HttpFramework
 
         public Element Td(string id = null, string @class = null, string style = null, string title = null, int? colspan = null, int? rowspan = null, int? ColSpan = null, int? colspan_ = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null)
         {
-            var e = Open("td", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("colspan", colspan ?? ColSpan ?? colspan_), ("rowspan", rowspan));
-            return e;
+            return Open("td", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("colspan", colspan ?? ColSpan ?? colspan_), ("rowspan", rowspan));
         }
 
         public Element Th(string id = null, string @class = null, string style = null, string title = null, int? colspan = null, int? rowspan = null, int? ColSpan = null, int? colspan_ = null, string cssClass = null, string classes = null, string class_ = null, string cls = null, string Class = null, string classNames = null, string className = null, string css = null, string _class = null, string css_class = null, string style_ = null, string Style = null, string styles = null, string bind = null, string databind = null, string data_bind = null, string bindTo = null, string data = null, string attr = null, string htmlAttributes = null, string dataBind = null, Tuple<string, string>[] attributes = null)
         {
-            var e = Open("th", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("colspan", colspan ?? ColSpan ?? colspan_), ("rowspan", rowspan));
-            return e;
+            return Open("th", id, Pick(@class, cssClass, classes, class_, cls, Class, classNames, className, css, _class, css_class), Pick(style, style_, Style, styles), title, Pick(dataBind, bind, databind, data_bind, bindTo, data, attr, htmlAttributes), attributes, ("colspan", colspan ?? ColSpan ?? colspan_), ("rowspan", rowspan));
         }
 
         /// <summary>A link; the 17 positions are href, id, class, style, title, data-bind, onclick, rel, target, then unused ones.</summary>

@@ -59,9 +59,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 
             ApplicationData.Process(FileID, results.ToArray());
 
-            var result2 = "OK - " + results.Count;
-
-            Write(result2);
+            Write("OK - " + results.Count);
         }
     }
 }

@@ -63,8 +63,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 											{
 												using (var optgroup = OptGroup(null, null, null, null, Globalization.Strings.Cash_at_bank))
 												{
-													var array = bankAccounts;
-													foreach (var bankAccount in array)
+													foreach (var bankAccount in bankAccounts)
 													{
 														Option(key: bankAccount.Key.ToString(), text: bankAccount.Name);
 													}
@@ -76,8 +75,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 										{
 											using (var optgroup = OptGroup(null, null, null, null, Globalization.Strings.Cash_on_hand))
 											{
-												var array2 = cashAccounts;
-												foreach (var cashAccount in array2)
+												foreach (var cashAccount in cashAccounts)
 												{
 													Option(key: cashAccount.Key.ToString(), text: cashAccount.Name);
 												}
@@ -89,8 +87,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.PurchaseInvoices
 						}
 						using (Div(cls: "panel-footer", style: "padding: 15px 30px"))
 						{
-							var value3 = Globalization.Strings.Next;
-							InputSubmit(null, "btn-primary btn", "font-weight: bold", null, null, value3);
+							InputSubmit(null, "btn-primary btn", "font-weight: bold", null, null, Globalization.Strings.Next);
 						}
 					}
 				}
