@@ -16,19 +16,19 @@ namespace ManagerServer.Extensions
         /// <summary>
         /// Gets the lines as transactions.
         /// </summary>
-        /// <param name="obj">The object.</param>
+        /// <param name="debitNote">The debit note.</param>
         /// <param name="taxCodes">The tax codes.</param>
         /// <returns>Returns a Transaction[] representation of the Debit Note</returns>
-        internal static Transaction[] GetLinesAsTransactions(this DebitNote obj, Dictionary<Guid, TaxCodes.TaxCode> taxCodes)
+        internal static Transaction[] GetLinesAsTransactions(this DebitNote debitNote, Dictionary<Guid, TaxCodes.TaxCode> taxCodes)
         {
             List<Transaction> transactions = new List<Transaction>();
             // Rounding follows the current thread culture, so the same note can post different
             // amounts under different cultures.
             var rounding = Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalDigits;
 
-            if (obj.Lines != null)
+            if (debitNote.Lines != null)
             {
-                foreach (TransactionLine line in obj.Lines)
+                foreach (TransactionLine line in debitNote.Lines)
                 {
                     if (line == null)
                     {
@@ -73,10 +73,10 @@ namespace ManagerServer.Extensions
                     // negated.
                     Transaction transaction = new Transaction
                     {
-                        Reference = obj.Reference, 
-                        Key = obj.Key, 
+                        Reference = debitNote.Reference, 
+                        Key = debitNote.Key, 
                         Type = TransactionType.DebitNote, 
-                        Date = obj.IssueDate, 
+                        Date = debitNote.IssueDate, 
                         Account = line.Account ?? ChartOfAccounts.Suspense, 
                         Description = line.Description, 
                         Tax = tax, 
@@ -92,7 +92,7 @@ namespace ManagerServer.Extensions
 
                     // Tax is added only when prices exclude tax and the code is known; an unknown
                     // tax code posts the net amount alone.
-                    if (!obj.AmountsIncludeTax && tax.HasValue && taxCodes.ContainsKey(tax.Value))
+                    if (!debitNote.AmountsIncludeTax && tax.HasValue && taxCodes.ContainsKey(tax.Value))
                     {
                         var taxCode = taxCodes[tax.Value];
                         

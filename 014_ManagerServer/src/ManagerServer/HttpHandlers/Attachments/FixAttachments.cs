@@ -50,12 +50,12 @@ namespace ManagerServer.HttpHandlers.Attachments
 								byte[] content = memoryStream.ToArray();
 								try
 								{
-									using (SQLiteConnection sQLiteConnection = Objects.SQLiteConnection(FileID.Value))
+									using (SQLiteConnection connection = Objects.SQLiteConnection(FileID.Value))
 									{
 										ApplicationData.Blob blob = new ApplicationData.Blob();
 										blob.Key = attachment.Key;
 										blob.Content = content;
-										sQLiteConnection.InsertOrReplace(blob);
+										connection.InsertOrReplace(blob);
 									}
 								}
 								catch
