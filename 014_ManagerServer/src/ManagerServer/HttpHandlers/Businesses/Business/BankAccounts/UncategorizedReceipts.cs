@@ -45,11 +45,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
             if (!Take.HasValue) Take = 50;
             // The page is sliced from the filtered list. With no Skip or Take it shows rows 0 to
             // 49, and the pager uses the filtered length as its total.
-            var receipts1 = receipts.Skip(Skip.Value).Take(Take.Value).ToArray();
+            var page = receipts.Skip(Skip.Value).Take(Take.Value).ToArray();
 
             // The payer column appears only when at least one receipt on this page has a payer, so
             // it can come and go between pages.
-            var payer = receipts1.Any(x => !String.IsNullOrWhiteSpace(x.Payer));
+            var payer = page.Any(x => !String.IsNullOrWhiteSpace(x.Payer));
 
             using (new Template(this, Strings.UncategorizedReceipts))
             {
@@ -98,7 +98,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
                     var hiddenRows = count - receipts.Length;
                     HiddenRows(Term, hiddenRows, new UncategorizedReceipts { DebitAccountID = DebitAccountID, FileID = FileID }.ToUrl());
 
-                    if (receipts1.Length == 0)
+                    if (page.Length == 0)
                     {
                         using (Div(null, "well", "text-align: center; padding: 50px"))
                         {
@@ -122,7 +122,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
                                     using (Th(null, null, "text-align: center")) Write(Strings.Amount);
                                 }
 
-                                foreach (var x in receipts1)
+                                foreach (var x in page)
                                 {
                                     using (var r = Tr())
                                     {
