@@ -329,7 +329,7 @@ public partial class DeviceService
         _sdkPortsPlayback.TryRemove(oldHandle, out _);
         _sdkPortsPlayback[handle] = sdkport;
         _playbackTimes[handle] = (start.ToDateTime(), end.ToDateTime());
-        // The played time is the offset from the record's start, as the seek in DeviceService.8 sets it.
+        // The played time is the offset from the record's start, as the seek in DeviceService.Streaming sets it.
         var recordStart = start.ToDateTime();
         ParallelHelper.InvokeAsync(() => recordStart = component.CurrentRecord?.StartTime ?? recordStart).Wait();
         PlaySDKNative.PLAY_SetPlayedTimeEx(sdkport, (uint)Math.Max(0, (start.ToDateTime() - recordStart).TotalMilliseconds));

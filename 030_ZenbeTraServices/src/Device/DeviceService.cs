@@ -489,7 +489,7 @@ namespace ZenbeTra.Services.Device
             }
         }
 
-#if OTHER_COPY // other copy; DeviceService.9.cs's is built (README)
+#if OTHER_COPY // other copy; DeviceService.InfoAndLogout.cs's is built (README)
         public async Task<DeviceInfoResult> GetInfo(Models.Device device, bool keepOnline)
         {
             // A missing device or a zero login id returns a failed result instead of throwing.
@@ -1027,7 +1027,7 @@ namespace ZenbeTra.Services.Device
         /// This is async void, so callers cannot await it, and exceptions after the first await are
         /// not seen by the caller.
         /// </summary>
-#if OTHER_COPY // other copy; DeviceService.9.cs's is built (README)
+#if OTHER_COPY // other copy; DeviceService.InfoAndLogout.cs's is built (README)
         public async void LogoutDevice(Models.Device device)
         {
             bool logoutFailed = false;

@@ -194,7 +194,7 @@ namespace ZenbeTra.Services.Device
 			}
 		}
 
-#if OTHER_COPY // other copy; DeviceService.4.cs's is built (README)
+#if OTHER_COPY // other copy; DeviceService.Callbacks.cs's is built (README)
 		public async Task Disconnect(ZenbeTra.Models.Device device)
 		{
 			foreach (Channel channel in _repository.GetChannels().Where((Channel c) => c.DeviceId == device.Id))
