@@ -199,15 +199,15 @@ public class MediaPlayerTickBarControl : Control
         var scale = 1.0;
         var start = new Point();
         var end = new Point();
-        int flag = 8;
+        int labelMargin = 8;
         // Labels sit above the baseline, 24 pixels up or 22 on macOS, with a 10-point default
-        // typeface set by flag6.
-        int flag1 = OperatingSystem.IsMacOS() ? -22 : -24;
-        int flag2 = -18;
-        int flag3 = -2;
-        int flag4 = -4;
-        int flag5 = -8;
-        int flag6 = 10;
+        // typeface set by fontSize.
+        int labelOffsetY = OperatingSystem.IsMacOS() ? -22 : -24;
+        int labelOffsetX = -18;
+        int minorTickLength = -2;
+        int majorTickLength = -4;
+        int edgeTickLength = -8;
+        int fontSize = 10;
         var space = Orientation == Orientation.Horizontal ? ReservedSpace.Width : ReservedSpace.Height;
         // The reserved space is split evenly between both ends, so the ticks start and stop half
         // of it in from each edge.
@@ -368,11 +368,11 @@ public class MediaPlayerTickBarControl : Control
                                         CultureInfo.CurrentCulture,
                                        FlowDirection.LeftToRight,
                             Typeface.Default,
-                                   flag6,
+                                   fontSize,
                              Fill);
-        // The start label is shifted 10 pixels left (flag2 + flag) so that it starts near the
+        // The start label is shifted 10 pixels left (labelOffsetX + labelMargin) so that it starts near the
         // start mark.
-        dc.DrawText(formattedTextPlay, new Point(start.X + flag2 + flag, start.Y + flag1));
+        dc.DrawText(formattedTextPlay, new Point(start.X + labelOffsetX + labelMargin, start.Y + labelOffsetY));
 
         // The end label reuses the same variable, so after this line its width is the one used for
         // the overflow check.
@@ -381,16 +381,16 @@ public class MediaPlayerTickBarControl : Control
         formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                                        FlowDirection.LeftToRight,
                             Typeface.Default,
-                                   flag6,
+                                   fontSize,
                              Fill);
         // The end label is moved further left, by 30 pixels or 32 on macOS, so that its text ends
         // near the end mark instead of starting there.
-        dc.DrawText(formattedTextPlay, new Point(end.X + flag2 + (OperatingSystem.IsMacOS() ? -14 : -12), end.Y + flag1));
+        dc.DrawText(formattedTextPlay, new Point(end.X + labelOffsetX + (OperatingSystem.IsMacOS() ? -14 : -12), end.Y + labelOffsetY));
 
         // Both end caps rise 8 pixels, taller than the 4-pixel major and 2-pixel minor ticks, so
         // the ends stand out.
-        dc.DrawLine(tickPen, start, new Point(start.X, start.Y + flag5));
-        dc.DrawLine(tickPen, new Point(end.X, start.Y), new Point(end.X, start.Y + flag5));
+        dc.DrawLine(tickPen, start, new Point(start.X, start.Y + edgeTickLength));
+        dc.DrawLine(tickPen, new Point(end.X, start.Y), new Point(end.X, start.Y + edgeTickLength));
         //Настройки в зависимости от таймлайна
         var seconds = (EndTime - StartTime).TotalSeconds;
         if (seconds <= 60) //Если таймкод меньше минуты
@@ -410,11 +410,11 @@ public class MediaPlayerTickBarControl : Control
                         // label, and the other seconds get a 2-pixel tick.
                         if (Ticks[i] % 5 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             // A label is skipped when it would run past the end mark. The width
                             // used is that of the most recently formatted label, which is the
                             // end-time label until the first inner label replaces it.
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 // A label shows StartTime plus the tick value in seconds, so tick
@@ -424,52 +424,52 @@ public class MediaPlayerTickBarControl : Control
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
                         // At mid zoom the label step tightens to every third second.
                         if (Ticks[i] % 3 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
                         // At high zoom, every even second is labelled.
                         if (Ticks[i] % 2 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -488,21 +488,21 @@ public class MediaPlayerTickBarControl : Control
                         // 4-pixel tick at 15 seconds, and 2-pixel ticks elsewhere.
                         if (Ticks[i] % 30 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 15 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 15 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
@@ -510,41 +510,41 @@ public class MediaPlayerTickBarControl : Control
                         // 5.
                         if (Ticks[i] % 10 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 5 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 5 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
                         // At high zoom, there is a label every 5 seconds.
                         if (Ticks[i] % 5 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
 
                 }
@@ -564,20 +564,20 @@ public class MediaPlayerTickBarControl : Control
                         // ticks only every 10 seconds. Other seconds draw nothing.
                         if (Ticks[i] % 60 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
@@ -585,21 +585,21 @@ public class MediaPlayerTickBarControl : Control
                         // and a minor tick on every other second.
                         if (Ticks[i] % 20 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
@@ -607,21 +607,21 @@ public class MediaPlayerTickBarControl : Control
                         // 5.
                         if (Ticks[i] % 10 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 5 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 5 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -639,20 +639,20 @@ public class MediaPlayerTickBarControl : Control
                         // major tick each minute. Seconds between draw nothing.
                         if (Ticks[i] % 300 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                     }
                     else if (_zoom < 5)
                     {
@@ -660,20 +660,20 @@ public class MediaPlayerTickBarControl : Control
                         // seconds. Other seconds draw nothing.
                         if (Ticks[i] % 60 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
+                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
@@ -681,21 +681,21 @@ public class MediaPlayerTickBarControl : Control
                         // minor ticks on the rest.
                         if (Ticks[i] % 30 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 15 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 15 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -713,21 +713,21 @@ public class MediaPlayerTickBarControl : Control
                         // tick every 5, and a minor tick each minute.
                         if (Ticks[i] % 600 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
@@ -735,21 +735,21 @@ public class MediaPlayerTickBarControl : Control
                         // and a minor tick every 10 seconds.
                         if (Ticks[i] % 300 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
@@ -757,20 +757,20 @@ public class MediaPlayerTickBarControl : Control
                         // seconds.
                         if (Ticks[i] % 60 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -788,42 +788,42 @@ public class MediaPlayerTickBarControl : Control
                         // minutes.
                         if (Ticks[i] % 600 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
                         // At mid zoom, there is a label every 5 minutes.
                         if (Ticks[i] % 300 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 10 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
@@ -831,20 +831,20 @@ public class MediaPlayerTickBarControl : Control
                         // 30.
                         if (Ticks[i] % 150 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 30 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 30 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -862,42 +862,42 @@ public class MediaPlayerTickBarControl : Control
                         // tick every 15, and a minor tick each minute.
                         if (Ticks[i] % 1800 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 900 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 900 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
                         // At mid zoom, there is a label every 10 minutes.
                         if (Ticks[i] % 600 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
@@ -905,20 +905,20 @@ public class MediaPlayerTickBarControl : Control
                         // minute.
                         if (Ticks[i] % 300 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -936,63 +936,63 @@ public class MediaPlayerTickBarControl : Control
                         // tick each hour, and a minor tick every 10 minutes.
                         if (Ticks[i] % 7200 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 3600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 3600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
                         // At mid zoom, there is a label each hour.
                         if (Ticks[i] % 3600 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
                         // At high zoom, there is a label every 10 minutes.
                         if (Ticks[i] % 600 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
@@ -1009,41 +1009,41 @@ public class MediaPlayerTickBarControl : Control
                         // Up to a day, low zoom uses the same steps as the twelve-hour bucket.
                         if (Ticks[i] % 7200 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 3600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 3600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom < 5)
                     {
                         if (Ticks[i] % 3600 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 600 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                     else if (_zoom <= ZoomMax)
                     {
@@ -1051,21 +1051,21 @@ public class MediaPlayerTickBarControl : Control
                         // and a minor tick each minute.
                         if (Ticks[i] % 1200 == 0)
                         {
-                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                            if (!(value + formattedTextPlay.Width + flag > end.X))
+                            dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                            if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
                                 start_time = StartTime;
                                 start_time = start_time.AddSeconds(Ticks[i]);
                                 formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
-                   flag6,
+                   fontSize,
              Fill);
-                                dc.DrawText(formattedTextPlay, new Point(value + flag2, start.Y + flag1));
+                                dc.DrawText(formattedTextPlay, new Point(value + labelOffsetX, start.Y + labelOffsetY));
                             }
                         }
-                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag4));
-                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + flag3));
+                        else if (Ticks[i] % 300 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
+                        else if (Ticks[i] % 60 == 0) dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + minorTickLength));
                     }
                 }
             }
