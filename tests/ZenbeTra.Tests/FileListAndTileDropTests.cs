@@ -91,7 +91,7 @@ public class VideoGridDropTests : AppDataTest
         window.DragDrop(at, RawDragEventType.Drop, data, DragDropEffects.Move, RawInputModifiers.None);
         Dispatcher.UIThread.RunJobs();
 
-        var dropped = Assert.Single(((RecordingHandler)(object)handler).Calls, c => (string)c[0] == nameof(IGridHandler.OnItemDropped));
+        var dropped = Assert.Single(((RecordingHandler)handler).Calls, c => (string)c[0] == nameof(IGridHandler.OnItemDropped));
         Assert.Equal(new object[] { nameof(IGridHandler.OnItemDropped), 3, window.Tiles[0] }, dropped);
         window.Close();
     }

@@ -20,7 +20,7 @@ public partial class DeviceService : IDeviceService
     {
         Log.Info(
             "Obtaining info for {0}",
-            (object)device.Address ?? device.Serial
+            device.Address ?? device.Serial
         );
 
         nint loginId = nint.Zero;
@@ -34,7 +34,7 @@ public partial class DeviceService : IDeviceService
                 Log.Error(
                     device2?.Message,
                     "Error obtaining device info: {0}",
-                    (object)device2?.Erro
+                    device2?.Erro
                 );
 
                 return new DeviceInfoResult
@@ -52,7 +52,7 @@ public partial class DeviceService : IDeviceService
             Log.Error(
                 ex,
                 "Error obtaining device info: {0}",
-                (object)ex.Message
+                ex.Message
             );
 
             loginId = nint.Zero;
@@ -64,7 +64,7 @@ public partial class DeviceService : IDeviceService
             Log.Error(
                 ex2,
                 "Error obtaining device info: {0}",
-                (object)ex2.Message
+                ex2.Message
             );
 
             loginId = nint.Zero;
@@ -81,7 +81,7 @@ public partial class DeviceService : IDeviceService
             Log.Error(
                     ex3,
                     "GetInfo",
-                    (object)ex3.Message
+                    ex3.Message
                 );
 
             return new DeviceInfoResult
@@ -128,7 +128,7 @@ public partial class DeviceService : IDeviceService
         {
             Log.Info(
                 "Device Logout - Serial Number {0}",
-                (object)device.Serial
+                device.Serial
             );
 
             _analyticsService.AddDisconnection(
