@@ -69,17 +69,17 @@ public partial class DeviceService : IDeviceService
         // Stopped.
         device.LastConnectionType = device.ConnectionType;
         device.ConnectionType = Connection.Stopped;
-        IEnumerable<Channel> enumerable = _connectedChannels.Where((c => c.Device == device));
+        IEnumerable<Channel> deviceChannels = _connectedChannels.Where((c => c.Device == device));
         try
         {
-            foreach (Channel channel in enumerable.ToList())
+            foreach (Channel channel in deviceChannels.ToList())
             {
                 channel.Status = ComponentStatus.NoVideo;
                 channel.IsOnLiveView = false;
-                var num = channel.RecordingPorts?.Count() ?? 0;
+                var recordingPortCount = channel.RecordingPorts?.Count() ?? 0;
                 // A recording that cannot be stopped is cancelled instead, so no port keeps
                 // recording for a channel marked NoVideo.
-                if (num > 0 && channel.RecordingPorts != null)
+                if (recordingPortCount > 0 && channel.RecordingPorts != null)
                     foreach (int port in channel.RecordingPorts)
                         if (!await StopRecording(port))
                             CancelRecording(port);
@@ -467,12 +467,12 @@ public partial class DeviceService : IDeviceService
     public void UnlinkPortFromDevice(int sdkport, IVideoGridItem component)
     {
         if (_componentForPort == null || !_componentForPort.ContainsKey(sdkport)) return;
-        int num = _componentForPort.Where((c => c.Key == sdkport)).Select((c => c.Value.CurrentConnection.SDKPort)).FirstOrDefault();
+        int componentPort = _componentForPort.Where((c => c.Key == sdkport)).Select((c => c.Value.CurrentConnection.SDKPort)).FirstOrDefault();
         // When the component now reports another port, a warning is logged and nothing is
         // unlinked.
-        if (num > 0 && num != sdkport)
+        if (componentPort > 0 && componentPort != sdkport)
         {
-            Log.Warning("Trying to unlink port: Expected port {0} was different from component port {1}", sdkport, num);
+            Log.Warning("Trying to unlink port: Expected port {0} was different from component port {1}", sdkport, componentPort);
         }
         else
         {

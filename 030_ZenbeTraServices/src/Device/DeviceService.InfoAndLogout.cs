@@ -26,23 +26,23 @@ public partial class DeviceService : IDeviceService
         nint loginId = nint.Zero;
         try
         {
-            DeviceResult device2 = await LoginDevice(device, false);
-            loginId = device2 != null ? device2.LoginId : IntPtr.Zero;
+            DeviceResult loginResult = await LoginDevice(device, false);
+            loginId = loginResult != null ? loginResult.LoginId : IntPtr.Zero;
             // A null login result also reaches this branch and is reported as a failure.
             if (loginId == IntPtr.Zero)
             {
                 Log.Error(
-                    device2?.Message,
+                    loginResult?.Message,
                     "Error obtaining device info: {0}",
-                    device2?.Erro
+                    loginResult?.Erro
                 );
 
                 return new DeviceInfoResult
                 {
                     Device = null,
-                    Erro = device2?.Erro ?? default,
-                    Message = device2?.Message,
-                    IsSuccess = device2?.IsSuccess ?? false,
+                    Erro = loginResult?.Erro ?? default,
+                    Message = loginResult?.Message,
+                    IsSuccess = loginResult?.IsSuccess ?? false,
                     LoginId = IntPtr.Zero
                 };
             }
@@ -59,12 +59,12 @@ public partial class DeviceService : IDeviceService
 
             throw;
         }
-        catch (FailedTunnelException ex2)
+        catch (FailedTunnelException ex)
         {
             Log.Error(
-                ex2,
+                ex,
                 "Error obtaining device info: {0}",
-                ex2.Message
+                ex.Message
             );
 
             loginId = nint.Zero;
@@ -76,32 +76,32 @@ public partial class DeviceService : IDeviceService
         {
             device = UpdateDevice(device, loginId).Item2;
         }
-        catch (InvalidDeviceException ex3)
+        catch (InvalidDeviceException ex)
         {
             Log.Error(
-                    ex3,
+                    ex,
                     "GetInfo",
-                    ex3.Message
+                    ex.Message
                 );
 
             return new DeviceInfoResult
             {
                 Device = device,
                 LoginId = device.LoginId,
-                Erro = ex3.ErrorCode,
+                Erro = ex.ErrorCode,
                 IsSuccess = false,
-                Message = ex3.UserFriendlyMessage
+                Message = ex.UserFriendlyMessage
             };
         }
-        catch (CouldNotConnectToDeviceException ex4)
+        catch (CouldNotConnectToDeviceException ex)
         {
             return new DeviceInfoResult
             {
                 Device = device,
                 LoginId = device.LoginId,
-                Erro = ex4.ErrorCode,
+                Erro = ex.ErrorCode,
                 IsSuccess = false,
-                Message = ex4.UserFriendlyMessage
+                Message = ex.UserFriendlyMessage
             };
         }
 
@@ -142,26 +142,26 @@ public partial class DeviceService : IDeviceService
 
             // The matching channels are copied to an array first so sessions end and ports are
             // released for the same fixed set.
-            Channel[] array = _connectedChannels
+            Channel[] channels = _connectedChannels
                 .Where(c => c.Device.LoginId.Equals(device.LoginId))
                 .ToArray();
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < channels.Length; i++)
             {
                 _videoSessionTracker.EndSession(
-                    array[i].Id.ToString()
+                    channels[i].Id.ToString()
                 );
             }
 
             device.RecordingSelected = false;
 
-            foreach (var channel in array)
+            foreach (var channel in channels)
             {
                 channel.RecordingSelected = false;
-                int[] array2 = channel.ConnectedPorts.ToArray();
+                int[] connectedPorts = channel.ConnectedPorts.ToArray();
 
-                for (int j = 0; j < array2.Length; j++)
+                for (int j = 0; j < connectedPorts.Length; j++)
                 {
-                    var port = array2[j];
+                    var port = connectedPorts[j];
                     var component = _componentService.GetComponentForPort(port);
 
                     // Each port's stream is released on a posted work item, so the method moves on

@@ -58,10 +58,10 @@ public partial class DeviceService : IDeviceService
                         // is expected to return null for these, and the loop then skips the
                         // component.
                         int sdkPort = component.CurrentConnection?.SDKPort ?? 0;
-                        nint device = component.CurrentConnection?.Channel?.Device?.LoginId ?? 0;
+                        nint loginId = component.CurrentConnection?.Channel?.Device?.LoginId ?? 0;
                         var device2 = component.CurrentConnection?.Channel?.Device;
                         
-                        NetworkStats networkStats = GetNetworkStats(sdkPort, device);
+                        NetworkStats networkStats = GetNetworkStats(sdkPort, loginId);
                         // A null result means no stats for this port yet. The component keeps its
                         // previous BaudRate, Width and Height.
                         if (networkStats == null)

@@ -239,9 +239,9 @@ namespace ZenbeTra.Services.Device
             // Real-time mode must be set before the stream is opened.
             var openMode = PlayClient.SetStreamOpenMode(sdkPort, PLAY_MODE.PLAY_MODE_REALTIME);
             // The stream is opened with no header and a 2 * 1024 * 1024 = 2,097,152 byte buffer.
-            var result2 = PlaySDKNative.PLAY_OpenStream(sdkPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
+            var streamOpened = PlaySDKNative.PLAY_OpenStream(sdkPort, IntPtr.Zero, 0, 2 * 1024 * 1024);
 
-            if (!openMode || !result2)
+            if (!openMode || !streamOpened)
             {
                 // From here on, errors come from PlaySDK, not NetSDK.
                 result.ErrorCode = PlaySDKNative.PLAY_GetLastErrorEx();

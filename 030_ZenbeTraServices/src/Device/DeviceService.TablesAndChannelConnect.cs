@@ -320,8 +320,8 @@ namespace ZenbeTra.Services.Device
 
 			// Width over height of the decoded frame, e.g. 1920/1080 gives about 1.778. A zero
 			// height gives infinity or NaN.
-			double num = (double)component.CurrentData.Width / (double)component.CurrentData.Height;
-			component.CurrentVisualization.NativeAspectRatio = num;
+			double nativeAspectRatio = (double)component.CurrentData.Width / (double)component.CurrentData.Height;
+			component.CurrentVisualization.NativeAspectRatio = nativeAspectRatio;
 			// With aspect ratio disabled the native ratio is pinned to a fixed 1.4666 rather than
 			// the frame's ratio.
 			if (component.AspectRatio == AspectRatio.Disabled)

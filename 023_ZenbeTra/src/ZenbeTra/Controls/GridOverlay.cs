@@ -318,11 +318,11 @@ public class GridOverlay : Panel, IGridHandler, IMessageReceiver
 
         for (int i = 0; i < _size; i++)
         {
-            var i3 = i * _size;
+            var rowStart = i * _size;
 
             for (int j = 0; j < _size; j++)
             {
-                var index = i3 + j;
+                var index = rowStart + j;
 
                 var panel = panelsArr[index];
 
