@@ -249,7 +249,7 @@ namespace ZenbeTra.Services.Device
             Dahua.NetSDK.NETClient.SetAudioClientCallBack(OnAudioData,0);
             // The audio format is set as 8000 Hz, 16-bit, packet period 25, matching the
             // SampleRate, AudioBit and PacketPeriod constants.
-            NetSDKHelper.SetAudioFormat(Instance, 1, 8000, 16, 25);
+            NetSDKHelper.SetAudioFormat(Instance, 1, SampleRate, AudioBit, PacketPeriod);
             // Device, channel and view flags are set only when a handle came back.
             if (Instance != IntPtr.Zero)
             {
@@ -419,11 +419,11 @@ namespace ZenbeTra.Services.Device
             {
                 // A flag of 0 means local captured audio, which is sent to the device. A flag of 1
                 // means device audio, which is decoded locally.
-                if (byAudioFlag == 0)
+                if (byAudioFlag == SendAudio)
                 {
                     NETClient.TalkSendData(lTalkHandle, pDataBuf, dwBufSize);
                 }
-                else if (1 == byAudioFlag)
+                else if (ReviceAudio == byAudioFlag)
                 {
                     // Any decode exception is swallowed so that nothing is thrown back into the
                     // native callback thread.

@@ -98,11 +98,11 @@ namespace ZenbeTra.Controls
             zoomBtn.Tapped += ButtonZoomTapped;
             ToolTip.SetTip(zoomBtn, Localization.Localizer.Instance["Tooltip.ZoomIn"]);
             ToolTip.SetPlacement(zoomBtn, PlacementMode.Top);
-            ToolTip.SetVerticalOffset(zoomBtn, -2);
+            ToolTip.SetVerticalOffset(zoomBtn, ToolTipSetVerticalOffset);
 
             var switchToFisheyeBtn = new CustomToggleButton()
             {
-                Delay = 1000,
+                Delay = FisheyeMillisecondsDelay,
                 Content = new Avalonia.Controls.TextBlock()
                 {
                     Text = "h",
@@ -127,7 +127,7 @@ namespace ZenbeTra.Controls
             switchToFisheyeBtn.Tapped += ButtonFisheyeTapped;
             ToolTip.SetTip(switchToFisheyeBtn, Localization.Localizer.Instance["Tooltip.Fisheye"]);
             ToolTip.SetPlacement(switchToFisheyeBtn, PlacementMode.Top);
-            ToolTip.SetVerticalOffset(switchToFisheyeBtn, -2);
+            ToolTip.SetVerticalOffset(switchToFisheyeBtn, ToolTipSetVerticalOffset);
             switchToFisheyeBtn.SetValue(Grid.RowProperty, 1);
             switchToFisheyeBtn.SetValue(Grid.ColumnProperty, ++column);
 
