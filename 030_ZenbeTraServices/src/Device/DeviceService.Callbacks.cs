@@ -452,11 +452,11 @@ public partial class DeviceService : IDeviceService
         if (_componentForPort.ContainsKey(sdkport))
         {
             if (_componentForPort[sdkport] == component) return;
-            int sdkport1 = _componentForPort[sdkport].CurrentConnection.SDKPort;
-            if (sdkport1 != sdkport)
+            int componentPort = _componentForPort[sdkport].CurrentConnection.SDKPort;
+            if (componentPort != sdkport)
             {
-                Log.Warning("Linking port: Component was already connected to port {0}", sdkport1);
-                StopChannel(sdkport1, true);
+                Log.Warning("Linking port: Component was already connected to port {0}", componentPort);
+                StopChannel(componentPort, true);
                 _componentForPort.TryRemove(sdkport, out IVideoGridItem? _);
             }
         }

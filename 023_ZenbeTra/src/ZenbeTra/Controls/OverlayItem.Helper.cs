@@ -316,7 +316,7 @@ namespace ZenbeTra.Controls
             // Picks the analytics enable rule for the view. Any other view type gets an empty
             // MultiBinding with no inputs or converter, so the analytics parent is not tied to
             // component state there.
-            var binding2 = type switch
+            var analyticsEnabledBinding = type switch
             {
                 ViewType.Live => binding,
                 ViewType.Playback => bindingRecord,
@@ -339,7 +339,7 @@ namespace ZenbeTra.Controls
                         Path = "CurrentVisualization.IsIVSEnable",
                         Converter = new ForegroundHighlightColorConverter()
                     },
-                    [!InputElement.IsEnabledProperty] = binding2,
+                    [!InputElement.IsEnabledProperty] = analyticsEnabledBinding,
                     ItemsSource = new MenuItem[]
                     {
                         // Rules
