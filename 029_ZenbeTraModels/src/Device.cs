@@ -165,8 +165,7 @@ namespace ZenbeTra.Models
                 {
                     // A new collection is built on every read, so changes made to it never reach
                     // Channels.
-                    var channels = new ObservableCollection<Channel> (Channels);
-                    return channels;
+                    return new ObservableCollection<Channel> (Channels);
                 }
                 
                 return null;

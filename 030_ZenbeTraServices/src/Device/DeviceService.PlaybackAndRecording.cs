@@ -59,7 +59,6 @@ public partial class DeviceService : IDeviceService
                         // component.
                         int sdkPort = component.CurrentConnection?.SDKPort ?? 0;
                         nint loginId = component.CurrentConnection?.Channel?.Device?.LoginId ?? 0;
-                        var device2 = component.CurrentConnection?.Channel?.Device;
                         
                         NetworkStats networkStats = GetNetworkStats(sdkPort, loginId);
                         // A null result means no stats for this port yet. The component keeps its
