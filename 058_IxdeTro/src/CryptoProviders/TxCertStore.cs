@@ -271,12 +271,12 @@ namespace IxdeTro.CryptoProviders
         public string GetPrivateKeyStoreName(X509Certificate2Tx certificate, CancellationToken cancellationToken = default)
         {
             certificate.CheckCertificate(nameof(certificate), _logger);
-            string str;
+            string containerName;
             try
             {
                 if (certificate.TokenInfo != null)
                 {
-                    str = string.Empty;
+                    containerName = string.Empty;
                 }
                 else
                 {
@@ -286,15 +286,15 @@ namespace IxdeTro.CryptoProviders
                     var certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), 2, null, ref expectedLength);
                     if (!certProperty)
                     {
-                        str = string.Empty;
+                        containerName = string.Empty;
                     }
                     else
                     {
-                        var numArray = new byte[expectedLength];
-                        certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), 2, numArray, ref expectedLength);
+                        var keyProvInfoBuffer = new byte[expectedLength];
+                        certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), 2, keyProvInfoBuffer, ref expectedLength);
                         if (!certProperty)
                         {
-                            str = string.Empty;
+                            containerName = string.Empty;
                         }
                         else
                         {
@@ -302,12 +302,12 @@ namespace IxdeTro.CryptoProviders
                             {
                                 // The buffer is pinned so the pointer stays valid while the struct
                                 // is marshalled out of it.
-                                fixed (byte* numPtr = numArray)
-                                    str = ((CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure((IntPtr)(void*)numPtr, typeof(CRYPT_KEY_PROV_INFO))).pwszContainerName.ReadWideString();
+                                fixed (byte* keyProvInfoPtr = keyProvInfoBuffer)
+                                    containerName = ((CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure((IntPtr)(void*)keyProvInfoPtr, typeof(CRYPT_KEY_PROV_INFO))).pwszContainerName.ReadWideString();
                             }
-                            if (string.IsNullOrEmpty(str))
+                            if (string.IsNullOrEmpty(containerName))
                             {
-                                str = string.Empty;
+                                containerName = string.Empty;
                             }
                             else
                             {
@@ -333,7 +333,7 @@ namespace IxdeTro.CryptoProviders
                                             // keys.
                                             var flags = _certParams.StoreLocation == StoreLocation.LocalMachine ? CryptAcquireContextFlags.MACHINE_KEYSET : CryptAcquireContextFlags.NONE;
                                             var phProv = new SafeCryptProvHandle();
-                                            if (_cryptoNativeApi.CryptAcquireContext(ref phProv, str, typeStr, typeConst, flags, null))
+                                            if (_cryptoNativeApi.CryptAcquireContext(ref phProv, containerName, typeStr, typeConst, flags, null))
                                             {
                                                 using (phProv)
                                                 {
@@ -353,17 +353,17 @@ namespace IxdeTro.CryptoProviders
                                                     // "a\b\c" the path cut at the last backslash is
                                                     // "a\b", and its last segment "b" is returned. With
                                                     // one backslash, as in "b\c", the result is "b".
-                                                    var num = result.LastIndexOf('\\');
-                                                    if (num == -1)
+                                                    var separatorIndex = result.LastIndexOf('\\');
+                                                    if (separatorIndex == -1)
                                                     {
                                                         continue;
                                                     }
 
-                                                    var binaryPath = result.Substring(0, num);
-                                                    num = binaryPath.LastIndexOf('\\');
-                                                    if (num != -1)
+                                                    var binaryPath = result.Substring(0, separatorIndex);
+                                                    separatorIndex = binaryPath.LastIndexOf('\\');
+                                                    if (separatorIndex != -1)
                                                     {
-                                                        binaryPath = binaryPath.Substring(num + 1, binaryPath.Length - (num + 1));
+                                                        binaryPath = binaryPath.Substring(separatorIndex + 1, binaryPath.Length - (separatorIndex + 1));
                                                     }
 
                                                     return binaryPath;
@@ -374,7 +374,7 @@ namespace IxdeTro.CryptoProviders
                                     }
                                 }
 
-                                str = string.Empty;
+                                containerName = string.Empty;
                             }
                         }
                     }
@@ -389,7 +389,7 @@ namespace IxdeTro.CryptoProviders
                 throw new IxdeTroException(e, ErrorCodes.CantGetContextProperty, $"Ошибка при получении имени хранилища с ключом [{e.Message}]").LogException(_logger);
             }
 
-            return str;
+            return containerName;
         }
 
         /// <inheritdoc />

@@ -765,14 +765,14 @@ namespace IxdeTro.Helper
                     RequestedUsage = certUsage
                 };
 
-                var cftu = new FILETIME();
+                var currentTime = new FILETIME();
                 // The current time is converted to FILETIME form, split into the low and high
                 // 32-bit halves.
                 var ft = DateTime.Now.ToFileTimeUtc();
-                cftu.dwLowDateTime = (int)(ft & uint.MaxValue);
-                cftu.dwHighDateTime = (int)(ft >> 32);
+                currentTime.dwLowDateTime = (int)(ft & uint.MaxValue);
+                currentTime.dwHighDateTime = (int)(ft >> 32);
 
-                var handle = new SafeLocalAllocHandle(Marshal.SizeOf(cftu));
+                var handle = new SafeLocalAllocHandle(Marshal.SizeOf(currentTime));
                 using (handle)
                 {
                     var ufPtr = handle.DangerousGetHandle();

@@ -471,16 +471,16 @@ internal class EncryptHelper : IEncryptHelper
             numBytes &= 0x7F;
             dtnumBytes += numBytes;
             byteBlob  =  pDataPtr.GetByteFromPtr(dtnumBytes);
-            var x = 0;
+            var contentLength = 0;
             for (var i = 0; i < numBytes; i++)
             {
                 // An int accumulator holds four length bytes at most. A longer length would
                 // overflow.
-                x <<= 8;
-                x |= byteBlob[i + 2];
+                contentLength <<= 8;
+                contentLength |= byteBlob[i + 2];
             }
 
-            dtnumBytes += x;
+            dtnumBytes += contentLength;
         }
         else
             dtnumBytes += byteBlob[1];
@@ -610,12 +610,12 @@ internal class EncryptHelper : IEncryptHelper
         publickKeyBlobInfo.ByteArrayToStructureExecAction<CRYPT_PUBLICKEYBLOB>(publickKeyBlobInfoEfemerKey => { nKeySize = (Int32) (publickKeyBlobInfoEfemerKey.BitLen / 8); });
 
         // If BitLen / 8 is larger than the blob, AsSpan throws ArgumentOutOfRangeException.
-        var r = publickKeyBlobInfo.AsSpan(publickKeyBlobInfo.Length - nKeySize, nKeySize);
+        var publicKey = publickKeyBlobInfo.AsSpan(publickKeyBlobInfo.Length - nKeySize, nKeySize);
 
         var resultAsnContainer = new AsnWriter(AsnEncodingRules.DER);
         var osWriter           = new AsnWriter(AsnEncodingRules.DER);
 
-        osWriter.WriteOctetString(r);
+        osWriter.WriteOctetString(publicKey);
 
         resultAsnContainer.WriteBitString(osWriter.Encode());
 

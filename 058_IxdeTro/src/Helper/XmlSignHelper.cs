@@ -404,10 +404,10 @@ internal class XmlSignHelper : IXmlSignHelper
 
         if (docType == XmlDocType.Soap)
         {
-            var str = xmlDoc.CreateElement("wsse", "SecurityTokenReference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
-            keyInfoNode.AppendChild(str);
+            var securityTokenReference = xmlDoc.CreateElement("wsse", "SecurityTokenReference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
+            keyInfoNode.AppendChild(securityTokenReference);
             var sref = xmlDoc.CreateElement("wsse", "Reference", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd");
-            str.AppendChild(sref);
+            securityTokenReference.AppendChild(sref);
             // The cast requires a SoapXmlSigner whenever docType is Soap.
             sref.SetAttribute("URI", "#" + ((SoapXmlSigner)signer).Actor);
             sref.SetAttribute("ValueType", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3");
@@ -425,8 +425,8 @@ internal class XmlSignHelper : IXmlSignHelper
         // and XML use different prefixes for the same namespaces.
         if (!string.IsNullOrEmpty(signer.AuthorityGuid))
         {
-            const string unuiquediary = "urn:ru:fss:integration:types:signature:v01";
-            const string uriNOT = "urn:ru:fss:integration:types:mchd:v01";
+            const string signatureTypesNamespace = "urn:ru:fss:integration:types:signature:v01";
+            const string mchdNamespace = "urn:ru:fss:integration:types:mchd:v01";
             var otherPrefix = docType == XmlDocType.Soap ? "urn" : "sign"; 
             var otherPrefixMchd = docType == XmlDocType.Soap ? "urn1" : "mchd"; 
             var objectNode = docType == XmlDocType.Soap
@@ -445,24 +445,24 @@ internal class XmlSignHelper : IXmlSignHelper
                 }
             }
 
-            var authorities = xmlDoc.CreateElement(otherPrefix, "authorities", unuiquediary);
+            var authorities = xmlDoc.CreateElement(otherPrefix, "authorities", signatureTypesNamespace);
             objectNode.AppendChild(authorities);
-            authorities.SetAttribute("xmlns:" + otherPrefix, unuiquediary);
-            authorities.SetAttribute("xmlns:" + otherPrefixMchd, uriNOT);
+            authorities.SetAttribute("xmlns:" + otherPrefix, signatureTypesNamespace);
+            authorities.SetAttribute("xmlns:" + otherPrefixMchd, mchdNamespace);
 
-            var authority = xmlDoc.CreateElement(otherPrefix, "authority", unuiquediary);
+            var authority = xmlDoc.CreateElement(otherPrefix, "authority", signatureTypesNamespace);
             authorities.AppendChild(authority);
             if (referenceId is not null)
             {
-                var referenceIdNode = xmlDoc.CreateElement(otherPrefix, "referenceId", unuiquediary);
+                var referenceIdNode = xmlDoc.CreateElement(otherPrefix, "referenceId", signatureTypesNamespace);
                 referenceIdNode.InnerText = referenceId;
                 authority.AppendChild(referenceIdNode);
             }
 
-            var powerOfAttorneyLink = xmlDoc.CreateElement(otherPrefixMchd, "powerOfAttorneyLink", uriNOT);
+            var powerOfAttorneyLink = xmlDoc.CreateElement(otherPrefixMchd, "powerOfAttorneyLink", mchdNamespace);
             authority.AppendChild(powerOfAttorneyLink);
 
-            var uuid = xmlDoc.CreateElement(otherPrefixMchd, "uuid", uriNOT);
+            var uuid = xmlDoc.CreateElement(otherPrefixMchd, "uuid", mchdNamespace);
             uuid.InnerText = signer.AuthorityGuid;
             powerOfAttorneyLink.AppendChild(uuid);
         }
@@ -638,9 +638,9 @@ internal class XmlSignHelper : IXmlSignHelper
         // changing the digest.
         transform.SetAttribute("Algorithm", "http://www.w3.org/2000/09/xmldsig#enveloped-signature");
 
-        var tr1 = xmlDoc.CreateElement("Transform");
-        transforms.AppendChild(tr1);
-        tr1.SetAttribute("Algorithm", "http://www.w3.org/2001/10/xml-exc-c14n#");
+        var c14nTransform = xmlDoc.CreateElement("Transform");
+        transforms.AppendChild(c14nTransform);
+        c14nTransform.SetAttribute("Algorithm", "http://www.w3.org/2001/10/xml-exc-c14n#");
 
         var digestMethodNode = xmlDoc.CreateElement("DigestMethod");
         reference.AppendChild(digestMethodNode);

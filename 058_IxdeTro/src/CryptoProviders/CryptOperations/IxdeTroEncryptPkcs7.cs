@@ -128,10 +128,10 @@ namespace IxdeTro.CryptoProviders.CryptOperations
             var encrData = new MemoryStream();
             _cryptHelper.Encrypt(data, encrData, provider, certs, cancellationToken, CryptType.Base64, algorithm);
             encrData.Position = 0;
-            var t = new MemoryStream();
+            var decrData = new MemoryStream();
             // info is filled only when decryption got far enough to pick a recipient. The check
             // below depends on that.
-            _decryptPkcsHelper.Decrypt(encrData, t, out info, cancellationToken);
+            _decryptPkcsHelper.Decrypt(encrData, decrData, out info, cancellationToken);
           }
           catch (CancellationException)
           {

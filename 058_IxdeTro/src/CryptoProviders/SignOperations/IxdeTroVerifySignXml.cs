@@ -212,13 +212,13 @@ internal class IxdeTroVerifySignXml : IIxdeTroVerifySignXml
 
                 using (provContext)
                 {
-                    var doc1 = new XmlDocument { PreserveWhitespace = true };
-                    doc1.LoadXml(dataNode!.OuterXml);
-                    doc1.DocumentElement?.RemoveChild(doc1.SelectSingleNode("//xmldsig:Signature", manager)
+                    var unsignedDocument = new XmlDocument { PreserveWhitespace = true };
+                    unsignedDocument.LoadXml(dataNode!.OuterXml);
+                    unsignedDocument.DocumentElement?.RemoveChild(unsignedDocument.SelectSingleNode("//xmldsig:Signature", manager)
                         ?? throw new TxArgumentException("SelectSingleNode").LogException(_logger));
 
                     XmlSignHelper xmlSignHelper = new XmlSignHelper(_cryptoNativeApi, _tokenLogon, _logger);
-                    var dataHash = xmlSignHelper.CalculateBodyHash(doc1, XmlDocType.Xml, cryptParamSelector.HashAlgorithm
+                    var dataHash = xmlSignHelper.CalculateBodyHash(unsignedDocument, XmlDocType.Xml, cryptParamSelector.HashAlgorithm
                         , cancellationToken
                         );
 
