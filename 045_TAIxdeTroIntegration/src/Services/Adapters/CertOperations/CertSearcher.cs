@@ -28,12 +28,12 @@ namespace TA.IxdeTro.Integration.Services.Adapters.CertOperations
         public bool TryGetCertTokenBySerialNumber(string serialNumber, out X509Certificate2Tx cert)
         {
             _logger.LogInformation("Запрос на поиск серта с серийником [" + serialNumber + "]");
-            var fndstor = _ixdeTro.IxdeTroCertificateOperations
+            var store = _ixdeTro.IxdeTroCertificateOperations
                 .OpenStore(StoreLocation.CurrentUser, "My");
 
             // The validator discards store entries without token information, so a software-only
             // copy is never returned.
-            cert = fndstor.FindBySerialNumber(serialNumber, new CertContainsTokenValidator(), default(CancellationToken));
+            cert = store.FindBySerialNumber(serialNumber, new CertContainsTokenValidator(), default(CancellationToken));
             _logger.LogInformation($"Серт с серийником [{serialNumber}] был найден [{cert != null}]");
             return cert != null;
         }
