@@ -61,8 +61,7 @@ namespace IxdeTro.Helper
                     throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.TspCreateTimeStampInvalidResponse, tspResponse.Status), _logger);
                 }
                 // Returns the token as encoded CMS SignedData.
-                var timeStampExplicit = tspResponse.TimeStampToken.ToCmsSignedData().GetEncoded();
-                return timeStampExplicit;
+                return tspResponse.TimeStampToken.ToCmsSignedData().GetEncoded();
             }
             finally
             {
@@ -123,8 +122,7 @@ namespace IxdeTro.Helper
             }
             else
             {
-                var http = GetClientHandlerWithSetProxySettings(requestUri);
-                return http;
+                return GetClientHandlerWithSetProxySettings(requestUri);
             }  
         }
 

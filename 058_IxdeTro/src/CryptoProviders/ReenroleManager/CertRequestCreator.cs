@@ -72,8 +72,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
 
             using (IntermediateResult intermediateResult = CreateContainer(requestParams))
             {
-                var result = CreateRequest(requestParams, intermediateResult);
-                return result;
+                return CreateRequest(requestParams, intermediateResult);
             }
         }
 
