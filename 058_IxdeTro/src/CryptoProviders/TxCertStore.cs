@@ -303,7 +303,7 @@ namespace IxdeTro.CryptoProviders
                                 // The buffer is pinned so the pointer stays valid while the struct
                                 // is marshalled out of it.
                                 fixed (byte* keyProvInfoPtr = keyProvInfoBuffer)
-                                    containerName = ((CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure((IntPtr)(void*)keyProvInfoPtr, typeof(CRYPT_KEY_PROV_INFO))).pwszContainerName.ReadWideString();
+                                    containerName = ((CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure((IntPtr)keyProvInfoPtr, typeof(CRYPT_KEY_PROV_INFO))).pwszContainerName.ReadWideString();
                             }
                             if (string.IsNullOrEmpty(containerName))
                             {

@@ -785,9 +785,9 @@ namespace IxdeTro.Helper
                         using (chainHandler)
                         {
                             var chain = (CERT_CHAIN_CONTEXTUnsafe*)chainHandler.DangerousGetHandle();
-                            var firstSimpleChain = (CERT_SIMPLE_CHAINUnsafe*)(*chain->rgpChain);
+                            var firstSimpleChain = *chain->rgpChain;
                             // The root is the last element of the first simple chain.
-                            var rootElement = (CERT_CHAIN_ELEMENT*)(*(firstSimpleChain->rgpElement + (firstSimpleChain->cElement - 1)));
+                            var rootElement = *(firstSimpleChain->rgpElement + (firstSimpleChain->cElement - 1));
 
                             // The root context is valid only while the chain handle is open, so
                             // the action must not keep the pointer.

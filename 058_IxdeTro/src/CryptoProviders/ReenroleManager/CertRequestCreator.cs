@@ -150,7 +150,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 // pointer they hold must stay valid until the sign-and-encode calls have finished,
                 // which is why everything stays inside this using block.
                 var pAttr = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPT_ATTRIBUTE)) * attributes.Count);
-                var attrPtr = (CRYPT_ATTRIBUTE*)(void*)pAttr;
+                var attrPtr = (CRYPT_ATTRIBUTE*)pAttr;
                 foreach (var attribute in attributes)
                 {
                     attrPtr->pszObjId = attribute.pszObjId;
@@ -258,7 +258,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             // The array is sized by the CERT_RDN_ATTR size but is walked as CERT_RDN entries. The
             // buffer is large enough only while a CERT_RDN is no bigger than a CERT_RDN_ATTR.
             var pAttrs = heapBlocks.Alloc(structSize * rdnAttrList.Count);
-            var ptr = (CERT_RDN*)(void*)pAttrs;
+            var ptr = (CERT_RDN*)pAttrs;
 
             foreach (var attr in rdnAttrList)
             {
@@ -423,7 +423,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             // This is an array of pointers to ASCII OID strings, one per EKU entry. Entries are
             // used as split, with no trimming, so "a, b" yields " b".
             var pEKULIST = heapBlocks.Alloc(Marshal.SizeOf(typeof(IntPtr)) * arrEKU.Length);
-            var pEKULISTPtr = (IntPtr*)(void*)pEKULIST;
+            var pEKULISTPtr = (IntPtr*)pEKULIST;
             foreach (var oid in arrEKU)
             {
                 *pEKULISTPtr = heapBlocks.AllocAsciiString(oid);
@@ -544,7 +544,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
         private unsafe CRYPT_ATTRIBUTE CreateExtentionsAttribute(List<CERT_EXTENSION> extensions, HeapBlockRetainer heapBlocks)
         {
             var pExtensions = heapBlocks.Alloc(Marshal.SizeOf(typeof(CERT_EXTENSION_Unsafe)) * extensions.Count);
-            var pExtensionsPtr = (CERT_EXTENSION_Unsafe*)(void*)pExtensions;
+            var pExtensionsPtr = (CERT_EXTENSION_Unsafe*)pExtensions;
             foreach (var elem in extensions)
             {
                 // The element is copied to a local, and the managed CERT_EXTENSION is re-laid into
@@ -670,7 +670,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             }
 
             var pPairAttrs = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)) * listPair.Count);
-            var ptr = (CRYPTOAPI_BLOB*)(void*)pPairAttrs;
+            var ptr = (CRYPTOAPI_BLOB*)pPairAttrs;
             foreach (var pair in listPair)
             {
                 var encodedDataBuf = CertRequestHelper.CryptEncodeObject(_cryptoNativeApi, CertEncodingType.PKCS_7_PKCS_7_ASN_ENCODING,
@@ -711,7 +711,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             listPair.Add(pair2);
 
             var pPairAttrs = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)) * listPair.Count);
-            var ptr = (CRYPTOAPI_BLOB*)(void*)pPairAttrs;
+            var ptr = (CRYPTOAPI_BLOB*)pPairAttrs;
             foreach (var pair in listPair)
             {
                 var encodedDataBuf = CertRequestHelper.CryptEncodeObject(_cryptoNativeApi, CertEncodingType.PKCS_7_PKCS_7_ASN_ENCODING,

@@ -79,7 +79,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 using (HeapBlockRetainer hbr = new HeapBlockRetainer())
                 {
                     CERT_PUBLIC_KEY_INFO actualPublicKeyInfo = ReenrollManagerHelper.GetPublicKeyInfo(_cryptoNativeApi, provider, hbr, _logger);
-                    bool equal = _cryptoNativeApi.CertComparePublicKeyInfo((int)CommonConst.X509_ASN_ENCODING | (int)CommonConst.PKCS_7_ASN_ENCODING, ref desiredPublicKeyInfo, ref actualPublicKeyInfo);
+                    bool equal = _cryptoNativeApi.CertComparePublicKeyInfo(CommonConst.X509_ASN_ENCODING | CommonConst.PKCS_7_ASN_ENCODING, ref desiredPublicKeyInfo, ref actualPublicKeyInfo);
                     if (!equal)
                         throw new IxdeTroException(ErrorCodes.ReenroleCryptoContainerAcquireErr, $"Публичный ключ в контейнере не соответствует ключу в сертификате", _cryptoNativeApi.GetLastError).LogException(_logger);
                 }
@@ -101,7 +101,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                     rgProvParam = IntPtr.Zero
                 };
 
-                if (!_cryptoNativeApi.CertSetCertificateContextProperty(installParams.Certificate.InnerHandle.DangerousGetHandle(), (int) CommonConst.CERT_KEY_PROV_INFO_PROP_ID, 0, ref info))
+                if (!_cryptoNativeApi.CertSetCertificateContextProperty(installParams.Certificate.InnerHandle.DangerousGetHandle(), CommonConst.CERT_KEY_PROV_INFO_PROP_ID, 0, ref info))
                     throw new IxdeTroException(ErrorCodes.InstallCertKeyPropertyErr, "Не удалось установить ссылку на закрытый ключ в сертификат", _cryptoNativeApi.GetLastError).LogException(_logger);
 
                 uint storeLocationFlags = (uint) (installParams.StoreLocation == StoreLocation.LocalMachine ? CommonConst.CERT_SYSTEM_STORE_LOCAL_MACHINE : CommonConst.CERT_SYSTEM_STORE_CURRENT_USER);
@@ -113,7 +113,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 using StoreHandle store = new StoreHandle(storePtr);
                 // REPLACE_EXISTING makes a repeat install overwrite the same certificate rather
                 // than fail.
-                if (!_cryptoNativeApi.CertAddCertificateContextToStore(store.DangerousGetHandle(), installParams.Certificate.InnerHandle.DangerousGetHandle(), (int)CommonConst.CERT_STORE_ADD_REPLACE_EXISTING, IntPtr.Zero))
+                if (!_cryptoNativeApi.CertAddCertificateContextToStore(store.DangerousGetHandle(), installParams.Certificate.InnerHandle.DangerousGetHandle(), CommonConst.CERT_STORE_ADD_REPLACE_EXISTING, IntPtr.Zero))
                     throw new IxdeTroException(ErrorCodes.InstallCertAddToStoreErr, "Не удалось добавить сертификат в хранилище \"Личные\"", _cryptoNativeApi.GetLastError).LogException(_logger);
 
                 // Writing the certificate into the key container is the last step, so if it fails

@@ -165,13 +165,13 @@ namespace IxdeTro.Helper.Static
             {
                 foreach (var issuerSeq in x500NameIssuerSequence)
                 {
-                    if ((issuerSeq as Asn1Encodable) is DerSet issuerSet)
+                    if (issuerSeq is DerSet issuerSet)
                     {
-                        if ((issuerSet[0] as DerSequence) is DerSequence oidSeq)
+                        if (issuerSet[0] is DerSequence oidSeq)
                         {
                             foreach (var oidTagValue in oidSeq)
                             {
-                                if ((oidTagValue as Asn1Encodable) is DerObjectIdentifier oidName)
+                                if (oidTagValue is DerObjectIdentifier oidName)
                                 {
                                     // The value is always taken from index 1 of the pair, whatever
                                     // position the OID was found at.
@@ -223,13 +223,13 @@ namespace IxdeTro.Helper.Static
             {
                 foreach (var subjectSeq in x500NameSubjectSequence)
                 {
-                    if ((subjectSeq as Asn1Encodable) is DerSet subjectSet)
+                    if (subjectSeq is DerSet subjectSet)
                     {
-                        if ((subjectSet[0] as DerSequence) is DerSequence oidSeq)
+                        if (subjectSet[0] is DerSequence oidSeq)
                         {
                             foreach (var oidTagValue in oidSeq)
                             {
-                                if ((oidTagValue as Asn1Encodable) is DerObjectIdentifier oidName)
+                                if (oidTagValue is DerObjectIdentifier oidName)
                                 {
                                     var oidValue = oidSeq[1].ToString();
                                     switch (oidName.Id)
