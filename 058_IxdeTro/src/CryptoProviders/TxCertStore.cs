@@ -283,7 +283,7 @@ namespace IxdeTro.CryptoProviders
                     // Two-call pattern: the first call with a null buffer only reports the needed
                     // length, and the second call fills a buffer of that size.
                     var expectedLength = 0;
-                    var certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), 2, null, ref expectedLength);
+                    var certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), CommonConst.CERT_KEY_PROV_INFO_PROP_ID, null, ref expectedLength);
                     if (!certProperty)
                     {
                         containerName = string.Empty;
@@ -291,7 +291,7 @@ namespace IxdeTro.CryptoProviders
                     else
                     {
                         var keyProvInfoBuffer = new byte[expectedLength];
-                        certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), 2, keyProvInfoBuffer, ref expectedLength);
+                        certProperty = _cryptoNativeApi.CertGetCertificateContextProperty(certificate.InnerHandle.DangerousGetHandle(), CommonConst.CERT_KEY_PROV_INFO_PROP_ID, keyProvInfoBuffer, ref expectedLength);
                         if (!certProperty)
                         {
                             containerName = string.Empty;

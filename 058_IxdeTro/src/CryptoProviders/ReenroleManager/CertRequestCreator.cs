@@ -191,7 +191,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 // The arguments 1, 65537 and 4 are passed unchanged to
                 // CryptSignAndEncodeCertificate and must be identical in both calls, or the size
                 // from this call may not fit the second.
-                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, 65537, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, null, ref status))
+                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, CommonConst.MyEncodingType, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, null, ref status))
                 {
                     throw new IxdeTroException(ErrorCodes.CspException, _cryptoNativeApi.GetLastError).LogException(_logger);
                 }
@@ -200,7 +200,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 // is not trimmed to match.
                 result.BdRequest = new byte[status];
 
-                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, 65537, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, result.BdRequest, ref status))
+                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, CommonConst.MyEncodingType, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, result.BdRequest, ref status))
                 {
                     throw new IxdeTroException(ErrorCodes.CspException, _cryptoNativeApi.GetLastError).LogException(_logger);
                 }

@@ -110,7 +110,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             {
                 // 0x8009000F is NTE_EXISTS (the keyset already exists), which means this name is
                 // taken rather than that creation failed.
-                if (_cryptoNativeApi.GetLastError == unchecked((int)0x8009000F))
+                if (_cryptoNativeApi.GetLastError == (int)TokenErrorCodes.NTE_EXISTS)
                     return false;
 
                 throw new IxdeTroException(ErrorCodes.ReenroleCryptoContainerAcquireErr,

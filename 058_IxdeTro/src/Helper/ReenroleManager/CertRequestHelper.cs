@@ -491,7 +491,7 @@ namespace IxdeTro.Helper.ReenroleManager
             var pvStructInfo = heapBlocks.AllocStruct(certAltNameEntry);
 
             // Выполняем кодирование расширения Альтернативное имя субъекта
-            return cryptoNativeApi.CryptEncodeObject(65537,
+            return cryptoNativeApi.CryptEncodeObject(CommonConst.MyEncodingType,
                 12, pvStructInfo,
                 "Не удалось закодировать объект Дополнительное имя субъекта сертификата", logger);
 

@@ -67,7 +67,7 @@ namespace IxdeTro.Helper.ReenroleManager
             const string csErrorMessage = "Не удалось получить открытый ключ";
             var length = 0;
             if (!cryptoNativeApi.CryptExportPublicKeyInfo(provider.DangerousGetHandle(),
-                CryptKeySpec.AT_KEYEXCHANGE, 65537, IntPtr.Zero, ref length))
+                CryptKeySpec.AT_KEYEXCHANGE, CommonConst.MyEncodingType, IntPtr.Zero, ref length))
             {
                 throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.CryptCsiGetPublicKeyFail,
                             csErrorMessage, cryptoNativeApi.GetLastError), logger);
@@ -76,7 +76,7 @@ namespace IxdeTro.Helper.ReenroleManager
             var firstPtr = heapBlocks.Alloc(length);
 
             if (!cryptoNativeApi.CryptExportPublicKeyInfo(provider.DangerousGetHandle(), CryptKeySpec.AT_KEYEXCHANGE,
-                65537, firstPtr, ref length))
+                CommonConst.MyEncodingType, firstPtr, ref length))
             {
                 throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.CryptCsiGetPublicKeyFail,
                             csErrorMessage, cryptoNativeApi.GetLastError), logger);
