@@ -1287,10 +1287,10 @@ namespace NativeLibs
             {
                 Marshal.StructureToPtr(fileTime, cbPointer.DangerousGetHandle(), false);
 
-                if (CryptEncodeObject(65537, "1.2.840.113549.1.9.5", cbPointer.DangerousGetHandle(), null, ref cbEncodeData))
+                if (CryptEncodeObject(CommonConst.MyEncodingType, CryptConstants.OID_SIGNING_TIME, cbPointer.DangerousGetHandle(), null, ref cbEncodeData))
                 {
                     byte[] bEncodeData = new byte[cbEncodeData];
-                    if (CryptEncodeObject(65537, "1.2.840.113549.1.9.5", cbPointer.DangerousGetHandle(), bEncodeData, ref cbEncodeData))
+                    if (CryptEncodeObject(CommonConst.MyEncodingType, CryptConstants.OID_SIGNING_TIME, cbPointer.DangerousGetHandle(), bEncodeData, ref cbEncodeData))
                     {
                         return bEncodeData;
                     }
