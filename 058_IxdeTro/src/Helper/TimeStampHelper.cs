@@ -132,12 +132,10 @@ namespace IxdeTro.Helper
 
             var savedSystemProxy = System.Net.WebRequest.GetSystemWebProxy();
             
-            var destinationUri = requestUri;
-
             // With no explicit URL, the system proxy chosen for the TSP address is used;
             // credentials fall back to the system ones only when neither login nor password is
             // set.
-            webProxy.Address = !string.IsNullOrEmpty(_crossCryptoSettings.ProxySettings?.Url) ? new Uri(_crossCryptoSettings.ProxySettings.Url) : savedSystemProxy.GetProxy(destinationUri);
+            webProxy.Address = !string.IsNullOrEmpty(_crossCryptoSettings.ProxySettings?.Url) ? new Uri(_crossCryptoSettings.ProxySettings.Url) : savedSystemProxy.GetProxy(requestUri);
 
             if(!string.IsNullOrEmpty(_crossCryptoSettings.ProxySettings?.Login) || !string.IsNullOrEmpty(_crossCryptoSettings.ProxySettings?.Password))
                 webProxy.Credentials = new System.Net.NetworkCredential(_crossCryptoSettings.ProxySettings.Login, _crossCryptoSettings.ProxySettings.Password);

@@ -392,8 +392,7 @@ internal class XDocXmlSignHelper : IXDocXmlSignHelper
 	{
 		// The hash algorithm is derived from the certificate's key parameters, so the digest
 		// always matches the algorithm the signing key uses.
-		var certContextPointer = certContext;
-		var cContext = CertHelper.CreateCertContextFromPtr(certContextPointer);
+		var cContext = CertHelper.CreateCertContextFromPtr(certContext);
 		var certContextInfo = CertHelper.CreateCertInfoFromPtr(cContext.pCertInfo);
 		var paramSelector = new CryptParamSelector();
 		paramSelector.InitializeCryptParams(certContextInfo);

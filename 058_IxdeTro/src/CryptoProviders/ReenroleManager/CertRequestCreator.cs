@@ -547,14 +547,13 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             var pExtensionsPtr = (CERT_EXTENSION_Unsafe*)pExtensions;
             foreach (var elem in extensions)
             {
-                // The element is copied to a local, and the managed CERT_EXTENSION is re-laid into
+                // The managed CERT_EXTENSION is re-laid into
                 // the unsafe layout so that pszObjId becomes a native ASCII pointer and fCritical
                 // becomes an int flag.
-                var _elem = elem;
-                pExtensionsPtr->pszObjId = heapBlocks.AllocAsciiString(_elem.pszObjId);
-                pExtensionsPtr->fCritical = _elem.fCritical ? 1 : 0;
-                pExtensionsPtr->Value.cbData = _elem.Value.cbData;
-                pExtensionsPtr->Value.pbData = _elem.Value.pbData;
+                pExtensionsPtr->pszObjId = heapBlocks.AllocAsciiString(elem.pszObjId);
+                pExtensionsPtr->fCritical = elem.fCritical ? 1 : 0;
+                pExtensionsPtr->Value.cbData = elem.Value.cbData;
+                pExtensionsPtr->Value.pbData = elem.Value.pbData;
                 pExtensionsPtr++;
             }
 
