@@ -58,7 +58,7 @@ namespace IxdeTro.Helper
 
 					// Эта информация есть и в расширенной структуре, но в структуре это значение может быть
 					// не заполнено... 
-					var ver = CryptGetProvParamSupport(hashProvider, 5u, 0u);
+					var ver = CryptGetProvParamSupport(hashProvider, (uint)CryptProvParam.PP_VERSION, 0u);
 
 					uint cryptoProVer = 0;
 					// Size is passed by ref and may be changed by the call; a failed call is not
