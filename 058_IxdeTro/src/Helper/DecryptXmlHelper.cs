@@ -221,12 +221,12 @@ namespace IxdeTro.Helper
                     {
                         // The sender key is exported as a public key blob so that it can be
                         // imported against the recipient's exchange key to form the agreement key.
-                        byte[] hPubKeyRecepient2 = _cryptHelper.CryptExportKeySupport(safeHKey, SafeKeyHandle.InvalidHandle,
+                        byte[] senderPublicKeyBlob = _cryptHelper.CryptExportKeySupport(safeHKey, SafeKeyHandle.InvalidHandle,
                             CommonEnums.Enums.CryptExportKeyBlobType.PublickeyBlob, CommonEnums.Enums.CryptExportKeyTypes.None,
                              "открытый ключ отправителя");
 
                         //аппоиинтмент ключ согласование
-                        if (!_cryptoNativeApi.CryptImportKey(safeHProvRecepient, hPubKeyRecepient2, hPubKeyRecepient2.Length,
+                        if (!_cryptoNativeApi.CryptImportKey(safeHProvRecepient, senderPublicKeyBlob, senderPublicKeyBlob.Length,
                             hExKeyRecepient, 0, out var hAgrKey))
                         {
                             throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.CantGetKeyExchangeKey,
