@@ -765,14 +765,14 @@ namespace IxdeTro.Helper
                     RequestedUsage = certUsage
                 };
 
-                var cftu = new FILETIME();
+                var currentTime = new FILETIME();
                 // The current time is converted to FILETIME form, split into the low and high
                 // 32-bit halves.
                 var ft = DateTime.Now.ToFileTimeUtc();
-                cftu.dwLowDateTime = (int)(ft & uint.MaxValue);
-                cftu.dwHighDateTime = (int)(ft >> 32);
+                currentTime.dwLowDateTime = (int)(ft & uint.MaxValue);
+                currentTime.dwHighDateTime = (int)(ft >> 32);
 
-                var handle = new SafeLocalAllocHandle(Marshal.SizeOf(cftu));
+                var handle = new SafeLocalAllocHandle(Marshal.SizeOf(currentTime));
                 using (handle)
                 {
                     var ufPtr = handle.DangerousGetHandle();
@@ -785,9 +785,9 @@ namespace IxdeTro.Helper
                         using (chainHandler)
                         {
                             var chain = (CERT_CHAIN_CONTEXTUnsafe*)chainHandler.DangerousGetHandle();
-                            var firstSimpleChain = (CERT_SIMPLE_CHAINUnsafe*)(*chain->rgpChain);
+                            var firstSimpleChain = *chain->rgpChain;
                             // The root is the last element of the first simple chain.
-                            var rootElement = (CERT_CHAIN_ELEMENT*)(*(firstSimpleChain->rgpElement + (firstSimpleChain->cElement - 1)));
+                            var rootElement = *(firstSimpleChain->rgpElement + (firstSimpleChain->cElement - 1));
 
                             // The root context is valid only while the chain handle is open, so
                             // the action must not keep the pointer.

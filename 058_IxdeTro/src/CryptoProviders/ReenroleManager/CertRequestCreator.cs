@@ -72,8 +72,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
 
             using (IntermediateResult intermediateResult = CreateContainer(requestParams))
             {
-                var result = CreateRequest(requestParams, intermediateResult);
-                return result;
+                return CreateRequest(requestParams, intermediateResult);
             }
         }
 
@@ -151,7 +150,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 // pointer they hold must stay valid until the sign-and-encode calls have finished,
                 // which is why everything stays inside this using block.
                 var pAttr = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPT_ATTRIBUTE)) * attributes.Count);
-                var attrPtr = (CRYPT_ATTRIBUTE*)(void*)pAttr;
+                var attrPtr = (CRYPT_ATTRIBUTE*)pAttr;
                 foreach (var attribute in attributes)
                 {
                     attrPtr->pszObjId = attribute.pszObjId;
@@ -192,7 +191,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 // The arguments 1, 65537 and 4 are passed unchanged to
                 // CryptSignAndEncodeCertificate and must be identical in both calls, or the size
                 // from this call may not fit the second.
-                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, 65537, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, null, ref status))
+                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, CommonConst.MyEncodingType, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, null, ref status))
                 {
                     throw new IxdeTroException(ErrorCodes.CspException, _cryptoNativeApi.GetLastError).LogException(_logger);
                 }
@@ -201,7 +200,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 // is not trimmed to match.
                 result.BdRequest = new byte[status];
 
-                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, 65537, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, result.BdRequest, ref status))
+                if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, CommonConst.MyEncodingType, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, result.BdRequest, ref status))
                 {
                     throw new IxdeTroException(ErrorCodes.CspException, _cryptoNativeApi.GetLastError).LogException(_logger);
                 }
@@ -259,7 +258,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             // The array is sized by the CERT_RDN_ATTR size but is walked as CERT_RDN entries. The
             // buffer is large enough only while a CERT_RDN is no bigger than a CERT_RDN_ATTR.
             var pAttrs = heapBlocks.Alloc(structSize * rdnAttrList.Count);
-            var ptr = (CERT_RDN*)(void*)pAttrs;
+            var ptr = (CERT_RDN*)pAttrs;
 
             foreach (var attr in rdnAttrList)
             {
@@ -424,7 +423,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             // This is an array of pointers to ASCII OID strings, one per EKU entry. Entries are
             // used as split, with no trimming, so "a, b" yields " b".
             var pEKULIST = heapBlocks.Alloc(Marshal.SizeOf(typeof(IntPtr)) * arrEKU.Length);
-            var pEKULISTPtr = (IntPtr*)(void*)pEKULIST;
+            var pEKULISTPtr = (IntPtr*)pEKULIST;
             foreach (var oid in arrEKU)
             {
                 *pEKULISTPtr = heapBlocks.AllocAsciiString(oid);
@@ -545,17 +544,16 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
         private unsafe CRYPT_ATTRIBUTE CreateExtentionsAttribute(List<CERT_EXTENSION> extensions, HeapBlockRetainer heapBlocks)
         {
             var pExtensions = heapBlocks.Alloc(Marshal.SizeOf(typeof(CERT_EXTENSION_Unsafe)) * extensions.Count);
-            var pExtensionsPtr = (CERT_EXTENSION_Unsafe*)(void*)pExtensions;
+            var pExtensionsPtr = (CERT_EXTENSION_Unsafe*)pExtensions;
             foreach (var elem in extensions)
             {
-                // The element is copied to a local, and the managed CERT_EXTENSION is re-laid into
+                // The managed CERT_EXTENSION is re-laid into
                 // the unsafe layout so that pszObjId becomes a native ASCII pointer and fCritical
                 // becomes an int flag.
-                var _elem = elem;
-                pExtensionsPtr->pszObjId = heapBlocks.AllocAsciiString(_elem.pszObjId);
-                pExtensionsPtr->fCritical = _elem.fCritical ? 1 : 0;
-                pExtensionsPtr->Value.cbData = _elem.Value.cbData;
-                pExtensionsPtr->Value.pbData = _elem.Value.pbData;
+                pExtensionsPtr->pszObjId = heapBlocks.AllocAsciiString(elem.pszObjId);
+                pExtensionsPtr->fCritical = elem.fCritical ? 1 : 0;
+                pExtensionsPtr->Value.cbData = elem.Value.cbData;
+                pExtensionsPtr->Value.pbData = elem.Value.pbData;
                 pExtensionsPtr++;
             }
 
@@ -671,7 +669,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             }
 
             var pPairAttrs = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)) * listPair.Count);
-            var ptr = (CRYPTOAPI_BLOB*)(void*)pPairAttrs;
+            var ptr = (CRYPTOAPI_BLOB*)pPairAttrs;
             foreach (var pair in listPair)
             {
                 var encodedDataBuf = CertRequestHelper.CryptEncodeObject(_cryptoNativeApi, CertEncodingType.PKCS_7_PKCS_7_ASN_ENCODING,
@@ -712,7 +710,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             listPair.Add(pair2);
 
             var pPairAttrs = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)) * listPair.Count);
-            var ptr = (CRYPTOAPI_BLOB*)(void*)pPairAttrs;
+            var ptr = (CRYPTOAPI_BLOB*)pPairAttrs;
             foreach (var pair in listPair)
             {
                 var encodedDataBuf = CertRequestHelper.CryptEncodeObject(_cryptoNativeApi, CertEncodingType.PKCS_7_PKCS_7_ASN_ENCODING,
