@@ -34,17 +34,17 @@ public static class AgentActualVersion
 			return;
 		}
 		string[] commandLineArgs = Environment.GetCommandLineArgs();
-		foreach (string text in commandLineArgs)
+		foreach (string commandLineArg in commandLineArgs)
 		{
 			// Exactly one '=' is required, so "a=b=c" is ignored. The name check is a
 			// case-insensitive substring match, so "--ProtocolVersion=7" also matches. If several
 			// arguments match, the last one wins.
-			string[] array = text.Split('=');
-			if (array.Length == 2 && array[0].Contains("protocolVersion", StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(array[1]))
+			string[] nameAndValue = commandLineArg.Split('=');
+			if (nameAndValue.Length == 2 && nameAndValue[0].Contains("protocolVersion", StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(nameAndValue[1]))
 			{
 				// int.Parse throws on a non-numeric value. Here that surfaces as a
 				// TypeInitializationException on first use of this class.
-				ProtocolVersion = int.Parse(array[1]);
+				ProtocolVersion = int.Parse(nameAndValue[1]);
 			}
 		}
 	}
@@ -95,19 +95,19 @@ public static class AgentActualVersion
 
 	private static string GetActualVersionByVersionFile()
 	{
-		string text = Path.Combine(ApplicationAssemblyPath.AssemblyDirectory, _versionFileName);
-		if (!File.Exists(text))
+		string versionFilePath = Path.Combine(ApplicationAssemblyPath.AssemblyDirectory, _versionFileName);
+		if (!File.Exists(versionFilePath))
 		{
 			// Second lookup is two directory levels above the assembly directory. Example:
 			// <root>/versions/1.2 resolves to <root>/version.json.
-			string text2 = Directory.GetParent(ApplicationAssemblyPath.AssemblyDirectory)?.Parent?.FullName;
-			text = Path.Combine(text2 ?? "", _versionFileName);
+			string rootDirectory = Directory.GetParent(ApplicationAssemblyPath.AssemblyDirectory)?.Parent?.FullName;
+			versionFilePath = Path.Combine(rootDirectory ?? "", _versionFileName);
 		}
-		if (!File.Exists(text))
+		if (!File.Exists(versionFilePath))
 		{
 			throw new VersionFileNotFoundException("\u041d\u0435 \u0443\u0434\u0430\u043b\u043e\u0441\u044c \u043d\u0430\u0439\u0442\u0438 \u0444\u0430\u0439\u043b " + _versionFileName + " \u0440\u044f\u0434\u043e\u043c \u0441 \u043f\u0440\u043e\u0433\u0440\u0430\u043c\u043c\u043e\u0439!");
 		}
-		string json = File.ReadAllText(text);
+		string json = File.ReadAllText(versionFilePath);
 		VersionInfo versionInfo = json.JsonDeserialize<VersionInfo>();
 		return versionInfo.Version;
 	}
