@@ -78,8 +78,8 @@ namespace TA.Services.Queue
                 }
                 _taskList.RemoveAll(x => x.IsCompleted);
                 // Free handler slots, e.g. a limit of 4 with 3 unfinished tasks leaves 1.
-                var q = _config.TasksCountLimit - _taskList.Count;
-                while (q > 0 && _queue.Count > 0)
+                var freeSlots = _config.TasksCountLimit - _taskList.Count;
+                while (freeSlots > 0 && _queue.Count > 0)
                 {
                     if (HandleElement != null && _queue.TryDequeue(out var handledObj))
                     {
@@ -87,7 +87,7 @@ namespace TA.Services.Queue
                         // not invoked.
                         var task = Task.Run(async () => await HandleElement(handledObj), _ctSource.Token);
                         _taskList.Add(task);
-                        --q;
+                        --freeSlots;
                     }
                 }
                 if (_taskList.Count >= _config.TasksCountLimit)
