@@ -46,7 +46,7 @@ namespace Telbenix.SystemData.Service
         private readonly Lazy<IUserInSystemInfo> _userInSystemL;
         private readonly Lazy<IAppInfo> _appInfoL;
         
-        private readonly LazyWithLifeTime<IPcInfo> _plcInfoL;
+        private readonly LazyWithLifeTime<IPcInfo> _pcInfoL;
         private readonly LazyWithLifeTime<ISoftwareInfo> _softInfoL;
 
         /// <summary>
@@ -97,13 +97,13 @@ namespace Telbenix.SystemData.Service
             _userInSystemL = new Lazy<IUserInSystemInfo>(() => CallWrapper.WrapCall(GenerateUserInSystemInfo));
             _appInfoL = new Lazy<IAppInfo>(() => CallWrapper.WrapCall(GenerateAppInfo));
             
-            _plcInfoL = LazyWithLifeTime<IPcInfo>.Generate(serviceProvider, () => CallWrapper.WrapCall(GeneratePcInfo));
+            _pcInfoL = LazyWithLifeTime<IPcInfo>.Generate(serviceProvider, () => CallWrapper.WrapCall(GeneratePcInfo));
             _softInfoL = LazyWithLifeTime<ISoftwareInfo>.Generate(serviceProvider, () => CallWrapper.WrapCall(GenerateSoftwareInfo));
         }
 
         public IOSData GetOsData => _osDataL.Value;
 
-        public IPcInfo GetPcInfo => _plcInfoL.Value;
+        public IPcInfo GetPcInfo => _pcInfoL.Value;
 
         public IUserInSystemInfo GetUserInSystemInfo => _userInSystemL.Value;
 

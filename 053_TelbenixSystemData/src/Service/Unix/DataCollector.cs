@@ -256,11 +256,11 @@ public class DataCollector : Service.DataCollector
                 {
                     var totalSize = GetByteSize(words[1]);
                     // Index 3 is the "Avail" column, which fills AvailableSize.
-                    var usedSize = GetByteSize(words[3]);
+                    var availableSize = GetByteSize(words[3]);
 
                     fileStorageInfos.Add(new FileStorageInfo
                     {
-                        AvailableSize = usedSize,
+                        AvailableSize = availableSize,
                         TotalSize = totalSize,
                         RootPath = mount,
                     });
