@@ -45,48 +45,48 @@ namespace Telbenix.SystemData.Service.Internal
         /// </summary>
         private static string PackGuidString(string raw)
         {
-            // Split into 5 standard GUID parts (Data1, Data2, Data3, Data5, Data6)
-            string data1 = raw.Substring(0, 8);   // Time-low
-            string data2 = raw.Substring(8, 4);   // Time-mid
-            string data3 = raw.Substring(12, 4);  // Time-high and version
-            string data5 = raw.Substring(16, 4);  // Clock seq
-            string data6 = raw.Substring(20, 12); // Node
+            // Split into 5 standard GUID parts (timeLow, timeMid, timeHighAndVersion, clockSeq, node)
+            string timeLow = raw.Substring(0, 8);   // Time-low
+            string timeMid = raw.Substring(8, 4);   // Time-mid
+            string timeHighAndVersion = raw.Substring(12, 4);  // Time-high and version
+            string clockSeq = raw.Substring(16, 4);  // Clock seq
+            string node = raw.Substring(20, 12); // Node
 
             // Reverse the first three components
-            string reversedData1 = ReverseString(data1);
-            // For example, Data1 "12345678" becomes "87654321", and Data2 "ABCD" becomes "DCBA".
-            string reversedData2 = ReverseString(data2);
-            string reversedData3 = ReverseString(data3);
+            string reversedTimeLow = ReverseString(timeLow);
+            // For example, timeLow "12345678" becomes "87654321", and timeMid "ABCD" becomes "DCBA".
+            string reversedTimeMid = ReverseString(timeMid);
+            string reversedTimeHighAndVersion = ReverseString(timeHighAndVersion);
 
             // Swap byte order for the last two components
-            string swappedData5 = SwapByteOrder(data5);
+            string swappedClockSeq = SwapByteOrder(clockSeq);
             // The two hex digits of each byte trade places, so "ABCD" becomes "BADC".
-            string swappedData6 = SwapByteOrder(data6);
+            string swappedNode = SwapByteOrder(node);
 
             // There are no separators, so the result is always 32 characters.
-            return reversedData1 + reversedData2 + reversedData3 + swappedData5 + swappedData6;
+            return reversedTimeLow + reversedTimeMid + reversedTimeHighAndVersion + swappedClockSeq + swappedNode;
         }
 
         private static string UnpackGuidString(string packed)
         {
             // Split into packed segments
-            string reversedData1 = packed.Substring(0, 8);
-            string reversedData2 = packed.Substring(8, 4);
-            string reversedData3 = packed.Substring(12, 4);
-            string swappedData5 = packed.Substring(16, 4);
-            string swappedData6 = packed.Substring(20, 12);
+            string reversedTimeLow = packed.Substring(0, 8);
+            string reversedTimeMid = packed.Substring(8, 4);
+            string reversedTimeHighAndVersion = packed.Substring(12, 4);
+            string swappedClockSeq = packed.Substring(16, 4);
+            string swappedNode = packed.Substring(20, 12);
 
             // Reverse the first three components back
-            string data1 = ReverseString(reversedData1);
-            string data2 = ReverseString(reversedData2);
-            string data3 = ReverseString(reversedData3);
+            string timeLow = ReverseString(reversedTimeLow);
+            string timeMid = ReverseString(reversedTimeMid);
+            string timeHighAndVersion = ReverseString(reversedTimeHighAndVersion);
 
             // Swap the byte order back for the last two components
-            string data5 = SwapByteOrder(swappedData5);
-            string data6 = SwapByteOrder(swappedData6);
+            string clockSeq = SwapByteOrder(swappedClockSeq);
+            string node = SwapByteOrder(swappedNode);
 
             // Combine with hyphens to create standard GUID format
-            return $"{data1}-{data2}-{data3}-{data5}-{data6}";
+            return $"{timeLow}-{timeMid}-{timeHighAndVersion}-{clockSeq}-{node}";
         }
 
         private static string ReverseString(string s)
