@@ -173,12 +173,12 @@ namespace Updater
         private bool ValidFilePath(string filePath, string osDependenciesDirName)
         {
             const string scriptsDir = "Scripts/";
-            const string controlsDir = "Icons/";
+            const string iconsDir = "Icons/";
             
             if(!string.IsNullOrEmpty(osDependenciesDirName))
-                return filePath.Contains(scriptsDir) || filePath.Contains(controlsDir) || filePath.Contains(osDependenciesDirName + "/");
+                return filePath.Contains(scriptsDir) || filePath.Contains(iconsDir) || filePath.Contains(osDependenciesDirName + "/");
             
-            return filePath.Contains(scriptsDir) || filePath.Contains(controlsDir);
+            return filePath.Contains(scriptsDir) || filePath.Contains(iconsDir);
         }
 
         private void BackupFile(string filePathRelative, string homeDir, string currentDir)
