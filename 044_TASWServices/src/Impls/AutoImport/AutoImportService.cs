@@ -461,13 +461,13 @@ namespace TA.SW.Services.Impls.AutoImport
             // Inner joins: an organisation with no auth row or no settings row is dropped from
             // every list and lookup, so by-id operations on it report it as not found even though
             // the organisation row exists.
-            var temp = orgsQuery.Join(orgAuthInfos, q => q.Id, e => e.OrgId, (q, e) => new
+            var orgsWithAuthInfo = orgsQuery.Join(orgAuthInfos, q => q.Id, e => e.OrgId, (q, e) => new
             {
                 Org = q,
                 OrgAuthInfo = e
             });
 
-            var result = temp.Join(autoImportSetting, q => q.Org.Id, e => e.OrgId, (q, e) => new OrgInfo
+            var result = orgsWithAuthInfo.Join(autoImportSetting, q => q.Org.Id, e => e.OrgId, (q, e) => new OrgInfo
             {
                 Org = q.Org,
                 OrgAuthInfo = q.OrgAuthInfo,

@@ -328,7 +328,7 @@ public class AutoSignService : IAutoSignService
         // The payload is the 16 bytes of a fresh Guid, so every test signs different data. The
         // signed output is thrown away; this method only proves that the certificate can be found
         // and used to sign.
-        var str = new MemoryStream(Guid.NewGuid().ToByteArray());
+        var payload = new MemoryStream(Guid.NewGuid().ToByteArray());
 
         try
         {
@@ -351,7 +351,7 @@ public class AutoSignService : IAutoSignService
 
             // Any failure, including the certificate not being found or failing validation, is
             // logged and rethrown as a SignException that wraps the original error.
-            _ixdeTro.Sign.Pkcs7.Sign(str, signedBuff, certificate, false);
+            _ixdeTro.Sign.Pkcs7.Sign(payload, signedBuff, certificate, false);
         }
         catch (Exception outerException)
         {
@@ -365,7 +365,7 @@ public class AutoSignService : IAutoSignService
         {
             // The payload stream is disposed here because it is created outside the try block and
             // must be released whether signing succeeds or throws.
-            str?.Dispose();
+            payload?.Dispose();
         }
 
         _logger.LogInformation("Процесс подписания тестовой строки успешно завершен");
