@@ -37,8 +37,7 @@ namespace Updater
         public async Task<Stream> GetPackageAsync()
         {
             using var client = CreateClient();
-            var package = new MemoryStream(await client.GetByteArrayAsync("package"));
-            return package;
+            return new MemoryStream(await client.GetByteArrayAsync("package"));
         }
 
         private HttpClient CreateClient()
