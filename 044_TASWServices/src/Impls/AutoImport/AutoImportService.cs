@@ -445,9 +445,7 @@ namespace TA.SW.Services.Impls.AutoImport
             // Find, so an organisation missing an auth or settings row is treated as absent.
             var orgs = GetOrgInfos();
 
-            var result = orgs.FirstOrDefault(q => q.Org.Id == orgId);
-
-            return result;
+            return orgs.FirstOrDefault(q => q.Org.Id == orgId);
         }
 
         private IQueryable<OrgInfo> GetOrgInfos(string searchString = null)

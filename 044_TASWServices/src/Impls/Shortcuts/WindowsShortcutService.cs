@@ -31,8 +31,7 @@ namespace TA.SW.Services.Impls.Shortcuts
 
         public override IEnumerable<ShortcutInfo> GetShortcuts()
         {
-            var shortcutFiles = GetShortcutsInternal(".url", Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
-            return shortcutFiles;
+            return GetShortcutsInternal(".url", Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
         }
 
         /// <summary>
@@ -108,8 +107,7 @@ namespace TA.SW.Services.Impls.Shortcuts
 
         protected override string GetIconPath(string shortcutFile)
         {
-            var shortcutIconPath = GetShortcutTarget(shortcutFile, "IconFile=");
-            return shortcutIconPath;
+            return GetShortcutTarget(shortcutFile, "IconFile=");
         }
 
         /// <summary>
@@ -153,9 +151,7 @@ namespace TA.SW.Services.Impls.Shortcuts
         private string ConvertToUtf7(string dataToConvert)
         {
             byte[] utf7Bytes = Encoding.UTF7.GetBytes(dataToConvert);
-            var utf7String = Encoding.UTF8.GetString(utf7Bytes);
-
-            return utf7String;
+            return Encoding.UTF8.GetString(utf7Bytes);
         }
 
         /// <summary>
@@ -170,9 +166,7 @@ namespace TA.SW.Services.Impls.Shortcuts
             Encoding fromEncoding = Encoding.GetEncoding(fromCodepage);
 
             byte[] outputBytes = Encoding.Convert(Encoding.UTF8, fromEncoding, inputBytes);
-            string output = fromEncoding.GetString(outputBytes);
-
-            return output;
+            return fromEncoding.GetString(outputBytes);
         }
     }
 }
