@@ -140,8 +140,6 @@ public abstract class ServerInitializer : IBootstrapper, IUiInitializer
         app.MapWhen(c => HttpMethods.IsPost(c.Request.Method) && c.Request.Path == "/" && !c.WebSockets.IsWebSocketRequest,
             a => a.Run(ProcessorEndpoints.ProcessHttp));
         app.MapWhen(c => c.WebSockets.IsWebSocketRequest, a => a.Run(ProcessorEndpoints.ProcessWebSocket));
-        // [Agent modules] the modules' endpoints and middlewares join here as their modules come
-        // into the build (043 controllers).
 
         // A stop of the server (e.g. SIGTERM) ends the UI loop too, so Program.Main returns.
         app.Lifetime.ApplicationStopping.Register(() => Dispatcher.UIThread.Post(() =>
