@@ -445,9 +445,7 @@ namespace TA.SW.Services.Impls.AutoImport
             // Find, so an organisation missing an auth or settings row is treated as absent.
             var orgs = GetOrgInfos();
 
-            var result = orgs.FirstOrDefault(q => q.Org.Id == orgId);
-
-            return result;
+            return orgs.FirstOrDefault(q => q.Org.Id == orgId);
         }
 
         private IQueryable<OrgInfo> GetOrgInfos(string searchString = null)
@@ -461,13 +459,13 @@ namespace TA.SW.Services.Impls.AutoImport
             // Inner joins: an organisation with no auth row or no settings row is dropped from
             // every list and lookup, so by-id operations on it report it as not found even though
             // the organisation row exists.
-            var temp = orgsQuery.Join(orgAuthInfos, q => q.Id, e => e.OrgId, (q, e) => new
+            var orgsWithAuthInfo = orgsQuery.Join(orgAuthInfos, q => q.Id, e => e.OrgId, (q, e) => new
             {
                 Org = q,
                 OrgAuthInfo = e
             });
 
-            var result = temp.Join(autoImportSetting, q => q.Org.Id, e => e.OrgId, (q, e) => new OrgInfo
+            var result = orgsWithAuthInfo.Join(autoImportSetting, q => q.Org.Id, e => e.OrgId, (q, e) => new OrgInfo
             {
                 Org = q.Org,
                 OrgAuthInfo = q.OrgAuthInfo,
