@@ -9,7 +9,7 @@ using QuataVik.Services.Abstractions;
 namespace QuataVik.Services;
 
 /// <summary>
-/// Phase 165: per-cycle re-check of the advanced watchers against the driver-reported root. Watcher
+/// Per-cycle re-check of the advanced watchers against the driver-reported root. Watcher
 /// I/O is decoupled, so a re-check may stop work only once in-flight transfers have drained; the
 /// drain/hysteresis decision lives in the pure <see cref="WatcherRootRelaunchPlanner"/>, this class
 /// performs the guarded Stop->Remove->Add relaunch.
@@ -20,13 +20,13 @@ internal sealed class WatcherRootRelauncher
 
     private readonly IWatcherManager _manager;
     private readonly IProfileFolderResolver _resolver;
-    /// <summary>Phase 165/66/76: the box clock for the first-observed -> drain-timeout measurement
+    /// <summary>The box clock for the first-observed -> drain-timeout measurement
     /// (NEVER <c>DateTime.Now</c>/<c>UtcNow</c>). Injectable so tests drive elapsed time deterministically.</summary>
     private readonly TimeProvider _time;
-    /// <summary>Phase 165: how long a changed root may wait for in-flight transfers to drain before the
+    /// <summary>How long a changed root may wait for in-flight transfers to drain before the
     /// Dispatcher relaunch proceeds (with a warning). Bounds how long work may stay rooted on the old path.</summary>
     private readonly TimeSpan _drainTimeout;
-    /// <summary>Phase 53/165: first time each watcher was observed on a root that differs from the
+    /// <summary>First time each watcher was observed on a root that differs from the
     /// currently stored one, for the drain-timeout bound (exclusive with the planner's hysteresis;
     /// survives row reorder). Cleared on relaunch, on match, and when the mismatch context ends.</summary>
     private readonly ConcurrentDictionary<string, DateTimeOffset> _mismatchSince =
@@ -67,7 +67,7 @@ internal sealed class WatcherRootRelauncher
 
             checkedCount++;
             var resolution = _resolver.ResolveDetailed(item.ExternalDataProfileId, item.LocalFolder);
-            // Phase 53/165: track when this watcher first showed a root that differs from the one it
+            // Track when this watcher first showed a root that differs from the one it
             // runs on, so a bounded drain-timeout can relaunch a wedged transfer. Exclusive with the
             // hysteresis below; cleared the moment the roots agree or a relaunch proceeds.
             var mismatchKey = (item.LocalFolder ?? string.Empty).Trim().TrimEnd('\\', '/');
@@ -147,9 +147,9 @@ internal sealed class WatcherRootRelauncher
         return new WatcherRootRelaunchReport(checkedCount, relaunched, deferred, unresolved, details);
     }
 
-    // Phase 165: Stop (cancel + await drain, so no new file starts under the old root), Remove, then
+    // Stop (cancel + await drain, so no new file starts under the old root), Remove, then
     // re-Add through the entry point so insert + log-open + folder provisioning take the same path as a
-    // fresh watcher. Remove only after the await (Phase 25 anti-pattern).
+    // fresh watcher. Remove only after the await.
     private async Task RelaunchAsync(WatcherItem item, string target, CancellationToken cancellationToken)
     {
         Log.Info("Watcher root moved; draining and re-adding. From={From} To={To}", item.LocalFolder, target);
