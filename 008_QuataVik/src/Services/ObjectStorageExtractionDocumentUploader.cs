@@ -65,7 +65,7 @@ internal sealed class ObjectStorageExtractionDocumentUploader : IExtractionDocum
             return ExtractionDocumentUploadOutcome.Failed("credentials-missing");
 
         // With no resolver the kind falls back to the enum's zero value.
-        var providerKind = (StorageProviderKind)(_providerSelectionResolver?.ResolveWatchProviderKind() ?? 0);
+        var providerKind = _providerSelectionResolver?.ResolveWatchProviderKind() ?? 0;
         // Invariant culture keeps the key stable across locales. The secret key is part of it,
         // so a changed secret for the same access key opens a new connection.
         var key = string.Create(System.Globalization.CultureInfo.InvariantCulture,

@@ -64,12 +64,12 @@ namespace QuataVik.Services
 			_auditSnapshotPublisher = auditSnapshotPublisher;
 			_apiCoreHelper = apiCoreHelper;
 			_s3SessionRepairService = s3SessionRepairService;
-			_appConfig.Set(NoFilesToSyncKey, (object)0);
-			_appConfig.Set(ForegroundWorkInProgressKey, (object)0);
-			_appConfig.Set(ForegroundActiveTransfersKey, (object)0);
-			_appConfig.Set(CurrentSpeedKey, (object)0.0);
-			_appConfig.Set(SyncedFilesKey, (object)0L);
-			_appConfig.Set(FailedFilesKey, (object)0L);
+			_appConfig.Set(NoFilesToSyncKey, 0);
+			_appConfig.Set(ForegroundWorkInProgressKey, 0);
+			_appConfig.Set(ForegroundActiveTransfersKey, 0);
+			_appConfig.Set(CurrentSpeedKey, 0.0);
+			_appConfig.Set(SyncedFilesKey, 0L);
+			_appConfig.Set(FailedFilesKey, 0L);
 			InitializeAuditSnapshotState();
 		}
 
@@ -259,7 +259,7 @@ namespace QuataVik.Services
 			Interlocked.Increment(ref _syncedFiles);
 			// The published value is read back after the increment rather than using the
 			// increment's result. Concurrent completions may publish in either order.
-			_appConfig.Set(SyncedFilesKey, (object)Math.Max(0L, Interlocked.Read(in _syncedFiles)));
+			_appConfig.Set(SyncedFilesKey, Math.Max(0L, Interlocked.Read(in _syncedFiles)));
 			TrackAuditUploadCompleted(watcherKey);
 			try
 			{
@@ -284,7 +284,7 @@ namespace QuataVik.Services
 		private void HandleFileFailed()
 		{
 			Interlocked.Increment(ref _failedFiles);
-			_appConfig.Set(FailedFilesKey, (object)Math.Max(0L, Interlocked.Read(in _failedFiles)));
+			_appConfig.Set(FailedFilesKey, Math.Max(0L, Interlocked.Read(in _failedFiles)));
 		}
 
 		private void HandleFileFinalized(WatcherItem item, string watcherKey)
@@ -382,8 +382,8 @@ namespace QuataVik.Services
 					Interlocked.Exchange(ref _uploadedTodayCount, 0L);
 				}
 				long uploadedToday = Interlocked.Increment(ref _uploadedTodayCount);
-				_appConfig.Set("Audit:Snapshot:Watcher:UploadedToday", (object)Math.Max(0L, uploadedToday));
-				_appConfig.Set("Audit:Snapshot:Watcher:UploadedTodayDateUtc", _uploadedTodayDateUtc.ToString("yyyy-MM-dd", (IFormatProvider)CultureInfo.InvariantCulture));
+				_appConfig.Set("Audit:Snapshot:Watcher:UploadedToday", Math.Max(0L, uploadedToday));
+				_appConfig.Set("Audit:Snapshot:Watcher:UploadedTodayDateUtc", _uploadedTodayDateUtc.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 				if (GetCurrentLane(watcherKey) == StorageTransferLane.BackfillFullSync)
 				{
 					Interlocked.Increment(ref _fullSyncCurrentRunUploadedFiles);
@@ -444,7 +444,7 @@ namespace QuataVik.Services
 		private void InitializeAuditSnapshotState()
 		{
 			DateTime date = DateTime.UtcNow.Date;
-			string today = date.ToString("yyyy-MM-dd", (IFormatProvider)CultureInfo.InvariantCulture);
+			string today = date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			_uploadedTodayDateUtc = date;
 			_uploadedTodayCount = 0L;
 			_fullSyncLastRunUploadedFiles = 0L;
@@ -471,22 +471,22 @@ namespace QuataVik.Services
 			// Running is always written as false on start, since no watcher snapshot exists yet. A
 			// flag left true by a previous process would otherwise show a run that is not
 			// happening.
-			_appConfig.Set("Audit:Snapshot:FullSync:CurrentlyRunning", (object)false);
-			_appConfig.Set("Audit:Snapshot:FullSync:LastRunUploadedFiles", (object)_fullSyncLastRunUploadedFiles);
-			_appConfig.Set("Audit:Snapshot:FullSync:QueueSizeWhileRunning", (object)_fullSyncQueueSizeWhileRunning);
-			_appConfig.Set("Audit:Snapshot:FullSync:LastStartedAtUtc", (object)_fullSyncLastStartedAtUtc);
-			_appConfig.Set("Audit:Snapshot:FullSync:LastCompletedAtUtc", (object)_fullSyncLastCompletedAtUtc);
-			_appConfig.Set("Audit:Snapshot:Watcher:UploadedToday", (object)_uploadedTodayCount);
+			_appConfig.Set("Audit:Snapshot:FullSync:CurrentlyRunning", false);
+			_appConfig.Set("Audit:Snapshot:FullSync:LastRunUploadedFiles", _fullSyncLastRunUploadedFiles);
+			_appConfig.Set("Audit:Snapshot:FullSync:QueueSizeWhileRunning", _fullSyncQueueSizeWhileRunning);
+			_appConfig.Set("Audit:Snapshot:FullSync:LastStartedAtUtc", _fullSyncLastStartedAtUtc);
+			_appConfig.Set("Audit:Snapshot:FullSync:LastCompletedAtUtc", _fullSyncLastCompletedAtUtc);
+			_appConfig.Set("Audit:Snapshot:Watcher:UploadedToday", _uploadedTodayCount);
 			_appConfig.Set("Audit:Snapshot:Watcher:UploadedTodayDateUtc", today);
 		}
 
 		private void PersistAuditFullSyncState()
 		{
-			_appConfig.Set("Audit:Snapshot:FullSync:CurrentlyRunning", (object)(Volatile.Read(in _fullSyncCurrentlyRunning) != 0));
-			_appConfig.Set("Audit:Snapshot:FullSync:LastStartedAtUtc", (object)_fullSyncLastStartedAtUtc);
-			_appConfig.Set("Audit:Snapshot:FullSync:LastCompletedAtUtc", (object)_fullSyncLastCompletedAtUtc);
-			_appConfig.Set("Audit:Snapshot:FullSync:LastRunUploadedFiles", (object)Math.Max(0L, _fullSyncLastRunUploadedFiles));
-			_appConfig.Set("Audit:Snapshot:FullSync:QueueSizeWhileRunning", (object)Math.Max(0, _fullSyncQueueSizeWhileRunning));
+			_appConfig.Set("Audit:Snapshot:FullSync:CurrentlyRunning", Volatile.Read(in _fullSyncCurrentlyRunning) != 0);
+			_appConfig.Set("Audit:Snapshot:FullSync:LastStartedAtUtc", _fullSyncLastStartedAtUtc);
+			_appConfig.Set("Audit:Snapshot:FullSync:LastCompletedAtUtc", _fullSyncLastCompletedAtUtc);
+			_appConfig.Set("Audit:Snapshot:FullSync:LastRunUploadedFiles", Math.Max(0L, _fullSyncLastRunUploadedFiles));
+			_appConfig.Set("Audit:Snapshot:FullSync:QueueSizeWhileRunning", Math.Max(0, _fullSyncQueueSizeWhileRunning));
 		}
 
 		private static IReadOnlyList<ExternalDataProfileSyncRuleSettings>? BuildSyncRules(WatcherItem item)
@@ -525,7 +525,7 @@ namespace QuataVik.Services
 			}
 			// Speed is the byte delta over elapsed time. For example, 5,000,000 bytes over 2.0 s
 			// gives 2,500,000 B/s. The per-watcher values are summed when published.
-			double bytesPerSecond = ((totalSeconds > 0.0) ? ((double)deltaBytes / totalSeconds) : 0.0);
+			double bytesPerSecond = ((totalSeconds > 0.0) ? (deltaBytes / totalSeconds) : 0.0);
 			_speedBytesPerSecondByWatcher[watcherKey] = Math.Max(0.0, bytesPerSecond);
 			_lastThroughputSampleByWatcher[watcherKey] = new ThroughputSample(currentBytes, utcNow);
 			PublishCurrentSpeed();
@@ -534,25 +534,25 @@ namespace QuataVik.Services
 		private void PublishNoFilesToSync()
 		{
 			int a = _pendingCountsByWatcher.Values.Sum((int v) => Math.Max(0, v)), b = _activeTransfersByWatcher.Values.Sum((int v) => Math.Max(0, v));
-			_appConfig.Set(NoFilesToSyncKey, (object)Math.Max(0, a + b));
+			_appConfig.Set(NoFilesToSyncKey, Math.Max(0, a + b));
 		}
 
 		private void PublishForegroundWorkInProgress()
 		{
 			int a = _foregroundPendingCountsByWatcher.Values.Sum((int v) => Math.Max(0, v)), b = _foregroundActiveTransfersByWatcher.Values.Sum((int v) => Math.Max(0, v));
-			_appConfig.Set(ForegroundWorkInProgressKey, (object)Math.Max(0, a + b));
+			_appConfig.Set(ForegroundWorkInProgressKey, Math.Max(0, a + b));
 		}
 
 		private void PublishForegroundActiveTransfers()
 		{
 			int value = _foregroundActiveTransfersByWatcher.Values.Sum((int v) => Math.Max(0, v));
-			_appConfig.Set(ForegroundActiveTransfersKey, (object)value);
+			_appConfig.Set(ForegroundActiveTransfersKey, value);
 		}
 
 		private void PublishCurrentSpeed()
 		{
 			double value = _speedBytesPerSecondByWatcher.Values.Sum((double v) => Math.Max(0.0, v));
-			_appConfig.Set(CurrentSpeedKey, (object)Math.Max(0.0, value));
+			_appConfig.Set(CurrentSpeedKey, Math.Max(0.0, value));
 		}
 
 		private void PublishPendingAndActiveCounts()

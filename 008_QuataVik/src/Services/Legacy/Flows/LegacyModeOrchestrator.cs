@@ -42,7 +42,7 @@ internal sealed class LegacyModeOrchestrator : ILegacyModeOrchestrator
         {
             // In finally, publishing is requested even after a failure, except for mode 0 and
             // Error.
-            if ((int)startupMode != 0 && startupMode != ModeFlag.Error)
+            if (startupMode != 0 && startupMode != ModeFlag.Error)
             {
                 _auditSnapshotPublisher.RequestPublish();
             }
