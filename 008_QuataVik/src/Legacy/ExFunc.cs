@@ -859,9 +859,9 @@ namespace QuataVik.Legacy
             try
             {
                 var patientIdValue = pDevInfo.GetParameter("ID");
-                var symVal = pDevInfo.GetParameter("FIRSTNAME");
-                var symVal2 = pDevInfo.GetParameter("LASTNAME");
-                var symVal3 = pDevInfo.GetParameter("BIRTHDATE");
+                var firstName = pDevInfo.GetParameter("FIRSTNAME");
+                var lastName = pDevInfo.GetParameter("LASTNAME");
+                var birthDate = pDevInfo.GetParameter("BIRTHDATE");
 
                 if (string.IsNullOrEmpty(patientIdValue))
                 {
@@ -872,10 +872,10 @@ namespace QuataVik.Legacy
                     "/{0}:{1},{2},{3},{4},{5}",
                     "PA",
                     patientIdValue,
-                    symVal2,
-                    symVal,
+                    lastName,
+                    firstName,
                     patientIdValue,
-                    symVal3);
+                    birthDate);
                 Thread.Sleep(2000);
                 _windowInterop.SendMessage(hWnd, 12, IntPtr.Zero, sendData);
 

@@ -522,8 +522,8 @@ internal sealed class ApiCoreHelper : IApiCoreHelper
                 return null;
             }
 
-            string? raw2 = result.Data is string str2 ? str2 : result.Data.ToString();
-            return JsonConvert.DeserializeObject<PropojkaDeviceProfileDto>(raw2!);
+            string? raw = result.Data is string str ? str : result.Data.ToString();
+            return JsonConvert.DeserializeObject<PropojkaDeviceProfileDto>(raw!);
         }
         catch (Exception ex)
         {
@@ -1411,10 +1411,10 @@ internal sealed class ApiCoreHelper : IApiCoreHelper
 
             // Data is serialised again and parsed as a JToken; only an array root counts as a
             // profile list.
-            string? dataObj = profiles.Data is string str3 ? str3 : profiles.Data.ToString();
-            if (!string.IsNullOrWhiteSpace(dataObj))
+            string? raw = profiles.Data is string str ? str : profiles.Data.ToString();
+            if (!string.IsNullOrWhiteSpace(raw))
             {
-                object? token = JsonConvert.DeserializeObject<JToken>(dataObj);
+                object? token = JsonConvert.DeserializeObject<JToken>(raw);
                 if (token is JArray array)
                 {
                     List<ExternalDataProfile> profileList = array.ToObject<List<ExternalDataProfile>>()

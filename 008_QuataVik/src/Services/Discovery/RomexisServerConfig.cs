@@ -157,17 +157,17 @@ internal sealed class RomexisServerConfig
     {
         key = string.Empty;
         value = string.Empty;
-        var value0 = logical.TrimStart();
-        if (value0.Length == 0 || value0[0] is '!' or '#') return false;
-        if (!TryFindSeparator(value0, out var keyEnd, out var valueStart))
+        var line = logical.TrimStart();
+        if (line.Length == 0 || line[0] is '!' or '#') return false;
+        if (!TryFindSeparator(line, out var keyEnd, out var valueStart))
         {
-            key = Unescape(value0.Trim());
+            key = Unescape(line.Trim());
             return key.Length > 0;
         }
-        key = Unescape(value0[..keyEnd].Trim());
+        key = Unescape(line[..keyEnd].Trim());
         // Only trailing spaces, tabs and form feeds are trimmed from the value; leading whitespace
         // was already skipped by the separator search.
-        value = Unescape(value0[valueStart..].TrimEnd(Whitespace));
+        value = Unescape(line[valueStart..].TrimEnd(Whitespace));
         return key.Length > 0;
     }
 
