@@ -839,7 +839,7 @@ namespace QuataVik.Legacy
                     }
 
                     var elapsedTime = DateTime.Now - dtStart;
-                    if ((int)elapsedTime.TotalMilliseconds >= 20000)
+                    if ((int)elapsedTime.TotalMilliseconds >= LegacyQuickvisionConstants.WinApiTimeoutMs)
                     {
                         hWndWait = false;
                     }
@@ -876,7 +876,7 @@ namespace QuataVik.Legacy
                     firstName,
                     patientIdValue,
                     birthDate);
-                Thread.Sleep(2000);
+                Thread.Sleep(LegacyQuickvisionConstants.WinApiWaitMs);
                 _windowInterop.SendMessage(hWnd, 12, IntPtr.Zero, sendData);
 
                 if (mWnd != IntPtr.Zero)

@@ -103,7 +103,7 @@ internal static class DicomTagExtractor
       var rawBytes = TryGetElementBytes(ds, DicomTag.PatientName) ?? TryGetElementBytes(ds, DicomTag.PatientID);
       if (rawBytes != null && rawBytes.Length > 0) {
         // 20127 is the code page passed to the detector as its default.
-        var detection = TextCodePageDetector.Detect(rawBytes, 20127);
+        var detection = TextCodePageDetector.Detect(rawBytes, TextCodePageDetector.AsciiCodePage);
         detected = new Dictionary<string, object?>(StringComparer.Ordinal) {
           ["codePage"] = detection.CodePage,
           ["encoding"] = detection.EncodingName,
@@ -117,7 +117,7 @@ internal static class DicomTagExtractor
     // detection result is present.
     metadata["characterSet"] = new Dictionary<string, object?>(StringComparer.Ordinal) {
       ["declared"] = declared,
-      ["codePage"] = declared != null ? declaredCodePage : detected?["codePage"] ?? 20127,
+      ["codePage"] = declared != null ? declaredCodePage : detected?["codePage"] ?? TextCodePageDetector.AsciiCodePage,
       ["encoding"] = declaredCodePage.HasValue
         ? TextCodePageDetector.EncodingName(declaredCodePage.Value)
         : detected?["encoding"],

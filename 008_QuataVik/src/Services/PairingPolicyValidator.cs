@@ -97,10 +97,10 @@ internal static class PairingPolicyValidator
 
         // Exceeding the limit does not stop validation; every rule is still checked so all
         // problems come back in one pass.
-        if (rules.Count > 32)
+        if (rules.Count > PairingPolicyCatalog.MaxRules)
         {
             issues.Add(new PairingPolicyIssue(
-                $"The policy has {rules.Count} rules; the server accepts at most {32}.",
+                $"The policy has {rules.Count} rules; the server accepts at most {PairingPolicyCatalog.MaxRules}.",
                 null,
                 null));
         }
@@ -339,10 +339,10 @@ internal static class PairingPolicyValidator
         List<PairingPolicyIssue> issues)
     {
         var conditions = rule.When ?? Array.Empty<ExternalDataPairingV2ConditionSettings>();
-        if (conditions.Count > 4)
+        if (conditions.Count > PairingPolicyCatalog.MaxWhenConditions)
         {
             issues.Add(new PairingPolicyIssue(
-                $"{location} has {conditions.Count} when conditions; the server accepts at most {4}.",
+                $"{location} has {conditions.Count} when conditions; the server accepts at most {PairingPolicyCatalog.MaxWhenConditions}.",
                 index,
                 ruleId));
         }
@@ -541,9 +541,9 @@ internal static class PairingPolicyValidator
             case PairingPolicyCatalog.TiffTagKind:
                 // The limits are inclusive: tag 1 to 65535, IFD index 0 to 31, type 1 to 12. Each
                 // member is reported on its own, so a selector can get up to three issues.
-                ValidateTiffRange(selector.Tag, 1, 65535, "tag", location, Add);
-                ValidateTiffRange(selector.IfdIndex, 0, 31, "IFD index", location, Add);
-                ValidateTiffRange(selector.Type, 1, 12, "type", location, Add);
+                ValidateTiffRange(selector.Tag, PairingPolicyCatalog.MinTiffTag, PairingPolicyCatalog.MaxTiffTag, "tag", location, Add);
+                ValidateTiffRange(selector.IfdIndex, PairingPolicyCatalog.MinTiffIfdIndex, PairingPolicyCatalog.MaxTiffIfdIndex, "IFD index", location, Add);
+                ValidateTiffRange(selector.Type, PairingPolicyCatalog.MinTiffType, PairingPolicyCatalog.MaxTiffType, "type", location, Add);
                 break;
 
             case PairingPolicyCatalog.SignatureKind:

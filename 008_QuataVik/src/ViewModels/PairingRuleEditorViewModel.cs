@@ -504,9 +504,9 @@ internal static class PairingPolicyDraftComposer
             "tiffTag" => new ExternalDataPairingV2SelectorSettings
             {
                 Kind = selector.Kind,
-                Tag = ComposeTiffMember(selector.TagText, "tag", 1, 65535, location, index, ruleId, issues),
-                IfdIndex = ComposeTiffMember(selector.IfdIndexText, "IFD index", 0, 31, location, index, ruleId, issues),
-                Type = ComposeTiffMember(selector.TypeText, "type", 1, 12, location, index, ruleId, issues),
+                Tag = ComposeTiffMember(selector.TagText, "tag", PairingPolicyCatalog.MinTiffTag, PairingPolicyCatalog.MaxTiffTag, location, index, ruleId, issues),
+                IfdIndex = ComposeTiffMember(selector.IfdIndexText, "IFD index", PairingPolicyCatalog.MinTiffIfdIndex, PairingPolicyCatalog.MaxTiffIfdIndex, location, index, ruleId, issues),
+                Type = ComposeTiffMember(selector.TypeText, "type", PairingPolicyCatalog.MinTiffType, PairingPolicyCatalog.MaxTiffType, location, index, ruleId, issues),
             },
             "signature" => new ExternalDataPairingV2SelectorSettings
             {

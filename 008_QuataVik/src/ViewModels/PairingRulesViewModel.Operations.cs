@@ -144,7 +144,7 @@ namespace QuataVik.ViewModels
         /// <summary>
         /// A rule holds at most 4 conditions. AddConditionToSelectedRule enforces the same limit.
         /// </summary>
-        public bool CanAddCondition => SelectedEditorRule is { } rule && rule.Draft.When.Count < 4;
+        public bool CanAddCondition => SelectedEditorRule is { } rule && rule.Draft.When.Count < PairingPolicyCatalog.MaxWhenConditions;
         public bool AllowPersonalId
         {
             get => _allowPersonalId;
@@ -585,7 +585,7 @@ namespace QuataVik.ViewModels
 
         public bool AddConditionToSelectedRule()
         {
-            if (SelectedEditorRule?.Draft is not { } rule || rule.When.Count >= 4)
+            if (SelectedEditorRule?.Draft is not { } rule || rule.When.Count >= PairingPolicyCatalog.MaxWhenConditions)
             {
                 return false;
             }

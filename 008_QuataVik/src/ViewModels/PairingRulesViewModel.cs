@@ -258,7 +258,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
     {
         // The defaults here are what the caller keeps on failure: every subfolder, 8 rules, code
         // page 1250, and a file cap of SampleLimit.
-        settings = new PairingScanSettings(-1, 8, 1250);
+        settings = new PairingScanSettings(PairingScanLimits.UnlimitedDepth, PairingScanLimits.DefaultMaxRules, PairingScanLimits.DefaultTextCodePage);
         maxFiles = SampleLimit;
         error = string.Empty;
 
@@ -272,13 +272,13 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
 
         // Zero is accepted and stands for every file; any other value must be 1 to 2000, so "0"
         // and "2000" are both valid but "-5" or "2001" fail here.
-        if (!TryParseScanInteger(ScanMaxFilesText, 0, 2000, out maxFiles))
+        if (!TryParseScanInteger(ScanMaxFilesText, PairingScanLimits.AllFiles, PairingScanLimits.MaxFilesCeiling, out maxFiles))
         {
             error = "Max files must be 0 (every file) or a whole number from 1 to 2000.";
             return false;
         }
 
-        if (!TryParseScanInteger(ScanMaxRulesText, 1, 32, out var maxRules))
+        if (!TryParseScanInteger(ScanMaxRulesText, 1, PairingScanLimits.MaxRulesCeiling, out var maxRules))
         {
             error = "Max rules must be a whole number from 1 to 32.";
             return false;
@@ -310,7 +310,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
         // Invariant culture keeps a leading sign or digits from being read under the user's
         // locale; -1 stays valid here too, so "-1" and "all" are equivalent.
         return int.TryParse(trimmed, NumberStyles.Integer, CultureInfo.InvariantCulture, out depth)
-               && depth is >= -1 and <= 64;
+               && depth is >= PairingScanLimits.UnlimitedDepth and <= PairingScanLimits.MaxDepthCeiling;
     }
 
     static bool TryParseScanInteger(string? text, int minimum, int maximum, out int value)

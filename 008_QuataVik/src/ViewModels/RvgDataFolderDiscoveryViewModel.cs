@@ -125,7 +125,7 @@ public sealed class RvgDataFolderDiscoveryViewModel : ViewModelBase
         {
             var probe = _contentProbe;
             var result = await Task.Run(
-                () => probe.ProbeAsync(root, new PairingScanSettings(-1, 8, 1250), cancellationToken, 8000),
+                () => probe.ProbeAsync(root, new PairingScanSettings(PairingScanLimits.UnlimitedDepth, PairingScanLimits.DefaultMaxRules, PairingScanLimits.DefaultTextCodePage), cancellationToken, PairingScanLimits.DeepScanFileLimit),
                 cancellationToken).ConfigureAwait(true);
 
             // The old results are cleared only after the probe succeeds. A failed or cancelled

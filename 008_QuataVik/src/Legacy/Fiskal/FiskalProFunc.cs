@@ -55,7 +55,7 @@ namespace QuataVik.Legacy.Fiskal
                     ExitAsync = () => _mainForm.ExitPrg(false, _mainForm.Mode, false, _mainForm.CurrentLanguage, _lastSocketError),
                     WriteConnectLogItem = () => _mainForm.WriteLogItem(LogFlag.PaymentTerminalConnect),
                     LogConnectAttempt = endpoint => logger.Info("posConnect: trying to connect to {0}", endpoint),
-                    ConnectionTimeoutMs = 10000,
+                    ConnectionTimeoutMs = Define.PosConnectionTimeout,
                     TryConnect = TryConnectToEndpoint,
                     ShouldScanSubnet = () => ShouldScanSubnet(posProcessInfo),
                     RunSubnetScanAsync = ScanSubnetAfterConnectionFailureAsync,

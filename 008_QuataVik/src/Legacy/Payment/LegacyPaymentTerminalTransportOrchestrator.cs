@@ -46,7 +46,7 @@ internal sealed class LegacyPaymentTerminalTransportOrchestrator
             _socketTransport,
             baseIp,
             port,
-            scanTimeoutMs: 500,
+            scanTimeoutMs: Define.PaymentTerminalSubnetScanTimeout,
             reportProgress,
             reportHit,
             IsHostReachable,
@@ -63,7 +63,7 @@ internal sealed class LegacyPaymentTerminalTransportOrchestrator
 
     internal bool IsHostReachable(IPAddress address)
     {
-        return _socketTransport.IsHostReachable(address, pingTimeoutMs: 250);
+        return _socketTransport.IsHostReachable(address, pingTimeoutMs: Define.PaymentTerminalSubnetPingTimeout);
     }
 
     internal bool TryReceive(Socket? client, int timeoutMs, ResponseData responseData)
@@ -115,7 +115,7 @@ internal sealed class LegacyPaymentTerminalTransportOrchestrator
 
             // Waits up to 60000 ms (60 s) for data; with no data, the timeout handler runs and the
             // loop checks PaymentProcess again.
-            if (TryReceive(runContext.Socket, 60000, runContext.ResponseData))
+            if (TryReceive(runContext.Socket, Define.PaymentTerminalRecvTimeout, runContext.ResponseData))
             {
                 for (var packetIndex = 0; packetIndex < runContext.ResponseData.GetLength(); packetIndex++)
                 {

@@ -355,7 +355,7 @@ namespace QuataVik.Legacy.Payment
                     {
                         WriteConnectLogItem = () => _mainForm.WriteLogItem(LogFlag.PaymentTerminalConnect),
                         LogConnectAttempt = endpoint => logger.Info($"[NET] Connecting to {endpoint}"),
-                        ConnectionTimeoutMs = 10000,
+                        ConnectionTimeoutMs = Define.PaymentTerminalConnectionTimeout,
                         TryConnect = TryConnectToEndpoint,
                         ShouldScanSubnet = () => ShouldScanSubnet(paymentProcInfo),
                         RunSubnetScanAsync = ScanSubnetAfterConnectionFailureAsync

@@ -111,7 +111,7 @@ namespace QuataVik.Legacy.Sign
             signatureAppearance.Render = PdfSignatureAppearance.SignatureRender.Description;
             signatureAppearance.CryptoDictionary = _pdfSignatureService.CreatePdfSignature(certificate, DateTime.Now, signatureAppearance.Reason, signatureAppearance.Location);
             // The build result is discarded; a failure here still yields Ok if bytes were written.
-            _ = _pdfSignatureService.TryBuildSignature(signatureAppearance, certificate, 8192);
+            _ = _pdfSignatureService.TryBuildSignature(signatureAppearance, certificate, Define.SignatureBufferSize);
         }
 
         private static void InsertTextIntoSignatureTemplate(string[] textLines, Rectangle signatureRect, PdfTemplate template, BaseFont baseFont)

@@ -79,7 +79,7 @@ internal sealed class LegacyPdfDocumentSignCoordinator
                 appearance.CryptoDictionary = _pdfSignatureService.CreatePdfSignature(certificate, signatureDate, appearance.Reason, appearance.Location);
                 // 8192 bytes are reserved for the encoded CMS blob; the hex placeholder takes 8192
                 // * 2 + 2 = 16386 characters including the angle brackets.
-                if (!_pdfSignatureService.TryBuildSignature(appearance, certificate, 8192))
+                if (!_pdfSignatureService.TryBuildSignature(appearance, certificate, Define.SignatureBufferSize))
                 {
                     return (ProcessSignature.Error, null);
                 }

@@ -156,7 +156,7 @@ internal class SignFunc
     {
         try
         {
-            return _pdfSignatureService.TryBuildSignature(pdfSa, cCertificate, 8192);
+            return _pdfSignatureService.TryBuildSignature(pdfSa, cCertificate, Define.SignatureBufferSize);
         }
         catch (Exception ex)
         {

@@ -1,4 +1,5 @@
 using QuataVik.Services.Abstractions;
+using QuataVik.Services.Constants;
 using QuataVik.Services.Runtime;
 
 namespace QuataVik.Services.Legacy;
@@ -22,7 +23,7 @@ internal sealed class LegacyProcessStartupPipeline : ILegacyProcessStartupPipeli
         }
 
         // The fixed 1500 ms pause always runs after success, even when the process will not exit.
-        await Task.Delay(TimeSpan.FromMilliseconds(1500));
+        await Task.Delay(TimeSpan.FromMilliseconds(LegacyProcessConstants.PostProcessDelayMs));
         if (exitOnSuccess)
             await exitAsync(false);
 
