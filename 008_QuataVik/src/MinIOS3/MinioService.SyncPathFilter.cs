@@ -22,8 +22,7 @@ namespace MinIOS3
             {
                 // Backslashes become "/" so the result can be used directly as a storage key.
                 // Paths outside the root come back with ".." segments instead of null.
-                var rel = Path.GetRelativePath(root, fullPath).Replace('\\', '/');
-                return rel;
+                return Path.GetRelativePath(root, fullPath).Replace('\\', '/');
             }
             catch
             {
