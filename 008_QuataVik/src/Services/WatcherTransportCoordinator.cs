@@ -582,13 +582,13 @@ namespace QuataVik.Services
 		private void DecrementLaneActiveTransfers(string watcherKey)
 		{
 			ConcurrentDictionary<string, int> laneCountsByWatcher = ((GetCurrentLane(watcherKey) == StorageTransferLane.BackfillFullSync) ? _backfillActiveTransfersByWatcher : _foregroundActiveTransfersByWatcher);
-			ConcurrentDictionary<string, int> laneCountsByWatcher2 = ((GetCurrentLane(watcherKey) == StorageTransferLane.BackfillFullSync) ? _foregroundActiveTransfersByWatcher : _backfillActiveTransfersByWatcher);
+			ConcurrentDictionary<string, int> otherLaneCountsByWatcher = ((GetCurrentLane(watcherKey) == StorageTransferLane.BackfillFullSync) ? _foregroundActiveTransfersByWatcher : _backfillActiveTransfersByWatcher);
 			// If the current lane has no count left to take, the other lane is decremented
 			// instead. A file that started in one lane and finished after the lane switched still
 			// releases its slot, and neither lane goes below zero.
 			if (!TryDecrementLaneCount(laneCountsByWatcher, watcherKey))
 			{
-				TryDecrementLaneCount(laneCountsByWatcher2, watcherKey);
+				TryDecrementLaneCount(otherLaneCountsByWatcher, watcherKey);
 			}
 		}
 
