@@ -1,20 +1,38 @@
-using System;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading.Tasks;
+using QuataVik.Legacy;
 using QuataVik.Services.Runtime;
 
 namespace QuataVik.Services.Abstractions;
 
 /// <summary>
-/// Callbacks the e-referral flow uses for logging, certificate choice and completion.
+/// Host services the referral flow needs: logging, certificate choice, signature settings and
+/// completion.
 /// </summary>
-public interface ILegacyEpoukazRuntimeHost
+internal interface ILegacyEpoukazRuntimeHost
 {
     void WriteLogItem(LogFlag flag, params object[] parameters);
     void WriteLogItemStatus(LogFlag flag);
-    Task<CertificateSelectionResult> SelectCertificateAsync(X509Certificate2 certificate, EpoukazProcessInfo processInfo);
+    /// <summary>
+    /// Certificate selection is async because it may wait for user input.
+    /// </summary>
+    Task<CertificateSelectionResult> SelectCertificateAsync(
+        X509Certificate2 certificate,
+        EpoukazProcessInfo processInfo);
+
+    /// <summary>
+    /// Returns false when no name can be read from the certificate, so callers must check before
+    /// using certificateName.
+    /// </summary>
     bool TryGetCertificateName(X509Certificate2 certificate, out string certificateName);
     string ResolveElectronicPrescriptionProfileName(X509Certificate2 certificate);
-    Task SaveSignatureSettingsAsync(X509Certificate2 certificate, EpoukazProcessInfo processInfo, Guid userId);
+
+    Task SaveSignatureSettingsAsync(
+        X509Certificate2 certificate,
+        EpoukazProcessInfo processInfo,
+        Guid userId);
+
+    /// <summary>
+    /// Signals the end of the flow; success carries the final outcome to the host.
+    /// </summary>
     void SetComplete(bool success);
 }

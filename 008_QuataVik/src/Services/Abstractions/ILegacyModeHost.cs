@@ -1,21 +1,40 @@
-using System.Threading.Tasks;
 using Avalonia.Controls;
+using QuataVik.Legacy;
 
 namespace QuataVik.Services.Abstractions;
 
 /// <summary>
-/// Mode settings loaders and processors the mode orchestrator dispatches to, plus exit.
+/// Neutral orchestration contract for mode routing. Tests can implement this
+/// without inheriting the full MainWindow or referencing legacy MainFunc.
 /// </summary>
-public interface ILegacyModeHost
+internal interface ILegacyModeHost
 {
+    /// <summary>
+    /// Window that mode routing shows, hides and closes.
+    /// </summary>
     Window Window { get; }
     ModeFlag Mode { get; }
     string CurrentLanguage { get; }
     bool IsApiCoreMode { get; }
+    /// <summary>
+    /// Set only when running in Api.Core mode; null otherwise.
+    /// </summary>
     string? ApiCoreRequestId { get; }
 
-    Task ExitPrg(bool errorInitExit, ModeFlag mode, bool checkStatus, string language, object? data);
+    /// <summary>
+    /// Ends the program for the given mode; errorInitExit marks an exit caused by a failed
+    /// initialization, and data carries an optional result payload.
+    /// </summary>
+    Task ExitPrg(
+        bool errorInitExit,
+        ModeFlag mode,
+        bool checkStatus,
+        string language,
+        object? data = null);
 
+    /// <summary>
+    /// Settings entry points, one per mode.
+    /// </summary>
     Task SettingsRvg();
     Task SettingsSign();
     Task SettingsPrescription();
@@ -24,15 +43,19 @@ public interface ILegacyModeHost
     Task SettingsFiskalPro();
     Task SettingsCSSZePodani();
 
-    Task ProcessInit();
-    Task ProcessAgentSetup();
+    /// <summary>
+    /// Process entry points, one per mode; the orchestrator picks one from the current mode.
+    /// </summary>
     Task ProcessRvg();
     Task ProcessSign();
     Task ProcessPrescription();
     Task ProcessPrescriptionNew();
     Task ProcessEpoukaz();
+    Task ProcessGetCurrentConfiguration();
     Task ProcessPayment();
     Task ProcessFiskalPro();
     Task ProcessCSSZePodani();
+    Task ProcessInit();
+    Task ProcessAgentSetup();
     Task RunCheckCertificateDiagnostics();
 }

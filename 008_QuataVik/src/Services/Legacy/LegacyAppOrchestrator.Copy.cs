@@ -1,14 +1,9 @@
-using System.Threading.Tasks;
 using Avalonia.Interactivity;
 using QuataVik.Legacy;
 using QuataVik.Services.Abstractions;
 
 namespace QuataVik.Services.Legacy;
 
-/// <summary>
-/// Thin pass-through that forwards each lifecycle step to the host's Core method. Ordering and
-/// error handling stay with the host.
-/// </summary>
 internal sealed class LegacyAppOrchestrator : ILegacyAppOrchestrator
 {
     public Task InitializeAsync(ILegacyAppLifecycleHost host, RoutedEventArgs args)
@@ -21,17 +16,13 @@ internal sealed class LegacyAppOrchestrator : ILegacyAppOrchestrator
         return host.ProcessApplicationStartCoreAsync();
     }
 
-    /// <summary>
-    /// All arguments are handed to ExitCoreAsync unchanged; the orchestrator adds no logic of its
-    /// own.
-    /// </summary>
     public Task ExitAsync(
         ILegacyAppLifecycleHost host,
         bool errorInitExit,
         ModeFlag mode,
         bool checkStatus,
         string language,
-        object data)
+        object? data)
     {
         return host.ExitCoreAsync(errorInitExit, mode, checkStatus, language, data);
     }

@@ -1,23 +1,18 @@
-using QuataVik.Legacy;
+using System;
 
 namespace QuataVik.Services.Abstractions;
 
 /// <summary>
-/// Extends the mode host with hooks the orchestrator calls around dispatch.
+/// Hooks the mode orchestrator calls around dispatch for logging, mode state and visibility.
 /// </summary>
-internal interface ILegacyModeOrchestratorHost : ILegacyModeHost
+public interface ILegacyModeOrchestratorHost
 {
     ModeFlag StartupMode { get; }
+
     void WriteStartupModeLog(ModeFlag mode);
-    /// <summary>
-    /// Sets the mode that the following process call runs under.
-    /// </summary>
     void SetModeForExecution(ModeFlag mode);
     void SyncCommandContextForModeExecution();
     void ApplyModeStartVisibility();
-    /// <summary>
-    /// Dispatch failures and exceptions are logged separately.
-    /// </summary>
     void WriteModeDispatchFailure(ModeFlag mode);
     void WriteModeDispatchException(Exception exception);
 }
