@@ -10,7 +10,7 @@ namespace MasterHost.RequestModel
         {
             // Summary lists session before protocol, matching the check-in message's leading
             // fields.
-            return string.Format("[Сессия: {0}, Протокол: {1}]", (object)this.SessionId, (object)this.ProtocolVersion);
+            return string.Format("[Сессия: {0}, Протокол: {1}]", this.SessionId, this.ProtocolVersion);
         }
     }
 }
