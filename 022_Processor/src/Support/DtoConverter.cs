@@ -93,7 +93,7 @@ public static class DtoConverter
             StorageNameBase64 = res.StorageName.ConvertToBase64(),
             StorageType = res.StorageType,
             CertExpired = certExpired,
-            StorageShortName = res.StorageType == (int)CspStorageTypes.Token ? res.TokenAppType?.Replace("_", " ") : res.StorageName
+            StorageShortName = res.StorageType == CspStorageTypes.Token ? res.TokenAppType?.Replace("_", " ") : res.StorageName
         };
     /// <summary>
     /// Short form for results that carry only a container name.
