@@ -53,7 +53,7 @@ namespace NetworkMonitor
                         var current = (IntPtr)((long)tcpTablePtr + Marshal.SizeOf(table.dwNumEntries));
                         if (table.dwNumEntries > 0)
                         {
-                            for (int i = 0; i < (long)table.dwNumEntries; i++)
+                            for (int i = 0; i < table.dwNumEntries; i++)
                             {
                                 var row = (TcpV4Row)Marshal.PtrToStructure(current, typeof(TcpV4Row));
                                 connections.Add(new TcpConnection(row));

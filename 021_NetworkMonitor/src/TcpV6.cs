@@ -53,7 +53,7 @@ namespace NetworkMonitor
                         if (table.dwNumEntries > 0)
                         {
 
-                            for (int i = 0; i < (long)table.dwNumEntries; i++)
+                            for (int i = 0; i < table.dwNumEntries; i++)
                             {
                                 var row = (TcpV6Row)Marshal.PtrToStructure(current, typeof(TcpV6Row));
                                 connections.Add(new TcpConnection(row));
