@@ -24,8 +24,7 @@ namespace Helpers.Exceptions
             try
             {
                 _logger.LogTrace("Попытка выполнить метод: " + getVal.Method.Name);
-                T ret = getVal();
-                return ret;
+                return getVal();
             }
             catch (Exception ex)
             {
