@@ -24,12 +24,10 @@ internal class TokenGetCertificatesHandler : ProcessHandlerBase<InputDto, Output
     public async override Task<OutputDto> Handler(InputDto input, AdditionalRequestParams additionalParams)
     {
 
-        var toReturn = await Task.FromResult(new OutputDto
+        return await Task.FromResult(new OutputDto
         {
 
         });
-
-        return toReturn;
 
     }
 }

@@ -140,8 +140,7 @@ internal class InstallCertificateHandler : ProcessHandlerBase<InputDto, OutputDt
                 Certificate = loadCert
             };
 
-        var result = installCertParams;
-        return result;
+        return installCertParams;
     }
     
     #endregion

@@ -121,8 +121,7 @@ namespace Processor.Processors.Support.TestMethod
 
         private bool? GetRgnStatus()
         {
-            var rgnStatus = _cryptoProInfoAdapter.CheckRgnStatus();
-            return rgnStatus;
+            return _cryptoProInfoAdapter.CheckRgnStatus();
         }
 
         private bool? CheckCpLicense(ICspVersion cspVersion)
