@@ -77,9 +77,7 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
             propertyName,
             parseInfo);
         using var reader = new StreamReader(propertyDataStream);
-        var result = await reader.ReadToEndAsync();
-
-        return result;
+        return await reader.ReadToEndAsync();
     }
 
     /// <inheritdoc/>
