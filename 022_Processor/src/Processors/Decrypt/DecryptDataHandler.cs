@@ -100,14 +100,14 @@ namespace Processor.Processors.Decrypt
 
                         // Malformed Base64 in either field throws FormatException here; the checks
                         // above only reject null or empty values.
-                        var p = new RawEncryptorParams
+                        var encryptorParams = new RawEncryptorParams
                         {
                             SessionKey = Convert.FromBase64String(input.Base64SessionKey),
                             InitializeVector = Convert.FromBase64String(input.Base64InitializationVector),
                         };
 
                         additionalParams.CancellationToken.ThrowIfCancellationRequested();
-                        _iIxdeTro.Decrypt.Raw.Decrypt(inputContent, decContent, certSender, certRecipient, p, cancellationToken: additionalParams.CancellationToken);
+                        _iIxdeTro.Decrypt.Raw.Decrypt(inputContent, decContent, certSender, certRecipient, encryptorParams, cancellationToken: additionalParams.CancellationToken);
 
                         // Rewind so Encode reads the plaintext from the start; without it the
                         // result would be empty.

@@ -76,14 +76,14 @@ namespace Processor.Processors.Sign.Check
             additionalParams.CancellationToken.ThrowIfCancellationRequested();
             // The signature is checked only against the looked-up certificate, passed as a
             // single-item list.
-            var strm = this._iIxdeTro.VerifySign.Pkcs7.VerifyDetached(contentStream, signatureStream, new List<IxdeTro.Interface.Data.InternalAbstract.X509Certificate2Tx>() { certificate },
+            var verifyResult = this._iIxdeTro.VerifySign.Pkcs7.VerifyDetached(contentStream, signatureStream, new List<IxdeTro.Interface.Data.InternalAbstract.X509Certificate2Tx>() { certificate },
                 additionalParams.CancellationToken);
 
             // All() over an empty signer collection yields true, so a result with no signers
             // reports Correct.
             return new OutputDto
             {
-                Correct = strm.Signers.All(signer => signer.IsValidSign)
+                Correct = verifyResult.Signers.All(signer => signer.IsValidSign)
             };
         }
     }

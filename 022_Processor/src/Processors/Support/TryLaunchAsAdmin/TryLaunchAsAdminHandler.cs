@@ -28,10 +28,10 @@ namespace Processor.Processors.Support.TryLaunchAsAdmin
             return this.FastResult(msg, logLevel: LogLevel.Information);
         }
 
-        protected Task<OutputDto> FastResult(string msg, bool flag = false, LogLevel logLevel = LogLevel.Information)
+        protected Task<OutputDto> FastResult(string msg, bool success = false, LogLevel logLevel = LogLevel.Information)
         {
             _logger.Log(logLevel, msg);
-            return Task.FromResult(new OutputDto { Success = flag, Reason = msg });
+            return Task.FromResult(new OutputDto { Success = success, Reason = msg });
         }
 
         protected Task<OutputDto> FastResult(Exception ex, string msg, LogLevel logLevel = LogLevel.Error)
