@@ -70,10 +70,10 @@ namespace TA.OS.PerformCommands.Processing.CommandOperator.Handler.Specific
             }
             catch (Exception ex)
             {
-                var message2 = $"Ошибка при обработке метода [{commandName}].";
-                _logger.LogError(ex, message2);
+                var errorMessage = $"Ошибка при обработке метода [{commandName}].";
+                _logger.LogError(ex, errorMessage);
                 
-                throw new CryptoOperationException(message2, packageChainId, packageId, ex);
+                throw new CryptoOperationException(errorMessage, packageChainId, packageId, ex);
             }
         }
         #endregion
