@@ -133,10 +133,10 @@ namespace Processor
             {
                 // Exceptions thrown synchronously by the reflected call arrive wrapped; unwrapping
                 // cancellation keeps it rethrown rather than turned into an error reply.
-                if (e.InnerException is OperationCanceledException InnerException)
+                if (e.InnerException is OperationCanceledException innerException)
                 {
                     LogCancelled(traceIdentifier, methodName, input);
-                    throw InnerException;
+                    throw innerException;
                 }
 
                 return await GetError(traceIdentifier, e, methodName, input);
