@@ -17,7 +17,7 @@ namespace TA.OS.AutoImport
     public class AutoImport : IAutoImport
     {
         /// <inheritdoc cref="IOSImportParamsAdapter"/>
-        private readonly IOSImportParamsAdapter _iosImportParamsAdapter;
+        private readonly IOSImportParamsAdapter _osImportParamsAdapter;
         /// <inheritdoc cref="IFolderWatchersHandler"/>
         private readonly IFolderWatchersHandler _folderWatchersHandler;
         /// <inheritdoc cref="IServiceProviderAdapter"/>
@@ -38,18 +38,18 @@ namespace TA.OS.AutoImport
         /// Основной метод управления автоимпортом
         /// </summary>
         /// <param name="folderWatchersHandler"><inheritdoc cref="IFolderWatchersHandler"/></param>
-        /// <param name="iosImportParamsAdapter"><inheritdoc cref="IOSImportParamsAdapter"/></param>
+        /// <param name="osImportParamsAdapter"><inheritdoc cref="IOSImportParamsAdapter"/></param>
         /// <param name="logger"><inheritdoc cref="ILogger{TCategoryName}"/></param>
         /// <param name="importFilesManager"><inheritdoc cref="IImportFilesManager" /></param>
         /// <param name="notificationsHandler"><inheritdoc cref="INotificationsHandler" /></param>
         /// <param name="serviceProviderAdapter"><inheritdoc cref="IServiceProviderAdapter"/></param>
         public AutoImport(IFolderWatchersHandler folderWatchersHandler,
-            IOSImportParamsAdapter iosImportParamsAdapter, ILogger<AutoImport> logger,
+            IOSImportParamsAdapter osImportParamsAdapter, ILogger<AutoImport> logger,
             IImportFilesManager importFilesManager, INotificationsHandler notificationsHandler,
             IServiceProviderAdapter serviceProviderAdapter)
         {
             _folderWatchersHandler = folderWatchersHandler;
-            _iosImportParamsAdapter = iosImportParamsAdapter;
+            _osImportParamsAdapter = osImportParamsAdapter;
             _logger = logger;
             _importFilesManager = importFilesManager;
             _notificationsHandler = notificationsHandler;
@@ -127,7 +127,7 @@ namespace TA.OS.AutoImport
             {
                 _logger.LogInformation($"Начинаем добавлять данные об организации [{orgData}]");
 
-                var result = _iosImportParamsAdapter.AddNewOrg(orgData);
+                var result = _osImportParamsAdapter.AddNewOrg(orgData);
 
                 _logger.LogInformation(
                     $"Статус добавления организации с id [{orgData.OrgId}] [{result}]");
@@ -160,7 +160,7 @@ namespace TA.OS.AutoImport
         {
             try
             {
-                var importParamsList = _iosImportParamsAdapter.GetParams;
+                var importParamsList = _osImportParamsAdapter.GetParams;
 
                 // A FailedToFoundImportParamsException thrown midway leaves the remaining orgs
                 // running, since the loop ends at that point.
@@ -180,7 +180,7 @@ namespace TA.OS.AutoImport
         {
             try
             {
-                var orgParams = _iosImportParamsAdapter.GetParam(orgId);
+                var orgParams = _osImportParamsAdapter.GetParam(orgId);
                 // A null result and a FailedToFoundImportParamsException both mean nothing is
                 // running for this org, and both are only logged.
                 if (orgParams == null)
@@ -290,7 +290,7 @@ namespace TA.OS.AutoImport
         {
             // The params are removed before the watcher, so no new events are queued for this org
             // while it is being torn down.
-            _iosImportParamsAdapter.RemoveOrg(importParam.OrgId);
+            _osImportParamsAdapter.RemoveOrg(importParam.OrgId);
 
             _folderWatchersHandler.RemoveWatcher(importParam.PathToFolder);
 

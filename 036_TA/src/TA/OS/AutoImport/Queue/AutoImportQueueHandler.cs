@@ -17,7 +17,7 @@ namespace TA.OS.AutoImport.Queue
     /// <inheritdoc />
     public class AutoImportQueueHandler : IAutoImportQueueHandler
     {
-        private readonly IOSImportHandler _iosImportHandler;
+        private readonly IOSImportHandler _osImportHandler;
         private readonly ILogger<AutoImportQueueHandler> _logger;
         private readonly IImportFilesManager _importFilesManager;
         private readonly IAutoImport _autoImport;
@@ -31,13 +31,13 @@ namespace TA.OS.AutoImport.Queue
 
         /// <inheritdoc />
         public AutoImportQueueHandler(
-            IOSImportHandler iosImportHandler,
+            IOSImportHandler osImportHandler,
             ILogger<AutoImportQueueHandler> logger,
             IQueueHandlersProvider queueHandlersProvider,
             IImportFilesManager importFilesManager,
             IAutoImport autoImport)
         {
-            _iosImportHandler = iosImportHandler;
+            _osImportHandler = osImportHandler;
             _logger = logger;
             _importFilesManager = importFilesManager;
             _autoImport = autoImport;
@@ -92,7 +92,7 @@ namespace TA.OS.AutoImport.Queue
                     await using (FileStream fileStream = File.OpenRead(parameters.PathToFile))
                     {
                         string filename = Path.GetFileName(fileStream.Name);
-                        result = await _iosImportHandler.Upload(
+                        result = await _osImportHandler.Upload(
                                      fileStream, filename, parameters.ImportParams,
                                      parameters.CancellationToken);
                     }
@@ -114,7 +114,7 @@ namespace TA.OS.AutoImport.Queue
             await CatchException(
                 parameters.PathToFile, operationType, async () =>
                 {
-                    OperationResult importDraftResult = await _iosImportHandler.ImportDraftAsync(
+                    OperationResult importDraftResult = await _osImportHandler.ImportDraftAsync(
                                                             parameters.FileId,
                                                             parameters.ImportParams,
                                                             parameters.CancellationToken);
@@ -131,7 +131,7 @@ namespace TA.OS.AutoImport.Queue
             const OperationType operationType = OperationType.CheckImportDraftStatus;
             await CatchException( parameters.PathToFile, operationType, async () =>
                 {
-                    OperationResult importDraftResult = await _iosImportHandler.CheckImportDraftStatus(
+                    OperationResult importDraftResult = await _osImportHandler.CheckImportDraftStatus(
                                                             parameters.FileId,
                                                             parameters.ImportParams,
                                                             parameters.CancellationToken);
