@@ -42,7 +42,7 @@ public class RequestLogProvider(
     /// Список методов MVC, для которых на Info уровне не нужно логировать вызов	
     /// (такие методы вызываются вебклиентом постоянно, будет не сильно информативно показывать каждый)
     /// </summary>
-    private readonly List<string> _mvsMethods =
+    private readonly List<string> _mvcMethods =
     [
         "SignAttach".ToLower(),
         "GetCertificateByThumb".ToLower(),
@@ -214,7 +214,7 @@ public class RequestLogProvider(
         using var streamReader = new StreamReader(data, Encoding.UTF8, true, -1, true);
         var text = isRequest ? "Запрос пришедший" : "Ответ отправленный";
         // Frequent web client methods are never logged at Information; otherwise the preferred level is used.
-        var logLevel = _mvsMethods.Contains(methodName.ToLower()) && preferredLogLevel == LogLevel.Information
+        var logLevel = _mvcMethods.Contains(methodName.ToLower()) && preferredLogLevel == LogLevel.Information
             ? LogLevel.Trace
             : preferredLogLevel;
 

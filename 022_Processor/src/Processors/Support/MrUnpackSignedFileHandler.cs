@@ -19,15 +19,15 @@ namespace Processor.Processors.Support
 
         private readonly IIxdeTro _iIxdeTro;
         private readonly IBase64Converter _base64Converter;
-        private readonly IStreamHandler _streamStreamHandler;
+        private readonly IStreamHandler _streamHandler;
 
         public override string[] Methods { get; } = { MethodNames.MrUnpackSignedFile };
 
-        public MrUnpackSignedFileHandler(IIxdeTro iIxdeTro, IBase64Converter base64Converter, IStreamHandler streamStreamHandler)
+        public MrUnpackSignedFileHandler(IIxdeTro iIxdeTro, IBase64Converter base64Converter, IStreamHandler streamHandler)
         {
             _iIxdeTro = iIxdeTro;
             _base64Converter = base64Converter;
-            _streamStreamHandler = streamStreamHandler;
+            _streamHandler = streamHandler;
         }
 
         #endregion
@@ -35,16 +35,16 @@ namespace Processor.Processors.Support
         public override async Task<OutputDto> Handler(InputDto input, AdditionalRequestParams additionalParams)
         {
             if (StreamHelper.IsBadInputStream(input.SignData)) throw new ArgumentException("Передан пустой контент для распаковки подписанного контента!");
-            var inputDat = await _base64Converter.Decode(input.SignData);
+            var inputData = await _base64Converter.Decode(input.SignData);
             try
             {
-                inputDat.Position = 0;
-                var exportedData = _streamStreamHandler.CreateStream(inputDat.Length);
+                inputData.Position = 0;
+                var exportedData = _streamHandler.CreateStream(inputData.Length);
                 try
                 {
                     // ReSharper disable once MethodSupportsCancellation
                     additionalParams.CancellationToken.ThrowIfCancellationRequested();
-                    _iIxdeTro.VerifySign.Pkcs7.UnpackSignedFile(inputDat, exportedData, additionalParams.CancellationToken);
+                    _iIxdeTro.VerifySign.Pkcs7.UnpackSignedFile(inputData, exportedData, additionalParams.CancellationToken);
                     exportedData.Position = 0;
                     return new OutputDto { UnpackData = await _base64Converter.Encode(exportedData) };
                 }
@@ -55,7 +55,7 @@ namespace Processor.Processors.Support
             }
             finally
             {
-                await inputDat.DisposeAsync();
+                await inputData.DisposeAsync();
             }
         }
     }
