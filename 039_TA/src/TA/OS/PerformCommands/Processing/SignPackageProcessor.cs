@@ -1,5 +1,4 @@
 using Helpers.StreamOperations;
-using Processor.Interfaces.DTO.BaseInfo;
 using Processor.Interfaces.DTO.Const;
 using MrSignInputDto = Processor.Interfaces.DTO.Sign.MrSign.InputDto;
 using MrSignAttachInputDto = Processor.Interfaces.DTO.Sign.MrSignAttach.InputDto;
@@ -223,7 +222,7 @@ public class SignPackageProcessor : ISignPackageProcessor
             CertThumb = certInfo.Thumbprint,
             Content = string.IsNullOrEmpty(res.Signature) ? input : new MemoryStream(Encoding.UTF8.GetBytes(res.Signature))
         };
-        ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.MrSign;
+        dto.MethodName = MethodNames.MrSign;
         // The last argument is always true here, unlike the stream-based handlers, which pass
         // !isInputAsDownload.
         var mrSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.MrSign, dto, packageChainId, packageId, true);
@@ -244,7 +243,7 @@ public class SignPackageProcessor : ISignPackageProcessor
             CertThumb = certInfo.Thumbprint,
             Content = input
         };
-        ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.MrSignAttach;
+        dto.MethodName = MethodNames.MrSignAttach;
         // dto is not disposed: its stream is the shared input, used again for later certificates
         // and disposed in ProcessPackage.
         // The result is disposed at the end of this method, so its sign_content stream has to be
@@ -260,7 +259,7 @@ public class SignPackageProcessor : ISignPackageProcessor
             CertThumb = certInfo.Thumbprint,
             Content = input
         };
-        ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.MrSignByHash;
+        dto.MethodName = MethodNames.MrSignByHash;
         using var mrSignByHashResult = await _agentCommandHandler.ExecuteCommand(MethodNames.MrSignByHash, dto, packageChainId, packageId, false);
         res.Signature = mrSignByHashResult.GetPropertyValue("sign_content") as string;
     }
@@ -271,7 +270,7 @@ public class SignPackageProcessor : ISignPackageProcessor
         {
             ContentB64 = input
         };
-        ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.SignSoap;
+        dto.MethodName = MethodNames.SignSoap;
         // The signers come from the certificate, not the thumbprint, and are sent as a JSON
         // string.
         dto.XmlSigners = JsonSerializer.Serialize(ConvertXmlSigners(certInfo.XmlSigners));
@@ -311,7 +310,7 @@ public class SignPackageProcessor : ISignPackageProcessor
             CertThumb = certInfo.Thumbprint,
             ContentB64 = input
         };
-        ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.SignXml;
+        dto.MethodName = MethodNames.SignXml;
         using var xmlSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignXml, dto, packageChainId, packageId, !isInputAsDownload);
         await HandleStreamContentResponse(res, xmlSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
     }
@@ -324,7 +323,7 @@ public class SignPackageProcessor : ISignPackageProcessor
             CertThumb = certInfo.Thumbprint,
             ContentToSign = input
         };
-        ((MinimalInputUniversalObjectDto)dto).MethodName = MethodNames.SignXades;
+        dto.MethodName = MethodNames.SignXades;
         using var xadesSignResult = await _agentCommandHandler.ExecuteCommand(MethodNames.SignXades, dto, packageChainId, packageId, !isInputAsDownload);
         await HandleStreamContentResponse(res, xadesSignResult.GetPropertyValue("sign_content") as Stream, sessionId, isInputAsDownload, performCommandsArgs);
     }
