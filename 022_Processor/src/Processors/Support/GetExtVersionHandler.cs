@@ -25,11 +25,10 @@ namespace Processor.Processors.Support
         public override string[] Methods => new[] { MethodNames.GetExtVersion };
         public override async Task<OutputDto> Handler(InputDto input, AdditionalRequestParams additionalParams)
         {
-            var res = await Task.FromResult(new OutputDto
+            return await Task.FromResult(new OutputDto
             {
                 Result = _agentVersionInfo.CurrentVersion
             });
-            return res;
         }
     }
 }
