@@ -177,12 +177,12 @@ public class PerformCommands : IPerformCommands
 
                     // Here the message includes the full inner-exception chain of the wrapper, not
                     // just of the main exception.
-                    var baseJseCrypto = $"Неизвестная криптографическая ошибка при с цепочкой команд с id [{packageChainId}] " +
+                    var unknownCryptoMessage = $"Неизвестная криптографическая ошибка при с цепочкой команд с id [{packageChainId}] " +
                                         $"для абонента с id [{performCommandsArgs.OsAbonentId}]. Ошибка [{ex.GetAllInnerExceptionMessage()}]";
 
-                    _logger.LogError(performCEx.MainException, baseJseCrypto);
+                    _logger.LogError(performCEx.MainException, unknownCryptoMessage);
 
-                    await SendError(performCEx, baseJseCrypto, performCommandsArgs);
+                    await SendError(performCEx, unknownCryptoMessage, performCommandsArgs);
                     break;
                 case InvalidOperationException:
                     _logger.LogError(performCEx.MainException, $"Не корректный запрос или обработка в ТА для цепочки команд [{packageChainId}] " +
@@ -210,13 +210,13 @@ public class PerformCommands : IPerformCommands
                     }
                     break;
                 default:
-                    var s = $"Необработанная ошибка при попытке обработать команду c id [{packageChainId}] для абонента с id [{performCommandsArgs.OsAbonentId}].\n Оригинальная ошибка [{ex.GetAllInnerExceptionMessage()}]";
+                    var anotherExMessage = $"Необработанная ошибка при попытке обработать команду c id [{packageChainId}] для абонента с id [{performCommandsArgs.OsAbonentId}].\n Оригинальная ошибка [{ex.GetAllInnerExceptionMessage()}]";
 
-                    _logger.LogError(performCEx.MainException, s);
+                    _logger.LogError(performCEx.MainException, anotherExMessage);
 
                     // Unlike the other cases, the sent message is the built text with the
                     // subscriber id rather than just the inner messages.
-                    await SendError(performCEx.MainException, performCEx.PackageChainId, performCEx.PackageId, s, performCommandsArgs);
+                    await SendError(performCEx.MainException, performCEx.PackageChainId, performCEx.PackageId, anotherExMessage, performCommandsArgs);
                     break;
             }
 
