@@ -52,9 +52,9 @@ public class OSApiWorker : IOSApiWorker
         // request URI below is relative and depends on this BaseAddress.
         _httpClient = new Lazy<HttpClient>(() =>
         {
-            var c = httpClientCreator.Create(Services.Interfaces.Http.Enums.HttpClientType.Statistics);
-            c.BaseAddress = new Uri(_osIntegrationConfig.EndPointInfo.IntegrationApiAddress);
-            return c;
+            var client = httpClientCreator.Create(Services.Interfaces.Http.Enums.HttpClientType.Statistics);
+            client.BaseAddress = new Uri(_osIntegrationConfig.EndPointInfo.IntegrationApiAddress);
+            return client;
         });
     }
 
