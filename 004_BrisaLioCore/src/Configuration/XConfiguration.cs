@@ -800,7 +800,7 @@ namespace BrisaLio.Core.Configuration
                 }
                 
                 // The check above and this add both run under the write lock.
-                section.Add(configurationItem.Name,(XConfigurationItem)configurationItem);
+                section.Add(configurationItem.Name,configurationItem);
                 return true;
             }
             finally {
