@@ -25,8 +25,8 @@ namespace BrisaLio.Core.Configuration
                 return true;
             }
 
-            var japList = configurationPropertyDescriptor.ConfigurationPropertyAttribute.ListDelimiter;
-            var unparsedValuePairs = unparsedValue.Split(new[] { japList }, StringSplitOptions.RemoveEmptyEntries);
+            var listDelimiter = configurationPropertyDescriptor.ConfigurationPropertyAttribute.ListDelimiter;
+            var unparsedValuePairs = unparsedValue.Split(new[] { listDelimiter }, StringSplitOptions.RemoveEmptyEntries);
 
             XConfigurationPropertyValueParser valueParameterSetParser;
             // The set parser is cached in the shared dictionary under its own parser type rather
@@ -40,11 +40,11 @@ namespace BrisaLio.Core.Configuration
             var parsedParameterSets = new List<XConfigurationParameterSet>();
             var originalUnparsedValue = configurationPropertyDescriptor.UnparsedValue;
 
-            foreach (var nps in unparsedValuePairs)
+            foreach (var unparsedParameterSet in unparsedValuePairs)
             {
                 // The descriptor is borrowed and its value swapped per segment so the set parser
                 // can reuse it; it is restored after the loop.
-                configurationPropertyDescriptor.UnparsedValue = nps;
+                configurationPropertyDescriptor.UnparsedValue = unparsedParameterSet;
                 object parsedParameterSetObj;
                 if (valueParameterSetParser.ParseValue(out parsedParameterSetObj, configurationPropertyDescriptor, 
                     configurationDirectiveTokens, specialSections, encryptionProvider, propertyValueParsers, ref exception))
