@@ -24,9 +24,9 @@ namespace BrisaLio.Core.Configuration
 				// Type resolution failure is reported and ends the whole section, since no item
 				// could be built.
 				configurationItemClassType = XActivator.GetTypeFromName (configurationItemType, true, false);
-			} catch (System.Exception ex1) {
-				XConfiguration.AppendConfigurationError (ref exception, System.String.Format ("[{0}] An exception was thrown while creating an instance of {1}: ({2})", sectionName, configurationItemType, ex1.Message));
-				System.Console.WriteLine (ex1.ToString ());
+			} catch (System.Exception ex) {
+				XConfiguration.AppendConfigurationError (ref exception, System.String.Format ("[{0}] An exception was thrown while creating an instance of {1}: ({2})", sectionName, configurationItemType, ex.Message));
+				System.Console.WriteLine (ex.ToString ());
 				return null;
 			}
 			if (!configurationItemClassType.IsSubclassOf (typeof(XConfigurationItem))) {
