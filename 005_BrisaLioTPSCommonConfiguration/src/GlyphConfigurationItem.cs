@@ -269,7 +269,7 @@ namespace BrisaLio.TPS.Common.Configuration
             header.Append(".");
             header.Append(WidthDots.ToString("X4"));
             header.Append(".0.0.");
-            header.Append(((int)(WidthDots + spacingBetweenCharacters)).ToString("X4")+".");
+            header.Append((WidthDots + spacingBetweenCharacters).ToString("X4")+".");
 
             return header.ToArray();
         }
