@@ -168,9 +168,7 @@ namespace BrisaLio.TPS.Common.Configuration
             get
             {
                 // This does not call Process first, so the glyph must already be processed.
-                var data = Decompress(_dataCompressed);
-
-                return data;
+                return Decompress(_dataCompressed);
             }
         }
 
