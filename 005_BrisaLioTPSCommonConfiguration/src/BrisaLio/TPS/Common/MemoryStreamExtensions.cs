@@ -25,9 +25,9 @@ namespace BrisaLio.TPS.Common
         /// Each character becomes one ASCII byte; characters outside ASCII are written as '?', so
         /// "A€" gives 0x41 0x3F.
         /// </summary>
-        public static MemoryStream Append(this MemoryStream memoryStream, string stream)
+        public static MemoryStream Append(this MemoryStream memoryStream, string text)
         {
-            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(stream);
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
             Append(memoryStream, bytes);
             return memoryStream;
         }
