@@ -2390,7 +2390,7 @@ namespace BrisaLio.TPS.PrintServer
             bool matched = _FindConfiguredUsbPrintersByModelMatchingLocationOrSerial(
                 out printers,
                 type,
-                modelName: (model as PrinterModelConfigurationItem).Name,
+                modelName: model.Name,
                 serial: serialNumber,
                 location: location
             );
