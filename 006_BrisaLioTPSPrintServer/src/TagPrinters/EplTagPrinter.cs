@@ -1343,7 +1343,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             char[] command = s.ToString().ToCharArray();
             byte[] encodedBytes = System.Text.Encoding.UTF8.GetBytes(command);
 
-            return new MemoryStream().Append(new byte[] { 13, 10, (byte)'S'}).Append(encodedBytes).Append(new byte[] { 13, 10 }).ToArray();
+            return new MemoryStream().Append(new byte[] { CR, LF, (byte)'S'}).Append(encodedBytes).Append(new byte[] { CR, LF }).ToArray();
         }
 
         internal override byte[] BuildSelectDensityCommand(int density, TagPrinterModelConfigurationItem modelConfig)
@@ -1353,7 +1353,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             char[] command = Math.Min(Math.Max(0, dens), 15).ToString().ToCharArray();
             byte[] encodedBytes = System.Text.Encoding.UTF8.GetBytes(command);
 
-            return new MemoryStream().Append(new byte[] { 13, 10, (byte)'D'}).Append(encodedBytes).Append(new byte[] { 13, 10 }).ToArray();
+            return new MemoryStream().Append(new byte[] { CR, LF, (byte)'D'}).Append(encodedBytes).Append(new byte[] { CR, LF }).ToArray();
         }
         #endregion
     }
