@@ -1331,7 +1331,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
         // 0-15 are valid density values
         private String _CalculateDensity(TagMediaConfigurationItem mediaConfigurationItem)
         {
-            var density = mediaConfigurationItem.Density * 15 / 25;
+            var density = mediaConfigurationItem.Density * 15 / TagMediaConfigurationItem.MaxDensity;
             return Math.Min(Math.Max(0, density), 15).ToString();
         }
 
@@ -1348,7 +1348,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 
         internal override byte[] BuildSelectDensityCommand(int density, TagPrinterModelConfigurationItem modelConfig)
         {
-            var dens = density * 15 / 25;
+            var dens = density * 15 / TagMediaConfigurationItem.MaxDensity;
 
             char[] command = Math.Min(Math.Max(0, dens), 15).ToString().ToCharArray();
             byte[] encodedBytes = System.Text.Encoding.UTF8.GetBytes(command);

@@ -1078,7 +1078,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 			// The fuji printer has density for 0 to 20. Ours is from 0 to 25. To convert it, we need to do some math.
 
 			// Convert our density to fuji printer density
-			int covertedDensity = (density * 20) / 25;
+			int covertedDensity = (density * 20) / TagMediaConfigurationItem.MaxDensity;
 
 			// Clamp to min value of 0 and max value of 20.
 			char[] densityChars = Math.Min(Math.Max(0, covertedDensity), 20).ToString().ToCharArray();	

@@ -221,7 +221,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
         {
             // Integer scaling of the 0-25 configured density onto a 0-30 darkness delta,
             // truncating toward zero: density 10 gives 300 / 25 = 12, density 25 gives 30.
-            var deltaD = mediaConfigurationItem.Density * 30 / 25;
+            var deltaD = mediaConfigurationItem.Density * 30 / TagMediaConfigurationItem.MaxDensity;
 
             // media configuration uses 0-25 to denote standard img300 density values
             if (deltaD > 30)
