@@ -1078,10 +1078,10 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 			// The fuji printer has density for 0 to 20. Ours is from 0 to 25. To convert it, we need to do some math.
 
 			// Convert our density to fuji printer density
-			int covertedDensity = (density * 20) / TagMediaConfigurationItem.MaxDensity;
+			int convertedDensity = (density * 20) / TagMediaConfigurationItem.MaxDensity;
 
 			// Clamp to min value of 0 and max value of 20.
-			char[] densityChars = Math.Min(Math.Max(0, covertedDensity), 20).ToString().ToCharArray();	
+			char[] densityChars = Math.Min(Math.Max(0, convertedDensity), 20).ToString().ToCharArray();	
 			byte[] newDensity = Encoding.UTF8.GetBytes(densityChars);
 
 			return new MemoryStream().Append(
