@@ -159,8 +159,8 @@ namespace BrisaLio.TPS.PrintServer
     /// </summary>
     private void _TryInitilizePrinter()
     {
-      PrintServerErrors _errors = new PrintServerErrors();
-      PrintResult initResult = InitializePrinter(ref _errors);
+      PrintServerErrors errors = new PrintServerErrors();
+      PrintResult initResult = InitializePrinter(ref errors);
       _HandlePrinterStatusFromPrintResult(initResult);
     }
 
