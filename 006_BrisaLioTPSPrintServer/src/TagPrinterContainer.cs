@@ -134,7 +134,7 @@ namespace BrisaLio.TPS.PrintServer
 
         protected override InternalPingResultEventArgs _HandleInternalPing(TagPrintJob job)
         {
-            var sr = _printer.Ping(out string error);
+            _printer.Ping(out string error);
 
             var result = new InternalPingResults(PrinterType.Tag, job.JobID, job.EventType, _printerConfigurationItem, _printerModelConfigurationItem);
 
