@@ -170,9 +170,9 @@ namespace NorraLia.Components
 
             foreach(InventoryPrintItem item in this.FilteredCollection)
             {
-                var totalQuantityDisplayable = item.Check != null ? item.Check.Value : false;
+                var isChecked = item.Check != null ? item.Check.Value : false;
 
-                numChecked += totalQuantityDisplayable ? 1 : 0;
+                numChecked += isChecked ? 1 : 0;
             }
 
             // Checks all rows when half or fewer are checked, otherwise unchecks all. Integer

@@ -160,9 +160,9 @@ namespace NorraLia.Components
 
             foreach(InventoryPrintItem item in this.FilteredCollection)
             {
-                var totalQuantityDisplayable = item.Check != null ? item.Check.Value : false;
+                var isChecked = item.Check != null ? item.Check.Value : false;
 
-                numChecked += totalQuantityDisplayable ? 1 : 0;
+                numChecked += isChecked ? 1 : 0;
             }
 
             // Half or fewer checked means check all, otherwise uncheck all. Example: 4 rows with 2
