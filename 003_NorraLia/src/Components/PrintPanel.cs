@@ -150,8 +150,7 @@ namespace NorraLia.Components {
           FindPrinterButton.Visible = true;
           CalibratePrinterButton.Visible = false;
         } else {
-          var img = HardwareIcons.PrinterImage(printer.Model.UsbVid, printer.Model.UsbPid);
-          PrinterImage.Image = img;
+          PrinterImage.Image = HardwareIcons.PrinterImage(printer.Model.UsbVid, printer.Model.UsbPid);
           // USB shows connected if either the connection status or the internal ready level says
           // so.
           UsbStatus.Image = (printer.Status == BrisaLio.TPS.Common.Configuration.PrinterStatus.Connected || printer.InternalStatus.Level == BrisaLio.TPS.Common.Configuration.InternalPrinterStatus.StatusLevel.Ready)
