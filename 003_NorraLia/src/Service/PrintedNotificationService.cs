@@ -102,10 +102,10 @@ namespace NorraLia.Service
 					// there.
 					Eto.Forms.Application.Instance.Invoke(new Action(() =>
 					{
-						var not = new Notification();
-						not.Title = "NorraLia";
-						not.Message = $"{itemText} marked as Label Printed";
-						not.Show();
+						var notification = new Notification();
+						notification.Title = "NorraLia";
+						notification.Message = $"{itemText} marked as Label Printed";
+						notification.Show();
 					}));
 
 					return;
