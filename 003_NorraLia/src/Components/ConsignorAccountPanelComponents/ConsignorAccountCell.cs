@@ -11,8 +11,8 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
     Color White = Color.FromRgb(int.Parse("FFFFFF", System.Globalization.NumberStyles.HexNumber));
     Color Grey = Color.FromRgb(int.Parse("757575", System.Globalization.NumberStyles.HexNumber));
 
-    protected override Control OnCreateCell(CellEventArgs r) {
-      var item = r.Item as ConsignorAccountPanel.ConsignorAccountTreeItem;
+    protected override Control OnCreateCell(CellEventArgs args) {
+      var item = args.Item as ConsignorAccountPanel.ConsignorAccountTreeItem;
       var cell = new ConsignorAccountCellControl(item);
       cell.Store.TextColor = Grey;
       return cell;
