@@ -768,8 +768,7 @@ public class ModelExportController : Controller
             }
 
             // Generate Content
-            string nodeText = rootObj.name ?? "CustomModel";
-            string fileName = nodeText;
+            string fileName = rootObj.name ?? "CustomModel";
             string mime = "text/plain";
 
             if (isXLights)
