@@ -98,9 +98,7 @@ public class MovieHelper
                 {
                     // Returns whatever the device sends mapped onto LedMovieConfig; unknown fields
                     // are ignored by default.
-                    LedMovieConfig config = JsonConvert.DeserializeObject<LedMovieConfig>(response);
-
-                    return config;
+                    return JsonConvert.DeserializeObject<LedMovieConfig>(response);
                 }
                 else
                 {
