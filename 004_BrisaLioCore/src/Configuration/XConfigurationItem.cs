@@ -197,16 +197,16 @@ namespace BrisaLio.Core.Configuration
 
             // The section dictionary holds other kinds of sections too, so a failed cast is
             // treated as not found.
-            var comItemSection = section as XConfigurationItemSection;
+            var itemSection = section as XConfigurationItemSection;
 
-            if (comItemSection == null)
+            if (itemSection == null)
             {
                 readonlySection = null;
                 return false;
             }
             else
             {
-                readonlySection = comItemSection;
+                readonlySection = itemSection;
                 return true;
             }
         }
