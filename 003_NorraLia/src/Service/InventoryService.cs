@@ -128,8 +128,8 @@ namespace NorraLia.Service
 			}
 			else
 			{
-				var resultContext = await result.Content.ReadAsStringAsync();
-				dynamic dynResponse = JsonConvert.DeserializeObject<ExpandoObject>(resultContext, dynamicConverter);
+				var resultContent = await result.Content.ReadAsStringAsync();
+				dynamic dynResponse = JsonConvert.DeserializeObject<ExpandoObject>(resultContent, dynamicConverter);
 
 				// Expects the error body to be JSON with a reason.text field; if that field is
 				// missing, the dynamic access throws.
