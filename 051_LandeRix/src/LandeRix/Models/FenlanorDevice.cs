@@ -118,7 +118,7 @@ public class FenlanorDevice
                     var expTimeUTC = foundSavedDevice.DeviceOAuth?.ExpirationTimeUTC;
                     if ((expTimeUTC != null && expTimeUTC < System.DateTime.UtcNow) || foundSavedDevice.LastMode == "Invalid Token")
                     {
-                        bool success = await foundSavedDevice.Login(null);
+                        await foundSavedDevice.Login(null);
                     }
                     // move on to the next savedString information now
                 }
