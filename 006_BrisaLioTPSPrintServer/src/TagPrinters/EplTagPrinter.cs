@@ -73,7 +73,6 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             switch (ModelConfigurationItem.Manufacturer)
             {
                 case "TSC":
-                    string model = ModelConfigurationItem.Model;
                     statusCommand = TscStatus;
                     break;
 
@@ -102,7 +101,6 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             }
 
             string error;
-            var empty = string.Empty;
             var readBuffer = new Byte[1024];
             Int32 byteCount;
             var readResult = Connection.Read(readBuffer, 0, 10000, out byteCount, out error);
