@@ -112,12 +112,12 @@ namespace NorraLia.Service
 			
 		}
 
-		internal static int Print(IEnumerable<object> selectedItems, string tagName, bool @checked)
+		internal static int Print(IEnumerable<object> selectedItems, string tagName, bool printTotalQuantity)
 		{
 			TagPrintJob job = new TagPrintJob("CAPrinter", tagName);
 			foreach (var tag in selectedItems) {
 				var item = (InventoryPrintItem)tag;
-				var qty = @checked ? item.Quantity : 1;
+				var qty = printTotalQuantity ? item.Quantity : 1;
 				for (var i = 0; i < qty; i++)
 					job.AddTagData(item.TagData);
 			}
