@@ -661,8 +661,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
 
                             // The text already consumed past the break is re-measured so the
                             // running width matches the new fragment.
-                            string ss = line.Substring(beginIndex, lastIndex - beginIndex);
-                            printerFont.GetStringWidthInDots(ss, fontWidthMultiplier, out blockWidthSoFar, out widthError);
+                            printerFont.GetStringWidthInDots(line.Substring(beginIndex, lastIndex - beginIndex), fontWidthMultiplier, out blockWidthSoFar, out widthError);
                         }
                     }
                     else
@@ -674,8 +673,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                         beginIndex = wordBreakIndex + 1;
                         wordBreakIndex = beginIndex;
 
-                        string ss = line.Substring(beginIndex, lastIndex - beginIndex);
-                        printerFont.GetStringWidthInDots(ss, fontWidthMultiplier, out blockWidthSoFar, out widthError);
+                        printerFont.GetStringWidthInDots(line.Substring(beginIndex, lastIndex - beginIndex), fontWidthMultiplier, out blockWidthSoFar, out widthError);
                     }
                 }
 
