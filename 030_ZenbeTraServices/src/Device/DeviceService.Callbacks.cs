@@ -340,7 +340,7 @@ public partial class DeviceService : IDeviceService
                 return;
 
             // A radius of 0 means the stream is not fisheye, and then no parameters are applied.
-            videoGridItem.CurrentVisualization.IsFisheye = wRadius > (ushort)0;
+            videoGridItem.CurrentVisualization.IsFisheye = wRadius > 0;
             if (!videoGridItem.CurrentVisualization.IsFisheye ||
                 !videoGridItem.CurrentVisualization.IsFisheyeActive) return;
 

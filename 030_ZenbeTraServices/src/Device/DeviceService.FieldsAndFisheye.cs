@@ -299,7 +299,7 @@ namespace ZenbeTra.Services.Device
                     {
                         ParallelHelper.Post(() =>
                         {
-                            UpdateDataFlow((int)port, device.LoginId, component, component.CurrentVisualization.StreamType);
+                            UpdateDataFlow(port, device.LoginId, component, component.CurrentVisualization.StreamType);
                         });
                     }
                 }

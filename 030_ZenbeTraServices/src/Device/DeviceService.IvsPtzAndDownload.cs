@@ -413,26 +413,26 @@ public partial class DeviceService : IDeviceService
 	{
 		// Starts a move with two speed or step parameters. The stop flag is false here and true in
 		// StopCommand.
-		CLIENT_DHPTZControlEx2(channel.Device.LoginId, (int)channel.Index, (uint)command, param1, param2,
+		CLIENT_DHPTZControlEx2(channel.Device.LoginId, channel.Index, (uint)command, param1, param2,
 			0, false, IntPtr.Zero);
 	}
 
 	public void StopCommand(Channel channel, PTZCommand command)
 	{
-		CLIENT_DHPTZControlEx2(channel.Device.LoginId, (int)channel.Index, (uint)command, 0, 0, 0, true,
+		CLIENT_DHPTZControlEx2(channel.Device.LoginId, channel.Index, (uint)command, 0, 0, 0, true,
 			IntPtr.Zero);
 	}
 
 	public void Center(Channel channel)
 	{
-		CLIENT_DHPTZControlEx2(channel.Device.LoginId, (int)channel.Index, (uint)PTZCommand.CenterMotion, 0, 0, 1, false, IntPtr.Zero);
+		CLIENT_DHPTZControlEx2(channel.Device.LoginId, channel.Index, (uint)PTZCommand.CenterMotion, 0, 0, 1, false, IntPtr.Zero);
 	}
 
 	private bool VerificarSuportePTZ(Channel channel)
 	{
 		object bOutObj = default(NET_CFG_PTZ_PROTOCOL_CAPS_INFO);
 		// Waits up to 500 ms. On failure the channel is marked as having no PTZ support.
-		var bRetObj = NETClient.QueryNewSystemInfo(channel.Device.LoginId, (int)channel.Index, "ptz.getCurrentProtocolCaps", ref bOutObj,
+		var bRetObj = NETClient.QueryNewSystemInfo(channel.Device.LoginId, channel.Index, "ptz.getCurrentProtocolCaps", ref bOutObj,
 			typeof(NET_CFG_PTZ_PROTOCOL_CAPS_INFO), 500);
 		if (!bRetObj)
 		{
@@ -589,7 +589,7 @@ public partial class DeviceService : IDeviceService
 
 				groupInfo.Description = userGroupInfo.memo.TrimEnd('\0');
 				groupInfo.GroupName = userGroupInfo.name.TrimEnd('\0');
-				groupInfo.PermissionList = PermissionList.Where(p => userGroupInfo.rights.Any(u => (long)u == p.Id)).ToList();
+				groupInfo.PermissionList = PermissionList.Where(p => userGroupInfo.rights.Any(u => u == p.Id)).ToList();
 				var groupPermission = userGroupInfo.rights.Select(r => PermissionList.FirstOrDefault(p => p.Id == r)).ToList();
 
 				GroupList.Add(groupInfo);
@@ -608,7 +608,7 @@ public partial class DeviceService : IDeviceService
 				userInfo.Username = user.name.TrimEnd('\0');
 				userInfo.Password = user.passWord.TrimEnd('\0');
 				userInfo.GroupInfo = GroupList.FirstOrDefault(g => g.Id == user.dwGroupID);
-				userInfo.PermissionList = PermissionList.Where(p => user.rights.Any(u => (long)u == p.Id)).ToList();
+				userInfo.PermissionList = PermissionList.Where(p => user.rights.Any(u => u == p.Id)).ToList();
 				userInfo.IsReusable = user.dwFouctionMask == 1;
 				userInfo.HasAnonymousLogin = user.byIsAnonymous == 1;
 				UserList.Add(userInfo);

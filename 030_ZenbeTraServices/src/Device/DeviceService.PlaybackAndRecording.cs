@@ -790,7 +790,7 @@ public partial class DeviceService : IDeviceService
 
                 // Sets the network buffer of the SDK port to 60 * 1024 * 1024 = 62,914,560 bytes.
                 // The result is not checked.
-                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, (UInt32)(60 * 1024 * 1024),
+                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, 60 * 1024 * 1024,
                     UInt32.MaxValue);
 
                 await ComponentAddChannel(component, channel, (ConnectionType)resultResponse.Data.ConnectionType,
@@ -829,7 +829,7 @@ public partial class DeviceService : IDeviceService
                     return false;
                 }
 
-                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, (UInt32)(60 * 1024 * 1024),
+                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, 60 * 1024 * 1024,
                     UInt32.MaxValue);
                 await ComponentAddChannel(component, channel, (ConnectionType)resultResponse.Data.ConnectionType,
                     resultResponse.Data.SDKPort, resultResponse.Data.PlayerPort);

@@ -13,7 +13,7 @@ public partial class DeviceService
         {
             var dates = new List<DateTime>();
             for (var month = new DateTime(start.Year, start.Month, 1); month <= end; month = month.AddMonths(1))
-                RetrieveRecordStatus(channel.Device.LoginId, (int)channel.Index, month.Month, month.Year, ref dates);
+                RetrieveRecordStatus(channel.Device.LoginId, channel.Index, month.Month, month.Year, ref dates);
             return new CalendarVideoRecord
             {
                 Channel = channel, StartTime = start, EndTime = end, StreamType = streamType,

@@ -435,7 +435,7 @@ namespace ZenbeTra.Services.Device
             // does not run on the UI thread.
             Task.Run(() =>
             {
-                playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, (int)channel.Index, IntPtr.Zero, (RealPlayType)stream);
+                playerHandle = NetSDKNative.CLIENT_RealPlayEx(loginId, channel.Index, IntPtr.Zero, (RealPlayType)stream);
 
                 if (playerHandle == IntPtr.Zero)
                 {
@@ -588,7 +588,7 @@ namespace ZenbeTra.Services.Device
 
             await Task.Run(() =>
             {
-                playerHandle = NETClient.RealPlay(loginId, (int)channel.Index, IntPtr.Zero, (RealPlayType)stream);
+                playerHandle = NETClient.RealPlay(loginId, channel.Index, IntPtr.Zero, (RealPlayType)stream);
 
                 if (playerHandle == IntPtr.Zero)
                 {

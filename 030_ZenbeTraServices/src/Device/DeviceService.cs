@@ -736,7 +736,7 @@ namespace ZenbeTra.Services.Device
                 Marshal.Copy(defaultProviderName.ToCharArray(), 0, structOne.pszDeviceChannelName, defaultProviderName.Length);
                 Marshal.Copy(newName.ToCharArray(), 0, structOne.pszChannelName, newName.Length);
                 Marshal.StructureToPtr(structOne, ptrProviderOne, false);
-                bool result = NetSDKNative.CLIENT_AudioDecPro(channel.Device.LoginId, 105, ptrProviderOne, (IntPtr)0, (IntPtr)0, 0, 3000, 0);
+                bool result = NetSDKNative.CLIENT_AudioDecPro(channel.Device.LoginId, 105, ptrProviderOne, 0, 0, 0, 3000, 0);
                 Marshal.FreeHGlobal(ptrProviderOne);
                 Marshal.FreeHGlobal(structOne.pszChannelName);
                 Marshal.FreeHGlobal(structOne.pszDeviceChannelName);
