@@ -420,7 +420,7 @@ namespace ZenbeTra.Core.Utils
 
         object IConvertible.ToType(Type conversionType, IFormatProvider provider)
         {
-            IConvertible self = (IConvertible)this;
+            IConvertible self = this;
 
             // Each target type is routed to the matching interface method, so the same casting and
             // throwing rules apply; a type not listed throws InvalidCastException.
