@@ -471,7 +471,7 @@ public partial class ClearCachesDialogViewModel : ObservableObject
                 // RemoveEmptyEntries drops doubled and trailing slashes, so "dir/" yields one part
                 // and a directory pin lands on the "dir" node.
                 var parts = relPath.Split('/', StringSplitOptions.RemoveEmptyEntries);
-                var current = (PinnedItemNode)bucketNode;
+                var current = bucketNode;
                 var accum = new System.Text.StringBuilder(bucket);
 
                 for (int pi = 0; pi < parts.Length; pi++)
