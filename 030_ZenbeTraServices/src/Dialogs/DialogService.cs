@@ -865,10 +865,8 @@ public class DialogService : IDialogService
                 saveFileDialog.InitialFileName = defaultName;
                 saveFileDialog.Filters.Add(new FileDialogFilter { Name = fileType, Extensions = { fileType } });
 
-                var result = await saveFileDialog.ShowAsync(NavigationViewStack.TopWindow);
-
                 // The result is null when the user cancels or when showing the dialog fails.
-                return result;
+                return await saveFileDialog.ShowAsync(NavigationViewStack.TopWindow);
             }
             catch (Exception e)
             {
@@ -887,9 +885,7 @@ public class DialogService : IDialogService
                 var folderDialog = new OpenFolderDialog();
                 folderDialog.Directory = directory;
 
-                var result = await folderDialog.ShowAsync(NavigationViewStack.TopWindow);
-
-                return result;
+                return await folderDialog.ShowAsync(NavigationViewStack.TopWindow);
             }
             catch (Exception e)
             {
