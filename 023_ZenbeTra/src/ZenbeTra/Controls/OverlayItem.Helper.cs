@@ -926,7 +926,7 @@ namespace ZenbeTra.Controls
                             Path = "CurrentRecord.Speed",
                             Source = _component,
                             Converter = new HideAudioMenuItemSpeedConverter(),
-                            ConverterParameter = new[] { 3, 4 }
+                            ConverterParameter = new[] { MinimumSpeedDisableAudio, MaximumSpeedDisableAudio }
                         },
                         new Binding
                         {
@@ -1104,7 +1104,7 @@ namespace ZenbeTra.Controls
                             Path = "CurrentRecord.Speed",
                             Source = _component,
                             Converter = new HideAudioMenuItemSpeedConverter(),
-                            ConverterParameter = new[] { 3, 4 }
+                            ConverterParameter = new[] { MinimumSpeedDisableAudio, MaximumSpeedDisableAudio }
                         },
                         new Binding
                         {
