@@ -136,11 +136,11 @@ public partial class DeviceService : IDeviceService
 
     public void SearchRoguePorts()
     {
-        KeyValuePair<int, IVideoGridItem>[] array = _componentForPort
+        KeyValuePair<int, IVideoGridItem>[] roguePorts = _componentForPort
             .Where((pair => pair.Key != pair.Value.CurrentConnection.SDKPort && pair.Value.ViewType != ViewType.Playback)).ToArray();
-        if (!array.Any()) return;
-        Log.Warning("Found {0} ports that didn't fit their components. Closing channels.", array.Count());
-        foreach (KeyValuePair<int, IVideoGridItem>  keyValuePair in array)
+        if (!roguePorts.Any()) return;
+        Log.Warning("Found {0} ports that didn't fit their components. Closing channels.", roguePorts.Count());
+        foreach (KeyValuePair<int, IVideoGridItem>  keyValuePair in roguePorts)
             StopChannel(keyValuePair.Key, true);
     }
 
@@ -176,11 +176,11 @@ public partial class DeviceService : IDeviceService
         // callback runs, so each serial is handled once.
         if (!_snapshotCallbacks.ContainsKey(CmdSerial)) return;
         var byteCount = (int)RevLen;
-        var numArray = new byte[byteCount];
+        var snapshotBytes = new byte[byteCount];
         // The native buffer is copied into managed memory before decoding, because pBuf is valid
         // only during the callback.
-        Marshal.Copy(pBuf, numArray, 0, byteCount);
-        using var ms = new MemoryStream(numArray);
+        Marshal.Copy(pBuf, snapshotBytes, 0, byteCount);
+        using var ms = new MemoryStream(snapshotBytes);
         IImage? image = new SnapshotImage(ms);
         _snapshotCallbacks[CmdSerial].Item2(image);
         _snapshotCallbacks.Remove(CmdSerial);

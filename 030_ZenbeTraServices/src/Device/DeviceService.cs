@@ -204,12 +204,12 @@ namespace ZenbeTra.Services.Device
                 }
                 Instance = IntPtr.Zero;
             }
-            nint IntPtr1 = IntPtr.Zero;
-            nint IntPtr2 = IntPtr.Zero;
+            nint channelTalkParam = IntPtr.Zero;
+            nint broadcastTalkParam = IntPtr.Zero;
             // This 4-byte unmanaged buffer holds the zero-based channel index and is passed as
             // pReserved to both talk structs. For example, channel Id 3 is written as 2.
-            nint IntPtr3 = Marshal.AllocHGlobal(4);
-            Marshal.WriteInt32(IntPtr3, channel.Id - 1);
+            nint channelIndexBuffer = Marshal.AllocHGlobal(4);
+            Marshal.WriteInt32(channelIndexBuffer, channel.Id - 1);
             // In channel mode, the struct carries the first port as user data. Otherwise the
             // broadcast struct below is used with user data 1.
             if (isByChannel) 
@@ -220,11 +220,11 @@ namespace ZenbeTra.Services.Device
                     dwData32 = (uint)channel.ConnectedPorts[0],
                     bDataEncrypt = false,
                     szKey = "",
-                    pReserved = IntPtr3,
+                    pReserved = channelIndexBuffer,
                     bNoSwitchVideoInput = false
                 };
-                IntPtr1 = Marshal.AllocHGlobal(Marshal.SizeOf(IN_TALK_CALLBACK));
-                Marshal.StructureToPtr(IN_TALK_CALLBACK, IntPtr1, fDeleteOld: true);
+                channelTalkParam = Marshal.AllocHGlobal(Marshal.SizeOf(IN_TALK_CALLBACK));
+                Marshal.StructureToPtr(IN_TALK_CALLBACK, channelTalkParam, fDeleteOld: true);
             }
             // The broadcast struct is always built and marshalled, even in channel mode, where it
             // is freed without being used.
@@ -235,16 +235,16 @@ namespace ZenbeTra.Services.Device
                 dwData32 = 1u,
                 bDataEncrypt = false,
                 szKey = "",
-                pReserved = IntPtr3,
+                pReserved = channelIndexBuffer,
                 emType = NET_TALK_TYPE.NET_TALK_BROADCAST,
                 bNoSwitchVideoInput = false
             };
-            IntPtr2 = Marshal.AllocHGlobal(Marshal.SizeOf(IN_TALK_CALLBACK2));
-            Marshal.StructureToPtr(IN_TALK_CALLBACK2, IntPtr2, fDeleteOld: true);
+            broadcastTalkParam = Marshal.AllocHGlobal(Marshal.SizeOf(IN_TALK_CALLBACK2));
+            Marshal.StructureToPtr(IN_TALK_CALLBACK2, broadcastTalkParam, fDeleteOld: true);
             // The SDK reads only one of the two marshalled structs, chosen by isByChannel. The
             // handle is stored in the shared _currentTalkHandle, so only one talk session is
             // tracked at a time.
-            _currentTalkHandle = NETClient.StartTalkEx(channel.Device.LoginId, isByChannel ? IntPtr1 : IntPtr2);
+            _currentTalkHandle = NETClient.StartTalkEx(channel.Device.LoginId, isByChannel ? channelTalkParam : broadcastTalkParam);
             Instance = _currentTalkHandle;
             Dahua.NetSDK.NETClient.SetAudioClientCallBack(OnAudioData,0);
             // The audio format is set as 8000 Hz, 16-bit, packet period 25, matching the
@@ -269,9 +269,9 @@ namespace ZenbeTra.Services.Device
             }
             // All three unmanaged buffers are freed after StartTalkEx returns, so the SDK must not
             // keep pointers into them.
-            if (IntPtr1 != IntPtr.Zero) Marshal.FreeHGlobal(IntPtr1);
-            if (IntPtr2 != IntPtr.Zero) Marshal.FreeHGlobal(IntPtr2);
-            if (IntPtr3 != IntPtr.Zero) Marshal.FreeHGlobal(IntPtr3);
+            if (channelTalkParam != IntPtr.Zero) Marshal.FreeHGlobal(channelTalkParam);
+            if (broadcastTalkParam != IntPtr.Zero) Marshal.FreeHGlobal(broadcastTalkParam);
+            if (channelIndexBuffer != IntPtr.Zero) Marshal.FreeHGlobal(channelIndexBuffer);
             // The handle is stored on the component even when it is zero, and the method then
             // reports success.
             component.BidirectionalHandle = Instance;
@@ -1108,10 +1108,10 @@ namespace ZenbeTra.Services.Device
                     nError = 0,
                     stuDeviceInfo = new()
                 };
-                nint num = NetSDKNative.CLIENT_LoginWithHighLevelSecurity(ref inParam, ref outParam);
+                nint loginId = NetSDKNative.CLIENT_LoginWithHighLevelSecurity(ref inParam, ref outParam);
                 deviceInfo = outParam.stuDeviceInfo;
                 error = outParam.nError;
-                return num;
+                return loginId;
             }
             return NetSDKNative.CLIENT_LoginEx2(address, servicePort, user, password, cap, IntPtr.Zero, ref deviceInfo, ref error);           
         }
