@@ -137,9 +137,9 @@ public class SQLiteStorageService : IStorageService
     public async Task RemoveFavoriteView(FavoriteView view)
     {
         // Items are removed explicitly with the view instead of being left to the database.
-        foreach (var one in view.Items)
+        foreach (var item in view.Items)
         {
-            _context.Remove(one);
+            _context.Remove(item);
         }
         _context.Remove(view);
         await _context.SaveChangesAsync();
@@ -149,19 +149,19 @@ public class SQLiteStorageService : IStorageService
     {
         // Walks the loaded graph, so only devices, channels, views and items already on the passed
         // user are deleted with it.
-        foreach (var one in user.Devices)
+        foreach (var device in user.Devices)
         {
-            foreach (var two in one.Channels)
+            foreach (var channel in device.Channels)
             {
-                _context.Remove(two);
+                _context.Remove(channel);
             }
-            _context.Remove(one);
+            _context.Remove(device);
         }
         foreach (var fave in user.FavoriteViews)
         {
-            foreach (var one in fave.Items)
+            foreach (var item in fave.Items)
             {
-                _context.Remove(one);
+                _context.Remove(item);
             }
             _context.Remove(fave);
         }
@@ -211,10 +211,10 @@ public class SQLiteStorageService : IStorageService
     {
         if (view.LocalId == 0 && view.ClouldId != 0)
         {
-            var one = _context.FavoriteViews.AsParallel().FirstOrDefault(x => x.ClouldId == view.ClouldId);
-            if (one != null)
+            var storedView = _context.FavoriteViews.AsParallel().FirstOrDefault(x => x.ClouldId == view.ClouldId);
+            if (storedView != null)
             {
-                view.Id = one.Id;
+                view.Id = storedView.Id;
             }
         }
         _context.Update(view);
@@ -339,9 +339,9 @@ public class SQLiteStorageService : IStorageService
             IQueryable<Channel> channels = _context.Channels.Where(d => d.DeviceId == device.Id);
             if (channels.Any())
             {
-                foreach (var one in channels)
+                foreach (var channel in channels)
                 {
-                    _context.Remove(one);
+                    _context.Remove(channel);
                 }
             }
             _context.Remove(device);
@@ -356,9 +356,9 @@ public class SQLiteStorageService : IStorageService
 
         foreach (var favorite in favorites)
         {
-            foreach (var one in favorite.Items)
+            foreach (var item in favorite.Items)
             {
-                _context.Remove(one);
+                _context.Remove(item);
             }
             _context.Remove(favorite);
         }
