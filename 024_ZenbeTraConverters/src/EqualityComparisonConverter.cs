@@ -16,9 +16,9 @@ namespace ZenbeTra.Converters
             if (value is int intValue)
             {
                 // A null parameter becomes an empty string, which fails to parse and gives false.
-                var intProp = parameter == null ? "" : parameter.ToString();
-                if (intProp == null) intProp = "";
-                if (int.TryParse(intProp, out int bindingPropValue))
+                var parameterText = parameter == null ? "" : parameter.ToString();
+                if (parameterText == null) parameterText = "";
+                if (int.TryParse(parameterText, out int bindingPropValue))
                 {
                     return new BindingNotification(intValue == bindingPropValue);
                 }
