@@ -418,11 +418,11 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
+									var labelTime = StartTime;
 									// The label shows StartTime plus the tick's offset. For
 									// example, a 12:00:00 start with tick 15 shows 12:00:15.
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									// The label is shifted left of its tick and up by the platform
 									// label offset.
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
@@ -446,9 +446,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -468,9 +468,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -503,9 +503,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -529,9 +529,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -555,9 +555,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -588,9 +588,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -610,9 +610,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -636,9 +636,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -673,9 +673,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -695,9 +695,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -717,9 +717,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -754,9 +754,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -780,9 +780,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -806,9 +806,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -839,9 +839,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -865,9 +865,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -891,9 +891,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -924,9 +924,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -950,9 +950,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -976,9 +976,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -1013,9 +1013,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -1039,9 +1039,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -1065,9 +1065,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -1098,9 +1098,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -1126,9 +1126,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
@@ -1148,9 +1148,9 @@ namespace ZenbeTra.Controls.ExportRecording
 								{
 									dc.DrawLine(pen, new Point(position, startPoint.Y), new Point(position, startPoint.Y + majorTickLength));
 
-									var text = StartTime;
-									text = text.AddSeconds(Ticks[index]);
-									var formattedText = new FormattedText(text.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
+									var labelTime = StartTime;
+									labelTime = labelTime.AddSeconds(Ticks[index]);
+									var formattedText = new FormattedText(labelTime.ToString(Format), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, Typeface.Default, fontSize, Fill);
 									Point point = new(position + labelOffsetX, startPoint.Y + labelOffsetY);
 									var rect = new Rect(point, new Size(formattedText.Width, formattedText.Height));
 									if (!IsCollidingWithDrawnText(rect))
