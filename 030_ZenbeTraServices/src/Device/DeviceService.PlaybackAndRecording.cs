@@ -506,7 +506,7 @@ public partial class DeviceService : IDeviceService
         /// </summary>
         public bool IsConvertingFile(int sdkport = 0)
         {
-            return sdkport != 0 && _sdkPortsConvertFile.TryGetValue(sdkport, out int aux);
+            return sdkport != 0 && _sdkPortsConvertFile.TryGetValue(sdkport, out _);
         }
 
         /// <summary>
