@@ -440,10 +440,10 @@ public partial class DeviceService : IDeviceService
 			return false;
 		}
 
-		var eventPtz = (NET_CFG_PTZ_PROTOCOL_CAPS_INFO)bOutObj;
-		ParallelHelper.Post(() => channel.SupportsPtz = eventPtz.bPtzDevice);
+		var ptzCaps = (NET_CFG_PTZ_PROTOCOL_CAPS_INFO)bOutObj;
+		ParallelHelper.Post(() => channel.SupportsPtz = ptzCaps.bPtzDevice);
 
-		return eventPtz.bPtzDevice;
+		return ptzCaps.bPtzDevice;
 	}
 
 	private void RetrieveRecordStatus(nint loginId, Int32 channelNo, int month, int year, ref List<DateTime> dateList)
