@@ -251,7 +251,7 @@ namespace ZenbeTra.Controls
             // bottom row, with the buttons in the Auto row 1. It also gets a 2px trailing column.
             // The leading star column takes the spare width and pushes buttons 1 to 5 to the right
             // edge.
-            var sox = new Grid
+            var toolbar = new Grid
             {
                 ColumnDefinitions = new ColumnDefinitions($"*,Auto,Auto,Auto,Auto, Auto,{row}"),
                 RowDefinitions = new RowDefinitions($"{row},Auto,{row}"),
@@ -259,17 +259,17 @@ namespace ZenbeTra.Controls
                 Background = Avalonia.Media.Brush.Parse("#2a2e26")
             };
 
-            sox.Children.Add(zoomBtn);
-            sox.Children.Add(switchToFisheyeBtn);
-            sox.Children.Add(noiseReductionBtn);
+            toolbar.Children.Add(zoomBtn);
+            toolbar.Children.Add(switchToFisheyeBtn);
+            toolbar.Children.Add(noiseReductionBtn);
             // Added after noiseReductionBtn, so this transparent panel draws on top of the button
             // in the same cell. It is visible only while audio is not playing, which is exactly
             // when the button is disabled. The panel then catches the pointer and shows the
             // tooltip about enabling audio.
-            sox.Children.Add(noiseReductionAudioGrid);
-            sox.Children.Add(snapshot);
-            sox.Children.Add(closeBtn);
-            return sox;
+            toolbar.Children.Add(noiseReductionAudioGrid);
+            toolbar.Children.Add(snapshot);
+            toolbar.Children.Add(closeBtn);
+            return toolbar;
         }
 
         private void SetupTouchEvents()
