@@ -210,10 +210,10 @@ namespace ZenbeTra.Controls.ExportRecording
             double scale = (double)(newEnd - newStart) / (originalEnd - originalStart);
             // Truncates toward zero rather than rounding, so the callers' Math.Round only sees
             // whole numbers. Example: value 50 on 0..100 mapped to 0..300 gives 150.
-            int test = (int)(newStart + ((value - originalStart) * scale));
+            int mapped = (int)(newStart + ((value - originalStart) * scale));
             // Negative results clamp to 0. There is no upper clamp, so a value past originalEnd
             // maps past newEnd. If originalEnd equals originalStart, the scale is infinite or NaN.
-            return test < 0 ? 0 : test;
+            return mapped < 0 ? 0 : mapped;
         }
 
     }
