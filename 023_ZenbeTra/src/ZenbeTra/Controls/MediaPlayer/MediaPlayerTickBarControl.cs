@@ -362,9 +362,9 @@ public class MediaPlayerTickBarControl : Control
 
         // The start label is formatted first, and its width also serves as the first estimate for
         // the inner labels' overflow check.
-        var start_time = StartTime;
+        var labelTime = StartTime;
         formattedTextPlay =
-                       new FormattedText(start_time.ToString(Format),
+                       new FormattedText(labelTime.ToString(Format),
                                         CultureInfo.CurrentCulture,
                                        FlowDirection.LeftToRight,
                             Typeface.Default,
@@ -376,9 +376,9 @@ public class MediaPlayerTickBarControl : Control
 
         // The end label reuses the same variable, so after this line its width is the one used for
         // the overflow check.
-        start_time = EndTime;
+        labelTime = EndTime;
 
-        formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+        formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                                        FlowDirection.LeftToRight,
                             Typeface.Default,
                                    fontSize,
@@ -416,12 +416,12 @@ public class MediaPlayerTickBarControl : Control
                             // end-time label until the first inner label replaces it.
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
+                                labelTime = StartTime;
                                 // A label shows StartTime plus the tick value in seconds, so tick
                                 // 90 with StartTime 10:00:00 reads 10:01:30. Minimum shifts the
                                 // tick position but not the label text.
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -439,9 +439,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -459,9 +459,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -491,9 +491,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -513,9 +513,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -534,9 +534,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -567,9 +567,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -588,9 +588,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -610,9 +610,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -642,9 +642,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -663,9 +663,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -684,9 +684,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -716,9 +716,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -738,9 +738,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -760,9 +760,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -791,9 +791,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -812,9 +812,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -834,9 +834,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -865,9 +865,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -886,9 +886,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -908,9 +908,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -939,9 +939,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -960,9 +960,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -981,9 +981,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -1012,9 +1012,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -1032,9 +1032,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
@@ -1054,9 +1054,9 @@ public class MediaPlayerTickBarControl : Control
                             dc.DrawLine(tickPen, new Point(value, start.Y), new Point(value, start.Y + majorTickLength));
                             if (!(value + formattedTextPlay.Width + labelMargin > end.X))
                             {
-                                start_time = StartTime;
-                                start_time = start_time.AddSeconds(Ticks[i]);
-                                formattedTextPlay = new(start_time.ToString(Format), CultureInfo.CurrentCulture,
+                                labelTime = StartTime;
+                                labelTime = labelTime.AddSeconds(Ticks[i]);
+                                formattedTextPlay = new(labelTime.ToString(Format), CultureInfo.CurrentCulture,
                        FlowDirection.LeftToRight,
             Typeface.Default,
                    fontSize,
