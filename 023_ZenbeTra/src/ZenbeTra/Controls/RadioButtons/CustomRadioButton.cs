@@ -23,7 +23,7 @@ namespace ZenbeTra.Controls.RadioButtons
         /// Lock duration in milliseconds. Zero turns the lock off and leaves only the command.
         /// </summary>
         public static readonly StyledProperty<int> DelayProperty =
-            AvaloniaProperty.Register<CustomRadioButton, int>(nameof(Delay), 1000);
+            AvaloniaProperty.Register<CustomRadioButton, int>(nameof(Delay), DefaultDelay);
 
         private const int DefaultDelay = 1000;
         private       bool _isEnabled;
