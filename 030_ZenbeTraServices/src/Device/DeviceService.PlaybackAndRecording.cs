@@ -477,7 +477,7 @@ public partial class DeviceService : IDeviceService
         /// </summary>
         public async Task<bool> StopConvertFile(int sdkport = 0)
         {
-            if (sdkport == 0 || !_sdkPortsConvertFile.TryGetValue(sdkport, out var aux))
+            if (sdkport == 0 || !_sdkPortsConvertFile.TryGetValue(sdkport, out var convertPort))
             {
                 return false;
             }
@@ -491,7 +491,7 @@ public partial class DeviceService : IDeviceService
                 _sourceFile = null;
                 // The && chain stops at the first SDK call that fails, so the later steps are
                 // skipped and false is returned.
-                isCanceled = PLAY_StopDataRecord(aux) && PLAY_Stop(aux) && PLAY_CloseStream(aux) && ReleasePort(aux);
+                isCanceled = PLAY_StopDataRecord(convertPort) && PLAY_Stop(convertPort) && PLAY_CloseStream(convertPort) && ReleasePort(convertPort);
                 if (File.Exists(_destinationPath))
                 {
                     File.Delete(_destinationPath);
