@@ -477,7 +477,7 @@ public partial class DeviceService : IDeviceService
         /// </summary>
         public async Task<bool> StopConvertFile(int sdkport = 0)
         {
-            if (sdkport == 0 || !_sdkPortsConvertFile.TryGetValue(sdkport, out var aux))
+            if (sdkport == 0 || !_sdkPortsConvertFile.TryGetValue(sdkport, out var convertPort))
             {
                 return false;
             }
@@ -491,7 +491,7 @@ public partial class DeviceService : IDeviceService
                 _sourceFile = null;
                 // The && chain stops at the first SDK call that fails, so the later steps are
                 // skipped and false is returned.
-                isCanceled = PLAY_StopDataRecord(aux) && PLAY_Stop(aux) && PLAY_CloseStream(aux) && ReleasePort(aux);
+                isCanceled = PLAY_StopDataRecord(convertPort) && PLAY_Stop(convertPort) && PLAY_CloseStream(convertPort) && ReleasePort(convertPort);
                 if (File.Exists(_destinationPath))
                 {
                     File.Delete(_destinationPath);
@@ -506,7 +506,7 @@ public partial class DeviceService : IDeviceService
         /// </summary>
         public bool IsConvertingFile(int sdkport = 0)
         {
-            return sdkport != 0 && _sdkPortsConvertFile.TryGetValue(sdkport, out int aux);
+            return sdkport != 0 && _sdkPortsConvertFile.TryGetValue(sdkport, out _);
         }
 
         /// <summary>
@@ -790,7 +790,7 @@ public partial class DeviceService : IDeviceService
 
                 // Sets the network buffer of the SDK port to 60 * 1024 * 1024 = 62,914,560 bytes.
                 // The result is not checked.
-                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, (UInt32)(60 * 1024 * 1024),
+                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, 60 * 1024 * 1024,
                     UInt32.MaxValue);
 
                 await ComponentAddChannel(component, channel, (ConnectionType)resultResponse.Data.ConnectionType,
@@ -829,7 +829,7 @@ public partial class DeviceService : IDeviceService
                     return false;
                 }
 
-                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, (UInt32)(60 * 1024 * 1024),
+                var result = NetSDKNative.CLIENT_SetGeneralBufferParam(resultResponse.Data.SDKPort, 20, 60 * 1024 * 1024,
                     UInt32.MaxValue);
                 await ComponentAddChannel(component, channel, (ConnectionType)resultResponse.Data.ConnectionType,
                     resultResponse.Data.SDKPort, resultResponse.Data.PlayerPort);
