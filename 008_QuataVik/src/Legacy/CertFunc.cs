@@ -650,7 +650,7 @@ namespace QuataVik.Legacy
                     throw new InvalidOperationException("MainForm is not initialized.");
 
                 // Find the actual ListBox instance inside the window's visual tree
-                var listBox = ((Avalonia.Controls.Control)_mainForm)
+                var listBox = _mainForm
                                 .FindDescendantOfType<Avalonia.Controls.Primitives.SelectingItemsControl>();
 
                 if (listBox is null)

@@ -129,7 +129,7 @@ internal static class ClassicTiffTagReader
                 break;
             }
 
-            stream.Position = (long)offset;
+            stream.Position = offset;
             var countBuffer = new byte[2];
             if (ReadExact(stream, countBuffer, token) != countBuffer.Length)
             {

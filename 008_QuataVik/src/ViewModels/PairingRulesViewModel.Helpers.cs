@@ -330,7 +330,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
                 [EnvelopeIdentifierCandidatesKey] = JObject.FromObject(extracted.IdentifierCandidates),
                 [EnvelopeMetadataKey] = JObject.FromObject(extracted.Metadata),
                 ["warnings"] = JArray.FromObject(extracted.SourceName == "combined"
-                    ? (IEnumerable<string>)extracted.Warnings
+                    ? extracted.Warnings
                     : extracted.Warnings.Select(warning => "[" + extracted.SourceName + "] " + warning)),
             };
         // The envelope is serialised without indentation, which keeps its size down before the
