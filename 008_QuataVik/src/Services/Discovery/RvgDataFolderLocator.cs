@@ -103,7 +103,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
         var serverDatabaseQueried = false;
         // Only the first sixteen probes of a platform are used, which bounds the registry,
         // environment and folder work one vendor can cause.
-        foreach (var probe in probes.Take(16))
+        foreach (var probe in probes.Take(RvgDiscoveryLimits.MaxProbePathsPerVendor))
         {
             cancellationToken.ThrowIfCancellationRequested();
             foreach (var probeRoot in ResolveProbeRoots(probe, vendor, warnings))
@@ -137,7 +137,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
             .OrderByDescending(candidate => candidate.IsExactMatch)
             .ThenByDescending(candidate => candidate.Evidence.Count)
             .ThenBy(candidate => candidate.Path, StringComparer.Ordinal)
-            .Take(8)
+            .Take(RvgDiscoveryLimits.MaxCandidatesPerVendor)
             .ToArray();
     }
 
@@ -292,7 +292,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
         // still be exact here.
         var isExactMatch = strength > 0 && requiredMissing == 0;
         yield return new RvgDataFolderCandidate(
-            vendor.Id, vendor.DisplayName, dataRoot, isExactMatch, evidence.Take(16).ToArray(),
+            vendor.Id, vendor.DisplayName, dataRoot, isExactMatch, evidence.Take(RvgDiscoveryLimits.MaxEvidenceEntries).ToArray(),
             vendor.DataFormatNotes);
     }
 
@@ -363,7 +363,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
             var (folder, depth) = pending.Dequeue();
             // The count includes the root, so at most 2048 folders are listed; matches already
             // yielded remain in place when the limit is reached.
-            if (++examined > 2048)
+            if (++examined > RvgDiscoveryLimits.MaxSearchFoldersExaminedPerProbe)
             {
                 yield break;
             }
@@ -382,7 +382,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
 
             // Folders at depth 4 are still listed for matches, so a match can lie five levels
             // below the root.
-            if (depth < 4)
+            if (depth < RvgDiscoveryLimits.MaxSearchDepthBelowSearchRoot)
             {
                 // The folder is listed a second time here; links are queued for neither walk, but
                 // a link whose name matches was still yielded above.
@@ -408,7 +408,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
         {
             // Walk has no count limit of its own, so this cap of 64 folders per root bounds the
             // marker checks.
-            if (++inspected > 64)
+            if (++inspected > RvgDiscoveryLimits.MaxFoldersExaminedPerCandidate)
             {
                 yield break;
             }
@@ -445,7 +445,7 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
                 vendor.DisplayName,
                 folder,
                 isExactMatch,
-                evidence.Take(16).ToArray(),
+                evidence.Take(RvgDiscoveryLimits.MaxEvidenceEntries).ToArray(),
                 vendor.DataFormatNotes);
 
             // An exact match ends the walk of this root, so nothing deeper than the first fully
@@ -537,12 +537,12 @@ internal sealed class RvgDataFolderLocator : IRvgDataFolderLocator
             yield return (folder, depth);
             // With a depth of at most 2 and no more than 4096 children listed per folder, the walk
             // cannot run without end; InspectRoot stops it after 64 folders.
-            if (depth >= 2)
+            if (depth >= RvgDiscoveryLimits.MaxSubfolderLevelsBelowCandidate)
             {
                 continue;
             }
 
-            foreach (var child in _source.ListDirectories(folder).Take(4096))
+            foreach (var child in _source.ListDirectories(folder).Take(RvgDiscoveryLimits.MaxDirectoryEntriesRead))
             {
                 if (!IsDirectoryLink(child))
                 {
