@@ -639,9 +639,9 @@ internal static class PairingPolicyValidator
         }
 
         var groups = extract.Groups ?? new List<ExternalDataPairingV2CaptureGroupSettings>();
-        if (groups.Count > 16)
+        if (groups.Count > PairingPolicyCatalog.MaxCaptureGroups)
         {
-            Add($"{location} declares {groups.Count} capture groups; the server accepts at most {16}.");
+            Add($"{location} declares {groups.Count} capture groups; the server accepts at most {PairingPolicyCatalog.MaxCaptureGroups}.");
         }
 
         var declaredNames = new HashSet<string>(StringComparer.Ordinal);

@@ -61,7 +61,7 @@ public sealed partial class PairingRulesViewModel : ViewModelBase
     // shown, separated by " · ".
     EnvelopeEvidence[] candidates = envelope is null
       ? Array.Empty<EnvelopeEvidence>()
-      : FindCandidateEvidence(envelope).Take(2).ToArray();
+      : FindCandidateEvidence(envelope).Take(MaxRowIdentifiers).ToArray();
     if (candidates.Length == 0)
     {
       // Without candidates the cell falls back to the predicate value. Preflight passes a null

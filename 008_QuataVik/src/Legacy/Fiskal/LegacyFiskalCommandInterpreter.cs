@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
+using QuataVik.Services.Constants;
 using QuataVik.Services.Logging;
 
 namespace QuataVik.Legacy.Fiskal;
@@ -88,7 +89,7 @@ internal sealed class LegacyFiskalCommandInterpreter(FastLog logger)
                 // For FTCLOSE, 0x11 is accepted as success alongside 0x06; every other command
                 // needs exactly one 0x06 byte. A longer reply that starts with 0x06 still fails.
                 bool isExpectedSuccessResponse = isFtClose
-                    ? data.Length == 1 && (data[0] == 0x06 || data[0] == 0x11)
+                    ? data.Length == 1 && (data[0] == 0x06 || data[0] == LegacyFiskalConstants.FtCloseCodeCardPaymentAccepted)
                     : data.Length == 1 && data[0] == 0x06;
 
                 if (!isExpectedSuccessResponse)
@@ -300,7 +301,7 @@ internal sealed class LegacyFiskalCommandInterpreter(FastLog logger)
         => string.Equals(cmd.Command, "FTCLOSE", StringComparison.Ordinal);
 
     private static bool IsFtCloseStillPending(byte[] data)
-        => data.Length == 1 && data[0] == 0x10;
+        => data.Length == 1 && data[0] == LegacyFiskalConstants.FtCloseCodeWaitCardPayment;
 
     /// <summary>
     /// Sets the marker only when the FTCLOSE reply is exactly 0x06, and clears it for any other

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using QuataVik.Services.Constants;
 using QuataVik.Services.Logging;
 
 #nullable enable
@@ -70,7 +71,7 @@ internal sealed class LegacyPaymentConfirmPolicyCoordinator
             return false;
         }
 
-        return (flags & 0x8000) != 0;
+        return (flags & LegacyPaymentProtocolConstants.PaxHeaderAckRequestedMask) != 0;
     }
 
     private static bool TryCreatePaxConfirmationDecision(
@@ -98,7 +99,7 @@ internal sealed class LegacyPaymentConfirmPolicyCoordinator
             _ => LegacyPaymentPaxProtocol.Unknown,
         };
 
-        string flagsHex = rawPacket.Substring(25, 4);
+        string flagsHex = rawPacket.Substring(LegacyPaymentProtocolConstants.PaxHeaderFlagsStartIndex, LegacyPaymentProtocolConstants.PaxHeaderFlagsLength);
         decision = new LegacyPaymentPaxConfirmationDecision(protocol, packetType, flagsHex);
         return true;
     }
@@ -106,7 +107,7 @@ internal sealed class LegacyPaymentConfirmPolicyCoordinator
     private static bool TryParsePaxFlags(string flagsHex, out ushort flags)
     {
         flags = 0;
-        if (flagsHex.Length != 4)
+        if (flagsHex.Length != LegacyPaymentProtocolConstants.PaxHeaderFlagsLength)
         {
             return false;
         }

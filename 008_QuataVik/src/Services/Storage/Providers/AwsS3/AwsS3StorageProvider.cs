@@ -2140,7 +2140,7 @@ internal partial class AwsS3StorageProvider : IObjectStorageProvider, IBackfillP
                || rel.Contains("/_extraction/", StringComparison.OrdinalIgnoreCase);
     }
 
-    private static bool IsNewerThanBaseline(DateTimeOffset value, DateTimeOffset baseline, double toleranceMs = 6000)
+    private static bool IsNewerThanBaseline(DateTimeOffset value, DateTimeOffset baseline, double toleranceMs = SyncToleranceMs)
     {
         return (value - baseline) > TimeSpan.FromMilliseconds(Math.Max(0, toleranceMs));
     }
