@@ -81,9 +81,8 @@ namespace QuataVik.Legacy.Sign
         {
             // Blank lines are dropped. Text that is empty after this would make Max throw in
             // InsertSignature, and the outer catch turns that into an Error result.
-            string[] text = (!string.IsNullOrEmpty(signaturePlacement.SignatureText) ? signaturePlacement.SignatureText : GetSignatureText(certificate))
+            return (!string.IsNullOrEmpty(signaturePlacement.SignatureText) ? signaturePlacement.SignatureText : GetSignatureText(certificate))
                 .Split([Environment.NewLine], StringSplitOptions.RemoveEmptyEntries);
-            return text;
         }
 
         private static string GetSignatureText(X509Certificate2 certificate)
