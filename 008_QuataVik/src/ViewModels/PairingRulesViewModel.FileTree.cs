@@ -663,20 +663,20 @@ namespace QuataVik.ViewModels
                 return new List<PairingTextSegment>() { new PairingTextSegment("(no configured rule resolved a value from this file)", PairingValueKind.Missing) };
             }
 
-            var founded = new List<PairingTextSegment>() { new PairingTextSegment("in the sent envelope: ", PairingValueKind.Plain) };
+            var evidenceSegments = new List<PairingTextSegment>() { new PairingTextSegment("in the sent envelope: ", PairingValueKind.Plain) };
             foreach (EnvelopeEvidence match in evidence.Take(3))
             {
                 // The leading label is the first segment, so separators start only after the first
                 // piece of evidence. Evidence beyond three is dropped without a count.
-                if (founded.Count > 1)
+                if (evidenceSegments.Count > 1)
                 {
-                    founded.Add(new PairingTextSegment(", ", PairingValueKind.Plain));
+                    evidenceSegments.Add(new PairingTextSegment(", ", PairingValueKind.Plain));
                 }
 
-                founded.AddRange(DescribeEvidenceSegments(match, PairingValueKind.Possible));
+                evidenceSegments.AddRange(DescribeEvidenceSegments(match, PairingValueKind.Possible));
             }
 
-            return founded;
+            return evidenceSegments;
         }
     }
 }
