@@ -759,7 +759,7 @@ namespace QuataVik.Legacy
                     return false;
                 }
 
-                if (!UpdateFoldeList(ref pList))
+                if (!UpdateFolderList(ref pList))
                 {
                     return false;
                 }
@@ -792,7 +792,7 @@ namespace QuataVik.Legacy
             }
         }
 
-        internal bool UpdateFoldeList(ref List<string>? pList)
+        internal bool UpdateFolderList(ref List<string>? pList)
         {
             try
             {
