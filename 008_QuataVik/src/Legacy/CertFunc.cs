@@ -1020,13 +1020,13 @@ namespace QuataVik.Legacy
             Marshal.FreeHGlobal(thumbptr);
 
             // HEX string encoding
-            var mythumbprint = Convert.ToHexString(thumbBytes);
+            var thumbprint = Convert.ToHexString(thumbBytes);
 
             // The ref collection is replaced with the match, and the caller takes item 0 from it.
             // This returns true even if nothing matched.
-            cCollection = cStore.Certificates.Find(X509FindType.FindByThumbprint, mythumbprint, false);
+            cCollection = cStore.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false);
 
-            logger.Info("Thumbprint: " + mythumbprint);
+            logger.Info("Thumbprint: " + thumbprint);
 
             return true;
         }
