@@ -382,7 +382,7 @@ internal sealed class DaemonHostService : IDaemonHostService
 
             _appConfig.Set("Health:Init", "Fail");
             // The value matches maxAttempts and marks that all attempts are used up.
-            _appConfig.Set("Health:InitAttempts", 3);
+            _appConfig.Set("Health:InitAttempts", maxAttempts);
             _appConfig.Set("Health:ApiCore", "Fail");
 
             _logger.Error("Service could not connect to ApiCore after {Max} attempts.", maxAttempts);
