@@ -147,8 +147,8 @@ public class LandeRixTests
         var coords = layout["coords"].AsArray().Select(c => new { x = -(double)c["x"], y = (double)c["y"], z = (double)c["z"] }).ToArray();
         var update = await _app.Client.PostAsJsonAsync("/API/UpdateLayout", new { rootId = AppFixture.GroupId, coords, aspectXY = 1.5, source = "2d", synthesized = true });
         Assert.True((bool)JsonNode.Parse(await update.Content.ReadAsStringAsync())["success"]);
-        var short_ = await _app.Client.PostAsJsonAsync("/API/UpdateLayout", new { rootId = AppFixture.GroupId, coords = coords.Take(5) });
-        Assert.False((bool)JsonNode.Parse(await short_.Content.ReadAsStringAsync())["success"]);
+        var tooShort = await _app.Client.PostAsJsonAsync("/API/UpdateLayout", new { rootId = AppFixture.GroupId, coords = coords.Take(5) });
+        Assert.False((bool)JsonNode.Parse(await tooShort.Content.ReadAsStringAsync())["success"]);
 
         var upload = await _app.Client.PostAsync("/API/UploadLayout?uuid=" + AppFixture.GroupId, null);
         Assert.True((bool)JsonNode.Parse(await upload.Content.ReadAsStringAsync())["success"]);
