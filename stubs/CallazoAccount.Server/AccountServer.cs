@@ -89,7 +89,7 @@ public sealed class AccountServer : IDisposable
                 case "GET":
                     var size = int.Parse(request.QueryString["pageSize"] ?? "30");
                     var page = int.Parse(request.QueryString["page"] ?? "1");
-                    var results = new JsonArray(items.Skip((page - 1) * size).Take(size).Select(i => (JsonNode)i.DeepClone()).ToArray());
+                    var results = new JsonArray(items.Skip((page - 1) * size).Take(size).Select(i => i.DeepClone()).ToArray());
                     return (200, new JsonObject { ["results"] = results, ["next"] = page * size < items.Count ? page + 1 : null }.ToJsonString());
                 case "POST":
                 case "PUT":
