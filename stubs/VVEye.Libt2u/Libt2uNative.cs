@@ -134,9 +134,9 @@ namespace VVEye.Libt2u
                         try
                         {
                             await device.ConnectAsync(ip, remotePort);
-                            var a = client.GetStream();
-                            var b = device.GetStream();
-                            await Task.WhenAny(a.CopyToAsync(b, tunnel.Stop.Token), b.CopyToAsync(a, tunnel.Stop.Token));
+                            var clientStream = client.GetStream();
+                            var deviceStream = device.GetStream();
+                            await Task.WhenAny(clientStream.CopyToAsync(deviceStream, tunnel.Stop.Token), deviceStream.CopyToAsync(clientStream, tunnel.Stop.Token));
                         }
                         catch (Exception)
                         {
