@@ -285,16 +285,16 @@ namespace Kendo.Mvc.UI
 
         public WindowBuilder Resizable(Action<ResizableBuilder> configure)
         {
-            var r = new ResizableBuilder();
-            configure(r);
-            return Set("resizable", r.enabled);
+            var resizable = new ResizableBuilder();
+            configure(resizable);
+            return Set("resizable", resizable.enabled);
         }
 
         public WindowBuilder Actions(Action<WindowActionsBuilder> configure)
         {
-            var a = new WindowActionsBuilder();
-            configure(a);
-            return Set("actions", a.Actions);
+            var actions = new WindowActionsBuilder();
+            configure(actions);
+            return Set("actions", actions.Actions);
         }
 
         protected override void WriteElement(TextWriter writer, HtmlEncoder encoder)
