@@ -82,17 +82,17 @@ public sealed class MasterAgentServer : IAsyncDisposable
                 return Results.StatusCode(StatusCodes.Status409Conflict);
             if (!Sessions.ContainsKey(sid) && Sessions.Count >= MaxSessions)
                 return Results.NotFound("no free endpoint");
-            var s = Sessions.GetOrAdd(sid, id => new Session
+            var session = Sessions.GetOrAdd(sid, id => new Session
             {
                 SessionId = id, HttpPort = FreePort(), HttpsPort = FreePort(), WebSocketPort = FreePort()
             });
-            s.ProtocolVersion = protocol;
-            return Results.Json(new { masterVersion = Version, httpPort = s.HttpPort, httpsPort = s.HttpsPort, webSocketPort = s.WebSocketPort });
+            session.ProtocolVersion = protocol;
+            return Results.Json(new { masterVersion = Version, httpPort = session.HttpPort, httpsPort = session.HttpsPort, webSocketPort = session.WebSocketPort });
         });
         app.MapPost("/initialized/{sid:int}", (int sid) =>
         {
-            if (!Sessions.TryGetValue(sid, out var s)) return Results.NotFound();
-            s.Initialized = true;
+            if (!Sessions.TryGetValue(sid, out var session)) return Results.NotFound();
+            session.Initialized = true;
             return Results.Ok();
         });
         app.MapPut("/ping", async (HttpRequest req) =>
@@ -101,11 +101,11 @@ public sealed class MasterAgentServer : IAsyncDisposable
             int sid = body.GetProperty("SessionId").GetInt32();
             if (body.GetProperty("ProtocolVersion").GetInt32() < MinProtocolVersion)
                 return Results.StatusCode(StatusCodes.Status409Conflict);
-            var s = Sessions.GetOrAdd(sid, id => new Session { SessionId = id });
-            s.HttpPort = body.GetProperty("HttpPort").GetInt32();
-            s.HttpsPort = body.GetProperty("HttpsPort").GetInt32();
-            s.WebSocketPort = body.GetProperty("WebSocketPort").GetInt32();
-            s.LastPing = DateTime.Now;
+            var session = Sessions.GetOrAdd(sid, id => new Session { SessionId = id });
+            session.HttpPort = body.GetProperty("HttpPort").GetInt32();
+            session.HttpsPort = body.GetProperty("HttpsPort").GetInt32();
+            session.WebSocketPort = body.GetProperty("WebSocketPort").GetInt32();
+            session.LastPing = DateTime.Now;
             return Results.Text(Version);
         });
         app.MapDelete("/{sid:int}", (int sid) => Sessions.TryRemove(sid, out _) ? Results.Ok() : Results.NotFound());
