@@ -36,45 +36,45 @@ namespace NativeLibs.General
         public static extern SafeCertContextHandle CertDuplicateCertificateContext(IntPtr pCertContext);
 
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertFreeCertificateContext(IntPtr p0);
+        public static extern bool CertFreeCertificateContext(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertCloseStore(IntPtr p0, uint p1);
+        public static extern bool CertCloseStore(IntPtr handle, uint dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptReleaseContext(IntPtr p0, uint p1);
+        public static extern bool CryptReleaseContext(IntPtr hCryptProv, uint dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptDestroyHash(IntPtr p0);
+        public static extern bool CryptDestroyHash(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgClose(IntPtr p0);
+        public static extern bool CryptMsgClose(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertFreeCertificateChainEngine(IntPtr p0);
+        public static extern bool CertFreeCertificateChainEngine(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertFreeCertificateChain(IntPtr p0);
+        public static extern bool CertFreeCertificateChain(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptDestroyKey(IntPtr p0);
+        public static extern bool CryptDestroyKey(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptCreateHash(SafeCryptProvHandle p0, int p1, SafeKeyHandle p2, CryptCreateHashFlags p3, out SafeHashHandle p4);
+        public static extern bool CryptCreateHash(SafeCryptProvHandle hCryptProv, int algId, SafeKeyHandle hKey, CryptCreateHashFlags dwFlags, out SafeHashHandle phHash);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptSignHash(SafeHashHandle p0, CryptKeySpec p1, string p2, CryptSignAndVerifyHashFlags p3, byte[] p4, ref int p5);
+        public static extern bool CryptSignHash(SafeHashHandle hSafeHash, CryptKeySpec dwKeySpec, string szDescription, CryptSignAndVerifyHashFlags dwFlags, byte[] pbSignature, ref int pdwSigLen);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertGetIntendedKeyUsage(int p0, IntPtr p1, ref byte p2, int p3);
+        public static extern bool CertGetIntendedKeyUsage(int dwCertEncodingType, IntPtr pCertInfo, ref byte pbKeyUsage, int cbKeyUsage);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertGetCertificateChain(IntPtr p0, SafeCertContextHandle p1, IntPtr p2, IntPtr p3, ref CommonStructure.CERT_CHAIN_PARA p4, uint p5, IntPtr p6, ref ChainContextHandle p7, CryptoNativeDelegate.OnPinRequestCallback p8, IntPtr p9);
+        public static extern bool CertGetCertificateChain(IntPtr hChainEngine, SafeCertContextHandle pCertContext, IntPtr pTime, IntPtr hAdditionalStore, ref CommonStructure.CERT_CHAIN_PARA pChainPara, uint dwFlags, IntPtr pvReserved, ref ChainContextHandle ppChainContext, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertGetCertificateChain(IntPtr p0, IntPtr p1, ref IntPtr p2, IntPtr p3, ref CommonStructure.CERT_CHAIN_PARA p4, uint p5, IntPtr p6, out ChainContextHandle p7, CryptoNativeDelegate.OnPinRequestCallback p8, IntPtr p9);
+        public static extern bool CertGetCertificateChain(IntPtr hChainEngine, IntPtr pCertContext, ref IntPtr pTime, IntPtr hAdditionalStore, ref CommonStructure.CERT_CHAIN_PARA pChainPara, uint dwFlags, IntPtr pvReserved, out ChainContextHandle ppChainContext, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertCreateCertificateChainEngine(ref CommonStructure.CERT_CHAIN_ENGINE_CONFIG p0, ref ChainEngineHandle p1);
+        public static extern bool CertCreateCertificateChainEngine(ref CommonStructure.CERT_CHAIN_ENGINE_CONFIG pConfig, ref ChainEngineHandle hChainEngineHandle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CertOpenStore(int p0, uint p1, IntPtr p2, uint p3, byte[] p4);
+        public static extern IntPtr CertOpenStore(int lpszStoreProvider, uint dwMsgAndCertEncodingType, IntPtr hCryptProv, uint dwFlags, byte[] pvPara);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern StoreHandle CertOpenStore(int p0, uint p1, IntPtr p2, uint p3, IntPtr p4);
+        public static extern StoreHandle CertOpenStore(int lpszStoreProvider, uint dwMsgAndCertEncodingType, IntPtr hCryptProv, uint dwFlags, IntPtr pvPara);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CertOpenSystemStore(IntPtr p0, string p1);
+        public static extern IntPtr CertOpenSystemStore(IntPtr hprov, string szSubsystemProtocol);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CertEnumCertificatesInStore(IntPtr p0, IntPtr p1);
+        public static extern IntPtr CertEnumCertificatesInStore(IntPtr hCertStore, IntPtr pPrevCertContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetHashParam(SafeHashHandle p0, CryptHashProperty p1, out int p2, ref int p3, int p4);
+        public static extern bool CryptGetHashParam(SafeHashHandle hHash, CryptHashProperty dwParam, out int pbData, ref int pdwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        private static extern unsafe bool CryptGetHashParam(SafeHashHandle p0, CryptHashProperty p1, byte* p2, ref int p3, int p4);
+        private static extern unsafe bool CryptGetHashParam(SafeHashHandle hHash, CryptHashProperty dwParam, byte* pbData, ref int pdwDataLen, int dwFlags);
 
         public static unsafe bool CryptGetHashParam(SafeHashHandle hHash, CryptHashProperty dwParam, Span<byte> pbData, ref int pdwDataLen, int dwFlags)
         {
@@ -82,182 +82,182 @@ namespace NativeLibs.General
                 return CryptGetHashParam(hHash, dwParam, pbData.IsEmpty ? null : ptr, ref pdwDataLen, dwFlags);
         }
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptImportPublicKeyInfo(SafeCryptProvHandle p0, int p1, IntPtr p2, out SafeKeyHandle p3);
+        public static extern bool CryptImportPublicKeyInfo(SafeCryptProvHandle hCryptProv, int dwCertEncodingType, IntPtr pInfo, out SafeKeyHandle phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptImportKey(SafeCryptProvHandle p0, byte[] p1, int p2, SafeKeyHandle p3, int p4, out SafeKeyHandle p5);
+        public static extern bool CryptImportKey(SafeCryptProvHandle hProv, byte[] pbData, int dwDataLen, SafeKeyHandle hPubKey, int dwFlags, out SafeKeyHandle phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptVerifySignature(SafeHashHandle p0, byte[] p1, int p2, SafeKeyHandle p3, string p4, CryptSignAndVerifyHashFlags p5);
+        public static extern bool CryptVerifySignature(SafeHashHandle hHash, byte[] pbSignature, int dwSigLen, SafeKeyHandle hPubKey, string szDescription, CryptSignAndVerifyHashFlags dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptExportKey(SafeKeyHandle p0, SafeKeyHandle p1, CryptExportKeyBlobType p2, CryptExportKeyTypes p3, byte[] p4, ref int p5);
+        public static extern bool CryptExportKey(SafeKeyHandle hKey, SafeKeyHandle hExpKey, CryptExportKeyBlobType dwBlobType, CryptExportKeyTypes dwFlags, byte[] pbData, ref int pdwDataLen);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern unsafe bool CertFindCertificateInStore(StoreHandle p0, CertFindType p1, void* p2, ref SafeCertContextHandle p3);
+        public static extern unsafe bool CertFindCertificateInStore(StoreHandle hCertStore, CertFindType dwFindType, void* pvFindPara, ref SafeCertContextHandle pCertContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCertContextHandle CertFindCertificateInStore(StoreHandle p0, int p1, int p2, int p3, IntPtr p4, IntPtr p5);
+        public static extern SafeCertContextHandle CertFindCertificateInStore(StoreHandle hCertStore, int dwCertEncodingType, int dwFindFlags, int dwFindType, IntPtr pvFindPara, IntPtr pPrevCertContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncodeObject(int p0, string p1, IntPtr p2, byte[] p3, ref int p4);
+        public static extern bool CryptEncodeObject(int dwCertEncodingType, string lpszStructType, IntPtr pvStructInfo, byte[] pbEncoded, ref int pcbEncoded);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncodeObject(int p0, string p1, IntPtr p2, byte[] p3, ref uint p4);
+        public static extern bool CryptEncodeObject(int dwCertEncodingType, string lpszStructType, IntPtr pvStructInfo, byte[] pbEncoded, ref uint pcbEncoded);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncodeObject(int p0, int p1, IntPtr p2, byte[] p3, ref int p4);
+        public static extern bool CryptEncodeObject(int dwCertEncodingType, int lpszStructType, IntPtr pvStructInfo, byte[] pbEncoded, ref int pcbEncoded);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncodeObject(int p0, int p1, IntPtr p2, byte[] p3, ref uint p4);
+        public static extern bool CryptEncodeObject(int dwCertEncodingType, int lpszStructType, IntPtr pvStructInfo, byte[] pbEncoded, ref uint pcbEncoded);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCertContextHandle CertCreateCertificateContext(CertEncodingType p0, byte[] p1, int p2);
+        public static extern SafeCertContextHandle CertCreateCertificateContext(CertEncodingType dwCertEncodingType, byte[] pbCertEncoded, int cbCertEncoded);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertAddCertificateContextToStore(IntPtr p0, IntPtr p1, int p2, ref IntPtr p3);
+        public static extern bool CertAddCertificateContextToStore(IntPtr hCertStore, IntPtr pCertContext, int dwAddDisposition, ref IntPtr ppStoreContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertAddCertificateContextToStore(IntPtr p0, IntPtr p1, int p2, IntPtr p3);
+        public static extern bool CertAddCertificateContextToStore(IntPtr hCertStore, IntPtr pCertContext, int dwAddDisposition, IntPtr ppStoreContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptAcquireCertificatePrivateKey(SafeCertContextHandle p0, CryptAcquireCertificatePrivateKeyFlags p1, IntPtr p2, out IntPtr p3, out CryptKeySpec p4, out bool p5, CryptoNativeDelegate.OnPinRequestCallback p6, IntPtr p7);
+        public static extern bool CryptAcquireCertificatePrivateKey(SafeCertContextHandle pCert, CryptAcquireCertificatePrivateKeyFlags dwFlags, IntPtr pvParameters, out IntPtr phCryptProv, out CryptKeySpec pdwKeySpec, out bool pfCallerFreeProv, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptAcquireCertificatePrivateKey(IntPtr p0, int p1, IntPtr p2, ref SafeCryptProvHandle p3, ref uint p4, ref bool p5, CryptoNativeDelegate.OnPinRequestCallback p6, IntPtr p7);
+        public static extern bool CryptAcquireCertificatePrivateKey(IntPtr pCert, int dwFlags, IntPtr pvParameters, ref SafeCryptProvHandle phCryptProv, ref uint pdwKeySpec, ref bool pfCallerFreeProv, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptHashData(SafeHashHandle p0, byte[] p1, int p2, int p3);
+        public static extern bool CryptHashData(SafeHashHandle hHash, byte[] pbData, int dwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int CryptMsgCalculateEncodedLength(int p0, int p1, int p2, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO p3, string p4, int p5);
+        public static extern int CryptMsgCalculateEncodedLength(int dwMsgEncodingType, int dwFlags, int dwMsgType, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO pvMsgEncodeInfo, string pszInnerContentObjId, int cbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint p0, uint p1, uint p2, ref CommonStructure.CMSG_ENVELOPED_ENCODE_INFO p3, string p4, ref CommonStructure.CMSG_STREAM_INFO p5);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint dwMsgEncodingType, uint dwFlags, uint dwMsgType, ref CommonStructure.CMSG_ENVELOPED_ENCODE_INFO pvMsgEncodeInfo, string pszInnerContentObjId, ref CommonStructure.CMSG_STREAM_INFO pStreamInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint p0, uint p1, CryptMsgParamType p2, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO p3, string p4, ref CommonStructure.CMSG_STREAM_INFO p5);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint dwMsgEncodingType, uint dwFlags, CryptMsgParamType dwMsgType, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO pvMsgEncodeInfo, string pszInnerContentObjId, ref CommonStructure.CMSG_STREAM_INFO pStreamInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint p0, uint p1, uint p2, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO p3, string p4, ref CommonStructure.CMSG_STREAM_INFO p5);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint dwMsgEncodingType, uint dwFlags, uint dwMsgType, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO pvMsgEncodeInfo, string pszInnerContentObjId, ref CommonStructure.CMSG_STREAM_INFO pStreamInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint p0, uint p1, uint p2, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO p3, string p4, IntPtr p5);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToEncode(uint dwMsgEncodingType, uint dwFlags, uint dwMsgType, ref CommonStructure.CMSG_SIGNED_ENCODE_INFO pvMsgEncodeInfo, string pszInnerContentObjId, IntPtr pStreamInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgUpdate(SafeCryptMsgHandle p0, byte[] p1, int p2, bool p3);
+        public static extern bool CryptMsgUpdate(SafeCryptMsgHandle hSafeCryptMsg, byte[] pbData, int cbData, bool fFinal);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgUpdate(SafeCryptMsgHandle p0, IntPtr p1, int p2, bool p3);
+        public static extern bool CryptMsgUpdate(SafeCryptMsgHandle hSafeCryptMsg, IntPtr pbData, int cbData, bool fFinal);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle p0, CryptMsgParamType p1, int p2, out CryptMsgType p3, ref int p4);
+        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle hCryptMsg, CryptMsgParamType dwParamType, int dwIndex, out CryptMsgType pvData, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle p0, CryptMsgParamType p1, int p2, IntPtr p3, ref int p4);
+        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle hCryptMsg, CryptMsgParamType dwParamType, int dwIndex, IntPtr pvData, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle p0, CryptMsgParamType p1, int p2, IntPtr p3, ref ulong p4);
+        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle hCryptMsg, CryptMsgParamType dwParamType, int dwIndex, IntPtr pvData, ref ulong pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle p0, CryptMsgParamType p1, int p2, byte[] p3, ref int p4);
+        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle hCryptMsg, CryptMsgParamType dwParamType, int dwIndex, byte[] pvData, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle p0, CryptMsgParamType p1, int p2, out int p3, ref int p4);
+        public static extern bool CryptMsgGetParam(SafeCryptMsgHandle hCryptMsg, CryptMsgParamType dwParamType, int dwIndex, out int pvData, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncryptMessage(ref CommonStructure.CRYPT_ENCRYPT_MESSAGE_PARA p0, int p1, IntPtr[] p2, byte[] p3, int p4, byte[] p5, ref int p6);
+        public static extern bool CryptEncryptMessage(ref CommonStructure.CRYPT_ENCRYPT_MESSAGE_PARA pEncryptPara, int cRecipientCert, IntPtr[] rgpRecipientCert, byte[] pbToBeEncrypted, int cbToBeEncrypted, byte[] pbEncryptedBlob, ref int pcbEncryptedBlob);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptDecryptMessage(ref CommonStructure.CRYPT_DECRYPT_MESSAGE_PARA p0, byte[] p1, int p2, byte[] p3, ref int p4, IntPtr p5);
+        public static extern bool CryptDecryptMessage(ref CommonStructure.CRYPT_DECRYPT_MESSAGE_PARA pDecryptPara, byte[] pbEncryptedBlob, int cbEncryptedBlob, byte[] pbDecrypted, ref int pcbDecrypted, IntPtr ppXchgCert);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToDecode(MsgEncodingType p0, uint p1, uint p2, IntPtr p3, IntPtr p4, ref CommonStructure.CMSG_STREAM_INFO p5, CryptoNativeDelegate.OnPinRequestCallback p6, IntPtr p7);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToDecode(MsgEncodingType dwMsgEncodingType, uint dwFlags, uint dwMsgType, IntPtr hCryptProv, IntPtr pRecipientInfo, ref CommonStructure.CMSG_STREAM_INFO pStreamInfo, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToDecode(MsgEncodingType p0, uint p1, uint p2, IntPtr p3, IntPtr p4, IntPtr p5, CryptoNativeDelegate.OnPinRequestCallback p6, IntPtr p7);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToDecode(MsgEncodingType dwMsgEncodingType, uint dwFlags, uint dwMsgType, IntPtr hCryptProv, IntPtr pRecipientInfo, IntPtr pStreamInfo, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCryptMsgHandle CryptMsgOpenToDecode(MsgEncodingType p0, int p1, int p2, IntPtr p3, IntPtr p4, ref CommonStructure.CMSG_STREAM_INFO p5, CryptoNativeDelegate.OnPinRequestCallback p6, IntPtr p7);
+        public static extern SafeCryptMsgHandle CryptMsgOpenToDecode(MsgEncodingType dwMsgEncodingType, int dwFlags, int dwMsgType, IntPtr hCryptProv, IntPtr pRecipientInfo, ref CommonStructure.CMSG_STREAM_INFO pStreamInfo, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgControl(SafeCryptMsgHandle p0, uint p1, uint p2, ref CommonStructure.CMSG_CTRL_DECRYPT_PARA p3);
+        public static extern bool CryptMsgControl(SafeCryptMsgHandle hSafeCryptMsg, uint dwFlags, uint dwCtrlType, ref CommonStructure.CMSG_CTRL_DECRYPT_PARA pvCtrlPara);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgControl(SafeCryptMsgHandle p0, int p1, MsgControlType p2, ref CommonStructure.CERT_INFO p3);
+        public static extern bool CryptMsgControl(SafeCryptMsgHandle hSafeCryptMsg, int dwFlags, MsgControlType dwCtrlType, ref CommonStructure.CERT_INFO pvCtrlPara);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptMsgControl(SafeCryptMsgHandle p0, int p1, MsgControlType p2, ref CommonStructure.CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA p3);
+        public static extern bool CryptMsgControl(SafeCryptMsgHandle hSafeCryptMsg, int dwFlags, MsgControlType dwCtrlType, ref CommonStructure.CMSG_CTRL_ADD_SIGNER_UNAUTH_ATTR_PARA pvCtrlPara);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetProvParam(SafeCryptProvHandle p0, CryptProvParam p1, byte[] p2, ref int p3, int p4);
+        public static extern bool CryptGetProvParam(SafeCryptProvHandle hProv, CryptProvParam dwParam, byte[] pbData, ref int pdwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetProvParam(SafeCryptProvHandle p0, int p1, StringBuilder p2, ref int p3, int p4);
+        public static extern bool CryptGetProvParam(SafeCryptProvHandle hProv, int dwParam, StringBuilder pbData, ref int pdwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetProvParam(SafeCryptProvHandle p0, CryptProvParam p1, StringBuilder p2, ref int p3, int p4);
+        public static extern bool CryptGetProvParam(SafeCryptProvHandle hProv, CryptProvParam dwParam, StringBuilder pbData, ref int pdwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetProvParam(SafeCryptProvHandle p0, uint p1, byte[] p2, ref uint p3, uint p4);
+        public static extern bool CryptGetProvParam(SafeCryptProvHandle hProv, uint dwParam, byte[] pbData, ref uint pdwDataLen, uint dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetProvParam(SafeCryptProvHandle p0, CryptProvParam p1, IntPtr p2, ref int p3, int p4);
+        public static extern bool CryptGetProvParam(SafeCryptProvHandle hProv, CryptProvParam dwParam, IntPtr pbData, ref int pdwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertGetCertificateContextProperty(IntPtr p0, int p1, byte[] p2, ref int p3);
+        public static extern bool CertGetCertificateContextProperty(IntPtr pCertContext, int dwPropId, byte[] pvData, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptExportPublicKeyInfo(IntPtr p0, int p1, int p2, IntPtr p3, ref int p4);
+        public static extern bool CryptExportPublicKeyInfo(IntPtr hCryptProvOrNCryptKey, int dwKeySpec, int dwCertEncodingType, IntPtr pInfo, ref int pcbInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetKeyParam(SafeKeyHandle p0, CryptGetKeyParamFlags p1, byte[] p2, ref int p3, int p4);
+        public static extern bool CryptGetKeyParam(SafeKeyHandle hSafeKey, CryptGetKeyParamFlags dwParam, byte[] pbData, ref int pdwDataLen, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int CryptExportKey(SafeKeyHandle p0, IntPtr p1, uint p2, uint p3, byte[] p4, ref uint p5);
+        public static extern int CryptExportKey(SafeKeyHandle hKey, IntPtr hExpKey, uint dwBlobType, uint dwFlags, byte[] pbData, ref uint pdwDataLen);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int CryptHashData(IntPtr p0, byte[] p1, uint p2, uint p3);
+        public static extern int CryptHashData(IntPtr hHash, byte[] pbData, uint dwDataLen, uint dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptImportPublicKeyInfo(SafeCryptProvHandle p0, MsgEncodingType p1, IntPtr p2, ref SafeKeyHandle p3);
+        public static extern bool CryptImportPublicKeyInfo(SafeCryptProvHandle hCryptProv, MsgEncodingType dwCertEncodingType, IntPtr pInfo, ref SafeKeyHandle phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptSetKeyParam(SafeKeyHandle p0, CryptGetKeyParamFlags p1, byte[] p2, uint p3);
+        public static extern bool CryptSetKeyParam(SafeKeyHandle hSafeKey, CryptGetKeyParamFlags dwParam, byte[] pbData, uint dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncrypt(SafeKeyHandle p0, SafeKeyHandle p1, bool p2, uint p3, byte[] p4, ref int p5, int p6);
+        public static extern bool CryptEncrypt(SafeKeyHandle hSafeKey, SafeKeyHandle hHash, bool final, uint dwFlags, byte[] pbData, ref int dwDataLen, int dwBufLen);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptEncrypt(SafeKeyHandle p0, SafeKeyHandle p1, bool p2, uint p3, byte[] p4, ref int p5, ref int p6);
+        public static extern bool CryptEncrypt(SafeKeyHandle hSafeKey, SafeKeyHandle hHash, bool final, uint dwFlags, byte[] pbData, ref int dwDataLen, ref int dwBufLen);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptDecrypt(SafeKeyHandle p0, SafeKeyHandle p1, bool p2, uint p3, byte[] p4, ref int p5);
+        public static extern bool CryptDecrypt(SafeKeyHandle hSafeKey, SafeKeyHandle hHash, bool final, uint dwFlags, byte[] pbData, ref int pdwDataLen);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertGetEnhancedKeyUsage(IntPtr p0, uint p1, IntPtr p2, out int p3);
+        public static extern bool CertGetEnhancedKeyUsage(IntPtr pCertContext, uint dwFlags, IntPtr pUsage, out int pcbUsage);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptDecodeObject(int p0, IntPtr p1, IntPtr p2, uint p3, int p4, IntPtr p5, ref int p6);
+        public static extern bool CryptDecodeObject(int dwCertEncodingType, IntPtr lpszStructType, IntPtr pbEncoded, uint cbEncoded, int dwFlags, IntPtr pvStructInfo, ref int pcbStructInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptDecodeObject(int p0, string p1, byte[] p2, int p3, int p4, byte[] p5, ref int p6);
+        public static extern bool CryptDecodeObject(int dwCertEncodingType, string lpszStructType, byte[] pbEncoded, int cbEncoded, int dwFlags, byte[] pvStructInfo, ref int pcbStructInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CertGetSubjectCertificateFromStore(IntPtr p0, uint p1, IntPtr p2);
+        public static extern IntPtr CertGetSubjectCertificateFromStore(IntPtr hCertStore, uint dwCertEncodingType, IntPtr pCertId);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptContextAddRef(IntPtr p0, byte[] p1, uint p2);
+        public static extern bool CryptContextAddRef(IntPtr hProv, byte[] pdwReserved, uint dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptAcquireContext(out SafeCryptProvHandle p0, string p1, string p2, int p3, uint p4, CryptoNativeDelegate.OnPinRequestCallback p5, IntPtr p6);
+        public static extern bool CryptAcquireContext(out SafeCryptProvHandle phProv, string szContainer, string szProvider, int dwProvType, uint dwFlags, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptAcquireContext(ref SafeCryptProvHandle p0, string p1, string p2, int p3, CryptAcquireContextFlags p4, CryptoNativeDelegate.OnPinRequestCallback p5, IntPtr p6);
+        public static extern bool CryptAcquireContext(ref SafeCryptProvHandle phProv, string szContainer, string szProvider, int dwProvType, CryptAcquireContextFlags dwFlags, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGetUserKey(SafeCryptProvHandle p0, CryptKeySpec p1, out SafeKeyHandle p2);
+        public static extern bool CryptGetUserKey(SafeCryptProvHandle hCryptProv, CryptKeySpec dwKeySpec, out SafeKeyHandle phUserKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptSetHashParam(SafeHashHandle p0, CryptHashProperty p1, byte[] p2, int p3);
+        public static extern bool CryptSetHashParam(SafeHashHandle hHash, CryptHashProperty dwParam, byte[] buffer, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptSetProvParam(SafeCryptProvHandle p0, CryptProvParam p1, byte[] p2, int p3);
+        public static extern bool CryptSetProvParam(SafeCryptProvHandle hProv, CryptProvParam dwParam, byte[] pbData, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptSetProvParam(SafeHandle p0, CryptProvParam p1, byte[] p2, int p3);
+        public static extern bool CryptSetProvParam(SafeHandle hProv, CryptProvParam dwParam, byte[] pbData, int dwFlags);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptGenKey(SafeCryptProvHandle p0, int p1, CryptGenKeyTypes p2, out SafeKeyHandle p3);
+        public static extern bool CryptGenKey(SafeCryptProvHandle hCryptProv, int algid, CryptGenKeyTypes dwFlags, out SafeKeyHandle phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CertAlgIdToOID(uint p0);
+        public static extern IntPtr CertAlgIdToOID(uint dwAlgId);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertFreeCRLContext(IntPtr p0);
+        public static extern bool CertFreeCRLContext(IntPtr handle);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptQueryObject(CertQueryObjectType p0, IntPtr p1, ExpectedContentTypeFlags p2, ExpectedFormatTypeFlags p3, int p4, IntPtr p5, IntPtr p6, IntPtr p7, ref IntPtr p8, IntPtr p9, ref IntPtr p10);
+        public static extern bool CryptQueryObject(CertQueryObjectType dwObjectType, IntPtr pvObject, ExpectedContentTypeFlags dwExpectedContentTypeFlags, ExpectedFormatTypeFlags dwExpectedFormatTypeFlags, int dwFlags, IntPtr pdwMsgAndCertEncodingType, IntPtr pdwContentType, IntPtr pdwFormatType, ref IntPtr phCertStore, IntPtr phMsg, ref IntPtr ppvContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptQueryObject(CertQueryObjectType p0, IntPtr p1, ExpectedContentTypeFlags p2, ExpectedFormatTypeFlags p3, int p4, IntPtr p5, IntPtr p6, IntPtr p7, IntPtr p8, IntPtr p9, ref IntPtr p10);
+        public static extern bool CryptQueryObject(CertQueryObjectType dwObjectType, IntPtr pvObject, ExpectedContentTypeFlags dwExpectedContentTypeFlags, ExpectedFormatTypeFlags dwExpectedFormatTypeFlags, int dwFlags, IntPtr pdwMsgAndCertEncodingType, IntPtr pdwContentType, IntPtr pdwFormatType, IntPtr phCertStore, IntPtr phMsg, ref IntPtr ppvContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CryptFindOIDInfo(int p0, IntPtr p1, int p2);
+        public static extern IntPtr CryptFindOIDInfo(int dwKeyType, IntPtr pvKey, int dwGroupId);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr CertFindExtension([MarshalAs(UnmanagedType.LPStr)] string p0, int p1, IntPtr p2);
+        public static extern IntPtr CertFindExtension([MarshalAs(UnmanagedType.LPStr)] string pszObjId, int cExtensions, IntPtr rgExtensions);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool GetTokenStorages(IntPtr p0, ref int p1);
+        public static extern bool GetTokenStorages(IntPtr pvStorages, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern SafeCertContextHandle GetFirstTokenCertificate(ref CommonStructure.TokenInfo p0);
+        public static extern SafeCertContextHandle GetFirstTokenCertificate(ref CommonStructure.TokenInfo pTokenInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptSignAndEncodeCertificate(SafeCryptProvHandle p0, int p1, int p2, int p3, IntPtr p4, IntPtr p5, IntPtr p6, byte[] p7, ref int p8);
+        public static extern bool CryptSignAndEncodeCertificate(SafeCryptProvHandle hCryptProvOrNCryptKey, int dwKeySpec, int dwCertEncodingType, int lpszStructType, IntPtr pvStructInfo, IntPtr pSignatureAlgorithm, IntPtr pvHashAuxInfo, byte[] pbEncoded, ref int pcbEncoded);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenAcquireContext(out SafeCryptProvHandle p0, ref CommonStructure.TokenInfo p1, CryptoNativeDelegate.OnPinRequestCallback p2, IntPtr p3);
+        public static extern bool TokenAcquireContext(out SafeCryptProvHandle phProv, ref CommonStructure.TokenInfo pTokenInfo, CryptoNativeDelegate.OnPinRequestCallback funcPinRequest, IntPtr pinRequestContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenFindKeyById(SafeCryptProvHandle p0, string p1, out SafeKeyHandle p2);
+        public static extern bool TokenFindKeyById(SafeCryptProvHandle hProv, string pszKeyId, out SafeKeyHandle phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenFindKeyById(SafeCryptProvHandle p0, string p1, IntPtr p2);
+        public static extern bool TokenFindKeyById(SafeCryptProvHandle hProv, string pszKeyId, IntPtr phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenGenerateKeyPair(SafeCryptProvHandle p0, int p1, string p2, out SafeKeyHandle p3);
+        public static extern bool TokenGenerateKeyPair(SafeCryptProvHandle hProv, int Algid, string pszKeyId, out SafeKeyHandle phKey);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenCreateCSR(SafeKeyHandle p0, IntPtr p1, int p2, IntPtr p3, int p4, IntPtr p5, int p6, ref IntPtr p7, ref int p8);
+        public static extern bool TokenCreateCSR(SafeKeyHandle hKey, IntPtr pbDn, int dwDnLen, IntPtr pbAttr, int dwAttrLen, IntPtr pbExt, int dwExtLen, ref IntPtr pbRequest, ref int pcbRequest);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenPkcs7SignData(SafeCryptProvHandle p0, string p1, byte[] p2, int p3, ref IntPtr p4, ref int p5);
+        public static extern bool TokenPkcs7SignData(SafeCryptProvHandle hProv, string pszCertThumb, byte[] pbData, int dwDataLen, ref IntPtr pbSignedData, ref int pcbSignedData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertComparePublicKeyInfo(int p0, ref CommonStructure.CERT_PUBLIC_KEY_INFO p1, ref CommonStructure.CERT_PUBLIC_KEY_INFO p2);
+        public static extern bool CertComparePublicKeyInfo(int dwCertEncodingType, ref CommonStructure.CERT_PUBLIC_KEY_INFO pPublicKey1, ref CommonStructure.CERT_PUBLIC_KEY_INFO pPublicKey2);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CertSetCertificateContextProperty(IntPtr p0, int p1, int p2, ref CommonStructure.CRYPT_KEY_PROV_INFO p3);
+        public static extern bool CertSetCertificateContextProperty(IntPtr pCertContext, int dwPropId, int dwFlags, ref CommonStructure.CRYPT_KEY_PROV_INFO pvData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern StoreHandle OpenSingleTokenStore(ref CommonStructure.TokenInfo p0);
+        public static extern StoreHandle OpenSingleTokenStore(ref CommonStructure.TokenInfo pTokenInfo);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenInstallCertificate(SafeCryptProvHandle p0, string p1, IntPtr p2);
+        public static extern bool TokenInstallCertificate(SafeCryptProvHandle hProv, string pszKeyId, IntPtr pCertContext);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenDeleteObjectsExceptForOne(SafeCryptProvHandle p0, string p1);
+        public static extern bool TokenDeleteObjectsExceptForOne(SafeCryptProvHandle hProv, string pszKeyId);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int CertNameToStr(int p0, ref CommonStructure.CRYPTOAPI_BLOB p1, CertNameStrTypeAndFlags p2, IntPtr p3, int p4);
+        public static extern int CertNameToStr(int dwCertEncodingType, ref CommonStructure.CRYPTOAPI_BLOB pName, CertNameStrTypeAndFlags dwStrType, IntPtr psz, int csz);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int CertNameToStr(int p0, ref CommonStructure.CRYPTOAPI_BLOB p1, CertNameStrTypeAndFlags p2, StringBuilder p3, int p4);
+        public static extern int CertNameToStr(int dwCertEncodingType, ref CommonStructure.CRYPTOAPI_BLOB pName, CertNameStrTypeAndFlags dwStrType, StringBuilder psz, int csz);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int CertGetNameString(IntPtr p0, int p1, int p2, [MarshalAs(UnmanagedType.LPStr)] string p3, byte[] p4, int p5);
+        public static extern int CertGetNameString(IntPtr pCertContext, int dwType, int dwFlags, [MarshalAs(UnmanagedType.LPStr)] string pvTypePara, byte[] pszNameString, int cchNameString);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool CryptUIWizImport(int p0, IntPtr p1, IntPtr p2, ref CommonStructure.CRYPTUI_WIZ_IMPORT_SRC_INFO p3, StoreHandle p4);
+        public static extern bool CryptUIWizImport(int dwFlags, IntPtr hwndParent, IntPtr pwszWizardTitle, ref CommonStructure.CRYPTUI_WIZ_IMPORT_SRC_INFO pImportSrc, StoreHandle hCertStore);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern bool TokenGetFullInfo(ref CommonStructure.TokenInfo p0, byte[] p1, ref int p2);
+        public static extern bool TokenGetFullInfo(ref CommonStructure.TokenInfo pTokenInfo, byte[] pbData, ref int pcbData);
         [DllImport(LibName, SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern CryptAlgorithmFlags CheckSupportedAlgorithms(ref CommonStructure.TokenInfo p0);
+        public static extern CryptAlgorithmFlags CheckSupportedAlgorithms(ref CommonStructure.TokenInfo pTokenInfo);
     }
 }
