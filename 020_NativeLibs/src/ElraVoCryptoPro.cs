@@ -909,7 +909,7 @@ namespace NativeLibs
         //    /// <returns>Результат вызова функции экспорта.</returns>
         public int CryptExportKey(SafeKeyHandle hSafeKey, IntPtr hExpKey, uint dwBlobType, uint dwFlags, byte[] bData, ref uint dwDataLen)
         {
-            int Res = CryptoApi.CryptExportKey(hSafeKey, hExpKey, (uint)dwBlobType, dwFlags, bData, ref dwDataLen);
+            int Res = CryptoApi.CryptExportKey(hSafeKey, hExpKey, dwBlobType, dwFlags, bData, ref dwDataLen);
             return ErrorHandler<int>(Res, "CryptExportKey");
         }
 

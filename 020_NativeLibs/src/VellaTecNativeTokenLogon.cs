@@ -30,7 +30,7 @@ namespace NativeLibs
 
                 if (createInfo != null)
                 {
-                    for (var i = 0; i < (long)params_.nCertsCount; i++)
+                    for (var i = 0; i < params_.nCertsCount; i++)
                     {
                         // The certificate array holds pointers, so each offset is the index times
                         // the pointer size, e.g. index 2 on 64-bit is byte 16.
@@ -55,7 +55,7 @@ namespace NativeLibs
                 {
                     // A PIN longer than the native buffer allows is rejected before being copied
                     // into it.
-                    if (requestResult.PinCode.Length > (long)requestParams.MaxPinLen)
+                    if (requestResult.PinCode.Length > requestParams.MaxPinLen)
                         throw new ArgumentOutOfRangeException();
 
                     // The PIN is written into the native-provided buffer; the return value tells
