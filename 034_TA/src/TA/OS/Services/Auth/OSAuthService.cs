@@ -216,7 +216,7 @@ public class OSAuthService: IOSAuthService
     {
         // Several distinct certificate faults, including a missing certificate or damaged
         // container, are all reported as expired; only a wrong PIN has its own status.
-        return (ErrorCodes)cryptoErrorCode switch
+        return cryptoErrorCode switch
         {
             ErrorCodes.CRYPTOPRO_ERROR_CERT_EXPIRED        => CertWorkStatus.Expired,
             ErrorCodes.CRYPTOPRO_ERROR_CERT_SIGNATURE_FAIL => CertWorkStatus.Expired,
