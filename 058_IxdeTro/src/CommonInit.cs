@@ -18,8 +18,8 @@ internal static class CommonInit
         ICryptoLoggerAdapter logger)
     {
         var instance = new ElraVoCryptoPro();
-        services.AddSingleton<IHandleInit>(new HandleInit((ITxNativeDestroyApi)instance))
-            .AddSingleton<ICryptoInit>(new CryptoInit((IElraVo)instance))
+        services.AddSingleton<IHandleInit>(new HandleInit(instance))
+            .AddSingleton<ICryptoInit>(new CryptoInit(instance))
             .AddSingleton((IElraVo)instance)
             .AddSingleton((ITxNativeDestroyApi)instance)
             .AddMemoryCache()

@@ -77,7 +77,7 @@ namespace IxdeTro.CryptoProviders
             try
             {
                 var result = new List<X509Certificate2Tx>();
-                _storeHelper.MakeIteratorX509CertByCert(_certParams, cert => result.Add((X509Certificate2Tx)cert), validator, cancellationToken);
+                _storeHelper.MakeIteratorX509CertByCert(_certParams, cert => result.Add(cert), validator, cancellationToken);
                 return result;
             }
             catch (CancellationException)

@@ -38,7 +38,7 @@ namespace IxdeTro.DI
                             // does not release the caller's native context.
                             var handle = SafeCertContextHandle.CreateDuplicateFromHandle(ptr);
                             using var cert = factory.Create(handle);
-                            info = intCertInfoCreator.CreateCertInfo((X509Certificate2Tx) cert, true);
+                            info = intCertInfoCreator.CreateCertInfo(cert, true);
                             
                         }
                         else return null;

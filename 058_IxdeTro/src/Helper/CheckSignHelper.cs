@@ -168,7 +168,7 @@ internal class CheckSignHelper : IDisposable
             {
                 // rgAttr is a typed pointer, so adding i moves forward by whole attributes, not by
                 // bytes.
-                var attrPtr = (CRYPT_ATTRIBUTE_unsafe*)(attrs.rgAttr + i);
+                var attrPtr = attrs.rgAttr + i;
                 Pkcs9AttributeObjectHelper.AddCryptAttributeInCollection(collection, attrPtr);
             }
             var enumerator = collection.GetEnumerator();

@@ -378,7 +378,7 @@ namespace IxdeTro.Helper
 
             // The final flag is set when the stream is exhausted or, if asn1Length is given, once
             // the position reaches that length; CryptMsgUpdate must see exactly one final call.
-            bool finalCall = sourceStream.Position == sourceStream.Length || ((long?)asn1Length > 0 && sourceStream.Position >= (long?) asn1Length);
+            bool finalCall = sourceStream.Position == sourceStream.Length || (asn1Length > 0 && sourceStream.Position >= asn1Length);
 
             // The buffer is pinned so the native call sees a fixed address for the whole
             // CryptMsgUpdate.

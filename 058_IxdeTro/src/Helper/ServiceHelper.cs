@@ -163,8 +163,7 @@ namespace IxdeTro.Helper
 			// provider parameters.
 			if (!_cryptoNativeApi.CryptAcquireContext(ref hashProvider, null, name,
 				    category,
-				    (CryptAcquireContextFlags)
-				    (CryptAcquireContextFlags.CRYPT_VERIFYCONTEXT),
+				    CryptAcquireContextFlags.CRYPT_VERIFYCONTEXT,
 				    _tokenLogon))
 			{
 				throw new CryptoProviderNotFoundException(_cryptoNativeApi.GetLastError)

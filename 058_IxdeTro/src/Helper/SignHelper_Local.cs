@@ -380,7 +380,7 @@ namespace IxdeTro.Helper
 
             // Создание rgctu2 осуществляется как по тех. подр. 26.2.2.8.4.5
             var blob = new byte[certContext.cbCertEncoded];
-            Marshal.Copy(certContext.pbCertEncoded, blob, 0, (int)certContext.cbCertEncoded);
+            Marshal.Copy(certContext.pbCertEncoded, blob, 0, certContext.cbCertEncoded);
 
             // Хэшируем сертификат
             byte[] hashCert = HashHelper.HashDataByAlg(new MemoryStream(blob),

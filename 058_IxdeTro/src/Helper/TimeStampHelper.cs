@@ -92,7 +92,7 @@ namespace IxdeTro.Helper
                 var requestData =
                     tspTimestampGen.Generate(SignatureHelper.GetDerAlgIdByGostId(hashAlgorithm), signatureHash).GetEncoded();
                 var httpClient =
-                    new HttpClient(CreateHttpClientHandler(new Uri(_crossCryptoSettings.TspServerAddress)) as HttpMessageHandler)
+                    new HttpClient(CreateHttpClientHandler(new Uri(_crossCryptoSettings.TspServerAddress)))
                     {
                         BaseAddress = new Uri(_crossCryptoSettings.TspServerAddress)
                     };

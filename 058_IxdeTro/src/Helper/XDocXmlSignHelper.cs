@@ -67,7 +67,7 @@ internal class XDocXmlSignHelper : IXDocXmlSignHelper
 		paramSelector.InitializeCryptParams(certContextInfo);
 		cancellationToken.Check(_logger);
 		var certBody = new byte[cContext.cbCertEncoded];
-		Marshal.Copy(cContext.pbCertEncoded, certBody, 0, (int)cContext.cbCertEncoded);
+		Marshal.Copy(cContext.pbCertEncoded, certBody, 0, cContext.cbCertEncoded);
 		var (guidId, propsSignature, signedPropertiesNode) = CreateXmlQualifyingProperties(certInfo, certBody, docType, paramSelector.HashAlgorithm, xmlDocument, cancellationToken);
 		var (signedInfoNode, referenceId) = GetSignedInfo(bodyHash, paramSelector.HashAlgorithm, docType, signer, skipReference,
 			propsSignature is not null ? new[] { propsSignature } : null);
@@ -191,7 +191,7 @@ internal class XDocXmlSignHelper : IXDocXmlSignHelper
 		string? propGuid = default)
 	{
 		var certBody = new byte[cContext.cbCertEncoded];
-		Marshal.Copy(cContext.pbCertEncoded, certBody, 0, (int)cContext.cbCertEncoded);
+		Marshal.Copy(cContext.pbCertEncoded, certBody, 0, cContext.cbCertEncoded);
 		var xSignature = CreateSignatureNode(nodeSignInfo, signature, docType, certBody, signer, referenceId,
 			qualifyingProperties, propGuid);
 
@@ -269,7 +269,7 @@ internal class XDocXmlSignHelper : IXDocXmlSignHelper
 			"http://schemas.xmlsoap.org/soap/envelope/";
 
 		var certBody = new byte[cContext.cbCertEncoded];
-		Marshal.Copy(cContext.pbCertEncoded, certBody, 0, (int)cContext.cbCertEncoded);
+		Marshal.Copy(cContext.pbCertEncoded, certBody, 0, cContext.cbCertEncoded);
 		XNamespace wsuNs =
 			"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd";
 
@@ -536,7 +536,7 @@ internal class XDocXmlSignHelper : IXDocXmlSignHelper
 			cancellationToken.Check(_logger);
 
 			var certBody = new byte[cContext.cbCertEncoded];
-			Marshal.Copy(cContext.pbCertEncoded, certBody, 0, (int)cContext.cbCertEncoded);
+			Marshal.Copy(cContext.pbCertEncoded, certBody, 0, cContext.cbCertEncoded);
 			XNamespace dsName = "http://www.w3.org/2000/09/xmldsig#";
 
 			var signedPropertiesNode = CreateSignedProperties(

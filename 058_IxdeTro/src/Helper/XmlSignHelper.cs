@@ -89,7 +89,7 @@ internal class XmlSignHelper : IXmlSignHelper
             cancellationToken.Check(_logger);
             // Подготавливаем подписываемый блок, временные копии подписи и бинарнего представления раб сетификата
             var certBody = new byte[cert.cbCertEncoded];
-            Marshal.Copy(cert.pbCertEncoded, certBody, 0, (int)cert.cbCertEncoded);
+            Marshal.Copy(cert.pbCertEncoded, certBody, 0, cert.cbCertEncoded);
 
             // Qualifying properties are built before the SignedInfo because their Reference node
             // must be placed inside SignedInfo and signed with it.
@@ -310,7 +310,7 @@ internal class XmlSignHelper : IXmlSignHelper
         // The encoded certificate is copied out of native memory; pCert must point to a live
         // context during this call.
         var cert = new byte[pCert.cbCertEncoded];
-        Marshal.Copy(pCert.pbCertEncoded, cert, 0, (int)pCert.cbCertEncoded);
+        Marshal.Copy(pCert.pbCertEncoded, cert, 0, pCert.cbCertEncoded);
 
         x509Certificate.InnerText = Convert.ToBase64String(cert);
 
@@ -343,7 +343,7 @@ internal class XmlSignHelper : IXmlSignHelper
         securityNode.SetAttribute("actor", soapNamespace, actor);
         securityBlock.AppendChild(securityNode);
         var cert = new byte[cContext.cbCertEncoded];
-        Marshal.Copy(cContext.pbCertEncoded, cert, 0, (int)cContext.cbCertEncoded);
+        Marshal.Copy(cContext.pbCertEncoded, cert, 0, cContext.cbCertEncoded);
 
         // ReSharper disable once IdentifierTypo
         const string xsuNamespace =

@@ -593,7 +593,7 @@ internal sealed class X509CertificateTx : X509Certificate2Tx
     private static X509Certificate2 CreateX509Cert2(CERT_CONTEXT certContext)
     {
         byte[] rawData = new byte[certContext.cbCertEncoded];
-        Marshal.Copy(certContext.pbCertEncoded, rawData, 0, (int)certContext.cbCertEncoded);
+        Marshal.Copy(certContext.pbCertEncoded, rawData, 0, certContext.cbCertEncoded);
         X509Certificate2 cert2 = new(rawData);
 
         return cert2;

@@ -65,7 +65,7 @@ namespace IxdeTro.CryptoProviders.CryptOperations
       bool ignoreSupportCheck = true)
     {
       _logger.LogInformation("Шифрование данных");
-      _logger.LogInformation("Отпечатки сертификатов: " + string.Join(", ", certificates.Select(s => ((X509Certificate2)s).Thumbprint)));
+      _logger.LogInformation("Отпечатки сертификатов: " + string.Join(", ", certificates.Select(s => s.Thumbprint)));
       if (!sourceData.CheckStreamForWorkWithLength())
         throw new TxArgumentException(nameof(sourceData)).LogException(_logger);
       if (!encrData.CheckStreamForWork(true))

@@ -41,7 +41,7 @@ namespace IxdeTro.CryptoProviders.CryptOperations
       CancellationToken cancellationToken = default)
     {
       _logger.LogInformation("Шифрование данных");
-      _logger.LogInformation("Отпечатки сертификатов: " + ((X509Certificate2)sender).Thumbprint + ", " + ((X509Certificate2)receiver).Thumbprint);
+      _logger.LogInformation("Отпечатки сертификатов: " + sender.Thumbprint + ", " + receiver.Thumbprint);
       if (!sourceOf.CheckStreamForWorkWithLength())
         throw new TxArgumentException(nameof(sourceOf)).LogException(_logger);
       if (!destination.CheckStreamForWork(true))

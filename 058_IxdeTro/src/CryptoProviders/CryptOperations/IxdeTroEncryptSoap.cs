@@ -46,7 +46,7 @@ namespace IxdeTro.CryptoProviders.CryptOperations
 		  CancellationToken cancellationToken = default)
 		{
 			_logger.LogInformation("Шифрование данных");
-			_logger.LogInformation("Отпечатки сертификатов: " + ((X509Certificate2)sender).Thumbprint + ", " + ((X509Certificate2)recipient).Thumbprint);
+			_logger.LogInformation("Отпечатки сертификатов: " + sender.Thumbprint + ", " + recipient.Thumbprint);
 			if (!sourceData.CheckStreamForWorkWithLength())
 				throw new TxArgumentException(nameof(sourceData)).LogException(_logger);
 			if (!encrData.CheckStreamForWork(true))

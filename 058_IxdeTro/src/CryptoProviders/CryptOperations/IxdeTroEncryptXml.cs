@@ -37,7 +37,7 @@ namespace IxdeTro.CryptoProviders.CryptOperations
 		  CancellationToken cancellationToken = default)
 		{
 			_logger.LogInformation("Шифрование данных");
-			_logger.LogInformation("Отпечаток сертификата: " + ((X509Certificate2)cert).Thumbprint);
+			_logger.LogInformation("Отпечаток сертификата: " + cert.Thumbprint);
 			if (!sourceData.CheckStreamForWorkWithLength())
 				throw new TxArgumentException(nameof(sourceData)).LogException(_logger);
 			if (!encrData.CheckStreamForWork(true))

@@ -161,9 +161,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 requestInfo.cAttribute = attributes.Count;
                 requestInfo.rgAttribute = pAttr;
 
-                // The "as" cast yields null if requestParams is not a CspParams, and reading
-                // LocalProvider then throws NullReferenceException.
-                var szHashMethod = CertRequestHelper.SignatureAlgorithmByCryptoProviderCategory((requestParams as CspParams).LocalProvider);
+                var szHashMethod = CertRequestHelper.SignatureAlgorithmByCryptoProviderCategory(requestParams.LocalProvider);
                 if (string.IsNullOrEmpty(szHashMethod))
                 {
                     throw new IxdeTroException(ErrorCodes.ChipperAlgorithmNotSupportedExceprion, "Не удалось определить хеш-метод", 0).LogException(_logger);

@@ -48,7 +48,7 @@ namespace IxdeTro.CryptoProviders.SignOperations
             try
             {
                 _logger.LogInformation("Подпись данных");
-                _logger.LogInformation("Отпечаток сертификата: " + ((X509Certificate2)certificate).Thumbprint);
+                _logger.LogInformation("Отпечаток сертификата: " + certificate.Thumbprint);
 
                 // The stream must expose a usable Length, because the whole content is buffered
                 // into one array of that size below.
@@ -175,7 +175,7 @@ namespace IxdeTro.CryptoProviders.SignOperations
             try
             {
                 _logger.LogInformation("Подпись хэша");
-                _logger.LogInformation("Отпечаток сертификата: " + ((X509Certificate2)certificate).Thumbprint);
+                _logger.LogInformation("Отпечаток сертификата: " + certificate.Thumbprint);
 
                 if (!StreamChecker.CheckStreamForWorkWithLength(contentToSign))
                 {

@@ -146,7 +146,7 @@ internal class XDocXmlSigner : IXmlSign
             byte[] certBytes = new byte[cert.cbCertEncoded];
             // The encoded certificate is copied out of unmanaged memory for the qualifying
             // properties.
-            Marshal.Copy(cert.pbCertEncoded, certBytes, 0, (int)cert.cbCertEncoded);
+            Marshal.Copy(cert.pbCertEncoded, certBytes, 0, cert.cbCertEncoded);
             (var propsGuid, XElement xQualProps, XElement qualPropsElement) = _xDocSignHelper.CreateXmlQualifyingProperties(signer, certBytes,
                 XmlDocType.Xml, initializer.HashAlgorithm, _xmlDocument, cancellationToken);
                 

@@ -131,7 +131,7 @@ namespace IxdeTro.Helper.Crl
 
                 var serialNumber = GetSerialNumber(localCrlEntry).ToUpper();
 
-                var revocationDate = DateTime.FromFileTime((long)localCrlEntry.RevocationDate);
+                var revocationDate = DateTime.FromFileTime(localCrlEntry.RevocationDate);
 
                 var reasonCode = GetReasonCode(localCrlEntry);
 
@@ -203,10 +203,10 @@ namespace IxdeTro.Helper.Crl
 
         private static void FillDate(X509Crl2 x509Crl2, CRL_INFO stCrlInfo)
         {
-            x509Crl2.ThisUpdate = DateTime.FromFileTime((long)stCrlInfo.ThisUpdate);
+            x509Crl2.ThisUpdate = DateTime.FromFileTime(stCrlInfo.ThisUpdate);
             // An absent NextUpdate reaches FromFileTime as zero, which gives the start of the
             // file-time epoch converted to local time instead of null.
-            x509Crl2.NextUpdate = DateTime.FromFileTime((long)stCrlInfo.NextUpdate);
+            x509Crl2.NextUpdate = DateTime.FromFileTime(stCrlInfo.NextUpdate);
         }
 
         /// <summary>

@@ -68,8 +68,8 @@ namespace IxdeTro.Helper.Static
 
             // cbCertEncoded is cast to int, so the encoded size must fit in a signed 32-bit
             // length.
-            byte[] certificateData = new byte[(int)certContext.cbCertEncoded];
-            Marshal.Copy(certContext.pbCertEncoded, certificateData, 0, (int)certContext.cbCertEncoded);
+            byte[] certificateData = new byte[certContext.cbCertEncoded];
+            Marshal.Copy(certContext.pbCertEncoded, certificateData, 0, certContext.cbCertEncoded);
             return certificateData;
         }
 
