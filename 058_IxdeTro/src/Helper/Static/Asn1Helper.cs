@@ -45,8 +45,7 @@ internal static class Asn1Helper
 
         int contentLength = ReadAsn1Length(data, ref offset);
         // Total equals header bytes plus content, e.g. 30 82 01 F4 gives offset 4 + 500 = 504.
-        int total = offset + contentLength;
-        return total;
+        return offset + contentLength;
     }
 
     private static int ReadAsn1Length(byte[] data, ref int offset)
