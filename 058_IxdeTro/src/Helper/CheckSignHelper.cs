@@ -174,10 +174,10 @@ internal class CheckSignHelper : IDisposable
             var enumerator = collection.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                var val = enumerator.Current!;
-                if (val.Oid.Value!.Equals(CryptConstants.OID_SIGNING_TIME))
+                var attribute = enumerator.Current!;
+                if (attribute.Oid.Value!.Equals(CryptConstants.OID_SIGNING_TIME))
                 {
-                    return ((Pkcs9SigningTime)val.Values[0]).SigningTime;
+                    return ((Pkcs9SigningTime)attribute.Values[0]).SigningTime;
                 }
             }
         }

@@ -198,8 +198,8 @@ namespace IxdeTro.CryptoProviders.SignOperations
                     // The message type comes back as a raw parameter buffer, and its first four
                     // bytes are read as an Int32. The type is checked only after the whole stream
                     // has been decoded, so unpackData may already hold output when this throws.
-                    int val = BitConverter.ToInt32(_cryptHelper.CryptMsgGetParamSupport(phMsg, CryptMsgParamType.CMSG_TYPE_PARAM, 0, "тип криптографического сообщения"), 0);
-                    if (val != (int)CryptMsgType.CMSG_SIGNED)
+                    int messageType = BitConverter.ToInt32(_cryptHelper.CryptMsgGetParamSupport(phMsg, CryptMsgParamType.CMSG_TYPE_PARAM, 0, "тип криптографического сообщения"), 0);
+                    if (messageType != (int)CryptMsgType.CMSG_SIGNED)
                         throw _logger.LogException(new IxdeTroException(ErrorCodes.TX_E_GET_INFO_ABOUT_SIGNED_FILE, "Нет данных об ЭЦП"));
                 }
             }
