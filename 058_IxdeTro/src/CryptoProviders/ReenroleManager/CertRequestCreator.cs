@@ -647,13 +647,13 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
         }
         private unsafe CRYPT_ATTRIBUTE CreateCertPeriodAttribute(int months, HeapBlockRetainer heapBlocks)
         {
-            var pair1 = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
+            var periodPair = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
             {
                 pwszName = heapBlocks.AllocWideString("CpRaCertPeriod"),
                 pwszValue = heapBlocks.AllocWideString((months > 0) ? months.ToString() : "12")
             };
 
-            var pair2 = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
+            var periodUnitsPair = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
             {
                 pwszName = heapBlocks.AllocWideString("CpRaCertPeriodUnits"),
                 pwszValue = heapBlocks.AllocWideString("Months")
@@ -662,8 +662,8 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             var listPair = new List<CRYPT_ENROLLMENT_NAME_VALUE_PAIR>();
             if (months > 0)
             {
-                listPair.Add(pair1);
-                listPair.Add(pair2);
+                listPair.Add(periodPair);
+                listPair.Add(periodUnitsPair);
             }
 
             var pPairAttrs = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)) * listPair.Count);
@@ -691,21 +691,21 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
 
         private unsafe CRYPT_ATTRIBUTE CreateCertPeriodAttribute(DateTime startDate, DateTime expirationDate, HeapBlockRetainer heapBlocks)
         {
-            var pair1 = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
+            var startDatePair = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
             {
                 pwszName = heapBlocks.AllocWideString("CpRaStartDate"),
                 pwszValue = heapBlocks.AllocWideString(startDate.ToString("yyyyMMddHHmmsszzz"))
             };
 
-            var pair2 = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
+            var expirationDatePair = new CRYPT_ENROLLMENT_NAME_VALUE_PAIR
             {
                 pwszName = heapBlocks.AllocWideString("CpRaExpirationDate"),
                 pwszValue = heapBlocks.AllocWideString(expirationDate.ToString("yyyyMMddHHmmsszzz"))
             };
 
             var listPair = new List<CRYPT_ENROLLMENT_NAME_VALUE_PAIR>();
-            listPair.Add(pair1);
-            listPair.Add(pair2);
+            listPair.Add(startDatePair);
+            listPair.Add(expirationDatePair);
 
             var pPairAttrs = heapBlocks.Alloc(Marshal.SizeOf(typeof(CRYPTOAPI_BLOB)) * listPair.Count);
             var ptr = (CRYPTOAPI_BLOB*)pPairAttrs;
@@ -783,13 +783,13 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
             }
 
             // The key is exportable only on request; otherwise the flags are 0.
-            var pFlags2 = requestParams.ExportedKey ? CryptGenKeyTypes.CRYPT_EXPORTABLE : 0;
+            var genKeyFlags = requestParams.ExportedKey ? CryptGenKeyTypes.CRYPT_EXPORTABLE : 0;
 
             _cryptoNativeApi.CryptSetProvParam(result.provider, CryptProvParam.PP_SIGNATURE_PIN, requestParams.Password.EncodeToNativeAscii(), 0);
 
             // Key spec 1 is also the dwKeyType passed to CreateCspProviderAttribute and the key
             // spec used for signing. These values must stay the same.
-            if (!_cryptoNativeApi.CryptGenKey(result.provider, 1, pFlags2, out SafeKeyHandle PrivateKeyHandle))
+            if (!_cryptoNativeApi.CryptGenKey(result.provider, 1, genKeyFlags, out SafeKeyHandle PrivateKeyHandle))
             {
                 string errorText = @"Не удалось сгенерировать ключевую пару";
 
