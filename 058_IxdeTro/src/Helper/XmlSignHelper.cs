@@ -293,16 +293,16 @@ internal class XmlSignHelper : IXmlSignHelper
         encryptedKey.SetAttribute("xmlns", "http://www.w3.org/2001/04/xmlenc#");
         ki.AppendChild(encryptedKey);
 
-        var encryptionMethod2 = xmlDoc.CreateElement("EncryptionMethod");
-        encryptionMethod2.SetAttribute("Algorithm", "urn:ietf:params:xml:ns:cpxmlsec:algorithms:transport-gost2001");
-        encryptedKey.AppendChild(encryptionMethod2);
+        var keyEncryptionMethod = xmlDoc.CreateElement("EncryptionMethod");
+        keyEncryptionMethod.SetAttribute("Algorithm", "urn:ietf:params:xml:ns:cpxmlsec:algorithms:transport-gost2001");
+        encryptedKey.AppendChild(keyEncryptionMethod);
 
-        var ki2 = xmlDoc.CreateElement("KeyInfo");
-        ki2.SetAttribute("xmlns", "http://www.w3.org/2000/09/xmldsig#");
-        encryptedKey.AppendChild(ki2);
+        var encryptedKeyInfo = xmlDoc.CreateElement("KeyInfo");
+        encryptedKeyInfo.SetAttribute("xmlns", "http://www.w3.org/2000/09/xmldsig#");
+        encryptedKey.AppendChild(encryptedKeyInfo);
 
         var x509Data = xmlDoc.CreateElement("X509Data");
-        ki2.AppendChild(x509Data);
+        encryptedKeyInfo.AppendChild(x509Data);
 
         var x509Certificate = xmlDoc.CreateElement("X509Certificate");
         x509Data.AppendChild(x509Certificate);
