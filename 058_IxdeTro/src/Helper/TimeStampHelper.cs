@@ -83,7 +83,6 @@ namespace IxdeTro.Helper
                 throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.NoTspServerAddress, "Не задан адрес TSP сервера", 0), _logger);
             }
 
-            Stream responseStream;
             try
             {
                 var tspTimestampGen = new TimeStampRequestGenerator();
