@@ -103,7 +103,7 @@ public class RunSWAfterInit : IRunSWAfterInit
     /// </summary>
     private static bool SystemRestartedSinceLastAgentLaunch(DateTime lastAgentStartup, DateTime now)
     {
-        var dt = now.Subtract(TimeSpan.FromMilliseconds(Environment.TickCount64));
-        return lastAgentStartup < dt;
+        var bootTime = now.Subtract(TimeSpan.FromMilliseconds(Environment.TickCount64));
+        return lastAgentStartup < bootTime;
     }
 }
