@@ -61,10 +61,10 @@ namespace BackgroundAgentTask.OldVersionsCleanerBackground
                     {
                         try
                         {
-                            var globalDir = Directory.GetDirectories(Path.Combine(dirPath, "Log"));
-                            foreach (var requestTrace in globalDir)
+                            var logSubdirectories = Directory.GetDirectories(Path.Combine(dirPath, "Log"));
+                            foreach (var logSubdirectory in logSubdirectories)
                             {
-                                var dir = new DirectoryInfo(requestTrace);
+                                var dir = new DirectoryInfo(logSubdirectory);
                                 if (dir.Name.Equals("RequestTrace", StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     _logger.LogInformation("Удаляем не нужные вещи после бага");
