@@ -74,13 +74,13 @@ namespace MasterAgentIntegration
             {
                 var resTask = await Task.WhenAny(listToPing);
                 
-                var res = await resTask;
-                if (res.SuccessPing)
+                var pingData = await resTask;
+                if (pingData.SuccessPing)
                 {
-                    var resOfCheck = await res.InitAgentOnMaster();
-                    if (CheckThatResultNormal((resOfCheck, res.Address)))
+                    var registration = await pingData.InitAgentOnMaster();
+                    if (CheckThatResultNormal((registration, pingData.Address)))
                     {
-                        return (resOfCheck, res);
+                        return (registration, pingData);
                     }
                 }
                 
