@@ -279,13 +279,13 @@ public class JsonToStreamOperationsManual : IJsonToStreamOperations
 
         while (true)
         {
-            var bytesCount = await reader.ReadAsync(buffer);
-            if (bytesCount == 0)
+            var charsCount = await reader.ReadAsync(buffer);
+            if (charsCount == 0)
             {
                 break;
             }
 
-            var bufferStr = new string(buffer[..bytesCount]);
+            var bufferStr = new string(buffer[..charsCount]);
 
             escapeFormatInfo = bufferStr.UnescapeUnicodeCharacters(escapeFormatInfo);
             bufferStr = escapeFormatInfo.CleanStr;
