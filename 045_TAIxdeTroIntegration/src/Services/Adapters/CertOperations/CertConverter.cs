@@ -73,12 +73,12 @@ namespace TA.IxdeTro.Integration.Services.Adapters.CertOperations
                         continue;
                     }
                     
-                    var tempTokenCert = new CertDescExt();
+                    var certToAppend = new CertDescExt();
                     
-                    storedCert.ConvertToCertDesc(tempTokenCert);
-                    AppendAdditionalCertInfo(storedCert, tempTokenCert);
+                    storedCert.ConvertToCertDesc(certToAppend);
+                    AppendAdditionalCertInfo(storedCert, certToAppend);
                     
-                    storedCertInfos.Certificates.Add(tempTokenCert);
+                    storedCertInfos.Certificates.Add(certToAppend);
                 }
             }
             finally
