@@ -108,8 +108,7 @@ namespace MasterAgentIntegration.Models
                     new StringContent(jsonPayload, Encoding.UTF8, "application/json"));
                 var content = await res.Content.ReadAsStringAsync();
 
-                var resOut = content;
-                Logger.Trace($"Результат запроса к мастеру с хостом [{Address}] [{res.StatusCode}/{(int)res.StatusCode}] " + resOut);
+                Logger.Trace($"Результат запроса к мастеру с хостом [{Address}] [{res.StatusCode}/{(int)res.StatusCode}] " + content);
 
                 // NotFound is checked before the success branch and reported as ServerTimeout with
                 // random ports and an empty master version.
@@ -126,7 +125,7 @@ namespace MasterAgentIntegration.Models
                     // The master replies with camelCase property names, so the naming policy maps
                     // them onto VersionEndpointInfo.
                     var version = SerializationHelpers.JsonDeserialize<VersionEndpointInfo>(
-                        resOut, new JsonSerializerOptions()
+                        content, new JsonSerializerOptions()
                         {
                             PropertyNamingPolicy = JsonNamingPolicy.CamelCase
                         });
