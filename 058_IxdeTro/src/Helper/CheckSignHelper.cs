@@ -168,16 +168,16 @@ internal class CheckSignHelper : IDisposable
             {
                 // rgAttr is a typed pointer, so adding i moves forward by whole attributes, not by
                 // bytes.
-                var attrPtr = (CRYPT_ATTRIBUTE_unsafe*)(attrs.rgAttr + i);
+                var attrPtr = attrs.rgAttr + i;
                 Pkcs9AttributeObjectHelper.AddCryptAttributeInCollection(collection, attrPtr);
             }
             var enumerator = collection.GetEnumerator();
             while (enumerator.MoveNext())
             {
-                var val = enumerator.Current!;
-                if (val.Oid.Value!.Equals(CryptConstants.OID_SIGNING_TIME))
+                var attribute = enumerator.Current!;
+                if (attribute.Oid.Value!.Equals(CryptConstants.OID_SIGNING_TIME))
                 {
-                    return ((Pkcs9SigningTime)val.Values[0]).SigningTime;
+                    return ((Pkcs9SigningTime)attribute.Values[0]).SigningTime;
                 }
             }
         }

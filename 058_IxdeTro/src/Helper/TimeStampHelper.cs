@@ -83,7 +83,6 @@ namespace IxdeTro.Helper
                 throw LoggerHelper.LogException(new IxdeTroException(ErrorCodes.NoTspServerAddress, "Не задан адрес TSP сервера", 0), _logger);
             }
 
-            Stream responseStream;
             try
             {
                 var tspTimestampGen = new TimeStampRequestGenerator();
@@ -92,7 +91,7 @@ namespace IxdeTro.Helper
                 var requestData =
                     tspTimestampGen.Generate(SignatureHelper.GetDerAlgIdByGostId(hashAlgorithm), signatureHash).GetEncoded();
                 var httpClient =
-                    new HttpClient(CreateHttpClientHandler(new Uri(_crossCryptoSettings.TspServerAddress)) as HttpMessageHandler)
+                    new HttpClient(CreateHttpClientHandler(new Uri(_crossCryptoSettings.TspServerAddress)))
                     {
                         BaseAddress = new Uri(_crossCryptoSettings.TspServerAddress)
                     };

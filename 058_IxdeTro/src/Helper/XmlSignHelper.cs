@@ -89,7 +89,7 @@ internal class XmlSignHelper : IXmlSignHelper
             cancellationToken.Check(_logger);
             // Подготавливаем подписываемый блок, временные копии подписи и бинарнего представления раб сетификата
             var certBody = new byte[cert.cbCertEncoded];
-            Marshal.Copy(cert.pbCertEncoded, certBody, 0, (int)cert.cbCertEncoded);
+            Marshal.Copy(cert.pbCertEncoded, certBody, 0, cert.cbCertEncoded);
 
             // Qualifying properties are built before the SignedInfo because their Reference node
             // must be placed inside SignedInfo and signed with it.
@@ -293,16 +293,16 @@ internal class XmlSignHelper : IXmlSignHelper
         encryptedKey.SetAttribute("xmlns", "http://www.w3.org/2001/04/xmlenc#");
         ki.AppendChild(encryptedKey);
 
-        var encryptionMethod2 = xmlDoc.CreateElement("EncryptionMethod");
-        encryptionMethod2.SetAttribute("Algorithm", "urn:ietf:params:xml:ns:cpxmlsec:algorithms:transport-gost2001");
-        encryptedKey.AppendChild(encryptionMethod2);
+        var keyEncryptionMethod = xmlDoc.CreateElement("EncryptionMethod");
+        keyEncryptionMethod.SetAttribute("Algorithm", "urn:ietf:params:xml:ns:cpxmlsec:algorithms:transport-gost2001");
+        encryptedKey.AppendChild(keyEncryptionMethod);
 
-        var ki2 = xmlDoc.CreateElement("KeyInfo");
-        ki2.SetAttribute("xmlns", "http://www.w3.org/2000/09/xmldsig#");
-        encryptedKey.AppendChild(ki2);
+        var encryptedKeyInfo = xmlDoc.CreateElement("KeyInfo");
+        encryptedKeyInfo.SetAttribute("xmlns", "http://www.w3.org/2000/09/xmldsig#");
+        encryptedKey.AppendChild(encryptedKeyInfo);
 
         var x509Data = xmlDoc.CreateElement("X509Data");
-        ki2.AppendChild(x509Data);
+        encryptedKeyInfo.AppendChild(x509Data);
 
         var x509Certificate = xmlDoc.CreateElement("X509Certificate");
         x509Data.AppendChild(x509Certificate);
@@ -310,7 +310,7 @@ internal class XmlSignHelper : IXmlSignHelper
         // The encoded certificate is copied out of native memory; pCert must point to a live
         // context during this call.
         var cert = new byte[pCert.cbCertEncoded];
-        Marshal.Copy(pCert.pbCertEncoded, cert, 0, (int)pCert.cbCertEncoded);
+        Marshal.Copy(pCert.pbCertEncoded, cert, 0, pCert.cbCertEncoded);
 
         x509Certificate.InnerText = Convert.ToBase64String(cert);
 
@@ -343,7 +343,7 @@ internal class XmlSignHelper : IXmlSignHelper
         securityNode.SetAttribute("actor", soapNamespace, actor);
         securityBlock.AppendChild(securityNode);
         var cert = new byte[cContext.cbCertEncoded];
-        Marshal.Copy(cContext.pbCertEncoded, cert, 0, (int)cContext.cbCertEncoded);
+        Marshal.Copy(cContext.pbCertEncoded, cert, 0, cContext.cbCertEncoded);
 
         // ReSharper disable once IdentifierTypo
         const string xsuNamespace =
