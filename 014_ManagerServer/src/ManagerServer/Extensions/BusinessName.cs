@@ -9,12 +9,12 @@ namespace ManagerServer.Extensions
     {
         public static string GetBusinessName(this HttpHandler httpHandler)
         {
-            var result =
+            var business =
                 httpHandler.Objects.Get(Guid.Empty)
                     .OfType<Model.Business>()
                     .Single(x => x.Key == (Guid)httpHandler.FileID);
 
-            return result.Name;
+            return business.Name;
         }
 
         internal static BusinessDetails GetBusinessDetails(this HttpHandler httpHandler)

@@ -22,29 +22,29 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
         {
             using (new Template(this, Strings.Transactions))
             {
-                var source = new List<Row>();
+                var transactions = new List<Row>();
 
                 // Payment amounts are negated so that money out shows as negative: lines of 30 and
                 // 20 become -50 and are shown in red.
-                source.AddRange(Objects.Get(FileID.Value).OfType<BankPayment>().Where(x => x.BankAccount == BankAccount).Select(x => new Row { Key = x.Key, Type = typeof(BankPayment), Amount = x.Lines.Sum(line => line.Amount) * -1, Contact = x.Payee, Date = x.Date, Description = x.Description }));
-                source.AddRange(Objects.Get(FileID.Value).OfType<BankReceipt>().Where(x => x.BankAccount == BankAccount).Select(x => new Row { Key = x.Key, Type = typeof(BankReceipt), Amount = x.Lines.Sum(line => line.Amount), Contact = x.Payer, Date = x.Date, Description = x.Description }));
+                transactions.AddRange(Objects.Get(FileID.Value).OfType<BankPayment>().Where(x => x.BankAccount == BankAccount).Select(x => new Row { Key = x.Key, Type = typeof(BankPayment), Amount = x.Lines.Sum(line => line.Amount) * -1, Contact = x.Payee, Date = x.Date, Description = x.Description }));
+                transactions.AddRange(Objects.Get(FileID.Value).OfType<BankReceipt>().Where(x => x.BankAccount == BankAccount).Select(x => new Row { Key = x.Key, Type = typeof(BankReceipt), Amount = x.Lines.Sum(line => line.Amount), Contact = x.Payer, Date = x.Date, Description = x.Description }));
 
-                source = source.OrderByDescending(x => x.Date).ToList();
+                transactions = transactions.OrderByDescending(x => x.Date).ToList();
 
                 // The total is taken before the search filter so that the number of rows hidden by
                 // the search can be reported later.
-                var total = source.Count;
+                var total = transactions.Count;
 
                 // A row matches when the term is found in either its description or its contact; a
                 // blank description or contact is never searched.
                 if (!string.IsNullOrWhiteSpace(Term))
-                    source = source.Where(x => (!string.IsNullOrWhiteSpace(x.Description) && Normalization.Search(x.Description, Term)) || (!string.IsNullOrWhiteSpace(x.Contact) && Normalization.Search(x.Contact, Term))).ToList();
+                    transactions = transactions.Where(x => (!string.IsNullOrWhiteSpace(x.Description) && Normalization.Search(x.Description, Term)) || (!string.IsNullOrWhiteSpace(x.Contact) && Normalization.Search(x.Contact, Term))).ToList();
 
                 // Without paging values the first 50 rows are shown.
                 if (!Skip.HasValue) Skip = 0;
                 if (!Take.HasValue) Take = 50;
 
-                var rows = source.Skip(Skip.Value).Take(Take.Value).ToArray();
+                var rows = transactions.Skip(Skip.Value).Take(Take.Value).ToArray();
                 // The Contact column is shown only when at least one row on the current page has a
                 // contact, and the header and cells test the same flag so the columns stay
                 // aligned.
@@ -72,7 +72,7 @@ $('#checkAll').click(function(){ $('input.bulk').not(this).prop('checked', this.
 
                     // For example, 120 transactions with 15 left after the search give 105 hidden
                     // rows.
-                    var hiddenRows = total - source.Count;
+                    var hiddenRows = total - transactions.Count;
 
                     HiddenRows(Term, hiddenRows, new BankTransactionsBatchDelete { FileID = FileID, BankAccount = BankAccount }.ToUrl());
 
@@ -128,7 +128,7 @@ $('#checkAll').click(function(){ $('input.bulk').not(this).prop('checked', this.
 
                         // Paging counts only the rows left after the search, and the links carry
                         // the term so the filter holds from page to page.
-                        Pagination(Skip.Value, Take.Value, source.Count, new BankTransactionsBatchDelete { FileID = FileID.Value, BankAccount = BankAccount, Term = Term }.ToUrl(), true);
+                        Pagination(Skip.Value, Take.Value, transactions.Count, new BankTransactionsBatchDelete { FileID = FileID.Value, BankAccount = BankAccount, Term = Term }.ToUrl(), true);
                     }
                 }
             }

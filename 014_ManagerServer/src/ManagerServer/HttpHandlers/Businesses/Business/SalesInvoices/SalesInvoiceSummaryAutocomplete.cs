@@ -18,19 +18,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 			base.Response.ContentType = "application/json";
 			// Distinct runs after the date sort, so each repeated summary is placed by its newest
 			// invoice.
-			string[] source = ((from x in (from x in base.Objects.Get(this.FileID.Value).OfType<Manager.Model.SalesInvoice>()
+			string[] summaries = ((from x in (from x in base.Objects.Get(this.FileID.Value).OfType<Manager.Model.SalesInvoice>()
 			where !string.IsNullOrWhiteSpace(x.InvoiceSummary)
 			select x).OrderByDescending((Manager.Model.SalesInvoice x) => x.IssueDate)
 			select x.InvoiceSummary).Distinct<string>()).ToArray<string>();
 			if (!string.IsNullOrWhiteSpace(this.query))
 			{
-				source = (from x in source
+				summaries = (from x in summaries
 				where Normalization.Search(x, this.query)
 				select x).ToArray<string>();
 			}
 			this.Write("[ ");
 			// Only the first 10 matches are sent, each encoded as a JS string literal.
-			this.Write(string.Join(", ", (from x in source.Take(10)
+			this.Write(string.Join(", ", (from x in summaries.Take(10)
 			select x.EncodeJsString()).ToArray<string>()));
 			this.Write(" ]");
 		}

@@ -18,19 +18,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesQuotes
 			base.Response.ContentType = "application/json";
 			// Distinct runs after the date sort, so each repeated summary is placed by its newest
 			// quote.
-			string[] source = ((from x in (from x in base.Objects.Get(this.FileID.Value).OfType<Manager.Model.SalesQuote>()
+			string[] summaries = ((from x in (from x in base.Objects.Get(this.FileID.Value).OfType<Manager.Model.SalesQuote>()
 			where !string.IsNullOrWhiteSpace(x.QuoteSummary)
 			select x).OrderByDescending((Manager.Model.SalesQuote x) => x.IssueDate)
 			select x.QuoteSummary).Distinct<string>()).ToArray<string>();
 			// A blank query returns the newest summaries without filtering.
 			if (!string.IsNullOrWhiteSpace(this.query))
 			{
-				source = (from x in source
+				summaries = (from x in summaries
 				where Normalization.Search(x, this.query)
 				select x).ToArray<string>();
 			}
 			this.Write("[ ");
-			this.Write(string.Join(", ", (from x in source.Take(10)
+			this.Write(string.Join(", ", (from x in summaries.Take(10)
 			select x.EncodeJsString()).ToArray<string>()));
 			this.Write(" ]");
 		}

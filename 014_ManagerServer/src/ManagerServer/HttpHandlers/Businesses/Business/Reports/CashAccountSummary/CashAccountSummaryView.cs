@@ -37,7 +37,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
 
             // Cash-on-hand lines are excluded so that each group is a counter account of receipts
             // and payments against this cash account.
-            var grouping = new GeneralLedger(this.FileID)
+            var accounts = new GeneralLedger(this.FileID)
                 .Where(x => !x.GeneralLedgerAccount.IsCashOnHand && (x.Transaction is Receipt || x.Transaction is Payment || x.Transaction is CashTransaction) && x.CashAccount?.Key == cashAccount.Key)
                 .GroupBy(x => x.GeneralLedgerAccount);
 
@@ -50,7 +50,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashAccountSumm
                     Name = label,
                     IsLess = j == 1
                 };
-                foreach (IGrouping<IGeneralLedgerAccount, GeneralLedgerTransaction> account in grouping.OrderBy(x => report.AccountCodes ? x.Key.GetCodeAndName() : x.Key.GetName()))
+                foreach (IGrouping<IGeneralLedgerAccount, GeneralLedgerTransaction> account in accounts.OrderBy(x => report.AccountCodes ? x.Key.GetCodeAndName() : x.Key.GetName()))
                 {
                     // Inactive accounts are also hidden when zero, even if the report keeps zero
                     // balances.

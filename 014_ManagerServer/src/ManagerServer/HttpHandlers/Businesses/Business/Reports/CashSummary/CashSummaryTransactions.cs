@@ -35,14 +35,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CashSummary
 
             // Both dates are inclusive. Opening balances are excluded, so only movements within
             // the period are listed.
-            var list = account.Transactions.Where(x => x.Date >= From && x.Date <= To).Where(x => x.IsCashTransaction && !x.IsOpeningBalance);
+            var transactions = account.Transactions.Where(x => x.Date >= From && x.Date <= To).Where(x => x.IsCashTransaction && !x.IsOpeningBalance);
 
             // For retained earnings, only entries posted directly to that account are kept.
             if (Account == ChartOfAccounts.RetainedEarnings)
-                list = list.Where(x => x.Account == ChartOfAccounts.RetainedEarnings).ToArray();
+                transactions = transactions.Where(x => x.Account == ChartOfAccounts.RetainedEarnings).ToArray();
 
             // The newest transactions are listed first.
-            return list.OrderByDescending(x => x.Date).ToArray();
+            return transactions.OrderByDescending(x => x.Date).ToArray();
         }
 
         #endregion

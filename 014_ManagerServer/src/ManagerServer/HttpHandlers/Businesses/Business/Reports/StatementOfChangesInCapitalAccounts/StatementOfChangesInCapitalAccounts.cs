@@ -84,7 +84,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
             {
                 // The query is lazy; Any and the foreach each run the OfType and OrderBy over
                 // Objects.Get again.
-                var item = (Enumerable.OfType<Manager.Model.StatementOfChangesInCapitalAccounts>(Objects.Get(FileID.Value))).OrderBy(x => x.From);
+                var reports = (Enumerable.OfType<Manager.Model.StatementOfChangesInCapitalAccounts>(Objects.Get(FileID.Value))).OrderBy(x => x.From);
                 using (Div(null, "panel panel-default"))
                 {
                     using (Div(null, "panel-heading"))
@@ -99,7 +99,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
 
                     // With no reports, the table is replaced by a centered call to action that
                     // opens the same form.
-                    if (!item.Any())
+                    if (!reports.Any())
                         using (Div(null, "well", "text-align: center; padding: 50px"))
                             using (A(new StatementOfChangesInCapitalAccountsForm { FileID = FileID, Referrer = ToReferrer() }.ToUrl(), null, "btn btn-primary btn-lg", "font-weight: bold"))
                                 Write(Strings.NewReport);
@@ -123,7 +123,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.StatementOfChan
                                     using (Th())
                                         Write(Strings.Description);
                                 }
-                                foreach (var o in item)
+                                foreach (var o in reports)
                                     using (Tr())
                                     {
                                         using (Td(null, null, "width: 1px"))
