@@ -73,9 +73,7 @@ namespace ManagerServer.Extensions
 
             // Throws if two lines carry the same disbursement; returns null when no line carries
             // it.
-            var line = lines.SingleOrDefault(x => x.Disbursement == disbursementId);
-
-            return line;
+            return lines.SingleOrDefault(x => x.Disbursement == disbursementId);
         }
     }
 }

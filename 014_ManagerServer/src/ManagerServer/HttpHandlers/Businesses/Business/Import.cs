@@ -80,8 +80,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
 						using (this.Div(null, "panel-footer", "padding: 15px 30px"))
 						{
-							var value = Strings.Next;
-							this.InputSubmit(null, "btn-primary btn", "font-weight: bold", null, null, value);
+							this.InputSubmit(null, "btn-primary btn", "font-weight: bold", null, null, Strings.Next);
 						}
 					}
 				}
@@ -258,8 +257,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
 
 						using (this.Div(className: "panel-footer", style: "padding: 15px 30px"))
 						{
-							var value = Strings.Import;
-							this.InputSubmit(null, "btn-primary btn", "font-weight: bold", null, null, value);
+							this.InputSubmit(null, "btn-primary btn", "font-weight: bold", null, null, Strings.Import);
 						}
 					}
 				}

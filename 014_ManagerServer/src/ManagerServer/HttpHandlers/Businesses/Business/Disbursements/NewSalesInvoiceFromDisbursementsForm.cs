@@ -100,8 +100,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
 
                             using (this.Div(null, "panel-footer", "padding: 15px 30px"))
                             {
-                                var next = Strings.Next;
-                                this.InputSubmit(name : null, @class : "btn btn-primary", style : "font-weight: bold", width : null, tabindex : null, value : next, disabled : null, onclick : null);
+                                this.InputSubmit(name : null, @class : "btn btn-primary", style : "font-weight: bold", width : null, tabindex : null, value : Strings.Next, disabled : null, onclick : null);
                             }
                         }
                     }
@@ -189,8 +188,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Disbursements
 
                             using (this.Div(null, "panel-footer", "padding: 15px 30px"))
                             {
-                                var create = Strings.Create;
-                                this.InputSubmit(name : null, @class : "btn btn-primary", style : "font-weight: bold", width : null, tabindex : null, value : create, disabled : null, onclick : null);
+                                this.InputSubmit(name : null, @class : "btn btn-primary", style : "font-weight: bold", width : null, tabindex : null, value : Strings.Create, disabled : null, onclick : null);
                             }
                         }
                     }

@@ -161,9 +161,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 
             // The count written out includes repeated adds of the same transaction, so it can
             // exceed the number actually saved.
-            int result = results.Count;
-
-            Write(result.ToString());
+            Write(results.Count.ToString());
 
             ApplicationData.Process(FileID, results.Distinct().ToArray(), userName: "Jordan Sample", "Internal");
 

@@ -52,9 +52,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 				results.ToArray(),
 				userName: GetUserName());
 
-			var result = "Done - " + results.Count;
-
-			Write(result);
+			Write("Done - " + results.Count);
 
 			return Task.CompletedTask;
 		}

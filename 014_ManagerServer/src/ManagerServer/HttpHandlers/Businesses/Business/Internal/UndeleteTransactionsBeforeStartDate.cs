@@ -131,9 +131,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Internal
 
             ApplicationData.Process(FileID, results.ToArray(), userName: GetUserName());
 
-            var result = "Done - " + results.Count;
-
-            Write(result);
+            Write("Done - " + results.Count);
 
             return Task.CompletedTask;
         }

@@ -249,8 +249,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.SalesInvoices
 							using (Div(null, "panel-footer"))
 							{
 								Img("resources/webalys/_32px/interface-1.png", "opacity: 0.1");
-                                var create = Strings.Create;
-                                InputSubmit(@class: "btn btn-primary", style: "font-weight: bold; margin-left: 10px", value: create);
+                                InputSubmit(@class: "btn btn-primary", style: "font-weight: bold; margin-left: 10px", value: Strings.Create);
 							}
 						}
 					}

@@ -107,13 +107,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Suppliers
 			var referrer = this.ToReferrer();
 			// To receive = ordered − received, e.g. 10 − 4 = 6. It goes negative when more was
 			// received than ordered.
-			var result = rows.Select(x => new Tuple<decimal, HttpFramework.HttpHandler>(x.Item2 - x.Item3, new PurchaseOrderQtyToReceive
+			return rows.Select(x => new Tuple<decimal, HttpFramework.HttpHandler>(x.Item2 - x.Item3, new PurchaseOrderQtyToReceive
 				                                                                   {
 					                                                                   FileID = this.FileID,
 					                                                                   PurchaseOrder = x.Item1.Key,
 					                                                                   Referrer = referrer
 				                                                                   })).ToArray();
-			return result;
 		}
 	}
 }

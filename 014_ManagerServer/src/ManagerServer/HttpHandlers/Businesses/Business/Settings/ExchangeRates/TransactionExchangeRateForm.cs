@@ -81,8 +81,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ExchangeRates
 						}
 						using (Div(cls: "panel-footer", style: "padding: 15px 30px"))
 						{
-							var value = Globalization.Strings.Update;
-							InputSubmit(null, "btn btn-primary", "font-weight: bold", null, null, value);
+							InputSubmit(null, "btn btn-primary", "font-weight: bold", null, null, Globalization.Strings.Update);
 						}
 					}
 				}

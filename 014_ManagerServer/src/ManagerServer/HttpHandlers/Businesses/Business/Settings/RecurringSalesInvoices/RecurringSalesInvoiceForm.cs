@@ -153,10 +153,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSales
                     {
                         using (var select = Select(null, null, "width: 130px", "value: LatePaymentFees, select2"))
                         {
-                            var text = Strings.DoNotCharge;
-                            Option(null, null, null, Manager.Model.Enums.LatePaymentFees.DoNotCharge.ToString(), null, text);
-                            text = Strings.ChargeMonthly;
-                            Option(null, null, null, Manager.Model.Enums.LatePaymentFees.ChargeMonthly.ToString(), null, text);
+                            Option(null, null, null, Manager.Model.Enums.LatePaymentFees.DoNotCharge.ToString(), null, Strings.DoNotCharge);
+                            Option(null, null, null, Manager.Model.Enums.LatePaymentFees.ChargeMonthly.ToString(), null, Strings.ChargeMonthly);
                         }
                     }
 
@@ -212,10 +210,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSales
                 using (Div(null, "form-group", null, "visible: Discount"))
                     using (var select = Select(null, null, "width: 200px", "value: DiscountType, select2"))
                 {
-                    var text = Strings.Percentage;
-                    Option(null, null, null, DiscountType.Percentage.ToString(), null, text);
-                    text = Strings.ExactAmount;
-                    Option(null, null, null, DiscountType.ExactAmount.ToString(), null, text);
+                    Option(null, null, null, DiscountType.Percentage.ToString(), null, Strings.Percentage);
+                    Option(null, null, null, DiscountType.ExactAmount.ToString(), null, Strings.ExactAmount);
                 }
             }
 
@@ -255,12 +251,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.RecurringSales
                 using (Div(null, "controls", null, "visible: Rounding"))
                 using (var select = Select(null, null, "width: 200px", "value: RoundingMethod, select2"))
                 {
-                    var text = Strings.None;
-                    Option(null, null, null, RoundingMethod.None.ToString(), null, text);
-                    text = Strings.RoundToNearest;
-                    Option(null, null, null, RoundingMethod.RoundToNearest.ToString(), null, text);
-                    text = Strings.RoundDown;
-                    Option(null, null, null, RoundingMethod.RoundDown.ToString(), null, text);
+                    Option(null, null, null, RoundingMethod.None.ToString(), null, Strings.None);
+                    Option(null, null, null, RoundingMethod.RoundToNearest.ToString(), null, Strings.RoundToNearest);
+                    Option(null, null, null, RoundingMethod.RoundDown.ToString(), null, Strings.RoundDown);
                 }
             }
 
