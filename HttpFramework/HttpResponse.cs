@@ -83,7 +83,7 @@ namespace HttpFramework
             public void Add(Cookie cookie) =>
                 cookies.Append(cookie.Name, cookie.Value, new CookieOptions
                 {
-                    Expires = cookie.Expires == DateTime.MinValue ? (DateTimeOffset?)null : cookie.Expires,
+                    Expires = cookie.Expires == DateTime.MinValue ? null : cookie.Expires,
                     HttpOnly = cookie.HttpOnly,
                     Path = string.IsNullOrEmpty(cookie.Path) ? "/" : cookie.Path,
                 });

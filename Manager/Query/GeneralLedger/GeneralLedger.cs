@@ -526,7 +526,7 @@ namespace Manager.Query.GeneralLedger
         public static IEnumerable<GeneralLedgerTransaction> GetGeneralLedgerTransactions(this PurchaseInvoice invoice, IEnumerable<Model.Object> objects)
         {
             var context = new Extensions.GeneralLedgerContext(objects);
-            return ((Extensions.ITransaction)invoice).GetTransactions(context).Select(x =>
+            return invoice.GetTransactions(context).Select(x =>
             {
                 context.PopulateAccountAmount(x);
                 context.PopulateBaseAmount(x);
@@ -540,7 +540,7 @@ namespace Manager.Query.GeneralLedger
         {
             var context = new Extensions.GeneralLedgerContext(database);
             var all = GeneralLedger.Objects(database);
-            return ((Extensions.ITransaction)revaluation).GetTransactions(context).Select(x =>
+            return revaluation.GetTransactions(context).Select(x =>
             {
                 context.PopulateAccountAmount(x);
                 context.PopulateBaseAmount(x);

@@ -144,7 +144,7 @@ namespace ManagerServer.Extensions
 
             var userKey = GuidShortString.FromShortString(cookie.Value.Substring(0, 22));
             var session = cookie.Value.Substring(22, 22);
-            var users = ((HttpApplication)httpHandler.Application).Objects.Get(Guid.Empty).OfType<User>().ToArray();
+            var users = httpHandler.Application.Objects.Get(Guid.Empty).OfType<User>().ToArray();
             var user = users.SingleOrDefault(x => x.Key == userKey);
 
             if (user == null)

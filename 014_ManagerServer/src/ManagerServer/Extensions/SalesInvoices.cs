@@ -63,7 +63,7 @@ namespace ManagerServer.Extensions
                     Key = x.Key,
                     Description = x.InvoiceSummary,
                     CustomFields = x.CustomFields,
-                    CustomerID = x.To.HasValue && customers.ContainsKey(x.To.Value) ? x.To.Value : (Guid?)null,
+                    CustomerID = x.To.HasValue && customers.ContainsKey(x.To.Value) ? x.To.Value : null,
                     PurchaseOrderNumber = x.PurchaseOrderNumber,
                     CustomerName = x.To.HasValue && customers.ContainsKey(x.To.Value) ? customers[x.To.Value] : null,
                     Currency = baseCurrency != null ? x.To.HasValue && customerCurrencies.ContainsKey(x.To.Value) ? customerCurrencies[x.To.Value] : baseCurrency : null,

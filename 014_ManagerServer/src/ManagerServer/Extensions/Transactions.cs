@@ -717,7 +717,7 @@ namespace ManagerServer.Extensions
 
                     // The invoice's lines are regenerated and sanitized the same way as in the
                     // main pass, minus the receivable side, so the totals match what was posted.
-                    var salesInvoiceTransactions = ((ITransaction)salesInvoice).GetTransactions(context) ?? new Transaction[0];
+                    var salesInvoiceTransactions = salesInvoice.GetTransactions(context) ?? new Transaction[0];
                     var itemTransactions = salesInvoiceTransactions.Select(x => Sanitize(context, x))
                         .Where(x => x.Account != ChartOfAccounts.AccountsReceivable)
                         .Where(x => x.TransactionAmount != 0);
@@ -785,7 +785,7 @@ namespace ManagerServer.Extensions
                         && context.Suppliers.ContainsKey(purchaseInvoice.From.Value)
                         ? context.Suppliers[purchaseInvoice.From.Value] : null;
 
-                    var invoiceTransactions = ((ITransaction)purchaseInvoice).GetTransactions(context) ?? new Transaction[0];
+                    var invoiceTransactions = purchaseInvoice.GetTransactions(context) ?? new Transaction[0];
                     var itemTransactions = invoiceTransactions.Select(x => Sanitize(context, x))
                         .Where(x => x.Account != ChartOfAccounts.AccountsPayable)
                         .Where(x => x.TransactionAmount != 0);

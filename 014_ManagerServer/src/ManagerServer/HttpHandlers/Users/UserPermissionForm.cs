@@ -39,7 +39,7 @@ namespace ManagerServer.HttpHandlers.Users
                 LinkStylesheet("resources/select2/select2.css" + "?" + typeof(Template).Assembly.GetName().Version.ToString());
                 LinkStylesheet("resources/select2/select2-bootstrap.css" + "?" + typeof(Template).Assembly.GetName().Version.ToString());
 
-                using (var form = Form(ToUrl(), null, "POST", null, null, null, null, "form", null, (string)null))
+                using (var form = Form(ToUrl(), null, "POST", null, null, null, null, "form", null, null))
                 {
                     // Single throws when the business or user id is unknown. That happens after
                     // the form has begun, so the page output is cut short.

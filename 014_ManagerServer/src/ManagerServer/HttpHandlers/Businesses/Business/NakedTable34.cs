@@ -155,7 +155,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business
                 Tuple<decimal, HttpFramework.HttpHandler> t => (t.Item1.ToNumberString(), t.Item2),
                 decimal m => (m.ToNumberString(), null),
                 DateTime d => (d.ToLocalShortDisplayString(), null),
-                _ => (WebUtility.HtmlEncode(value?.ToString() ?? ""), (HttpFramework.HttpHandler)null),
+                _ => (WebUtility.HtmlEncode(value?.ToString() ?? ""), null),
             };
             if (link == null)
                 Write(text);

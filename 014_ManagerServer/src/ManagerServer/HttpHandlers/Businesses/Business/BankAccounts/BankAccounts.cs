@@ -344,7 +344,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 
         cells.Add(new Cell
         {
-          Value = lastReconciliationDate.HasValue ? (object)lastReconciliationDate.Value : Strings.Never,
+          Value = lastReconciliationDate.HasValue ? lastReconciliationDate.Value : Strings.Never,
           HttpHandler = new BankReconciliation.BankReconciliationStatementList
           {
             FileID = FileID.Value,

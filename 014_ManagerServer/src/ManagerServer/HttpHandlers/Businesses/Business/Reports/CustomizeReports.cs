@@ -74,7 +74,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 												using (var label = Label(cls: "checkbox" + (string.IsNullOrWhiteSpace(text) ? " checkboxInactive" : string.Empty), title: text))
 												{
 													var disabled = string.IsNullOrWhiteSpace(text);
-													InputCheckbox(null, null, null, null, (!string.IsNullOrWhiteSpace(text)) ? "true" : null, null, disabled ? true : ((bool?)null), (!string.IsNullOrWhiteSpace(text)) ? ("checked: " + item.Name) : null, new bool?(string.IsNullOrWhiteSpace(text)));
+													InputCheckbox(null, null, null, null, (!string.IsNullOrWhiteSpace(text)) ? "true" : null, null, disabled ? true : null, (!string.IsNullOrWhiteSpace(text)) ? ("checked: " + item.Name) : null, new bool?(string.IsNullOrWhiteSpace(text)));
 													Write(item.DisplayName);
 												}
 											}

@@ -47,7 +47,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
                     {
                         // With a binding, the box is bound to the subsystem's setting; without
                         // one, it is forced checked and disabled.
-                        InputCheckbox(null, null, null, null, !string.IsNullOrWhiteSpace(checkedBind) ? "true" : null, null, string.IsNullOrWhiteSpace(checkedBind) ? true as bool? : null, !string.IsNullOrWhiteSpace(checkedBind) ? "checked: " + subsystem.Name : null as string, string.IsNullOrWhiteSpace(checkedBind));
+                        InputCheckbox(null, null, null, null, !string.IsNullOrWhiteSpace(checkedBind) ? "true" : null, null, string.IsNullOrWhiteSpace(checkedBind) ? true : null, !string.IsNullOrWhiteSpace(checkedBind) ? "checked: " + subsystem.Name : null, string.IsNullOrWhiteSpace(checkedBind));
                         Write(subsystem.DisplayName);
                     }
                 }

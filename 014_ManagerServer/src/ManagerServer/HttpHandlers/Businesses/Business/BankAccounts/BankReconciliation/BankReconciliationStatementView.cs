@@ -113,7 +113,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts.BankReconc
                             this.Write(ManagerServer.Globalization.Strings.ClosingBalanceAsPerBank);
 
                         using (Td(null, null, "text-align: right; border-top: 1px solid #000; border-bottom: 1px solid #000; font-weight: bold; padding: 3px"))
-                            using (A(new BankReconciliationClosingBalanceForm() { FileID = this.FileID, Key = (reconciliationBalance == null) ? null : (Guid?)reconciliationBalance.Key, BankAccount = report.BankAccount.Value, Date = report.Date, Referrer = this.ToReferrer() }.ToUrl()))
+                            using (A(new BankReconciliationClosingBalanceForm() { FileID = this.FileID, Key = (reconciliationBalance == null) ? null : reconciliationBalance.Key, BankAccount = report.BankAccount.Value, Date = report.Date, Referrer = this.ToReferrer() }.ToUrl()))
                             {
                                 this.Write(reconciliationBalance.ClosingBalance.ToCurrencyString(currency));
                                 check += reconciliationBalance.ClosingBalance;

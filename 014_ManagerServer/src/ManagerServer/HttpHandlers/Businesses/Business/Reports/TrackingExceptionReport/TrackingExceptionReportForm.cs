@@ -67,7 +67,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 			{
 				// The cast throws if no minimum transaction date is available. The default range
 				// runs from the earliest transaction to today.
-				DateTime minTransactionDate = (DateTime)ManagerServer.Extensions.MinTransactionDate.GetMinTransactionDate(this);
+				DateTime minTransactionDate = ManagerServer.Extensions.MinTransactionDate.GetMinTransactionDate(this);
 				o.From = new DateTime?(minTransactionDate);
 				o.To = new DateTime?(Manager.DateTimeWithTimeZone.Today);
 			}

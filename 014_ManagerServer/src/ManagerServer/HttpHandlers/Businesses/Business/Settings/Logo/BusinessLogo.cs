@@ -10,7 +10,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Logo
 
         public override void Get()
         {
-            var logo = ((HttpApplication)Application).Objects.Get(FileID.Value)
+            var logo = Application.Objects.Get(FileID.Value)
                 .OfType<Manager.Model.Logo>().SingleOrDefault(x => x.Key == Key);
             // A missing or empty logo gives an empty response with no content type set.
             if (logo == null) return;

@@ -82,7 +82,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
 
             var foreignCurrencyAccounts = from x in generalLedgerTransactions
                                           where x.BalanceSheetAccount.CanHaveCurrencyAmount && !(x.AccountCurrency is BaseCurrency)
-                                          group x by x.BalanceSheetAccount as IBalanceSheetAccount;
+                                          group x by x.BalanceSheetAccount;
 
             foreach (var result in foreignCurrencyAccounts)
             {
