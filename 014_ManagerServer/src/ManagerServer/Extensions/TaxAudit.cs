@@ -60,7 +60,7 @@ namespace ManagerServer.Extensions
 
             var d = httpHandler.GetActiveTaxCodes().ToDictionary(x => x.Key);
 
-            var l = new List<Item>();
+            var items = new List<Item>();
             foreach (var account in accounts)
             {
                 // Tax postings are left out so that only the base lines carry the net and tax
@@ -143,12 +143,12 @@ namespace ManagerServer.Extensions
 
                     // An item is added for every group, even when all of its transactions were
                     // dropped as zero-total.
-                    l.Add(item);
+                    items.Add(item);
 
                 }
             }
 
-            return l.ToArray();
+            return items.ToArray();
         }
 
     }

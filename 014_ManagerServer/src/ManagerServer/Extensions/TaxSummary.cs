@@ -34,7 +34,7 @@ namespace ManagerServer.Extensions
         {
             var accounts = TaxAudit.GetTaxAudit(httpHandler, from, to, accountingBasis);
 
-            var l = new List<Item>();
+            var items = new List<Item>();
             // Untaxed rows, and rows for the tax liability account, are excluded, so each code
             // sums only the accounts it was applied to.
             foreach (var group in accounts.Where(x => x.TaxCodeID != null && x.AccountID != ChartOfAccounts.TaxLiability).GroupBy(x => x.TaxCodeID.Value))
@@ -51,10 +51,10 @@ namespace ManagerServer.Extensions
                     Purchases = group.SelectMany(x => x.Purchases).ToArray(),
                 };
 
-                l.Add(item);
+                items.Add(item);
             }
 
-            return l.ToArray();
+            return items.ToArray();
         }
 
     }

@@ -54,8 +54,8 @@ namespace ManagerServer.Extensions
             // A zero payable rate keeps the tax code on the line but produces no liability lines.
             if (taxCode.GetPayableRateRate() == 0) return new Transaction[] { transaction };
 
-            var tToc = new List<Transaction>();
-            tToc.Add(transaction);
+            var transactions = new List<Transaction>();
+            transactions.Add(transaction);
             var taxAmounts = new List<decimal>();
             // Amounts are rounded to the file's decimal digits inside CalculatePayableTaxAmounts,
             // so the net left on the line is exact after subtraction. For example, 110 at 10%
@@ -65,7 +65,7 @@ namespace ManagerServer.Extensions
                 {
                     transaction.TransactionAmount -= taxAmount.Item2;
                     taxAmounts.Add(taxAmount.Item2);
-                    tToc.Add(new Transaction()
+                    transactions.Add(new Transaction()
                     {
                         TaxComponent = taxAmount.Item1,
                         Key = transaction.Key,
@@ -85,7 +85,7 @@ namespace ManagerServer.Extensions
             // scale them with the line.
             transaction.TransactionTaxAmounts = taxAmounts.ToArray();
 
-            return tToc.ToArray();
+            return transactions.ToArray();
         }
 
         /// <summary>
@@ -1003,7 +1003,7 @@ namespace ManagerServer.Extensions
                 foreach (var item in salesAllocationsWithDisbursementClearing)
                 {
                     var balance = item.Value;
-                    var baClearanse = salesInvoicesWithDisbursementIncome[item.Key];
+                    var disbursementIncome = salesInvoicesWithDisbursementIncome[item.Key];
                     var salesInvoice = context.SalesInvoices[item.Key];
                     // Sanitize guarantees a known customer on the recoverable lines, but this
                     // lookup relies on the invoice itself having one.
@@ -1015,7 +1015,7 @@ namespace ManagerServer.Extensions
                     // Any shortfall, where less was billed than was spent, goes to
                     // UnrecoverableDisbursements. Example: spent 100, billed 80 gives toWriteOn
                     // -20, so 80 is cleared from income and 20 is posted as unrecoverable.
-                    var toWriteOn = baClearanse - balance;
+                    var toWriteOn = disbursementIncome - balance;
                     toc.Add(new Transaction()
                     {
                         Account = ChartOfAccounts.DisbursementsRecoverable,
@@ -1043,7 +1043,7 @@ namespace ManagerServer.Extensions
                             Account = ChartOfAccounts.DisbursementsIncome,
                             Customer = salesInvoice.To,
                             Date = salesInvoice.IssueDate,
-                            TransactionAmount = baClearanse,
+                            TransactionAmount = disbursementIncome,
                             TransactionCurrency = predefinedCurrency,
                             Type = TransactionType.ChargeableDisbursementsAdjustment
                         });

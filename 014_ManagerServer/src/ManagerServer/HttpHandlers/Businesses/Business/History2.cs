@@ -40,7 +40,7 @@ internal sealed class History2 : BusinessTemplate
 	{
 		using (var connection = ApplicationData.SQLiteConnection(Encoding.UTF8.GetString(this.FileID)))
 		{
-			var wat = connection.Table<ApplicationData.Commit>()
+			var commitsByKey = connection.Table<ApplicationData.Commit>()
 				.ToDictionary(x => x.Key);
 			// LIMIT 1000 bounds the size of each transaction.
 			var commits = connection.QueryScalars<Guid>("SELECT DISTINCT \"Commit\" FROM Changes WHERE Timestamp IS NULL LIMIT 1000");
@@ -51,8 +51,8 @@ internal sealed class History2 : BusinessTemplate
 				{
 					// Commits with no matching Commit row are left untouched and will be offered
 					// again on every pass.
-					if (wat.ContainsKey(commit))
-						connection.Execute("UPDATE Changes SET User = ?, Timestamp = ? WHERE \"Commit\" = ?", wat[commit].User, wat[commit].Timestamp, commit);
+					if (commitsByKey.ContainsKey(commit))
+						connection.Execute("UPDATE Changes SET User = ?, Timestamp = ? WHERE \"Commit\" = ?", commitsByKey[commit].User, commitsByKey[commit].Timestamp, commit);
 				}
 				connection.Commit();
 				this.Response.Redirect(new History2() { FileID = this.FileID }.ToUrl());

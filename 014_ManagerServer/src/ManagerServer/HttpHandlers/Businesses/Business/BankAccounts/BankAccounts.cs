@@ -189,14 +189,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 
         // Counts nonzero payment and receipt lines with neither an item nor an account, for
         // example 2 such payment lines and 1 receipt line give 3.
-        var u = 0;
-        u += payments.Where(x => x.BankAccount == bankAccount.Key && x.Lines != null)
+        var uncategorized = 0;
+        uncategorized += payments.Where(x => x.BankAccount == bankAccount.Key && x.Lines != null)
             .SelectMany(x => x.Lines)
             .Where(x => x.Amount != 0)
             .Where(x => x.Item == null)
             .Where(x => x.Account == null)
             .Count();
-        u += receipts.Where(x => x.BankAccount == bankAccount.Key && x.Lines != null)
+        uncategorized += receipts.Where(x => x.BankAccount == bankAccount.Key && x.Lines != null)
           .SelectMany(x => x.Lines)
           .Where(x => x.Amount != 0)
           .Where(x => x.Item == null)
@@ -286,7 +286,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
 
         cells.Add(new Cell
         {
-          Value = u > 0 ? u : (int?)null,
+          Value = uncategorized > 0 ? uncategorized : (int?)null,
           HttpHandler = new UncategorizedBankTransactions
           {
             BankAccount = bankAccount.Key,

@@ -131,8 +131,8 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
                                         {
                                             // The referrer lets the edit form return to this page,
                                             // with its paging and search.
-                                            var e = new ReceiptForm { FileID = FileID, Key = x.Key, Referrer = ToReferrer() }.ToUrl();
-                                            using (A(e, null, "btn btn-default btn-xs")) Write(Strings.Edit);
+                                            var editUrl = new ReceiptForm { FileID = FileID, Key = x.Key, Referrer = ToReferrer() }.ToUrl();
+                                            using (A(editUrl, null, "btn btn-default btn-xs")) Write(Strings.Edit);
                                         }
                                         using (Td(null, null, "text-align: center; width: 1px; white-space: nowrap")) Write(x.Date.ToLocalShortDisplayString());
                                         // Descriptions may span several lines, and the newlines
@@ -232,11 +232,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
             var receipts = Objects.Get(FileID.Value).OfType<Receipt>().Where(x => x.DebitAccount == DebitAccountID && form.Keys.Contains(x.Key)).ToArray();
             foreach (var x in receipts)
             {
-                var u = false;
+                var changed = false;
                 if (!String.IsNullOrWhiteSpace(form.Payer))
                 {
                     x.Payer = form.Payer;
-                    u = true;
+                    changed = true;
                 }
                 // Every line of the receipt gets the same account and tax code. When TaxCodeID was
                 // left empty, or the tax picker was not shown, it posts as null and any existing
@@ -245,11 +245,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankAccounts
                 {
                     y.Account = form.CreditAccountID.Value;
                     y.TaxCode = form.TaxCodeID;
-                    u = true;
+                    changed = true;
                 }
                 // A receipt is saved only if something was set on it. With at least one line, that
                 // is always the case.
-                if (u) Objects.Put(FileID.Value, x);
+                if (changed) Objects.Put(FileID.Value, x);
             }
             Response.RedirectLocation = ToUrl();
         }

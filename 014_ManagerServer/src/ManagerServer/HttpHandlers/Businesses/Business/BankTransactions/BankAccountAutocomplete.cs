@@ -19,7 +19,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             var baseCurrency = Manager.Query.BaseCurrency.GetBaseCurrency(Objects, FileID.Value);
             var currencies = Manager.Model.Master.Currencies.All.ToDictionary(x => x.Key, x => x.Code);
 
-            var l = this.GetBankAccountsAfterUserPermissions().Where(x => 
+            var accounts = this.GetBankAccountsAfterUserPermissions().Where(x => 
                 !x.Inactive).OrderBy(x => x.Code).ThenBy(x => x.Name).ToArray().
                 Select(x =>
                 {
@@ -36,14 +36,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
                 }).ToList();
 
             if (!string.IsNullOrWhiteSpace(Term))
-                l = l.Where(x => Normalization.Search(x.text, Term)).ToList();
+                accounts = accounts.Where(x => Normalization.Search(x.text, Term)).ToList();
 
             // Searching happens before paging, so Page refers to matches only. With 25 matches,
             // page 3 skips 20 and returns 5 with more false.
-            l = l.Skip((Page - 1) * 10).ToList();
+            accounts = accounts.Skip((Page - 1) * 10).ToList();
             // more is true whenever ten or more remain, so exactly ten left reports more and the
             // next page comes back empty.
-            WriteJson(new { more = l.Count >= 10, results = l.Take(10).ToArray() });
+            WriteJson(new { more = accounts.Count >= 10, results = accounts.Take(10).ToArray() });
         }
     }
 }

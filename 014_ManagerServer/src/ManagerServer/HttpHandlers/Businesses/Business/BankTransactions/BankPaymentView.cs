@@ -49,14 +49,14 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             if (payment == null)
                 return;
 
-            var t = this.GetBaseCurrencyGuid();
+            var currency = this.GetBaseCurrencyGuid();
 
             //find if a bank account has a currency different from the base currency in that case use the bank account's currency
-            if (payment.BankAccount != null && t != null)
+            if (payment.BankAccount != null && currency != null)
             {
-                var b = Objects.Get(FileID.Value).OfType<BankAccount>().SingleOrDefault(x => x.Key == payment.BankAccount.Value);
-                if (b != null)
-                    t = b.Currency ?? t.Value;
+                var bankAccount = Objects.Get(FileID.Value).OfType<BankAccount>().SingleOrDefault(x => x.Key == payment.BankAccount.Value);
+                if (bankAccount != null)
+                    currency = bankAccount.Currency ?? currency.Value;
             }
 
             o.title = Strings.Payment;
@@ -72,7 +72,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
             }
 
             // Lines are rendered in the currency chosen above, either the account's or the base.
-            o.table = new TransactionLines3(Objects, FileID.Value, payment.Lines, currency: t).GetTable();
+            o.table = new TransactionLines3(Objects, FileID.Value, payment.Lines, currency: currency).GetTable();
 
             if (!string.IsNullOrWhiteSpace(payment.Notes))
             {

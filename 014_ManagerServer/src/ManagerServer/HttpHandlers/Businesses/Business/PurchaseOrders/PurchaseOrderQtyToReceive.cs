@@ -96,12 +96,12 @@ internal sealed class PurchaseOrderQtyToReceive : NakedTable34<Tuple<InventoryIt
         }
 
         goodsReceipt.Lines = lines.ToArray();
-        using var stream2 = new MemoryStream();
-        Serializer.Serialize(stream2, goodsReceipt);
+        using var receiptStream = new MemoryStream();
+        Serializer.Serialize(receiptStream, goodsReceipt);
         return new GoodsReceiptForm
         {
             FileID = FileID,
-            Data = stream2.ToArray(),
+            Data = receiptStream.ToArray(),
             Referrer = ToReferrer(),
         };
     }

@@ -22,7 +22,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
         {
             // The current page URL is passed to each section link, which presumably lets the
             // section return here.
-            var r = Encoding.UTF8.GetBytes(ToUrl());
+            var referrer = Encoding.UTF8.GetBytes(ToUrl());
 
             using (Div())
             {
@@ -34,7 +34,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
                             Write(Strings.Settings);
                         // Which settings the index offers is chosen on CustomizeSettings.
                         if (GetCurrentUserPermissions(FileID).FullAccess)
-                            using (A(new CustomizeSettings { FileID = BusinessKey, Key = Manager.Serialization.Settings }.ToUrl(r), style: "margin-left: 20px; font-size: 12px"))
+                            using (A(new CustomizeSettings { FileID = BusinessKey, Key = Manager.Serialization.Settings }.ToUrl(referrer), style: "margin-left: 20px; font-size: 12px"))
                                 Write(Strings.Customize);
                     }
                     using (Div(class_: "flex flex-wrap gap-8 p-8"))
@@ -120,7 +120,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings
                                         var genericArgs = type.BaseType.GetGenericArguments();
                                         vueForm.Key = Manager.Model.Object.GetGuidByType(genericArgs.Single());
                                     }
-                                    url = page.ToUrl(r);
+                                    url = page.ToUrl(referrer);
                                 }
                             }
 

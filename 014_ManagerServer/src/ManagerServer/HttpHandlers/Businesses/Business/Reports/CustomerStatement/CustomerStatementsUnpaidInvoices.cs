@@ -84,7 +84,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
             // Customer ledger lines up to To are summed per invoice, so payments after To do not
             // reduce a balance. An invoice whose lines net to exactly zero is dropped, while a
             // partly paid one keeps its remainder.
-            var b = Manager.Query.GeneralLedgerTransactions.GetAllGeneralLedgerTransactions(Objects, FileID.Value).
+            var balances = Manager.Query.GeneralLedgerTransactions.GetAllGeneralLedgerTransactions(Objects, FileID.Value).
                 Where(x => x.Date <= To).Where(
                     x => customers.ContainsKey(x.Account) && x.Invoice.HasValue).
                     GroupBy(x => x.Invoice.Value).Select(x => new
@@ -92,7 +92,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.CustomerStateme
                     x.Key,
                     Balance = x.Sum(y => y.AccountAmount)
                 }).Where(x => x.Balance != 0).ToArray();
-            foreach (var balance in b)
+            foreach (var balance in balances)
                 if (invoices.ContainsKey(balance.Key))
                 {
                     var to = invoices[balance.Key].To;

@@ -64,25 +64,25 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.InventoryQuanti
                 // Items with no ledger entries up to To get no row at all.
                 if (transactions.ContainsKey(item.Key))
                 {
-                    var l = transactions[item.Key];
+                    var itemTransactions = transactions[item.Key];
 
                     // Everything before From plus any opening-balance entry, whatever its date. An
                     // opening-balance entry dated inside the period counts here and not in any
                     // movement column.
-                    var positiveOpeningBalance = l.Where(x => x.Date < report.From || x.Type == TransactionType.OpeningBalance).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
+                    var positiveOpeningBalance = itemTransactions.Where(x => x.Date < report.From || x.Type == TransactionType.OpeningBalance).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
                     // Quantities are signed, so each column is a net sum. Entries without a
                     // quantity are skipped in every sum.
-                    var positive = l.Where(x => x.Date >= report.From && x.Date <= report.To && (x.Type == TransactionType.AmendmentForPurchase || x.Type == TransactionType.PurchaseCreditTax || x.Type == TransactionType.PurchaseCredit || x.Type == TransactionType.Assembly)).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
-                    var milestone = l.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type == TransactionType.ProductionOrder).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
-                    var sales = l.Where(x => x.Date >= report.From && x.Date <= report.To && (x.Type == TransactionType.AmendmentForSale || x.Type == TransactionType.Sales || x.Type == TransactionType.SalesCredit)).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
+                    var positive = itemTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && (x.Type == TransactionType.AmendmentForPurchase || x.Type == TransactionType.PurchaseCreditTax || x.Type == TransactionType.PurchaseCredit || x.Type == TransactionType.Assembly)).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
+                    var milestone = itemTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && x.Type == TransactionType.ProductionOrder).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
+                    var sales = itemTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && (x.Type == TransactionType.AmendmentForSale || x.Type == TransactionType.Sales || x.Type == TransactionType.SalesCredit)).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
                     // Entry types outside the four movement lists still count in opening and
                     // closing, so the columns need not add up to closing.
-                    var adjustment = l.Where(x => x.Date >= report.From && x.Date <= report.To && (x.Type == TransactionType.Adjustment || x.Type == TransactionType.AccrualAdjustment || x.Type == TransactionType.InventoryWriteOff || x.Type == TransactionType.AdjustmentInventory)).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
+                    var adjustment = itemTransactions.Where(x => x.Date >= report.From && x.Date <= report.To && (x.Type == TransactionType.Adjustment || x.Type == TransactionType.AccrualAdjustment || x.Type == TransactionType.InventoryWriteOff || x.Type == TransactionType.AdjustmentInventory)).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
 
                     // Closing is computed straight from all entries up to To, not as opening plus
                     // movements. Example: opening 10, purchases 5, sales -3 gives 12 only when no
                     // other entry type falls in the period.
-                    var closing = l.Where(x => x.Date <= report.To).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
+                    var closing = itemTransactions.Where(x => x.Date <= report.To).Where(x => x.Qty != null).Sum(x => x.Qty.Value);
 
                     // Items that only carry a balance with no movement in the period are left out,
                     // even if opening is non-zero.

@@ -15,7 +15,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TaxCodes
     {
       using (new Template(this, Strings.TaxCodes))
       {
-        var m = this.GetActiveTaxCodes();
+        var taxCodes = this.GetActiveTaxCodes();
         var own = Objects.Get(FileID.Value).OfType<Manager.Model.TaxCode>().Select(x => x.Key).ToHashSet();
         using (Div(null, "panel panel-default"))
         {
@@ -37,7 +37,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TaxCodes
               using (Th(null, null, "text-align: right"))
                 Write(Strings.TaxRate);
             }
-            foreach (var x in m)
+            foreach (var x in taxCodes)
             {
               using (Tr())
               {
@@ -58,7 +58,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TaxCodes
               }
             }
           }
-          var inBuilt = Manager.Model.TaxCodes.MasterTaxCodes.Where(x => !m.Any(y => y.Key == x.Key)).ToArray();
+          var inBuilt = Manager.Model.TaxCodes.MasterTaxCodes.Where(x => !taxCodes.Any(y => y.Key == x.Key)).ToArray();
           if (inBuilt.Any())
             using (Div(null, "panel-body"))
             {

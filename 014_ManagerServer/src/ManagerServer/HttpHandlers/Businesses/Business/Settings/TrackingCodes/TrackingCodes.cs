@@ -12,7 +12,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TrackingCodes
       using (new Template(this, Strings.TrackingCodes))
       {
         // Materialized once so the emptiness check and the row loop share one sorted snapshot.
-        var m = (from x in Objects.Get(FileID.Value).OfType<TrackingCode>()
+        var trackingCodes = (from x in Objects.Get(FileID.Value).OfType<TrackingCode>()
                 orderby x.Name
                 select x).ToArray();
         using (Div(null, "panel panel-default"))
@@ -25,7 +25,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TrackingCodes
             using (A(new TrackingCodeForm() { FileID = FileID, Referrer = ToReferrer() }.ToUrl(), null, "btn btn-default btn-sm", "font-weight: bold; margin-left: 10px"))
               Write(Strings.NewTrackingCode);
           }
-          if (!m.Any())
+          if (!trackingCodes.Any())
           {
             // With no codes, a large new-code button replaces the table.
             using (Div(null, "well", "text-align: center; padding: 50px"))
@@ -43,7 +43,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.TrackingCodes
                 using (Th(null))
                   Write(Strings.Name);
               }
-              foreach (var x in m)
+              foreach (var x in trackingCodes)
               {
                 using (Tr())
                 {

@@ -188,20 +188,20 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
                                    where x.Date <= report.Date && x.AccountCurrency is Manager.Model.ForeignCurrency && !(x.Transaction is CurrencyRevaluation)
                                    group x by x.AccountCurrency;
 
-            foreach (var e in currencyAccounts)
+            foreach (var currencyTransactions in currencyAccounts)
             {
                 var currencyBalance = 0.0M;
                 var currencyBalanceInBaseCurrency = 0.0M;
 
                 // Days are processed in date order because each day's base value depends on the
                 // running balance before it.
-                foreach (var xx in from x in e
+                foreach (var day in from x in currencyTransactions
                                    group x by x.Date into g
                                    orderby g.Key
                                    select g)
                 {
-                    var balance = xx.Sum(x => x.AccountAmount);
-                    var balanceInBaseCurrency = xx.Sum(x => x.BaseAmount);
+                    var balance = day.Sum(x => x.AccountAmount);
+                    var balanceInBaseCurrency = day.Sum(x => x.BaseAmount);
 
                     // When a day moves the balance toward zero, the amount is valued at the
                     // running average rate instead of its own base amount. Example: holding 100
@@ -222,10 +222,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
                 }
 
 
-                var currencyBalanceIncludingCurrencyRevaluations = e.Sum(x => x.BaseAmount);
+                var currencyBalanceIncludingCurrencyRevaluations = currencyTransactions.Sum(x => x.BaseAmount);
                 // Adds revaluation postings for this currency up to the report date, so the
                 // comparison includes earlier revaluations.
-                currencyBalanceIncludingCurrencyRevaluations += database.OfType<CurrencyRevaluation>().Where(x => x.Date <= report.Date).SelectMany(x => x.GetGeneralLedgerTransactions(database)).Where(x => x.ForeignExchangeRevaluationCurrency == e.Key).Sum(x => x.BaseAmount);
+                currencyBalanceIncludingCurrencyRevaluations += database.OfType<CurrencyRevaluation>().Where(x => x.Date <= report.Date).SelectMany(x => x.GetGeneralLedgerTransactions(database)).Where(x => x.ForeignExchangeRevaluationCurrency == currencyTransactions.Key).Sum(x => x.BaseAmount);
 
                 // The difference between the average-rate value and the booked base amounts is
                 // treated as realized gain or loss for this currency.
@@ -233,16 +233,16 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.ForeignCurrenci
 
                 if (realizedGainLoss != 0)
                 {
-                    realizedGains.Add(new RealizedGain() { Currency = e.Key.Key, RealizedGainLoss = realizedGainLoss });
+                    realizedGains.Add(new RealizedGain() { Currency = currencyTransactions.Key.Key, RealizedGainLoss = realizedGainLoss });
                 }
 
-                var row = new Report2.SimpleRow() { Name = e.Key.GetCodeAndName() };
-                row.Cells.Add(new Report2.Cell() { Value = currencyBalance, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyTransactions() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToReferrer() } });
+                var row = new Report2.SimpleRow() { Name = currencyTransactions.Key.GetCodeAndName() };
+                row.Cells.Add(new Report2.Cell() { Value = currencyBalance, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyTransactions() { FileID = this.FileID, Date = report.Date, Currency = currencyTransactions.Key.Key, Referrer = this.ToReferrer() } });
                 // Empty cell keeps the gain/loss in the fifth column; no single exchange rate
                 // applies to a currency total.
                 row.Cells.Add(new Report2.Cell());
-                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceInBaseCurrency, HttpHandler = new ForeignCurrencyRevaluationWorksheetRealizedGains() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToReferrer() } });
-                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceIncludingCurrencyRevaluations, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyBaseAmountTransactions() { FileID = this.FileID, Date = report.Date, Currency = e.Key.Key, Referrer = this.ToReferrer() } });
+                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceInBaseCurrency, HttpHandler = new ForeignCurrencyRevaluationWorksheetRealizedGains() { FileID = this.FileID, Date = report.Date, Currency = currencyTransactions.Key.Key, Referrer = this.ToReferrer() } });
+                row.Cells.Add(new Report2.Cell() { Value = currencyBalanceIncludingCurrencyRevaluations, HttpHandler = new ForeignCurrencyRevaluationWorksheetCurrencyBaseAmountTransactions() { FileID = this.FileID, Date = report.Date, Currency = currencyTransactions.Key.Key, Referrer = this.ToReferrer() } });
                 row.Cells.Add(new Report2.Cell() { Value = realizedGainLoss });
 
                 realizedGainsLossesParentRow.Rows.Add(row);
