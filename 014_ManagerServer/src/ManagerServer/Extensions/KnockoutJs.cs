@@ -278,17 +278,17 @@ namespace ManagerServer.Extensions
             dict.Add(InBuiltInventoryItems.FreightIn, Strings.FreightIn);
             // The constructor script is written first because the assignments below call
             // observables and Add functions that only exist once the constructor has run.
-            string str = o.GetType().ToKnockoutViewModel();
+            string script = o.GetType().ToKnockoutViewModel();
             // viewModelInit stays true while the stored values are loaded, so subscription
             // handlers built by ToKnockoutViewModel return early and do not react to the initial
             // fill. It is set back to false afterwards so that only user edits run them.
-            str += "var viewModelInit = true;";
-            str += "var viewModel = new " + o.GetType().Name + "ViewModel();";
+            script += "var viewModelInit = true;";
+            script += "var viewModel = new " + o.GetType().Name + "ViewModel();";
             // The same lookup tables are passed down unchanged to every nested line, so a key seen
             // anywhere in the record gets the same label, currency and hints.
-            str += LoadObjectValues(o, "viewModel", dict, currencies, types, salesInvoiceItemAccounts, purchaseInvoiceItemAccounts, helperKeys);
-            str += "var viewModelInit = false;";
-            httpHandler.Response.Write(str);
+            script += LoadObjectValues(o, "viewModel", dict, currencies, types, salesInvoiceItemAccounts, purchaseInvoiceItemAccounts, helperKeys);
+            script += "var viewModelInit = false;";
+            httpHandler.Response.Write(script);
         }
         /// <summary>
         /// Returns script that assigns each public instance field of o to the matching observable
@@ -297,7 +297,7 @@ namespace ManagerServer.Extensions
         static string LoadObjectValues(this object o, string prefix, Dictionary<Guid, string> dict, Dictionary<Guid, string> currencies, Dictionary<Guid, string> types, Dictionary<Guid, string> salesInvoiceItemAccounts, Dictionary<Guid, string> purchaseInvoiceItemAccounts, Dictionary<Guid, Guid> helperKeys)
         {
             Type t = o.GetType();
-            var str = "";
+            var script = "";
             // Transaction lines also get a Helper observable holding the account's helper key. It
             // is null when the account is unset or has no entry in helperKeys.
             if (o is Manager.Model.TransactionLine)
@@ -305,11 +305,11 @@ namespace ManagerServer.Extensions
                 Manager.Model.TransactionLine transactionLine = (Manager.Model.TransactionLine)o;
                 if (transactionLine.Account.HasValue && helperKeys.ContainsKey(transactionLine.Account.Value))
                 {
-                    str += prefix + ".Helper({ id: '" + helperKeys[transactionLine.Account.Value].ToString() + "' });";
+                    script += prefix + ".Helper({ id: '" + helperKeys[transactionLine.Account.Value].ToString() + "' });";
                 }
                 else
                 {
-                    str += prefix + ".Helper(null);";
+                    script += prefix + ".Helper(null);";
                 }
             }
             foreach (FieldInfo field in GetFields(t))
@@ -319,7 +319,7 @@ namespace ManagerServer.Extensions
                     // A null string is written as an empty string, so the observable is always
                     // set.
                     string value = field.GetValue(o) as string ?? "";
-                    str += prefix + "." + field.Name + "(" + value.EncodeJsString() + ");";
+                    script += prefix + "." + field.Name + "(" + value.EncodeJsString() + ");";
                 }
                 else if (field.FieldType == typeof(Guid) || field.FieldType == typeof(Guid?))
                 {
@@ -335,50 +335,50 @@ namespace ManagerServer.Extensions
                         string salesItemAccount = salesInvoiceItemAccounts.ContainsKey(guid.Value) ? salesInvoiceItemAccounts[guid.Value] : null;
                         string purchaseItemAccount = purchaseInvoiceItemAccounts.ContainsKey(guid.Value) ? purchaseInvoiceItemAccounts[guid.Value] : null;
                         if (dict.ContainsKey(guid.Value) && currencies.ContainsKey(guid.Value))
-                            str += prefix + "." + field.Name + "({ id: \"" + guid.Value.ToString() + "\", text: " + dict[guid.Value].EncodeJsString() + ", currency: " + currencies[guid.Value].EncodeJsString() + " });";
+                            script += prefix + "." + field.Name + "({ id: \"" + guid.Value.ToString() + "\", text: " + dict[guid.Value].EncodeJsString() + ", currency: " + currencies[guid.Value].EncodeJsString() + " });";
                         else if (dict.ContainsKey(guid.Value))
-                            str += prefix + "." + field.Name + "({ id: \"" + guid.Value.ToString() + "\", text: " + dict[guid.Value].EncodeJsString() + "});";
+                            script += prefix + "." + field.Name + "({ id: \"" + guid.Value.ToString() + "\", text: " + dict[guid.Value].EncodeJsString() + "});";
                         else
-                            str += prefix + "." + field.Name + "({ id: \"" + guid.Value.ToString() + "\", text: \"#####\"});";
+                            script += prefix + "." + field.Name + "({ id: \"" + guid.Value.ToString() + "\", text: \"#####\"});";
 
-                        str += prefix + "." + field.Name + "({ id: \"" + id + "\", text: " + text.EncodeJsString();
+                        script += prefix + "." + field.Name + "({ id: \"" + id + "\", text: " + text.EncodeJsString();
                         // Optional properties are written only when they are non-blank, so the
                         // client must treat a missing currency, type or item account as absent.
                         if (!string.IsNullOrWhiteSpace(currency))
-                            str += ", currency: " + currency.EncodeJsString();
+                            script += ", currency: " + currency.EncodeJsString();
                         if (!string.IsNullOrWhiteSpace(type))
-                            str += ", type: " + type.EncodeJsString();
+                            script += ", type: " + type.EncodeJsString();
                         if (!string.IsNullOrWhiteSpace(salesItemAccount))
-                            str += ", SaleItemAccount: " + salesItemAccount.EncodeJsString();
+                            script += ", SaleItemAccount: " + salesItemAccount.EncodeJsString();
                         if (!string.IsNullOrWhiteSpace(purchaseItemAccount))
-                            str += ", PurchaseItemAccount: " + purchaseItemAccount.EncodeJsString();
-                        str += "});";
+                            script += ", PurchaseItemAccount: " + purchaseItemAccount.EncodeJsString();
+                        script += "});";
                     }
                 }
                 else if (field.FieldType == typeof(DateTime) || field.FieldType == typeof(DateTime?))
                 {
                     DateTime? dateTime = (field.GetValue(o) as DateTime?) ?? null;
                     if (dateTime.HasValue)
-                        str += prefix + "." + field.Name + "(\"" + dateTime.Value.ToString("yyyy-MM-dd") + "\");";
+                        script += prefix + "." + field.Name + "(\"" + dateTime.Value.ToString("yyyy-MM-dd") + "\");";
                 }
                 else if (field.FieldType == typeof(Dictionary<Guid, string>))
                 {
                     Dictionary<Guid, string> dictionary = (field.GetValue(o) as Dictionary<Guid, string>);
                     if (dictionary != null)
                         foreach (var kvp in dictionary)
-                            str += prefix + "." + field.Name + ".set('" + kvp.Key.ToString("N") + "'," + kvp.Value.EncodeJsString() + ");";
+                            script += prefix + "." + field.Name + ".set('" + kvp.Key.ToString("N") + "'," + kvp.Value.EncodeJsString() + ");";
                 }
                 else if (field.FieldType == typeof(int) || field.FieldType == typeof(int?))
                 {
                     int? integer = (field.GetValue(o) as int?) ?? null;
                     if (integer.HasValue)
-                        str += prefix + "." + field.Name + "(\"" + integer.ToString() + "\");";
+                        script += prefix + "." + field.Name + "(\"" + integer.ToString() + "\");";
                 }
                 else if (field.FieldType == typeof(long) || field.FieldType == typeof(long?))
                 {
                     long? integer = (field.GetValue(o) as long?) ?? null;
                     if (integer.HasValue)
-                        str += prefix + "." + field.Name + "(\"" + integer.ToString() + "\");";
+                        script += prefix + "." + field.Name + "(\"" + integer.ToString() + "\");";
                 }
                 else if (field.FieldType == typeof(Decimal) || field.FieldType == typeof(Decimal?))
                 {
@@ -386,20 +386,20 @@ namespace ManagerServer.Extensions
                     // With all the decimals it holds, two at least (a form saved unchanged keeps it), and no group separators,
                     // which the lines' totals (parseFloat) would stop at.
                     if (dec.HasValue)
-                        str += prefix + "." + field.Name + "(\"" + dec.Value.ToString("0.00##########################") + "\");";
+                        script += prefix + "." + field.Name + "(\"" + dec.Value.ToString("0.00##########################") + "\");";
                 }
                 else if (field.FieldType == typeof(bool) || field.FieldType == typeof(bool?))
                 {
                     bool? b = (field.GetValue(o) as bool?) ?? null;
                     if (b.HasValue)
-                        str += prefix + "." + field.Name + "(" + (b.Value ? "true" : "false") + ");";
+                        script += prefix + "." + field.Name + "(" + (b.Value ? "true" : "false") + ");";
                 }
                 else if (field.FieldType.IsEnum || field.FieldType.IsNullableEnum())
                 {
                     // A null nullable enum becomes an empty string, and a set value becomes its
                     // name.
                     string value = (field.GetValue(o) ?? "").ToString();
-                    str += prefix + "." + field.Name + "(\"" + value + "\");";
+                    script += prefix + "." + field.Name + "(\"" + value + "\");";
                 }
                 else if (field.FieldType.IsArray)
                 {
@@ -413,14 +413,14 @@ namespace ManagerServer.Extensions
                             // A line view model is pushed first and then filled through its index,
                             // so indexes match the array order. A null element is loaded from a
                             // new default instance so that the line still appears.
-                            str += prefix + ".Add" + field.Name + "();";
-                            object obj = arr.GetValue(i) ?? Activator.CreateInstance(elemType);
-                            str += obj.LoadObjectValues(prefix + "." + field.Name + "()[" + i + "]", dict, currencies, types, salesInvoiceItemAccounts, purchaseInvoiceItemAccounts, helperKeys);
+                            script += prefix + ".Add" + field.Name + "();";
+                            object element = arr.GetValue(i) ?? Activator.CreateInstance(elemType);
+                            script += element.LoadObjectValues(prefix + "." + field.Name + "()[" + i + "]", dict, currencies, types, salesInvoiceItemAccounts, purchaseInvoiceItemAccounts, helperKeys);
                         }
                     }
                 }
             }
-            return str;
+            return script;
         }
 
         /// <summary>
@@ -430,36 +430,36 @@ namespace ManagerServer.Extensions
         /// </summary>
         public static string ToKnockoutViewModel(this Type t)
         {
-            string str = "function " + t.Name + "ViewModel() {";
-            str += " var self = this;";
+            string script = "function " + t.Name + "ViewModel() {";
+            script += " var self = this;";
             // Helper exists only on the TransactionLine view model, matching the Helper calls
             // written by LoadObjectValues.
             if (t == typeof(Manager.Model.TransactionLine))
             {
-                str += " self.Helper = ko.observable();";
+                script += " self.Helper = ko.observable();";
             }
 
             foreach (FieldInfo field in GetFields(t))
             {
                 if (field.FieldType == typeof(Dictionary<Guid, string>))
                 {
-                    str += " self." + field.Name + " = ko.observableDictionary();";
+                    script += " self." + field.Name + " = ko.observableDictionary();";
                 }
                 else if (field.FieldType.IsArray)
                 {
-                    str += " self." + field.Name + " = ko.observableArray();";
+                    script += " self." + field.Name + " = ko.observableArray();";
                     Type elType = field.FieldType.GetElementType();
-                    str += " " + elType.ToKnockoutViewModel();
+                    script += " " + elType.ToKnockoutViewModel();
 
-                    str += " self.Add" + field.Name + " = function() { self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
-                    str += " self.Add5" + field.Name + " = function() { for (var i = 0; i < 5; i++) self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
-                    str += " self.Add10" + field.Name + " = function() { for (var i = 0; i < 10; i++) self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
-                    str += " self.Add20" + field.Name + " = function() { for (var i = 0; i < 20; i++) self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
-                    str += " self.Remove" + field.Name + " = function(line) { self." + field.Name + ".remove(line); };";
+                    script += " self.Add" + field.Name + " = function() { self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
+                    script += " self.Add5" + field.Name + " = function() { for (var i = 0; i < 5; i++) self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
+                    script += " self.Add10" + field.Name + " = function() { for (var i = 0; i < 10; i++) self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
+                    script += " self.Add20" + field.Name + " = function() { for (var i = 0; i < 20; i++) self." + field.Name + ".push(new " + elType.Name + "ViewModel()); };";
+                    script += " self.Remove" + field.Name + " = function(line) { self." + field.Name + ".remove(line); };";
                 }
                 else
                 {
-                    str += " self." + field.Name + " = ko.observable();";
+                    script += " self." + field.Name + " = ko.observable();";
                 }
             }
 
@@ -468,17 +468,17 @@ namespace ManagerServer.Extensions
             // field loop.
             foreach (Manager.Model.Attributes.SubscriptionAttribute attr in t.GetCustomAttributes(true).Where(x => x is Manager.Model.Attributes.SubscriptionAttribute))
             {
-                str += " self." + attr.Target + ".subscribe(function(data) { if (viewModelInit) return; " + attr.Function + " });";
+                script += " self." + attr.Target + ".subscribe(function(data) { if (viewModelInit) return; " + attr.Function + " });";
             }
             // Computed observables are added in Index order, so one computed can read another that
             // has a lower index.
             foreach (Manager.Model.Attributes.ComputedObservableAttribute attr in t.GetCustomAttributes(true).Where(x => x is Manager.Model.Attributes.ComputedObservableAttribute).Select(x => (Manager.Model.Attributes.ComputedObservableAttribute)x).OrderBy(x => x.Index))
             {
-                str += " self." + attr.Name + " = ko.computed(function() { " + attr.Function + " });";
+                script += " self." + attr.Name + " = ko.computed(function() { " + attr.Function + " });";
             }
 
-            str += " }";
-            return str;
+            script += " }";
+            return script;
         }
         
     }
