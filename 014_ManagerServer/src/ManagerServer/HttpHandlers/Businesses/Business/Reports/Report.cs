@@ -78,9 +78,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
           {
             // Values are rounded half away from zero, so 2.5 becomes 3 and -2.5 becomes -3. A
             // value that rounds to 0, such as 0.4, is shown as "-" in every style.
-            long r = (long) Math.Round(value.Value, 0, MidpointRounding.AwayFromZero);
+            long rounded = (long) Math.Round(value.Value, 0, MidpointRounding.AwayFromZero);
             
-            if (r == 0)
+            if (rounded == 0)
             {
               text = "-";
             }
@@ -89,19 +89,19 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
               switch (this.NumberStyle)
               {
                 case NumberStyle.Currency:
-                  text = r.ToLocalString();
+                  text = rounded.ToLocalString();
                   break;
                 case NumberStyle.CurrencyParentheses:
-                  text = r.ToNumberStringWithParentheses();
+                  text = rounded.ToNumberStringWithParentheses();
                   break;
                 case NumberStyle.DebitCredit:
-                  text = r.ToNumberStringAsDrCr();
+                  text = rounded.ToNumberStringAsDrCr();
                   break;
                 case NumberStyle.Percentage:
-                  text = r.ToLocalString() + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.PercentSymbol;
+                  text = rounded.ToLocalString() + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.PercentSymbol;
                   break;
                 case NumberStyle.Quantity:
-                  text = r.ToLocalString();
+                  text = rounded.ToLocalString();
                   break;
               }
             }

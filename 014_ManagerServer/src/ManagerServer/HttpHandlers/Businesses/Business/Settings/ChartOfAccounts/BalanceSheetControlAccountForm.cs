@@ -105,10 +105,10 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 								base.Option(null, null, null, group.Key.ToString(), null, name, null, null, null);
 								// Nested groups follow their top-level group and are labelled with
 								// their full path, so same-named subgroups stay distinguishable.
-								foreach (ChartOfAccountsModel.Group @group2 in group.GetAllGroups())
+								foreach (ChartOfAccountsModel.Group subgroup in group.GetAllGroups())
 								{
-									name = @group2.GetNameWithPath();
-									base.Option(null, null, null, @group2.Key.ToString(), null, name, null, null, null);
+									name = subgroup.GetNameWithPath();
+									base.Option(null, null, null, subgroup.Key.ToString(), null, name, null, null, null);
 								}
 							}
 						}
