@@ -242,7 +242,7 @@ namespace ManagerServer.Extensions
         /// </summary>
         internal static Transaction[] GetTransactions(this HttpHandler httpHandler, Enums.AccountingBasis accountingBasis)
         {
-            var toc = new List<Transaction>();
+            var transactions = new List<Transaction>();
             
             var records = httpHandler.Objects.Get(httpHandler.FileID.Value);
             var context = new LedgerContext(records, httpHandler.GetActiveTaxCodes());
@@ -320,7 +320,7 @@ namespace ManagerServer.Extensions
                         && (transaction.Type == TransactionType.WriteOffSalesInvoice
                         || transaction.Type == TransactionType.WorkInProgressAdjustment))
                         continue;
-                    toc.Add(transaction);
+                    transactions.Add(transaction);
                     if (transaction.Account == ChartOfAccounts.AccountsReceivable)
                     {
                         // Sanitize guarantees the invoice exists for any line still on
@@ -409,8 +409,8 @@ namespace ManagerServer.Extensions
                             IsAutomaticEntry = true,
                             Type = TransactionType.AutoCustomerCreditAdvance
                         };
-                        toc.Add(transaction);
-                        toc.Add(oppositeTransaction);
+                        transactions.Add(transaction);
+                        transactions.Add(oppositeTransaction);
                         salesAllocationsAccount[item.Key] = 0;
                         // The advance now reduces the invoice's running balance as if it had been
                         // paid on the issue date.
@@ -456,8 +456,8 @@ namespace ManagerServer.Extensions
                             IsAutomaticEntry = true,
                             Type = TransactionType.AutoSupplierCreditAdvance
                         };
-                        toc.Add(transaction);
-                        toc.Add(oppositeTransaction);
+                        transactions.Add(transaction);
+                        transactions.Add(oppositeTransaction);
                         purchaseAllocationsAccount[item.Key] = 0;
                         purchaseAllocations[item.Key] = purchaseAllocations[item.Key] + currentCredit;
                     }
@@ -505,8 +505,8 @@ namespace ManagerServer.Extensions
                             IsAutomaticEntry = true,
                             Type = TransactionType.AutoSalesInvoiceOverpaymentToCustomerCredit
                         };
-                        toc.Add(transaction);
-                        toc.Add(oppositeTransaction);
+                        transactions.Add(transaction);
+                        transactions.Add(oppositeTransaction);
                         customerAllocations[salesInvoice.To.Value] += oppositeTransaction.AccountAmount;
                         salesAllocations[item.Key] = 0;
                     }
@@ -552,8 +552,8 @@ namespace ManagerServer.Extensions
                             IsAutomaticEntry = true,
                             Type = TransactionType.AutoPurchaseInvoiceOverpaymentToSupplierCredit
                         };
-                        toc.Add(transaction);
-                        toc.Add(oppositeTransaction);
+                        transactions.Add(transaction);
+                        transactions.Add(oppositeTransaction);
                         supplierAllocations[purchaseInvoice.From.Value] += oppositeTransaction.AccountAmount;
                         purchaseAllocations[item.Key] = 0;
                     }
@@ -621,8 +621,8 @@ namespace ManagerServer.Extensions
                                     Type = TransactionType.AutoCustomerCreditAllocation,
                                     IsAutomaticEntry = true
                                 };
-                                toc.Add(transaction);
-                                toc.Add(oppositeTransaction);
+                                transactions.Add(transaction);
+                                transactions.Add(oppositeTransaction);
                                 salesAllocations[invoice.Key] += transaction.AccountAmount;
                                 balance += oppositeTransaction.AccountAmount;
 
@@ -685,8 +685,8 @@ namespace ManagerServer.Extensions
                                     Type = TransactionType.AutoSupplierCreditAllocation,
                                     IsAutomaticEntry = true
                                 };
-                                toc.Add(transaction);
-                                toc.Add(oppositeTransaction);
+                                transactions.Add(transaction);
+                                transactions.Add(oppositeTransaction);
                                 purchaseAllocations[invoice.Key] += transaction.AccountAmount;
                                 balance += oppositeTransaction.AccountAmount;
 
@@ -699,7 +699,7 @@ namespace ManagerServer.Extensions
             // each payment line across the invoice's own income, expense and tax lines.
             if (accountingBasis == Enums.AccountingBasis.Cash)
             {
-                toc = toc
+                transactions = transactions
                     .Where(x => x.IsOpeningBalance
                         || (x.Type != TransactionType.SalesInvoice
                         && x.Type != TransactionType.PurchaseInvoice
@@ -708,7 +708,7 @@ namespace ManagerServer.Extensions
                     .ToList();
                 // Each payment or allocation still on AccountsReceivable is replaced by lines on
                 // the invoice's item accounts, scaled by the share of the invoice it covers.
-                foreach (var invoiceTransactionGroup in toc.ToArray().Where(x => x.Account == ChartOfAccounts.AccountsReceivable).GroupBy(x => x.SalesInvoice.Value))
+                foreach (var invoiceTransactionGroup in transactions.ToArray().Where(x => x.Account == ChartOfAccounts.AccountsReceivable).GroupBy(x => x.SalesInvoice.Value))
                 {
                     var salesInvoice = context.SalesInvoices[invoiceTransactionGroup.Key];
                     var customer = salesInvoice.To.HasValue
@@ -736,7 +736,7 @@ namespace ManagerServer.Extensions
                         if (totalAmount == 0) invoiceTransaction.Account = ChartOfAccounts.Suspense;
                         else
                         {
-                            toc.Remove(invoiceTransaction);
+                            transactions.Remove(invoiceTransaction);
                             // Example: a payment of -55 against items totalling 110 gives a
                             // multiplier of -0.5, so each item line posts at minus half its
                             // amount. Each item is rounded on its own, so the split lines may
@@ -745,7 +745,7 @@ namespace ManagerServer.Extensions
                             foreach (var itemTransaction in itemTransactionsWithTax)
                             {
                                 if (itemTransaction == null) continue;
-                                toc.Add(new Transaction()
+                                transactions.Add(new Transaction()
                                 {
                                     IsCashTransaction = invoiceTransaction.IsCashTransaction,
                                     Contact = customer?.Name,
@@ -778,7 +778,7 @@ namespace ManagerServer.Extensions
 
                 }
                 // The same apportioning for payments on purchase invoices.
-                foreach (var invoiceTransactionGroup in toc.ToArray().Where(x => x.Account == ChartOfAccounts.AccountsPayable).GroupBy(x => x.PurchaseInvoice.Value))
+                foreach (var invoiceTransactionGroup in transactions.ToArray().Where(x => x.Account == ChartOfAccounts.AccountsPayable).GroupBy(x => x.PurchaseInvoice.Value))
                 {
                     var purchaseInvoice = context.PurchaseInvoices[invoiceTransactionGroup.Key];
                     var supplier = purchaseInvoice.From.HasValue
@@ -800,12 +800,12 @@ namespace ManagerServer.Extensions
                         if (totalAmount == 0) invoiceTransaction.Account = ChartOfAccounts.Suspense;
                         else
                         {
-                            toc.Remove(invoiceTransaction);
+                            transactions.Remove(invoiceTransaction);
                             var multiplier = invoiceTransaction.TransactionAmount / totalAmount;
                             foreach (var itemTransaction in itemTransactionsWithTax)
                             {
                                 if (itemTransaction == null) continue;
-                                toc.Add(new Transaction()
+                                transactions.Add(new Transaction()
                                 {
                                     IsCashTransaction = invoiceTransaction.IsCashTransaction,
                                     Contact = supplier?.Name,
@@ -844,13 +844,13 @@ namespace ManagerServer.Extensions
             if (accountingBasis == Enums.AccountingBasis.Accrual)
             {
 
-                var salesAllocationsWithWorkInProgress = toc.Where(x => x.Type == TransactionType.WriteOffSalesInvoice
+                var salesAllocationsWithWorkInProgress = transactions.Where(x => x.Type == TransactionType.WriteOffSalesInvoice
                         && x.SalesInvoice.HasValue && x.Account == ChartOfAccounts.WorkInProgress)
                         .GroupBy(x => x.SalesInvoice.Value)
                         .ToDictionary(x => x.Key);
 
                 // Groups each invoice's WorkInProgressIncome lines by the invoice key.
-                var salesAllocationsWithWorkInProgressIncome = toc.Where(x => x.Type == TransactionType.SalesInvoice
+                var salesAllocationsWithWorkInProgressIncome = transactions.Where(x => x.Type == TransactionType.SalesInvoice
                         && x.Account == ChartOfAccounts.WorkInProgressIncome)
                         .GroupBy(x => x.Key.Value)
                         .ToDictionary(x => x.Key);
@@ -880,7 +880,7 @@ namespace ManagerServer.Extensions
                     if (balance != 0)
                     {
                         var salesInvoice = context.SalesInvoices[invoiceKey.Key];
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.WorkInProgress,
                             Customer = salesInvoice.To,
@@ -894,7 +894,7 @@ namespace ManagerServer.Extensions
                             TransactionCurrency = predefinedCurrency,
                             AccountCurrency = predefinedCurrency,
                         });
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.WorkInProgressMovement,
                             Customer = salesInvoice.To,
@@ -918,7 +918,7 @@ namespace ManagerServer.Extensions
                         if (writeOff < 0) description = Strings.WriteOn;
                         if (salesInvoice.To.HasValue && context.Customers.ContainsKey(salesInvoice.To.Value))
                             description += " &minus; " + context.Customers[salesInvoice.To.Value].Name;
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.WorkInProgress,
                             Customer = salesInvoice.To,
@@ -932,7 +932,7 @@ namespace ManagerServer.Extensions
                             TransactionCurrency = predefinedCurrency,
                             AccountCurrency = predefinedCurrency
                         });
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.WorkInProgressMovement,
                             Customer = salesInvoice.To,
@@ -951,14 +951,14 @@ namespace ManagerServer.Extensions
             // A recoverable disbursement that was authorised to invoice but later written off is
             // moved to unrecoverable disbursements. The move is dated on the write-off date, or on
             // the disbursement date if that is later.
-            foreach (var item in toc.Where(x => x.Account == ChartOfAccounts.DisbursementsRecoverable
+            foreach (var item in transactions.Where(x => x.Account == ChartOfAccounts.DisbursementsRecoverable
                 && x.DisbursementStatus == Enums.DisbursementStatus.AuthorisedToInvoice
                 && x.DisbursementWriteOffDate.HasValue).ToArray())
             {
                 var adjustmentDate = item.DisbursementWriteOffDate.Value;
                 if (item.Date > adjustmentDate) adjustmentDate = item.Date;
 
-                toc.Add(new Transaction()
+                transactions.Add(new Transaction()
                 {
                     Account = ChartOfAccounts.DisbursementsRecoverable,
                     Customer = item.Customer,
@@ -969,7 +969,7 @@ namespace ManagerServer.Extensions
                     TransactionCurrency = item.TransactionCurrency,
                     Type = TransactionType.ChargeableDisbursementsAdjustment
                 });
-                toc.Add(new Transaction()
+                transactions.Add(new Transaction()
                 {
                     Account = ChartOfAccounts.UnrecoverableDisbursements,
                     Customer = item.Customer,
@@ -985,12 +985,12 @@ namespace ManagerServer.Extensions
             // the invoice that billed them.
             if (accountingBasis == Enums.AccountingBasis.Accrual)
             {
-                var salesInvoicesWithDisbursementIncome = toc.Where(x => x.Type == TransactionType.SalesInvoice
+                var salesInvoicesWithDisbursementIncome = transactions.Where(x => x.Type == TransactionType.SalesInvoice
                         && x.Account == ChartOfAccounts.DisbursementsIncome)
                         .GroupBy(x => x.Key.Value)
                         .ToDictionary(x => x.Key, x => x.Sum(y => y.TransactionAmount) * -1);
 
-                var salesAllocationsWithDisbursementClearing = toc.Where(x =>
+                var salesAllocationsWithDisbursementClearing = transactions.Where(x =>
                         x.Account == ChartOfAccounts.DisbursementsRecoverable
                         && x.DisbursementStatus == Enums.DisbursementStatus.Invoiced
                         && x.DisbursementSalesInvoice.HasValue
@@ -1016,7 +1016,7 @@ namespace ManagerServer.Extensions
                     // UnrecoverableDisbursements. Example: spent 100, billed 80 gives toWriteOn
                     // -20, so 80 is cleared from income and 20 is posted as unrecoverable.
                     var toWriteOn = disbursementIncome - balance;
-                    toc.Add(new Transaction()
+                    transactions.Add(new Transaction()
                     {
                         Account = ChartOfAccounts.DisbursementsRecoverable,
                         Customer = salesInvoice.To,
@@ -1027,7 +1027,7 @@ namespace ManagerServer.Extensions
                         Type = TransactionType.ChargeableDisbursementsAdjustment
                     });
                     if (toWriteOn >= 0)
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.DisbursementsIncome,
                             Customer = salesInvoice.To,
@@ -1038,7 +1038,7 @@ namespace ManagerServer.Extensions
                         });
                     else
                     {
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.DisbursementsIncome,
                             Customer = salesInvoice.To,
@@ -1047,7 +1047,7 @@ namespace ManagerServer.Extensions
                             TransactionCurrency = predefinedCurrency,
                             Type = TransactionType.ChargeableDisbursementsAdjustment
                         });
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.UnrecoverableDisbursements,
                             Customer = salesInvoice.To,
@@ -1072,7 +1072,7 @@ namespace ManagerServer.Extensions
 
             // Each date's lines must total zero in base currency, and any remainder is booked as
             // currency gain or loss on that date.
-            foreach (var transDate in toc.ToArray().GroupBy(x => x.Date))
+            foreach (var transDate in transactions.ToArray().GroupBy(x => x.Date))
             {
                 var currencyGain = 0m;
                 foreach (var trans in transDate)
@@ -1163,7 +1163,7 @@ namespace ManagerServer.Extensions
                     if (defaultCurrency.HasValue)
                         if (context.ForeignCurrencyAccounts.ContainsKey(balance.Key))
                             defaultCurrency = context.ForeignCurrencyAccounts[balance.Key];
-                    toc.Add(new Transaction()
+                    transactions.Add(new Transaction()
                     {
                         Account = key,
                         SalesInvoice = salesInvoice,
@@ -1187,7 +1187,7 @@ namespace ManagerServer.Extensions
                     balance.Value.BaseBalance = 0;
                 }
                 if (currencyGain != 0)
-                    toc.Add(new Transaction()
+                    transactions.Add(new Transaction()
                     {
                         Account = ChartOfAccounts.CurrencyGainLoss,
                         Date = transDate.Key,
@@ -1210,7 +1210,7 @@ namespace ManagerServer.Extensions
             foreach (var item in context.InventoryItems)
                 inventoryOnHand.Add(item.Key, new InventoryOnHand());
 
-            var inventoryTransactionsByDate = toc.Where(x => x.Account == ChartOfAccounts.InventoryOnHand
+            var inventoryTransactionsByDate = transactions.Where(x => x.Account == ChartOfAccounts.InventoryOnHand
                     || x.Account == ChartOfAccounts.SalesInventory)
                 .GroupBy(x => x.Date).ToDictionary(x => x.Key, x => x.ToArray());
 
@@ -1239,7 +1239,7 @@ namespace ManagerServer.Extensions
                     {
                         var amount = inventoryOnHand[transaction.InventoryItem.Value].ValueOnHand * -1;
                         inventoryOnHand[transaction.InventoryItem.Value].ValueOnHand = 0;
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.InventoryOnHand,
                             Contact = transaction.Contact,
@@ -1254,7 +1254,7 @@ namespace ManagerServer.Extensions
                             Description = "Cost adjustment to recover from negative inventory",
                             TransactionCurrency = context.BaseCurrency
                         });
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.PurchasesInventory,
                             Contact = transaction.Contact,
@@ -1287,7 +1287,7 @@ namespace ManagerServer.Extensions
 
                         if (amount != 0)
                         {
-                            toc.Add(new Transaction()
+                            transactions.Add(new Transaction()
                             {
                                 Account = ChartOfAccounts.InventoryOnHand,
                                 Contact = transaction.Contact,
@@ -1302,7 +1302,7 @@ namespace ManagerServer.Extensions
                                 Description = "Cost adjustment to recover from negative inventory",
                                 TransactionCurrency = context.BaseCurrency
                             });
-                            toc.Add(new Transaction()
+                            transactions.Add(new Transaction()
                             {
                                 Account = ChartOfAccounts.PurchasesInventory,
                                 Contact = transaction.Contact,
@@ -1342,7 +1342,7 @@ namespace ManagerServer.Extensions
                                             // Inputs with zero or negative quantity are skipped.
                                             if (inputModifier <= 0) continue;
                                             var amount = inventoryOnHand[input.InventoryItem.Value].GetCostPrice(inputModifier);
-                                            toc.Add(new Transaction()
+                                            transactions.Add(new Transaction()
                                             {
                                                 Account = ChartOfAccounts.InventoryOnHand,
                                                 Qty = inputModifier * -1,
@@ -1360,7 +1360,7 @@ namespace ManagerServer.Extensions
                                             inventoryOnHand[input.InventoryItem.Value].ValueOnHand -= amount;
                                             totalAmount += amount;
                                         }
-                                toc.Add(new Transaction()
+                                transactions.Add(new Transaction()
                                 {
                                     Account = ChartOfAccounts.InventoryOnHand,
                                     Qty = modifier,
@@ -1392,7 +1392,7 @@ namespace ManagerServer.Extensions
                                     var inputModifier = item.Qty ?? 1;
                                     if (inputModifier <= 0) continue;
                                     var amount = inventoryOnHand[item.InventoryItem.Value].GetCostPrice(inputModifier);
-                                    toc.Add(new Transaction()
+                                    transactions.Add(new Transaction()
                                     {
                                         Account = ChartOfAccounts.InventoryOnHand,
                                         Qty = inputModifier * -1,
@@ -1406,7 +1406,7 @@ namespace ManagerServer.Extensions
                                         Description = writeOff.Description,
                                         TransactionCurrency = context.BaseCurrency
                                     });
-                                    toc.Add(new Transaction()
+                                    transactions.Add(new Transaction()
                                     {
                                         Account = writeOff.Account ?? ChartOfAccounts.Suspense,
                                         Qty = inputModifier,
@@ -1436,7 +1436,7 @@ namespace ManagerServer.Extensions
                     var amount = inventoryOnHand[transaction.InventoryItem.Value].GetCostPrice(modifier);
                     if (amount != 0 || modifier != 0)
                     {
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.PurchasesInventory,
                             Contact = transaction.Contact,
@@ -1453,7 +1453,7 @@ namespace ManagerServer.Extensions
                             IsCashTransaction = transaction.IsCashTransaction,
                             TransactionCurrency = context.BaseCurrency
                         });
-                        toc.Add(new Transaction()
+                        transactions.Add(new Transaction()
                         {
                             Account = ChartOfAccounts.InventoryOnHand,
                             Contact = transaction.Contact,
@@ -1482,12 +1482,12 @@ namespace ManagerServer.Extensions
             foreach (var item in context.FixedAssets.Values.Where(x => x.IsDisposed && x.DisposalDate.HasValue))
             {
                 var date = item.DisposalDate.Value;
-                var assetBalance = toc.Where(x => x.Account == ChartOfAccounts.FixedAssets
+                var assetBalance = transactions.Where(x => x.Account == ChartOfAccounts.FixedAssets
                         && x.FixedAsset.HasValue && x.FixedAsset.Value == item.Key
                         && x.Date <= date
                         ).Sum(x => x.BaseAmount);
 
-                var depreciationBalance = toc.Where(x => x.Account == ChartOfAccounts.AccumulatedDepreciation
+                var depreciationBalance = transactions.Where(x => x.Account == ChartOfAccounts.AccumulatedDepreciation
                         && x.FixedAsset.HasValue && x.FixedAsset.Value == item.Key
                         && x.Date <= date
                         ).Sum(x => x.BaseAmount);
@@ -1497,7 +1497,7 @@ namespace ManagerServer.Extensions
                 // entries.
                 if (gainOrLossOnDisposal == 0) continue;
 
-                toc.Add(new Transaction()
+                transactions.Add(new Transaction()
                 {
                     Account = ChartOfAccounts.FixedAssets,
                     BaseAmount = assetBalance * -1,
@@ -1509,7 +1509,7 @@ namespace ManagerServer.Extensions
                     Key = item.Key,
                     TransactionCurrency = context.BaseCurrency
                 });
-                toc.Add(new Transaction()
+                transactions.Add(new Transaction()
                 {
                     Account = ChartOfAccounts.AccumulatedDepreciation,
                     BaseAmount = depreciationBalance * -1,
@@ -1521,7 +1521,7 @@ namespace ManagerServer.Extensions
                     Key = item.Key,
                     TransactionCurrency = context.BaseCurrency
                 });
-                toc.Add(new Transaction()
+                transactions.Add(new Transaction()
                 {
                     Account = ChartOfAccounts.GainLossOnDisposal,
                     BaseAmount = gainOrLossOnDisposal,
@@ -1538,7 +1538,7 @@ namespace ManagerServer.Extensions
 
             // Labels capital lines with their subaccount name. The built-in ExpenseClaims
             // subaccount uses the fixed label because it has no entry in CapitalSubaccounts.
-            foreach (var transactionGroup in toc.Where(x => x.Account == ChartOfAccounts.CapitalAccounts && x.MemberAccount.HasValue).GroupBy(x => x.MemberAccount.Value))
+            foreach (var transactionGroup in transactions.Where(x => x.Account == ChartOfAccounts.CapitalAccounts && x.MemberAccount.HasValue).GroupBy(x => x.MemberAccount.Value))
             {
                 var equityDescription = Strings.ExpenseClaims;
                 if (transactionGroup.Key != Master.CapitalAccounts.ExpenseClaims)
@@ -1547,7 +1547,7 @@ namespace ManagerServer.Extensions
                     transaction.EquityDescription = equityDescription;
             }
 
-            return toc.ToArray();
+            return transactions.ToArray();
         }
 
         /// <summary>
