@@ -56,25 +56,25 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports
 											// Binding expression keyed on the report name, e.g.
 											// "css: { checkboxActive: BalanceSheet }"; the report
 											// name must match a property of the bound model.
-											var text = "css: { checkboxActive: " + item.Name + " }";
+											var checkedBind = "css: { checkboxActive: " + item.Name + " }";
 											// These two reports are always shown and cannot be
-											// switched off: a null text makes their checkbox
+											// switched off: a null binding makes their checkbox
 											// checked, disabled and unbound, and styles the label
 											// as inactive.
 											if (item.Name == "ProfitAndLossStatement")
 											{
-												text = null;
+												checkedBind = null;
 											}
 											if (item.Name == "BalanceSheet")
 											{
-												text = null;
+												checkedBind = null;
 											}
 											using (var li = Li())
 											{
-												using (var label = Label(cls: "checkbox" + (string.IsNullOrWhiteSpace(text) ? " checkboxInactive" : string.Empty), title: text))
+												using (var label = Label(cls: "checkbox" + (string.IsNullOrWhiteSpace(checkedBind) ? " checkboxInactive" : string.Empty), title: checkedBind))
 												{
-													var disabled = string.IsNullOrWhiteSpace(text);
-													InputCheckbox(null, null, null, null, (!string.IsNullOrWhiteSpace(text)) ? "true" : null, null, disabled ? true : null, (!string.IsNullOrWhiteSpace(text)) ? ("checked: " + item.Name) : null, new bool?(string.IsNullOrWhiteSpace(text)));
+													var disabled = string.IsNullOrWhiteSpace(checkedBind);
+													InputCheckbox(null, null, null, null, (!string.IsNullOrWhiteSpace(checkedBind)) ? "true" : null, null, disabled ? true : null, (!string.IsNullOrWhiteSpace(checkedBind)) ? ("checked: " + item.Name) : null, new bool?(string.IsNullOrWhiteSpace(checkedBind)));
 													Write(item.DisplayName);
 												}
 											}

@@ -28,9 +28,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Summary
         {
             using (Li())
             {
-                var item = new Summary { FileID = this.FileID };
+                var summary = new Summary { FileID = this.FileID };
 
-                var url = item.ToUrl();
+                var url = summary.ToUrl();
                 using (A(url))
                     Write(Strings.Summary);
             }
