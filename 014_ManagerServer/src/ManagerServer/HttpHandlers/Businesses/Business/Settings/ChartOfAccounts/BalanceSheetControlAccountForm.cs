@@ -101,14 +101,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 							// choice; leaving the field blank stands for no group.
 							if (!(group.Key == Guid.Empty))
 							{
-								string name = group.Name;
-								base.Option(null, null, null, group.Key.ToString(), null, name, null, null, null);
+								base.Option(null, null, null, group.Key.ToString(), null, group.Name, null, null, null);
 								// Nested groups follow their top-level group and are labelled with
 								// their full path, so same-named subgroups stay distinguishable.
 								foreach (ChartOfAccountsModel.Group subgroup in group.GetAllGroups())
 								{
-									name = subgroup.GetNameWithPath();
-									base.Option(null, null, null, subgroup.Key.ToString(), null, name, null, null, null);
+									base.Option(null, null, null, subgroup.Key.ToString(), null, subgroup.GetNameWithPath(), null, null, null);
 								}
 							}
 						}

@@ -88,17 +88,13 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 						if (item.Key == Guid.Empty)
 							continue;
 
-						var text = item.Name;
-
-						Option(value: item.Key.ToString(), text: text);
+						Option(value: item.Key.ToString(), text: item.Name);
 
 						foreach (var i in item.GetAllGroups())
 						{
 							// Nested groups show their full path so groups with the same name can
 							// be told apart.
-							text = i.GetNameWithPath();
-
-							Option(value: i.Key.ToString(), text: text);
+							Option(value: i.Key.ToString(), text: i.GetNameWithPath());
 						}
 					}
 				}
