@@ -75,7 +75,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
         // Employees with no payslip in the period get no row at all, not a row of zeros.
         if (payslips.ContainsKey(employee.Key))
         {
-          var item = new Report.Row { Name = employee.Name };
+          var row = new Report.Row { Name = employee.Name };
           var total = 0M;
 
           foreach (var deduction in deductionItems)
@@ -86,12 +86,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.PayslipDeductio
 
             total += value;
 
-            item.Cells.Add(new Report.Cell { Value = value });
+            row.Cells.Add(new Report.Cell { Value = value });
           }
 
           // The row total is the sum of the item cells, e.g. 120 and 30 give 150.
-          item.Cells.Add(new Report.Cell { Value = total });
-          viewModel.Rows.Add(item);
+          row.Cells.Add(new Report.Cell { Value = total });
+          viewModel.Rows.Add(row);
         }
       }
 

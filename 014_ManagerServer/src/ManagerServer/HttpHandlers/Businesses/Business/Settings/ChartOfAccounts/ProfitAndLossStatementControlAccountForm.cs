@@ -90,11 +90,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 
 						Option(value: item.Key.ToString(), text: item.Name);
 
-						foreach (var i in item.GetAllGroups())
+						foreach (var group in item.GetAllGroups())
 						{
 							// Nested groups show their full path so groups with the same name can
 							// be told apart.
-							Option(value: i.Key.ToString(), text: i.GetNameWithPath());
+							Option(value: group.Key.ToString(), text: group.GetNameWithPath());
 						}
 					}
 				}
