@@ -241,9 +241,9 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.BankTransactions
         {
             if (o.Lines != null)
             {
-                foreach (var l in o.Lines)
-                    if (l.Account == ChartOfAccounts.BillableExpensesAssetAccount && l.Disbursement == null)
-                        l.Disbursement = Guid.NewGuid();
+                foreach (var line in o.Lines)
+                    if (line.Account == ChartOfAccounts.BillableExpensesAssetAccount && line.Disbursement == null)
+                        line.Disbursement = Guid.NewGuid();
             }
         }
     }

@@ -228,12 +228,12 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.CashTransactions
         {
             if (o.Lines != null)
             {
-                foreach (var i in o.Lines)
+                foreach (var line in o.Lines)
                 {
                     // Each billable-expenses line gets its own disbursement key once; a key that
                     // is already set is kept, so saving again does not change it.
-                    if (i.Account == Manager.Model.ChartOfAccounts.BillableExpensesAssetAccount && i.Disbursement == null)
-                        i.Disbursement = Guid.NewGuid();
+                    if (line.Account == Manager.Model.ChartOfAccounts.BillableExpensesAssetAccount && line.Disbursement == null)
+                        line.Disbursement = Guid.NewGuid();
                 }
             }
 
