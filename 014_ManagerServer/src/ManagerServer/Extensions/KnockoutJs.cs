@@ -217,8 +217,7 @@ namespace ManagerServer.Extensions
             foreach (InventoryKit account in allQuery.OfType<InventoryKit>())
             {
                 dict.Add(account.Key, account.ToString());
-                string incomeAccount = Strings.InventorySales;
-                salesInvoiceItemAccounts.Add(account.Key, incomeAccount); 
+                salesInvoiceItemAccounts.Add(account.Key, Strings.InventorySales); 
             }
             foreach (FixedAsset account in allQuery.OfType<FixedAsset>())
             {

@@ -13,13 +13,11 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.Extensions
 		/// </summary>
 		protected override TitleButton[] GetPrimaryButtons()
 		{
-			string name = Globalization.Strings.NewExtension;
-
 			return new TitleButton[]
 			{
 				new()
 				{
-					Name			= name,
+					Name			= Globalization.Strings.NewExtension,
 					HttpHandler		= new ExtensionForm
 										{
 											FileID = FileID
