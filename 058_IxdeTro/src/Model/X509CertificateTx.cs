@@ -587,7 +587,7 @@ internal sealed class X509CertificateTx : X509Certificate2Tx
     }
 
     /// <summary>
-    /// Copies cbCertEncoded bytes out of native memory; the length is cast to int, so it must fit
+    /// Copies cbCertEncoded bytes out of native memory; the length is an int, so it must fit
     /// in a signed 32-bit count.
     /// </summary>
     private static X509Certificate2 CreateX509Cert2(CERT_CONTEXT certContext)

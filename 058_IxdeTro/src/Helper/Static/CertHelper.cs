@@ -66,7 +66,7 @@ namespace IxdeTro.Helper.Static
         {
             CERT_CONTEXT certContext = (CERT_CONTEXT)Marshal.PtrToStructure(certPtr, typeof(CERT_CONTEXT));
 
-            // cbCertEncoded is cast to int, so the encoded size must fit in a signed 32-bit
+            // cbCertEncoded is an int, so the encoded size must fit in a signed 32-bit
             // length.
             byte[] certificateData = new byte[certContext.cbCertEncoded];
             Marshal.Copy(certContext.pbCertEncoded, certificateData, 0, certContext.cbCertEncoded);
