@@ -186,7 +186,7 @@ namespace IxdeTro.CryptoProviders.ReenroleManager
                 int status = 0;
                 // Size query: the call runs with a null output buffer so that status receives the
                 // required byte count. The call at 186 then fills a buffer of exactly that size.
-                // The arguments 1, 65537 and 4 are passed unchanged to
+                // The arguments 1, MyEncodingType and 4 are passed unchanged to
                 // CryptSignAndEncodeCertificate and must be identical in both calls, or the size
                 // from this call may not fit the second.
                 if (!_cryptoNativeApi.CryptSignAndEncodeCertificate(interData.provider, 1, CommonConst.MyEncodingType, 4, pRequestInfo, pKeySignAlgo, IntPtr.Zero, null, ref status))
