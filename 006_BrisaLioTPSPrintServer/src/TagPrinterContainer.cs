@@ -214,9 +214,8 @@ namespace BrisaLio.TPS.PrintServer
             TagPrinter printer;
 
             printer = (TagPrinter)Activator.CreateInstance(_printerModelConfigurationItem.PrinterClassType);
-            // The casts through object only compile the conversion. They throw
-            // InvalidCastException if the configured items are not the tag-specific types. Prepare
-            // adds any problems to errors rather than throwing for them.
+            // The casts throw InvalidCastException if the configured items are not the tag-specific
+            // types. Prepare adds any problems to errors rather than throwing for them.
             printer.Prepare((TagPrinterConfigurationItem)_printerConfigurationItem, (TagPrinterModelConfigurationItem)_printerModelConfigurationItem, ref errors);
 
             return printer;
