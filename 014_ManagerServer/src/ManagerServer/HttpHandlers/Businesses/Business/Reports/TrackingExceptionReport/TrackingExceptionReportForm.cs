@@ -65,8 +65,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Reports.TrackingExcepti
 		{
 			if (!this.Key.HasValue)
 			{
-				// The cast throws if no minimum transaction date is available. The default range
-				// runs from the earliest transaction to today.
+				// The default range runs from the earliest transaction to today.
 				DateTime minTransactionDate = ManagerServer.Extensions.MinTransactionDate.GetMinTransactionDate(this);
 				o.From = new DateTime?(minTransactionDate);
 				o.To = new DateTime?(Manager.DateTimeWithTimeZone.Today);
