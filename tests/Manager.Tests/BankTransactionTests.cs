@@ -185,4 +185,14 @@ public sealed class BankTransactionTests(ServerFixture server)
         Assert.Contains("Acme Courier 25.00 Invoiced", await shop.Text("/disbursements"));
         Assert.Contains("Accounts receivable 25.00", await shop.Text("/summary"));
     }
+
+    [Fact]
+    public async Task The_batch_delete_search_names_the_term_it_hid_rows_for_as_typed()
+    {
+        var shop = await server.Business("Batch search shop");
+        await shop.Post("/bank-receipt-form", ("Date", "2026-03-05"), ("BankAccount", shop.Bank), ("Description", "Fish & chips supper"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "12"));
+        await shop.Post("/bank-receipt-form", ("Date", "2026-03-06"), ("BankAccount", shop.Bank), ("Description", "Rent"), ("Lines[0].Account", shop.Sales.ToString()), ("Lines[0].Amount", "30"));
+        var page = await shop.Page("/bank-transactions-batch-delete?BankAccount=" + shop.Bank + "&Term=" + Uri.EscapeDataString("Fish & chips"));
+        Assert.Contains("<b>1</b> rows hidden because they don&#39;t contain <b>Fish &amp; chips</b>", page);
+    }
 }

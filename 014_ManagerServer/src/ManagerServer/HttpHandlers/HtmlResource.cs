@@ -130,7 +130,7 @@ namespace ManagerServer.HttpHandlers
                 return;
             }
             using (Div(style: "background-color: #ffffee; padding: 5px 10px; font-size: 11px; border-bottom: 1px solid #ddd")) {
-                Write(string.Format(ManagerServer.Globalization.Strings.HiddenRowsCount, $"<b>{hidden}</b>", $"<b>{term}</b>"));
+                Write(string.Format(ManagerServer.Globalization.Strings.HiddenRowsCount, $"<b>{hidden}</b>", $"<b>{System.Net.WebUtility.HtmlEncode(term)}</b>"));
                 Write(".&nbsp;");
                 using (var a = A(undoUrl, style: "font-weight: bold")) {
                     Write(ManagerServer.Globalization.Strings.Undo);
