@@ -200,6 +200,9 @@ namespace ManagerServer.HttpHandlers
             if (o is string) {
                 return ((string)o).EncodeJsString();
             }
+            if (o is int || o is long || o is short || o is byte || o is uint || o is ulong || o is ushort || o is sbyte || o is decimal || o is double || o is float) {
+                return Convert.ToString(o, System.Globalization.CultureInfo.InvariantCulture);
+            }
             if (o is Array) {
                 return "[ " + string.Join(", ", ((Array)o).OfType<object>().Select(x => GetJson(x)).ToArray()) + " ]";
             }
