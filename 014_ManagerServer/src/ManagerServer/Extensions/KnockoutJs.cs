@@ -16,8 +16,8 @@ namespace ManagerServer.Extensions
         static Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
         /// <summary>
         /// Field arrays are cached per type because reflection runs once per field for every object
-        /// and line rendered. The lock covers both the check and the add, since the dictionary is
-        /// shared across requests. The read after the lock relies on entries never being removed.
+        /// and line rendered. The lock covers the check, the add and the read, since the dictionary
+        /// is shared across requests.
         /// </summary>
         static FieldInfo[] GetFields(Type t)
         {
@@ -25,8 +25,8 @@ namespace ManagerServer.Extensions
             {
                 if (!cache.ContainsKey(t))
                     cache.Add(t, t.GetFields(BindingFlags.Instance | BindingFlags.Public).ToArray());
+                return cache[t];
             }
-            return cache[t];
         }
         public static void WriteKnockoutViewModelWithData(this HttpHandler httpHandler, object o)
         {
