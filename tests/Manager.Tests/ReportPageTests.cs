@@ -162,6 +162,25 @@ public sealed class ReportPageTests(ServerFixture server)
     }
 
     [Fact]
+    public async Task In_Arabic_a_credit_amount_is_labelled_credit_and_a_debit_amount_debit()
+    {
+        var shop = await server.Business("Arabic credit shop");
+        await shop.Post("/bank-receipt-form", ("Date", "2026-02-01"), ("BankAccount", shop.Bank), ("Lines[0].Amount", "30"), ("Lines[0].Account", shop.Sales.ToString()));
+        await shop.Post("/bank-payment-form", ("Date", "2026-02-02"), ("BankAccount", shop.Bank), ("Lines[0].Amount", "20"), ("Lines[0].Account", shop.Rent.ToString()));
+        var report = await shop.Post("/tracking-exception-report-form", ("From", "2026-01-01"), ("To", "2026-03-31"));
+        await shop.Admin.PostAsync("/language-form", Form(("Key", Manager.Serialization.Language.ToString()), ("Value", "ar")));
+        try
+        {
+            var text = Regex.Replace(await shop.Page("/tracking-exception-report-view?Key=" + report), "<[^>]+>", " ");
+            Assert.Matches("Sales\\s+دائن 30\\.00.*Rent\\s+مدين 20\\.00", text);
+        }
+        finally
+        {
+            await shop.Admin.PostAsync("/language-form", Form(("Key", Manager.Serialization.Language.ToString()), ("Value", "en-US")));
+        }
+    }
+
+    [Fact]
     public async Task The_tracking_exception_report_shows_the_profit_and_loss_postings_of_the_period_without_a_tracking_code()
     {
         var admin = await server.Administrator();

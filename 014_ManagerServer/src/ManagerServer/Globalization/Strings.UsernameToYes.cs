@@ -507,7 +507,7 @@ namespace ManagerServer.Globalization {
                     // The trailing left-to-right mark keeps a number at the end of right-to-left
                     // text from being reordered by the bidirectional algorithm; dropping it can
                     // move the amount to the wrong side.
-                    case "ar": return "مدين {0}\u200E";
+                    case "ar": return "دائن {0}\u200E";
                     case "az": return "{0} Avans";
                     case "bg": return "{0} Cr";
                     case "bn": return "ক্রে. {0}";
@@ -603,7 +603,7 @@ namespace ManagerServer.Globalization {
                 switch (LanguageInfo.Current.Name) {
                     // As in the credit label, the trailing left-to-right mark stops the number
                     // from being reordered at the end of right-to-left text.
-                    case "ar": return "دائن {0}\u200E";
+                    case "ar": return "مدين {0}\u200E";
                     case "az": return "{0} Borc";
                     case "bg": return "{0} Dr";
                     case "bn": return "ডে. {0}";
