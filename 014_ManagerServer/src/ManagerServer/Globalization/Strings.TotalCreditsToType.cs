@@ -15,7 +15,7 @@ namespace ManagerServer.Globalization {
 				// If Current or its Name is null, this line throws before any fallback is reached.
 				// A Name that is null itself matches no case and yields English.
 				switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
-					case "ar": return "إجمالي مدين";
+					case "ar": return "إجمالي دائن";
 					case "az": return "Cəmi avans";
 					case "bg": return "Общо кредит";
 					case "bn": return "মোট ক্রেডিট";
@@ -73,7 +73,7 @@ namespace ManagerServer.Globalization {
 		internal static string Total_debits {
 			get {
 				switch (global::Manager.Globalization.LanguageInfo.Current.Name) {
-					case "ar": return "إجمالي دائن";
+					case "ar": return "إجمالي مدين";
 					case "az": return "Cəmi borc";
 					case "bg": return "Общо дебит";
 					case "bn": return "মোট ডেবিট";
