@@ -390,6 +390,8 @@ public sealed class NamedSettingsPageTests(ServerFixture server)
         new ObjectStore().PutMany(file, new Manager.Model.Object[] { new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "GST 10%", Components = [new() { Rate = 10 }] }, new Manager.Model.TaxCode { Key = Guid.NewGuid(), Name = "VAT 20%", Components = [new() { Rate = 20 }] } });
         var form = await admin.GetStringAsync("/profit-and-loss-statement-control-account-form" + q + "&Key=" + Manager.Model.ChartOfAccounts.InventorySales);
         Assert.Matches("(?s)class=\"form-group\".*select2data: TaxCode\" data-placeholder=\"No tax\"><option></option><option[^>]*>VAT 20%</option><option[^>]*>GST 10%</option>", form);
+        // The income account invoiced billable expenses are recharged to takes a tax code too.
+        Assert.Contains("select2data: TaxCode", await admin.GetStringAsync("/profit-and-loss-statement-control-account-form" + q + "&Key=" + Manager.Model.ChartOfAccounts.DisbursementsIncome));
     }
 
     [Fact]

@@ -101,7 +101,7 @@ namespace ManagerServer.HttpHandlers.Businesses.Business.Settings.ChartOfAccount
 			}
 			// Only these three control accounts get a tax code, and only when the business has tax
 			// codes defined. Key must have a value here, which the update-only rule relies on.
-			if (new System.Guid[] { Manager.Model.ChartOfAccounts.InventorySales, Manager.Model.ChartOfAccounts.BillableTimeInvoiced, Manager.Model.ChartOfAccounts.BillableExpensesAssetAccount }.Contains(this.Key.Value)
+			if (new System.Guid[] { Manager.Model.ChartOfAccounts.InventorySales, Manager.Model.ChartOfAccounts.BillableTimeInvoiced, Manager.Model.ChartOfAccounts.DisbursementsIncome }.Contains(this.Key.Value)
 				&& Manager.Query.TaxCodes.HasTaxCodes(this.Objects, this.FileID.Value))
 			{
 				using (Div("form-group"))
