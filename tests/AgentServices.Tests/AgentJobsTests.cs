@@ -114,6 +114,20 @@ public class AgentJobsTests
     }
 
     [Fact]
+    public void Owner_changer_takes_the_paths_listed_in_its_settings()
+    {
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["FileOwnerChanger:ChangePaths:0"] = "Log",
+            ["FileOwnerChanger:ChangePaths:1"] = "data"
+        }).Build();
+
+        var config = new BackgroundAgentTask.LinuxFileOwnerChangerBackground.FileOwnerChangerConfig(configuration);
+
+        Assert.Equal(new[] { "Log", "data" }, config.ChangePaths);
+    }
+
+    [Fact]
     public void Client_session_check_passes_on_Linux_without_the_Windows_TCP_table()
     {
         var check = new ClientSessionCheckService(new NetworkMonitor.Services.Client.Impl.DefaultClientLookup(),

@@ -27,12 +27,11 @@ namespace BackgroundAgentTask.LinuxFileOwnerChangerBackground
         /// <summary>
         /// Какие файлы или директории менять
         /// </summary>
-        public List<string> ChangePaths => _configSection.GetValue(
-            "ChangePaths",
-            defaultValue: new List<string>
+        public List<string> ChangePaths => _configSection.GetSection("ChangePaths").Get<List<string>>()
+            ?? new List<string>
             {
                 "Log",
                 "../nohup.out"
-            });
+            };
     }
 }
