@@ -19,7 +19,10 @@ public sealed class PrintServerFixture : IDisposable
         string config = Path.Combine(Folder, "Configuration", "TPS.config");
         File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"Port:=\d+", "Port:=" + Printer.Port)
             .Replace("<xItem Name=\"Sale\"", "<xItem Name=\"Note\" WidthInColumns=\"42\" DecimalPointColumn=\"38\" PrintCommands=\"Name:=Note|ClassName:=ReceiptTextField|ValueName:=Note\" />\n    <xItem Name=\"Sale\"")
-            .Replace("<xItem Name=\"Price Tag\"", "<xItem Name=\"Barcode Tag\" Dpi=\"Dpi203\" Units=\"inches\" OriginCorner=\"TopLeft\" TagMediaName=\"Tag 2x1\" PrintCommands=\"Name:=Sku|ClassName:=TagCode39Field|X:=0.1|Y:=0.1|Height:=0.5|ValueName:=SKU\" />\n    <xItem Name=\"Price Tag\""));
+            .Replace("<xItem Name=\"Tag 2x1\"", "<xItem Name=\"Tag 4x1 Pair\" Units=\"inches\" Width=\"4\" Length=\"1\" Gap=\"0.125\" GapOffset=\"0\" LeadingOffset=\"0\" MediaType=\"DirectThermal\" Separator=\"Gap\" MediaStyle=\"Double\" />\n    <xItem Name=\"Tag 2x1\"")
+            .Replace("<xItem Name=\"Price Tag\"", "<xItem Name=\"Barcode Tag\" Dpi=\"Dpi203\" Units=\"inches\" OriginCorner=\"TopLeft\" TagMediaName=\"Tag 2x1\" PrintCommands=\"Name:=Sku|ClassName:=TagCode39Field|X:=0.1|Y:=0.1|Height:=0.5|ValueName:=SKU\" />\n    "
+                + string.Concat(new[] { "TopLeft", "TopRight", "BottomLeft", "BottomRight" }.Select(corner => $"<xItem Name=\"{corner} Tag\" Dpi=\"Dpi203\" Units=\"inches\" OriginCorner=\"{corner}\" TagMediaName=\"Tag 4x1 Pair\" PrintCommands=\"Name:=Price|ClassName:=TagTextField|X:=0.1|Y:=0.1|FontName:=Price|ValueName:=Price\" />\n    "))
+                + "<xItem Name=\"Price Tag\""));
         Server = new Server();
         var initialized = new ManualResetEventSlim();
         Server.InitializeResult += (s, e) => { InitializeResult = e.Result; InitializeErrors = e.PrintServerErrors; initialized.Set(); };

@@ -1,5 +1,6 @@
 using System.Text;
 using System.Net;
+using System.Text.RegularExpressions;
 using BrisaLio.TPS.Common;
 using BrisaLio.TPS.Common.Configuration;
 using BrisaLio.TPS.Cross;
@@ -99,6 +100,38 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
             () => _fixture.Server.PrintTag(job, out int id, out string error) ? id : throw new Xunit.Sdk.XunitException(error)));
         AssertReceived("\"C39-7\"");
         Assert.Matches(@"\nB\d+,\d+,\d,3,\d+,\d+,\d+,N,""C39-7""", _fixture.Printer.ReceivedText);
+    }
+
+    // Prints a pair of tags (two prices) on the "<corner> Tag" of the double media and returns the
+    // print direction and the two text commands the printer received for them.
+    private Match PrintPairTag(string corner, string firstPrice, string secondPrice)
+    {
+        var job = new TagPrintJob("Tag Printer", corner + " Tag");
+        foreach (string price in new[] { firstPrice, secondPrice })
+        {
+            var data = new TagData(1);
+            data.AddFieldValue("Price", price);
+            job.AddTagData(data);
+        }
+        AssertPrinted(WaitForResult(h => _fixture.Server.PrintTagResult += h, h => _fixture.Server.PrintTagResult -= h,
+            () => _fixture.Server.PrintTag(job, out int id, out string error) ? id : throw new Xunit.Sdk.XunitException(error)));
+        AssertReceived("\"" + secondPrice + "\"");
+        var match = Regex.Match(_fixture.Printer.ReceivedText, @"\nZ(?<direction>[TB])\r\n\s*N\r\nA(?<first>-?\d+,-?\d+,\d),a,1,1,N,"""
+            + Regex.Escape(firstPrice) + @"""\r\n\s*A(?<second>-?\d+,-?\d+,\d),a,1,1,N,""" + Regex.Escape(secondPrice) + @"""");
+        Assert.True(match.Success, _fixture.Printer.ReceivedText);
+        return match;
+    }
+
+    // Corners half way round from each other (top left and bottom right, top right and bottom left)
+    // share the quarter turn of their base rotation and differ in the print direction.
+    [Theory]
+    [InlineData("TopLeft", "1.01", "B")]
+    [InlineData("TopRight", "2.01", "T")]
+    [InlineData("BottomLeft", "3.01", "B")]
+    [InlineData("BottomRight", "4.01", "T")]
+    public void PrintTag_prints_each_origin_corner_in_its_own_direction(string corner, string price, string direction)
+    {
+        Assert.Equal(direction, PrintPairTag(corner, price, price + "0").Groups["direction"].Value);
     }
 
     [Fact]

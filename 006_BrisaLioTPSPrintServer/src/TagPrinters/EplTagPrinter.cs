@@ -595,12 +595,12 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             switch (tagConfigurationItem.OriginCorner)
             {
                 case TagOriginCorner.TopRight:
-                case TagOriginCorner.BottomLeft:
+                case TagOriginCorner.BottomRight:
                     _AppendCommand(tagTemplate, "ZT");
                     break;
 
                 case TagOriginCorner.TopLeft:
-                case TagOriginCorner.BottomRight:
+                case TagOriginCorner.BottomLeft:
                 default:
                     _AppendCommand(tagTemplate, "ZB");
                     break;

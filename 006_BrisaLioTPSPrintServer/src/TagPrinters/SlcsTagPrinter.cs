@@ -306,7 +306,7 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                 // Both of these corners print from the top. Every other corner, including unknown
                 // values, prints from the bottom.
                 case TagOriginCorner.XHighYLow:
-                case TagOriginCorner.XLowYHigh:                    
+                case TagOriginCorner.XHighYHigh:                    
                     _AppendCommand(tagTemplate, "SOT");
                     break;
                 default:
