@@ -134,6 +134,19 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
         Assert.Equal(direction, PrintPairTag(corner, price, price + "0").Groups["direction"].Value);
     }
 
+    // The second tag of a pair sits half the media width (406 dots) further across the print head,
+    // in whichever of the tag's axes runs across it under the corner's base rotation.
+    [Theory]
+    [InlineData("TopLeft", "1.02", "20,183,3", "426,183,3")]
+    [InlineData("TopRight", "2.02", "20,20,0", "426,20,0")]
+    [InlineData("BottomLeft", "3.02", "20,20,0", "426,20,0")]
+    [InlineData("BottomRight", "4.02", "20,183,3", "426,183,3")]
+    public void PrintTag_sets_the_two_tags_of_a_pair_media_side_by_side_across_the_print_head(string corner, string price, string first, string second)
+    {
+        var match = PrintPairTag(corner, price, price + "0");
+        Assert.Equal((first, second), (match.Groups["first"].Value, match.Groups["second"].Value));
+    }
+
     [Fact]
     public void PrintReceipt_prints_a_last_line_that_has_no_line_feed()
     {

@@ -633,12 +633,12 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
             Decimal yOffset = 0;
             switch (tagConfigurationItem.OriginCorner)
             {
-                case TagOriginCorner.BottomLeft:
+                case TagOriginCorner.BottomRight:
                 case TagOriginCorner.TopLeft:
                     yOffset = multiTagOffset;
                     break;
 
-                case TagOriginCorner.BottomRight:
+                case TagOriginCorner.BottomLeft:
                 case TagOriginCorner.TopRight:
                     xOffset = multiTagOffset;
                     break;

@@ -321,8 +321,9 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
         protected override bool BuildBody(TagConfigurationItem tagConfigurationItem, TagMediaConfigurationItem mediaConfigurationItem, decimal multiTagOffset, TagData tagData, MemoryStream tagTemplate, int xTweakDots, int yTweakDots, out string error)
         {
             decimal xOffset = 0, yOffset = 0;
-            // Multi-tag offsets move along x for the XHigh corners and along y for the XLow
-            // corners. An unknown corner gets no offset.
+            // Multi-tag offsets move along y for the two corners with a base rotation of 90 degrees
+            // (their y runs across the print head) and along x for the other two. An unknown
+            // corner gets no offset.
             switch (tagConfigurationItem.OriginCorner)
             {
                 case TagOriginCorner.XLowYLow:
@@ -332,10 +333,10 @@ namespace BrisaLio.TPS.PrintServer.TagPrinters
                     xOffset = multiTagOffset;
                     break;
                 case TagOriginCorner.XHighYHigh:
-                    xOffset = multiTagOffset;
+                    yOffset = multiTagOffset;
                     break;
                 case TagOriginCorner.XLowYHigh:
-                    yOffset = multiTagOffset;
+                    xOffset = multiTagOffset;
                     break;
                 default:
                     break;
