@@ -45,4 +45,29 @@ public sealed class PairingRulesTests
         // The folder's root marker, the app's own file, is no sample.
         Assert.Equal("Result: 3 file(s), PAIRED 1, NOT_FOUND 1, AMBIGUOUS 1", rules.ResultSummary);
     }
+
+    /// <summary>The window's export and import: a skip filter goes out and comes back in.</summary>
+    [Fact]
+    public void A_policy_exported_with_a_skip_filter_imports_unchanged()
+    {
+        var policy = PairingPolicyJson.Import("""
+            {"FileMask": "*.txt", "Pairing": {"version": 2, "targetAllowlist": [{"kind": "ClientIdentifier", "typeCode": "RC"}],
+              "normalization": {"mode": "trimOnlyExact"}, "resolution": {"mode": "priorityTiers"},
+              "rules": [{"ruleId": "rc", "priority": 1, "selector": {"kind": "identifierCandidate", "field": "PersonalId"}, "target": {"kind": "ClientIdentifier", "typeCode": "RC"}}]}}
+            """);
+        Assert.True(policy.IsSuccess, string.Join(" ", policy.Errors));
+        var skip = new ExternalDataPairingRuleSettings
+        {
+            RuleId = "skip-thumbs",
+            Kind = "filter",
+            When = [new ExternalDataPairingV2ConditionSettings { Selector = new ExternalDataPairingV2SelectorSettings { Kind = "filename" }, Operator = "equals", EqualsValue = "Thumbs.db" }],
+        };
+
+        var exported = PairingPolicyJson.Export(policy.Selection, policy.Pairing with { Rules = [.. policy.Pairing.Rules!, skip] });
+        var imported = PairingPolicyJson.Import(exported);
+
+        Assert.True(imported.IsSuccess, string.Join(" ", imported.Errors));
+        Assert.Equal(["rc", "skip-thumbs"], imported.Pairing.Rules!.Select(rule => rule.RuleId));
+        Assert.True(imported.Pairing.Rules![1].IsFilter);
+    }
 }

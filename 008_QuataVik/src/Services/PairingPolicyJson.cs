@@ -510,6 +510,7 @@ internal static class PairingPolicyJson
         return new ExternalDataPairingRuleSettings
         {
             RuleId = ruleId,
+            Kind = ReadOptionalString(ruleObject, "kind", ruleLabel, errors),
             Priority = priority,
             Selector = selector,
             When = conditions,
@@ -799,7 +800,7 @@ internal static class PairingPolicyJson
     ];
 
     private static readonly string[] PairingKeys = ["version", "targetAllowlist", "normalization", "resolution", "rules"];
-    private static readonly string[] RuleKeys = ["ruleId", "priority", "selector", "when", "target"];
+    private static readonly string[] RuleKeys = ["ruleId", "kind", "priority", "selector", "when", "target"];
     private static readonly string[] ConditionKeys = ["selector", "equals", "operator"];
     private static readonly string[] TargetKeys = ["kind", "typeCode"];
     private static readonly string[] AllSelectorMembers =
