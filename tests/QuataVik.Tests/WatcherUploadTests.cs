@@ -111,6 +111,26 @@ public sealed class WatcherUploadTests
         Assert.Equal("b", File.ReadAllText(Path.Combine(local, "sub", "b.txt")));
     }
 
+    /// <summary>A watcher's sync rule that sets only the latest creation date: a file created after it stays out of the bucket.</summary>
+    [Fact]
+    public async Task A_sync_rule_with_only_a_latest_creation_date_uploads_no_file_created_after_it()
+    {
+        using var s3 = LoopbackServer.Start(port => $"-m moto.server -H 127.0.0.1 -p {port}");
+        using var client = new AmazonS3Client(new BasicAWSCredentials("key", "secret"),
+            new AmazonS3Config { ServiceURL = s3.Url, ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
+        await client.PutBucketAsync("clinic");
+        var folder = Directory.CreateTempSubdirectory("quatavik-rule-").FullName;
+        File.WriteAllText(Path.Combine(folder, "today.txt"), "created today");
+        var provider = new AwsS3StorageProvider();
+        await provider.ConnectAsync(new QuataVik.Services.Storage.Abstractions.ObjectStorageConnectionOptions(s3.Url, "key", "secret", UseSsl: false));
+
+        await provider.MirrorLocalToBucketAsync(folder, "clinic", "until-yesterday", syncRules: [new ExternalDataProfileSyncRuleSettings(null!, null!, null!, null!, DateCreatedMax: DateTimeOffset.UtcNow.AddDays(-1))]);
+        await provider.MirrorLocalToBucketAsync(folder, "clinic", "until-tomorrow", syncRules: [new ExternalDataProfileSyncRuleSettings(null!, null!, null!, null!, DateCreatedMax: DateTimeOffset.UtcNow.AddDays(1))]);
+
+        var keys = (await client.ListObjectsV2Async(new ListObjectsV2Request { BucketName = "clinic" })).S3Objects?.Select(item => item.Key) ?? [];
+        Assert.Equal(["until-tomorrow/today.txt"], keys.Where(key => key.EndsWith("today.txt")));
+    }
+
     private static async Task<string> WaitForObjectAsync(IAmazonS3 client, string key, CancellationToken token)
     {
         while (true)

@@ -170,7 +170,7 @@ internal partial class AwsS3StorageProvider
     {
         if (dateCreatedMin is null)
         {
-            return true;
+            return dateCreatedMax is null || dateCreatedUtc is null || dateCreatedUtc.Value.UtcDateTime <= dateCreatedMax.Value.UtcDateTime;
         }
 
         if (dateCreatedUtc is null)
