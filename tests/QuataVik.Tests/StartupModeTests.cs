@@ -399,6 +399,30 @@ public sealed class StartupModeTests
         Assert.True(signature.CheckSignature(doctor, true));
     }
 
+    /// <summary>A signing link that names no certificate, with several in the store and no picker here, marks its own request failed.</summary>
+    [Theory]
+    [InlineData("prescription")]
+    [InlineData("epoukaz")]
+    [InlineData("epodani")]
+    public async Task A_legacy_signing_link_without_a_chosen_certificate_marks_its_request_failed(string command)
+    {
+        using var backEnd = LoopbackServer.StartBackEnd();
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+        using var first = AddToUserStore("CN=MUDr. Prvni", 30);
+        using var second = AddToUserStore("CN=MUDr. Druhy", 30);
+        var request = Guid.NewGuid();
+        (await http.PostAsync("/standin/submissions", Json(new { IdRequest = request, IdOwner = Guid.NewGuid(), DataBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes("<Predpis/>")) }))).EnsureSuccessStatusCode();
+        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SIGN_STORE\" profile=\"sign\" id=\"{request}\" location=\"CURRENT_USER\" " +
+                   "thumbprint=\"\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
+
+        await HandToDaemonAsync($"torterex:{command} " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
+        RemoveFromUserStore(first);
+        RemoveFromUserStore(second);
+
+        var submission = JsonNode.Parse(await http.GetStringAsync($"/standin/submissions/{request}"))!;
+        Assert.Equal("EXT_ERROR_CERT", (string?)submission["StatusCode"]);
+    }
+
     [Fact]
     public async Task A_pos_link_prints_the_receipt_on_the_fiscal_device_and_reports_it_done()
     {

@@ -142,8 +142,8 @@ namespace QuataVik.Legacy
 						bSuccess = false;
 
 						// readRequest may hold no id when reading failed, so this status update
-						// can carry a default id.
-						updateRequest.idRequest = readRequest.idRequest;
+						// names the link's request.
+						updateRequest.idRequest = csszepodaniProcInfo.Id;
 						updateRequest.statusCode = "EXT_ERROR_READ";
 						await mainForm.UpdateCsszRequestAsync(csszepodaniProcInfo, updateRequest);
 					}
@@ -159,9 +159,9 @@ namespace QuataVik.Legacy
 					mainForm.WriteLogItemStatus(LogFlag.Error);
 					bSuccess = false;
 
-					// readRequest has not been read yet at this point, so idRequest here is
-					// whatever the new instance holds.
-					updateRequest.idRequest = readRequest.idRequest;
+					// readRequest has not been read yet at this point, so this status update
+					// names the link's request.
+					updateRequest.idRequest = csszepodaniProcInfo.Id;
 					updateRequest.statusCode = "EXT_ERROR_CERT";
 					await mainForm.UpdateCsszRequestAsync(csszepodaniProcInfo, updateRequest);
 

@@ -161,7 +161,7 @@ namespace QuataVik.Legacy
                         _mainForm.WriteLogItemStatus(LogFlag.Error);
                         logger.Fatal("ReadData failed.");
                         bSuccess = false;
-                        epoukazUpdateReq.IdRequest = epoukazRequestItem.IdRequest;
+                        epoukazUpdateReq.IdRequest = epoukazProcInfo.Id;
                         epoukazUpdateReq.StatusCode = "EXT_ERROR_READ";
                         await _mainForm.UpdateEpoukazRequestAsync(epoukazProcInfo, epoukazUpdateReq);
                     }
@@ -174,7 +174,7 @@ namespace QuataVik.Legacy
                 _mainForm.WriteLogItemStatus(LogFlag.Error);
                 logger.Fatal("Certificate is null in ProcessEpoukaz.");
                 bSuccess = false;
-                epoukazUpdateReq.IdRequest = epoukazRequestItem.IdRequest;
+                epoukazUpdateReq.IdRequest = epoukazProcInfo.Id;
                 epoukazUpdateReq.StatusCode = "EXT_ERROR_CERT";
                 await _mainForm.UpdateEpoukazRequestAsync(epoukazProcInfo, epoukazUpdateReq);
 

@@ -198,9 +198,9 @@ namespace QuataVik.Legacy
                         logger.Fatal("ReadData failed.");
                         bSuccess = false;
 
-                        // If the read failed, IdRequest may still hold the default from a fresh
-                        // response object, so the error status may not name a real request.
-                        prescriptionUpdateReq.IdRequest = prescriptionRequestItem.IdRequest;
+                        // A failed read may leave the response without its id, so the error
+                        // status names the link's request.
+                        prescriptionUpdateReq.IdRequest = prescriptionProcInfo.Id;
                         prescriptionUpdateReq.StatusCode = "EXT_ERROR_READ";
 
                         await LegacyMainForm.UpdatePrescriptionRequestAsync(prescriptionProcInfo, prescriptionUpdateReq);
@@ -216,9 +216,8 @@ namespace QuataVik.Legacy
                     logger.Error("Certificate is null in ProcessPrescription.");
                     bSuccess = false;
 
-                    // No data was read yet, so IdRequest here is whatever a fresh
-                    // PrescriptionReadDataResponse holds.
-                    prescriptionUpdateReq.IdRequest = prescriptionRequestItem.IdRequest;
+                    // No data was read yet, so the error status names the link's request.
+                    prescriptionUpdateReq.IdRequest = prescriptionProcInfo.Id;
                     prescriptionUpdateReq.StatusCode = "EXT_ERROR_CERT";
 
                     await LegacyMainForm.UpdatePrescriptionRequestAsync(prescriptionProcInfo, prescriptionUpdateReq);
