@@ -192,9 +192,9 @@ namespace MinIOS3
                     return false;
                 }
 
-                // Both created and modified times are checked against the same created-date
-                // bounds; a null time passes the range check.
-                if (!MatchDateRange(_dateCreatedMin, _dateCreatedMax, dateModifiedUtc))
+                // The modified time stands in for the created time only when no created time is
+                // known (as for a bucket object); a null time passes the range check.
+                if (dateCreatedUtc is null && !MatchDateRange(_dateCreatedMin, _dateCreatedMax, dateModifiedUtc))
                 {
                     return false;
                 }
