@@ -90,6 +90,20 @@ public class DialogServiceTests
     }
 
     [AvaloniaFact]
+    public void TimePickerRefusesATimeBeforeTheLeastOne()
+    {
+        var result = Run(s => s.OpenTimePicker(WindowLevel.Normal, MessageType.Info, "Time", "Start at", new TimeSpan(0, 15, 0), new TimeSpan(0, 30, 0)),
+            dialog =>
+            {
+                Press(dialog, PhysicalKey.Enter);
+                Assert.True(dialog.IsVisible);
+                Press(dialog, PhysicalKey.Escape);
+            });
+
+        Assert.Equal((false, new TimeSpan(0, 30, 0)), result);
+    }
+
+    [AvaloniaFact]
     public void ConfirmAnswersYesOrNo()
     {
         Assert.True(Run(s => s.Confirm(WindowLevel.Normal, MessageType.Warning, "Remove", "Remove the device?"), d => Press(d, PhysicalKey.Enter)));

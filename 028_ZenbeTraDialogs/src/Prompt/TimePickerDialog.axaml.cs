@@ -19,7 +19,7 @@ namespace ZenbeTra.Dialogs.Prompt
         {
             // Chained after this() so the XAML is loaded first; the XAML binds the picker's
             // SelectedTime and MinTime two-way to Value and MinValue.
-            DataContext = new TimePickerDialogViewModel<TimeSpan>(level, type, title, message, options, messageSecondary, selectedTime, minTime);
+            DataContext = new TimePickerDialogViewModel<TimeSpan>(level, type, title, message, promptDialogValidationRules, options, messageSecondary, selectedTime, minTime);
         }
 
         public void InitializeComponent(bool loadXaml = true)

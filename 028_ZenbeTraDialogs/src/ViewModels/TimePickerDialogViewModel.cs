@@ -31,6 +31,7 @@ internal partial class TimePickerDialogViewModel<T> : MessageDialogViewModel
         Models.Enums.MessageType type,
         string? title,
         string? message,
+        IEnumerable<PromptDialogValidationRule<T>>? validations,
         IEnumerable<DialogOption> options,
         string? messageSecondary = null,
         T selectedTime = default!,
@@ -45,6 +46,7 @@ internal partial class TimePickerDialogViewModel<T> : MessageDialogViewModel
         MessageSecondary = messageSecondary;
         Value = selectedTime;
         MinValue = minTime;
+        _validations = validations;
     }
 
     /// <inheritdoc />
