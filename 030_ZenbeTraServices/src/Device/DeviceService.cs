@@ -715,9 +715,6 @@ namespace ZenbeTra.Services.Device
             return await Task.Run(() =>
             {
                 InParam_CHANNEL_NAME_INFO structIn = default;
-                // Each name buffer is 63 bytes. Copying a name longer than 63 characters overruns
-                // it.
-                int lenName = 63;
                 int size = Marshal.SizeOf(typeof(NET_CHANNEL_NAME_INFO));
                 nint ptrProviderOne = Marshal.AllocHGlobal(size);
                 structIn.emConfigMode = EM_CONFIG_MODE.SET;
@@ -729,12 +726,15 @@ namespace ZenbeTra.Services.Device
                 NET_CHANNEL_NAME_INFO structOne = new NET_CHANNEL_NAME_INFO();
                 // The device uses zero-based channel ids, so the one-based Id is reduced by 1.
                 structOne.nChannelID = channel.Id - 1;
-                structOne.pszDeviceChannelName = Marshal.AllocHGlobal(lenName);
-                structOne.pszChannelName = Marshal.AllocHGlobal(lenName);
                 string defaultProviderName = "channel : " + (channel.Id - 1);
+                // Each name goes over as zero-terminated UTF-8 in a buffer of its own length.
+                byte[] deviceChannelName = Encoding.UTF8.GetBytes(defaultProviderName + '\0');
+                byte[] channelName = Encoding.UTF8.GetBytes(newName + '\0');
+                structOne.pszDeviceChannelName = Marshal.AllocHGlobal(deviceChannelName.Length);
+                structOne.pszChannelName = Marshal.AllocHGlobal(channelName.Length);
 
-                Marshal.Copy(defaultProviderName.ToCharArray(), 0, structOne.pszDeviceChannelName, defaultProviderName.Length);
-                Marshal.Copy(newName.ToCharArray(), 0, structOne.pszChannelName, newName.Length);
+                Marshal.Copy(deviceChannelName, 0, structOne.pszDeviceChannelName, deviceChannelName.Length);
+                Marshal.Copy(channelName, 0, structOne.pszChannelName, channelName.Length);
                 Marshal.StructureToPtr(structOne, ptrProviderOne, false);
                 bool result = NetSDKNative.CLIENT_AudioDecPro(channel.Device.LoginId, 105, ptrProviderOne, 0, 0, 0, 3000, 0);
                 Marshal.FreeHGlobal(ptrProviderOne);
