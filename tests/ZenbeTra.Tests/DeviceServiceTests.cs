@@ -125,6 +125,21 @@ public class DeviceServiceTests : AppDataTest
     }
 
     [AvaloniaFact]
+    public async Task ConnectsAChannelsRecordingsThroughTheSdkConnect()
+    {
+        var service = Start();
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+
+        var result = await service.ConnectDeviceAsync(device.LoginId, device.Channels[0], StreamType.Main, 0, IntPtr.Zero, true);
+
+        Assert.True(result.Success);
+        Assert.NotEqual(IntPtr.Zero, result.PlayerHandle);
+        Assert.True(PlaySDKNative.Ports[result.SdkPort].Playing);
+        Stop();
+    }
+
+    [AvaloniaFact]
     public async Task DownloadsARecordingOnlyWithTheUsersBackupRight()
     {
         var service = Start();

@@ -199,7 +199,16 @@ namespace ZenbeTra.Services.Device
             var playError = 0;
             if (isRecording)
             {
-                _sdkPortsPlayback[playerHandle] = sdkPort;
+                // The channel's recordings are played over the period last asked for this login
+                // (today until now when none was).
+                var times = _playbackTimes.TryGetValue(loginId, out var t) ? t : (DateTime.Today, DateTime.Now);
+                var startTime = BuildNetSdkTime(times.Item1);
+                var endTime = BuildNetSdkTime(times.Item2);
+                playerHandle = NetSDKNative.CLIENT_PlayBackByTimeEx(loginId, channel.Index, ref startTime, ref endTime, IntPtr.Zero,
+                    IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero);
+
+                if (playerHandle == IntPtr.Zero)
+                    playError = NetSDKNative.LastErrorCode;
             }
             else
             {
@@ -245,7 +254,7 @@ namespace ZenbeTra.Services.Device
             {
                 // From here on, errors come from PlaySDK, not NetSDK.
                 result.ErrorCode = PlaySDKNative.PLAY_GetLastErrorEx();
-                NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
+                _ = isRecording ? NetSDKNative.CLIENT_StopPlayBack(playerHandle) : NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
                 return result;
             }
             var playStarted = false;
@@ -265,7 +274,7 @@ namespace ZenbeTra.Services.Device
             if (!playStarted)
             {
                 result.ErrorCode = PlaySDKNative.PLAY_GetLastErrorEx();
-                NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
+                _ = isRecording ? NetSDKNative.CLIENT_StopPlayBack(playerHandle) : NetSDKNative.CLIENT_StopRealPlayEx(playerHandle);
                 PlaySDKNative.PLAY_CloseStream(sdkPort);
                 return result;
             }
@@ -274,6 +283,8 @@ namespace ZenbeTra.Services.Device
             // entry, and a port and its handle can be looked up in either direction.
             _handlers[sdkPort] = playerHandle;
             _sdkPorts[playerHandle] = sdkPort;
+            if (isRecording)
+                _sdkPortsPlayback[playerHandle] = sdkPort;
 
             result.Success = true;
             result.SdkPort = sdkPort;
