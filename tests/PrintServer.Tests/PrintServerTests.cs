@@ -123,28 +123,18 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
     }
 
     // Corners half way round from each other (top left and bottom right, top right and bottom left)
-    // share the quarter turn of their base rotation and differ in the print direction.
+    // share the quarter turn of their base rotation and differ in the print direction. The second
+    // tag of a pair sits half the media width (406 dots) further across the print head, in whichever
+    // of the tag's axes runs across it under the corner's base rotation.
     [Theory]
-    [InlineData("TopLeft", "1.01", "B")]
-    [InlineData("TopRight", "2.01", "T")]
-    [InlineData("BottomLeft", "3.01", "B")]
-    [InlineData("BottomRight", "4.01", "T")]
-    public void PrintTag_prints_each_origin_corner_in_its_own_direction(string corner, string price, string direction)
-    {
-        Assert.Equal(direction, PrintPairTag(corner, price, price + "0").Groups["direction"].Value);
-    }
-
-    // The second tag of a pair sits half the media width (406 dots) further across the print head,
-    // in whichever of the tag's axes runs across it under the corner's base rotation.
-    [Theory]
-    [InlineData("TopLeft", "1.02", "20,183,3", "426,183,3")]
-    [InlineData("TopRight", "2.02", "20,20,0", "426,20,0")]
-    [InlineData("BottomLeft", "3.02", "20,20,0", "426,20,0")]
-    [InlineData("BottomRight", "4.02", "20,183,3", "426,183,3")]
-    public void PrintTag_sets_the_two_tags_of_a_pair_media_side_by_side_across_the_print_head(string corner, string price, string first, string second)
+    [InlineData("TopLeft", "1.01", "B", "20,183,3", "426,183,3")]
+    [InlineData("TopRight", "2.01", "T", "20,20,0", "426,20,0")]
+    [InlineData("BottomLeft", "3.01", "B", "20,20,0", "426,20,0")]
+    [InlineData("BottomRight", "4.01", "T", "20,183,3", "426,183,3")]
+    public void PrintTag_prints_each_origin_corner_in_its_own_direction_with_a_pair_side_by_side_across_the_print_head(string corner, string price, string direction, string first, string second)
     {
         var match = PrintPairTag(corner, price, price + "0");
-        Assert.Equal((first, second), (match.Groups["first"].Value, match.Groups["second"].Value));
+        Assert.Equal((direction, first, second), (match.Groups["direction"].Value, match.Groups["first"].Value, match.Groups["second"].Value));
     }
 
     [Fact]
