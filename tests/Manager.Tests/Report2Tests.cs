@@ -171,6 +171,30 @@ public sealed class Report2Tests(ServerFixture server)
     }
 
     [Fact]
+    public async Task In_Norwegian_time_billed_for_more_than_it_was_entered_at_is_written_on_under_another_word_than_a_write_off()
+    {
+        var shop = await server.Business("Norwegian write-on shop");
+        var customer = await shop.Post("/customer-form", ("Name", "Acme"));
+        var today = Manager.DateTimeWithTimeZone.Today;
+        var entry = await shop.Post("/billable-time-entry-form", ("Date", today.AddDays(-3).ToString("yyyy-MM-dd")), ("Customer", customer), ("Description", "Design"), ("Hours", "2"), ("HourlyRate", "50"));
+        var next = (await shop.Admin.PostAsync(shop.Url("/select-customer-for-sales-invoice-form"), Form(("Customer", customer)))).Headers.Location!.ToString();
+        await shop.Admin.PostAsync(next, Form(("Items", Regex.Match(await shop.Admin.GetStringAsync(next), "name=\"Items\" value=\"([^\"]+)\"").Groups[1].Value)));
+        // One hour had been worked: the invoice bills 100 for 50 of time, the other 50 are written on.
+        await shop.Post("/billable-time-entry-form?Key=" + entry, ("Hours", "1"));
+        await shop.Admin.PostAsync("/language-form", Form(("Key", Manager.Serialization.Language.ToString()), ("Value", "no")));
+        try
+        {
+            var text = Shop.Strip(await shop.Page("/summary-transactions2?To=" + today.ToString("yyyy-MM-dd") + "&Account=" + Manager.Model.ChartOfAccounts.WorkInProgress));
+            Assert.Contains("Oppskrivning", text);
+            Assert.DoesNotContain("Avrunding", text);
+        }
+        finally
+        {
+            await shop.Admin.PostAsync("/language-form", Form(("Key", Manager.Serialization.Language.ToString()), ("Value", "en-US")));
+        }
+    }
+
+    [Fact]
     public async Task The_inventory_worksheet_takes_the_part_of_the_oldest_cost_still_on_hand()
     {
         var shop = await server.Business("Part cost shop");

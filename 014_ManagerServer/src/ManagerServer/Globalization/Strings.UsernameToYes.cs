@@ -467,10 +467,6 @@ namespace ManagerServer.Globalization {
             }
         }
 
-        /// <summary>
-        /// The Norwegian entry here has the same text as the Norwegian WriteOff label, so in that
-        /// language the two labels cannot be told apart on screen.
-        /// </summary>
         internal static string WriteOn {
             get {
                 switch (LanguageInfo.Current.Name) {
@@ -484,7 +480,7 @@ namespace ManagerServer.Globalization {
                     case "id": return "Penimbulan Kredit";
                     case "is": return "Skrifa á";
                     case "nl": return "Opvoeren";
-                    case "no": return "Avrunding";
+                    case "no": return "Oppskrivning";
                     case "pt": return "Não Liquidar";
                     case "ru": return "Начисление";
                     case "sr": return "Pripis";
