@@ -32,6 +32,7 @@ internal static unsafe partial class Exports
     private const int NteFail = unchecked((int)0x80090020);
     private const int CryptENotFound = unchecked((int)0x80092004);
     private const int ScardWWrongChv = unchecked((int)0x8010006B);
+    private const int EInvalidArg = unchecked((int)0x80070057);
     private const int ErrorMoreData = 234;
     private const int ErrorNoMoreItems = 259;
 
@@ -470,11 +471,15 @@ internal static unsafe partial class Exports
                 : Fail(NteBadSignature);
         });
 
-    /// <summary>(hProv, encoding, pInfo, phKey): a public key from a native CERT_PUBLIC_KEY_INFO.</summary>
+    /// <summary>
+    /// (hProv, encoding, pInfo, phKey): a public key from a native CERT_PUBLIC_KEY_INFO. As the provider,
+    /// it refuses an encoding type without X509_ASN_ENCODING (E_INVALIDARG).
+    /// </summary>
     [UnmanagedCallersOnly]
     private static nint CryptImportPublicKeyInfo(nint a0, nint a1, nint a2, nint a3, nint a4, nint a5, nint a6, nint a7, nint a8, nint a9, nint a10, nint a11) =>
         Run(() =>
         {
+            if (((int)a1 & 0xFFFF) != 1) return Fail(EInvalidArg);
             var info = Marshal.PtrToStructure<CERT_PUBLIC_KEY_INFO>(a2);
             var parameters = Bytes(info.Algorithm.Parameters.pbData, info.Algorithm.Parameters.cbData);
             var algorithm = parameters.Length > 0

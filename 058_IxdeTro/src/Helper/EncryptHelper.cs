@@ -97,7 +97,7 @@ internal class EncryptHelper : IEncryptHelper
                     typeof(CERT_INFO)))!.SubjectPublicKeyInfo);
 
             if (!_cryptoNativeApi.CryptImportPublicKeyInfo(senderCryptoProvHandle,
-                    MsgEncodingType.PKCS_7_ASN_ENCODING,
+                    MsgEncodingType.PKCS_7_OR_X509_ASN_ENCODING,
                     pubKeyInfo.DangerousGetHandle(),
                     ref recipientCertKeyHandle))
             {

@@ -123,7 +123,7 @@ namespace IxdeTro.CryptoProviders.CryptOperations
                     using (publicLocalPointer)
                     {
                         if (!_cryptoNativeApi.CryptImportPublicKeyInfo(hProv,
-                                MsgEncodingType.PKCS_7_ASN_ENCODING,
+                                MsgEncodingType.PKCS_7_OR_X509_ASN_ENCODING,
                                 publicLocalPointer.DangerousGetHandle(), ref publicKeyHandle))
                             throw new IxdeTroException(ErrorCodes.DecryptError,
                                     "Не удалось импортировать открытый ключ получателя",
