@@ -287,6 +287,39 @@ public class AgentJobsTests
         Assert.Equal(2, most);
     }
 
+    [Fact]
+    public async Task Queue_worker_ends_while_no_handler_is_attached_and_the_next_addition_hands_on_what_waited()
+    {
+        var config = new TA.Services.Queue.QueueHandlerConfig(new ConfigurationBuilder().Build());
+        using var queue = new TA.Services.Queue.QueueHandler<int>(NullLogger<TA.Services.Queue.QueueHandler<int>>.Instance, config, "Upload");
+        var worker = queue.GetType().GetField("_handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+
+        queue.AddToQueue(1);
+        for (int i = 0; i < 50 && worker.GetValue(queue) != null; i++) await Task.Delay(20);
+        Assert.Null(worker.GetValue(queue));
+
+        var handled = new System.Collections.Concurrent.ConcurrentBag<int>();
+        queue.HandleElement += item => { handled.Add(item); return Task.CompletedTask; };
+        queue.AddToQueue(2);
+        for (int i = 0; i < 50 && handled.Count < 2; i++) await Task.Delay(20);
+        Assert.Equal(new[] { 1, 2 }, handled.Order());
+    }
+
+    [Fact]
+    public async Task Queue_worker_hands_on_nothing_more_once_CancelHandling_is_called_while_it_runs()
+    {
+        var config = new CancelOnFirstLimitRead();
+        using var queue = new TA.Services.Queue.QueueHandler<int>(NullLogger<TA.Services.Queue.QueueHandler<int>>.Instance, config, "Upload");
+        var handled = new System.Collections.Concurrent.ConcurrentBag<int>();
+        queue.HandleElement += item => { handled.Add(item); return Task.CompletedTask; };
+        // The worker reads the limit after its cancellation check and before it hands the item on.
+        config.OnRead = queue.CancelHandling;
+
+        queue.AddToQueue(1);
+        await Task.Delay(300);
+        Assert.Empty(handled);
+    }
+
     private static string? MinLevelInFile(string path) =>
         XDocument.Load(path).Descendants(XName.Get("logger", "http://www.nlog-project.org/schemas/NLog.xsd")).Single().Attribute("minlevel")?.Value;
 }

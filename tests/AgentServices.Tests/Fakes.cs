@@ -160,3 +160,10 @@ public sealed class CryptoSettings : IxdeTro.Interface.Base.ICrossCryptoSettings
     public bool? DisableCheckPrivateKeyDateValidity => true;
     public IxdeTro.Interface.Base.IProxySettings ProxySettings => null;
 }
+
+/// <summary>A queue limit of 1 whose first read runs OnRead, e.g. a CancelHandling call while the worker runs.</summary>
+public sealed class CancelOnFirstLimitRead : TA.Services.Interfaces.Queue.IQueueHandlerConfig
+{
+    public Action? OnRead;
+    public int TasksCountLimit { get { Interlocked.Exchange(ref OnRead, null)?.Invoke(); return 1; } }
+}

@@ -41,7 +41,11 @@ namespace TA.Services.Queue
                 // The lock keeps two concurrent callers from both starting a worker; a new one
                 // starts only when none exists or the previous one has finished.
                 if (_handler == null || _handler.IsCompleted)
-                    _handler = Task.Run(Handle, _ctSource.Token);
+                {
+                    // The worker keeps this token: CancelHandling swaps the source, and Dispose disposes it.
+                    var token = _ctSource.Token;
+                    _handler = Task.Run(() => Handle(token), token);
+                }
             }
         }
 
@@ -56,21 +60,22 @@ namespace TA.Services.Queue
         }
 
         /// <summary>
-        /// Runs until the queue is empty or cancellation is requested.
+        /// Runs until the queue is empty, no HandleElement subscriber is attached, or the token
+        /// that CancelHandling cancels is cancelled; items left queued wait for the next AddToQueue.
         /// </summary>
-        private void Handle()
+        private void Handle(CancellationToken token)
         {
             _logger.LogInformation("Начата обработка очереди: [" + Name + "]");
-            while (!_ctSource.Token.IsCancellationRequested)
+            while (!token.IsCancellationRequested)
             {
-                if (_queue.IsEmpty)
+                if (_queue.IsEmpty || HandleElement == null)
                 {
                     // An item added after the check above finds this worker not yet completed and
                     // starts none, so the check is made again under the lock; a worker that ends
                     // clears itself there, and the next AddToQueue starts a new one.
                     lock (_locker)
                     {
-                        if (!_queue.IsEmpty)
+                        if (!_queue.IsEmpty && HandleElement != null)
                             continue;
                         _handler = null;
                     }
@@ -79,13 +84,13 @@ namespace TA.Services.Queue
                 _taskList.RemoveAll(x => x.IsCompleted);
                 // Free handler slots, e.g. a limit of 4 with 3 unfinished tasks leaves 1.
                 var freeSlots = _config.TasksCountLimit - _taskList.Count;
-                while (freeSlots > 0 && _queue.Count > 0)
+                while (freeSlots > 0 && _queue.Count > 0 && HandleElement != null)
                 {
                     if (HandleElement != null && _queue.TryDequeue(out var handledObj))
                     {
                         // If the token is already cancelled when this is scheduled, the handler is
                         // not invoked.
-                        var task = Task.Run(async () => await HandleElement(handledObj), _ctSource.Token);
+                        var task = Task.Run(async () => await HandleElement(handledObj), token);
                         _taskList.Add(task);
                         --freeSlots;
                     }
@@ -94,7 +99,7 @@ namespace TA.Services.Queue
                 {
                     // Throws OperationCanceledException when the token is cancelled while waiting,
                     // which ends the worker.
-                    Task.WaitAny(_taskList.ToArray(), _ctSource.Token); // ждём любой поток, задача которого завершится на данной итерации.
+                    Task.WaitAny(_taskList.ToArray(), token); // ждём любой поток, задача которого завершится на данной итерации.
                 }
             }
         }
