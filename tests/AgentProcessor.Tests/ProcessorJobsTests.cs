@@ -543,6 +543,35 @@ public class ProcessorJobsTests : IClassFixture<ProcessorJobsTests.Agent>
         Assert.Equal(Thumbprint(), signers.GetProperty("certificates")[0].GetProperty("thumb").GetString());
     }
 
+    /// <summary>
+    /// Raw content (a package signed from a download): the handler frees the output stream it made, a temporary
+    /// file here, and leaves the caller's stream open for the next certificate.
+    /// </summary>
+    [Fact]
+    public async Task SignXmlAndMrSignAttach_OnRawContent_FreeTheirOutputAndKeepTheCallersStream()
+    {
+        var temp = Directory.CreateTempSubdirectory("sign-raw").FullName;
+        using var provider = _agent.Build(_agent.Host);
+        var config = (Telbenix.Optimization.Config)provider.GetRequiredService<Telbenix.Optimization.Abstractions.IConfig>();
+        config.MaxFileSizeInMemory = 0;
+        config.TempFolderPath = temp;
+        using var scope = provider.CreateScope();
+        var support = scope.ServiceProvider.GetRequiredService<IProcessorSupport>();
+        var raw = new AdditionalRequestParams { OperateLikeBase64 = false };
+        var content = new MemoryStream(Encoding.UTF8.GetBytes("<Document><Data>payment</Data></Document>"));
+
+        var xml = await ((IProcessHandler<Processor.Interfaces.DTO.Sign.SignXml.InputDto, Processor.Interfaces.DTO.Sign.SignXml.OutputDto>)
+            support.GetProcessorHandler("SignXml").Handler).Handler(new() { MethodName = "SignXml", ContentB64 = content, CertThumb = Thumbprint() }, raw);
+        xml.Dispose();
+        var attach = await ((IProcessHandler<Processor.Interfaces.DTO.Sign.MrSignAttach.InputDto, Processor.Interfaces.DTO.Sign.MrSignAttach.OutputDto>)
+            support.GetProcessorHandler("MrSignAttach").Handler).Handler(new() { MethodName = "MrSignAttach", Content = content, CertThumb = Thumbprint() }, raw);
+        attach.Dispose();
+
+        Assert.True(content.CanRead);
+        Assert.Empty(Directory.GetFiles(temp));
+        Directory.Delete(temp);
+    }
+
     [Fact]
     public async Task MrEncrypt_ThenGetRecipientInfo_NamesTheRecipient()
     {

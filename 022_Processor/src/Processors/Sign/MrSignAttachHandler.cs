@@ -80,12 +80,12 @@ internal class MrSignAttachHandler : ProcessHandlerBase<InputDto, OutputDto>
         }
         finally
         {
-            // Streams are disposed only in Base64 mode, where this handler created the input copy.
+            // The input is disposed only in Base64 mode, where this handler created the input copy.
             if (additionalParams.OperateLikeBase64)
             {
                 await inputContent.DisposeAsync();
-                await signedContent.DisposeAsync();
             }
+            await signedContent.DisposeAsync();
         }
     }
 

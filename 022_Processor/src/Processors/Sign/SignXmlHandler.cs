@@ -57,7 +57,7 @@ namespace Processor.Processors.Sign
             }
 
             // If OperateLikeBase64 is false, the caller's stream is signed as it is, and the
-            // finally block leaves both streams open.
+            // finally block leaves it open.
             var inputContent = additionalParams.OperateLikeBase64 ? await _base64Converter.Decode(input.ContentB64) : input.ContentB64;
             var signedContent = _streamHandler.CreateStream(input.ContentB64.Length);
             try
@@ -94,8 +94,8 @@ namespace Processor.Processors.Sign
                 if (additionalParams.OperateLikeBase64)
                 {
                     await inputContent.DisposeAsync();
-                    await signedContent.DisposeAsync();
                 } 
+                await signedContent.DisposeAsync();
             }
         }
     }
