@@ -76,6 +76,12 @@ namespace TA.DB.Migrations
                         .HasColumnType("TEXT")
                         .HasColumnName("osAbonentId");
 
+                    b.Property<string>("SearchString")
+                        .IsRequired()
+                        .HasMaxLength(512)
+                        .HasColumnType("TEXT")
+                        .HasColumnName("searchString");
+
                     b.Property<string>("ShortName")
                         .IsRequired()
                         .HasMaxLength(256)
@@ -86,7 +92,7 @@ namespace TA.DB.Migrations
 
                     b.HasIndex("OsAbonentId");
 
-                    b.HasIndex("Inn", "ShortName");
+                    b.HasIndex("SearchString");
 
                     b.ToTable("org", (string)null);
                 });
