@@ -1,6 +1,6 @@
 // Stand-in for Dahua.PlaySDK (continued): engine, sound, speed, direction, picture colour,
-// display region and recording-to-file calls on the ports; each is kept on the port so a caller
-// can read it back. Nothing is decoded or drawn.
+// display region and recording-to-file calls on the ports; each is kept on the port (the sound
+// played alone as SoundPort) so a caller can read it back. Nothing is decoded or drawn.
 using System.Runtime.InteropServices;
 using Dahua.NetSDK;
 
@@ -84,7 +84,21 @@ public static partial class PlaySDKNative
 
     public static void PLAY_SetPrintLogLevel(LOG_LEVEL level) { }
 
-    public static bool PLAY_PlaySound(int nPort) => SetSound(nPort, true);
+    /// <summary>The port whose sound plays alone (PLAY_PlaySound, until PLAY_StopSound), 0 for none.</summary>
+    public static int SoundPort { get; private set; }
+
+    public static bool PLAY_PlaySound(int nPort)
+    {
+        if (Get(nPort) == null) return false;
+        SoundPort = nPort;
+        return true;
+    }
+
+    public static bool PLAY_StopSound()
+    {
+        SoundPort = 0;
+        return true;
+    }
 
     public static bool PLAY_PlaySoundShare(int nPort) => SetSound(nPort, true);
 

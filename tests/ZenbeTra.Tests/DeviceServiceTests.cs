@@ -227,6 +227,29 @@ public class DeviceServiceTests : AppDataTest
     }
 
     [AvaloniaFact]
+    public async Task TalkThatTheDeviceRefusesIsAFailure()
+    {
+        var (service, device, live) = await PlayLive();
+        _camera.Dispose();
+        Assert.False((await service.StartBidirectional(device.Channels[1])).Success);
+        Assert.False(device.Channels[1].IsPlayingBidirectional);
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task StoppingAudioStopsBothSoundsItStarted()
+    {
+        var (service, device, live) = await PlayLive();
+        var port = live.CurrentConnection.SDKPort;
+        Assert.True(service.StartAudio(port));
+        Assert.Equal(port, PlaySDKNative.SoundPort);
+        Assert.True(service.StopAudio(port));
+        Assert.False(PlaySDKNative.Ports[port].Sound);
+        Assert.Equal(0, PlaySDKNative.SoundPort);
+        Stop();
+    }
+
+    [AvaloniaFact]
     public async Task RecordsALiveChannelToAFileUntilStopped()
     {
         var (service, device, live) = await PlayLive();
@@ -270,6 +293,10 @@ public class DeviceServiceTests : AppDataTest
         await service.StartFisheyeAsync(port, FisheyeVisualization.OriginalWithThreeSecondaries, FisheyePosition.Ceiling);
         Assert.True(live.CurrentVisualization.IsFisheyeActive);
         Assert.Equal(FisheyeVisualization.OriginalWithThreeSecondaries, live.CurrentVisualization.FisheyeVisualization);
+        // A wall view is not one of a ceiling mount's views: the original picture is shown instead.
+        await service.StartFisheyeAsync(port, FisheyeVisualization.Wall2C, FisheyePosition.Ceiling);
+        Assert.Equal(FisheyeVisualization.Original, live.CurrentVisualization.FisheyeVisualization);
+        await service.StartFisheyeAsync(port, FisheyeVisualization.OriginalWithThreeSecondaries, FisheyePosition.Ceiling);
 
         // A drag in the lower right window (not the main one) rotates it: move mode, then the rotation.
         service.MoveFisheye(IntPtr.Zero, new EptzCommandParameter { InitialX = 0.75, InitialY = 0.75, DeltaX = 4, DeltaY = 3 }, port);

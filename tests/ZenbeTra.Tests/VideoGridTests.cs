@@ -63,6 +63,27 @@ public class VideoGridTests : AppDataTest
         Dispatcher.UIThread.RunJobs();
         Assert.Equal(9, window.Grid.Items.Children.OfType<VideoGridItem>().Count());
         Assert.Equal(9, window.Grid.Overlay.GetVisualDescendants().OfType<OverlayItem>().Count(o => o.IsVisible));
+
+        // Eight by two: eight columns over two rows, the last tile at row 1, column 7.
+        window.Grid.SetLayout(VideoLayout.Grid8X2, ViewType.Live);
+        Dispatcher.UIThread.RunJobs();
+        var last = window.Grid.Items.Children.OfType<VideoGridItem>().Single(t => t.Index == 15);
+        Assert.Equal((8, 2), (window.Grid.ColumnDefinitions.Count, window.Grid.RowDefinitions.Count));
+        Assert.Equal((1, 7), (Grid.GetRow(last), Grid.GetColumn(last)));
+        Assert.Equal(16, window.Grid.Overlay.GetVisualDescendants().OfType<OverlayItem>().Count(o => o.IsVisible));
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task TheNativeRatioSizesTheVideoToTheRatioTheStreamReported()
+    {
+        var window = await OpenViewer();
+        var tile = window.Tiles[0];
+        tile.CurrentVisualization.NativeAspectRatio = 2.0;
+        tile.AspectRatio = AspectRatio.Native;
+        Dispatcher.UIThread.RunJobs();
+        var video = tile.Children.OfType<Grid>().First();
+        Assert.Equal(2.0, video.ColumnDefinitions[1].Width.Value / video.RowDefinitions[1].Height.Value, 3);
         window.Close();
     }
 }

@@ -206,10 +206,10 @@ public partial class DeviceService : IDeviceService
         if (position == FisheyePosition.FisheyeWall && !visualization.ToString().ToLower().Contains("wall"))
             visualization = FisheyeVisualization.FisheyeWall1O;
 
-        // Ceiling and ground mounts reject wall views and set FisheyeWall1O instead.
+        // Ceiling and ground mounts reject wall views and set Original instead.
         if ((position == FisheyePosition.FisheyeCeiling || position == FisheyePosition.FisheyeGround) &&
             visualization.ToString().ToLower().Contains("wall"))
-            visualization = FisheyeVisualization.FisheyeWall1O;
+            visualization = FisheyeVisualization.Original;
 
         DispatcherPriority DispatcherPriority = DispatcherPriority.Render;
 

@@ -315,10 +315,10 @@ namespace ZenbeTra.Services.Device
             }
             if (position == FisheyePosition.Ceiling || position == FisheyePosition.Floor)
             {
-                // Ceiling and floor mounts given a wall-named mode are set to Wall2C as well.
+                // Ceiling and floor mounts given a wall-named mode are set to Original.
                 if (visualization.ToString().ToLower().Contains("wall"))
                 {
-                    visualization = FisheyeVisualization.Wall2C;
+                    visualization = FisheyeVisualization.Original;
                 }
             }
             var isValid = false;

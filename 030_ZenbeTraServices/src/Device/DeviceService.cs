@@ -120,9 +120,10 @@ namespace ZenbeTra.Services.Device
         {
             // A port of 0 is rejected before any SDK call.
             if (sdkPort == 0) return false;
-            // Shared sound is stopped first. The result of this stop is what the method returns,
-            // even when later steps do nothing.
-            bool stopped = PlaySDKNative.PLAY_StopSoundShare(sdkPort);
+            // Shared sound and the sound StartAudio played alone are both stopped, as the '&'
+            // runs both calls. The method returns true only if both stopped, even when later
+            // steps do nothing.
+            bool stopped = PlaySDKNative.PLAY_StopSoundShare(sdkPort) & PlaySDKNative.PLAY_StopSound();
             bool isNoiseReduction = false;
             var channel = _connectedChannels.FirstOrDefault(c => c.ConnectedPorts.Contains(sdkPort));
             var component = _componentService.GetComponentForPort(sdkPort);
@@ -272,9 +273,10 @@ namespace ZenbeTra.Services.Device
             if (channelTalkParam != IntPtr.Zero) Marshal.FreeHGlobal(channelTalkParam);
             if (broadcastTalkParam != IntPtr.Zero) Marshal.FreeHGlobal(broadcastTalkParam);
             if (channelIndexBuffer != IntPtr.Zero) Marshal.FreeHGlobal(channelIndexBuffer);
-            // The handle is stored on the component even when it is zero, and the method then
-            // reports success.
+            // The handle is stored on the component even when it is zero; a zero handle means the
+            // device refused the talk, which is reported as a failure.
             component.BidirectionalHandle = Instance;
+            if (Instance == IntPtr.Zero) return Result.Fail("Start Talk failed");
             Log.Info($"Bidirectional successfully , Talk handle {Instance}");
             return Result.Ok("Bidirectional audio successfully started.");
         }

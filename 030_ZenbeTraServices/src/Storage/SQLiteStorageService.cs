@@ -25,7 +25,7 @@ public class SQLiteStorageService : IStorageService
     /// Static, so GetDefaultUser and GetUserByEmail wait on the same lock across every instance of
     /// this service.
     /// </summary>
-    private static readonly Mutex mut = new Mutex();
+    private static readonly SemaphoreSlim mut = new SemaphoreSlim(1, 1);
     public ZenbeTraDbContext _context;
 
     /// <summary>
@@ -275,7 +275,7 @@ public class SQLiteStorageService : IStorageService
     public async Task<User> GetDefaultUser()
     {
         // The lock covers the query and the channel sort.
-        mut.WaitOne();
+        await mut.WaitAsync();
         User user = await _context.Users
          .Include(u => u.Credentials)
         .Include(u => u.Settings)
@@ -285,13 +285,13 @@ public class SQLiteStorageService : IStorageService
         .ThenInclude(u => u.Items)
         .FirstAsync(u => u.Type == UserType.Local && u.Id == 1);
         user.Devices.ForEach(d => d.Channels = new ObservableCollection<Channel>(d.Channels.OrderBy(c => c.Index)));
-        mut.ReleaseMutex();
+        mut.Release();
         return user;
     }
 
     public async Task<User> GetUserByEmail(string email)
     {
-        mut.WaitOne();
+        await mut.WaitAsync();
         User user = await _context.Users
                    .Include(u => u.Credentials)
                    .Include(u => u.Settings)
@@ -302,7 +302,7 @@ public class SQLiteStorageService : IStorageService
         {
             user.Devices.ForEach(d => d.Channels = new ObservableCollection<Channel>(d.Channels.OrderBy(c => c.Index)));
         }
-        mut.ReleaseMutex();
+        mut.Release();
         return user;
     }
 

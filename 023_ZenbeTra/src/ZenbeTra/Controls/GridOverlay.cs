@@ -34,6 +34,7 @@ public class GridOverlay : Panel, IGridHandler, IMessageReceiver
     private readonly Grid _content;
     private readonly Grid _overlay;
     private int _size;
+    private int _rows;
     private Window _window;
     private Popup _parent;
     private OverlayItem _selected;
@@ -296,27 +297,31 @@ public class GridOverlay : Panel, IGridHandler, IMessageReceiver
             case VideoLayout.Grid4X4:
             case VideoLayout.Grid6X6:
             case VideoLayout.Grid8X8:
-            case VideoLayout.Grid8X2:
                 // The enum's numeric value is used as both the row and the column count.
-                _size = (int)layout;
+                _size = _rows = (int)layout;
+                break;
+            case VideoLayout.Grid8X2:
+                // Eight columns over two rows.
+                _size = 8;
+                _rows = 2;
                 break;
             default:
                 throw new NotSupportedException("This layout is not supported yet.");
         }
 
-        _content.Split(_size);
+        _content.Split(_size, _rows);
         Grid.SetColumnSpan(_overlay, _size);
-        Grid.SetRowSpan(_overlay, _size);
+        Grid.SetRowSpan(_overlay, _rows);
 
-        SetupComponents(_size * _size);
+        SetupComponents(_size * _rows);
 
         // Panels are laid out row-major by Index: index = row * _size + column, so in a 3 by 3
-        // layout index 5 lands at row 1, column 2. This needs at least _size * _size panels, so
+        // layout index 5 lands at row 1, column 2. This needs at least _size * _rows panels, so
         // the grid must already hold that many VideoGridItem children or the array access throws.
         var panelsArr = _panels.OrderBy(p => p.Index).ToArray();
         var margin = new Thickness(1, 0, 2, 2);
 
-        for (int i = 0; i < _size; i++)
+        for (int i = 0; i < _rows; i++)
         {
             var rowStart = i * _size;
 
@@ -629,7 +634,7 @@ public class GridOverlay : Panel, IGridHandler, IMessageReceiver
             _content.Children.Add(_toastOverlay);
 
         // The toast layer spans the whole grid, like the busy shade.
-        Grid.SetRowSpan(_toastOverlay, _size);
+        Grid.SetRowSpan(_toastOverlay, _rows);
         Grid.SetColumnSpan(_toastOverlay, _size);
     }
 

@@ -53,20 +53,21 @@ public class VideoGrid : Grid
         Children.Add(Overlay);
     }
 
-    /// <summary>Fills the grid with size × size tiles of the given view type.</summary>
+    /// <summary>Fills the grid with size × size tiles of the given view type (eight by two for Grid8X2).</summary>
     public void SetLayout(VideoLayout layout, ViewType type)
     {
-        var size = (int)layout;
+        var size = layout == VideoLayout.Grid8X2 ? 8 : (int)layout;
+        var rows = layout == VideoLayout.Grid8X2 ? 2 : size;
         Children.RemoveAll(Children.OfType<VideoGridItem>().ToList());
-        this.Split(size);
-        for (var i = 0; i < size * size; i++)
+        this.Split(size, rows);
+        for (var i = 0; i < size * rows; i++)
         {
             var tile = new VideoGridItem(i, type);
             SetRow(tile, i / size);
             SetColumn(tile, i % size);
             Children.Insert(i, tile);
         }
-        SetRowSpan(Overlay, size);
+        SetRowSpan(Overlay, rows);
         SetColumnSpan(Overlay, size);
         Overlay.UpdateSize(layout);
     }

@@ -532,8 +532,6 @@ public partial class VideoGridItem : DockPanel, IVideoGridItem
             }
             else
             {
-                // The native ratio is overwritten with a fixed value before it is used.
-                CurrentVisualization.NativeAspectRatio = 1.4666;
                 width = Math.Min(Bounds.Width, CurrentVisualization.NativeAspectRatio.GetWidthForRatio(Bounds.Height));
                 height = Math.Min(Bounds.Height, CurrentVisualization.NativeAspectRatio.GetHeightForRatio(Bounds.Width));
             }
