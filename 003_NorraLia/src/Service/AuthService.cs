@@ -117,10 +117,9 @@ namespace NorraLia.Service
                     Content = new StringContent(body, Encoding.UTF8, "application/json"),
                 };
 
-                var result = await client.SendAsync(request);
-
                 try
                 {
+                    var result = await client.SendAsync(request);
                     switch (result.StatusCode)
                     {
                         case HttpStatusCode.OK:
