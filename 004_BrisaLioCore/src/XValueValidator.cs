@@ -149,9 +149,8 @@ namespace BrisaLio.Core
         private static object _ConvertFromString<T>(string stringValue)
             where T: struct, IConvertible
         {
-            // The switch matches on the short type name only. An unsupported T returns
-            // XValueDataType.Undefined, and the cast in the caller then throws
-            // InvalidCastException.
+            // The switch matches on the short type name only. Any other T (a date, an enum) is
+            // converted by its own type, so the cast in the caller holds.
             switch (typeof(T).Name)
             {
                 case nameof(Boolean):
@@ -179,7 +178,7 @@ namespace BrisaLio.Core
                 case nameof(Decimal):
                     return Convert.ToDecimal(stringValue);
                 default:
-                    return XValueDataType.Undefined;
+                    return typeof(T).IsEnum ? Enum.Parse(typeof(T), stringValue) : Convert.ChangeType(stringValue, typeof(T));
             }
         }
 

@@ -133,6 +133,15 @@ public class ConfigurationParserTests : IDisposable
         Assert.Equal(new[] { "Tag 2x1", "Tag 4x2" }, XConfiguration.GetSection<TagMediaConfigurationItem>(_name, "TagMedia").Keys.OrderBy(k => k));
     }
 
+    [Fact]
+    public void Convert_and_validate_give_a_date_or_an_enum_the_switch_does_not_list()
+    {
+        Assert.True(BrisaLio.Core.XValueValidator.ConvertThenValidate("", "2026-12-05", out DateTime date, out _));
+        Assert.Equal(new DateTime(2026, 12, 5), date);
+        Assert.True(BrisaLio.Core.XValueValidator.ValidateThenConvert("", "inches", out Units units, out _));
+        Assert.Equal(Units.inches, units);
+    }
+
     public void Dispose()
     {
         if (XConfiguration.IsLoaded(_name))
