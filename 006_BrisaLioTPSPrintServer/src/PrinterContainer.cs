@@ -427,9 +427,12 @@ namespace BrisaLio.TPS.PrintServer
         if (_internalPrinterStatus == value)
           return;
 
-        // An OK level is accepted only while the printer is Offline. Otherwise OK updates are
-        // ignored, so listeners mostly see changes to non-OK levels.
-        if (value.Level == InternalPrinterStatus.StatusLevel.OK && _status != PrinterStatus.Offline)
+        // An OK level is accepted while the printer is Offline or the status it replaces is a
+        // Waiting or Error level. Otherwise OK updates are ignored, so listeners mostly see
+        // changes to non-OK levels and the OK that clears one.
+        if (value.Level == InternalPrinterStatus.StatusLevel.OK && _status != PrinterStatus.Offline
+          && _internalPrinterStatus.Level != InternalPrinterStatus.StatusLevel.Waiting
+          && _internalPrinterStatus.Level != InternalPrinterStatus.StatusLevel.Error)
         {
           return;
         }

@@ -235,6 +235,25 @@ public class PrintServerTests : IClassFixture<PrintServerFixture>
     }
 
     [Fact]
+    public void A_ready_status_read_after_an_error_reaches_the_listeners()
+    {
+        // A tag printer's container as the server makes it; its reader thread sets these two as a status read does.
+        var type = typeof(BrisaLio.TPS.PrintServer.PrintServer).Assembly.GetType("BrisaLio.TPS.PrintServer.TagPrinterContainer")!;
+        using var container = (IDisposable)Activator.CreateInstance(type, new object[] { null, null })!;
+        var heard = new List<InternalPrinterStatus>();
+        type.GetEvent("OnInternalPrinterStatusChanged")!.AddEventHandler(container,
+            new EventHandler<BrisaLio.TPS.PrintServer.InternalPrinterStatusChangedEventArgs>((s, e) => heard.Add(e.InternalStatus)));
+        type.GetProperty("PrinterStatus")!.SetValue(container, PrinterStatus.Ready);
+
+        var internalStatus = type.GetProperty("InternalPrinterStatus")!;
+        internalStatus.SetValue(container, new InternalPrinterStatus() + InternalPrinterStatus.StatusType.HeadUp);
+        internalStatus.SetValue(container, new InternalPrinterStatus() + InternalPrinterStatus.StatusType.Ready);
+
+        Assert.Equal(new[] { InternalPrinterStatus.StatusLevel.Error, InternalPrinterStatus.StatusLevel.OK }, heard.Select(h => h.Level));
+        Assert.Equal(InternalPrinterStatus.StatusLevel.OK, ((InternalPrinterStatus)internalStatus.GetValue(container)!).Level);
+    }
+
+    [Fact]
     public void GetUnconfiguredUsbPrinters_lists_no_printer_on_a_machine_without_one()
     {
         PrintServerErrors errors = null;
