@@ -1,6 +1,7 @@
 using System.Text;
 using Eto.Forms;
 using NorraLia.Components;
+using NorraLia.Components.ConsignorAccountPanelComponents;
 using NorraLia.Domain;
 using NorraLia.Service;
 using static NorraLia.Tests.NorraLiaFixture;
@@ -39,6 +40,47 @@ public class NorraLiaTests
         Assert.True(File.Exists(Path.Combine(ConfigurationService.configSaveParentFolder, "Configuration", "TPS.config")));
         Assert.Contains("CAPrinter", PrintService.Instance.PrintServer.TagPrinterNames);
         Assert.NotNull(PrintService.Instance.ConfiguredPrinter);
+    }
+
+    [Fact]
+    public async Task Authenticate_answers_a_failure_when_the_service_is_unreachable()
+    {
+        string url = Environment.GetEnvironmentVariable("NORRALIA_SERVICE_URL");
+        Environment.SetEnvironmentVariable("NORRALIA_SERVICE_URL", "http://127.0.0.1:53499");
+        try
+        {
+            var result = await AuthService.Authenticate(new AuthService.ConsignorChallenge { consignorId = "42", time = "1", challenge = "c", Password = "secret" });
+            Assert.False(result.Success);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("NORRALIA_SERVICE_URL", url);
+        }
+    }
+
+    /// <summary>As a grid's platform does: creates a cell's control for one row, then configures it for another.</summary>
+    private static Control ReuseCell(CustomCell cell, object createdFor, object configuredFor)
+    {
+        var callback = (CustomCell.ICallback)((Eto.ICallbackSource)cell).Callback;
+        var control = callback.OnCreateCell(cell, new CellEventArgs(0, createdFor, CellStates.None));
+        callback.OnConfigureCell(cell, new CellEventArgs(1, configuredFor, CellStates.None), control);
+        return control;
+    }
+
+    [Fact]
+    public void A_reused_grid_cell_shows_the_row_it_is_configured_for()
+    {
+        var first = new InventoryPrintItem { SKU = "10042" };
+        var second = new InventoryPrintItem { SKU = "10043", Quantity = 3 };
+        Assert.Equal("10043", ((PaddedTextCellControl)ReuseCell(new PaddedTextCell("SKU"), null, second)).Label.Text);
+        var quantity = (PaddedTextCellControl)ReuseCell(new PaddedTextCell("Quantity"), first, second);
+        first.Quantity = 5;
+        Assert.Equal("3", quantity.Label.Text);
+
+        var add = new ConsignorAccountPanel.ConsignorAccountTreeItem(new ConsignorAccount()) { CreateNewConsignor = true };
+        var account = new ConsignorAccountPanel.ConsignorAccountTreeItem(new ConsignorAccount { AssignedId = "C100", Store = "Main Street" });
+        var accountCell = (ConsignorAccountCellControl)ReuseCell(new ConsignorAccountCell(), add, account);
+        Assert.Equal(("C100", "Main Street"), (accountCell.ConsignorId.Text, accountCell.Store.Text));
     }
 
     [Fact]

@@ -20,6 +20,8 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
 
     protected override void OnConfigureCell(CellEventArgs cellArgs, Control control) {
       var cellControl = control as ConsignorAccountCellControl;
+      // The control may have been made for another row, so it takes this row's entry.
+      cellControl.SetItem(cellArgs.Item as ConsignorAccountPanel.ConsignorAccountTreeItem);
       // A light cell text colour (lightness over 0.5) is taken to mean the row is selected and
       // highlighted.
       var isSelected = cellArgs.CellTextColor.ToHSL().L > .5;

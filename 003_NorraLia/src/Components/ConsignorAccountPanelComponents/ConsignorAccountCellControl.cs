@@ -7,12 +7,14 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
   class ConsignorAccountCellControl : Panel {
 
     public Label Store, ConsignorId, Selected;
+    public ImageView Icon;
 
     public ConsignorAccountCellControl(ConsignorAccountPanel.ConsignorAccountTreeItem item) {
       // Store name sits in a small bold font above the consignor id.
-      Store = new Label { Text = item.ConsignorAccount.Store, Font = new Font(SystemFont.Bold, 8) };
-      ConsignorId = new Label { Text = item.Text, Height = 24 };
+      Store = new Label { Font = new Font(SystemFont.Bold, 8) };
+      ConsignorId = new Label { Height = 24 };
       Selected = new Label { Text = "" };
+      Icon = new ImageView() { Width = 32 };
 
       Width = 160;
 
@@ -21,12 +23,7 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
       layout.Rows.Add(
         new TableRow(""){
           Cells = {
-            new ImageView(){ 
-              // The add icon marks the entry for creating a new consignor; every other row shows
-              // the inventory icon.
-              Width = 32, 
-              Image = (item.CreateNewConsignor) ? HardwareIcons.AddAccount : HardwareIcons.Inventory 
-            },
+            Icon,
             new StackLayout(){ 
               Padding = new Padding(0,5,0,0),
               Items = { 
@@ -37,6 +34,19 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
           }
       });
       Content = layout;
+      SetItem(item);
+    }
+
+    /// <summary>
+    /// Shows the given entry; the grid reuses a cell control for other rows. No entry (a row not
+    /// yet known) shows empty labels.
+    /// </summary>
+    public void SetItem(ConsignorAccountPanel.ConsignorAccountTreeItem item) {
+      Store.Text = item?.ConsignorAccount.Store;
+      ConsignorId.Text = item?.Text;
+      // The add icon marks the entry for creating a new consignor; every other row shows the
+      // inventory icon.
+      Icon.Image = (item?.CreateNewConsignor == true) ? HardwareIcons.AddAccount : HardwareIcons.Inventory;
     }
   }
 }

@@ -24,6 +24,8 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
 
     protected override void OnConfigureCell(CellEventArgs args, Control control) {
       var cellControl = control as PaddedTextCellControl;
+      // The control may have been made for another row, so it takes this row's item.
+      cellControl.SetItem(args.Item as InventoryPrintItem);
       // Same lightness test as the account cell: light text colour means the row is selected, so
       // the label turns white.
       var isSelected = args.CellTextColor.ToHSL().L > .5;

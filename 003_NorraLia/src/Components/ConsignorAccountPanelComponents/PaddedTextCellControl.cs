@@ -19,10 +19,24 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
       Label = new Label();
       Padding = new Padding(10, 5);
       Content = Label;
-      Item = item;
       this.PropertyName = PropertyName;
-      // Format with "{0}" turns a null value into an empty string instead of throwing.
-      Label.Text = String.Format("{0}", item.GetType().GetProperty(PropertyName).GetValue(item, null));
+      SetItem(item);
+    }
+
+    /// <summary>
+    /// Shows the given row's item and follows its changes from then on; the grid reuses a cell
+    /// control for other rows. No item (a row not yet known) shows an empty label.
+    /// </summary>
+    public void SetItem(INotifyPropertyChanged item) {
+      if (Item != null) {
+        Item.PropertyChanged -= Item_PropertyChanged;
+      }
+      Item = item;
+      Label.Text = "";
+      if (Item == null) {
+        return;
+      }
+      SetText(PropertyName);
       Item.PropertyChanged += Item_PropertyChanged;
     }
 
@@ -41,6 +55,7 @@ namespace NorraLia.Components.ConsignorAccountPanelComponents {
       var type = Item.GetType();
       var property = type.GetProperty(PropertyName);
       var value = property.GetValue(Item, null);
+      // Format with "{0}" turns a null value into an empty string instead of throwing.
       Label.Text = String.Format("{0}", value);
     }
   }
