@@ -427,12 +427,11 @@ namespace BrisaLio.TPS.PrintServer
         if (_internalPrinterStatus == value)
           return;
 
-        // An OK level is accepted while the printer is Offline or the status it replaces is a
-        // Waiting or Error level. Otherwise OK updates are ignored, so listeners mostly see
-        // changes to non-OK levels and the OK that clears one.
+        // An OK level is accepted while the printer is Offline or when it clears a condition the
+        // printer reported that was not OK (an error, a wait, a pause). Otherwise OK updates are
+        // ignored, so listeners mostly see changes to non-OK levels and the OK that clears one.
         if (value.Level == InternalPrinterStatus.StatusLevel.OK && _status != PrinterStatus.Offline
-          && _internalPrinterStatus.Level != InternalPrinterStatus.StatusLevel.Waiting
-          && _internalPrinterStatus.Level != InternalPrinterStatus.StatusLevel.Error)
+          && (_internalPrinterStatus.Level == InternalPrinterStatus.StatusLevel.OK || _internalPrinterStatus.Status.Count == 0))
         {
           return;
         }
