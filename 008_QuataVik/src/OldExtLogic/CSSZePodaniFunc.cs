@@ -150,9 +150,9 @@ internal class CSSZePodaniFunc
                     mainForm.WriteLogItemStatus(LogFlag.Error);
                     logger.Error("CSSZ ReadData failed.");
                     bSuccess = false;
-                    // ReadData failed, so idRequest may still hold the default from the empty
-                    // response object.
-                    csszepodaniUpdateReq.idRequest = csszepodaniRequestItem.idRequest;
+                    // ReadData failed, so the response holds no id and the error status names
+                    // the link's request.
+                    csszepodaniUpdateReq.idRequest = csszepodaniProcInfo.Id;
                     csszepodaniUpdateReq.statusCode = "EXT_ERROR_READ";
                     await mainForm.NetFunc.UpdateRequest(csszepodaniProcInfo, csszepodaniUpdateReq);
                 }
@@ -165,9 +165,8 @@ internal class CSSZePodaniFunc
                 mainForm.IoFunc.WriteLogFile("Certificate", "0");
                 mainForm.WriteLogItemStatus(LogFlag.Error);
                 bSuccess = false;
-                // No data has been read yet, so idRequest here is the default value of a new
-                // response object.
-                csszepodaniUpdateReq.idRequest = csszepodaniRequestItem.idRequest;
+                // No data has been read yet, so the error status names the link's request.
+                csszepodaniUpdateReq.idRequest = csszepodaniProcInfo.Id;
                 csszepodaniUpdateReq.statusCode = "EXT_ERROR_CERT";
                 await mainForm.NetFunc.UpdateRequest(csszepodaniProcInfo, csszepodaniUpdateReq);
 

@@ -172,7 +172,7 @@ namespace QuataVik.OldExtLogic
                         bSuccess = false;
 
                         // Post Electronic Prescription ERROR item to Internet
-                        epoukazUpdateReq.IdRequest = epoukazRequestItem.IdRequest;
+                        epoukazUpdateReq.IdRequest = epoukazProcInfo.Id;
                         epoukazUpdateReq.StatusCode = "EXT_ERROR_READ";
                         await _mainForm.NetFunc.UpdateRequest(epoukazProcInfo, epoukazUpdateReq);
                     }

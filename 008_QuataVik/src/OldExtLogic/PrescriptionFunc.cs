@@ -178,9 +178,9 @@ namespace QuataVik.OldExtLogic
                         logger.Error("ReadData failed.");
                         bSuccess = false;
 
-                        // When ReadData fails, IdRequest may still be the default value, because
-                        // no data was read into the response.
-                        prescriptionUpdateReq.IdRequest = prescriptionRequestItem.IdRequest;
+                        // When ReadData fails, no data was read into the response, so the error
+                        // status names the link's request.
+                        prescriptionUpdateReq.IdRequest = prescriptionProcInfo.Id;
                         prescriptionUpdateReq.StatusCode = "EXT_ERROR_READ";
                         await _mainForm.NetFunc.UpdateRequest(prescriptionProcInfo, prescriptionUpdateReq);
                     }
@@ -196,9 +196,9 @@ namespace QuataVik.OldExtLogic
                     bSuccess = false;
 
 
-                    // No data has been read on this path, so IdRequest is whatever the new
-                    // response object holds by default.
-                    prescriptionUpdateReq.IdRequest = prescriptionRequestItem.IdRequest;
+                    // No data has been read on this path, so the error status names the
+                    // link's request.
+                    prescriptionUpdateReq.IdRequest = prescriptionProcInfo.Id;
                     prescriptionUpdateReq.StatusCode = "EXT_ERROR_CERT";
                     await _mainForm.NetFunc.UpdateRequest(prescriptionProcInfo, prescriptionUpdateReq);
 
