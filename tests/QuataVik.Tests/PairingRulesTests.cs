@@ -70,4 +70,27 @@ public sealed class PairingRulesTests
         Assert.Equal(["rc", "skip-thumbs"], imported.Pairing.Rules!.Select(rule => rule.RuleId));
         Assert.True(imported.Pairing.Rules![1].IsFilter);
     }
+
+    /// <summary>The window's export and import: a rule reading a capture group out of an identifier comes back with it.</summary>
+    [Fact]
+    public void A_policy_exported_with_a_capture_on_an_identifier_imports_it_again()
+    {
+        var target = new ExternalDataPairingV2TargetSettings { Kind = "ClientIdentifier", TypeCode = "RC" };
+        var extract = new ExternalDataPairingV2ExtractSettings { Pattern = "^(?<rc>\\d{10})", Groups = [new() { Name = "rc", Type = "string" }], Value = "rc" };
+        var pairing = new ExternalDataPairingSettings
+        {
+            Version = 2,
+            TargetAllowlist = [target],
+            Normalization = new() { Mode = "trimOnlyExact" },
+            Resolution = new() { Mode = "priorityTiers" },
+            Rules = [new() { RuleId = "rc", Priority = 1, Target = target, Selector = new() { Kind = "identifierCandidate", Field = "PersonalId", Extract = extract } }],
+        };
+
+        var imported = PairingPolicyJson.Import(PairingPolicyJson.Export(PairingFileSelectionSettings.Empty, pairing));
+
+        Assert.True(imported.IsSuccess, string.Join(" ", imported.Errors));
+        var back = imported.Pairing.Rules!.Single().Selector!.Extract!;
+        Assert.Equal((extract.Pattern, extract.Value), (back.Pattern, back.Value));
+        Assert.Equal(extract.Groups, back.Groups);
+    }
 }

@@ -263,8 +263,8 @@ internal static class PairingPolicyJson
         }
 
         var obj = new JObject { ["kind"] = selector.Kind };
-        // Kinds not listed here, such as filename, folder or path, export with kind alone, which
-        // matches the reader accepting no extra members for them.
+        // Kinds not listed here, such as filename, folder or path, export with kind alone (and the
+        // extract below, which every kind may carry), which matches what the reader accepts for them.
         switch (selector.Kind)
         {
             case "dicomTag":
@@ -602,37 +602,41 @@ internal static class PairingPolicyJson
         switch (kind)
         {
             case "dicomTag":
-                RejectForeignSelectorMembers(selectorObject, kind, ["keyword"], ownerLabel, errors);
+                RejectForeignSelectorMembers(selectorObject, kind, ["keyword", "extract"], ownerLabel, errors);
                 return new ExternalDataPairingV2SelectorSettings
                 {
                     Kind = kind,
-                    Keyword = ReadOptionalString(selectorObject, "keyword", ownerLabel, errors)
+                    Keyword = ReadOptionalString(selectorObject, "keyword", ownerLabel, errors),
+                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
                 };
 
             case "vixWinField" or "filesystemField" or "identifierCandidate":
-                RejectForeignSelectorMembers(selectorObject, kind, ["field"], ownerLabel, errors);
+                RejectForeignSelectorMembers(selectorObject, kind, ["field", "extract"], ownerLabel, errors);
                 return new ExternalDataPairingV2SelectorSettings
                 {
                     Kind = kind,
-                    Field = ReadOptionalString(selectorObject, "field", ownerLabel, errors)
+                    Field = ReadOptionalString(selectorObject, "field", ownerLabel, errors),
+                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
                 };
 
             case "tiffTag":
-                RejectForeignSelectorMembers(selectorObject, kind, ["tag", "ifdIndex", "type"], ownerLabel, errors);
+                RejectForeignSelectorMembers(selectorObject, kind, ["tag", "ifdIndex", "type", "extract"], ownerLabel, errors);
                 return new ExternalDataPairingV2SelectorSettings
                 {
                     Kind = kind,
                     Tag = ReadOptionalInt(selectorObject, "tag", ownerLabel, errors),
                     IfdIndex = ReadOptionalInt(selectorObject, "ifdIndex", ownerLabel, errors),
-                    Type = ReadOptionalInt(selectorObject, "type", ownerLabel, errors)
+                    Type = ReadOptionalInt(selectorObject, "type", ownerLabel, errors),
+                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
                 };
 
             case "signature":
-                RejectForeignSelectorMembers(selectorObject, kind, ["format"], ownerLabel, errors);
+                RejectForeignSelectorMembers(selectorObject, kind, ["format", "extract"], ownerLabel, errors);
                 return new ExternalDataPairingV2SelectorSettings
                 {
                     Kind = kind,
-                    Format = ReadOptionalString(selectorObject, "format", ownerLabel, errors)
+                    Format = ReadOptionalString(selectorObject, "format", ownerLabel, errors),
+                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
                 };
 
             case "filename" or "folder" or "path":
@@ -645,13 +649,14 @@ internal static class PairingPolicyJson
                 };
 
             case "sidecar":
-                RejectForeignSelectorMembers(selectorObject, kind, ["extension", "parser", "jsonPointer"], ownerLabel, errors);
+                RejectForeignSelectorMembers(selectorObject, kind, ["extension", "parser", "jsonPointer", "extract"], ownerLabel, errors);
                 return new ExternalDataPairingV2SelectorSettings
                 {
                     Kind = kind,
                     Extension = ReadOptionalString(selectorObject, "extension", ownerLabel, errors),
                     Parser = ReadOptionalString(selectorObject, "parser", ownerLabel, errors),
-                    JsonPointer = ReadOptionalString(selectorObject, "jsonPointer", ownerLabel, errors)
+                    JsonPointer = ReadOptionalString(selectorObject, "jsonPointer", ownerLabel, errors),
+                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
                 };
 
             // An unknown kind still returns a selector so the rule keeps its shape. The recorded
