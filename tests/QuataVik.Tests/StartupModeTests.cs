@@ -471,6 +471,20 @@ public sealed class StartupModeTests
         Assert.Equal("T00 B8900", File.ReadAllLines(journal)[0]);
     }
 
+    /// <summary>A card terminal read that ends inside its next message still gives the whole messages before it.</summary>
+    [Fact]
+    public void A_terminal_read_ending_inside_a_message_keeps_the_whole_ones_before_it()
+    {
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        var response = new QuataVik.Legacy.ResponseData();
+        var read = Encoding.ASCII.GetBytes("\u0002B001R000\u0003\u0002B001F0");
+
+        response.SetBuffer(read, read.Length);
+
+        Assert.Equal(1, response.GetLength());
+        Assert.Equal("\u0002B001R000\u0003", response.GetString(0));
+    }
+
     [Fact]
     public async Task An_rvg_link_hands_the_patient_to_the_imaging_software_web_service()
     {

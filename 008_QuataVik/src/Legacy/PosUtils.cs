@@ -373,11 +373,11 @@ namespace QuataVik.Legacy
             // Decodes as ISO-8859-2 using code page 28592; on .NET Core this needs the code pages
             // encoding provider registered, or GetEncoding throws.
             _string = Encoding.GetEncoding(28592).GetString(buffer, 0, length);
-            // Empty pieces are dropped and ETX is appended back to each piece, so text left after
-            // the last ETX still gets an ETX added here.
-            _listString = [.. _string.Split(new[] { (char) 3 }, StringSplitOptions.RemoveEmptyEntries).Select(x => x + (char) 3)];
+            // Empty pieces are dropped and ETX is appended back to each piece; text left after
+            // the last ETX is no message yet and is left out, as the byte split leaves it out.
+            _listString = [.. _string[..(_string.LastIndexOf((char) 3) + 1)].Split(new[] { (char) 3 }, StringSplitOptions.RemoveEmptyEntries).Select(x => x + (char) 3)];
             // The byte split reads only length bytes and drops a trailing piece without an ETX,
-            // so the counts can differ from the text list.
+            // so both lists hold the same messages.
             _listByte = Split(_buffer?.Take(length).ToArray(), 3);
         }
 

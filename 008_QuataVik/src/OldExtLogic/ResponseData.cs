@@ -34,9 +34,9 @@ internal class ResponseData
         // On .NET, code page 28592 needs CodePagesEncodingProvider registered; without it
         // GetEncoding throws.
         _string = System.Text.Encoding.GetEncoding(28592).GetString(buffer, 0, length);
-        // Empty segments are dropped, and byte 3 is appended to every remaining segment, even a
-        // final one that had none.
-        _listString = _string.Split((char)3, StringSplitOptions.RemoveEmptyEntries).Select(x => x + (char)3).ToList();
+        // Empty segments are dropped, and byte 3 is appended to every remaining segment; a final
+        // one that had none is no message yet and is left out, as the byte split leaves it out.
+        _listString = _string[..(_string.LastIndexOf((char)3) + 1)].Split((char)3, StringSplitOptions.RemoveEmptyEntries).Select(x => x + (char)3).ToList();
         _listByte = Split(_buffer?.Take(length).ToArray(), 3);
     }
 
