@@ -31,7 +31,7 @@ internal partial class AwsS3StorageProvider
         {
             return false;
         }
-        if (normalizedPath.EndsWith("/syncMetadata.db", StringComparison.OrdinalIgnoreCase))
+        if (rootedPath.EndsWith("/syncMetadata.db", StringComparison.OrdinalIgnoreCase))
         {
             return true;
         }
