@@ -297,13 +297,8 @@ public class GridOverlay : Panel, IGridHandler, IMessageReceiver
             case VideoLayout.Grid4X4:
             case VideoLayout.Grid6X6:
             case VideoLayout.Grid8X8:
-                // The enum's numeric value is used as both the row and the column count.
-                _size = _rows = (int)layout;
-                break;
             case VideoLayout.Grid8X2:
-                // Eight columns over two rows.
-                _size = 8;
-                _rows = 2;
+                (_size, _rows) = layout.Dimensions();
                 break;
             default:
                 throw new NotSupportedException("This layout is not supported yet.");

@@ -56,8 +56,7 @@ public class VideoGrid : Grid
     /// <summary>Fills the grid with size × size tiles of the given view type (eight by two for Grid8X2).</summary>
     public void SetLayout(VideoLayout layout, ViewType type)
     {
-        var size = layout == VideoLayout.Grid8X2 ? 8 : (int)layout;
-        var rows = layout == VideoLayout.Grid8X2 ? 2 : size;
+        var (size, rows) = layout.Dimensions();
         Children.RemoveAll(Children.OfType<VideoGridItem>().ToList());
         this.Split(size, rows);
         for (var i = 0; i < size * rows; i++)
