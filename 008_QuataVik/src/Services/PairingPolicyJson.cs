@@ -607,7 +607,7 @@ internal static class PairingPolicyJson
                 {
                     Kind = kind,
                     Keyword = ReadOptionalString(selectorObject, "keyword", ownerLabel, errors),
-                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                    Extract = ReadExtract(selectorObject)
                 };
 
             case "vixWinField" or "filesystemField" or "identifierCandidate":
@@ -616,7 +616,7 @@ internal static class PairingPolicyJson
                 {
                     Kind = kind,
                     Field = ReadOptionalString(selectorObject, "field", ownerLabel, errors),
-                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                    Extract = ReadExtract(selectorObject)
                 };
 
             case "tiffTag":
@@ -627,7 +627,7 @@ internal static class PairingPolicyJson
                     Tag = ReadOptionalInt(selectorObject, "tag", ownerLabel, errors),
                     IfdIndex = ReadOptionalInt(selectorObject, "ifdIndex", ownerLabel, errors),
                     Type = ReadOptionalInt(selectorObject, "type", ownerLabel, errors),
-                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                    Extract = ReadExtract(selectorObject)
                 };
 
             case "signature":
@@ -636,7 +636,7 @@ internal static class PairingPolicyJson
                 {
                     Kind = kind,
                     Format = ReadOptionalString(selectorObject, "format", ownerLabel, errors),
-                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                    Extract = ReadExtract(selectorObject)
                 };
 
             case "filename" or "folder" or "path":
@@ -645,7 +645,7 @@ internal static class PairingPolicyJson
                 return new ExternalDataPairingV2SelectorSettings
                 {
                     Kind = kind,
-                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                    Extract = ReadExtract(selectorObject)
                 };
 
             case "sidecar":
@@ -656,7 +656,7 @@ internal static class PairingPolicyJson
                     Extension = ReadOptionalString(selectorObject, "extension", ownerLabel, errors),
                     Parser = ReadOptionalString(selectorObject, "parser", ownerLabel, errors),
                     JsonPointer = ReadOptionalString(selectorObject, "jsonPointer", ownerLabel, errors),
-                    Extract = (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>()
+                    Extract = ReadExtract(selectorObject)
                 };
 
             // An unknown kind still returns a selector so the rule keeps its shape. The recorded
@@ -705,6 +705,10 @@ internal static class PairingPolicyJson
         // the missing-member path and a null "Pairing" fails the object check.
         return property is null || property.Value.Type == JTokenType.Null ? null : property.Value;
     }
+
+    /// <summary>The capture block Export writes (BuildExtract), which every selector kind may carry.</summary>
+    private static ExternalDataPairingV2ExtractSettings? ReadExtract(JObject selectorObject)
+        => (PropertyValue(selectorObject, "extract") as JObject)?.ToObject<ExternalDataPairingV2ExtractSettings>();
 
     private static string? ReadOptionalString(JObject source, string name, string ownerLabel, List<string> errors)
     {
