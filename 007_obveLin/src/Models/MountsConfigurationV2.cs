@@ -93,7 +93,7 @@ public partial class MountsConfigurationV2 : ObservableValidator, IVersionedConf
 
     /// <summary>
     /// Not serialized: holds failures gathered at load or edit time, and its setter raises change
-    /// notification with broadcast.
+    /// notification and validates the new value.
     /// </summary>
     [JsonIgnore]
     public ObservableCollection<ExceptionDispatchInfo> DataErrors
