@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
 using ZenbeTra.Services.Cryptography;
@@ -87,6 +88,32 @@ public class StorageServiceTests : AppDataTest
         Assert.Equal(new[] { "Gate", "Door" }, storedDevice.Channels.Select(c => c.Name));
         Assert.Equal("Front", Assert.Single(stored.FavoriteViews).Name);
         restarted._context.Dispose();
+    }
+
+    [Fact]
+    public async Task FailedDeviceSavesReachTheCallerAndLaterSavesStillWork()
+    {
+        var storage = Open();
+        var user = await storage.GetDefaultUser();
+        // No user 99 (a broken foreign key), and no stored device "gone" to update.
+        await Assert.ThrowsAnyAsync<DbUpdateException>(() => storage.AddDevices(new List<Device> { new() { Id = "new", UserId = 99, Channels = new() } }));
+        await Assert.ThrowsAnyAsync<DbUpdateException>(() => storage.UpdateDevices(new List<Device> { new() { Id = "gone", UserId = user.Id, Channels = new() } }));
+
+        await storage.AddDevice(new Device { Id = "dev-1", UserId = user.Id });
+        storage._context.Dispose();
+    }
+
+    [Fact]
+    public async Task ALocalUserThatIsMissingLeavesTheLockFree()
+    {
+        var storage = Open();
+        var user = await storage.GetDefaultUser();
+        user.Type = UserType.CallazoAccount;
+        await storage.UpdateUser(user);
+
+        await Assert.ThrowsAsync<InvalidOperationException>(storage.GetDefaultUser);
+        Assert.Null(await storage.GetUserByEmail("ana@example.test").WaitAsync(TimeSpan.FromSeconds(5)));
+        storage._context.Dispose();
     }
 }
 

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using CallazoAccount.Server;
+using Microsoft.EntityFrameworkCore;
 using Splat;
 using ZenbeTra.Models;
 using ZenbeTra.Models.Enums;
@@ -54,6 +55,19 @@ public class UserServiceTests : AppDataTest
         var stored = await _storage.GetDefaultUser();
         Assert.Equal("AB1", Assert.Single(stored.Devices).Serial);
         Assert.Equal("Front", Assert.Single(stored.FavoriteViews).Name);
+        _storage._context.Dispose();
+    }
+
+    [Fact]
+    public async Task AFailedSaveOfUpdatedDevicesReachesTheCaller()
+    {
+        var users = Start();
+        await users.SetCurrentUser(await users.GetLocalUser());
+        Assert.True(await users.AddDevice(NewDevice("AB4")));
+        // The device is gone from the database meanwhile (another start removed it).
+        _storage._context.Database.ExecuteSqlRaw("DELETE FROM Channels; DELETE FROM Devices");
+
+        await Assert.ThrowsAnyAsync<DbUpdateException>(() => users.UpdateDevices(new List<ZenbeTra.Models.Device> { NewDevice("AB4") }));
         _storage._context.Dispose();
     }
 

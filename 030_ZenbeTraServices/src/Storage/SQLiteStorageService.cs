@@ -82,8 +82,23 @@ public class SQLiteStorageService : IStorageService
         catch (Exception e)
         {
             Log.Warning("Error =>Device {ex}", e.Message);
+            Detach(devices);
+            throw;
         }
 
+    }
+
+    /// <summary>
+    /// Stops tracking the devices of a failed save and their channels, so that a later save does
+    /// not send them again.
+    /// </summary>
+    private void Detach(List<Device> devices)
+    {
+        devices.ForEach(d =>
+        {
+            _context.Entry(d).State = EntityState.Detached;
+            d.Channels?.ToList().ForEach(c => _context.Entry(c).State = EntityState.Detached);
+        });
     }
 
     public async Task AddDevice(Device device)
@@ -194,6 +209,8 @@ public class SQLiteStorageService : IStorageService
         catch (Exception e)
         {
             Log.Warning("Device Error UPDATE =>: {Msg}", e);
+            Detach(device);
+            throw;
         }
     }
 
@@ -274,36 +291,48 @@ public class SQLiteStorageService : IStorageService
 
     public async Task<User> GetDefaultUser()
     {
-        // The lock covers the query and the channel sort.
+        // The lock covers the query and the channel sort, and is released when the query throws.
         await mut.WaitAsync();
-        User user = await _context.Users
-         .Include(u => u.Credentials)
-        .Include(u => u.Settings)
-        .Include(u => u.Devices)
-        .ThenInclude(d => d.Channels)
-        .Include(u => u.FavoriteViews)
-        .ThenInclude(u => u.Items)
-        .FirstAsync(u => u.Type == UserType.Local && u.Id == 1);
-        user.Devices.ForEach(d => d.Channels = new ObservableCollection<Channel>(d.Channels.OrderBy(c => c.Index)));
-        mut.Release();
-        return user;
+        try
+        {
+            User user = await _context.Users
+             .Include(u => u.Credentials)
+            .Include(u => u.Settings)
+            .Include(u => u.Devices)
+            .ThenInclude(d => d.Channels)
+            .Include(u => u.FavoriteViews)
+            .ThenInclude(u => u.Items)
+            .FirstAsync(u => u.Type == UserType.Local && u.Id == 1);
+            user.Devices.ForEach(d => d.Channels = new ObservableCollection<Channel>(d.Channels.OrderBy(c => c.Index)));
+            return user;
+        }
+        finally
+        {
+            mut.Release();
+        }
     }
 
     public async Task<User> GetUserByEmail(string email)
     {
         await mut.WaitAsync();
-        User user = await _context.Users
-                   .Include(u => u.Credentials)
-                   .Include(u => u.Settings)
-                   .Include(u => u.Devices).ThenInclude(d => d.Channels)
-                   .Include(u => u.FavoriteViews).ThenInclude(u => u.Items)
-                   .FirstOrDefaultAsync(u => u.Email.ToLower() == email.ToLower());
-        if (user != null)
+        try
         {
-            user.Devices.ForEach(d => d.Channels = new ObservableCollection<Channel>(d.Channels.OrderBy(c => c.Index)));
+            User user = await _context.Users
+                       .Include(u => u.Credentials)
+                       .Include(u => u.Settings)
+                       .Include(u => u.Devices).ThenInclude(d => d.Channels)
+                       .Include(u => u.FavoriteViews).ThenInclude(u => u.Items)
+                       .FirstOrDefaultAsync(u => u.Email.ToLower() == email.ToLower());
+            if (user != null)
+            {
+                user.Devices.ForEach(d => d.Channels = new ObservableCollection<Channel>(d.Channels.OrderBy(c => c.Index)));
+            }
+            return user;
         }
-        mut.Release();
-        return user;
+        finally
+        {
+            mut.Release();
+        }
     }
 
     public async Task AddDevicesToUser(User user, IEnumerable<Device> devices)

@@ -428,13 +428,15 @@ namespace ZenbeTra.Services.User
                 if (isSuccess) {
                     await _storageService.UpdateDevices(ListUpdate).ContinueWith(async c =>
                     {
+                        // A failed save is thrown on to the caller, and the cache is not rebuilt.
+                        await c;
                         // After storage is updated the cache is rebuilt from the current user's
                         // device list, and listeners are then sent the incoming devices.
                         _devices = null;
                         var devices = await GetDevices();
                         _devices = devices;
                         _messageService.Send("DevicesUpdated", device);
-                    });
+                    }).Unwrap();
                 }
             }
             return isSuccess;
