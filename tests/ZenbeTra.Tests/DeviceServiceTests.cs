@@ -196,6 +196,49 @@ public class DeviceServiceTests : AppDataTest
         _storage._context.Dispose();
     }
 
+    [AvaloniaFact]
+    public async Task ADirectP2PDeviceIsMarkedDisconnectedOnlyAfterItsLogout()
+    {
+        var service = Start();
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+        device.ConnectionType = Connection.DirectP2P;
+        var loginAtDisconnected = (nint)(-1);
+        device.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(device.ConnectionStatus)) loginAtDisconnected = device.LoginId;
+        };
+
+        Assert.True(await service.DisconnectDevice(device));
+        Assert.Equal(IntPtr.Zero, loginAtDisconnected);
+        Stop();
+    }
+
+    [AvaloniaFact]
+    public async Task TimelineSpeedReturnsToNormal()
+    {
+        var service = Start();
+        var device = Camera();
+        Assert.True((await service.ConnectDevice(device)).IsSuccess);
+        var tile = Tile(1, ViewType.Record);
+        Assert.True(await service.PlayChannelInterval(device.Channels[0], tile, new DateTime(2026, 11, 3, 10, 0, 0),
+            new DateTime(2026, 11, 3, 11, 0, 0), null));
+        Dispatcher.UIThread.RunJobs();
+        tile.CurrentRecord = new VideoRecord();
+        // The stand-in's step count of this login's playback (0 at normal speed).
+        var plays = (System.Collections.IDictionary)typeof(NetSDKNative).GetField("Plays", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.GetValue(null)!;
+        object Field(object play, string name) => play.GetType().GetField(name)!.GetValue(play)!;
+        int Steps() => plays.Values.Cast<object>().Where(p => (nint)Field(p, "LoginId") == device.LoginId).Select(p => (int)Field(p, "Speed")).Single();
+
+        foreach (var speed in new[] { 5, 6, 3 })
+        {
+            tile.CurrentRecord.Speed = speed;
+            await service.SetPlaybackSpeedForGroup(new[] { tile }, speed, false);
+            Assert.Equal(speed - 3, Steps());
+        }
+        Stop();
+    }
+
     /// <summary>Logs in to the stand-in camera and plays its second channel live in a grid tile.</summary>
     private async Task<(DeviceService, ZenbeTra.Models.Device, VideoGridItem)> PlayLive()
     {

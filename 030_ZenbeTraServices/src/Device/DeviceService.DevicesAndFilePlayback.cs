@@ -1045,9 +1045,12 @@ public partial class DeviceService : IDeviceService
 
 			if (isTimeline)
 			{
-				// Timeline mode steps from normal speed, so the step count is the distance of
-				// record.Speed from index 3. For example, Speed 6 gives three CLIENT_FastPlayBack
-				// calls and Speed 1 gives two CLIENT_SlowPlayBack calls.
+				// Timeline mode steps from normal speed, so normal speed is restored first and the
+				// step count is the distance of record.Speed from index 3. For example, Speed 6
+				// gives three CLIENT_FastPlayBack calls, Speed 1 two CLIENT_SlowPlayBack calls and
+				// Speed 3 none.
+				isSetPlaySpeed = NetSDKNative.CLIENT_NormalPlayBack(attachHandle);
+				LogSetPlaySpeed(sdkPort, speed, fSpeed, isSetPlaySpeed, dhplay: false);
 				var count = Math.Abs(record.Speed - 3);
 
 				for (var index = 0; index < count; ++index)

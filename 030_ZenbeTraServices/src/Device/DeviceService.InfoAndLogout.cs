@@ -108,7 +108,7 @@ public partial class DeviceService : IDeviceService
         // The session opened for this query is closed unless the caller wants the device kept
         // signed in.
         if (!keepOnline)
-            LogoutDevice(device);
+            await LogoutDevice(device);
 
         // Erro is -1 on success; the failure paths carry the exception's error code.
         return new DeviceInfoResult
@@ -122,7 +122,7 @@ public partial class DeviceService : IDeviceService
     }
 
     [UsedImplicitly]
-    public async void LogoutDevice(Models.Device device)
+    public async Task LogoutDevice(Models.Device device)
     {
         if (device.LoginId != IntPtr.Zero)
         {

@@ -76,6 +76,7 @@ namespace ZenbeTra.Services.Device
         private const int SemaphoreSlimTryConnectChannelInitialCount = 1;
         private const int SemaphoreSlimTryConnectChannelMaxCount = 1;
         private fTimeDownLoadPosCallBack _downloadCallback;
+        private fNotifyWirteDataCallBack _notifyWirteDataCallback;
 
         public bool StartAudio(int sdkPort)
         {
@@ -189,7 +190,9 @@ namespace ZenbeTra.Services.Device
             // The first connected port decides both the component and the sound that gets stopped.
             // A channel with no connected ports throws here.
             var component = _componentService.GetComponentForPort(channel.ConnectedPorts[0]);
-            fNotifyWirteDataCallBack notifyWirteData = OnAudioData;
+            // The talk callback is kept in a field, as the SDK calls it for as long as the talk
+            // session runs.
+            fNotifyWirteDataCallBack notifyWirteData = _notifyWirteDataCallback ??= OnAudioData;
             nint Instance = component.BidirectionalHandle;
             // A talk session already held by this component is closed first. If stopping its sound
             // or its talk fails, the method returns without starting a new session.
@@ -247,7 +250,7 @@ namespace ZenbeTra.Services.Device
             // tracked at a time.
             _currentTalkHandle = NETClient.StartTalkEx(channel.Device.LoginId, isByChannel ? channelTalkParam : broadcastTalkParam);
             Instance = _currentTalkHandle;
-            Dahua.NetSDK.NETClient.SetAudioClientCallBack(OnAudioData,0);
+            Dahua.NetSDK.NETClient.SetAudioClientCallBack(_audioDataCallback,0);
             // The audio format is set as 8000 Hz, 16-bit, packet period 25, matching the
             // SampleRate, AudioBit and PacketPeriod constants.
             NetSDKHelper.SetAudioFormat(Instance, 1, SampleRate, AudioBit, PacketPeriod);
@@ -691,11 +694,11 @@ namespace ZenbeTra.Services.Device
 
         public async Task<bool> DisconnectDevice(Models.Device device)
         {
-            // The logout runs on a pool thread, and the status is set to Disconnected whatever the
-            // logout result.
-            return await Task.Run(() =>
+            // The logout runs on a pool thread, and the status is set to Disconnected once it has
+            // finished, whatever the logout result.
+            return await Task.Run(async () =>
             {
-                LogoutDevice(device);
+                await LogoutDevice(device);
                 device.ConnectionStatus = ConnectionStatus.Disconnected;
                 return true;
             });
@@ -839,10 +842,10 @@ namespace ZenbeTra.Services.Device
                         device.Serial = idevice;
                     }
                     
-                    // The compatibility check runs before the zero-login check, so a failed login
-                    // is reported as an incompatible device.
-                    if (!CheckCompatibleDevice(login)) throw new DeviceNotCompattibleException("Device not compatible.", 0, "Error code 0");
+                    // The zero-login check runs before the compatibility check, so a failed login
+                    // is reported with its own error and not as an incompatible device.
                     if (login == IntPtr.Zero) throw ExceptionHelper.Convert(errorCode, -1);
+                    if (!CheckCompatibleDevice(login)) throw new DeviceNotCompattibleException("Device not compatible.", 0, "Error code 0");
                     return login;
                 });
                 device.LoginId = loginIDValue;
@@ -1026,11 +1029,10 @@ namespace ZenbeTra.Services.Device
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it, and exceptions after the first await are
-        /// not seen by the caller.
+        /// Returns a task, so callers await the whole logout and see its exceptions.
         /// </summary>
 #if OTHER_COPY // other copy; DeviceService.InfoAndLogout.cs's is built (README)
-        public async void LogoutDevice(Models.Device device)
+        public async Task LogoutDevice(Models.Device device)
         {
             bool logoutFailed = false;
             if (device.IsP2P)
