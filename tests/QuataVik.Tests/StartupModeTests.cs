@@ -505,6 +505,17 @@ public sealed class StartupModeTests
         Assert.Equal("/import patient=8501011234&name=Novak", File.ReadAllLines(journal).Single());
     }
 
+    /// <summary>A Trophy search of the whole data folder that finds no patient folder reports the failure and leaves the link's -P.</summary>
+    [Fact]
+    public void A_trophy_search_finding_no_patient_folder_fails_and_keeps_the_folder_parameter()
+    {
+        var device = new QuataVik.Legacy.DeviceProcessInfo { DeviceType = "RVG_TROPHY_3", DataPath = Directory.CreateTempSubdirectory("quatavik-trophy-").FullName + "/", FileName = "FILEDATA.TXT" };
+        device.AddParameter("-P", "none");
+
+        Assert.False(new QuataVik.Legacy.IoFunc(null!).Search(ref device, false));
+        Assert.Equal("none", device.GetParameter("-P"));
+    }
+
     /// <summary>The status updates the agent sent for a terminal request, once one has the final status (or after 30 s).</summary>
     private static async Task<JsonArray> TerminalUpdatesAsync(HttpClient http, Guid request, string finalStatus)
     {

@@ -437,9 +437,12 @@ internal partial class IoFunc
         {
             if (pDevInfo.DeviceType == "RVG_TROPHY_3")
             {
-                SearchTrophy3DataFolder(pDevInfo.DataPath, ref pDevInfo, bTopDirectoryOnly, ref tFolder);
-                // The folder found or created is passed to the device as the -P parameter; Search
-                // still returns true when no folder could be found or created, leaving -P empty.
+                // The folder found or created is passed to the device as the -P parameter; when no
+                // folder could be found or created, Search returns false and -P keeps its value.
+                if (!SearchTrophy3DataFolder(pDevInfo.DataPath, ref pDevInfo, bTopDirectoryOnly, ref tFolder))
+                {
+                    return false;
+                }
                 pDevInfo.UpdateParameter("-P", tFolder);
                 return true;
             }

@@ -272,9 +272,12 @@ internal class IoFunc
         {
             if (pDevInfo.DeviceType == "RVG_TROPHY_3")
             {
-                SearchTrophy3DataFolder(pDevInfo.DataPath, ref pDevInfo, bTopDirectoryOnly, ref tFolder);
-                // The SearchTrophy3DataFolder result is not checked, so when it fails -P is set to
-                // an empty string and the method still returns true.
+                // When SearchTrophy3DataFolder fails, -P keeps its value and the method returns
+                // false.
+                if (!SearchTrophy3DataFolder(pDevInfo.DataPath, ref pDevInfo, bTopDirectoryOnly, ref tFolder))
+                {
+                    return false;
+                }
                 pDevInfo.UpdateParameter("-P", tFolder);
                 return true;
             }
