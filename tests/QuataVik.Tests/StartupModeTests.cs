@@ -456,19 +456,37 @@ public sealed class StartupModeTests
         using var backEnd = LoopbackServer.StartBackEnd();
         using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
         var journal = Path.Combine(Directory.CreateTempSubdirectory("quatavik-payment-").FullName, "journal.txt");
+
+        var completed = (await PaymentLinkUpdatesAsync(http, "SALE", journal)).Last()!;
+        Assert.Equal("000", (string?)completed["ResponseCode"]);
+        Assert.Equal("000001", (string?)completed["TransactionId"]);
+        Assert.Equal("T00 B8900", File.ReadAllLines(journal)[0]);
+    }
+
+    [Fact]
+    public async Task A_refund_link_reports_the_card_terminal_s_answer_done()
+    {
+        using var backEnd = LoopbackServer.StartBackEnd();
+        using var http = new HttpClient { BaseAddress = new Uri(backEnd.Url) };
+
+        var updates = await PaymentLinkUpdatesAsync(http, "REFUND", Path.Combine(Directory.CreateTempSubdirectory("quatavik-refund-").FullName, "journal.txt"));
+
+        Assert.Equal("EXT_COMPLETED_OK", (string?)updates.Last()!["StatusCode"]);
+    }
+
+    /// <summary>A card payment link of the type given, against the terminal stand-in (journaling to the file); the updates it sent.</summary>
+    private static async Task<JsonArray> PaymentLinkUpdatesAsync(HttpClient http, string type, string journal)
+    {
         var terminalScript = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/PaymentTerminal/payment_terminal.py");
         using var terminal = LoopbackServer.Start(port => $"\"{terminalScript}\" {port} \"{journal}\"");
         var request = Guid.NewGuid();
         (await http.PostAsync("/standin/pos", Json(new { IdRequest = request }))).EnsureSuccessStatusCode();
-        var data = $"server=\"{backEnd.Url}/\" lang=\"cs-CZ\" type=\"SALE\" profile=\"card\" id=\"{request}\" connectionID=\"{Guid.NewGuid()}\" " +
+        var data = $"server=\"{http.BaseAddress}\" lang=\"cs-CZ\" type=\"{type}\" profile=\"card\" id=\"{request}\" connectionID=\"{Guid.NewGuid()}\" " +
                    $"terminal=\"IngenicoAt\" ip=\"127.0.0.1\" port=\"{new Uri(terminal.Url).Port}\" amount=\"89.00\" token=\"user-token\" tokenType=\"Bearer\" log=\"0\" infoMsg=\"0\"";
 
         await HandToDaemonAsync("torterex:payment " + Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
 
-        var completed = (await TerminalUpdatesAsync(http, request, "EXT_COMPLETED_OK")).Last()!;
-        Assert.Equal("000", (string?)completed["ResponseCode"]);
-        Assert.Equal("000001", (string?)completed["TransactionId"]);
-        Assert.Equal("T00 B8900", File.ReadAllLines(journal)[0]);
+        return await TerminalUpdatesAsync(http, request, "EXT_COMPLETED_OK");
     }
 
     /// <summary>A card terminal read that ends inside its next message still gives the whole messages before it.</summary>

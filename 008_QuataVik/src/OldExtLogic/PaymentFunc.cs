@@ -832,6 +832,7 @@ internal class PaymentFunc
                     break;
 
                 case PaymentType.Reversal:
+                case PaymentType.Refund:
                     ppInfo.PacketType = paymentProcInfo.DataFieldsResponse.Required.Select(x => x.ToString())
                                 .Except(identifiers).Any()
                         ? PacketType.Error : PacketType.Completed;
@@ -844,8 +845,7 @@ internal class PaymentFunc
                 case PaymentType.Handshake:
                     // Administrative requests have to carry every identifier in the fixed totals
                     // list. Otherwise the packet is Undefined, which ends the loop without
-                    // reporting a result. Refund has no case here, so its packet type keeps
-                    // whatever default it was given.
+                    // reporting a result.
                     ppInfo.PacketType = Define.PACKET_RESPONSE_FIELDS_LIST_TOTAL.Except(identifiers).Any()
                         ? PacketType.Undefined : PacketType.Completed;
                     break;

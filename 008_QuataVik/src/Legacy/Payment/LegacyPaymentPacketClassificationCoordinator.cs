@@ -30,6 +30,7 @@ internal sealed class LegacyPaymentPacketClassificationCoordinator
             {
                 case PaymentType.Sale:
                 case PaymentType.Reversal:
+                case PaymentType.Refund:
                 case PaymentType.Info:
                     // Partial while any required response identifier is still missing; extra
                     // identifiers are ignored.
