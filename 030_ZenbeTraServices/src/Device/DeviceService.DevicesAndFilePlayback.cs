@@ -1067,12 +1067,6 @@ public partial class DeviceService : IDeviceService
 						isSetPlaySpeed = NetSDKNative.CLIENT_SlowPlayBack(attachHandle);
 						LogSetPlaySpeed(sdkPort, speed, fSpeed, isSetPlaySpeed, dhplay: false);
 					}
-					else if (record.Speed == 3)
-					{
-						// restore normal playing speed
-						isSetPlaySpeed = NetSDKNative.CLIENT_NormalPlayBack(attachHandle);
-						LogSetPlaySpeed(sdkPort, speed, fSpeed, isSetPlaySpeed, dhplay: false);
-					}
 				}
 
 				return;
