@@ -188,7 +188,7 @@ public class DeviceServiceTests : AppDataTest
 
         _camera.Dispose();
         service.SendCommand(device.Channels[0], PTZCommand.Up, 0, 1);
-        for (var i = 0; i < 50 && device.ConnectionStatus != ConnectionStatus.Reconnecting; i++) await Task.Delay(100);
+        for (var i = 0; i < 50 && device.ConnectionType != Connection.Stopped; i++) await Task.Delay(100);
 
         Assert.Equal(ConnectionStatus.Reconnecting, device.ConnectionStatus);
         Assert.False(device.IsDeviceOnline);
